@@ -1,0 +1,14 @@
+using System;
+namespace GarvoLio.Enumeration
+{
+    /// <summary>
+    /// NotPaired is 0, so it is the default for a new field.
+    /// </summary>
+    [Serializable]
+    public enum PairingTypes
+    {
+        NotPaired = 0,
+        Paired = 1,
+        PairingFailed = 2,
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace GarvoLio.Enumeration
+{
+    /// <summary>
+    /// Standing is 0, so it is the default for a new field.
+    /// </summary>
+    [Serializable]
+    public enum ShapeType
+    {
+        Standing = 0,
+        Sitting = 1
+    }
+}

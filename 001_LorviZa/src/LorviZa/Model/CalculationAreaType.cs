@@ -1,0 +1,26 @@
+using System;
+
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// エリア計算時、指定エリアタイプ 
+    /// </summary>
+    [Serializable]
+    public enum CalculationAreaType
+    {
+        // 指定エリアタイプ : 全体
+        //すべてのエリアを算出
+        All,       
+
+        // 指定エリアタイプ : カスタム
+        //custom変数で計算指定されているエリアのみ算出。
+        //指定エリア以外の値は全て0で出力
+        Custom,     
+
+        // 指定エリアタイプ : Geo
+        //GeometryAdjustDataに登録されている、グラフエリアのみ算出。
+        //グラフエリア以外の値は全て0で出力
+        Geo
+
+    }
+}

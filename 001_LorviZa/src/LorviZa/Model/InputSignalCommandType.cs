@@ -1,0 +1,14 @@
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// Slot is 1, while Slot1 and Slot2 are 2 and 3.
+    /// </summary>
+    public enum InputSignalCommandType
+    {
+        Signal = 0,
+        Slot = 1,
+        Slot1 = 2,
+        Slot2 = 3,
+
+    };
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// LEDディスプレイ表示モード
+    /// </summary>
+    [Serializable]
+    public enum LedDisplayViewType
+    {
+        /// <summary>
+        /// None is 0, so it is the default.
+        /// </summary>
+        None,
+        Weight
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace LorviZa.Model
+{
+    [Serializable]
+    public enum MouseButtonTypes
+    {
+        /// <summary>
+        /// None is 0, so it is the default.
+        /// </summary>
+        None = 0,
+        MouseLeft = 1,
+        MouseRight = 2,
+        MouseMiddle = 3,
+        MouseWheel = 4
+    }
+}

@@ -1,0 +1,14 @@
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// PJレイアウト配置可能判定の種別
+    /// </summary>
+    public enum PjLayoutTypes
+    {
+        // PJレイアウト配置可能判定の種別 : 通常
+        Free,
+
+        // PJレイアウト配置可能判定の種別 : 倍数関係
+        Aligned,
+    }
+}

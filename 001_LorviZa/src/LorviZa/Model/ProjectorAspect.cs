@@ -1,0 +1,14 @@
+using System;
+
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// A default instance has x and y set to 0.
+    /// </summary>
+    [Serializable]
+    public struct ProjectorAspect
+    {
+        public int x;
+        public int y;
+    }
+}

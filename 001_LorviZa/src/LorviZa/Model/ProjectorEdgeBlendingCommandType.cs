@@ -1,0 +1,11 @@
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// The numbers start at 1, so 0 matches no member.
+    /// </summary>
+    public enum ProjectorEdgeBlendingCommandType
+    {
+        EdgeBlending = 1,
+        BlackLevel = 2,
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+namespace LorviZa.Model
+{
+    /// <summary>
+    /// Apart from All, which is 0, every value is a distinct power of two, so values can be
+    /// combined as bits.
+    /// </summary>
+    [Serializable]
+    public enum RestoreSettingType
+    {
+        All = 0,
+        Geo = 2,
+        EdgeBlending = 4,
+        Masking = 8,
+        Blacklevel = 16,
+        Color = 32,
+        ColorTemperature = 64,
+        NX = 128
+    }
+}

@@ -1,0 +1,113 @@
+using GarvoLio.Data;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace LorviZa.Model
+{
+    /// <summary>
+        /// 構造体プレハブコンバータ
+        /// </summary>
+        [Serializable]
+    public class StructurePrefabConverter : JsonConverter
+    {
+        /// <summary>
+        /// 変換
+        /// </summary>
+        public override bool CanConvert(Type objectType)
+        {
+            // Returns true for every type, so the converter accepts any type it is attached to.
+            return true;
+        }
+
+        /// <summary>
+        /// JOSNを読み込む
+        /// </summary>
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            // Stays null when no branch below matches. Properties is one such type, so it loads as
+            // null.
+            StructurePrefabBase structurePrefabBase = null;
+
+            // 回避 ロードエラー
+            var jObject = JObject.Load(reader);
+            // Requires a StructureType key. If the key is missing, the indexer yields null and
+            // ToString throws.
+            var structureTypeStr = jObject["StructureType"].ToString();
+            // Enum.Parse accepts either an enum name or a numeric string, and throws on any other
+            // text.
+            var structureType = (StructureTypes)Enum.Parse(typeof(StructureTypes), structureTypeStr);
+
+            // JSONによって対応するクラスにデシリアライズさせタイプを取得する
+            if (structureType == StructureTypes.Torus) {
+                // The JSON value only chooses the class. StructureType itself has no setter, so
+                // each class keeps its own fixed value.
+                var item = jObject.ToObject<StructureTorus>();
+                structurePrefabBase = item as StructureTorus;
+            }
+            else if (structureType == StructureTypes.Pyramid) {
+                var item = jObject.ToObject<StructurePyramid>();
+                structurePrefabBase = item as StructurePyramid;
+            }
+            else if (structureType == StructureTypes.Screen) {
+                var item = jObject.ToObject<StructureScreen>();
+                structurePrefabBase = item as StructureScreen;
+            }
+            else if (structureType == StructureTypes.Cube) {
+                // ToObject uses a default serializer, not the one passed to ReadJson, so settings
+                // on the outer serializer do not apply here.
+                var item = jObject.ToObject<StructureCube>();
+                structurePrefabBase = item as StructureCube;
+            }
+            else if (structureType == StructureTypes.Sphere) {
+                var item = jObject.ToObject<StructureSphere>();
+                structurePrefabBase = item as StructureSphere;
+            }
+            else if (structureType == StructureTypes.Rectangle) {
+                var item = jObject.ToObject<StructureRectangle>();
+                structurePrefabBase = item as StructureRectangle;
+            }
+            else if (structureType == StructureTypes.Cylinder) {
+                var item = jObject.ToObject<StructureCylinder>();
+                structurePrefabBase = item as StructureCylinder;
+            }
+            else if (structureType == StructureTypes.Cone) {
+                var item = jObject.ToObject<StructureCone>();
+                structurePrefabBase = item as StructureCone;
+            }
+            else if (structureType == StructureTypes.Triangle) {
+                var item = jObject.ToObject<StructureTriangle>();
+                structurePrefabBase = item as StructureTriangle;
+            }
+            else if (structureType == StructureTypes.Plane) {
+                var item = jObject.ToObject<StructurePlane>();
+                structurePrefabBase = item as StructurePlane;
+            }
+            else if (structureType == StructureTypes.Human) {
+                var item = jObject.ToObject<StructureHuman>();
+                structurePrefabBase = item as StructureHuman;
+            }
+            else if (structureType == StructureTypes.Import) {
+                var item = jObject.ToObject<StructureImport>();
+                structurePrefabBase = item as StructureImport;
+            }
+            else if (structureType == StructureTypes.Diagram) {
+                var item = jObject.ToObject<StructureDiagram>();
+                structurePrefabBase = item as StructureDiagram;
+            }
+
+            // Returns null for any type not listed above.
+            return structurePrefabBase;
+        }
+
+        /// <summary>
+        /// JSONへ変換
+        /// </summary>
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            // Writes the object with its real type's properties, including the getter-only
+            // StructureType used later for loading.
+            serializer.Serialize(writer, value);
+        }
+    }
+}

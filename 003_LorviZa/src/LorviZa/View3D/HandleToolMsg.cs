@@ -1,0 +1,151 @@
+using Battlehub.RTCommon;
+using LorviZa.ShareMemoryLib;
+using System;
+using System.Collections.Generic;
+
+namespace LorviZa.View3D
+{
+    public class HandleToolMsg
+    {
+        /// <summary>
+        /// Host-to-Unity: switches the active transform handle. The int is cast straight to
+        /// RuntimeTool, with no range check.
+        /// </summary>
+        public object ChangeControlHandleWpf(object toolTypeHash)
+        {
+            if (null != toolTypeHash && toolTypeHash is int)
+            {
+                RuntimeTool toolType = (RuntimeTool)(int)toolTypeHash;
+
+                return HandleEditor.Instance.ChangeControlHandle(toolType);
+            }
+
+            return false;
+        }
+
+
+        public void ChangeControlHandleUnity(int toolType)
+        {
+            System.Object toolHash = toolType;
+            // Unity-to-host: sends the requested tool. The host's reply is applied locally after
+            // it is clamped to 0..2, so a reply of 5 selects tool 2 and -1 selects tool 0.
+            ShareMemoryManager.Instance.CallRemoteMethod(toolHash, (toolTypeHash) =>
+            {
+                if (null != toolTypeHash && toolTypeHash is int)
+                {
+                    int result = (int)toolTypeHash;
+                    HandleEditor.Instance.ChangeControlHandle((RuntimeTool)Math.Clamp(result, 0, 2));
+                }
+            });
+        }
+
+        /// <summary>
+        /// Reports the start of a handle drag. Only the first entity's objId is sent, with the tool
+        /// as an int. A null or empty list sends nothing.
+        /// </summary>
+        public void HandleBeginDragUnity(List<TransformEntity> entities, EntityHandleTool toolType)
+        {
+            if (null == entities) return;
+
+            if (entities.Count == 0) return;
+
+            // The payload order is [objId, tool]; the host reads it by position.
+            System.Object[] daties = { entities[0].objId, (int)toolType };
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// Reports the end of a handle drag with the same payload as HandleBeginDragUnity. A null
+        /// or empty list sends nothing.
+        /// </summary>
+        public void HandleEndDragUnity(List<TransformEntity> entities, EntityHandleTool toolType)
+        {
+            if (null == entities) return;
+
+            if (entities.Count == 0) return;
+
+            System.Object[] daties = { entities[0].objId, (int)toolType };
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// 原点移動ドラッグ開始イベント
+        /// </summary>
+        public void OriginBeginDragUnity()
+        {
+            // These drag notifications carry no data. The call itself is the event, and the reply
+            // is ignored.
+            System.Object[] daties = null;
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// 原点移動ドラッグ終了イベント
+        /// </summary>
+        public void OriginEndDragUnity()
+        {
+            System.Object[] daties = null;
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// 寸法線移動ドラッグ開始イベント
+        /// </summary>
+        public void DisPoint1BeginDragUnity()
+        {
+            System.Object[] daties = null;
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// 寸法線移動ドラッグ終了イベント
+        /// </summary>
+        public void DisPoint1EndDragUnity()
+        {
+            System.Object[] daties = null;
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// 寸法線移動ドラッグ開始イベント
+        /// </summary>
+        public void DisPoint2BeginDragUnity()
+        {
+            System.Object[] daties = null;
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+
+        /// <summary>
+        /// 寸法線移動ドラッグ終了イベント
+        /// </summary>
+        public void DisPoint2EndDragUnity()
+        {
+            System.Object[] daties = null;
+
+            ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
+            {
+            });
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using LorviZa.ShareMemoryLib;
+
+namespace LorviZa.View3D
+{
+    public class UnityInitializeMsg
+    {
+        public void UnityInit()
+        {
+            // A fixed marker string that tells the host Unity has finished initializing. The reply
+            // is ignored.
+            string obj = "UNITYINIT";
+            ShareMemoryManager.Instance.CallRemoteMethod(obj, (obj) =>
+            {
+            });
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using IIAWebApi.DataModel;
+using IIAWebApi.ViewModel;
+using LorviZa.Common.Define;
+using LorviZa.Common.Setting;
+using LorviZa.Model;
+using LorviZa.PJLink;
+using LorviZa.Service;
+using LorviZa.ViewModels.RegisterCameraViewModel;
+using LorviZa.ViewModels.RegisterFmpViewModel;
+using LorviZa.ViewModels.RegisterProjectorViewModel;
+using LorviZa.Views.DetailWindow;
+using System.Collections.Generic;
+
+namespace IIAWebApi.Interface
+{
+    public interface IEquipmentService
+    {
+        bool CheckEquipmentStatus();
+        List<ProjectorObject> ConnectProjector(List<PjDeviceModel> deviceItemCollection);
+
+        /// <summary>
+        /// Searches an IP range by default; isFromNetwork and isFromIpRange choose the search
+        /// source, and the credentials are used to talk to each found projector.
+        /// </summary>
+        List<PjDeviceModel> SearchProjector(string startIp, string endIp, int port, string userId, string password,
+            bool isFromNetwork = false, bool isFromIpRange = true);
+
+        List<CameraObject> ConnectCamera(List<CameraDeviceModel> deviceItemCollection);
+
+        List<CameraDeviceModel> SearchCamera();
+
+        string GetCameraPicture(CameraDeviceModel camera);
+        List<FmpDeviceModel> SearchFmp(List<ProjectorSettingsViewModel> _projectorSettings);
+        /// <summary>
+        /// Fills all three lists through ref parameters, so callers must pass existing lists.
+        /// </summary>
+        void GetAllEquipment(ref List<FmpDeviceModel> fmpList, ref List<PjDeviceModel> projList, ref List<CameraDeviceModel> cameraList);
+        /// <summary>
+        /// Unlike the projector and camera connects, this returns a single object for the whole
+        /// list and takes credentials here.
+        /// </summary>
+        FmpObject ConnectFmp(List<FmpDeviceModel> deviceItemCollection, string userId, string password);
+    }
+}

@@ -1,0 +1,12 @@
+using ProjectorSettingSimulator.ProjectorModel.Json;
+
+namespace IIAWebApi.Interface
+{
+    public interface ISIMService
+    {
+        /// <summary>
+        /// Returns the model parameters of every projector the simulator knows.
+        /// </summary>
+        Task<List<ModelParameter>> GetAllProjector();
+    }
+}

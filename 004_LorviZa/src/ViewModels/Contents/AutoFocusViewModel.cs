@@ -1,0 +1,106 @@
+using LorviZa.Common;
+using LorviZa.Controller;
+using LorviZa.Model;
+using LorviZa.Service;
+using LorviZa.Singleton;
+using LorviZa.Utilities;
+using LorviZa.ViewModels.Common;
+using LorviZa.ViewModels.Camera;
+using LorviZa.Views;
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using LorviZa.Views.Windows;
+using IIAService.CameraService;
+using System.Windows;
+using HL.Common.ViewModel.BackgroundWorker;
+using CommunityToolkit.Mvvm.Input;
+using IIAService.CameraService.Status;
+using log4net;
+using Microsoft.AspNetCore.Http;
+using System.Windows.Interop;
+using IIAService.CameraService.ProjectionArea;
+using LorviZa.Views.UserControls;
+using IIAService.CameraConfig;
+using IIAService.CameraService.ImageProcess;
+using System.Windows.Media;
+using HL.Common.Logic;
+using IIAService.Common;
+using System.Windows.Controls;
+using ScalarStopMode = IIAService.CameraService.Status.ScalarStopMode;
+using ZoomDirection = IIAService.CameraService.Status.ZoomDirection;
+
+namespace LorviZa.ViewModels.Contents
+{
+    public partial class ComDeviceItem : ObservableObject
+    {
+        [ObservableProperty]
+        private string _cameraName;
+
+        private string cameraID;
+        public string CameraID { get => cameraID; set => cameraID = value; }
+    }
+    public partial class AutoAdjustDetectionItem : ObservableObject
+    {
+        [ObservableProperty]
+        private string _cameraName;
+
+        /// <summary>
+        /// "---" is the placeholder shown until a detection result is written.
+        /// </summary>
+        [ObservableProperty]
+        private string _detection = "---";
+
+        [ObservableProperty]
+        private string _exposureStatus = "---";
+
+        /// <summary>
+        /// Each item gets its own brush instance, so colouring one row does not change another.
+        /// </summary>
+        [ObservableProperty]
+        private System.Windows.Media.Brush _detectionTextColor = new SolidColorBrush(System.Windows.Media.Colors.White);
+
+        [ObservableProperty]
+        private System.Windows.Media.Brush _exposureTextColor = new SolidColorBrush(System.Windows.Media.Colors.White);
+
+        /// <summary>
+        /// Index and CameraID are plain properties with no change notification, so changing them
+        /// after binding does not update the view.
+        /// </summary>
+        private int index;
+        private string cameraID;
+
+        public string CameraID { get => cameraID; set => cameraID = value; }
+        public int Index { get => index; set => index = value; }
+    }
+
+    public partial class AutoFocusTargetAreaSetting : ObservableRecipient
+    {
+        /// <summary>
+        /// The override only forwards to the base class and adds no behaviour.
+        /// </summary>
+        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+        }
+
+        [ObservableProperty]
+        private int _cameraSelected;
+
+        [ObservableProperty]
+        private string _projectionArea = string.Empty;
+
+        /// <summary>
+        /// Starts empty rather than null, so bindings can enumerate it straight away.
+        /// </summary>
+        [ObservableProperty]
+        private ObservableCollection<CameraInfoItem> _cameraList = [];
+
+        [ObservableProperty]
+        private bool _isComboxVisable;
+
+        [ObservableProperty]
+        private string _cameraName = string.Empty;
+    }
+}

@@ -1,0 +1,314 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using log4net.Util;
+using Newtonsoft.Json;
+using LorviZa.Authentication;
+using LorviZa.Communications;
+using LorviZa.Communications.API;
+using LorviZa.Controller;
+using LorviZa.Configurations;
+using LorviZa.DirectX;
+using LorviZa.Dto;
+using LorviZa.Helpers;
+using LorviZa.IntegratedImageAdjust;
+using LorviZa.Language;
+using LorviZa.Model;
+using LorviZa.Model.Display;
+using LorviZa.Model.Entitis;
+using LorviZa.Sammary;
+using LorviZa.Utilities;
+using LorviZa.ViewModels.Common;
+using LorviZa.ViewModels.Messager;
+using LorviZa.ViewModels.Model.Entitis;
+using LorviZa.Views;
+using LorviZa.Views.CustomComponents;
+using LorviZa.Views.Notification;
+using LorviZa.Views.Windows;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Threading;
+
+namespace LorviZa.ViewModels
+{
+    public partial class IIAMainWindowViewModel : BasePageViewModel
+    {
+        /// <summary>
+        /// Playlist, FMP schedule and timetable refreshes carry "1". The calendar and all-timetable
+        /// notices carry an empty payload.
+        /// </summary>
+        private void SendScheduleMessage()
+        {
+            WeakReferenceMessenger.Default.Send("1", MessageToken.RefreshPlayList);
+            WeakReferenceMessenger.Default.Send("1", MessageToken.RefreshScheduleFmp);
+            WeakReferenceMessenger.Default.Send("1", MessageToken.RefreshTimetable);
+            WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.UpdateTimeTableInfoInCalendar);
+            WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.UpdateCalendarProperty);
+            WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.RefreshAllTimetable);
+        }
+
+        /// <summary>
+        /// Dispatches on the file's major version: 5 goes to the FMP path, 4 to the projector path.
+        /// Any other version shows an error and returns -1.
+        /// </summary>
+        private int ImportManyPrj(string filePath)
+        {
+            int result = 0;
+            int majorVersion = GeoPrjFileUtils.GetMajorVersion(filePath);
+            if (majorVersion == 5)
+            {
+                result = ImportManyPrj4Fmp(filePath);
+            }
+            else if (majorVersion == 4)
+            {
+                ImportManyPrj4Projector(filePath);
+            }
+            else
+            {
+                MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
+                result = -1;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns 0 for versions 4 and 5 and -1 otherwise. The ImportPrjEnd notice is sent only
+        /// after a version 4 import.
+        /// </summary>
+        private int ImportPrj(string filePath)
+        {
+            int result = 0;
+            int majorVersion = GeoPrjFileUtils.GetMajorVersion(filePath);
+            if (majorVersion == 5)
+            {
+                ImportPrj4Fmp(filePath);
+            }
+            else if (majorVersion == 4)
+            {
+                ImportPrj4Projector(filePath);
+                WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.ImportPrjEnd);
+            }
+            else
+            {
+                MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
+                result = -1;
+            }
+
+            return result;
+        }
+
+
+        /// <summary>
+        /// Async void, so callers get no result or exceptions from here; ImportManyPrj reports 0
+        /// for version 4 files as soon as this starts, before the user has answered the dialog.
+        /// </summary>
+        private async void ImportManyPrj4Projector(string filePath)
+        {
+            var result = await MessageBoxWindow.ShowDialogAsync(LanguageUtils.GetLanguageText("WM_OnSite_ODL_Title"),
+                LanguageUtils.GetLanguageText("WM_OnSite_ODL_Content"),
+                LanguageUtils.GetLanguageText("GL_OK"), LanguageUtils.GetLanguageText("GL_Cancel"));
+
+            if (result == false)
+            {
+                return;
+            }
+
+            if (filePath.IsNullOrEmpty())
+            {
+                // An empty path falls back to the recent file of the first working project, so at
+                // least one working project must exist here.
+                filePath = App.AppConfig.WorkingProjects[0].RecentFiles ?? "";
+            }
+            if (!File.Exists(filePath))
+            {
+                MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
+                return;
+            }
+            var fileExtension = Path.GetExtension(filePath);
+            // A file with no extension is rejected with the single-project error code, not the
+            // multi-project one.
+            if (fileExtension == "")
+            {
+                MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjErrorCode);
+                return;
+            }
+
+            // On-site objects are cleared before verification and sending, so the pushed settings
+            // start from an empty on-site state.
+            Utilities.Utilities.ClearOnsiteObject();
+            var directory = Directory.GetParent(filePath);
+
+            try
+            {
+                await Task.Run(() =>
+                {
+                    // The project's parent directory holds the files to verify. One verify-param
+                    // command is logged per device, with restart status and that device's id.
+                    var verifyparammanylistproject = APIGetVerifyParamActionCommand(directory.FullName);
+                    foreach (var item in verifyparammanylistproject)
+                    {
+                        GetCMDLogAsyncByKey("Project/verifyparam", (long)ModuleSubCMD.CMD_STATUS_RESTART,
+                                      JsonConvert.SerializeObject(NetHttpHelper.WithList(item)), 0, item.Device.DeviceId);
+                    }
+                });
+            }
+            catch (Exception e)
+            {
+                // A verification failure is only logged, so the settings push below still runs.
+                LogHelper.Default.WriteException(e.ToString());
+            }
+
+            // Settings are pushed to every projector device in parallel, and the device data is
+            // then reloaded.
+            await ProgressBarWindow.ShowDialogAsync(null, () =>
+            {
+                var sendResult = ParrallelCall<string>.Execute(IIAController.Controller.MasterDataManager.Default.GetAllProjectorDevices().Select(d => d.DeviceId), SendSettingToProjectorOutput);
+                sendResult = sendResult || ParrallelCall<string>.Execute(IIAController.Controller.MasterDataManager.Default.GetAllProjectorDevices().Select(d => d.DeviceId), ReloadProjectorData);
+                return Task.FromResult(sendResult);
+            }, UpdateUIAfterImportManyPrj, filePath, forceRefresh: true);
+        }
+
+        private int ImportManyPrj4Fmp(string filePath)
+        {
+            int result = 0;
+            GeoPrjFile geoPrjFile = new GeoPrjFile();
+            Dictionary<string, FmpObject> fmpMap = new Dictionary<string, FmpObject>();
+
+            bool? dialogResult = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("WM_OnSite_ODL_Title"),
+                LanguageUtils.GetLanguageText("WM_OnSite_ODL_Content"),
+                LanguageUtils.GetLanguageText("GL_OK"), LanguageUtils.GetLanguageText("GL_Cancel"));
+
+            // A closed dialog (null) counts as cancel, same as false.
+            if (!dialogResult.HasValue || !dialogResult.Value)
+            {
+                return -1;
+            }
+            if (!File.Exists(filePath))
+            {
+                MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
+                return -1;
+            }
+
+            // Each stage runs only while result is still 0, so the first non-zero code stops the
+            // later steps and is returned.
+            if (result == 0)
+                result = CheckFileBeforeImportPrj(filePath, out geoPrjFile);
+
+            if (result == 0)
+            {
+                LeftFloatingWindow lfwvm = App.GetService<LeftFloatingWindow>();
+                OnNavigate(2);
+
+                if (lfwvm != null)
+                {
+                    // The left pane may still be navigating after OnNavigate(2). The handler
+                    // unsubscribes itself first so the import runs once, on the first navigation
+                    // only.
+                    void UpdateActionFMP(object m, System.Windows.Navigation.NavigationEventArgs n)
+                    {
+                        lfwvm.WorkAreaLeft.Navigated -= UpdateActionFMP;
+                        result = updateUI(filePath, geoPrjFile, fmpMap, lfwvm, result);
+                    }
+                    // If the geometry page is already loaded, no Navigated event will follow, so
+                    // the update runs at once instead of waiting.
+                    if (((lfwvm.WorkAreaLeft as ContentControl).Content as FrameworkElement).DataContext is GeometryLeftViewModel)
+                    {
+                        UpdateActionFMP(null, null);
+                    }
+                    else
+                    {
+                        lfwvm.WorkAreaLeft.Navigated += UpdateActionFMP;
+                    }
+                }
+            }
+
+
+            // When the update waits for navigation, this returns 0 before AddFmpWithPrjs has run,
+            // so later failures never reach the caller.
+            return result;
+        }
+        /// <summary>
+        /// The result value passed in is carried through. The FMP objects are added, then each
+        /// output is sent its settings and reloaded, and the UI is updated only if every step left
+        /// it at 0.
+        /// </summary>
+        public int updateUI(string filePath, GeoPrjFile geoPrjFile, Dictionary<string, FmpObject> fmpMap, LeftFloatingWindow lfwvm, int result)
+        {
+            if (result == 0)
+                Utilities.Utilities.ClearOnsiteObject();
+
+            var directory = Directory.GetParent(filePath);
+            ProgressBarWindow.ShowDialog(null, () =>
+            {
+                if (result == 0)
+                    result = AddFmpWithPrjs(geoPrjFile, fmpMap);
+
+                if (result == 0)
+                {
+                    foreach (var item in fmpMap)
+                    {
+                        foreach (var itemoutput in item.Value.FmpOutputs)
+                        {
+                            var fmpOutput = (FmpOutput)IIAController.Controller.MasterDataManager.Default.GetObject(itemoutput);
+                            // Outputs with no IP address cannot be reached, so they are skipped.
+                            if (!string.IsNullOrEmpty(fmpOutput.FmpInfo.IpAddress))
+                            {
+                                if (directory is not null)
+                                {
+                                    // Settings are sent before the reload so the device reloads
+                                    // the new geometry.
+                                    SendSettingToFmpOutput(fmpOutput, geoPrjFile, directory.FullName);
+                                    ReloadFmpData(fmpOutput, geoPrjFile, directory.FullName);
+                                }
+                            }
+                        }
+                    }
+                }
+            }, () =>
+            {
+                // The UI refresh runs after the progress dialog completes and only on success.
+                if (result == 0)
+                    if (directory is not null)
+                        UpdateUIAfterImportManyPrj(fmpMap, geoPrjFile, directory.FullName);
+            });
+            if (lfwvm != null)
+                lfwvm.WorkAreaLeft.Navigated -= (object m, System.Windows.Navigation.NavigationEventArgs n) =>
+                {
+                    return;
+                };
+            return result;
+        }
+
+        /// <summary>
+        /// Returns null when the right pane's view model is unavailable or no device is shown
+        /// there. Otherwise it returns whatever the master data holds for that id.
+        /// </summary>
+        private BaseObject GetSelectDeviceInTree()
+        {
+            BaseObject result = null;
+            var rightVM = App.GetService<RightFloatingWindowViewModel>();
+            string id = string.Empty;
+            if (rightVM is not null)
+            {
+                id = rightVM.ShowDeviceId;
+                if (!string.IsNullOrEmpty(id))
+                {
+                    result = IIAController.Controller.MasterDataManager.Default.GetObject(id);
+                }
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using LorviZa.Utilities;
+using Lorvolin.ITVSMacro;
+using CommunityToolkit.Mvvm.Messaging;
+using LorviZa.Messages.Commands.CMS.CMSPlayItemInformation;
+using LorviZa.Utilities.File;
+using LorviZa.Messages.Commands.CMS.GroupSection;
+using LorviZa.Messages.Commands.CMS.Playlist;
+
+namespace LorviZa.Views.Pages.CMS.CMSControls;
+
+/// <summary>
+///PlaySyncGroupSectionFmpItemControl.xaml の相互作用ロジック
+/// </summary>
+public partial class PlaySyncGroupSectionFmpItemControl : UserControl
+{
+    public PlaySyncGroupSectionFmpItemControl()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// 表示切替時
+    /// </summary>
+    /// <param name="sender"></param>
+    /// <param name="e"></param>
+    private void EditFMPName_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+        // Focuses the edit box when it becomes visible and drops keyboard focus when it hides, so
+        // typing goes to the name editor only while it shows.
+        if ((bool)e.NewValue)
+        {
+            _ = ((TextBox)sender).Focus();
+        }
+        else
+        {
+            Keyboard.ClearFocus();
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using log4net;
+using LorviZa.Helpers;
+using LorviZa.Models;
+using LorviZa.Models.Desmond;
+using LorviZa.Models.EntitiesForSerialization;
+using LorviZa.ViewModels.FMP;
+using System.Windows;
+using System.Windows.Controls;
+using Wpf.Ui.Controls;
+
+namespace LorviZa.Views.Pages.FMP
+{
+    /// <summary>
+    /// FmpDeviceRightPanel.xaml 的交互逻辑
+    /// </summary>
+    public partial class FmpDeviceRightPanel : Page
+    {
+        private FmpDeviceRightPanelViewModel viewModel;
+
+        public FmpDeviceRightPanel()
+        {
+            // DataContext is assigned after InitializeComponent here, so bindings first resolve
+            // against no context.
+            viewModel = new FmpDeviceRightPanelViewModel();
+            InitializeComponent();
+            DataContext = viewModel;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using CommunityToolkit.Mvvm.Messaging;
+using MahApps.Metro.Behaviours;
+using LorviZa.ViewModels.Pages.Object.Device.Camera;
+using System.Windows;
+using System.Windows.Controls;
+using Wpf.Ui.Controls;
+
+namespace LorviZa.Views.Pages.Object.Device.Camera;
+
+/// <summary>
+/// Camera3DImagePage.xaml の相互作用ロジック
+/// </summary>
+public partial class Camera3DImagePage : UiPage, IDisposable
+{
+    private Camera3DImagePageViewModel _vm;
+
+    public Camera3DImagePage()
+    {
+        this._vm = new();
+        this.DataContext = _vm;
+        InitializeComponent();
+    }
+
+    public void Dispose()
+    {
+        // Deactivating the view model and clearing the DataContext lets bindings release it when
+        // the page is thrown away.
+        _vm.IsActive = false;
+
+        this.DataContext = null;
+    }
+}

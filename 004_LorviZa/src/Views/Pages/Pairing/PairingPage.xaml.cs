@@ -1,0 +1,74 @@
+using LorviZa.Analytics;
+using System.Windows;
+using System.Windows.Controls;
+using LorviZa.Models;
+using LorviZa.Utilities;
+using LorviZa.ViewModels;
+using LorviZa.ViewModels.Pairing;
+using LorviZa.ViewModels.Sequence;
+using LorviZa.Views.Controls;
+using LorviZa.Views.Controls.Pairing;
+using static LorviZa.ViewModels.RightTreeMenuViewModel;
+using static LorviZa.Views.Controls.RPanelMenuItemMain;
+
+namespace LorviZa.Views.Pages.Pairing
+{
+    /// <summary>
+    /// PairingPage.xaml の相互作用ロジック
+    /// </summary>
+    public partial class PairingPage : Page
+    {
+        public PairingPageViewModel viewModel;
+
+        public PairingPage()
+        {
+            viewModel = new PairingPageViewModel();
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The test pattern is switched off before closing so the projector is not left showing it.
+        /// </summary>
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            //// off測定用パターンを投影する
+            viewModel.SetProjectorTestPattern(TEST_PATTERN_LIST.OFF.ToString());
+            Utilities.Utilities.CloseWindow(this);
+        }
+
+        private void btnExport_Click(object sender, RoutedEventArgs e)
+        {
+            viewModel.Export();
+        }
+        /// <summary>
+        /// Only items whose containers are already generated are expanded; children generated later
+        /// are reached through the recursion after each parent expands, and unrealised items are
+        /// skipped.
+        /// </summary>
+        private void ExpandAllTreeViewItems(ItemsControl parent)
+        {
+            foreach (object item in parent.Items)
+            {
+                TreeViewItem treeViewItem = parent.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+                if (treeViewItem != null)
+                {
+                    treeViewItem.IsExpanded = true;
+                    if (treeViewItem.HasItems)
+                    {
+                        ExpandAllTreeViewItems(treeViewItem);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs once on load, so items added afterwards are not expanded automatically.
+        /// </summary>
+        private void DeviceTree_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Expand all root items
+            ExpandAllTreeViewItems(DeviceTree);
+        }
+    }
+}

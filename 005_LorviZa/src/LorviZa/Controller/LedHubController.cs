@@ -1,0 +1,60 @@
+using LorviZa.Model;
+using LorviZa.Service;
+using System;
+using System.Collections.Generic;
+
+namespace LorviZa.Controller
+{
+    public class LedHubController : BaseController
+    {
+        private LedHubDeviceControlService ledHubDeviceControlService;
+        private Object _currentData;
+        private Object _viewProperty;
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public LedHubController()
+        {
+            ledHubDeviceControlService = new LedHubDeviceControlService();
+        }
+
+        /// <summary>
+        /// LED接続
+        /// </summary>
+        /// <param name="userName"> LED認証ユーザ名</param>
+        /// <param name="passWord"> LED認証パスワード</param>
+        /// <param name="ipAddress"> LED IPアドレス</param>
+        /// <param name="port">LED ポート番号</param>
+        /// <returns>LEDデバイス</returns>
+        public IIALedHubDevice ConnectLED(string userName, string passWord, string ipAddress, string port)
+        {
+            LedConnectParam param = new LedConnectParam();
+            param.szUserName = userName;
+            param.szPassword = passWord;
+            // The dotted IP string is converted to the numeric form the connect parameter holds.
+            var ipUint = IpStringToUint(ipAddress);
+            param.dwIpAddr = ipUint;
+            // ushort.Parse throws on non-numeric text or a value outside 0 to 65535.
+            param.wPortNo = ushort.Parse(port);
+            return ledHubDeviceControlService.SetupLedHubDevice(param);
+        }
+
+        /// <summary>
+        /// 内部処理用コマンドリストを処理
+        /// </summary>
+        /// <param name="cmdQueue"></param>
+        protected override void ProcessCmdCallback(Queue<object> cmdQueue)
+        {
+            // Like the other controllers, this removes at most one queued command per call under
+            // the queue lock, without processing it.
+            lock (cmdQueue)
+            {
+                if (cmdQueue.Count > 0)
+                {
+                    cmdQueue.Dequeue();
+                }
+            }
+        }
+    }
+}
