@@ -15,6 +15,7 @@ namespace LorviZa.ViewModels
 {
     public partial class CommonShortcutManagerPageViewModel : BasePageViewModel
     {
+#if false // duplicate piece: the copy built is in CommonShortcutManagerPageViewModel.cs
         /// <summary>
         /// Backing field for the generated ShortcutItem property; nothing in this class reads or
         /// fills it.
@@ -299,5 +300,6 @@ namespace LorviZa.ViewModels
 
             return shortCutsList;
         }
+#endif
     }
 }

@@ -26,6 +26,7 @@ namespace LorviZa.ViewModels
     {
         #region Attributes
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs
         /// <summary>
         /// Backing fields marked [ObservableProperty] are turned by CommunityToolkit.Mvvm into
         /// public properties that raise change notifications, so the view binds to the generated
@@ -39,10 +40,12 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         string statusMsg;
+#endif
 
         [ObservableProperty]
         SymbolRegular hintMsgIcon;
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs
         [ObservableProperty]
         Brush iconColor;
 
@@ -119,9 +122,11 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         int cameraListSelectIndex;
+#endif
         #endregion
 
         #region Command
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustviewModel.2.cs
         /// <summary>
         /// The toolkit generates LoadedCommand from this method; it reacts only to a TextBox named
         /// "txtEditSettingName" and ignores every other sender.
@@ -208,6 +213,7 @@ namespace LorviZa.ViewModels
         {
             ContentAreaAutoAdjustTABItemClickEvent?.Invoke(index);
         }
+#endif
         #endregion
     }
 }

@@ -68,8 +68,10 @@ namespace LorviZa.ViewModels
         [ObservableProperty]
         private string _statusMsg = "Camera settings are not complete";
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.6.cs
         [ObservableProperty]
         private SymbolRegular _hintMsgIcon = SymbolRegular.Warning24;
+#endif
 
         [ObservableProperty]
         private System.Windows.Media.Brush _iconColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00b7f1"));

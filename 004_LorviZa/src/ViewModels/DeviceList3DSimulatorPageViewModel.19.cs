@@ -63,6 +63,7 @@ namespace LorviZa.ViewModels
             /// </summary>
             [ObservableProperty]
             private bool _isExpaned = false;
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.20.cs
             /// <summary>
             /// DeviceType
             /// </summary>
@@ -73,6 +74,7 @@ namespace LorviZa.ViewModels
             /// </summary>
             [ObservableProperty]
             public StructureTypes _structureType;
+#endif
             /// <summary>
             /// 新增表示
             /// </summary>

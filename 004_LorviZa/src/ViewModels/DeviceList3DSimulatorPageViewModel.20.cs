@@ -81,6 +81,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private string _deviceIcon = "";
 
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
             /// <summary>
             /// The badge flags start false, so a new node shows no power, connect, shutter, warning
             /// or info badge until one is set.
@@ -131,6 +132,7 @@ namespace LorviZa.ViewModels
             /// </summary>
             [ObservableProperty]
             private bool _isExpaned;
+#endif
 
             /// <summary>
             /// TreeViewItemの種類
@@ -145,6 +147,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private StructureTypes _structureType;
 
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
             /// <summary>
             /// アイテムが兄弟ツリーかどうか
             /// </summary>
@@ -174,6 +177,7 @@ namespace LorviZa.ViewModels
             /// </summary>
             [ObservableProperty]
             private int _deviceStatus;
+#endif
 
             /// <summary>
             /// コピーメニューアイテムが使用可能かどうか
@@ -211,11 +215,13 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private bool _deleteMenuItemEnable = true;
 
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
             /// <summary>
             /// コンテンツメニューが開かれているかどうか
             /// </summary>
             [ObservableProperty]
             private bool _isContentMenuOpened;
+#endif
 
             /// <summary>
             /// コレクトメニューアイテムが使用可能かどうか
@@ -241,6 +247,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private bool _unpairingMenuItemEnable = true;
 
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
             /// <summary>
             /// ペアリングをサポートしているかどうか
             /// </summary>
@@ -258,6 +265,7 @@ namespace LorviZa.ViewModels
             /// </summary>
             [ObservableProperty]
             private PairingTypes _pairingType;
+#endif
 
             /// <summary>
             /// 表示するかどうか

@@ -34,7 +34,7 @@ namespace LorviZa.ViewModels
     /// <summary>
     /// 画面非表示調整のビューモデルクラス
     /// </summary>
-    public class FMPAutoAdjustGammaSettingViewModel : BasePageViewModel
+    public partial class FMPAutoAdjustGammaSettingViewModel : BasePageViewModel
     {
         public System.Action<List<BlendingArea>> UpdateGammaArea;
 

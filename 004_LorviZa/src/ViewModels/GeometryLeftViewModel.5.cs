@@ -446,6 +446,7 @@ namespace LorviZa.ViewModels
             }
         }
 
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.7.cs
         [ObservableProperty]
         private bool _sortIsEnabled;
 
@@ -487,6 +488,7 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         private Visibility _isShowAddMenu;
+#endif
 
         protected override void OnActivated()
         {

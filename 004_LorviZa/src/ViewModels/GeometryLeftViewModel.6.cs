@@ -33,6 +33,7 @@ namespace LorviZa.ViewModels
 {
     public partial class GeometryLeftViewModel : BasePageViewModel
     {
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.2.cs
         /// <summary>
         /// 左侧树状控件是否启用
         /// </summary>
@@ -1729,5 +1730,6 @@ namespace LorviZa.ViewModels
                 Log.Error(infoLog);
             }
         }
+#endif
     }
 }

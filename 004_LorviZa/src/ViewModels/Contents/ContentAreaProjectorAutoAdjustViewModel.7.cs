@@ -36,6 +36,7 @@ namespace LorviZa.ViewModels.Contents {
         [NotNull]
         private ObservableCollection<AutoAdjustDetectionItem> autoAdjustDetectionList = new ObservableCollection<AutoAdjustDetectionItem>();
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs
         /// <summary>
         /// TAB页面Index
         /// </summary>
@@ -101,6 +102,7 @@ namespace LorviZa.ViewModels.Contents {
         /// </summary>
         [ObservableProperty]
         private bool isNumProjectionChecked;
+#endif
 
         /// <summary>
         /// 堆片数据列表
@@ -116,6 +118,7 @@ namespace LorviZa.ViewModels.Contents {
         [NotNull]
         private string selectStacks;
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustViewModel.2.cs
         /// <summary>
         /// Monochrome开关量
         /// </summary>
@@ -244,5 +247,6 @@ namespace LorviZa.ViewModels.Contents {
         private void NumProjectionChecked(dynamic sender) {
 
         }
+#endif
     }
 }

@@ -97,18 +97,22 @@ namespace LorviZa.ViewModels.Contents
         private ObservableCollection<AutoAdjustPageContentModel> _cameraInfoOutPutResults = new ObservableCollection<AutoAdjustPageContentModel>();
         [ObservableProperty]
         private bool _showDetectResult = false;
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.7.cs
         [ObservableProperty]
         private ObservableCollection<ComDeviceItem> _comDeviceList = new ObservableCollection<ComDeviceItem>();
         [ObservableProperty]
         private ComDeviceItem _comDeviceSelectItem = null;
+#endif
         [ObservableProperty]
         private int _tabSelectIndex = 0;
         [ObservableProperty]
         private int _cameraListSelectIndex = 0;
         private List<string> PJList = new List<string>();
         private ProjectorContentsAdjustPanel ProjectorrootPanel = new ProjectorContentsAdjustPanel();
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.7.cs
         [ObservableProperty]
         private ObservableCollection<AutoAdjustDetectionItem> _autoAdjustDetectionList = new ObservableCollection<AutoAdjustDetectionItem>();
+#endif
         [ObservableProperty]
         private bool _isManualChecked;
         [ObservableProperty]
@@ -132,10 +136,12 @@ namespace LorviZa.ViewModels.Contents
         private AutoGeoEdgeblendingController _autoGeoBlendController = new AutoGeoEdgeblendingController();
         [ObservableProperty]
         private bool _isNumProjectionChecked;
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.7.cs
         [ObservableProperty]
         private ObservableCollection<string> _stacksList = new ObservableCollection<string>();
         [ObservableProperty]
         private string _selectStacks;
+#endif
         public int SelectedStacksIndex = 0;
 
         private bool IsLinked = true;

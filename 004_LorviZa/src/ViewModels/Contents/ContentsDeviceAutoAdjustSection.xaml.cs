@@ -203,6 +203,7 @@ namespace LorviZa.ViewModels.Contents
             updateMsg();
         }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.6.cs
         [RelayCommand]
         public void Zoom(object obj)
         {
@@ -227,6 +228,7 @@ namespace LorviZa.ViewModels.Contents
 
             PopWindowHelper.ShowDialogWindow(new ZoomInPages(imgPath));
         }
+#endif
 
         /// <summary>
         /// Reloads the page from the master data. blnInit stays true while this runs and is reset
@@ -342,6 +344,7 @@ namespace LorviZa.ViewModels.Contents
             FMPRootPanel.m_ViewModel.UpdateOrientation(parameters);
         }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.6.cs
         /// <summary>
         /// Returns 0 for colour, 1 for monochrome and 2 for gray code. Colour wins if more than one
         /// flag is set, and 0 is also returned when none is set.
@@ -363,6 +366,7 @@ namespace LorviZa.ViewModels.Contents
             }
             return detectGridMode;
         }
+#endif
 
         private void loadCameraPanel()
         {

@@ -36,11 +36,13 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _layoutType;
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
         /// <summary>
         /// Status
         /// </summary>
         [ObservableProperty]
         private int _status;
+#endif
 
         /// <summary>
         /// AdjustStatus

@@ -47,6 +47,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// サーバイベント情報
     /// </summary>
     private ServerEvent? serverEvent;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// ステータスメッセージ
     /// </summary>
@@ -57,11 +58,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// </summary>
     [ObservableProperty]
     private int _cameraUnits = 0;
+#endif
     /// <summary>
     /// 検出設定欄の初期値
     /// </summary>
     [ObservableProperty]
     private double _detectionRate = 0.95;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// カメラ設置数
     /// </summary>
@@ -77,11 +80,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// </summary>
     [ObservableProperty]
     private ObservableCollection<PjLayout> _detectionList = new();
+#endif
     /// <summary>
     /// 検出結果のアイコン
     /// </summary>
     [ObservableProperty]
     private SymbolRegular _hintMsgIcon = SymbolRegular.Warning28;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// 検出結果のアイコン
     /// </summary>
@@ -97,11 +102,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// </summary>
     [ObservableProperty]
     private bool _isVerticalAlignmentMode;
+#endif
     /// <summary>
     /// タブページの表示
     /// </summary>
     [ObservableProperty]
     private int _tabSelectIndex = 0;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// COM一覧
     /// </summary>
@@ -273,6 +280,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             inNavigate = false;
         }
     }
+#endif
 
 
     /// <summary>
@@ -368,6 +376,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         }
     }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
     /// <summary>
     /// カメラ一覧の読込処理
     /// </summary>
@@ -407,6 +416,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         // handled in SerialPortResult.
         ServerComm(ServerConst.AUTO_ADJUST_STATUS);
     }
+#endif
 
     /// <summary>
     /// プロシジャでCOMシリアルを発行する
@@ -421,6 +431,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         await ServerSend.ServerCommTask(serverRecv);
     }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
     /// <summary>
     /// 台形補正レンズシフト_自動調整ページに遷移する
     /// </summary>
@@ -463,6 +474,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
 
         logger.LogInformation(StringLiterals.LOG_AUTO_ADJUST_WARNING_001);
     }
+#endif
 
     /// <summary>
     /// プロシジャでCOMシリアル通信の結果を取得する

@@ -43,6 +43,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private string? _cameraIndex = string.Empty;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
         /// <summary>
         /// Switching tabs turns the projector's shutter off so its image is visible; an unknown ID
         /// or a controller of another type is ignored.
@@ -59,6 +60,7 @@ namespace LorviZa.ViewModels.Contents
                 _pjController?.SetShutter(false);
             }
         }
+#endif
         /// <summary>
         /// Maps the three filter checkboxes to a grid detection mode: all off gives 1, gray code
         /// with color gives 2, gray code with monochrome gives 3, all three on gives 4. Any other
@@ -90,6 +92,7 @@ namespace LorviZa.ViewModels.Contents
             return DetectGridMode;
         }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs, ContentsDeviceAutoAdjustSection.xaml.cs
         /// <summary>
         /// Runs grid detection and the check-point pass for one camera area, only while the camera
         /// info panel is shown.
@@ -302,6 +305,7 @@ namespace LorviZa.ViewModels.Contents
                 }
             }
         }
+#endif
 
 
         /// <summary>

@@ -32,8 +32,10 @@ namespace LorviZa.ViewModels.Contents
     {
         #region Propreties
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.4.cs
         [ObservableProperty]
         private int _layoutType;
+#endif
 
         [ObservableProperty]
         private int _status = 1;
@@ -53,11 +55,13 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private ObservableCollection<PjLayout> _detectionList = new ObservableCollection<PjLayout>();
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.5.cs
         /// <summary>
         /// 内容区域 答应报错时提示信息
         /// </summary>
         [ObservableProperty]
         private SymbolRegular _hintMsgIcon = SymbolRegular.Error20;
+#endif
 
         /// <summary>
         /// 内容区域 答应报错时每个error字符颜色不一样
@@ -65,6 +69,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private Brush _iconColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00b7f1"));
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.4.cs, ContentsDeviceAutoAdjustSectionViewModel.5.cs
         /// <summary>
         /// 是否正常
         /// </summary>
@@ -76,6 +81,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private double _detectionRate;
+#endif
 
         /// <summary>
         /// 控制水平/垂直的布局状态
@@ -99,8 +105,10 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _isVerticalAlignmentMode;
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.5.cs
         [ObservableProperty]
         private int _tabSelectIndex;
+#endif
 
         [ObservableProperty]
         private ComDeviceItem _comDeviceSelectItem;

@@ -17,7 +17,7 @@ namespace LorviZa.ViewModels.Contents
     /// Right-hand panel for a device or projector page. It shows the device name, forwards page
     /// requests to the view, and enables automatic adjustment except for stacked projector layouts.
     /// </summary>
-    public class ContentsDeviceProjectorRightPanelViewModel : BasePageViewModel
+    public partial class ContentsDeviceProjectorRightPanelViewModel : BasePageViewModel
     {
         /// <summary>
         /// チェックボックス制御 

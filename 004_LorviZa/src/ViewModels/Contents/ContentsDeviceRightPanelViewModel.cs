@@ -15,7 +15,7 @@ namespace LorviZa.ViewModels.Contents
     /// Right-hand panel for a device page. It has the same name, page and auto-adjust logic as the
     /// projector panel, plus a manual-adjust flag that no code shown here changes.
     /// </summary>
-    public class ContentsDeviceRightPanelViewModel : BasePageViewModel
+    public partial class ContentsDeviceRightPanelViewModel : BasePageViewModel
     {
         /// <summary>
         /// チェックボックス制御 

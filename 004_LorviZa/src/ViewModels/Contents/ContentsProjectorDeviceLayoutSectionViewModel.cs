@@ -27,7 +27,7 @@ namespace LorviZa.ViewModels.Contents
     /// grid in the ContentsOutlineObject's PjLayoutInfo, and the flat LinkedDeviceList that binds
     /// each stack slot to a projector.
     /// </summary>
-    public class ContentsProjectorDeviceLayoutSectionViewModel : BasePageViewModel
+    public partial class ContentsProjectorDeviceLayoutSectionViewModel : BasePageViewModel
     {
         private ContentAreaMsg updateObjectMsg;
         /// <summary>

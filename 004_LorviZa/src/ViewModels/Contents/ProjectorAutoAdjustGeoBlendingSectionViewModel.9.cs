@@ -46,6 +46,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _isShowGuideEnable = true;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// ガイド線サイズを取得／設定する
         /// </summary>
@@ -63,6 +64,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private int _selectedHistoryIndex = 1;
+#endif
 
         /// <summary>
         /// DateButtonのSelectIndex
@@ -70,6 +72,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _currentHistoryIndex = 0;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// The toolkit generates a public ShowGuideType property from this field, and only
         /// assignments through that property raise PropertyChanged. Writing to _showGuideType
@@ -91,6 +94,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private int _minVerGridNum = 3;
+#endif
 
         /// <summary>
         /// 初期状態に戻るボタンの有効状態
@@ -110,6 +114,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _isEnablePixelV = true;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// 横ユニット数
         /// </summary>
@@ -121,6 +126,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private int _verUnits = 1;
+#endif
 
         /// <summary>
         /// オーバーラップ幅
@@ -214,6 +220,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _gammaChanging = false;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// ガンマ補正値を取得／設定する
         /// </summary>
@@ -231,6 +238,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private bool _verInsertBtnEnable = true;
+#endif
 
         /// <summary>
         ///　自動調整中の項目はボタン無効

@@ -87,22 +87,29 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _verGridNum = 2;
         private int preVerGridNum = 2;
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
         [ObservableProperty]
         private bool _cursorSetting = true;
         [ObservableProperty]
         private int _guideValue;
+#endif
         [ObservableProperty]
         private ObservableCollection<KeyValuePair<int, string>> _guideItems = new ObservableCollection<KeyValuePair<int, string>>();
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
         [ObservableProperty]
         private bool _isShowGuideEnable;
+#endif
         [ObservableProperty]
         private ObservableCollection<ExecuteResult> _dataGridItemSource = new ObservableCollection<ExecuteResult>();
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
         [ObservableProperty]
         private int _currentHistoryIndex;
+#endif
         [ObservableProperty]
         private int _selectedHistoryIndex = -1;
         [ObservableProperty]
         private int _showGuideType = 2;
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
         [ObservableProperty]
         private bool _restoreEnable;
         [ObservableProperty]
@@ -133,6 +140,7 @@ namespace LorviZa.ViewModels.Contents
         private bool _edgeBlendingSettingEnable;
         [ObservableProperty]
         private bool _gammaChanging;
+#endif
         [ObservableProperty]
         private int _minHorGridNum = 2;
         [ObservableProperty]
@@ -141,6 +149,7 @@ namespace LorviZa.ViewModels.Contents
         private int _horUnits = 1;
         [ObservableProperty]
         private int _verUnits = 1;
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
         [ObservableProperty]
         private bool _isWarpDataSaved = true;
         [ObservableProperty]
@@ -151,14 +160,17 @@ namespace LorviZa.ViewModels.Contents
         private bool _verDeleteBtnEnable;
         [ObservableProperty]
         private bool _isAutoAdjButtonEnable = true;
+#endif
         [ObservableProperty]
         private double _gamma = 1.0f;
         [ObservableProperty]
         private bool _horInsertBtnEnable = true;
         [ObservableProperty]
         private bool _verInsertBtnEnable = true;
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
         [ObservableProperty]
         private bool _isSizeOptimization;
+#endif
         [ObservableProperty]
         private ObservableCollection<AutoFocusTargetAreaSetting> _targetAreaList = new ObservableCollection<AutoFocusTargetAreaSetting>();
         [ObservableProperty]

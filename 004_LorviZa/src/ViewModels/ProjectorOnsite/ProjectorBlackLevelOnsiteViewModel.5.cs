@@ -599,6 +599,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         #endregion
 
         #region Onsite flags
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         /// <summary>
         /// Changing either flag also raises change notification for IsBlackBorderColorEnable, which
         /// depends on both.
@@ -616,19 +617,23 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         public bool _patternChecked;
+#endif
         #endregion
 
 
         #region Marker screen data
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         [ObservableProperty]
         public bool _isShowMarker;
 
         [ObservableProperty]
         public bool _isEnableMarker;
+#endif
         #endregion
 
 
         #region Edge blending mode data
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         [ObservableProperty]
         public int _edgeBlendingIdx;
 
@@ -640,6 +645,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         public int _modeSelectIndex;
+#endif
         #endregion
     }
 }

@@ -131,6 +131,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         [ObservableProperty]
         private bool _isBorderBlackLowerRgbLinked = false;
 
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         /// <summary>
         /// These flags have no initializer, so every side area starts hidden.
         /// </summary>
@@ -142,5 +143,6 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         private bool _isShowRightArea;
+#endif
     }
 }

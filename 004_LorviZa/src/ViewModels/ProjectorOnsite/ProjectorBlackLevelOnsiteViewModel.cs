@@ -106,6 +106,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         [ObservableProperty]
         private int _modeSelectIndex;
 
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.6.cs
         [ObservableProperty]
         private int _nonOverlappedRValue;
 
@@ -201,6 +202,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         private bool _isBorderBlackLowerRgbLinked;
+#endif
 
         [ObservableProperty]
         private bool _isShowLeftArea;

@@ -12,7 +12,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
     /// <summary>
     /// Sim カメラネービゲーション画面
     /// </summary>
-    public class Camera3DSimSettingPageViewModel : BasePageViewModel
+    public partial class Camera3DSimSettingPageViewModel : BasePageViewModel
     {
         /// <summary>
         /// カメラ情報

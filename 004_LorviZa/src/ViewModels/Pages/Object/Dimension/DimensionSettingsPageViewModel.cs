@@ -9,7 +9,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
     /// <summary>
     /// DimensionSettingsPageViewModel.
     /// </summary>
-    public class DimensionSettingsPageViewModel : BasePageViewModel
+    public partial class DimensionSettingsPageViewModel : BasePageViewModel
     {
         /// <summary>
         /// Simロック
