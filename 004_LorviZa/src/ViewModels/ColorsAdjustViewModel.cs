@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Utils.Common;
 using LorviZa.ViewModels.Common;
 using System;
 using System.Collections;

@@ -9,7 +9,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -21,9 +20,9 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Controller.DataSave;
-using LorviZa.HttpService.Request;
-using LorviZa.HttpService.WebClientService;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {

@@ -17,7 +17,6 @@ using System.Windows.Media;
 using Wpf.Ui.Common.Interfaces;
 using System.IO;
 using IIAController.Controller;
-using LorviZa.Extensions;
 using LorviZa.Utilities;
 using System;
 using System.Collections.Generic;

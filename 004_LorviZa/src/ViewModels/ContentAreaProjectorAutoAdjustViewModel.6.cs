@@ -1,12 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using GarvoLio.Models.DB;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
-using LorviZa.ViewModels.Parameter;
-using LorviZa.ViewModels.ContentArea;
 using LorviZa.ViewModels.Camera;
 using System.CodeDom.Compiler;
 using System.Collections.ObjectModel;

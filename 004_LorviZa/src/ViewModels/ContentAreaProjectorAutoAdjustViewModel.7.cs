@@ -6,13 +6,10 @@ using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
 using Newtonsoft.Json;
 using LorviZa.Model;
-using LorviZa.Enums;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Camera;
-using LorviZa.Controller.GeoBlendSubcontroller;
 using LorviZa.Utilities;
 using LorviZa.Views.Windows;
-using LorviZa.Manager;
 using LorviZa.Controller;
 using Wpf.Ui.Common.Interfaces;
 namespace LorviZa.ViewModels

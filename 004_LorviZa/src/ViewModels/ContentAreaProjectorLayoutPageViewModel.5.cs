@@ -1,9 +1,7 @@
 using IIAController.Controller;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Config;
 using LorviZa.ViewModels.Contents;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
@@ -15,9 +13,7 @@ using CommunityToolkit.Mvvm.Input;
 using DeviceList3DSimulatorPageViewModel = LorviZa.ViewModels.Config.DeviceList3DSimulatorPageViewModel;
 using Application = System.Windows.Application;
 using LorviZa.Models;
-using LorviZa.Views.Pages.Config;
 using GarvoLio.Data;
-using LorviZa.Common.Constants;
 
 namespace LorviZa.ViewModels;
 

@@ -8,8 +8,6 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.UnreadMessageHyperlink;
-using LorviZa.Properties;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Windows;

@@ -13,11 +13,13 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.UnreadMessageHyperlink;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Windows;
 using Color = System.Drawing.Color;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {

@@ -7,17 +7,14 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Utilities;
 using LorviZa.CommunicationMsg;
-using LorviZa.Enum;
 using LorviZa.Model;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using System.Windows.Media;
-using LorviZa.View;
 using System.Windows;
 using GarvoLio.Data;
 using LorviZa.Common;
 using IIAController.Controller;
-using LorviZa.Common.Interface;
 using System.Threading.Tasks;
 
 using LorviZa.Models;

@@ -5,7 +5,6 @@ using GarvoLio.Data;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Helpers;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

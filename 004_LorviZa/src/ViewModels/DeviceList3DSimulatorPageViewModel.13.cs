@@ -8,7 +8,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views;
-using LorviZa.Web;
 using IIAController.Controller;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using IIAController.Controller;
 using GarvoLio;
 using GarvoLio.Data;
 using GarvoLio.Enumeration;
-using GarvoLio.Photometry;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Controller;

@@ -1,7 +1,5 @@
-using LorviZa.Attributes;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Services.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views;

@@ -1,16 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Common;
-using LorviZa.Common.Space3D;
-using LorviZa.Helper;
-using LorviZa.Helper.Space3D;
 using LorviZa.Model;
-using LorviZa.Model.Space3D;
 using LorviZa.Service;
-using LorviZa.Service.Helper;
-using LorviZa.View;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Helper;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

@@ -2,14 +2,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using Lorvolin.Connect.ApiCtrl;
-using Lorvolin.Connect.ApiCtrl.Token;
-using LorviZa.Common.LicenceCheck;
 using LorviZa.Model;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views;
-using Lorvolin.Connect.IIA3DSimulator;
-using Lorvolin.Connect.IIA3DSimulator.Command;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Reflection.Metadata;

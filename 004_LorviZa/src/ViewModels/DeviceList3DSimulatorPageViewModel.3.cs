@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using GarvoLio.Data;
 using GarvoLio.Enumeration;
 using log4net;
-using LorviZa.Commands;
 using LorviZa.Model;
 using LorviZa.Views;
 using System;

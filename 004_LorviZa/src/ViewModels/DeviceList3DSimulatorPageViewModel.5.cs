@@ -5,15 +5,9 @@ using IIAController;
 using IIAController.Controller;
 using log4net;
 using Microsoft.Extensions.Configuration;
-using LorviZa.ControlEvent.Handler;
-using LorviZa.EasyCalibration;
-using LorviZa.MsgConnect.Mesage;
 using LorviZa.Utilities;
-using LorviZa.View.TreeView;
 using LorviZa.Model;
-using LorviZa.ViewModels.Base;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Macros;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
@@ -22,15 +16,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using LorviZa.View;
 using Task = System.Threading.Tasks.Task;
 using GarvoLio.Data;
 using Brushes = System.Windows.Media.Brushes;
 using GarvoLio.Enumeration;
 using System.Drawing;
 using System.Runtime.CompilerServices;
-using LorviZa.ViewModels.NewSimulator.DataSingleton;
-using IIAService.Language;
 
 namespace LorviZa.ViewModels
 {

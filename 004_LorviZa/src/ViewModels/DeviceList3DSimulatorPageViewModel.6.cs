@@ -1,26 +1,16 @@
 using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
-using IIAController.Controller.Contents;
-using IIAController.Controller.Log;
-using IIAController.Controller.utils.Common;
-using IIAController.Model;
-using GarvoLio.Context;
 using GarvoLio.Data;
-using IIAService.Adjust.Core.Model;
-using LorviZa.Controller.Contents;
-using LorviZa.Messenger;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
-using LorviZa.UndoRedoManager.Command;
-using LorviZa.UndoRedoManager.Command.Files;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Pages;
-using LorviZa.ViewModels.Windows;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using System.Windows;
 using System.Windows.Media.Media3D;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.ViewModels
 {

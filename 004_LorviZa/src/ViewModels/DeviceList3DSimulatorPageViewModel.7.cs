@@ -13,7 +13,6 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Service.Interface;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

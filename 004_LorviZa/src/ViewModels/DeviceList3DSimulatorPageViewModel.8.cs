@@ -5,11 +5,7 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Dialog;
-using LorviZa.ViewModels.Helpers;
-using LorviZa.ViewModels.Message;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Utils;
 
 namespace LorviZa.ViewModels
 {

@@ -1,14 +1,11 @@
 using LorviZa;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
-using LorviZa.Controls.Dialog;
-using LorviZa.Helper;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using CommunityToolkit.Mvvm.Messaging;
-using GarvoLio.Commands.DeviceObjectSetting;
 using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -19,6 +19,10 @@ using LorviZa.Views.Windows;
 using DialogResult = System.Windows.Forms.DialogResult;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 
 namespace LorviZa.ViewModels
 {

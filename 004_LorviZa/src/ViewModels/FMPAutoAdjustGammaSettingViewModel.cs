@@ -2,15 +2,11 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using IIAController.Controller;
 using log4net;
 using LorviZa.Controller;
-using LorviZa.Controller.Enums;
-using LorviZa.Framework;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Windows;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 

@@ -5,7 +5,6 @@ using LorviZa.IntegratedImageAdjust;
 using LorviZa.Utilities;
 using LorviZa.Controller;
 using LorviZa.Views.Pages;
-using LorviZa.WPFModel;
 
 namespace LorviZa.ViewModels;
 

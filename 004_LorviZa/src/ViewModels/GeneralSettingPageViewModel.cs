@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Common;
-using LorviZa.Localization.Extensions;
-using LorviZa.SingletonModel;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Services;
 using LorviZa.Utilities;

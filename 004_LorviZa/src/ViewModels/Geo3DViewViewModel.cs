@@ -19,7 +19,6 @@ using VPViewType = global::LorviZa.Model.ViewPortType;
 using System.Drawing;
 using LorviZa.IntegratedImageAdjust;
 using Wpf.Ui.Common.Interfaces;
-using LorviZa.UnityLib;
 using System.Windows.Threading;
 using Size = System.Windows.Size;
 

@@ -21,8 +21,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.UserControls;
-using LorviZa.Views.Wpf_Ui.Controls;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.ViewModels

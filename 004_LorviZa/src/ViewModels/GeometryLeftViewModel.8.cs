@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LorviZa.Configuration;
 using LorviZa.Controller;
-using LorviZa.Factories;
-using LorviZa.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
@@ -13,16 +10,7 @@ using IIAController;
 using IIAController.Controller;
 using LorviZa.Model;
 using LorviZa.Views;
-using LorviZa.Connect;
 using LorviZa.Views.Windows;
-using LorviZa.Geometry;
-using LorviZa.ViewModels.Controls;
-using LorviZa.Server;
-using LorviZa.Views.Controls;
-using LorviZa.Domain;
-using LorviZa.Types;
-using ControllerInterface.Common;
-using LorviZa.Model.Domain.Fmp;
 
 using Task = System.Threading.Tasks.Task;
 

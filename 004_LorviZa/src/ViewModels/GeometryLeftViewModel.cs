@@ -14,7 +14,6 @@ using LorviZa.Model;
 using LorviZa.Services;
 
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Caculation;
 using LorviZa.ViewModels.Common;
 
 using GarvoLio = LorviZa.Model;

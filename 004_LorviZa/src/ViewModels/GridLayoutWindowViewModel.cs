@@ -1,5 +1,3 @@
-using LorviZa.Helpers;
-using LorviZa.Messager;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Common;
@@ -7,19 +5,13 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio;
-using LorviZa.Base;
-using LorviZa.Converters;
 using System.Windows;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using LorviZa.Views;
 using System.Net.Http;
 using LorviZa.ViewModels.Messager;
-using IIAService.APIServiceRequest;
-using IIAService.APIServiceRequest.LocalApiRequest;
 using System.Windows.Controls;
-using LorviZa.Messager.ToGeometryLeft;
-using LorviZa.Messager.ToGeometryTop;
 
 namespace LorviZa.ViewModels
 {

@@ -1,11 +1,9 @@
-using IIAController.Helper;
 using GarvoLio;
 using log4net;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.ViewModels.Common;
 using System.Linq;
-using VisualSoftwareSuite.Command;
 
 namespace LorviZa.ViewModels {
     public partial class IIAMainWindowViewModel : BasePageViewModel {

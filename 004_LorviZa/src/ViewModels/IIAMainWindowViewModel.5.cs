@@ -7,16 +7,11 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
 using Newtonsoft.Json.Linq;
-using LorviZa.Common.Model;
-using LorviZa.Common.Services;
-using LorviZa.Common.Utility;
 using LorviZa.Controller;
-using LorviZa.Extensions;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views;
-using LorviZa.Views.Dialog;
 
 namespace LorviZa.ViewModels
 {

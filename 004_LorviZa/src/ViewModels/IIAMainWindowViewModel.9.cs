@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController;
-using IIAController.ProjectorCommunicate;
 using GarvoLio;
 using Microsoft.AspNetCore.Localization;
 using Microsoft.Extensions.Configuration;
@@ -14,7 +13,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views;
-using LorviZa.Views.BasePages;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using System.Text.Json;
@@ -31,6 +29,9 @@ using MenuItem = System.Windows.Controls.MenuItem;
 using RowDefinition = System.Windows.Controls.RowDefinition;
 using TextBox = System.Windows.Controls.TextBox;
 using Timer = System.Timers.Timer;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels
 {

@@ -5,7 +5,6 @@ using GarvoLio;
 using Newtonsoft.Json;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views;
-using LorviZa.Views.BasePages;
 using LorviZa.Views.Pages;
 using System;
 using System.Collections.Generic;

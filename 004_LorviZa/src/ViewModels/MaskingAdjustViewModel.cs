@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using IIAController.Controller;
 using Newtonsoft.Json;
 using LorviZa.Common;
-using LorviZa.Common.Common;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
@@ -26,6 +25,10 @@ using Ellipse = System.Windows.Shapes.Ellipse;
 using Image = System.Windows.Controls.Image;
 using Line = System.Windows.Shapes.Line;
 using Point = System.Windows.Point;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {

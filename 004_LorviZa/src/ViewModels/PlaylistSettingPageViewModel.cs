@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.ViewModels.Common;
-using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -4,6 +4,10 @@ using LorviZa.ViewModels.Common;
 using GarvoLio;
 using GarvoLio.Data;
 using CommunityToolkit.Mvvm.ComponentModel;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels
 {

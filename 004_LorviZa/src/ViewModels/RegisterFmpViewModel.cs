@@ -19,7 +19,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Views;
 using LorviZa.Views.Windows;

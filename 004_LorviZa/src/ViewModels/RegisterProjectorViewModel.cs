@@ -2,9 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
-using LorviZa.Constants;
 using LorviZa.Controller;
-using LorviZa.Helpers;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
@@ -20,6 +18,8 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
+using System;
+using System.IO;
 
 namespace LorviZa.ViewModels
 {

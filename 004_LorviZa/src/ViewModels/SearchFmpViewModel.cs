@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Views.Windows;
 using System;
@@ -16,10 +15,7 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Timers;
 using System.Windows;
-using UsbService;
 using GarvoLio;
-using LorviZa.Client;
-using LorviZa.Wpf.Contorls.Class;
 using static LorviZa.Utilities.IIAEnum;
 using static LorviZa.Utilities.Utility;
 using static LorviZa.ViewModels.SearchFmpViewModel;
@@ -30,13 +26,10 @@ using System.Runtime;
 using static LorviZa.Controller.CommonSetController;
 using static LorviZa.FmpRegister.FmpIpFrameViewModel;
 using System.Windows.Forms;
-using LorviZa.ManualRegister.View;
 using IIAService;
 using IIAController;
-using GarvoLio.Repository;
 using static Lorvolin.IpFetcher.Common.Const;
 using static IIASCommon.IIACommon.CommonConst;
-using Lorvolin.IpFetcher.Service.ViewModel;
 
 
 namespace LorviZa.ViewModels

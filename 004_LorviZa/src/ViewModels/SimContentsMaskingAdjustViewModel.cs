@@ -6,7 +6,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;

@@ -13,7 +13,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;

@@ -8,7 +8,6 @@ using Microsoft.Extensions.Logging;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Utilities.Shape;
 using System.Linq;
 using LorviZa.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -18,6 +17,7 @@ using System.Runtime.CompilerServices;
 using static LorviZa.Model.ObjectTypes;
 using static GarvoLio.Data.ProjectorObjectSim;
 using GarvoLio.Data;
+using System;
 
 namespace LorviZa.ViewModels;
 

@@ -9,7 +9,6 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.Message;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;

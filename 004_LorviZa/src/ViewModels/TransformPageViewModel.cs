@@ -5,7 +5,6 @@ using GarvoLio.Enumeration;
 using LorviZa.CommunicationMsg;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;

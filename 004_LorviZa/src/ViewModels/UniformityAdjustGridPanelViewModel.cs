@@ -4,11 +4,9 @@ using log4net.Util;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Services.Pages;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
-using ProjectCommonFunction;
 
 namespace LorviZa.ViewModels
 {

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Main;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Utilities;

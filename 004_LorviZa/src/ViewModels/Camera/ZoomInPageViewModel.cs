@@ -1,11 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Win32;
-using LorviZa.Application;
 using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Models;
-using LorviZa.Utilities.ByteSizeLib;
 using LorviZa.Views.Pages;
 using System.Windows;
 using System.Windows.Media;

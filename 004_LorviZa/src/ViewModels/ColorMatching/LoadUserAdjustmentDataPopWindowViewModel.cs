@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Controller;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.Views.PopWindows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

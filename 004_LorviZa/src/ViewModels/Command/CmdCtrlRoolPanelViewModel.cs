@@ -7,7 +7,6 @@ using LorviZa.ViewModels.Common;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;
-using LorviZa.Views.Control;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;

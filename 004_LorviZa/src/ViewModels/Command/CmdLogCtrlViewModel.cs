@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Views;
-using LorviZa.Views.PopWindows;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,5 +1,6 @@
 using System.Globalization;
 using LorviZa.Utilities;
+using System;
 
 namespace LorviZa.ViewModels.Common;
 public static class CalendarHelp

@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using System.Collections.Generic;
 
 namespace LorviZa.ViewModels.Common;
 /// <summary>

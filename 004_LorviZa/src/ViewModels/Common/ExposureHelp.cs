@@ -8,6 +8,8 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using GarvoLio.Data;
+using System;
+using System.Collections.Generic;
 namespace LorviZa.ViewModels.Common;
 
 public class ExposureHelp

@@ -10,11 +10,9 @@ using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Services.Contracts;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device.Camera;
-using LorviZa.ViewModels.Pages.Object.Device.LedDisplay;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using ProjectorSettingSimulator.ProjectorModel;
@@ -29,6 +27,10 @@ using static LorviZa.Utilities.LanguageUtils;
 using static LorviZa.Utilities.PopWindowHelper;
 using static LorviZa.Utilities.Utilities;
 using Camera = GarvoLio.Data.Camera3DInformation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels.Common
 {

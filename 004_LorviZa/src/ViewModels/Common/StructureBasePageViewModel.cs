@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.ViewModels.Common.Device;
 using LorviZa.ViewModels.Messager;
 using System.Windows.Media;
 

@@ -17,6 +17,9 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Contents
 {

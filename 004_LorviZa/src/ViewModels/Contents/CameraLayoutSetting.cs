@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Common.Logging;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Common.SubifoneModule;
 using System.Windows.Media;
 
 namespace LorviZa.ViewModels.Contents

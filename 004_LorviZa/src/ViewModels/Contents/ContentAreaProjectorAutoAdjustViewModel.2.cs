@@ -11,7 +11,6 @@ using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Contents.ContentAdjustControls;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Camera;

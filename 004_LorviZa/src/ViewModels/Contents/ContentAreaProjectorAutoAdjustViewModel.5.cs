@@ -1,6 +1,5 @@
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Resources;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
@@ -12,6 +11,10 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using Wpf.Ui.Common.Interfaces;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -5,7 +5,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Views.UserControls.Common;
 using LorviZa.Views.Windows;
 using LorviZa.IntegratedImageAdjust;
 using CommunityToolkit.Mvvm.ComponentModel;

@@ -11,6 +11,8 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Messager;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.ViewModels.Contents
 {

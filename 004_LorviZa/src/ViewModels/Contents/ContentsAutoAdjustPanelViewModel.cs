@@ -14,17 +14,12 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.Common;
-using LorviZa.SingletonModel;
 using IIAController.Controller;
-using LorviZa.Model.Mappers;
-using LorviZa.Service.Mappers;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using LorviZa.Views.Windows;
 using Microsoft.Win32;
-using LorviZa.ViewModels.PJLayout;
 using Wpf.Ui.Common.Interfaces;
 
 namespace LorviZa.ViewModels.Contents

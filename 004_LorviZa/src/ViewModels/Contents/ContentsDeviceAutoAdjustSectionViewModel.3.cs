@@ -5,7 +5,6 @@ namespace LorviZa.ViewModels.Contents
     using Wpf.Ui.Common.Interfaces;
     using System.Collections.Generic;
     using LorviZa.Model;
-    using LorviZa.SingletonModel;
     using LorviZa.ViewModels.Camera;
     using LorviZa.ViewModels.Common;
     using LorviZa.ViewModels.Messager;
@@ -13,7 +12,6 @@ namespace LorviZa.ViewModels.Contents
     using LorviZa.Service;
     using LorviZa.Utilities;
     using LorviZa.Views.Pages.Contents;
-    using LorviZa.Views.Pages.Dialog.OutputMessage;
     using LorviZa.Views.Windows;
     using System;
     using Newtonsoft.Json;
@@ -22,8 +20,6 @@ namespace LorviZa.ViewModels.Contents
     using System.Linq;
     using System.IO;
     using System.Windows.Threading;
-    using LorviZa.ViewModels.Common.Contents;
-    using LorviZa.ViewModels.OutputMessageDialog;
     using System.Threading;
 
     /// <summary>

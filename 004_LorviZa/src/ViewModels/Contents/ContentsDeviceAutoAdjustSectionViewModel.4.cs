@@ -10,10 +10,7 @@ namespace LorviZa.ViewModels.Contents
     using LorviZa.Utilities;
     using LorviZa.ViewModels.Camera;
     using LorviZa.ViewModels.Common;
-    using LorviZa.ViewModels.Helpers;
     using LorviZa.ViewModels.Projector;
-    using LorviZa.Views.Controls;
-    using LorviZa.Views.Menu;
     using LorviZa.Views.Pages;
     using LorviZa.Views.Windows;
     using System.Collections.Generic;

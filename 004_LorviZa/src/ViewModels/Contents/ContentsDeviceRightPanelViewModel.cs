@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Common;
 using LorviZa.Model;
-using LorviZa.Service.LogService.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using System;

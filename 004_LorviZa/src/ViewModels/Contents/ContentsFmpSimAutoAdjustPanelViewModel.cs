@@ -2,15 +2,11 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using GarvoLio.Data;
-using GarvoLio.Stragety;
 using LorviZa.Controller;
 using LorviZa.CommunicationMsg;
-using LorviZa.Controller.IImageConvert;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.IntegratedImageProcess;
 using LorviZa.Model;
 using LorviZa.Services;
-using LorviZa.UI.Data;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
@@ -23,7 +19,6 @@ using System.Threading;
 using System.Windows;
 using Wpf.Ui.Common.Interfaces;
 using Timer = System.Timers.Timer;
-using LorviZa.IntegratedImageCommon;
 
 namespace LorviZa.ViewModels.Contents
 {

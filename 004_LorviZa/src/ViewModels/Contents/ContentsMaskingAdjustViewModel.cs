@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using System;
 using System.Windows;
-using IIAView;
 using System.Runtime.CompilerServices;
 
 namespace LorviZa.ViewModels.Contents

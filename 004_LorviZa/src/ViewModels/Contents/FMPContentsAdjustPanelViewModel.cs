@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using log4net;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.MessageBroker;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

@@ -11,10 +11,12 @@ using LorviZa.Utilities;
 using LorviZa.Views.Windows;
 using System.IO;
 using System.Windows.Controls;
-using LorviZa.Controller.PJLink;
 using LorviZa.ViewModels.Common;
 using LorviZa.IntegratedImageAdjust;
 using IIAController.Controller;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Contents;
 

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Win32;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Model.Database;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

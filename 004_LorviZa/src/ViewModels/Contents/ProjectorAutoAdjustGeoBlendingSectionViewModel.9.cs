@@ -3,23 +3,16 @@ using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using log4net;
-using LorviZa.Extensions;
-using LorviZa.Models.Apis;
-using LorviZa.Services.Interfaces;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Contents;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using Microsoft.AspNetCore.Http;
-using Datastructures;
 using LorviZa.Services;
 using Newtonsoft.Json;
-using Integral_IIA.View.ControlModel;
 using LorviZa.Controls;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
-using LorviZa.Models.Statuses;
 
 namespace LorviZa.ViewModels.Contents
 {

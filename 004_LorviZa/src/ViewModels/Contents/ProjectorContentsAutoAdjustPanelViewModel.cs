@@ -7,15 +7,10 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Model.Common;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Contents.Content;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Setting;
-using LorviZa.Views.Contents;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Common.Interfaces;
 

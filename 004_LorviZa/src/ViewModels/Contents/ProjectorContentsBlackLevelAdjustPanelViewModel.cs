@@ -5,7 +5,6 @@ using LorviZa.Controller;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Models;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;

@@ -9,6 +9,9 @@ using System.Collections.ObjectModel;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Views.Pages.Contents;
 using IIAController.Controller;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Contents
 {

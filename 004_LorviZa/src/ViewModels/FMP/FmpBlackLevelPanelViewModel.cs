@@ -4,7 +4,6 @@ using LorviZa.IntegratedImageAdjust;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.MessageStrings;
 using LorviZa.Views.Pages.FMP;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

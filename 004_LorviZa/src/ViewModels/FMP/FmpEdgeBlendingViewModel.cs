@@ -6,7 +6,6 @@ using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Controls.FMP;
 using LorviZa.Views.Pages.FMP;
 using LorviZa.Views.Windows;
 using System;

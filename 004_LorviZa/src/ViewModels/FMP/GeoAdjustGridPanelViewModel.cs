@@ -1,11 +1,8 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controller;
-using LorviZa.Controller.DataManager;
 using LorviZa.Models;
-using LorviZa.Resources.Localize;
 using LorviZa.Service;
-using LorviZa.Utilities.Log;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
@@ -13,9 +10,8 @@ using System.Windows;
 using CommonModel = LorviZa.Model;
 using LorviZa.Utilities;
 using System.ComponentModel;
-using LorviZa.Controller.ProjectDataManager;
-using LorviZa.Utilities.Extensions;
 using LorviZa.IntegratedImageAdjust;
+using System.Collections.Generic;
 
 namespace LorviZa.ViewModels.FMP;
 

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Model;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Data;
 using LorviZa.ViewModels.Messager;
 using IIAController.Controller;
 

@@ -1,10 +1,8 @@
 using System;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
-using LorviZa.Resource;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Pages.Common;
 using System.Diagnostics.CodeAnalysis;
 using LorviZa.Views.Windows;
 using LorviZa.Views.Pages.Projector;

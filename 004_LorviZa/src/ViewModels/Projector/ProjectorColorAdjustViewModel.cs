@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using LorviZa.ContextType;
 using LorviZa.ViewModels.Common;
 using System.Windows;
 

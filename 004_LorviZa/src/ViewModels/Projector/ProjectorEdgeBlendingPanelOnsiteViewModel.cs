@@ -7,7 +7,6 @@ using System.Windows;
 using LorviZa.ViewModels.Messager;
 using static LorviZa.Common.Constants;
 using static LorviZa.Common.ErrorCode;
-using LorviZa.Utils;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Model;
 using LorviZa.Controller;

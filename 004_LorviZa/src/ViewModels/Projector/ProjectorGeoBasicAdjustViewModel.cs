@@ -10,6 +10,8 @@ using LorviZa.ViewModels.Common;
 using LorviZa.Views;
 using LorviZa.Views.Pages.Projector;
 using System.ComponentModel;
+using System;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Projector
 {

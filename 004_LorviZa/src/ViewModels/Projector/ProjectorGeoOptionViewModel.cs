@@ -27,7 +27,6 @@ using System.Windows.Resources;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Views.Dialogs;
 using LorviZa.Views.Pages.Projector;
 using System.Windows.Controls;
 using static LorviZa.Views.Pages.Projector.ProjectorGeoAdjustGridPanel;

@@ -2,11 +2,8 @@ using System;
 
 using LorviZa.Service;
 using LorviZa.Model;
-using LorviZa.Config;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Models.CamAdapterService;
-using LorviZa.Services.Projector;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Input;

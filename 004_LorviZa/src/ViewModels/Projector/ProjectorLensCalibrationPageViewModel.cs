@@ -12,6 +12,8 @@ using LorviZa.Views;
 using LorviZa.Views.Windows;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Projector
 {

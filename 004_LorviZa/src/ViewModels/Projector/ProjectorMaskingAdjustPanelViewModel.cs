@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.Controller;
-using LorviZa.Model.IO.Settings;
 using LorviZa.Utilities;
 using LorviZa.Views.Pages.Projector;
 using System.Windows;

@@ -2,16 +2,12 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
-using LorviZa.Services.Mr;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Store;
 using LorviZa.Views.Windows;
-using LorviZa.Views.Pw;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using MRCore.Models;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -21,7 +17,6 @@ using IIAController.Controller;
 using System.Web;
 using GarvoLio.Enumeration;
 using System.Collections.Generic;
-using GarvoLio.Dto.Mrps;
 using Newtonsoft.Json;
 
 namespace LorviZa.ViewModels.Projector

@@ -3,19 +3,12 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using GarvoLio.Data;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.IntegratedImageCommon;
-using LorviZa.IntegratedImageProcess;
 using LorviZa.Utilities;
 using IIAController.Controller;
-using LorviZa.Controller.IImageConvert;
-using LorviZa.Converters;
-using IIAController.Messager;
-using IIAController.Communication;
 using System.Windows;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Common;
 using LorviZa.Model;
-using GarvoLio.Stragety;
 
 namespace LorviZa.ViewModels.Projector
 {

@@ -4,21 +4,13 @@ using System.Threading.Tasks;
 using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Controller.ProjectorEdgeBlendingController;
-using LorviZa.Interface;
-using LorviZa.Mark;
 using LorviZa.Model;
-using LorviZa.Resources;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Common.Popups;
-using LorviZa.ViewModels.Dialog;
 using LorviZa.Views;
-using LorviZa.Views.Component.MultipleImportMark;
-using LorviZa.Views.UserControls;
 using LorviZa.Views.Windows;
 using Form = System.Windows.Forms.Form;
 
-using LorviZa.ViewModels.Common.PopupChildViews;
 
 namespace LorviZa.ViewModels.ProjectorOnsite
 {

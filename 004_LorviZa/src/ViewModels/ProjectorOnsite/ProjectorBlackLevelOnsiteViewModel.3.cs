@@ -6,19 +6,11 @@ using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.EP;
 using LorviZa.Utilities;
-using LorviZa.Utilities.JsonFormater;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Common.Abstractions;
-using LorviZa.ViewModels.Event;
-using LorviZa.Views.Adjustment;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Pages.Adjustment;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Views.Pages.TestPattern;
-using LorviZa.Views.TestPattern;
-using LorviZa.Views.Utilities;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.ViewModels.ProjectorOnsite

@@ -1,13 +1,8 @@
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using LorviZa.DTOs;
-using LorviZa.Enums;
-using LorviZa.Helpers;
-using LorviZa.Models.Calibration;
 using LorviZa.Services;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.DataGridViewModel;
 
 namespace LorviZa.ViewModels.ProjectorOnsite
 {

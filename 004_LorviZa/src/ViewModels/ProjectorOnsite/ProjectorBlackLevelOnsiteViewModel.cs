@@ -9,7 +9,6 @@ using System.Windows.Interop;
 
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.Context;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;

@@ -1,14 +1,9 @@
 using LorviZa.Controller;
-using LorviZa.Core.Logs;
 using LorviZa.Models;
-using LorviZa.Models.TestPattern;
 using LorviZa.Service;
-using LorviZa.Telnet;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Controller;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.Common;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;
@@ -24,19 +19,14 @@ using Bitmap = System.Drawing.Bitmap;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.PowerSupply;
 using static LorviZa.Controller.ProjectManager;
-using LorviZa.ViewModels.TemperatureMonitoring;
 using Newtonsoft.Json.Linq;
 using Microsoft.Extensions.Logging;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using System.CodeDom;
-using LorviZa.ViewModels.FourCorners;
-using LorviZa.Controller.Interfaces;
 using System.Reflection.Emit;
 using static LorviZa.ViewModels.Common.CommonItemAttributeUtils;
-using LorviZa.ViewModels.RemoteControl;
 
 namespace LorviZa.ViewModels.TestPattern
 {

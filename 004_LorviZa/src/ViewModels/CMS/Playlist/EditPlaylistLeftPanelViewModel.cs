@@ -16,7 +16,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.PlayList;

@@ -5,7 +5,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.CMS.MediaLibrary;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.PlayList;
 using System;

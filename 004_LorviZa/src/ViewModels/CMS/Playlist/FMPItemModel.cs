@@ -9,6 +9,9 @@ using LorviZa.Views.Pages.CMS;
 using LorviZa.Views.Pages.CMS.CMSControls;
 using LorviZa.Views.Windows;
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels.CMS.Playlist
 {

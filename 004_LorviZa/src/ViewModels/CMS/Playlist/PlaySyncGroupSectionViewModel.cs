@@ -6,8 +6,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.AClient;
-using LorviZa.Service.Command;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views;

@@ -17,7 +17,6 @@ using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.CMS.PlayList;
 using LorviZa.Views.Pages.CMS.PlayList;
 using LorviZa.Views.Windows;
 using SharpCompress;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Messagers;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Models;
 

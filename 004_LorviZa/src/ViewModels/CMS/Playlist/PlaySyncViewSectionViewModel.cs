@@ -5,7 +5,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Utilities.LogModule;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.CMSControls;
 using System;

@@ -6,6 +6,7 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System.Windows.Media;
+using System;
 
 namespace LorviZa.ViewModels.CMS.Playlist
 {

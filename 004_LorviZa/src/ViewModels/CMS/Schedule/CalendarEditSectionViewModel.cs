@@ -4,7 +4,6 @@ namespace LorviZa.ViewModels.CMS.Schedule
     using CommunityToolkit.Mvvm.Input;
     using CommunityToolkit.Mvvm.Messaging;
     using LorviZa.Model;
-    using LorviZa.SingletonModel;
     using LorviZa.Utilities;
     using LorviZa.ViewModels.Common;
     using LorviZa.ViewModels.Messager;

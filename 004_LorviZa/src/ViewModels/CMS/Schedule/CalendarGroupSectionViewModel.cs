@@ -13,7 +13,6 @@ using LorviZa.Views.Pages.CMS.CMSControls;
 using LorviZa.Views.Pages.CMS.PlayList;
 using LorviZa.Views.Pages.CMS.Schedule;
 using LorviZa.Views.Windows;
-using Sm.Media.MediaInfo;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,4 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.ViewModels.CMS.Schedule
 {

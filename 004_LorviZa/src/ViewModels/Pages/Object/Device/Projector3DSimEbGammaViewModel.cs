@@ -3,11 +3,9 @@ using System.ComponentModel;
 
 using CommunityToolkit.Mvvm.ComponentModel;
 using IIAController.Controller;
-using LorviZa.Func;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Views.Pages.Object.Device;
-using LorviZa.Views.Windows.CommonProcessing;
 
 namespace LorviZa.ViewModels.Pages.Object.Device;
 

@@ -11,7 +11,6 @@ using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Dialog;
 using LorviZa.Views.Pages.Object.Device;
 using LorviZa.Views.Windows;
 

@@ -15,7 +15,6 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Object.Device;
-using LorviZa.Views.Pages.Object.Device.Projector;
 
 namespace LorviZa.ViewModels.Pages.Object.Device
 {

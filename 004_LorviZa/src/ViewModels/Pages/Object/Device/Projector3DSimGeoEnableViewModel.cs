@@ -1,14 +1,11 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Utils;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.WarpAdjustHelper;
 using LorviZa.Views.Pages.Object.Device;
 using System;
 using System.Windows;

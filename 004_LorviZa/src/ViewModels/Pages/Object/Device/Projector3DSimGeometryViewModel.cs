@@ -1,17 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using LorviZa.Common.Enums;
-using LorviZa.CommunicationManager;
-using LorviZa.CommunicationManager.Common;
 using LorviZa.Models;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Dialogs.CommonModalPopUp;
-using LorviZa.ViewModels.Dialogs.Device;
-using LorviZa.ViewModels.Dialogs.Device.Services;
-using LorviZa.ViewModels.ModalDTO;
-using LorviZa.ViewModels.Navigation;
-using LorviZa.ViewModels.Pages.Object.Common;
-using LorviZa.ViewModels.Pages.Object.Device.Common;
-using LorviZa.ViewModels.Services;
 using System.Net.NetworkInformation;
 using System.Resources;
 using System.Security.Cryptography;

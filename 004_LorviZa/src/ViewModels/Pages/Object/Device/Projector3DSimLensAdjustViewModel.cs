@@ -12,7 +12,6 @@ using LorviZa.IntegratedImageAdjust;
 using CommunityToolkit.Mvvm.Messaging;
 using GarvoLio;
 using IIAService;
-using IIAService.Utility;
 using ProjectorSettingSimulator.ProjectorModel;
 using ProjectorSettingSimulator.ProjectorModel.Json.LensData;
 using ProjectorSettingSimulator.ProjectorModel.Json;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
-using LorviZa.ViewModels.Control;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
-using LorviZa.Messager;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;

@@ -7,7 +7,6 @@ using Microsoft.Extensions.DependencyInjection;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Model;
-using LorviZa.Services.Interface;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.CommunicationMsg;
-using LorviZa.Extra.Converters;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media;
 using LorviZa.Model;
-using LorviZa.CommunicationMsg.MsgContainer;
 using System.Reflection;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Messager;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
-using LorviZa.IIAController.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

@@ -20,7 +20,6 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Object.Device;
 using LorviZa.Views.Pages.Object.Device.Camera;
-using LorviZa.Views.Pages.Object.Device.Common;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.Camera

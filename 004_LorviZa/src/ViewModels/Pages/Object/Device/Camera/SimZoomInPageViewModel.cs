@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Point = System.Windows.Point;
 using Color = System.Windows.Media.Color;
 using LorviZa.Controls;
-using Controller.Model;
 using System.Windows.Controls;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.Camera

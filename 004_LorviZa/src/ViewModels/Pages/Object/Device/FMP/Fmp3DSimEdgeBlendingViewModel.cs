@@ -11,7 +11,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Resources;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

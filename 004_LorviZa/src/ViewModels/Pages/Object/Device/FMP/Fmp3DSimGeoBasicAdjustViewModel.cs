@@ -11,7 +11,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.Object.Projector;
 using LorviZa.Views.Pages.Object.Device.FMP;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.FMP

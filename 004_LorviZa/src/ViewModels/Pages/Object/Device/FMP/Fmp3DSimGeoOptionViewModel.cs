@@ -1,15 +1,12 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Middleware.EventManager.Models;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.Object.Device.Components;
 using LorviZa.Views.Pages.Object.Device.FMP;
 using System;
 using System.Collections.ObjectModel;

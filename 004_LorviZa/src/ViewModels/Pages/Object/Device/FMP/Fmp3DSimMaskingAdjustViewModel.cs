@@ -20,6 +20,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Bitmap = System.Drawing.Bitmap;
 using Rectangle = System.Drawing.Rectangle;
+using System;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.FMP;
 public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Common.Utility;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -8,15 +7,8 @@ using log4net;
 using Microsoft.Win32;
 using LorviZa.Model;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Define;
-using LorviZa.ViewModels.Dialog;
-using LorviZa.ViewModels.Extensions;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.ViewModels.Pages.Object.Device.GY;
-using LorviZa.ViewModels.Pages.TestLabo;
-using LorviZa.ViewModels.PermissionCheck;
-using LorviZa.ViewModels.TestLabo;
 using Wpf.Ui.Extensions;
 using static LorviZa.ViewModels.Define.SimValue;
 

@@ -2,31 +2,23 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
-using LorviZa.Events;
-using LorviZa.Extension;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Service.Object;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using System.ComponentModel;
 using System.Windows;
-using LorviZa.ViewModels.Management.Simulation;
-using LorviZa.ViewModels.Pages.Object.Structure.Diagram.Messages;
-using GarvoLio.Model;
 using System.Windows.Media.TextFormatting;
 using Point = System.Windows.Point;
 using IIAController.Controller;
 
 
 using static LorviZa.ViewModels.Pages.Object.Structure.Diagram.TransformExpandDiagramPageViewModel;
-using LorviZa.ViewModels.Pages.Object.MainPages.Messages;
-using LorviZa.ViewModels.Management.Layout.Messages;
-using LorviZa.ViewModels.Management.Layout;
 using System.Xml.Linq;
 using LorviZa.Service;
-using IIAService.Facility;
+using System;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Pages.Object.Structure.Diagram
 {

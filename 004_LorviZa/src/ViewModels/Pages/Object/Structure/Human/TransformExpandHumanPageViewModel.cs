@@ -15,7 +15,6 @@ using System.Reflection;
 using System.Linq;
 
 using GarvoLio.Enumeration;
-using LorviZa.ViewModels.Services.ModelData;
 
 namespace LorviZa.ViewModels.Pages.Object.Structure.Human
 {

@@ -5,7 +5,6 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using log4net;
 using LorviZa.CommunicationMsg;
-using LorviZa.ControlData;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;
