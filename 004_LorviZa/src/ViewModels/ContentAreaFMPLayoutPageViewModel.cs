@@ -503,7 +503,7 @@ namespace LorviZa.ViewModels
             }
             int _Sim_66wayNum = (int)Math.Ceiling((scsPjAreaSum / 4.0));
 
-            if ((MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) + _Sim_66wayNum) > GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if ((MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) + _Sim_66wayNum) > GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;
@@ -538,7 +538,7 @@ namespace LorviZa.ViewModels
             List<BaseObject> objList = MasterDataManager.Default.AllObjectList(true).FindAll(
                                     o => o.ParentId == ObjectId
                                     || (string.IsNullOrEmpty(o.ParentId))
-                                    && o.ObjType == ObjectTypes.FMP
+                                    && o.ObjType == ObjectTypes.Fmp
                             );
 
             // First pass: collect named entries whose output no longer belongs to any listed FMP,
@@ -590,7 +590,7 @@ namespace LorviZa.ViewModels
                         };
                         this.DeviceList.Add(item);
                     }
-                    else if (device.ObjType == ObjectTypes.FMP)
+                    else if (device.ObjType == ObjectTypes.Fmp)
                     {
                         FmpObject fmpDeviceInfo = (FmpObject)device;
                         foreach (var outputId in fmpDeviceInfo.FmpOutputs)

@@ -378,7 +378,7 @@ namespace LorviZa.ViewModels
             // Each empty slot will receive a new virtual camera, so the total must stay within the
             // configured camera limit. For example, 5 existing cameras plus 2 empty slots against
             // a limit of 6 is refused.
-            if (IIAController.Controller.MasterDataManager.Default.GetObjectNum(ObjectTypes.CAMERA) + acount > GlobalSettingModeService.Instance.globalObjNumMode.Camera_Num)
+            if (IIAController.Controller.MasterDataManager.Default.GetObjectNum(ObjectTypes.Camera) + acount > GlobalSettingModeService.Instance.globalObjNumMode.Camera_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode, "", "");
                 return;

@@ -572,7 +572,7 @@ namespace LorviZa.ViewModels
             {
                 switch (projectorModel.ObjType)
                 {
-                    case ObjectTypes.PROJECTOR:
+                    case ObjectTypes.Projector:
                         vehicleName = projectorModel.ObjName;
                         break;
                     case ObjectTypes.BLENDING:

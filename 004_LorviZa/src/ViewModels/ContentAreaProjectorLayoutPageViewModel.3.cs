@@ -472,7 +472,7 @@ namespace LorviZa.ViewModels
                     // selected one shows its number.
                     Parallel.For(0, AllProjectorList.Count, i =>
                     {
-                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, AllProjectorList[i].ObjId);
+                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, AllProjectorList[i].ObjId);
                         if (pjController != null)
                         {
                             pjController.HideProjectorNumber();
@@ -488,7 +488,7 @@ namespace LorviZa.ViewModels
                 {
                     Parallel.For(0, AllProjectorList.Count, i =>
                     {
-                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, AllProjectorList[i].ObjId);
+                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, AllProjectorList[i].ObjId);
                         if (pjController != null)
                         {
                             pjController.SetTestPattern("OFF");

@@ -626,7 +626,7 @@ namespace LorviZa.ViewModels
 
                         if (projectorObject != null)
                         {
-                            ProjectorController projectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorObject.ObjId);
+                            ProjectorController projectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorObject.ObjId);
                             if (!string.IsNullOrEmpty(projectorObject.ParentId))
                             {
                                 // Only the last two digits are shown, e.g. ObjNumId 123 shows 23.

@@ -90,7 +90,7 @@ public partial class ContentAreaProjectorLayoutPageViewModel : BasePageViewModel
         }
         // Existing projectors plus unfilled slots must not exceed the configured maximum; for
         // example, 14 existing plus 3 empty against a limit of 16 blocks the dialog.
-        if (MasterDataManager.Default.GetObjectNum(ObjectTypes.PROJECTOR) + lockPjCount > GlobalSettingModeService.Instance.globalObjNumMode.Projector_Num)
+        if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Projector) + lockPjCount > GlobalSettingModeService.Instance.globalObjNumMode.Projector_Num)
         {
             MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
             return;

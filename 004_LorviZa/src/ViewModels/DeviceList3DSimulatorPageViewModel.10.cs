@@ -230,14 +230,14 @@ namespace LorviZa.ViewModels
             // Refresh the visuals in the tree after FMP link/unlink to display correct visibility of the pane on the screen
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.PROJECTOR || item.DeviceType == ObjectTypes.FMP)
+                if (item.DeviceType == ObjectTypes.Projector || item.DeviceType == ObjectTypes.Fmp)
                 {
                     // A fully paired projector or FMP has pairing disabled and its type reset to
                     // UNPAIRED; any other one can still be paired.
                     if (IsCurrentItemFullyPaired(item))
                     {
                         item.PairingIsEnabled = false;
-                        item.PairingType = PairingTypes.UNPAIRED;
+                        item.PairingType = PairingTypes.NotPaired;
                     }
                     else
                     {
@@ -285,7 +285,7 @@ namespace LorviZa.ViewModels
                         deviceInfo.ObjectID = fmpOutput.ObjId;
                         deviceInfo.DeviceName = fmpOutput.ObjName;
                         deviceInfo.IpAddress = fmpOutput.FmpInfo.IpAddress;
-                        deviceInfo.DeviceType = ObjectTypes.FMP_OUTPUT;
+                        deviceInfo.DeviceType = ObjectTypes.FmpOutput;
                         deviceInfo.PairingIsEnabled = fmpOutput.PairingIsEnabled;
                         deviceInfo.IsSupportPairing = fmpOutput.IsSupportPairing;
                         // A new output node always starts with an empty, non-null child list, so
@@ -612,12 +612,12 @@ namespace LorviZa.ViewModels
             // Refresh the visuals in the tree after FMP link/unlink to display correct visibility of the pane on the screen
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.PROJECTOR || item.DeviceType == ObjectTypes.FMP)
+                if (item.DeviceType == ObjectTypes.Projector || item.DeviceType == ObjectTypes.Fmp)
                 {
                     if (IsCurrentItemFullyPaired(item))
                     {
                         item.PairingIsEnabled = false;
-                        item.PairingType = PairingTypes.UNPAIRED;
+                        item.PairingType = PairingTypes.NotPaired;
                     }
                     else
                     {
@@ -816,12 +816,12 @@ namespace LorviZa.ViewModels
             // Refresh the visuals in the tree after Camera link/unlink to display correct visibility of the pane on the screen
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.PROJECTOR || item.DeviceType == ObjectTypes.FMP)
+                if (item.DeviceType == ObjectTypes.Projector || item.DeviceType == ObjectTypes.Fmp)
                 {
                     if (IsCurrentItemFullyPaired(item))
                     {
                         item.PairingIsEnabled = false;
-                        item.PairingType = PairingTypes.UNPAIRED;
+                        item.PairingType = PairingTypes.NotPaired;
                     }
                     else
                     {

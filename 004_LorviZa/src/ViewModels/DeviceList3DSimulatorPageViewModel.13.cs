@@ -112,7 +112,7 @@ namespace LorviZa.ViewModels
             }
             else if (obj is LedDisplayObject && obj.Is3DObject)
             {
-                LedDisplayController ledController = ProjectManager.GetInstance().GetController(ControllerType.LedDisplay, deviceObjectId) as LedDisplayController;
+                LedDisplayController ledController = ProjectManager.GetInstance().GetController(ControllerType.LedDisplayController, deviceObjectId) as LedDisplayController;
                 if (ledController != null)
                 {
                     // LED custom patterns also try ".jpeg" between JPG and BMP, unlike the
@@ -156,7 +156,7 @@ namespace LorviZa.ViewModels
         /// <param name="patternName">The Name of the pattern.</param>
         private void SendTestPatternProjector(string deviceObjectId, string patternName)
         {
-            ProjectorController projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceObjectId) as ProjectorController;
+            ProjectorController projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
             projectorController?.SetTestPattern(patternName);
         }
 

@@ -414,18 +414,18 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                     var result = FindObjectInTree(DeviceCollection, ObjectID, ref parentNode);
                     if (result != null)
                     {
-                        result.PairingType = PairingTypes.Pair;
+                        result.PairingType = PairingTypes.Paired;
                         if (result.TreeType == TreeTypes.Device)
                         {
                             var contenNode = FindObjectInTree(DeviceCollection, ObjectID, ref parentNode, TreeTypes.Parts);
-                            contenNode.PairingType = PairingTypes.Pair;
+                            contenNode.PairingType = PairingTypes.Paired;
                         }
                     }
 
                     var result1 = FindListObjectInTree(DeviceCollection, ObjectID);
                     foreach (var item in result1)
                     {
-                        item.PairingType = PairingTypes.Pair;
+                        item.PairingType = PairingTypes.Paired;
                     }
                 }
             }
@@ -433,7 +433,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // クリーンアップのUI
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.SimContentArea || item.DeviceType == ObjectTypes.ContentAreaProjector)
+                if (item.DeviceType == ObjectTypes.SimContentArea || item.DeviceType == ObjectTypes.ContentsOutlineProjector)
                 {
                     if (IsCurrentItemFullyPaired(item))
                     {
@@ -473,7 +473,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             TreeNodeViewModel contentArea = null;
             if (parentNode is not null)
             {
-                if (parentNode.DeviceType == ObjectTypes.ContentAreaProjector || parentNode.DeviceType == ObjectTypes.SimContentArea)
+                if (parentNode.DeviceType == ObjectTypes.ContentsOutlineProjector || parentNode.DeviceType == ObjectTypes.SimContentArea)
                 {
                     contentArea = parentNode;
                 }
@@ -502,7 +502,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (parentNode is not null)
             {
                 // クリーンアップ機能：「コンテンツエリア」直接選択
-                if (parentNode.DeviceType == ObjectTypes.ContentAreaProjector || parentNode.DeviceType == ObjectTypes.SimContentArea)
+                if (parentNode.DeviceType == ObjectTypes.ContentsOutlineProjector || parentNode.DeviceType == ObjectTypes.SimContentArea)
                 {
                     // 子のノードはありゃない
                     if (parentNode.ChildDevice is not null && parentNode.ChildDevice.Count == 0)
@@ -561,7 +561,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         {
                             // An output that is not paired stops the scan. A paired output is
                             // still checked for unpaired devices below it.
-                            if (item.PairingType != PairingTypes.Pair)
+                            if (item.PairingType != PairingTypes.Paired)
                             {
                                 result = true;
                                 break;
@@ -595,7 +595,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             root.ChildDevice = new ObservableCollection<GeometryLeftViewModel.TreeNodeViewModel>();
             root.DeviceName = contentsOutlineObject1.ObjName;
             // Any type other than ContentsOutline gives a projector content area.
-            root.DeviceType = type == ContentsOutlineTypes.ContentsOutline ? ObjectTypes.ContentArea : ObjectTypes.ContentAreaProjector;
+            root.DeviceType = type == ContentsOutlineTypes.ContentsOutline ? ObjectTypes.ContentsOutline : ObjectTypes.ContentsOutlineProjector;
             GeometryLeftViewModel._deviceCollection.Add(root);
             return root.ObjectID;
         }
@@ -805,7 +805,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             else if (objectInfo is LedHubObject)
             {
                 LedHubObject Ledhub = objectInfo as LedHubObject;
-                TreeObject.DeviceType = ObjectTypes.LedHubObject;
+                TreeObject.DeviceType = ObjectTypes.LedHub;
                 TreeObject.ChildDevice = new ObservableCollection<GeometryLeftViewModel.TreeNodeViewModel>();
                 TreeObject.ShowInfoIcon = true;
                 try
@@ -825,7 +825,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             }
             else if (objectInfo is ContentsOutlineObject)
             {
-                TreeObject.DeviceType = ObjectTypes.ContentArea;
+                TreeObject.DeviceType = ObjectTypes.ContentsOutline;
                 TreeObject.ChildDevice = new ObservableCollection<GeometryLeftViewModel.TreeNodeViewModel>();
                 TreeObject.ShowInfoIcon = true;
             }

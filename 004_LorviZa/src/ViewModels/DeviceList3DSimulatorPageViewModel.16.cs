@@ -410,7 +410,7 @@ namespace LorviZa.ViewModels
                 return;
             }
             // GetObject is dereferenced directly, so an ID that does not resolve throws here.
-            if (MasterDataManager.Default.GetObject(objectID).ObjType == ObjectTypes.FMP)
+            if (MasterDataManager.Default.GetObject(objectID).ObjType == ObjectTypes.Fmp)
             {
                 // TreeRadioType 0 selects only the first matching FMP in the System tree. A value
                 // of 1 selects matching FMPs in the Layout tree. Any other value selects nothing
@@ -467,7 +467,7 @@ namespace LorviZa.ViewModels
             foreach (var item in nodeCollection)
             {
                 if (item is not null &&
-                    item.DeviceType == ObjectTypes.FMP &&
+                    item.DeviceType == ObjectTypes.Fmp &&
                     item.TreeType == TreeTypes.Layout &&
                     item.ObjectID == objectID)
                 {
@@ -493,7 +493,7 @@ namespace LorviZa.ViewModels
             foreach (var item in nodeCollection)
             {
                 if (item is not null &&
-                    item.DeviceType == ObjectTypes.FMP &&
+                    item.DeviceType == ObjectTypes.Fmp &&
                     item.TreeType == TreeTypes.System &&
                     item.ObjectID == objectID)
                 {
@@ -549,7 +549,7 @@ namespace LorviZa.ViewModels
                 TreeNodeViewModel node = null;
                 TreeNodeViewModel parent = null;
                 node = FindNodeInTree(this.DeviceCollection, treeNodeId, ref parent);
-                if (node != null && node.DeviceType == ObjectTypes.Collect)
+                if (node != null && node.DeviceType == ObjectTypes.Collection)
                 {
                     collectIds.Add(treeNodeId);
                 }
@@ -652,7 +652,7 @@ namespace LorviZa.ViewModels
                 node = FindNodeInTree(this.DeviceCollection, selectedNodeId, ref parent);
                 if (node != null)
                 {
-                    if (node.DeviceType != ObjectTypes.Collect)
+                    if (node.DeviceType != ObjectTypes.Collection)
                     {
                         var sameLayoutItems = FindListObjectInTree(DeviceCollection, node.ObjectID);
                         // The object goes back to the root only when every occurrence is selected.
@@ -739,7 +739,7 @@ namespace LorviZa.ViewModels
             // nodes with no children are deleted, together with their master object.
             foreach (var node in DeviceCollection.ToList())
             {
-                if (node.DeviceType == ObjectTypes.Collect)
+                if (node.DeviceType == ObjectTypes.Collection)
                 {
                     if (node.ChildDevice == null || !node.ChildDevice.Any())
                     {
@@ -775,7 +775,7 @@ namespace LorviZa.ViewModels
             {
                 return true;
             }
-            if (node.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.SimFmpIsLinked(node.ObjectID))
+            if (node.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.SimFmpIsLinked(node.ObjectID))
             {
                 return true;
             }
@@ -787,7 +787,7 @@ namespace LorviZa.ViewModels
             {
                 return true;
             }
-            if (node.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.CheckFMPForProjector(node.ObjectID))
+            if (node.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.CheckFMPForProjector(node.ObjectID))
             {
                 return true;
             }

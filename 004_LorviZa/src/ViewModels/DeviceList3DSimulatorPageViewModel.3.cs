@@ -833,7 +833,7 @@ namespace LorviZa.ViewModels
                         modelTreeNodeModel.DeleteMenuItemEnable = false;
                         modelTreeNodeModel.PairingMenuItemEnable = modelTreeNodeModel.PairingIsEnabled;
                         modelTreeNodeModel.UnpairingMenuItemEnable = false;
-                        if (modelTreeNodeModel.PairingType == PairingTypes.Paried)
+                        if (modelTreeNodeModel.PairingType == PairingTypes.Paired)
                         {
                             modelTreeNodeModel.UnpairingMenuItemEnable = true;
                         }
@@ -910,7 +910,7 @@ namespace LorviZa.ViewModels
                     modelTreeNodeModel.DeleteMenuItemEnable = false;
                     modelTreeNodeModel.PairingMenuItemEnable = true;
                     modelTreeNodeModel.UnpairingMenuItemEnable = false;
-                    if (modelTreeNodeModel.PairingType == PairingTypes.Paried)
+                    if (modelTreeNodeModel.PairingType == PairingTypes.Paired)
                     {
                         modelTreeNodeModel.UnpairingMenuItemEnable = true;
                     }
@@ -953,7 +953,7 @@ namespace LorviZa.ViewModels
                 {
                     modelTreeNodeModel.PairingMenuItemEnable = true;
                     modelTreeNodeModel.UnpairingMenuItemEnable = false;
-                    if (modelTreeNodeModel.PairingType == PairingTypes.Paried)
+                    if (modelTreeNodeModel.PairingType == PairingTypes.Paired)
                     {
                         modelTreeNodeModel.UnpairingMenuItemEnable = true;
                     }

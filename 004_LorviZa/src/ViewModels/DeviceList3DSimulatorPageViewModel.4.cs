@@ -800,7 +800,7 @@ namespace LorviZa.ViewModels
             {
                 // Player outputs and projectors pair by exporting content, which needs the user's
                 // confirmation first.
-                if (Result.DeviceType == ObjectTypes.FmpOutput || Result.DeviceType == ObjectTypes.ProjectorObject)
+                if (Result.DeviceType == ObjectTypes.FmpOutput || Result.DeviceType == ObjectTypes.Projector)
                 {
                     //Export コンテンツ↑
 
@@ -823,7 +823,7 @@ namespace LorviZa.ViewModels
                     }
                     // The node is marked paired only after the export call returns, so the tree
                     // shows the new state straight away.
-                    Result.PairingType = GarvoLio.Enumeration.PairingTypes.Pairing;
+                    Result.PairingType = GarvoLio.Enumeration.PairingTypes.Paired;
                     return;
                 }
                 // Every other device type pairs directly with no confirmation.

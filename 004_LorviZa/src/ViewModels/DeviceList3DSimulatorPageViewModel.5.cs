@@ -52,7 +52,7 @@ namespace LorviZa.ViewModels
             {
                 if (node.DeviceType != ObjectTypes.Device && node.DeviceType != ObjectTypes.Video)
                 {
-                    if (node.DeviceType == ObjectTypes.CameraObject)
+                    if (node.DeviceType == ObjectTypes.Camera)
                     {
                         // The object's PairingID is read before it is blanked so the partner can
                         // be reset too. A partner id that resolves to nothing just skips that
@@ -61,9 +61,9 @@ namespace LorviZa.ViewModels
                         var pairingId = MasterDataManager.Default.GetObject(obj.PairingID) as CameraObject;
                         if (pairingId != null)
                         {
-                            pairingId.PairingType = PairingTypes.None;
+                            pairingId.PairingType = PairingTypes.NotPaired;
                         }
-                        obj.PairingType = PairingTypes.None;
+                        obj.PairingType = PairingTypes.NotPaired;
                         obj.PairingID = string.Empty;
                     }
                     else if (node.DeviceType == ObjectTypes.FmpOutput)
@@ -72,9 +72,9 @@ namespace LorviZa.ViewModels
                         var pairingId = MasterDataManager.Default.GetObject(obj.PairingID) as FmpOutput;
                         if (pairingId != null)
                         {
-                            pairingId.PairingType = PairingTypes.None;
+                            pairingId.PairingType = PairingTypes.NotPaired;
                         }
-                        obj.PairingType = PairingTypes.None;
+                        obj.PairingType = PairingTypes.NotPaired;
                         obj.PairingID = string.Empty;
                     }
                     else if (node.DeviceType == ObjectTypes.Projector)
@@ -83,9 +83,9 @@ namespace LorviZa.ViewModels
                         var pairingId = MasterDataManager.Default.GetObject(obj.PairingID) as ProjectorObject;
                         if (pairingId != null)
                         {
-                            pairingId.PairingType = PairingTypes.None;
+                            pairingId.PairingType = PairingTypes.NotPaired;
                         }
-                        obj.PairingType = PairingTypes.None;
+                        obj.PairingType = PairingTypes.NotPaired;
                         obj.PairingID = string.Empty;
                     }
                 }
@@ -94,17 +94,17 @@ namespace LorviZa.ViewModels
                 if (node.TreeType == TreeTypes.ObjectType)
                 {
                     var fmp = FindObjectInTree(DeviceCollection, currentId, out parentNode, TreeTypes.SceneType);
-                    fmp.PairingType = PairingTypes.None;
+                    fmp.PairingType = PairingTypes.NotPaired;
                 }
                 // Every other node holding this id, for example ones shown under several parents,
                 // is reset so no view still shows the old pairing.
                 var nodes = FindListObjectInTree(DeviceCollection, currentId);
                 foreach (var item in nodes)
                 {
-                    item.PairingType = PairingTypes.None;
+                    item.PairingType = PairingTypes.NotPaired;
                 }
 
-                node.PairingType = PairingTypes.None;
+                node.PairingType = PairingTypes.NotPaired;
                 // After the unpairing, each top-level Device or Video is rechecked. A fully paired
                 // one stays disabled for new pairings, and any other is opened up again because a
                 // slot may just have been freed.
@@ -114,7 +114,7 @@ namespace LorviZa.ViewModels
                         if (IsCurrentItemFullyPaired(item))
                         {
                             item.PairingIsEnabled = false;
-                            item.PairingType = PairingTypes.None;
+                            item.PairingType = PairingTypes.NotPaired;
                         }
                         else
                         {
@@ -184,7 +184,7 @@ namespace LorviZa.ViewModels
                     }
 
                 }
-                if (objType == ObjectTypes.FmpObject)
+                if (objType == ObjectTypes.Fmp)
                 {
                     // 检查是否有任何子节点下还有子节点
                     bool hasFMPFlag = false;
@@ -243,7 +243,7 @@ namespace LorviZa.ViewModels
                     canShowHide = false; // Disable ShowHide
                     canDelete = false;
                 }
-                if (objType == ObjectTypes.Projector || objType == ObjectTypes.CameraObject)
+                if (objType == ObjectTypes.Projector || objType == ObjectTypes.Camera)
                 {
                     if (parent != null)
                     {
@@ -324,7 +324,7 @@ namespace LorviZa.ViewModels
                     }
 
                 }
-                if (objType == ObjectTypes.FmpObject)
+                if (objType == ObjectTypes.Fmp)
                 {
                     // 检查是否有任何子节点下还有子节点
                     bool hasFMPFlag = false;
@@ -373,7 +373,7 @@ namespace LorviZa.ViewModels
                     canShowHide = false; // Disable ShowHide
                     canDelete = false;
                 }
-                if (objType == ObjectTypes.Projector || objType == ObjectTypes.CameraObject)
+                if (objType == ObjectTypes.Projector || objType == ObjectTypes.Camera)
                 {
                     if (parent != null)
                     {
@@ -474,9 +474,9 @@ namespace LorviZa.ViewModels
                 var obj = MasterDataManager.Default.GetObject(id);
                 // GetObject is assumed to succeed for every selected id; a null result throws
                 // here.
-                if (obj.ObjType == ObjectTypes.Projector || obj.ObjType == ObjectTypes.FmpObject ||
-                    obj.ObjType == ObjectTypes.FmpOutput || obj.ObjType == ObjectTypes.ContentArea ||
-                    obj.ObjType == ObjectTypes.LEDDisplay)
+                if (obj.ObjType == ObjectTypes.Projector || obj.ObjType == ObjectTypes.Fmp ||
+                    obj.ObjType == ObjectTypes.FmpOutput || obj.ObjType == ObjectTypes.ContentsOutline ||
+                    obj.ObjType == ObjectTypes.LedDisplay)
                 {
                     resultList.Add((id, obj.ObjType));
                 }
@@ -485,8 +485,8 @@ namespace LorviZa.ViewModels
             // 按类型优先级排序
             List<ObjectTypes> typePriority = new List<ObjectTypes>
             {
-                ObjectTypes.ContentArea,
-                ObjectTypes.FmpObject,
+                ObjectTypes.ContentsOutline,
+                ObjectTypes.Fmp,
                 ObjectTypes.FmpOutput,
                 ObjectTypes.Projector
             };
@@ -506,7 +506,7 @@ namespace LorviZa.ViewModels
             // the set.
             foreach (var item in sortedList)
             {
-                if (item.type == ObjectTypes.ContentArea || item.type == ObjectTypes.FmpObject)
+                if (item.type == ObjectTypes.ContentsOutline || item.type == ObjectTypes.Fmp)
                 {
                     foreach (string value in GetSelectDeviceList(item.objId))
                     {
@@ -632,7 +632,7 @@ namespace LorviZa.ViewModels
 
             switch (obj.ObjType)
             {
-                case ObjectTypes.ContentArea: //コンテンツエリア
+                case ObjectTypes.ContentsOutline: //コンテンツエリア
                     ContentsOutlineSimObject contentsOutlineSimObject = MasterDataManager.Default.GetObject(ObjId) as ContentsOutlineSimObject;
                     objModel.Object = ObjectUtils.CloneJson(contentsOutlineSimObject);
                     break;
@@ -640,11 +640,11 @@ namespace LorviZa.ViewModels
                     CameraObject cameraObject = MasterDataManager.Default.GetObject(ObjId) as CameraObject;
                     objModel.Object = ObjectUtils.CloneJson(cameraObject);
                     break;
-                case ObjectTypes.FmpObject: //FMP
+                case ObjectTypes.Fmp: //FMP
                     FmpObject fmpObject = MasterDataManager.Default.GetObject(ObjId) as FmpObject;
                     objModel.Object = ObjectUtils.CloneJson(fmpObject);
                     break;
-                case ObjectTypes.LightObject:   //照明
+                case ObjectTypes.Light:   //照明
                     LightObject lightObject = MasterDataManager.Default.GetObject(ObjId) as LightObject;
                     objModel.Object = ObjectUtils.CloneJson(lightObject);
                     break;
@@ -657,7 +657,7 @@ namespace LorviZa.ViewModels
                     StructureObject structureObject = MasterDataManager.Default.GetObject(ObjId) as StructureObject;
                     objModel.Object = ObjectUtils.CloneJson(structureObject);
                     break;
-                case ObjectTypes.LEDDisplay:    //LEDディスプレイ
+                case ObjectTypes.LedDisplay:    //LEDディスプレイ
                     LedDisplayObject ledDisplayObject = MasterDataManager.Default.GetObject(ObjId) as LedDisplayObject;
                     objModel.Object = ObjectUtils.CloneJson(ledDisplayObject);
                     break;

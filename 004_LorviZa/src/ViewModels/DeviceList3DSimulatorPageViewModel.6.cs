@@ -124,7 +124,7 @@ namespace LorviZa.ViewModels
             // 根据剪贴板类型得到当前对象类型，根据不同类型创建
             switch (clipboardModel.ObjectType)
             {
-                case ObjectTypes.ContentArea:
+                case ObjectTypes.ContentsOutline:
                     // Every type except Projector is cloned through JSON before it is added, so
                     // the object added to the scene never shares references with the clipboard
                     // instance and a second paste of the same data yields a separate object.
@@ -147,7 +147,7 @@ namespace LorviZa.ViewModels
                     }
                     break;
 
-                case ObjectTypes.ContentLight:
+                case ObjectTypes.Light:
                     LightObject? lightObject = ObjectUtils.CloneJson(clipboardModel.Object as LightObject);
                     if (lightObject != null)
                     {
@@ -175,7 +175,7 @@ namespace LorviZa.ViewModels
                     ObjectManager.GetInstance().AddVirtualProjector(projectorObject!);
                     break;
 
-                case ObjectTypes.FMP:
+                case ObjectTypes.Fmp:
                     FmpObject? myMemorySharingFile = ObjectUtils.CloneJson(clipboardModel.Object as FmpObject);
                     if (myMemorySharingFile != null)
                     {
@@ -290,7 +290,7 @@ namespace LorviZa.ViewModels
 
                     switch (baseObject.ObjType)
                     {
-                        case ObjectTypes.ContentArea:
+                        case ObjectTypes.ContentsOutline:
                             // Each object is snapshotted at copy time, so later edits to the
                             // source do not change what gets pasted.
                             ContentsOutlineSimObject? contentsOutlineSimObject = MasterDataManager.Default.GetObject(objId) as ContentsOutlineSimObject;
@@ -300,11 +300,11 @@ namespace LorviZa.ViewModels
                             CameraObject? cameraObject = MasterDataManager.Default.GetObject(objId) as CameraObject;
                             clipboardModel.Object = ObjectUtils.CloneJson(cameraObject) as BaseObject;
                             break;
-                        case ObjectTypes.FMP:
+                        case ObjectTypes.Fmp:
                             FmpObject? fmpObject = MasterDataManager.Default.GetObject(objId) as FmpObject;
                             clipboardModel.Object = ObjectUtils.CloneJson(fmpObject) as BaseObject;
                             break;
-                        case ObjectTypes.ContentLight:
+                        case ObjectTypes.Light:
                             LightObject? lightObject = MasterDataManager.Default.GetObject(objId) as LightObject;
                             clipboardModel.Object = ObjectUtils.CloneJson(lightObject) as BaseObject;
                             break;
@@ -429,8 +429,8 @@ namespace LorviZa.ViewModels
                             objNumMax = ginstance.Projector_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
-                        case ObjectTypes.FMP:
-                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.FMP);
+                        case ObjectTypes.Fmp:
+                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.Fmp);
                             objNumMax = ginstance.Media_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
@@ -439,8 +439,8 @@ namespace LorviZa.ViewModels
                             objNumMax = ginstance.LedDisplay_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
-                        case ObjectTypes.ContentLight:
-                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentLight);
+                        case ObjectTypes.Light:
+                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.Light);
                             objNumMax = ginstance.Light_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
@@ -454,19 +454,19 @@ namespace LorviZa.ViewModels
                             objNumMax = ginstance.Structure_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
-                        case ObjectTypes.ContentArea:
+                        case ObjectTypes.ContentsOutline:
                             // Media and projector content areas have separate limits and counts,
                             // even though both have ObjectType ContentArea.
                             if (clipboardModel.Object is ContentsOutlineSimObject contentsModel)
                             {
                                 if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.ContentsAreaMedia)
                                 {
-                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentAreaMedia);
+                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentsOutlineFMP);
                                     objNumMax = ginstance.Contentsarea_Media_Num;
                                 }
                                 else
                                 {
-                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentAreaProjector);
+                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentsOutlineProjector);
                                     objNumMax = ginstance.Contentsarea_Projector_Num;
                                 }
                                 isLower = currentObjNum < objNumMax;
@@ -500,7 +500,7 @@ namespace LorviZa.ViewModels
                     // アイテムタイプに応じて貼り付けを行う
                     switch (clipboardModel.ObjectType)
                     {
-                        case ObjectTypes.ContentArea:
+                        case ObjectTypes.ContentsOutline:
                             ContentsOutlineSimObject? mediaObject = ObjectUtils.CloneJson(clipboardModel.Object as ContentsOutlineSimObject);
                             if (mediaObject != null)
                             {
@@ -517,7 +517,7 @@ namespace LorviZa.ViewModels
                             }
                             break;
 
-                        case ObjectTypes.ContentLight:
+                        case ObjectTypes.Light:
                             LightObject? lightObject = ObjectUtils.CloneJson(clipboardModel.Object as LightObject);
                             if (lightObject != null)
                             {
@@ -546,7 +546,7 @@ namespace LorviZa.ViewModels
                             ObjectManager.GetInstance().AddVirtualProjector(projectorObject);
                             break;
 
-                        case ObjectTypes.FMP:
+                        case ObjectTypes.Fmp:
                             FmpObject? myMemorySharingFile = ObjectUtils.CloneJson(clipboardModel.Object as FmpObject);
                             if (myMemorySharingFile != null)
                             {

@@ -303,7 +303,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
 
                         // With any dimension collection selected, the shift-key option is turned
                         // off for the collection filter.
-                        var dimensionCount = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.DIMENSION).Where(coll => coll.IsCurrentSelected).ToList().Count;
+                        var dimensionCount = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.Dimension).Where(coll => coll.IsCurrentSelected).ToList().Count;
                         if (dimensionCount >= 1)
                         {
                             isShowOk = false;
@@ -349,7 +349,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // Keep the camera object before it is removed so the delete callback can reset its
             // TextureReceiver.
             CameraObject obj= null;
-            if(deleteTreeNode.DeviceType == ObjectTypes.CAMERA)
+            if(deleteTreeNode.DeviceType == ObjectTypes.Camera)
             {
                 obj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID) as CameraObject;
             }
@@ -569,7 +569,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (deleteTreeNode != null)
             {
                 CameraObject obj =null;
-                if(deleteTreeNode.DeviceType == ObjectTypes.CAMERA)
+                if(deleteTreeNode.DeviceType == ObjectTypes.Camera)
                 {
                     obj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID) as CameraObject;
                 }
@@ -689,7 +689,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (IsOnlySingleCollection)
             {
                 objectName = DeviceCollection
-                    .Where(node => node.DeviceType == ObjectTypes.DIMENSION)
+                    .Where(node => node.DeviceType == ObjectTypes.Dimension)
                     .Where(coll => coll.IsCurrentSelected)
                     .ToList()[0].ObjectID;
             }

@@ -25,7 +25,7 @@ namespace LorviZa.ViewModels
         {
             // Takes the first selected top-level collection; the caller has checked there is
             // exactly one, and an empty result would throw here.
-            var parentNode = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.TBL_OBJ_COLLECTION).ToList().Where(coll => coll.IsCurrentSelected).ToList()[0];
+            var parentNode = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.Collection).ToList().Where(coll => coll.IsCurrentSelected).ToList()[0];
             var currentDeviceObj = IIAController.Controller.MasterDataManager.Default.GetObject(parentNode.ObjectID);
             // The collection flips its own hide state, and every child is then forced to match it,
             // not flipped one by one.
@@ -174,7 +174,7 @@ namespace LorviZa.ViewModels
                 return false;
             }
             List<TreeNodeViewModel> collections = DeviceCollection
-                .Where(node => node.DeviceType == ObjectTypes.TBL_OBJ_COLLECTION)
+                .Where(node => node.DeviceType == ObjectTypes.Collection)
                 .Where(coll => coll.IsCurrentSelected)
                 .ToList();
             if (collections.Count != 1)
@@ -253,7 +253,7 @@ namespace LorviZa.ViewModels
         /// </summary>
         public void CollLock(List<string> idList)
         {
-            var parentNode = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.TBL_OBJ_COLLECTION).ToList().Where(coll => coll.IsCurrentSelected).ToList()[0];
+            var parentNode = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.Collection).ToList().Where(coll => coll.IsCurrentSelected).ToList()[0];
             var currentDeviceObj = IIAController.Controller.MasterDataManager.Default.GetObject(parentNode.ObjectID);
             if (!parentNode.IsLock)
             {
@@ -401,7 +401,7 @@ namespace LorviZa.ViewModels
         {
             List<string> listId = idList;
             var selectedCollections = DeviceCollection
-                .Where(node => node.DeviceType == ObjectTypes.TBL_OBJ_COLLECTION)
+                .Where(node => node.DeviceType == ObjectTypes.Collection)
                 .Where(coll => coll.IsCurrentSelected)
                 .ToList();
             foreach (var coll in selectedCollections)
@@ -652,7 +652,7 @@ namespace LorviZa.ViewModels
                 return false;
             }
 
-            if (selectTreeItem?.DeviceType == ObjectTypes.TBL_OBJ_COLLECTION)
+            if (selectTreeItem?.DeviceType == ObjectTypes.Collection)
             {
                 // The count must equal the number of children plus one, for the collection itself.
                 // A null ChildDevice makes the comparison false.
@@ -676,7 +676,7 @@ namespace LorviZa.ViewModels
                     }
                 }
             }
-            else if (collection != null && collection.DeviceType == ObjectTypes.TBL_OBJ_COLLECTION && collection?.IsCurrentSelected == true)
+            else if (collection != null && collection.DeviceType == ObjectTypes.Collection && collection?.IsCurrentSelected == true)
             {
                 if (ListSelected.Count == collection.ChildDevice?.Count + 1 && ListSelected.Contains(selectTreeItem.ObjectID))
                 {

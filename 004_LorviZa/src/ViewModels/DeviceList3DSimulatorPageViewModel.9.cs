@@ -175,7 +175,7 @@ namespace LorviZa.ViewModels
 
             // A right click on the dimension container stands for the dimension group currently
             // selected inside it. Indexing [0] throws if no group has IsCurrentSelected set.
-            if (!isRightClickUnSelectedDimensionCollection && item.DeviceType == ObjectTypes.DimensionCollection)
+            if (!isRightClickUnSelectedDimensionCollection && item.DeviceType == ObjectTypes.Collection)
             {
                 item = GetDimensionGroups().Where(coll => coll.IsCurrentSelected).ToList()[0];
             }
@@ -265,7 +265,7 @@ namespace LorviZa.ViewModels
                 return;
             }
 
-            if (!isRightClickUnSelectedDimensionCollection && item.DeviceType == ObjectTypes.DimensionCollection)
+            if (!isRightClickUnSelectedDimensionCollection && item.DeviceType == ObjectTypes.Collection)
             {
                 item = GetDimensionGroups().Where(coll => coll.IsCurrentSelected).ToList()[0];
             }
@@ -588,7 +588,7 @@ namespace LorviZa.ViewModels
                 var obj = (FmpOutput)IIAController.Controller.MasterDataManager.Default.GetObject(item.ObjectID);
                 updateObjectMsg.DeviceDoubleClickQuadWpf(CommonGlobal.VPViewType, obj.ParentId, v => { });
             }
-            else if (item.DeviceType == ObjectTypes.ProjectorDevice)
+            else if (item.DeviceType == ObjectTypes.Projector)
             {
                 updateObjectMsg.DeviceDoubleClickQuadWpf(CommonGlobal.VPViewType, "", v => { });
             }

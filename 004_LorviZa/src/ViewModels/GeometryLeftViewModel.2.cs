@@ -175,7 +175,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -227,7 +227,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -273,7 +273,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -309,7 +309,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -403,7 +403,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 {
                     result.Add(foundNode.ObjectID);
                 }
-                else if (foundNode.DeviceType == ObjectTypes.ContentArea || foundNode.DeviceType == ObjectTypes.L_PROJECTOR || foundNode.DeviceType == ObjectTypes.R_PROJECTOR)
+                else if (foundNode.DeviceType == ObjectTypes.ContentsOutline || foundNode.DeviceType == ObjectTypes.L_PROJECTOR || foundNode.DeviceType == ObjectTypes.R_PROJECTOR)
                 {
                     if (foundNode.ChildDevice == null)
                     {
@@ -594,7 +594,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 // && binds tighter than ||, so each line is one device type checked against its
                 // own link test.
                 var flgImlinked = nodeForConfirm.DeviceType == ObjectTypes.Camera && MasterDataManager.Default.CameraIsLinked(nodeForConfirm.ObjectID) ||
-                    nodeForConfirm.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.FmpIsLinked(nodeForConfirm.ObjectID) ||
+                    nodeForConfirm.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.FmpIsLinked(nodeForConfirm.ObjectID) ||
                     nodeForConfirm.DeviceType == ObjectTypes.Projector && MasterDataManager.Default.ProjectorIsLinked(nodeForConfirm.ObjectID) ||
                     nodeForConfirm.DeviceType == ObjectTypes.FmpOutput && MasterDataManager.Default.FmpOutputIsLinked(nodeForConfirm.ObjectID);
 
@@ -606,7 +606,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 {
                     continue;
                 }
-                else if ((nodeForConfirm.DeviceType == ObjectTypes.ContentArea || nodeForConfirm.DeviceType == ObjectTypes.R_PROJECTOR)
+                else if ((nodeForConfirm.DeviceType == ObjectTypes.ContentsOutline || nodeForConfirm.DeviceType == ObjectTypes.R_PROJECTOR)
                     && nodeForConfirm.ChildDevice != null && nodeForConfirm.ChildDevice.Count > 0)
                 {
                     continue;
@@ -664,7 +664,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     MessageBoxWindow.ShowWarningDialog(null, "GL_Warning", "WM_OnSite_LinkedDeviceDel_Content");
                     return;
                 }
-                if (foundNode.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.FmpIsLinked(foundNode.ObjectID))
+                if (foundNode.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.FmpIsLinked(foundNode.ObjectID))
                 {
                     MessageBoxWindow.ShowWarningDialog(null, "GL_Warning", "WM_OnSite_LinkedDeviceDel_Content");
                     return;
@@ -680,7 +680,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     return;
                 }
                 string msgText;
-                if (foundNode.DeviceType == ObjectTypes.ContentArea)
+                if (foundNode.DeviceType == ObjectTypes.ContentsOutline)
                 {
                     msgText = LanguageUtils.GetLanguageText("O_Delete_Msg_CArea");
                 }
@@ -701,7 +701,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
                     // Deleting an FMP also removes its outputs, so the callback also runs when the
                     // shown node is one of those outputs.
-                    if (foundNode.DeviceType == ObjectTypes.FMP)
+                    if (foundNode.DeviceType == ObjectTypes.Fmp)
                     {
                         bool isFmpDelete = false;
                         if (foundNode.ChildDevice != null)

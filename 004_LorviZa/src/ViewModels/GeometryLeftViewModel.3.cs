@@ -219,7 +219,7 @@ namespace LorviZa.ViewModels
         {
             // The controller is cast directly to ProjectorController, so pjId must name a
             // projector with a registered controller.
-            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
             // The tree is changed only when ConnectStatus is 0. Every tree node with this object
             // ID is not updated, only the first one found.
             if (ctrl.PjStatus.ConnectStatus == 0)
@@ -243,7 +243,7 @@ namespace LorviZa.ViewModels
         {
             // Same lookup as the shutter update. For ConnectStatus 0, the first node found with
             // this object ID gets PowerStatus 1.
-            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
             if (ctrl.PjStatus.ConnectStatus == 0)
             {
                 // ツリー内の該当プロジェクタとFMP出力を取得

@@ -626,7 +626,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     {
         FmpController fmpContorller = GetFmpControllerByOutput(deviceObjectId);
         int OutputIndex = GetFmpOutputIndex(deviceObjectId);
-        ProjectorController projectorContorller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJController, deviceObjectId) as ProjectorController;
+        ProjectorController projectorContorller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
         // The four custom patterns go only to the processor output, each with its own fixed third
         // argument (2 to 5); projectors receive nothing for them.
         if (patternName == "CustomPattern 0")

@@ -38,7 +38,7 @@ namespace LorviZa.ViewModels
             if (string.IsNullOrEmpty(objId))
                 return 0;
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, objId) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objId) as ProjectorController;
 
             try
             {
@@ -435,7 +435,7 @@ namespace LorviZa.ViewModels
                     {
                         // A device id with no projector controller is skipped without any message,
                         // so the other devices still receive OFF.
-                        var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceId) as ProjectorController;
+                        var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId) as ProjectorController;
 
                         controller?.SetTestPattern("OFF");
                     }));

@@ -106,7 +106,7 @@ namespace LorviZa.ViewModels
                             }
                         }
                     }
-                    else if (node.DeviceType == ObjectTypes.FmpModel)
+                    else if (node.DeviceType == ObjectTypes.Fmp)
                     {
                         FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(node.ObjectID);
                         if (fmpObject != null)
@@ -183,7 +183,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (TreeNodeViewModel item in node.ChildDevice)
                             {
-                                if (item.DeviceType == ObjectTypes.FmpModel)
+                                if (item.DeviceType == ObjectTypes.Fmp)
                                 {
                                     FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(item.ObjectID);
                                     if (fmpObject != null)
@@ -240,7 +240,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (TreeNodeViewModel item in node.ChildDevice)
                             {
-                                if (item.DeviceType == ObjectTypes.FmpModel)
+                                if (item.DeviceType == ObjectTypes.Fmp)
                                 {
                                     FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(item.ObjectID);
                                     if (fmpObject != null)
@@ -560,7 +560,7 @@ namespace LorviZa.ViewModels
                 {
                     // An id with no matching projector controller returns null and is skipped
                     // through ?.
-                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item);
+                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item);
                     projectorController?.SetOsdEnable(enable);
                 }
             });
@@ -582,7 +582,7 @@ namespace LorviZa.ViewModels
                 {
                     // Ids without a projector controller are skipped, so a mixed selection changes
                     // only the projectors that have one.
-                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item);
+                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item);
                     projectorController?.SetStatusEnable(enable);
                 }
             });

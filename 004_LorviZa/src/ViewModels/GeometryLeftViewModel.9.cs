@@ -84,8 +84,8 @@ namespace LorviZa.ViewModels {
           // 各デバイスにより、遷移可/不可判定を行う
           if (selectedNode?.DeviceType == ObjectTypes.Projector ||
             selectedNode?.DeviceType == ObjectTypes.ProjectorGroup ||
-            selectedNode?.DeviceType == ObjectTypes.ContentsAreaPJ ||
-            selectedNode?.DeviceType == ObjectTypes.ContentsAreaMedia ||
+            selectedNode?.DeviceType == ObjectTypes.ContentsOutlineProjector ||
+            selectedNode?.DeviceType == ObjectTypes.ContentsOutlineFMP ||
             selectedNode?.DeviceType == ObjectTypes.Media)
           {
             winSizeMode = "1";
@@ -163,13 +163,13 @@ namespace LorviZa.ViewModels {
 
             // テキスト入力系枠の表示/クリア初期化(★本来DataBindするべき)
             // ↓デバイスの型を判断してエリア表示/クリア書き込み系
-            if (selectedNode.DeviceType == ObjectTypes.ProjectorGroup || selectedNode.DeviceType == ObjectTypes.ContentsAreaMedia)
+            if (selectedNode.DeviceType == ObjectTypes.ProjectorGroup || selectedNode.DeviceType == ObjectTypes.ContentsOutlineFMP)
             {
               ClearMarkerAndGeo();// クリアしないといけないが、初期化タイミングを洗い出して、表示しなければいけない部分下だけを記述しないといけない
             }
 
             // テストパターン結果リスト取得
-            ProjectorController pc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _selectedObjId);
+            ProjectorController pc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _selectedObjId);
             // pc is null when no projector controller exists for this id, and the test pattern
             // list then stays empty.
             List<IIAPjCmdValueSet> currentTestPatternList = pc?.TestPatternList;
@@ -184,7 +184,7 @@ namespace LorviZa.ViewModels {
             // 投映系メニューを表示してよいデバイスなら
             if (selectedNode.DeviceType == ObjectTypes.Projector ||
                 selectedNode.DeviceType == ObjectTypes.ProjectorGroup ||
-                selectedNode.DeviceType == ObjectTypes.ContentsAreaPJ)
+                selectedNode.DeviceType == ObjectTypes.ContentsOutlineProjector)
             {
               // テスト投影が可能
               BasicControlEnable = true;
@@ -198,7 +198,7 @@ namespace LorviZa.ViewModels {
                 selectedNode.DeviceType == ObjectTypes.Camera ||
                 selectedNode.DeviceType == ObjectTypes.Media ||
                 selectedNode.DeviceType == ObjectTypes.ProjectorGroup ||
-                selectedNode.DeviceType == ObjectTypes.ContentsAreaPJ)
+                selectedNode.DeviceType == ObjectTypes.ContentsOutlineProjector)
             {
               ImageControlEnable = true;
             }
@@ -208,7 +208,7 @@ namespace LorviZa.ViewModels {
             }
 
             //コンテンツエリアか判定
-            if(selectedNode.DeviceType == ObjectTypes.ContentsAreaPJ)
+            if(selectedNode.DeviceType == ObjectTypes.ContentsOutlineProjector)
             {
               // Only ContentsAreaPJ keeps stack data; every other type resets it.
               UpdateStackList();
@@ -222,7 +222,7 @@ namespace LorviZa.ViewModels {
             }
 
             // みんな大好きテストパターン
-            if (selectedNode.DeviceType == ObjectTypes.Projector || selectedNode.DeviceType == ObjectTypes.ContentsAreaPJ)
+            if (selectedNode.DeviceType == ObjectTypes.Projector || selectedNode.DeviceType == ObjectTypes.ContentsOutlineProjector)
             {
               // SelectableTestPatternsを設定してもらう
               IsFMPTestPattern = false;

@@ -582,8 +582,8 @@ namespace LorviZa.ViewModels
             {
                 curNode.IsGridMenuItemShow = Visibility.Collapsed;
             }
-            else if (curNode.DeviceType == ObjectTypes.MediaProcessor ||
-                curNode.DeviceType == ObjectTypes.ContentsArea)
+            else if (curNode.DeviceType == ObjectTypes.Fmp ||
+                curNode.DeviceType == ObjectTypes.ContentsOutline)
             {
                 //MediaProcessor and ContentsArea with child devices have no delete menu.
                 if (curNode.ChildDevice != null && curNode.ChildDevice.Count > 0)
@@ -610,8 +610,8 @@ namespace LorviZa.ViewModels
             {
                 return false;
             }
-            else if(node.DeviceType == ObjectTypes.MediaProcessor ||
-                node.DeviceType == ObjectTypes.ContentsArea)
+            else if(node.DeviceType == ObjectTypes.Fmp ||
+                node.DeviceType == ObjectTypes.ContentsOutline)
             {
                 if (node.ChildDevice != null && node.ChildDevice.Count > 0)
                 {
@@ -727,12 +727,12 @@ namespace LorviZa.ViewModels
                 if (ch != null)
                 {
                     if (ch.DeviceType == ObjectTypes.DisplayDevice ||
-                        ch.DeviceType == ObjectTypes.ContentsArea)
+                        ch.DeviceType == ObjectTypes.ContentsOutline)
                     {
                         return true;
                     }
-                    else if (ch.DeviceType == ObjectTypes.MediaProcessor ||
-                        ch.DeviceType == ObjectTypes.ContentsAreaProjector)
+                    else if (ch.DeviceType == ObjectTypes.Fmp ||
+                        ch.DeviceType == ObjectTypes.ContentsOutlineProjector)
                     {
                         if (ch.ChildDevice != null)
                         {

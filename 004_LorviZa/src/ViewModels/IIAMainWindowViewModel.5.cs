@@ -80,7 +80,7 @@ namespace LorviZa.ViewModels
 
                 MaskAdjustData maskData = new MaskAdjustData();
                 proj.AdjustInfo.MaskBmpHistoryList[0].AdjustDataList.Add(maskData);
-                maskData.AdjustDataType = AdjustDataTypes.Mask;
+                maskData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                 // These entries come from the file and are uploaded directly below, so they are
                 // not queued for another send.
                 maskData.RequiresSending = false;
@@ -181,7 +181,7 @@ namespace LorviZa.ViewModels
 
                     MaskAdjustData maskData2 = new MaskAdjustData();
                     proj.AdjustInfo.MaskBmpHistoryList[1].AdjustDataList.Add(maskData2);
-                    maskData2.AdjustDataType = AdjustDataTypes.Mask;
+                    maskData2.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                     maskData2.RequiresSending = false;
                     maskData2.IsInitLine = true;
 
@@ -266,7 +266,7 @@ namespace LorviZa.ViewModels
 
                         MaskAdjustData maskData3 = new MaskAdjustData();
                         proj.AdjustInfo.MaskBmpHistoryList[2].AdjustDataList.Add(maskData3);
-                        maskData3.AdjustDataType = AdjustDataTypes.Mask;
+                        maskData3.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                         maskData3.RequiresSending = false;
                         maskData3.IsInitLine = true;
 

@@ -703,7 +703,7 @@ namespace LorviZa.ViewModels
                 string userId = "";
                 string password = "";
                 FmpObject fmpObject = item.Value;
-                FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmpObject.ObjId);
+                FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
                 short nOutpuNum = (short)fmpObject.OutputNum;
                 // The array is sized by OutputNum, which is 4 for objects made above, while the
                 // loop runs over FmpOutputs.

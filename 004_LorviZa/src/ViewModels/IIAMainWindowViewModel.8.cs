@@ -102,8 +102,8 @@ namespace LorviZa.ViewModels
                         maskData.MaskList.Add(new MaskDataModel() { isEnable = true, type = 4, countIndex = 0, zIndex = 0, guid = "Default", filepath = "manual_Mask_old.png" });
                     }
 
-                    maskData.AdjustDataType = AdjustDataTypes.MASK;
-                    adjust.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MASK;
+                    maskData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
+                    adjust.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskAdjustData;
                     adjust.MaskHistory.AdjustDataList.Add(maskData);
 
                     string maskFile = Path.Combine(prjFileDir, selectItem.FMP_MASKING.FilePath);
@@ -123,12 +123,12 @@ namespace LorviZa.ViewModels
                 {
                     EdgeBlendingAdjustData ebData = new EdgeBlendingAdjustData();
                     ebData.EbSetting.Enable = (selectItem.FMP_EDGEBLENDING.ControlMode == 0) ? false : true;
-                    ebData.AdjustDataType = AdjustDataTypes.EDGEBLENDING;
+                    ebData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     // The image path is set even when no blending file is copied. The entry can
                     // then name a file that is absent from the workspace.
                     ebData.ImagePath = ("manual_Edgeblending.png");
 
-                    adjust.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGEBLENDING;
+                    adjust.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     adjust.EbHistory.AdjustDataList.Add(ebData);
 
                     string file = Path.Combine(prjFileDir, selectItem.FMP_EDGEBLENDING.FilePath);
@@ -149,8 +149,8 @@ namespace LorviZa.ViewModels
                     // loaded into the colour-matching data.
                     cmData.ColorMatchingInfo.Isload = false;
                     cmData.ColorMatchingInfo.ColorMatchingMode = selectItem.FMP_COLORMATCHING.ControlMode;
-                    cmData.AdjustDataType = AdjustDataTypes.COLORMATCHING;
-                    adjust.CmHistory.CurrentAdjustDataType = AdjustDataTypes.COLORMATCHING;
+                    cmData.AdjustDataType = AdjustDataTypes.ColorMatchingData;
+                    adjust.CmHistory.CurrentAdjustDataType = AdjustDataTypes.ColorMatchingData;
                     adjust.CmHistory.AdjustDataList.Add(cmData);
 
                     string file = Path.Combine(prjFileDir, selectItem.FMP_COLORMATCHING.FilePath3Color);
@@ -522,7 +522,7 @@ namespace LorviZa.ViewModels
             ProjectorController pjController = new ProjectorController();
             // The cast assumes the PJ controller type. A missing controller gives null and skips
             // the device commands.
-            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, objId);
+            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objId);
 
             if (null != pjController
                 && pjController.PjStatus.ConnectStatus == 0)
@@ -560,7 +560,7 @@ namespace LorviZa.ViewModels
                 bool foundWarp = false;
                 foreach (AdjustData adjustData in pjObj.AdjustInfo.WarpHistoryList[0].AdjustDataList)
                 {
-                    if (adjustData.AdjustDataType == AdjustDataTypes.WARP)
+                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         warpAdjustData = (WarpAdjustData)adjustData;
                         foundWarp = true;

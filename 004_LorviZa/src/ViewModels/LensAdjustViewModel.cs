@@ -114,7 +114,7 @@ namespace LorviZa.ViewModels
             {
                 if (pjController == null)
                 {
-                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ProjectId);
+                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectId);
                     pjController.LensController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
                 }
             });
@@ -143,11 +143,11 @@ namespace LorviZa.ViewModels
             {
                 if(isHomeBtn && !isHomeLeaved)
                 {
-                    Mouse_Up_Adjust(LensCommandType.CalibrationStart);
+                    Mouse_Up_Adjust(LensCommandType.Calibration);
                 }
                 else
                 {
-                    Mouse_Up_Adjust(LensCommandType.ShiftPosition);
+                    Mouse_Up_Adjust(LensCommandType.Shift);
                 }
                 CurrHorizontalPositionValue = HorizontalPositionValue;
                 CurrVerticalPositionValue = VerticalPositionValue;
@@ -195,12 +195,12 @@ namespace LorviZa.ViewModels
                         // When the command is not in task mode, or there is no command, the
                         // position is polled until it settles instead of trusting the callback
                         // value.
-                        Mouse_Up_Adjust(LensCommandType.ShiftPosition);
+                        Mouse_Up_Adjust(LensCommandType.Shift);
                     }
                 }
                 else
                 {
-                    Mouse_Up_Adjust(LensCommandType.ShiftPosition);
+                    Mouse_Up_Adjust(LensCommandType.Shift);
                 }
             }
         }
@@ -220,12 +220,12 @@ namespace LorviZa.ViewModels
                 }
                 else
                 {
-                    Mouse_Up_Adjust(LensCommandType.ZoomValue);
+                    Mouse_Up_Adjust(LensCommandType.Zoom);
                 }
             }
             else
             {
-                Mouse_Up_Adjust(LensCommandType.ZoomValue);
+                Mouse_Up_Adjust(LensCommandType.Zoom);
             }
         }
 
@@ -240,12 +240,12 @@ namespace LorviZa.ViewModels
                 }
                 else
                 {
-                    Mouse_Up_Adjust(LensCommandType.FocusValue);
+                    Mouse_Up_Adjust(LensCommandType.Focus);
                 }
             }
             else
             {
-                Mouse_Up_Adjust(LensCommandType.FocusValue);
+                Mouse_Up_Adjust(LensCommandType.Focus);
             }
         }
 
@@ -260,12 +260,12 @@ namespace LorviZa.ViewModels
                 }
                 else
                 {
-                    Mouse_Up_Adjust(LensCommandType.PeripheryFocusValue);
+                    Mouse_Up_Adjust(LensCommandType.PeripheryFocus);
                 }
             }
             else
             {
-                Mouse_Up_Adjust(LensCommandType.PeripheryFocusValue);
+                Mouse_Up_Adjust(LensCommandType.PeripheryFocus);
             }
         }
 
@@ -343,7 +343,7 @@ namespace LorviZa.ViewModels
             {
                 if (mi.IsButton)
                 {
-                    if (command.commandType == LensCommandType.ShiftPosition)
+                    if (command.commandType == LensCommandType.Shift)
                     {
                         //シフト調整（ボタン）は固定のため
                         command.lLensDirection = (int)LensCommandDirection.LENS_COMMAND_LEFT;
@@ -356,7 +356,7 @@ namespace LorviZa.ViewModels
                     //ボタンの場合、パキパキ
                     if (SpeedType == (int)SpeedTypeEnum.Button)
                     {
-                        if (command.commandType == LensCommandType.ShiftPosition)
+                        if (command.commandType == LensCommandType.Shift)
                         {
                             //シフト調整（ボタン）は固定のため
                             command.lLensHor = -(int)LensCommandDirection.LENS_COMMAND_DIRECTION_ONE;
@@ -378,7 +378,7 @@ namespace LorviZa.ViewModels
                     if (command.speedType == (int)SpeedTypeEnum.Variant)
                     {
                         //シフト調整（可変）は固定のため
-                        if (command.commandType == LensCommandType.ShiftPosition)
+                        if (command.commandType == LensCommandType.Shift)
                         {
                             command.lLensDirection = (int)LensCommandDirection.LENS_COMMAND_RIGHT;
                         }
@@ -402,7 +402,7 @@ namespace LorviZa.ViewModels
             {
                 if (mi.IsButton)
                 {
-                    if (command.commandType == LensCommandType.ShiftPosition)
+                    if (command.commandType == LensCommandType.Shift)
                     {
                         //シフト調整（ボタン）は固定のため
                         command.lLensDirection = (int)LensCommandDirection.LENS_COMMAND_UP;
@@ -413,7 +413,7 @@ namespace LorviZa.ViewModels
                     }
                     if (SpeedType == (int)SpeedTypeEnum.Button)
                     {
-                        if (command.commandType == LensCommandType.ShiftPosition)
+                        if (command.commandType == LensCommandType.Shift)
                         {
                             //シフト調整（ボタン）は固定のため
                             command.lLensHor = (int)LensCommandDirection.LENS_COMMAND_DIRECTION_ONE;
@@ -450,7 +450,7 @@ namespace LorviZa.ViewModels
                 if (mi.IsButton)
                 {
                     //右移動から使われるので、水平方向も送る
-                    if (command.commandType == LensCommandType.ShiftPosition)
+                    if (command.commandType == LensCommandType.Shift)
                     {
                         //シフト調整（ボタン）は固定のため
                         command.lLensDirection = (int)LensCommandDirection.LENS_COMMAND_STOP;
@@ -463,7 +463,7 @@ namespace LorviZa.ViewModels
 
                         if (SpeedType == (int)SpeedTypeEnum.Button)
                     {
-                        if (command.commandType == LensCommandType.ShiftPosition)
+                        if (command.commandType == LensCommandType.Shift)
                         {
                             //シフト調整（ボタン）は固定のため
                             command.lLensVert = (int)LensCommandDirection.LENS_COMMAND_DIRECTION_ONE;
@@ -500,7 +500,7 @@ namespace LorviZa.ViewModels
                 if (mi.IsButton)
                 {
                     //右移動から使われるので、水平方向も送る
-                    if (command.commandType == LensCommandType.ShiftPosition)
+                    if (command.commandType == LensCommandType.Shift)
                     {
                         //シフト調整（ボタン）は固定のため
                         command.lLensDirection = (int)LensCommandDirection.LENS_COMMAND_DOWN;
@@ -509,7 +509,7 @@ namespace LorviZa.ViewModels
                     //ボタンの場合、パキパキ
                     if (SpeedType == (int)SpeedTypeEnum.Button)
                     {
-                        if (command.commandType == LensCommandType.ShiftPosition)
+                        if (command.commandType == LensCommandType.Shift)
                         {
                             //シフト調整（ボタン）は固定のため
                             command.lLensVert = -(int)LensCommandDirection.LENS_COMMAND_DIRECTION_ONE;
@@ -622,7 +622,7 @@ namespace LorviZa.ViewModels
             MoveInformation mi = obj as MoveInformation;
             if (mi != null && mi.Gear > 0)
             {
-                allCommand = new LensController.LensCommand() { commandType = LensCommandType.ShiftPosition, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensShiftCompleted) };
+                allCommand = new LensController.LensCommand() { commandType = LensCommandType.Shift, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensShiftCompleted) };
 
                 SendLensSpeedCmdBySpeedType(mi, allCommand);
             }
@@ -635,7 +635,7 @@ namespace LorviZa.ViewModels
         public void Mouse_Up_Adjust(LensCommandType lensCommandType = LensCommandType.None)
         {
             //下M微調整機能の垂直位置/水平位置の調整値を取得処理を終了させる。
-            if (lensCommandType == LensCommandType.CalibrationStart)
+            if (lensCommandType == LensCommandType.Calibration)
             {
                 GetProjectorValue(lensCommandType);
             }
@@ -674,7 +674,7 @@ namespace LorviZa.ViewModels
             MoveInformation mi = obj as MoveInformation;
             if (mi != null && mi.Gear > 0)
             {
-                allCommand = new LensController.LensCommand() { commandType = LensCommandType.FocusValue, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensFocusCompleted) };
+                allCommand = new LensController.LensCommand() { commandType = LensCommandType.Focus, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensFocusCompleted) };
                 SendLensSpeedCmdBySpeedType(mi, allCommand);
             }
         }
@@ -688,7 +688,7 @@ namespace LorviZa.ViewModels
             MoveInformation mi = obj as MoveInformation;
             if (mi != null && mi.Gear > 0)
             {
-                allCommand = new LensController.LensCommand() { commandType = LensCommandType.ZoomValue, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensZoomCompleted) };
+                allCommand = new LensController.LensCommand() { commandType = LensCommandType.Zoom, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensZoomCompleted) };
                 SendLensSpeedCmdBySpeedType(mi, allCommand);
             }
         }
@@ -702,7 +702,7 @@ namespace LorviZa.ViewModels
             MoveInformation mi = obj as MoveInformation;
             if (mi != null && mi.Gear > 0)
             {
-                allCommand = new LensController.LensCommand() { commandType = LensCommandType.PeripheryFocusValue, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensPeripheryFocusCompleted) };
+                allCommand = new LensController.LensCommand() { commandType = LensCommandType.PeripheryFocus, speedType = SpeedType, isButton = mi.IsButton, callback = new Action<object>(OnLensPeripheryFocusCompleted) };
                 SendLensSpeedCmdBySpeedType(mi, allCommand);
             }
         }
@@ -719,7 +719,7 @@ namespace LorviZa.ViewModels
                 // Setting IsHome makes OnLensShiftCompleted follow the home path.
                 IsHome = true;
                 LensController.LensCommand allCommand = new LensController.LensCommand();
-                allCommand.commandType = LensCommandType.ShiftPosition;
+                allCommand.commandType = LensCommandType.Shift;
                 allCommand.homePosition = true;
                 allCommand.isTask = false;
                 allCommand.callback = new Action<object>(OnLensShiftCompleted);
@@ -757,7 +757,7 @@ namespace LorviZa.ViewModels
             {
                 if (pjController == null)
                 {
-                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ProjectId);
+                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectId);
                     pjController.LensController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
                 }
                 List<Task> ll = new List<Task>
@@ -950,27 +950,27 @@ namespace LorviZa.ViewModels
                             case 1:
                                 // Convert.ToInt32 rounds to the nearest even number on .5, so 12.5
                                 // sends 12 and 13.5 sends 14.
-                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.ShiftPosition, lLensDirection = (int)LensCommandDirection.LENS_COMMAND_DOWN, isTask = false, lLensVert = Convert.ToInt32(VerticalPositionValue), callback = new Action<object>(OnLensShiftCompleted) };
+                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Shift, lLensDirection = (int)LensCommandDirection.LENS_COMMAND_DOWN, isTask = false, lLensVert = Convert.ToInt32(VerticalPositionValue), callback = new Action<object>(OnLensShiftCompleted) };
                                 allCommand = cmd;
                                 pjController.LensController.SendLensPositionVCmd(cmd.lLensVert, (Action<object>)cmd.callback);
                                 break;
                             case 2:
-                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.ShiftPosition, lLensDirection = (int)LensCommandDirection.LENS_COMMAND_LEFT, isTask = false, lLensHor = Convert.ToInt32(HorizontalPositionValue), callback = new Action<object>(OnLensShiftCompleted) };
+                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Shift, lLensDirection = (int)LensCommandDirection.LENS_COMMAND_LEFT, isTask = false, lLensHor = Convert.ToInt32(HorizontalPositionValue), callback = new Action<object>(OnLensShiftCompleted) };
                                 allCommand = cmd;
                                 pjController.LensController.SendLensPositionHCmd(cmd.lLensHor, (Action<object>)cmd.callback);
                                 break;
                             case 3:
-                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.ZoomValue, lLensHor = Convert.ToInt32(LensZoomValue), isTask = false, callback = new Action<object>(OnLensZoomCompleted) };
+                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Zoom, lLensHor = Convert.ToInt32(LensZoomValue), isTask = false, callback = new Action<object>(OnLensZoomCompleted) };
                                 allCommand = cmd;
                                 pjController.LensController.SendLensPositionZoomCmd(cmd.lLensHor, (Action<object>)cmd.callback);
                                 break;
                             case 4:
-                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.FocusValue, lLensHor = Convert.ToInt32(LensFocusValue), isTask = false, callback = new Action<object>(OnLensFocusCompleted) };
+                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Focus, lLensHor = Convert.ToInt32(LensFocusValue), isTask = false, callback = new Action<object>(OnLensFocusCompleted) };
                                 allCommand = cmd;
                                 pjController.LensController.SendLensPositionFocusCmd(cmd.lLensHor, (Action<object>)cmd.callback);
                                 break;
                             case 5:
-                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.PeripheryFocusValue, lLensHor = Convert.ToInt32(PeripheryFocusValue), isTask = false, callback = new Action<object>(OnLensPeripheryFocusCompleted) };
+                                cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.PeripheryFocus, lLensHor = Convert.ToInt32(PeripheryFocusValue), isTask = false, callback = new Action<object>(OnLensPeripheryFocusCompleted) };
                                 allCommand = cmd;
                                 pjController.LensController.SendLensPositionPeripheryFocusCmd(cmd.lLensHor, (Action<object>)cmd.callback);
                                 break;
@@ -1087,7 +1087,7 @@ namespace LorviZa.ViewModels
         /// </summary>
         public void UpdateLensCalibrationResult(LensCalibrationResult result)
         {
-            Mouse_Up_Adjust(LensCommandType.CalibrationStart);
+            Mouse_Up_Adjust(LensCommandType.Calibration);
         }
 
         /// <summary>
@@ -1107,10 +1107,10 @@ namespace LorviZa.ViewModels
             Point shiftPoint = new Point();
             // Calibration replaces allCommand, so a move that was still being tracked is dropped
             // and all axes are polled together.
-            if (lensCommandType == LensCommandType.CalibrationStart)
+            if (lensCommandType == LensCommandType.Calibration)
             {
                 allCommand = new LensController.LensCommand();
-                allCommand.commandType = LensCommandType.CalibrationStart;
+                allCommand.commandType = LensCommandType.Calibration;
                 allCommand.isTask = false;
             }
             double oldMillisecondTime = 0;
@@ -1128,17 +1128,17 @@ namespace LorviZa.ViewModels
             }
 
             //5分の時の処置
-            if (allCommand.commandType == LensCommandType.CalibrationStart && !CheckCommandIsSupport(LensCommandType.CalibrationStart))
+            if (allCommand.commandType == LensCommandType.Calibration && !CheckCommandIsSupport(LensCommandType.Calibration))
             {
                 speedRatio = 30;
             }
             //20秒の時の処置
-            else if (allCommand.homePosition && !CheckCommandIsSupport(LensCommandType.ShiftPosition))
+            else if (allCommand.homePosition && !CheckCommandIsSupport(LensCommandType.Shift))
             {
                 speedRatio = 20;
             }
             //5秒の時の処置
-            else if (allCommand.commandType != LensCommandType.CalibrationStart && !allCommand.homePosition
+            else if (allCommand.commandType != LensCommandType.Calibration && !allCommand.homePosition
                     && !CheckCommandIsSupport(allCommand.commandType))
             {
                 speedRatio = 5;
@@ -1154,7 +1154,7 @@ namespace LorviZa.ViewModels
                 switch (allCommand.commandType)
                 {
                     //ボタンの位置によって、本文に指定して値を読み込む
-                    case LensCommandType.ShiftPosition:
+                    case LensCommandType.Shift:
                         {
                             // Direction code passed to GetLensInfoCmd: 1 reads only horizontal, 2
                             // reads only vertical, and 0 reads both. Left/up buttons map to 1 and
@@ -1255,7 +1255,7 @@ namespace LorviZa.ViewModels
                             }
                         }
                         break;
-                    case LensCommandType.ZoomValue:
+                    case LensCommandType.Zoom:
                         if (pjController != null)
                         {
                             getLensZoomValue = pjController.LensController.GetLensZoomCmd(ref isOK)[0];
@@ -1284,7 +1284,7 @@ namespace LorviZa.ViewModels
                             oldZoomValueHor = getLensZoomValue;
                         }
                         break;
-                    case LensCommandType.FocusValue:
+                    case LensCommandType.Focus:
                         if (pjController != null)
                         {
                             getLensFocusValue = pjController.LensController.GetLensFocusCmd(ref isOK)[0];
@@ -1308,7 +1308,7 @@ namespace LorviZa.ViewModels
                             oldFocusValueHor = getLensFocusValue;
                         }
                         break;
-                    case LensCommandType.PeripheryFocusValue:
+                    case LensCommandType.PeripheryFocus:
                         if (pjController != null)
                         {
                             getPeripheryFocusValue = pjController.LensController.GetLensPeripheryFocusCmd(ref isOK)[0];
@@ -1332,8 +1332,8 @@ namespace LorviZa.ViewModels
                             oldPeripheryFocusValueHor = getPeripheryFocusValue;
                         }
                         break;
-                    case LensCommandType.CalibrationStart:
-                        if (lensCommandType == LensCommandType.CalibrationStart)
+                    case LensCommandType.Calibration:
+                        if (lensCommandType == LensCommandType.Calibration)
                         {
                             // The inner task is awaited straight away on each pass, so the reads
                             // still run one after another. The counters and readings it captures
@@ -1498,31 +1498,31 @@ namespace LorviZa.ViewModels
             // the card flag. Calibration needs at least one supported axis.
             switch (lensCommandType)
             {
-                case LensCommandType.ShiftPosition:
+                case LensCommandType.Shift:
                     if (IsShiftPositionSet)
                     {
                         return true;
                     }
                     break;
-                case LensCommandType.ZoomValue:
+                case LensCommandType.Zoom:
                     if (IsLensZoomSet)
                     {
                         return true;
                     }
                     break;
-                case LensCommandType.FocusValue:
+                case LensCommandType.Focus:
                     if (IsLensFocusSet)
                     {
                         return true;
                     }
                     break;
-                case LensCommandType.PeripheryFocusValue:
+                case LensCommandType.PeripheryFocus:
                     if (IsPeripheryFocusCard && IsPeripheryFocusSet)
                     {
                         return true;
                     }
                     break;
-                case LensCommandType.CalibrationStart:
+                case LensCommandType.Calibration:
                     if (IsShiftPositionSet || IsLensZoomSet || IsLensFocusSet || (IsPeripheryFocusCard && IsPeripheryFocusSet))
                     {
                         return true;

@@ -106,10 +106,10 @@ namespace LorviZa.ViewModels
                 // As in UpdateShowData, the field itself is added to the history, not a copy.
                 var newdata = m_maskAdjustData;
                 AdjustData data = newdata;
-                data.AdjustDataType = AdjustDataTypes.MaskType;
+                data.AdjustDataType = AdjustDataTypes.MaskAdjustData;
 
                 var adjustInfo = new FmpAdjustInformation();
-                adjustInfo.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskType;
+                adjustInfo.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskAdjustData;
                 adjustInfo.MaskHistory.AdjustDataList.Add(data);
 
                 // With no output object, the new history entry is created but never stored.
@@ -205,7 +205,7 @@ namespace LorviZa.ViewModels
                         // edits to the field show in the stored history.
                         var newdata = m_maskAdjustData;
                         AdjustData data = newdata;
-                        data.AdjustDataType = AdjustDataTypes.MaskType;
+                        data.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                         m_fmpOutputObject.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Add(data);
                         // The device's default image is fetched only when no saved mask exists for
                         // this output.

@@ -302,7 +302,7 @@ namespace LorviZa.ViewModels
                             // is Pairing.
                             PairingMenuItemEnable = ct.PairingIsEnabled;
                             UnpairingMenuItemEnable = false;
-                            if (ct.PairingType == PairingTypes.Pairing)
+                            if (ct.PairingType == PairingTypes.Paired)
                             {
                                 UnpairingMenuItemEnable = true;
                             }
@@ -385,7 +385,7 @@ namespace LorviZa.ViewModels
                         var p = (ProjectorObject)obj;
                         PairingMenuItemEnable = true;
                         UnpairingMenuItemEnable = false;
-                        if (p.PairingType == PairingTypes.Pairing)
+                        if (p.PairingType == PairingTypes.Paired)
                         {
                             UnpairingMenuItemEnable = true;
                         }
@@ -396,7 +396,7 @@ namespace LorviZa.ViewModels
                         var c = (CameraObject)obj;
                         PairingMenuItemEnable = true;
                         UnpairingMenuItemEnable = false;
-                        if (c.PairingType == PairingTypes.Pairing)
+                        if (c.PairingType == PairingTypes.Paired)
                         {
                             UnpairingMenuItemEnable = true;
                         }

@@ -350,7 +350,7 @@ namespace LorviZa.ViewModels
             _pjObjId = strObjId;
             // The cast assumes the manager returns a ProjectorController for a Prj id; any other
             // controller type throws here.
-            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Prj, strObjId);
+            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId);
             // With no device attached, _displayDevice keeps its earlier value (0 on first use), so
             // the limits below stay at their integer defaults.
             if (_pjController.iiaPjDevice != null)

@@ -73,7 +73,7 @@ namespace LorviZa.ViewModels
 
             this._pjObjId = strObjId;
 
-            this._pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, strObjId);
+            this._pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId);
 
             if (this._pjController.iiaPjDevice != null)
             {

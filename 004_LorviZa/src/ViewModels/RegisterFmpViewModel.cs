@@ -428,7 +428,7 @@ public partial class RegisterFmpViewModel : ObservableObject
                     // FMPコントローラーを作成
                     FmpController fmpControl =
                         (FmpController)ProjectManager.GetInstance()
-                            .GetController(ProjectManager.ControllerType.FMP, fmp.ObjId);
+                            .GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
 
                     short outputNum = (short)item.dwOutputNum;
                     VisualDeviceInfo[] outputInfo = new VisualDeviceInfo[outputNum];

@@ -202,7 +202,7 @@ namespace LorviZa.ViewModels
                 ledHubObject.LedHubInfo.PassWord = Password;
                 var obj = IIAObjectFactory.Default.CreateObject(ledHubObject);
                 // The controller is looked up by the ObjId of the object the factory just created.
-                LedHubController controller = (LedHubController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Ledhub, obj.ObjId);
+                LedHubController controller = (LedHubController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedHubController, obj.ObjId);
 
                 RegisterDeviceEndCommand message = new RegisterDeviceEndCommand();
                 message.objectInfo = obj;

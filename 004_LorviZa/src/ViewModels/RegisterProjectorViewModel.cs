@@ -434,7 +434,7 @@ namespace LorviZa.ViewModels
                         // the new object's id; the fields are then set again on the returned
                         // object.
                         ProjectorObject pj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(prjdevice);
-                        ProjectorController ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pj.ObjId);
+                        ProjectorController ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj.ObjId);
                         pj.ProjectorInfo.IpAddress = this.DeviceItemCollection[i].IpAddress;
                         pj.ProjectorInfo.ModelName = this.DeviceItemCollection[i].Model;
                         pj.ProjectorInfo.MacAddress = this.DeviceItemCollection[i].MacAddress;

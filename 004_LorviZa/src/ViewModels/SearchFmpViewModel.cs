@@ -363,7 +363,7 @@ namespace LorviZa.ViewModels
                             fmp.FmpInfo.HasHapCodec = FmpHelper.CheckHasHapCodec(vm.Model, vm.VersionText);
                             fmp.ObjName = vm.Name;
 
-                            FmpController fmpCtrl = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmp.ObjId);
+                            FmpController fmpCtrl = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
                             // セットアップ情報構築
                             VisualDeviceInfo[] visualDeviceInfoList = new VisualDeviceInfo[1];
                             visualDeviceInfoList[0].szIpAddress = fmp.FmpInfo.IpAddress;

@@ -459,7 +459,7 @@ namespace LorviZa.ViewModels
                             var munalObjFilePath = string.Format("{0}\\{1}\\{2}\\{3}",
                                 ProjectManager.GetInstance().SaveFolder, "SIM", "Projector", deviceID);
 
-                            var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) as ProjectorController;
+                            var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
                             
                             if (File.Exists(adjustEdgeBlendPath))
                             {
@@ -874,7 +874,7 @@ namespace LorviZa.ViewModels
                             tasks.Add(Task.Run(() =>
                             {
                                 var controller =
-                                    ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector,
+                                    ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController,
                                         deviceID) as ProjectorController;
                                 //エッジブレンドファイルの適用
                                 if (File.Exists(destAdjustEdgeBlendPath))
@@ -1078,7 +1078,7 @@ namespace LorviZa.ViewModels
             }
 
             ProjectorObject projectorObj =IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId) as ProjectorObject;
-            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId) as ProjectorController;
+            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId) as ProjectorController;
 
             if (projectorObj == null)
             {
@@ -1365,7 +1365,7 @@ namespace LorviZa.ViewModels
                     projectorObj.AdjustInfo.MaskBmpHistoryList[contents.AutoMasking - 1] = new AdjustHistory();
 
                     MaskAdjustData maskAdjustData = new MaskAdjustData();
-                    maskAdjustData.AdjustDataType = AdjustDataTypes.Mask;
+                    maskAdjustData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                     projectorObj.AdjustInfo.MaskBmpHistoryList[contents.AutoMasking - 1].AdjustDataList.Add(maskAdjustData);
                 }
 
@@ -2433,7 +2433,7 @@ namespace LorviZa.ViewModels
                 foreach (var deviceID in pjLayout.DevicseID)
                 {
                     var controller =
-                        ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector,
+                        ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController,
                             deviceID) as ProjectorController;
                     if (controller != null)
                     {

@@ -73,7 +73,7 @@ namespace LorviZa.ViewModels
         { 
             base.UpdateShowData(strObjId);
             _pjObjId = strObjId;
-            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Pj, strObjId);
+            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId);
         }
 
         /// <summary>

@@ -174,7 +174,7 @@ namespace LorviZa.ViewModels
 
             _projectorObject = MasterDataManager.Default.GetObject(strObjId) as ProjectorObject;
 
-            _pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, strObjId) as ProjectorController;
+            _pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId) as ProjectorController;
 
             try
             {

@@ -294,7 +294,7 @@ namespace LorviZa.ViewModels.Camera
 
                 result = _autoGeoBlendController.ExecuteDetectGridOnsiteWithCamera(ObjectId, grayCode,GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.GrayCodeExecuteMode);
              
-                CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, ObjectId) as CameraController;
+                CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ObjectId) as CameraController;
         
                 CameraObject CameraData = MasterDataManager.Default.GetObject(ObjectId) as CameraObject;
                 // Live view is restarted after the run only for the Lorvolin camera type.
@@ -540,7 +540,7 @@ namespace LorviZa.ViewModels.Camera
             bool isCancel = false;
 
             // A null controller is not checked here; it would fail inside the work action.
-            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, ObjectId) as CameraController;
+            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ObjectId) as CameraController;
 
             ProgressBarWindow.ShowDialog(null, () =>
             {

@@ -239,7 +239,7 @@ namespace LorviZa.ViewModels.Camera
             IsInit = false;
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetAravisCameraInfo(ColorOrBlack);
         }
 
@@ -255,7 +255,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetAravisShutterSpeed(SelectGigeShutterSpeedValue, ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -272,7 +272,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetAravisFramerate((int) (MaxFramerateValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -289,7 +289,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.RED,  (int) (RValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -306,7 +306,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.GREEN,  (int) (GValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -323,7 +323,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.BLUE, (int) (BValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -340,7 +340,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)
                 ?.SetGain(AravisCameraVideoProperty.ANALOG,  (int) (AnalogValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
@@ -358,7 +358,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)
                 ?.SetGain(AravisCameraVideoProperty.DIGITAL,  (int) (DigitalValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
@@ -383,7 +383,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             // The selected ISO label is parsed and used directly as the digital gain. For example,
             // ISO 400 sets DigitalValue to 400 and sends 40000 in hundredths.
             int value = Int32.Parse(AravisISOSource[SelectISOValue].Value);
@@ -457,7 +457,7 @@ namespace LorviZa.ViewModels.Camera
             IsInit = false;
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetNikonCameraInfo(ColorOrBlack);
         }
 
@@ -473,7 +473,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             // SelectWhiteBalanceValue is a list position. Both indexes of that entry are sent
             // together to set the white balance.
             NikonCameraWBInfo info = WhiteBalanceSource[SelectWhiteBalanceValue];
@@ -493,7 +493,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetNikonShutterSpeed(ShutterSpeedSource[SelectShutterSpeedValue].Value,
                 ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
@@ -511,7 +511,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetNikonIso(ISOSource[SelectISOValue].Value, ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -528,7 +528,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.SetNikonFNumber(SelectFNumberValue, ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
@@ -545,7 +545,7 @@ namespace LorviZa.ViewModels.Camera
             }
 
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             // IsLiveMode already holds the new value when this runs, so it says which action to
             // take.
             if (IsLiveMode)
@@ -565,7 +565,7 @@ namespace LorviZa.ViewModels.Camera
         private void DoCapture()
         {
             BaseController iBc = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)?.NikonCaptureOneFrame();
            // Capture ends live mode. Through OnPropertyChanged this calls StopCameraLive, but only
            // if IsLiveMode was true, because the generated setter raises the event only when the
@@ -749,7 +749,7 @@ namespace LorviZa.ViewModels.Camera
                 else
                 {
                     var iBc = ProjectManager.GetInstance()
-                        .GetController(ProjectManager.ControllerType.Camera, ObjectId);
+                        .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
                     // With no controller for the camera, the Nikon selectors keep their earlier
                     // sources and selections.
                     if (iBc != null)
@@ -821,7 +821,7 @@ namespace LorviZa.ViewModels.Camera
         public int SwitchExposureSetting(bool colorOrBlack)
         {
             CameraController? cameraController = ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Camera, ObjectId) as CameraController;
+                .GetController(ProjectManager.ControllerType.CameraController, ObjectId) as CameraController;
 
             // The controller switches the exposure first. For Nikon, the code then waits until the
             // controller's queue is drained.

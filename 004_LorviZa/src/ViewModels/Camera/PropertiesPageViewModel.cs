@@ -94,7 +94,7 @@ namespace LorviZa.ViewModels.Camera
                     }
                     // カメラのライブはここで止める
                     cameraPage.StopLive();
-                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, _objectId) is not CameraController cameraController)
+                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _objectId) is not CameraController cameraController)
                     {
                         throw new InvalidOperationException(DebugInfo.FormatMessage("cameraController is null"));
                     }
@@ -148,7 +148,7 @@ namespace LorviZa.ViewModels.Camera
         {
             var ret = false;
             // With no camera controller for this object the camera is reported as not in error.
-            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, _objectId) is not CameraController cameraController)
+            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _objectId) is not CameraController cameraController)
             {
                 return ret;
             }

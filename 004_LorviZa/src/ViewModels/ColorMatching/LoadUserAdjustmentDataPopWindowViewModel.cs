@@ -109,7 +109,7 @@ namespace LorviZa.ViewModels.ColorMatching
         {
             // PjObjId must be set before Loaded runs, or no controller is found and the next line
             // fails.
-            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TargetProjector, PjObjId);
+            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, PjObjId);
             _displayDevice = _pjController.iiaPjDevice.RmiaModelInfo.DisplayDevice;
             // Display device 1 shows the first column as a gain instead of a relative Y value.
             if (_displayDevice == 1)

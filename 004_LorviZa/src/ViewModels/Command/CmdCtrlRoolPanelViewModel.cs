@@ -96,7 +96,7 @@ namespace LorviZa.ViewModels.Command
                 foreach (string name in projectorList)
                 {
                     //Create controller
-                    var controller = (LorviZa.Controller.ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, name);
+                    var controller = (LorviZa.Controller.ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, name);
                     if (controller != null)
                     {
                         // The connect status is copied once here. SendDataCommon checks this copy

@@ -194,7 +194,7 @@ namespace LorviZa.ViewModels.Common
 
                 // Live view is restarted only for HieCam devices, and this happens even when an
                 // earlier step returned an error.
-                var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraID);
+                var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraID);
                 var cameraObject = MasterDataManager.Default.GetObject(cameraID) as CameraObject;
                 if (cameraObject?.CameraInfo.DeviceType == CameraTypes.HieCam)
                 {

@@ -220,7 +220,7 @@ namespace LorviZa.ViewModels.Common
                 {
                     // The controller is looked up by the parent FMP's id, not the output id,
                     // because one processor serves all of its outputs.
-                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmpObj.ObjId);
+                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObj.ObjId);
                 }
             }
 
@@ -268,7 +268,7 @@ namespace LorviZa.ViewModels.Common
             ProjectorObject? objProj = MasterDataManager.Default.GetObject(pObjectId) as ProjectorObject;
             if (objProj != null)
             {
-                controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, objProj.ObjId);
+                controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objProj.ObjId);
             }
             return controller;
         }

@@ -67,7 +67,7 @@ public class ExposureHelp
                     // FindIndex returns -1 for an unknown ID, and the indexer below then throws.
                     int i = contentArea.CamLayoutInfo.CamLayoutList.FindIndex(item => item.CameraID.Equals(cameraID));
 
-                    CameraController cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, contentArea.CamLayoutInfo.CamLayoutList[i].CameraID);
+                    CameraController cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[i].CameraID);
                     errorCode = Exposure(errorCode, contentArea, i, Type, exposureType, rect, Stacks);
                     dicErrorCode.Add(cameraID, errorCode);
 
@@ -183,7 +183,7 @@ public class ExposureHelp
     private int Exposure(int errorCode, ContentsOutlineObject contentArea, int CamLayoutindex, int Type, ExposureType exposureType, RmiaRect rect, int _Stacks = 0)
     {
         string captureImage = string.Empty;
-        CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, contentArea.CamLayoutInfo.CamLayoutList[CamLayoutindex].CameraID);
+        CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[CamLayoutindex].CameraID);
         // Screenshots raised during exposure are forwarded as a refresh message.
         controller.ExposureScreenshot += Controller_ExposureScreenshot;
 

@@ -113,7 +113,7 @@ namespace LorviZa.ViewModels.Common
         /// </summary>
         public void AddVirtualFMP()
         {
-            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;
@@ -2125,7 +2125,7 @@ namespace LorviZa.ViewModels.Common
         /// </summary>
         public void AddFMP(FmpObject fmpObject = null)
         {
-            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;

@@ -376,7 +376,7 @@ namespace LorviZa.ViewModels.Contents
                 rmiaCASettingInfo.TargetPjId = TargetPjIdx + 1; // Operaitonは1始まり=>装置内部で0始まりにしている。
                 // TargetPjIdx indexes ProjectorList, so the list must already be loaded and the
                 // index must be within its range.
-                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                 rmiaCASettingInfo.PJGammaValue = pjController.GetProjectorGamma();
             }
 
@@ -436,7 +436,7 @@ namespace LorviZa.ViewModels.Contents
                                                         // the lines below write to the last entry. This call
                                                         // must therefore come first, or the settings would
                                                         // be written onto the previous attempt.
-                                                        _adjustController.SaveAutoAdjustHistory(_workFolderPath, contentsOutlineObject, camLayout.ColorHistory, AdjustDataTypes.ColorMatching, resultType);
+                                                        _adjustController.SaveAutoAdjustHistory(_workFolderPath, contentsOutlineObject, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, resultType);
 
                                                         // Save history data after execute.
                                                         camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching.MaxLightFlg = this.IsMaxLightChecked;
@@ -751,7 +751,7 @@ namespace LorviZa.ViewModels.Contents
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
                 // A new history entry is appended as Completed. The edited copy then replaces its
                 // ColorMatching, so the earlier attempt stays untouched.
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatching, AdjustResultTypes.Completed);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.Completed);
 
                 // The copy is assigned only after the entry has been appended, so it becomes the
                 // last entry and not the one it was copied from.
@@ -789,7 +789,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     // 使用されているProjectorのコントローラーを検索
                     string strPjId = area.PjLayoutInfo.PjLayoutList[z].DevicseID[x];
-                    ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, strPjId);
+                    ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strPjId);
                     if (pjController != null)
                     {
                         // The first projector sets the reference light source group. Any later
@@ -875,7 +875,7 @@ namespace LorviZa.ViewModels.Contents
                                                 return;
                                             }
                                             var camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
-                                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatching, AdjustResultTypes.Completed);
+                                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.Completed);
 
                                             // true makes SaveColorMatchingResult take the mode
                                             // from the settings recorded before auto adjustment,
@@ -1005,7 +1005,7 @@ namespace LorviZa.ViewModels.Contents
                                             {
                                                 rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
                                                 rmiaCASettingInfo.TargetPjId = TargetPjIdx + 1; // Operaitonは1始まり=>装置内部で0始まりにしている。
-                                                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                                                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                                                 rmiaCASettingInfo.PJGammaValue = pjController.GetProjectorGamma();
                                             }
 
@@ -1049,7 +1049,7 @@ namespace LorviZa.ViewModels.Contents
                                             for (int i = 0; i < _contents.CamLayoutInfo.CamLayoutList.Count; i++)
                                             {
                                                 CamLayout layout = _contents.CamLayoutInfo.CamLayoutList[i];
-                                                CameraController camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, layout.CameraID) as CameraController;
+                                                CameraController camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, layout.CameraID) as CameraController;
                                                 if (camController != null)
                                                 {
                                                     // Update Camera Setting
@@ -1119,7 +1119,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 dstPath += @"\color_matching_capture.png";
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
-                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                 if (camController != null)
                 {
                     // The still capture is taken first and live view is stopped afterwards.
@@ -1305,7 +1305,7 @@ namespace LorviZa.ViewModels.Contents
             int mode = 0;
 
             // 使用されているProjectorのコントローラーを検索
-            ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR,
+            ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController,
                                                                                                                  ProjectorList[pjIdx].DeviceID);
             if (pjController != null)
             {

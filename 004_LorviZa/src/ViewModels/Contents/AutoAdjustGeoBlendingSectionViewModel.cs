@@ -1991,7 +1991,7 @@ namespace LorviZa.ViewModels.Contents
                 for (int i = 0; i < contents.CamLayoutInfo.CamLayoutList.Count; i++)
                 {
                     CamLayout layout = contents.CamLayoutInfo.CamLayoutList[i];
-                    var camCtr = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, layout.CameraID) as CameraController;
+                    var camCtr = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, layout.CameraID) as CameraController;
                     if (camCtr is not null)
                     {
                         // 前回の露出固定の設定を取得

@@ -735,7 +735,7 @@ namespace LorviZa.ViewModels.Contents
                     if (!string.IsNullOrEmpty(item.CameraID))
                     {
                         //カメライブ画をストップ
-                        CameraController cameraController = ProjectManager.GetInstance().GetController(ControllerType.CAMERA, item.CameraID) as CameraController;
+                        CameraController cameraController = ProjectManager.GetInstance().GetController(ControllerType.CameraController, item.CameraID) as CameraController;
                         try
                         {
                             if (cameraController == null)

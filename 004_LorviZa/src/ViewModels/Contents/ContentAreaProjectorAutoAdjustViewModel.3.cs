@@ -78,7 +78,7 @@ namespace LorviZa.ViewModels.Contents
                             else
                             {
                                 ProjectorController controller = (ProjectorController)ProjectManager.GetInstance()
-                                    .GetController(VisualProtocolTypes.PROJECTOR, deviceID);
+                                    .GetController(VisualProtocolTypes.ProjectorController, deviceID);
                                 controller.SetTestPattern("White");
                             }
 
@@ -109,7 +109,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string deviceID = contents.CamLayoutInfo.CamLayoutList[camsort].CameraID;
                         CameraController controller = (CameraController)ProjectManager.GetInstance()
-                            .GetController(VisualProtocolTypes.CAMERA, deviceID);
+                            .GetController(VisualProtocolTypes.CameraController, deviceID);
 
                         string ContentsPath = ProjectManager.GetInstance().GetWorkspace();
                         ContentsPath = $@"{ContentsPath}\{contents.ObjId}";
@@ -164,7 +164,7 @@ namespace LorviZa.ViewModels.Contents
                     else if (obj is ProjectorObject)
                     {
                         ProjectorController controller = (ProjectorController)ProjectManager.GetInstance()
-                            .GetController(VisualProtocolTypes.PROJECTOR, deviceID);
+                            .GetController(VisualProtocolTypes.ProjectorController, deviceID);
 
                         if (testPattern != null)
                         {

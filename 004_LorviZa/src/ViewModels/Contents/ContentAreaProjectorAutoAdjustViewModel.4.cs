@@ -733,7 +733,7 @@ namespace LorviZa.ViewModels.Contents
                 //ライブを止める
                 if (!string.IsNullOrEmpty(contentsOutlineObject.CamLayoutInfo.CamLayoutList[i].CameraID))
                 {
-                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA,
+                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController,
                       contentsOutlineObject.CamLayoutInfo.CamLayoutList[i].CameraID)).StopCameraLive();
                 }
             }

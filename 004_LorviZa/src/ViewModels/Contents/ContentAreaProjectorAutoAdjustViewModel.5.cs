@@ -271,7 +271,7 @@ namespace LorviZa.ViewModels.Contents
               var objectValue = IIAController.Controller.MasterDataManager.Default.GetObject(deviceId);
               var projectorobject = (ProjectorObject)objectValue;
 
-              ProjectorController projectorControler = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceId);
+              ProjectorController projectorControler = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
               if (projectorControler != null)
               {
                 if (number > 0)
@@ -348,7 +348,7 @@ namespace LorviZa.ViewModels.Contents
             var @object = IIAController.Controller.MasterDataManager.Default.GetObject(deviceId);
             var projectorobject = (ProjectorObject)@object;
 
-            ProjectorController projectorControler = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceId);
+            ProjectorController projectorControler = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
             if (projectorControler != null)
             {
               // A projector reporting three or fewer edge blending values ends the check at once
@@ -402,7 +402,7 @@ namespace LorviZa.ViewModels.Contents
             deviceId = contents.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => IIACommonUtility.GetPjLayoutNameHV(item.ObjName, horizontal, vertical) == point)?.DevicseID[0];
             var objectValue = IIAController.Controller.MasterDataManager.Default.GetObject(deviceId);
             var projectorobject = (ProjectorObject)objectValue;
-            ProjectorController projectorControler = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceId);
+            ProjectorController projectorControler = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
             int showNum = 0;
             // In 1-by-1 layouts each position gets a running count in row-major order; otherwise
@@ -658,7 +658,7 @@ namespace LorviZa.ViewModels.Contents
           var camlayout = contents.CamLayoutInfo.CamLayoutList[i];
 
           CameraController? controller = ProjectManager.GetInstance().GetController(
-                ProjectManager.ControllerType.Camera, camlayout.CameraID) as CameraController;
+                ProjectManager.ControllerType.CameraController, camlayout.CameraID) as CameraController;
           if (controller != null)
           {
             bool resultflag = controller.GetCameraSettingFromPre(ExposureType.ConstantExposure);

@@ -170,7 +170,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var deviceId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                     var device = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR_CONTROLLER, deviceId);
+                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
                     controller.SetProjectorQPD(1);
                     controller.SetStatusEnable(false);
@@ -246,7 +246,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var deviceId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                     var device = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR_CONTROLLER, deviceId);
+                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
                     void ActionMethod()
                     {

@@ -550,7 +550,7 @@ namespace LorviZa.ViewModels.Contents
                             if (_manualCamSetupPage._vm.CameraID == CAMERA_ID_ALL || _manualCamSetupPage._vm.CameraID == camId)
                             {
                                 CameraController? cc = ProjectManager.GetInstance()
-                                    .GetController(ProjectManager.ControllerType.camera, camId) as CameraController;
+                                    .GetController(ProjectManager.ControllerType.CameraController, camId) as CameraController;
 
                                 string tempCapturePath = string.Format("{0}\\{1}\\testK\\Cam{2:D3}",
                                     ProjectManager.GetInstance().GetWorkspace(),
@@ -1224,7 +1224,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string id = contents.PjLayoutInfo.PjLayoutList[index1].DevicseID[index2];
                         ProjectorController? pjController = ProjectManager.GetInstance()
-                            .GetController(ProjectManager.ControllerType.projector, id) as ProjectorController;
+                            .GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                         if (pjController != null)
                         {
                             // Each projector gets its own task. Task.WaitAll below blocks the
@@ -1714,7 +1714,7 @@ namespace LorviZa.ViewModels.Contents
                     }
 
                     ProjectorObject? po = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(id);
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                     if (controller != null)
                     {
                         tasks.Add(Task.Run(() =>
@@ -1762,7 +1762,7 @@ namespace LorviZa.ViewModels.Contents
                 if (!string.IsNullOrEmpty(camId))
                 {
                     CameraController? cc = ProjectManager.GetInstance()
-                        .GetController(ProjectManager.ControllerType.camera, camId) as CameraController;
+                        .GetController(ProjectManager.ControllerType.CameraController, camId) as CameraController;
 
                     // Folder index i+1 follows the layout position, as in the capture after manual
                     // exposure, but here the file is auto_zoomshift.png.
@@ -1794,7 +1794,7 @@ namespace LorviZa.ViewModels.Contents
                 for (int index2 = 0; index2 < contents.PjLayoutInfo.PjLayoutList[index1].DevicseID.Count; index2++)
                 {
                     string id = contents.PjLayoutInfo.PjLayoutList[index1].DevicseID[index2];
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                     if (controller != null)
                     {
                         tasks.Add(Task.Run(() =>
@@ -1829,7 +1829,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         settings = ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings[id];
 
-                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                         if (controller != null && settings.ContainsKey("OutsideInput1"))
                         {
                             tasks.Add(Task.Run(() =>
@@ -1916,7 +1916,7 @@ namespace LorviZa.ViewModels.Contents
                     }
 
                     ProjectorObject? po = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(id);
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
 
                     if (controller != null)
                     {
@@ -2120,7 +2120,7 @@ namespace LorviZa.ViewModels.Contents
                         settings = ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings[id];
 
                         ProjectorObject? po = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(id);
-                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                         if (controller != null)
                         {
                             tasks.Add(Task.Run(() =>

@@ -142,7 +142,7 @@ namespace LorviZa.ViewModels.Contents
                         cameraInfo.ShutterSpeedIndexForPreview--;
                     }
 
-                    var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraInfo.CameraID);
+                    var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.CameraID);
                     if (cameraInfo.CameraType == CameraTypes.ARAVIS_USB3)
                     {
                         controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexForPreview, true);
@@ -222,7 +222,7 @@ namespace LorviZa.ViewModels.Contents
                         cameraInfo.ShutterSpeedIndexForPreview++;
                     }
 
-                    var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraInfo.CameraID);
+                    var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.CameraID);
                     if (cameraInfo.CameraType == CameraTypes.ARAVIS_USB3)
                     {
                         controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexForPreview, true);
@@ -286,7 +286,7 @@ namespace LorviZa.ViewModels.Contents
                 () =>
                 {
                     // 撮影
-                    var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraInfo.CameraID) as CameraController;
+                    var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.CameraID) as CameraController;
 
                     string filePath = $@"{ProjectManager.GetInstance().GetWorkspace()}\{this.contents.ObjId}\testK\Cam{cameraInfo.Num:D3}";
                     Directory.CreateDirectory(filePath);
@@ -348,7 +348,7 @@ namespace LorviZa.ViewModels.Contents
 
                 if (!string.IsNullOrEmpty(cameraId))
                 {
-                    var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraId) as CameraController;
+                    var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraId) as CameraController;
 
                     // 撮影する
                     string filePath = $@"{ProjectManager.GetInstance().GetWorkspace()}\{this.contents.ObjId}\testK\Cam{i + 1:D3}";

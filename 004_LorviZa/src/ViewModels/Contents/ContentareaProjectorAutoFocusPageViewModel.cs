@@ -379,7 +379,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         continue;
                     }
-                    CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, contents.CamLayoutInfo.CamLayoutList[col].CameraID);
+                    CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contents.CamLayoutInfo.CamLayoutList[col].CameraID);
                     controller.StopCameraLive();
                 }
             }
@@ -424,7 +424,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var pjObjId = contents.PjLayoutInfo.PjLayoutList[row].DevicseID[col];
                     var pjdata = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId);
-                    ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                    ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
                     // QPD is set to 1 and status polling is disabled. After the pause, the native
                     // aspect is applied, with the same MinorId table used for storing.
@@ -510,7 +510,7 @@ namespace LorviZa.ViewModels.Contents
                         continue;
                     }
                     var deviceId = contents.CamLayoutInfo.CamLayoutList[index].CameraID;
-                    CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, deviceId);
+                    CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, deviceId);
 
                     string prjPath = ProjectManager.GetInstance().GetWorkspace();
                     prjPath = prjPath + "\\" + contents.ObjId; // AtoK\Outline1
@@ -559,7 +559,7 @@ namespace LorviZa.ViewModels.Contents
                         }
                         else if (obj is ProjectorObject)
                         {
-                            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                             if (testPattern != null)
                             {
                                 controller.SetTestPattern(testPattern);
@@ -686,7 +686,7 @@ namespace LorviZa.ViewModels.Contents
                     // found, the previous flag value stays in place.
                     if (!PjId.Equals(string.Empty))
                     {
-                        ProjectorController? controller = (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, PjId) as ProjectorController);
+                        ProjectorController? controller = (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, PjId) as ProjectorController);
                         if (controller != null)
                         {
                             IsSupportAFTestPattern = controller.IsSupportAutoFocusTestPattern();
@@ -802,7 +802,7 @@ namespace LorviZa.ViewModels.Contents
                         ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings.Add(pjObjId, settings);
                     }
                     var baseObject = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId);
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
                     if (controller != null)
                     {
@@ -1025,7 +1025,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         settings = ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings[pjObjId];
                         var pj = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId);
-                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                         if (controller != null)
                         {
                             tasks.Add(Task.Run(() =>

@@ -163,7 +163,7 @@ namespace LorviZa.ViewModels.Contents
                                 var camObj = IIAController.Controller.MasterDataManager.Default.GetObject(camId) as CameraObject;
                                 if (camObj != null)
                                 {
-                                    var camerController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camObj.ObjId) as CameraController;
+                                    var camerController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camObj.ObjId) as CameraController;
                                     if (camerController != null)
                                     {
                                         //camエンジンが止まっていない場合、止まる必要がある

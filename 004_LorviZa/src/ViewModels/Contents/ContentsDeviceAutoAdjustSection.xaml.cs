@@ -63,7 +63,7 @@ namespace LorviZa.ViewModels.Contents
                     new Action(delegate
                     {
                         DeviceService deviceService = new DeviceService();
-                        CameraController cameraController = ProjectManager.GetInstance().GetController<CameraController>(ProjectManager.ControllerType.Camera, cameraArea.CameraId);
+                        CameraController cameraController = ProjectManager.GetInstance().GetController<CameraController>(ProjectManager.ControllerType.CameraController, cameraArea.CameraId);
 
                         // The live-image list and the filter list are both read once, before any
                         // projector is contacted, so every handler below sees the same snapshot.
@@ -392,7 +392,7 @@ namespace LorviZa.ViewModels.Contents
             if (!string.IsNullOrEmpty(CameraID))
             {
                 CameraObject cameraObject = MasterDataManager.Default.GetObject(CameraID) as CameraObject;
-                CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject?.ObjId) as CameraController;
+                CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject?.ObjId) as CameraController;
                 try
                 {
                     if (cameraController != null && cameraObject!=null)

@@ -389,7 +389,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         var camID = contents.CamLayoutInfo.CamLayoutList[i].CameraID;
 
-                        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camID);
+                        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camID);
                         string filepath = ProjectManager.GetInstance().GetWorkspace();
                         filepath = filepath + "\\" + contents.ObjId;
                         var imagePath = string.Format("{0}\\testK\\Cam{1}\\cursor_adjust.png", filepath, (i + 1).ToString("000"));
@@ -513,7 +513,7 @@ namespace LorviZa.ViewModels.Contents
 
             if (camera != null)
             {
-                CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camera.ObjId) as CameraController;
+                CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId) as CameraController;
                 cameraController?.StopCameraLive();
                 if (cameraController != null)
                 {
@@ -567,7 +567,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (!string.IsNullOrEmpty(data.CamLayoutInfo.CamLayoutList[i].CameraID))
                 {
-                    var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, data.CamLayoutInfo.CamLayoutList[i].CameraID);
+                    var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, data.CamLayoutInfo.CamLayoutList[i].CameraID);
                     cameraController.StopCameraLive();
                 }
             }
@@ -592,7 +592,7 @@ namespace LorviZa.ViewModels.Contents
                     CamLayout item = contentArea.CamLayoutInfo.CamLayoutList[i];
                     if (!string.IsNullOrEmpty(item.CameraID))
                     {
-                        var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                        var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
                         // The folder uses the one-based layout position, so an empty layout slot
                         // still occupies its number.
                         var path = string.Format("{0}\\{1}\\testK\\Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, i + 1);

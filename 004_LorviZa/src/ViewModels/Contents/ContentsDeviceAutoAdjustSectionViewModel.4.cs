@@ -331,7 +331,7 @@ namespace LorviZa.ViewModels.Contents
                                     // has finished.
                                     ListTask.Add(Task.Run(() =>
                                     {
-                                        var controller = ProjectManager.GetInstance().GetController<ProjectorController>(ProjectManager.ControllerType.Projector, pjObjId);
+                                        var controller = ProjectManager.GetInstance().GetController<ProjectorController>(ProjectManager.ControllerType.ProjectorController, pjObjId);
                                         if (controller != null && Common.AutoAdjustHelp.IsShutterOrBlackstatus(pjObjId, controller))
                                         {
                                             // The shutter is only opened when it currently reads
@@ -698,7 +698,7 @@ namespace LorviZa.ViewModels.Contents
                 for (int index = 0; index < this.contents.CamLayoutInfo.CamLayoutList.Count; index++)
                 {
                     var camLayout = this.contents.CamLayoutInfo.CamLayoutList[index];
-                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID) is CameraController camCtrl)
+                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) is CameraController camCtrl)
                     {
                         bool isLast = camCtrl.GetCameraSettingFromPre(ExposureType.Camera);
                         if (isLast)

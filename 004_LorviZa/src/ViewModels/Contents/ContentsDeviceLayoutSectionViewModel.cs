@@ -74,7 +74,7 @@ namespace LorviZa.ViewModels.Contents
             this.ProjectorRegistrationItemSource.CollectionChanged += ProjectorRegistrationItemSource_CollectionChanged;
             if (this.ProjectorRegistrationItemSource.Count == 0)
             {
-                List<BaseObject> projectors = MasterDataManager.Default.AllObjectList(false).FindAll((x) => { return x.ObjType.Equals(ObjectTypes.PROJECTOR); });
+                List<BaseObject> projectors = MasterDataManager.Default.AllObjectList(false).FindAll((x) => { return x.ObjType.Equals(ObjectTypes.Projector); });
                 if (projectors != null && projectors.Count > 0)
                 {
                     foreach (ProjectorObject projector in projectors)
@@ -174,7 +174,7 @@ namespace LorviZa.ViewModels.Contents
                 // en未疎明解消ISでは、非表示に処理を変更する。値を持つ必要が無い。
                 Parallel.For(0, this.ProjectorRegistrationItemSource.Count, (i) =>
                 {
-                    var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
+                    var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
                     if (projector != null)
                     {
                         projector.SetTestPattern("OFF");
@@ -1530,12 +1530,12 @@ namespace LorviZa.ViewModels.Contents
             {
                 switch (baseObject.ObjType)
                 {
-                    case ObjectTypes.PROJECTOR:
+                    case ObjectTypes.Projector:
                         {
                             showName = baseObject.ObjName;
                             break;
                         }
-                    case ObjectTypes.FMPOUTPUT:
+                    case ObjectTypes.FmpOutput:
                         {
                             showName = MasterDataManager.Default.GetObject(baseObject.ParentId).ObjName + " - " + baseObject.ObjName;
                             break;
@@ -1596,7 +1596,7 @@ namespace LorviZa.ViewModels.Contents
         {
             // Candidate devices are media players whose ParentId is this area or empty.
             List<BaseObject> allFmpOutpus = MasterDataManager.Default.AllObjectList(false)
-                      .FindAll(o => (o.ParentId == ObjectId || string.IsNullOrEmpty(o.ParentId)) && o.ObjType == ObjectTypes.FMP);
+                      .FindAll(o => (o.ParentId == ObjectId || string.IsNullOrEmpty(o.ParentId)) && o.ObjType == ObjectTypes.Fmp);
             //用途クリア
             List<DeviceInfoItem> deleteList = new List<DeviceInfoItem>();
 
@@ -1636,7 +1636,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (!DeviceList.ToList().Exists((o) => { return o.DeviceID == device.ObjId; }))
                 {
-                    if (device.ObjType == ObjectTypes.PROJECTOR)
+                    if (device.ObjType == ObjectTypes.Projector)
                     {
                         DeviceInfoItem newDeviceInfo = new DeviceInfoItem();
                         newDeviceInfo.DeviceID = device.ObjId;
@@ -1799,7 +1799,7 @@ namespace LorviZa.ViewModels.Contents
               var projectorList = this.ProjectorRegistrationItemSource.Where(x => x.IsProjectorEnableItem).ToList();
               Parallel.For(0, projectorList.Count, (i) =>
               {
-                  var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorList[i].ProjectorObjectId);
+                  var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorList[i].ProjectorObjectId);
                   if (projector != null)
                   {
                       if (this.ProjectorSelectItem == null)
@@ -1843,7 +1843,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     Parallel.For(0, this.ProjectorRegistrationItemSource.Count, (i) =>
                     {
-                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
+                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
                         if (projector != null)
                         {
                             projector.SetTestPattern("Black");
@@ -1868,7 +1868,7 @@ namespace LorviZa.ViewModels.Contents
                     }
                     Parallel.For(0, projectorList.Count, (i) =>
                     {
-                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorList[i].ProjectorObjectId);
+                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorList[i].ProjectorObjectId);
                         if (projector != null)
                         {
                             if (this.ProjectorSelectItem != null && !string.IsNullOrEmpty(this.ProjectorSelectItem.ProjectorObjectId) && projectorList[i].ProjectorObjectId.Equals(this.ProjectorSelectItem.ProjectorObjectId))
@@ -1916,7 +1916,7 @@ namespace LorviZa.ViewModels.Contents
                                     // projectors finish before any picture setting is reset.
                                     taskList.Add(Task.Run(() =>
                                     {
-                                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId);
+                                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                                         projector?.SetShutter(false);
                                         projector?.SetTestPattern("OFF");
                                     }));
@@ -1958,7 +1958,7 @@ namespace LorviZa.ViewModels.Contents
                         var pjGeometrySetting = new Dictionary<string, object>();
                         taskList.Add(Task.Run(() =>
                         {
-                            var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId);
+                            var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                             {
                                 var setting = new IIAPjCmdValueSet();
                                 var setting2 = new IIAPjCmdValueSetOther[1];

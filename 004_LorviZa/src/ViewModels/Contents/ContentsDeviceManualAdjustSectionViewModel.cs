@@ -1220,10 +1220,10 @@ namespace LorviZa.ViewModels.Contents
                                         // 現在のEdgeBlending画像
                                         // 設定する値　Init
                                         AdjustData adjustData = adjustonData as AdjustData;
-                                        adjustData.AdjustDataType = AdjustDataTypes.EdgeBlending;
+                                        adjustData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
 
                                         fmpModel.FmpAdjustInfoList.Add(new FmpAdjustInformation());
-                                        fmpModel.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlending;
+                                        fmpModel.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                                         fmpModel.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjustData);
                                     }
                                     else// Advanceのパスは必ずある
@@ -1233,9 +1233,9 @@ namespace LorviZa.ViewModels.Contents
                                         {
                                             // 設定する値　Init
                                             AdjustData adjustData = adjustonData as AdjustData;
-                                            adjustData.AdjustDataType = AdjustDataTypes.EdgeBlending;
+                                            adjustData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
 
-                                            fmpModel.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlending;
+                                            fmpModel.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                                             fmpModel.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjustData);
                                         }
                                         else

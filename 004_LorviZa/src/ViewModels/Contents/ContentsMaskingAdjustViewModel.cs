@@ -723,7 +723,7 @@ namespace LorviZa.ViewModels.Contents
 
                     // Exposure switching is invoked once for each camera whose controller reports
                     // a setting taken over from the previous state.
-                    var cameraCtrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID) as CameraController;
+                    var cameraCtrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameraCtrl != null)
                     {
                         if (cameraCtrl.GetCameraSettingFromPre(ExposureType.Exposure))
@@ -934,7 +934,7 @@ namespace LorviZa.ViewModels.Contents
             Thread.Sleep(1000);
 
             //Main相機的TestPattern設定
-            CameraController cameraCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(LorviZa.Controller.ProjectManager.ControllerType.Camera, this.SelectCameraID) as CameraController;
+            CameraController cameraCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(LorviZa.Controller.ProjectManager.ControllerType.CameraController, this.SelectCameraID) as CameraController;
             //content 目錄下的檔案
             var tempFolderPath = string.Format(@"{0}\{1}", Controller.ProjectManager.GetInstance().GetWorkspace(), IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId)?.ObjId);
             // CreateDirectory does nothing if the folder exists, so repeated loads reuse the same

@@ -350,7 +350,7 @@ namespace LorviZa.ViewModels.Contents
                 settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
                 settingInfo.TargetPjId = TargetPjIdx + 1;
 
-                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                 settingInfo.PJGammaValue = projcontroller.GetProjectorGamma();
             }
 
@@ -716,7 +716,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string pjID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
 
-                        ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjID);
+                        ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
                         if (projcontroller != null)
                         {
                             // The first projector sets the reference light-source group. Any later
@@ -934,7 +934,7 @@ namespace LorviZa.ViewModels.Contents
                     settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
                     settingInfo.TargetPjId = TargetPjIdx + 1;
 
-                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                     settingInfo.PJGammaValue = projcontroller.GetProjectorGamma();
                 }
 
@@ -972,7 +972,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
 
-                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
                         cameracontroller.GetCameraSetting(); // 常に最新の露出設定を取得する
@@ -1041,7 +1041,7 @@ namespace LorviZa.ViewModels.Contents
                 imageFile += "\\color_matching_capture.png";
 
                 CamLayout item = _contents.CamLayoutInfo.CamLayoutList[i];
-                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
                 if (camController != null)
                 {
                     // Live view is stopped after the still capture.
@@ -1182,7 +1182,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else
                 {
-                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjID);
+                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
                     if (projcontroller != null)
                     {
                         IIAPjCmdValueSet? valueset = projcontroller.GetColorMatchingMode();
@@ -1245,7 +1245,7 @@ namespace LorviZa.ViewModels.Contents
         private int GetColorMatchingMode(int pjIdx)
         {
             int mode = 0;
-            ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[pjIdx].DeviceID);
+            ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[pjIdx].DeviceID);
             if (projcontroller != null)
             {
                 IIAPjCmdValueSet? valueset = projcontroller.GetColorMatchingMode();
@@ -1411,7 +1411,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
 
-                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
                         bool retflg = cameracontroller.GetCameraSettingFromPre(ExposureType.COLOR_MATCH);

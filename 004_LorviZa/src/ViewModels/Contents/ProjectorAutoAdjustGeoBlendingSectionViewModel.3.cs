@@ -334,7 +334,7 @@ namespace LorviZa.ViewModels.Contents
                                     rmiaCaptureRange.lHorEndIdx = (endIndex / contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) % contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + 1;
                                     rmiaCaptureRange.lVerStartIdx = (startIndex / contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) / contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + 1;
                                     rmiaCaptureRange.lVerEndIdx = (endIndex / contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) / contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + 1;
-                                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camera.ObjId)).SetCaptureRange(rmiaCaptureRange);
+                                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId)).SetCaptureRange(rmiaCaptureRange);
                                 }
                             }
                         }
@@ -553,7 +553,7 @@ namespace LorviZa.ViewModels.Contents
 
                 if (camera.Equals("ALL") || cameraObject.ObjName.Equals(camera))
                 {
-                    var cameraPropertyVm = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, exposureInfo.CameraID) as CameraController;
+                    var cameraPropertyVm = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, exposureInfo.CameraID) as CameraController;
                     if (cameraPropertyVm != null)
                     {
                         foreach (var area in exposureInfo.AutoFocusAreaList)

@@ -48,7 +48,7 @@ namespace LorviZa.ViewModels.Contents
                         var pj = MasterDataManager.Default.GetObject(projectorId) as ProjectorObject;
                         if (pj != null)
                         {
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 if (activePj == j)
@@ -113,7 +113,7 @@ namespace LorviZa.ViewModels.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var projectorId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 controller.SetShutter(shutter);
@@ -132,7 +132,7 @@ namespace LorviZa.ViewModels.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var projectorId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 if (activePj == j)
@@ -190,7 +190,7 @@ namespace LorviZa.ViewModels.Contents
                         }
                         else if (baseObject is ProjectorObject)
                         {
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
                             if (testPattern != null)
                             {
@@ -220,7 +220,7 @@ namespace LorviZa.ViewModels.Contents
             // are not checked.
             bool ret = true;
             ProjectorObject projector = MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null)
             {
                 IIAPjCmdValueSet valueSetting = new IIAPjCmdValueSet();
@@ -286,10 +286,10 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // IIARmia
                         var pjData = new PjEdgeBlendingAdjustData();
-                        pjData.AdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        pjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         Utilities.Utilities.GetIIARmiaGeoEBBLMaunalData(pjData, controller, CommonEnum.EdgeBlendingFrameType.ALL);
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Clear();
-                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Add(pjData);
                     }
                 }
@@ -313,7 +313,7 @@ namespace LorviZa.ViewModels.Contents
             ProjectorObject projector = MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
 
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null)
             {
                 // Looks for projector_NN.png in place of .prj. Nothing happens on the device if
@@ -358,10 +358,10 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // IIARmia
                         var pjData = new PjEdgeBlendingAdjustData();
-                        pjData.AdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        pjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         Utilities.Utilities.GetIIARmiaGeoEBBLMaunalData(pjData, controller, CommonEnum.EdgeBlendingFrameType.ALL);
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Clear();
-                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Add(pjData);
                     }
                 }
@@ -402,7 +402,7 @@ namespace LorviZa.ViewModels.Contents
 
             string prjFile = $"{forlderPath}\\projector_" + string.Format("{0:D2}", tmpPjIndex + 1) + ".prj";
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null && File.Exists(prjFile))
             {
                 int geoMemoryIndex = contents.CamLayoutInfo.CamLayoutList[0].GeoHistory[0].PjGeoStorageType[deviceID];
@@ -503,7 +503,7 @@ namespace LorviZa.ViewModels.Contents
 
             string freeShapePng = $"{forlderPath}\\projector_" + string.Format("{0:D2}", tmpPjIndex + 1) + ".png";
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null && File.Exists(freeShapePng))
             {
                 var valueSetting = new IIAPjCmdValueSet();

@@ -125,7 +125,7 @@ namespace LorviZa.ViewModels.Contents
                                 }
                                 // プロジェクタ情報・コントローラ取得、無ければ落とす
                                 var projector = IIAController.Controller.MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
-                                var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) as ProjectorController;
+                                var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
                                 if (pjController != null && projector != null)
                                 {
                                     // プロジェクタの入力状態に対応したファイルが存在するかを確認

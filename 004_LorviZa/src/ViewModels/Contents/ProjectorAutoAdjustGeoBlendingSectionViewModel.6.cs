@@ -675,7 +675,7 @@ namespace LorviZa.ViewModels.Contents
                         mCgiData.DataType = Service.FmpCgiDataTypes.FreeShape;
                         mCgiData.Data = File.ReadAllBytes(savePath);
                         mCommand.FmpCgiDataList.Add(mCgiData);
-                        var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, id) as Controller.ProjectorController;
+                        var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as Controller.ProjectorController;
                         if (mController != null)
                         {
                             // The upload slot is FreeShapeSaveIn - 1, so a FreeShapeSaveIn of 1

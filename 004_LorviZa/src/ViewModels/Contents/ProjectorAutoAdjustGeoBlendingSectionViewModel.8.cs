@@ -42,7 +42,7 @@ namespace LorviZa.ViewModels.Contents
             // still lets the file be read and the model be updated, with only the commands
             // skipped.
             var projectorObj = IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId) as ProjectorObject;
-            var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId) as ProjectorController;
+            var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId) as ProjectorController;
             if (projectorObj == null)
             {
                 try
@@ -442,7 +442,7 @@ namespace LorviZa.ViewModels.Contents
                         {
                             if (baseObject is ProjectorObject)
                             {
-                                var proController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceId) as ProjectorController;
+                                var proController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId) as ProjectorController;
                                 if (null != proController)
                                 {
                                     proController.SetProjectorQPD(1);
@@ -467,7 +467,7 @@ namespace LorviZa.ViewModels.Contents
                     CamLayout camLayout = this.contents.CamLayoutInfo.CamLayoutList[i];
                     // Every camera in the layout that loads its preset triggers
                     // SwitchExposureSetting again for this page.
-                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) is CameraController cameraController)
+                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) is CameraController cameraController)
                     {
                         if (cameraController.GetCameraSettingFromPre(ExposureType.IntegratedImageAdjust))
                         {

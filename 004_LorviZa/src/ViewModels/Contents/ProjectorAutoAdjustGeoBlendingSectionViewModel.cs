@@ -320,7 +320,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     if (!devicesId.Equals(String.Empty))
                     {
-                        ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, devicesId) as ProjectorController;
+                        ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, devicesId) as ProjectorController;
                         if (controller != null)
                         {
                             IsSupportAFTestPattern = controller.IsSupportAutoFocusTestPattern();

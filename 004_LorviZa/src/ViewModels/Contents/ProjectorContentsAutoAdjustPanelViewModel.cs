@@ -1118,7 +1118,7 @@ namespace LorviZa.ViewModels.Contents
       {
         // Black判定
         var camLayout = contents.CamLayoutInfo.CamLayoutList[0];
-        return _autoController.SaveAutoAdjustHistory(contents, camLayout.BlackLevelHistory, AdjustDataTypes.eBlackLevel, result);
+        return _autoController.SaveAutoAdjustHistory(contents, camLayout.BlackLevelHistory, AdjustDataTypes.BlackLevelData, result);
       }
       else
       {
@@ -1138,7 +1138,7 @@ namespace LorviZa.ViewModels.Contents
       {
         // Black判定
         var camLayout = contents.CamLayoutInfo.CamLayoutList[0];
-        return _autoController.SaveAutoAdjustHistory(srcFolder, contents, camLayout.BlackLevelHistory, AdjustDataTypes.eBlackLevel, result);
+        return _autoController.SaveAutoAdjustHistory(srcFolder, contents, camLayout.BlackLevelHistory, AdjustDataTypes.BlackLevelData, result);
       }
       else
       {

@@ -1008,9 +1008,9 @@ namespace LorviZa.ViewModels.FMP
 
                 BlackLevelAdjustData tempData = this.BlAdjustData;
                 // ブラックレベルモードのみ
-                tempData.AdjustDataType = AdjustDataTypes.BLACKLEVEL;
+                tempData.AdjustDataType = AdjustDataTypes.BlackLevelData;
                 FmpAdjustInformation adjustInfo = new FmpAdjustInformation();
-                adjustInfo.BlHistory.CurrentAdjustDataType = AdjustDataTypes.BLACKLEVEL;
+                adjustInfo.BlHistory.CurrentAdjustDataType = AdjustDataTypes.BlackLevelData;
                 adjustInfo.BlHistory.AdjustDataList.Add(tempData);
                 fmpOutputObject.FmpAdjustInfoList.Add(adjustInfo);
 
@@ -1038,8 +1038,8 @@ namespace LorviZa.ViewModels.FMP
 
                     BlackLevelAdjustData tempData = this.BlAdjustData;
                     // ブラックレベルモードのみ
-                    tempData.AdjustDataType = AdjustDataTypes.BLACKLEVEL;
-                    fmpOutputObject.FmpAdjustInfoList[0].BlHistory.CurrentAdjustDataType = AdjustDataTypes.BLACKLEVEL;
+                    tempData.AdjustDataType = AdjustDataTypes.BlackLevelData;
+                    fmpOutputObject.FmpAdjustInfoList[0].BlHistory.CurrentAdjustDataType = AdjustDataTypes.BlackLevelData;
 
                     fmpOutputObject.FmpAdjustInfoList[0].BlHistory.AdjustDataList.Add(tempData);
                 }

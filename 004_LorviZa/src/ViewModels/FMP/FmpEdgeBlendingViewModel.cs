@@ -140,8 +140,8 @@ namespace LorviZa.ViewModels.FMP
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
-                    adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
-                    outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                    adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
+                    outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                     outputObject.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjustData);
                 }
                 else
@@ -159,9 +159,9 @@ namespace LorviZa.ViewModels.FMP
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
-                    adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                    adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                     FmpAdjustInformation adjustInfo = new FmpAdjustInformation();
-                    adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                    adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                     adjustInfo.EbHistory.AdjustDataList.Add(adjustData);
                     outputObject.FmpAdjustInfoList.Add(adjustInfo);
                 }
@@ -598,8 +598,8 @@ namespace LorviZa.ViewModels.FMP
                                     ebAdjustData.EbSetting.RetouchMarkerColor = 0;
                                 }
                                 AdjustData adjustData = ebAdjustData;
-                                adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
-                                outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                                adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
+                                outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                                 outputObject.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjustData);
                             }
                         }
@@ -629,9 +629,9 @@ namespace LorviZa.ViewModels.FMP
                                 ebAdjustData.EbSetting.RetouchMarkerColor = 0;
                             }
                             AdjustData adjustData = ebAdjustData;
-                            adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                            adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                             FmpAdjustInformation adjustInfo = new FmpAdjustInformation();
-                            adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                            adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                             adjustInfo.EbHistory.AdjustDataList.Add(adjustData);
                             outputObject.FmpAdjustInfoList.Add(adjustInfo);
                         }

@@ -189,7 +189,7 @@ namespace LorviZa.ViewModels.FMP
                 // change the device's stored adjustment data directly.
                 foreach (var adjustData in device.FmpAdjustInfoList.ElementAt<FmpAdjustInformation>(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (adjustData.AdjustDataType == AdjustDataTypes.Warp) // Warp= 0
+                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpData) // Warp= 0
                     {
                         _data = (WarpAdjustData)adjustData;
                         advDataIsExist = true;
@@ -201,7 +201,7 @@ namespace LorviZa.ViewModels.FMP
                 // attached to the device.
                 if (advDataIsExist == false)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.Warp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     device.FmpAdjustInfoList.ElementAt<FmpAdjustInformation>(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
             }

@@ -450,7 +450,7 @@ namespace LorviZa.ViewModels.FMP
                 bool flag = false;
                 foreach (AdjustData adjustData in fmpData.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (adjustData.AdjustDataType == AdjustDataTypes.FmpWarpAdjustDataType)
+                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         // _data now refers to the stored object, so every later write to _data
                         // changes the projector's stored data directly.
@@ -463,7 +463,7 @@ namespace LorviZa.ViewModels.FMP
                 {
                     // With no warp entry found, the current _data instance itself is added to the
                     // list, and from then on it is both the page state and the stored record.
-                    _data.AdjustDataType = AdjustDataTypes.FmpWarpAdjustDataType;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpData.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
 
                 }

@@ -570,7 +570,7 @@ namespace LorviZa.ViewModels.FMP
                     var chkHaveGeoData = false;
                     foreach (var chkAdjData in fmpo.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (chkAdjData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (chkAdjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             wadata = (WarpAdjustData)chkAdjData;
                             chkHaveGeoData = true;
@@ -582,7 +582,7 @@ namespace LorviZa.ViewModels.FMP
                         // When none exists, the new data is typed as Warp and added to the stored
                         // list. The returned object is then the stored one, so later lookups find
                         // it instead of creating another.
-                        wadata.AdjustDataType = AdjustDataTypes.Warp;
+                        wadata.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpo.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(wadata);
                     }
                 }
@@ -599,7 +599,7 @@ namespace LorviZa.ViewModels.FMP
                     var chkHaveGeoData = false;
                     foreach (var chkAdjData in prjo.AdjustInfo.WarpHistoryList[prjo.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (chkAdjData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (chkAdjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             wadata = (WarpAdjustData)chkAdjData;
                             chkHaveGeoData = true;
@@ -608,7 +608,7 @@ namespace LorviZa.ViewModels.FMP
                     }
                     if (!chkHaveGeoData)
                     {
-                        wadata.AdjustDataType = AdjustDataTypes.Warp;
+                        wadata.AdjustDataType = AdjustDataTypes.WarpData;
                         prjo.AdjustInfo.WarpHistoryList[prjo.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(wadata);
                     }
                 }

@@ -57,7 +57,7 @@ namespace LorviZa.ViewModels.FMP
                 bool bfind = false;
                 foreach (var item in data.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (item.AdjustDataType == AdjustDataTypes.WarpAdjustment)
+                    if (item.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         // Reuse the stored entry so that changes made here are kept in the model.
                         _data = (WarpAdjustData)item;
@@ -68,7 +68,7 @@ namespace LorviZa.ViewModels.FMP
                 if (!bfind)
                 {
                     // 初期化
-                    _data.AdjustDataType = AdjustDataTypes.WarpAdjustment;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     // Add the new entry so that later changes are saved with the output.
                     data.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }

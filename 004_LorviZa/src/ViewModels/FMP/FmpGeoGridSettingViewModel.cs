@@ -288,7 +288,7 @@ namespace LorviZa.ViewModels.FMP
                 bool flag = false;
                 foreach (Model.AdjustData item in noNullObj.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (item.AdjustDataType == Model.AdjustDataTypes.Warp)
+                    if (item.AdjustDataType == Model.AdjustDataTypes.WarpData)
                     {
                         _data = (Model.WarpAdjustData)item;
                         flag = true;
@@ -301,7 +301,7 @@ namespace LorviZa.ViewModels.FMP
                 // reference.
                 if (flag == false)
                 {
-                    _data.AdjustDataType = Model.AdjustDataTypes.Warp;
+                    _data.AdjustDataType = Model.AdjustDataTypes.WarpData;
                     noNullObj.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
             }

@@ -410,7 +410,7 @@ namespace LorviZa.ViewModels.InputSelect
                         tasks.Add(Task.Run(() =>
                         {
                             // create controler
-                            var controler = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorId) as ProjectorController;
+                            var controler = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId) as ProjectorController;
                             if (controler != null)
                             {
                                 controler.InputSelectController.PjServiceConnectStatus = controler.PjStatus.ConnectStatus;

@@ -233,7 +233,7 @@ namespace LorviZa.ViewModels.MultiControl
             foreach (var id in ids)
             {
                 var GeneralObject = MasterDataManager.Default.GetObject(id) as GeneralObject;
-                if (GeneralObject != null && MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.COLLECT)
+                if (GeneralObject != null && MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.Collection)
                 {
                     generalObjList.Add(GeneralObject);
                 }
@@ -318,7 +318,7 @@ namespace LorviZa.ViewModels.MultiControl
             foreach (var id in ids)
             {
                 var GeneralObject = MasterDataManager.Default.GetObject(id) as GeneralObject;
-                if (GeneralObject!=null&&MasterDataManager.Default.GetObject(id).ObjType!=ObjectTypes.COLLECT)
+                if (GeneralObject!=null&&MasterDataManager.Default.GetObject(id).ObjType!=ObjectTypes.Collection)
                 {
                     generalObjList.Add(GeneralObject);
                 }
@@ -473,7 +473,7 @@ namespace LorviZa.ViewModels.MultiControl
                     }
                     // Collect objects are dropped from what is sent, so the ids and vectors lists
                     // stay the same length and in the same order.
-                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.COLLECT)
+                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.Collection)
                     {
                         remainIds.Add(id);
                         vector3s.Add(vector3);
@@ -523,7 +523,7 @@ namespace LorviZa.ViewModels.MultiControl
                     {
                         vector3.Z = GeneralObject.ConfigInfo.Rotation.Z;
                     }
-                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.COLLECT)
+                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.Collection)
                     {
                         remainIds.Add(id);
                         vector3s.Add(vector3);
@@ -733,7 +733,7 @@ namespace LorviZa.ViewModels.MultiControl
                             {
                                 GeneralObject.ConfigInfo.Center = transformdata;
                             }
-                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.COLLECT)
+                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.Collection)
                             {
                                 strObjId.Add(item.ObjId);
                                 vector3.Add(transformdata);
@@ -766,7 +766,7 @@ namespace LorviZa.ViewModels.MultiControl
                                 GeneralObject.ConfigInfo.Center = transformdata.Center;
                                 GeneralObject.ConfigInfo.Rotation = transformdata.Rotation;
                             }
-                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.COLLECT)
+                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.Collection)
                             {
                                 strObjId.Add(item.ObjId);
                                 vector3.Add(transformdata.Center);
@@ -857,7 +857,7 @@ namespace LorviZa.ViewModels.MultiControl
             }
             if (objectList.Count() != IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.Count)
             {
-                var remainIds = IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.Where(objId => IIAController.Controller.MasterDataManager.Default.GetObject(objId)?.ObjType == ObjectTypes.COLLECT).ToList();
+                var remainIds = IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.Where(objId => IIAController.Controller.MasterDataManager.Default.GetObject(objId)?.ObjType == ObjectTypes.Collection).ToList();
                 if (remainIds.Count != 0)
                 {
                     foreach (string id in remainIds)

@@ -205,7 +205,7 @@ namespace LorviZa.ViewModels.Pairing
                 return false;
             }
             CameraObject cameraObject = (CameraObject)MasterDataManager.Default.GetObject(objId);
-            CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ControllerType.IIA_CAM, objId);
+            CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ControllerType.CameraController, objId);
             if (IsCheck)
             {
                 controller.UpdateConnectStatus();
@@ -229,7 +229,7 @@ namespace LorviZa.ViewModels.Pairing
             {
                 return false;
             }
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ControllerType.PJ, objId)
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, objId)
                 as ProjectorController;
             try
             {
@@ -273,7 +273,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (item.Is3DObject == false)
                     {
                         ProjectorObject projectorObject = (ProjectorObject)MasterDataManager.Default.GetObject(item.ObjId);
-                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, item.ObjId);
+                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, item.ObjId);
                         // Only the chosen projector shows white and all the others show black, so
                         // the operator can tell which physical unit it is.
                         if (item.ObjId.Equals(SelectpjObjId))
@@ -360,7 +360,7 @@ namespace LorviZa.ViewModels.Pairing
                         if (item.Is3DObject == false)
                         {
                             ProjectorObject projectorObject = (ProjectorObject)MasterDataManager.Default.GetObject(item.ObjId);
-                            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, item.ObjId);
+                            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, item.ObjId);
                             taskList.Add(Task.Run(() =>
                             {
                                 controller.SetTestPattern(model);
@@ -647,7 +647,7 @@ namespace LorviZa.ViewModels.Pairing
             if (simItem != null)
             {
                 CameraObject onsiteObject = (CameraObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                if (onsiteObject.PairingType == PairingTypes.Pairing)
+                if (onsiteObject.PairingType == PairingTypes.Paired)
                 {
                     bool? result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("S_Pairing_Overwrite"), LanguageUtils.GetLanguageText("S_Pairing_Already"),
                          LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
@@ -720,7 +720,7 @@ namespace LorviZa.ViewModels.Pairing
             if (simItem != null)
             {
                 ProjectorObject onsiteObject = (ProjectorObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                if (onsiteObject.PairingType == PairingTypes.Pairing)
+                if (onsiteObject.PairingType == PairingTypes.Paired)
                 {
                     bool? result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("S_Pairing_Overwrite"), LanguageUtils.GetLanguageText("S_Pairing_Already"),
                          LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
@@ -772,7 +772,7 @@ namespace LorviZa.ViewModels.Pairing
             if (simItem != null)
             {
                 FmpOutput onsiteObject = (FmpOutput)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                if (onsiteObject.PairingType == PairingTypes.Pairing)
+                if (onsiteObject.PairingType == PairingTypes.Paired)
                 {
                     bool? result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("S_Pairing_Overwrite"), LanguageUtils.GetLanguageText("S_Pairing_Already"),
                          LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
@@ -832,10 +832,10 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.CameraList.FirstOrDefault(item => !item.Is3DObject && item.ObjId.Equals(camera.PairingID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                 }
 
-                camera.PairingType = PairingTypes.Unpair;
+                camera.PairingType = PairingTypes.NotPaired;
                 camera.PairingID = string.Empty;
 
                 if (pairingtarget != null)
@@ -843,7 +843,7 @@ namespace LorviZa.ViewModels.Pairing
                     TreeNodeViewModel targetnode = FindObjectInTree(DeviceCollection, pairingtarget.ObjId, ref parentNode);
                     if (targetnode != null)
                     {
-                        targetnode.PairingType = PairingTypes.Unpair;
+                        targetnode.PairingType = PairingTypes.NotPaired;
                     }
                 }
             }
@@ -852,10 +852,10 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.ProjectorList.FirstOrDefault(item => !item.Is3DObject && item.ObjId.Equals(projector.PairingID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                 }
 
-                projector.PairingType = PairingTypes.Unpair;
+                projector.PairingType = PairingTypes.NotPaired;
                 projector.PairingID = string.Empty;
 
                 if (pairingtarget != null)
@@ -863,7 +863,7 @@ namespace LorviZa.ViewModels.Pairing
                     TreeNodeViewModel targetnode = FindObjectInTree(DeviceCollection, pairingtarget.ObjId, ref parentNode);
                     if (targetnode != null)
                     {
-                        targetnode.PairingType = PairingTypes.Unpair;
+                        targetnode.PairingType = PairingTypes.NotPaired;
                     }
                 }
             }
@@ -872,10 +872,10 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.FmpOutputList.FirstOrDefault(item => !item.Is3DObject && item.ObjId.Equals(fmp.PairingID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                 }
 
-                fmp.PairingType = PairingTypes.Unpair;
+                fmp.PairingType = PairingTypes.NotPaired;
                 fmp.PairingID = string.Empty;
 
                 if (pairingtarget != null)
@@ -883,7 +883,7 @@ namespace LorviZa.ViewModels.Pairing
                     TreeNodeViewModel targetnode = FindObjectInTree(DeviceCollection, pairingtarget.ObjId, ref parentNode);
                     if (targetnode != null)
                     {
-                        targetnode.PairingType = PairingTypes.Unpair;
+                        targetnode.PairingType = PairingTypes.NotPaired;
                     }
                 }
             }
@@ -897,21 +897,21 @@ namespace LorviZa.ViewModels.Pairing
 
             if (obj is CameraObject camera)
             {
-                camera.PairingType = PairingTypes.Pairing;
+                camera.PairingType = PairingTypes.Paired;
                 camera.PairingID = SelectedItem.ObjectID;
 
                 CameraObject Pairingobj = (CameraObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                Pairingobj.PairingType = PairingTypes.Pairing;
+                Pairingobj.PairingType = PairingTypes.Paired;
 
-                SelectedItem.PairingType = PairingTypes.Pairing;
+                SelectedItem.PairingType = PairingTypes.Paired;
             }
             if (obj is ProjectorObject projector)
             {
-                projector.PairingType = PairingTypes.Pairing;
+                projector.PairingType = PairingTypes.Paired;
                 projector.PairingID = SelectedItem.ObjectID;
 
                 ProjectorObject Pairingobj = (ProjectorObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                Pairingobj.PairingType = PairingTypes.Pairing;
+                Pairingobj.PairingType = PairingTypes.Paired;
 
                 // The three steps run in one progress dialog in this order: geometry, then
                 // masking, then edge blending.
@@ -922,19 +922,19 @@ namespace LorviZa.ViewModels.Pairing
                     ProjectorEdgeBlendingOutPutPairing(projector, Pairingobj);
                 });
 
-                SelectedItem.PairingType = PairingTypes.Pairing;
+                SelectedItem.PairingType = PairingTypes.Paired;
             }
             if (obj is FmpOutput fmp)
             {
-                fmp.PairingType = PairingTypes.Pairing;
+                fmp.PairingType = PairingTypes.Paired;
                 fmp.PairingID = SelectedItem.ObjectID;
 
                 FmpOutput Pairingobj = (FmpOutput)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                Pairingobj.PairingType = PairingTypes.Pairing;
+                Pairingobj.PairingType = PairingTypes.Paired;
 
                 FmpOutputPairing(fmp, Pairingobj);
 
-                SelectedItem.PairingType = PairingTypes.Pairing;
+                SelectedItem.PairingType = PairingTypes.Paired;
             }
             List<object> sendList = new List<object>();
             // A message tag of "1" means paired and "0" means unpaired, followed by the simulated
@@ -956,7 +956,7 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.CameraList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
                     List<object> sendList1 = new List<object>();
                     sendList1.Add("0");
@@ -969,7 +969,7 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.ProjectorList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
                     List<object> sendList1 = new List<object>();
                     sendList1.Add("0");
@@ -982,7 +982,7 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.FmpOutputList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
                     List<object> sendList1 = new List<object>();
                     sendList1.Add("0");
@@ -1047,7 +1047,7 @@ namespace LorviZa.ViewModels.Pairing
                             if (motoStatus == 1)
                             {
                                 AdjustData motoAdjestData = new WarpAdjustData();
-                                motoAdjestData.AdjustDataType = AdjustDataTypes.Geo_Warp;
+                                motoAdjestData.AdjustDataType = AdjustDataTypes.WarpData;
                                 sakiObj.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Add(motoAdjestData);
                             }
                         }
@@ -1059,7 +1059,7 @@ namespace LorviZa.ViewModels.Pairing
                             sakiObj.FmpAdjustInfoList[0].WarpHistoryList[0] = new AdjustHistory();
 
                             AdjustData motoAdjestData = new WarpAdjustData();
-                            motoAdjestData.AdjustDataType = AdjustDataTypes.Geo_Warp;
+                            motoAdjestData.AdjustDataType = AdjustDataTypes.WarpData;
                             sakiObj.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Add(motoAdjestData);
                         }
                     }
@@ -1069,7 +1069,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (motoStatus == 1)
                     {
                         AdjustData motoAdjestData = new WarpAdjustData();
-                        motoAdjestData.AdjustDataType = AdjustDataTypes.Geo_Warp;
+                        motoAdjestData.AdjustDataType = AdjustDataTypes.WarpData;
                         FmpAdjustInformation fmpAdjust = new FmpAdjustInformation();
                         fmpAdjust.WarpHistoryList[0] = new AdjustHistory();
                         fmpAdjust.WarpHistoryList[0].AdjustDataList.Add(motoAdjestData);
@@ -1161,7 +1161,7 @@ namespace LorviZa.ViewModels.Pairing
                         if (motoStatus == 1)
                         {
                             AdjustData motoAdjestData = new EdgeBlendingAdjustData();
-                            motoAdjestData.AdjustDataType = AdjustDataTypes.Edge_Blending;
+                            motoAdjestData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                             sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(motoAdjestData);
                         }
                     }
@@ -1171,7 +1171,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (motoStatus == 1)
                     {
                         AdjustData motoAdjestData = new EdgeBlendingAdjustData();
-                        motoAdjestData.AdjustDataType = AdjustDataTypes.Edge_Blending;
+                        motoAdjestData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         FmpAdjustInformation fmpAdjust = new FmpAdjustInformation();
                         fmpAdjust.EbHistory.AdjustDataList.Add(motoAdjestData);
                         sakiObj.FmpAdjustInfoList.Add(fmpAdjust);
@@ -1289,7 +1289,7 @@ namespace LorviZa.ViewModels.Pairing
                         if (motoStatus == 1)
                         {
                             AdjustData motoAdjestData = new MaskAdjustData();
-                            motoAdjestData.AdjustDataType = AdjustDataTypes.Mask;
+                            motoAdjestData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                             sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Add(motoAdjestData);
                         }
                     }
@@ -1299,7 +1299,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (motoStatus == 1)
                     {
                         AdjustData motoAdjestData = new MaskAdjustData();
-                        motoAdjestData.AdjustDataType = AdjustDataTypes.Mask;
+                        motoAdjestData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                         FmpAdjustInformation fmpAdjust = new FmpAdjustInformation();
                         fmpAdjust.MaskHistory.AdjustDataList.Add(motoAdjestData);
                         sakiObj.FmpAdjustInfoList.Add(fmpAdjust);
@@ -1755,7 +1755,7 @@ namespace LorviZa.ViewModels.Pairing
             bool isMask = false;
 
 
-            var desPJController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, onsiteObject.ObjId);
+            var desPJController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, onsiteObject.ObjId);
             OpencvUtilController controller = new OpencvUtilController();
             int maskSaveIn = simObject.AdjustInfo.MaskSaveInIndex;
             // The old-mask file name carries the save-in index, so each of the three slots keeps
@@ -1784,7 +1784,7 @@ namespace LorviZa.ViewModels.Pairing
 
                     // In the processing order, create a temporary data first and modify the line type
                     onsiteMaskData = (MaskAdjustData)simMaskData.DeepClone();
-                    onsiteMaskData.AdjustDataType = AdjustDataTypes.Mask;
+                    onsiteMaskData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                     onsiteMaskData.RequiresSending = false;
 
                     // Add initialization line handling
@@ -2057,7 +2057,7 @@ namespace LorviZa.ViewModels.Pairing
             // the same codes for the onsite device.
             int motoStatus = 0;//0 Empty matching; 1 Matching; 2 Did not match
             int sakiStatus = 0;
-            ProjectorController OutPutPairingController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, outPutPairingObj.ObjId);
+            ProjectorController OutPutPairingController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, outPutPairingObj.ObjId);
             AdjustData pjAdjustData;
             pjAdjustData = new PjEdgeBlendingAdjustData();
             pjAdjustData.AdjustDataType = AdjustDataTypes.PJ;

@@ -381,7 +381,7 @@ namespace LorviZa.ViewModels.Projector
                     {
                         //プロジェクタと通信
                         string pjid = this._contentArea.PjLayoutInfo.PjLayoutList[(v * PJHNum) + h].DevicseID[s];
-                        ProjectorController pjCon = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, pjid);
+                        ProjectorController pjCon = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjid);
 
                         // A device without a controller is skipped, so none of its colours are
                         // written. The other devices are still written.

@@ -150,7 +150,7 @@ namespace LorviZa.ViewModels.Projector
                 if (pjController == null)
                 {
                     // Controller取得
-                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId);
+                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId);
                     pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
                 }
             });

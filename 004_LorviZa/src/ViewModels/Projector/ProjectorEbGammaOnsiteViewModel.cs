@@ -108,7 +108,7 @@ namespace LorviZa.ViewModels.Projector
                     // 2025-02-26 Update for IIA-72 BEGIN //
                     if (this.pjController == null)
                     {
-                        pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectId);
+                        pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId);
                         pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
                     }
                     // 2025-02-26 Update for IIA-72 END //

@@ -129,7 +129,7 @@ namespace LorviZa.ViewModels.Projector
                 if (pjController == null)
                 {
                     pjController = (ProjectorController)ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Projector, ObjectId);
+                .GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                     pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
 
                     // More than three edge-blending values marks support for PC1 to PC3.
@@ -176,8 +176,8 @@ namespace LorviZa.ViewModels.Projector
                         }
                     });
                     AdjustData adjData = _ebAdjustDataHistory;
-                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlending;
-                    proObj.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlending;
+                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
+                    proObj.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     proObj.AdjustInfo.PjEbHistory.PjadjustDataList.Add(adjData);
                 }
                 else
@@ -1081,7 +1081,7 @@ namespace LorviZa.ViewModels.Projector
             if (pjController == null || pjController.iiaPjDevice == null || pjController.iiaPjDevice.IRmiaProjector == IntPtr.Zero)
             {
                 pjController = (ProjectorController)ProjectManager.GetInstance()
-            .GetController(ProjectManager.ControllerType.Projector, ObjectId);
+            .GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                 pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
 
                 // More than three edge-blending values means the projector supports PC1 to PC3;

@@ -201,7 +201,7 @@ namespace LorviZa.ViewModels.Projector
 			{
 				DevicesName = _projectorObject.ObjName;
 			}
-			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 			if (controller != null)
 			{
@@ -240,7 +240,7 @@ namespace LorviZa.ViewModels.Projector
 			// inside the object's folder.
 			var storeFileName = $"manual_Geo_{SaveInIndex}.obj";
 			_gridCalcNative.GridManager_SetGeoFilePath(_gridCalcHandle, ProjectManager.GetInstance().GetObjectSpace(_baseObject) + storeFileName);
-			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 			if (controller is not null && controller.iiaPjDevice is not null)
 			{
@@ -365,7 +365,7 @@ namespace LorviZa.ViewModels.Projector
 			{
 				var storeFileName = $"manual_Geo_{SaveInIndex}.obj";
 				_gridCalcNative.GridManager_SetGeoFilePath(_gridCalcHandle, ProjectManager.GetInstance().GetObjectSpace(_baseObject) + storeFileName);
-				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 				if (controller is not null && controller.iiaPjDevice is not null)
 				{
@@ -398,7 +398,7 @@ namespace LorviZa.ViewModels.Projector
 			int ret = -1;
 			ProgressBarWindow.ShowDialog(null, () =>
 			{
-				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 				if (controller is not null && controller.iiaPjDevice is not null)
 				{

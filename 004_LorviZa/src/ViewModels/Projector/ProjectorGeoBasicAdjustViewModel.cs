@@ -841,7 +841,7 @@ namespace LorviZa.ViewModels.Projector
                     // The first entry of type Warp is used. Any later ones are ignored.
                     foreach (Model.AdjustData adjustData in fmpModel.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (adjustData.AdjustDataType == Model.AdjustDataTypes.Warp)
+                        if (adjustData.AdjustDataType == Model.AdjustDataTypes.WarpData)
                         {
                             adjData = (Model.WarpAdjustData)adjustData;
                             isAdjData = true;
@@ -850,7 +850,7 @@ namespace LorviZa.ViewModels.Projector
                     }
                     if (!isAdjData)
                     {
-                        adjData.AdjustDataType = Model.AdjustDataTypes.Warp;
+                        adjData.AdjustDataType = Model.AdjustDataTypes.WarpData;
                         fmpModel.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(adjData);
                     }
                 }
@@ -868,7 +868,7 @@ namespace LorviZa.ViewModels.Projector
                     var isAdjData = false;
                     foreach (Model.AdjustData adjustData in prjModel.AdjustInfo.WarpHistoryList[prjModel.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (adjustData.AdjustDataType == Model.AdjustDataTypes.Warp)
+                        if (adjustData.AdjustDataType == Model.AdjustDataTypes.WarpData)
                         {
                             adjData = (Model.WarpAdjustData)adjustData;
                             isAdjData = true;
@@ -877,7 +877,7 @@ namespace LorviZa.ViewModels.Projector
                     }
                     if (!isAdjData)
                     {
-                        adjData.AdjustDataType = Model.AdjustDataTypes.Warp;
+                        adjData.AdjustDataType = Model.AdjustDataTypes.WarpData;
                         prjModel.AdjustInfo.WarpHistoryList[prjModel.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(adjData);
                     }
                 }

@@ -361,7 +361,7 @@ namespace LorviZa.ViewModels.Projector
                     // The first entry of warp type wins, and any later ones are left untouched.
                     foreach (var data in fmpOut. FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.Warp)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjData = (WarpAdjustData)data;
                             dataExists = true;
@@ -372,7 +372,7 @@ namespace LorviZa.ViewModels.Projector
                     // edits to the returned object reach the master data.
                     if (!dataExists)
                     {
-                        warpAdjData.AdjustDataType = AdjustDataTypes.Warp;
+                        warpAdjData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpOut. FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(warpAdjData);
                     }
                 }
@@ -385,7 +385,7 @@ namespace LorviZa.ViewModels.Projector
                     var dataExists = false;
                     foreach (var data in proj.AdjustInfo.WarpHistoryList[proj.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.Warp)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjData = (WarpAdjustData)data;
                             dataExists = true;
@@ -394,7 +394,7 @@ namespace LorviZa.ViewModels.Projector
                     }
                     if (!dataExists)
                     {
-                        warpAdjData.AdjustDataType = AdjustDataTypes.Warp;
+                        warpAdjData.AdjustDataType = AdjustDataTypes.WarpData;
                         proj.AdjustInfo.WarpHistoryList[proj.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(warpAdjData);
                     }
                 }

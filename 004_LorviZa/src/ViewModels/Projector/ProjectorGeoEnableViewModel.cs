@@ -109,7 +109,7 @@ namespace LorviZa.ViewModels.Projector
                     bool find = false;
                     foreach (AdjustData adjustData in data.AdjustInfo.WarpHistoryList[i].AdjustDataList)
                     {
-                        if (adjustData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             _data[i] = (WarpAdjustData)adjustData;
                             find = true;
@@ -119,7 +119,7 @@ namespace LorviZa.ViewModels.Projector
 
                     if (!find)
                     {
-                        _data[i].AdjustDataType = AdjustDataTypes.Warp;
+                        _data[i].AdjustDataType = AdjustDataTypes.WarpData;
                         data.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(_data[i]);
                     }
 
@@ -128,7 +128,7 @@ namespace LorviZa.ViewModels.Projector
 
             // The controller is looked up per object, so it must be refreshed whenever the shown
             // object changes, before any device call.
-            _controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, StrObjId);
+            _controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, StrObjId);
 
         }
 

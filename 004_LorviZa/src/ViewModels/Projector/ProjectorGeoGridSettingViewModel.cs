@@ -718,7 +718,7 @@ namespace LorviZa.ViewModels.Projector
                     bool isdata = false;
                     foreach (var item in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (item.AdjustDataType == AdjustDataTypes.Warp)
+                        if (item.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             adjustData = (WarpAdjustData)item;
                             isdata = true;
@@ -727,7 +727,7 @@ namespace LorviZa.ViewModels.Projector
                     }
                     if (!isdata)
                     {
-                        adjustData.AdjustDataType = AdjustDataTypes.Warp;
+                        adjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(adjustData);
                     }
                 }
@@ -744,7 +744,7 @@ namespace LorviZa.ViewModels.Projector
                         bool isdata = false;
                         foreach (var item in project.AdjustInfo.WarpHistoryList[store.SaveInIndex - 1].AdjustDataList)
                         {
-                            if (item.AdjustDataType == AdjustDataTypes.Warp)
+                            if (item.AdjustDataType == AdjustDataTypes.WarpData)
                             {
                                 adjustData = (WarpAdjustData)item;
                                 isdata = true;
@@ -753,7 +753,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         if (!isdata)
                         {
-                            adjustData.AdjustDataType = AdjustDataTypes.Warp;
+                            adjustData.AdjustDataType = AdjustDataTypes.WarpData;
                             project.AdjustInfo.WarpHistoryList[store.SaveInIndex - 1].AdjustDataList.Add(adjustData);
                         }
                     }
@@ -777,7 +777,7 @@ namespace LorviZa.ViewModels.Projector
                 _data = GetGeoWarpAdjData();
 
                 // プロジェクターコントローラーを取得する
-                if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) is ProjectorController controller)
+                if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) is ProjectorController controller)
                 {
                     var store = App.GetService<ProjectorGeoEnableViewModel>();
                     if (store != null)

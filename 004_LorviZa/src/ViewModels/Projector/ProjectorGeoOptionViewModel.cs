@@ -266,7 +266,7 @@ namespace LorviZa.ViewModels.Projector
 			}
 			// The controller is looked up even when the object is not a projector and may be null.
 			// Every send checks it first.
-			_controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, strObjId) as LorviZa.Controller.ProjectorController;
+			_controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId) as LorviZa.Controller.ProjectorController;
 		}
 		#endregion
 		#region Private Functions

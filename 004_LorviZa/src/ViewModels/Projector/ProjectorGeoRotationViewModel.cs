@@ -220,7 +220,7 @@ namespace LorviZa.ViewModels.Projector
 				bool isFind = false;
 				foreach (var item in obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList)
 				{
-					if (item.AdjustDataType == AdjustDataTypes.Warp)
+					if (item.AdjustDataType == AdjustDataTypes.WarpData)
 					{
 						// The first Warp entry in the history is taken as the live data, and later
 						// edits change it in place. If there is none, the current _data is added
@@ -234,7 +234,7 @@ namespace LorviZa.ViewModels.Projector
 
 				if (!isFind)
 				{
-					_data.AdjustDataType = AdjustDataTypes.Warp;
+					_data.AdjustDataType = AdjustDataTypes.WarpData;
 					obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
 				}
 			}

@@ -151,7 +151,7 @@ namespace LorviZa.ViewModels.Projector
         {
             if (pjController == null)
             {
-                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId);
+                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                 pjController.InputSignalController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
             }
         }
@@ -768,7 +768,7 @@ namespace LorviZa.ViewModels.Projector
             // status is copied to the input signal controller each time a controller is taken.
             if (pjController == null)
             {
-                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId);
+                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                 pjController.InputSignalController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
             }
 

@@ -110,7 +110,7 @@ namespace LorviZa.ViewModels.Projector
                 var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
 
                 var lensCommand = new LensCommand();
-                lensCommand.commandType = LensCommandType.GET_LENS_CALIBRATION;
+                lensCommand.commandType = LensCommandType.Calibration;
                 // In full calibration, lLensCalibration keeps its default from new LensCommand();
                 // only custom mode looks up a specific value.
                 if (!IsAllChecked)

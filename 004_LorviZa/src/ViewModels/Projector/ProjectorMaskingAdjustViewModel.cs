@@ -204,7 +204,7 @@ namespace LorviZa.ViewModels.Projector
             this._pjObjId = strObjId;
             // ProjectorObject取得
             _projectorObject = IIAController.Controller.MasterDataManager.Default.GetObject(strObjId) as ProjectorObject;
-            _pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+            _pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
             if (_pjController == null)
             {
@@ -477,7 +477,7 @@ namespace LorviZa.ViewModels.Projector
         public MaskAdjustData ConvertToMaskAdjustData(IIAMaskData iIAMaskData, bool isEnabled)
         {
             MaskAdjustData temp = new MaskAdjustData();
-            temp.AdjustDataType = AdjustDataTypes.Mask;
+            temp.AdjustDataType = AdjustDataTypes.MaskAdjustData;
             temp.IsInitLine = true;
             temp.MaskSetting.Enable = isEnabled;
             temp.MaskSetting.QPD = IsQPDOn;

@@ -310,7 +310,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
             // Looked up by ObjectId from the base view model; a null result skips the
             // adjustment-point and marker setup below, which leaves AdjustmentPointsItemSource
             // null.
-            pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId) as ProjectorController;
+            pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId) as ProjectorController;
             _edgeBlendingPage = projectorEdgeBlendingOnsite;
 
             // Any missing link in the page to view model chain leaves _ebAdjustData null; the

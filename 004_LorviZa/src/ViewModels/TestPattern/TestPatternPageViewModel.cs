@@ -364,7 +364,7 @@ namespace LorviZa.ViewModels.TestPattern
             // may come back null, so a single id can drive one, both or neither.
             var lFmpController = this.GetFmpControllerByOutput(deviceObjectId);
             int lIndex = this.GetFmpOutputIndex(deviceObjectId);
-            ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, deviceObjectId) as ProjectorController;
+            ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
 
             // The CustomPattern names come only from the FMP list, and each maps to a fixed third
             // argument: "CustomPattern 0" to 2, and 1, 2, 3 to 3, 4, 5. These names never reach
@@ -406,7 +406,7 @@ namespace LorviZa.ViewModels.TestPattern
                 {
                     lTasks.Add(Task.Run(() =>
                     {
-                        ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, lDeviceId) as ProjectorController;
+                        ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, lDeviceId) as ProjectorController;
                         lPjController?.SetTestPattern("OFF");
                     }));
                 }
@@ -459,7 +459,7 @@ namespace LorviZa.ViewModels.TestPattern
             // still sent with number 0.
             int lNo = 0;
 
-            ProjectorController? lFmpController = ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, deviceObjectId) as ProjectorController;
+            ProjectorController? lFmpController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
 
             if(null != lFmpController)
             {

@@ -231,7 +231,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                                 if (item.IsConnectionDrServer == 1)
                                 {
                                     FmpController fmp = (FmpController)ProjectManager.GetInstance()
-                                                                .GetController(ProjectManager.ControllerType.Fmp, item.FmpObj.ObjId);
+                                                                .GetController(ProjectManager.ControllerType.FmpController, item.FmpObj.ObjId);
                                                               
                                     if (FmpHelper.DRServerCommandCheck())
                                     {
@@ -803,7 +803,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
           // and marked as failed.
           if (timerFmpConnectionCollection.FirstOrDefault(item => item.FmpObj?.ObjId == fmpId) == null)//filter timer connection
           {
-            FmpController? fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, FmpModelsCollection[i].FmpObj.ObjId) as FmpController;
+            FmpController? fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, FmpModelsCollection[i].FmpObj.ObjId) as FmpController;
             // send a DR command to disconnect from the DR server
             if (fmpController != null)
             {
@@ -1145,7 +1145,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         {
           if (item.IsConnectionDrServer != 1)
           {
-            FmpController fmp = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, item.FmpObj.ObjId);
+            FmpController fmp = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, item.FmpObj.ObjId);
             DeviceParam TargetDevice = FmpHelper.FindTargetFmpByIp(item.Ip, Count, ReceivedParamArray);
             // A nonzero gobalAddr is how a player is recognised as registered on the distribution
             // server. Until it appears, TryNumber keeps counting.

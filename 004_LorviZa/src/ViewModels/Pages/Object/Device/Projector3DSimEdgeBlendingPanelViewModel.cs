@@ -269,7 +269,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         {
             // Nothing is imported when no projector controller exists for this object's id, or
             // when no object is selected.
-            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector,
+            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController,
                     _projectorObject?.ObjId) is ProjectorController projectorController)
             {
                 projectorController.ImportBlendPngFile(path);

@@ -474,7 +474,7 @@ public partial class Projector3DSimGeoDetailAdjustViewModel : ObservableRecipien
             {
                 // The first WarpGeo entry wins, and the cast assumes every WarpGeo entry is a
                 // WarpAdjustData.
-                if (data.AdjustDataType == Model.AdjustDataTypes.WarpGeo)
+                if (data.AdjustDataType == Model.AdjustDataTypes.WarpData)
                 {
                     // 幾何ワープ補正
                     warpAdjData = (Model.WarpAdjustData)data;
@@ -487,7 +487,7 @@ public partial class Projector3DSimGeoDetailAdjustViewModel : ObservableRecipien
             {
                 // FMP->ワープ補正の幾何情報がない場合はデフォルト値で作成
                 // UVマップや補間方法などWarp情報は今後移行するかもしれないため、別処理としている
-                warpAdjData.AdjustDataType = Model.AdjustDataTypes.WarpGeo;
+                warpAdjData.AdjustDataType = Model.AdjustDataTypes.WarpData;
                 // The default object is stored in the model and also returned, so later edits to
                 // it persist in the FMP history.
                 fmp.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(warpAdjData);
@@ -507,7 +507,7 @@ public partial class Projector3DSimGeoDetailAdjustViewModel : ObservableRecipien
             // プロジェクター->ワープ補正の幾何情報の取得
             foreach (var data in proj.AdjustInfo.WarpHistoryList[proj.AdjustInfo.GeoSaveInIndex].AdjustDataList)
             {
-                if (data.AdjustDataType == Model.AdjustDataTypes.WarpGeo)
+                if (data.AdjustDataType == Model.AdjustDataTypes.WarpData)
                 {
                     // 幾何ワープ補正
                     warpAdjData = (Model.WarpAdjustData)data;
@@ -519,7 +519,7 @@ public partial class Projector3DSimGeoDetailAdjustViewModel : ObservableRecipien
             if (!exist)
             {
                 // プロジェクターの幾何情報ない場合はデフォルト値で作成
-                warpAdjData.AdjustDataType = Model.AdjustDataTypes.WarpGeo;
+                warpAdjData.AdjustDataType = Model.AdjustDataTypes.WarpData;
                 // As in the FMP branch, the new default entry is added to the projector's history,
                 // so the returned object is the stored one.
                 proj.AdjustInfo.WarpHistoryList[proj.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(warpAdjData);

@@ -62,7 +62,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     bool bFind = false;
                     foreach (GarvoLio.AdjustData data in obj.AdjustInfo.WarpHistoryList[i].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.WarpAdjustData)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             _data[i] = (GarvoLio.WarpAdjustData)data;
                             bFind = true;
@@ -73,7 +73,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     // history so that later edits are kept.
                     if (!bFind)
                     {
-                        _data[i].AdjustDataType = AdjustDataTypes.WarpAdjustData;
+                        _data[i].AdjustDataType = AdjustDataTypes.WarpData;
                         obj.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(_data[i]);
                     }
                 }

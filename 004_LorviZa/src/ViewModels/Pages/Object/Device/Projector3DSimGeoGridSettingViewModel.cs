@@ -833,7 +833,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     bool exists = false;
                     foreach (var d in output.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (d.AdjustDataType == AdjustDataTypes.Warp)
+                        if (d.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             // The first Warp entry is used and later ones are ignored.
                             data = (WarpAdjustData)d;
@@ -844,7 +844,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                     if (!exists)
                     {
-                        data.AdjustDataType = AdjustDataTypes.Warp;
+                        data.AdjustDataType = AdjustDataTypes.WarpData;
                         output.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(data);
                     }
                 }
@@ -859,7 +859,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     bool exists = false;
                     foreach (var d in projector.AdjustInfo.WarpHistoryList[projector.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (d.AdjustDataType == AdjustDataTypes.Warp)
+                        if (d.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             data = (WarpAdjustData)d;
                             exists = true;
@@ -869,7 +869,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                     if (!exists)
                     {
-                        data.AdjustDataType = AdjustDataTypes.Warp;
+                        data.AdjustDataType = AdjustDataTypes.WarpData;
                         projector.AdjustInfo.WarpHistoryList[projector.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(data);
                     }
                 }

@@ -163,7 +163,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 bool isMatch = false;
                 foreach (AdjustData ad in obj.AdjustInfo.WarpHistoryList[0].AdjustDataList)
                 {
-                    if (ad.AdjustDataType == AdjustDataTypes.WarpAdjust)
+                    if (ad.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)ad;
                         isMatch = true;
@@ -176,7 +176,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // history.
                 if (!isMatch)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.WarpAdjust;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     obj.AdjustInfo.WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
 

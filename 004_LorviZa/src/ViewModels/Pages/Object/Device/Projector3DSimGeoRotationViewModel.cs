@@ -237,7 +237,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // Uses the first WarpAdjustData in the slot; any later ones are ignored.
                 foreach (var adjustData in targetObject.AdjustInfo.WarpHistoryList[targetObject.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                 {
-                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpAdjustData)
+                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)adjustData;
                         isForundData = true;
@@ -249,7 +249,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // slot, so later edits are written into that slot.
                 if (!isForundData)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.WarpAdjustData;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     targetObject.AdjustInfo.WarpHistoryList[targetObject.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
                 }
             }

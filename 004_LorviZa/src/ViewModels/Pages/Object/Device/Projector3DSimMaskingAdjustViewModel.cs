@@ -175,7 +175,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                   
                     var m_AdjustData = new MaskAdjustData
                     {
-                        AdjustDataType = AdjustDataTypes.Mask
+                        AdjustDataType = AdjustDataTypes.MaskAdjustData
                     };
                     _projectorObject?.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList.Add(m_AdjustData);
                     
@@ -256,7 +256,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
         public void SetMaskEnable()
         {
-            var entity = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectorObject?.ObjId) as ProjectorController;
+            var entity = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
             if (entity == null) return;
             // The controller takes 1 for masking on and 0 for off.
             var val = (IsAllEnable) ? 1 : 0;
@@ -337,7 +337,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             var name = $"manual_Mask_{_projectorObject?.AdjustInfo.MaskSaveInIndex}";
             var filename = ProjectManager.GetInstance().GetObjectSpace(_projectorObject) + name + ".png";
 
-            var entity = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectorObject?.ObjId) as ProjectorController;
+            var entity = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
             if (entity != null)
             {
                entity.ImportMaskPngFile(filename);

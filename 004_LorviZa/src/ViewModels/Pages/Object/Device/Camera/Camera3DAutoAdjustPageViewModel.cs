@@ -251,7 +251,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         }
         result = _autoGeoBlendController.ExecuteDetectGridOnsiteWithCamera(ObjectId, mode, null, null);
 
-        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, ObjectId);
+        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ObjectId);
         var cameraObj = IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId) as CameraObject;
         try
         {

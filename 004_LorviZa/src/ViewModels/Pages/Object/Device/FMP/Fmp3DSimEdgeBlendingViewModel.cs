@@ -144,10 +144,10 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         // image.
                         _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                         var adjData = (AdjustData)_ebAdjustData;
-                        adjData.AdjustDataType = AdjustDataTypes.EdgeBlend;
+                        adjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         // This history entry's current type is switched to edge blending before
                         // the data is added.
-                        outputObj.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlend;
+                        outputObj.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         outputObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjData);
                     }
                 }
@@ -165,9 +165,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // The entry added below is the same object held in _ebAdjustData. Later edits
                     // on this page change the stored entry directly.
                     AdjustData adjData = _ebAdjustData;
-                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlend;
+                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     var fmpAdjustInfo = new FmpAdjustInformation();
-                    fmpAdjustInfo.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlend;
+                    fmpAdjustInfo.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     fmpAdjustInfo.EbHistory.AdjustDataList.Add(adjData);
                     outputObj.FmpAdjustInfoList.Add(fmpAdjustInfo);
                 }
@@ -590,8 +590,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                             ebAdjData.ImagePath = "ContentEdgeBlend.png";
                                         }
                                         var adjData = (AdjustData)ebAdjData;
-                                        adjData.AdjustDataType = AdjustDataTypes.EdgeBlend;
-                                        outputObj.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlend;
+                                        adjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
+                                        outputObj.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                                         outputObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjData);
                                     }
                                 }
@@ -611,9 +611,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                         ebAdjData.ImagePath = "ContentEdgeBlend.png";
                                     }
                                     var adjData = (AdjustData)ebAdjData;
-                                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlend;
+                                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                                     var fmpAdjustInfo = new FmpAdjustInformation();
-                                    fmpAdjustInfo.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlend;
+                                    fmpAdjustInfo.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                                     fmpAdjustInfo.EbHistory.AdjustDataList.Add(adjData);
                                     outputObj.FmpAdjustInfoList.Add(fmpAdjustInfo);
                                 }

@@ -662,7 +662,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     foreach (AdjustData adjData in deviceInfo.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
                         // The first Warp-type entry is used and any later ones are ignored.
-                        if (adjData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             ret = (WarpAdjustData)adjData;
                             isFind = true;
@@ -673,7 +673,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     if (!isFind)
                     {
                         // Warp 情報がないのは、Warp 補正を行っていないことを表わす。 行っていない場合のデフォルト値を指定する。
-                        ret.AdjustDataType = AdjustDataTypes.Warp;
+                        ret.AdjustDataType = AdjustDataTypes.WarpData;
 
                         // The default Warp entry is stored back into the device's history, so
                         // later calls find and share the same instance.
@@ -695,7 +695,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     bool isFind = false;
                     foreach (AdjustData adjData in deviceInfo.AdjustInfo.WarpHistoryList[deviceInfo.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (adjData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             ret = (WarpAdjustData)adjData;
                             isFind = true;
@@ -706,7 +706,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     if (!isFind)
                     {
                         // Warp 情報がないのは、Warp 補正を行っていないことを表わす。 行っていない場合のデフォルト値を指定する。
-                        ret.AdjustDataType = AdjustDataTypes.Warp;
+                        ret.AdjustDataType = AdjustDataTypes.WarpData;
                         // As with FMP devices, the created default is stored so that later reads
                         // return this same object.
                         deviceInfo.AdjustInfo.WarpHistoryList[deviceInfo.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(ret);

@@ -102,7 +102,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // toggles write straight into the object's adjustment data.
                     foreach (AdjustData adjData in fp.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (adjData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             _data = (WarpAdjustData)adjData;
                             hasAdd = true;
@@ -114,7 +114,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // and this page share one instance.
                     if (!hasAdd)
                     {
-                        _data.AdjustDataType = AdjustDataTypes.Warp;
+                        _data.AdjustDataType = AdjustDataTypes.WarpData;
                         fp.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                     }
                 }

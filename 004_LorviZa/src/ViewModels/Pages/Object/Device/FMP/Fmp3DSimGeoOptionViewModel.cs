@@ -158,7 +158,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // ignored.
                 foreach (AdjustData data in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (data.AdjustDataType == AdjustDataTypes.Warp)
+                    if (data.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)data;
                         bFound = true;
@@ -171,7 +171,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // through this same reference.
                 if (!bFound)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.Warp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
 

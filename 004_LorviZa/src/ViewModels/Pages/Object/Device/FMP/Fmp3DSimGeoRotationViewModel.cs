@@ -180,7 +180,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // by side in it.
                 foreach (AdjustData item in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (item.AdjustDataType == AdjustDataTypes.TypeWarp)
+                    if (item.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)item;
                         found = true;
@@ -191,7 +191,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // later edits reach the output.
                 if (!found)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.TypeWarp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
             }

@@ -102,9 +102,9 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
         try
         {
             MaskAdjustData maskAdjustData = m_maskAdjustData;
-            maskAdjustData.AdjustDataType = AdjustDataTypes.AdjustDataTypeMask;
+            maskAdjustData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
             var fmpAdjustInformation = new FmpAdjustInformation();
-            fmpAdjustInformation.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.AdjustDataTypeMask;
+            fmpAdjustInformation.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskAdjustData;
             fmpAdjustInformation.MaskHistory.AdjustDataList.Add(maskAdjustData);
             m_fmpOutputObject?.FmpAdjustInfoList.Add(fmpAdjustInformation);
         }
@@ -162,7 +162,7 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
                 {
                     IsAllEnable = false;
                     MaskAdjustData maskAdjustData = m_maskAdjustData;
-                    maskAdjustData.AdjustDataType = AdjustDataTypes.AdjustDataTypeMask;
+                    maskAdjustData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                     // This reuses the same m_maskAdjustData instance that OnLoad added, so it ends
                     // up referenced from two history lists.
                     m_fmpOutputObject.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Add(maskAdjustData);
