@@ -690,7 +690,7 @@ namespace LorviZa.ViewModels
                 return;
 
             FilterOptionPage filterPage = new FilterOptionPage(cameraArea);
-            filterPage.FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Sim;
+            filterPage.FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Simulation;
             filterPage.Owner = System.Windows.Application.Current.MainWindow;
             filterPage.Loaded +=FilterOptionPage_Loaded;
             filterPage.Closed += FilterOptionPage_Closed;

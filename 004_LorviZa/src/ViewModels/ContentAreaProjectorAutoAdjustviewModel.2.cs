@@ -313,7 +313,7 @@ namespace LorviZa.ViewModels
                 return;
             }
             FilterOptionPage filterOptionPage = new FilterOptionPage(cameraArea);
-            filterOptionPage.FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Sim;
+            filterOptionPage.FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Simulation;
             filterOptionPage.Owner = Application.Current.MainWindow;
             filterOptionPage.Loaded += FilterOptionPage_Loaded;
             filterOptionPage.Closed += FilterOptionPage_Closed;

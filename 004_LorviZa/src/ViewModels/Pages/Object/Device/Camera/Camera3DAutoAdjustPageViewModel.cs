@@ -166,7 +166,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 
       var sPages = new FilterOptionPage(cameraArea)
       {
-        FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Sim,
+        FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Simulation,
         Owner = Application.Current.MainWindow,
       };
 

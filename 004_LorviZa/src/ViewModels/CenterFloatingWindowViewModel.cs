@@ -1,0 +1,8 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace LorviZa.ViewModels
+{
+    public partial class CenterFloatingWindowViewModel : ObservableObject
+    {
+    }
+}
