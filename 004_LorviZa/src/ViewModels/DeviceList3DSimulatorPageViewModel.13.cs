@@ -18,6 +18,7 @@ using System.Windows.Media.Imaging;
 using static LorviZa.Controller.ProjectManager;
 using static LorviZa.ViewModels.Messager.MessageToken;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels
 {

@@ -24,6 +24,8 @@ using Wpf.Ui.Mvvm.Contracts;
 using IIAService.Service;
 using log4net;
 using Swashbuckle.AspNetCore.SwaggerGen;
+using CommonEnum = LorviZa.Common.CommonEnum;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.ViewModels
 {

@@ -13,6 +13,7 @@ using LorviZa.Views.Windows;
 using System;
 using System.ComponentModel;
 using System.Windows;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Camera
 {

@@ -31,6 +31,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using LorviZa.Services;
 
 namespace LorviZa.ViewModels.Common
 {

@@ -20,6 +20,7 @@ using System.Windows;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -19,6 +19,7 @@ using LorviZa.Utilities;
 using LorviZa.Controller;
 using LorviZa.ViewModels.Messager;
 using System.Threading.Tasks;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Contents
 {

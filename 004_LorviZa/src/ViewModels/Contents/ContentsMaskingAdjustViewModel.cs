@@ -26,6 +26,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using MessageToken = LorviZa.ViewModels.Messager.MessageToken;
 using MasterDataManager = IIAController.Controller.MasterDataManager;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -27,6 +27,8 @@ using System.Windows.Threading;
 using static LorviZa.Model.AutoFocus;
 using static LorviZa.Model.PjModels;
 using static LorviZa.Views.Windows.ErrorMessageWindow;
+using LorviZa.IntegratedImageAdjust;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -23,6 +23,7 @@ using System.Windows.Controls;
 using LorviZa.IntegratedImageAdjust;
 using Format = LorviZa.Budi.Model.Format;
 using Image = System.Windows.Controls.Image;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
+using LorviZa.ViewModels.Messager;
 namespace LorviZa.ViewModels.Contents
 {
     public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageViewModel

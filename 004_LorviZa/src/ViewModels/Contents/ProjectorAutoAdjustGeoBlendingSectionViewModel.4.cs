@@ -22,6 +22,7 @@ using LorviZa.Utilities;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Service;
 using LorviZa.Views.Pages;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -10,6 +10,7 @@ using LorviZa.Views.Pages;
 using System.ComponentModel;
 using System.Linq;
 using static LorviZa.IntegratedImageAdjust;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.ViewModels.FMP
 {

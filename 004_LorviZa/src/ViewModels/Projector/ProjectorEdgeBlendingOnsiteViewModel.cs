@@ -19,6 +19,8 @@ using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Models;
 using LorviZa.Utilities;
+using CommonEnum = LorviZa.Common.CommonEnum;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.ViewModels.Projector
 {

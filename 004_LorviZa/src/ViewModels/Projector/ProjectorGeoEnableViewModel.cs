@@ -12,6 +12,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using GarvoLio = LorviZa.Model;
+using LorviZa.IntegratedImageAdjust;
 
 
 namespace LorviZa.ViewModels.Projector

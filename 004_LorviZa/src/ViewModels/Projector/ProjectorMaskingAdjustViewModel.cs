@@ -36,6 +36,7 @@ using System.Windows.Media;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Projector
 {

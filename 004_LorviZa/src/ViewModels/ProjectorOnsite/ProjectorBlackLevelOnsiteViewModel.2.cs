@@ -10,6 +10,7 @@ using LorviZa.ViewModels.Common;
 using LorviZa.Views;
 using LorviZa.Views.Windows;
 using Form = System.Windows.Forms.Form;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 
 namespace LorviZa.ViewModels.ProjectorOnsite

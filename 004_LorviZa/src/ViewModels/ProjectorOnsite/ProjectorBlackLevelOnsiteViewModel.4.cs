@@ -1,3 +1,4 @@
+using CommonEnum = LorviZa.Common.CommonEnum;
 namespace LorviZa.ViewModels.ProjectorOnsite;
 
 using System;
