@@ -60,7 +60,7 @@ namespace LorviZa.ViewModels
                 if (IsSceneClick.Color == (Color)ColorConverter.ConvertFromString("#FF204652"))
                 {
                     IsSceneClick = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#353535"));
-                    PageUtilities.RightPanelNavigatePage(PageType.EmptyPage.ToString(), "");
+                    PageUtilities.RightPanelNavigatePage("EmptyPage", "");
                 }
                 SceneIsEnabled = false;
                 SceneCardIsExpanded = false;
@@ -243,7 +243,7 @@ namespace LorviZa.ViewModels
             CommunicationMsgManager.Default.GetMessage<SelectionObjectMsg>().SelectionObjectWpf(null);
             // This assumes the default scene already exists at index 0, which Loaded ensures by
             // creating one when the list is empty.
-            PageUtilities.RightPanelNavigatePage(PageType.Scene.ToString(), IIAController.Controller.MasterDataManager.Default.SceneList(true)[0].ObjId);
+            PageUtilities.RightPanelNavigatePage("Scene", IIAController.Controller.MasterDataManager.Default.SceneList(true)[0].ObjId);
             WeakReferenceMessenger.Default.Send(IIAController.Controller.MasterDataManager.Default.SceneList(true)[0].ObjId, MessageToken.SetIsSelectState);
             WeakReferenceMessenger.Default.Send<object, string>("", MessageToken.CameraZoomInPagesClose);
         }
