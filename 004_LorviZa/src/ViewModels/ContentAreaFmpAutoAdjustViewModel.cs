@@ -30,6 +30,7 @@ using LorviZa.ViewModels.Projector;
 using IIAController;
 using GarvoLio.Data;
 using System.Threading;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 
 namespace LorviZa.ViewModels

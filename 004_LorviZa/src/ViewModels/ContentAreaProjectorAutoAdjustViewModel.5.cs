@@ -21,6 +21,7 @@ using LorviZa.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels
 {

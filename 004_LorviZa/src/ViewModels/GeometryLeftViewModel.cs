@@ -16,8 +16,6 @@ using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 
-using GarvoLio = LorviZa.Model;
-using IIAController = LorviZa.Controller;
 using IIAErrorHandling = LorviZa.ErrorHandling;
 using LorviZa.Views.Windows;
 

@@ -18,7 +18,6 @@ using System.IO;
 using System.Linq;
 using System.Timers;
 using System.Windows;
-using IIAService = LorviZa.Service;
 
 namespace LorviZa.ViewModels
 {
@@ -427,8 +426,8 @@ namespace LorviZa.ViewModels
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_GEOMETRY.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                         fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_GeoMetry;
                         // The relative path is resolved against the file's folder. A path that
                         // leaves that folder throws.
@@ -446,8 +445,8 @@ namespace LorviZa.ViewModels
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_EDGEBLENDING.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                         fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_EdgeBlend;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_EDGEBLENDING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
@@ -462,8 +461,8 @@ namespace LorviZa.ViewModels
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_BLACKLEVEL.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                         fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_BlackLevel;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_BLACKLEVEL.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
@@ -478,8 +477,8 @@ namespace LorviZa.ViewModels
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_MASKING.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                         fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_Mask;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_MASKING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
@@ -497,8 +496,8 @@ namespace LorviZa.ViewModels
                     {
                         //3COLOR of Smoothing Map
                         {
-                            IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                            IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                            Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                            Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                             fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching1;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath3Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
@@ -506,8 +505,8 @@ namespace LorviZa.ViewModels
                         }
 
                         {
-                            IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                            IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                            Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                            Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                             fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching2;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath7Color));
                             content.FmpCgiDataList.Add(fmpCgiData);

@@ -26,6 +26,7 @@ using static PresentationForm.HeaderListItem;
 using MessageBox = System.Windows.MessageBox;
 using DetectGridManual = LorviZa.Views.DetectGridManual;
 using System.Net.NetworkInformation;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels.Common
 {

@@ -26,6 +26,7 @@ using Wpf.Ui.Common.Interfaces;
 using Brushes = System.Windows.Media.Brushes;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -29,6 +29,7 @@ using GarvoLio.Data;
 using LorviZa.Models;
 using Wpf.Ui.Common;
 using System.ComponentModel;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels.Contents
 {

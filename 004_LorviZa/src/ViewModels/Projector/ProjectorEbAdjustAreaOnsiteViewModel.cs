@@ -18,7 +18,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using IIAController = IIAController.Controller;
 using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Projector
@@ -158,7 +157,7 @@ namespace LorviZa.ViewModels.Projector
             // The lookup uses the local projectID, which is empty when no floating window is
             // found. If no object is found, the resolution keeps its initial values and the
             // movable range is worked out from them.
-            pjObject = IIAController.MasterDataManager.Default.GetObject(projectID) as ProjectorObject;
+            pjObject = IIAController.Controller.MasterDataManager.Default.GetObject(projectID) as ProjectorObject;
             if (pjObject != null)
             {
                 _resolutionInfo = new Resolution();

@@ -10,7 +10,6 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Views.Windows;
-using GarvoLio = LorviZa.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -25,8 +24,8 @@ namespace LorviZa.ViewModels.Projector
 		#region メンバ変数
 
 		public IIAGridCalcNative _gridCalcNative;
-		public GarvoLio.BaseObject? _baseObject;
-		private GarvoLio.ProjectorObject? _projectorObject;
+		public Model.BaseObject? _baseObject;
+		private Model.ProjectorObject? _projectorObject;
 
 		#endregion
 		public nint _gridCalcHandle = IntPtr.Zero;
@@ -196,7 +195,7 @@ namespace LorviZa.ViewModels.Projector
 				_gridCalcHandle  = _gridCalcNative.InitProjectorDeviceLibrary();
 			}
             _baseObject = IIAController.Controller.MasterDataManager.Default.GetObject(strObjId);
-			_projectorObject = _baseObject as GarvoLio.ProjectorObject;
+			_projectorObject = _baseObject as Model.ProjectorObject;
 			if (_projectorObject != null)
 			{
 				DevicesName = _projectorObject.ObjName;

@@ -9,7 +9,6 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Object.Device;
 using System;
 using System.Windows;
-using GarvoLio = LorviZa.Model;
 
 namespace LorviZa.ViewModels.Pages.Object.Device
 {
@@ -30,7 +29,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         [ObservableProperty]
         string _savedTime = "";
 
-        Model.WarpAdjustData[] _data = new GarvoLio.WarpAdjustData[3];
+        Model.WarpAdjustData[] _data = new Model.WarpAdjustData[3];
 
         UndoGeSaveIn undoHistory = new UndoGeSaveIn();
 
@@ -43,9 +42,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         {
             // Fresh objects are made on each load so data from an earlier object does not carry
             // over when GetObject finds nothing.
-            _data[0] = new GarvoLio.WarpAdjustData();
-            _data[1] = new GarvoLio.WarpAdjustData();
-            _data[2] = new GarvoLio.WarpAdjustData();
+            _data[0] = new Model.WarpAdjustData();
+            _data[1] = new Model.WarpAdjustData();
+            _data[2] = new Model.WarpAdjustData();
 
             StrObjId = strObjId;
 
@@ -60,11 +59,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         obj.AdjustInfo.WarpHistoryList[i] = new AdjustHistory();
 
                     bool bFind = false;
-                    foreach (GarvoLio.AdjustData data in obj.AdjustInfo.WarpHistoryList[i].AdjustDataList)
+                    foreach (Model.AdjustData data in obj.AdjustInfo.WarpHistoryList[i].AdjustDataList)
                     {
                         if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
-                            _data[i] = (GarvoLio.WarpAdjustData)data;
+                            _data[i] = (Model.WarpAdjustData)data;
                             bFind = true;
                             break;
                         }
@@ -80,7 +79,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                 // The slot index is taken from GeoSaveInIndex, while SaveInIndex below is one
                 // higher; 0 means correction is off and 1 to 3 name slots 0 to 2.
-                Model.WarpAdjustData nameData = obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList[0] as GarvoLio.WarpAdjustData;
+                Model.WarpAdjustData nameData = obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList[0] as Model.WarpAdjustData;
                 if (nameData != null && nameData.IsGeoEnable == 1)
                 {
                     SaveInIndex = obj.AdjustInfo.GeoSaveInIndex + 1;

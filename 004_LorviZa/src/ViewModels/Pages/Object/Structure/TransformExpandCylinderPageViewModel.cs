@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 
-using GarvoLio = LorviZa.Model;
 using IIAViewModel = LorviZa.ViewModels;
 using IIACommunicationMsg = LorviZa.CommunicationMsg;
 using IIAUtilities = LorviZa.Utilities.Utilities;
@@ -25,7 +24,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
         [ObservableProperty]
         private bool _isBottomFace = true;
         [ObservableProperty]
-        private GarvoLio.ScreenSeeThroughMode _seeThroughMode;
+        private Model.ScreenSeeThroughMode _seeThroughMode;
         [ObservableProperty]
         private double _radius = 5 * 0.1;
         [ObservableProperty]
@@ -249,18 +248,18 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
         #endregion
         public override void UpdateShowData(string message)
         {
-            GarvoLio.StructureObject structureObj = (GarvoLio.StructureObject)IIAController.Controller.MasterDataManager.Default.GetObject(message);
+            Model.StructureObject structureObj = (Model.StructureObject)IIAController.Controller.MasterDataManager.Default.GetObject(message);
             if (structureObj != null)
             {
                 if (structureObj.StructurePrefab != null)
                 {
-                    if (structureObj.StructureType == GarvoLio.StructureTypes.CYLINDER)
+                    if (structureObj.StructureType == Model.StructureTypes.CYLINDER)
                     {
                         // 表示データ更新中のフラグを立てる(連動して値が変わることを防ぐ)
                         this.IsInit = true;
                         base.UpdateShowData(message);
 
-                        GarvoLio.StructureCylinder structureCylinder = (GarvoLio.StructureCylinder)structureObj.StructurePrefab;
+                        Model.StructureCylinder structureCylinder = (Model.StructureCylinder)structureObj.StructurePrefab;
                         if (structureCylinder != null)
                         {
                             // The Last values are seeded before the radii are set, so the first
@@ -325,7 +324,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             }
             IIACommunicationMsg.UpdateObjectMsg msg = IIACommunicationMsg.CommunicationMsgManager.Default.GetMessage<IIACommunicationMsg.UpdateObjectMsg>();
 
-            GarvoLio.StructureCylinder structureCylinder = new GarvoLio.StructureCylinder();
+            Model.StructureCylinder structureCylinder = new Model.StructureCylinder();
             structureCylinder.IsTopFace = this.IsTopFace;
             structureCylinder.IsBottomFace = this.IsBottomFace;
             structureCylinder.SeeThroughMode = this.SeeThroughMode;
@@ -356,17 +355,17 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
         /// <param name="objID"></param>
         private void SaveChangeInfoExpand(string objID)
         {
-            GarvoLio.StructureObject structureObj = (GarvoLio.StructureObject)IIAController.Controller.MasterDataManager.Default.GetObject(objID);
+            Model.StructureObject structureObj = (Model.StructureObject)IIAController.Controller.MasterDataManager.Default.GetObject(objID);
             if (structureObj == null)
             {
                 return;
             }
             // If the stored prefab is null, a new cylinder is filled in but never attached to
             // structureObj, so nothing is stored in that case.
-            GarvoLio.StructureCylinder structureCylinder = (GarvoLio.StructureCylinder)structureObj.StructurePrefab;
+            Model.StructureCylinder structureCylinder = (Model.StructureCylinder)structureObj.StructurePrefab;
             if (structureCylinder == null)
             {
-                structureCylinder = new GarvoLio.StructureCylinder();
+                structureCylinder = new Model.StructureCylinder();
             }
             structureCylinder.IsTopFace = this.IsTopFace;
             structureCylinder.IsBottomFace = this.IsBottomFace;
@@ -402,9 +401,9 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             // again and no undo entry is recorded.
             this.isUnitySend = true;
             this.IsInit = true;
-            if (obj is GarvoLio.StructureCylinder)
+            if (obj is Model.StructureCylinder)
             {
-                GarvoLio.StructureCylinder structureCylinder = (GarvoLio.StructureCylinder)obj;
+                Model.StructureCylinder structureCylinder = (Model.StructureCylinder)obj;
                 this.IsTopFace = structureCylinder.IsTopFace;
                 this.IsBottomFace = structureCylinder.IsBottomFace;
                 this.SeeThroughMode = structureCylinder.SeeThroughMode;
@@ -568,16 +567,16 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                     // UIを更新するため、更新停止
                     this.IsInit = true;
 
-                    GarvoLio.StructureCylinder structureCylinder = null;
+                    Model.StructureCylinder structureCylinder = null;
                     // OLD_VALUE applies the snapshot taken before the edit, which is undo; any
                     // other DataType applies the snapshot taken after, which is redo.
                     if ((history.DataType == Models.UndoHistoryDataType.OLD_VALUE))
                     {
-                        structureCylinder = (GarvoLio.StructureCylinder)(history.OldTransformDate);
+                        structureCylinder = (Model.StructureCylinder)(history.OldTransformDate);
                     }
                     else
                     {
-                        structureCylinder = (GarvoLio.StructureCylinder)(history.NewTransformDate);
+                        structureCylinder = (Model.StructureCylinder)(history.NewTransformDate);
                     }
 
                     this.IsTopFace = structureCylinder.IsTopFace;
@@ -619,7 +618,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             this.undoHistory.OwnerUIParts = this;
             this.undoHistory.Operate = operate;
 
-            GarvoLio.GeneralObject genObj = (GarvoLio.GeneralObject)IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId);
+            Model.GeneralObject genObj = (Model.GeneralObject)IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId);
             if (genObj == null)
             {
                 this.undoHistory = null;
@@ -630,8 +629,8 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             {
                 // This copies the stored cylinder field by field. The derived values and
                 // IsSolidLinked are not captured and are recomputed on undo.
-                GarvoLio.StructureCylinder structureCylinderOrg = (GarvoLio.StructureCylinder)((GarvoLio.StructureObject)genObj).StructurePrefab;
-                GarvoLio.StructureCylinder structureCylinder = new GarvoLio.StructureCylinder();
+                Model.StructureCylinder structureCylinderOrg = (Model.StructureCylinder)((Model.StructureObject)genObj).StructurePrefab;
+                Model.StructureCylinder structureCylinder = new Model.StructureCylinder();
                 structureCylinder.IsTopFace = structureCylinderOrg.IsTopFace;
                 structureCylinder.IsBottomFace = structureCylinderOrg.IsBottomFace;
                 structureCylinder.SeeThroughMode = structureCylinderOrg.SeeThroughMode;
@@ -659,12 +658,12 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
 
             // This assumes the object still exists. Unlike in CreateTransformUndoHistory, there is
             // no null check before the casts.
-            GarvoLio.GeneralObject genObj = (GarvoLio.GeneralObject)IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId);
+            Model.GeneralObject genObj = (Model.GeneralObject)IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId);
 
             if (undoHistory.Operate == Models.TransformOperate.StructureProp)
             {
-                GarvoLio.StructureCylinder structureCylinderOrg = (GarvoLio.StructureCylinder)((GarvoLio.StructureObject)genObj).StructurePrefab;
-                GarvoLio.StructureCylinder structureCylinder = new GarvoLio.StructureCylinder();
+                Model.StructureCylinder structureCylinderOrg = (Model.StructureCylinder)((Model.StructureObject)genObj).StructurePrefab;
+                Model.StructureCylinder structureCylinder = new Model.StructureCylinder();
                 structureCylinder.IsTopFace = structureCylinderOrg.IsTopFace;
                 structureCylinder.IsBottomFace = structureCylinderOrg.IsBottomFace;
                 structureCylinder.SeeThroughMode = structureCylinderOrg.SeeThroughMode;
