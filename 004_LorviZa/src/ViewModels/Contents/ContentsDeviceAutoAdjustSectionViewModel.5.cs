@@ -36,10 +36,12 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// 初期化中フラグ
     /// </summary>
     private bool isInitiation = false;
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// サーバイベント情報
     /// </summary>
     private ServerEvent? serverEvent;
+#endif
 #if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// ステータスメッセージ
@@ -276,6 +278,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
 #endif
 
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// リセットボタン押下時の処理
     /// </summary>
@@ -339,6 +342,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         VerModeEnabled = config.UiSetting.Automatic.VerModeEnabled;
         R360ModeEnabled = config.UiSetting.Automatic.R360ModeEnabled;
     }
+#endif
 
     /// <summary>
     /// ボタン OKをクリックした場合、自動調整のモードを変更する
@@ -411,6 +415,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     }
 #endif
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// プロシジャでCOMシリアルを発行する
     /// </summary>
@@ -423,6 +428,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         serverRecv.ComPortName = ComDeviceSelectItem?.Name ?? "";
         await ServerSend.ServerCommTask(serverRecv);
     }
+#endif
 
 #if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
     /// <summary>
@@ -469,6 +475,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     }
 #endif
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// プロシジャでCOMシリアル通信の結果を取得する
     /// </summary>
@@ -835,9 +842,11 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         Common.Utils.ShowToastMessage(StringLiterals.AUTO_ADJUST_WARNING_001, Wpf.Ui.Common.SymbolRegular.Warning24);
         logger.LogInformation(StringLiterals.LOG_AUTO_ADJUST_WARNING_001);
     }
+#endif
 
     #region [露出調整レベル設定]
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// 「初めて」モードかを判定する
     /// </summary>
@@ -858,6 +867,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             return true;
         }
     }
+#endif
 
     #endregion
 }
