@@ -863,7 +863,7 @@ namespace LorviZa.ViewModels
                         // is still notified, because isUnitySend stays false.
                         this.IsInit = true;
                         IIAVector3 position;
-                        if (message.DataType == UndoHistoryDataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             position = (IIAVector3)undoHistory.OldTransformDate;
                         }
@@ -881,7 +881,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Rotation:
                         this.IsInit = true;
                         IIAVector3 rotation;
-                        if (message.DataType == UndoHistoryDataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             rotation = (IIAVector3)undoHistory.OldTransformDate;
                         }
@@ -899,7 +899,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Scale:
                         this.IsInit = true;
                         IIAVector3 scale;
-                        if (message.DataType == UndoHistoryDataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             scale = (IIAVector3)undoHistory.OldTransformDate;
                         }
@@ -916,7 +916,7 @@ namespace LorviZa.ViewModels
                         break;
                     case TransformOperate.StructureProp:
                         this.IsInit = true;
-                        if (message.DataType == UndoHistoryDataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             IsSolidLinked = (bool)undoHistory.OldTransformDate;
                         }
@@ -930,7 +930,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.PositionScale:
                         this.IsInit = true;
                         ConfigInformation configInfo = null;
-                        if (message.DataType == UndoHistoryDataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             configInfo = (ConfigInformation)undoHistory.OldTransformDate;
 

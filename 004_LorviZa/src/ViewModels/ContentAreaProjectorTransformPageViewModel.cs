@@ -1531,7 +1531,7 @@ namespace LorviZa.ViewModels
                         // history. Unity and the stored object are therefore updated explicitly.
                         IsInit = true;
                         IIAVector3 position;
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             position = (IIAVector3)history.OldTransformDate;
                         }
@@ -1549,7 +1549,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Rotation:
                         IsInit = true;
                         IIAVector3 rotation;
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             rotation = (IIAVector3)history.OldTransformDate;
                         }
@@ -1567,7 +1567,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Scale:
                         IsInit = true;
                         IIAVector3 scale;
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             scale = (IIAVector3)history.OldTransformDate;
                         }
@@ -1584,7 +1584,7 @@ namespace LorviZa.ViewModels
                         break;
                     case TransformOperate.StructureProp:
                         IsInit = true;
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             IsSolidLinked = (bool)history.OldTransformDate;
                         }
@@ -1600,7 +1600,7 @@ namespace LorviZa.ViewModels
                         // PositionScale entries hold a ConfigInformation with both Center and
                         // Scaling, and both are restored and sent.
                         ConfigInformation configInfo = null;
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             configInfo = (ConfigInformation)history.OldTransformDate;
                         }
@@ -1623,7 +1623,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Cylinder:
                         IsInit = true;
                         IIAVector3 cylinder;
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             cylinder = (IIAVector3)history.OldTransformDate;
                         }
@@ -1645,7 +1645,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.FlatCircleSwitch:
                         IsInit = true;
                         
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             IsFlatType = (bool)history.OldTransformDate;
                         }
@@ -1663,7 +1663,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.InnerOuterSwitch:
                         IsInit = true;
 
-                        if (message.DataType == DataKindEnum.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             IsInnerType = (bool)history.OldTransformDate;
                         }

@@ -685,7 +685,7 @@ namespace LorviZa.ViewModels
                     StructureCone cone = null;
                     // The DataType chooses the snapshot: the old state for undo, and the new state
                     // for redo.
-                    if (message.DataType == UndoDataType.old)
+                    if (message.DataType == HistoryType.Undo)
                     {
                         cone = (StructureCone)undoHis.OldTransformDate;
                     }

@@ -552,7 +552,7 @@ namespace LorviZa.ViewModels
                     // a new undo step.
                     IsInit = true;
                     StructureSphere datas = null;
-                    if (message.DataType == UndoRedoType.UNDO)
+                    if (message.DataType == HistoryType.Undo)
                     {
                         // The cast assumes that every StructureProp history for this object was
                         // recorded with StructureSphere snapshots.

@@ -1034,7 +1034,7 @@ namespace LorviZa.ViewModels
                         IIAVector3 pos;
                         // OldData restores the value from before the change (undo); any other data
                         // type applies the value after it (redo).
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             pos = (IIAVector3)objKind.OldTransformDate;
                         }
@@ -1053,7 +1053,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Rotation:
                         IsInit = true;
                         IIAVector3 rot;
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             rot = (IIAVector3)objKind.OldTransformDate;
                         }
@@ -1072,7 +1072,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Scale:
                         IsInit = true;
                         IIAVector3 sca;
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             sca = (IIAVector3)objKind.OldTransformDate;
                         }
@@ -1093,7 +1093,7 @@ namespace LorviZa.ViewModels
                         // PositionRotation entries store a ConfigInformation holding both center
                         // and rotation, not a single vector.
                         ConfigInformation config = null;
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             config = (ConfigInformation)objKind.OldTransformDate;
                         }

@@ -842,7 +842,7 @@ namespace LorviZa.ViewModels.FMP
                     // Enable
                     if (value.PropertyName == "IsAllEnable")
                     {
-                        if (history.DataType == UndoDataTypes.OldValue)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             IsAllEnable = value.OldValue.BoolValue;
                         }
@@ -872,7 +872,7 @@ namespace LorviZa.ViewModels.FMP
                 // リセット判定
                 if (!history.IsReset)
                 {
-                    if (history.DataType == UndoDataTypes.OldValue)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         // The passive flag stops these writes from adding history or running
                         // linked propagation. The Last fields are set as well, so the next linked

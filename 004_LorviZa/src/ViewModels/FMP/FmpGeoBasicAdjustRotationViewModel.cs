@@ -370,7 +370,7 @@ namespace LorviZa.ViewModels.FMP
                         {
                             // Undo restores OldValue. Any other data type is treated as redo and
                             // applies NewValue.
-                            if (history.DataType == UndoHistory.DataTypes.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 this.IsAutoRecuction = propertyHistory.OldValue.BoolValue;
                             }
@@ -381,7 +381,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (propertyHistory.PropertyName == "RotateDegree")
                         {
-                            if (history.DataType == UndoHistory.DataTypes.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 this.RotateDegree = propertyHistory.OldValue.DoubleValue;
                             }

@@ -1250,7 +1250,7 @@ namespace LorviZa.ViewModels.FMP
                         // restored before the keystone values.
                         if (item.PropertyName == nameof(IsKeystoneChecked))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsKeystoneChecked = item.OldValue.BoolValue;
                             }
@@ -1261,7 +1261,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(UpperLeftH))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperLeftH = item.OldValue.DoubleValue;
                             }
@@ -1272,7 +1272,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(UpperLeftV))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperLeftV = item.OldValue.DoubleValue;
                             }
@@ -1283,7 +1283,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(UpperRightH))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperRightH = item.OldValue.DoubleValue;
                             }
@@ -1294,7 +1294,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(UpperRightV))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperRightV = item.OldValue.DoubleValue;
                             }
@@ -1305,7 +1305,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LowerLeftH))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerLeftH = item.OldValue.DoubleValue;
                             }
@@ -1316,7 +1316,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LowerLeftV))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerLeftV = item.OldValue.DoubleValue;
                             }
@@ -1327,7 +1327,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LowerRightH))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerRightH = item.OldValue.DoubleValue;
                             }
@@ -1338,7 +1338,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LowerRightV))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerRightV = item.OldValue.DoubleValue;
                             }
@@ -1349,7 +1349,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(PincushionU))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionU = item.OldValue.IntValue;
                             }
@@ -1360,7 +1360,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(PincushionD))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionD = item.OldValue.IntValue;
                             }
@@ -1371,7 +1371,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(PincushionL))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionL = item.OldValue.IntValue;
                             }
@@ -1382,7 +1382,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(PincushionR))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionR = item.OldValue.IntValue;
                             }
@@ -1393,7 +1393,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LinearityH))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LinearityH = item.OldValue.IntValue;
                             }
@@ -1404,7 +1404,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LinearityV))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LinearityV = item.OldValue.IntValue;
                             }
@@ -1415,7 +1415,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(AutoAdjustFlg))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 AutoAdjustFlg = item.OldValue.BoolValue;
                             }
@@ -1426,7 +1426,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(KeystoneVK))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneVK = item.OldValue.DoubleValue;
                             }
@@ -1437,7 +1437,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(KeystoneHK))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneHK = item.OldValue.DoubleValue;
                             }
@@ -1448,7 +1448,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(KeystoneHB))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneHB = item.OldValue.DoubleValue;
                             }
@@ -1459,7 +1459,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(KeystoneVB))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneVB = item.OldValue.DoubleValue;
                             }
@@ -1470,7 +1470,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(LensThrowRatio))
                         {
-                            if (history.DataType == UndoTransferDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LensThrowRatio = item.OldValue.DoubleValue;
                             }

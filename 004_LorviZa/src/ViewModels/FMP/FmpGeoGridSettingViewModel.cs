@@ -783,7 +783,7 @@ namespace LorviZa.ViewModels.FMP
                     {
                         if (item.PropertyName == nameof(IsSquare))
                         {
-                            if (history.DataType == UndoHistory.DataStatus.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsSquare = item.OldValue.BoolValue;
                             }
@@ -794,7 +794,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(GridNumHor))
                         {
-                            if (history.DataType == UndoHistory.DataStatus.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumHor = item.OldValue.IntValue;
                             }
@@ -805,7 +805,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(GridNumVer))
                         {
-                            if (history.DataType == UndoHistory.DataStatus.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumVer = item.OldValue.IntValue;
                             }
@@ -816,7 +816,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (item.PropertyName == nameof(GridNumIdx))
                         {
-                            if (history.DataType == UndoHistory.DataStatus.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumIdx = item.OldValue.IntValue;
                             }
@@ -829,7 +829,7 @@ namespace LorviZa.ViewModels.FMP
 
                     // Only undo restores the grid point positions saved before the change. A redo
                     // keeps the positions produced by the count change itself.
-                    if (history.DataType == UndoHistory.DataStatus.Old)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         var geoAdjustGridPanel = IntegratedImageAdjust.App.GetService<GeoAdjustGridPanel>();
                         if (geoAdjustGridPanel != null)

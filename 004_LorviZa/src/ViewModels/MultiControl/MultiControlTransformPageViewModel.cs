@@ -719,7 +719,7 @@ namespace LorviZa.ViewModels.MultiControl
                             // A Position entry stores a bare IIAVector3. A Rotation entry stores a
                             // ConfigInformation holding both center and rotation. The casts depend
                             // on that pairing made in CreateTransformUndoHistory.
-                            if (message.DataType == NotifyDataType.Undo)
+                            if (message.DataType == HistoryType.Undo)
                             {
                                 transformdata = (IIAVector3)item.OldTransformDate;
                             }
@@ -751,7 +751,7 @@ namespace LorviZa.ViewModels.MultiControl
                         foreach (var item in tmpMsg.TransformList)
                         {
                             ConfigInformation transformdata = null;
-                            if (message.DataType == NotifyDataType.Undo)
+                            if (message.DataType == HistoryType.Undo)
                             {
                                 transformdata = (ConfigInformation)item.OldTransformDate;
                             }

@@ -966,7 +966,7 @@ namespace LorviZa.ViewModels.Projector
                     {
                         if (item.PropertyName == nameof(IsSquare))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 IsSquare = item.OldValue.BoolValue;
                             }
@@ -977,7 +977,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         else if (item.PropertyName == nameof(GridNumHor))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 GridNumHor = item.OldValue.IntValue;
                             }
@@ -988,7 +988,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         else if (item.PropertyName == nameof(GridNumVer))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 GridNumVer = item.OldValue.IntValue;
                             }
@@ -999,7 +999,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         else if (item.PropertyName == nameof(GridNumIdx))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 GridNumIdx = item.OldValue.IntValue;
                             }
@@ -1012,7 +1012,7 @@ namespace LorviZa.ViewModels.Projector
 
                     // Detailed grid data is restored only on undo. On redo the panel is left to
                     // rebuild from the new counts.
-                    if (h.DataType == UndoOperationType.Undo)
+                    if (h.DataType == HistoryType.Undo)
                     {
                         ProjectorGeoAdjustGridPanel? geoAdjustGridPanel = App.GetService<ProjectorGeoAdjustGridPanel>();
                         if (geoAdjustGridPanel != null)

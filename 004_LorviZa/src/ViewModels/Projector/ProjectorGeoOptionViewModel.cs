@@ -671,7 +671,7 @@ namespace LorviZa.ViewModels.Projector
 					{
 						if (v.PropertyName == nameof(IsShowAspectRatio))
 						{
-							if (history.DataType == UndoRedoDataTypes.Undo)
+							if (history.DataType == HistoryType.Undo)
 							{
 								// Restoring a value goes through the property setter, so
 								// OnPropertyChanged runs again. It resends the aspect command,
@@ -685,7 +685,7 @@ namespace LorviZa.ViewModels.Projector
 						}
 						else if (v.PropertyName == nameof(AspectRatioIdx))
 						{
-							if (history.DataType == UndoRedoDataTypes.Undo)
+							if (history.DataType == HistoryType.Undo)
 							{
 								AspectRatioIdx = v.OldValue.IntValue;
 							}

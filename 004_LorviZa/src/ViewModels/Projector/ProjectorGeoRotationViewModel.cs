@@ -443,7 +443,7 @@ namespace LorviZa.ViewModels.Projector
 					{
 						if (h.PropertyName == "IsAutoRecuction")
 						{
-							if (undoProperty.DataType == ModifyDataTypes.Undo)
+							if (undoProperty.DataType == HistoryType.Undo)
 							{
 								// Setting these properties goes back through OnPropertyChanged.
 								// That sends the values to the panel and updates _data.
@@ -456,7 +456,7 @@ namespace LorviZa.ViewModels.Projector
 						}
 						else if (h.PropertyName == "RotateDegree")
 						{
-							if (undoProperty.DataType == ModifyDataTypes.Undo)
+							if (undoProperty.DataType == HistoryType.Undo)
 							{
 								RotateDegree = h.OldValue.DoubleValue;
 							}

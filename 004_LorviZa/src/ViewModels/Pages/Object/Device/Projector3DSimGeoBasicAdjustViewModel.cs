@@ -1147,7 +1147,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         case "IsKeystoneChecked":
                             // DataTypes.Old restores the values from before the change, which is
                             // undo. Any other type applies the new values, which is redo.
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsKeystoneChecked = value.OldValue.BoolValue;
                             }
@@ -1157,7 +1157,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "UpperLeftH":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperLeftH = value.OldValue.DoubleValue;
                             }
@@ -1167,7 +1167,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "UpperLeftV":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperLeftV = value.OldValue.DoubleValue;
                             }
@@ -1177,7 +1177,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "UpperRightH":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperRightH = value.OldValue.DoubleValue;
                             }
@@ -1187,7 +1187,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "UpperRightV":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperRightV = value.OldValue.DoubleValue;
                             }
@@ -1197,7 +1197,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LowerLeftH":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerLeftH = value.OldValue.DoubleValue;
                             }
@@ -1207,7 +1207,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LowerLeftV":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerLeftV = value.OldValue.DoubleValue;
                             }
@@ -1217,7 +1217,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LowerRightH":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerRightH = value.OldValue.DoubleValue;
                             }
@@ -1227,7 +1227,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LowerRightV":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerRightV = value.OldValue.DoubleValue;
                             }
@@ -1237,7 +1237,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "PincushionU":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionU = value.OldValue.IntValue;
                             }
@@ -1247,7 +1247,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "PincushionD":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionD = value.OldValue.IntValue;
                             }
@@ -1257,7 +1257,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "PincushionL":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionL = value.OldValue.IntValue;
                             }
@@ -1267,7 +1267,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "PincushionR":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionR = value.OldValue.IntValue;
                             }
@@ -1277,7 +1277,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LinearityH":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LinearityH = value.OldValue.IntValue;
                             }
@@ -1287,7 +1287,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LinearityV":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LinearityV = value.OldValue.IntValue;
                             }
@@ -1297,7 +1297,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "AutoAdjustFlg":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 AutoAdjustFlg = value.OldValue.BoolValue;
                             }
@@ -1307,7 +1307,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "KeystoneVK":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneVK = value.OldValue.DoubleValue;
                             }
@@ -1317,7 +1317,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "KeystoneHK":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneHK = value.OldValue.DoubleValue;
                             }
@@ -1327,7 +1327,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "KeystoneHB":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneHB = value.OldValue.DoubleValue;
                             }
@@ -1337,7 +1337,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "KeystoneVB":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneVB = value.OldValue.DoubleValue;
                             }
@@ -1347,7 +1347,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             break;
                         case "LensThrowRatio":
-                            if (history.DataType == DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LensThrowRatio = value.OldValue.DoubleValue;
                             }

@@ -1087,7 +1087,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 {
                     if (value.PropertyName == nameof(IsSquare))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             IsSquare = value.OldValue.BoolValue;
                         }
@@ -1098,7 +1098,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else if (value.PropertyName == nameof(GridNumHor))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             GridNumHor = value.OldValue.IntValue;
                         }
@@ -1109,7 +1109,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else if (value.PropertyName == nameof(GridNumVer))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             GridNumVer = value.OldValue.IntValue;
                         }
@@ -1120,7 +1120,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else if (value.PropertyName == nameof(GridNumIdx))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             GridNumIdx = value.OldValue.IntValue;
                         }
@@ -1133,7 +1133,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                 // The stored grid shapes are restored only on undo. On redo the panel is rebuilt
                 // from the reapplied counts.
-                if (history.DataType == UndoDataType.Undo)
+                if (history.DataType == HistoryType.Undo)
                 {
                     // 幾何補正グリッド表示
                     Projector3DSimGeoAdjustGridPanel geoAdjustGridPanel = App.GetService<Projector3DSimGeoAdjustGridPanel>();

@@ -516,7 +516,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         {
                             // Undo restores the old value. Any other data type is treated as redo
                             // and applies the new value.
-                            if (u.DataType == UndoDataType.UNDO)
+                            if (u.DataType == HistoryType.Undo)
                             {
                                 IsShowAspectRatio = v.OldValue.BoolValue;
                             }
@@ -527,7 +527,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         }
                         else if (v.PropertyName == nameof(AspectRatioIdx))
                         {
-                            if (u.DataType == UndoDataType.UNDO)
+                            if (u.DataType == HistoryType.Undo)
                             {
                                 AspectRatioIdx = v.OldValue.IntValue;
                             }

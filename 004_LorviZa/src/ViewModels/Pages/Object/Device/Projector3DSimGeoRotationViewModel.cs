@@ -426,7 +426,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     {
                         if (item.PropertyName == nameof(IsAutoRecuction))
                         {
-                            if (hisList.DataType == UndoDataTypes.Undo)
+                            if (hisList.DataType == HistoryType.Undo)
                             {
                                 // Each restore assigns a property and so goes back through
                                 // OnPropertyChanged; that sends the value to other panels and
@@ -441,7 +441,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         }
                         else if (item.PropertyName == nameof(RotateDegree))
                         {
-                            if (hisList.DataType == UndoDataTypes.Undo)
+                            if (hisList.DataType == HistoryType.Undo)
                             {
                                 RotateDegree = item.OldValue.DoubleValue;
                             }

@@ -616,7 +616,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                             IsInit = true;
                             var v3 = default(IIAVector3);
                             // Undo restores the old value, and redo restores the new value.
-                            v3 = message.DataType == UndoCmdType.Undo ? (IIAVector3)undoInfo.OldTransformDate : (IIAVector3)undoInfo.NewTransformDate;
+                            v3 = message.DataType == HistoryType.Undo ? (IIAVector3)undoInfo.OldTransformDate : (IIAVector3)undoInfo.NewTransformDate;
                             Position_X = v3.X;
                             Position_Y = v3.Y;
                             Position_Z = v3.Z;
@@ -629,7 +629,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                         {
                             IsInit = true;
                             var v3 = default(IIAVector3);
-                            v3 = message.DataType == UndoCmdType.Undo ? (IIAVector3)undoInfo.OldTransformDate : (IIAVector3)undoInfo.NewTransformDate;
+                            v3 = message.DataType == HistoryType.Undo ? (IIAVector3)undoInfo.OldTransformDate : (IIAVector3)undoInfo.NewTransformDate;
                             Rotation_X = v3.X;
                             Rotation_Y = v3.Y;
                             Rotation_Z = v3.Z;

@@ -631,7 +631,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                         // and saved.
                         IsInit = true;
                         IIAVector3 position;
-                        if (message.DataType == DataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             position = (IIAVector3)transmessage.OldTransformDate;
                         }
@@ -649,7 +649,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                     case TransformOperate.Rotation:
                         IsInit = true;
                         IIAVector3 rotation;
-                        if (message.DataType == DataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             rotation = (IIAVector3)transmessage.OldTransformDate;
                         }

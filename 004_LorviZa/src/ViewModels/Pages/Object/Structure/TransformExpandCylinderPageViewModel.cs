@@ -11,6 +11,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAViewModel = LorviZa.ViewModels;
 using IIACommunicationMsg = LorviZa.CommunicationMsg;
 using IIAUtilities = LorviZa.Utilities.Utilities;
+using LorviZa.Models;
 
 namespace LorviZa.ViewModels.Pages.Object.Structure
 {
@@ -570,7 +571,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                     Model.StructureCylinder structureCylinder = null;
                     // OLD_VALUE applies the snapshot taken before the edit, which is undo; any
                     // other DataType applies the snapshot taken after, which is redo.
-                    if ((history.DataType == Models.UndoHistoryDataType.OLD_VALUE))
+                    if ((history.DataType == HistoryType.Undo))
                     {
                         structureCylinder = (Model.StructureCylinder)(history.OldTransformDate);
                     }

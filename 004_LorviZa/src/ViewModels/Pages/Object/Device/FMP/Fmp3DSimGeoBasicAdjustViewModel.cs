@@ -1680,7 +1680,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         // entries unless the undo utility suppresses them while undoing.
                         if (propertyValue.PropertyName! == "IsKeystoneChecked")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsKeystoneChecked = propertyValue.OldValue.BoolValue;
                             }
@@ -1691,7 +1691,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "UpperLeftH")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperLeftH = propertyValue.OldValue.DoubleValue;
                             }
@@ -1702,7 +1702,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "UpperLeftV")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperLeftV = propertyValue.OldValue.DoubleValue;
                             }
@@ -1713,7 +1713,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "UpperRightH")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperRightH = propertyValue.OldValue.DoubleValue;
                             }
@@ -1724,7 +1724,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "UpperRightV")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 UpperRightV = propertyValue.OldValue.DoubleValue;
                             }
@@ -1735,7 +1735,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LowerLeftH")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerLeftH = propertyValue.OldValue.DoubleValue;
                             }
@@ -1746,7 +1746,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LowerLeftV")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerLeftV = propertyValue.OldValue.DoubleValue;
                             }
@@ -1757,7 +1757,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LowerRightH")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerRightH = propertyValue.OldValue.DoubleValue;
                             }
@@ -1768,7 +1768,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LowerRightV")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LowerRightV = propertyValue.OldValue.DoubleValue;
                             }
@@ -1779,7 +1779,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "PincushionU")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionU = propertyValue.OldValue.IntValue;
                             }
@@ -1790,7 +1790,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "PincushionD")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionD = propertyValue.OldValue.IntValue;
                             }
@@ -1801,7 +1801,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "PincushionL")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionL = propertyValue.OldValue.IntValue;
                             }
@@ -1812,7 +1812,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "PincushionR")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 PincushionR = propertyValue.OldValue.IntValue;
                             }
@@ -1823,7 +1823,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LinearityH")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LinearityH = propertyValue.OldValue.IntValue;
                             }
@@ -1834,7 +1834,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LinearityV")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LinearityV = propertyValue.OldValue.IntValue;
                             }
@@ -1845,7 +1845,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "AutoAdjustFlg")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 AutoAdjustFlg = propertyValue.OldValue.BoolValue;
                             }
@@ -1856,7 +1856,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "KeystoneVK")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneVK = propertyValue.OldValue.DoubleValue;
                             }
@@ -1867,7 +1867,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "KeystoneHK")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneHK = propertyValue.OldValue.DoubleValue;
                             }
@@ -1878,7 +1878,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "KeystoneHB")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneHB = propertyValue.OldValue.DoubleValue;
                             }
@@ -1889,7 +1889,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "KeystoneVB")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 KeystoneVB = propertyValue.OldValue.DoubleValue;
                             }
@@ -1900,7 +1900,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (propertyValue.PropertyName! == "LensThrowRatio")
                         {
-                            if (history.DataType == UndoRedoDataType.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 LensThrowRatio = propertyValue.OldValue.DoubleValue;
                             }

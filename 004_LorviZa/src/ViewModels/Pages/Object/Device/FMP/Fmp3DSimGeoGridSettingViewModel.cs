@@ -820,7 +820,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     {
                         if (value.PropertyName == "IsSquare")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsSquare = value.OldValue.BoolValue;
                             }
@@ -831,7 +831,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (value.PropertyName == "GridNumHor")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumHor = value.OldValue.IntValue;
                             }
@@ -842,7 +842,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (value.PropertyName == "GridNumVer")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumVer = value.OldValue.IntValue;
                             }
@@ -853,7 +853,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (value.PropertyName == "GridNumIdx")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumIdx = value.OldValue.IntValue;
                             }
@@ -865,7 +865,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     }
 
                     // 値を戻づし、画面を更新する
-                    if (history.DataType == UndoOperation.DataTypes.Old)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         Fmp3DSimGeoAdjustGridPanel? geoAdjustGridPanel = App.GetService<Fmp3DSimGeoAdjustGridPanel>();
                         if (geoAdjustGridPanel is not null)

@@ -350,7 +350,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         {
                             // DataType selects whether this step restores the old value (undo) or
                             // reapplies the new one (redo).
-                            if (history.DataType == LorviZa.Enums.PropertyType.OldValue)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsAutoRecuction = item.OldValue.BoolValue;
                             }
@@ -361,7 +361,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (item.PropertyName == nameof(RotateDegree))
                         {
-                            if (history.DataType == LorviZa.Enums.PropertyType.OldValue)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 RotateDegree = item.OldValue.DoubleValue;
                             }

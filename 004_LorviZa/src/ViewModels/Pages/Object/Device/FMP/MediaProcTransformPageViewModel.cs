@@ -10,6 +10,7 @@ using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using LorviZa.Models;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.FMP
 {
@@ -580,7 +581,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         IIAVector3 iIAVector3;
                         // DataType Old applies the value before the change; any other DataType
                         // applies the value after it.
-                        if (message.DataType == Models.DataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             iIAVector3 = (IIAVector3)transformUndoHistory.OldTransformDate;
                         }
@@ -600,7 +601,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         break;
                     case Models.TransformOperate.Rotation:
                         IsInit = true;
-                        if (message.DataType == Models.DataType.Old)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             iIAVector3 = (IIAVector3)transformUndoHistory.OldTransformDate;
                         }

@@ -330,7 +330,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Cube
                     StructureCube prefab = null;
                     // OldDate restores the state before the edit. Otherwise the state after it is
                     // applied.
-                    if (his.DataType == UndoHistory.UndoDataType.OldDate)
+                    if (his.DataType == HistoryType.Undo)
                     {
                         prefab = (StructureCube)his.OldTransformDate;
                     }

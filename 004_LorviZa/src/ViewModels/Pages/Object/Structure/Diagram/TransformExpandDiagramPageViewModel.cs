@@ -358,7 +358,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Diagram
                     //　変更前
                     IsInit = true;
                     GarvoLio.Data.StructureDiagram assetInfo = null;
-                    if (message.DataType == UndoHistoryDataParamType.Old)
+                    if (message.DataType == HistoryType.Undo)
                     {
                         // Assumes the stored snapshot is a StructureDiagram. Any other type throws
                         // on the cast.

@@ -350,7 +350,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Human
                     GarvoLio.Data.StructureHuman h = null;
                     // Undo restores the snapshot taken before the edit, and redo restores the one
                     // taken after it.
-                    if (message.DataType == UndoRedoType.Undo)
+                    if (message.DataType == HistoryType.Undo)
                     {
                         h = (GarvoLio.Data.StructureHuman)transMessage.OldTransformDate;
                     }

@@ -477,7 +477,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Pyramid
                     this.IsInit = true;
                     StructurePyramid structurePyramid = null;
                     //这里跟UndoUtils里的判断Undo/Redo的条件耦合了，要小心
-                    if (message.DataType == UndoHistoryChangedType.UNDO_RECORD)
+                    if (message.DataType == HistoryType.Undo)
                     {
                         structurePyramid = (StructurePyramid)undoHistory.OldTransformDate;
                     }

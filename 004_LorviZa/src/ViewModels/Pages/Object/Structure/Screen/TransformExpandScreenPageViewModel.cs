@@ -679,7 +679,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
                         // is suppressed.
                         IsInit = true;
                         StructureScreen screen = null;
-                        if (message.DataType == UndoRedoType.Undo)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             screen = (StructureScreen)transformUndoHistory.OldTransformDate!;
                         }
