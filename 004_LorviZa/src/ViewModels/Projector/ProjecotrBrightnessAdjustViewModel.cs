@@ -1,8 +1,0 @@
-using CommunityToolkit.Mvvm.ComponentModel;
-
-namespace LorviZa.ViewModels.Projector
-{
-    public partial class ProjecotrBrightnessAdjustViewModel : ObservableObject
-    {
-    }
-}
