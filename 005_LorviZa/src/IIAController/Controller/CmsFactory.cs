@@ -284,7 +284,7 @@ namespace IIAController.Controller
         private ScheduleContents CreateScheduleContents(BaseContents contentParam, string contentId)
         {
             // The source's ID is never reused; every created object gets the new GUID passed in.
-            ScheduleContents returnValue = new ScheduleContents() { ContentsId = contentId, ContentsType = ContentsTypes.ScheduleDocument };
+            ScheduleContents returnValue = new ScheduleContents() { ContentsId = contentId, ContentsType = ContentsTypes.Schedule };
 
             //InMemory内のオブジェクトにコピー
             ScheduleContents baseObj = (ScheduleContents)contentParam;
@@ -304,7 +304,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private DayInfoContents CreateDayInfoContents(BaseContents contentParam, string contentId)
         {
-            DayInfoContents returnValue = new DayInfoContents() { ContentsId = contentId, ContentsType = ContentsTypes.DayInfoDocument };
+            DayInfoContents returnValue = new DayInfoContents() { ContentsId = contentId, ContentsType = ContentsTypes.DayInfo };
             return returnValue;
         }
 
@@ -316,7 +316,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private TimeTableContents CreateTimeTableContents(BaseContents contentParam, string contentId)
         {
-            TimeTableContents returnValue = new TimeTableContents() { ContentsId = contentId, ContentsType = ContentsTypes.TimeTableDocument };
+            TimeTableContents returnValue = new TimeTableContents() { ContentsId = contentId, ContentsType = ContentsTypes.TimeTable };
             // DayStaTime and the tag colours are taken from the source in every case, for new
             // timetables as well as copies; the copy branch sets the colours again with the same
             // values.
@@ -399,7 +399,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private PlayListInformation CreatePlayListInfoContents(BaseContents contentParam, string contentId)
         {
-            PlayListInformation returnValue = new PlayListInformation() { ContentsId = contentId, ContentsType = ContentsTypes.PlayListInformation };
+            PlayListInformation returnValue = new PlayListInformation() { ContentsId = contentId, ContentsType = ContentsTypes.PlayListInfo };
             return returnValue;
         }
         /// <summary>
@@ -410,7 +410,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private PlayListContents CreatePlayListContents(BaseContents contentParam, string contentId)
         {
-            PlayListContents returnValue = new PlayListContents() { ContentsId = contentId, ContentsType = ContentsTypes.PlayListContents };
+            PlayListContents returnValue = new PlayListContents() { ContentsId = contentId, ContentsType = ContentsTypes.PlayList };
             return returnValue;
         }
         /// <summary>
@@ -435,7 +435,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private VideoContents CreateVideoContents(BaseContents contentParam, string contentId)
         {
-            VideoContents returnValue = new VideoContents() { ContentsId = contentId, ContentsType = ContentsTypes.VideoContents };
+            VideoContents returnValue = new VideoContents() { ContentsId = contentId, ContentsType = ContentsTypes.Video };
             return returnValue;
         }
 
@@ -447,7 +447,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private ImageContents CreateIamgeContents(BaseContents contentParam, string contentId)
         {
-            ImageContents returnValue = new ImageContents() { ContentsId = contentId, ContentsType = ContentsTypes.ImageContents };
+            ImageContents returnValue = new ImageContents() { ContentsId = contentId, ContentsType = ContentsTypes.Image };
             return returnValue;
         }
 
@@ -459,7 +459,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private GroupContents CreateGroupContents(BaseContents contentParam, string contentId)
         {
-            GroupContents returnValue = new GroupContents() { ContentsId = contentId, ContentsType = ContentsTypes.GroupContents };
+            GroupContents returnValue = new GroupContents() { ContentsId = contentId, ContentsType = ContentsTypes.Group };
             return returnValue;
         }
     }

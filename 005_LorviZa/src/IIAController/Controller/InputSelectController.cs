@@ -39,7 +39,7 @@ namespace IIAController.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "Option SLOT1 query", "Option SLOT1 query", ref result);
+            _pjService.IsSupportCommand(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "Option SLOT1 query", "Option SLOT1 query", ref result);
             return result;
         }
 
@@ -60,7 +60,7 @@ namespace IIAController.Controller
             // value takes valueIdx from the reply even when ret reports a failure, so check ret
             // before using value.
             IIAPjCmdValueSet cmdValue = new IIAPjCmdValueSet();
-            int ret = _pjService.GetCustomCommand(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "INPUT SIGNAL", "INPUT SIGNAL", ref cmdValue);
+            int ret = _pjService.GetCustomCommand(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "INPUT SIGNAL", "INPUT SIGNAL", ref cmdValue);
             value = cmdValue.valueIdx;
             return ret;
         }
@@ -79,7 +79,7 @@ namespace IIAController.Controller
             {
                 return list;
             }
-            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "INPUT SIGNAL", "INPUT SIGNAL");
+            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "INPUT SIGNAL", "INPUT SIGNAL");
             foreach (IIAPjCmdValueSet valueSet in valueSetValueList)
             {
                 KeyValuePair<string, int> kv = new KeyValuePair<string, int>(valueSet.qValue, valueSet.valueIdx);
@@ -96,7 +96,7 @@ namespace IIAController.Controller
             {
                 return valueSetValueList;
             }
-            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "INPUT SIGNAL", "INPUT SIGNAL");
+            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "INPUT SIGNAL", "INPUT SIGNAL");
             return valueSetValueList;
         }
         //GetCommand
@@ -108,7 +108,7 @@ namespace IIAController.Controller
                 return 1;
             }
             IIAPjCmdValueSet cmdValue = new IIAPjCmdValueSet();
-            int ret = _pjService.GetCustomCommand(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "Option SLOT1 query", "Option SLOT1 query", ref cmdValue);
+            int ret = _pjService.GetCustomCommand(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "Option SLOT1 query", "Option SLOT1 query", ref cmdValue);
             value = cmdValue.valueIdx;
             return ret;
         }
@@ -123,7 +123,7 @@ namespace IIAController.Controller
             {
                 return list;
             }
-            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "Option SLOT1 query", "Option SLOT1 query");
+            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "Option SLOT1 query", "Option SLOT1 query");
             foreach (IIAPjCmdValueSet valueSet in valueSetValueList)
             {
                 KeyValuePair<string, int> kv = new KeyValuePair<string, int>(valueSet.qValue, valueSet.valueIdx);
@@ -143,7 +143,7 @@ namespace IIAController.Controller
             }
 
             IIAPjCmdValueSet cmdValue = new IIAPjCmdValueSet();
-            int ret = _pjService.GetCustomCommand(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "Option SLOT2 query", "Option SLOT2 query", ref cmdValue);
+            int ret = _pjService.GetCustomCommand(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "Option SLOT2 query", "Option SLOT2 query", ref cmdValue);
             value = cmdValue.valueIdx;
             return ret;
         }
@@ -157,7 +157,7 @@ namespace IIAController.Controller
             {
                 return list;
             }
-            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "Option SLOT2 query", "Option SLOT2 query");
+            valueSetValueList = _pjService.GetValueSetList(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "Option SLOT2 query", "Option SLOT2 query");
             foreach (IIAPjCmdValueSet valueSet in valueSetValueList)
             {
                 KeyValuePair<string, int> kv = new KeyValuePair<string, int>(valueSet.qValue, valueSet.valueIdx);
@@ -175,7 +175,7 @@ namespace IIAController.Controller
                 return;
             IIAPjCmdValueSet cmdValue = new IIAPjCmdValueSet();
             cmdValue.valueIdx = index;
-            _pjService.SetCustomCommand(_pjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_TYPE_PCTL, "INPUT SIGNAL", "INPUT SIGNAL", ref cmdValue);
+            _pjService.SetCustomCommand(_pjDevice, VisualProtocolTypes.VisProtocol_MIS, "INPUT SIGNAL", "INPUT SIGNAL", ref cmdValue);
         }
         #endregion
 

@@ -102,20 +102,20 @@ namespace IIAController.Controller
                 // ContentsOutline_3D and ContentsOutline_3D_MONITOR are counting keys only. The
                 // stored objects carry ObjType ContentsOutline and are split by their
                 // ContentsOutlineTypes.
-                if (objectTypes == ObjectTypes.ContentsOutline_3D)
+                if (objectTypes == ObjectTypes.ContentsOutlineProjector)
                 {
                     // The cast requires every 3D ContentsOutline object to be a
                     // ContentsOutlineSimObject. Any other subtype throws InvalidCastException
                     // here.
                     result = _objectsList.FindAll(x => (x.ObjType == ObjectTypes.ContentsOutline)
                                                                 && x.Is3DObject).FindAll(x => ((ContentsOutlineSimObject)x).ContentsOutlineTypes
-                                                                == ContentsOutlineTypes.PJWall).Count();
+                                                                == ContentsOutlineTypes.Projector).Count();
                 }
-                else if (objectTypes == ObjectTypes.ContentsOutline_3D_MONITOR)
+                else if (objectTypes == ObjectTypes.ContentsOutlineFMP)
                 {
                     result = _objectsList.FindAll(x => (x.ObjType == ObjectTypes.ContentsOutline)
                                                                 && x.Is3DObject).FindAll(x => ((ContentsOutlineSimObject)x).ContentsOutlineTypes
-                                                                == ContentsOutlineTypes.Monitor).Count();
+                                                                == ContentsOutlineTypes.FMP).Count();
                 }
                 else
                 {
@@ -125,7 +125,7 @@ namespace IIAController.Controller
                     // chairs, the result is 3. The cast assumes each Structure-typed object is a
                     // StructureObject.
                     if (objectTypes == ObjectTypes.Structure)
-                        objectTempList = objectTempList.FindAll(x => ((StructureObject)x).StructureType != StructureTypes.Chair);
+                        objectTempList = objectTempList.FindAll(x => ((StructureObject)x).StructureType != StructureTypes.Human);
                     result = objectTempList.Count();
                 }
             }

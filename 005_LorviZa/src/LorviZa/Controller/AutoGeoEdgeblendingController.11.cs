@@ -10,10 +10,8 @@ using GarvoLio.Data;
 
 namespace LorviZa.Controller
 {
-    public class AutoGeoEdgeblendingController : BaseController
+    public partial class AutoGeoEdgeblendingController : BaseController
     {
-        private IIAAutoScreenProject _iiaAutoScreenProject;
-
         /// <summary>
         /// Builds the project from the UI layout. Projectors, cameras and cursors are placed in
         /// grids whose horizontal and vertical counts are swapped for the two turned modes, so each
@@ -26,8 +24,8 @@ namespace LorviZa.Controller
 
             // NotRotation and VerticalReverse keep the grid's width and height. The other modes
             // turn it a quarter, so H and V trade places.
-            if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.NotRotation
-                || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.VerticalReverse)
+            if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape
+                || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 _iiaAutoScreenProject.ProjectorLayout.HorNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
                 _iiaAutoScreenProject.ProjectorLayout.VerNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumV;
@@ -35,7 +33,7 @@ namespace LorviZa.Controller
                 _iiaAutoScreenProject.CameraLayout.HorNum = contentsOutlineObject.CamLayoutInfo.CamLayoutNumH;
                 _iiaAutoScreenProject.CameraLayout.VerNum = contentsOutlineObject.CamLayoutInfo.CamLayoutNumV;
                 // LayoutType is shifted by one to give the shape value.
-                _iiaAutoScreenProject.CameraLayout.CameraLayoutShape = (uint)(contentsOutlineObject.LayoutType + 1);
+                _iiaAutoScreenProject.CameraLayout.CameraLayoutShape = contentsOutlineObject.LayoutType + 1;
             }
             else
             {
@@ -44,7 +42,7 @@ namespace LorviZa.Controller
                 _iiaAutoScreenProject.ProjectorLayout.StackNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumS;
                 _iiaAutoScreenProject.CameraLayout.HorNum = contentsOutlineObject.CamLayoutInfo.CamLayoutNumV;
                 _iiaAutoScreenProject.CameraLayout.VerNum = contentsOutlineObject.CamLayoutInfo.CamLayoutNumH;
-                _iiaAutoScreenProject.CameraLayout.CameraLayoutShape = (uint)(contentsOutlineObject.LayoutType + 1);
+                _iiaAutoScreenProject.CameraLayout.CameraLayoutShape = contentsOutlineObject.LayoutType + 1;
             }
             int nLayout = 0; // 何行目の投影レイアウトがあるか
             int num1 = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
@@ -95,7 +93,7 @@ namespace LorviZa.Controller
             {
                 blendY = contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Auto ? -1 : contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Pixel;
             }
-            if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.NotRotation || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.VerticalReverse)
+            if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 info.EdgeBlendOverlap = new RmiaSize2D(blendX, blendY);
                 info.ScreenType = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
@@ -108,10 +106,10 @@ namespace LorviZa.Controller
                 // and portrait flat screens swap when turned, and other screen types pass through
                 // unchanged.
                 RmiaScreenType screenType1 = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
-                if (screenType1 == RmiaScreenType.RmiaScreenType_FlatScreenLandScape)
-                    screenType1 = RmiaScreenType.RmiaScreenType_FlatScreenPortrait;
-                else if (screenType1 == RmiaScreenType.RmiaScreenType_FlatScreenPortrait)
-                    screenType1 = RmiaScreenType.RmiaScreenType_FlatScreenLandScape;
+                if (screenType1 == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)
+                    screenType1 = RmiaScreenType.RmiaGCScreenType_VerticalCurve;
+                else if (screenType1 == RmiaScreenType.RmiaGCScreenType_VerticalCurve)
+                    screenType1 = RmiaScreenType.RmiaGCScreenType_HorizontalCurve;
                 info.ScreenType = screenType1;
             }
             info.MarginEnable = contentsOutlineObject.MarginEnable;
@@ -179,28 +177,28 @@ namespace LorviZa.Controller
                         // at or below end. VerticalReverse swaps both axes, HorizontalReverse
                         // swaps the vertical one and LeftTurner the horizontal one.
                         var captureRange = new RmiaCaptureRange();
-                        if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.NotRotation)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape)
                         {
                             captureRange.lHorStartIdx = lHorStartIdx + 1;
                             captureRange.lHorEndIdx = lHorEndIdx + 1;
                             captureRange.lVerStartIdx = lVerStartIdx + 1;
                             captureRange.lVerEndIdx = lVerEndIdx + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.VerticalReverse)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             captureRange.lHorStartIdx = lHorEndIdx + 1;
                             captureRange.lHorEndIdx = lHorStartIdx + 1;
                             captureRange.lVerStartIdx = lVerEndIdx + 1;
                             captureRange.lVerEndIdx = lVerStartIdx + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.HorizontalReverse)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.Portrait_Clockwise)
                         {
                             captureRange.lHorStartIdx = lHorStartIdx + 1;
                             captureRange.lHorEndIdx = lHorEndIdx + 1;
                             captureRange.lVerStartIdx = lVerEndIdx + 1;
                             captureRange.lVerEndIdx = lVerStartIdx + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LeftTurner)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.Portrait_CounterClockwise)
                         {
                             captureRange.lHorStartIdx = lHorEndIdx + 1;
                             captureRange.lHorEndIdx = lHorStartIdx + 1;
@@ -226,7 +224,7 @@ namespace LorviZa.Controller
                 }
             }
             // Cursor counts follow the same H/V swap as the projector and camera grids.
-            if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.NotRotation || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.VerticalReverse)
+            if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 _iiaAutoScreenProject.CursorLayout.HorNum = contentsOutlineObject.NumH;
                 _iiaAutoScreenProject.CursorLayout.VerNum = contentsOutlineObject.NumV;
@@ -251,7 +249,7 @@ namespace LorviZa.Controller
                     if (Coordinate == 0)
                     {
                         (int hori, int veri) = PositionTranslate(point.LayoutNo, contentsOutlineObject.CamLayoutInfo.CamLayoutNumH, contentsOutlineObject.CamLayoutInfo.CamLayoutNumV, 1, contentsOutlineObject.OrientationModeSelectIndex);
-                        if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.NotRotation || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.VerticalReverse)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape || contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             dot.PjOrCameraId = veri * contentsOutlineObject.CamLayoutInfo.CamLayoutNumH + hori;
                         }
@@ -266,7 +264,7 @@ namespace LorviZa.Controller
                     else
                     {
                         (int hori, int veri) = PositionTranslate(point.LayoutNo, contentsOutlineObject.PjLayoutInfo.PjLayoutNumH, contentsOutlineObject.PjLayoutInfo.PjLayoutNumV, contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.OrientationModeSelectIndex);
-                        if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.NotRotation|| contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.VerticalReverse)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape|| contentsOutlineObject.OrientationModeSelectIndex == Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             // The projector ID points to the first projector of the stack in that
                             // cell. With H=2 and S=2, cell (hor 1, ver 1) gives 1*2*2 + 1*2 = 6.
@@ -303,17 +301,17 @@ namespace LorviZa.Controller
             int ver = 0;
             int hor = 0;
             // Any mode other than the four handled here returns (0,0).
-            if (mode == Layout_RenderingModeListMode.NotRotation)
+            if (mode == Layout_RenderingModeListMode.LandScape)
             {
                 ver = index / (nStack) / nHor;
                 hor = index / nStack % nHor;
             }
-            else if (mode == Layout_RenderingModeListMode.VerticalReverse)
+            else if (mode == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 ver = nVer - 1 - index / (nStack) / nHor;
                 hor = nHor - 1 - index / (nStack) % nHor;
             }
-            else if (mode == Layout_RenderingModeListMode.HorizontalReverse)
+            else if (mode == Layout_RenderingModeListMode.Portrait_Clockwise)
             {
                 // The rotated grid is nVer wide, so the original row becomes the column and the
                 // column is counted down from nHor-1.
@@ -321,7 +319,7 @@ namespace LorviZa.Controller
                 ver = nHor - 1 - index / (nStack) % nHor;
 
             }
-            else if (mode == Layout_RenderingModeListMode.LeftTurner)
+            else if (mode == Layout_RenderingModeListMode.Portrait_CounterClockwise)
             {
                 // The original row is counted down from nVer-1 to give the column, and the
                 // original column becomes the row.
@@ -339,24 +337,24 @@ namespace LorviZa.Controller
         {
             int ver = 0;
             int hor = 0;
-            if (mode == Layout_RenderingModeListMode.NotRotation)
+            if (mode == Layout_RenderingModeListMode.LandScape)
             {
                 ver = index / (nStack) / nHor;
                 hor = index / nStack % nHor;
             }
-            else if (mode == Layout_RenderingModeListMode.VerticalReverse)
+            else if (mode == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 ver = nVer - 1 - index / (nStack) / nHor;
                 hor = nHor - 1 - index / (nStack) % nHor;
             }
-            else if (mode == Layout_RenderingModeListMode.HorizontalReverse)
+            else if (mode == Layout_RenderingModeListMode.Portrait_Clockwise)
             {
                 // With nHor=3, nVer=2, nStack=1, rotated index 3 gives hor 3-1-1=1 and ver 1.
                 hor = nHor - 1 - index / (nStack) / nVer;
                 ver = index / (nStack) % nVer;
 
             }
-            else if (mode == Layout_RenderingModeListMode.LeftTurner)
+            else if (mode == Layout_RenderingModeListMode.Portrait_CounterClockwise)
             {
                 hor = index / (nStack) / nVer;
                 ver = nVer - 1 - index / (nStack) % nVer;
@@ -373,23 +371,23 @@ namespace LorviZa.Controller
         {
             double cx = 0;
             double cy = 0;
-            if (mode == Layout_RenderingModeListMode.NotRotation)
+            if (mode == Layout_RenderingModeListMode.LandScape)
             {
                 cx = dx;
                 cy = dy;
             }
-            else if (mode == Layout_RenderingModeListMode.VerticalReverse)
+            else if (mode == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 cx = width-dx;
                 cy = height-dy;
             }
-            else if (mode == Layout_RenderingModeListMode.HorizontalReverse)
+            else if (mode == Layout_RenderingModeListMode.Portrait_Clockwise)
             {
                 cx = dy;
                 cy = height - dx;
 
             }
-            else if (mode == Layout_RenderingModeListMode.LeftTurner)
+            else if (mode == Layout_RenderingModeListMode.Portrait_CounterClockwise)
             {
                 cx = width-dy;
                 cy = dx;
@@ -404,23 +402,23 @@ namespace LorviZa.Controller
         {
             double cx = 0;
             double cy = 0;
-            if (mode == Layout_RenderingModeListMode.NotRotation)
+            if (mode == Layout_RenderingModeListMode.LandScape)
             {
                 cx = dx;
                 cy = dy;
             }
-            else if (mode == Layout_RenderingModeListMode.VerticalReverse)
+            else if (mode == Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 cx = width - dx;
                 cy = height - dy;
             }
-            else if (mode == Layout_RenderingModeListMode.HorizontalReverse)
+            else if (mode == Layout_RenderingModeListMode.Portrait_Clockwise)
             {
                 cx = width - dy;
                 cy = dx;
 
             }
-            else if (mode == Layout_RenderingModeListMode.LeftTurner)
+            else if (mode == Layout_RenderingModeListMode.Portrait_CounterClockwise)
             {
                 cx = dy;
                 cy = height - dx;
@@ -453,7 +451,7 @@ namespace LorviZa.Controller
                 var content = contentArea as ContentsOutlineSimObject;
                 camLayoutInformation = content.CamLayoutInfo;
                 pjLayoutInformation = content.PjLayoutInfo;
-                layout_RenderingModeListMode = content.Sim_orientationModeSelectIndex;
+                layout_RenderingModeListMode = (Layout_RenderingModeListMode)content.Sim_orientationModeSelectIndex;
             }
             // This does nothing if the directory already exists.
             Directory.CreateDirectory(destDir);
@@ -486,7 +484,7 @@ namespace LorviZa.Controller
                     // The projector number is already 0-based.
                     var cameraIdx = DePositionTranslate(cameraIndex - 1, camLayoutInformation.CamLayoutNumH, camLayoutInformation.CamLayoutNumV, 1, layout_RenderingModeListMode);
                     var projectorIdx = DePositionTranslate(projectorIndex, pjLayoutInformation.PjLayoutNumH, pjLayoutInformation.PjLayoutNumV, pjLayoutInformation.PjLayoutNumS, layout_RenderingModeListMode);
-                    if (layout_RenderingModeListMode == Layout_RenderingModeListMode.NotRotation || layout_RenderingModeListMode == Layout_RenderingModeListMode.VerticalReverse)
+                    if (layout_RenderingModeListMode == Layout_RenderingModeListMode.LandScape || layout_RenderingModeListMode == Layout_RenderingModeListMode.LandScape_Flipped)
                     {
                         cameraIndex = cameraIdx.ver * camLayoutInformation.CamLayoutNumH + cameraIdx.hor;
                         // The remainder keeps the stack slot, which DePositionTranslate removes

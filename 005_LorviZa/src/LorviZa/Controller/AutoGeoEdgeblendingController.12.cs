@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using IIAController.Controller;
-using IIAController.Controller.Helper;
 using GarvoLio.Data;
 using IIAService;
 using IIAService.Service;
-using LorviZa.Controller.Helper;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.Helper;
 
 namespace LorviZa.Controller
 {
@@ -40,7 +37,7 @@ namespace LorviZa.Controller
             // Only the top and bottom projection modes keep the user's horizontal and vertical
             // counts. Every other mode turns the layout by 90 degrees, so the projector and camera
             // column and row counts swap in the else branch.
-            if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromTop || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromBottom)
+            if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 // ProjectorLayoutの横と縦の基本ラインの指定
                 _iiaAutoScreenProject.ProjectorLayout.HorNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
@@ -96,7 +93,7 @@ namespace LorviZa.Controller
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumH,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumV,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumS,
-                            renderMode);
+                            (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
 
                         // Layout情報から対象のプロジェクタオブジェクトを取
                         var pjLayout = contentsOutlineObject.PjLayoutInfo.PjLayoutList.ElementAt(pjIndex);
@@ -153,7 +150,7 @@ namespace LorviZa.Controller
                 blendingY = contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Auto ? -1 : contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Pixel;
             }
 
-            if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromTop || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromBottom)
+            if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 rmiaProjectionInfo.EdgeBlendOverlap = new RmiaSize2D(blendingX, blendingY);
                 // The UI screen type index is one lower than RmiaScreenType, so one is added.
@@ -168,15 +165,15 @@ namespace LorviZa.Controller
                 RmiaScreenType screenType = ((RmiaScreenType)(contentsOutlineObject.ScreenType + 1));
 
                 // ここで、アーチの上下が変わる。
-                if (screenType == RmiaScreenType.ArchConvex)
+                if (screenType == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)
                 {
                     // When the layout is turned, the screen is seen from the other side, so convex
                     // and concave arches swap. Flat and other types pass through unchanged.
-                    screenType = RmiaScreenType.ArchConcave;
+                    screenType = RmiaScreenType.RmiaGCScreenType_VerticalCurve;
                 }
-                else if (screenType == RmiaScreenType.ArchConcave)
+                else if (screenType == RmiaScreenType.RmiaGCScreenType_VerticalCurve)
                 {
-                    screenType = RmiaScreenType.ArchConvex;
+                    screenType = RmiaScreenType.RmiaGCScreenType_HorizontalCurve;
                 }
 
                 rmiaProjectionInfo.ScreenType = screenType;
@@ -251,27 +248,27 @@ namespace LorviZa.Controller
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumH,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumV,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumS,
-                            renderMode);
+                            (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
 
                         var cordinateFromrb = PositionTranslate(pjListIndexFromRB * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumH,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumV,
                             contentsOutlineObject.PjLayoutInfo.PjLayoutNumS,
-                            renderMode);
+                            (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
 
                         // The capture range uses one-based projector positions, so each index gets
                         // +1. In modes that mirror an axis, the camera's first and last projectors
                         // land at the far and near ends, so start and end come from the opposite
                         // corners for that axis.
                         RmiaCaptureRange capruteRange = new RmiaCaptureRange();
-                        if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromTop)
+                        if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape)
                         {
                             capruteRange.lHorStartIdx = cordinateFromlt.Item1 + 1;
                             capruteRange.lHorEndIdx = cordinateFromrb.Item1 + 1;
                             capruteRange.lVerStartIdx = cordinateFromlt.Item2 + 1;
                             capruteRange.lVerEndIdx =  cordinateFromrb.Item2 + 1;
                         }
-                        else if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromBottom)
+                        else if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             // Projecting from the bottom mirrors both axes, so both start values
                             // come from the bottom-right projector.
@@ -280,7 +277,7 @@ namespace LorviZa.Controller
                             capruteRange.lVerStartIdx = cordinateFromrb.Item2 + 1;
                             capruteRange.lVerEndIdx = cordinateFromlt.Item2 + 1;
                         }
-                        else if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.ReverseWrt_Vertical)
+                        else if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_Clockwise)
                         {
                             capruteRange.lHorStartIdx = cordinateFromlt.Item1 + 1;
                             capruteRange.lHorEndIdx = cordinateFromrb.Item1 + 1;
@@ -288,7 +285,7 @@ namespace LorviZa.Controller
                             capruteRange.lVerStartIdx = cordinateFromrb.Item2 + 1;
                             capruteRange.lVerEndIdx = cordinateFromlt.Item2 + 1;
                         }
-                        else if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.ReverseWrt_Holizonatl)
+                        else if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_CounterClockwise)
                         {
                             // 横は反転 startとendを逆にすればいい
                             capruteRange.lHorStartIdx = cordinateFromrb.Item1 + 1;
@@ -321,7 +318,7 @@ namespace LorviZa.Controller
                 }
             }
             
-            if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromTop || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromBottom)
+            if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 // Cursor row and column counts swap in the turned modes in the same way as the
                 // projector counts.
@@ -345,7 +342,7 @@ namespace LorviZa.Controller
 
                     // LTからRBで値が並んでいるが、これをLibで必要な並びに直す。
                     var coordinate = PositionTranslate(cordinateIndex, contentsOutlineObject.NumH,
-                        contentsOutlineObject.NumV, 1, renderMode);
+                        contentsOutlineObject.NumV, 1, (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
 
                     // 目的となるカーソルを取得
                     ContentsOutlinePoint cursor =
@@ -358,9 +355,9 @@ namespace LorviZa.Controller
                         contentsOutlineObject.PjLayoutInfo.PjLayoutNumH,
                         contentsOutlineObject.PjLayoutInfo.PjLayoutNumV,
                         contentsOutlineObject.PjLayoutInfo.PjLayoutNumS,
-                        renderMode);
+                        (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
 
-                    if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromTop || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.PojectFromBottom)
+                    if (renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape || renderMode == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
                     {
                         // This gives the flat index of the first stacked device at the cursor's
                         // projector position. For example, with 3 columns, 2 stacks and position
@@ -498,7 +495,7 @@ namespace LorviZa.Controller
                         // An empty or null reply to the grid detect pattern query marks the
                         // projector as not supporting feature points. Its object name is added
                         // once for each stacked device, so duplicate names can appear.
-                        String resultValueGridDetectPattern = projectorController.GetCustomCommand(VisualProtocolTypes.LorvolinAsciiCommand, "GRID DETECT PATTERN", "GRID DETECT PATTERN").Value.valueName;
+                        String resultValueGridDetectPattern = projectorController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GRID DETECT PATTERN", "GRID DETECT PATTERN").Value.valueName;
                         if (string.IsNullOrEmpty(resultValueGridDetectPattern))
                         {
                             projectortype.Add(obj.ObjName);

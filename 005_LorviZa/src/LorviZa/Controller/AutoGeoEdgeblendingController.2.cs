@@ -115,7 +115,7 @@ namespace LorviZa.Controller
             RmiaCaptureRange captureRangeInfo = new RmiaCaptureRange();
             // Normal layout treats all projectors as one horizontal strip, e.g. 3x2 projectors
             // give columns 1..6 and row 1..1; other layouts keep the true 3x2 grid.
-            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.Normal)
+            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.Free)
             {
                 captureRangeInfo.lHorStartIdx = 1;
                 captureRangeInfo.lHorEndIdx = projectorInstallX * projectorInstallY;
@@ -132,7 +132,7 @@ namespace LorviZa.Controller
 
             // One grid-range line is written per camera, in CamLayoutList order, so line count
             // must match the camera field of line 1.
-            if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.IIAgsp)
+            if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
             {
                 if (cameraId == null)
                 {
@@ -234,7 +234,7 @@ namespace LorviZa.Controller
                         // The casts below are unchecked; a device of the other type or a missing
                         // object throws NullReferenceException. Content types other than these two
                         // write no resolution line for that device.
-                        if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.IIAgsp)
+                        if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                         {
                             // FMP出力解像度
                             FmpOutput fmpOutput = obj as FmpOutput;
@@ -251,7 +251,7 @@ namespace LorviZa.Controller
                             text.AppendLine($"{resolutionWidth}, {resolutionHeight}, " +
                                             $"{sizeKind}, {0}, {0}, {0}, {0},");
                         }
-                        else if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.IIApj3Display)
+                        else if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             // ProjectorM出力解像度
                             ProjectorObject projector = obj as ProjectorObject;
@@ -550,12 +550,12 @@ namespace LorviZa.Controller
 
                             if (projectorController.IsSupporttUniformityFlexibleCorrection())
                             {
-                                value = projectorController.GetCustomCommand(VisualProtocolTypes.SERIALANDLAN_SERVICE1, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION");
+                                value = projectorController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION");
                                 if (value != null)
                                 {
                                     settings.Add("UFC", (IIAPjCmdValueSet)value);
                                     setValueOff.valueIdx = 0;
-                                    projectorController.SetCustomCommand(VisualProtocolTypes.SERIALANDLAN_SERVICE1, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", setValueOff);
+                                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", setValueOff);
                                 }
                             }
 
@@ -575,12 +575,12 @@ namespace LorviZa.Controller
                             }
 
                             // CM OFF
-                            value = projectorController.GetCustomCommand(VisualProtocolTypes.SERIALANDLAN_SERVICE1, "COLOR MATCHING", "COLOR MATCHING");
+                            value = projectorController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
                             if (value != null)
                             {
                                 settings.Add("Color", (IIAPjCmdValueSet)value);
                                 setValueOff.valueIdx = 0;
-                                projectorController.SetCustomCommand(VisualProtocolTypes.SERIALANDLAN_SERVICE1, "COLOR MATCHING", "COLOR MATCHING", setValueOff);
+                                projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setValueOff);
                             }
                         }));
                     }
@@ -628,7 +628,7 @@ namespace LorviZa.Controller
                                 value = settings["UFC"];
                                 if (value is IIAPjCmdValueSet setValue)
                                 {
-                                    projectorController.SetCustomCommand(VisualProtocolTypes.SERIALANDLAN_SERVICE1, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", (IIAPjCmdValueSet)setValue);
+                                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", (IIAPjCmdValueSet)setValue);
                                 }
                             }
                         }
@@ -654,7 +654,7 @@ namespace LorviZa.Controller
                             value = settings["Color"];
                             if (value is IIAPjCmdValueSet setValue)
                             {
-                                projectorController.SetCustomCommand(VisualProtocolTypes.SERIALANDLAN_SERVICE1, "COLOR MATCHING", "COLOR MATCHING", (IIAPjCmdValueSet)setValue);
+                                projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", (IIAPjCmdValueSet)setValue);
                             }
                         }
                     }

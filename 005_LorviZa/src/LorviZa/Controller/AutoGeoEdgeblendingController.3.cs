@@ -97,7 +97,7 @@ namespace LorviZa.Controller
                         {
                             blackValueSet.valueIdx = 0;
                         }
-                        fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx, blackValueSet);
+                        fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx, blackValueSet);
                     }));
                 }
             }
@@ -180,7 +180,7 @@ namespace LorviZa.Controller
                                     fmpOutput.FmpAdjustInfoList[0].BlHistory.AdjustDataList.Clear();
                                     BlackLevelAdjustData blackLevelAdjust = new BlackLevelAdjustData
                                     {
-                                        AdjustDataType = AdjustDataTypes.BlackPolygon
+                                        AdjustDataType = AdjustDataTypes.BlackLevelData
                                     };
                                     blackLevelAdjust.BlSetting.Isload = true;
                                     fmpOutput.FmpAdjustInfoList[0].BlHistory.AdjustDataList.Add(blackLevelAdjust);
@@ -388,33 +388,33 @@ namespace LorviZa.Controller
                         // Each setting is recorded under a fixed key ("Geo", "EB", "Black",
                         // "Masking", "Color") only when the device answered. A setting that cannot
                         // be read is neither saved nor changed.
-                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING", outputIdx);
+                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIdx);
                         if (valueSet.HasValue)
                         {
                             settings.Add("EB", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING", outputIdx, offValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIdx, offValueSet);
                         }
-                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx);
+                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx);
                         if (valueSet.HasValue)
                         {
                             settings.Add("Black", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx, offValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx, offValueSet);
                         }
-                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING", outputIdx);
+                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIdx);
                         if (valueSet.HasValue)
                         {
                             settings.Add("Masking", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING", outputIdx, offValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIdx, offValueSet);
                         }
-                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING", outputIdx);
+                        valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIdx);
                         if (valueSet.HasValue)
                         {
                             settings.Add("Color", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING", outputIdx, offValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIdx, offValueSet);
                         }
                     }));
                 }
@@ -434,33 +434,33 @@ namespace LorviZa.Controller
                             offValueSet.valueIdx = 1;
                             controller.SetGeometoryMode(offValueSet);
                         }
-                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING");
+                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                         if (valueSet.HasValue)
                         {
                             settings.Add("EB", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING", offValueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", offValueSet);
                         }
-                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
                         if (valueSet.HasValue)
                         {
                             settings.Add("Black", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", offValueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", offValueSet);
                         }
-                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING");
+                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                         if (valueSet.HasValue)
                         {
                             settings.Add("Masking", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING", offValueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", offValueSet);
                         }
-                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING");
+                        valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
                         if (valueSet.HasValue)
                         {
                             settings.Add("Color", valueSet.Value);
                             offValueSet.valueIdx = 0;
-                            controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING", offValueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", offValueSet);
                         }
                     }));
                 }
@@ -509,33 +509,33 @@ namespace LorviZa.Controller
                                     offValueSet.valueIdx = 1;
                                     fmpController.SetGeometoryMode(outputIdx, offValueSet);
                                 }
-                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING", outputIdx);
+                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIdx);
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("EB", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING", outputIdx, offValueSet);
+                                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIdx, offValueSet);
                                 }
-                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx);
+                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx);
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("Black", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx, offValueSet);
+                                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIdx, offValueSet);
                                 }
-                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING", outputIdx);
+                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIdx);
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("Masking", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING", outputIdx, offValueSet);
+                                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIdx, offValueSet);
                                 }
-                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING", outputIdx);
+                                valueSet = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIdx);
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("Color", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    fmpController.SetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING", outputIdx, offValueSet);
+                                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIdx, offValueSet);
                                 }
                             }));
                         }
@@ -560,7 +560,7 @@ namespace LorviZa.Controller
                                         controller.SetGeometoryMode(offValueSet);
                                     }
                                 }
-                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING");
+                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                                 if (valueSet.HasValue)
                                 {
                                     // 2つ目からのカスタムメモリへのチェックを確認する。
@@ -577,28 +577,28 @@ namespace LorviZa.Controller
                                         settings.Add("EB", valueSet.Value);
                                     }
                                     offValueSet.valueIdx = 0;
-                                    controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING", offValueSet);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", offValueSet);
                                 }
-                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("Black", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "EDGE BLENDING", "EDGE BLENDING-MODE", offValueSet);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", offValueSet);
                                 }
-                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING");
+                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("Masking", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "BLANKING", "CUSTOM MASKING", offValueSet);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", offValueSet);
                                 }
-                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING");
+                                valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
                                 if (valueSet.HasValue)
                                 {
                                     settings.Add("Color", valueSet.Value);
                                     offValueSet.valueIdx = 0;
-                                    controller.SetCustomCommand(VisualProtocolTypes.FMPCMD, "COLOR MATCHING", "COLOR MATCHING", offValueSet);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", offValueSet);
                                 }
                                 // Only the colour temperature index is kept for restore; the other
                                 // fields of the read value are not kept.

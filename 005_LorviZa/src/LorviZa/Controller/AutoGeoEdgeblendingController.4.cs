@@ -86,7 +86,7 @@ namespace LorviZa.Controller
 
                         if (pjController.IsSupportDeviceType_NX())
                         {
-                            settingVal = pjController.GetCustomCommand(VisualProtocolTypes.Type4, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
+                            settingVal = pjController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
                             if (settingVal != null)
                             {
                                 // Several tasks write to settingsTemp at the same time, and
@@ -102,7 +102,7 @@ namespace LorviZa.Controller
                                 // before calibration.
                                 IIAPjCmdValueSet settingNXoff = default(IIAPjCmdValueSet);
                                 settingNXoff.valueIdx = 0;
-                                pjController.SetCustomCommand(VisualProtocolTypes.Type4, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", settingNXoff);
+                                pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", settingNXoff);
                             }
                         }
                     }));
@@ -213,22 +213,22 @@ namespace LorviZa.Controller
                             // read gets no key, and the restore step then leaves it unchanged.
                             settings.Add("Geo", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("EB", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Black", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "BLANKING", "CUSTOM MASKING", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Masking", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Color", (IIAPjCmdValueSet)settingVal);
@@ -249,22 +249,22 @@ namespace LorviZa.Controller
                         {
                             settings.Add("Geo", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("EB", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Black", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "BLANKING", "CUSTOM MASKING");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Masking", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "COLOR MATCHING", "COLOR MATCHING");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Color", (IIAPjCmdValueSet)settingVal);
@@ -310,22 +310,22 @@ namespace LorviZa.Controller
                         {
                             settings.Add("Geo", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("EB", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Black", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "BLANKING", "CUSTOM MASKING", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Masking", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.Type4, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
+                        settingVal = oldFmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Color", (IIAPjCmdValueSet)settingVal);
@@ -346,22 +346,22 @@ namespace LorviZa.Controller
                         {
                             settings.Add("Geo", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("EB", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Black", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "BLANKING", "CUSTOM MASKING");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Masking", (IIAPjCmdValueSet)settingVal);
                         }
-                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.Type4, "COLOR MATCHING", "COLOR MATCHING");
+                        settingVal = projController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
                         if (settingVal != null && settingVal.HasValue)
                         {
                             settings.Add("Color", (IIAPjCmdValueSet)settingVal);
@@ -393,7 +393,7 @@ namespace LorviZa.Controller
         /// a flag set: each block runs when its flag is included or when the value is ALL. Devices
         /// without an entry in oldSettings are left unchanged.
         /// </summary>
-        public int RestoreAllFmpOutputSetting(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, IIAPjCmdValueSet>> oldSettings, RestoreSettingType restoreType = RestoreSettingType.ALL)
+        public int RestoreAllFmpOutputSetting(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, IIAPjCmdValueSet>> oldSettings, RestoreSettingType restoreType = RestoreSettingType.All)
         {
             int functionResult = 0;
 
@@ -428,7 +428,7 @@ namespace LorviZa.Controller
                             {
                                 settings = oldSettings[pjObjId];
 
-                                if (((restoreType & RestoreSettingType.GEOMETORY) == RestoreSettingType.GEOMETORY) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Geo) == RestoreSettingType.Geo) || restoreType == RestoreSettingType.All)
                                 {
                                     // Geometry index 2 is written first on every geometry restore.
                                     // After a 100 ms pause, the saved value is written only if it
@@ -457,12 +457,12 @@ namespace LorviZa.Controller
                                         }
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.EB) == RestoreSettingType.EB) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.EdgeBlending) == RestoreSettingType.EdgeBlending) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("EB"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["EB"];
-                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING", outputIndex, tmpVal);
+                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, tmpVal);
 
 
                                         // The edge blending record is marked enabled for any saved
@@ -473,12 +473,12 @@ namespace LorviZa.Controller
                                         }
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.BL) == RestoreSettingType.BL) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Blacklevel) == RestoreSettingType.Blacklevel) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Black"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Black"];
-                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, tmpVal);
+                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, tmpVal);
 
                                         // Black level Enable takes the raw saved index, not a
                                         // true/false value, so the record holds the same number
@@ -491,20 +491,20 @@ namespace LorviZa.Controller
                                 }
                                 // Masking and colour matching are written to the device only. No
                                 // adjustment record changes for them.
-                                if (((restoreType & RestoreSettingType.MASKING) == RestoreSettingType.MASKING) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Masking) == RestoreSettingType.Masking) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Masking"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Masking"];
-                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.Type4, "BLANKING", "CUSTOM MASKING", outputIndex, tmpVal);
+                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, tmpVal);
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.COLOR) == RestoreSettingType.COLOR) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Color) == RestoreSettingType.Color) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Color"))
                                     {
                                         IIAPjCmdValueSet colorVal = (IIAPjCmdValueSet)settings["Color"];
-                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.Type4, "COLOR MATCHING", "COLOR MATCHING", outputIndex, colorVal);
+                                        oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, colorVal);
                                     }
                                 }
                             }
@@ -528,7 +528,7 @@ namespace LorviZa.Controller
                             if (oldSettings.ContainsKey(pjObjId))
                             {
                                 settings = oldSettings[pjObjId];
-                                if (((restoreType & RestoreSettingType.GEOMETORY) == RestoreSettingType.GEOMETORY) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Geo) == RestoreSettingType.Geo) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Geo"))
                                     {
@@ -547,44 +547,44 @@ namespace LorviZa.Controller
                                         }
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.EB) == RestoreSettingType.EB) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.EdgeBlending) == RestoreSettingType.EdgeBlending) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("EB"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["EB"];
-                                        projController.SetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING", tmpVal);
+                                        projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", tmpVal);
                                         if (adjustInfo != null && adjustInfo.EbHistory.AdjustDataList.Count > 0)
                                         {
                                             ((EdgeBlendingAdjustData)adjustInfo.EbHistory.AdjustDataList[0]).EbSetting.Enable = (tmpVal.valueIdx != 0);
                                         }
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.BL) == RestoreSettingType.BL) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Blacklevel) == RestoreSettingType.Blacklevel) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Black"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Black"];
-                                        projController.SetCustomCommand(VisualProtocolTypes.Type4, "EDGE BLENDING", "EDGE BLENDING-MODE", tmpVal);
+                                        projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", tmpVal);
                                         if (adjustInfo != null && adjustInfo.BlHistory.AdjustDataList.Count > 0)
                                         {
                                             ((BlackLevelAdjustData)adjustInfo.BlHistory.AdjustDataList[0]).BlSetting.Enable = tmpVal.valueIdx;
                                         }
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.MASKING) == RestoreSettingType.MASKING) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Masking) == RestoreSettingType.Masking) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Masking"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Masking"];
-                                        projController.SetCustomCommand(VisualProtocolTypes.Type4, "BLANKING", "CUSTOM MASKING", tmpVal);
+                                        projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", tmpVal);
                                     }
                                 }
-                                if (((restoreType & RestoreSettingType.COLOR) == RestoreSettingType.COLOR) || restoreType == RestoreSettingType.ALL)
+                                if (((restoreType & RestoreSettingType.Color) == RestoreSettingType.Color) || restoreType == RestoreSettingType.All)
                                 {
                                     if (settings != null && settings.ContainsKey("Color"))
                                     {
                                         IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Color"];
-                                        projController.SetCustomCommand(VisualProtocolTypes.Type4, "COLOR MATCHING", "COLOR MATCHING", tmpVal);
+                                        projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", tmpVal);
                                     }
                                 }
                             }

@@ -118,7 +118,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("EB"))
                                         {
                                             IIAPjCmdValueSet setting = settings["EB"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, setting);
 
                                             // 調整情報の値更新
                                             if (fmpAdjustInfo != null && fmpAdjustInfo.EbHistory.AdjustDataList.Count > 0)
@@ -135,7 +135,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Black"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Black"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, setting);
 
                                             // 調整情報の値更新
                                             if (fmpAdjustInfo != null && fmpAdjustInfo.BlHistory.AdjustDataList.Count > 0)
@@ -152,7 +152,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Masking"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Masking"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", outputindextemp, setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp, setting);
                                         }
                                     }
 
@@ -163,7 +163,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Color"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Color"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, setting);
                                         }
                                     }
                                 }
@@ -213,7 +213,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("EB"))
                                         {
                                             IIAPjCmdValueSet setting = settings["EB"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
 
                                             // 調整情報の値更新
                                             if (pjAdjustInfo != null && pjAdjustInfo.EbHistory.AdjustDataList.Count > 0)
@@ -242,7 +242,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Black"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Black"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
 
                                             // 調整情報の値更新
                                             if (pjAdjustInfo != null && pjAdjustInfo.BlHistory.AdjustDataList.Count > 0)
@@ -258,7 +258,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Masking"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Masking"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
                                         }
                                     }
 
@@ -268,7 +268,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Color"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Color"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", setting);
+                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setting);
                                         }
                                     }
 
@@ -350,7 +350,7 @@ namespace LorviZa.Controller
                                             if (settings.ContainsKey("NX"))
                                             {
                                                 IIAPjCmdValueSet setting = settings["NX"];
-                                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
+                                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
                                             }
                                         }
                                     }
@@ -457,7 +457,7 @@ namespace LorviZa.Controller
                             controllerTemp.SetGeometoryMode(outputindextemp, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", outputindextemp);
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp);
 
                         if (setting.HasValue)
                         {
@@ -468,10 +468,10 @@ namespace LorviZa.Controller
                             // 0.
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp);
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp);
 
                         if (setting.HasValue)
                         {
@@ -479,10 +479,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", outputindextemp);
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp);
 
                         if (setting.HasValue)
                         {
@@ -490,10 +490,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", outputindextemp, offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", outputindextemp);
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp);
 
                         if (setting.HasValue)
                         {
@@ -501,7 +501,7 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, offSetting);
                         }
                     }));
                 }
@@ -541,18 +541,18 @@ namespace LorviZa.Controller
                         }
 
                         //詳細設定-設定解除  エッジブレンド設定
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING");
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                         if (setting.HasValue)
                         {
                             settings.Add("EB", setting.Value);
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", offSetting);
                         }
 
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
 
                         if (setting.HasValue)
                         {
@@ -560,10 +560,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING");
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
 
                         if (setting.HasValue)
                         {
@@ -571,10 +571,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING");
+                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
 
                         if (setting.HasValue)
                         {
@@ -582,7 +582,7 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", offSetting);
+                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", offSetting);
                         }
                     }));
                 }
@@ -653,25 +653,25 @@ namespace LorviZa.Controller
                             if (settings != null && settings.ContainsKey("EB"))
                             {
                                 IIAPjCmdValueSet setting = settings["EB"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Black"))
                             {
                                 IIAPjCmdValueSet setting = settings["Black"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Masking"))
                             {
                                 IIAPjCmdValueSet setting = settings["Masking"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", outputindextemp, setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp, setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Color"))
                             {
                                 IIAPjCmdValueSet setting = settings["Color"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, setting);
                             }
                         }
                     }));
@@ -697,25 +697,25 @@ namespace LorviZa.Controller
                             if (settings != null && settings.ContainsKey("EB"))
                             {
                                 IIAPjCmdValueSet setting = settings["EB"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING", setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Black"))
                             {
                                 IIAPjCmdValueSet setting = settings["Black"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Masking"))
                             {
                                 IIAPjCmdValueSet setting = settings["Masking"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "BLANKING", "CUSTOM MASKING", setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Color"))
                             {
                                 IIAPjCmdValueSet setting = settings["Color"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.BVProjector, "COLOR MATCHING", "COLOR MATCHING", setting);
+                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setting);
                             }
                         }
                     }));
@@ -813,7 +813,7 @@ namespace LorviZa.Controller
 
                 if (existedObj is FmpOutput)
                 {
-                    IIAPjCmdValueSet? blackLevelMode = controllerTemp.GetCustomCommand(VisualProtocolTypes.BVProjector, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp);
+                    IIAPjCmdValueSet? blackLevelMode = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp);
                     // Outputs whose black level cannot be read are left out of the map.
                     if (blackLevelMode.HasValue)
                     {

@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Utility;
 using System.Security.Cryptography;
 using GarvoLio.Data;
 using System.Windows;
@@ -100,7 +99,7 @@ namespace LorviZa.Controller
 
                         if (blackLevelMap.ContainsKey(pjObjId))
                         {
-                            fmpController.SetCustomCommand(VisualProtocolTypes.NATIVECOMMAND, "EDGE BLENDING", "EDGE BLENDING-MODE", pjOutputIndex, blackLevelMap[pjObjId]);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", pjOutputIndex, blackLevelMap[pjObjId]);
                         }
                     }));
                 }
@@ -132,7 +131,7 @@ namespace LorviZa.Controller
 
                         IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                         valueSet.valueIdx = value == true ? 1 : 0;
-                        fmpController.SetCustomCommand(VisualProtocolTypes.NATIVECOMMAND, "EDGE BLENDING", "EDGE BLENDING-MODE", pjOutputIndex, valueSet);
+                        fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", pjOutputIndex, valueSet);
                     }));
                 }
                 else if (baseObject as ProjectorObject != null)
@@ -143,7 +142,7 @@ namespace LorviZa.Controller
                         
                         IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                         valueSet.valueIdx = value == true ? 1 : 0;
-                        projController.SetCustomCommand(VisualProtocolTypes.NATIVECOMMAND, "EDGE BLENDING", "EDGE BLENDING-MODE", valueSet);
+                        projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", valueSet);
                     }));
                 }
             }
@@ -242,7 +241,7 @@ namespace LorviZa.Controller
                     // Outputs are put into detection mode for FMP areas, and for PJ areas only
                     // when black-level info is given; the same condition decides the end-mode call
                     // after detection, so the two must be changed together.
-                    if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP || ((target.ContentsOutlineTypes == ContentsOutlineTypes.PJ && blackLevelInfo != null)))
+                    if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP || ((target.ContentsOutlineTypes == ContentsOutlineTypes.Projector && blackLevelInfo != null)))
                     {
                         AllFmpOutputStartDetectGridMode(target, initdata, blackLevelInfo);
                     }
@@ -272,7 +271,7 @@ namespace LorviZa.Controller
                             // For SC8A cameras the method waits until the camera command queue is
                             // empty, then pauses another 500 ms, so the exposure switch has taken
                             // effect before capture starts.
-                            if ((MasterDataManager.Default.GetObject(cameraId) as CameraObject).CameraInfo.DeviceType == CameraTypes.SC8A)
+                            if ((MasterDataManager.Default.GetObject(cameraId) as CameraObject).CameraInfo.DeviceType == CameraTypes.Nikon)
                             {
                                 while (cameraController.GetQueueCount() > 0)
                                 {
@@ -306,7 +305,7 @@ namespace LorviZa.Controller
                             // Output modes and projector settings are restored only when points
                             // were found; when detection returns nothing they are left as set
                             // above.
-                            if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP || ((target.ContentsOutlineTypes == ContentsOutlineTypes.PJ && blackLevelInfo != null)))
+                            if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP || ((target.ContentsOutlineTypes == ContentsOutlineTypes.Projector && blackLevelInfo != null)))
                             {
                                 this.AllFmpOutputEndDetectGridMode(target, initdata);
                             }
@@ -323,7 +322,7 @@ namespace LorviZa.Controller
                 // This also runs when an earlier step failed. When no camera layout matched,
                 // target is null and the dereference throws; the empty catch swallows it and rc
                 // stays -1.
-                if (target.ContentsOutlineTypes != ContentsOutlineTypes.PJ)
+                if (target.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                 {
                     SetAllFmpTestPatternOff(target);
                 }
@@ -587,7 +586,7 @@ namespace LorviZa.Controller
                 File.Delete(srcLutPath);
             }
 
-            ClearAutoAdjustHistory(contentArea, AdjustDataTypes.BlackLevelHistory);
+            ClearAutoAdjustHistory(contentArea, AdjustDataTypes.BlackLevelData);
 
             return rc;
         }
@@ -660,12 +659,12 @@ namespace LorviZa.Controller
                 return rc;
             }
             var camLayout = contentArea.CamLayoutInfo.CamLayoutList[0];
-            if (dataType == AdjustDataTypes.MaskingHistory)
+            if (dataType == AdjustDataTypes.MaskAdjustData)
             {
                 name = "masking";
                 historys = camLayout.MaskingHistory;
             }
-            else if (dataType == AdjustDataTypes.GeoHistory)
+            else if (dataType == AdjustDataTypes.WarpData)
             {
                 name = "geo";
                 historys = camLayout.GeoHistory;
@@ -674,18 +673,18 @@ namespace LorviZa.Controller
                 camLayout.GeoSelectHistoryIndex = 0;
                 camLayout.GeoSetting = new AutoAdjustHistory();
             }
-            else if (dataType == AdjustDataTypes.GeoFSHistory)
+            else if (dataType == AdjustDataTypes.WarpDataFS)
             {
                 name = "geoFS";
                 historys = camLayout.GeoFSHistory;
                 camLayout.GeoSelectHistoryIndex = 0;
             }
-            else if (dataType == AdjustDataTypes.ColorHistory)
+            else if (dataType == AdjustDataTypes.ColorMatchingData)
             {
                 name = "color";
                 historys = camLayout.ColorHistory;
             }
-            else if (dataType == AdjustDataTypes.BlackLevelHistory)
+            else if (dataType == AdjustDataTypes.BlackLevelData)
             {
                 name = "blacklevel";
                 historys = camLayout.BlackLevelHistory;
@@ -712,7 +711,7 @@ namespace LorviZa.Controller
 
             return rc;
         }
-        public int SaveAutoAdjustHistory(ContentsOutlineObject contentArea, List<AutoAdjustHistory> historys, AdjustDataTypes dataType, AdjustResultTypes adjustResult = AdjustResultTypes.AdjustSucceeded)
+        public int SaveAutoAdjustHistory(ContentsOutlineObject contentArea, List<AutoAdjustHistory> historys, AdjustDataTypes dataType, AdjustResultTypes adjustResult = AdjustResultTypes.AutoAdjustOK)
         {
             // Forwards with an empty string as the first argument.
             return SaveAutoAdjustHistory("", contentArea, historys, dataType, adjustResult);

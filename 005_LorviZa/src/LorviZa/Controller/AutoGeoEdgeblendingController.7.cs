@@ -20,7 +20,7 @@ namespace LorviZa.Controller
         /// </summary>
         /// <param name="srcDir">保存ディレクトリ</param>        
         /// <returns>0:操作成功 それ以外：操作失敗</returns>
-        public int SaveAutoAdjustHistory(string srcDir, ContentsOutlineObject contentArea, List<AutoAdjustHistory> historys, AdjustDataTypes dataType, AdjustResultTypes adjustResult = AdjustResultTypes.Success)
+        public int SaveAutoAdjustHistory(string srcDir, ContentsOutlineObject contentArea, List<AutoAdjustHistory> historys, AdjustDataTypes dataType, AdjustResultTypes adjustResult = AdjustResultTypes.AutoAdjustOK)
         {
             int retVal = 0;
 
@@ -28,15 +28,15 @@ namespace LorviZa.Controller
             string filePrefix = string.Empty;
             string fileExt = string.Empty;
 
-            if (dataType == AdjustDataTypes.Masking)
+            if (dataType == AdjustDataTypes.MaskAdjustData)
             {
                 cmdFolder = "masking";
                 filePrefix = "projector_mask";
                 fileExt = "png";
             }
-            else if (dataType == AdjustDataTypes.Geo)
+            else if (dataType == AdjustDataTypes.WarpData)
             {
-                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Rectangle)
+                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                 {
                     cmdFolder = "geo";
                     filePrefix = "projector_";
@@ -50,9 +50,9 @@ namespace LorviZa.Controller
                 }
 
             }
-            else if (dataType == AdjustDataTypes.GeoFS)
+            else if (dataType == AdjustDataTypes.WarpDataFS)
             {
-                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Rectangle)
+                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                 {
                     cmdFolder = "geoFS";
                     filePrefix = "projector_";
@@ -66,11 +66,11 @@ namespace LorviZa.Controller
                 }
             }
 
-            else if (dataType == AdjustDataTypes.Color)
+            else if (dataType == AdjustDataTypes.ColorMatchingData)
             {
                 cmdFolder = "color";
                 filePrefix = "color_";
-                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Rectangle)
+                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                 {
                     fileExt = "png";
                 }
@@ -79,9 +79,9 @@ namespace LorviZa.Controller
                     fileExt = "prj";
                 }
             }
-            else if (dataType == AdjustDataTypes.BlackLevelCorrect)
+            else if (dataType == AdjustDataTypes.BlackLevelData)
             {
-                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Rectangle)
+                if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                 {
                     cmdFolder = "blacklevel";
                     filePrefix = "projector_black_";
@@ -175,7 +175,7 @@ namespace LorviZa.Controller
                 // For rectangular black-level data, extra per-projector files are kept.
                 // FreeShapeSaveIn 0 keeps one "outside" file. Any other value keeps separate R, G
                 // and B PNGs.
-                if (dataType == AdjustDataTypes.BlackLevelCorrect && contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Rectangle)
+                if (dataType == AdjustDataTypes.BlackLevelData && contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                 {
                     if (contentArea.FreeShapeSaveIn == 0)
                     {
@@ -216,12 +216,12 @@ namespace LorviZa.Controller
                     File.Copy(srcFilePath, outputFile, true);
                 }
 
-                if (dataType == AdjustDataTypes.Geo)
+                if (dataType == AdjustDataTypes.WarpData)
                 {
                     // The projector PNG is stored only in the first (Original) geo history of a
                     // non-rectangular area. ExecuteGeoOnsiteRestore reads it from the history only
                     // for index 0 and otherwise uses the current work-folder copy.
-                    if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Rectangle && historys.Count == 0)
+                    if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Projector && historys.Count == 0)
                     {
                         srcFilePath = $@"{saveFolder}\{filePrefix}{j + 1:D2}.{"png"}";
                         outputFile = $@"{historyDateFolder}\{filePrefix}{j + 1:D2}.{"png"}";
@@ -231,9 +231,9 @@ namespace LorviZa.Controller
                         }
                     }
                 }
-                else if (dataType == AdjustDataTypes.BlackLevelCorrect)
+                else if (dataType == AdjustDataTypes.BlackLevelData)
                 {
-                    if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Rectangle)
+                    if (contentArea.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                     {
                         srcFilePath = $@"{saveFolder}\{"black_polygon_"}{j + 1:D2}.{"json"}";
                         outputFile = $@"{historyDateFolder}\{"black_polygon_"}{j + 1:D2}.{"json"}";
@@ -245,7 +245,7 @@ namespace LorviZa.Controller
                 }
             }
 
-            if (dataType == AdjustDataTypes.Geo)
+            if (dataType == AdjustDataTypes.WarpData)
             {
                 var srcGeoInfoFile = $@"{saveFolder}\geoinfo.txt";
                 var outputGeoInfoFile = $@"{historyDateFolder}\geoinfo.txt";
@@ -354,7 +354,7 @@ namespace LorviZa.Controller
                             //EDGEBLENDINGをONにする
                             IIAPjCmdValueSet setProtocol = new IIAPjCmdValueSet();
                             setProtocol.valueIdx = (int)EDGEBLENDINGModeTypes.On;//on:1　off:0
-                            pollingController.SetCustomCommand(VisualProtocolTypes.RTA, "EDGE BLENDING", "EDGE BLENDING", pollingInputNo, setProtocol);
+                            pollingController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", pollingInputNo, setProtocol);
 
                             //coloreC設定を更新する
                             UpdateOldFmpOutputSetting(fmpOutputId, "EB", setProtocol);
@@ -414,7 +414,7 @@ namespace LorviZa.Controller
                         //BLANKINGをCUSTOM MASKINGに変更
                         IIAPjCmdValueSet setProtocol = new IIAPjCmdValueSet();
                         setProtocol.valueIdx = (int)BLANKINGModeTypes.Custom;
-                        pollingController.SetCustomCommand(VisualProtocolTypes.RTA, "BLANKING", "CUSTOM MASKING", pollingInputNo, setProtocol);
+                        pollingController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", pollingInputNo, setProtocol);
 
                         //coloreC設定を更新する
                         UpdateOldFmpOutputSetting(fmpOutputId, "Masking", setProtocol);
@@ -468,8 +468,8 @@ namespace LorviZa.Controller
             // this happens only once.
             if (camLayout.IsReDetectGridForMask)
             {
-                ClearAutoAdjustHistory(content, AdjustDataTypes.Masking);
-                SaveAutoAdjustHistory(content, camLayout.MaskingHistory, AdjustDataTypes.Masking);
+                ClearAutoAdjustHistory(content, AdjustDataTypes.MaskAdjustData);
+                SaveAutoAdjustHistory(content, camLayout.MaskingHistory, AdjustDataTypes.MaskAdjustData);
                 camLayout.IsReDetectGridForMask = false;
             }
 
@@ -498,7 +498,7 @@ namespace LorviZa.Controller
             {
                 // The result is saved to history before uploading, so the history holds what the
                 // native routine produced even if an upload later fails.
-                SaveAutoAdjustHistory(objContent, camLayout.MaskingHistory, AdjustDataTypes.Masking);
+                SaveAutoAdjustHistory(objContent, camLayout.MaskingHistory, AdjustDataTypes.MaskAdjustData);
 
                 for (int i = 0; i < objContent.PjLayoutInfo.PjLayoutList.Count; i++)
                 {
@@ -529,7 +529,7 @@ namespace LorviZa.Controller
                         //BLANKINGをCUSTOM MASKINGに変更
                         IIAPjCmdValueSet setProtocol = new IIAPjCmdValueSet();
                         setProtocol.valueIdx = (int)BLANKINGModeTypes.Custom;
-                        pollingController.SetCustomCommand(VisualProtocolTypes.RTA, "BLANKING", "CUSTOM MASKING", pollingInputNo, setProtocol);
+                        pollingController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", pollingInputNo, setProtocol);
 
                         //ジオデータ変更したら設定を更新する
                         UpdateOldFmpOutputSetting(fmpOutputId, "Masking", setProtocol);
@@ -668,7 +668,7 @@ namespace LorviZa.Controller
             // With no geo history yet, the downloaded data becomes the Original entry.
             if (content.CamLayoutInfo.CamLayoutList[0].GeoHistory.Count() == 0)
             {
-                SaveAutoAdjustHistory(content, camLayout.GeoHistory, AdjustDataTypes.Geo);
+                SaveAutoAdjustHistory(content, camLayout.GeoHistory, AdjustDataTypes.WarpData);
             }
             else if (camLayout.GeoHistory[0].IsGeoOriginalHistoryNeedUpdate)
             {
@@ -677,7 +677,7 @@ namespace LorviZa.Controller
                 // Original folder, and only the timestamp is copied back. The existing entry keeps
                 // its identity and lock state.
                 List<AutoAdjustHistory> historys = new List<AutoAdjustHistory>();
-                SaveAutoAdjustHistory(content, historys, AdjustDataTypes.Geo);
+                SaveAutoAdjustHistory(content, historys, AdjustDataTypes.WarpData);
                 camLayout.GeoHistory[0].UpdateTime = historys.ElementAt(0).UpdateTime;
                 camLayout.GeoHistory[0].IsGeoOriginalHistoryNeedUpdate = false;
             }

@@ -48,8 +48,8 @@ namespace LorviZa.Controller
                 // the value of the last projector processed, and only that value is written to
                 // history. Geometry types, by contrast, are kept per projector in
                 // pjGeoStorageType.
-                PjStorageType maskStorageType = PjStorageType.FLASH_OFF;
-                PjStorageType geoStorageType = PjStorageType.FLASH_OFF;
+                PjStorageType maskStorageType = PjStorageType.PjStorage_RAM;
+                PjStorageType geoStorageType = PjStorageType.PjStorage_RAM;
                 var pjGeoStorageType = new Dictionary<string, int>();
 
                 // PJ数ループ
@@ -58,8 +58,8 @@ namespace LorviZa.Controller
                     for (int s = 0; s < cont.PjLayoutInfo.PjLayoutList[h].DevicseID.Count; s++)
                     {
                         // 情報取得
-                        maskStorageType = PjStorageType.FLASH_OFF;
-                        geoStorageType = PjStorageType.FLASH_OFF;
+                        maskStorageType = PjStorageType.PjStorage_RAM;
+                        geoStorageType = PjStorageType.PjStorage_RAM;
                         string pjId = cont.PjLayoutInfo.PjLayoutList[h].DevicseID[s];
                         ProjectorController pjCtrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
 
@@ -84,15 +84,15 @@ namespace LorviZa.Controller
                                     // any other value keeps FLASH_OFF.
                                     if (dic.valueName == "PC1")
                                     {
-                                        geoStorageType = PjStorageType.FLASH_PC1;
+                                        geoStorageType = PjStorageType.PjStorage_PC1;
                                     }
                                     else if (dic.valueName == "PC2")
                                     {
-                                        geoStorageType = PjStorageType.FLASH_PC2;
+                                        geoStorageType = PjStorageType.PjStorage_PC2;
                                     }
                                     else if (dic.valueName == "PC3")
                                     {
-                                        geoStorageType = PjStorageType.FLASH_PC3;
+                                        geoStorageType = PjStorageType.PjStorage_PC3;
                                     }
                                 }
                                 // mask pc1-3設定
@@ -103,15 +103,15 @@ namespace LorviZa.Controller
                                     // than "PCn", so the two lookups are not interchangeable.
                                     if (dic.valueName == "ON(PC-1)")
                                     {
-                                        maskStorageType = PjStorageType.FLASH_PC1;
+                                        maskStorageType = PjStorageType.PjStorage_PC1;
                                     }
                                     else if (dic.valueName == "ON(PC-2)")
                                     {
-                                        maskStorageType = PjStorageType.FLASH_PC2;
+                                        maskStorageType = PjStorageType.PjStorage_PC2;
                                     }
                                     else if (dic.valueName == "ON(PC-3)")
                                     {
-                                        maskStorageType = PjStorageType.FLASH_PC3;
+                                        maskStorageType = PjStorageType.PjStorage_PC3;
                                     }
                                 }
                                 // GEO LINK ON 
@@ -132,7 +132,7 @@ namespace LorviZa.Controller
                                     {
                                         // フリー形状を使うけれど、幾何補正は初期値（規則サイズ格子点）を使う
                                         // set flash storage type OFF
-                                        pjCtrl.DownloadPrjFile(PjStorageType.FLASH_OFF, PjStorageType.FLASH_OFF, prjPath);
+                                        pjCtrl.DownloadPrjFile(PjStorageType.PjStorage_RAM, PjStorageType.PjStorage_RAM, prjPath);
                                         // If the download produced no file, no _FS file is created
                                         // either. An existing _FS file is overwritten.
                                         if (File.Exists(prjPath))
@@ -168,8 +168,8 @@ namespace LorviZa.Controller
                 {
                     // The free-shape history is cleared first, so after this save it holds the
                     // fresh Original entry that index 0 below relies on.
-                    ClearAutoAdjustHistory(cont, AdjustDataTypes.GeoFS);
-                    SaveAutoAdjustHistory(cont, camLayoutInfo.GeoFSHistory, AdjustDataTypes.GeoFS, AdjustResultTypes.Original);
+                    ClearAutoAdjustHistory(cont, AdjustDataTypes.WarpDataFS);
+                    SaveAutoAdjustHistory(cont, camLayoutInfo.GeoFSHistory, AdjustDataTypes.WarpDataFS, AdjustResultTypes.AutoAdjustOK);
                     // Index 0 assumes SaveAutoAdjustHistory added an entry; if it did not, this
                     // throws.
                     camLayoutInfo.GeoFSHistory[0].PjMaskStorageType = (int)maskStorageType;
@@ -183,7 +183,7 @@ namespace LorviZa.Controller
                     if (camLayoutInfo.GeoHistory.Count() == 0)
                     {
                         // ここに入ることあるのか(初回なら必ずOriginalが記録できているから)
-                        SaveAutoAdjustHistory(cont, camLayoutInfo.GeoHistory, AdjustDataTypes.Geo, AdjustResultTypes.Original);
+                        SaveAutoAdjustHistory(cont, camLayoutInfo.GeoHistory, AdjustDataTypes.WarpData, AdjustResultTypes.AutoAdjustOK);
                     }
                     else if (camLayoutInfo.GeoHistory[0].IsGeoOriginalHistoryNeedUpdate)
                     {
@@ -193,7 +193,7 @@ namespace LorviZa.Controller
                         // A temporary list receives the new Original entry, so the existing
                         // GeoHistory[0] object stays in place and only its UpdateTime is taken
                         // from the new save.
-                        SaveAutoAdjustHistory(cont, tmpHistory, AdjustDataTypes.Geo, AdjustResultTypes.Original);
+                        SaveAutoAdjustHistory(cont, tmpHistory, AdjustDataTypes.WarpData, AdjustResultTypes.AutoAdjustOK);
                         camLayoutInfo.GeoHistory[0].UpdateTime = tmpHistory.ElementAt(0).UpdateTime;
 
                         // The flag is cleared so the Original entry is not updated again until
@@ -217,8 +217,8 @@ namespace LorviZa.Controller
                     // 作業フォルダ
                     string contentWorkFolder = $"{this.baseWorkFolder}\\{cont.ObjId}";
 
-                    PjStorageType maskStorageType = PjStorageType.FLASH_OFF;
-                    PjStorageType geoStorageType = PjStorageType.FLASH_OFF;
+                    PjStorageType maskStorageType = PjStorageType.PjStorage_RAM;
+                    PjStorageType geoStorageType = PjStorageType.PjStorage_RAM;
                     var pjGeoStorageType = new Dictionary<string, int>();
 
                     // PJ数ループ
@@ -227,8 +227,8 @@ namespace LorviZa.Controller
                         for (int s = 0; s < cont.PjLayoutInfo.PjLayoutList[h].DevicseID.Count; s++)
                         {
                             // 情報取得
-                            maskStorageType = PjStorageType.FLASH_OFF;
-                            geoStorageType = PjStorageType.FLASH_OFF;
+                            maskStorageType = PjStorageType.PjStorage_RAM;
+                            geoStorageType = PjStorageType.PjStorage_RAM;
                             string pjId = cont.PjLayoutInfo.PjLayoutList[h].DevicseID[s];
                             ProjectorController pjCtrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
 
@@ -248,15 +248,15 @@ namespace LorviZa.Controller
                                         var dic = pjSetting[pjId]["Geo"];
                                         if (dic.valueName == "PC1")
                                         {
-                                            geoStorageType = PjStorageType.FLASH_PC1;
+                                            geoStorageType = PjStorageType.PjStorage_PC1;
                                         }
                                         else if (dic.valueName == "PC2")
                                         {
-                                            geoStorageType = PjStorageType.FLASH_PC2;
+                                            geoStorageType = PjStorageType.PjStorage_PC2;
                                         }
                                         else if (dic.valueName == "PC3")
                                         {
-                                            geoStorageType = PjStorageType.FLASH_PC3;
+                                            geoStorageType = PjStorageType.PjStorage_PC3;
                                         }
                                     }
                                     // mask pc1-3設定
@@ -265,15 +265,15 @@ namespace LorviZa.Controller
                                         var dic = pjSetting[pjId]["Masking"];
                                         if (dic.valueName == "ON(PC-1)")
                                         {
-                                            maskStorageType = PjStorageType.FLASH_PC1;
+                                            maskStorageType = PjStorageType.PjStorage_PC1;
                                         }
                                         else if (dic.valueName == "ON(PC-2)")
                                         {
-                                            maskStorageType = PjStorageType.FLASH_PC2;
+                                            maskStorageType = PjStorageType.PjStorage_PC2;
                                         }
                                         else if (dic.valueName == "ON(PC-3)")
                                         {
-                                            maskStorageType = PjStorageType.FLASH_PC3;
+                                            maskStorageType = PjStorageType.PjStorage_PC3;
                                         }
                                     }
                                     // GEO LINK ON 
@@ -288,7 +288,7 @@ namespace LorviZa.Controller
                                     {
                                         // フリー形状を使うけれど、幾何補正は初期値（規則サイズ格子点）を使う
                                         // set flash storage type OFF
-                                        pjCtrl.DownloadPrjFile(PjStorageType.FLASH_OFF, PjStorageType.FLASH_OFF, prjPath);
+                                        pjCtrl.DownloadPrjFile(PjStorageType.PjStorage_RAM, PjStorageType.PjStorage_RAM, prjPath);
                                         // 別名保存
                                         if (File.Exists(prjPath))
                                         {

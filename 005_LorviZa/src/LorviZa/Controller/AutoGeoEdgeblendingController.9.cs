@@ -129,7 +129,7 @@ namespace LorviZa.Controller
                                 // Edge blending is switched on even when no new mask was uploaded,
                                 // so the projector keeps using its existing mask.
                                 pjValueEBOnOFF.valueIdx = 1;   //0:OFF, 1:ON
-                                controller.SetCustomCommand(VisualProtocolTypes.LUMICS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjValueEBOnOFF);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjValueEBOnOFF);
 
                                 var fmpOutput = (FmpOutput)anoutput;
                                 // Earlier edge-blend adjustments are cleared because the new
@@ -166,7 +166,7 @@ namespace LorviZa.Controller
             {
                 // History comes from the first camera's GeoHistory; Last() throws if that history
                 // is empty.
-                SaveAutoAdjustHistory(contentArea, contentArea.CamLayoutInfo.CamLayoutList[0].GeoHistory, AdjustDataTypes.PjGeoCorrect, AdjustResultTypes.Success);
+                SaveAutoAdjustHistory(contentArea, contentArea.CamLayoutInfo.CamLayoutList[0].GeoHistory, AdjustDataTypes.WarpData, AdjustResultTypes.AutoAdjustOK);
                 SaveRecentlyGeoSetting(contentArea, contentArea.CamLayoutInfo.CamLayoutList[0].GeoHistory.Last());
             }
 
@@ -189,7 +189,7 @@ namespace LorviZa.Controller
                 controller.SwitchExposureSetting(colorOrBlack);
 
                 var cameraObj = IIAController.Controller.MasterDataManager.Default.GetObject(camId) as CameraObject;
-                if (cameraObj.CameraInfo.DeviceType == CameraTypes.Aravis)
+                if (cameraObj.CameraInfo.DeviceType == CameraTypes.GiGE)
                 {
 
                     // Aravis cameras get their queue drained and then a fixed 500 ms settle time,
@@ -310,16 +310,16 @@ namespace LorviZa.Controller
                         // Maps area and mode to 0 to 3. Combinations not listed stay at 0.
                         int algorithmMode = 0;
 
-                        if ((targetArea == CalculationAreaType.All || targetArea == CalculationAreaType.Unknown)
-                            && calculationMode == CalculationModeType.Period)
+                        if ((targetArea == CalculationAreaType.All || targetArea == CalculationAreaType.Custom)
+                            && calculationMode == CalculationModeType.Region)
                             algorithmMode = 0;
-                        else if ((targetArea == CalculationAreaType.All || targetArea == CalculationAreaType.Unknown)
-                            && calculationMode == CalculationModeType.Max)
+                        else if ((targetArea == CalculationAreaType.All || targetArea == CalculationAreaType.Custom)
+                            && calculationMode == CalculationModeType.Pixel)
                             algorithmMode = 1;
 
-                        else if (targetArea == CalculationAreaType.Measured && calculationMode == CalculationModeType.Period)
+                        else if (targetArea == CalculationAreaType.Geo && calculationMode == CalculationModeType.Region)
                             algorithmMode = 2;
-                        else if (targetArea == CalculationAreaType.Measured && calculationMode == CalculationModeType.Max)
+                        else if (targetArea == CalculationAreaType.Geo && calculationMode == CalculationModeType.Pixel)
                             algorithmMode = 3;
 
 

@@ -155,7 +155,7 @@ namespace LorviZa.Controller
                             var height = iIAAutoScreenProject.ProjectorLayout.GetProjector(row, col, stack).RmiaPjSetting.PjResolution.Height != 0 ?
                                         (int)iIAAutoScreenProject.ProjectorLayout.GetProjector(row, col, stack).RmiaPjSetting.PjResolution.Height : 1080;
                             VideoFormat videoFormat = new VideoFormat();
-                            videoFormat.FrameStruct = VideoFrameStruct.VIDEO_FRAME_NONINTER;
+                            videoFormat.FrameStruct = VideoFrameStruct.FrmSt_Progressive;
                             videoFormat.Resolution.Width = width;
                             videoFormat.Resolution.Height = height;
 
@@ -245,9 +245,9 @@ namespace LorviZa.Controller
             camLayoutHorNum = contentArea.CamLayoutInfo.CamLayoutNumH;
             camLayoutVerNum = contentArea.CamLayoutInfo.CamLayoutNumV;
 
-            if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.LayoutType)
+            if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
             {
-                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RMIA_PROJECTOR_TYPE_FMP;
+                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RmiaProjectorType_Fmp;
                 if (contentArea.IsHorizontalMode == true)
                 {
                     // For FMP layouts the camera grid is one row or one column, sized by the
@@ -263,7 +263,7 @@ namespace LorviZa.Controller
             }
             else
             {
-                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RMIA_PROJECTOR_TYPE_NORMAL;
+                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RmiaProjectorType_Projector;
             }
 
             iiaAutoScreenProject.ProjectorLayout.HorNum = pjLayoutHorNum;
@@ -275,13 +275,13 @@ namespace LorviZa.Controller
             // The camera shape code is the content layout type plus one.
             iiaAutoScreenProject.CameraLayout.CameraLayoutShape = contentArea.LayoutType + 1;
 
-            if (contentArea.PjLayoutInfo.LayoutType == PjLayoutTypes.Horizontal)
+            if (contentArea.PjLayoutInfo.LayoutType == PjLayoutTypes.Free)
             {
-                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RMIA_PROJECTOR_LAYOUT_TYPE_OVERLAP;
+                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RmiaProjectorLayoutType_Free;
             }
             else
             {
-                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RMIA_PROJECTOR_LAYOUT_TYPE_TILE;
+                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RmiaProjectorLayoutType_Aligned;
             }
 
             int counter = 0;
@@ -297,7 +297,7 @@ namespace LorviZa.Controller
                         string key = (v + 1).ToString() + "-" + (h + 1).ToString();
                         string _pjId = string.Empty;
                         var _pjObj = new IIAPjObject();
-                        if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.LayoutType)
+                        if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                         {
                             // DevicseID is indexed by stack, so each layout cell must hold at
                             // least StackNum device IDs.
@@ -375,11 +375,11 @@ namespace LorviZa.Controller
 
                             // These set the FMP type and overlap layout again for every projector,
                             // so they override the layout type chosen from PjLayoutInfo above.
-                            iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RMIA_PROJECTOR_TYPE_FMP;
-                            iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RMIA_PROJECTOR_LAYOUT_TYPE_OVERLAP;
+                            iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RmiaProjectorType_Fmp;
+                            iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RmiaProjectorLayoutType_Free;
 
                         }
-                        else if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.OutlineType)
+                        else if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             _pjId = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => IIACommonUtility.GetPjLayoutNameHV(item.ObjName, pjLayoutHorNum, pjLayoutVerNum) == key).DevicseID[s];
                             var outline_controller = (ProjectorObject)MasterDataManager.Default.GetObject(_pjId);
@@ -463,7 +463,7 @@ namespace LorviZa.Controller
 
                     // In FMP layouts each camera covers the whole projector grid, from 1 up to
                     // each layout count.
-                    if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.LayoutType)
+                    if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                     {
                         var captureRangeHor = 1;
                         var captureRangeVer = 1;
@@ -478,19 +478,19 @@ namespace LorviZa.Controller
                         var ret = CalculateGridBounds(grid_list);
                         // Rows go into the horizontal fields and columns into the vertical fields.
                         // Keep this pairing if you change CalculateGridBounds.
-                        captureRange.lHorStartIdx = ret.minRow;
-                        captureRange.lHorEndIdx = ret.maxRow;
-                        captureRange.lVerStartIdx = ret.minCol;
-                        captureRange.lVerEndIdx = ret.maxCol;
+                        captureRange.lHorStartIdx = ret.Top;
+                        captureRange.lHorEndIdx = ret.Bottom;
+                        captureRange.lVerStartIdx = ret.Begin;
+                        captureRange.lVerEndIdx = ret.End;
                     }
                     else
                     {
                         var grid_list = IIACommonUtility.GetCameraBindingInfo((string)_cameraId);
                         var ret = CalculateGridBounds(grid_list);
-                        captureRange.lHorStartIdx = ret.minRow;
-                        captureRange.lHorEndIdx = ret.maxRow;
-                        captureRange.lVerStartIdx = ret.minCol;
-                        captureRange.lVerEndIdx = ret.maxCol;
+                        captureRange.lHorStartIdx = ret.Top;
+                        captureRange.lHorEndIdx = ret.Bottom;
+                        captureRange.lVerStartIdx = ret.Begin;
+                        captureRange.lVerEndIdx = ret.End;
                     }
 
                     cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _cameraId);
@@ -570,7 +570,7 @@ namespace LorviZa.Controller
 
             // Only the horizontal projector layout fills the capture range, covering all H*V
             // projectors in one row. Other layouts write the range's default values.
-            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.Horizontal)
+            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.Free)
             {
                 captureRange.lHorStartIdx = 1;
                 captureRange.lHorEndIdx = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH * contentsOutlineObject.PjLayoutInfo.PjLayoutNumV;

@@ -64,7 +64,7 @@ namespace LorviZa.Controller
         {
             CameraObject cameraObject = MasterDataManager.Default.GetObject(this.Objectid) as CameraObject;
 
-            if (cameraObject.CameraInfo.DeviceType == CameraTypes.Aravis)
+            if (cameraObject.CameraInfo.DeviceType == CameraTypes.GiGE)
             {
                 // Without forceFlg an existing service is reused and this whole block is skipped,
                 // so status is left unchanged.
@@ -93,7 +93,7 @@ namespace LorviZa.Controller
 
                     if (iIAAravisCamDevice == null)
                     {
-                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG;
+                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
                         return;
                     }
 
@@ -181,7 +181,7 @@ namespace LorviZa.Controller
                         });
                     }
 
-                    _cameraStatus.ConnectStatus = (UInt32)IIAConnectionStatusCode.CONNECT_OK;
+                    _cameraStatus.ConnectStatus = (UInt32)IIAConnectionStatus.CONNECTED;
                 }
             }
             else if (cameraObject.CameraInfo.DeviceType == CameraTypes.Nikon)
@@ -217,7 +217,7 @@ namespace LorviZa.Controller
                     // skipped, because iIANikonCamDevice is not cleared before it.
                     if (iIANikonCamDevice == null)
                     {
-                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG;
+                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
                         return;
                     }
 
@@ -313,11 +313,11 @@ namespace LorviZa.Controller
                     // otherwise the camera is treated as not connected.
                     if ((_nikonShutterSpeedList.Count == 0) || (_nikonIsoList.Count == 0) || (_nikonFNumberList.Count == 0))
                     {
-                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG;
+                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
                         return;
                     }
 
-                    _cameraStatus.ConnectStatus = (UInt32)IIAConnectionStatusCode.CONNECT_OK;
+                    _cameraStatus.ConnectStatus = (UInt32)IIAConnectionStatus.CONNECTED;
                 }
             }
         }
@@ -331,13 +331,13 @@ namespace LorviZa.Controller
             {
                 aravisCamDeviceControlService.ReleaseCamDevice(iIAAravisCamDevice);
                 iIAAravisCamDevice = null;
-                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG;
+                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
             }
             else if (nikonCamDeviceControlService != null && iIANikonCamDevice != null)
             {
                 nikonCamDeviceControlService.ReleaseCamDevice(iIANikonCamDevice);
                 iIANikonCamDevice = null;
-                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG;
+                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
             }
         }
 
@@ -368,7 +368,7 @@ namespace LorviZa.Controller
             parameters.hWnd = hWnd;
             parameters.renderScreenFormat.Resolution.Width = width;
             parameters.renderScreenFormat.Resolution.Height = height;
-            parameters.captureColorFormat = VideoColorFormat.BGRA32;
+            parameters.captureColorFormat = VideoColorFormat.VideoColor_RGB32;
             parameters.lCaptureBufferNum = 0;
 
             IIACamObject camDevice = new IIACamObject();
@@ -414,8 +414,8 @@ namespace LorviZa.Controller
         {
             // Every camera operation below is a no-op (or returns -1) unless the camera is both
             // connected and reports an OK battery state.
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -433,8 +433,8 @@ namespace LorviZa.Controller
         }
         public void StopCameraLive()
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -506,8 +506,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void Capture(string outputPath)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -527,8 +527,8 @@ namespace LorviZa.Controller
 
         public int SetCaptureRange(RmiaCaptureRange captureRange)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -546,8 +546,8 @@ namespace LorviZa.Controller
 
         public int GetCaptureRange(ref RmiaCaptureRange captureRange)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -664,8 +664,8 @@ namespace LorviZa.Controller
         /// </summary>
         public int ExecuteAutoExposureColorOnsite(string cameraId, ExposureType exposureType)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -930,8 +930,8 @@ namespace LorviZa.Controller
         /// </summary>
         public int ExecuteAutoExposureBlackOnsite(string cameraId, ExposureType exposureType, RmiaRect rect)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -1159,7 +1159,7 @@ namespace LorviZa.Controller
                         Idx = COLOR;
                     }
                     break;
-                case ExposureType.BlackLevelAdjust:
+                case ExposureType.BlackLevel:
                     if (camobj.PreCamSettingBlackLevelList.Count > 0)
                     {
                         camsetting = camobj.PreCamSettingBlackLevelList[0].Clone();
@@ -1213,7 +1213,7 @@ namespace LorviZa.Controller
                     camobj.PreCamSettingColorAdjustList.Clear();
                     camobj.PreCamSettingColorAdjustList.Add(camobj.AutoAdjustSettingList[COLOR].Clone());
                     break;
-                case ExposureType.BlackLevelAdjust:
+                case ExposureType.BlackLevel:
                     camobj.PreCamSettingBlackLevelList.Clear();
                     camobj.PreCamSettingBlackLevelList.Add(camobj.AutoAdjustSettingList[BLACK].Clone());
                     break;
@@ -1286,33 +1286,33 @@ namespace LorviZa.Controller
                                 newValueSet.valueIdx = 1;
                                 controller.SetGeometoryMode(outputIndex, newValueSet);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                             if (valueSet != null && (bool)valueSet.HasValue)
                             {
                                 settings.Add("EB", valueSet.Value);
                                 newValueSet.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING", outputIndex, newValueSet);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, newValueSet);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
                             if (valueSet != null && (bool)valueSet.HasValue)
                             {
                                 settings.Add("Black", valueSet.Value);
                                 newValueSet.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, newValueSet);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, newValueSet);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "BLANKING", "CUSTOM MASKING", outputIndex);
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex);
                             if (valueSet != null && (bool)valueSet.HasValue)
                             {
                                 settings.Add("Masking", valueSet.Value);
                                 newValueSet.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "BLANKING", "CUSTOM MASKING", outputIndex, newValueSet);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, newValueSet);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
                             if (valueSet != null && (bool)valueSet.HasValue)
                             {
                                 settings.Add("Color", valueSet.Value);
                                 newValueSet.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "COLOR MATCHING", "COLOR MATCHING", outputIndex, newValueSet);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, newValueSet);
                             }
                         }));
                     }
@@ -1381,22 +1381,22 @@ namespace LorviZa.Controller
                             if (_settings != null && _settings.ContainsKey("EB"))
                             {
                                 lastValueSets = _settings["EB"];
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING", outputIndex, lastValueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, lastValueSets);
                             }
                             if (_settings != null && _settings.ContainsKey("Black"))
                             {
                                 lastValueSets = _settings["Black"];
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, lastValueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, lastValueSets);
                             }
                             if (_settings != null && _settings.ContainsKey("Masking"))
                             {
                                 lastValueSets = _settings["Masking"];
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "BLANKING", "CUSTOM MASKING", outputIndex, lastValueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, lastValueSets);
                             }
                             if (_settings != null && _settings.ContainsKey("Color"))
                             {
                                 lastValueSets = _settings["Color"];
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "COLOR MATCHING", "COLOR MATCHING", outputIndex, lastValueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, lastValueSets);
                             }
 
                         }));
@@ -1445,33 +1445,33 @@ namespace LorviZa.Controller
                                 valueSets.valueIdx = 0;
                                 controller.SetGeometoryMode(valueSets);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING");
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                             if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("EB", valueSet.Value);
                                 valueSets.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING", valueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSets);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
                             if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Black", valueSet.Value);
                                 valueSets.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING-MODE", valueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", valueSets);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "BLANKING", "CUSTOM MASKING");
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                             if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Masking", valueSet.Value);
                                 valueSets.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "BLANKING", "CUSTOM MASKING", valueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", valueSets);
                             }
-                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.IIA1, "COLOR MATCHING", "COLOR MATCHING");
+                            valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
                             if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Color", valueSet.Value);
                                 valueSets.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.IIA1, "COLOR MATCHING", "COLOR MATCHING", valueSets);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", valueSets);
                             }
                             IIAPjCmdValueSetOther? valueOtherSet = controller.GetColorTemperatureMode();
                             if (valueOtherSet != null && valueOtherSet.HasValue)
@@ -1484,7 +1484,7 @@ namespace LorviZa.Controller
                                 {
                                     // If Original is not in the list, IndexOf yields -1 and that
                                     // value is sent as is.
-                                    int idx = controller.GetColorTemperatureModeList().IndexOf(ColorTemperatureMode.Original);
+                                    int idx = controller.GetColorTemperatureModeList().IndexOf(ColorTemperatureMode.Default);
                                     settings.Add("ColorPicture", valueSet.Value);
                                     controller.SetColorTemperatureMode(idx);
                                 }
@@ -1544,22 +1544,22 @@ namespace LorviZa.Controller
                                 if (settings != null && settings.ContainsKey("EB"))
                                 {
                                     valueSets = settings["EB"];
-                                    controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING", valueSets);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSets);
                                 }
                                 if (settings != null && settings.ContainsKey("Black"))
                                 {
                                     valueSets = settings["Black"];
-                                    controller.SetCustomCommand(VisualProtocolTypes.IIA1, "EDGE BLENDING", "EDGE BLENDING-MODE", valueSets);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", valueSets);
                                 }
                                 if (settings != null && settings.ContainsKey("Masking"))
                                 {
                                     valueSets = settings["Masking"];
-                                    controller.SetCustomCommand(VisualProtocolTypes.IIA1, "BLANKING", "CUSTOM MASKING", valueSets);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", valueSets);
                                 }
                                 if (settings != null && settings.ContainsKey("Color"))
                                 {
                                     valueSets = settings["Color"];
-                                    controller.SetCustomCommand(VisualProtocolTypes.IIA1, "COLOR MATCHING", "COLOR MATCHING", valueSets);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", valueSets);
                                 }
                                 if (settings.ContainsKey("ColorPicture"))
                                 {
@@ -1678,8 +1678,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void SetAravisShutterSpeed(int shutterSpeedValue, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1700,8 +1700,8 @@ namespace LorviZa.Controller
 
         public void SetAravisFramerate(int framerateValue, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1727,8 +1727,8 @@ namespace LorviZa.Controller
         /// <param name="gainValue"></param>
         public void SetGain(AravisCameraVideoProperty gainType, int gainValue, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1787,8 +1787,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void SetAravisCameraInfo(bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1843,8 +1843,8 @@ namespace LorviZa.Controller
 
         public void SetNikonWhiteBalance(int wbIndex, int fluIndex, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1868,8 +1868,8 @@ namespace LorviZa.Controller
 
         public void SetNikonShutterSpeed(string shutterSpeed, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1891,8 +1891,8 @@ namespace LorviZa.Controller
 
         public void SetNikonIso(string iso, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1914,8 +1914,8 @@ namespace LorviZa.Controller
 
         public void SetNikonFNumber(int fNumberIdx, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1941,8 +1941,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void SwitchExposureSetting(bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1979,8 +1979,8 @@ namespace LorviZa.Controller
 
         public void SetColorCorrectionMode(int mode)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1994,8 +1994,8 @@ namespace LorviZa.Controller
 
         public void SetNikonCameraInfo(bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -2048,8 +2048,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void NikonCaptureOneFrame()
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatusCode.CONNECT_OK ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatusCode.BUTTERY_OK)
+            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -2082,24 +2082,24 @@ namespace LorviZa.Controller
                 // handle exists.
                 if (string.IsNullOrEmpty(info.deviceId))
                 {
-                    _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG;
+                    _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
                     return;
                 }
                 // Model names containing "service", compared case-insensitively, are reported with
                 // a distinct status rather than OK.
                 if (!string.IsNullOrEmpty(info.modelName) && info.modelName.ToLower().Contains("service"))
                 {
-                    _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_NG_SERVICE;
+                    _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.SERVICE_MODE;
                     return;
                 }
 
-                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatusCode.CONNECT_OK;
+                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.CONNECTED;
             }
             else if (iIANikonCamDevice != null)
             {
                 // Rescans Nikon devices only after a failed status. The status object is then
                 // replaced wholesale by the service's result, which includes the battery state.
-                if (_cameraStatus.ConnectStatus == (uint)IIAConnectionStatusCode.CONNECT_NG)
+                if (_cameraStatus.ConnectStatus == (uint)IIAConnectionStatus.DISCONNECTED)
                 {
                     nikonCamDeviceControlService.SearchNikonCamDevice(null);
                 }

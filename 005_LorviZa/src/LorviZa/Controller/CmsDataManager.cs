@@ -668,7 +668,7 @@ namespace LorviZa.Controller
                             updateDateTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                             label = element.ContentsName,
                             filePath = element.SourcePath.Replace("\\", "/"),                            
-                            ContentType = element.ContentsType == ContentsTypes.Movie ? "video" : "still",
+                            ContentType = element.ContentsType == ContentsTypes.Video ? "video" : "still",
                             thumbnail = "thumbnail",
                             duration = (int)element.Duration,
                             fadein = (int)element.FadeInTime,

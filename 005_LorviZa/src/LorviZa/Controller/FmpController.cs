@@ -340,7 +340,7 @@ namespace LorviZa.Controller
             }
             if( iiaFmpDevice != null)
             {
-                _fmpService.SetIntValueCommand(iiaFmpDevice.IFmpOutputList[outputIndex], VisualProtocolTypes.VISUAL_PROTOCOL_NTCONTROL_ASPEC,
+                _fmpService.SetIntValueCommand(iiaFmpDevice.IFmpOutputList[outputIndex], VisualProtocolTypes.VisProtocol_MIS,
                                                                                             "DISPLAY PROJECTOR NO", "DISPLAY PROJECTOR NO", outputIndex + 1);
             }
             if( iiaFmpVirtual != null)
@@ -576,13 +576,13 @@ namespace LorviZa.Controller
         {
             // Color matching goes through the PJLink protocol with the same function and command
             // name. These are thin wrappers over GetCustomCommand and SetCustomCommand.
-            return GetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_PJLINK_ASPEC, "COLOR MATCHING", "COLOR MATCHING", outputIdx);
+            return GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIdx);
         }
        public void SetColorMatchingMode(int outputIdx, int mode)
         {
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             valueSet.valueIdx = mode;
-            SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_PJLINK_ASPEC, "COLOR MATCHING", "COLOR MATCHING", outputIdx, valueSet);
+            SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIdx, valueSet);
         }
         
         public IIAPjCmdValueSet? GetCustomCommand(VisualProtocolTypes visualProtocolTypes, string functionName, string commandName, int OutputIdx)

@@ -527,7 +527,7 @@ namespace LorviZa.Controller
                                 if (outputInfo.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Count == 0)
                                 {
                                     WarpAdjustData warpAdjustData = new WarpAdjustData();
-                                    warpAdjustData.AdjustDataType = AdjustDataTypes.WARP;
+                                    warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                                     warpAdjustData.IsGeoEnable = 1;
 
                                     outputInfo.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Add(warpAdjustData);

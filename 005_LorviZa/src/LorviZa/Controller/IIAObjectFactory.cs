@@ -1,7 +1,4 @@
 using LorviZa.Model;
-using LorviZa.Utility.Json;
-using IIA.Service;
-using IIA.Utility;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -58,7 +55,7 @@ namespace LorviZa.Controller
             {
                 // A contents area of another outline type keeps "Unknow" as its label but is still
                 // numbered against the contents area list.
-                if ((objectParam as ContentsOutlineObject).ContentsOutlineTypes == ContentsOutlineTypes.MediaProc)
+                if ((objectParam as ContentsOutlineObject).ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                 {
                     defaultName = "Contents Area (Media Proc.)";
                 }
@@ -70,7 +67,7 @@ namespace LorviZa.Controller
             }
             else if (objectParam is GarvoLio.Data.ContentsOutlineSimObject)
             {
-                if ((objectParam as GarvoLio.Data.ContentsOutlineSimObject).ContentsOutlineTypes == ContentsOutlineTypes.MediaProc)
+                if ((objectParam as GarvoLio.Data.ContentsOutlineSimObject).ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                 {
                     defaultName = "Contents Area (Media Proc.)";
                 }
@@ -96,10 +93,10 @@ namespace LorviZa.Controller
                     case StructureTypes.Cylinder: defaultName = "Cylinder"; break;
                     case StructureTypes.Pyramid: defaultName = "Pyramid"; break;
                     case StructureTypes.Cone: defaultName = "Cone"; break;
-                    case StructureTypes.Polygon: defaultName = "Polygon"; break;
+                    case StructureTypes.Drawing: defaultName = "Polygon"; break;
                     case StructureTypes.Diagram: defaultName = "Diagram"; break;
                     case StructureTypes.Torus: defaultName = "Torus"; break;
-                    case StructureTypes.ExternalObject: defaultName = "External Object"; break;
+                    case StructureTypes.Import: defaultName = "External Object"; break;
                     case StructureTypes.Human: defaultName = "Human"; break;
                 }
                 objList.AddRange(IIAController.Controller.MasterDataManager.Default.StructureList);
@@ -533,7 +530,7 @@ namespace LorviZa.Controller
             // オブジェクトタイプのセット。
             StructureObject structureObject = (StructureObject)objectParam;
             newStructureObject.StructureType = structureObject.StructureType;
-            newStructureObject.ObjType = ObjectTypes.StructureMapping;
+            newStructureObject.ObjType = ObjectTypes.Structure;
 
             // 中心、拡大率、向きをセット。
             newStructureObject.ConfigInfo.Center = new Model.IIAVector3(0, 0, 0);
@@ -550,7 +547,7 @@ namespace LorviZa.Controller
             newFmpObject.ObjId = objectId;
 
             // オブジェクトタイプのセット。
-            newFmpObject.ObjType = ObjectTypes.FMP;
+            newFmpObject.ObjType = ObjectTypes.Fmp;
 
             // 中心、拡大率、向きをセット。
             newFmpObject.ConfigInfo.Center = new Model.IIAVector3(0, 0, 0);
@@ -570,7 +567,7 @@ namespace LorviZa.Controller
             newFmpOutput.ObjId = objectId;
 
             // オブジェクトタイプのセット。
-            newFmpOutput.ObjType = ObjectTypes.FMPOUTPUT;
+            newFmpOutput.ObjType = ObjectTypes.FmpOutput;
 
             // コントローラ生成。
             ProjectManager.GetInstance().CreateController(ProjectManager.ControllerType.FmpController, objectId);
@@ -588,7 +585,7 @@ namespace LorviZa.Controller
             newContentsOutlineObject.ObjType = ObjectTypes.ContentsOutline;
             newContentsOutlineObject.ContentsOutlineTypes = contentsOutlineTypes;
             (objectParam as ContentsOutlineObject).ContentsOutlineTypes = contentsOutlineTypes;
-            newContentsOutlineObject.PjLayoutInfo.LayoutType = PjLayoutTypes.Joint;
+            newContentsOutlineObject.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
             newContentsOutlineObject.PjLayoutInfo.PjLayoutNumH = 1;
             newContentsOutlineObject.PjLayoutInfo.PjLayoutNumV = 1;
             newContentsOutlineObject.PjLayoutInfo.PjLayoutNumS = 1;
@@ -645,7 +642,7 @@ namespace LorviZa.Controller
             // オブジェクトタイプのセット。
             newContentsOutlineObject.ObjType = ObjectTypes.ContentsOutline;
             newContentsOutlineObject.ContentsOutlineTypes = contentsOutlineTypes;
-            newContentsOutlineObject.PjLayoutInfo.LayoutType = PjLayoutTypes.Joint;
+            newContentsOutlineObject.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
             newContentsOutlineObject.PjLayoutInfo.PjLayoutNumH = 1;
             newContentsOutlineObject.PjLayoutInfo.PjLayoutNumV = 1;
             newContentsOutlineObject.PjLayoutInfo.PjLayoutNumS = 1;
@@ -826,7 +823,7 @@ namespace LorviZa.Controller
             newCollectObject.ObjId = objectId;
             newCollectObject.ObjName = "Collect";
             // オブジェクトタイプのセット。
-            newCollectObject.ObjType = ObjectTypes.Collect;
+            newCollectObject.ObjType = ObjectTypes.Collection;
 
             // コントローラ生成。
             ProjectManager.GetInstance().CreateController(ProjectManager.ControllerType.CollectController, objectId);

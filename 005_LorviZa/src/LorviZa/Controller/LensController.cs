@@ -359,7 +359,7 @@ namespace LorviZa.Controller
                 };
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION HORIZONTAL",
                 values);
@@ -392,7 +392,7 @@ namespace LorviZa.Controller
                 };
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION VERTICAL",
                 values);
@@ -460,7 +460,7 @@ namespace LorviZa.Controller
                 };
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION ZOOM",
                 values);
@@ -509,7 +509,7 @@ namespace LorviZa.Controller
                 };
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION FOCUS",
                 values);
@@ -536,7 +536,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommand(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS PERIPHERY FOCUS",
                 "LENS PERIPHERY FOCUS",
                 ref valueSet);
@@ -568,7 +568,7 @@ namespace LorviZa.Controller
                 };
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION PERIPHERY FOCUS",
                 values);
@@ -596,7 +596,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommand(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS CALIBRATION",
                 "LENS CALIBRATION",
                 ref valueSet);
@@ -632,7 +632,7 @@ namespace LorviZa.Controller
                 };
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS SHIFT v2",
                 values);
@@ -681,7 +681,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommandOther(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS FOCUS v2",
                 values);
@@ -716,7 +716,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommandOther(
             _pjDevice,
-            VisualProtocolTypes.PJLink_2025,
+            VisualProtocolTypes.VisProtocol_MIS,
             "LENS",
             "LENS ZOOM v2",
             values);
@@ -751,7 +751,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommandOther(
             _pjDevice,
-            VisualProtocolTypes.PJLink_2025,
+            VisualProtocolTypes.VisProtocol_MIS,
             "LENS",
             "LENS PERIPHERY FOCUS v2",
             values);
@@ -789,7 +789,7 @@ namespace LorviZa.Controller
             {
                 var values = new List<IIAPjCmdValueSetOther>();
                 values = _pjService.GetCustomCommandOther(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS POSITION HORIZONTAL");
                 // A reply only counts when it holds exactly one entry. Min and max are taken from
@@ -813,7 +813,7 @@ namespace LorviZa.Controller
             if (direction == (int)LensPostionKind.All || direction == (int)LensPostionKind.Vertical)
             {
                 var values = _pjService.GetCustomCommandOther(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS POSITION VERTICAL");
                 if (values != null && values.Count == 1)
@@ -897,7 +897,7 @@ namespace LorviZa.Controller
             }
             var values = new List<IIAPjCmdValueSetOther>();
             values = _pjService.GetCustomCommandOther(_pjDevice,
-                        VisualProtocolTypes.PJLink_2025,
+                        VisualProtocolTypes.VisProtocol_MIS,
                         "LENS",
                         "LENS POSITION ZOOM");
             if (values != null && values.Count == 1)
@@ -938,7 +938,7 @@ namespace LorviZa.Controller
             }
             var values = new List<IIAPjCmdValueSetOther>();
             values = _pjService.GetCustomCommandOther(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS POSITION FOCUS");
             if (values != null && values.Count == 1)
@@ -978,7 +978,7 @@ namespace LorviZa.Controller
             }
             var values = new List<IIAPjCmdValueSetOther>();
             values = _pjService.GetCustomCommandOther(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS POSITION PERIPHERY FOCUS");
             if (values != null && values.Count == 1)
@@ -1011,7 +1011,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                  VisualProtocolTypes.PJLink_2025,
+                  VisualProtocolTypes.VisProtocol_MIS,
                   "LENS",
                   "LENS POSITION HORIZONTAL",
                   ref isValid);
@@ -1028,7 +1028,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION ZOOM",
                 ref isValid);
@@ -1045,7 +1045,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS ZOOM MOTOR TYPE",
                 "LENS ZOOM MOTOR TYPE",
                 ref isValid);
@@ -1062,7 +1062,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION FOCUS",
                 ref isValid);
@@ -1079,7 +1079,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS PERIPHERY FOCUS",
                 "LENS PERIPHERY FOCUS",
                 ref isValid);
@@ -1097,7 +1097,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "LENS POSITION PERIPHERY FOCUS",
                 ref isValid);
@@ -1114,7 +1114,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS COLOR ABERRATION",
                 "COLOR ABERRATION",
                 ref isValid);
@@ -1131,7 +1131,7 @@ namespace LorviZa.Controller
             }
             var set = new IIAPjCmdValueSet();
             int ret = _pjService.GetCustomCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS COLOR ABERRATION",
                 "COLOR ABERRATION", ref set);
             value = set.valueIdx;
@@ -1150,7 +1150,7 @@ namespace LorviZa.Controller
             set.valueIdx = (isColorAberration == false) ? (int)LensColorAberrationType.NotColorAberration : (int)LensColorAberrationType.ColorAberration;
 
             int ret = _pjService.SetCustomCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS COLOR ABERRATION",
                 "COLOR ABERRATION",
                 ref set);
@@ -1186,7 +1186,7 @@ namespace LorviZa.Controller
                     break;
             }
             values = _pjService.GetCustomCommandOther(_pjDevice,
-                        VisualProtocolTypes.PJLink_2025,
+                        VisualProtocolTypes.VisProtocol_MIS,
                         "LENS COLOR ABERRATION",
                         strTypeCommand);
             if (values != null && values.Count == 1)
@@ -1224,7 +1224,7 @@ namespace LorviZa.Controller
                     break;
             }
             return _pjService.SetIntValueCommand(_pjDevice,
-                        VisualProtocolTypes.PJLink_2025,
+                        VisualProtocolTypes.VisProtocol_MIS,
                         "LENS COLOR ABERRATION",
                         strTypeCommand,
                         0,
@@ -1241,7 +1241,7 @@ namespace LorviZa.Controller
             }
             var set = new IIAPjCmdValueSet();
             int ret = _pjService.GetCustomCommand(_pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS",
                 "IMAGE SURFACE CORRECTION", ref set);
             value = set.valueIdx;
@@ -1259,7 +1259,7 @@ namespace LorviZa.Controller
                 return rets;
             }
             valueSets = _pjService.GetValueSetList(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS CALIBRATION",
                     "LENS CALIBRATION");
 
@@ -1283,7 +1283,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS SHIFT v2",
                     ref isValid);
@@ -1300,7 +1300,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS SHIFT-HORIZONTAL",
                     ref isValid);
@@ -1317,7 +1317,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS SHIFT",
                     "LENS SHIFT",
                     ref isValid);
@@ -1334,7 +1334,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS ZOOM v2",
                     ref isValid);
@@ -1351,7 +1351,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS ZOOM",
                     ref isValid);
@@ -1368,7 +1368,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS ZOOM",
                     "LENS ZOOM",
                     ref isValid);
@@ -1385,7 +1385,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS FOCUS v2",
                     ref isValid);
@@ -1402,7 +1402,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS FOCUS",
                     ref isValid);
@@ -1419,7 +1419,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS FOCUS",
                     "LENS FOCUS",
                     ref isValid);
@@ -1436,7 +1436,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS",
                     "LENS PERIPHERY FOCUS v2",
                     ref isValid);
@@ -1453,7 +1453,7 @@ namespace LorviZa.Controller
                 return isValid;
             }
             int result = _pjService.IsSupportCommand(_pjDevice,
-                    VisualProtocolTypes.PJLink_2025,
+                    VisualProtocolTypes.VisProtocol_MIS,
                     "LENS PERIPHERY FOCUS",
                     "LENS PERIPHERY FOCUS",
                     ref isValid);
@@ -1477,7 +1477,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommand(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS SHIFT",
                 "LENS SHIFT",
                 ref valueSet);
@@ -1517,7 +1517,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommand(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS ZOOM",
                 "LENS ZOOM",
                 ref valueSet);
@@ -1544,7 +1544,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommand(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS FOCUS",
                 "LENS FOCUS",
                 ref valueSet);
@@ -1571,7 +1571,7 @@ namespace LorviZa.Controller
 
             _pjService.SetCustomCommand(
                 _pjDevice,
-                VisualProtocolTypes.PJLink_2025,
+                VisualProtocolTypes.VisProtocol_MIS,
                 "LENS PERIPHERY FOCUS",
                 "LENS PERIPHERY FOCUS",
                 ref valueSet);
@@ -1597,7 +1597,7 @@ namespace LorviZa.Controller
 
             isValid = _pjService.GetCustomCommand(
                   _pjDevice,
-                  VisualProtocolTypes.PJLink_2025,
+                  VisualProtocolTypes.VisProtocol_MIS,
                   "LENS ZOOM MOTOR TYPE",
                   "LENS ZOOM MOTOR TYPE",
                   ref valueSet);

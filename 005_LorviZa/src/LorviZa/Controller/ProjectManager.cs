@@ -381,12 +381,12 @@ namespace LorviZa.Controller
             {
                 switch (baseObject.ObjType)
                 {
-                    case ObjectTypes.Marker3d:
+                    case ObjectTypes.Marker:
                         // Marker3d maps to the Image sub-folder, not a folder named after the
                         // type.
                         folder = sInstance.SaveFolder + "\\" + "SIM" + "\\" + "Image" + "\\" + baseObject.ObjId + "\\";
                         break;
-                    case ObjectTypes.Contents:
+                    case ObjectTypes.ContentsOutline:
                         folder = sInstance.SaveFolder + "\\" + "SIM" + "\\" + "ContentsArea" + "\\" + baseObject.ObjId + "\\";
                         break;
                     case ObjectTypes.Fmp:

@@ -150,7 +150,7 @@ namespace LorviZa.Controller
             }
             // Each pair maps a display name to the index that SendProjectorOperatingModeCmd
             // expects.
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -169,7 +169,7 @@ namespace LorviZa.Controller
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 // Same source as GetProjectotOperatingModeListCmd, but keyed by qValue so that
@@ -192,7 +192,7 @@ namespace LorviZa.Controller
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
             // The value is copied out even when the service reports a failure result, so callers
             // must check the return code before trusting value.
             value = cmdEx.valueIdx;
@@ -211,7 +211,7 @@ namespace LorviZa.Controller
             cmdEx.valueIdx = lProjectorOperatingMode;
             // The valueIdx must be an index taken from GetProjectotOperatingModeListCmd. It is not
             // validated here.
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
             if (callback != null)
             {
                 // The callback receives the same cmdEx that was passed by ref, after
@@ -241,7 +241,7 @@ namespace LorviZa.Controller
                 // The device is set by the list index that goes with the matched qValue, not by
                 // the number the caller passed in.
                 cmdEx.valueIdx = matchingItem.Value;
-                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
+                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
                 if (callback != null)
                 {
                     callback(cmdEx);
@@ -273,14 +273,14 @@ namespace LorviZa.Controller
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT");
             // The reply is used only when it has exactly one entry. Any other count, or null,
             // leaves all three results at zero.
             if (lstCmdReportStruct != null && lstCmdReportStruct.Count == 1)
             {
                 // The current value is taken only when the entry is numeric, but min and max are
                 // taken whatever the entry type is.
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number)
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int)
                 {
                     lProjectorMaxLightOutput = lstCmdReportStruct[0].Value;
                 }
@@ -304,10 +304,10 @@ namespace LorviZa.Controller
             IIAPjCmdValueSetOther[] lstCmdID = new IIAPjCmdValueSetOther[1];
             IIAPjCmdValueSetOther cmdEx0 = new IIAPjCmdValueSetOther();
             // The entry must be typed Number so that the service treats Value as numeric.
-            cmdEx0.Type = (int)CustomDescType.Number;
+            cmdEx0.Type = (int)ValueParamTypes.VP_Int;
             cmdEx0.Value = lProjectorMaxLightOutput;
             lstCmdID[0] = cmdEx0;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", lstCmdID);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", lstCmdID);
             if (callback != null)
             {
                 // The callback receives null here, unlike the operating-mode sends, which pass
@@ -338,14 +338,14 @@ namespace LorviZa.Controller
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "LIGHT OUTPUT", "LIGHT OUTPUT");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT");
             // The reply is used only when it has exactly one entry. Any other count, or null,
             // returns zeros for the value and its range.
             if (lstCmdReportStruct != null && lstCmdReportStruct.Count == 1)
             {
                 // Min and max are read even when the entry is not numeric. In that case the value
                 // stays at zero.
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number)
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int)
                 {
                     lProjectorLightOutput = lstCmdReportStruct[0].Value;
                 }
@@ -370,10 +370,10 @@ namespace LorviZa.Controller
             // reads.
             IIAPjCmdValueSetOther[] lstCmdID = new IIAPjCmdValueSetOther[1];
             IIAPjCmdValueSetOther cmdEx0 = new IIAPjCmdValueSetOther();
-            cmdEx0.Type = (int)CustomDescType.Number;
+            cmdEx0.Type = (int)ValueParamTypes.VP_Int;
             cmdEx0.Value = lProjectorLightOutput;
             lstCmdID[0] = cmdEx0;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "LIGHT OUTPUT", "LIGHT OUTPUT", lstCmdID);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT", lstCmdID);
             if (callback != null)
             {
                 // The callback receives null rather than the value that was sent.
@@ -395,7 +395,7 @@ namespace LorviZa.Controller
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -414,7 +414,7 @@ namespace LorviZa.Controller
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -431,7 +431,7 @@ namespace LorviZa.Controller
             // commands complete without notifying the caller.
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetup;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
         }
         /// <summary>
         /// 輝度制御コマンド対応状態取得
@@ -446,7 +446,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref result);
             return result;
         }
         #endregion
@@ -464,7 +464,7 @@ namespace LorviZa.Controller
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -483,7 +483,7 @@ namespace LorviZa.Controller
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -498,7 +498,7 @@ namespace LorviZa.Controller
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
         }
         #endregion
 
@@ -515,7 +515,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref result);
             return result;
         }
         /// <summary>
@@ -529,7 +529,7 @@ namespace LorviZa.Controller
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -544,7 +544,7 @@ namespace LorviZa.Controller
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetupCalibrationStartup;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
         }
         #endregion
 
@@ -567,14 +567,14 @@ namespace LorviZa.Controller
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME");
             // The reply is used only when it has exactly two entries, in the same order that
             // SendProjectorBrightnessControlSetupTimeCmd writes them: hours at index 0, minutes at
             // index 1. Any other count returns an empty outer list.
             if (lstCmdReportStruct != null && lstCmdReportStruct.Count == 2)
             {
                 projectorBrightnessControlSetupTimeInfo = new List<int>();
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[0].Value; }
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[0].Value; }
                 lProjectorBrightnessControlSetupTimeMin = lstCmdReportStruct[0].min;
                 lProjectorBrightnessControlSetupTimeMax = lstCmdReportStruct[0].max;
                 projectorBrightnessControlSetupTimeInfo.Add(lProjectorBrightnessControlSetupTime);
@@ -585,7 +585,7 @@ namespace LorviZa.Controller
                 projectorBrightnessControlSetupTimeInfo = new List<int>();
                 // If entry 1 is not numeric, the value from entry 0 is carried over into the
                 // second triple, because the local is reused and not reset.
-                if (lstCmdReportStruct[1].Type == (int)CustomDescType.Number) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[1].Value; }
+                if (lstCmdReportStruct[1].Type == (int)ValueParamTypes.VP_Int) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[1].Value; }
                 lProjectorBrightnessControlSetupTimeMin = lstCmdReportStruct[1].min;
                 lProjectorBrightnessControlSetupTimeMax = lstCmdReportStruct[1].max;
                 projectorBrightnessControlSetupTimeInfo.Add(lProjectorBrightnessControlSetupTime);
@@ -606,7 +606,7 @@ namespace LorviZa.Controller
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref cmdEx);
             // This reads a single index through GetCustomCommand, not the hour and minute pair
             // that the list method returns.
             value = cmdEx.valueIdx;
@@ -625,13 +625,13 @@ namespace LorviZa.Controller
             // device reply is read back in.
             IIAPjCmdValueSetOther[] lstCmdID = new IIAPjCmdValueSetOther[2];
             IIAPjCmdValueSetOther cmdEx0 = new IIAPjCmdValueSetOther();
-            cmdEx0.Type = (int)CustomDescType.Number; cmdEx0.Value = lProjectorBrightnessControlSetupTimeHour;
+            cmdEx0.Type = (int)ValueParamTypes.VP_Int; cmdEx0.Value = lProjectorBrightnessControlSetupTimeHour;
             lstCmdID[0] = cmdEx0;
             IIAPjCmdValueSetOther cmdEx1 = new IIAPjCmdValueSetOther();
-            cmdEx1.Type = (int)CustomDescType.Number; cmdEx1.Value = lProjectorBrightnessControlSetupTimeMinute;
+            cmdEx1.Type = (int)ValueParamTypes.VP_Int; cmdEx1.Value = lProjectorBrightnessControlSetupTimeMinute;
             lstCmdID[1] = cmdEx1;
             // The callback parameter of this method is never invoked.
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", lstCmdID);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", lstCmdID);
         }
         /// <summary>
         /// 輝度制御コマンド対応状態取得
@@ -644,7 +644,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref result);
             return result;
         }
         #endregion
@@ -662,7 +662,7 @@ namespace LorviZa.Controller
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -681,7 +681,7 @@ namespace LorviZa.Controller
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -696,7 +696,7 @@ namespace LorviZa.Controller
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetupCalibrationMessage;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
         }
         /// <summary>
         /// 輝度制御コマンド対応状態取得
@@ -709,7 +709,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref result);
             return result;
         }
         #endregion
@@ -727,7 +727,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref result);
             return result;
         }
         /// <summary>
@@ -743,7 +743,7 @@ namespace LorviZa.Controller
             cmdEx.valueIdx = lProjectorBrightnessControlSetupApply;
             // The callback parameter of this method is never invoked. Callers that need to know
             // when the apply step has been sent cannot rely on it.
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref cmdEx);
         }
         #endregion
 
@@ -759,7 +759,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS", ref result);
             return result;
         }
         public List<List<int>> GetProjectorBrightnessControlPreviousTargetCmd()
@@ -774,7 +774,7 @@ namespace LorviZa.Controller
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS");
             // The reply is used only when it has exactly seven entries. Any other count, or null,
             // returns an empty list. Each entry becomes one triple of value, min and max, kept in
             // the device's order.
@@ -784,7 +784,7 @@ namespace LorviZa.Controller
                 // The value local is shared across all seven entries and never reset. A
                 // non-numeric entry therefore repeats the previous entry's value, or 0 for the
                 // first entry.
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[0].Value; }
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[0].Value; }
                 lValueMin = lstCmdReportStruct[0].min;
                 lValueMax = lstCmdReportStruct[0].max;
                 lstInfo.Add(lValue);
@@ -793,7 +793,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[1].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[1].Value; }
+                if (lstCmdReportStruct[1].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[1].Value; }
                 lValueMin = lstCmdReportStruct[1].min;
                 lValueMax = lstCmdReportStruct[1].max;
                 lstInfo.Add(lValue);
@@ -802,7 +802,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[2].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[2].Value; }
+                if (lstCmdReportStruct[2].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[2].Value; }
                 lValueMin = lstCmdReportStruct[2].min;
                 lValueMax = lstCmdReportStruct[2].max;
                 lstInfo.Add(lValue);
@@ -811,7 +811,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[3].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[3].Value; }
+                if (lstCmdReportStruct[3].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[3].Value; }
                 lValueMin = lstCmdReportStruct[3].min;
                 lValueMax = lstCmdReportStruct[3].max;
                 lstInfo.Add(lValue);
@@ -820,7 +820,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[4].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[4].Value; }
+                if (lstCmdReportStruct[4].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[4].Value; }
                 lValueMin = lstCmdReportStruct[4].min;
                 lValueMax = lstCmdReportStruct[4].max;
                 lstInfo.Add(lValue);
@@ -829,7 +829,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[5].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[5].Value; }
+                if (lstCmdReportStruct[5].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[5].Value; }
                 lValueMin = lstCmdReportStruct[5].min;
                 lValueMax = lstCmdReportStruct[5].max;
                 lstInfo.Add(lValue);
@@ -838,7 +838,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[6].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[6].Value; }
+                if (lstCmdReportStruct[6].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[6].Value; }
                 lValueMin = lstCmdReportStruct[6].min;
                 lValueMax = lstCmdReportStruct[6].max;
                 lstInfo.Add(lValue);
@@ -870,7 +870,7 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
             // This status query goes through the Original protocol type, while every other query
             // in this class uses PJLINK.
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.Original, "BRIGHTNESS CONTROL STATUS", "BRIGHTNESS CONTROL STATUS");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL STATUS", "BRIGHTNESS CONTROL STATUS");
             if (lstCmdReportStruct != null)
             {
                 foreach (IIAPjCmdValueSetOther cmdEx in lstCmdReportStruct)
@@ -882,7 +882,7 @@ namespace LorviZa.Controller
                             // The value is taken only for PJLinkBool entries. For any other type,
                             // lValue keeps the previous entry's value, or 0 for the first entry,
                             // because it is not reset between cases.
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -894,7 +894,7 @@ namespace LorviZa.Controller
                             break;
                         case "TARGET GAIN":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -904,7 +904,7 @@ namespace LorviZa.Controller
                             break;
                         case "BC LIGHT OUTPUT":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -914,7 +914,7 @@ namespace LorviZa.Controller
                             break;
                         case "FM GAIN":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -924,7 +924,7 @@ namespace LorviZa.Controller
                             break;
                         case "Error":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -952,7 +952,7 @@ namespace LorviZa.Controller
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", ref result);
             return result;
         }
         #endregion

@@ -10,7 +10,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows;
 using System.Drawing.Imaging;
-using LorviZa.Utils;
 using GarvoLio.Data;
 using System.Threading;
 using System.Threading.Tasks;
@@ -203,7 +202,7 @@ namespace LorviZa.Controller
         {
             // Every projector command below is silently skipped unless the last polled status is
             // CONN_OK.
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetPower(iiaPjDevice, enable);               
             }
@@ -211,7 +210,7 @@ namespace LorviZa.Controller
 
         public void SetOsdEnable(bool enable)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetOsdEnable(iiaPjDevice, enable);
             }
@@ -223,7 +222,7 @@ namespace LorviZa.Controller
         /// <param name="enable"></param>
         public void SetShutter(bool enable)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetShutter(iiaPjDevice, enable);
             }
@@ -234,9 +233,9 @@ namespace LorviZa.Controller
         /// </summary>
         public void ShowName()
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK,
+                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS,
                     "DISPLAY PROJECTOR NO", "DISPLAY PROJECTOR NO", 0, 1);
             }
         }
@@ -247,12 +246,12 @@ namespace LorviZa.Controller
         /// <param name="enable"></param>
         public void SetStatusEnable(bool enable)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                 valueSet.valueIdx = (enable == true) ? 1 : 0 ;
 
-                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK,
+                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS,
                     "DISPLAY STATUS MENU", "DISPLAY STATUS MENU", ref valueSet);
             }
         }
@@ -262,7 +261,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet value = new IIAPjCmdValueSet();
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommand(iiaPjDevice, visualProtocolTypes, functionName, commandName, out value);
             }
@@ -271,7 +270,7 @@ namespace LorviZa.Controller
 
         public void SetCustomCommand(VisualProtocolTypes visualProtocolTypes, string functionName, string commandName, IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetCustomCommand(iiaPjDevice, visualProtocolTypes, functionName, commandName, ref valueSet);
             }
@@ -289,7 +288,7 @@ namespace LorviZa.Controller
             int result = -1;
             valueSet.valueIdx = 0;
 
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return result;
             }
@@ -307,7 +306,7 @@ namespace LorviZa.Controller
         /// <param name="valueSet"></param>
         public void SetGeometoryMode(IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -316,12 +315,12 @@ namespace LorviZa.Controller
             if (valueSet.valueIdx > 0)
             {
                 bool check = false;
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out check);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out check);
                 if (check)
                 {
                     IIAPjCmdValueSet qpdValueSet = new IIAPjCmdValueSet();
                     qpdValueSet.valueIdx = (int)QPD_MODE.FULLHD;
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", qpdValueSet);
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", qpdValueSet);
                 }
             }
             _pjService.SetGeometoryMode(iiaPjDevice, valueSet);
@@ -343,7 +342,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSet? GetGeometoryMode()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return new IIAPjCmdValueSet();
             }
@@ -357,11 +356,11 @@ namespace LorviZa.Controller
         public bool IsSupportBlackLevelGeoLink()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "EDGE BLENDING", 
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", 
                 "EDGE BLENDING - BLACK LEVEL AREA", out ret);
 
             return ret;
@@ -374,14 +373,14 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public int SetBlackLevelGeoLink(bool link)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return (int)ResultStatus.FAIL;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             valueSet.valueIdx = (link == true) ? (int)GeometryBlackLevelAreaLink.ON :  (int)GeometryBlackLevelAreaLink.OFF;
 
-            return _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "EDGE BLENDING",
+            return _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
                 "EDGE BLENDING - BLACK LEVEL AREA", ref valueSet);
 
         }
@@ -396,7 +395,7 @@ namespace LorviZa.Controller
             // Unlike the other methods, this read is not gated on the connection status.
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
 
-            int result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "EDGE BLENDING",
+            int result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
                 "EDGE BLENDING - BLACK LEVEL AREA", out valueSet);
             // Any value other than ON, including a failed read, is reported as unlinked.
             link = (valueSet.valueIdx == (int)GeometryBlackLevelAreaLink.ON) ?  true : false;
@@ -411,9 +410,9 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetColorModeList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING", "COLOR MATCHING");
+                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
             }
             return valueset;
         }
@@ -425,9 +424,9 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetColorTemperatureList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
+                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
             }
             return valueset;
         }
@@ -444,7 +443,7 @@ namespace LorviZa.Controller
        /// <returns></returns>
         public IIAPjCmdValueSet? GetColorMatchingMode()
         {
-            return GetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING", "COLOR MATCHING");
+            return GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
         }
 
         /// <summary>
@@ -458,29 +457,29 @@ namespace LorviZa.Controller
         /// <param name="mode"></param>
         public void SetColorMatchingMode(int mode)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                 valueSet.valueIdx = mode;
-                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING", "COLOR MATCHING", ref valueSet);
+                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", ref valueSet);
             }
         }
 
         public List<IIAPjCmdValueSetOther> GetColors(string functionName, string commandName)
         {
             List<IIAPjCmdValueSetOther> valueset = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, functionName, commandName);
+                valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName);
             }
             return valueset;
         }
 
         public void SetColors(string functionName, string commandName, IIAPjCmdValueSetOther[] valueSetList)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, functionName, commandName, valueSetList);
+                _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName, valueSetList);
             }
         }
 
@@ -492,9 +491,9 @@ namespace LorviZa.Controller
         public bool IsSupport3ColorsWhite()
         {
             bool ret  = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING-3COLORS", "COLOR MATCHING-3COLORS-WHITE", out ret);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING-3COLORS", "COLOR MATCHING-3COLORS-WHITE", out ret);
             }
             return ret;
         }
@@ -507,9 +506,9 @@ namespace LorviZa.Controller
         public bool IsSupportColorMatchingReset()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", out ret);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", out ret);
             }
             return ret;
         }
@@ -521,9 +520,9 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetResetModeList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE");
+                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE");
             }
             return valueset;
         }
@@ -540,7 +539,7 @@ namespace LorviZa.Controller
        /// <returns></returns>
         public IIAPjCmdValueSet? GetColorResetMode()
         {
-            return GetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE");
+            return GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE");
         }
 
         /// <summary>
@@ -556,7 +555,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             valueSet.valueIdx = mode;
-            this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", valueSet);
+            this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", valueSet);
         }
 
 
@@ -572,18 +571,18 @@ namespace LorviZa.Controller
             switch(mode)
             {
                 case (int)COLOR_MODE.THREE_COLORS:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET EXECUTE", 
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET EXECUTE", 
                         "COLOR MATCHING-3COLORS-RESET", 
                         valueSet);
                     break;
                 case (int)COLOR_MODE.SEVEN_COLORS:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET EXECUTE",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET EXECUTE",
                         "COLOR MATCHING-7COLORS-RESET",
                         valueSet);
                     break;
                 case (int)COLOR_MODE.MEASURED:
                 case (int)COLOR_MODE.LUMINANCE_MEASUREMENT:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING RESET EXECUTE",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET EXECUTE",
                         "COLOR MATCHING-MEASURED MODE-RESET",
                         valueSet);
                     break;
@@ -600,7 +599,7 @@ namespace LorviZa.Controller
         /// <param name="valueSet"></param>
         public void SetColorTemperature(IIAPjCmdValueSet valueSet)
         {
-            this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE", valueSet);
+            this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE", valueSet);
         }
 
         /// <summary>
@@ -613,9 +612,9 @@ namespace LorviZa.Controller
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "GAMMA", "GAMMA", out valueSet);
+                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", out valueSet);
                 // Gamma is reported as the value name text; 0 is returned if that text does not
                 // parse as a number or there is no connection.
                 Double.TryParse(valueSet.valueName, out result);
@@ -633,12 +632,12 @@ namespace LorviZa.Controller
 
             int result = 0;
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueSetList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LIGHT OUTPUT", "LIGHT OUTPUT");
+                valueSetList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT");
                 // Exactly one integer parameter is expected. Any other shape leaves the result at
                 // 0.
-                if (valueSetList != null && valueSetList.Count == 1 && valueSetList[0].Type == (int)ParamType.INT)
+                if (valueSetList != null && valueSetList.Count == 1 && valueSetList[0].Type == (int)ValueParamTypes.VP_Int)
                 {
                     result = valueSetList[0].Value;
                 }
@@ -652,9 +651,9 @@ namespace LorviZa.Controller
         /// <param name="brightness"></param>
         public void SetLightOutput(int brightness)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LIGHT OUTPUT", "LIGHT OUTPUT", 0, brightness);
+                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT", 0, brightness);
             }
         }
 
@@ -664,11 +663,11 @@ namespace LorviZa.Controller
         /// <param name="number"></param>
         public void ShowProjectorNumber(int number)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 SetProjectorQPD((int)QPD_MODE.FULLHD);
 
-                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "CAMERA LINK", "CAMERA LINK - DISPLAY PROJECTOR NO", 1, number);
+                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "CAMERA LINK", "CAMERA LINK - DISPLAY PROJECTOR NO", 1, number);
             }
         }
 
@@ -677,9 +676,9 @@ namespace LorviZa.Controller
         /// </summary>
         public void HideProjectorNumber()
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "CAMERA LINK", "CAMERA LINK - DISPLAY PROJECTOR NO", 0, 0);
+                _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "CAMERA LINK", "CAMERA LINK - DISPLAY PROJECTOR NO", 0, 0);
             }
         }
 
@@ -690,9 +689,9 @@ namespace LorviZa.Controller
         public string GetSerialNo()
         {
             string result = "";
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "SERIAL NUMBER", "SERIAL NUMBER", out result);
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SERIAL NUMBER", "SERIAL NUMBER", out result);
             }
             return result;
         }
@@ -707,9 +706,9 @@ namespace LorviZa.Controller
         {
             string result = "";
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "MAC ADDRESS", "MAC ADDRESS", out result);
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out result);
                 // Expects 12 hex digits without separators; anything else gives an empty string.
                 // Example: "0a1b2c3d4e5f" becomes "0A-1B-2C-3D-4E-5F".
                 if (result.Length != 12)
@@ -742,9 +741,9 @@ namespace LorviZa.Controller
         {
             string result = "";
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "MODEL NAME", "MODEL NAME", out result);
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out result);
             }
             return result;
         }
@@ -753,7 +752,7 @@ namespace LorviZa.Controller
         {
             int result = 0;
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 result = _pjService.ForceActivationUK20(iiaPjDevice, modelName, serialNo);
             }
@@ -796,7 +795,7 @@ namespace LorviZa.Controller
 
         private void SetTestPattern(IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -834,7 +833,7 @@ namespace LorviZa.Controller
                 {
                     IIAPjCmdValueSet colorValSet = new IIAPjCmdValueSet();
                     colorValSet.valueIdx = 1;
-                    this._pjService.SetCustomCommand(this.iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "CAMERA LINK", "CAMERA LINK - DISPLAY TEST PATTERN", ref colorValSet);
+                    this._pjService.SetCustomCommand(this.iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "CAMERA LINK", "CAMERA LINK - DISPLAY TEST PATTERN", ref colorValSet);
 
                     return;
                 }
@@ -864,7 +863,7 @@ namespace LorviZa.Controller
 
         public void SetTestPatternByName(string patternName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -909,7 +908,7 @@ namespace LorviZa.Controller
         /// <param name="cursor"></param>
         public void SetProjectorDispCursorCameraLink(IIAPjCmdValueSet valueSet, IIACameraLinkCursor[] cursor, UInt32 num)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -922,7 +921,7 @@ namespace LorviZa.Controller
         /// <param name="valueSet"></param>
         public void SetProjectorPanelOuterFrameCameraLink(IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1098,7 +1097,7 @@ namespace LorviZa.Controller
 
             // DEFAULT writes only to RAM. Any other storage writes to RAM and then to memory, and
             // only the memory write's result is returned.
-            if (type == PjStorageType.DEFAULT)
+            if (type == PjStorageType.PjStorage_RAM)
             {
                 result = (int)_pjService.WriteWarpDataRam(iiaPjDevice, type, filePath);
             }
@@ -1420,7 +1419,7 @@ namespace LorviZa.Controller
         /// <param name="pointInfo"></param>
         public void SetGeoGridPoint(bool isAllPoint, int horCount, int verCount, byte[] pointInfo)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1440,7 +1439,7 @@ namespace LorviZa.Controller
                 if (geometryMode.valueIdx > 2 && geometryMode.valueIdx < 6)
                 {
                     string commandName = string.Format("GRID NUMBER PC{0}", geometryMode.valueIdx - 2);
-                    List<IIAPjCmdValueSetOther> gridNumber = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "GEOMETRY", commandName);
+                    List<IIAPjCmdValueSetOther> gridNumber = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GEOMETRY", commandName);
                     if (gridNumber.Count > 1)
                     {
                         horCount = gridNumber[0].Value;
@@ -1483,7 +1482,7 @@ namespace LorviZa.Controller
         /// <param name="pColorRGB"></param>
         public void GetUniformityFCData(UInt32 level, ref UInt32 horSize, ref UInt32 verSize, RmiaColorFloatRGB[] pColorRGB)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1498,7 +1497,7 @@ namespace LorviZa.Controller
         /// <param name="pColorRGB"></param>
         public void SendUniformityFCData(RmiaUniformitySendParam flexibleParam, RmiaRect changeArea, RmiaColorFloatRGB[] pColorRGB)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1524,8 +1523,8 @@ namespace LorviZa.Controller
 
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                 valueSet.valueIdx = 0;
-                this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "EDGE BLENDING", "EDGE BLENDING-MARKER", valueSet);
-                this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "EDGE BLENDING",
+                this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MARKER", valueSet);
+                this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
                     "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
             }
             this._lenController.Release();
@@ -1545,9 +1544,9 @@ namespace LorviZa.Controller
         public string GetDeviceName()
         {
             string result = string.Empty;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out result);
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out result);
             }
             return result;
         }
@@ -1558,20 +1557,20 @@ namespace LorviZa.Controller
         /// <param name="name"></param>
         public void SetDeviceName(string name)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", 0, name);
+                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", 0, name);
             }
         }
 
         public string GetLensName()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
             string name = string.Empty;
-            _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LENS", "LENS NAME", out name);
+            _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS NAME", out name);
             return name;
         }
 
@@ -1579,9 +1578,9 @@ namespace LorviZa.Controller
         {
             int lensId = -1;
             List<IIAPjCmdValueSetOther> valueList = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LENS", "LENS ID");
+                valueList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS ID");
             }
             // A first value with valueIdx of 0 reports lens ID 0; an empty list reports -1.
             if (valueList.Count != 0)
@@ -1600,13 +1599,13 @@ namespace LorviZa.Controller
 
         public string GetLensZoom()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
             string zoom = string.Empty;
             // A nonzero return code is treated as failure and yields an empty string.
-            if (_pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LENS", "LENS POSITION ZOOM", out zoom) != 0)
+            if (_pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS POSITION ZOOM", out zoom) != 0)
             {
                 zoom = string.Empty;
             }
@@ -1615,43 +1614,43 @@ namespace LorviZa.Controller
 
         public void SetLensModel(int index)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet() { valueIdx = index, valueName = string.Empty };
-            _pjService.SetSelectCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LENS", "LENS TYPE", valueSet);
+            _pjService.SetSelectCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS TYPE", valueSet);
         }
 
         public void SetProjectionMethod(int index)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet() { valueIdx = index, valueName = string.Empty };
-            _pjService.SetSelectCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION", valueSet);
+            _pjService.SetSelectCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION", valueSet);
         }
 
         public IIAPjCmdValueSet GetProjectionMethod()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return new IIAPjCmdValueSet() { valueIdx = 0, valueName = string.Empty };
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION", out valueSet);
             return valueSet;
         }
 
         public List<IIAPjCmdValueSet> GetProjectionMethodValueList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
-            valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION");
+            valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION");
             return valueset;
         }
 
@@ -1710,25 +1709,25 @@ namespace LorviZa.Controller
 
         public string GetLensTypeString()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
             string lensType = string.Empty;
-            _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LENS", "LENS TYPE(string)", out lensType);
+            _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS TYPE(string)", out lensType);
             return lensType;
         }
 
         public IIAPjCmdValueSet GetLensType()
         {
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "LENS", "LENS TYPE", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS TYPE", out valueSet);
             return valueSet;
         }
 
         public void SetMaskingSaveIn(int index)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1738,34 +1737,34 @@ namespace LorviZa.Controller
                 SetProjectorQPD((int)QPD_MODE.FULLHD);
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet() { valueIdx = index, valueName = string.Empty };
-            _pjService.SetSelectCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "BLANKING", "CUSTOM MASKING", valueSet);
+            _pjService.SetSelectCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", valueSet);
         }
 
         public int GetMaskingSaveIn()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return 0;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "BLANKING", "CUSTOM MASKING", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", out valueSet);
             return valueSet.valueIdx;
         }
 
         public bool GetMaskMode()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "BLANKING", "CUSTOM MASKING", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", out valueSet);
             return valueSet.valueIdx != 0;
         }
 
         public IIAMaskData GetMaskData(int saveIn)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -1775,18 +1774,18 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSetOther> GetCustomCommandOther(string functionName, string commandName)
         {
             List<IIAPjCmdValueSetOther> valueset = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, functionName, commandName);
+                valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName);
             }
             return valueset;
         }
 
         public void SetCustomCommandOther(string functionName, string commandName, IIAPjCmdValueSetOther[] valueSetList)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, functionName, commandName, valueSetList);
+                _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName, valueSetList);
             }
         }
 
@@ -1799,7 +1798,7 @@ namespace LorviZa.Controller
         /// <param name="color"></param>
         public void SetDispGlid_GridAll(bool onOff, int width, int height, int color)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1808,7 +1807,7 @@ namespace LorviZa.Controller
             values.Add(new IIAPjCmdValueSetOther { valueIdx = enable, Value = width });
             values.Add(new IIAPjCmdValueSetOther { valueIdx = enable, Value = height });
             values.Add(new IIAPjCmdValueSetOther { valueIdx = enable, Value = color });
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "DISPLAY GLID", "DISPLAY GLID - GRID ALL", values.ToArray());
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "DISPLAY GLID", "DISPLAY GLID - GRID ALL", values.ToArray());
         }
 
         /// <summary>
@@ -1820,7 +1819,7 @@ namespace LorviZa.Controller
         /// <param name="type"></param>
         public void SetDispCursorAll(bool onOff, int x, int y, int type)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1829,7 +1828,7 @@ namespace LorviZa.Controller
             values.Add(new IIAPjCmdValueSetOther { valueIdx = enable, Value = x });
             values.Add(new IIAPjCmdValueSetOther { valueIdx = enable, Value = y });
             values.Add(new IIAPjCmdValueSetOther { valueIdx = enable, Value = type });
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_PJLINK, "DISPLAY CURSOR", "DISPLAY CURSOR - ALL", values.ToArray());
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "DISPLAY CURSOR", "DISPLAY CURSOR - ALL", values.ToArray());
         }
 
         /// <summary>
@@ -1996,7 +1995,7 @@ namespace LorviZa.Controller
        /// <returns></returns>
         public IIAPjCmdValueSet? GetPictureMode()
         {
-            return GetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "PICTURE MODE", "PICTURE MODE");
+            return GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "PICTURE MODE", "PICTURE MODE");
         }
 
         /// <summary>
@@ -2008,15 +2007,15 @@ namespace LorviZa.Controller
             var modeList = new List<ColorTemperatureMode>();
             List<IIAPjCmdValueSet> valueList = new List<IIAPjCmdValueSet>();
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
+                valueList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
                 foreach(IIAPjCmdValueSet item in valueList)
                 {
                     switch (item.valueName)
                     {
                         case LPM_COLOR_TEMPERATURE.DEFAULT:
-                            modeList.Add(ColorTemperatureMode.DEFAULT);
+                            modeList.Add(ColorTemperatureMode.Default);
                             break;
                         case LPM_COLOR_TEMPERATURE.USER1:
                             modeList.Add(ColorTemperatureMode.USER1);
@@ -2025,19 +2024,19 @@ namespace LorviZa.Controller
                             modeList.Add(ColorTemperatureMode.USER2);
                             break;
                         case LPM_COLOR_TEMPERATURE.DETAIL_SET:
-                            modeList.Add(ColorTemperatureMode.DETAIL_SET);
+                            modeList.Add(ColorTemperatureMode.Custom);
                             break;
                         case LPM_COLOR_TEMPERATURE.HIGH:
-                            modeList.Add(ColorTemperatureMode.HIGH);
+                            modeList.Add(ColorTemperatureMode.High);
                             break;
                         case LPM_COLOR_TEMPERATURE.LOW:
-                            modeList.Add(ColorTemperatureMode.LOW);
+                            modeList.Add(ColorTemperatureMode.Low);
                             break;
                         default:
                             // Names that are not known color temperatures still add an entry, so
                             // the list keeps one entry per projector value and stays aligned with
                             // it.
-                            modeList.Add(ColorTemperatureMode.NOT_COLOR_TEMPERATURE_COMMAND);
+                            modeList.Add(ColorTemperatureMode.Unknow);
                             break;
                     }
                 }
@@ -2057,9 +2056,9 @@ namespace LorviZa.Controller
        /// <returns></returns>
         public IIAPjCmdValueSetOther? GetColorTemperatureMode()
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                var values = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
+                var values = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
                 if (values != null && values.Count > 0)
                         return values.First();
             }
@@ -2068,9 +2067,9 @@ namespace LorviZa.Controller
 
         public IIAPjCmdValueSetOther? GetColorTemperatureCustomParam(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                var values = _pjService.GetCustomCommandOtherByIndex(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE", valueIdx);
+                var values = _pjService.GetCustomCommandOtherByIndex(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE", valueIdx);
                 if (values != null && values.Count > 0)
                     return values.First();
             }
@@ -2079,32 +2078,32 @@ namespace LorviZa.Controller
 
         public bool SetColorTemperatureMode(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
 
             var setValue = new IIAPjCmdValueSetOther[] { new IIAPjCmdValueSetOther { valueIdx = valueIdx } };
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE", setValue);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE", setValue);
 
             return true;
         }
 
         public bool SetColorTemperatureCustomValue(int valueIdx, int value)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
 
             var setValue = new IIAPjCmdValueSetOther[] { new IIAPjCmdValueSetOther { valueIdx = valueIdx, Value = value } };
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR TEMPERATURE", "COLOR TEMPERATURE", setValue);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE", setValue);
             return true;
         }
 
         public string GetUserTempName(ColorTemperatureMode mode)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -2113,10 +2112,10 @@ namespace LorviZa.Controller
             switch(mode)
             {
                 case ColorTemperatureMode.USER1:
-                    _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "COLOR TEMP-NAME SETTING USER1", out name);
+                    _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "COLOR TEMP-NAME SETTING USER1", out name);
                     break;
                 case ColorTemperatureMode.USER2:
-                    _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "COLOR TEMP-NAME SETTING USER2", out name);
+                    _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "COLOR TEMP-NAME SETTING USER2", out name);
                     break;
                 default:
                     break;
@@ -2126,7 +2125,7 @@ namespace LorviZa.Controller
 
         public bool SetUserTempName(ColorTemperatureMode mode, string newName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2135,10 +2134,10 @@ namespace LorviZa.Controller
             switch(mode)
             {
                 case ColorTemperatureMode.USER1:
-                    _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "COLOR TEMP-NAME SETTING USER1", 0, newName);
+                    _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "COLOR TEMP-NAME SETTING USER1", 0, newName);
                     break;
                 case ColorTemperatureMode.USER2:
-                    _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "COLOR TEMP-NAME SETTING USER2", 0, newName);
+                    _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "COLOR TEMP-NAME SETTING USER2", 0, newName);
                     break;
                 default:
                     break;
@@ -2149,7 +2148,7 @@ namespace LorviZa.Controller
 
         public ColorTemperatureWhiteBalanceInfo GetColorTemperatureWhiteBalanceInfo()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -2158,37 +2157,37 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> command = null;
 
             string function = "COLOR TEMPERATURE - WHITE BALANCE";
-            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "WHITE BALANCE HIGH-RED");
-            if (command != null && command.Count > 0 && command[0].Type == (int)ParamType.INT)
+            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "WHITE BALANCE HIGH-RED");
+            if (command != null && command.Count > 0 && command[0].Type == (int)ValueParamTypes.VP_Int)
             {
                 info.HighRed = command[0].Value;
             }
-            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "WHITE BALANCE HIGH-GREEN");
-            if (command != null && command.Count > 0 && command[0].Type == (int)ParamType.INT)
+            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "WHITE BALANCE HIGH-GREEN");
+            if (command != null && command.Count > 0 && command[0].Type == (int)ValueParamTypes.VP_Int)
             {
                 info.HighGreen = command[0].Value;
             }
-            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "WHITE BALANCE HIGH-BLUE");
-            if (command != null && command.Count > 0 && command[0].Type == (int)ParamType.INT)
+            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "WHITE BALANCE HIGH-BLUE");
+            if (command != null && command.Count > 0 && command[0].Type == (int)ValueParamTypes.VP_Int)
             {
                 info.HighBlue = command[0].Value;
             }
 
-            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "WHITE BALANCE LOW-RED");
-            if (command != null && command.Count > 0 && command[0].Type == (int)ParamType.INT)
+            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "WHITE BALANCE LOW-RED");
+            if (command != null && command.Count > 0 && command[0].Type == (int)ValueParamTypes.VP_Int)
             {
                 // Low white-balance values are stored by the projector with an offset of 128 and
                 // exposed here as signed values centred on zero. Example: a raw value of 100 is
                 // returned as -28.
                 info.LowRed = command[0].Value - 128;
             }
-            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "WHITE BALANCE LOW-GREEN");
-            if (command != null && command.Count > 0 && command[0].Type == (int)ParamType.INT)
+            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "WHITE BALANCE LOW-GREEN");
+            if (command != null && command.Count > 0 && command[0].Type == (int)ValueParamTypes.VP_Int)
             {
                 info.LowGreen = command[0].Value - 128;
             }
-            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, "WHITE BALANCE LOW-BLUE");
-            if (command != null && command.Count > 0 && command[0].Type == (int)ParamType.INT)
+            command = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, "WHITE BALANCE LOW-BLUE");
+            if (command != null && command.Count > 0 && command[0].Type == (int)ValueParamTypes.VP_Int)
             {
                 info.LowBlue = command[0].Value - 128;
             }
@@ -2204,7 +2203,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetTemperatureWhiteBalance(UpdateColorTemperatureType type, int value)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2213,26 +2212,26 @@ namespace LorviZa.Controller
             string command = string.Empty;
             switch(type)
             {
-                case UpdateColorTemperatureType.HIGH_RED:
+                case UpdateColorTemperatureType.HighRed:
                     command = "WHITE BALANCE HIGH-RED";
                     break;
-                case UpdateColorTemperatureType.HIGH_GREEN:
+                case UpdateColorTemperatureType.HighGreen:
                     command = "WHITE BALANCE HIGH-GREEN";
                     break;
-                case UpdateColorTemperatureType.HIGH_BLUE:
+                case UpdateColorTemperatureType.HighBlue:
                     command = "WHITE BALANCE HIGH-BLUE";
                     break;
-                case UpdateColorTemperatureType.LOW_RED:
+                case UpdateColorTemperatureType.LowRed:
                     command = "WHITE BALANCE LOW-RED";
                     // This reverses the offset applied on read. Example: a value of -28 is sent as
                     // 100. High values are sent unchanged.
                     value += 128;
                     break;
-                case UpdateColorTemperatureType.LOW_GREEN:
+                case UpdateColorTemperatureType.LowGreen:
                     command = "WHITE BALANCE LOW-GREEN";
                     value += 128;
                     break;
-                case UpdateColorTemperatureType.LOW_BLUE:
+                case UpdateColorTemperatureType.LowBlue:
                     command = "WHITE BALANCE LOW-BLUE";
                     value += 128;
                     break;
@@ -2241,7 +2240,7 @@ namespace LorviZa.Controller
             }
 
             var values = new IIAPjCmdValueSetOther[] { new IIAPjCmdValueSetOther { Value = value } };
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, function, command, values);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, function, command, values);
             return true;
         }
 
@@ -2252,9 +2251,9 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetFlexibleCorrectionList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION");
+                valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION");
             }
             return valueset;
         }
@@ -2266,11 +2265,11 @@ namespace LorviZa.Controller
         public bool IsSupportDeviceType_QPD()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out ret);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out ret);
 
             return ret;
         }
@@ -2284,7 +2283,7 @@ namespace LorviZa.Controller
         {
             int ret = (int)ResultStatus.FAIL;
             valueIndex = 0;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -2292,7 +2291,7 @@ namespace LorviZa.Controller
             if (IsSupportDeviceType_QPD())
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out valueSet);
+                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out valueSet);
                 valueIndex = valueSet.valueIdx;
             }
             // Returns the QPD index, which is 0 when QPD is unsupported; FAIL is returned only
@@ -2307,7 +2306,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetProjectorQPD(int value)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2316,7 +2315,7 @@ namespace LorviZa.Controller
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                 valueSet.valueIdx = value;
 
-                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", ref valueSet);
+                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", ref valueSet);
                 
             }
             return true;
@@ -2331,12 +2330,12 @@ namespace LorviZa.Controller
             List<KeyValuePair<string, int>> valueset = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> IIAPjCmdValueSetlist = new List<IIAPjCmdValueSet>();
 
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
 
-            IIAPjCmdValueSetlist = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "SCREEN SETTING", "SCREEN SETTING");
+            IIAPjCmdValueSetlist = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING");
             foreach (var iaaData in IIAPjCmdValueSetlist)
             {
                 var value = new KeyValuePair<string, int>(iaaData.valueName, iaaData.valueIdx);
@@ -2351,12 +2350,12 @@ namespace LorviZa.Controller
             List<KeyValuePair<string, int>> valueset = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> IIAPjCmdValueSetlist = new List<IIAPjCmdValueSet>();
 
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
 
-            IIAPjCmdValueSetlist = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "ASPECT", "ASPECT");
+            IIAPjCmdValueSetlist = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT");
             foreach (var iaaData in IIAPjCmdValueSetlist)
             {
                 var value = new KeyValuePair<string, int>(iaaData.valueName, iaaData.valueIdx);
@@ -2374,11 +2373,11 @@ namespace LorviZa.Controller
         public bool IsSupportDeviceType_NX()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", out ret);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", out ret);
 
             return ret;
         }
@@ -2391,11 +2390,11 @@ namespace LorviZa.Controller
         public bool IsSupportDeviceType_Monochrome()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "GRID DETECT PATTERN", "GRID DETECT PATTERN", out ret);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GRID DETECT PATTERN", "GRID DETECT PATTERN", out ret);
 
             return ret;
         }
@@ -2407,12 +2406,12 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetEdgeBlendingValueList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
 
-            valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "EDGE BLENDING", "EDGE BLENDING");
+            valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
             return valueset;
 
         }
@@ -2430,17 +2429,17 @@ namespace LorviZa.Controller
             switch (ModelType)
             {
                 case (int)COLOR_MODE.THREE_COLORS:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA LOAD",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA LOAD",
                         "COLOR MATCHING-USER ADJUSTMENT DATA-LOAD-3COLORS",
                         valueSet);
                     break;
                 case (int)COLOR_MODE.SEVEN_COLORS:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA LOAD",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA LOAD",
                         "COLOR MATCHING-USER ADJUSTMENT DATA-LOAD-7COLORS",
                         valueSet);
                     break;
                 case (int)COLOR_MODE.MEASURED:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA LOAD",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA LOAD",
                         "COLOR MATCHING-USER ADJUSTMENT DATA-LOAD-MEASURED",
                         valueSet);
                     break;
@@ -2462,17 +2461,17 @@ namespace LorviZa.Controller
             switch (ModelType)
             {
                 case (int)COLOR_MODE.THREE_COLORS:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA SAVE",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE",
                         "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-3COLORS",
                         valueSet);
                     break;
                 case (int)COLOR_MODE.SEVEN_COLORS:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA SAVE",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE",
                         "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-7COLORS",
                         valueSet);
                     break;
                 case (int)COLOR_MODE.MEASURED:
-                    this.SetCustomCommand(VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA SAVE",
+                    this.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE",
                         "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-MEASURED",
                         valueSet);
                     break;
@@ -2551,16 +2550,16 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSetOther> ContainsData(string functionName, string commandName)
         {
             List<IIAPjCmdValueSetOther> valueset = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, functionName, commandName);
+                valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName);
             }
             return valueset;
         }
 
         public string GetUserAdjustmentDataName(int ModelType, ColorUserAdjustmentDataMode mode)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -2581,16 +2580,16 @@ namespace LorviZa.Controller
 
             if (mode == ColorUserAdjustmentDataMode.USER1)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
                     "COLOR MATCHING-USER ADJUSTMENT DATA-NAME-" + MODEL + "-USER1", out name);
             }
             else if (mode == ColorUserAdjustmentDataMode.USER2)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
                     "COLOR MATCHING-USER ADJUSTMENT DATA-NAME-" + MODEL + "-USER2", out name);
             } else if (mode == ColorUserAdjustmentDataMode.USER3)
             {
-                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
+                _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
                     "COLOR MATCHING-USER ADJUSTMENT DATA-NAME-" + MODEL + "-USER3", out name);
             }
 
@@ -2599,7 +2598,7 @@ namespace LorviZa.Controller
 
         public bool SetUserAdjustmentDataName(int ModelType, ColorUserAdjustmentDataMode mode, string newName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2619,16 +2618,16 @@ namespace LorviZa.Controller
             }
             if (mode == ColorUserAdjustmentDataMode.USER1)
             {
-                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
+                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
                     "COLOR MATCHING-USER ADJUSTMENT DATA-NAME-" + MODEL + "-USER1", 0, newName); 
             }
             else if (mode == ColorUserAdjustmentDataMode.USER2)
             {
-                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
+                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
                     "COLOR MATCHING-USER ADJUSTMENT DATA-NAME-" + MODEL + "-USER2", 0, newName); 
             } else if (mode == ColorUserAdjustmentDataMode.USER3)
             {
-                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
+                _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA NAME", 
                     "COLOR MATCHING-USER ADJUSTMENT DATA-NAME-" + MODEL + "-USER3", 0, newName); 
             }
             return true;
@@ -2642,9 +2641,9 @@ namespace LorviZa.Controller
         public bool IsSupportColorMatchingUserAdjustmentData()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "COLOR MATCHING USER ADJUSTMENT DATA SAVE", "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-3COLORS", out ret);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE", "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-3COLORS", out ret);
             }
             return ret;
         }
@@ -2655,13 +2654,13 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSet? GetUniformityFlexbleCorrection()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return default(IIAPjCmdValueSet?);
             }
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER,
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS,
         "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", out valueSet);
             return valueSet;
         }
@@ -2672,7 +2671,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetUniformityFlexbleCorrection(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2680,7 +2679,7 @@ namespace LorviZa.Controller
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             valueSet.valueIdx = valueIdx;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY",
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                 "UNIFORMITY-FLEXIBLE CORRECTION", ref valueSet);
             return true;
         }
@@ -2691,13 +2690,13 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSet? GetUniformityMode()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return default(IIAPjCmdValueSet?);
             }
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY", "UNIFORMITY-MODE", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-MODE", out valueSet);
             return valueSet;
         }
 
@@ -2707,7 +2706,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetUniformityMode(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2715,7 +2714,7 @@ namespace LorviZa.Controller
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             valueSet.valueIdx = valueIdx;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY", "UNIFORMITY-MODE", ref valueSet);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-MODE", ref valueSet);
             return true;
         }
 
@@ -2727,9 +2726,9 @@ namespace LorviZa.Controller
         public bool IsSupportFactoryDefault()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY",
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-INITILIZE", out ret);
             }
             return ret;
@@ -2743,9 +2742,9 @@ namespace LorviZa.Controller
         public bool IsSupportUniformityMode()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY",
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-MODE", out ret);
             }
             return ret;
@@ -2757,7 +2756,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetToFactoryDefault()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2765,7 +2764,7 @@ namespace LorviZa.Controller
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             valueSet.valueIdx = 0;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY",
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                 "UNIFORMITY-INITILIZE", ref valueSet);
             return true;
         }
@@ -2778,9 +2777,9 @@ namespace LorviZa.Controller
         public bool IsSupporttUniformityFlexibleCorrection()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY",
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-FLEXIBLE CORRECTION", out ret);
             }
             return ret;
@@ -2794,9 +2793,9 @@ namespace LorviZa.Controller
         public bool IsSupportUniformityColor()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY",
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-WHITE", out ret);
             }
             return ret;
@@ -2809,12 +2808,12 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSetOther[] GetUFMIColorMode(string CommandName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
             IIAPjCmdValueSetOther[] valueSet = null;
-            var valueList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PROTO_AUTO_OTHER, "UNIFORMITY", CommandName);
+            var valueList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", CommandName);
             if (valueList != null && valueList.Count > 0)
             {
                 valueSet = new IIAPjCmdValueSetOther[valueList.Count];
@@ -2834,7 +2833,7 @@ namespace LorviZa.Controller
         {
             bool ret = false;
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnStatus.CONN_OK)
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 var cmdItem = _pjService.GetTestPatternList(iiaPjDevice).FirstOrDefault(item => item.valueName.Equals("autofocus(NEAR)"));
                 // FirstOrDefault on a value type gives a default entry whose valueName is null

@@ -377,7 +377,7 @@ namespace LorviZa.Controller
             {
                 return b;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-USER GAMMA", ref b);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-USER GAMMA", ref b);
             return b;
         }
 
@@ -392,7 +392,7 @@ namespace LorviZa.Controller
             {
                 return b;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref b);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref b);
             return b;
         }
 
@@ -414,7 +414,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-USER GAMMA");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-USER GAMMA");
             // Values are taken only when the device returns exactly one entry. Any other count
             // leaves all three at 0.
             if (ll != null && ll.Count == 1)
@@ -447,7 +447,7 @@ namespace LorviZa.Controller
             {
                 return b;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", ref b);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", ref b);
             return b;
         }
 
@@ -462,7 +462,7 @@ namespace LorviZa.Controller
             {
                 return b;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MODE", ref b);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", ref b);
             return b;
         }
 
@@ -477,7 +477,7 @@ namespace LorviZa.Controller
             {
                 return b;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL", ref b);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL", ref b);
             return b;
         }
 
@@ -495,7 +495,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-LOWER");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-LOWER");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -523,7 +523,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-LOWER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-LOWER", vv);
         }
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-LEFT");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-LEFT");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -564,7 +564,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-LEFT", vv);      
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-LEFT", vv);      
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-RIGHT");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-RIGHT");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -605,7 +605,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-RIGHT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-RIGHT", vv);
         }
 
         /// <summary>
@@ -620,7 +620,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-UPPER");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-UPPER");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -646,7 +646,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-START-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-START-UPPER", vv);
         }
         /// <summary>
         /// EB WIDTH LOWER
@@ -660,7 +660,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LOWER");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LOWER");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -686,7 +686,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LOWER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LOWER", vv);
         }
 
         /// <summary>
@@ -701,7 +701,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LEFT");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LEFT");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -727,7 +727,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LEFT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-LEFT", vv);
         }
 
         /// <summary>
@@ -742,7 +742,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-RIGHT");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-RIGHT");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -768,7 +768,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-RIGHT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-RIGHT", vv);
         }
 
         /// <summary>
@@ -783,7 +783,7 @@ namespace LorviZa.Controller
             int imin = 0, imax = 0;
 
             List<IIAPjCmdValueSetOther> ll = new List<IIAPjCmdValueSetOther>();
-            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-UPPER");
+            ll = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-UPPER");
             if (ll != null && ll.Count == 1)
             {
                 if (ll[0].Type == 1)
@@ -809,7 +809,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-WIDTH-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-WIDTH-UPPER", vv);
         }
 
         /// <summary>
@@ -822,7 +822,7 @@ namespace LorviZa.Controller
             // gives them. The indexes, not the names, are what SendProjectorEBCmd expects.
             List<KeyValuePair<string, int>> eBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> eBValueSet = new List<IIAPjCmdValueSet>();
-            eBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING");
+            eBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
             foreach (var item in eBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -838,7 +838,7 @@ namespace LorviZa.Controller
         {
             // If the read fails, value gets the valueIdx of a freshly created set.
             IIAPjCmdValueSet eBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING", ref eBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", ref eBValueSet);
             value = eBValueSet.valueIdx;
             return valueReturn;
         }
@@ -846,7 +846,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lValue;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", ref vv);
         }
         /// <summary>
         /// EB MARKER
@@ -855,7 +855,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lowerEBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lowerEBValueSet = new List<IIAPjCmdValueSet>();
-            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MARKER");
+            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MARKER");
             foreach (var item in lowerEBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -866,7 +866,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBMarkerCmd(ref int value)
         {
             IIAPjCmdValueSet EBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MARKER", ref EBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MARKER", ref EBValueSet);
             value = EBValueSet.valueIdx;
             return valueReturn;
         }
@@ -874,7 +874,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lValue;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MARKER", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MARKER", ref vv);
         }
 
 
@@ -885,7 +885,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lowerEBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lowerEBValueSet = new List<IIAPjCmdValueSet>();
-            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-LOWER ON/OFF");
+            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-LOWER ON/OFF");
             foreach (var item in lowerEBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -896,7 +896,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBLowerOnOffCmd(ref int value)
         {
             IIAPjCmdValueSet EBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-LOWER ON/OFF", ref EBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-LOWER ON/OFF", ref EBValueSet);
             value = EBValueSet.valueIdx;
             return valueReturn;
         }
@@ -904,7 +904,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lValue;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-LOWER ON/OFF", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-LOWER ON/OFF", ref vv);
         }
 
         /// <summary>
@@ -914,7 +914,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lowerEBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lowerEBValueSet = new List<IIAPjCmdValueSet>();
-            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-LEFT ON/OFF");
+            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-LEFT ON/OFF");
             foreach (var item in lowerEBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -925,7 +925,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBLeftOnOffCmd(ref int value)
         {
             IIAPjCmdValueSet EBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-LEFT ON/OFF", ref EBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-LEFT ON/OFF", ref EBValueSet);
             value = EBValueSet.valueIdx;
             return valueReturn;
         }
@@ -933,7 +933,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lValue;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-LEFT ON/OFF", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-LEFT ON/OFF", ref vv);
         }
 
         /// <summary>
@@ -943,7 +943,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lowerEBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lowerEBValueSet = new List<IIAPjCmdValueSet>();
-            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-RIGHT ON/OFF");
+            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-RIGHT ON/OFF");
             foreach (var item in lowerEBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -954,7 +954,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBRightOnOffCmd(ref int value)
         {
             IIAPjCmdValueSet EBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-RIGHT ON/OFF", ref EBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-RIGHT ON/OFF", ref EBValueSet);
             value = EBValueSet.valueIdx;
             return valueReturn;
         }
@@ -962,7 +962,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lValue;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-RIGHT ON/OFF", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-RIGHT ON/OFF", ref vv);
         }
 
         /// <summary>
@@ -972,7 +972,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lowerEBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lowerEBValueSet = new List<IIAPjCmdValueSet>();
-            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-UPPER ON/OFF");
+            lowerEBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-UPPER ON/OFF");
             foreach (var item in lowerEBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -983,7 +983,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBUpperOnOffCmd(ref int value)
         {
             IIAPjCmdValueSet EBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-UPPER ON/OFF", ref EBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-UPPER ON/OFF", ref EBValueSet);
             value = EBValueSet.valueIdx;
             return valueReturn;
         }
@@ -991,7 +991,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lValue;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-UPPER ON/OFF", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-UPPER ON/OFF", ref vv);
         }
 
         /// <summary>
@@ -1002,7 +1002,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> eBValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> eBValueSet = new List<IIAPjCmdValueSet>();
-            eBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MODE");
+            eBValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
             foreach (var item in eBValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -1013,7 +1013,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBModeCmd(ref int value)
         {
             IIAPjCmdValueSet eBValueSet = new IIAPjCmdValueSet();
-            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MODE", ref eBValueSet);
+            int valueReturn = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", ref eBValueSet);
             value = eBValueSet.valueIdx;
             return valueReturn;
         }
@@ -1028,7 +1028,7 @@ namespace LorviZa.Controller
             }
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-MODE", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", ref vv);
         }
 
 
@@ -1047,7 +1047,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL");
             if (eBValueSet != null && eBValueSet.Count == 4)
             {
                 // Each inner list is [current, min, max] for one channel.
@@ -1131,7 +1131,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValueB;
             vv[3] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL", vv);
         }
 
         /// <summary>
@@ -1146,7 +1146,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-UPPER");
             // Single-value commands produce an outer list with one [current, min, max] entry. If
             // the device does not return exactly one entry, the outer list is empty.
             if (eBValueSet != null && eBValueSet.Count == 1)
@@ -1175,7 +1175,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-UPPER", vv);
         }
 
         /// <summary>
@@ -1190,7 +1190,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LOWER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LOWER");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1217,7 +1217,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LOWER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LOWER", vv);
         }
         
         /// <summary>
@@ -1232,7 +1232,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LEFT");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LEFT");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1259,7 +1259,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LEFT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-LEFT", vv);
         }
 
         /// <summary>
@@ -1274,7 +1274,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-RIGHT");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-RIGHT");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1301,7 +1301,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-RIGHT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER WIDTH-RIGHT", vv);
         }
 
         /// <summary>
@@ -1318,7 +1318,7 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
             // This command is keyed by its own name string. The Get and Send methods for it must
             // use the exact same text.
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "BRIGHT ADJUST - BLACK BORDER WIDTH-UPPER - SKEW");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "BRIGHT ADJUST - BLACK BORDER WIDTH-UPPER - SKEW");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1345,7 +1345,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "BRIGHT ADJUST - BLACK BORDER WIDTH-UPPER - SKEW", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "BRIGHT ADJUST - BLACK BORDER WIDTH-UPPER - SKEW", vv);
         }
 
         /// <summary>
@@ -1360,7 +1360,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LOWER - SKEW");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LOWER - SKEW");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1387,7 +1387,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LOWER - SKEW", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LOWER - SKEW", vv);
         }
         
         /// <summary>
@@ -1402,7 +1402,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LEFT - SKEW");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LEFT - SKEW");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1429,7 +1429,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LEFT - SKEW", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-LEFT - SKEW", vv);
         }
 
         /// <summary>
@@ -1444,7 +1444,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-RIGHT - SKEW");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-RIGHT - SKEW");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -1471,7 +1471,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-RIGHT - SKEW", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING -BRIGHT ADJUST - BLACK BORDER WIDTH-RIGHT - SKEW", vv);
         }
 
         /// <summary>
@@ -1486,7 +1486,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER");
             // The overlapped black level per side uses the same four-channel layout as the
             // non-overlapped read: entries 0 to 3 in W, R, G, B order.
             if (eBValueSet != null && eBValueSet.Count == 4)
@@ -1571,7 +1571,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValueB;
             vv[3] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER", vv);
         }
 
         /// <summary>
@@ -1586,7 +1586,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER");
             if (eBValueSet != null && eBValueSet.Count == 4)
             {
                 iGet = new List<int>();
@@ -1665,7 +1665,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValueB;
             vv[3] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER", vv);
         }
 
         /// <summary>
@@ -1680,7 +1680,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT");
             if (eBValueSet != null && eBValueSet.Count == 4)
             {
                 iGet = new List<int>();
@@ -1758,7 +1758,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValueB;
             vv[3] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT", vv);
         }
         /// <summary>
         /// EB OVERLAPPED BLACK LEVEL-RIGHT
@@ -1772,7 +1772,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT");
             if (eBValueSet != null && eBValueSet.Count == 4)
             {
                 iGet = new List<int>();
@@ -1850,7 +1850,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValueB;
             vv[3] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT", vv);
         }
 
         /// <summary>
@@ -1861,7 +1861,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> BLAreaValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> BLAreaValueSet = new List<IIAPjCmdValueSet>();
-            BLAreaValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA");
+            BLAreaValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA");
             foreach (var item in BLAreaValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -1881,7 +1881,7 @@ namespace LorviZa.Controller
                 return iget;
             }
             IIAPjCmdValueSet BLAreaValueSet = new IIAPjCmdValueSet();
-            iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref BLAreaValueSet);
+            iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref BLAreaValueSet);
             value = BLAreaValueSet.valueIdx;
             return iget;
         }
@@ -1897,7 +1897,7 @@ namespace LorviZa.Controller
             }
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotEBBLArea;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref vv);
         }
 
         /// <summary>
@@ -1908,7 +1908,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "TEST PATTERN", "TEST PATTERN");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "TEST PATTERN", "TEST PATTERN");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -1920,7 +1920,7 @@ namespace LorviZa.Controller
         public int GetProjectorTestPatternCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "TEST PATTERN", "TEST PATTERN", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "TEST PATTERN", "TEST PATTERN", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -1933,7 +1933,7 @@ namespace LorviZa.Controller
             }
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotTestPattern;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "TEST PATTERN", "TEST PATTERN", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "TEST PATTERN", "TEST PATTERN", ref vv);
         }
 
 
@@ -1945,7 +1945,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lockValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lockValueSet = new List<IIAPjCmdValueSet>();
-            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL-INTERLOCK");
+            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL-INTERLOCK");
             foreach (var item in lockValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -1956,7 +1956,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBNonOverlappedBLInterlockCmd(ref int value)
         {
             IIAPjCmdValueSet lockValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL-INTERLOCK", ref lockValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL-INTERLOCK", ref lockValueSet);
             value = lockValueSet.valueIdx;
             return iget;
         }
@@ -1964,7 +1964,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL-INTERLOCK", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-NON-OVERLAPPED BLACK LEVEL-INTERLOCK", ref vv);
         }
 
         /// <summary>
@@ -1980,7 +1980,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL");
             // The black border level is read as four entries in the same order that
             // SendProjectorEBBlackBorderLevelCmd writes W, R, G and B.
             if (eBValueSet != null && eBValueSet.Count == 4)
@@ -2061,7 +2061,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValueB;
             vv[3] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL", vv);
         }
 
         
@@ -2073,7 +2073,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lockValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lockValueSet = new List<IIAPjCmdValueSet>();
-            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL-INTERLOCKED");
+            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL-INTERLOCKED");
             foreach (var item in lockValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2085,7 +2085,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBBlackBorderLevelInterlockedCmd(ref int value)
         {
             IIAPjCmdValueSet lockValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL-INTERLOCKED", ref lockValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL-INTERLOCKED", ref lockValueSet);
             value = lockValueSet.valueIdx;
             return iget;
         }
@@ -2094,7 +2094,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL-INTERLOCKED", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL-INTERLOCKED", ref vv);
         }
 
         /// <summary>
@@ -2110,7 +2110,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL INTERLOCK ADJUST");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL INTERLOCK ADJUST");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2138,7 +2138,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL INTERLOCK ADJUST", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL INTERLOCK ADJUST", vv);
         }
 
 
@@ -2155,7 +2155,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER FREE SHAPE");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER FREE SHAPE");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2183,7 +2183,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER FREE SHAPE", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER FREE SHAPE", vv);
         }
 
         /// <summary>
@@ -2199,7 +2199,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LOWER FREE SHAPE");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LOWER FREE SHAPE");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2226,7 +2226,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LOWER FREE SHAPE", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LOWER FREE SHAPE", vv);
         }
 
         /// <summary>
@@ -2242,7 +2242,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LEFT FREE SHAPE");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LEFT FREE SHAPE");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2269,7 +2269,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LEFT FREE SHAPE", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LEFT FREE SHAPE", vv);
         }
 
         /// <summary>
@@ -2285,7 +2285,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-RIGHT FREE SHAPE");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-RIGHT FREE SHAPE");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2312,7 +2312,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-RIGHT FREE SHAPE", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-RIGHT FREE SHAPE", vv);
         }
 
         /// <summary>
@@ -2328,7 +2328,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2356,7 +2356,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
         }
 
         /// <summary>
@@ -2372,7 +2372,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2399,7 +2399,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
         }
 
         /// <summary>
@@ -2415,7 +2415,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2442,7 +2442,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPERE", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPERE", vv);
         }
 
         /// <summary>
@@ -2458,7 +2458,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2485,7 +2485,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
         }
 
         /// <summary>
@@ -2501,7 +2501,7 @@ namespace LorviZa.Controller
                 return testPatternValueSelect;
             }
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - UPPER - ADJUSTMENT POINTS");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - UPPER - ADJUSTMENT POINTS");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2517,7 +2517,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLAdjustBlackBorderAreaFreeShapeUpperAdjustmentPointsCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - UPPER - ADJUSTMENT POINTS", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - UPPER - ADJUSTMENT POINTS", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2526,7 +2526,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - UPPER - ADJUSTMENT POINTS", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - UPPER - ADJUSTMENT POINTS", ref vv);
         }
 
         /// <summary>
@@ -2537,7 +2537,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LOWER - ADJUSTMENT POINTS");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LOWER - ADJUSTMENT POINTS");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2549,7 +2549,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLAdjustBlackBorderAreaFreeShapeLowerAdjustmentPointsCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LOWER - ADJUSTMENT POINTS", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LOWER - ADJUSTMENT POINTS", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2558,7 +2558,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LOWER - ADJUSTMENT POINTS", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LOWER - ADJUSTMENT POINTS", ref vv);
         }
 
         /// <summary>
@@ -2569,7 +2569,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LEFT - ADJUSTMENT POINTS");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LEFT - ADJUSTMENT POINTS");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2581,7 +2581,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLAdjustBlackBorderAreaFreeShapeLeftAdjustmentPointsCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LEFT - ADJUSTMENT POINTS", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LEFT - ADJUSTMENT POINTS", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2590,7 +2590,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LEFT - ADJUSTMENT POINTS", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - LEFT - ADJUSTMENT POINTS", ref vv);
         }
 
         /// <summary>
@@ -2601,7 +2601,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - RIGHT - ADJUSTMENT POINTS");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - RIGHT - ADJUSTMENT POINTS");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2613,7 +2613,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLAdjustBlackBorderAreaFreeShapeRightAdjustmentPointsCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - RIGHT - ADJUSTMENT POINTS", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - RIGHT - ADJUSTMENT POINTS", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2622,7 +2622,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - RIGHT - ADJUSTMENT POINTS", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE - RIGHT - ADJUSTMENT POINTS", ref vv);
         }
 
         /// <summary>
@@ -2633,7 +2633,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2645,7 +2645,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLOverlapedBlackLevelUpperInterlockCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2654,7 +2654,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK", ref vv);
         }
 
         /// <summary>
@@ -2665,7 +2665,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2677,7 +2677,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLOverlapedBlackLevelLowerInterlockCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2686,7 +2686,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK", ref vv);
         }
 
         /// <summary>
@@ -2697,7 +2697,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2709,7 +2709,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLOverlapedBlackLevelLeftInterlockCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2718,7 +2718,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK", ref vv);
         }
 
         /// <summary>
@@ -2729,7 +2729,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> testPatternValueSet = new List<IIAPjCmdValueSet>();
-            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK");
+            testPatternValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK");
             foreach (var item in testPatternValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2741,7 +2741,7 @@ namespace LorviZa.Controller
         public int GetProjectorBLOverlapedBlackLevelRightInterlockCmd(ref int value)
         {
             IIAPjCmdValueSet testPatternValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK", ref testPatternValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK", ref testPatternValueSet);
             value = testPatternValueSet.valueIdx;
             return iget;
         }
@@ -2750,7 +2750,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK", ref vv);
         }
 
         /// <summary>
@@ -2762,7 +2762,7 @@ namespace LorviZa.Controller
             // These lists are name-to-index pairs. The matching Send method takes the index.
             List<KeyValuePair<string, int>> lockValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lockValueSet = new List<IIAPjCmdValueSet>();
-            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK ADJUST");
+            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK ADJUST");
             foreach (var item in lockValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2773,7 +2773,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBOverlappedBlackLevelUpperInterlockAdjustCmd(ref int value)
         {
             IIAPjCmdValueSet lockValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK ADJUST", ref lockValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK ADJUST", ref lockValueSet);
             value = lockValueSet.valueIdx;
             return iget;
         }
@@ -2781,7 +2781,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK ADJUST", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-UPPER INTERLOCK ADJUST", ref vv);
         }
 
         /// <summary>
@@ -2792,7 +2792,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> interlockAdjustValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lockValueSet = new List<IIAPjCmdValueSet>();
-            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK ADJUST");
+            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK ADJUST");
             foreach (var item in lockValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2803,7 +2803,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBOverlappedBlackLevelLowerInterlockAdjustCmd(ref int value)
         {
             IIAPjCmdValueSet lockValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK ADJUST", ref lockValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK ADJUST", ref lockValueSet);
             value = lockValueSet.valueIdx;
             return iget;
         }
@@ -2811,7 +2811,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK ADJUST", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LOWER INTERLOCK ADJUST", ref vv);
         }
 
         /// <summary>
@@ -2822,7 +2822,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> interlockAdjustValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lockValueSet = new List<IIAPjCmdValueSet>();
-            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK ADJUST");
+            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK ADJUST");
             foreach (var item in lockValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2833,7 +2833,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBOverlappedBlackLevelLeftInterlockAdjustCmd(ref int value)
         {
             IIAPjCmdValueSet lockValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK ADJUST", ref lockValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK ADJUST", ref lockValueSet);
             value = lockValueSet.valueIdx;
             return iget;
         }
@@ -2841,7 +2841,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK ADJUST", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-LEFT INTERLOCK ADJUST", ref vv);
         }
 
         /// <summary>
@@ -2852,7 +2852,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> interlockAdjustValueSelect = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lockValueSet = new List<IIAPjCmdValueSet>();
-            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK ADJUST");
+            lockValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK ADJUST");
             foreach (var item in lockValueSet)
             {
                 KeyValuePair<string, int> bkValue = new KeyValuePair<string, int>(item.valueName, item.valueIdx);
@@ -2863,7 +2863,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBOverlappedBlackLevelRightrInterlockAdjustCmd(ref int value)
         {
             IIAPjCmdValueSet lockValueSet = new IIAPjCmdValueSet();
-            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK ADJUST", ref lockValueSet);
+            int iget = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK ADJUST", ref lockValueSet);
             value = lockValueSet.valueIdx;
             return iget;
         }
@@ -2871,7 +2871,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet vv = new IIAPjCmdValueSet();
             vv.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VISUAL_PROTOCOL_PANA, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK ADJUST", ref vv);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-OVERLAPPED BLACK LEVEL-RIGHT INTERLOCK ADJUST", ref vv);
         }
     }
 }

@@ -142,7 +142,7 @@ namespace LorviZa.Controller
             if (PjServiceConnectStatus != 0) return list;
             // The second name chooses which selector table the device reports. This one covers the
             // HDMI/DIGITAL LINK/SLOT-HDMI inputs.
-            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.STANDARD, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI");
+            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI");
             foreach (var ele in tmpList)
             {
                 KeyValuePair<string, int> kvp = new KeyValuePair<string, int>(ele.valueName, ele.valueIdx);
@@ -160,7 +160,7 @@ namespace LorviZa.Controller
             // value keeps whatever it held before.
             if (PjServiceConnectStatus != 0) return 1;
             var valueSet = new IIAPjCmdValueSet();
-            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI", ref valueSet);
+            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI", ref valueSet);
             // value is overwritten with valueSet.valueIdx even when ret reports a failure, so
             // callers should check ret before using value.
             value = valueSet.valueIdx;
@@ -177,7 +177,7 @@ namespace LorviZa.Controller
             // Only valueIdx is filled. The index must come from GetProjectorSystemSelectorListCmd
             // for the same table.
             valueSet.valueIdx = lProjectotSystemSelector;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI", ref valueSet);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI", ref valueSet);
         }
         #endregion
 
@@ -191,7 +191,7 @@ namespace LorviZa.Controller
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
             if (PjServiceConnectStatus != 0) return list;
-            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.STANDARD, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI");
+            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI");
             foreach (var ele in tmpList)
             {
                 KeyValuePair<string, int> kvp = new KeyValuePair<string, int>(ele.valueName, ele.valueIdx);
@@ -211,7 +211,7 @@ namespace LorviZa.Controller
             var valueSet = new IIAPjCmdValueSet();
             // The second name selects the RGB/DVI selector table, not the HDMI one. The two tables
             // have separate index sets.
-            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI", ref valueSet);
+            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI", ref valueSet);
             // value is written whatever ret is, so check ret first.
             value = valueSet.valueIdx;
             return ret;
@@ -227,7 +227,7 @@ namespace LorviZa.Controller
             // The index must come from GetProjectorSystemSelectorDVIListCmd, because HDMI indices
             // belong to a different table.
             valueSet.valueIdx = lProjectotSystemSelector;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI", ref valueSet);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI", ref valueSet);
         }
         #endregion
 
@@ -241,7 +241,7 @@ namespace LorviZa.Controller
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
             if (PjServiceConnectStatus != 0) return list;
-            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.STANDARD, "ASPECT", "ASPECT");
+            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT");
             foreach (var ele in tmpList)
             {
                 KeyValuePair<string, int> kvp = new KeyValuePair<string, int>(ele.valueName, ele.valueIdx);
@@ -258,7 +258,7 @@ namespace LorviZa.Controller
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
             if (PjServiceConnectStatus != 0) return list;
-            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.STANDARD, "ASPECT", "ASPECT");
+            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT");
             foreach (var ele in tmpList)
             {
                 // The key is qValue, not valueName, so this list pairs the device-side value text
@@ -277,7 +277,7 @@ namespace LorviZa.Controller
             var valueSet = new IIAPjCmdValueSet();
             // Returns 1 with value unchanged when the link reports an error. value is set even if
             // ret reports a failure.
-            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ASPECT", "ASPECT", ref valueSet);
+            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT", ref valueSet);
             value = valueSet.valueIdx;
             return ret;
         }
@@ -292,7 +292,7 @@ namespace LorviZa.Controller
             // The index must come from the ASPECT list, either GetProjectorAspectListCmd or
             // GetProjectorAspectQValueListCmd, which share valueIdx.
             valueSet.valueIdx = lProjectotAspect;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ASPECT", "ASPECT", ref valueSet);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT", ref valueSet);
         }
         #endregion
 
@@ -308,7 +308,7 @@ namespace LorviZa.Controller
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
             if (PjServiceConnectStatus != 0) return list;
-            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-MODE");
+            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE");
             foreach (var ele in tmpList)
             {
                 KeyValuePair<string, int> kvp = new KeyValuePair<string, int>(ele.valueName, ele.valueIdx);
@@ -323,7 +323,7 @@ namespace LorviZa.Controller
             if (PjServiceConnectStatus != 0) return isZoomSupport;
             // isZoomSupport starts false, so a link error or a service call that leaves the flag
             // unset both report no support.
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-MODE", ref isZoomSupport);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE", ref isZoomSupport);
             return isZoomSupport;
         }
 
@@ -336,7 +336,7 @@ namespace LorviZa.Controller
             var valueSet = new IIAPjCmdValueSet();
             // The zoom mode index is read from ZOOM-MODE, the same name the list and the setter
             // use. value is written even on failure.
-            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-MODE", ref valueSet);
+            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE", ref valueSet);
             value = valueSet.valueIdx;
             return ret;
         }
@@ -349,7 +349,7 @@ namespace LorviZa.Controller
             var valueSet = new IIAPjCmdValueSet();
             // The index must be one returned by GetProjectorZoomListCmd.
             valueSet.valueIdx = lProjectotZoom;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-MODE", ref valueSet);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE", ref valueSet);
         }
 
         #endregion
@@ -380,7 +380,7 @@ namespace LorviZa.Controller
                 return retList;
             }
             List<IIAPjCmdValueSetOther> valueSet = new List<IIAPjCmdValueSetOther>( );
-            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-HORIZONTAL");
+            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-HORIZONTAL");
             // Only a reply with exactly one entry is read. Otherwise the list still holds three
             // zeros, which callers cannot tell apart from a real range of 0 to 0.
             if (valueSet != null && valueSet.Count == 1)
@@ -415,7 +415,7 @@ namespace LorviZa.Controller
             // Value when Type is 1.
             valueSet[0].Type = 1;
             valueSet[0].Value = lProjectotZoomHorizontal;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-HORIZONTAL", valueSet);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-HORIZONTAL", valueSet);
         }
 
         #endregion
@@ -427,7 +427,7 @@ namespace LorviZa.Controller
             if (PjServiceConnectStatus != 0) return isZoomSupport;
             // isZoomSupport starts false, so a link error or a service call that leaves the flag
             // unset both report no support.
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-VERTICAL", ref isZoomSupport);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-VERTICAL", ref isZoomSupport);
             return isZoomSupport;
         }
 
@@ -451,7 +451,7 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> valueSet = new List<IIAPjCmdValueSetOther>();
             // Same three-entry rule as horizontal zoom: [current, min, max], with zeros when the
             // reply does not hold exactly one entry.
-            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-VERTICAL");
+            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-VERTICAL");
             if (valueSet != null && valueSet.Count == 1)
             {
                 if (valueSet[0].Type == 1)
@@ -478,7 +478,7 @@ namespace LorviZa.Controller
             valueSet[0].Type = 1;
             // The parameter name refers to horizontal, but the value is sent under ZOOM-VERTICAL.
             valueSet[0].Value = lProjectotZoomHorizontal;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-VERTICAL", valueSet);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-VERTICAL", valueSet);
         }
 
         #endregion
@@ -507,7 +507,7 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> valueSet = new List<IIAPjCmdValueSetOther>();
             // The SHIFT group is used here, not ZOOM. Only this getter reports through isOK
             // whether a single-entry reply arrived.
-            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "SHIFT", "SHIFT-HORIZONTAL");
+            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SHIFT", "SHIFT-HORIZONTAL");
             if (valueSet != null && valueSet.Count == 1)
             {
                 if (valueSet[0].Type == 1)
@@ -539,7 +539,7 @@ namespace LorviZa.Controller
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
             valueSet[0].Type = 1;
             valueSet[0].Value = lProjectotShiftHorizontal;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "SHIFT", "SHIFT-HORIZONTAL", valueSet);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SHIFT", "SHIFT-HORIZONTAL", valueSet);
         }
 
         #endregion
@@ -566,7 +566,7 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> valueSet = new List<IIAPjCmdValueSetOther>();
             // Unlike horizontal shift, there is no isOK flag here, so a missing reply shows only
             // as [0, 0, 0].
-            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "SHIFT", "SHIFT-VERTICAL");
+            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SHIFT", "SHIFT-VERTICAL");
             if (valueSet != null && valueSet.Count == 1)
             {
                 if (valueSet[0].Type == 1)
@@ -591,7 +591,7 @@ namespace LorviZa.Controller
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
             valueSet[0].Type = 1;
             valueSet[0].Value = lProjectotShiftVertical;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "SHIFT", "SHIFT-VERTICAL", valueSet);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SHIFT", "SHIFT-VERTICAL", valueSet);
         }
 
         #endregion
@@ -618,7 +618,7 @@ namespace LorviZa.Controller
             List<IIAPjCmdValueSetOther> valueSet = new List<IIAPjCmdValueSetOther>();
             // ZOOM-BOTH uses the same [current, min, max] layout and the same exactly-one-entry
             // rule.
-            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-BOTH");
+            valueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-BOTH");
             if (valueSet != null && valueSet.Count == 1)
             {
                 if (valueSet[0].Type == 1)
@@ -645,7 +645,7 @@ namespace LorviZa.Controller
             valueSet[0].Type = 1;
             // The parameter name refers to vertical shift, but the value is sent under ZOOM-BOTH.
             valueSet[0].Value = lProjectotShiftVertical;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-BOTH", valueSet);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-BOTH", valueSet);
         }
 
         #endregion
@@ -659,7 +659,7 @@ namespace LorviZa.Controller
             if (PjServiceConnectStatus != 0) return list;
             // The interlocked choices are listed from ZOOM-INTERLOCKED. An empty list comes back
             // when the link reports an error.
-            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-INTERLOCKED");
+            tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED");
             foreach (var ele in tmpList)
             {
                 KeyValuePair<string, int> kvp = new KeyValuePair<string, int>(ele.valueName, ele.valueIdx);
@@ -677,7 +677,7 @@ namespace LorviZa.Controller
             var valueSet = new IIAPjCmdValueSet();
             // Returns 1 with value unchanged when the link is down. Otherwise value is written
             // whatever ret reports.
-            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-INTERLOCKED", ref valueSet);
+            int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED", ref valueSet);
             value = valueSet.valueIdx;
             return ret;
         }
@@ -691,7 +691,7 @@ namespace LorviZa.Controller
             var valueSet = new IIAPjCmdValueSet();
             // The index must be one returned by GetProjectorZoomInterLockedListCmd.
             valueSet.valueIdx = lProjectotZoomLocked;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.STANDARD, "ZOOM", "ZOOM-INTERLOCKED", ref valueSet);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED", ref valueSet);
         }
 
         #endregion

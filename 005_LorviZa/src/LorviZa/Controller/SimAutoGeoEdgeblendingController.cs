@@ -124,9 +124,9 @@ namespace LorviZa.Controller
 
             for (int j = 0; j < geoResult.GCResultPjList.Count; j++)
             {
-                var imageRender = iIAAutoScreenProject.ProjectorLayout.GetProjector(0, j).PjVirtual.ImageRender;
+                var imageRender = iIAAutoScreenProject.ProjectorLayout.GetProjector(0, j, 0).PjVirtual.ImageRender;
                 VideoFormat format = new VideoFormat();
-                format.FrameStruct =  VideoFrameStruct.MEASURE_FIT_NONE;
+                format.FrameStruct =  VideoFrameStruct.FrmSt_Progressive;
                 format.Resolution.Width = 1920;
                 format.Resolution.Height = 1080;
                 format.AspectRatio.X = 16;
@@ -184,22 +184,22 @@ namespace LorviZa.Controller
             iiaAutoScreenProject.CameraLayout.HorNum = camLayoutHorNum;
             iiaAutoScreenProject.CameraLayout.VerNum = camLayoutVerNum;
 
-            if (contentArea.PjLayoutInfo.LayoutType == PjLayoutTypes.CONTENT_MODE)
+            if (contentArea.PjLayoutInfo.LayoutType == PjLayoutTypes.Aligned)
             {
-                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.CONTENTS_MODE;
+                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RmiaProjectorLayoutType_Aligned;
             }
             else
             {
-                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.FREEFORM_MODE;
+                iiaAutoScreenProject.ProjectorLayout.LayoutType = RmiaProjectorLayoutType.RmiaProjectorLayoutType_Free;
             }
 
-            if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.PJ_MODE)
+            if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
             {
-                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.PROJECTOR;
+                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RmiaProjectorType_Projector;
             }
             else
             {
-                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.FMP_OUTPUT;
+                iiaAutoScreenProject.ProjectorLayout.ProjectorType = RmiaProjectorType.RmiaProjectorType_Fmp;
             }
 
             // =================================================================
@@ -224,11 +224,11 @@ namespace LorviZa.Controller
 
                         string pjObjectId = string.Empty;
                         string fmpObjectId = string.Empty;
-                        if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.PJ_MODE)
+                        if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             pjObjectId = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => IIACommonUtility.GetPjLayoutNameHV(item.ObjName, pjLayoutHorNum, pjLayoutVerNum) == currentPos).DevicseID[s];
                         }
-                        else if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.FMP_OUTPUT)
+                        else if (contentArea.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                         {
                             pjObjectId = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => IIACommonUtility.GetPjLayoutNameHV(item.ObjName, pjLayoutHorNum, pjLayoutVerNum) == currentPos).DevicseSubID[s];
                             fmpObjectId = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => IIACommonUtility.GetPjLayoutNameHV(item.ObjName, pjLayoutHorNum, pjLayoutVerNum) == currentPos).DevicseID[s];
@@ -295,7 +295,7 @@ namespace LorviZa.Controller
                     captureRange.lVerStartIdx = 1; captureRange.lVerEndIdx = 1;
                     // In contents mode each camera covers the whole run of outputs as one row. For
                     // a 3x2 layout that is horizontal indexes 1 to 6 on row 1.
-                    if (iiaAutoScreenProject.ProjectorLayout.LayoutType == RmiaProjectorLayoutType.CONTENTS_MODE)
+                    if (iiaAutoScreenProject.ProjectorLayout.LayoutType == RmiaProjectorLayoutType.RmiaProjectorLayoutType_Aligned)
                     {
                         captureRange.lHorStartIdx = 1;  captureRange.lHorEndIdx = pjLayoutHorNum * pjLayoutVerNum;
                         captureRange.lVerStartIdx = 1;  captureRange.lVerEndIdx = 1;
@@ -361,7 +361,7 @@ namespace LorviZa.Controller
             // PJレイアウト計測範囲 Param1[台数] * 4
             RmiaCaptureRange captureRange = new RmiaCaptureRange();
 
-            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.CONTENT_MODE)
+            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.Aligned)
             {
                 captureRange.lHorStartIdx = 1;
                 captureRange.lHorEndIdx = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH * contentsOutlineObject.PjLayoutInfo.PjLayoutNumV;
@@ -395,13 +395,13 @@ namespace LorviZa.Controller
                         outputId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[v * pjLayoutHorNum + h].DevicseID[s];
                         IIAMasterDataManager.Default.GetObject(outputId);
 
-                        if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.FMP_OUTPUT)
+                        if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                         {
                             var fmpOutput = IIAMasterDataManager.Default.GetObject(outputId) as FmpOutput;
                             outputX = fmpOutput.FmpInfo.ResolutionInfo.Width;
                             outputY = fmpOutput.FmpInfo.ResolutionInfo.Height;
                         }
-                        else if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.PJ_MODE)
+                        else if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             var pjOutput = IIAMasterDataManager.Default.GetObject(outputId) as ProjectorObject;
                             outputX = (int)pjOutput.ProjectorInfo.ResolutionWidth;
@@ -611,7 +611,7 @@ namespace LorviZa.Controller
             // PJレイアウト計測範囲 Param1[台数] * 4
             RmiaCaptureRange captureRange = new RmiaCaptureRange();
 
-            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.CONTENT_MODE)
+            if (contentsOutlineObject.PjLayoutInfo.LayoutType == PjLayoutTypes.Aligned)
             {
                 captureRange.lHorStartIdx = 1;
                 captureRange.lHorEndIdx = pjLayoutHorNum * pjLayoutVerNum;
@@ -688,13 +688,13 @@ namespace LorviZa.Controller
                         outputId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[v * pjLayoutHorNum + h].DevicseID[s];
                         IIAMasterDataManager.Default.GetObject(outputId);
 
-                        if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.FMP_OUTPUT)
+                        if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                         {
                             var fmpOutput = IIAMasterDataManager.Default.GetObject(outputId) as FmpOutput;
                             outputX = fmpOutput.FmpInfo.ResolutionInfo.Width;
                             outputY = fmpOutput.FmpInfo.ResolutionInfo.Height;
                         }
-                        else if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.PJ_MODE)
+                        else if (contentsOutlineObject.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             var pjOutput = IIAMasterDataManager.Default.GetObject(outputId) as ProjectorObject;
                             outputX = (int)pjOutput.ProjectorInfo.ResolutionWidth;
@@ -1588,7 +1588,7 @@ namespace LorviZa.Controller
                 File.Delete(lutp2cFile);
             }
 
-            ClearAutoAdjustHistory(contentArea, AdjustDataTypes.BLACK_LEVEL);
+            ClearAutoAdjustHistory(contentArea, AdjustDataTypes.BlackLevelData);
 
             return ret;
         }
@@ -1647,17 +1647,17 @@ namespace LorviZa.Controller
             }
 
             var camLayout = contentArea.CamLayoutInfo.CamLayoutList[0];
-            if (dataType == AdjustDataTypes.MASK)
+            if (dataType == AdjustDataTypes.MaskAdjustData)
             {
                 dir = "masking";
                 historys = camLayout.MaskingHistory;
             }
-            else if (dataType == AdjustDataTypes.GEO)
+            else if (dataType == AdjustDataTypes.WarpData)
             {
                 dir = "geo";
                 historys = camLayout.GeoHistory;
             }
-            else if (dataType == AdjustDataTypes.BLACK_LEVEL)
+            else if (dataType == AdjustDataTypes.BlackLevelData)
             {
                 dir = "blacklevel";
                 historys = camLayout.BlackLevelHistory;
@@ -1681,25 +1681,25 @@ namespace LorviZa.Controller
             historys.Clear();
             return ret;
         }
-        public int SaveAutoAdjustHistory(ContentsOutlineSimObject contentArea, List<AutoAdjustHistory> historys, AdjustDataTypes dataType, AdjustResultTypes adjustResult = AdjustResultTypes.SUCCEED)
+        public int SaveAutoAdjustHistory(ContentsOutlineSimObject contentArea, List<AutoAdjustHistory> historys, AdjustDataTypes dataType, AdjustResultTypes adjustResult = AdjustResultTypes.AutoAdjustOK)
         {
             int ret = 0;
             string dir = "";
             string file = "";
             string type = "";
-            if (dataType == AdjustDataTypes.MASK)
+            if (dataType == AdjustDataTypes.MaskAdjustData)
             {
                 dir = "masking";
                 file = "projector_mask";
                 type = "png";
             }
-            else if (dataType == AdjustDataTypes.GEO)
+            else if (dataType == AdjustDataTypes.WarpData)
             {
                 dir = "geo";
                 file = "projector_";
                 type = "obj";
             }
-            else if (dataType == AdjustDataTypes.BLACK_LEVEL)
+            else if (dataType == AdjustDataTypes.BlackLevelData)
             {
                 dir = "blacklevel";
                 file = "projector_black_";
@@ -1766,7 +1766,7 @@ namespace LorviZa.Controller
                 }
                 // A GEO entry also keeps the blend png that sits beside each obj, so that a
                 // restore can reload the blending together with the warp.
-                if (dataType == AdjustDataTypes.GEO)
+                if (dataType == AdjustDataTypes.WarpData)
                 {
                     srcFile = string.Format(@"{0}\{1}{2:D2}.{3}", baseDir, file, i + 1, "png");
                     dstFile = string.Format(@"{0}\{1}{2:D2}.{3}", historyFolder, file, i + 1, "png");
@@ -1776,7 +1776,7 @@ namespace LorviZa.Controller
                     }
                 }
             }
-            if (dataType == AdjustDataTypes.GEO)
+            if (dataType == AdjustDataTypes.WarpData)
             {
                 // add geometry information.
                 string srcFile = string.Format(@"{0}\geoinfo.txt", baseDir);
@@ -1789,7 +1789,7 @@ namespace LorviZa.Controller
 
             // Every saved entry is given AdjustDataType MASK, whatever dataType was passed. The
             // folder and file names above are the only place where GEO and BLACK_LEVEL differ.
-            history.AdjustDataType = AdjustDataTypes.MASK;
+            history.AdjustDataType = AdjustDataTypes.MaskAdjustData;
             history.UpdateTime = nowTime.ToString("yyyy-MM-dd HH:mm");
             // FilePath is set to the bare history folder name. The restore methods rebuild the
             // full path from the workspace, the content area ObjId, the history folder name and
@@ -1892,8 +1892,8 @@ namespace LorviZa.Controller
             // the current files are saved as the new "Original" before masking runs.
             if (camLayout.IsReDetectGridForMask)
             {
-                ClearAutoAdjustHistory(contentArea, AdjustDataTypes.MASK);
-                SaveAutoAdjustHistory(contentArea, camLayout.MaskingHistory, AdjustDataTypes.MASK, AdjustResultTypes.SUCCEED);
+                ClearAutoAdjustHistory(contentArea, AdjustDataTypes.MaskAdjustData);
+                SaveAutoAdjustHistory(contentArea, camLayout.MaskingHistory, AdjustDataTypes.MaskAdjustData, AdjustResultTypes.AutoAdjustOK);
                 camLayout.IsReDetectGridForMask = false;
             }
             OutputGeoIniFile(contentArea, geocorrect_fisheye_options);
@@ -1911,7 +1911,7 @@ namespace LorviZa.Controller
             ret = Masking(baseWorkFolder + @"\" + contentArea.ObjId, mode);
             if (ret == 0)
             {
-                SaveAutoAdjustHistory(contentArea, camLayout.MaskingHistory, AdjustDataTypes.MASK, AdjustResultTypes.SUCCEED);
+                SaveAutoAdjustHistory(contentArea, camLayout.MaskingHistory, AdjustDataTypes.MaskAdjustData, AdjustResultTypes.AutoAdjustOK);
 
                 for (int i = 0; i < contentArea.PjLayoutInfo.PjLayoutList.Count; i++)
                 {
@@ -2005,8 +2005,8 @@ namespace LorviZa.Controller
             {
                 if (contentArea.BindingStates == 1)
                 {
-                    ClearAutoAdjustHistory(contentArea, AdjustDataTypes.GEO);
-                    SaveAutoAdjustHistory(contentArea, camLayout.GeoHistory, AdjustDataTypes.GEO, AdjustResultTypes.SUCCEED);
+                    ClearAutoAdjustHistory(contentArea, AdjustDataTypes.WarpData);
+                    SaveAutoAdjustHistory(contentArea, camLayout.GeoHistory, AdjustDataTypes.WarpData, AdjustResultTypes.AutoAdjustOK);
 
                 }
                 contentArea.CamLayoutInfo.CamLayoutList[0].IsReDetectGridForGeo = false;
@@ -2090,7 +2090,7 @@ namespace LorviZa.Controller
                                     bool bFind = false;
                                     foreach (var item in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                                     {
-                                        if (item.AdjustDataType == AdjustDataTypes.GEO)
+                                        if (item.AdjustDataType == AdjustDataTypes.WarpData)
                                         {
                                             bFind = true;
                                             ((WarpAdjustData)item).IsGeoEnable = 1;
@@ -2100,7 +2100,7 @@ namespace LorviZa.Controller
                                     if (bFind == false)
                                     {
                                         WarpAdjustData geoData = new WarpAdjustData();
-                                        geoData.AdjustDataType = AdjustDataTypes.GEO;
+                                        geoData.AdjustDataType = AdjustDataTypes.WarpData;
                                         geoData.IsGeoEnable = 1;
                                         fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(geoData);
                                     }
@@ -2140,7 +2140,7 @@ namespace LorviZa.Controller
 
             if (ret == 0)
             {
-                SaveAutoAdjustHistory(contentObject, contentObject.CamLayoutInfo.CamLayoutList[0].GeoHistory, AdjustDataTypes.GEO, AdjustResultTypes.SUCCEED);
+                SaveAutoAdjustHistory(contentObject, contentObject.CamLayoutInfo.CamLayoutList[0].GeoHistory, AdjustDataTypes.WarpData, AdjustResultTypes.AutoAdjustOK);
                 // Last() is the entry that SaveAutoAdjustHistory has just appended.
                 SaveRecentlyGeoSetting(contentObject, contentObject.CamLayoutInfo.CamLayoutList[0].GeoHistory.Last());
             }

@@ -100,7 +100,7 @@ namespace LorviZa.Controller
         public void SendWarpData(PjStorageType storageType, IIAWarpData iiaWarpData)
         {
             // Ram writes to working memory; every other storage type goes to stored memory.
-            if (PjStorageType.Ram == storageType)
+            if (PjStorageType.PjStorage_RAM == storageType)
             {
                 _pjService.WriteWarpDataRAM(this._pjDevice, storageType, iiaWarpData);
             }
