@@ -19,12 +19,12 @@ namespace GarvoLio.Data
         /// <summary>
         /// コンストラクタ.
         /// </summary>
-        /// <param name="prop">書き込むプロパティー名.</param>
-        public PrjsPropNameAttribute(string prop)
+        /// <param name="propertyName">書き込むプロパティー名.</param>
+        public PrjsPropNameAttribute(string propertyName)
         {
             // Same shape as PropAttribute, but a separate type, so code looking for one attribute
             // will not find the other.
-            Prop = prop;
+            Prop = propertyName;
         }
     }
 }

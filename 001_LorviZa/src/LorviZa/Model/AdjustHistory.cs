@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LorviZa.Model.Data;
 
 namespace LorviZa.Model
 {

@@ -1,4 +1,3 @@
-using LorviZa.Model.Data;
 using System;
 
 namespace LorviZa.Model

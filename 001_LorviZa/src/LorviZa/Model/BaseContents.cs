@@ -1,5 +1,4 @@
 using System;
-using LorviZa.Model.Data;
 
 namespace LorviZa.Model
 {

@@ -1,4 +1,3 @@
-using LorviZa.Model.Data;
 using System;
 using System.Collections.Generic;
 namespace LorviZa.Model

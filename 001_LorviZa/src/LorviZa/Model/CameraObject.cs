@@ -1,4 +1,3 @@
-using LorviZa.Model.Data;
 using System;
 using System.Collections.Generic;
 using GarvoLio.Data;
@@ -149,7 +148,7 @@ namespace LorviZa.Model
         /// </summary>
         public CameraObject()
         {
-            this.TreeType = Data.TreeTypes.LayoutAndSystem;
+            this.TreeType = TreeTypes.LayoutAndSystem;
         }
 
     }

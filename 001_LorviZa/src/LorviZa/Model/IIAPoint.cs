@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using LorviZa.Model.Data;
+using GarvoLio.Data;
 using System;
 using System.Xml.Serialization;
 

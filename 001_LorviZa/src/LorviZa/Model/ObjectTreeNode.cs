@@ -1,4 +1,4 @@
-using LorviZa.Model.Enumeration;
+using GarvoLio.Enumeration;
 using System.Collections.Generic;
 
 namespace LorviZa.Model

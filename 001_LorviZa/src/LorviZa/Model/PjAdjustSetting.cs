@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using LorviZa.Model.Data;
 using System;
 
 namespace LorviZa.Model

@@ -1,5 +1,5 @@
 using System;
-using LorviZa.Model.Data;
+using GarvoLio.Data;
 
 namespace LorviZa.Model
 {

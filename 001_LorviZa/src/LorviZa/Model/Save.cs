@@ -1,5 +1,5 @@
-using LorviZa.GarvoLio.Data;
-using LorviZa.GarvoLio.Enumeration;
+using GarvoLio.Data;
+using GarvoLio.Enumeration;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,4 @@
-using LorviZa.Model.Data;
+using GarvoLio.Data;
 using System;
 using System.Collections.Generic;
 

@@ -11,7 +11,7 @@ namespace LorviZa.Model
         /// <summary>
         /// ３Ｄ表示ステージ透過指定
         /// </summary>
-        private ScreenSeeThroughMode seeThroughMode = ScreenSeeThroughMode.Front;
+        private ScreenSeeThroughMode seeThroughMode = ScreenSeeThroughMode.Both;
 
         #region public methods
 
