@@ -31,6 +31,10 @@ namespace IIAController.Controller
         /// </summary>
         public MultiControlObject _multiControlObject = new MultiControlObject();
         /// <summary>
+        /// The switch state the auto-adjust page last chose; set by the app, read by nobody here.
+        /// </summary>
+        public bool SwitchState { get; set; }
+        /// <summary>
         /// 唯一のインスタンス
         /// </summary>
         private static MasterDataManager sInstance = new MasterDataManager();
@@ -159,6 +163,33 @@ namespace IIAController.Controller
                 if (!string.IsNullOrEmpty(objectId) && _objectsDict.ContainsKey(objectId))
                 {
                     var temp = _objectsDict[objectId];
+                }
+            }
+        }
+
+        /// <summary>
+        /// 指定IDのデータを渡されたオブジェクトに置き換える。未登録のIDでは何もしない。
+        /// </summary>
+        public void UpdateObject(BaseObject objectData)
+        {
+            if (objectData == null || string.IsNullOrEmpty(objectData.ObjId))
+            {
+                return;
+            }
+            lock (_objectsDict)
+            {
+                if (!_objectsDict.ContainsKey(objectData.ObjId))
+                {
+                    return;
+                }
+                _objectsDict[objectData.ObjId] = objectData;
+            }
+            lock (_objectsList)
+            {
+                int index = _objectsList.FindIndex(x => x.ObjId == objectData.ObjId);
+                if (index >= 0)
+                {
+                    _objectsList[index] = objectData;
                 }
             }
         }

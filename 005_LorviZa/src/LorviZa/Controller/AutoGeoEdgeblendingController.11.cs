@@ -102,8 +102,8 @@ namespace LorviZa.Controller
             {
                 // Overlap X and Y are swapped together with the grid for the turned modes.
                 info.EdgeBlendOverlap = new RmiaSize2D(blendY, blendX);
-                // ScreenType is shifted by one for the same reason as the layout shape. Landscape
-                // and portrait flat screens swap when turned, and other screen types pass through
+                // ScreenType is shifted by one for the same reason as the layout shape. Horizontal
+                // and vertical curves swap when turned, and other screen types pass through
                 // unchanged.
                 RmiaScreenType screenType1 = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
                 if (screenType1 == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)

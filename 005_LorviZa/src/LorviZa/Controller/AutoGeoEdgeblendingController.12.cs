@@ -167,8 +167,8 @@ namespace LorviZa.Controller
                 // ここで、アーチの上下が変わる。
                 if (screenType == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)
                 {
-                    // When the layout is turned, the screen is seen from the other side, so convex
-                    // and concave arches swap. Flat and other types pass through unchanged.
+                    // When the layout is turned a quarter, horizontal
+                    // and vertical curves swap. Flat and other types pass through unchanged.
                     screenType = RmiaScreenType.RmiaGCScreenType_VerticalCurve;
                 }
                 else if (screenType == RmiaScreenType.RmiaGCScreenType_VerticalCurve)
@@ -216,7 +216,7 @@ namespace LorviZa.Controller
                     var camIndex = verticalNo * contentsOutlineObject.CamLayoutInfo.CamLayoutNumH + horizontalNo;
 
                     var camCoordinate = PositionTranslate(camIndex, contentsOutlineObject.CamLayoutInfo.CamLayoutNumH,
-                        contentsOutlineObject.CamLayoutInfo.CamLayoutNumV, 1, renderMode);
+                        contentsOutlineObject.CamLayoutInfo.CamLayoutNumV, 1, (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
 
                     var camLayout = contentsOutlineObject.CamLayoutInfo.CamLayoutList.ElementAt(camIndex);
 
@@ -383,7 +383,7 @@ namespace LorviZa.Controller
                     // The cursor center is turned or mirrored to match the library's orientation,
                     // using that projector's width and height.
                     var translatedCursorPos = CoordinateTranslate(cursor.ConfigInfo.Center.X,cursor.ConfigInfo.Center.Y, 
-                        projectorObject.ProjectorInfo.ResolutionWidth, projectorObject.ProjectorInfo.ResolutionHeight, renderMode);
+                        projectorObject.ProjectorInfo.ResolutionWidth, projectorObject.ProjectorInfo.ResolutionHeight, (ContentsOutlineObject.Layout_RenderingModeListMode)renderMode);
                     
                     iiaCursor.CursorPos =
                         new RmiaPosition2D(translatedCursorPos.Item1, translatedCursorPos.Item2);

@@ -8,7 +8,7 @@ using LorviZa.Service;
 namespace LorviZa.Controller
 {
     /// <summary>
-    /// Drives the projector lens through the PJLink_2025 command set. Commands are queued and
+    /// Drives the projector lens through the LENS command set. Commands are queued and
     /// handled one at a time by ProcessCmdCallback. Direct calls also work. Every public entry
     /// point does nothing, or returns a neutral value, while PjServiceConnectStatus is nonzero.
     /// </summary>
