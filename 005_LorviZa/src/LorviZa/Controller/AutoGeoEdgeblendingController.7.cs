@@ -318,7 +318,7 @@ namespace LorviZa.Controller
                         {
                             IIAFmpCgiContent cgiContent = new IIAFmpCgiContent();
                             IIAFmpCgiData geoFile = new IIAFmpCgiData();
-                            geoFile.DataType = FmpCgiDataTypes.GeoFile;
+                            geoFile.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                             geoFile.Data = File.ReadAllBytes(objFilePath);
                             cgiContent.FmpCgiDataList.Add(geoFile);
                             pollingController.UploadData(pollingInputNo, cgiContent);
@@ -634,7 +634,7 @@ namespace LorviZa.Controller
                 {
                     // The geometry OBJ and PJ PNG are pulled from each reachable device into the
                     // work folder. These become the source files for the Original geo history.
-                    IIAFmpCgiContent cgiContent = pollingController.DownloadData(pollingInputNo, (int)FmpCgiDataTypes.GeoFile);
+                    IIAFmpCgiContent cgiContent = pollingController.DownloadData(pollingInputNo, (int)FmpCgiDataTypes.FmpFileType_Geo);
                     var objFilePath = $@"{baseWorkFolder}\{content.ObjId}\projector_{i + 1:D2}.obj";
                     if (cgiContent != null && cgiContent.FmpCgiDataList.Count() > 0)
                     {

@@ -90,7 +90,7 @@ namespace LorviZa.Controller
                                 //まずOBを書込み
                                 var FmpCgiContent = new IIAFmpCgiContent();
                                 var FmpCgiData = new IIAFmpCgiData();
-                                FmpCgiData.DataType = FmpCgiDataTypes.OBJFile;
+                                FmpCgiData.DataType = FmpCgiDataTypes.OBJ_FILE;
                                 FmpCgiData.Data = File.ReadAllBytes(objFilePath);
                                 FmpCgiContent.FmpCgiDataList.Add(FmpCgiData);
                                 controller.UploadData(outputIndex, FmpCgiContent);
