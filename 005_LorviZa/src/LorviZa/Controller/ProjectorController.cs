@@ -263,7 +263,7 @@ namespace LorviZa.Controller
 
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommand(iiaPjDevice, visualProtocolTypes, functionName, commandName, out value);
+                _pjService.GetCustomCommand(iiaPjDevice, visualProtocolTypes, functionName, commandName, ref value);
             }
             return value;
         }
@@ -315,7 +315,7 @@ namespace LorviZa.Controller
             if (valueSet.valueIdx > 0)
             {
                 bool check = false;
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out check);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", ref check);
                 if (check)
                 {
                     IIAPjCmdValueSet qpdValueSet = new IIAPjCmdValueSet();
@@ -361,7 +361,7 @@ namespace LorviZa.Controller
                 return ret;
             }
             _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", 
-                "EDGE BLENDING - BLACK LEVEL AREA", out ret);
+                "EDGE BLENDING - BLACK LEVEL AREA", ref ret);
 
             return ret;
         }
@@ -396,7 +396,7 @@ namespace LorviZa.Controller
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
 
             int result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
-                "EDGE BLENDING - BLACK LEVEL AREA", out valueSet);
+                "EDGE BLENDING - BLACK LEVEL AREA", ref valueSet);
             // Any value other than ON, including a failed read, is reported as unlinked.
             link = (valueSet.valueIdx == (int)GeometryBlackLevelAreaLink.ON) ?  true : false;
 
@@ -493,7 +493,7 @@ namespace LorviZa.Controller
             bool ret  = false;
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING-3COLORS", "COLOR MATCHING-3COLORS-WHITE", out ret);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING-3COLORS", "COLOR MATCHING-3COLORS-WHITE", ref ret);
             }
             return ret;
         }
@@ -508,7 +508,7 @@ namespace LorviZa.Controller
             bool ret = false;
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", out ret);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", ref ret);
             }
             return ret;
         }
@@ -614,7 +614,7 @@ namespace LorviZa.Controller
 
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", out valueSet);
+                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", ref valueSet);
                 // Gamma is reported as the value name text; 0 is returned if that text does not
                 // parse as a number or there is no connection.
                 Double.TryParse(valueSet.valueName, out result);
@@ -1639,7 +1639,7 @@ namespace LorviZa.Controller
                 return new IIAPjCmdValueSet() { valueIdx = 0, valueName = string.Empty };
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTION METHOD", "PROJECTION METHOD INSTALLATION", ref valueSet);
             return valueSet;
         }
 
@@ -1721,7 +1721,7 @@ namespace LorviZa.Controller
         public IIAPjCmdValueSet GetLensType()
         {
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS TYPE", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS TYPE", ref valueSet);
             return valueSet;
         }
 
@@ -1747,7 +1747,7 @@ namespace LorviZa.Controller
                 return 0;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", ref valueSet);
             return valueSet.valueIdx;
         }
 
@@ -1758,7 +1758,7 @@ namespace LorviZa.Controller
                 return false;
             }
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", ref valueSet);
             return valueSet.valueIdx != 0;
         }
 
@@ -2269,7 +2269,7 @@ namespace LorviZa.Controller
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out ret);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", ref ret);
 
             return ret;
         }
@@ -2291,7 +2291,7 @@ namespace LorviZa.Controller
             if (IsSupportDeviceType_QPD())
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", out valueSet);
+                _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", ref valueSet);
                 valueIndex = valueSet.valueIdx;
             }
             // Returns the QPD index, which is 0 when QPD is unsupported; FAIL is returned only
@@ -2377,7 +2377,7 @@ namespace LorviZa.Controller
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", out ret);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", ref ret);
 
             return ret;
         }
@@ -2394,7 +2394,7 @@ namespace LorviZa.Controller
             {
                 return ret;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GRID DETECT PATTERN", "GRID DETECT PATTERN", out ret);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GRID DETECT PATTERN", "GRID DETECT PATTERN", ref ret);
 
             return ret;
         }
@@ -2643,7 +2643,7 @@ namespace LorviZa.Controller
             bool ret = false;
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
-                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE", "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-3COLORS", out ret);
+                _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE", "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-3COLORS", ref ret);
             }
             return ret;
         }
@@ -2661,7 +2661,7 @@ namespace LorviZa.Controller
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
             _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS,
-        "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", out valueSet);
+        "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", ref valueSet);
             return valueSet;
         }
 
@@ -2696,7 +2696,7 @@ namespace LorviZa.Controller
             }
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
-            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-MODE", out valueSet);
+            _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-MODE", ref valueSet);
             return valueSet;
         }
 
@@ -2729,7 +2729,7 @@ namespace LorviZa.Controller
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
-                    "UNIFORMITY-INITILIZE", out ret);
+                    "UNIFORMITY-INITILIZE", ref ret);
             }
             return ret;
         }
@@ -2745,7 +2745,7 @@ namespace LorviZa.Controller
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
-                    "UNIFORMITY-MODE", out ret);
+                    "UNIFORMITY-MODE", ref ret);
             }
             return ret;
         }
@@ -2780,7 +2780,7 @@ namespace LorviZa.Controller
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
-                    "UNIFORMITY-FLEXIBLE CORRECTION", out ret);
+                    "UNIFORMITY-FLEXIBLE CORRECTION", ref ret);
             }
             return ret;
         }
@@ -2796,7 +2796,7 @@ namespace LorviZa.Controller
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
-                    "UNIFORMITY-WHITE", out ret);
+                    "UNIFORMITY-WHITE", ref ret);
             }
             return ret;
         }
