@@ -187,7 +187,7 @@ namespace LorviZa.Controller
 
                             // Shows the crosshatch test pattern so the applied geometry correction
                             // can be seen on each virtual projector.
-                            _imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, pjVirtual, (uint)IMAGE_RENDER_INPUT_MODE.IMAGE_RENDER_INPUT_MODE_CROSSHATCH);
+                            _imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, pjVirtual, (uint)ImageSigSrcmode.IIA_ISS_CROSSHATCH);
 
                             // Only the first warp entry of each projector's result is applied. If
                             // a result has an empty WarpDataList, ElementAt throws.
