@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using IIAController.Controller;
 using LorviZa.Model;
 using Xunit;
@@ -6,32 +5,31 @@ using Xunit;
 namespace LorviZa.Tests.Controllers
 {
     /// <summary>
-    /// The object store answers which on-site content area a projector belongs to.
+    /// The object store keeps the devices of a project by id and lists them by kind.
     /// </summary>
     public class MasterDataManagerTests
     {
         [Fact]
-        public void GetContentAreasByProjectorId_FindsTheOnSiteAreaHoldingTheProjector()
+        public void AddedDevicesAreListedByKindUntilDeleted()
         {
             var store = MasterDataManager.Default;
             store.Clear();
-            var simArea = NewArea("sim-area", true, "pj-1");
-            var area = NewArea("area", false, "pj-1");
-            store.AddObject(simArea);
-            store.AddObject(NewArea("other", false, "pj-2"));
-            store.AddObject(area);
+            var projector = new ProjectorObject { ObjId = "pj-1", Is3DObject = false };
+            var fmp = new FmpObject { ObjId = "fmp-1" };
+            store.AddObject(projector);
+            store.AddObject(fmp);
 
-            Assert.Same(area, store.GetContentAreasByProjectorId("pj-1"));
-            Assert.Null(store.GetContentAreasByProjectorId("pj-3"));
-            Assert.Single(store.ContentAreaList(true));
+            Assert.Same(projector, store.GetObject("pj-1"));
+            Assert.Same(projector, Assert.Single(store.ProjectorList));
+            Assert.Same(fmp, Assert.Single(store.FmpList));
+            Assert.Empty(store.FmpObjectList(false));
+
+            store.DeleteObject("pj-1");
+
+            Assert.Null(store.GetObject("pj-1"));
+            Assert.Empty(store.ProjectorList);
+            Assert.Same(fmp, store.GetObject("fmp-1"));
             store.Clear();
-        }
-
-        private static ContentsOutlineObject NewArea(string id, bool is3D, string projectorId)
-        {
-            var area = new ContentsOutlineObject { ObjId = id, Is3DObject = is3D };
-            area.PjLayoutInfo.PjLayoutList.Add(new PjLayout { DevicseID = new List<string> { projectorId } });
-            return area;
         }
     }
 }
