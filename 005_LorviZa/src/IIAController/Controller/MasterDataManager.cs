@@ -125,8 +125,8 @@ namespace IIAController.Controller
                 {
                     // Every other type is counted by exact ObjType among 3D objects.
                     var objectTempList = _objectsList.FindAll(x => x.ObjType == objectTypes && x.Is3DObject);
-                    // Chairs are left out of the Structure count. With 5 structures of which 2 are
-                    // chairs, the result is 3. The cast assumes each Structure-typed object is a
+                    // Human figures are left out of the Structure count. With 5 structures of which 2 are
+                    // human figures, the result is 3. The cast assumes each Structure-typed object is a
                     // StructureObject.
                     if (objectTypes == ObjectTypes.Structure)
                         objectTempList = objectTempList.FindAll(x => ((StructureObject)x).StructureType != StructureTypes.Human);
@@ -142,7 +142,7 @@ namespace IIAController.Controller
         public int GetObjectNum(StructureTypes structureTypes)
         {
             // Unlike the ObjectTypes overload, this one counts 2D and 3D structures alike, and it
-            // includes chairs when Chair is asked for.
+            // includes human figures when Human is asked for.
             int result = 0;
             lock (_objectsDict)
             {
@@ -352,7 +352,7 @@ namespace IIAController.Controller
                 {
                     _objectsList.ForEach(new Action<BaseObject>((obj) =>
                     {
-                        // Chairs are included here, unlike in GetObjectNum(ObjectTypes.Structure).
+                        // Human figures are included here, unlike in GetObjectNum(ObjectTypes.Structure).
                         if (obj is StructureObject)
                         {
                             _structureList.Add((StructureObject)obj);

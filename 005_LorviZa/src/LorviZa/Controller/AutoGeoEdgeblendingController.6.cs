@@ -268,10 +268,10 @@ namespace LorviZa.Controller
                         {
                             var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraId);
                             cameraController.SwitchExposureSetting(true);
-                            // For SC8A cameras the method waits until the camera command queue is
+                            // For GigE cameras the method waits until the camera command queue is
                             // empty, then pauses another 500 ms, so the exposure switch has taken
                             // effect before capture starts.
-                            if ((MasterDataManager.Default.GetObject(cameraId) as CameraObject).CameraInfo.DeviceType == CameraTypes.Nikon)
+                            if ((MasterDataManager.Default.GetObject(cameraId) as CameraObject).CameraInfo.DeviceType == CameraTypes.GiGE)
                             {
                                 while (cameraController.GetQueueCount() > 0)
                                 {

@@ -868,8 +868,6 @@ namespace LorviZa.Controller
                 return dicRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            // This status query goes through the Original protocol type, while every other query
-            // in this class uses PJLINK.
             lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL STATUS", "BRIGHTNESS CONTROL STATUS");
             if (lstCmdReportStruct != null)
             {

@@ -201,7 +201,7 @@ namespace LorviZa.Controller
         public void SetPower(bool enable)
         {
             // Every projector command below is silently skipped unless the last polled status is
-            // CONN_OK.
+            // CONNECTED.
             if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetPower(iiaPjDevice, enable);               
