@@ -36,8 +36,10 @@ namespace LorviZa.Model
         public bool IsDetectGridParameterChanged { get; set; }
         public bool IsReDetectGridForGeo { get; set; }
         public bool IsReDetectGridForMask { get; set; }
+        public bool IsReDetectGridForGeoGamma { get; set; }
         public bool FeaturePointEnable { get; set; }
         public bool OpenOldProjectForMask { get; set; }
+        public bool OpenOldProjectForGeo { get; set; }
         /// <summary> 露出調整のエラーコード (空: エラーなし) </summary>
         public string ExposureResults { get; set; } = string.Empty;
     }
