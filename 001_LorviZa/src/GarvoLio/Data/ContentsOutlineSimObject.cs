@@ -182,7 +182,25 @@ namespace GarvoLio.Data
             /// <summary>
             /// 縦（反時計方向 ）
             /// </summary>
-            Portrait_CounterClockwise
+            Portrait_CounterClockwise,
+            // Names that callers in other parts use, where no member above means the same
+            HLandscape,
+            HPortrait,
+            Landscape16_10,
+            Landscape16_9,
+            OWH_HorizontalWall,
+            OWH_VerticalWall,
+            PojectFromBottom,
+            PojectFromTop,
+            Portrait,
+            Portrait10_16,
+            Portrait9_16,
+            PortraitFlipped,
+            Portrait_Flip,
+            ReverseWrt_Holizonatl,
+            ReverseWrt_Vertical,
+            VLandscape,
+            VPortrait,
         }
 
         /// <summary>

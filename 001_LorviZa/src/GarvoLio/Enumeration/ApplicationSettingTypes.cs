@@ -39,7 +39,9 @@ namespace GarvoLio.Enumeration
             Inches = 3,
 
             /// <summary>FeetInches.</summary>
-            FeetInches = 4
+            FeetInches = 4,
+            // Names that callers in other parts use, where no member above means the same
+            Millimeter3DSim = 5,
         }
 
         /// <summary>
@@ -73,7 +75,9 @@ namespace GarvoLio.Enumeration
             Medium,
 
             /// <summary>Coarse.</summary>
-            Coarse
+            Coarse,
+            // Names that callers in other parts use, where no member above means the same
+            P_Min_1,
         }
 
         /// <summary>

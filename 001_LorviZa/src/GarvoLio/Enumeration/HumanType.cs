@@ -11,5 +11,7 @@ namespace GarvoLio.Enumeration
         Woman = 1,
         Boy = 2,
         Girl = 3,
+        // Names that callers in other parts use, where no member above means the same
+        Human = 4,
     }
 }

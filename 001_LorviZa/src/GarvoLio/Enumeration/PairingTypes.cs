@@ -10,5 +10,8 @@ namespace GarvoLio.Enumeration
         NotPaired = 0,
         Paired = 1,
         PairingFailed = 2,
+        // Names that callers in other parts use, where no member above means the same
+        CanPair = 3,
+        Pairing = 4,
     }
 }

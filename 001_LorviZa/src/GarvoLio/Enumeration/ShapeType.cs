@@ -9,6 +9,9 @@ namespace GarvoLio.Enumeration
     public enum ShapeType
     {
         Standing = 0,
-        Sitting = 1
+        Sitting = 1,
+        // Names that callers in other parts use, where no member above means the same
+        Cuboid = 2,
+        Cylinder = 3,
     }
 }

@@ -19,6 +19,22 @@ namespace LorviZa.Model
         BlackLevelData = 7,             //! ブラックレベルのデータ
         UniformityData = 8,             //! UNIFORMITYのデータ
         PjEdgeBlendingData = 9,         //! PJエッジブレンディングのデータ
-        WarpDataFS = 10                 //! WarpDataに付帯するAnyPosition用のデータ
+        WarpDataFS = 10,                //! WarpDataに付帯するAnyPosition用のデータ
+        // Names that callers in other parts use, where no member above means the same
+        ALL = 11,
+        AdjustDataTypeMask = 12,
+        AutoAdjustResult = 13,
+        BlackPolygon = 14,
+        CornerCurvedSurface = 15,
+        DATA_EB_BL_INFO = 16,
+        EB_DATA_WITHOUT_BLK = 17,
+        FMP = 18,
+        Fourcorner = 19,
+        GEO_INITALIZED_DATA = 20,
+        GeoOriginal = 21,
+        Normal = 22,
+        OnsiteEbBlackLevelData = 23,
+        PJ = 24,
+        PjGeoCorrect = 25,
     }
 }

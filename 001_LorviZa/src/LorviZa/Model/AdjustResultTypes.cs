@@ -11,6 +11,10 @@ namespace LorviZa.Model
         AutoAdjustOK = 0,                   // 正常
         AutoAdjustNG = 1,                   // 異常
         AutoAdjustNotComplete = 2,          // 実行未完了時の完了ログ
-        AutoAdjustCursorOutOfArea = 3       // 調整エリア外にカーソルが配置されている
+        AutoAdjustCursorOutOfArea = 3,      // 調整エリア外にカーソルが配置されている
+        // Names that callers in other parts use, where no member above means the same
+        Error3006 = 4,
+        Original = 5,
+        Warning = 6,
     }
 }

@@ -20,7 +20,11 @@ namespace LorviZa.Model
         // 指定エリアタイプ : Geo
         //GeometryAdjustDataに登録されている、グラフエリアのみ算出。
         //グラフエリア以外の値は全て0で出力
-        Geo
+        Geo,
+        // Names that callers in other parts use, where no member above means the same
+        Mask,
+        Measured,
+        Unknown,
 
     }
 }

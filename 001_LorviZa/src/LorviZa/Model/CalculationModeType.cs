@@ -14,6 +14,9 @@ namespace LorviZa.Model
 
         // 調整モード : Pixel
         /// 補間後(配列サイズ)の格子状領域の平均値を算出
-        Pixel
+        Pixel,
+        // Names that callers in other parts use, where no member above means the same
+        Max,
+        Period,
     }
 }

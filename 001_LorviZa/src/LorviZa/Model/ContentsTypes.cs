@@ -20,6 +20,8 @@ namespace LorviZa.Model
         /// スケジュール
         Schedule,
         /// グループ
-        Group
+        Group,
+        // Names that callers in other parts use, where no member above means the same
+        Featur,
     }
 }

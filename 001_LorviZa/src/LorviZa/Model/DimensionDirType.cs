@@ -13,6 +13,9 @@ namespace LorviZa.Model
         /// </summary>
         None = 0,
         Horizontal,
-        Vertical
+        Vertical,
+        // Names that callers in other parts use, where no member above means the same
+        BOTH = 1,
+        Perpendicular = 2,
     }
 }

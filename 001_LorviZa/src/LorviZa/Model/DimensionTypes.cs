@@ -13,6 +13,8 @@ namespace LorviZa.Model
         /// </summary>
         None = 0,
         Aligned,
-        Linear
+        Linear,
+        // Names that callers in other parts use, where no member above means the same
+        PICTURE = 1,
     }
 }

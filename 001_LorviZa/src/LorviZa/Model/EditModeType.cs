@@ -26,5 +26,25 @@ namespace LorviZa.Model
         // 視覚補正モード : ライトマップモード
         // ライトマップモード：Pixel算出方式で算出した視覚補正データの変化量を、リアルタイム描画する
         LightMap,
+        // Names that callers in other parts use, where no member above means the same
+        CalibrationView,
+        Camera,
+        CursorOFF,
+        Edit,
+        EditObject,
+        Lay,
+        None,
+        Off,
+        On,
+        Pik,
+        Position,
+        Render,
+        VSMode,
+        View,
+        NORMAL,
+        NormalMode,
+        PREVIEW,
+        Play,
+        Simulation,
     }
 }

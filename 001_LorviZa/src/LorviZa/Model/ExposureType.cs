@@ -11,6 +11,16 @@ namespace LorviZa.Model
 
         ColorAdjust = 2,
 
-        BlackLevel = 3
+        BlackLevel = 3,
+        // Names that callers in other parts use, where no member above means the same
+        AutoAdjust = 4,
+        AutoExposurePlus = 5,
+        Exposure = 6,
+        ExposureWithoutSmoothing = 7,
+        IntegratedImageAdjust = 8,
+        Manual = 9,
+        NORMAL = 10,
+        Preset = 11,
+        Smoothly = 12,
     }
 }

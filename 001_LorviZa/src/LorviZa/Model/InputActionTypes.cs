@@ -188,6 +188,33 @@ namespace LorviZa.Model
         ShowOrHideLeftPanel = 59,
 
         /// <summary> 右パネルを表示/非表示を切り替える． </summary>
-        ShowOrHideRightPanel = 60
+        ShowOrHideRightPanel = 60,
+        // Names that callers in other parts use, where no member above means the same
+        AutoAdjust = 61,
+        Collection = 62,
+        LeftModelChange = 63,
+        None = 64,
+        None_P = 65,
+        None_Q = 66,
+        RightModelChange = 67,
+        SelectObjectInLayer = 68,
+        ShiftClick = 69,
+        ToggleSelectObject = 70,
+        VehicleElevationDecrement = 71,
+        VehicleElevationIncrement = 72,
+        VirtualSelect = 73,
+        CmdSelectionMoveAlt0 = 74,
+        CmdSelectionMoveAlt1 = 75,
+        CmdSelectionMoveAlt2 = 76,
+        CmdSelectionMoveOut = 77,
+        CmdSelectionMoveShift0 = 78,
+        CmdSelectionMoveShift1 = 79,
+        CmdSelectionMoveShiftAlt0 = 80,
+        CmdSelectionMoveShiftAlt1 = 81,
+        CmdSelectionMoveShiftAlt2 = 82,
+        CmdSelectionMoveShiftAlt3 = 83,
+        CmdSelectionRotateRotateMode = 84,
+        ViewSlectionCameraBase = 85,
+        ViewSlectionWindow = 86,
     }
 }

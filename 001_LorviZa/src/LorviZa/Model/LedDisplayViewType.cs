@@ -12,6 +12,9 @@ namespace LorviZa.Model
         /// None is 0, so it is the default.
         /// </summary>
         None,
-        Weight
+        Weight,
+        // Names that callers in other parts use, where no member above means the same
+        SixViews,
+        Wiew2D,
     }
 }

@@ -6,6 +6,10 @@ namespace LorviZa.Model
     public enum LensTypeEnum
     {
         ZoomLens,
-        FisheyeLens
+        FisheyeLens,
+        // Names that callers in other parts use, where no member above means the same
+        ED,
+        Fix,
+        NP_ELPMB_Like,
     };
 }

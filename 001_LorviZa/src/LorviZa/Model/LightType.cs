@@ -9,6 +9,10 @@ namespace LorviZa.Model
         Spot = 0,
 
         /// <summary>ポイントライト．</summary>
-        Point = 1
+        Point = 1,
+        // Names that callers in other parts use, where no member above means the same
+        Area = 2,
+        Project = 3,
+        Directional = 4,
     }
 }

@@ -12,6 +12,8 @@ namespace LorviZa.Model
         MouseLeft = 1,
         MouseRight = 2,
         MouseMiddle = 3,
-        MouseWheel = 4
+        MouseWheel = 4,
+        // Names that callers in other parts use, where no member above means the same
+        MouseButton4 = 5,
     }
 }

@@ -10,5 +10,15 @@ namespace LorviZa.Model
 
         // PJレイアウト配置可能判定の種別 : 倍数関係
         Aligned,
+        // Names that callers in other parts use, where no member above means the same
+        CONTENT_MODE,
+        Horizontal,
+        Joint,
+        Manual,
+        NoConvergeSinngleLine,
+        Normal,
+        STACK_LAYOUT,
+        Special,
+        NONE,
     }
 }

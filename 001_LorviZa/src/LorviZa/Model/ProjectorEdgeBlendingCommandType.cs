@@ -7,5 +7,8 @@ namespace LorviZa.Model
     {
         EdgeBlending = 1,
         BlackLevel = 2,
+        // Names that callers in other parts use, where no member above means the same
+        EdgeBlendingUpdateCMD = 3,
+        SEND = 4,
     }
 }

@@ -15,6 +15,16 @@ namespace LorviZa.Model
         Blacklevel = 16,
         Color = 32,
         ColorTemperature = 64,
-        NX = 128
+        NX = 128,
+        // Names that callers in other parts use, where no member above means the same
+        BackgroundImage = 129,
+        BeforeAutoAdjustProjector = 130,
+        Exposure = 131,
+        FromAppSetting = 132,
+        GammaConnectiong = 133,
+        GeoBlendSnap = 134,
+        HighlightEnhancingExposure = 135,
+        LocalDimming = 136,
+        UNDO_CONFIRMED_SETTING = 137,
     }
 }

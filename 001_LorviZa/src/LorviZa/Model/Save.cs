@@ -165,7 +165,31 @@ namespace LorviZa.Model
             LandScape = 0,
             LandScape_Flipped = 1,
             Portrait_Clockwise = 2,
-            Portrait_CounterClockwise = 3
+            Portrait_CounterClockwise = 3,
+            // Names that callers in other parts use, where no member above means the same
+            BackProjection_Horizontal = 4,
+            EnDown_WindowHandleDown = 5,
+            EnDown_WindowHandleUp = 6,
+            EnUp_WindowHandleDown = 7,
+            EnUp_WindowHandleUp = 8,
+            Forward_Horizontal = 9,
+            Horizontal = 10,
+            HorizontalReverse = 11,
+            Horizontal_Stack = 12,
+            Landscape16_10 = 13,
+            Landscape16_9 = 14,
+            NormalPortrait = 15,
+            Portrait = 16,
+            Portrait10_16 = 17,
+            Portrait9_16 = 18,
+            Portrait_Reversal = 19,
+            Rotation180Portrait = 20,
+            Single_Portrait = 21,
+            TopLeft = 22,
+            TopLeft_Orientation = 23,
+            TopLeft_Pitch270 = 24,
+            TopLeft_Pitch90 = 25,
+            VerticalReverse = 26,
         }
 
         /// <summary>

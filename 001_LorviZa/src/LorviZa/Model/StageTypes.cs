@@ -12,6 +12,12 @@ namespace LorviZa.Model
         InDoor = 0,
 
         /// <summary> 屋外 </summary>
-        OutDoor = 1
+        OutDoor = 1,
+        // Names that callers in other parts use, where no member above means the same
+        ArrangementType = 2,
+        Circle = 3,
+        Sphere = 4,
+        SquareStage = 5,
+        VideoSeeThrough = 6,
     };
 }

@@ -58,5 +58,26 @@ namespace LorviZa.Model
 
         /// <summary> 人型． </summary>
         Human = 17,
+        // Names that callers in other parts use, where no member above means the same
+        Arc = 18,
+        Balcony = 19,
+        Chair = 20,
+        ExternalObject = 21,
+        FakeRiver = 22,
+        FloorDiagram = 23,
+        HeadSphere = 24,
+        ImageMarker = 25,
+        Light = 26,
+        LightStandFace = 27,
+        None = 28,
+        Polygon = 29,
+        RainEave = 30,
+        Spotlight = 31,
+        ToFloor = 32,
+        Unknown = 33,
+        Wall = 34,
+        defaultstructure = 35,
+        ShieldPlane = 36,
+        Stroke = 37,
     }
 }

@@ -71,6 +71,8 @@ namespace LorviZa.Model
         LeftAlt,
         RightAlt,
         LeftCommand,
-        RightCommand
+        RightCommand,
+        // Names that callers in other parts use, where no member above means the same
+        Keypad8,
     }
 }

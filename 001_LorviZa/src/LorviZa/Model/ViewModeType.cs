@@ -9,6 +9,10 @@ namespace LorviZa.Model
         Perspective,
 
         /// <summary> 平行投影 </summary>
-        Orthographic
+        Orthographic,
+        // Names that callers in other parts use, where no member above means the same
+        Scene2D,
+        Select,
+        TAB,
     }
 }
