@@ -345,9 +345,9 @@ namespace LorviZa.Service
 
                         // The same target flags and target index are written for every projector,
                         // not only for the target.
-                        compCamFBInfo.TargetFlag = colorMatching.TargetFlg ? RmiaCAFlag.RMIA_CA_FLAG_ON : RmiaCAFlag.RMIA_CA_FLAG_OFF;
+                        compCamFBInfo.TargetFlag = colorMatching.TargetFlg ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                         compCamFBInfo.TargetIndex = targetPjIdx;
-                        compCamFBInfo.TargetBRdown = colorMatching.DecreaseBrightnessFlg ? RmiaCAFlag.RMIA_CA_FLAG_ON : RmiaCAFlag.RMIA_CA_FLAG_OFF;
+                        compCamFBInfo.TargetBRdown = colorMatching.DecreaseBrightnessFlg ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
                         _autoAdjustNative.RmiaColorCompPJInfo_SetCamFBInfo(_autoAdjustHandle, _pIRmiaColorCompPJInfo, projectorIndex, compCamFBInfo);
                     }
@@ -722,7 +722,7 @@ namespace LorviZa.Service
                         measuredInfo.PicModeID = colorMatching.ColorInfoList[index].PictureMode;
 
                         // ResetFlg applies to every projector alike.
-                        measuredInfo.ResetFlag = colorMatching.ResetFlg ? RmiaCAFlag.RMIA_CA_FLAG_ON : RmiaCAFlag.RMIA_CA_FLAG_OFF;
+                        measuredInfo.ResetFlag = colorMatching.ResetFlg ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
                         _autoAdjustNative.RmiaColorCompPJInfo_SetCCompMeasured(_autoAdjustHandle, _pIRmiaColorCompPJInfo, projectorIndex, measuredInfo);
                     }

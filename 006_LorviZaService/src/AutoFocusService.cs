@@ -1,5 +1,4 @@
 using LorviZa.Model;
-using LorviZa.Service.Native;
 using System;
 
 namespace LorviZa.Service

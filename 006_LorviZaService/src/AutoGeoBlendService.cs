@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
 using LorviZa.Model;
-using LorviZa.Model.Helper;
 using IIAService.ServiceModel;
 using IIAService;
 using System.Security.Policy;
@@ -321,7 +320,7 @@ namespace LorviZa.Service {
             var service = new PjVirtualControlService();
             var fmpService = new FmpVirtualControlService();
 
-            IIAPjCmdValueSet setPat;
+            IIAPjCmdValueSet setPat = new IIAPjCmdValueSet();
             //起動時パターン変更が黒チャート?
             setPat.valueIdx = 0;
             setPat.valueName = "Black";
@@ -335,7 +334,7 @@ namespace LorviZa.Service {
                         
                         // Direct projectors are set on the projector only. Otherwise the FMP
                         // output is set as well as the projector.
-                        if (autoScreenProject.ProjectorLayout.ProjectorType == ScreenMappingType.ProjectorLayoutProjectorType.Direct)
+                        if (autoScreenProject.ProjectorLayout.ProjectorType == RmiaProjectorType.RmiaProjectorType_Projector)
                         {
                             var pjObj = autoScreenProject.ProjectorLayout.GetProjector(iCntvProj, iCntHProj, iCntSProj);
                             service.SetTestPattern(pjObj.PjVirtual, setPat, true);
@@ -356,7 +355,7 @@ namespace LorviZa.Service {
             
                 // Direct layouts capture one projector per camera. FMP layouts start all selected
                 // cameras together for each output.
-                if (autoScreenProject.ProjectorLayout.ProjectorType == ScreenMappingType.ProjectorLayoutProjectorType.Direct)
+                if (autoScreenProject.ProjectorLayout.ProjectorType == RmiaProjectorType.RmiaProjectorType_Projector)
                 {
                     foreach (string strProjectorId in pjObjIdList)
                     {
@@ -407,7 +406,7 @@ namespace LorviZa.Service {
                                                 // Example: HorNum 3, StackNum 2, ID "2-3", stack 1
                                                 // gives (3*1 + 2)*2 + 1 = 11.
                                                 _iPjID = (projectorLayoutHorNum * (projector_V - 1) + (projector_H - 1)) * projectorLayoutStackNum + iCntSProj;
-                                                if (autoScreenProject.ProjectorLayout.ProjectorType == ScreenMappingType.ProjectorLayoutProjectorType.Direct)
+                                                if (autoScreenProject.ProjectorLayout.ProjectorType == RmiaProjectorType.RmiaProjectorType_Projector)
                                                 {
                                                     if (detectGridMode == 1)
                                                     {
@@ -611,7 +610,7 @@ namespace LorviZa.Service {
             _autoAdjustNative.RmiaDetectGridOnlyImages_Start(_autoAdjustHandle, pRmiaDetectGridOnlyImages, ref setting, _iPjID, ref camInUnitSize, _iCamID);
 
             // 黒チャートに変更
-            IIAPjCmdValueSet setPat;
+            IIAPjCmdValueSet setPat = new IIAPjCmdValueSet();
             setPat.valueIdx = 0;
             setPat.valueName = "Black";
             PjVirtualControlService service = new PjVirtualControlService();
@@ -711,7 +710,7 @@ namespace LorviZa.Service {
             _autoAdjustNative.RmiaDetectGridOnlyImages_Start(_autoAdjustHandle, pRmiaDetectGridOnlyImages, ref setting, _iPjID, ref camInUnitSize, _iCamID);
 
             // 黒チャート
-            IIAPjCmdValueSet setPat;
+            IIAPjCmdValueSet setPat = new IIAPjCmdValueSet();
             setPat.valueIdx = 0;
             setPat.valueName = "Black";
             PjVirtualControlService service = new PjVirtualControlService();
@@ -856,7 +855,7 @@ namespace LorviZa.Service {
             //change fmp to black chart
             // 黒チャートに変更
             var fmpservice = new FmpVirtualControlService();
-            IIAPjCmdValueSet setPat;
+            IIAPjCmdValueSet setPat = new IIAPjCmdValueSet();
             setPat.valueIdx = 0;
             setPat.valueName = "Black";
             fmpservice.SetTestPattern(iIAFmpVirtualOutput, setPat, 0, true);
@@ -987,7 +986,7 @@ namespace LorviZa.Service {
             //change fmp to black chart
 
             var fmpservice = new FmpVirtualControlService();
-            IIAPjCmdValueSet setPat;
+            IIAPjCmdValueSet setPat = new IIAPjCmdValueSet();
             setPat.valueIdx = 0;
             setPat.valueName = "Black";
             fmpservice.SetTestPattern(iIAFmpVirtualOutput, setPat, 0, true);
@@ -1190,7 +1189,7 @@ namespace LorviZa.Service {
             }
 
             var fmpservice = new FmpVirtualControlService();
-            IIAPjCmdValueSet setPat;
+            IIAPjCmdValueSet setPat = new IIAPjCmdValueSet();
 
             //n = graycode 枚数
             //2^n = lightunitsize(Hor)

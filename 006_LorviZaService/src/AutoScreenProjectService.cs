@@ -1,6 +1,4 @@
-using LorviZa.Core.Exception;
 using LorviZa.Model;
-using LorviZa.Native;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System;
-using LorviZa.Native;
 using LorviZa.Model;
 
 namespace LorviZa.Service

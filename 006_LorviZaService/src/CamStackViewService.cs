@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LorviZa.Native;
 using LorviZa.Model;
 
 namespace LorviZa.Service

@@ -1,4 +1,3 @@
-using LorviZa.Service.Common.Interface;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

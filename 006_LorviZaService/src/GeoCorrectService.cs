@@ -23,7 +23,7 @@ namespace LorviZa.Service
         /// <param name="iIAAutoScreenProject"></param>
         /// <param name="gridPointList"></param>
         /// <returns></returns>
-        public Model.IIAGeoCorrectResult GeoCorrectVirtual(Model.IIAAutoScreenProject iIAAutoScreenProject, List<Model.IIADetectGridPoint> gridPointList)
+        public IIAGeoCorrectResult GeoCorrectVirtual(IIAAutoScreenProject iIAAutoScreenProject, List<IIADetectGridPoint> gridPointList)
         {
             // 歪み補正パラメータの算出
             AutoGeoBlendService autoGeoBlendService = new AutoGeoBlendService();

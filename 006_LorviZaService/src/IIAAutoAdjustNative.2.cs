@@ -1,6 +1,5 @@
 using System;
 
-using IIAConfiguration.Model;
 
 
 namespace LorviZa.Service

@@ -14,7 +14,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMark_GetInitialMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMark, uint idx, ref RmiaPosition2D marker)
 		{
-			this.iiaaadjDetectMark_GetInitialMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
+			iiaaadjDetectMark_GetInitialMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
 		}
 		/// <summary>
 		/// The IntPtr returned is handed back exactly as received. This wrapper neither copies nor
@@ -22,7 +22,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public IntPtr DetectMark_GetRecalibMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMark_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMark_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMark);
 		}
 		/// <summary>
 		/// The count comes back as int, while the marker getters take their index as uint. Callers
@@ -31,15 +31,15 @@ namespace LorviZa.Service
 		/// </summary>
 		public int DetectMark_GetRecalibMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMark_GetRecalibMarkerNum(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMark_GetRecalibMarkerNum(iAutoAdjustLib, phDetectMark);
 		}
 		public void DetectMark_GetRecalibMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMark, uint idx, ref RmiaPosition2D marker)
 		{
-			this.iiaaadjDetectMark_GetRecalibMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
+			iiaaadjDetectMark_GetRecalibMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
 		}
 		public IntPtr DetectMark_GetRecalibImage(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMark_GetRecalibImage(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMark_GetRecalibImage(iAutoAdjustLib, phDetectMark);
 		}
 
 		/// <summary>
@@ -49,17 +49,17 @@ namespace LorviZa.Service
 		/// </summary>
 		public IntPtr CreateDetectMarkOnlyImages(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateDetectMarkOnlyImages(iAutoAdjustLib);
+			return iiaaadjCreateDetectMarkOnlyImages(iAutoAdjustLib);
 		}
 
 		public void ReleaseDetectMarkOnlyImages(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			this.iiaaadjReleaseDetectMarkOnlyImages(iAutoAdjustLib, phDetectMarkOnlyImages);
+			iiaaadjReleaseDetectMarkOnlyImages(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public void DetectMarkOnlyImages_Initialize(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			this.iiaaadjDetectMarkOnlyImages_Initialize(iAutoAdjustLib, phDetectMarkOnlyImages);
+			iiaaadjDetectMarkOnlyImages_Initialize(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		/// <summary>
@@ -68,12 +68,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMarkOnlyImages_SetParams(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages, IntPtr phIDectMarkParam, string pszWorkDir)
 		{
-			this.iiaaadjDetectMarkOnlyImages_SetParams(iAutoAdjustLib, phDetectMarkOnlyImages, phIDectMarkParam, pszWorkDir);
+			iiaaadjDetectMarkOnlyImages_SetParams(iAutoAdjustLib, phDetectMarkOnlyImages, phIDectMarkParam, pszWorkDir);
 		}
 
 		public void DetectMarkOnlyImages_StartInitialDetectMark(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			this.iiaaadjDetectMarkOnlyImages_StartInitialDetectMark(iAutoAdjustLib, phDetectMarkOnlyImages);
+			iiaaadjDetectMarkOnlyImages_StartInitialDetectMark(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMarkOnlyImages_StartRecalibDetectMark(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages, IntPtr phIInitialImage)
 		{
-			this.iiaaadjDetectMarkOnlyImages_StartRecalibDetectMark(iAutoAdjustLib, phDetectMarkOnlyImages, phIInitialImage);
+			iiaaadjDetectMarkOnlyImages_StartRecalibDetectMark(iAutoAdjustLib, phDetectMarkOnlyImages, phIInitialImage);
 		}
 
 		/// <summary>
@@ -91,7 +91,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMarkOnlyImages_SendCaptureImage(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages, uint dwImgType, IntPtr phIVideoFrame)
 		{
-			this.iiaaadjDetectMarkOnlyImages_SendCaptureImage(iAutoAdjustLib, phDetectMarkOnlyImages, dwImgType, phIVideoFrame);
+			iiaaadjDetectMarkOnlyImages_SendCaptureImage(iAutoAdjustLib, phDetectMarkOnlyImages, dwImgType, phIVideoFrame);
 		}
 
 		/// <summary>
@@ -100,82 +100,82 @@ namespace LorviZa.Service
 		/// </summary>
 		public int DetectMarkOnlyImages_GetDetectMarkStatus(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetDetectMarkStatus(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetDetectMarkStatus(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public void DetectMarkOnlyImages_StopDetectMark(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			this.iiaaadjDetectMarkOnlyImages_StopDetectMark(iAutoAdjustLib, phDetectMarkOnlyImages);
+			iiaaadjDetectMarkOnlyImages_StopDetectMark(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public void DetectMarkOnlyImages_Finalize(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			this.iiaaadjDetectMarkOnlyImages_Finalize(iAutoAdjustLib, phDetectMarkOnlyImages);
+			iiaaadjDetectMarkOnlyImages_Finalize(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public IntPtr DetectMarkOnlyImages_GetInitialMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetInitialMarkerInfo(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetInitialMarkerInfo(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public IntPtr DetectMarkOnlyImages_GetInitialImage(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetInitialImage(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetInitialImage(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public int DetectMarkOnlyImages_GetInitialMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetInitialMarkerNum(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetInitialMarkerNum(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public void DetectMarkOnlyImages_GetInitialMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages, uint idx, ref RmiaPosition2D marker)
 		{
-			this.iiaaadjDetectMarkOnlyImages_GetInitialMarker(iAutoAdjustLib, phDetectMarkOnlyImages, idx, ref marker);
+			iiaaadjDetectMarkOnlyImages_GetInitialMarker(iAutoAdjustLib, phDetectMarkOnlyImages, idx, ref marker);
 		}
 
 		public IntPtr DetectMarkOnlyImages_GetRecalibMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public int DetectMarkOnlyImages_GetRecalibMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetRecalibMarkerNum(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetRecalibMarkerNum(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public void DetectMarkOnlyImages_GetRecalibMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages, uint idx, ref RmiaPosition2D marker)
 		{
-			this.iiaaadjDetectMarkOnlyImages_GetRecalibMarker(iAutoAdjustLib, phDetectMarkOnlyImages, idx, ref marker);
+			iiaaadjDetectMarkOnlyImages_GetRecalibMarker(iAutoAdjustLib, phDetectMarkOnlyImages, idx, ref marker);
 		}
 
 		public IntPtr DetectMarkOnlyImages_GetRecalibImage(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages)
 		{
-			return this.iiaaadjDetectMarkOnlyImages_GetRecalibImage(iAutoAdjustLib, phDetectMarkOnlyImages);
+			return iiaaadjDetectMarkOnlyImages_GetRecalibImage(iAutoAdjustLib, phDetectMarkOnlyImages);
 		}
 
 		public IntPtr CreateDetectMarkLed(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateDetectMarkLed(iAutoAdjustLib);
+			return iiaaadjCreateDetectMarkLed(iAutoAdjustLib);
 		}
 
 		public void ReleaseDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			this.iiaaadjReleaseDetectMarkLed(iAutoAdjustLib, phDetectMarkLed);
+			iiaaadjReleaseDetectMarkLed(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public void DetectMarkLed_Initialize(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			this.iiaaadjDetectMarkLed_Initialize(iAutoAdjustLib, phDetectMarkLed);
+			iiaaadjDetectMarkLed_Initialize(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public void DetectMarkLed_SetParams(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed, IntPtr phIDectMarkParam, IntPtr phILedHub, string pszWorkDir)
 		{
-			this.iiaaadjDetectMarkLed_SetParams(iAutoAdjustLib, phDetectMarkLed, phIDectMarkParam, phILedHub, pszWorkDir);
+			iiaaadjDetectMarkLed_SetParams(iAutoAdjustLib, phDetectMarkLed, phIDectMarkParam, phILedHub, pszWorkDir);
 		}
 
 		public void DetectMarkLed_StartInitialDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			this.iiaaadjDetectMarkLed_StartInitialDetectMarkLed(iAutoAdjustLib, phDetectMarkLed);
+			iiaaadjDetectMarkLed_StartInitialDetectMarkLed(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		/// <summary>
@@ -185,32 +185,32 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMarkLed_StartRecalibDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed, RmiaLedMark[] phLedMark, uint dwNum)
 		{
-			this.iiaaadjDetectMarkLed_StartRecalibDetectMarkLed(iAutoAdjustLib, phDetectMarkLed, phLedMark, dwNum);
+			iiaaadjDetectMarkLed_StartRecalibDetectMarkLed(iAutoAdjustLib, phDetectMarkLed, phLedMark, dwNum);
 		}
 
 		public int DetectMarkLed_GetDetectMarkLedStatus(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			return this.iiaaadjDetectMarkLed_GetDetectMarkLedStatus(iAutoAdjustLib, phDetectMarkLed);
+			return iiaaadjDetectMarkLed_GetDetectMarkLedStatus(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public void DetectMarkLed_StopDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			this.iiaaadjDetectMarkLed_StopDetectMarkLed(iAutoAdjustLib, phDetectMarkLed);
+			iiaaadjDetectMarkLed_StopDetectMarkLed(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public void DetectMarkLed_Finalize(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			this.iiaaadjDetectMarkLed_Finalize(iAutoAdjustLib, phDetectMarkLed);
+			iiaaadjDetectMarkLed_Finalize(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public IntPtr DetectMarkLed_GetInitialMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			return this.iiaaadjDetectMarkLed_GetInitialMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
+			return iiaaadjDetectMarkLed_GetInitialMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public IntPtr DetectMarkLed_GetInitialLedMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			return this.iiaaadjDetectMarkLed_GetInitialLedMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
+			return iiaaadjDetectMarkLed_GetInitialLedMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		/// <summary>
@@ -219,57 +219,57 @@ namespace LorviZa.Service
 		/// </summary>
 		public int DetectMarkLed_GetInitialLedMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMarkLed_GetInitialLedMarkerNum(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMarkLed_GetInitialLedMarkerNum(iAutoAdjustLib, phDetectMark);
 		}
 
 		public void DetectMarkLed_GetInitialLedMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMark, uint idx, ref RmiaLedMark marker)
 		{
-			this.iiaaadjDetectMarkLed_GetInitialLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
+			iiaaadjDetectMarkLed_GetInitialLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
 		}
 
 		public IntPtr DetectMarkLed_GetRecalibMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			return this.iiaaadjDetectMarkLed_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
+			return iiaaadjDetectMarkLed_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public IntPtr DetectMarkLed_GetRecalibLedMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLed)
 		{
-			return this.iiaaadjDetectMarkLed_GetRecalibLedMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
+			return iiaaadjDetectMarkLed_GetRecalibLedMarkerInfo(iAutoAdjustLib, phDetectMarkLed);
 		}
 
 		public int DetectMarkLed_GetRecalibLedMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMarkLed_GetRecalibLedMarkerNum(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMarkLed_GetRecalibLedMarkerNum(iAutoAdjustLib, phDetectMark);
 		}
 
 		public void DetectMarkLed_GetRecalibLedMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMark, uint idx, ref RmiaLedMark marker)
 		{
-			this.iiaaadjDetectMarkLed_GetRecalibLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
+			iiaaadjDetectMarkLed_GetRecalibLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
 		}
 
 		public IntPtr CreateDetectMarkLedOnlyImages(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateDetectMarkLedOnlyImages(iAutoAdjustLib);
+			return iiaaadjCreateDetectMarkLedOnlyImages(iAutoAdjustLib);
 		}
 
 		public void ReleaseDetectMarkLedOnlyImages(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			this.iiaaadjReleaseDetectMarkLedOnlyImages(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			iiaaadjReleaseDetectMarkLedOnlyImages(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public void DetectMarkLedOnlyImages_Initialize(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_Initialize(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			iiaaadjDetectMarkLedOnlyImages_Initialize(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public void DetectMarkLedOnlyImages_SetParams(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages, IntPtr phIDectMarkParam, string pszWorkDir)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_SetParams(iAutoAdjustLib, phDetectMarkLedOnlyImages, phIDectMarkParam, pszWorkDir);
+			iiaaadjDetectMarkLedOnlyImages_SetParams(iAutoAdjustLib, phDetectMarkLedOnlyImages, phIDectMarkParam, pszWorkDir);
 		}
 
 		public void DetectMarkLedOnlyImages_StartInitialDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_StartInitialDetectMarkLed(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			iiaaadjDetectMarkLedOnlyImages_StartInitialDetectMarkLed(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMarkLedOnlyImages_StartRecalibDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages, RmiaLedMark[] phLedMark, uint dwNum)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_StartRecalibDetectMarkLed(iAutoAdjustLib, phDetectMarkLedOnlyImages, phLedMark, dwNum);
+			iiaaadjDetectMarkLedOnlyImages_StartRecalibDetectMarkLed(iAutoAdjustLib, phDetectMarkLedOnlyImages, phLedMark, dwNum);
 		}
 
 		/// <summary>
@@ -287,62 +287,62 @@ namespace LorviZa.Service
 		/// </summary>
 		public void DetectMarkLedOnlyImages_SendCaptureImage(IntPtr iAutoAdjustLib, IntPtr phDetectMarkOnlyImages, uint dwImgType, int lLedPinIdx, IntPtr phIVideoFrame)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_SendCaptureImage(iAutoAdjustLib, phDetectMarkOnlyImages, dwImgType, lLedPinIdx, phIVideoFrame);
+			iiaaadjDetectMarkLedOnlyImages_SendCaptureImage(iAutoAdjustLib, phDetectMarkOnlyImages, dwImgType, lLedPinIdx, phIVideoFrame);
 		}
 
 		public int DetectMarkLedOnlyImages_GetDetectMarkLedStatus(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetDetectMarkLedStatus(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			return iiaaadjDetectMarkLedOnlyImages_GetDetectMarkLedStatus(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public void DetectMarkLedOnlyImages_StopDetectMarkLed(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_StopDetectMarkLed(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			iiaaadjDetectMarkLedOnlyImages_StopDetectMarkLed(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public void DetectMarkLedOnlyImages_Finalize(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_Finalize(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			iiaaadjDetectMarkLedOnlyImages_Finalize(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public IntPtr DetectMarkLedOnlyImages_GetInitialMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetInitialMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			return iiaaadjDetectMarkLedOnlyImages_GetInitialMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public IntPtr DetectMarkLedOnlyImages_GetInitialLedMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetInitialLedMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			return iiaaadjDetectMarkLedOnlyImages_GetInitialLedMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public int DetectMarkLedOnlyImages_GetInitialLedMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetInitialLedMarkerNum(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMarkLedOnlyImages_GetInitialLedMarkerNum(iAutoAdjustLib, phDetectMark);
 		}
 
 		public void DetectMarkLedOnlyImages_GetInitialLedMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMark, uint idx, ref RmiaLedMark marker)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_GetInitialLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
+			iiaaadjDetectMarkLedOnlyImages_GetInitialLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
 		}
 
 		public IntPtr DetectMarkLedOnlyImages_GetRecalibMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			return iiaaadjDetectMarkLedOnlyImages_GetRecalibMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public IntPtr DetectMarkLedOnlyImages_GetRecalibLedMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phDetectMarkLedOnlyImages)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetRecalibLedMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
+			return iiaaadjDetectMarkLedOnlyImages_GetRecalibLedMarkerInfo(iAutoAdjustLib, phDetectMarkLedOnlyImages);
 		}
 
 		public int DetectMarkLedOnlyImages_GetRecalibLedMarkerNum(IntPtr iAutoAdjustLib, IntPtr phDetectMark)
 		{
-			return this.iiaaadjDetectMarkLedOnlyImages_GetRecalibLedMarkerNum(iAutoAdjustLib, phDetectMark);
+			return iiaaadjDetectMarkLedOnlyImages_GetRecalibLedMarkerNum(iAutoAdjustLib, phDetectMark);
 		}
 
 		public void DetectMarkLedOnlyImages_GetRecalibLedMarker(IntPtr iAutoAdjustLib, IntPtr phDetectMark, uint idx, ref RmiaLedMark marker)
 		{
-			this.iiaaadjDetectMarkLedOnlyImages_GetRecalibLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
+			iiaaadjDetectMarkLedOnlyImages_GetRecalibLedMarker(iAutoAdjustLib, phDetectMark, idx, ref marker);
 		}
 
 		/// <summary>
@@ -351,37 +351,37 @@ namespace LorviZa.Service
 		/// </summary>
 		public IntPtr CreateRmiaGeoAutoCalib(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateRmiaGeoAutoCalib(iAutoAdjustLib);
+			return iiaaadjCreateRmiaGeoAutoCalib(iAutoAdjustLib);
 		}
 
 		public void RmiaGeoAutoCalib_StartAutoCalibInitial(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib, IntPtr iIRmiaGeoCorrectParam)
 		{
-			this.iiaaadjRmiaGeoAutoCalib_StartAutoCalibInitial(iAutoAdjustLib, iIRmiaGeoAutoCalib, iIRmiaGeoCorrectParam);
+			iiaaadjRmiaGeoAutoCalib_StartAutoCalibInitial(iAutoAdjustLib, iIRmiaGeoAutoCalib, iIRmiaGeoCorrectParam);
 		}
 
 		public void RmiaGeoAutoCalib_StartAutoCalibRecalib(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib, IntPtr iIRmiaGeoCorrectParam)
 		{
-			this.iiaaadjRmiaGeoAutoCalib_StartAutoCalibRecalib(iAutoAdjustLib, iIRmiaGeoAutoCalib, iIRmiaGeoCorrectParam);
+			iiaaadjRmiaGeoAutoCalib_StartAutoCalibRecalib(iAutoAdjustLib, iIRmiaGeoAutoCalib, iIRmiaGeoCorrectParam);
 		}
 
 		public int RmiaGeoAutoCalib_GetStatus(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetStatus(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			return iiaaadjRmiaGeoAutoCalib_GetStatus(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		public void RmiaGeoAutoCalib_Stop(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			this.iiaaadjRmiaGeoAutoCalib_Stop(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			iiaaadjRmiaGeoAutoCalib_Stop(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		public int RmiaGeoAutoCalib_GetInitialResultNum(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetInitialResultNum(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			return iiaaadjRmiaGeoAutoCalib_GetInitialResultNum(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		public int RmiaGeoAutoCalib_GetRecalibResultNum(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetRecalibResultNum(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			return iiaaadjRmiaGeoAutoCalib_GetRecalibResultNum(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		/// <summary>
@@ -390,12 +390,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public IntPtr RmiaGeoAutoCalib_GetInitialPJResult(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib, int index)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetInitialPJResult(iAutoAdjustLib, iIRmiaGeoAutoCalib, index);
+			return iiaaadjRmiaGeoAutoCalib_GetInitialPJResult(iAutoAdjustLib, iIRmiaGeoAutoCalib, index);
 		}
 
 		public IntPtr RmiaGeoAutoCalib_GetInitialResult(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetInitialResult(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			return iiaaadjRmiaGeoAutoCalib_GetInitialResult(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		/// <summary>
@@ -404,37 +404,37 @@ namespace LorviZa.Service
 		/// </summary>
 		public IntPtr RmiaGeoAutoCalib_GetRecalibPjResult(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib, int index)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetRecalibPjResult(iAutoAdjustLib, iIRmiaGeoAutoCalib, index);
+			return iiaaadjRmiaGeoAutoCalib_GetRecalibPjResult(iAutoAdjustLib, iIRmiaGeoAutoCalib, index);
 		}
 
 		public IntPtr RmiaGeoAutoCalib_GetRecalibPTLPjResult(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib, int index)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetRecalibPTLPjResult(iAutoAdjustLib, iIRmiaGeoAutoCalib, index);
+			return iiaaadjRmiaGeoAutoCalib_GetRecalibPTLPjResult(iAutoAdjustLib, iIRmiaGeoAutoCalib, index);
 		}
 
 		public IntPtr RmiaGeoAutoCalib_GetRecalibResult(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			return this.iiaaadjRmiaGeoAutoCalib_GetRecalibResult(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			return iiaaadjRmiaGeoAutoCalib_GetRecalibResult(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		public void ReleaseRmiaGeoAutoCalib(IntPtr iAutoAdjustLib, IntPtr iIRmiaGeoAutoCalib)
 		{
-			this.iiaaadjReleaseRmiaGeoAutoCalib(iAutoAdjustLib, iIRmiaGeoAutoCalib);
+			iiaaadjReleaseRmiaGeoAutoCalib(iAutoAdjustLib, iIRmiaGeoAutoCalib);
 		}
 
 		public IntPtr CreateRmiaMarkerInfo(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateRmiaMarkerInfo(iAutoAdjustLib);
+			return iiaaadjCreateRmiaMarkerInfo(iAutoAdjustLib);
 		}
 
 		public void ReleaseRmiaMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo)
 		{
-			this.iiaaadjReleaseRmiaMarkerInfo(iAutoAdjustLib, phRmiaMarkerInfo);
+			iiaaadjReleaseRmiaMarkerInfo(iAutoAdjustLib, phRmiaMarkerInfo);
 		}
 
 		public void RmiaMarkerInfo_Initialize(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, string pszName)
 		{
-			this.iiaaadjRmiaMarkerInfo_Initialize(iAutoAdjustLib, phRmiaMarkerInfo, pszName);
+			iiaaadjRmiaMarkerInfo_Initialize(iAutoAdjustLib, phRmiaMarkerInfo, pszName);
 		}
 
 		/// <summary>
@@ -443,12 +443,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaMarkerInfo_GetNameInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, StringBuilder pszName)
 		{
-			this.iiaaadjRmiaMarkerInfo_GetNameInfo(iAutoAdjustLib, phRmiaMarkerInfo, pszName);
+			iiaaadjRmiaMarkerInfo_GetNameInfo(iAutoAdjustLib, phRmiaMarkerInfo, pszName);
 		}
 
 		public void RmiaMarkerInfo_AddMarker(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, RmiaPosition2D structMarker)
 		{
-			this.iiaaadjRmiaMarkerInfo_AddMarker(iAutoAdjustLib, phRmiaMarkerInfo, structMarker);
+			iiaaadjRmiaMarkerInfo_AddMarker(iAutoAdjustLib, phRmiaMarkerInfo, structMarker);
 		}
 
 		/// <summary>
@@ -457,12 +457,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaMarkerInfo_GetMarkerNum(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, ref uint pdwMarkerNum)
 		{
-			this.iiaaadjRmiaMarkerInfo_GetMarkerNum(iAutoAdjustLib, phRmiaMarkerInfo, ref pdwMarkerNum);
+			iiaaadjRmiaMarkerInfo_GetMarkerNum(iAutoAdjustLib, phRmiaMarkerInfo, ref pdwMarkerNum);
 		}
 
 		public void RmiaMarkerInfo_GetMarker(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, uint dwIdx, ref RmiaPosition2D structMarker)
 		{
-			this.iiaaadjRmiaMarkerInfo_GetMarker(iAutoAdjustLib, phRmiaMarkerInfo, dwIdx, ref structMarker);
+			iiaaadjRmiaMarkerInfo_GetMarker(iAutoAdjustLib, phRmiaMarkerInfo, dwIdx, ref structMarker);
 		}
 
 		/// <summary>
@@ -472,7 +472,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaMarkerInfo_DeSerialize(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, string pbFileData, uint dwDataSize)
 		{
-			this.iiaaadjRmiaMarkerInfo_DeSerialize(iAutoAdjustLib, phRmiaMarkerInfo, pbFileData, dwDataSize);
+			iiaaadjRmiaMarkerInfo_DeSerialize(iAutoAdjustLib, phRmiaMarkerInfo, pbFileData, dwDataSize);
 		}
 
 		/// <summary>
@@ -482,27 +482,27 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaMarkerInfo_Serialize(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo, byte[] pbFileData, uint dwDataSize, ref uint pdwWriteSize)
 		{
-			this.iiaaadjRmiaMarkerInfo_Serialize(iAutoAdjustLib, phRmiaMarkerInfo, pbFileData, dwDataSize, ref pdwWriteSize);
+			iiaaadjRmiaMarkerInfo_Serialize(iAutoAdjustLib, phRmiaMarkerInfo, pbFileData, dwDataSize, ref pdwWriteSize);
 		}
 
 		public void RmiaMarkerInfo_Finalize(IntPtr iAutoAdjustLib, IntPtr phRmiaMarkerInfo)
 		{
-			this.iiaaadjRmiaMarkerInfo_Finalize(iAutoAdjustLib, phRmiaMarkerInfo);
+			iiaaadjRmiaMarkerInfo_Finalize(iAutoAdjustLib, phRmiaMarkerInfo);
 		}
 
 		public IntPtr CreateRmiaLedMarkerInfo(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateRmiaLedMarkerInfo(iAutoAdjustLib);
+			return iiaaadjCreateRmiaLedMarkerInfo(iAutoAdjustLib);
 		}
 
 		public void ReleaseRmiaLedMarkerInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo)
 		{
-			this.iiaaadjReleaseRmiaLedMarkerInfo(iAutoAdjustLib, phRmiaLedMarkerInfo);
+			iiaaadjReleaseRmiaLedMarkerInfo(iAutoAdjustLib, phRmiaLedMarkerInfo);
 		}
 
 		public void RmiaLedMarkerInfo_Initialize(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, string pszName)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_Initialize(iAutoAdjustLib, phRmiaLedMarkerInfo, pszName);
+			iiaaadjRmiaLedMarkerInfo_Initialize(iAutoAdjustLib, phRmiaLedMarkerInfo, pszName);
 		}
 
 		/// <summary>
@@ -511,22 +511,22 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaLedMarkerInfo_GetNameInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, StringBuilder pszName)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_GetNameInfo(iAutoAdjustLib, phRmiaLedMarkerInfo, pszName);
+			iiaaadjRmiaLedMarkerInfo_GetNameInfo(iAutoAdjustLib, phRmiaLedMarkerInfo, pszName);
 		}
 
 		public void RmiaLedMarkerInfo_AddMarker(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, RmiaLedMark structMarker)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_AddMarker(iAutoAdjustLib, phRmiaLedMarkerInfo, structMarker);
+			iiaaadjRmiaLedMarkerInfo_AddMarker(iAutoAdjustLib, phRmiaLedMarkerInfo, structMarker);
 		}
 
 		public void RmiaLedMarkerInfo_GetMarkerNum(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, ref uint pdwMarkerNum)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_GetMarkerNum(iAutoAdjustLib, phRmiaLedMarkerInfo, ref pdwMarkerNum);
+			iiaaadjRmiaLedMarkerInfo_GetMarkerNum(iAutoAdjustLib, phRmiaLedMarkerInfo, ref pdwMarkerNum);
 		}
 
 		public void RmiaLedMarkerInfo_GetMarker(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, uint dwIdx, ref RmiaLedMark structMarker)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_GetMarker(iAutoAdjustLib, phRmiaLedMarkerInfo, dwIdx, ref structMarker);
+			iiaaadjRmiaLedMarkerInfo_GetMarker(iAutoAdjustLib, phRmiaLedMarkerInfo, dwIdx, ref structMarker);
 		}
 
 		/// <summary>
@@ -535,7 +535,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaLedMarkerInfo_DeSerialize(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, string pbFileData, uint dwDataSize)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_DeSerialize(iAutoAdjustLib, phRmiaLedMarkerInfo, pbFileData, dwDataSize);
+			iiaaadjRmiaLedMarkerInfo_DeSerialize(iAutoAdjustLib, phRmiaLedMarkerInfo, pbFileData, dwDataSize);
 		}
 
 		/// <summary>
@@ -544,32 +544,32 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaLedMarkerInfo_Serialize(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, byte[] pbFileData, uint dwDataSize, ref uint pdwWriteSize)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_Serialize(iAutoAdjustLib, phRmiaLedMarkerInfo, pbFileData, dwDataSize, ref pdwWriteSize);
+			iiaaadjRmiaLedMarkerInfo_Serialize(iAutoAdjustLib, phRmiaLedMarkerInfo, pbFileData, dwDataSize, ref pdwWriteSize);
 		}
 
 		public void RmiaLedMarkerInfo_Finalize(IntPtr iAutoAdjustLib, IntPtr phRmiaLedMarkerInfo)
 		{
-			this.iiaaadjRmiaLedMarkerInfo_Finalize(iAutoAdjustLib, phRmiaLedMarkerInfo);
+			iiaaadjRmiaLedMarkerInfo_Finalize(iAutoAdjustLib, phRmiaLedMarkerInfo);
 		}
 
 		public IntPtr CreateRmiaGeoAutoCalibInfo(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateRmiaGeoAutoCalibInfo(iAutoAdjustLib);
+			return iiaaadjCreateRmiaGeoAutoCalibInfo(iAutoAdjustLib);
 		}
 
 		public void ReleaseRmiaGeoAutoCalibInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo)
 		{
-			this.iiaaadjReleaseRmiaGeoAutoCalibInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo);
+			iiaaadjReleaseRmiaGeoAutoCalibInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo);
 		}
 
 		public void RmiaGeoAutoCalibInfo_Initialize(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, string pszName)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_Initialize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pszName);
+			iiaaadjRmiaGeoAutoCalibInfo_Initialize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pszName);
 		}
 
 		public void RmiaGeoAutoCalibInfo_GetNameInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, StringBuilder pszName)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_GetNameInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pszName);
+			iiaaadjRmiaGeoAutoCalibInfo_GetNameInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pszName);
 		}
 
 		/// <summary>
@@ -578,12 +578,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaGeoAutoCalibInfo_SetACBasicInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, RmiaACBasicInfo structBasicInfo)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, structBasicInfo);
+			iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, structBasicInfo);
 		}
 
 		public void RmiaGeoAutoCalibInfo_GetACBasicInfo(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, ref RmiaACBasicInfo structBasicInfo)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_GetACBasicInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, ref structBasicInfo);
+			iiaaadjRmiaGeoAutoCalibInfo_GetACBasicInfo(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, ref structBasicInfo);
 		}
 
 		/// <summary>
@@ -592,12 +592,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaGeoAutoCalibInfo_SetACCameraData(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int idx, RmiaACCameraData structCameraData)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, idx, structCameraData);
+			iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, idx, structCameraData);
 		}
 
 		public void RmiaGeoAutoCalibInfo_GetACCameraData(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int icamIdx, ref RmiaACCameraData structCameraData)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_GetACCameraData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, icamIdx, ref structCameraData);
+			iiaaadjRmiaGeoAutoCalibInfo_GetACCameraData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, icamIdx, ref structCameraData);
 		}
 
 		/// <summary>
@@ -606,12 +606,12 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaGeoAutoCalibInfo_SetACProjectorData(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int idx, RmiaACProjectorData structBasicInfo)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, idx, structBasicInfo);
+			iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, idx, structBasicInfo);
 		}
 
 		public void RmiaGeoAutoCalibInfo_GetACProjectorData(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int ipjIdx, ref RmiaACProjectorData structProjectorData)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_GetACProjectorData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, ipjIdx, ref structProjectorData);
+			iiaaadjRmiaGeoAutoCalibInfo_GetACProjectorData(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, ipjIdx, ref structProjectorData);
 		}
 
 		/// <summary>
@@ -620,7 +620,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaGeoAutoCalibInfo_DeSerialize(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, string pbFileData, uint dwDataSize)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_DeSerialize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pbFileData, dwDataSize);
+			iiaaadjRmiaGeoAutoCalibInfo_DeSerialize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pbFileData, dwDataSize);
 		}
 
 		/// <summary>
@@ -629,22 +629,22 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaGeoAutoCalibInfo_Serialize(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, byte[] pbFileData, uint dwDataSize, ref uint pdwWriteSize)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_Serialize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pbFileData, dwDataSize, ref pdwWriteSize);
+			iiaaadjRmiaGeoAutoCalibInfo_Serialize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo, pbFileData, dwDataSize, ref pdwWriteSize);
 		}
 
 		public void RmiaGeoAutoCalibInfo_Finalize(IntPtr iAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo)
 		{
-			this.iiaaadjRmiaGeoAutoCalibInfo_Finalize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo);
+			iiaaadjRmiaGeoAutoCalibInfo_Finalize(iAutoAdjustLib, phRmiaGeoAutoCalibInfo);
 		}
 
 		public IntPtr CreateRmiaCalibPointTable(IntPtr iAutoAdjustLib)
 		{
-			return this.iiaaadjCreateRmiaCalibPointTable(iAutoAdjustLib);
+			return iiaaadjCreateRmiaCalibPointTable(iAutoAdjustLib);
 		}
 
 		public void ReleaseRmiaCalibPointTable(IntPtr iAutoAdjustLib, IntPtr phRmiaCalibPointTable)
 		{
-			this.iiaaadjReleaseRmiaCalibPointTable(iAutoAdjustLib, phRmiaCalibPointTable);
+			iiaaadjReleaseRmiaCalibPointTable(iAutoAdjustLib, phRmiaCalibPointTable);
 		}
 
 		/// <summary>
@@ -653,7 +653,7 @@ namespace LorviZa.Service
 		/// </summary>
 		public void RmiaCalibPointTable_Initialize(IntPtr iAutoAdjustLib, IntPtr phRmiaCalibPointTable, int CamID, int ProjectorID, string pszName)
 		{
-			this.iiaaadjRmiaCalibPointTable_Initialize(iAutoAdjustLib, phRmiaCalibPointTable, CamID, ProjectorID, pszName);
+			iiaaadjRmiaCalibPointTable_Initialize(iAutoAdjustLib, phRmiaCalibPointTable, CamID, ProjectorID, pszName);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using LorviZa.Model;
-using Lorvolin.Mirovo.TBIIA.AVDataTypesCS;
 
 namespace LorviZa.Service
 {

@@ -1,5 +1,3 @@
-using Lorvolin.Mirovo.TBIIA.AVCmsDataCS;
-using Lorvolin.Mirovo.TBIIA.AVCmsManager;
 
 namespace LorviZa.Service
 {

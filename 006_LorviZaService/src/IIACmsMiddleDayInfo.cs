@@ -1,4 +1,3 @@
-using Lorvolin.Mirovo.TBIIA.AVCmsDataCS;
 using System.Collections.Generic;
 
 namespace LorviZa.Service

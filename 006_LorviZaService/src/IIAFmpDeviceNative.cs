@@ -1,4 +1,3 @@
-using LorviZa.Model.Constants;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;

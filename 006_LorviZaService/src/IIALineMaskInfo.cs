@@ -14,13 +14,13 @@ namespace LorviZa.Service
             set { _isAvailable = value; }
         }
 
-        private RmiaPosition2D _startPos = null;
+        private RmiaPosition2D _startPos;
         public RmiaPosition2D StartPos {
             get{ return _startPos; }
             set { _startPos = value; }
         }
 
-        private RmiaPosition2D _endPos = null;
+        private RmiaPosition2D _endPos;
         public RmiaPosition2D EndPos {
             get { return _endPos; }
             set { _endPos = value; }

@@ -1,5 +1,3 @@
-using Lorvolin.Mirovo.TBIIA.AVWrapper;
-using Lorvolin.Mirovo.TBIIA.AVWrapperCS;
 
 namespace LorviZa.Service
 {

@@ -1,4 +1,3 @@
-using Lorvolin.Mirovo.TBIIA.AVExtentionType;
 
 namespace LorviZa.Service
 {

@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Linq;
-using LorviZa.Utility;
-using LorviZa.Service.Model;
 
 namespace LorviZa.Service
 {

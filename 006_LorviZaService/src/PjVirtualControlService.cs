@@ -126,7 +126,7 @@ namespace LorviZa.Service
 			{
 				imageContentInfo.szFilePath = curPath + "\\PIC\\blu.bmp";
 			}
-			_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)SourceMode.IMAGE_FILE);
+			_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)ImageSigSrcmode.IIA_ISS_IMAGEFILE);
 			_imageProviderNative.ImageRender_SetImageFile(_imageProviderHandle, iiaVirDevice.ImageRender, ref imageContentInfo);
 		}
 
@@ -151,7 +151,7 @@ namespace LorviZa.Service
 				imageContentInfo.szFilePath = curPath + "\\PIC\\black.bmp";
 			}
 
-			_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)SourceMode.IMAGE_FILE);
+			_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)ImageSigSrcmode.IIA_ISS_IMAGEFILE);
 			_imageProviderNative.ImageRender_SetImageFile(_imageProviderHandle, iiaVirDevice.ImageRender, ref imageContentInfo);
 		}
 
@@ -324,7 +324,7 @@ namespace LorviZa.Service
 			// to the scratch pad instead.
 			if (valueSet.valueName != "OFF")
 			{
-				_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)SourceMode.IMAGE_FILE);
+				_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)ImageSigSrcmode.IIA_ISS_IMAGEFILE);
 				//表示していないデバイスのイメージ描画を優先しないように同期関数でパネルに描画
 				if (isSync && iiaVirDevice.IsHide == false)
 				{
@@ -338,7 +338,7 @@ namespace LorviZa.Service
 			}
 			else
 			{
-				_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)SourceMode.SCRATCH_PAD);
+				_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)ImageSigSrcmode.IIA_ISS_BLACKFILE);
 			}
 			// Blocks the caller for 100 ms after every pattern change, including "OFF".
 			System.Threading.Thread.Sleep(100);
@@ -617,7 +617,7 @@ namespace LorviZa.Service
 
 			// The scratch pad is selected before rendering starts, so no earlier image source
 			// stays on screen.
-			_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)SourceMode.SCRATCH_PAD);
+			_imageProviderNative.ImageRender_SetSourceMode(_imageProviderHandle, iiaVirDevice.ImageRender, (uint)ImageSigSrcmode.IIA_ISS_BLACKFILE);
 			_imageProviderNative.ImageRender_StartRendering(_imageProviderHandle, iiaVirDevice.ImageRender, ref vFormat);
 
 			return ret;
