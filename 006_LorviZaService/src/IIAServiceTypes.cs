@@ -170,6 +170,7 @@ namespace LorviZa.Service
     {
         IIA_ISS_BLACKFILE = 0,
         IIA_ISS_IMAGEFILE = 1,
+        IIA_ISS_CROSSHATCH = 2,
     }
 
     public enum OBJ_WARP_TYPE
@@ -399,6 +400,8 @@ namespace LorviZa.Service
         BlackLevelPng,
         EBMaskFile,
         OBJ_FILE,
+        FREESHAPE,
+        FOURCC_FREESHAPE_R_NODE,
     }
 
     /// <summary>
