@@ -31,6 +31,10 @@ namespace IIAController.Controller
         /// </summary>
         public MultiControlObject _multiControlObject = new MultiControlObject();
         /// <summary>
+        /// The switch state the auto-adjust page last chose; set by the app, read by nobody here.
+        /// </summary>
+        public bool SwitchState { get; set; }
+        /// <summary>
         /// 唯一のインスタンス
         /// </summary>
         private static MasterDataManager sInstance = new MasterDataManager();
@@ -102,30 +106,30 @@ namespace IIAController.Controller
                 // ContentsOutline_3D and ContentsOutline_3D_MONITOR are counting keys only. The
                 // stored objects carry ObjType ContentsOutline and are split by their
                 // ContentsOutlineTypes.
-                if (objectTypes == ObjectTypes.ContentsOutline_3D)
+                if (objectTypes == ObjectTypes.ContentsOutlineProjector)
                 {
                     // The cast requires every 3D ContentsOutline object to be a
                     // ContentsOutlineSimObject. Any other subtype throws InvalidCastException
                     // here.
                     result = _objectsList.FindAll(x => (x.ObjType == ObjectTypes.ContentsOutline)
                                                                 && x.Is3DObject).FindAll(x => ((ContentsOutlineSimObject)x).ContentsOutlineTypes
-                                                                == ContentsOutlineTypes.PJWall).Count();
+                                                                == ContentsOutlineTypes.Projector).Count();
                 }
-                else if (objectTypes == ObjectTypes.ContentsOutline_3D_MONITOR)
+                else if (objectTypes == ObjectTypes.ContentsOutlineFMP)
                 {
                     result = _objectsList.FindAll(x => (x.ObjType == ObjectTypes.ContentsOutline)
                                                                 && x.Is3DObject).FindAll(x => ((ContentsOutlineSimObject)x).ContentsOutlineTypes
-                                                                == ContentsOutlineTypes.Monitor).Count();
+                                                                == ContentsOutlineTypes.FMP).Count();
                 }
                 else
                 {
                     // Every other type is counted by exact ObjType among 3D objects.
                     var objectTempList = _objectsList.FindAll(x => x.ObjType == objectTypes && x.Is3DObject);
-                    // Chairs are left out of the Structure count. With 5 structures of which 2 are
-                    // chairs, the result is 3. The cast assumes each Structure-typed object is a
+                    // Human figures are left out of the Structure count. With 5 structures of which 2 are
+                    // human figures, the result is 3. The cast assumes each Structure-typed object is a
                     // StructureObject.
                     if (objectTypes == ObjectTypes.Structure)
-                        objectTempList = objectTempList.FindAll(x => ((StructureObject)x).StructureType != StructureTypes.Chair);
+                        objectTempList = objectTempList.FindAll(x => ((StructureObject)x).StructureType != StructureTypes.Human);
                     result = objectTempList.Count();
                 }
             }
@@ -138,7 +142,7 @@ namespace IIAController.Controller
         public int GetObjectNum(StructureTypes structureTypes)
         {
             // Unlike the ObjectTypes overload, this one counts 2D and 3D structures alike, and it
-            // includes chairs when Chair is asked for.
+            // includes human figures when Human is asked for.
             int result = 0;
             lock (_objectsDict)
             {
@@ -159,6 +163,33 @@ namespace IIAController.Controller
                 if (!string.IsNullOrEmpty(objectId) && _objectsDict.ContainsKey(objectId))
                 {
                     var temp = _objectsDict[objectId];
+                }
+            }
+        }
+
+        /// <summary>
+        /// 指定IDのデータを渡されたオブジェクトに置き換える。未登録のIDでは何もしない。
+        /// </summary>
+        public void UpdateObject(BaseObject objectData)
+        {
+            if (objectData == null || string.IsNullOrEmpty(objectData.ObjId))
+            {
+                return;
+            }
+            lock (_objectsDict)
+            {
+                if (!_objectsDict.ContainsKey(objectData.ObjId))
+                {
+                    return;
+                }
+                _objectsDict[objectData.ObjId] = objectData;
+            }
+            lock (_objectsList)
+            {
+                int index = _objectsList.FindIndex(x => x.ObjId == objectData.ObjId);
+                if (index >= 0)
+                {
+                    _objectsList[index] = objectData;
                 }
             }
         }
@@ -321,7 +352,7 @@ namespace IIAController.Controller
                 {
                     _objectsList.ForEach(new Action<BaseObject>((obj) =>
                     {
-                        // Chairs are included here, unlike in GetObjectNum(ObjectTypes.Structure).
+                        // Human figures are included here, unlike in GetObjectNum(ObjectTypes.Structure).
                         if (obj is StructureObject)
                         {
                             _structureList.Add((StructureObject)obj);

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace LorviZa.Controller
 {
-    using ConnectStatus = PjServiceConnectStatus;
+    using ConnectStatus = IIAConnectionStatus;
 
     public class ProjectorBrightnessController : BaseOptController
     {
@@ -106,7 +106,7 @@ namespace LorviZa.Controller
                     ProjectorBrightnessCommand cmd = (ProjectorBrightnessCommand)task.command;
                     // The command is dequeued before the connection check. A command taken while
                     // disconnected is dropped, not put back, and its callback is never invoked.
-                    if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+                    if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
                     {
                         return;
                     }
@@ -144,13 +144,13 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
             // Each pair maps a display name to the index that SendProjectorOperatingModeCmd
             // expects.
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -165,11 +165,11 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 // Same source as GetProjectotOperatingModeListCmd, but keyed by qValue so that
@@ -187,12 +187,12 @@ namespace LorviZa.Controller
             // When disconnected, the method returns Idle and value is left as the caller passed
             // it.
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
             // The value is copied out even when the service reports a failure result, so callers
             // must check the return code before trusting value.
             value = cmdEx.valueIdx;
@@ -203,7 +203,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorOperatingModeCmd(int lProjectorOperatingMode, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -211,7 +211,7 @@ namespace LorviZa.Controller
             cmdEx.valueIdx = lProjectorOperatingMode;
             // The valueIdx must be an index taken from GetProjectotOperatingModeListCmd. It is not
             // validated here.
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
             if (callback != null)
             {
                 // The callback receives the same cmdEx that was passed by ref, after
@@ -224,7 +224,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorOperatingModeByQValueCmd(int lProjectorOperatingMode, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -241,7 +241,7 @@ namespace LorviZa.Controller
                 // The device is set by the list index that goes with the matched qValue, not by
                 // the number the caller passed in.
                 cmdEx.valueIdx = matchingItem.Value;
-                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
+                _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "OPERATING MODE", "OPERATING MODE", ref cmdEx);
                 if (callback != null)
                 {
                     callback(cmdEx);
@@ -265,7 +265,7 @@ namespace LorviZa.Controller
             int lProjectorMaxLightOutput = 0;
             int lProjectorMaxLightOutputMin = 0;
             int lProjectorMaxLightOutputMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 lstRes.Add(lProjectorMaxLightOutput);
                 lstRes.Add(lProjectorMaxLightOutputMin);
@@ -273,14 +273,14 @@ namespace LorviZa.Controller
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT");
             // The reply is used only when it has exactly one entry. Any other count, or null,
             // leaves all three results at zero.
             if (lstCmdReportStruct != null && lstCmdReportStruct.Count == 1)
             {
                 // The current value is taken only when the entry is numeric, but min and max are
                 // taken whatever the entry type is.
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number)
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int)
                 {
                     lProjectorMaxLightOutput = lstCmdReportStruct[0].Value;
                 }
@@ -297,17 +297,17 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorMaxLightOutputCmd(int lProjectorMaxLightOutput, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
             IIAPjCmdValueSetOther[] lstCmdID = new IIAPjCmdValueSetOther[1];
             IIAPjCmdValueSetOther cmdEx0 = new IIAPjCmdValueSetOther();
             // The entry must be typed Number so that the service treats Value as numeric.
-            cmdEx0.Type = (int)CustomDescType.Number;
+            cmdEx0.Type = (int)ValueParamTypes.VP_Int;
             cmdEx0.Value = lProjectorMaxLightOutput;
             lstCmdID[0] = cmdEx0;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", lstCmdID);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", lstCmdID);
             if (callback != null)
             {
                 // The callback receives null here, unlike the operating-mode sends, which pass
@@ -330,7 +330,7 @@ namespace LorviZa.Controller
             int lProjectorLightOutput = 0;
             int lProjectorLightOutputMin = 0;
             int lProjectorLightOutputMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 lstRes.Add(lProjectorLightOutput);
                 lstRes.Add(lProjectorLightOutputMin);
@@ -338,14 +338,14 @@ namespace LorviZa.Controller
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "LIGHT OUTPUT", "LIGHT OUTPUT");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT");
             // The reply is used only when it has exactly one entry. Any other count, or null,
             // returns zeros for the value and its range.
             if (lstCmdReportStruct != null && lstCmdReportStruct.Count == 1)
             {
                 // Min and max are read even when the entry is not numeric. In that case the value
                 // stays at zero.
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number)
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int)
                 {
                     lProjectorLightOutput = lstCmdReportStruct[0].Value;
                 }
@@ -362,7 +362,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorLightOutputCmd(int lProjectorLightOutput, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -370,10 +370,10 @@ namespace LorviZa.Controller
             // reads.
             IIAPjCmdValueSetOther[] lstCmdID = new IIAPjCmdValueSetOther[1];
             IIAPjCmdValueSetOther cmdEx0 = new IIAPjCmdValueSetOther();
-            cmdEx0.Type = (int)CustomDescType.Number;
+            cmdEx0.Type = (int)ValueParamTypes.VP_Int;
             cmdEx0.Value = lProjectorLightOutput;
             lstCmdID[0] = cmdEx0;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "LIGHT OUTPUT", "LIGHT OUTPUT", lstCmdID);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT", lstCmdID);
             if (callback != null)
             {
                 // The callback receives null rather than the value that was sent.
@@ -391,11 +391,11 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -409,12 +409,12 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupModeCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -423,7 +423,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupModeCmd(int lProjectorBrightnessControlSetup, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -431,22 +431,22 @@ namespace LorviZa.Controller
             // commands complete without notifying the caller.
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetup;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref cmdEx);
         }
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_CONSTANT()
         {
             // Returns false when disconnected. Otherwise the result is whatever IsSupportCommand
             // writes back through the ref parameter.
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CONSTANT MODE", ref result);
             return result;
         }
         #endregion
@@ -460,11 +460,11 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -478,12 +478,12 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupLinkCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -492,13 +492,13 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupLinkCmd(int lProjectorBrightnessControlSetupLink, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetupLink;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-LINK", ref cmdEx);
         }
         #endregion
 
@@ -506,16 +506,16 @@ namespace LorviZa.Controller
 
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_STARTUP_CALIBRATION()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref result);
             return result;
         }
         /// <summary>
@@ -524,12 +524,12 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupCalibrationStartupCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -538,13 +538,13 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupCalibrationStartupCmd(int lProjectorBrightnessControlSetupCalibrationStartup, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetupCalibrationStartup;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-STARTUP CALIBRATION", ref cmdEx);
         }
         #endregion
 
@@ -562,19 +562,19 @@ namespace LorviZa.Controller
             int lProjectorBrightnessControlSetupTime = 0;
             int lProjectorBrightnessControlSetupTimeMin = 0;
             int lProjectorBrightnessControlSetupTimeMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME");
             // The reply is used only when it has exactly two entries, in the same order that
             // SendProjectorBrightnessControlSetupTimeCmd writes them: hours at index 0, minutes at
             // index 1. Any other count returns an empty outer list.
             if (lstCmdReportStruct != null && lstCmdReportStruct.Count == 2)
             {
                 projectorBrightnessControlSetupTimeInfo = new List<int>();
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[0].Value; }
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[0].Value; }
                 lProjectorBrightnessControlSetupTimeMin = lstCmdReportStruct[0].min;
                 lProjectorBrightnessControlSetupTimeMax = lstCmdReportStruct[0].max;
                 projectorBrightnessControlSetupTimeInfo.Add(lProjectorBrightnessControlSetupTime);
@@ -585,7 +585,7 @@ namespace LorviZa.Controller
                 projectorBrightnessControlSetupTimeInfo = new List<int>();
                 // If entry 1 is not numeric, the value from entry 0 is carried over into the
                 // second triple, because the local is reused and not reset.
-                if (lstCmdReportStruct[1].Type == (int)CustomDescType.Number) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[1].Value; }
+                if (lstCmdReportStruct[1].Type == (int)ValueParamTypes.VP_Int) { lProjectorBrightnessControlSetupTime = lstCmdReportStruct[1].Value; }
                 lProjectorBrightnessControlSetupTimeMin = lstCmdReportStruct[1].min;
                 lProjectorBrightnessControlSetupTimeMax = lstCmdReportStruct[1].max;
                 projectorBrightnessControlSetupTimeInfo.Add(lProjectorBrightnessControlSetupTime);
@@ -601,12 +601,12 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupTimeCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref cmdEx);
             // This reads a single index through GetCustomCommand, not the hour and minute pair
             // that the list method returns.
             value = cmdEx.valueIdx;
@@ -617,7 +617,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupTimeCmd(int lProjectorBrightnessControlSetupTimeHour, int lProjectorBrightnessControlSetupTimeMinute, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -625,26 +625,26 @@ namespace LorviZa.Controller
             // device reply is read back in.
             IIAPjCmdValueSetOther[] lstCmdID = new IIAPjCmdValueSetOther[2];
             IIAPjCmdValueSetOther cmdEx0 = new IIAPjCmdValueSetOther();
-            cmdEx0.Type = (int)CustomDescType.Number; cmdEx0.Value = lProjectorBrightnessControlSetupTimeHour;
+            cmdEx0.Type = (int)ValueParamTypes.VP_Int; cmdEx0.Value = lProjectorBrightnessControlSetupTimeHour;
             lstCmdID[0] = cmdEx0;
             IIAPjCmdValueSetOther cmdEx1 = new IIAPjCmdValueSetOther();
-            cmdEx1.Type = (int)CustomDescType.Number; cmdEx1.Value = lProjectorBrightnessControlSetupTimeMinute;
+            cmdEx1.Type = (int)ValueParamTypes.VP_Int; cmdEx1.Value = lProjectorBrightnessControlSetupTimeMinute;
             lstCmdID[1] = cmdEx1;
             // The callback parameter of this method is never invoked.
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", lstCmdID);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", lstCmdID);
         }
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_STARTUP_CALIBRATION_TIME()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP-CALIBRATION TIME", ref result);
             return result;
         }
         #endregion
@@ -658,11 +658,11 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
-            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE");
+            lstPjCmdValueSet = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE");
             foreach (IIAPjCmdValueSet cmd in lstPjCmdValueSet)
             {
                 KeyValuePair<string, int> kvr = new KeyValuePair<string, int>(cmd.valueName, cmd.valueIdx);
@@ -676,12 +676,12 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupCalibrationMessageCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
-            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
+            result = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
             value = cmdEx.valueIdx;
             return result;
         }
@@ -690,26 +690,26 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupCalibrationMessageCmd(int lProjectorBrightnessControlSetupCalibrationMessage, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
             IIAPjCmdValueSet cmdEx = new IIAPjCmdValueSet();
             cmdEx.valueIdx = lProjectorBrightnessControlSetupCalibrationMessage;
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref cmdEx);
         }
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_STARTUP_CALIBRATION_MESSAGE()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP CALIBRATION MESSAGE", ref result);
             return result;
         }
         #endregion
@@ -718,16 +718,16 @@ namespace LorviZa.Controller
 
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_APPLY()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref result);
             return result;
         }
         /// <summary>
@@ -735,7 +735,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupApplyCmd(int lProjectorBrightnessControlSetupApply, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -743,23 +743,23 @@ namespace LorviZa.Controller
             cmdEx.valueIdx = lProjectorBrightnessControlSetupApply;
             // The callback parameter of this method is never invoked. Callers that need to know
             // when the apply step has been sent cannot rely on it.
-            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref cmdEx);
+            _pjService.SetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL-SETUP APPLY", ref cmdEx);
         }
         #endregion
 
         #region Projector_BRIGHTNESS_CONTROL_PREVIOUS_TARGET_BRIGHTNESS
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_PREVIOUS_TARGET_BRIGHTNESS()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS", ref result);
             return result;
         }
         public List<List<int>> GetProjectorBrightnessControlPreviousTargetCmd()
@@ -769,12 +769,12 @@ namespace LorviZa.Controller
             int lValue = 0;
             int lValueMin = 0;
             int lValueMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.PJLINK, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL SETUP", "BRIGHTNESS CONTROL PREVIOUS TARGET BRIGHTNESS");
             // The reply is used only when it has exactly seven entries. Any other count, or null,
             // returns an empty list. Each entry becomes one triple of value, min and max, kept in
             // the device's order.
@@ -784,7 +784,7 @@ namespace LorviZa.Controller
                 // The value local is shared across all seven entries and never reset. A
                 // non-numeric entry therefore repeats the previous entry's value, or 0 for the
                 // first entry.
-                if (lstCmdReportStruct[0].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[0].Value; }
+                if (lstCmdReportStruct[0].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[0].Value; }
                 lValueMin = lstCmdReportStruct[0].min;
                 lValueMax = lstCmdReportStruct[0].max;
                 lstInfo.Add(lValue);
@@ -793,7 +793,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[1].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[1].Value; }
+                if (lstCmdReportStruct[1].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[1].Value; }
                 lValueMin = lstCmdReportStruct[1].min;
                 lValueMax = lstCmdReportStruct[1].max;
                 lstInfo.Add(lValue);
@@ -802,7 +802,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[2].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[2].Value; }
+                if (lstCmdReportStruct[2].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[2].Value; }
                 lValueMin = lstCmdReportStruct[2].min;
                 lValueMax = lstCmdReportStruct[2].max;
                 lstInfo.Add(lValue);
@@ -811,7 +811,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[3].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[3].Value; }
+                if (lstCmdReportStruct[3].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[3].Value; }
                 lValueMin = lstCmdReportStruct[3].min;
                 lValueMax = lstCmdReportStruct[3].max;
                 lstInfo.Add(lValue);
@@ -820,7 +820,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[4].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[4].Value; }
+                if (lstCmdReportStruct[4].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[4].Value; }
                 lValueMin = lstCmdReportStruct[4].min;
                 lValueMax = lstCmdReportStruct[4].max;
                 lstInfo.Add(lValue);
@@ -829,7 +829,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[5].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[5].Value; }
+                if (lstCmdReportStruct[5].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[5].Value; }
                 lValueMin = lstCmdReportStruct[5].min;
                 lValueMax = lstCmdReportStruct[5].max;
                 lstInfo.Add(lValue);
@@ -838,7 +838,7 @@ namespace LorviZa.Controller
                 lstRes.Add(lstInfo);
 
                 lstInfo = new List<int>();
-                if (lstCmdReportStruct[6].Type == (int)CustomDescType.Number) { lValue = lstCmdReportStruct[6].Value; }
+                if (lstCmdReportStruct[6].Type == (int)ValueParamTypes.VP_Int) { lValue = lstCmdReportStruct[6].Value; }
                 lValueMin = lstCmdReportStruct[6].min;
                 lValueMax = lstCmdReportStruct[6].max;
                 lstInfo.Add(lValue);
@@ -863,14 +863,12 @@ namespace LorviZa.Controller
             int lValue = 0;
             int lValueMin = 0;
             int lValueMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return dicRes;
             }
             List<IIAPjCmdValueSetOther> lstCmdReportStruct = new List<IIAPjCmdValueSetOther>();
-            // This status query goes through the Original protocol type, while every other query
-            // in this class uses PJLINK.
-            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.Original, "BRIGHTNESS CONTROL STATUS", "BRIGHTNESS CONTROL STATUS");
+            lstCmdReportStruct = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "BRIGHTNESS CONTROL STATUS", "BRIGHTNESS CONTROL STATUS");
             if (lstCmdReportStruct != null)
             {
                 foreach (IIAPjCmdValueSetOther cmdEx in lstCmdReportStruct)
@@ -882,7 +880,7 @@ namespace LorviZa.Controller
                             // The value is taken only for PJLinkBool entries. For any other type,
                             // lValue keeps the previous entry's value, or 0 for the first entry,
                             // because it is not reset between cases.
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -894,7 +892,7 @@ namespace LorviZa.Controller
                             break;
                         case "TARGET GAIN":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -904,7 +902,7 @@ namespace LorviZa.Controller
                             break;
                         case "BC LIGHT OUTPUT":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -914,7 +912,7 @@ namespace LorviZa.Controller
                             break;
                         case "FM GAIN":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -924,7 +922,7 @@ namespace LorviZa.Controller
                             break;
                         case "Error":
                             lstInfo = new List<int>();
-                            if (cmdEx.Type == (int)CustomDescType.PJLinkBool) { lValue = cmdEx.Value; }
+                            if (cmdEx.Type == (int)ValueParamTypes.VP_BinInt8) { lValue = cmdEx.Value; }
                             lValueMin = cmdEx.min;
                             lValueMax = cmdEx.max;
                             lstInfo.Add(lValue);
@@ -943,16 +941,16 @@ namespace LorviZa.Controller
 
         /// <summary>
         /// 輝度制御コマンド対応状態取得
-        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.Connected
+        ///   前提条件: GetPjlinkClassAvalibility / PjServiceConnectStatus == (uint)PjServiceConnectStatus.CONNECTED
         /// </summary>
         public bool IsSupportProjector_BRIGHTNESS_MAX_LIGHT_OUTPUT_LEVEL()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.Connected)
+            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
             {
                 return result;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.PJLINK, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", ref result);
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAX LIGHT OUTPUT", "MAX LIGHT OUTPUT", ref result);
             return result;
         }
         #endregion
