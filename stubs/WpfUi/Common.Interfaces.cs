@@ -1,0 +1,13 @@
+// Stand-in for WPF-UI's Wpf.Ui.Common.Interfaces.INavigationAware.
+namespace Wpf.Ui.Common.Interfaces
+{
+    /// <summary>
+    /// A page or view model told when navigation enters or leaves it.
+    /// </summary>
+    public interface INavigationAware
+    {
+        void OnNavigatedTo();
+
+        void OnNavigatedFrom();
+    }
+}
