@@ -1,10 +1,7 @@
 using Microsoft.Win32;
-using LorviZa.Controller.Common;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.Serialize;
 using LorviZa.ViewModels.Pages.Object.Device.Camera;
-using LorviZa.ViewModels.PJMonitor;
 using LorviZa.ViewModels.TestPattern;
 using LorviZa.Utilities;
 using System.Xml.Linq;
@@ -16,6 +13,7 @@ using System.Collections.Concurrent;
 using System.Windows.Media.Media3D;
 using System.Text.Json;
 using LorviZa.Services;
+using System.Collections.Generic;
 
 namespace LorviZa.Common
 {

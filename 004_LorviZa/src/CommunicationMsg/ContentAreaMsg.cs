@@ -1,16 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using IIAController.Service;
 using GarvoLio.Data;
-using IIAService.MessageDataModel;
-using LorviZa.BaseSubController;
-using LorviZa.Interfaces;
 using LorviZa.Model;
-using LorviZa.Model.Communicate.Toolbar;
-using LorviZa.Model.Selection;
-using LorviZa.Service.Imp;
 using LorviZa.ShareMemoryLib;
-using LorviZa.ViewModels.HandleMode;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;

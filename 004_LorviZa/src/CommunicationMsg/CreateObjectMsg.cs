@@ -1,15 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using IIAController.Controller.Projector;
 using GarvoLio.Data;
-using IIAService.MessageDataModel;
-using LorviZa.Extensions;
-using LorviZa.Interfaces;
 using LorviZa.Model;
-using LorviZa.Model.Communicate.Toolbar;
-using LorviZa.Service.Imp;
 using LorviZa.ShareMemoryLib;
-using LorviZa.ViewModels.HandleMode;
 using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;

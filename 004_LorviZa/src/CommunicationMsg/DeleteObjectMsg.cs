@@ -4,7 +4,6 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Service.Imp;
 using LorviZa.ShareMemoryLib;
 
 namespace LorviZa.CommunicationMsg

@@ -5,6 +5,7 @@ using LorviZa.Services;
 using LorviZa.ShareMemoryLib;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
+using System;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -6,6 +6,7 @@ using LorviZa.ShareMemoryLib;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
+using System;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -3,10 +3,10 @@ using GarvoLio.Enumeration;
 using LorviZa.Common;
 using LorviZa.Model;
 using LorviZa.Services;
-using LorviZa.Services.Common;
 using LorviZa.ShareMemoryLib;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
+using System;
 
 namespace LorviZa.CommunicationMsg
 {

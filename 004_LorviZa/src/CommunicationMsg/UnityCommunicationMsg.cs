@@ -1,7 +1,7 @@
 using LorviZa.Model;
-using LorviZa.Services.Common;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
+using System;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -1,11 +1,10 @@
-using LorviZa.Common.Enumerations;
-using LorviZa.MessageLogManager;
 using LorviZa.Model;
 using LorviZa.ShareMemoryLib;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -1,4 +1,3 @@
-using static LorviZa.Main.DetailWindow.RegiProjWindowViewModel;
 using System.ComponentModel;
 
 namespace LorviZa.CommunicationMsg;

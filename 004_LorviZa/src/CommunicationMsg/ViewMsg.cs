@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using LorviZa.ShareMemoryLib;
+using System;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -1,4 +1,3 @@
-using Microsoft.DwayneNeed.Numerics;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using System;

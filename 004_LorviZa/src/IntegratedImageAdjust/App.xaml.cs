@@ -40,15 +40,12 @@ using LorviZa.Views.Pages.Object.Device.FMP;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.ViewModels.Pages.Object.Device.LedDisplay;
 using LorviZa.ViewModels.FMP;
 using LorviZa.Views.Windows.ColorMatching;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Controller.ColorMatching;
 using GarvoLio.Enumeration;
 using static GarvoLio.Enumeration.ApplicationSettingTypes;
 using LorviZa.ViewModels.CMS.Playlist;
-using MahApps.Metro.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Projector;
 

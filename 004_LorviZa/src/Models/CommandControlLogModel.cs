@@ -1,4 +1,3 @@
-using LorviZa.ViewModels.VisualSoftwareSuiteVM;
 
 namespace LorviZa.Models
 {

@@ -1,3 +1,4 @@
+using System;
 #nullable enable
 
 namespace LorviZa.Models;

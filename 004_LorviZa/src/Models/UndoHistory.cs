@@ -1,6 +1,8 @@
 using LorviZa.ViewModels.Contents;
 using System.Windows.Controls;
 using System.Windows;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Models;
 

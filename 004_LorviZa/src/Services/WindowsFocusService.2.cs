@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Interop;
 using LorviZa.Views;
-using LorviZa.Views.MessageBox;
 
 namespace LorviZa.Services;
 /// <summary>

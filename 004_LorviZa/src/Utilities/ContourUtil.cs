@@ -3,16 +3,15 @@ using System.Windows.Media;
 using System.Windows.Input;
 using LorviZa.Model;
 using System.Collections.ObjectModel;
-using IIAController.Util;
 using GarvoLio.Data;
 using Point = System.Windows.Point;
 using LorviZa.Views.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using Model.Helper;
-using LorviZa.Views.Alert;
 using static LorviZa.Utlity.Utility;
 using static GarvoLio.Data.ContourActionData;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
-using LorviZa.Models.Bean;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using System;

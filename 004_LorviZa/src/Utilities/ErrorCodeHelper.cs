@@ -4,7 +4,6 @@ using log4net;
 
 using LorviZa.Models;
 
-using Lorvolin.Projector.Common.TP;
 
 namespace LorviZa.Utilities
 {

@@ -3,6 +3,9 @@ using System.Diagnostics;
 using LorviZa.Controller;
 using LorviZa.Service;
 using LorviZa.Views.Pages.Contents;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace LorviZa.Utilities;
 

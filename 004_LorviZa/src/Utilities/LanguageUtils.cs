@@ -1,6 +1,7 @@
 using GarvoLio.Enumeration;
 using System.Globalization;
 using System.Windows;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

@@ -11,6 +11,8 @@ using System.Windows;
 using System.Windows.Threading;
 using IIAController.Controller;
 using CommunityToolkit.Mvvm.Messaging;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

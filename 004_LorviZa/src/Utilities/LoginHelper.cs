@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web;
 using LorviZa.Utilities;
-using GarvoLio.RequestModels;
 using LorviZa.SingletonModel;
 using LorviZa.Controls;
 using static IIAService.ResponseModels.GetFilesResponseModel;

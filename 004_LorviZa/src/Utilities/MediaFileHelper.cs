@@ -22,10 +22,8 @@ using System.Windows.Media.Imaging;
 using ImageConverter = System.Drawing.ImageConverter;
 using ImageSource = System.Windows.Media.ImageSource;
 using PixelFormats = System.Windows.Media.PixelFormats;
-using LorviZa.BD;
 using Point = System.Windows.Point;
 using Rectangle = System.Drawing.Rectangle;
-using SongInfo = LorviZa.Model.SongInfo;
 
 namespace LorviZa.Utilities;
 

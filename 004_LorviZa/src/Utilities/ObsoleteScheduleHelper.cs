@@ -1,7 +1,5 @@
 using IIAController.Controller;
-using LorviZa.CmsProvider;
 using LorviZa.Controller;
-using LorviZa.Dialog;
 using LorviZa.Model;
 using SharpCompress.Common;
 using SharpCompress.Readers;

@@ -6,6 +6,7 @@ using LorviZa.Model;
 using LorviZa.Utilities;
 using System.Collections.Concurrent;
 using System.Windows;
+using System.Threading.Tasks;
 
 namespace LorviZa.Utilities
 {

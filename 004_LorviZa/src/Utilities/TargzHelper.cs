@@ -6,6 +6,8 @@ using SharpCompress.Archives.Tar;
 using SharpCompress.Common;
 using SharpCompress.Common.Tar;
 using SharpCompress.Readers.Tar;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

@@ -1,6 +1,8 @@
 using LorviZa.Models;
 using CommunityToolkit.Mvvm.Messaging;
 using static LorviZa.ViewModels.Messager.MessageToken;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

@@ -1,11 +1,9 @@
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Input;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.PopupBox;
 using LorviZa.ViewModels;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Contents;

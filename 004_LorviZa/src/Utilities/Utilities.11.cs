@@ -2,7 +2,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.QuantizerAlgorithm;
 using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
@@ -10,6 +9,8 @@ using GarvoLio.Data;
 using System.Text.RegularExpressions;
 using static LorviZa.Controller.LogViewManager;
 using System.IO;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

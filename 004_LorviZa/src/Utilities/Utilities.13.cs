@@ -5,16 +5,11 @@ using Newtonsoft.Json.Linq;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Dialogs;
-using LorviZa.Enums;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.SingletonModel;
-using LorviZa.Toolkits.SwitchPage;
-using LorviZa.Utilities.Dialogs;
 using LorviZa.ViewModels;
 using LorviZa.Views;
-using LorviZa.Views.Dialogs;
 using LorviZa.Views.Windows;
 using System.Collections;
 using System.IO;
@@ -24,7 +19,8 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Web;
 using System.Windows;
-using Runtime = LorviZa.Model.Runtime;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

@@ -1,12 +1,9 @@
 using IIAController.Controller;
 using log4net;
 using LorviZa.Controller;
-using LorviZa.Devices.Orbits;
-using LorviZa.Extensions;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels;
-using LorvolinConnect.Unicast.FMP.Ethernet;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,7 +12,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Windows;
-using WIA_LN_CALIB_CTRL;
 using SaveDataSim = LorviZa.Model.SaveDataSim;
 
 namespace LorviZa.Utilities

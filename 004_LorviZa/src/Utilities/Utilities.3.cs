@@ -3,7 +3,6 @@ using System.IO.Compression;
 using System.Windows.Media.Imaging;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Extensions;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.SingletonModel;

@@ -15,14 +15,10 @@ using GarvoLio.Data;
 using LorviZa.SingletonModel;
 using IIAController.Controller;
 using static LorviZa.Controller.ProjectManager;
-using LorviZa.Main;
-using LorviZa.Updates;
 using LorviZa.Views.Windows;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
 using LorviZa.Controls;
 using LorviZa.CommunicationMsg;
-using LorviZa.UserControls.PanelSettings;
-using LorviZa.UserControls.GlobalSettings.VirtualResolution;
 using LorviZa.IntegratedImageAdjust;
 using IIAService;
 using LorviZa.Services;
@@ -46,19 +42,11 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 using TreeView = System.Windows.Controls.TreeView;
 using Path = System.IO.Path;
 using System.Windows.Markup;
-using IIA_Data;
 using ListView = System.Windows.Controls.ListView;
 using Clipboard = System.Windows.Clipboard;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using MouseWheelEventArgs = System.Windows.Input.MouseWheelEventArgs;
-using GotoChildLayoutMsg = IIA_Data.GotoChildLayoutMsg;
-using GarvoLio.DataModel;
-using GarvoLio.Utilities;
-using ViewFileMOdel = LorviZa.Model.ViewFileModel;
-using IIAController.Controller.Project;
-using IIAController.Controller.Global;
-using IIAController.Controller.Filer;
 
 namespace LorviZa.Utilities
 {

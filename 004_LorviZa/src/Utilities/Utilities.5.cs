@@ -15,11 +15,11 @@ using Image = System.Drawing.Image;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Rectangle = System.Drawing.Rectangle;
-using IIAController.Controller.Entity;
 using GarvoLio.Data;
 using IIAController.Controller;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System;
 
 namespace LorviZa.Utilities;
 

@@ -8,7 +8,6 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
 using IIAController.Controller;
 using GarvoLio.Data;
-using VisualSoftwareSuite.Common.SenderFilter;
 
 
 namespace LorviZa.Utilities

@@ -17,7 +17,6 @@ using LorviZa.Service;
 using LorviZa.ViewModels;
 using LorviZa.Views.Windows;
 using LorviZa.SingletonModel;
-using LorviZa.Extensions;
 using Newtonsoft.Json;
 using System.Net.Http;
 using LorviZa.Views.Pages;

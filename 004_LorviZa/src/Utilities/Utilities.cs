@@ -11,7 +11,6 @@ using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Windows;
-using LorviZa.Extensions;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using LorviZa.SingletonModel;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Config;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.ViewModels.Contents;

@@ -1,11 +1,9 @@
-using IIA.Model.Json;
 using LorviZa.Controller;
 using LorviZa.Model;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using System.Linq;
-using LorviZa.Base;
 using System.Net.Http;
 
 

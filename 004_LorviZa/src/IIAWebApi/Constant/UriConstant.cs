@@ -1,7 +1,4 @@
-using Defines;
 using IIAController;
-using GarvoLio.MMCS;
-using IIAService.UserInfo;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
 using ProjectorSettingSimulator.ProjectorModel.Json;

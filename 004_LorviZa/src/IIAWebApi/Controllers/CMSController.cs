@@ -16,6 +16,7 @@ using Microsoft.AspNetCore.Authentication;
 using log4net;
 using IIA.WebApi.DataModel;
 using GarvoLio.Data;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Controllers;
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using IIAWebApi.Constant;
 using IIAWebApi.Interface;
 using IIAWebApi.DataModel;
-using IIAWebApi.Extensions;
 using Microsoft.AspNetCore.Authorization;
 using IIAWebApi.Model;
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace IIAWebApi.DataModel
 {
     public class MMCSStartDeviceIdDataModel

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Authentication;
 using Microsoft.Extensions.Options;
 using String = System.String;
 using AuthorizationHeaderValue = System.Net.Http.Headers.AuthenticationHeaderValue;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Helper;
 

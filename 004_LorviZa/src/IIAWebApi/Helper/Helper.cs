@@ -14,6 +14,8 @@ using IIAWebApi.Constant;
 using IIA.WebApi.DataModel;
 using System.Text;
 using System.Security.Cryptography;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 namespace IIAWebApi.Helper
 {
     public class Helper : IIAWebApi.Interface.IHelper

@@ -1,6 +1,7 @@
 using IIA.WebApi.DataModel;
 using IIAWebApi.Interface;
 using Microsoft.Extensions.DependencyInjection;
+using System;
 namespace IIAWebApi.Helper
 {
     public class UserContextProxy : IUserContextProxy

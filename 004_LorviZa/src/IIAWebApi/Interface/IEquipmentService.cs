@@ -1,14 +1,10 @@
 using IIAWebApi.DataModel;
 using IIAWebApi.ViewModel;
-using LorviZa.Common.Define;
-using LorviZa.Common.Setting;
 using LorviZa.Model;
-using LorviZa.PJLink;
 using LorviZa.Service;
-using LorviZa.ViewModels.RegisterCameraViewModel;
-using LorviZa.ViewModels.RegisterFmpViewModel;
-using LorviZa.ViewModels.RegisterProjectorViewModel;
-using LorviZa.Views.DetailWindow;
+using static LorviZa.ViewModels.RegisterCameraViewModel;
+using static LorviZa.ViewModels.RegisterFmpViewModel;
+using static LorviZa.ViewModels.RegisterProjectorViewModel;
 using System.Collections.Generic;
 
 namespace IIAWebApi.Interface

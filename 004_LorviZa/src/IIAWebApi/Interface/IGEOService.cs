@@ -2,7 +2,8 @@ using IIAWebApi.Model;
 using IIAWebApi.ViewModel;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Views.DetailWindow;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Interface
 {

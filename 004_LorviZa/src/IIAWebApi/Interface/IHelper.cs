@@ -1,6 +1,9 @@
 using IIAWebApi.Model;
 using Newtonsoft.Json;
 using IIA.WebApi.DataModel;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
 
 
 namespace IIAWebApi.Interface

@@ -1,4 +1,5 @@
 using IIAWebApi.DataModel;
+using System.Collections.Generic;
 
 namespace IIAWebApi.Interface;
 

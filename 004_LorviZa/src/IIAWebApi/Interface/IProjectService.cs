@@ -1,6 +1,6 @@
 using IIA.WebApi.DataModel;
-using IIA; 
 using IIAWebApi.Model;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Interface
 {

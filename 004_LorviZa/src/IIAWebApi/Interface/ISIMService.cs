@@ -1,4 +1,6 @@
 using ProjectorSettingSimulator.ProjectorModel.Json;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Interface
 {

@@ -1,4 +1,5 @@
 using IIAWebApi.Constant;
+using System.Collections.Generic;
 
 namespace IIAWebApi.Model;
 

@@ -24,7 +24,7 @@ using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.CMS.Playlist;
 using LorviZa.ViewModels.CMS.Schedule;
-using LorviZa.ViewModels.RegisterFmpViewModel;
+using static LorviZa.ViewModels.RegisterFmpViewModel;
 
 
 namespace IIAWebApi.Service

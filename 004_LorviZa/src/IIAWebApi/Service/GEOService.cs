@@ -6,8 +6,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Localization;
-using LorviZa.Utilities.LogUtilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -37,7 +35,6 @@ using CustomizedStatusCode = IIAWebApi.Constant.CustomizedStatusCode;
 using Point = System.Drawing.Point;
 using Size = System.Windows.Size;
 using Newtonsoft.Json.Linq;
-using LorviZa.Model.Helpers;
 
 
 namespace IIAWebApi.Service

@@ -1,11 +1,9 @@
 namespace IIAWebApi.Service
 {
-    using LorviZa.SingletonModel.Interface;
     using System.Windows;
     using LorviZa.SingletonModel;
     using LorviZa.Utilities;
     using LorviZa.Model;
-    using LorviZa.Properties;
     using Wpf.Ui.Controls;
     using Microsoft.Win32;
     using LorviZa.Controller;
@@ -13,8 +11,6 @@ namespace IIAWebApi.Service
     using LorviZa.Service;
     using IIAService;
     using static LorviZa.Utilities.OSHelper;
-    using IIAController.Controller.Network;
-    using LorviZa.ViewModels.MAP;
 
     /// <summary>
     /// Holds no state and takes no dependencies; the constructor is empty, so creating an instance

@@ -2,6 +2,8 @@ using IIAWebApi.Constant;
 using IIAWebApi.DataModel;
 using IIAWebApi.Interface;
 using System.Net.Http;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Service
 {

@@ -12,6 +12,7 @@ using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.CMS.Playlist;
 using System.Net.Http;
+using System.Threading.Tasks;
 
 namespace IIAWebApi.Service
 {

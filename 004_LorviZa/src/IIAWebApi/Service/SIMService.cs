@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using IIAWebApi.Constant;
 using IIAWebApi.DataModel;
-using IIAWebApi.Filter;
 using IIAWebApi.Interface;
 using IIAWebApi.Model;
 using Newtonsoft.Json;

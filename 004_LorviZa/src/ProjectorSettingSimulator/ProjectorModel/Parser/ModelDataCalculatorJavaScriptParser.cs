@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System.IO;
-using LorviZa.Models.XML;
 using System.Xml;
 
 namespace ProjectorSettingSimulator.ProjectorModel.Parser

@@ -1,18 +1,3 @@
-using Acme.Connect.IIA.Controller;
-using Acme.Connect.IIA.Controls;
-using Acme.Connect.IIA.CONTRL;
-using Acme.Connect.IIA.Model;
-using Acme.Connect.IIA.Models;
-using Acme.Connect.IIA.Service;
-using Acme.Connect.IIA.Utilities;
-using Acme.Connect.IIA.ViewModels.Common;
-using Acme.Connect.IIA.ViewModels.Messager;
-using Acme.Connect.IIA.Views.Pages;
-using Acme.Connect.IIA.Views.Pages.Contents;
-using Acme.Connect.IIA.Views.Windows;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.BlkWalShp;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.Exposure;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.GeoEdgeBlk;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -29,17 +14,9 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
-using Acme.Connect.IIA.Properties;
-using Acme.Connect.IIA.Model.Data;
-using Amateras.Services;
-using Acme.Connect.IIA.ViewModels.Camera;
 using IIAController.Controller;
-using Acme.Connect.IIA.Common;
 using GarvoLio.Data;
-using Acme.Connect.IIA.Commons;
 using System.Windows.Media.Converters;
-using IIACommon;
-using Acme.Connect.IIA.SingletonModel;
 
 namespace Acme.Connect.IIA.ViewModels.Contents
 {
