@@ -25,7 +25,7 @@ using System.Windows.Shapes;
 
 namespace LorviZa.Utilities
 {
-    public class Utilities
+    public partial class Utilities
     {
         #region Public基础方法
         /// <summary>

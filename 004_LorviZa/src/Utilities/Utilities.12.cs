@@ -2,7 +2,7 @@ using System.Threading;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Utilities
 {

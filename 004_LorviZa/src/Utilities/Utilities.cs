@@ -28,15 +28,13 @@ using Point = System.Windows.Point;
 
 namespace LorviZa.Utilities
 {
-    public class Utilities
+    public partial class Utilities
     {
         [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "GetPrivateProfileString")]
         private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
 
-        public static string requestCode;
-        static string licenseConfigFilePath = "\\Configs\\IIALicense.Json";        // true or false 指標是否授權 , integer 指標授權綁定的硬體序號
-        static string licenseActivationFilePath = "\\Configs\\License.Json";         //指標授權文件紀錄
-        public static SortedList ACTIVAACTIVATION_CODE_CHANGE;
+        // requestCode, the licence file paths and ACTIVAACTIVATION_CODE_CHANGE are declared once, in
+        // Utilities.13.cs (the paths that CommonConst and LicenseUtility use).
 
         #region CommandMethod
         public static void CloseWindow(DependencyObject dependencyObject)
@@ -165,7 +163,6 @@ namespace LorviZa.Utilities
             };
             longPressTimer.Start();
         }
-        static long longPressTimerCount;
 
 
 
