@@ -1,3 +1,14 @@
+using LorviZa.Controller;
+using LorviZa.Controls;
+using LorviZa.Model;
+using LorviZa.Models;
+using LorviZa.Service;
+using LorviZa.Utilities;
+using LorviZa.ViewModels.Common;
+using LorviZa.ViewModels.Messager;
+using LorviZa.Views.Pages;
+using LorviZa.Views.Pages.Contents;
+using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -14,11 +25,14 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
+using LorviZa.ViewModels.Camera;
 using IIAController.Controller;
+using LorviZa.Common;
 using GarvoLio.Data;
 using System.Windows.Media.Converters;
+using LorviZa.SingletonModel;
 
-namespace Acme.Connect.IIA.ViewModels.Contents
+namespace LorviZa.ViewModels.Contents
 {
     /// <summary>
     /// Auto black leevl setting的class
