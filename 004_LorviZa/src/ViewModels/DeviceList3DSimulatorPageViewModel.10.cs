@@ -1,13 +1,9 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.DrawCommon;
 using LorviZa.Models;
-using LorviZa.Models.MasterData;
-using LorviZa.Models.ModelConfig;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Helper;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System;
@@ -17,7 +13,6 @@ using System.Linq;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Model;
-using LorviZa.Models.MemoryDB;
 using SharpCompress.Common;
 using Wpf.Ui;
 using IIAController;
@@ -28,7 +23,6 @@ using System.Windows;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
 using static LorviZa.ViewModels.DeviceListPageViewModel;
 using Newtonsoft.Json.Linq;
-using LorviZa.Helpers;
 using static System.Net.Mime.MediaTypeNames;
 using System.Runtime.CompilerServices;
 
@@ -236,14 +230,14 @@ namespace LorviZa.ViewModels
             // Refresh the visuals in the tree after FMP link/unlink to display correct visibility of the pane on the screen
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.PROJECTOR || item.DeviceType == ObjectTypes.FMP)
+                if (item.DeviceType == ObjectTypes.Projector || item.DeviceType == ObjectTypes.Fmp)
                 {
                     // A fully paired projector or FMP has pairing disabled and its type reset to
                     // UNPAIRED; any other one can still be paired.
                     if (IsCurrentItemFullyPaired(item))
                     {
                         item.PairingIsEnabled = false;
-                        item.PairingType = PairingTypes.UNPAIRED;
+                        item.PairingType = PairingTypes.NotPaired;
                     }
                     else
                     {
@@ -291,7 +285,7 @@ namespace LorviZa.ViewModels
                         deviceInfo.ObjectID = fmpOutput.ObjId;
                         deviceInfo.DeviceName = fmpOutput.ObjName;
                         deviceInfo.IpAddress = fmpOutput.FmpInfo.IpAddress;
-                        deviceInfo.DeviceType = ObjectTypes.FMP_OUTPUT;
+                        deviceInfo.DeviceType = ObjectTypes.FmpOutput;
                         deviceInfo.PairingIsEnabled = fmpOutput.PairingIsEnabled;
                         deviceInfo.IsSupportPairing = fmpOutput.IsSupportPairing;
                         // A new output node always starts with an empty, non-null child list, so
@@ -618,12 +612,12 @@ namespace LorviZa.ViewModels
             // Refresh the visuals in the tree after FMP link/unlink to display correct visibility of the pane on the screen
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.PROJECTOR || item.DeviceType == ObjectTypes.FMP)
+                if (item.DeviceType == ObjectTypes.Projector || item.DeviceType == ObjectTypes.Fmp)
                 {
                     if (IsCurrentItemFullyPaired(item))
                     {
                         item.PairingIsEnabled = false;
-                        item.PairingType = PairingTypes.UNPAIRED;
+                        item.PairingType = PairingTypes.NotPaired;
                     }
                     else
                     {
@@ -822,12 +816,12 @@ namespace LorviZa.ViewModels
             // Refresh the visuals in the tree after Camera link/unlink to display correct visibility of the pane on the screen
             DeviceCollection.ToList().ForEach(item =>
             {
-                if (item.DeviceType == ObjectTypes.PROJECTOR || item.DeviceType == ObjectTypes.FMP)
+                if (item.DeviceType == ObjectTypes.Projector || item.DeviceType == ObjectTypes.Fmp)
                 {
                     if (IsCurrentItemFullyPaired(item))
                     {
                         item.PairingIsEnabled = false;
-                        item.PairingType = PairingTypes.UNPAIRED;
+                        item.PairingType = PairingTypes.NotPaired;
                     }
                     else
                     {

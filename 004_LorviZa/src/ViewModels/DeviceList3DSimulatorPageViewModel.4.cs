@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
-using IIAController.Controller.Common;
 using log4net;
 using log4net.Config;
 using log4net.Repository;
@@ -10,16 +9,12 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Hosting;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Dao;
-using LorviZa.Helpers;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Model.Base;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.Pages.DeviceList;
 using LorviZa.Views.Pages.Object;
 using LorviZa.Views.Pages.TestPattern;
 using LorviZa.Views.Windows;
@@ -805,7 +800,7 @@ namespace LorviZa.ViewModels
             {
                 // Player outputs and projectors pair by exporting content, which needs the user's
                 // confirmation first.
-                if (Result.DeviceType == ObjectTypes.FmpOutput || Result.DeviceType == ObjectTypes.ProjectorObject)
+                if (Result.DeviceType == ObjectTypes.FmpOutput || Result.DeviceType == ObjectTypes.Projector)
                 {
                     //Export コンテンツ↑
 
@@ -828,7 +823,7 @@ namespace LorviZa.ViewModels
                     }
                     // The node is marked paired only after the export call returns, so the tree
                     // shows the new state straight away.
-                    Result.PairingType = GarvoLio.Enumeration.PairingTypes.Pairing;
+                    Result.PairingType = GarvoLio.Enumeration.PairingTypes.Paired;
                     return;
                 }
                 // Every other device type pairs directly with no confirmation.

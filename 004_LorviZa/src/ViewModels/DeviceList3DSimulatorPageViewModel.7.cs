@@ -13,7 +13,6 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Service.Interface;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
@@ -304,7 +303,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
 
                         // With any dimension collection selected, the shift-key option is turned
                         // off for the collection filter.
-                        var dimensionCount = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.DIMENSION).Where(coll => coll.IsCurrentSelected).ToList().Count;
+                        var dimensionCount = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.Dimension).Where(coll => coll.IsCurrentSelected).ToList().Count;
                         if (dimensionCount >= 1)
                         {
                             isShowOk = false;
@@ -350,7 +349,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // Keep the camera object before it is removed so the delete callback can reset its
             // TextureReceiver.
             CameraObject obj= null;
-            if(deleteTreeNode.DeviceType == ObjectTypes.CAMERA)
+            if(deleteTreeNode.DeviceType == ObjectTypes.Camera)
             {
                 obj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID) as CameraObject;
             }
@@ -570,7 +569,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (deleteTreeNode != null)
             {
                 CameraObject obj =null;
-                if(deleteTreeNode.DeviceType == ObjectTypes.CAMERA)
+                if(deleteTreeNode.DeviceType == ObjectTypes.Camera)
                 {
                     obj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID) as CameraObject;
                 }
@@ -690,7 +689,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (IsOnlySingleCollection)
             {
                 objectName = DeviceCollection
-                    .Where(node => node.DeviceType == ObjectTypes.DIMENSION)
+                    .Where(node => node.DeviceType == ObjectTypes.Dimension)
                     .Where(coll => coll.IsCurrentSelected)
                     .ToList()[0].ObjectID;
             }

@@ -5,22 +5,16 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using IIAController.GeometryAdjustModule;
 using GarvoLio;
-using GarvoLio.ViewBaseModel;
 using LorviZa.Controller;
-using LorviZa.DBAccess;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.CMSWebAPIService.Model;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.AssetManagement;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Pages.Adjustment;
 using LorviZa.Views.Pages.Command;
 using LorviZa.Views.Pages.TestPattern;
 using LorviZa.Views.Windows;
@@ -181,7 +175,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -233,7 +227,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -279,7 +273,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -315,7 +309,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -409,7 +403,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 {
                     result.Add(foundNode.ObjectID);
                 }
-                else if (foundNode.DeviceType == ObjectTypes.ContentArea || foundNode.DeviceType == ObjectTypes.L_PROJECTOR || foundNode.DeviceType == ObjectTypes.R_PROJECTOR)
+                else if (foundNode.DeviceType == ObjectTypes.ContentsOutline || foundNode.DeviceType == ObjectTypes.L_PROJECTOR || foundNode.DeviceType == ObjectTypes.R_PROJECTOR)
                 {
                     if (foundNode.ChildDevice == null)
                     {
@@ -600,7 +594,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 // && binds tighter than ||, so each line is one device type checked against its
                 // own link test.
                 var flgImlinked = nodeForConfirm.DeviceType == ObjectTypes.Camera && MasterDataManager.Default.CameraIsLinked(nodeForConfirm.ObjectID) ||
-                    nodeForConfirm.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.FmpIsLinked(nodeForConfirm.ObjectID) ||
+                    nodeForConfirm.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.FmpIsLinked(nodeForConfirm.ObjectID) ||
                     nodeForConfirm.DeviceType == ObjectTypes.Projector && MasterDataManager.Default.ProjectorIsLinked(nodeForConfirm.ObjectID) ||
                     nodeForConfirm.DeviceType == ObjectTypes.FmpOutput && MasterDataManager.Default.FmpOutputIsLinked(nodeForConfirm.ObjectID);
 
@@ -612,7 +606,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 {
                     continue;
                 }
-                else if ((nodeForConfirm.DeviceType == ObjectTypes.ContentArea || nodeForConfirm.DeviceType == ObjectTypes.R_PROJECTOR)
+                else if ((nodeForConfirm.DeviceType == ObjectTypes.ContentsOutline || nodeForConfirm.DeviceType == ObjectTypes.R_PROJECTOR)
                     && nodeForConfirm.ChildDevice != null && nodeForConfirm.ChildDevice.Count > 0)
                 {
                     continue;
@@ -670,7 +664,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     MessageBoxWindow.ShowWarningDialog(null, "GL_Warning", "WM_OnSite_LinkedDeviceDel_Content");
                     return;
                 }
-                if (foundNode.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.FmpIsLinked(foundNode.ObjectID))
+                if (foundNode.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.FmpIsLinked(foundNode.ObjectID))
                 {
                     MessageBoxWindow.ShowWarningDialog(null, "GL_Warning", "WM_OnSite_LinkedDeviceDel_Content");
                     return;
@@ -686,7 +680,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     return;
                 }
                 string msgText;
-                if (foundNode.DeviceType == ObjectTypes.ContentArea)
+                if (foundNode.DeviceType == ObjectTypes.ContentsOutline)
                 {
                     msgText = LanguageUtils.GetLanguageText("O_Delete_Msg_CArea");
                 }
@@ -707,7 +701,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
                     // Deleting an FMP also removes its outputs, so the callback also runs when the
                     // shown node is one of those outputs.
-                    if (foundNode.DeviceType == ObjectTypes.FMP)
+                    if (foundNode.DeviceType == ObjectTypes.Fmp)
                     {
                         bool isFmpDelete = false;
                         if (foundNode.ChildDevice != null)

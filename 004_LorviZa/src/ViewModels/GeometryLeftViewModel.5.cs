@@ -21,8 +21,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.UserControls;
-using LorviZa.Views.Wpf_Ui.Controls;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.ViewModels
@@ -40,7 +38,7 @@ namespace LorviZa.ViewModels
             if (string.IsNullOrEmpty(objId))
                 return 0;
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, objId) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objId) as ProjectorController;
 
             try
             {
@@ -437,7 +435,7 @@ namespace LorviZa.ViewModels
                     {
                         // A device id with no projector controller is skipped without any message,
                         // so the other devices still receive OFF.
-                        var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceId) as ProjectorController;
+                        var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId) as ProjectorController;
 
                         controller?.SetTestPattern("OFF");
                     }));
@@ -446,6 +444,7 @@ namespace LorviZa.ViewModels
             }
         }
 
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.7.cs
         [ObservableProperty]
         private bool _sortIsEnabled;
 
@@ -487,6 +486,7 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         private Visibility _isShowAddMenu;
+#endif
 
         protected override void OnActivated()
         {

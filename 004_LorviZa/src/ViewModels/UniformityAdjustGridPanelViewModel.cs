@@ -4,11 +4,9 @@ using log4net.Util;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Services.Pages;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
-using ProjectCommonFunction;
 
 namespace LorviZa.ViewModels
 {
@@ -75,7 +73,7 @@ namespace LorviZa.ViewModels
         { 
             base.UpdateShowData(strObjId);
             _pjObjId = strObjId;
-            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Pj, strObjId);
+            _pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId);
         }
 
         /// <summary>

@@ -4,9 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using log4net;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.ExtToolInterface;
-using LorviZa.IIAController.Controller;
-using LorviZa.GarvoLio.Data;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
@@ -17,7 +14,6 @@ using LorviZa.ViewModels.Pages.Object.Device.Camera;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
 using LorviZa.ViewModels.Pages.Object.LedDisplay;
 using LorviZa.ViewModels.Pages.Object.Light;
-using LorviZa.ViewModels.Pages.Object.Speaker;
 using LorviZa.ViewModels.Pages.Object.Stage;
 using LorviZa.ViewModels.Pages.Object.Structure;
 using LorviZa.ViewModels.Pages.Object.Structure.Cube;
@@ -26,8 +22,6 @@ using LorviZa.ViewModels.Pages.Object.Structure.Human;
 using LorviZa.ViewModels.Pages.Object.Structure.Plane;
 using LorviZa.ViewModels.Pages.Object.Structure.Pyramid;
 using LorviZa.ViewModels.Pages.Object.Structure.Screen;
-using LorviZa.ViewModels.Pages.Transform;
-using LorviZa.ViewModels.Pages.Window;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels.MultiControl;
 using System;
@@ -38,7 +32,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using LorviZa.GarvoLio;
 using IIAController.Controller;
 using GarvoLio.Data;
 using GarvoLio;
@@ -227,7 +220,7 @@ namespace LorviZa.ViewModels.Common
                 {
                     // The controller is looked up by the parent FMP's id, not the output id,
                     // because one processor serves all of its outputs.
-                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmpObj.ObjId);
+                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObj.ObjId);
                 }
             }
 
@@ -275,7 +268,7 @@ namespace LorviZa.ViewModels.Common
             ProjectorObject? objProj = MasterDataManager.Default.GetObject(pObjectId) as ProjectorObject;
             if (objProj != null)
             {
-                controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, objProj.ObjId);
+                controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objProj.ObjId);
             }
             return controller;
         }

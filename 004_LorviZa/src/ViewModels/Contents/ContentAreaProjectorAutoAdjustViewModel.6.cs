@@ -2,16 +2,12 @@ using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Presenter;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Camera.CheckPointResult;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Frame;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Pages.AutoGeoBlending;
-using LorviZa.Views.Pages.ProjectorDialog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,7 +170,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var deviceId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                     var device = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR_CONTROLLER, deviceId);
+                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
                     controller.SetProjectorQPD(1);
                     controller.SetStatusEnable(false);
@@ -250,7 +246,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var deviceId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                     var device = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR_CONTROLLER, deviceId);
+                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
                     void ActionMethod()
                     {

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Common;
 using LorviZa.Model;
-using LorviZa.Service.LogService.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using System;
@@ -15,7 +14,7 @@ namespace LorviZa.ViewModels.Contents
     /// Right-hand panel for a device page. It has the same name, page and auto-adjust logic as the
     /// projector panel, plus a manual-adjust flag that no code shown here changes.
     /// </summary>
-    public class ContentsDeviceRightPanelViewModel : BasePageViewModel
+    public partial class ContentsDeviceRightPanelViewModel : BasePageViewModel
     {
         /// <summary>
         /// チェックボックス制御 

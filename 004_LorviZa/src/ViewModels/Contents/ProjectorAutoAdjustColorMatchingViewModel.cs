@@ -6,15 +6,11 @@ using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Messages;
-using LorviZa.Views.Contents;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using LorviZa.Views.Windows.AutoAdjust.BlackLev;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Messages;
 using LorviZa.Views.Pages.Projector;
-using LorviZa.Views.Pages.Projector.AutoAdjust;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -31,6 +27,8 @@ using System.Windows.Threading;
 using static LorviZa.Model.AutoFocus;
 using static LorviZa.Model.PjModels;
 using static LorviZa.Views.Windows.ErrorMessageWindow;
+using LorviZa.IntegratedImageAdjust;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -354,7 +352,7 @@ namespace LorviZa.ViewModels.Contents
                 settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
                 settingInfo.TargetPjId = TargetPjIdx + 1;
 
-                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                 settingInfo.PJGammaValue = projcontroller.GetProjectorGamma();
             }
 
@@ -720,7 +718,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string pjID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
 
-                        ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjID);
+                        ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
                         if (projcontroller != null)
                         {
                             // The first projector sets the reference light-source group. Any later
@@ -938,7 +936,7 @@ namespace LorviZa.ViewModels.Contents
                     settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
                     settingInfo.TargetPjId = TargetPjIdx + 1;
 
-                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                     settingInfo.PJGammaValue = projcontroller.GetProjectorGamma();
                 }
 
@@ -976,7 +974,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
 
-                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
                         cameracontroller.GetCameraSetting(); // 常に最新の露出設定を取得する
@@ -1045,7 +1043,7 @@ namespace LorviZa.ViewModels.Contents
                 imageFile += "\\color_matching_capture.png";
 
                 CamLayout item = _contents.CamLayoutInfo.CamLayoutList[i];
-                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
                 if (camController != null)
                 {
                     // Live view is stopped after the still capture.
@@ -1186,7 +1184,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else
                 {
-                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjID);
+                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
                     if (projcontroller != null)
                     {
                         IIAPjCmdValueSet? valueset = projcontroller.GetColorMatchingMode();
@@ -1249,7 +1247,7 @@ namespace LorviZa.ViewModels.Contents
         private int GetColorMatchingMode(int pjIdx)
         {
             int mode = 0;
-            ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[pjIdx].DeviceID);
+            ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[pjIdx].DeviceID);
             if (projcontroller != null)
             {
                 IIAPjCmdValueSet? valueset = projcontroller.GetColorMatchingMode();
@@ -1415,7 +1413,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
 
-                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
                         bool retflg = cameracontroller.GetCameraSettingFromPre(ExposureType.COLOR_MATCH);

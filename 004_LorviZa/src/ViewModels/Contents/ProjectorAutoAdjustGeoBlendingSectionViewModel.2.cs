@@ -2,19 +2,12 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Budi.Controllers;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.Contents;
-using LorviZa.Models.Settings;
-using LorviZa.Resources.Strings;
-using LorviZa.UC;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Settings;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Views.Pages.Dialog;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Concurrent;
@@ -27,12 +20,10 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Resources.Language;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Helpers;
 using Format = LorviZa.Budi.Model.Format;
-using LorviZa.Budi.Models;
 using Image = System.Windows.Controls.Image;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {

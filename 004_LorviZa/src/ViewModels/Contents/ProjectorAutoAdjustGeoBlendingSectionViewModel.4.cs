@@ -2,9 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.Project;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.General;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
@@ -16,10 +14,7 @@ using System.IO;
 using System.Xml.Linq;
 using SharpCompress.Readers;
 using SharpCompress.Archives;
-using LorviZa.ViewModels.Auth;
 using System.Windows.Controls;
-using LorviZa.ViewModels.Controls;
-using LorviZa.Configurations;
 using LorviZa.Controller;
 using LorviZa.Services;
 using LorviZa.Common;
@@ -27,6 +22,7 @@ using LorviZa.Utilities;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Service;
 using LorviZa.Views.Pages;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -53,7 +49,7 @@ namespace LorviZa.ViewModels.Contents
                         var pj = MasterDataManager.Default.GetObject(projectorId) as ProjectorObject;
                         if (pj != null)
                         {
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 if (activePj == j)
@@ -118,7 +114,7 @@ namespace LorviZa.ViewModels.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var projectorId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 controller.SetShutter(shutter);
@@ -137,7 +133,7 @@ namespace LorviZa.ViewModels.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var projectorId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 if (activePj == j)
@@ -195,7 +191,7 @@ namespace LorviZa.ViewModels.Contents
                         }
                         else if (baseObject is ProjectorObject)
                         {
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
                             if (testPattern != null)
                             {
@@ -225,7 +221,7 @@ namespace LorviZa.ViewModels.Contents
             // are not checked.
             bool ret = true;
             ProjectorObject projector = MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null)
             {
                 IIAPjCmdValueSet valueSetting = new IIAPjCmdValueSet();
@@ -291,10 +287,10 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // IIARmia
                         var pjData = new PjEdgeBlendingAdjustData();
-                        pjData.AdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        pjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         Utilities.Utilities.GetIIARmiaGeoEBBLMaunalData(pjData, controller, CommonEnum.EdgeBlendingFrameType.ALL);
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Clear();
-                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Add(pjData);
                     }
                 }
@@ -318,7 +314,7 @@ namespace LorviZa.ViewModels.Contents
             ProjectorObject projector = MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
 
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null)
             {
                 // Looks for projector_NN.png in place of .prj. Nothing happens on the device if
@@ -363,10 +359,10 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // IIARmia
                         var pjData = new PjEdgeBlendingAdjustData();
-                        pjData.AdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        pjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         Utilities.Utilities.GetIIARmiaGeoEBBLMaunalData(pjData, controller, CommonEnum.EdgeBlendingFrameType.ALL);
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Clear();
-                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Add(pjData);
                     }
                 }
@@ -407,7 +403,7 @@ namespace LorviZa.ViewModels.Contents
 
             string prjFile = $"{forlderPath}\\projector_" + string.Format("{0:D2}", tmpPjIndex + 1) + ".prj";
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null && File.Exists(prjFile))
             {
                 int geoMemoryIndex = contents.CamLayoutInfo.CamLayoutList[0].GeoHistory[0].PjGeoStorageType[deviceID];
@@ -508,7 +504,7 @@ namespace LorviZa.ViewModels.Contents
 
             string freeShapePng = $"{forlderPath}\\projector_" + string.Format("{0:D2}", tmpPjIndex + 1) + ".png";
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null && File.Exists(freeShapePng))
             {
                 var valueSetting = new IIAPjCmdValueSet();

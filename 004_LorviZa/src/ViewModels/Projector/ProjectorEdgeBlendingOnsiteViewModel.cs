@@ -19,6 +19,8 @@ using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Models;
 using LorviZa.Utilities;
+using CommonEnum = LorviZa.Common.CommonEnum;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.ViewModels.Projector
 {
@@ -129,7 +131,7 @@ namespace LorviZa.ViewModels.Projector
                 if (pjController == null)
                 {
                     pjController = (ProjectorController)ProjectManager.GetInstance()
-                .GetController(ProjectManager.ControllerType.Projector, ObjectId);
+                .GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                     pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
 
                     // More than three edge-blending values marks support for PC1 to PC3.
@@ -176,8 +178,8 @@ namespace LorviZa.ViewModels.Projector
                         }
                     });
                     AdjustData adjData = _ebAdjustDataHistory;
-                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlending;
-                    proObj.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlending;
+                    adjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
+                    proObj.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     proObj.AdjustInfo.PjEbHistory.PjadjustDataList.Add(adjData);
                 }
                 else
@@ -1081,7 +1083,7 @@ namespace LorviZa.ViewModels.Projector
             if (pjController == null || pjController.iiaPjDevice == null || pjController.iiaPjDevice.IRmiaProjector == IntPtr.Zero)
             {
                 pjController = (ProjectorController)ProjectManager.GetInstance()
-            .GetController(ProjectManager.ControllerType.Projector, ObjectId);
+            .GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                 pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
 
                 // More than three edge-blending values means the projector supports PC1 to PC3;

@@ -9,12 +9,10 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Custom;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SettingConfigurations;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
@@ -720,7 +718,7 @@ namespace LorviZa.ViewModels.Projector
                     bool isdata = false;
                     foreach (var item in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (item.AdjustDataType == AdjustDataTypes.Warp)
+                        if (item.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             adjustData = (WarpAdjustData)item;
                             isdata = true;
@@ -729,7 +727,7 @@ namespace LorviZa.ViewModels.Projector
                     }
                     if (!isdata)
                     {
-                        adjustData.AdjustDataType = AdjustDataTypes.Warp;
+                        adjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(adjustData);
                     }
                 }
@@ -746,7 +744,7 @@ namespace LorviZa.ViewModels.Projector
                         bool isdata = false;
                         foreach (var item in project.AdjustInfo.WarpHistoryList[store.SaveInIndex - 1].AdjustDataList)
                         {
-                            if (item.AdjustDataType == AdjustDataTypes.Warp)
+                            if (item.AdjustDataType == AdjustDataTypes.WarpData)
                             {
                                 adjustData = (WarpAdjustData)item;
                                 isdata = true;
@@ -755,7 +753,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         if (!isdata)
                         {
-                            adjustData.AdjustDataType = AdjustDataTypes.Warp;
+                            adjustData.AdjustDataType = AdjustDataTypes.WarpData;
                             project.AdjustInfo.WarpHistoryList[store.SaveInIndex - 1].AdjustDataList.Add(adjustData);
                         }
                     }
@@ -779,7 +777,7 @@ namespace LorviZa.ViewModels.Projector
                 _data = GetGeoWarpAdjData();
 
                 // プロジェクターコントローラーを取得する
-                if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) is ProjectorController controller)
+                if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) is ProjectorController controller)
                 {
                     var store = App.GetService<ProjectorGeoEnableViewModel>();
                     if (store != null)

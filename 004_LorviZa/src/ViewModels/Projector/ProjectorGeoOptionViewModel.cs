@@ -27,7 +27,6 @@ using System.Windows.Resources;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Views.Dialogs;
 using LorviZa.Views.Pages.Projector;
 using System.Windows.Controls;
 using static LorviZa.Views.Pages.Projector.ProjectorGeoAdjustGridPanel;
@@ -267,7 +266,7 @@ namespace LorviZa.ViewModels.Projector
 			}
 			// The controller is looked up even when the object is not a projector and may be null.
 			// Every send checks it first.
-			_controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, strObjId) as LorviZa.Controller.ProjectorController;
+			_controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId) as LorviZa.Controller.ProjectorController;
 		}
 		#endregion
 		#region Private Functions

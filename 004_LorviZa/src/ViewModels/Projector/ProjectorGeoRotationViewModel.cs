@@ -2,11 +2,8 @@ using System;
 
 using LorviZa.Service;
 using LorviZa.Model;
-using LorviZa.Config;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Models.CamAdapterService;
-using LorviZa.Services.Projector;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Input;
@@ -223,7 +220,7 @@ namespace LorviZa.ViewModels.Projector
 				bool isFind = false;
 				foreach (var item in obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList)
 				{
-					if (item.AdjustDataType == AdjustDataTypes.Warp)
+					if (item.AdjustDataType == AdjustDataTypes.WarpData)
 					{
 						// The first Warp entry in the history is taken as the live data, and later
 						// edits change it in place. If there is none, the current _data is added
@@ -237,7 +234,7 @@ namespace LorviZa.ViewModels.Projector
 
 				if (!isFind)
 				{
-					_data.AdjustDataType = AdjustDataTypes.Warp;
+					_data.AdjustDataType = AdjustDataTypes.WarpData;
 					obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
 				}
 			}

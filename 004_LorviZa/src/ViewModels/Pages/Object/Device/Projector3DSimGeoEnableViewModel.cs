@@ -1,14 +1,11 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Utils;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.WarpAdjustHelper;
 using LorviZa.Views.Pages.Object.Device;
 using System;
 using System.Windows;
@@ -65,7 +62,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     bool bFind = false;
                     foreach (GarvoLio.AdjustData data in obj.AdjustInfo.WarpHistoryList[i].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.WarpAdjustData)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             _data[i] = (GarvoLio.WarpAdjustData)data;
                             bFind = true;
@@ -76,7 +73,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     // history so that later edits are kept.
                     if (!bFind)
                     {
-                        _data[i].AdjustDataType = AdjustDataTypes.WarpAdjustData;
+                        _data[i].AdjustDataType = AdjustDataTypes.WarpData;
                         obj.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(_data[i]);
                     }
                 }
