@@ -1,5 +1,6 @@
 using LorviZa.Data;
 using LorviZa.ViewModels;
+using LorviZa.ViewModels.Menu.Setting;
 
 namespace LorviZa.SingletonModel
 {

@@ -8,8 +8,6 @@ using Point = System.Windows.Point;
 using LorviZa.Views.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using static LorviZa.Utlity.Utility;
-using static GarvoLio.Data.ContourActionData;
 using System;
 using System.Collections.Generic;
 

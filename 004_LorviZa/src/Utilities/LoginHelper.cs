@@ -7,7 +7,6 @@ using System.Web;
 using LorviZa.Utilities;
 using LorviZa.SingletonModel;
 using LorviZa.Controls;
-using static IIAService.ResponseModels.GetFilesResponseModel;
 using Newtonsoft.Json.Serialization;
 
 namespace LorviZa.Utilities

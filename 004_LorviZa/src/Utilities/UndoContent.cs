@@ -1,5 +1,4 @@
 using LorviZa.Common;
-using static LorviZa.Common.Utility;
 
 namespace LorviZa.Utilities
 {

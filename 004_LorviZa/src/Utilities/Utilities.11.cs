@@ -7,7 +7,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio.Data;
 using System.Text.RegularExpressions;
-using static LorviZa.Controller.LogViewManager;
 using System.IO;
 using System;
 using System.Collections.Generic;

@@ -26,7 +26,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Forms.Design;
 using System.Threading;
 using System.Windows.Input;
-using static LorviZa.Main.SceneUtils;
 using System.Windows.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.TextFormatting;

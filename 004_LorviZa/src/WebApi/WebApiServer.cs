@@ -9,6 +9,9 @@ using Microsoft.OpenApi.Models;
 using LorviZa.Controller;
 using LorviZa.SingletonModel;
 using System.Globalization;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using System.Threading.Tasks;
 
 namespace LorviZa.WebApi
 {

@@ -8,6 +8,7 @@ using Microsoft.Extensions.Options;
 using String = System.String;
 using AuthorizationHeaderValue = System.Net.Http.Headers.AuthenticationHeaderValue;
 using System.Threading.Tasks;
+using Microsoft.Extensions.Logging;
 
 namespace IIAWebApi.Helper;
 
