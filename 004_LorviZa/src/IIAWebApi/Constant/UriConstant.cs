@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using ProjectorSettingSimulator.ProjectorModel.Json;
 using System;
 using System.Collections.Concurrent;
-using static IIAController.VisualManager.VSProductController;
 
 namespace IIAWebApi.Constant
 {

@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 using static LorviZa.ViewModels.RegisterCameraViewModel;
 using static LorviZa.ViewModels.RegisterFmpViewModel;
 using static LorviZa.ViewModels.RegisterProjectorViewModel;
-using IIAServiceResult = LorviZa.Service.IIAService.IIAServiceResult;
 
 namespace IIAWebApi.Service
 {

@@ -27,7 +27,6 @@ using Microsoft.Extensions.Options;
 using IIAWebApi.Constant;
 using IIAWebApi.Model;
 using Path = System.IO.Path;
-using static IIAWebApi.Constant.ResponseConstant;
 
 
 using CustomizedStatusCode = IIAWebApi.Constant.CustomizedStatusCode;

@@ -10,7 +10,6 @@ namespace IIAWebApi.Service
     using LorviZa.ViewModels.Contents;
     using LorviZa.Service;
     using IIAService;
-    using static LorviZa.Utilities.OSHelper;
 
     /// <summary>
     /// Holds no state and takes no dependencies; the constructor is empty, so creating an instance

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Windows;
-using static LorviZa.Utilities.OSHelper;
 using IIAWebApi.Interface;
 using IIAWebApi.DataModel;
 using System.Net.NetworkInformation;

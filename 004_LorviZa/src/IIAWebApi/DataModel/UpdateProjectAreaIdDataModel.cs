@@ -1,0 +1,6 @@
+namespace IIA.WebApi.DataModel
+{
+    public class UpdateProjectAreaIdDataModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IIAWebApi.ViewModel
+{
+    public class AutoAdjustmentViewModel
+    {
+    }
+}

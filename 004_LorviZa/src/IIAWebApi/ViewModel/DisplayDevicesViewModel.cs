@@ -1,0 +1,6 @@
+namespace IIAWebApi.ViewModel
+{
+    public class DisplayDevicesViewModel
+    {
+    }
+}
