@@ -2,14 +2,14 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.QuantizerAlgorithm;
 using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio.Data;
 using System.Text.RegularExpressions;
-using static LorviZa.Controller.LogViewManager;
 using System.IO;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {

@@ -1,13 +1,9 @@
-using Defines;
 using IIAController;
-using GarvoLio.MMCS;
-using IIAService.UserInfo;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
 using ProjectorSettingSimulator.ProjectorModel.Json;
 using System;
 using System.Collections.Concurrent;
-using static IIAController.VisualManager.VSProductController;
 
 namespace IIAWebApi.Constant
 {
