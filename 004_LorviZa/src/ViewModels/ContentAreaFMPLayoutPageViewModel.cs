@@ -23,6 +23,7 @@ using System.Windows.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

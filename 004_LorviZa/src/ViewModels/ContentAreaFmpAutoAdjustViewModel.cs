@@ -31,6 +31,7 @@ using IIAController;
 using GarvoLio.Data;
 using System.Threading;
 using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
+using LorviZa.SingletonModel;
 
 
 namespace LorviZa.ViewModels

@@ -33,6 +33,7 @@ using Wpf.Ui.Common;
 using Wpf.Ui.Common.Interfaces;
 using static LorviZa.SingletonModel.IIACommonDataByLang;
 using LorviZa.ViewModels.Contents;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

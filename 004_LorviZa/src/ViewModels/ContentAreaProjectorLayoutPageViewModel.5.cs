@@ -14,6 +14,7 @@ using DeviceList3DSimulatorPageViewModel = LorviZa.ViewModels.Config.DeviceList3
 using Application = System.Windows.Application;
 using LorviZa.Models;
 using GarvoLio.Data;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels;
 

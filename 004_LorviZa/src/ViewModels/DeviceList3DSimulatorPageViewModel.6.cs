@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using System;
 using System.Collections.Generic;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

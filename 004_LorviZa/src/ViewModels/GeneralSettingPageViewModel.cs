@@ -8,6 +8,7 @@ using LorviZa.Views.Windows;
 using System.Collections.Generic;
 using System.Windows;
 using static GarvoLio.Enumeration.ApplicationSettingTypes;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -21,6 +21,7 @@ using LorviZa.IntegratedImageAdjust;
 using Wpf.Ui.Common.Interfaces;
 using System.Windows.Threading;
 using Size = System.Windows.Size;
+using LorviZa.UnityLib;
 
 namespace LorviZa.ViewModels
 {

@@ -26,6 +26,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Mvvm.Contracts;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -8,6 +8,7 @@ using GarvoLio.Enumeration;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.ViewModels.Common;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -24,6 +24,7 @@ using LorviZa.Views;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
 using Forms = System.Windows.Forms;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels;
 

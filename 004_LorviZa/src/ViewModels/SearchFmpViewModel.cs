@@ -30,6 +30,7 @@ using IIAService;
 using IIAController;
 using static Lorvolin.IpFetcher.Common.Const;
 using static IIASCommon.IIACommon.CommonConst;
+using LorviZa.SingletonModel;
 
 
 namespace LorviZa.ViewModels

@@ -23,6 +23,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using static LorviZa.ViewModels.MaskingAdjustViewModel;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -19,6 +19,7 @@ using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

@@ -11,6 +11,7 @@ using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

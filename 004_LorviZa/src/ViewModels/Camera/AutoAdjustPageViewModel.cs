@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Messager;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Camera
 {

@@ -27,6 +27,8 @@ using MessageBox = System.Windows.MessageBox;
 using DetectGridManual = LorviZa.Views.DetectGridManual;
 using System.Net.NetworkInformation;
 using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
+using IIA;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Common
 {

@@ -32,6 +32,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LorviZa.Services;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Common
 {

@@ -19,6 +19,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -28,6 +28,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Wpf.Ui.Common;
 using Wpf.Ui.Common.Interfaces;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -21,6 +21,7 @@ using LorviZa.Utilities;
 using LorviZa.Views.Windows;
 using Microsoft.Win32;
 using Wpf.Ui.Common.Interfaces;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

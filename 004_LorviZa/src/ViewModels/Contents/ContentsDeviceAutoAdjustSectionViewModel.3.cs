@@ -1,3 +1,4 @@
+using LorviZa.SingletonModel;
 namespace LorviZa.ViewModels.Contents
 {
     using CommunityToolkit.Mvvm.Messaging;

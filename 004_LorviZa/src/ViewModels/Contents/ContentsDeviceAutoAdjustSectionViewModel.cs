@@ -23,6 +23,7 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using Wpf.Ui.Common;
 using MessageBox = System.Windows.MessageBox;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

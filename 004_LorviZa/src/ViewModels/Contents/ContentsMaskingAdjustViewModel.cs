@@ -27,6 +27,7 @@ using System.Windows.Shapes;
 using MessageToken = LorviZa.ViewModels.Messager.MessageToken;
 using MasterDataManager = IIAController.Controller.MasterDataManager;
 using LorviZa.ViewModels.Messager;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

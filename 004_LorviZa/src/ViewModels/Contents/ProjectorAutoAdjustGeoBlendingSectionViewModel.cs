@@ -22,6 +22,7 @@ using System.Windows.Controls;
 using static LorviZa.Controller.ProjectManager;
 using static LorviZa.Utilities.LicenseUtility;
 using static LorviZa.Views.Pages.Contents.ProjectorContentsCursorPanel;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -13,6 +13,7 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Common.Interfaces;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -17,6 +17,7 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using Wpf.Ui.Controls;
 using IIAController.Controller;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.MultiControl
 {

@@ -21,6 +21,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.PlayList;
 using LorviZa.Views.Windows;
 using ErrorCode = LorviZa.Utilities.ErrorCode;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.CMS.Playlist;
 

@@ -1,3 +1,4 @@
+using LorviZa.SingletonModel;
 namespace LorviZa.ViewModels.CMS.Schedule
 {
     using CommunityToolkit.Mvvm.ComponentModel;

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using MediaColor = System.Windows.Media.Color;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.CMS.Schedule
 {

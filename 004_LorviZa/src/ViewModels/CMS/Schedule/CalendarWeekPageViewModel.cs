@@ -16,6 +16,7 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.CMS.Schedule
 {

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using static GarvoLio.Enumeration.ApplicationSettingTypes;
 using static LorviZa.Utilities.Utilities;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Menu.Setting
 {

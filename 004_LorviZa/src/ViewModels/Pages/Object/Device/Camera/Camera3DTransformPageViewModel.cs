@@ -23,6 +23,7 @@ using GarvoLio.Enumeration;
 using System.IO;
 using LorviZa.Views.Pages.Object.Device;
 using System.Threading;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 {
