@@ -63,6 +63,10 @@ namespace Wpf.Ui.Controls
         public static readonly DependencyProperty MaxDecimalPlacesProperty =
             DependencyProperty.Register(nameof(MaxDecimalPlaces), typeof(int), typeof(NumberBox), new PropertyMetadata(6));
 
+        public static readonly DependencyProperty DecimalPlacesProperty =
+            DependencyProperty.Register(nameof(DecimalPlaces), typeof(int), typeof(NumberBox),
+                new PropertyMetadata(6, (d, e) => ((NumberBox)d).MaxDecimalPlaces = (int)e.NewValue));
+
         public static readonly DependencyProperty SpinButtonPlacementModeProperty =
             DependencyProperty.Register(nameof(SpinButtonPlacementMode), typeof(NumberBoxSpinButtonPlacementMode), typeof(NumberBox),
                 new PropertyMetadata(NumberBoxSpinButtonPlacementMode.Inline));
@@ -115,11 +119,11 @@ namespace Wpf.Ui.Controls
             set => SetValue(MaxDecimalPlacesProperty, value);
         }
 
-        /// <summary>The number of decimal places shown: the same setting as MaxDecimalPlaces.</summary>
+        /// <summary>The number of decimal places shown: sets MaxDecimalPlaces.</summary>
         public int DecimalPlaces
         {
-            get => MaxDecimalPlaces;
-            set => MaxDecimalPlaces = value;
+            get => (int)GetValue(DecimalPlacesProperty);
+            set => SetValue(DecimalPlacesProperty, value);
         }
 
         public NumberBoxSpinButtonPlacementMode SpinButtonPlacementMode

@@ -14,6 +14,8 @@ namespace Wpf.Ui.Controls
     /// <summary>Application window.</summary>
     public class UiWindow : Window
     {
+        /// <summary>Whether the window's content also covers the title bar area.</summary>
+        public bool ExtendsContentIntoTitleBar { get; set; }
     }
 
     /// <summary>Page shown in a navigation frame.</summary>
