@@ -9,7 +9,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -21,9 +20,9 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Controller.DataSave;
-using LorviZa.HttpService.Request;
-using LorviZa.HttpService.WebClientService;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {
@@ -504,7 +503,7 @@ namespace LorviZa.ViewModels
             }
             int _Sim_66wayNum = (int)Math.Ceiling((scsPjAreaSum / 4.0));
 
-            if ((MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) + _Sim_66wayNum) > GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if ((MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) + _Sim_66wayNum) > GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;
@@ -539,7 +538,7 @@ namespace LorviZa.ViewModels
             List<BaseObject> objList = MasterDataManager.Default.AllObjectList(true).FindAll(
                                     o => o.ParentId == ObjectId
                                     || (string.IsNullOrEmpty(o.ParentId))
-                                    && o.ObjType == ObjectTypes.FMP
+                                    && o.ObjType == ObjectTypes.Fmp
                             );
 
             // First pass: collect named entries whose output no longer belongs to any listed FMP,
@@ -591,7 +590,7 @@ namespace LorviZa.ViewModels
                         };
                         this.DeviceList.Add(item);
                     }
-                    else if (device.ObjType == ObjectTypes.FMP)
+                    else if (device.ObjType == ObjectTypes.Fmp)
                     {
                         FmpObject fmpDeviceInfo = (FmpObject)device;
                         foreach (var outputId in fmpDeviceInfo.FmpOutputs)

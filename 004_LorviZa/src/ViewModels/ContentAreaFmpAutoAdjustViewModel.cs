@@ -16,7 +16,6 @@ using LorviZa.ViewModels.Common;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Services;
-using LorviZa.SingletonModel;
 using LorviZa.CommunicationMsg;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Controller;
@@ -28,7 +27,6 @@ using Newtonsoft.Json;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Projector;
-using LorviZa.Extensions;
 using IIAController;
 using GarvoLio.Data;
 using System.Threading;
@@ -380,7 +378,7 @@ namespace LorviZa.ViewModels
             // Each empty slot will receive a new virtual camera, so the total must stay within the
             // configured camera limit. For example, 5 existing cameras plus 2 empty slots against
             // a limit of 6 is refused.
-            if (IIAController.Controller.MasterDataManager.Default.GetObjectNum(ObjectTypes.CAMERA) + acount > GlobalSettingModeService.Instance.globalObjNumMode.Camera_Num)
+            if (IIAController.Controller.MasterDataManager.Default.GetObjectNum(ObjectTypes.Camera) + acount > GlobalSettingModeService.Instance.globalObjNumMode.Camera_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode, "", "");
                 return;

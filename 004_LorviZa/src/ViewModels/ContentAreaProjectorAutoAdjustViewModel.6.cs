@@ -1,12 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using GarvoLio.Models.DB;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
-using LorviZa.ViewModels.Parameter;
-using LorviZa.ViewModels.ContentArea;
 using LorviZa.ViewModels.Camera;
 using System.CodeDom.Compiler;
 using System.Collections.ObjectModel;
@@ -26,6 +23,7 @@ namespace LorviZa.ViewModels
     {
         #region Attributes
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs
         /// <summary>
         /// Backing fields marked [ObservableProperty] are turned by CommunityToolkit.Mvvm into
         /// public properties that raise change notifications, so the view binds to the generated
@@ -39,10 +37,12 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         string statusMsg;
+#endif
 
         [ObservableProperty]
         SymbolRegular hintMsgIcon;
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs
         [ObservableProperty]
         Brush iconColor;
 
@@ -119,9 +119,11 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         int cameraListSelectIndex;
+#endif
         #endregion
 
         #region Command
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustviewModel.2.cs
         /// <summary>
         /// The toolkit generates LoadedCommand from this method; it reacts only to a TextBox named
         /// "txtEditSettingName" and ignores every other sender.
@@ -208,6 +210,7 @@ namespace LorviZa.ViewModels
         {
             ContentAreaAutoAdjustTABItemClickEvent?.Invoke(index);
         }
+#endif
         #endregion
     }
 }

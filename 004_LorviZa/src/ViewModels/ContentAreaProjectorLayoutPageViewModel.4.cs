@@ -12,7 +12,6 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using Microsoft.AspNetCore.Mvc;
 using LorviZa.Controller;
-using LorviZa.Interfaces;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;
@@ -30,11 +29,9 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorviZa.ViewModels.Contents;
-using LorviZa.Views.Pages.TvWallPages;
 using System.Security.Cryptography;
 using System.Windows.Media;
 using log4net.Appender;
-using LorviZa.RestAPI;
 using System.Windows;
 using Wpf.Ui.Controls;
 using Microsoft.AspNetCore.Builder;
@@ -629,7 +626,7 @@ namespace LorviZa.ViewModels
 
                         if (projectorObject != null)
                         {
-                            ProjectorController projectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorObject.ObjId);
+                            ProjectorController projectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorObject.ObjId);
                             if (!string.IsNullOrEmpty(projectorObject.ParentId))
                             {
                                 // Only the last two digits are shown, e.g. ObjNumId 123 shows 23.

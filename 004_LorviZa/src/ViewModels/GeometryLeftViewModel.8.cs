@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LorviZa.Configuration;
 using LorviZa.Controller;
-using LorviZa.Factories;
-using LorviZa.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
@@ -13,16 +10,7 @@ using IIAController;
 using IIAController.Controller;
 using LorviZa.Model;
 using LorviZa.Views;
-using LorviZa.Connect;
 using LorviZa.Views.Windows;
-using LorviZa.Geometry;
-using LorviZa.ViewModels.Controls;
-using LorviZa.Server;
-using LorviZa.Views.Controls;
-using LorviZa.Domain;
-using LorviZa.Types;
-using ControllerInterface.Common;
-using LorviZa.Model.Domain.Fmp;
 
 using Task = System.Threading.Tasks.Task;
 
@@ -118,7 +106,7 @@ namespace LorviZa.ViewModels
                             }
                         }
                     }
-                    else if (node.DeviceType == ObjectTypes.FmpModel)
+                    else if (node.DeviceType == ObjectTypes.Fmp)
                     {
                         FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(node.ObjectID);
                         if (fmpObject != null)
@@ -195,7 +183,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (TreeNodeViewModel item in node.ChildDevice)
                             {
-                                if (item.DeviceType == ObjectTypes.FmpModel)
+                                if (item.DeviceType == ObjectTypes.Fmp)
                                 {
                                     FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(item.ObjectID);
                                     if (fmpObject != null)
@@ -252,7 +240,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (TreeNodeViewModel item in node.ChildDevice)
                             {
-                                if (item.DeviceType == ObjectTypes.FmpModel)
+                                if (item.DeviceType == ObjectTypes.Fmp)
                                 {
                                     FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(item.ObjectID);
                                     if (fmpObject != null)
@@ -572,7 +560,7 @@ namespace LorviZa.ViewModels
                 {
                     // An id with no matching projector controller returns null and is skipped
                     // through ?.
-                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item);
+                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item);
                     projectorController?.SetOsdEnable(enable);
                 }
             });
@@ -594,7 +582,7 @@ namespace LorviZa.ViewModels
                 {
                     // Ids without a projector controller are skipped, so a mixed selection changes
                     // only the projectors that have one.
-                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item);
+                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item);
                     projectorController?.SetStatusEnable(enable);
                 }
             });

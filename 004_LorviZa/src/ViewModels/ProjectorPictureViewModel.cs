@@ -4,6 +4,10 @@ using LorviZa.ViewModels.Common;
 using GarvoLio;
 using GarvoLio.Data;
 using CommunityToolkit.Mvvm.ComponentModel;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels
 {
@@ -69,7 +73,7 @@ namespace LorviZa.ViewModels
 
             this._pjObjId = strObjId;
 
-            this._pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, strObjId);
+            this._pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId);
 
             if (this._pjController.iiaPjDevice != null)
             {

@@ -19,7 +19,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Views;
 using LorviZa.Views.Windows;
@@ -429,7 +428,7 @@ public partial class RegisterFmpViewModel : ObservableObject
                     // FMPコントローラーを作成
                     FmpController fmpControl =
                         (FmpController)ProjectManager.GetInstance()
-                            .GetController(ProjectManager.ControllerType.FMP, fmp.ObjId);
+                            .GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
 
                     short outputNum = (short)item.dwOutputNum;
                     VisualDeviceInfo[] outputInfo = new VisualDeviceInfo[outputNum];

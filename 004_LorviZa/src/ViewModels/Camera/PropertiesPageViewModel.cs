@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Main;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Utilities;
@@ -95,7 +94,7 @@ namespace LorviZa.ViewModels.Camera
                     }
                     // カメラのライブはここで止める
                     cameraPage.StopLive();
-                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, _objectId) is not CameraController cameraController)
+                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _objectId) is not CameraController cameraController)
                     {
                         throw new InvalidOperationException(DebugInfo.FormatMessage("cameraController is null"));
                     }
@@ -149,7 +148,7 @@ namespace LorviZa.ViewModels.Camera
         {
             var ret = false;
             // With no camera controller for this object the camera is reported as not in error.
-            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, _objectId) is not CameraController cameraController)
+            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _objectId) is not CameraController cameraController)
             {
                 return ret;
             }

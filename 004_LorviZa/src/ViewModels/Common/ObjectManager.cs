@@ -10,11 +10,9 @@ using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Services.Contracts;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device.Camera;
-using LorviZa.ViewModels.Pages.Object.Device.LedDisplay;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using ProjectorSettingSimulator.ProjectorModel;
@@ -29,6 +27,10 @@ using static LorviZa.Utilities.LanguageUtils;
 using static LorviZa.Utilities.PopWindowHelper;
 using static LorviZa.Utilities.Utilities;
 using Camera = GarvoLio.Data.Camera3DInformation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels.Common
 {
@@ -111,7 +113,7 @@ namespace LorviZa.ViewModels.Common
         /// </summary>
         public void AddVirtualFMP()
         {
-            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;
@@ -2123,7 +2125,7 @@ namespace LorviZa.ViewModels.Common
         /// </summary>
         public void AddFMP(FmpObject fmpObject = null)
         {
-            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;

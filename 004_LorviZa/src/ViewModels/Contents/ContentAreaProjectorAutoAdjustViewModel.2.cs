@@ -11,7 +11,6 @@ using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Contents.ContentAdjustControls;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Camera;
@@ -736,7 +735,7 @@ namespace LorviZa.ViewModels.Contents
                     if (!string.IsNullOrEmpty(item.CameraID))
                     {
                         //カメライブ画をストップ
-                        CameraController cameraController = ProjectManager.GetInstance().GetController(ControllerType.CAMERA, item.CameraID) as CameraController;
+                        CameraController cameraController = ProjectManager.GetInstance().GetController(ControllerType.CameraController, item.CameraID) as CameraController;
                         try
                         {
                             if (cameraController == null)

@@ -3,20 +3,16 @@ using Microsoft.Extensions.DependencyInjection;
 using LorviZa.Model;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Utilities;
-using LorviZa.Views.Presenters;
 using System.Windows.Controls;
 using LorviZa.ViewModels.Contents;
 using LorviZa.Common;
 using System;
-using LorviZa.ViewModels.Device;
 using LorviZa.ViewModels.Common;
-using LorviZa.IntegratedImageAdjust.ViewModels.Pages;
 using Wpf.Ui;
 using Wpf.Ui.Common;
 using System.Linq;
 using Wpf.Ui.Controls;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Presenters.Pages;
 using LorviZa.Views.Pages.Camera;
 using LorviZa.ViewModels.Camera;
 using System.Collections.Generic;
@@ -25,8 +21,6 @@ using LorviZa.Controller;
 using Newtonsoft.Json;
 using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
-using LorviZa.ViewModels.Common.Base;
-using LorviZa.ViewModels.Adjust;
 using System.IO;
 using LorviZa.Services;
 using System.Windows;
@@ -69,7 +63,7 @@ namespace LorviZa.ViewModels.Contents
                     new Action(delegate
                     {
                         DeviceService deviceService = new DeviceService();
-                        CameraController cameraController = ProjectManager.GetInstance().GetController<CameraController>(ProjectManager.ControllerType.Camera, cameraArea.CameraId);
+                        CameraController cameraController = ProjectManager.GetInstance().GetController<CameraController>(ProjectManager.ControllerType.CameraController, cameraArea.CameraId);
 
                         // The live-image list and the filter list are both read once, before any
                         // projector is contacted, so every handler below sees the same snapshot.
@@ -203,6 +197,7 @@ namespace LorviZa.ViewModels.Contents
             updateMsg();
         }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.6.cs
         [RelayCommand]
         public void Zoom(object obj)
         {
@@ -227,6 +222,7 @@ namespace LorviZa.ViewModels.Contents
 
             PopWindowHelper.ShowDialogWindow(new ZoomInPages(imgPath));
         }
+#endif
 
         /// <summary>
         /// Reloads the page from the master data. blnInit stays true while this runs and is reset
@@ -342,6 +338,7 @@ namespace LorviZa.ViewModels.Contents
             FMPRootPanel.m_ViewModel.UpdateOrientation(parameters);
         }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.6.cs
         /// <summary>
         /// Returns 0 for colour, 1 for monochrome and 2 for gray code. Colour wins if more than one
         /// flag is set, and 0 is also returned when none is set.
@@ -363,6 +360,7 @@ namespace LorviZa.ViewModels.Contents
             }
             return detectGridMode;
         }
+#endif
 
         private void loadCameraPanel()
         {
@@ -394,7 +392,7 @@ namespace LorviZa.ViewModels.Contents
             if (!string.IsNullOrEmpty(CameraID))
             {
                 CameraObject cameraObject = MasterDataManager.Default.GetObject(CameraID) as CameraObject;
-                CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject?.ObjId) as CameraController;
+                CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject?.ObjId) as CameraController;
                 try
                 {
                     if (cameraController != null && cameraObject!=null)

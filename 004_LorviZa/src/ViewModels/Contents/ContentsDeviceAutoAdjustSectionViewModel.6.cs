@@ -3,8 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LorviZa.Common.Logging;
-using LorviZa.Common.Services;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
@@ -12,7 +10,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Contents;
 using LorviZa.Views.Windows;
 using System;
 using System.Buffers.Text;
@@ -43,6 +40,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private string? _cameraIndex = string.Empty;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
         /// <summary>
         /// Switching tabs turns the projector's shutter off so its image is visible; an unknown ID
         /// or a controller of another type is ignored.
@@ -59,6 +57,7 @@ namespace LorviZa.ViewModels.Contents
                 _pjController?.SetShutter(false);
             }
         }
+#endif
         /// <summary>
         /// Maps the three filter checkboxes to a grid detection mode: all off gives 1, gray code
         /// with color gives 2, gray code with monochrome gives 3, all three on gives 4. Any other
@@ -90,6 +89,7 @@ namespace LorviZa.ViewModels.Contents
             return DetectGridMode;
         }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs, ContentsDeviceAutoAdjustSection.xaml.cs
         /// <summary>
         /// Runs grid detection and the check-point pass for one camera area, only while the camera
         /// info panel is shown.
@@ -302,6 +302,7 @@ namespace LorviZa.ViewModels.Contents
                 }
             }
         }
+#endif
 
 
         /// <summary>

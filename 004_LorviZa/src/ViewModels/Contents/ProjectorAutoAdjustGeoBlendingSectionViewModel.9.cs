@@ -3,23 +3,16 @@ using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using log4net;
-using LorviZa.Extensions;
-using LorviZa.Models.Apis;
-using LorviZa.Services.Interfaces;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Contents;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using Microsoft.AspNetCore.Http;
-using Datastructures;
 using LorviZa.Services;
 using Newtonsoft.Json;
-using Integral_IIA.View.ControlModel;
 using LorviZa.Controls;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
-using LorviZa.Models.Statuses;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -46,6 +39,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _isShowGuideEnable = true;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// ガイド線サイズを取得／設定する
         /// </summary>
@@ -63,6 +57,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private int _selectedHistoryIndex = 1;
+#endif
 
         /// <summary>
         /// DateButtonのSelectIndex
@@ -70,6 +65,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _currentHistoryIndex = 0;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// The toolkit generates a public ShowGuideType property from this field, and only
         /// assignments through that property raise PropertyChanged. Writing to _showGuideType
@@ -91,6 +87,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private int _minVerGridNum = 3;
+#endif
 
         /// <summary>
         /// 初期状態に戻るボタンの有効状態
@@ -110,6 +107,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _isEnablePixelV = true;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// 横ユニット数
         /// </summary>
@@ -121,6 +119,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private int _verUnits = 1;
+#endif
 
         /// <summary>
         /// オーバーラップ幅
@@ -214,6 +213,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _gammaChanging = false;
 
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.cs
         /// <summary>
         /// ガンマ補正値を取得／設定する
         /// </summary>
@@ -231,6 +231,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private bool _verInsertBtnEnable = true;
+#endif
 
         /// <summary>
         ///　自動調整中の項目はボタン無効

@@ -2,12 +2,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.Common.Enum;
 using LorviZa.Controller;
-using LorviZa.Controller.Device.iiaPJ;
-using LorviZa.Controller.Service;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.IntegratedImageAdjust.Views;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Services;
@@ -155,7 +151,7 @@ namespace LorviZa.ViewModels.Projector
         {
             if (pjController == null)
             {
-                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId);
+                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                 pjController.InputSignalController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
             }
         }
@@ -772,7 +768,7 @@ namespace LorviZa.ViewModels.Projector
             // status is copied to the input signal controller each time a controller is taken.
             if (pjController == null)
             {
-                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId);
+                pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
                 pjController.InputSignalController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
             }
 

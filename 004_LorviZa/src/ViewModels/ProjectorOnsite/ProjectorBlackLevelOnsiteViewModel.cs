@@ -9,7 +9,6 @@ using System.Windows.Interop;
 
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.Context;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
@@ -106,6 +105,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         [ObservableProperty]
         private int _modeSelectIndex;
 
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.6.cs
         [ObservableProperty]
         private int _nonOverlappedRValue;
 
@@ -201,6 +201,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         private bool _isBorderBlackLowerRgbLinked;
+#endif
 
         [ObservableProperty]
         private bool _isShowLeftArea;
@@ -309,7 +310,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
             // Looked up by ObjectId from the base view model; a null result skips the
             // adjustment-point and marker setup below, which leaves AdjustmentPointsItemSource
             // null.
-            pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId) as ProjectorController;
+            pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId) as ProjectorController;
             _edgeBlendingPage = projectorEdgeBlendingOnsite;
 
             // Any missing link in the page to view model chain leaves _ebAdjustData null; the

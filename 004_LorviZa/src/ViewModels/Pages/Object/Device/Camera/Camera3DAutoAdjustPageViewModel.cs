@@ -7,18 +7,15 @@ using Newtonsoft.Json;
 using LorviZa.Common;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
-using LorviZa.Extensions;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.WPFUI;
 using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Pages.Object.Device;
 using LorviZa.Views.Pages.Object.Device.Camera;
-using LorviZa.Views.Utility;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;
@@ -254,7 +251,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         }
         result = _autoGeoBlendController.ExecuteDetectGridOnsiteWithCamera(ObjectId, mode, null, null);
 
-        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, ObjectId);
+        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ObjectId);
         var cameraObj = IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId) as CameraObject;
         try
         {
