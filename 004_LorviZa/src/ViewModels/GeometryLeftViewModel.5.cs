@@ -21,8 +21,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.UserControls;
-using LorviZa.Views.Wpf_Ui.Controls;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.ViewModels
@@ -446,6 +444,7 @@ namespace LorviZa.ViewModels
             }
         }
 
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.7.cs
         [ObservableProperty]
         private bool _sortIsEnabled;
 
@@ -487,6 +486,7 @@ namespace LorviZa.ViewModels
 
         [ObservableProperty]
         private Visibility _isShowAddMenu;
+#endif
 
         protected override void OnActivated()
         {

@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CoreSystemModule;
-using IIASoftwareConfiguration;
 using LorviZa.ViewModels.Common;
 using System;
 using System.Collections.Generic;
@@ -19,12 +17,8 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Point = System.Drawing.Point;
 using System.Net.Http.Json;
-using LorviZa.Utility;
-using LorviZa.Views.UserControls.Controls;
-using IIASoftware;
 using log4net;
 using Microsoft.Win32;
-using Common;
 using Wpf.Ui.Controls.NumberBox;
 using InfoBox = CoreSystemModule.InfoBox;
 using LorviZa.Views.Windows;
@@ -33,6 +27,7 @@ namespace LorviZa.ViewModels
 {
     public partial class GeometryLeftViewModel : BasePageViewModel
     {
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.2.cs
         /// <summary>
         /// 左侧树状控件是否启用
         /// </summary>
@@ -1729,5 +1724,6 @@ namespace LorviZa.ViewModels
                 Log.Error(infoLog);
             }
         }
+#endif
     }
 }

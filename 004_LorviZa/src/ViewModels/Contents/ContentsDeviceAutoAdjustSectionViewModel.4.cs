@@ -10,10 +10,7 @@ namespace LorviZa.ViewModels.Contents
     using LorviZa.Utilities;
     using LorviZa.ViewModels.Camera;
     using LorviZa.ViewModels.Common;
-    using LorviZa.ViewModels.Helpers;
     using LorviZa.ViewModels.Projector;
-    using LorviZa.Views.Controls;
-    using LorviZa.Views.Menu;
     using LorviZa.Views.Pages;
     using LorviZa.Views.Windows;
     using System.Collections.Generic;
@@ -36,11 +33,13 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _layoutType;
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
         /// <summary>
         /// Status
         /// </summary>
         [ObservableProperty]
         private int _status;
+#endif
 
         /// <summary>
         /// AdjustStatus

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Common;
 using LorviZa.Model;
-using LorviZa.Service.LogService.Service;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using System;
@@ -17,7 +16,7 @@ namespace LorviZa.ViewModels.Contents
     /// Right-hand panel for a device or projector page. It shows the device name, forwards page
     /// requests to the view, and enables automatic adjustment except for stacked projector layouts.
     /// </summary>
-    public class ContentsDeviceProjectorRightPanelViewModel : BasePageViewModel
+    public partial class ContentsDeviceProjectorRightPanelViewModel : BasePageViewModel
     {
         /// <summary>
         /// チェックボックス制御 

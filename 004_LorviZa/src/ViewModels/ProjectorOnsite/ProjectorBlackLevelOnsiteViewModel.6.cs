@@ -1,13 +1,8 @@
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using LorviZa.DTOs;
-using LorviZa.Enums;
-using LorviZa.Helpers;
-using LorviZa.Models.Calibration;
 using LorviZa.Services;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.DataGridViewModel;
 
 namespace LorviZa.ViewModels.ProjectorOnsite
 {
@@ -131,6 +126,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         [ObservableProperty]
         private bool _isBorderBlackLowerRgbLinked = false;
 
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         /// <summary>
         /// These flags have no initializer, so every side area starts hidden.
         /// </summary>
@@ -142,5 +138,6 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         private bool _isShowRightArea;
+#endif
     }
 }
