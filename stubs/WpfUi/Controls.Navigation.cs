@@ -17,11 +17,27 @@ namespace Wpf.Ui.Controls
     public class NavigationStore : ItemsControl, INavigation
     {
         public static readonly DependencyProperty FrameProperty =
-            DependencyProperty.Register(nameof(Frame), typeof(Frame), typeof(NavigationStore), new PropertyMetadata(null));
+            DependencyProperty.Register(nameof(Frame), typeof(Frame), typeof(NavigationStore), new PropertyMetadata(null, (d, e) => ((NavigationStore)d).NavigatePending()));
+
+        public static readonly RoutedEvent NavigatedEvent = EventManager.RegisterRoutedEvent(
+            nameof(Navigated), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(NavigationStore));
 
         public NavigationStore()
         {
             AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnItemClick));
+            Loaded += (s, e) => NavigatePending();
+        }
+
+        /// <summary>
+        /// Shows the page of a selection made before the frame was there.
+        /// </summary>
+        private void NavigatePending()
+        {
+            if (_pendingNavigation && Current != null && Frame != null)
+            {
+                _pendingNavigation = false;
+                NavigateTo(Current, Current.PageType);
+            }
         }
 
         public Frame Frame
@@ -33,9 +49,46 @@ namespace Wpf.Ui.Controls
         public IPageService PageService { get; set; }
 
         /// <summary>
+        /// Raised after the page of an item has been shown.
+        /// </summary>
+        public event RoutedEventHandler Navigated
+        {
+            add => AddHandler(NavigatedEvent, value);
+            remove => RemoveHandler(NavigatedEvent, value);
+        }
+
+        /// <summary>
         /// The item whose page is shown, or null before the first navigation.
         /// </summary>
         public INavigationItem Current { get; private set; }
+
+        /// <summary>
+        /// Position in Items of the selected item, -1 when none is. Setting it shows that item's
+        /// page, at once or, while the frame is not there yet, as soon as it is.
+        /// </summary>
+        public int SelectedPageIndex
+        {
+            get => Current == null ? -1 : Items.IndexOf(Current);
+            set
+            {
+                if (!Navigate(value))
+                {
+                    if (Current != null)
+                    {
+                        Current.IsActive = false;
+                    }
+
+                    Current = value >= 0 && value < Items.Count ? Items[value] as INavigationItem : null;
+                    if (Current != null)
+                    {
+                        Current.IsActive = true;
+                        _pendingNavigation = true;
+                    }
+                }
+            }
+        }
+
+        private bool _pendingNavigation;
 
         public bool Navigate(Type pageType)
         {
@@ -97,6 +150,7 @@ namespace Wpf.Ui.Controls
                 Current.IsActive = false;
             }
 
+            _pendingNavigation = false;
             Current = item;
             if (item != null)
             {
@@ -105,6 +159,7 @@ namespace Wpf.Ui.Controls
 
             Frame.Navigate(page);
             NotifyAware(page, true);
+            RaiseEvent(new RoutedEventArgs(NavigatedEvent, this));
             return true;
         }
 
