@@ -31,6 +31,7 @@ namespace LorviZa.Views.Windows
 {
     public partial class SimFmpContentsCursorFloatingWindow : Window
     {
+#if false // duplicate piece: the copy built is in SimFmpContentsCursorFloatingWindow.7.xaml.cs
         enum CursorActionMode
         {
             CursorActionMode_NONE,
@@ -39,6 +40,7 @@ namespace LorviZa.Views.Windows
             CursorActionMode_PenMiddleButton,
             CursorActionMode_PenRightButton,
         }
+#endif
 
         /// <summary>
         /// Converts a keyboard step in projector pixels into layout-canvas units for the projector

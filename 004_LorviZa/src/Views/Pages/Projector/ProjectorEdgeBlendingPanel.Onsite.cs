@@ -17,6 +17,7 @@ namespace LorviZa.Views.Pages.Projector
 {
     public partial class ProjectorEdgeBlendingPanelOnsite
     {
+#if false // duplicate piece: the copy built is in ProjectorEdgeBlendingPanelOnsite.xaml.cs
         private ProjectorObject _projectorObject = new();
 
         private int _lineFlg;
@@ -61,6 +62,7 @@ namespace LorviZa.Views.Pages.Projector
         public List<System.Windows.Point> _bezierLineLowerEndPoints = new();
         public List<System.Windows.Point> _bezierLineLowerBorderBlackPoints = new();
         public RmiaColorRGB[] RmiaColorRGBArray { get; set; } = null;
+#endif
 
         #region Marker
 
