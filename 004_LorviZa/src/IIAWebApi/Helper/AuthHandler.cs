@@ -7,6 +7,8 @@ using Microsoft.AspNetCore.Authentication;
 using Microsoft.Extensions.Options;
 using String = System.String;
 using AuthorizationHeaderValue = System.Net.Http.Headers.AuthenticationHeaderValue;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Logging;
 
 namespace IIAWebApi.Helper;
 

@@ -1,18 +1,14 @@
-using Acme.Connect.IIA.Controller;
-using Acme.Connect.IIA.Controls;
-using Acme.Connect.IIA.CONTRL;
-using Acme.Connect.IIA.Model;
-using Acme.Connect.IIA.Models;
-using Acme.Connect.IIA.Service;
-using Acme.Connect.IIA.Utilities;
-using Acme.Connect.IIA.ViewModels.Common;
-using Acme.Connect.IIA.ViewModels.Messager;
-using Acme.Connect.IIA.Views.Pages;
-using Acme.Connect.IIA.Views.Pages.Contents;
-using Acme.Connect.IIA.Views.Windows;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.BlkWalShp;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.Exposure;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.GeoEdgeBlk;
+using LorviZa.Controller;
+using LorviZa.Controls;
+using LorviZa.Model;
+using LorviZa.Models;
+using LorviZa.Service;
+using LorviZa.Utilities;
+using LorviZa.ViewModels.Common;
+using LorviZa.ViewModels.Messager;
+using LorviZa.Views.Pages;
+using LorviZa.Views.Pages.Contents;
+using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -29,19 +25,14 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
-using Acme.Connect.IIA.Properties;
-using Acme.Connect.IIA.Model.Data;
-using Amateras.Services;
-using Acme.Connect.IIA.ViewModels.Camera;
+using LorviZa.ViewModels.Camera;
 using IIAController.Controller;
-using Acme.Connect.IIA.Common;
+using LorviZa.Common;
 using GarvoLio.Data;
-using Acme.Connect.IIA.Commons;
 using System.Windows.Media.Converters;
-using IIACommon;
-using Acme.Connect.IIA.SingletonModel;
+using LorviZa.SingletonModel;
 
-namespace Acme.Connect.IIA.ViewModels.Contents
+namespace LorviZa.ViewModels.Contents
 {
     /// <summary>
     /// Auto black leevl setting的class
