@@ -1,6 +1,5 @@
 using LorviZa.Common;
 using LorviZa.Controls;
-using LorviZa.Localization;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;

@@ -10,10 +10,9 @@ using LorviZa.Models;
 using LorviZa.Services;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Model;
 using LorviZa.Views.Pages.MultiControl;
-using LorviZa.Views.Pages.Object.Device.Projector.Projector;
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages
 {

@@ -5,6 +5,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Contents;
 using System.Windows;
 using System.Windows.Controls;
+using System;
 
 namespace LorviZa.Views.Pages
 {

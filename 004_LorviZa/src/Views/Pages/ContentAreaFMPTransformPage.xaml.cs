@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using CommonEnum = LorviZa.Common.CommonEnum;
 namespace LorviZa.Views.Pages
 {
     /// <summary>

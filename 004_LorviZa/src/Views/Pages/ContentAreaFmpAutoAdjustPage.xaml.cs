@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Utilities;
 using LorviZa.Views.Windows;
+using System;
 
 namespace LorviZa.Views.Pages
 {

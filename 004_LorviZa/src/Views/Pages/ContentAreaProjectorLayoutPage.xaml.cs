@@ -15,7 +15,6 @@ using LorviZa.Views.Windows;
 using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.ViewModels.Contents;
-using LorviZa.Views.Parts;
 using LorviZa.Models;
 using LorviZa.Model;
 

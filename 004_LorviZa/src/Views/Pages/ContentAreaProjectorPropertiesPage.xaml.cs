@@ -7,7 +7,6 @@ using LorviZa.Controls;
 using LorviZa.Utilities;
 using IIAController.Controller;
 using LorviZa.Models;
-using LorviZa.Views.Parts;
 using LorviZa.ViewModels.Contents;
 using Wpf.Ui.Controls;
 

@@ -1,6 +1,4 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
-using IIAController.Common;
-using IIAController.Common.Enum;
 using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Common;
@@ -11,8 +9,6 @@ using LorviZa.Model;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.Views.Windows3D;
-using Lorvolin.VisualSoftwareSuite.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -26,6 +22,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using TreeView = System.Windows.Controls.TreeView;
+using TreeViewItem = System.Windows.Controls.TreeViewItem;
 namespace LorviZa.Views.Pages
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using LorviZa.Applications.Common;
 using LorviZa.Common;
 using LorviZa.Controls;
 using LorviZa.ViewModels;

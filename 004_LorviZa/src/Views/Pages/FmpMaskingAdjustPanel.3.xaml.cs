@@ -1,6 +1,5 @@
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.ViewModelLocator;
 using LorviZa.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

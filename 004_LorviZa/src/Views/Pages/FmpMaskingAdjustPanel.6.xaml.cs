@@ -1,7 +1,4 @@
 using LorviZa.Controls;
-using LorviZa.Enums;
-using LorviZa.Events;
-using LorviZa.Extentions;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using System;
@@ -21,7 +18,6 @@ using DrawingPoint = System.Drawing.Point;
 using Cursors = System.Windows.Input.Cursors;
 using Matrix = System.Windows.Media.Matrix;
 using IIAController.Controller;
-using IIAController.Events;
 using DrawingRectangle = System.Drawing.Rectangle;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;

@@ -19,7 +19,6 @@ using LorviZa.Services;
 using LorviZa.Controls;
 using System.Runtime.InteropServices;
 using LorviZa.Views.Windows;
-using GarvoLio.Constants;
 using System.Runtime.CompilerServices;
 using GarvoLio.Enumeration;
 using IIAController.Controller;
@@ -28,7 +27,6 @@ using System.Security.Cryptography;
 using log4net;
 using System.Windows.Documents;
 using Wpf.Ui.Controls;
-using static GarvoLio.Enumeration.EnumCommon;
 
 namespace LorviZa.Views.Pages
 {

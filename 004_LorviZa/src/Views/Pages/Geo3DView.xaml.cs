@@ -1,5 +1,4 @@
 using LorviZa.Service;
-using LorviZa.UnityLib;
 using LorviZa.ViewModels;
 using System;
 using System.Linq;

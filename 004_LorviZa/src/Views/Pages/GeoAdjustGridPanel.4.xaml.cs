@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Messager;
 using System.Linq;
 using Point = System.Windows.Point;
-using LorviZa.Enums;
 using LorviZa.Service;
 using LorviZa.Controller;
 

@@ -1,7 +1,7 @@
+using LorviZa.Controls;
+using LorviZa.Service;
 namespace LorviZa.Views.Pages
 {
-    using IIA.Controls;
-    using IIA.Service;
     using System;
     using System.Linq;
     using System.Runtime.InteropServices;

@@ -17,15 +17,12 @@ using System.Windows.Interop;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Helpers;
-using LorviZa.Method;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.FMP;
 using Wpf.Ui.Controls;
 using MessageBox = System.Windows.MessageBox;
-using LorviZa.MessageView;
 using LorviZa.Service;
 
 namespace LorviZa.Views.Pages;

@@ -4,6 +4,7 @@ using LorviZa.ViewModels.InputSelect;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Collections.Generic;
 
 namespace LorviZa.Views.Pages
 {

@@ -1,8 +1,6 @@
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.Common;
-using LorviZa.Service.Interface;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;

@@ -9,15 +9,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using LorviZa.Global.Constant;
-using LorviZa.Information;
-using LorviZa.IIAService;
-using LorviZa.Interface;
-using LorviZa.Message;
-using LorviZa.Repository;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.ManageController;
 using log4net;
+using System;
 #pragma warning disable IDE0130
 namespace LorviZa.Views.Pages
 {

@@ -12,6 +12,10 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages;
 

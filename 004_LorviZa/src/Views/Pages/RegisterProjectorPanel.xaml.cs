@@ -1,8 +1,6 @@
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Resource;
-using LorviZa.Views.UserControls;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;

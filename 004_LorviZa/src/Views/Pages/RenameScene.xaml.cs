@@ -1,6 +1,5 @@
 using LorviZa.ViewModels;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Resource;
 using LorviZa.Views.Windows;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using LorviZa.Views.UserControls;
 using Wpf.Ui.Controls;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
 using LorviZa.Utilities;

@@ -3,7 +3,6 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Services.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
@@ -13,7 +12,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using Wpf.Ui.Extensions;
 
 namespace LorviZa.Views.Pages
 {

@@ -9,11 +9,12 @@ using LorviZa.Models;
 using LorviZa.Common;
 using LorviZa.ViewModels.Messager;
 
-using LorviZa.Views.Main;
 using LorviZa.Utilities;
 using System.Windows;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using System;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages
 {

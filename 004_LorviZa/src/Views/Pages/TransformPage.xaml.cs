@@ -3,7 +3,6 @@ using GarvoLio.Data;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Models;
-using LorviZa.Services.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using System;
@@ -13,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages
 {

@@ -6,7 +6,6 @@ using LorviZa.Views.Windows;
 using LorviZa.Model;
 using System.Linq;
 using LorviZa.Controls;
-using LorviZa.Analytics;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Utilities;
 

@@ -11,7 +11,6 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Common;
 using CommunityToolkit.Mvvm.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using LorviZa.ViewModels.Window;
 using System.Windows.Controls;
 
 namespace LorviZa.Views.Pages

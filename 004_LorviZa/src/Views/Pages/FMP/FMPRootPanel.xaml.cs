@@ -9,6 +9,7 @@ using LorviZa.Views.Pages.FMP;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
+using System.Threading.Tasks;
 namespace LorviZa.Views.Pages.FMP
 {
     /// <summary>

@@ -6,7 +6,6 @@ using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Properties;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
@@ -21,6 +20,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Bitmap = System.Drawing.Bitmap;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace LorviZa.Views.Pages.FMP
 {

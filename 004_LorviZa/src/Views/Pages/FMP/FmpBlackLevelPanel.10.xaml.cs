@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Dialog;
 using System;
 using System.Collections.Generic;
 using System.Linq;

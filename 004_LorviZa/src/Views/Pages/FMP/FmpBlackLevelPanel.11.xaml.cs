@@ -1,10 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controls;
-using LorviZa.Helpers;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Modules.Presenters;
 using LorviZa.Models;
-using LorviZa.Models.EntitiesForSerialization;
 using LorviZa.ViewModels.FMP;
 using LorviZa.ViewModels.Messager;
 using System.Collections.Generic;

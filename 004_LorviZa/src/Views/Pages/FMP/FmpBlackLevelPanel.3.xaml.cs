@@ -15,7 +15,6 @@ using Point = System.Windows.Point;
 using System.Linq;
 using System.Collections.Generic;
 using MessageBox = System.Windows.MessageBox;
-using LorviZa.Properties;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using LorviZa.AppDevelop;
 using LorviZa.Controls;
-using LorviZa.Definitions;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using System.Windows;

@@ -1,9 +1,7 @@
 using LorviZa.Services;
 using LorviZa.Controls;
 using LorviZa.Models;
-using ImageAdjustLibrary;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using static System.Windows.Controls.Slider;
-using static LorviZa.Enums.IntegratedImageAdjust;
 using System.Drawing;
 
 namespace LorviZa.Views.Pages.FMP

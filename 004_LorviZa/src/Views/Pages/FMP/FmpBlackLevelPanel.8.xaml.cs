@@ -1,8 +1,6 @@
 #pragma warning disable IDE0028
 
-using LorviZa.Assets.Resources;
 using LorviZa.Controls;
-using LorviZa.Extensions;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using System.Linq;

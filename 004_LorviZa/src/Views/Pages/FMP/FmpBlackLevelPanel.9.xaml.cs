@@ -6,10 +6,10 @@ using System.Windows.Media;
 using LorviZa.Models;
 using LorviZa.Services;
 using LorviZa.Utilities;
-using LorviZa.Views.Pages.Commons;
-using LorviZa.Views.Props;
 using LorviZa.Controls;
 using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Views.Pages.FMP
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using LorviZa.Common;
-using LorviZa.Controllers;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.ViewModels;

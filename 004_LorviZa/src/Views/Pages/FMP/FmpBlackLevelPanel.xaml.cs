@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using LorviZa.Views.controls;
 using LorviZa.ViewModels.FMP;
 using System.Collections.ObjectModel;
 using LorviZa.Controls;

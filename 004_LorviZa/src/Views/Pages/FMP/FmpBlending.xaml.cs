@@ -1,5 +1,4 @@
 using log4net;
-using LorviZa.Helpers;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.FMP;

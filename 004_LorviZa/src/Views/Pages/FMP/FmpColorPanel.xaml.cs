@@ -1,4 +1,3 @@
-using LorviZa.Helpers;
 using LorviZa.ViewModels.FMP;
 using System.Windows;
 using Wpf.Ui.Controls;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Wpf.Ui.Controls;
-using LorviZa.Helpers;
 using LorviZa.ViewModels.FMP;
 
 namespace LorviZa.Views.Pages.FMP

@@ -1,8 +1,5 @@
 using log4net;
-using LorviZa.Helpers;
 using LorviZa.Models;
-using LorviZa.Models.Desmond;
-using LorviZa.Models.EntitiesForSerialization;
 using LorviZa.ViewModels.FMP;
 using System.Windows;
 using System.Windows.Controls;

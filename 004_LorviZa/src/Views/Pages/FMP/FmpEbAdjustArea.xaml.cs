@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Helpers;
 using LorviZa.ViewModels.FMP;
 using Wpf.Ui;
 

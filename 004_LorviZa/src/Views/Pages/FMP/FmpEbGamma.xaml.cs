@@ -1,13 +1,9 @@
 using log4net;
-using LorviZa.Helpers;
 using LorviZa.Models;
-using LorviZa.Models.Desmond;
-using LorviZa.Models.EntitiesForSerialization;
-using LorviZa.Models.RawIFEntityForSerializationV2;
-using LorviZa.ViewModels.Device;
 using LorviZa.ViewModels.FMP;
 using System.Windows;
 using System.Windows.Controls;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.Views.Pages.FMP
 {

@@ -1,4 +1,3 @@
-using LorviZa.Classes.Curve;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Service;

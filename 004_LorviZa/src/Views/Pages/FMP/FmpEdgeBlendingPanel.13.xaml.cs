@@ -3,24 +3,14 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 using LorviZa.Controls;
-using LorviZa.Editor;
 using LorviZa.Model;
-using LorviZa.Editor.Data;
-using LorviZa.Editor.Data.IFOS;
-using LorviZa.Editor.Data.IFOS.Command;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Enum;
 using LorviZa.ViewModels;
-using LorviZa.Messages;
 using Wpf.Ui.Controls;
-using LorviZa.Views.Pages.Procon;
 using LorviZa.Views.Windows;
 using SharpCompress.Common;
-using LorviZa.Views.Pages.Procon.Control;
-using static LorviZa.ViewModels.CommonPanelViewModel;
 using System.Timers;
 using LorviZa;
-using Wpf.Ui.Controls.Window;
 
 namespace LorviZa.Views.Pages.FMP
 {

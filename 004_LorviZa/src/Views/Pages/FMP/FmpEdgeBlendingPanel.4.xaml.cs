@@ -6,16 +6,9 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Wpf.Ui.Controls;
-using LorviZa.Utils;
-using LorviZa.Utils.FMP;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Support.Messages;
 using Wpf.Ui.Appearance;
-using LorviZa.Models.CommonModel;
-using LorviZa.Utils.FMP.FMPAPIConnect;
-using LorviZa.Dialog.FMP;
 using LorviZa.ViewModels.FMP;
-using Wpf.Ui.Controls.DataGridControl;
 using System.Windows.Input.Manipulations;
 using LorviZa.Controls;
 

@@ -11,8 +11,6 @@ using Newtonsoft.Json;
 using GarvoLio;
 using System.Xml.Linq;
 using static log4net.Appender.RollingFileAppender;
-using static LorviZa.Views.Models.CanvasDataModel;
-using LorviZa.ControlModels;
 using System.Windows.Controls.Primitives;
 
 

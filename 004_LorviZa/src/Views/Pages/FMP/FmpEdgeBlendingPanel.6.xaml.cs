@@ -1,13 +1,6 @@
 using LorviZa.Controls;
-using LorviZa.Extensions;
-using LorviZa.Interface;
-using LorviZa.Library;
-using LorviZa.Library.Constant;
-using LorviZa.Library.Model;
-using LorviZa.Library.Service.FMP;
 using LorviZa.Model;
 using LorviZa.ViewModels.FMP;
-using Lorvolin.IIAController.Libraries.FMP;
 using System;
 using System.Linq;
 using System.Windows;

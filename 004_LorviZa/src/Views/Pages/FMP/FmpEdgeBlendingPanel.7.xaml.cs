@@ -1,7 +1,5 @@
 using LorviZa.Common;
-using LorviZa.Controllers;
 using LorviZa.Controls;
-using LorviZa.SystemConst;
 using System;
 using System.Linq;
 using System.Windows;

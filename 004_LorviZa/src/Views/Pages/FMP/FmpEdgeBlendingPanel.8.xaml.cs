@@ -1,14 +1,10 @@
 using Newtonsoft.Json;
-using LorviZa.Dialogs.Fmp;
 using LorviZa.Controls;
 using System.Net.Http;
 using System.Windows;
 using Wpf.Ui.Common.Interfaces;
 using Wpf.Ui.Controls;
-using LorviZa.Models.Fmp;
-using LorviZa.Dialogs;
 using System.Windows.Controls;
-using LorviZa.Utility;
 using System.Linq;
 
 namespace LorviZa.Views.Pages.FMP

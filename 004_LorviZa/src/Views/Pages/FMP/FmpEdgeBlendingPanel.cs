@@ -1,13 +1,8 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
-using GarvoLio.Common.Yuragi;
-using IIAService.Common;
-using IIAService.Common.IIAController;
-using IIAService.Common.Yuragi;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using LorviZa.Controls;
 using LorviZa.Models;
-using LorviZa.Views.Pages.Yuragi;
 using System;
 using System.Linq;
 using System.Net.Http;
@@ -15,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Wpf.Ui.Controls.Navigation;
 
 namespace LorviZa.Views.Pages.FMP
 {

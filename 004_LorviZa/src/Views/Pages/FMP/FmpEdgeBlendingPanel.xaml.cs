@@ -1,15 +1,10 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
-using IIAService.Logic;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using LorviZa.Context;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Controls.FMP;
-using LorviZa.Messages;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Util.FMP;
 using LorviZa.ViewModels.FMP;
 using System;
 using System.Collections.Concurrent;

@@ -1,6 +1,5 @@
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels.FMP;
-using LorviZa.Views.UserControls;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using LorviZa.Diagnostics;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;

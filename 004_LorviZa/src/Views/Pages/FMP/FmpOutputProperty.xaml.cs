@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
-using LorviZa.Common.Logger;
 using LorviZa.Controls;
-using LorviZa.Extensions;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Models;
 using LorviZa.Utilities;
@@ -19,6 +17,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Wpf.Ui.Controls;
+using System;
+using System.Threading.Tasks;
 
 
 namespace LorviZa.Views.Pages.FMP

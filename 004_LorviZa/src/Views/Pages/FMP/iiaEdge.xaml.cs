@@ -3,13 +3,10 @@ using System.Linq;
 using System.Windows.Controls;
 using log4net;
 using LorviZa.Controls;
-using LorviZa.Database;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using LorviZa.Settings;
 using Wpf.Ui.Appearance;
 using CommunityToolkit.Mvvm.ComponentModel;
-using static LorviZa.Model.Controllers.HTTP.ResponseDataDto;
 using CommunityToolkit.Mvvm.Input;
 
 namespace LorviZa.Views.Pages.FMP

@@ -1,9 +1,5 @@
-using LorviZa.Common.Enum;
-using LorviZa.Common.Log;
-using LorviZa.Common.Utils;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Resources.Localization;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.MultiControl;

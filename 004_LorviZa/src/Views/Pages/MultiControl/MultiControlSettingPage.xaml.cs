@@ -4,7 +4,6 @@ using Wpf.Ui.Controls;
 using System;
 using System.Windows;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Common.Log;
 
 namespace LorviZa.Views.Pages.MultiControl
 {

@@ -1,8 +1,5 @@
-using LorviZa.Common.Utils;
 using LorviZa.Controls;
-using LorviZa.Resources.Localization;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Command;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.MultiControl;
 using Wpf.Ui.Controls;

@@ -1,10 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.Entities;
 using LorviZa.Models;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Objects;
 using LorviZa.ViewModels.Pages.Object;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using CP = LorviZa.Controls;
 using LorviZa.Utilities;
+using System;
 
 namespace LorviZa.Views.Pages.Object
 {

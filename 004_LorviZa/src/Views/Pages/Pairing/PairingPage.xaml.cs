@@ -1,15 +1,9 @@
-using LorviZa.Analytics;
 using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Pairing;
-using LorviZa.ViewModels.Sequence;
-using LorviZa.Views.Controls;
-using LorviZa.Views.Controls.Pairing;
-using static LorviZa.ViewModels.RightTreeMenuViewModel;
-using static LorviZa.Views.Controls.RPanelMenuItemMain;
 
 namespace LorviZa.Views.Pages.Pairing
 {

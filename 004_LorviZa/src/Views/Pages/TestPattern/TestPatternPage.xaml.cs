@@ -1,4 +1,3 @@
-using LorviZa.Analytics;
 using System.Collections.Generic;
 using log4net;
 using System.Windows.Controls;
@@ -7,7 +6,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.Controls;
 using System.Windows;
 using System.Windows.Input;
 

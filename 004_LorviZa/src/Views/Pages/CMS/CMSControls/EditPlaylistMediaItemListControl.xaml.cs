@@ -3,7 +3,6 @@ using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.CMS.Playlist;
-using LorviZa.Views.UserControls;
 using System.Windows.Controls;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls

@@ -3,7 +3,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Pages.CMS.Libs;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;

@@ -2,12 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LorviZa.Utilities;
-using Lorvolin.ITVSMacro;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Messages.Commands.CMS.CMSPlayItemInformation;
-using LorviZa.Utilities.File;
-using LorviZa.Messages.Commands.CMS.GroupSection;
-using LorviZa.Messages.Commands.CMS.Playlist;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls;
 

@@ -2,11 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Utilities;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Messages.Commands.CMS.CMSPlayItemInformation;
-using LorviZa.Utilities.File;
 
-using LorviZa.Messages.Commands.CMS.Playlist;
-using LorviZa.Messages.Commands.CMS.GroupSection;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls;
 

@@ -1,14 +1,10 @@
 using LorviZa.Model;
 using LorviZa.Utilities;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Messages.Connect.IIA.Messages.Commands.CMS.Playlist;
 using System;
 using System.CodeDom;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Messages.Commands.CMS.Playlist;
-using LorviZa.Messages.Connect.IIA.Messages.Commands.CMS.GroupSection;
-using LorviZa.Messages.Commands.CMS.GroupSection;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls;
 

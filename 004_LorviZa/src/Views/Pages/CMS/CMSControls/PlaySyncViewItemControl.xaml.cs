@@ -8,6 +8,7 @@ using System.Windows.Media.Imaging;
 using Image = System.Drawing.Image;
 using MediaBrushes = System.Windows.Media.Brushes;
 using UserControl = System.Windows.Controls.UserControl;
+using System;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls
 {

@@ -4,9 +4,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using LorviZa.Utilities;
 using LorviZa.Controller;
-using LorviZa.Resources;
 using LorviZa.Model;
 using System.Linq;
+using System;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls
 {

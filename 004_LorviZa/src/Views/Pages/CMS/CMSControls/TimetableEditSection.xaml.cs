@@ -14,9 +14,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using static LorviZa.Utilities.LogUtils;
-using LorviZa.ViewModels.Misc;
 using System.Windows.Documents;
-using LorviZa.IO.Models;
+using System;
 
 namespace LorviZa.Views.Pages.CMS.CMSControls
 {

@@ -1,5 +1,4 @@
 using LorviZa.Controller;
-using LorviZa.Models.FileDbModel;
 using LorviZa.Utilities;
 using SharpCompress.Common;
 using System.IO;

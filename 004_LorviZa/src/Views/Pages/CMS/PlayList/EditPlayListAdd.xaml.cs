@@ -5,7 +5,6 @@ using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.CMS.Playlist;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Pages.CMS.Setting;
 using LorviZa.Views.Windows;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels;
-using LorviZa.ViewModels.Dialogs;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.CMS.Playlist;
 using CommunityToolkit.Mvvm.Messaging;

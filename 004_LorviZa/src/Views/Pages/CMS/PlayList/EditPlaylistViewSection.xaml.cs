@@ -7,7 +7,6 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Views.Pages.CMS.Common;
 using Microsoft.DwayneNeed.Interop;
 using System.Windows.Forms.Integration;
 

@@ -5,13 +5,9 @@ using System.Windows.Controls;
 
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.ViewModels.CMS.MaterialList;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Message;
 using LorviZa.Utilities;
 using LorviZa.Views.Windows;
-using LorviZa.Model.Common;
-using static LorviZa.Model.Common.Enums;
 using Microsoft.Extensions.Configuration;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels;

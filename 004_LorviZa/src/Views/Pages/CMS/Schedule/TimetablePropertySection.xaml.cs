@@ -1,11 +1,9 @@
 using Microsoft.DwayneNeed.Extensions;
 using
 LorviZa.Models;
-using LorviZa.Models.IIASetting;
 using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Pages.CMS.ClassModule;
 using LorviZa.Views.Pages.CMS.CMSControls;
 using System;
 using System.Windows;

@@ -7,7 +7,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.CMS.Schedule;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.CMSControls;
-using LorviZa.Views.UserControls;
 using LorviZa.Views.Windows;
 using System;
 using System.Windows;

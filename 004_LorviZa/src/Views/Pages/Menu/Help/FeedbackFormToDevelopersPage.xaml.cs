@@ -1,4 +1,3 @@
-using LorviZa.Views.Pages.HelperClasses;
 using LorviZa.ViewModels.Menu.Help;
 using System.Windows.Controls;
 using System.Windows;

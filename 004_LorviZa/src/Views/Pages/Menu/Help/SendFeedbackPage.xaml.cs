@@ -1,4 +1,3 @@
-using LorviZa.Views.Pages.HelperClasses;
 using System.Windows.Controls;
 using System.Windows;
 using LorviZa.Utilities;

@@ -1,6 +1,5 @@
 using LorviZa.Common;
 using LorviZa.ViewModels.Menu.Help;
-using LorviZa.Views.Pages.HelperClasses;
 using System.Windows;
 using System.Windows.Controls;
 

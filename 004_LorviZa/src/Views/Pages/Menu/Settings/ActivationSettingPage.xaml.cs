@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Data.LicenseInfo;
 using LorviZa.Views.Windows;
 using GarvoLio.Enumeration;
 using LorviZa.Utilities;

@@ -17,7 +17,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
 using Wpf.Ui.Controls.Interfaces;
-using Wpf.Ui.Controls.Navigation;
 
 namespace LorviZa.Views.Pages.Menu.Settings
 {

@@ -1,13 +1,11 @@
 using LorviZa.Data;
 using LorviZa.ViewModels.Menu;
-using LorviZa.ViewModels.Menu.Setting.CommonShortcutManagerPageViewModel;
 using GarvoLio.Enumeration;
 using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
-using static LorviZa.Data.KeyShortCutDatas;
 using System.Windows.Input;
 
 namespace LorviZa.Views.Pages.Menu.Settings

@@ -1,7 +1,6 @@
 using GarvoLio.Enumeration;
 using LorviZa.Common;
 using LorviZa.Log;
-using LorviZa.ViewModels.Menu.Setting.ContentsPlaylistSettingPageViewModel;
 using LorviZa.ViewModels.Messager;
 using System.Windows;
 using System.Windows.Controls;

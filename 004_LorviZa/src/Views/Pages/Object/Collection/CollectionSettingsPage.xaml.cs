@@ -2,7 +2,6 @@ using LorviZa.Utilities;
 using System;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
-using Wpf.Ui.Extensions;
 
 namespace LorviZa.Views.Pages.Object.Collection
 {

@@ -2,11 +2,9 @@ using CommunityToolkit.Mvvm.Messaging;
 
 using CommunityToolkit.Mvvm.Messaging.Messages;
 
-using IIAController.ObjectDataManager.DataType;
 
 
 
-using LorviZa.Interfaces.Projector3D;
 
 using LorviZa.Model;
 
@@ -14,17 +12,13 @@ using LorviZa.Utilities;
 
 using LorviZa.ViewModels;
 
-using LorviZa.ViewModels.Dialogs;
 
-using LorviZa.ViewModels.Messager.Recipients;
 
 using LorviZa.ViewModels.Pages;
 
 using LorviZa.ViewModels.Pages.Object.Device;
 
-using LorviZa.ViewModels.Pages.Setting;
 
-using LorviZa.ViewModels.Pages.Adjust;
 
 using LorviZa.ViewModels.Common;
 
@@ -48,9 +42,7 @@ using System.Windows.Media.Animation;
 
 using System.Windows.Media.Media3D;
 
-using LorviZa.Utilities.Settings;
 
-using Lorvolin.Connect.PJLink.Manage.Communication;
 
 using Wpf.Ui.Controls;
 

@@ -4,10 +4,8 @@ using System.Windows.Controls;
 
 
 using LorviZa.ViewModels;
-using LorviZa.ViewModels.Dialogs;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.Views.Dialogs;
 using LorviZa.Model;
 
 

@@ -7,10 +7,8 @@ using Wpf.Ui.Controls;
 
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.ViewModels.Dialogs;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.Views.Dialogs;
 using LorviZa.Model;
 
 // スライダ変更時ブレンディング計算 

@@ -10,7 +10,6 @@ using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.Views.Behavior.ItemsValidation;
 using System;
 using System.Drawing;
 using System.Windows.Media;

@@ -1,26 +1,19 @@
 using log4net;
-using LorviZa.Cruncher;
 using LorviZa.Models;
-using LorviZa.Ptc;
-using LorviZa.Utils;
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using static LorviZa.ViewModels.Pages.Object.Device.ProjectorImageProcessingVM;
 using LorviZa.Controls;
 using Window = System.Windows.Window;
 using System.Text.Json;
 using System.Runtime.CompilerServices;
 using LorviZa.ViewModels.Pages.Object.Device;
 using System.Xml.Linq;
-using LorviZa.Controls.Utils;
 using System.Windows.Threading;
-using static LorviZa.ViewModels.Pages.Object.Device.ProjectorImageProcessingVM.TextureAlingmentData;
 using LorviZa.Views.Pages.Object.Device;
-using MahApps.Metro.Controls.Dialogs;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

@@ -1,8 +1,4 @@
 #nullable disable
-using LorviZa.Device.Projector.Models;
-using LorviZa.Communication.Packet;
-using LorviZa.Communication.Packet.UsbTypec;
-using LorviZa.Communication.Packet.ProjectorUsbTypec;
 using System;
 using System.Linq;
 using System.Windows;
@@ -10,15 +6,12 @@ using System.Windows.Controls;
 using System.Collections.Concurrent;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using IIAService.TypeCDevice;
 using System.Security.Policy;
 using System.Windows.Media.Effects;
 using Newtonsoft.Json.Linq;
 using LorviZa.Controls;
-using LorviZa.Device.Projector;
 using System.Printing;
 using Image = System.Windows.Controls.Image;
-using IIAController.TypeCDevice;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

@@ -1,8 +1,5 @@
 using LorviZa.Common;
 using LorviZa.Controls;
-using LorviZa.Entity.Value;
-using LorviZa.Views.ViewModels;
-using LorviZa.Views.ViewModels.Object.Device;
 using Wpf.Ui.Controls;
 using System;
 using System.Linq;
@@ -12,8 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using System.Windows.Input;
-using LorviZa.Entity.Object.Device;
-using LorviZa.Service.Object.Device;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

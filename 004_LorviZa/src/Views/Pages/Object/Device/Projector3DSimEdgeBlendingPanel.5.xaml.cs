@@ -1,5 +1,4 @@
 using LorviZa.Controls;
-using LorviZa.Object;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

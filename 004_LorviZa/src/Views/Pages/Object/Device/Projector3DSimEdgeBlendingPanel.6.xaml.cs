@@ -6,9 +6,7 @@ using System.Windows.Controls;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Utils;
 using LorviZa.ViewModels.Pages.Object.Device;
-using static LorviZa.Model.HDBaseTModel;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

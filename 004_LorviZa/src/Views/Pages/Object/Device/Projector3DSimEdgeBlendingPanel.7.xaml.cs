@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Common;
-using LorviZa.ContentsExchange;
 using LorviZa.Controls;
 using LorviZa.Models;
 using LorviZa.Services;

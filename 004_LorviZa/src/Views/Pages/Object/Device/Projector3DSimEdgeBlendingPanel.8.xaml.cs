@@ -1,7 +1,5 @@
-using LorviZa.Controllers.Device;
 using LorviZa.Controls;
 using LorviZa.Models;
-using LorviZa.Models.View;
 using LorviZa.ViewModels.Pages.Object.Device;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,23 +11,14 @@ using Size = System.Windows.Size;
 using System;
 using System.Linq;
 using System.Windows.Controls.Primitives;
-using LorviZa.Utility;
 using LorviZa.Common;
-using LorviZa.Controls.ViewModels;
 using Point = System.Windows.Point;
-using LorviZa.Controls.Models;
 using Color = System.Windows.Media.Color;
 using Brushes = System.Windows.Media.Brushes;
-using LorviZa.Accessors.PointConverter;
-using LorviZa.ViewModels.Controls;
-using LorviZa.Controls.Common;
-using LorviZa.Common.Model;
-using LorviZa.Views.Controls;
-using static LorviZa.Common.Constants;
 using Source = LorviZa.Controllers.Device.Source;
-using static LorviZa.Models.Common;
 using ZoomCanvas = LorviZa.Controls.ZoomCanvas;
 using LorviZa.Services;
+using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

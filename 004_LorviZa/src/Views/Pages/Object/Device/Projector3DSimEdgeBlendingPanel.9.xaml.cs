@@ -4,7 +4,6 @@ using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Controls;
-using LorviZa.Helpers;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.Pages.Object.Device;

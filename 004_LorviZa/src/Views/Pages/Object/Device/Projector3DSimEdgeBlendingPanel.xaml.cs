@@ -16,9 +16,7 @@ using GarvoLio.Enumeration;
 
 using LorviZa.Controls;
 using LorviZa.Controller;
-using LorviZa.Message;
 using LorviZa.Model;
-using LorviZa.Msg;
 using LorviZa.Service;
 using LorviZa.ViewModels.Pages.Object.Device;
 
@@ -28,6 +26,10 @@ using MasterDataManager = IIAController.Controller.MasterDataManager;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxResult = System.Windows.MessageBoxResult;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace LorviZa.Views.Pages.Object.Device;
 

@@ -12,16 +12,12 @@ using log4net;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Service.Constants;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.Service.Utility;
 using LorviZa.Utilities;
-using LorviZa.Models2D;
 using Application = System.Windows.Application;
 using Image = System.Windows.Controls.Image;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using LorviZa.ViewModels.Tmp;
 
 namespace LorviZa.Views.Pages.Object.Device {
     public partial class Projector3DSimGeoAdjustGridPanel : BasePage {

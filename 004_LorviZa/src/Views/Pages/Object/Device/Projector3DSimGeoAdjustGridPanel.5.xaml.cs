@@ -1,13 +1,8 @@
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using LorviZa.Common.Log;
 using LorviZa.Controls;
-using LorviZa.Custom.Classes;
 using LorviZa.Models;
-using LorviZa.Model.Browser;
-using LorviZa.Refrection;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Browser;
 using LorviZa.ViewModels;
 using Microsoft.AspNetCore.Localization;
 using Point = System.Windows.Point;
@@ -20,7 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using STORM = LorviZa.Models.BrowserModel;
-using LorviZa.Model.UpdateController;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

@@ -15,7 +15,6 @@ using LorviZa.Models;
 using LorviZa.Controls;
 using LorviZa.ViewModels.Pages.Object.Device;
 using Wpf.Ui.Controls;
-using LorviZa.LanguageResource;
 using Button = Wpf.Ui.Controls.Button;
 using CheckBox = Wpf.Ui.Controls.CheckBox;
 using ComboBox = Wpf.Ui.Controls.ComboBox;

@@ -7,14 +7,12 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using LorviZa.Controller;
-using LorviZa.Controller.EventHandler;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.Views.Controls;
 using IIAController.Controller;
 using GarvoLio.Enumeration;
 

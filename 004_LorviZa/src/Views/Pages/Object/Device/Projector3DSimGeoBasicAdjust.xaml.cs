@@ -1,12 +1,8 @@
 using System.Windows;
 using System.CodeDom.Compiler;
 using System.Windows.Controls;
-using LorviZa.Services.Interfaces;
 using LorviZa.Models;
-using LorviZa.MyFileParser;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
-using static LorviZa.FileAccessor.FileCacheManager;
-using LorviZa.FileAccessor;
 using LorviZa.ViewModels;
 using System.Windows.Media;
 using System.Windows.Input;

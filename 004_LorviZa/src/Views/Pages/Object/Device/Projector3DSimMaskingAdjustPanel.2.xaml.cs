@@ -1,10 +1,7 @@
-using IIAService.M701;
-using IIAService.M900;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.Views.Windows.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -22,37 +19,6 @@ namespace LorviZa.Views.Pages.Object.Device
     /// </summary>
     public partial class Projector3DSimMaskingAdjustPanel : Wpf.Ui.Controls.UiPage
     {
-
-        /// <summary>
-        /// Thumbs sit above everything; the edge lines use ZINDEX_THUMB - 1 so they draw just under
-        /// the handles and above the shaded polygons at ZINDEX_LINE_POLYGON.
-        /// </summary>
-        private const int ZINDEX_THUMB = 999;
-        private const int ZINDEX_LINE_POLYGON = 996;
-        private MaskAdjustData _maskAdjustData;
-        public LorviZa.Controls.ZoomCanvas m_Canvas;
-        Point m_centerPolygonPoint1;
-        Point m_centerPolygonPoint2;
-        Point m_centerPolygonPoint3;
-        Point m_centerPolygonPoint4;
-        public LorviZa.ViewModels.Pages.Object.Device.Projector3DSimMaskingAdjustPanelViewModel m_ViewModel;
-
-        Polygon m_LineLeftPolygon;
-        Polygon m_LineRightPolygon;
-        Polygon m_LineUpPolygon;
-        Polygon m_LineDownPolygon;
-        Polygon m_centerPolygon;
-
-        public Line m_LineLeft;
-        public Line m_LineRight;
-        public Line m_LineUp;
-        public Line m_LineDown;
-
-        private double m_borderThickness;
-        private SolidColorBrush m_BorderColorBrush;
-        private SolidColorBrush m_FillColorBrush;
-
-        List<AnchorPoint> m_anchorPoints;
 
         /// <summary>
         /// Builds the twelve edge handles, the four shaded border polygons, the four edge lines and

@@ -1,4 +1,3 @@
-using LorviZa.Controllers;
 using LorviZa.Controls;
 using LorviZa.Models;
 using LorviZa.Utilities;
@@ -18,10 +17,8 @@ using System.Windows.Shapes;
 using LorviZa.ViewModels.Messager;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using GarvoLio.Models;
 using SizeF = System.Drawing.SizeF;
 using System.Windows.Media.Converters;
-using LorviZa.Services.SettingService.Models;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

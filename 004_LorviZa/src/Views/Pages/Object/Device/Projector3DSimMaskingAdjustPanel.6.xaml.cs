@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using LorviZa.Adapters;
 using LorviZa.Controls;
 using LorviZa.Models;
 using LorviZa.Utilities;
@@ -15,10 +14,7 @@ using PixelFormat = System.Drawing.Imaging.PixelFormat;
 using Path = System.IO.Path;
 using Cursors = System.Windows.Input.Cursors;
 using System.Windows.Input;
-using LorviZa.HmiModels;
 using System.Windows.Controls.Primitives;
-using LorviZa.HardwareDevice;
-using LorviZa.Models.HmiModels;
 using Application = System.Windows.Application;
 using System.Windows.Controls;
 using Size = System.Windows.Size;

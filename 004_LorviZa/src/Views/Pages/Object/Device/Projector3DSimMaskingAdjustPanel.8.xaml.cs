@@ -1,13 +1,9 @@
 using LorviZa.Controls;
-using LorviZa.Enums;
-using LorviZa.Libs.Constants;
 using LorviZa.Models;
-using LorviZa.Resources;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.Views;
-using LorviZa.Properties;
 using LorviZa.Utilities;
 using System;
 using System.Collections.Generic;
@@ -25,7 +21,6 @@ using System.Drawing;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using LorviZa.Views.Pages.Object.Device;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Libs.Classes;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

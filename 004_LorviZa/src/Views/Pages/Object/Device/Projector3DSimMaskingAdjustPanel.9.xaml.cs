@@ -5,14 +5,14 @@ using System.Windows.Input;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Utilities;
-using LorviZa.Blend;
 using LorviZa.Controls;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
 using System.Runtime.InteropServices;
 using System.Media;
-using LorviZa.Models.Object.Device;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Views.Pages.Object.Device
 {  /// <summary>

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using LangResources;
 using Newtonsoft.Json.Linq;
 using LorviZa.Controls;
 using LorviZa.ViewModels.Pages.Object.Device;
@@ -20,7 +19,8 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using System.Windows.Media.Effects;
 using System.Xml.Linq;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.UserControls;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

@@ -2,7 +2,6 @@ using System;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Pages.Object.Dimension;
-using LorviZa.ViewModels.Service;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using Wpf.Ui.Controls;

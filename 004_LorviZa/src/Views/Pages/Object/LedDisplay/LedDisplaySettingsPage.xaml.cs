@@ -4,7 +4,6 @@ using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels.Pages.Object.LedDisplay;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Service;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using Wpf.Ui.Controls;

@@ -6,10 +6,10 @@ using LorviZa.ViewModels.Pages.Object.Light;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Controls;
 using LorviZa.ViewModels;
-using LorviZa.Views.Dialogs;
 using LorviZa.ViewModels.Messager;
 using LorviZa.IntegratedImageAdjust;
 using CommunityToolkit.Mvvm.Messaging;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Light
 {

@@ -2,6 +2,7 @@ using LorviZa.ViewModels.Pages.Object.Scene;
 using System.Windows;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Scene
 {

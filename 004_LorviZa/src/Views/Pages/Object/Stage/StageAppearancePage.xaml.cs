@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.ViewModels.Pages.Object.Stage;
 using UIPage = Wpf.Ui.Controls.UiPage;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Stage
 {

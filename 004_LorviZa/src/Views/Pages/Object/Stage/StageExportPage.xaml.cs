@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
 using LorviZa.ViewModels.Pages.Object.Stage;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Stage
 {

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using LorviZa.ViewModels.Pages.Object.Stage;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Stage
 {

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using LorviZa.ViewModels.Pages.Object.Stage;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Stage
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Views.Pages.Object.Model;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Common.CommonEnum;
 using LorviZa.ViewModels.Pages.Object.Structure;
@@ -13,6 +12,7 @@ using System.Windows.Input;
 using Brushes = System.Windows.Media.Brushes;
 using LorviZa.Common;
 using LorviZa.Models;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Structure
 {

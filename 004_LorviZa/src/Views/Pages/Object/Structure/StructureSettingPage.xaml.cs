@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Structure;
-using LorviZa.Views.Pages.Object.Structure.Flat;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Structure;
 

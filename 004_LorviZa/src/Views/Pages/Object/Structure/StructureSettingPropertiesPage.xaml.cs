@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using LorviZa.ViewModels.Pages.Object.Structure;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Structure;
 

@@ -1,22 +1,18 @@
 using LorviZa.Common;
-using LorviZa.CustomizeControl;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.CMS.Object;
-using LorviZa.ViewModels.CurrentObject;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Structure;
 using LorviZa.ViewModels.Pages.Object.Structure.Cube;
 using LorviZa.Views.Windows;
 using System.Windows;
 using System.Xaml;
-using IIA.ViewModel.SettingMenu;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Views.Pages.CabinetParts;
 using System.Windows.Interop;
 using LorviZa.Models;
 using Point = System.Windows.Point;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Object.Structure
 {

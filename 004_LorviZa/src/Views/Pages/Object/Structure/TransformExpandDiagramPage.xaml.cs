@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Pages.Object.Model;
 using LorviZa.ViewModels.Pages.Object.Structure.Diagram;
 using LorviZa.Utilities;
 using LorviZa.Common.CommonEnum;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Pages.Object.Model;
 using LorviZa.ViewModels.Pages.Object.Structure.Human;
 using LorviZa.Utilities;
 using LorviZa.Common.CommonEnum;

@@ -1,7 +1,6 @@
 using Wpf.Ui.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Views.Pages.Object.Model;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Structure.Diagram;
 

@@ -7,6 +7,7 @@ using LorviZa.Controls;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Pages.Object.Structure.Plane;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Object.Structure
 {

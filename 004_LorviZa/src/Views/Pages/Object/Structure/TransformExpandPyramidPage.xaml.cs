@@ -6,6 +6,7 @@ using LorviZa.Common;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Pages.Object.Structure.Pyramid;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Object.Structure
 {

@@ -8,9 +8,10 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using Wpf.Ui.Appearance;
-using LorviZa.ThreeDDisplay;
 using static LorviZa.Common.CommonEnum;
 using LorviZa.Models;
+using LorviZa.Common.CommonEnum;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Structure;
 

@@ -1,6 +1,5 @@
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.Entities;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Pages.Object.Structure;
@@ -8,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CP = LorviZa.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Structure
 {

@@ -1,9 +1,9 @@
 using CommunityToolkit.Mvvm.Messaging;
-using MahApps.Metro.Behaviours;
 using LorviZa.ViewModels.Pages.Object.Device.Camera;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Device.Camera;
 

@@ -1,12 +1,11 @@
 using CommunityToolkit.Mvvm.Messaging;
-using MahApps.Metro.IconPacks;
-using LorviZa.Service.Manager;
 using LorviZa.ViewModels.Pages.Object.Device.Camera;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Device.Camera;
 

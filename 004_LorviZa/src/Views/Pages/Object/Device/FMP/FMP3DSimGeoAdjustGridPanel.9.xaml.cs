@@ -10,7 +10,6 @@ using Point = System.Windows.Point;
 using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
-using LorviZa.Views.WindowController;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using UIElement = System.Windows.UIElement;
@@ -18,12 +17,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Collections.Concurrent;
 using System;
-using Visual.Lib.Properties;
 using System.Windows.Controls.Primitives;
-using LorviZa.IIAController;
-using LorviZa.IIAService.Project;
-using LorviZa.Model.Enums;
-using LorviZa.Views.Pages.Component;
 
 
 /// <summary>

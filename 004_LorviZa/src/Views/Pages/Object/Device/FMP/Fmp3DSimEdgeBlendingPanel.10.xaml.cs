@@ -8,7 +8,6 @@ using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Object.Modify.FMP;
 using MessageBox = LorviZa.CommonService.MessageBox;
 using MessageBoxButton = LorviZa.CommonService.MessageBoxButton;
 

@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.Models.ControlView;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

@@ -1,6 +1,5 @@
 using LorviZa.Controls;
 using LorviZa.Data;
-using LorviZa.Lib;
 using LorviZa.Model;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
 using System;

@@ -1,6 +1,5 @@
 using LorviZa.Common;
 using LorviZa.Controls;
-using LorviZa.Models.Data;
 using System.Windows.Controls;
 using System.Windows.Media;
 

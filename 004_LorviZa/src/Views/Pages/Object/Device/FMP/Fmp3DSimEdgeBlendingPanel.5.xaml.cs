@@ -9,12 +9,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using LorviZa.Common;
-using LorviZa.Common.Dialog;
 using LorviZa.Controls;
-using LorviZa.Converter;
-using LorviZa.Models.IIA;
 using LorviZa.Views.Windows;
-using LorviZa.Views.Windows.Object.Item;
 using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP

@@ -1,7 +1,5 @@
 using log4net;
 using LorviZa.Controls;
-using LorviZa.Driver.Annotations;
-using LorviZa.MessageBoxs;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using System;
@@ -10,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using static LorviZa.Controls.EdgeBlendingSimView3D;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP;
 

@@ -1,4 +1,3 @@
-using LorviZa.Views.Interface;
 using System;
 using System.Linq;
 using System.Windows;

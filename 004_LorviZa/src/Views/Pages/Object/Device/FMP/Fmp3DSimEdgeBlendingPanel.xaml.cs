@@ -4,8 +4,6 @@
 using LorviZa.Controls;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Model.Common;
-using LorviZa.Resources.Languages;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

@@ -10,7 +10,6 @@ using LorviZa.Controls;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Object;
 using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 using TextBlock = System.Windows.Controls.TextBlock;
 

@@ -1,6 +1,5 @@
 using LorviZa.ViewModels.Common;
 using LorviZa.Controls;
-using LorviZa.Base;
 using LorviZa.Utilities;
 using System;
 using System.Linq;
@@ -11,9 +10,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using LorviZa.Service;
-using LorviZa.SpatialLink;
-using static LorviZa.Plugins.Core.SourcePlugin.Model.Constant;
-using static LorviZa.Presenters.CommPresenter.Constant;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

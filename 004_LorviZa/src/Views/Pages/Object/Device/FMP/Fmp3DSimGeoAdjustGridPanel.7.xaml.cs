@@ -1,6 +1,5 @@
 using log4net;
 using Newtonsoft.Json.Linq;
-using NX.IIA.Data;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Models;
@@ -22,10 +21,6 @@ using System.Windows.Shapes;
 using Wpf.Ui.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Model;
-using LorviZa.ViewModels.Device;
-using LorviZa.Views.Widget;
-using LorviZa.Views.Object.Device.FMP;
-using LorviZa.Layouter;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
 namespace LorviZa.Views.Pages.Object.Device.FMP;

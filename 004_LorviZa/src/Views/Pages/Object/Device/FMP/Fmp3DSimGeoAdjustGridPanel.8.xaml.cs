@@ -12,7 +12,6 @@ using System.Xml.Linq;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Controls.UserControlFiles;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
@@ -22,7 +21,6 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.FMP;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.Views.Dialogs;
 using static Newtonsoft.Json.Linq.JToken;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP

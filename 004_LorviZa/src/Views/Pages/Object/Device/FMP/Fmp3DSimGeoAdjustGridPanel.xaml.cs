@@ -15,18 +15,11 @@ using Wpf.Ui.Controls;
 
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Enumeration;
-using LorviZa.Event;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Resources;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Device.Entities.Options;
-using LorviZa.ViewModels.Device.FMP;
-using LorviZa.ViewModels.Dialog;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP

@@ -1,5 +1,4 @@
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Mediator;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;

@@ -1,5 +1,4 @@
 using LorviZa.Controller;
-using LorviZa.ImageCorrectionManager;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Models;
 using LorviZa.Model;

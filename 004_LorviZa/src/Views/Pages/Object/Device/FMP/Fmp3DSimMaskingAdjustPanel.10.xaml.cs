@@ -6,16 +6,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using LorviZa.Objects;
 using System.Xml.Linq;
 using LorviZa.Controls;
-using LorviZa.ViewModels.Object.Device.FMP;
 
-using LorviZa.Services.Messager;
 using System.Windows.Media.Animation;
-using LorviZa.Containers.Utils;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Objects.Test;
 using LorviZa.Utilities;
 using CommunityToolkit.Mvvm.Messaging;
 

@@ -12,13 +12,10 @@ using Wpf.Ui.Controls;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Object.Device.FMP;
 using System.Windows.Input;
-using LorviZa.Resource;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using Line = System.Windows.Shapes.Line;
-using Wpf.Ui.Input;
 using IIAService;
 using System.Windows;
 using MessageBox = System.Windows.MessageBox;
@@ -28,8 +25,6 @@ using Brushes = System.Windows.Media.Brushes;
 using Panel = System.Windows.Controls.Panel;
 using Image = System.Windows.Controls.Image;
 using LorviZa.Service;
-using LorviZa.Xml.VsfGeo.Common;
-using LorviZa.Interface;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

@@ -1,9 +1,5 @@
 using LorviZa.Controls;
-using LorviZa.Core;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Helpers;
-using LorviZa.ViewModels.Pages.Object.Devices.FMP;
-using LorviZa.Views.Windows.Dialog;
 using System;
 using System.Collections.Concurrent;
 using System.Windows;

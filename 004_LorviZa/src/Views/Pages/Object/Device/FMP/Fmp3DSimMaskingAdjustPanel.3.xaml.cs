@@ -2,7 +2,6 @@ using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.Views.Dialogs;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,10 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controls;
-using LorviZa.Enums;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.VM.Object.Device.FMP.ViewModels;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,6 +14,7 @@ using Wpf.Ui.Controls;
 using Point = System.Windows.Point;
 using Image = System.Windows.Controls.Image;
 using MenuItem = System.Windows.Controls.MenuItem;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

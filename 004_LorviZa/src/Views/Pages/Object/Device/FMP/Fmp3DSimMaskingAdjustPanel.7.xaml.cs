@@ -1,14 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using LorviZa.Controls;
-using LorviZa.Manager.Config;
-using LorviZa.Model.Common;
-using LorviZa.Properties;
-using LorviZa.Services.Common;
-using LorviZa.Services.Device.Common;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Dialog;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using LorviZa.Views.Uc.Property;
 using System.Data;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP

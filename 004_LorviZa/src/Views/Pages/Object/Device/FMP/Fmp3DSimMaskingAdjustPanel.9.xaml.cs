@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using CommunityToolkit.Mvvm.Messaging;
-using GarvoLio.Tools;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using System.Windows.Input;

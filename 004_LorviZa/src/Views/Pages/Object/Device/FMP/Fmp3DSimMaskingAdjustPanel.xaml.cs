@@ -4,12 +4,16 @@ using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.Views.Dialogs;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Point = System.Windows.Point;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Media;
+using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

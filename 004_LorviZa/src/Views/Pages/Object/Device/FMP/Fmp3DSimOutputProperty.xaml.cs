@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using LorviZa.Utilities;
 using Wpf.Ui.Controls;
-using LorviZa.Properties;
 using System.Text.RegularExpressions;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.ViewModels.Pages.Object.Device.ProjectorConfig;
 using LorviZa.IntegratedImageAdjust;
 using System;
 using System.Windows;

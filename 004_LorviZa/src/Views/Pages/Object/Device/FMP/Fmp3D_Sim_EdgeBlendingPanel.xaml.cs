@@ -10,11 +10,7 @@ using log4net;
 
 using Wpf.Ui.Controls;
 
-using LorviZa.Utils.COMM;
-using LorviZa.Models.Objects.Device;
-using LorviZa.ViewModels.Object;
 using LorviZa.Controls;
-using LorviZa.Models.Objects;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

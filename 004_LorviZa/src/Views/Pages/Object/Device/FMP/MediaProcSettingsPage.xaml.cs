@@ -5,6 +5,7 @@ using LorviZa.ViewModels.Pages.Object.Device.FMP;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP;
 

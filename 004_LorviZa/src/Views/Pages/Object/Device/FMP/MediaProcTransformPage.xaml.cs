@@ -7,6 +7,8 @@ using LorviZa.ViewModels.Pages.Object.Device.FMP;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP;
 
