@@ -159,7 +159,7 @@ namespace LorviZa.Views.Pages
         {
             typeof(Pages.Object.Light.LightTransformPage),
             typeof(Pages.Object.Device.Camera.Camera3DTransformPage),
-            typeof(Pages.Object.Structure.TransformPage),
+            typeof(Pages.Object.TransformPage),
             typeof(TransformExpandConePage),
             typeof(Pages.Object.Structure.TransformExpandCubePage),
             typeof(Pages.Object.Structure.TransformExpandCylinderPage),

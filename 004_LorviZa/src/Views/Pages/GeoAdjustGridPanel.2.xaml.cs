@@ -24,9 +24,6 @@ using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using IIADeviceOpe = LorviZa.Service.IIADeviceOperation;
-using AntiFroaid = LorviZa.Utilities.AntiFroaid;
-using BaseUtils = LorviZa.Utilities.BaseUtils;
 
 
 namespace LorviZa.Views.Pages

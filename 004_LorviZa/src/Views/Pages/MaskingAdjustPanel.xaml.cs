@@ -26,7 +26,6 @@ using Wpf.Ui.Controls;
 using Cursor = System.Windows.Input.Cursor;
 using Cursors = System.Windows.Input.Cursors;
 using Ellipse = System.Windows.Shapes.Ellipse;
-using InputController = IIAController.Controller.InputController;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using UserControl = System.Windows.Controls.UserControl;
 using Point = System.Windows.Point;

@@ -21,7 +21,6 @@ using Color = System.Windows.Media.Color;
 using PixelFormat = System.Windows.Media.PixelFormat;
 using IIAController.Controller;
 using System.Windows.Threading;
-using Point2d = LorviZa.Service.Point2d;
 
 namespace LorviZa.Views.Pages.FMP
 {

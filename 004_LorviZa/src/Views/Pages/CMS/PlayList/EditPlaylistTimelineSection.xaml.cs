@@ -49,7 +49,7 @@ namespace LorviZa.Views.Pages.CMS.PlayList
             if (this.lstView.SelectedItem is PlayListContentModel info)
             {
                 // Each child must be a PlayItemControl; the foreach cast throws on any other type.
-                foreach (CMSControls.PlayItemControl item in info.ChildrenContent)
+                foreach (PlayItemControl item in info.ChildrenContent)
                 {
                     this.timeAxis.AddCanvasChildren(item);
                 }

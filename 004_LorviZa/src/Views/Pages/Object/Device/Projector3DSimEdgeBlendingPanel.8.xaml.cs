@@ -15,7 +15,6 @@ using LorviZa.Common;
 using Point = System.Windows.Point;
 using Color = System.Windows.Media.Color;
 using Brushes = System.Windows.Media.Brushes;
-using Source = LorviZa.Controllers.Device.Source;
 using ZoomCanvas = LorviZa.Controls.ZoomCanvas;
 using LorviZa.Services;
 using Wpf.Ui.Controls;

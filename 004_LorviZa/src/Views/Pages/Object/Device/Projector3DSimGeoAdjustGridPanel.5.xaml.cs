@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using STORM = LorviZa.Models.BrowserModel;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

@@ -16,8 +16,6 @@ using LorviZa.Controls;
 using LorviZa.ViewModels.Pages.Object.Device;
 using Wpf.Ui.Controls;
 using Button = Wpf.Ui.Controls.Button;
-using CheckBox = Wpf.Ui.Controls.CheckBox;
-using ComboBox = Wpf.Ui.Controls.ComboBox;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 
 namespace LorviZa.Views.Pages.Object.Device
@@ -523,6 +521,17 @@ namespace LorviZa.Views.Pages.Object.Device
         #endregion
 
         #region "Layout"
+
+        // The elements that InitializeComponent builds in code.
+        private bool _contentLoaded;
+        private Button disBezier, enBezier, undo, redo;
+        private VisualHostView gridCanvas;
+        private System.Windows.Controls.Border gridBorder, gridOutSideBorder, selectArea;
+        private System.Windows.Controls.Canvas gridContainer;
+        private System.Windows.Controls.Viewbox gridViewbox;
+        private System.Windows.Controls.ScrollViewer mainsv;
+        private System.Windows.Controls.Grid grid;
+        private System.Windows.Controls.TextBlock zoomText;
 
         public void InitializeComponent()
         {

@@ -5,7 +5,6 @@ using Image = System.Windows.Controls.Image;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using Path = System.IO.Path;
-using Rectangle = LorviZa.Views.Pages.Object.Device.FMP.Rectangle;
 using Point = System.Windows.Point;
 using System.IO;
 using System.Drawing;
@@ -29,6 +28,16 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
     /// Prefix for the names of grid rectangle elements.
     /// </summary>
     private static string prefixRectangle = "iia_gride_Rectangle";
+
+    // The elements that InitializeComponent builds in code.
+    private Wpf.Ui.Controls.Button disBezier, enBezier, undo, redo;
+    private VisualHostView gridCanvas;
+    private System.Windows.Controls.Border gridBorder, gridOutSideBorder, selectArea;
+    private System.Windows.Controls.Canvas gridContainer;
+    private System.Windows.Controls.Viewbox gridViewbox;
+    private System.Windows.Controls.ScrollViewer mainsv;
+    private System.Windows.Controls.TextBlock zoomText;
+    private Grid grid, LockGrid;
 
     /// <summary>
     /// Builds the page in code, so every field used by the handlers is assigned here. LockGrid is

@@ -8,8 +8,6 @@ using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using MessageBox = LorviZa.CommonService.MessageBox;
-using MessageBoxButton = LorviZa.CommonService.MessageBoxButton;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

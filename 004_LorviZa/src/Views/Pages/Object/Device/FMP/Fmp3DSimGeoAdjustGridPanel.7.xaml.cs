@@ -25,7 +25,7 @@ using Path = System.IO.Path;
 using Point = System.Windows.Point;
 namespace LorviZa.Views.Pages.Object.Device.FMP;
 
-public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage, global::System.Windows.Markup.IComponentConnector
+public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.BasePage
 {
     /// <summary>
     /// Native callback that copies the display warp grid out of unmanaged memory and hands it to
