@@ -18,6 +18,7 @@ using System.Windows.Media.Imaging;
 using static LorviZa.Controller.ProjectManager;
 using static LorviZa.ViewModels.Messager.MessageToken;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels
 {
@@ -112,7 +113,7 @@ namespace LorviZa.ViewModels
             }
             else if (obj is LedDisplayObject && obj.Is3DObject)
             {
-                LedDisplayController ledController = ProjectManager.GetInstance().GetController(ControllerType.LedDisplay, deviceObjectId) as LedDisplayController;
+                LedDisplayController ledController = ProjectManager.GetInstance().GetController(ControllerType.LedDisplayController, deviceObjectId) as LedDisplayController;
                 if (ledController != null)
                 {
                     // LED custom patterns also try ".jpeg" between JPG and BMP, unlike the
@@ -156,7 +157,7 @@ namespace LorviZa.ViewModels
         /// <param name="patternName">The Name of the pattern.</param>
         private void SendTestPatternProjector(string deviceObjectId, string patternName)
         {
-            ProjectorController projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceObjectId) as ProjectorController;
+            ProjectorController projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
             projectorController?.SetTestPattern(patternName);
         }
 

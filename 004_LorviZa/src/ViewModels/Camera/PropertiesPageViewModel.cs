@@ -13,6 +13,7 @@ using LorviZa.Views.Windows;
 using System;
 using System.ComponentModel;
 using System.Windows;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Camera
 {
@@ -94,7 +95,7 @@ namespace LorviZa.ViewModels.Camera
                     }
                     // カメラのライブはここで止める
                     cameraPage.StopLive();
-                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, _objectId) is not CameraController cameraController)
+                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _objectId) is not CameraController cameraController)
                     {
                         throw new InvalidOperationException(DebugInfo.FormatMessage("cameraController is null"));
                     }
@@ -148,7 +149,7 @@ namespace LorviZa.ViewModels.Camera
         {
             var ret = false;
             // With no camera controller for this object the camera is reported as not in error.
-            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, _objectId) is not CameraController cameraController)
+            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _objectId) is not CameraController cameraController)
             {
                 return ret;
             }

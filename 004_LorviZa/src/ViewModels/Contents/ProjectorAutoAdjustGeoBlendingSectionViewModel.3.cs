@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
+using LorviZa.ViewModels.Messager;
 namespace LorviZa.ViewModels.Contents
 {
     public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageViewModel
@@ -334,7 +335,7 @@ namespace LorviZa.ViewModels.Contents
                                     rmiaCaptureRange.lHorEndIdx = (endIndex / contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) % contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + 1;
                                     rmiaCaptureRange.lVerStartIdx = (startIndex / contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) / contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + 1;
                                     rmiaCaptureRange.lVerEndIdx = (endIndex / contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) / contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + 1;
-                                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camera.ObjId)).SetCaptureRange(rmiaCaptureRange);
+                                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId)).SetCaptureRange(rmiaCaptureRange);
                                 }
                             }
                         }
@@ -553,7 +554,7 @@ namespace LorviZa.ViewModels.Contents
 
                 if (camera.Equals("ALL") || cameraObject.ObjName.Equals(camera))
                 {
-                    var cameraPropertyVm = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, exposureInfo.CameraID) as CameraController;
+                    var cameraPropertyVm = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, exposureInfo.CameraID) as CameraController;
                     if (cameraPropertyVm != null)
                     {
                         foreach (var area in exposureInfo.AutoFocusAreaList)
