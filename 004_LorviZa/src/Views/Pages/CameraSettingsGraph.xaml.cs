@@ -59,7 +59,7 @@ namespace LorviZa.Views.Pages
                 _objectId = value;
                 cameraObject = MasterDataManager.Default.GetObject(_objectId) as CameraObject;
                 var cameracontroller = ProjectManager.GetInstance().GetController(
-                    ProjectManager.ControllerType.Camera,
+                    ProjectManager.ControllerType.CameraController,
                     cameraObject?.ObjId) as CameraController;
 
                 if (cameraObject != null && cameracontroller != null)
@@ -90,7 +90,7 @@ namespace LorviZa.Views.Pages
                 ProgressBarWindow.ShowDialog(null, () =>
                 {
                     var cameracontroller = ProjectManager.GetInstance().GetController(
-                        ProjectManager.ControllerType.Camera,
+                        ProjectManager.ControllerType.CameraController,
                         _objectId) as CameraController;
                     if (cameracontroller != null)
                     {
@@ -127,7 +127,7 @@ namespace LorviZa.Views.Pages
             var width = (int)(cameraObject.SettingInfo.ImageWidth * m_ViewModel.Scale);
             var height = (int)(cameraObject.SettingInfo.ImageHeight * m_ViewModel.Scale);
             var cameracontroller = ProjectManager.GetInstance().GetController(
-            ProjectManager.ControllerType.Camera,
+            ProjectManager.ControllerType.CameraController,
             _objectId) as CameraController;
             try
             {
@@ -406,7 +406,7 @@ namespace LorviZa.Views.Pages
             if (cameraObject != null)
             {
                 var cameracontroller = ProjectManager.GetInstance().GetController(
-                    ProjectManager.ControllerType.Camera,
+                    ProjectManager.ControllerType.CameraController,
                     cameraObject.ObjId) as CameraController;
 
                 // The angle cycles through 0, 90, 180 and 270, and the step after 270 wraps back
@@ -441,13 +441,13 @@ namespace LorviZa.Views.Pages
             if (cameraObject != null)
             {
                 var cameracontroller = ProjectManager.GetInstance().GetController(
-                    ProjectManager.ControllerType.Camera,
+                    ProjectManager.ControllerType.CameraController,
                     cameraObject.ObjId) as CameraController;
                 if (!isInitialize)
                 {
                     this.m_ViewModel.IsFlip = cameraObject.SettingInfo.IsFlip = false;
 
-                    cameracontroller?.SetCamImageDirectionWithCapture(CamImageFlipTypes.Default,
+                    cameracontroller?.SetCamImageDirectionWithCapture(CamImageFlipTypes.None,
                     GetCamImageRotation(cameraObject.SettingInfo.RotationAngle));
                 }
                 // The clear runs even during initialization, outside the isInitialize guard.
@@ -465,13 +465,13 @@ namespace LorviZa.Views.Pages
             if (cameraObject != null)
             {
                 var cameracontroller = ProjectManager.GetInstance().GetController(
-                    ProjectManager.ControllerType.Camera,
+                    ProjectManager.ControllerType.CameraController,
                     cameraObject.ObjId) as CameraController;
                 if (!isInitialize)
                 {
                     this.m_ViewModel.IsFlip = cameraObject.SettingInfo.IsFlip = true;
 
-                    cameracontroller?.SetCamImageDirectionWithCapture(CamImageFlipTypes.PositiveFlip,
+                    cameracontroller?.SetCamImageDirectionWithCapture(CamImageFlipTypes.Flip,
                     GetCamImageRotation(cameraObject.SettingInfo.RotationAngle));
                 }
                 ClearDaetctGrid();
@@ -486,21 +486,21 @@ namespace LorviZa.Views.Pages
         private CamImageRotationTypes GetCamImageRotation(int Rotation)
         {
             // Any angle other than 0, 90, 180 or 270 maps to Default, which means no rotation.
-            CamImageRotationTypes corRotation = CamImageRotationTypes.Default;
+            CamImageRotationTypes corRotation = CamImageRotationTypes.Rotation_0;
 
             switch (Rotation)
             {
                 case 0:
-                    corRotation = CamImageRotationTypes.Default;
+                    corRotation = CamImageRotationTypes.Rotation_0;
                     break;
                 case 90:
-                    corRotation = CamImageRotationTypes.RotateRight90;
+                    corRotation = CamImageRotationTypes.Rotation_90;
                     break;
                 case 180:
-                    corRotation = CamImageRotationTypes.Rotate180;
+                    corRotation = CamImageRotationTypes.Rotation_180;
                     break;
                 case 270:
-                    corRotation = CamImageRotationTypes.RotateLeft90;
+                    corRotation = CamImageRotationTypes.Rotation_270;
                     break;
             }
             return corRotation;
@@ -508,15 +508,15 @@ namespace LorviZa.Views.Pages
 
         private CamImageFlipTypes GetCamImageFlipTypes(bool isFlip)
         {
-            CamImageFlipTypes flip = CamImageFlipTypes.Default;
+            CamImageFlipTypes flip = CamImageFlipTypes.None;
 
             if (isFlip)
             {
-                flip = CamImageFlipTypes.PositiveFlip;
+                flip = CamImageFlipTypes.Flip;
             }
             else
             {
-                flip = CamImageFlipTypes.Default;
+                flip = CamImageFlipTypes.None;
             }
             return flip;
         }

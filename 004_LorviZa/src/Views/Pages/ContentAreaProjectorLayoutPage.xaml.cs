@@ -193,7 +193,7 @@ namespace LorviZa.Views.Pages
                                 {
                                     if (_vm.AllProjectorList[i] is ProjectorObject obj)
                                     {
-                                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, obj.ObjId);
+                                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, obj.ObjId);
                                         if (obj.ObjId.Equals(deviceInfoItem.DeviceID))
                                         {
                                             // Only the last two digits are shown, e.g. ObjNumId
@@ -303,7 +303,7 @@ namespace LorviZa.Views.Pages
                 IIAPjCmdValueSet geoPjCmd = new IIAPjCmdValueSet();
                 ProgressBarWindow.ShowDialog(() =>
                 {
-                    ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceItem.DeviceID) as ProjectorController;
+                    ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceItem.DeviceID) as ProjectorController;
                     if (controller != null)
                     {
                         // Geometry is switched only for GeoIndex 3, 4 or 5: off (0) when currently

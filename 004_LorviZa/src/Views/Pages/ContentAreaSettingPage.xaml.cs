@@ -49,7 +49,7 @@ public partial class ContentAreaSettingPage : UiPage, IDisposable
         var pj = contents.PjLayoutInfo;
         // An aligned layout is drawn once as aligned, each layout is trimmed to one device slot,
         // and then the layout is switched to Free for good.
-        if (pj.LayoutType == PjLayoutTypes.Align)
+        if (pj.LayoutType == PjLayoutTypes.Aligned)
         {
             // The global flag stays true only while the aligned drawing data is built and sent.
             CommonGlobal.IsAlignLayoutType = true;

@@ -1011,8 +1011,8 @@ namespace LorviZa.Views.Pages
         /// <param name="e"></param>
         private void DeviceTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            var unityModifiers = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.Unity选择);
-            var unityModifierCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.Unity多选);
+            var unityModifiers = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.Select);
+            var unityModifierCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.MultipleSelect);
             bool singleIsPressed = _vm.AreUnityModifiersPressed(unityModifiers);
             bool multiIsPressed = _vm.AreUnityModifiersPressed(unityModifierCombination);
             // While a modifier is held, PreviewMouseDown has already set the selection, so the
@@ -1140,8 +1140,8 @@ namespace LorviZa.Views.Pages
 
             #endregion
             #region 单选处理逻辑
-            var unityModifiers = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.Unity选择);
-            var unityModifierCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.Unity多选);
+            var unityModifiers = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.Select);
+            var unityModifierCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.MultipleSelect);
             // Ctrl+Alt toggles one node; Ctrl+Shift selects a range from the anchor. The actual
             // key sets come from the configured shortcuts.
             bool singleIsPressed = _vm.AreUnityModifiersPressed(unityModifiers);      // 按下了Ctrl+Alt　
@@ -1695,7 +1695,7 @@ namespace LorviZa.Views.Pages
             // An FMP in the layout tab links to the first matching System FMP, and in the system
             // tab to the first matching Layout FMP. In the drawing tab it has returned earlier, so
             // neither branch runs.
-            if (device.ObjType == ObjectTypes.OT_Fmp)
+            if (device.ObjType == ObjectTypes.Fmp)
             {
                 // 判断当前选中类型
                 if (_vm.TreeRadioType == 0)
@@ -1729,7 +1729,7 @@ namespace LorviZa.Views.Pages
             BaseObject device = MasterDataManager.Default.GetObject(objectID);
             if (nodeCollection == null || device.ObjType == ObjectTypes.OT_SystemBalloonTipCollcet) { return; }
 
-            if (device.ObjType == ObjectTypes.OT_Fmp)
+            if (device.ObjType == ObjectTypes.Fmp)
             {
                 if (_vm.TreeRadioType == 0)
                 {
@@ -1802,7 +1802,7 @@ namespace LorviZa.Views.Pages
             {
                 if (node is not null)
                 {
-                    if (node.DeviceType == ObjectTypes.OT_Fmp && node.TreeType == TreeTypes.System && node.ObjectID == objectID)
+                    if (node.DeviceType == ObjectTypes.Fmp && node.TreeType == TreeTypes.System && node.ObjectID == objectID)
                     {
                         node.IsCurrentSelected = true;
                         return true;
@@ -1829,7 +1829,7 @@ namespace LorviZa.Views.Pages
             {
                 if (node is not null)
                 {
-                    if (node.DeviceType == ObjectTypes.OT_Fmp && node.TreeType == TreeTypes.Layout && node.ObjectID == objectID)
+                    if (node.DeviceType == ObjectTypes.Fmp && node.TreeType == TreeTypes.Layout && node.ObjectID == objectID)
                     {
                         node.IsCurrentSelected = true;
                         return true;

@@ -311,19 +311,19 @@ namespace LorviZa.Views.Pages
                 // Rotation comes from the output's image direction, not from the saved mask, and
                 // is set even when no adjust data exists. Any other direction leaves the previous
                 // angle in place.
-                if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.None)
+                if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape)
                 {
                     m_ViewModel.FlipAngle = 0;
                 }
-                else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.UpsideDown)
+                else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                 {
                     m_ViewModel.FlipAngle = 180;
                 }
-                else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.Rotate90)
+                else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.Portrait_Clockwise)
                 {
                     m_ViewModel.FlipAngle = 90;
                 }
-                else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.Rotate270)
+                else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.Portrait_Counterclockwise)
                 {
                     m_ViewModel.FlipAngle = 270;
                 }

@@ -337,19 +337,19 @@ namespace LorviZa.Views.Pages
             if (fmpOut != null)
             {
                 // Reset Flip state
-                if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.NORMAL)
+                if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
                 {
                     viewModel.FlipAngle = 0;
                 }
-                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.FLIP_180)
+                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape_Flipped)
                 {
                     viewModel.FlipAngle = 180;
                 }
-                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.VERTICAL_90)
+                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Clockwise)
                 {
                     viewModel.FlipAngle = 90;
                 }
-                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.VERTICAL_270)
+                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Counterclockwise)
                 {
                     viewModel.FlipAngle = 270;
                 }

@@ -65,7 +65,7 @@ namespace LorviZa.Views.Pages
                 bool hasWarpData = false;
                 foreach (var aa in adjInfo.WarpHistoryList[0].AdjustDataList)
                 {
-                    if (aa.AdjustDataType == AdjustDataTypes.ADJTYPE_WARP)
+                    if (aa.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         data = (WarpAdjustData)aa;
                         hasWarpData = true;
@@ -74,7 +74,7 @@ namespace LorviZa.Views.Pages
                 }
                 if (hasWarpData == false)
                 {
-                    data.AdjustDataType = AdjustDataTypes.ADJTYPE_WARP;
+                    data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(data);
                 }
             }
@@ -95,7 +95,7 @@ namespace LorviZa.Views.Pages
 
                 if (fmpObj != null)
                 {
-                    ctrlRet = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmpObj.ObjId) as FmpController;
+                    ctrlRet = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObj.ObjId) as FmpController;
                 }
             }
 
@@ -375,7 +375,7 @@ namespace LorviZa.Views.Pages
             System.Windows.Point orgPoint = new System.Windows.Point(0, 0);
             System.Windows.Point dstPoint = new System.Windows.Point(0, 0);
 
-            if (history.DataType == Models.RestoreDataType.Old)
+            if (history.DataType == HistoryType.Undo)
             {
                 rects = history.OldSelectedRectangles;
                 // Both snapshots must start with the same grid point (same HorIdx and VerIdx).
@@ -427,7 +427,7 @@ namespace LorviZa.Views.Pages
             {
                 var rects = new List<RectIntersection>();
                 RmiaPosition2D[] gridData = null;
-                if (history.DataType == Models.RestoreDataType.Old)
+                if (history.DataType == HistoryType.Undo)
                 {
                     rects = history.OldOptGridRectangles;
                     gridData = history.OldRealGridData;
@@ -611,7 +611,7 @@ namespace LorviZa.Views.Pages
                 {
                     // Undo replays the opposite of the recorded Bezier action on the old
                     // selection. Redo repeats it on the new selection.
-                    if (history.DataType == Models.RestoreDataType.Old)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         RestoreSelectedRect(history.OldSelectedRectangles);
                         if (history.EnableBezierAction)

@@ -196,7 +196,7 @@ public partial class GeoAdjustGridPanel : BasePage
         var fmpOutputObj = MasterDataManager.Default.GetObject(_projectId) as FmpOutput;
         if (fmpOutputObj != null)
         {
-            if (fmpOutputObj.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.NORMAL)
+            if (fmpOutputObj.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
             {
                 
                 // The image direction is turned into a rotation angle for the view: NORMAL is 0,
@@ -209,12 +209,12 @@ public partial class GeoAdjustGridPanel : BasePage
                 
                 viewModel.FlipAngle = 180;
             }
-            else if (fmpOutputObj.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.ROTATE_LEFT)
+            else if (fmpOutputObj.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Clockwise)
             {
                 
                 viewModel.FlipAngle = 90;
             }
-            else if (fmpOutputObj.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.ROTATE_RIGHT)
+            else if (fmpOutputObj.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Counterclockwise)
             {
                 
                 viewModel.FlipAngle = 270;

@@ -74,7 +74,7 @@ namespace LorviZa.Views.Pages
         {
             if (!isInit)
             {
-                pjInputSignalVM.ComboBoxToSendCommand.Execute(ProjectorInputSignalCommandType.ZoomMode);
+                pjInputSignalVM.ComboBoxToSendCommand.Execute(ProjectorInputSignalCommandType.Zoom);
                 // Only the zoom mode handler sets the flag back, so after a zoom change the next
                 // programmatic selection change is ignored until another mouse-down.
                 isInit = true;
@@ -85,7 +85,7 @@ namespace LorviZa.Views.Pages
         {
             if (!isInit)
             {
-                pjInputSignalVM.ComboBoxToSendCommand.Execute(ProjectorInputSignalCommandType.ScreenAspectRatio);
+                pjInputSignalVM.ComboBoxToSendCommand.Execute(ProjectorInputSignalCommandType.Aspect);
             }
         }
 

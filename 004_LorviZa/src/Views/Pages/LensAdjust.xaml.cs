@@ -355,7 +355,7 @@ namespace LorviZa.Views.Pages
         private void PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             longPressTimerCount = 0;
-            lensAdjustViewModel.Mouse_Up_AdjustCommand.Execute(LensCommandType.NONE);
+            lensAdjustViewModel.Mouse_Up_AdjustCommand.Execute(LensCommandType.None);
         }
 
         /// <summary>

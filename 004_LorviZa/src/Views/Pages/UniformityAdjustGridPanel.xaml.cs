@@ -522,7 +522,7 @@ namespace LorviZa.Views.Pages
                     ChangeCursorDisp(_uniformityAdjustData.IsShowCursor);
                 }
 
-                if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.NORMAL)
+                if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
                 {
                     m_ViewModel.FlipAngle = 0;
                 }
@@ -530,11 +530,11 @@ namespace LorviZa.Views.Pages
                 {
                     m_ViewModel.FlipAngle = 180;
                 }
-                else if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.ROTATION_90_DEGREE)
+                else if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.Portrait_Clockwise)
                 {
                     m_ViewModel.FlipAngle = 90;
                 }
-                else if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.ROTATION_270_DEGREES)
+                else if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.Portrait_Counterclockwise)
                 {
                     m_ViewModel.FlipAngle = 270;
                 }

@@ -164,7 +164,7 @@ namespace LorviZa.Views.Pages.FMP
                             bool enable;
                             // BeforeData means an undo is being applied and OldValue is restored.
                             // Otherwise a redo applies NewValue.
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 enable = undoProperty.OldValue.BoolValue;
                             }
@@ -177,7 +177,7 @@ namespace LorviZa.Views.Pages.FMP
                             this.allEnable_tgSwitch.IsChecked = enable;
                             break;
                         case "SliderBrightness":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 this.viewModel.SliderBrightness = undoProperty.OldValue.IntValue;
                             }
@@ -187,7 +187,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             break;
                         case "ModeIdx":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 // Setting the combo index runs CbxMode_SelectionChanged. No new
                                 // history is added because the drop-down is not open.
@@ -207,7 +207,7 @@ namespace LorviZa.Views.Pages.FMP
                             BrightnessLinkedSymbolIcon_MouseLeftButtonDown(null, null);
                             break;
                         case "FilteringMethod":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 // Setting the combo index runs CbxMethod_SelectionChanged. No new
                                 // history is added because the drop-down is not open.
@@ -219,7 +219,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             break;
                         case "Strength":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 this.viewModel.Strength = undoProperty.OldValue.IntValue;
                             }
@@ -229,7 +229,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             break;
                         case "BorderWidth":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 this.viewModel.BorderWidth = undoProperty.OldValue.IntValue;
                             }
@@ -256,7 +256,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelChangeSelectionHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelChangeSelectionHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -286,7 +286,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelLayerUpHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelLayerUpHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -318,7 +318,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelLayerDownHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelLayerDownHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -350,7 +350,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelAddCustomPolygonHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelAddCustomPolygonHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -386,7 +386,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelChangeCustomPolygonEnableHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelChangeCustomPolygonEnableHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -424,7 +424,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelDeleteCustomPolygonHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelDeleteCustomPolygonHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -463,7 +463,7 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     // Reset以外
 
-                    if (undoFmpBlackLevelChangeColorsHistory.DataType == UndoUtils.DataType.BeforeData)
+                    if (undoFmpBlackLevelChangeColorsHistory.DataType == HistoryType.Undo)
                     {
                         // Before done.
 
@@ -530,7 +530,7 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     // Resetの時はSliderのValueChangedイベントで処理するのでここではSliderのValueのみセットする
 
-                    if (undoFmpBlackLevelChangeColorsHistory.DataType == UndoUtils.DataType.BeforeData)
+                    if (undoFmpBlackLevelChangeColorsHistory.DataType == HistoryType.Undo)
                     {
                         // Before done.
 
@@ -582,7 +582,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelBatchChangePolygonsHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelBatchChangePolygonsHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 

@@ -59,7 +59,7 @@ namespace LorviZa.Views.Pages.FMP
 
                 // Restoring the earlier state: apply the position change first, then the old
                 // selection, so the reselected shape's markers are drawn where the shape now sits.
-                if(history.DataType == UndoData.Redo)
+                if(history.DataType == HistoryType.Redo)
                 {
                     if(history.OldPosition != history.NewPosition)
                     {
@@ -248,7 +248,7 @@ namespace LorviZa.Views.Pages.FMP
                     LogUtils.Error(ex);
                     return 0;
                 }
-                if (history.DataType == UndoData.Redo)
+                if (history.DataType == HistoryType.Redo)
                 {
                     if (history.OldPosition != history.NewPosition)
                     {
@@ -390,7 +390,7 @@ namespace LorviZa.Views.Pages.FMP
             else if (message is UndoFmpBLAddPointFromBorder)
             {
                 var history = (UndoFmpBLAddPointFromBorder)message;
-                if (history.DataType == UndoData.Redo)
+                if (history.DataType == HistoryType.Redo)
                 {
                     // IndexInAnchorPoints is the position of the point that was added. Removing it
                     // restores the shape as it was, and an index that is out of range throws here.
@@ -408,7 +408,7 @@ namespace LorviZa.Views.Pages.FMP
             else if (message is UndoFmpBLAddPointFromPoint)
             {
                 var history = (UndoFmpBLAddPointFromPoint)message;
-                if (history.DataType == UndoData.Redo)
+                if (history.DataType == HistoryType.Redo)
                 {
                     m_currentAnchorPoint = m_anchorPoints[history.IndexInAnchorPoints];
                     Thumb_Remove_Click(null, null);
@@ -425,7 +425,7 @@ namespace LorviZa.Views.Pages.FMP
             else if (message is UndoFmpBLDeletePoint)
             {
                 var history = (UndoFmpBLDeletePoint)message;
-                if (history.DataType == UndoData.Redo)
+                if (history.DataType == HistoryType.Redo)
                 {
                     // Re-inserting a deleted point needs the full stored state, so it goes through
                     // a dedicated restore instead of an add handler.
@@ -445,7 +445,7 @@ namespace LorviZa.Views.Pages.FMP
                 // The anchor at the recorded index must be current before either handler runs,
                 // because both act on m_currentAnchorPoint.
                 m_currentAnchorPoint = m_anchorPoints[history.IndexInAnchorPoints];
-                if (history.DataType == UndoData.Redo)
+                if (history.DataType == HistoryType.Redo)
                 {
                    // Enabling is undone by disabling the curve. If that anchor had handles before,
                    // the handles are then rebuilt from the stored control points on the anchor
@@ -505,7 +505,7 @@ namespace LorviZa.Views.Pages.FMP
                 // The anchor whose curve was turned off is made current before either direction
                 // runs.
                 m_currentAnchorPoint = m_anchorPoints[history.IndexInAnchorPoints];
-                if (history.DataType == UndoData.Redo)
+                if (history.DataType == HistoryType.Redo)
                 {
                     UndoDisableBezier(history);
                 }

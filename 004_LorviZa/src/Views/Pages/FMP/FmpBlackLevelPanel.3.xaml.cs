@@ -620,7 +620,7 @@ namespace LorviZa.Views.Pages.FMP
                 // Handles are identified by their type, left or right, rather than by a guid,
                 // since there is only one shared pair.
                 undoHistory.MovedThumbGuid = null;
-                undoHistory.MovedThumbType = thumb == m_BezierPoint1.Thumb ? FmpBlackLevelSelectableElementType.BezierPoint_Left : FmpBlackLevelSelectableElementType.BezierPoint_Right;
+                undoHistory.MovedThumbType = thumb == m_BezierPoint1.Thumb ? FmpBlackLevelSelectableElementType.BezierPoint1 : FmpBlackLevelSelectableElementType.BezierPoint2;
                 undoHistory.OldPosition = _oldPosition;
                 undoHistory.NewPosition = position2;
 

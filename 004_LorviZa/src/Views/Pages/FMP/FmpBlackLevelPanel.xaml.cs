@@ -197,19 +197,19 @@ namespace LorviZa.Views.Pages.FMP
 
                 // Only these four directions set FlipAngle. Any other value leaves the previous
                 // angle in place.
-                if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.NORMAL)
+                if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
                 {
                     m_ViewModel.FlipAngle = 0;
                 }
-                else if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.ROTATION180)
+                else if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.Landscape_Flipped)
                 {
                     m_ViewModel.FlipAngle = 180;
                 }
-                else if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.ROTATION90)
+                else if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Clockwise)
                 {
                     m_ViewModel.FlipAngle = 90;
                 }
-                else if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.ROTATION270)
+                else if (fmpOutputObject.FmpInfo.ImageDirection == global::GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Counterclockwise)
                 {
                     m_ViewModel.FlipAngle = 270;
                 }

@@ -609,7 +609,7 @@ namespace LorviZa.Views.Pages.FMP
                 }
 
                 // 消しゴムと描画の判定
-                if (_editMode == EditMode.Draw)
+                if (_editMode == EditMode.Fix)
                 {
                     controller.FixFmpEdgeBlendingImage(imageFolder, pointxy.ToArray(), pointxy.Count, false);
                 }

@@ -97,7 +97,7 @@ namespace LorviZa.Views.Pages.FMP
                     // Undo restores the old value and redo applies the new one. Setting the view
                     // model property does not add a new entry, because the Click event does not
                     // fire.
-                    if (history.DataType == UndoRedoDataType.Undo)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         viewModel.IsFmpGeoEnable = history.OldValue;
                     }

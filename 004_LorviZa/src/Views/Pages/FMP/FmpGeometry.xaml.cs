@@ -154,7 +154,7 @@ namespace LorviZa.Views.Pages.FMP
                 // 登録済みの場合、そのデータ参照
                 foreach (AdjustData data in fmpOutput.FmpAdjustInfoList.ElementAt(WarpInfo).WarpHistoryList[WarpInfo].AdjustDataList)
                 {
-                    if (data.AdjustDataType == AdjustDataTypes.WarpAdjustData)
+                    if (data.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)data;
                         isFoundCreated = true;
@@ -164,7 +164,7 @@ namespace LorviZa.Views.Pages.FMP
                 //デフォルトデータ
                 if (!isFoundCreated)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.WarpAdjustData;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     // The default data is added to the FMP output's list, so later tab changes are
                     // written into the shared data.
                     fmpOutput.FmpAdjustInfoList.ElementAt(WarpInfo).WarpHistoryList[WarpInfo].AdjustDataList.Add(_data);
@@ -288,7 +288,7 @@ namespace LorviZa.Views.Pages.FMP
                 UndoSwitchPageIndex history = message as UndoSwitchPageIndex;
                 if(history != null)
                 {
-                    if (history.DataType == UndoRedoDataType.Undo)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         // Changing the selected tab here raises SelectionChanged, which records
                         // another undo entry.

@@ -137,6 +137,11 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 			}
 		}
 
+		// Values of status: the item can be checked, is playing, or cannot be chosen.
+		public const int NORMAL = 0;
+		public const int PLAY = 1;
+		public const int FORBITDED = 2;
+
 		public int status;
 
 		public double Time

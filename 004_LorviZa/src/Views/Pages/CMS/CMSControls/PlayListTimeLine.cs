@@ -1610,7 +1610,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 // 10 s minimum.
                 if (activeDrawObject == drawRDrawObject && activeDrawObject.controlObj != null && isPauseStatus)
                 {
-                    if (activeDrawObject.controlObj.playItemInformation.ContentsType == ContentsTypes.Vidio)
+                    if (activeDrawObject.controlObj.playItemInformation.ContentsType == ContentsTypes.Video)
                     {
                         if (destX <= drawLDrawObject.X + DurationToPixs(10))
                         {

@@ -1612,7 +1612,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
         private FmpController GetFmpController(string fmpId)
         {
-            return (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Video, fmpId);
+            return (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpId);
         }
 
         private List<FmpObject> GetGroupCheckedFmp(string groupId)

@@ -59,7 +59,7 @@ namespace LorviZa.Views.Pages.Menu.Help
         public SendFeedbackViewModel() : base()
         {
             // English is the default when no language setting has been loaded.
-            ApplicationSettingTypes.LangTypes langTypes = ApplicationSettingTypes.LangTypes.English;
+            ApplicationSettingTypes.LangTypes langTypes = ApplicationSettingTypes.LangTypes.en_US;
 
             // The null-conditional covers a missing GeneralSettingDatas as well as a null
             // LangType, so either case keeps English.
@@ -72,7 +72,7 @@ namespace LorviZa.Views.Pages.Menu.Help
 
             // Only Japanese gets the Japanese support page; every other language gets the English
             // one.
-            if (langTypes == ApplicationSettingTypes.LangTypes.Japanese)
+            if (langTypes == ApplicationSettingTypes.LangTypes.ja_JP)
             {
                 ContactUsUrl = urlJp;
             }

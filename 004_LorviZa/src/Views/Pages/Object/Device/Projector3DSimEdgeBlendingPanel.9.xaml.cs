@@ -31,7 +31,7 @@ namespace LorviZa.Views.Pages.Object.Device
             // The instance created above is discarded here; every edge starts from a fresh object
             // so no field carries over from the previous edge.
             iiaFmpEdgePointInfo = new IIAFmpEdgePointInfo();
-            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.left;
+            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.Left;
             // The edge's Enable comes from the visibility of its first start anchor alone; the
             // other three anchors' visibility is not consulted.
             AnchorPoint anchorPoint = _anchorPointList.Where(o => o.Tag.Equals("LeftStart1")).Single();
@@ -77,7 +77,7 @@ namespace LorviZa.Views.Pages.Object.Device
 
             iiaFmpEdgePointInfo = new IIAFmpEdgePointInfo();
             // The enum member is spelled uper and must be used as it stands.
-            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.uper;
+            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.Upper;
             anchorPoint = _anchorPointList.Where(o => o.Tag.Equals("UpperStart1")).Single();
             iiaFmpEdgePointInfo.Enable = anchorPoint.IsVisibility;
 
@@ -112,7 +112,7 @@ namespace LorviZa.Views.Pages.Object.Device
 
 
             iiaFmpEdgePointInfo = new IIAFmpEdgePointInfo();
-            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.right;
+            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.Right;
             anchorPoint = _anchorPointList.Where(o => o.Tag.Equals("RightStart1")).Single();
             iiaFmpEdgePointInfo.Enable = anchorPoint.IsVisibility;
             markerPointInfo = new();
@@ -146,7 +146,7 @@ namespace LorviZa.Views.Pages.Object.Device
 
 
             iiaFmpEdgePointInfo = new IIAFmpEdgePointInfo();
-            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.lower;
+            iiaFmpEdgePointInfo.EdgeType = EdgeTypes.Lower;
             anchorPoint = _anchorPointList.Where(o => o.Tag.Equals("LowerStart1")).Single();
             iiaFmpEdgePointInfo.Enable = anchorPoint.IsVisibility;
             markerPointInfo = new();

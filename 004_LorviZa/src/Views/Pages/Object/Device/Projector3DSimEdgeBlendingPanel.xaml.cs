@@ -328,7 +328,7 @@ public partial class Projector3DSimEdgeBlendingPanel : UiPage
 
             // The angle is used later by the arrow-key handler to map the keys to screen
             // directions. Any direction not listed here keeps the previous FlipAngle.
-            if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.Front)
+            if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
             {
                 _viewModel.FlipAngle = 0;
             }

@@ -283,7 +283,7 @@ public partial class Projector3DSimGeoAdjustGridPanel : BasePage
     public void SetFmpGeoEnable(bool enable)
     {
         viewModel.GeoEnable = enable;
-        (ProjectManager.GetInstance().GetController(ControllerType.Mp, _projectId) as ProjectorController)?.SetGeometryMode(enable ? 2 : 1);
+        (ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController)?.SetGeometryMode(enable ? 2 : 1);
         
         _gridCalcNative.GridManager_SetGeoAdjEnable(_gridCalcHandle, enable);
         

@@ -115,7 +115,7 @@ namespace LorviZa.Views.Pages.Object.Device
                     {
                         // Only the first entry of type AdjustWarp is used. The cast assumes every
                         // such entry is a WarpAdjustData.
-                        if (adjustData.AdjustDataType == AdjustDataTypes.AdjustWarp) 
+                        if (adjustData.AdjustDataType == AdjustDataTypes.WarpData) 
                         {
                             warpAdjustData = (WarpAdjustData)adjustData;
                             isWarpAdjustDataOn = true;
@@ -125,7 +125,7 @@ namespace LorviZa.Views.Pages.Object.Device
 
                     if (!isWarpAdjustDataOn)
                     {
-                        warpAdjustData.AdjustDataType = AdjustDataTypes.AdjustWarp;
+                        warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpObject.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(warpAdjustData);
                     }
                 }
@@ -139,7 +139,7 @@ namespace LorviZa.Views.Pages.Object.Device
                     bool isWarpAdjustDataOn = false;
                     foreach (AdjustData adjustData in projectorModelObject.AdjustInfo.WarpHistoryList[projectorModelObject.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (adjustData.AdjustDataType == AdjustDataTypes.AdjustWarp)
+                        if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjustData = (WarpAdjustData)adjustData;
                             isWarpAdjustDataOn = true;
@@ -149,7 +149,7 @@ namespace LorviZa.Views.Pages.Object.Device
 
                     if (!isWarpAdjustDataOn)
                     {
-                        warpAdjustData.AdjustDataType = AdjustDataTypes.AdjustWarp;
+                        warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         projectorModelObject.AdjustInfo.WarpHistoryList[projectorModelObject.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(warpAdjustData);
                     }
                 }
@@ -273,7 +273,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 var fmpObject = IIAController.Controller.MasterDataManager.Default.GetObject(outputObject.ParentId) as FmpObject;
                 if (fmpObject != null)
                 {
-                    fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmpObject.ObjId) as FmpController;
+                    fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId) as FmpController;
                 }
             }
             return fmpController;

@@ -194,7 +194,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 {
                     // Undo with OLDDATA reverses the action and redo with NEWDATA repeats it, so
                     // the enable and disable calls are swapped between the two branches.
-                    if (bezier.DataType == UndoGeoWarpDataBase.DATATYPE.OLDDATA)
+                    if (bezier.DataType == HistoryType.Undo)
                     {
                         RestoreSelectedRect(bezier.OldSelectedRectangles);
                         if (bezier.EnableBezierAction)
@@ -255,7 +255,7 @@ namespace LorviZa.Views.Pages.Object.Device
             List<RectIntersection> historySelectedRect = null;
             System.Windows.Point foo = new System.Windows.Point(0.0, 0.0);
             System.Windows.Point bar = new System.Windows.Point(0.0, 0.0);
-            if (history.DataType == UndoGeoWarpDataBase.DATATYPE.OLDDATA)
+            if (history.DataType == HistoryType.Undo)
             {
                 historySelectedRect = history.OldSelectedRectangles;
                 // The drag is only replayed when the old and new selection hold the same number of
@@ -348,7 +348,7 @@ namespace LorviZa.Views.Pages.Object.Device
             }
             List<RectIntersection> historyOptGridRectangles = null;
             RmiaPosition2D[] historyRealGridData = null;
-            if (history.DataType == UndoGeoWarpDataBase.DATATYPE.OLDDATA)
+            if (history.DataType == HistoryType.Undo)
             {
 
                 historyOptGridRectangles = history.OldOptGridRectangles;
@@ -468,7 +468,7 @@ namespace LorviZa.Views.Pages.Object.Device
             {
                 return;
             }
-            var ctrler = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) as ProjectorController;
+            var ctrler = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) as ProjectorController;
 
             if (ctrler != null)
             {

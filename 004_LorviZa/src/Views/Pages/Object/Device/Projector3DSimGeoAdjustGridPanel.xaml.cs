@@ -331,11 +331,11 @@ namespace LorviZa.Views.Pages.Object.Device
                     if (fmpObj != null)
                     {
                         // Any direction value outside these four leaves FlipAngle unchanged.
-                        if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             viewModel.FlipAngle = 0;
                         }
-                        else if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Inverted)
+                        else if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                         {
                             viewModel.FlipAngle = 180;
                         }
@@ -360,11 +360,11 @@ namespace LorviZa.Views.Pages.Object.Device
                     ProjectorObject projObj = obj as ProjectorObject;
                     if (projObj != null)
                     {
-                        if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             viewModel.FlipAngle = 0;
                         }
-                        else if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Inverted)
+                        else if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                         {
                             viewModel.FlipAngle = 180;
                         }

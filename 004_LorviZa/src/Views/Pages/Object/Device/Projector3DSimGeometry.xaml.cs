@@ -129,7 +129,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 bool isFindData = false;
                 foreach (var tempData in projectortObject.AdjustInfo.WarpHistoryList[projectortObject.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                 {
-                    if (tempData.AdjustDataType == AdjustDataTypes.Warp)
+                    if (tempData.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         // Only the first Warp entry is used. Later ones are ignored.
                         _data = (WarpAdjustData)tempData;
@@ -141,7 +141,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 if (!isFindData)
                 {
                     // 派生出WarpData的文件名
-                    _data.AdjustDataType = AdjustDataTypes.Warp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     // The file name comes from the save slot, e.g. GeoSaveInIndex 2 gives
                     // "manual_Geo_2.obj" in the object's workspace folder.
                     string filename = string.Format("manual_Geo_{0}.obj", projectortObject.AdjustInfo.GeoSaveInIndex);
@@ -265,7 +265,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 UndoSwitchPageIndex? history = message as UndoSwitchPageIndex;
                 if (history != null)
                 {
-                    if (history.DataType == EnumUndoDataType.Undo)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         // Setting SelectedIndex raises SelectionChanged. That handler adds a new
                         // undo entry unless _isInitial is set.

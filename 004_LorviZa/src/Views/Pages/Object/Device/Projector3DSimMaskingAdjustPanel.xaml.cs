@@ -438,7 +438,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 SetMaskEnable("Line", _maskAdjustData.IsLineEnable, false);
 
                 //所属プロジェクタの投写方向を設定する
-                if (projObject.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.FLIP_NO)
+                if (projObject.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
                 {
                     m_ViewModel.FlipAngle = 0;
                 }

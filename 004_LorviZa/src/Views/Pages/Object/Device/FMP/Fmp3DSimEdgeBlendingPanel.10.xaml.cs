@@ -24,7 +24,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             IIAFmpEdgePointInfo data = new();
             MarkerPointInfo markerPointInfo = new();
             data = new();
-            data.EdgeType = EdgeTypes.LEFT;
+            data.EdgeType = EdgeTypes.Left;
             // Single() requires exactly one anchor per tag and throws if the tag is missing or
             // repeated. That stops the whole update before anything is saved or sent. Tags are
             // compared against the PointTag member name, so renaming a PointTag member changes the
@@ -122,7 +122,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             data = new();
             // The upper edge follows the same tag and curve layout as the left edge, using the
             // Upper anchors and curves.
-            data.EdgeType = EdgeTypes.UPPER;
+            data.EdgeType = EdgeTypes.Upper;
             anchorPoint = _anchorPointList.Where(o => o.Tag.Equals(nameof(PointTag.UpperStart1))).Single();
             data.Enable = anchorPoint.IsVisibility;
             markerPointInfo = new();
@@ -200,7 +200,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             // The right edge follows the same layout, using the Right anchors and curves.
             data = new();
-            data.EdgeType = EdgeTypes.RIGHT;
+            data.EdgeType = EdgeTypes.Right;
             anchorPoint = _anchorPointList.Where(o => o.Tag.Equals(nameof(PointTag.RightStart1))).Single();
             data.Enable = anchorPoint.IsVisibility;
             markerPointInfo = new();
@@ -278,7 +278,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             // The lower edge follows the same layout, using the Lower anchors and curves.
             data = new();
-            data.EdgeType = EdgeTypes.LOWER;
+            data.EdgeType = EdgeTypes.Lower;
             anchorPoint = _anchorPointList.Where(o => o.Tag.Equals(nameof(PointTag.LowerStart1))).Single();
             data.Enable = anchorPoint.IsVisibility;
             markerPointInfo = new();

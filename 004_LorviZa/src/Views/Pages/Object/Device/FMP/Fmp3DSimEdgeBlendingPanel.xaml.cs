@@ -526,7 +526,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // Each image direction maps to a fixed FlipAngle (NORMAL 0, VERTICAL 180,
                     // TILTED 90, DEFORMATED 270); the arrow key handling relies on these four
                     // values.
-                    if (projectUserDirection == ImageDirectionTypes.NORMAL)
+                    if (projectUserDirection == ImageDirectionTypes.Landscape)
                     {
                         Utilities.Utilities.SetFieldValueByName(_viewModel, "FlipAngle", 0);
                     }
@@ -559,7 +559,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     _resolutionInfo.Height = curFmpOutput.FmpInfo.ResolutionInfo.Height;
 
                     var fmpUserDirection = curFmpOutput.FmpInfo.ImageDirection;
-                    if (fmpUserDirection == ImageDirectionTypes.NORMAL)
+                    if (fmpUserDirection == ImageDirectionTypes.Landscape)
                     {
                         Utilities.Utilities.SetFieldValueByName(_viewModel, "FlipAngle", 0);
                     }

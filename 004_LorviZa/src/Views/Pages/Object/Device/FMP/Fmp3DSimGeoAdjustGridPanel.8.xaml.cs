@@ -108,7 +108,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 FmpObject parentFmpObj = MasterDataManager.Default.GetObject(output.ParentId) as FmpObject;
                 if (parentFmpObj != null)
                 {
-                    fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, parentFmpObj.ObjId) as FmpController;
+                    fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, parentFmpObj.ObjId) as FmpController;
                 }
             }
 
@@ -369,7 +369,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     bool IsGeoWarpExist = false;
                     foreach (AdjustData data in fmp.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.GeometryWarp)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             geoWarpData = ((WarpAdjustData)data);
                             IsGeoWarpExist = true;
@@ -380,7 +380,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // history, so later calls return the same object.
                     if (!IsGeoWarpExist)
                     {
-                        geoWarpData.AdjustDataType = AdjustDataTypes.GeometryWarp;
+                        geoWarpData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmp.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(geoWarpData);
                     }
                 }
@@ -395,7 +395,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     bool IsGeoWarpExist = false;
                     foreach (AdjustData data in projector.AdjustInfo.WarpHistoryList[projector.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.GeometryWarp)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             geoWarpData = ((WarpAdjustData)data);
                             IsGeoWarpExist = true;
@@ -404,7 +404,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     }
                     if (!IsGeoWarpExist)
                     {
-                        geoWarpData.AdjustDataType = AdjustDataTypes.GeometryWarp;
+                        geoWarpData.AdjustDataType = AdjustDataTypes.WarpData;
                         projector.AdjustInfo.WarpHistoryList[projector.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(geoWarpData);
                     }
                 }
@@ -573,7 +573,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // Undoing a smooth conversion runs the opposite action, and redo runs the
                     // recorded one. The selection is restored first because both actions work on
                     // the selected points.
-                    if (history.DataType == UndoGeoWarpDataBase.UndoType.Old)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         RestoreSelectedRect(history.OldSelectedRectangles);
                         if (history.EnableBezierAction)
@@ -662,7 +662,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             Point posOld = new Point(0, 0);
             Point posNew = new Point(0, 0);
 
-            if (history.DataType == UndoGeoWarpDataBase.UndoType.Old)
+            if (history.DataType == HistoryType.Undo)
             {
                 selectedRect = history.OldSelectedRectangles;
                 // A drag is replayed only when the first selected point is the same grid point
@@ -710,7 +710,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 List<RectIntersection> savedRects = null;
                 RmiaPosition2D[] realGridData = null;
-                if (history.DataType == UndoGeoWarpDataBase.UndoType.Old)
+                if (history.DataType == HistoryType.Undo)
                 {
                     savedRects = history.OldOptGridRectangles;
                     realGridData = history.OldRealGridData;

@@ -454,7 +454,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                         // Directions other than the four handled here leave the current flip angle
                         // unchanged.
-                        if (output.FmpInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (output.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             Utilities.Utilities.InvokeMethod(viewModel, "SetFlipAngle", new object[] { 0 });
                         }
@@ -482,7 +482,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     if (proj != null)
                     {
-                        if (proj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (proj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             Utilities.Utilities.InvokeMethod(viewModel, "SetFlipAngle", new object[] { 0 });
                         }

@@ -171,7 +171,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                             bool blnFind = false;
                             foreach (var item in outputInfo.AdjustInfo.WarpHistoryList[0].AdjustDataList)
                             {
-                                if (item.AdjustDataType == AdjustDataTypes.Warp)
+                                if (item.AdjustDataType == AdjustDataTypes.WarpData)
                                 {
                                     _data = (WarpAdjustData)item;
                                     blnFind = true;
@@ -180,7 +180,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                             }
                             if (!blnFind)
                             {
-                                _data.AdjustDataType = AdjustDataTypes.Warp;
+                                _data.AdjustDataType = AdjustDataTypes.WarpData;
                                 // Projector objects get a file name per save-in index, for example
                                 // index 2 gives "manual_Geo_2.obj"; FMP outputs below always use
                                 // one fixed name.
@@ -210,7 +210,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                             bool blnFind = false;
                             foreach (var item in outputInfo.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                             {
-                                if (item.AdjustDataType == AdjustDataTypes.Warp)
+                                if (item.AdjustDataType == AdjustDataTypes.WarpData)
                                 {
                                     _data = (WarpAdjustData)item;
                                     blnFind = true;
@@ -219,7 +219,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                             }
                             if (!blnFind)
                             {
-                                _data.AdjustDataType = AdjustDataTypes.Warp;
+                                _data.AdjustDataType = AdjustDataTypes.WarpData;
                                 string fileName = "manual_Geo.obj";
                                 string filePath = ProjectManager.GetInstance().GetObjectSpace(outputInfo) + fileName;
                                 _data.FilePath = filePath;
@@ -358,7 +358,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 {
                     // Undo goes back to FromPage; any other data type is treated as redo and goes
                     // to ToPage.
-                    if (history.DataType == UndoRedoDataTypes.Undo) tabctl.SelectedIndex = history.FromPage;
+                    if (history.DataType == HistoryType.Undo) tabctl.SelectedIndex = history.FromPage;
                     else tabctl.SelectedIndex = history.ToPage;
                 }
                 else
