@@ -12,6 +12,7 @@ using System.Windows.Shapes;
 using LorviZa.Utilities;
 using log4net;
 using System;
+using System.Linq;
 #pragma warning disable IDE0130
 namespace LorviZa.Views.Pages
 {

@@ -23,6 +23,7 @@ using Bitmap = System.Drawing.Bitmap;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.FMP
 {

@@ -36,7 +36,7 @@ namespace LorviZa.Views.Pages.FMP
 
             if (m_currentpolygon is null)
             {
-                LogUtils.Error(new System.InvalidOperationException("m_currentpolygon is null".AsDebugInfo()), null);
+                LogUtils.Error(new System.InvalidOperationException(DebugInfo.FormatMessage("m_currentpolygon is null")), null);
                 return;
             }
 
@@ -139,29 +139,29 @@ namespace LorviZa.Views.Pages.FMP
                 var checkResult = polygon.GetboundRectWidthHeight();
                 // The polygon's points are offset from its Canvas position by rect.X/Y, so the
                 // check is done on the visible box and converted back by subtracting that offset.
-                double tempLeft = dstleft + checkResult.rect.X;
-                double tempTop = dsttop + checkResult.rect.Y;
+                double tempLeft = dstleft + checkResult.offsetPoint.X;
+                double tempTop = dsttop + checkResult.offsetPoint.Y;
                 if (tempLeft < (_canvas.Width - gridContainer.Width) / 2)
                 {
                     tempLeft = (_canvas.Width - gridContainer.Width) / 2;
-                    dstleft = tempLeft - checkResult.rect.X;
+                    dstleft = tempLeft - checkResult.offsetPoint.X;
                 }
                 if (tempTop < (_canvas.Height - gridContainer.Height) / 2)
                 {
                     tempTop = (_canvas.Height - gridContainer.Height) / 2;
-                    dsttop = tempTop - checkResult.rect.Y;
+                    dsttop = tempTop - checkResult.offsetPoint.Y;
                 }
                 // Bottom and right checks run after top and left, so a shape larger than the area
                 // ends up aligned to the bottom/right edge.
                 if (tempTop + checkResult.height > (_canvas.Height) - (_canvas.Height - gridContainer.Height) / 2)
                 {
                     tempTop = (gridContainer.Height + _canvas.Height) / 2 - checkResult.height;
-                    dsttop = tempTop - checkResult.rect.Y;
+                    dsttop = tempTop - checkResult.offsetPoint.Y;
                 }
                 if (tempLeft + checkResult.width > (_canvas.Width) - (_canvas.Width - gridContainer.Width) / 2)
                 {
                     tempLeft = (gridContainer.Width + _canvas.Width) / 2 - checkResult.width;
-                    dstleft = tempLeft - checkResult.rect.X;
+                    dstleft = tempLeft - checkResult.offsetPoint.X;
                 }
             }
         }
@@ -389,7 +389,7 @@ namespace LorviZa.Views.Pages.FMP
                 }
                 else
                 {
-                    LogUtils.Error(new System.InvalidOperationException("m_currentpolygon is null".AsDebugInfo()), null);
+                    LogUtils.Error(new System.InvalidOperationException(DebugInfo.FormatMessage("m_currentpolygon is null")), null);
                 }
             }
             else
@@ -479,7 +479,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             else
                             {
-                                LogUtils.Error(new System.InvalidOperationException("oldThumbBezierParent is null".AsDebugInfo()), null);
+                                LogUtils.Error(new System.InvalidOperationException(DebugInfo.FormatMessage("oldThumbBezierParent is null")), null);
                             }
                         }
                         // Reset so the next key sequence captures a new start position.

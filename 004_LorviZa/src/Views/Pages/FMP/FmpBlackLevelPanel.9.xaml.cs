@@ -10,6 +10,7 @@ using LorviZa.Controls;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.FMP
 {

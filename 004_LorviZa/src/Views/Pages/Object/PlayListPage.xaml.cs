@@ -18,6 +18,7 @@ using Wpf.Ui.Appearance;
 using Wpf.Ui.Common;
 using Wpf.Ui.Controls;
 using Wpf.Ui.Mvvm.Contracts;
+using System.Linq;
 namespace LorviZa.Views.Pages.Object
 {
     /// <summary>

@@ -327,7 +327,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 // fast-mode flag follows the global playlist setting.
                 if (TimelineService.Instance.CreateMediaContentThumbnail(CmsDataManager.Default.GetIIATimelineMediaContent(item.MediaId).CIntPtr, (long)CurrentCursorTime.TotalMilliseconds, ref saveImageSize, localSaveImagePath, _fastMode))
                 {
-                    CmsDataManager.Default.AddContentThumbnail(SelectedItem.PlaylistContent.ContentsId, MediaFileHelper.GetThumbnail(localSaveImagePath, 108, 64).thumbImage);
+                    CmsDataManager.Default.AddContentThumbnail(SelectedItem.PlaylistContent.ContentsId, MediaFileHelper.GetThumbnail(localSaveImagePath, 108, 64).bmp);
                 }
                 else
                 {

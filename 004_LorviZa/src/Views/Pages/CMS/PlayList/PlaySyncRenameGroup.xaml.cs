@@ -6,6 +6,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System.Windows;
 using System.Windows.Controls;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.CMS.PlayList
 {

@@ -162,7 +162,7 @@ namespace LorviZa.Views.Pages.Object.Device
                     // Scan0. Stride is passed because a row may be padded beyond width*4 bytes.
                     BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                     int stride = data.Stride;
-                    new OpencvUtilController().PolygonMaskBlend(data.Scan0, width, height, stride, rect.points,gradation);
+                    new OpencvUtilController().PolygonMaskBlend(data.Scan0, width, height, stride, rect.drawingPointCollection,gradation);
                     // The bits are unlocked before conversion, since a locked bitmap cannot be
                     // read by GDI+.
                     bitmap.UnlockBits(data);

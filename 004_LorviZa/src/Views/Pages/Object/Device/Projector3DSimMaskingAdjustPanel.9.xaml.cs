@@ -13,6 +13,7 @@ using System.Runtime.InteropServices;
 using System.Media;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Object.Device
 {  /// <summary>

@@ -21,6 +21,7 @@ using System.Xml.Linq;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Object.Device
 {

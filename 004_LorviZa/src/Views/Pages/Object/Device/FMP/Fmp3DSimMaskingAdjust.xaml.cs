@@ -218,7 +218,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 if (_baseObject != null)
                 {
-                    if (!_baseObject.ObjId.IsCurrentObject())
+                    if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                     {
                         return;
                     }
@@ -432,7 +432,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         {
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -462,7 +462,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -572,7 +572,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -601,7 +601,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // Messages are broadcast to every open page, so pages for other objects ignore them.
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -632,7 +632,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -669,7 +669,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -1405,7 +1405,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                                 baseObject.PopWIndowHeight = maskingAdjustWindow.ActualHeight;
                             }
                         }
-                        maskingAdjustPanel.CloseWindow();
+                        Utilities.Utilities.CloseWindow(maskingAdjustPanel);
                     }
                 }
                 else if (_baseObject is FmpOutput fmp)
@@ -1424,7 +1424,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                                 baseObject.PopWIndowHeight = maskingAdjustWindow.ActualHeight;
                             }
                         }
-                        maskingAdjustPanel.CloseWindow();
+                        Utilities.Utilities.CloseWindow(maskingAdjustPanel);
                     }
                 }
             }

@@ -242,8 +242,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             m_BlendPoint.Key = polygon.Tag.ToString();
             // The bounding box origin is relative to the polygon, so the canvas offset is added to
             // place the handle in canvas coordinates.
-            m_BlendPoint.X = left + polygonPoints.point.X + (m_BlendMaxWidth - m_BlendBorder.Width) / 2;
-            m_BlendPoint.Y = top + polygonPoints.point.Y + (m_BlendMaxHeight - m_BlendBorder.Height) / 2;
+            m_BlendPoint.X = left + polygonPoints.offsetPoint.X + (m_BlendMaxWidth - m_BlendBorder.Width) / 2;
+            m_BlendPoint.Y = top + polygonPoints.offsetPoint.Y + (m_BlendMaxHeight - m_BlendBorder.Height) / 2;
             // Z-index + 1 keeps the handle and border drawn above the shape they edit.
             m_BlendPoint.Zindex = zindex + 1;
             m_BlendPoint.Move();
@@ -270,7 +270,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         // The ratio recomputed from the border equals gradation. The native call
                         // writes straight into the locked buffer, so the bits must stay locked
                         // until it returns.
-                        new OpencvUtilController().PolygonMaskBlend(dstBmpData.Scan0, dstWidth, dstHeight, dstStride, polygonPoints.pointList, m_BlendBorder.Width / m_BlendMaxWidth);
+                        new OpencvUtilController().PolygonMaskBlend(dstBmpData.Scan0, dstWidth, dstHeight, dstStride, polygonPoints.drawingPointCollection, m_BlendBorder.Width / m_BlendMaxWidth);
 
                         // UnlockBits must come before the bitmap is encoded, or the save sees a
                         // locked image.
@@ -454,30 +454,30 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // A polygon's visible box can start away from its Canvas position, so the test
                     // uses the shifted box and then maps the clamped value back to dstleft and
                     // dsttop.
-                    double imageLeft = dstleft + polygonPoints.point.X;
-                    double imageTop = dsttop + polygonPoints.point.Y;
+                    double imageLeft = dstleft + polygonPoints.offsetPoint.X;
+                    double imageTop = dsttop + polygonPoints.offsetPoint.Y;
 
                     if (imageLeft < (_canvas.Width - gridContainer.Width) / 2)
                     {
                         imageLeft = (_canvas.Width - gridContainer.Width) / 2;
-                        dstleft = imageLeft - polygonPoints.point.X;
+                        dstleft = imageLeft - polygonPoints.offsetPoint.X;
                     }
                     if (imageTop < (_canvas.Height - gridContainer.Height) / 2)
                     {
                         imageTop = (_canvas.Height - gridContainer.Height) / 2;
-                        dsttop = imageTop - polygonPoints.point.Y;
+                        dsttop = imageTop - polygonPoints.offsetPoint.Y;
                     }
                     // The extra 1 keeps the box one unit inside the bottom and right edges, unlike
                     // the ellipse and image case.
                     if (imageTop + polygonPoints.height > (_canvas.Height - (_canvas.Height - gridContainer.Height) / 2) - 1)
                     {
                         imageTop = (gridContainer.Height + _canvas.Height) / 2 - polygonPoints.height - 1f;
-                        dsttop = imageTop - polygonPoints.point.Y;
+                        dsttop = imageTop - polygonPoints.offsetPoint.Y;
                     }
                     if (imageLeft + polygonPoints.width > (_canvas.Width - (_canvas.Width - gridContainer.Width) / 2) - 1)
                     {
                         imageLeft = (gridContainer.Width + _canvas.Width) / 2 - polygonPoints.width - 1f;
-                        dstleft = imageLeft - polygonPoints.point.X;
+                        dstleft = imageLeft - polygonPoints.offsetPoint.X;
                     }
                 }
                 else

@@ -167,7 +167,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // Bitmap image data size
                     int bitmapData = bData.Stride;
                     OpencvUtilController op = new OpencvUtilController();
-                    op.PolygonMaskBlend(bData.Scan0, width, height, bitmapData, rectObj.pointcollection, gradation);
+                    op.PolygonMaskBlend(bData.Scan0, width, height, bitmapData, rectObj.drawingPointCollection, gradation);
                     b.UnlockBits(bData);
                     // The brush is built before the finally block disposes the bitmap, so the
                     // conversion has to be done while the bitmap is still alive.

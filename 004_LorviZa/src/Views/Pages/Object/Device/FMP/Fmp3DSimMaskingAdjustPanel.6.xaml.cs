@@ -15,6 +15,7 @@ using Point = System.Windows.Point;
 using Image = System.Windows.Controls.Image;
 using MenuItem = System.Windows.Controls.MenuItem;
 using System;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Wpf.Ui.Controls;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {
