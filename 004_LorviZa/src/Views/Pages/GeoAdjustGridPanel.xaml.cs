@@ -32,6 +32,16 @@ namespace LorviZa.Views.Pages;
 /// </summary>
 public partial class GeoAdjustGridPanel : BasePage
 {
+    // Grid modes set by SetGeoAdjustMode: 0 on the basic tab, 1 on the detail (bezier) tab.
+    private enum GeoAdjustMode { BRICK_MODE = 0, BEZIER_MODE = 1 }
+
+    // Results of GetMoveType: one point, a horizontal run, a vertical run, an area, or any
+    // other set that is moved point by point.
+    private enum GridMoveType { OnlyOneGrid = 1, SameHorGrid = 2, SameVerGrid = 3, RectArea = 4, DefectGrid = 5 }
+
+    // The bezier handle that was hit; 0 is none.
+    private enum BezierOpePointIdx { Left = 1, Top = 2, Right = 3, Bottom = 4 }
+
 
     private int
         _geoAdjMode; //視点幾何補正 0=KEYSTONE 1=BEZIER 2=LATTICE 3=MESH 4=MAPPING KIT(視点)モード（メイン画面の右カラム）
@@ -352,13 +362,13 @@ public partial class GeoAdjustGridPanel : BasePage
     {
         // Presses are ignored unless geometric correction is on. In keystone mode with keystone
         // on, nothing is selected or moved.
-        if (GetGeoWarpAdjData().IsGeoEnable != (int)GarvoLio.Enumeration.OnOff.ON)
+        if (GetGeoWarpAdjData().IsGeoEnable != 1)
         {
             return;
         }
 
         // KEYSTONEボタンならなにもしない
-        if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.KEYSTONE && _isKeyStone == true)
+        if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE && _isKeyStone == true)
         {
             return;
         }
@@ -392,7 +402,7 @@ public partial class GeoAdjustGridPanel : BasePage
 
             // In Bezier mode, holding Ctrl starts a box selection straight away: handle hit
             // testing is skipped and the current selection is kept.
-            if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.BEZIER && _keyEvent != null &&
+            if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE && _keyEvent != null &&
                 _keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))
             {
                 if (_keyEvent.Key == Key.LeftCtrl || _keyEvent.Key == Key.RightCtrl)
@@ -401,7 +411,7 @@ public partial class GeoAdjustGridPanel : BasePage
                     goto END;
                 }
             }
-            if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.BEZIER)
+            if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE)
             {
                 _bezierOpePointIdx = GetSelectBezierOpePoint(mouseDownPoint);
                 
@@ -418,7 +428,7 @@ public partial class GeoAdjustGridPanel : BasePage
         }
         else
         {
-            if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.BEZIER)
+            if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE)
             {
                 _bezierOpePointIdx = GetSelectBezierOpePoint(mouseDownPoint);
             }
@@ -446,7 +456,7 @@ public partial class GeoAdjustGridPanel : BasePage
             return;
         }
 
-        if (GetGeoWarpAdjData().IsGeoEnable != (int)GarvoLio.Enumeration.OnOff.ON)
+        if (GetGeoWarpAdjData().IsGeoEnable != 1)
         {
             return;
         }
@@ -479,20 +489,20 @@ public partial class GeoAdjustGridPanel : BasePage
     
     private void Grid_MouseMove(Point endPoint)
     {
-        if (GetGeoWarpAdjData().IsGeoEnable != (int)GarvoLio.Enumeration.OnOff.ON)
+        if (GetGeoWarpAdjData().IsGeoEnable != 1)
         {
             return;
         }
 
         // KEYSTONEボタンならなにもしない
-        if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.KEYSTONE && _isKeyStone == true)
+        if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE && _isKeyStone == true)
         {
             return;
         }
 
 
         //加工範囲を超えたらそれ以上、移動できない
-        if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.BEZIER && selectedRectangles.Count > 0)
+        if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE && selectedRectangles.Count > 0)
         {
             // In Bezier mode, once a handle drag is active, a press that is not on a handle moves
             // nothing.
@@ -591,7 +601,7 @@ public partial class GeoAdjustGridPanel : BasePage
         }
 
         //  KEY_STONEOFFの場合、一番目の点はx,y方向だけ移動できる
-        if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.KEYSTONE && selectedRectangles.Count == 1)
+        if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE && selectedRectangles.Count == 1)
         {
             RectIntersection selectedPoint = selectedRectangles.ElementAt(0);
 
@@ -688,7 +698,7 @@ public partial class GeoAdjustGridPanel : BasePage
 
         // While Ctrl is held in Bezier mode, dragging only resizes the selection box and never
         // moves points.
-        if (_geoAdjMode == (int)GarvoLio.Enumeration.ModeType.BEZIER && _keyEvent != null &&
+        if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE && _keyEvent != null &&
             _keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))
         {
             if (_keyEvent.Key == Key.LeftCtrl || _keyEvent.Key == Key.RightCtrl)

@@ -498,6 +498,18 @@ namespace LorviZa.Views.Pages
     /// One timer report. Gear is 0 to 100. IsButton and IsJoystick are never set by the views that
     /// create these reports.
     /// </summary>
+    /// <summary>
+    /// Direction of a lens move; None when nothing moves.
+    /// </summary>
+    public enum MoveDirections
+    {
+        None,
+        Left,
+        Right,
+        Up,
+        Down
+    }
+
     public class MoveInformation
     {
         public MoveDirections Direction { get; set; }

@@ -69,7 +69,7 @@ namespace LorviZa.Views.Pages
 
                     // The new position is clamped before anchors and borders are shifted, so every
                     // attached visual moves by the same clamped offset as the shape.
-                    CheckIsOutSide(m_Canvas.SelectedElement, ref curleft, ref curtop);
+                    CheckIsOutSide(m_Canvas.SelectedElement as FrameworkElement, ref curleft, ref curtop);
 
                     m_Canvas.Moving = true;
 
@@ -167,7 +167,7 @@ namespace LorviZa.Views.Pages
                 double top = Canvas.GetTop(element);
                 var curleft = x + left;
                 var curtop = y + top;
-                CheckIsOutSide(element, ref curleft, ref curtop);
+                CheckIsOutSide(element as FrameworkElement, ref curleft, ref curtop);
                 foreach (var item in points)
                 {
                     item.X = curleft + item.X - left;

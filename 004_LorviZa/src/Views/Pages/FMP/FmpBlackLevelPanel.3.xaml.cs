@@ -383,12 +383,12 @@ namespace LorviZa.Views.Pages.FMP
             }
         }
 
-        private void Thumb_Add_Click(Object? sender, RoutedEventArgs? e)
+        private void Thumb_Add_Click(object? sender, RoutedEventArgs? e)
         {
             AddPointFromPoint("");
         }
 
-        private void Thumb_EnbaleBezier_Click(Object? sender, RoutedEventArgs? e)
+        private void Thumb_EnbaleBezier_Click(object? sender, RoutedEventArgs? e)
         {
             var menuHandler = new UndoFmpBLEnableBezier();
             //保存来自其他位置的曲线数据

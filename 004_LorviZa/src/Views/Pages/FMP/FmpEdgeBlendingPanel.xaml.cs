@@ -30,6 +30,27 @@ namespace LorviZa.Views.Pages.FMP
     /// </summary>
     public partial class FmpEdgeBlendingPanel : UiPage
     {
+        // Edge areas, as SetEdgeBlendingAreaEnable numbers them (0 left, 1 upper, 2 right, 3 lower);
+        // STAGE is the overall entry of the gamma list.
+        private enum Area { LEFT = 0, UPPER = 1, RIGHT = 2, LOWER = 3, STAGE = 4 }
+
+        // The way an arrow key moves the selected point on the unrotated image.
+        private enum AnchorPointMoveDirection { Left = 0, Top = 1, Right = 2, Bottom = 3 }
+
+        // EbSetting.ControlMode: 0 is the per-edge (marker) adjustment; ChangeModeShow opens
+        // retouching for any mode other than 0 and 1.
+        private enum ControlMode { Marker = 0, Retouching = 2 }
+
+        // Tags of the edge anchor points: start and end lines of each edge, 1 and 2 at the ends and
+        // 3 in the middle.
+        private enum AreaPosition
+        {
+            LeftStart1, LeftStart2, LeftStart3, LeftEnd1, LeftEnd2, LeftEnd3,
+            UpperStart1, UpperStart2, UpperStart3, UpperEnd1, UpperEnd2, UpperEnd3,
+            RightStart1, RightStart2, RightStart3, RightEnd1, RightEnd2, RightEnd3,
+            LowerStart1, LowerStart2, LowerStart3, LowerEnd1, LowerEnd2, LowerEnd3
+        }
+
         private string _objectId = string.Empty;
         private FmpEdgeBlendingPanelViewModel _viewModel = new FmpEdgeBlendingPanelViewModel();
         private Resolution _resolutionInfo = new Resolution();

@@ -12,6 +12,9 @@ namespace LorviZa.Views.Pages.Pairing
     /// </summary>
     public partial class PairingPage : Page
     {
+        // Test patterns that closing the page sends; OFF turns the pattern off.
+        private enum TEST_PATTERN_LIST { OFF }
+
         public PairingPageViewModel viewModel;
 
         public PairingPage()

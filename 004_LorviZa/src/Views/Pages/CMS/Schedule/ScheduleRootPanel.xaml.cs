@@ -10,6 +10,9 @@ namespace LorviZa.Views.Pages.CMS.Schedule
     /// </summary>
     public partial class ScheduleRootPanel : Page
     {
+        // Tabs of tbcTS: the timetable (timeline) tab first, then the calendar.
+        private enum TabSelected { Timeline = 0, Calendar = 1 }
+
         private int preIndex = 0;
         public ScheduleRootPanel()
         {

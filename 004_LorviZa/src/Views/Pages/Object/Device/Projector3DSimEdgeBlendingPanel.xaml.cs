@@ -38,6 +38,28 @@ namespace LorviZa.Views.Pages.Object.Device;
 /// </summary>
 public partial class Projector3DSimEdgeBlendingPanel : UiPage
 {
+    // Edges as SetEdgeBlendingAreaEnable numbers them.
+    private enum EbPosition { Left = 0, Upper = 1, Right = 2, Lower = 3 }
+
+    // Bits of _lineFlg (bit 0 left, 1 upper, 2 right, 3 lower).
+    private enum VisibleLine { Left = 1, Upper = 2, Right = 4, Lower = 8 }
+    private static class IsCursorActive
+    {
+        public const int LEFT = 1, UPPER = 2, RIGHT = 4, LOWER = 8;
+    }
+
+    // EbSetting.ControlMode 0: the edges are set one by one with split lines and markers.
+    private static class EbCtrlMode { public const int AdvanceSetting = 0; }
+    private static class EbControlModeEnum { public const int My_ControlMode = 0; }
+    private static class EbCalcMode { public const int SPLIT_LINE_DIRECT = 0; }
+
+    // Indexes into the points that ContourUtil.CalculatePoints returns: the centre, then the
+    // corners clockwise from the top left.
+    private enum ControlPoints { Center = 0, TopLeft = 1, TopRight = 2, BottomRight = 3, BottomLeft = 4 }
+
+    // PjLayoutInfo.ContentsType: 0 none, 1 horizontal, 2 vertical, 3 both.
+    private enum FlipType { flipH = 1, flipV = 2, flipHV = 3 }
+
     /// <summary>
     /// EB有効にする場合のIndividualデータファイル
     /// </summary>

@@ -35,8 +35,8 @@ public partial class Fmp3DSimEdgeBlendingPanel : UiPage
 
                 Point current = System.Windows.Input.Mouse.GetPosition(this);
 
-                var scaleXValue = Utilities.GetFieldValueByName(_viewModel, "ScaleX");
-                var scaleYValue = Utilities.GetFieldValueByName(_viewModel, "ScaleY");
+                var scaleXValue = Utilities.Utilities.GetFieldValueByName(_viewModel, "ScaleX");
+                var scaleYValue = Utilities.Utilities.GetFieldValueByName(_viewModel, "ScaleY");
 
                 // Dividing by the view model's scale puts the mouse in canvas units, so at ScaleX
                 // 2 a pointer at X 300 counts as 150.

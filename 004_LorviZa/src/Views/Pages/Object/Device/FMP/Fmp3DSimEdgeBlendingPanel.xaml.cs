@@ -32,6 +32,16 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
     /// </summary>
     public partial class Fmp3DSimEdgeBlendingPanel : UiPage
     {
+        // Bits of _lineFlg (bit 0 left, 1 upper, 2 right, 3 lower).
+        private enum LineFlgBit { LeftBit = 1, UpperBit = 2, RightBit = 4, LowerBit = 8 }
+
+        // Tags of the edge anchor points that the markers are read from.
+        private enum PointTag
+        {
+            LeftStart1, LeftStart2, LeftEnd1, LeftEnd2, UpperStart1, UpperStart2, UpperEnd1, UpperEnd2,
+            RightStart1, RightStart2, RightEnd1, RightEnd2, LowerStart1, LowerStart2, LowerEnd1, LowerEnd2
+        }
+
         private const string O_FMP_CM_BC_Enable = "O_FMP_CM_BC_Enable";
         private const string O_FMP_CM_BC_Disable = "O_FMP_CM_BC_Disable";
 

@@ -29,6 +29,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
     /// </summary>
     public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
     {
+        // Grid modes set by SetGeoAdjustMode: 0 on the overall (basic) tab, 1 on the bezier tab.
+        private enum GEO_ADJ_MODE_TYPES { OVERALL_ADJ_TAB = 0, BEZIER_ADJ_TAB = 1 }
+
         #region 定数
 
         bool _isShowGuideLine = true;
