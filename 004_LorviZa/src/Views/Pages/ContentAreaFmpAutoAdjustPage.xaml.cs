@@ -20,6 +20,12 @@ namespace LorviZa.Views.Pages
     /// </summary>
     public partial class ContentAreaFmpAutoAdjustPage : UiPage, IDisposable
     {
+        // Colour modes that SetColorMode stores: 0 colour, 1 monochrome, 2 gray code.
+        private static class CmdType_0
+        {
+            public const int CL_SEN_COLORTYPE_COLOR = 0, CL_SEN_COLORTYPE_MONO = 1, CL_SEN_COLORTYPE_GRAY = 2;
+        }
+
         private ContentAreaFmpAutoAdjustViewModel _viewModel;
         private bool isDropDownOpen = false;
         public ContentAreaFmpAutoAdjustPage()

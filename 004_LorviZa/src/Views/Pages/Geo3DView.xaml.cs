@@ -13,6 +13,7 @@ using Wpf.Ui.Common.Interfaces;
 using Wpf.Ui.Mvvm.Contracts;
 using Wpf.Ui.Mvvm.Services;
 using LorviZa.Services;
+using LorviZa.UnityLib;
 using LorviZa.IntegratedImageAdjust;
 
 #nullable disable

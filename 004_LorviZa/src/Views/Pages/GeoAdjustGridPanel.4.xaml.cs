@@ -31,7 +31,7 @@ namespace LorviZa.Views.Pages
 
             // In Standard mode only four corner handles are used, indexed 0..3. Swapping 0 with 2
             // and 1 with 3 mirrors them vertically, so only their selection flags move.
-            if (_geoAdjMode == (int)OutputMode.Standard)
+            if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE)
             {
                 bool selected = false;
                 selected = geoGridRectangles[0].Selected;
@@ -229,7 +229,7 @@ namespace LorviZa.Views.Pages
 
             // In Standard mode, corners 0 and 1 sit side by side, and so do 2 and 3. Swapping
             // within each pair mirrors the corners horizontally.
-            if (_geoAdjMode == (int)OutputMode.Standard)
+            if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE)
             {
                 bool selected = false;
                 selected = geoGridRectangles[0].Selected;
@@ -470,7 +470,7 @@ namespace LorviZa.Views.Pages
                 CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(messageTransValueRotationKeystone, MessageToken.RefreshFmpGeoKeyStoneRotationFromPanel);
             }
             // calculate new stretching rate
-            bool enalbeLine = !(_geoAdjMode == (int)OutputMode.Standard);
+            bool enalbeLine = !(_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE);
             _gridCalcNative.GridManager_FlipH(_gridCalcHandle, enalbeLine);
 
             // The flipped grid is written to the manual_Geo.obj path in this output's space before
@@ -544,7 +544,7 @@ namespace LorviZa.Views.Pages
                 CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(messageTransValueRotationKeystone, MessageToken.RefreshFmpGeoKeyStoneRotationFromPanel);
             }
             // calculate new stretching rate
-            bool enalbeLine = !(_geoAdjMode == (int)OutputMode.Standard);
+            bool enalbeLine = !(_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE);
             _gridCalcNative.GridManager_FlipV(_gridCalcHandle, enalbeLine);
 
             _gridCalcNative.GridManager_SetGeoFilePath(_gridCalcHandle, ProjectManager.GetInstance().GetFmpSpace(viewModel.CurrentFmpOutput) + "manual_Geo.obj");

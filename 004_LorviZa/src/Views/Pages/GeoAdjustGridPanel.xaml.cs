@@ -166,10 +166,10 @@ public partial class GeoAdjustGridPanel : BasePage
 
     }
 
-    private IIA.Service.IIAGridCalcNative _gridCalcNative = null;
-    private IIA.Service.WarpGridRealCallback _realCallback;
-    private IIA.Service.WarpGridOpeCallback _opeCallback;
-    private IIA.Service.WarpGridDispCallback _dispCallback;
+    private LorviZa.Service.IIAGridCalcNative _gridCalcNative = null;
+    private LorviZa.Service.WarpGridRealCallback _realCallback;
+    private LorviZa.Service.WarpGridOpeCallback _opeCallback;
+    private LorviZa.Service.WarpGridDispCallback _dispCallback;
 
     private nint _gridCalcHandle = IntPtr.Zero;
 

@@ -32,7 +32,7 @@ namespace LorviZa.Views.Pages
         /// The panel comes from the service container. It is the same instance Page_Loaded shows in
         /// the geometry page and the one all mask calls here act on.
         /// </summary>
-        private FmpMaskingAdjustPanel maskingAdjustPanel = IIA.IntegratedImageAdjust.App.GetService<FmpMaskingAdjustPanel>()!;
+        private FmpMaskingAdjustPanel maskingAdjustPanel = LorviZa.IntegratedImageAdjust.App.GetService<FmpMaskingAdjustPanel>()!;
         private MaskingAdjustViewModel maskingAdjustViewModel = new MaskingAdjustViewModel();
         private bool _uploadFlag = false;
         private bool _isStopMarker = false;

@@ -14,6 +14,7 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using Button = Wpf.Ui.Controls.Button;
+using Messager = LorviZa.ViewModels.Messager;
 
 namespace LorviZa.Views.Pages
 {

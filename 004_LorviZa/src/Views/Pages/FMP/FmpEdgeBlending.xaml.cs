@@ -31,10 +31,10 @@ namespace LorviZa.Views.Pages.FMP
         {
             // Loaded can run again each time the page is shown, so new adjustment areas and a new
             // gamma control replace the frame contents every time.
-            FmpEbAdjustArea fmpEbAdjustArea_left   = new FmpEbAdjustArea(IIA.FmpLine.Left,   this.viewModel.ObjectId);
-            FmpEbAdjustArea fmpEbAdjustArea_upper  = new FmpEbAdjustArea(IIA.FmpLine.Upper,  this.viewModel.ObjectId);
-            FmpEbAdjustArea fmpEbAdjustArea_right  = new FmpEbAdjustArea(IIA.FmpLine.Right,  this.viewModel.ObjectId);
-            FmpEbAdjustArea fmpEbAdjustArea_lower  = new FmpEbAdjustArea(IIA.FmpLine.Lower,  this.viewModel.ObjectId);
+            FmpEbAdjustArea fmpEbAdjustArea_left   = new FmpEbAdjustArea((int)LorviZa.Service.EdgeTypes.Left,   this.viewModel.ObjectId);
+            FmpEbAdjustArea fmpEbAdjustArea_upper  = new FmpEbAdjustArea((int)LorviZa.Service.EdgeTypes.Upper,  this.viewModel.ObjectId);
+            FmpEbAdjustArea fmpEbAdjustArea_right  = new FmpEbAdjustArea((int)LorviZa.Service.EdgeTypes.Right,  this.viewModel.ObjectId);
+            FmpEbAdjustArea fmpEbAdjustArea_lower  = new FmpEbAdjustArea((int)LorviZa.Service.EdgeTypes.Lower,  this.viewModel.ObjectId);
 
             this.UpperFrame.Content = fmpEbAdjustArea_upper;
             this.LeftFrame.Content  = fmpEbAdjustArea_left;
@@ -46,7 +46,7 @@ namespace LorviZa.Views.Pages.FMP
             this.GammaFrame.Content = fmpEbGamma;
       
 
-            var rightFloatingWindowViewModel = IIA.IntegratedImageAdjust.App.GetService<ViewModels.RightFloatingWindowViewModel>();
+            var rightFloatingWindowViewModel = LorviZa.IntegratedImageAdjust.App.GetService<ViewModels.RightFloatingWindowViewModel>();
 
             var objectId = string.Empty;
 
@@ -68,7 +68,7 @@ namespace LorviZa.Views.Pages.FMP
                     }
 
                     // 本クラスのパネルを取得
-                    var fmpEdgeBlendingPanel = IIA.IntegratedImageAdjust.App.GetService<FmpEdgeBlendingPanel>();
+                    var fmpEdgeBlendingPanel = LorviZa.IntegratedImageAdjust.App.GetService<FmpEdgeBlendingPanel>();
                     if (fmpEdgeBlendingPanel != null)
                     {
                         // 表示するFMPの出力装置IDをエリア調整パネルにセット
@@ -83,7 +83,7 @@ namespace LorviZa.Views.Pages.FMP
                         // when GetObject finds nothing.
                         if (body == null || !body.Is3DObject)
                         {
-                            var geometryPage = IIA.IntegratedImageAdjust.App.GetService<GeomtryPage>();
+                            var geometryPage = LorviZa.IntegratedImageAdjust.App.GetService<GeomtryPage>();
                             if (geometryPage != null)
                             {
                                 geometryPage.ShowPanel(fmpEdgeBlendingPanel);

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
+using System.Threading;
 using Newtonsoft.Json;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;

@@ -8,6 +8,8 @@ namespace LorviZa.Views.Pages.CMS.PlayList
     /// </summary>
     public partial class PlaySyncViewSection : Page
     {
+        private PlaySyncViewSectionViewModel viewModel;
+
         #region New Playlist
         public PlaySyncViewSection()
         {

@@ -562,10 +562,10 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
 
             // GeoEnable is read by field name. The data is sent only when that value exists and is
             // true.
-            var geoEnable = IIA.Utilities.Utilities.GetFieldValueByName(viewModel, "GeoEnable");
+            var geoEnable = LorviZa.Utilities.Utilities.GetFieldValueByName(viewModel, "GeoEnable");
             if (geoEnable != null && (bool)geoEnable)
             {
-                IIA.Utilities.Utilities.InvokeMethod(viewModel, "SendGeoWarpData", null);
+                LorviZa.Utilities.Utilities.InvokeMethod(viewModel, "SendGeoWarpData", null);
             }
         }
 
@@ -595,7 +595,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
         // The wheel zooms only while Ctrl is held, as recorded in the last key event.
         if (_keyEvent != null && _keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))
         {
-            double scale = (double)IIA.Utilities.Utilities.GetFieldValueByName(viewModel, "Scale");
+            double scale = (double)LorviZa.Utilities.Utilities.GetFieldValueByName(viewModel, "Scale");
             if (e.Delta < 0)
             {
                 // The scale steps by 0.1. Below 0.2, zooming out jumps straight to 0.03125, and
@@ -609,7 +609,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
                 {
                     scale = 0.03125;
                 }
-                IIA.Utilities.Utilities.SetFieldValueByName(viewModel, "Scale", scale);
+                LorviZa.Utilities.Utilities.SetFieldValueByName(viewModel, "Scale", scale);
             }
             else
             {
@@ -621,7 +621,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
                 {
                     scale = scale + 0.1;
                 }
-                IIA.Utilities.Utilities.SetFieldValueByName(viewModel, "Scale", scale);
+                LorviZa.Utilities.Utilities.SetFieldValueByName(viewModel, "Scale", scale);
             }
         }
     }
@@ -655,8 +655,8 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
         {
             this.ProcessShowCursor();
         });
-        IIA.Utilities.Utilities.SetFieldValueByName(viewModel, "UndoEnable", (UndoUtils.UndoCount() > 0));
-        IIA.Utilities.Utilities.SetFieldValueByName(viewModel, "RedoEnable", (UndoUtils.RedoCount() > 0));
+        LorviZa.Utilities.Utilities.SetFieldValueByName(viewModel, "UndoEnable", (UndoUtils.UndoCount() > 0));
+        LorviZa.Utilities.Utilities.SetFieldValueByName(viewModel, "RedoEnable", (UndoUtils.RedoCount() > 0));
         // This registration is paired with Unregister in UserControl_Unloaded. Without that
         // pairing, each reload would fail to register the same token again. The lock state is also
         // applied once right away.

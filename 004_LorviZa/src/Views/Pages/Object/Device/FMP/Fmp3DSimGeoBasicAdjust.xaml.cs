@@ -309,7 +309,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// </summary>
         private void CreateViewModel()
         {
-            IIA.ViewModels.RightFloatingWindowViewModel  rightFloatingWindowViewModel = App.GetService<IIA.ViewModels.RightFloatingWindowViewModel>();
+            LorviZa.ViewModels.RightFloatingWindowViewModel  rightFloatingWindowViewModel = App.GetService<LorviZa.ViewModels.RightFloatingWindowViewModel>();
             // Starts empty so the null-or-empty check below treats a missing service the same as a
             // missing id.
             String? deviceId = string.Empty;

@@ -482,7 +482,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 }
                 else
                 {
-                    Logger.Error("cubicBezierPolygon is null");
+                    LogUtils.Error("cubicBezierPolygon is null");
                 }
 
             }
@@ -692,7 +692,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 }
                 else
                 {
-                    Logger.Error("thumb is null");
+                    LogUtils.Error("thumb is null");
                 }
             }
             else
