@@ -10,10 +10,9 @@ using LorviZa.Models;
 using LorviZa.Services;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Model;
 using LorviZa.Views.Pages.MultiControl;
-using LorviZa.Views.Pages.Object.Device.Projector.Projector;
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages
 {
@@ -160,7 +159,7 @@ namespace LorviZa.Views.Pages
         {
             typeof(Pages.Object.Light.LightTransformPage),
             typeof(Pages.Object.Device.Camera.Camera3DTransformPage),
-            typeof(Pages.Object.Structure.TransformPage),
+            typeof(Pages.Object.TransformPage),
             typeof(TransformExpandConePage),
             typeof(Pages.Object.Structure.TransformExpandCubePage),
             typeof(Pages.Object.Structure.TransformExpandCylinderPage),

@@ -7,14 +7,12 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using LorviZa.Controller;
-using LorviZa.Controller.EventHandler;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.Views.Controls;
 using IIAController.Controller;
 using GarvoLio.Enumeration;
 
@@ -333,11 +331,11 @@ namespace LorviZa.Views.Pages.Object.Device
                     if (fmpObj != null)
                     {
                         // Any direction value outside these four leaves FlipAngle unchanged.
-                        if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             viewModel.FlipAngle = 0;
                         }
-                        else if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Inverted)
+                        else if (fmpObj.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                         {
                             viewModel.FlipAngle = 180;
                         }
@@ -362,11 +360,11 @@ namespace LorviZa.Views.Pages.Object.Device
                     ProjectorObject projObj = obj as ProjectorObject;
                     if (projObj != null)
                     {
-                        if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             viewModel.FlipAngle = 0;
                         }
-                        else if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Inverted)
+                        else if (projObj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                         {
                             viewModel.FlipAngle = 180;
                         }

@@ -7,10 +7,7 @@ using System.Windows.Media;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using LorviZa.Controls;
 using LorviZa.Utilities;
-using LorviZa.Messenging;
-using LorviZa.Constant;
 using System.Windows.Shapes;
-using IIAController.Enumeration;
 using System.IO;
 using LorviZa.Model;
 using LorviZa.ViewModels.Pages.Object.Device;
@@ -441,7 +438,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 SetMaskEnable("Line", _maskAdjustData.IsLineEnable, false);
 
                 //所属プロジェクタの投写方向を設定する
-                if (projObject.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.FLIP_NO)
+                if (projObject.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
                 {
                     m_ViewModel.FlipAngle = 0;
                 }
