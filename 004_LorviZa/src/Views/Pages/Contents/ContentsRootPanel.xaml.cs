@@ -26,7 +26,7 @@ using LorviZa.Model.ContentsCreate;
 using LorviZa.Resource.Strings;
 using IIAController.Controller;
 using ContentsOutlineObject = LorviZa.Model.ContentsOutlineObject;
-using LorviZa.Views.Common;
+using LorviZa.Views.Pages;
 using System.Media;
 using LorviZa.Model.PJNW;
 using LorviZa.Models.RoiPien;
