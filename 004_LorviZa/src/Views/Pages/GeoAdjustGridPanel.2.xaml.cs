@@ -17,23 +17,13 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Shapes;
 using CommunityToolkit.Mvvm.Messaging;
-using IIAController.Util;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Extensions;
 using LorviZa.Models;
-using LorviZa.Mvvm;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.ViewModels.Constants;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Dialogs;
-using LorviZa.Views.Forms;
-using PJLinkService;
-using IIADeviceOpe = LorviZa.Service.IIADeviceOperation;
-using AntiFroaid = LorviZa.Utilities.AntiFroaid;
-using BaseUtils = LorviZa.Utilities.BaseUtils;
 
 
 namespace LorviZa.Views.Pages
@@ -347,19 +337,19 @@ namespace LorviZa.Views.Pages
             if (fmpOut != null)
             {
                 // Reset Flip state
-                if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.NORMAL)
+                if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
                 {
                     viewModel.FlipAngle = 0;
                 }
-                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.FLIP_180)
+                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape_Flipped)
                 {
                     viewModel.FlipAngle = 180;
                 }
-                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.VERTICAL_90)
+                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Clockwise)
                 {
                     viewModel.FlipAngle = 90;
                 }
-                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.VERTICAL_270)
+                else if (fmpOut.FmpInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Counterclockwise)
                 {
                     viewModel.FlipAngle = 270;
                 }

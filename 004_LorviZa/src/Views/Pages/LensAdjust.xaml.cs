@@ -5,9 +5,7 @@ using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Services.Interfaces;
 using LorviZa.Utilities;
-using LorviZa.Views.Base;
 using LorviZa.Views.Windows;
 using System;
 using System.Linq;
@@ -357,7 +355,7 @@ namespace LorviZa.Views.Pages
         private void PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             longPressTimerCount = 0;
-            lensAdjustViewModel.Mouse_Up_AdjustCommand.Execute(LensCommandType.NONE);
+            lensAdjustViewModel.Mouse_Up_AdjustCommand.Execute(LensCommandType.None);
         }
 
         /// <summary>

@@ -15,10 +15,7 @@ using LorviZa.Models;
 using LorviZa.Controls;
 using LorviZa.ViewModels.Pages.Object.Device;
 using Wpf.Ui.Controls;
-using LorviZa.LanguageResource;
 using Button = Wpf.Ui.Controls.Button;
-using CheckBox = Wpf.Ui.Controls.CheckBox;
-using ComboBox = Wpf.Ui.Controls.ComboBox;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 
 namespace LorviZa.Views.Pages.Object.Device
@@ -197,7 +194,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 {
                     // Undo with OLDDATA reverses the action and redo with NEWDATA repeats it, so
                     // the enable and disable calls are swapped between the two branches.
-                    if (bezier.DataType == UndoGeoWarpDataBase.DATATYPE.OLDDATA)
+                    if (bezier.DataType == HistoryType.Undo)
                     {
                         RestoreSelectedRect(bezier.OldSelectedRectangles);
                         if (bezier.EnableBezierAction)
@@ -258,7 +255,7 @@ namespace LorviZa.Views.Pages.Object.Device
             List<RectIntersection> historySelectedRect = null;
             System.Windows.Point foo = new System.Windows.Point(0.0, 0.0);
             System.Windows.Point bar = new System.Windows.Point(0.0, 0.0);
-            if (history.DataType == UndoGeoWarpDataBase.DATATYPE.OLDDATA)
+            if (history.DataType == HistoryType.Undo)
             {
                 historySelectedRect = history.OldSelectedRectangles;
                 // The drag is only replayed when the old and new selection hold the same number of
@@ -351,7 +348,7 @@ namespace LorviZa.Views.Pages.Object.Device
             }
             List<RectIntersection> historyOptGridRectangles = null;
             RmiaPosition2D[] historyRealGridData = null;
-            if (history.DataType == UndoGeoWarpDataBase.DATATYPE.OLDDATA)
+            if (history.DataType == HistoryType.Undo)
             {
 
                 historyOptGridRectangles = history.OldOptGridRectangles;
@@ -471,7 +468,7 @@ namespace LorviZa.Views.Pages.Object.Device
             {
                 return;
             }
-            var ctrler = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) as ProjectorController;
+            var ctrler = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) as ProjectorController;
 
             if (ctrler != null)
             {
@@ -524,6 +521,17 @@ namespace LorviZa.Views.Pages.Object.Device
         #endregion
 
         #region "Layout"
+
+        // The elements that InitializeComponent builds in code.
+        private bool _contentLoaded;
+        private Button disBezier, enBezier, undo, redo;
+        private VisualHostView gridCanvas;
+        private System.Windows.Controls.Border gridBorder, gridOutSideBorder, selectArea;
+        private System.Windows.Controls.Canvas gridContainer;
+        private System.Windows.Controls.Viewbox gridViewbox;
+        private System.Windows.Controls.ScrollViewer mainsv;
+        private System.Windows.Controls.Grid grid;
+        private System.Windows.Controls.TextBlock zoomText;
 
         public void InitializeComponent()
         {

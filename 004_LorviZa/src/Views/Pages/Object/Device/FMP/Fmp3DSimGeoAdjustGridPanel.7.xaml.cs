@@ -1,6 +1,5 @@
 using log4net;
 using Newtonsoft.Json.Linq;
-using NX.IIA.Data;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Models;
@@ -22,15 +21,11 @@ using System.Windows.Shapes;
 using Wpf.Ui.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Model;
-using LorviZa.ViewModels.Device;
-using LorviZa.Views.Widget;
-using LorviZa.Views.Object.Device.FMP;
-using LorviZa.Layouter;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
 namespace LorviZa.Views.Pages.Object.Device.FMP;
 
-public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage, global::System.Windows.Markup.IComponentConnector
+public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.BasePage
 {
     /// <summary>
     /// Native callback that copies the display warp grid out of unmanaged memory and hands it to

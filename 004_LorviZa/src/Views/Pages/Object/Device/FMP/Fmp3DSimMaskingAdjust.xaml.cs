@@ -23,7 +23,6 @@ using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Model;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
 using LorviZa.Views.Windows;
@@ -219,7 +218,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 if (_baseObject != null)
                 {
-                    if (!_baseObject.ObjId.IsCurrentObject())
+                    if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                     {
                         return;
                     }
@@ -433,7 +432,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         {
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -463,7 +462,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -573,7 +572,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -602,7 +601,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // Messages are broadcast to every open page, so pages for other objects ignore them.
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -633,7 +632,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -670,7 +669,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (_baseObject != null)
             {
-                if (!_baseObject.ObjId.IsCurrentObject())
+                if (!Utilities.Utilities.IsCurrentObject(_baseObject.ObjId))
                 {
                     return;
                 }
@@ -1406,7 +1405,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                                 baseObject.PopWIndowHeight = maskingAdjustWindow.ActualHeight;
                             }
                         }
-                        maskingAdjustPanel.CloseWindow();
+                        Utilities.Utilities.CloseWindow(maskingAdjustPanel);
                     }
                 }
                 else if (_baseObject is FmpOutput fmp)
@@ -1425,7 +1424,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                                 baseObject.PopWIndowHeight = maskingAdjustWindow.ActualHeight;
                             }
                         }
-                        maskingAdjustPanel.CloseWindow();
+                        Utilities.Utilities.CloseWindow(maskingAdjustPanel);
                     }
                 }
             }

@@ -11,26 +11,11 @@ using log4net;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using LorviZa.Common;
-using LorviZa.Common.Extensions;
-using LorviZa.Common.Helpers;
 using LorviZa.Controls;
-using LorviZa.FsSwamp.Services;
 using LorviZa.Model;
-using LorviZa.Model.Constances;
-using LorviZa.Model.Entities;
-using LorviZa.Model.Permissions;
 using LorviZa.Service;
-using LorviZa.Service.Constances;
-using LorviZa.Service.Interfaces;
-using LorviZa.Service.Models;
-using LorviZa.Service.Utils;
-using LorviZa.Stores;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Messages;
-using LorviZa.Views.Dialog;
-using LorviZa.Views.Dialog.Model;
-using LorviZa.Views.Pages.Maintenance.Validate;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -182,7 +167,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // Bitmap image data size
                     int bitmapData = bData.Stride;
                     OpencvUtilController op = new OpencvUtilController();
-                    op.PolygonMaskBlend(bData.Scan0, width, height, bitmapData, rectObj.pointcollection, gradation);
+                    op.PolygonMaskBlend(bData.Scan0, width, height, bitmapData, rectObj.drawingPointCollection, gradation);
                     b.UnlockBits(bData);
                     // The brush is built before the finally block disposes the bitmap, so the
                     // conversion has to be done while the bitmap is still alive.
