@@ -196,7 +196,7 @@ namespace LorviZa.Views.Pages
                     // Stride can exceed width*4 because rows may be padded, so the native blend is
                     // given the stride.
                     int stride = bitmapData.Stride;
-                    _ = new OpencvUtilController().PolygonMaskBlend(bitmapData.Scan0, width, height, stride, rect.Item4, gradation);
+                    new OpencvUtilController().PolygonMaskBlend(bitmapData.Scan0, width, height, stride, rect.Item4, gradation);
 
                     // The bits are unlocked before conversion so the bitmap is readable again by
                     // managed code.
@@ -363,7 +363,7 @@ namespace LorviZa.Views.Pages
                     BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
                     int stride = bitmapData.Stride;
-                    _ = new OpencvUtilController().EllipseMaskBlend(bitmapData.Scan0, bitmapWidth, bitmapHeight, stride, gradation);
+                    new OpencvUtilController().EllipseMaskBlend(bitmapData.Scan0, bitmapWidth, bitmapHeight, stride, gradation);
 
                     bitmap.UnlockBits(bitmapData);
                     m_currentellipse.Fill = new ImageBrush(ConvertBitmapToBitmapSource(bitmap));

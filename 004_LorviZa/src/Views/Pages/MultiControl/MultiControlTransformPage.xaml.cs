@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using LorviZa.Models;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using System.Windows.Controls;
 
 namespace LorviZa.Views.Pages.MultiControl

@@ -9,6 +9,7 @@ using LorviZa.Views.Windows;
 using LorviZa.IntegratedImageAdjust;
 using System.Windows;
 using System.Windows.Controls;
+using System.Collections.Generic;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;

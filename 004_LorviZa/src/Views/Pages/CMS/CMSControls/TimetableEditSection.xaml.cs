@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using static LorviZa.Utilities.LogUtils;
+using System.Collections.Generic;
 using System.Windows.Documents;
 using System;
 

@@ -8,7 +8,6 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using Wpf.Ui.Appearance;
-using static LorviZa.Common.CommonEnum;
 using LorviZa.Models;
 using LorviZa.Common.CommonEnum;
 using System;
