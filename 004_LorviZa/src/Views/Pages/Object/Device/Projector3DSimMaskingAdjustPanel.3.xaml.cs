@@ -32,20 +32,20 @@ namespace LorviZa.Views.Pages.Object.Device
             #region Draw Anchor Points
             // Each side has two end handles taken from adjustData and a midpoint handle. The
             // AnchorPointType letter marks the side: W left, N top, E right, S bottom.
-            AnchorPoint leftLine1 = new AnchorPoint(adjustData.LineLeftPoint1.X, adjustData.LineLeftPoint1.Y, AnchorPointType.W, "LeftLine1", ZINDEX_THUMB, Properties.Resources.LeftLine1);
-            AnchorPoint leftLine2 = new AnchorPoint(adjustData.LineLeftPoint2.X, adjustData.LineLeftPoint2.Y, AnchorPointType.W, "LeftLine2", ZINDEX_THUMB, Properties.Resources.LeftLine2);
+            AnchorPoint leftLine1 = new AnchorPoint(adjustData.LineLeftPoint1.X, adjustData.LineLeftPoint1.Y, AnchorPointType.W, "LeftLine1", ZINDEX_THUMB, "LeftLine1");
+            AnchorPoint leftLine2 = new AnchorPoint(adjustData.LineLeftPoint2.X, adjustData.LineLeftPoint2.Y, AnchorPointType.W, "LeftLine2", ZINDEX_THUMB, "LeftLine2");
             // The midpoint is derived, not stored: ends at (10,0) and (10,100) give a handle at
             // (10,50). The 2d divisor keeps the result a double.
-            AnchorPoint leftLineMid = new AnchorPoint((adjustData.LineLeftPoint1.X + adjustData.LineLeftPoint2.X) / 2d, (adjustData.LineLeftPoint1.Y + adjustData.LineLeftPoint2.Y) / 2d, AnchorPointType.W, "LeftLineMid", ZINDEX_THUMB, Properties.Resources.LeftLineMid);
-            AnchorPoint upLine1 = new AnchorPoint(adjustData.LineUpperPoint1.X, adjustData.LineUpperPoint1.Y, AnchorPointType.N, "UpLine1", ZINDEX_THUMB, Properties.Resources.UpLine1);
-            AnchorPoint upLine2 = new AnchorPoint(adjustData.LineUpperPoint2.X, adjustData.LineUpperPoint2.Y, AnchorPointType.N, "UpLine2", ZINDEX_THUMB, Properties.Resources.UpLine2);
-            AnchorPoint upLineMid = new AnchorPoint((adjustData.LineUpperPoint1.X + adjustData.LineUpperPoint2.X) / 2d, (adjustData.LineUpperPoint1.Y + adjustData.LineUpperPoint2.Y) / 2d, AnchorPointType.N, "UpLineMid", ZINDEX_THUMB, Properties.Resources.UpLineMid);
-            AnchorPoint rightLine1 = new AnchorPoint(adjustData.LineRightPoint1.X, adjustData.LineRightPoint1.Y, AnchorPointType.E, "RightLine1", ZINDEX_THUMB, Properties.Resources.RightLine1);
-            AnchorPoint rightLine2 = new AnchorPoint(adjustData.LineRightPoint2.X, adjustData.LineRightPoint2.Y, AnchorPointType.E, "RightLine2", ZINDEX_THUMB, Properties.Resources.RightLine2);
-            AnchorPoint rightLineMid = new AnchorPoint((adjustData.LineRightPoint1.X + adjustData.LineRightPoint2.X) / 2d, (adjustData.LineRightPoint1.Y + adjustData.LineRightPoint2.Y) / 2d, AnchorPointType.E, "RightLineMid", ZINDEX_THUMB, Properties.Resources.RightLineMid);
-            AnchorPoint downLine1 = new AnchorPoint(adjustData.LineLowerPoint1.X, adjustData.LineLowerPoint1.Y, AnchorPointType.S, "DownLine1", ZINDEX_THUMB, Properties.Resources.DownLine1);
-            AnchorPoint downLine2 = new AnchorPoint(adjustData.LineLowerPoint2.X, adjustData.LineLowerPoint2.Y, AnchorPointType.S, "DownLine2", ZINDEX_THUMB, Properties.Resources.DownLine2);
-            AnchorPoint downLineMid = new AnchorPoint((adjustData.LineLowerPoint1.X + adjustData.LineLowerPoint2.X) / 2d, (adjustData.LineLowerPoint1.Y + adjustData.LineLowerPoint2.Y) / 2d, AnchorPointType.S, "DownLineMid", ZINDEX_THUMB, Properties.Resources.DownLineMid);
+            AnchorPoint leftLineMid = new AnchorPoint((adjustData.LineLeftPoint1.X + adjustData.LineLeftPoint2.X) / 2d, (adjustData.LineLeftPoint1.Y + adjustData.LineLeftPoint2.Y) / 2d, AnchorPointType.W, "LeftLineMid", ZINDEX_THUMB, "LeftLineMid");
+            AnchorPoint upLine1 = new AnchorPoint(adjustData.LineUpperPoint1.X, adjustData.LineUpperPoint1.Y, AnchorPointType.N, "UpLine1", ZINDEX_THUMB, "UpLine1");
+            AnchorPoint upLine2 = new AnchorPoint(adjustData.LineUpperPoint2.X, adjustData.LineUpperPoint2.Y, AnchorPointType.N, "UpLine2", ZINDEX_THUMB, "UpLine2");
+            AnchorPoint upLineMid = new AnchorPoint((adjustData.LineUpperPoint1.X + adjustData.LineUpperPoint2.X) / 2d, (adjustData.LineUpperPoint1.Y + adjustData.LineUpperPoint2.Y) / 2d, AnchorPointType.N, "UpLineMid", ZINDEX_THUMB, "UpLineMid");
+            AnchorPoint rightLine1 = new AnchorPoint(adjustData.LineRightPoint1.X, adjustData.LineRightPoint1.Y, AnchorPointType.E, "RightLine1", ZINDEX_THUMB, "RightLine1");
+            AnchorPoint rightLine2 = new AnchorPoint(adjustData.LineRightPoint2.X, adjustData.LineRightPoint2.Y, AnchorPointType.E, "RightLine2", ZINDEX_THUMB, "RightLine2");
+            AnchorPoint rightLineMid = new AnchorPoint((adjustData.LineRightPoint1.X + adjustData.LineRightPoint2.X) / 2d, (adjustData.LineRightPoint1.Y + adjustData.LineRightPoint2.Y) / 2d, AnchorPointType.E, "RightLineMid", ZINDEX_THUMB, "RightLineMid");
+            AnchorPoint downLine1 = new AnchorPoint(adjustData.LineLowerPoint1.X, adjustData.LineLowerPoint1.Y, AnchorPointType.S, "DownLine1", ZINDEX_THUMB, "DownLine1");
+            AnchorPoint downLine2 = new AnchorPoint(adjustData.LineLowerPoint2.X, adjustData.LineLowerPoint2.Y, AnchorPointType.S, "DownLine2", ZINDEX_THUMB, "DownLine2");
+            AnchorPoint downLineMid = new AnchorPoint((adjustData.LineLowerPoint1.X + adjustData.LineLowerPoint2.X) / 2d, (adjustData.LineLowerPoint1.Y + adjustData.LineLowerPoint2.Y) / 2d, AnchorPointType.S, "DownLineMid", ZINDEX_THUMB, "DownLineMid");
 
             // Handles are kept in m_anchorPoints as well as on the canvas. Later lookups go
             // through this list.
