@@ -795,7 +795,7 @@ namespace LorviZa.ViewModels
                 objId = id;
             }
             // An id not found in the tree ends the command with no message.
-            Result = FindObjectInTree(DeviceCollection, objId, out ParentNode);
+            Result = FindObjectInTree(DeviceCollection, objId, ref ParentNode);
             if (Result != null)
             {
                 // Player outputs and projectors pair by exporting content, which needs the user's

@@ -47,7 +47,7 @@ namespace LorviZa.ViewModels
             }
 
 
-            node = FindObjectInTree(DeviceCollection, currentId, out parentNode);
+            node = FindObjectInTree(DeviceCollection, currentId, ref parentNode);
             if (node != null)
             {
                 if (node.DeviceType != ObjectTypes.Device && node.DeviceType != ObjectTypes.Video)
@@ -93,7 +93,7 @@ namespace LorviZa.ViewModels
                 // to be cleared as well. This assumes the scene-tree lookup finds it.
                 if (node.TreeType == TreeTypes.ObjectType)
                 {
-                    var fmp = FindObjectInTree(DeviceCollection, currentId, out parentNode, TreeTypes.SceneType);
+                    var fmp = FindObjectInTree(DeviceCollection, currentId, ref parentNode, TreeTypes.SceneType);
                     fmp.PairingType = PairingTypes.NotPaired;
                 }
                 // Every other node holding this id, for example ones shown under several parents,
@@ -163,7 +163,7 @@ namespace LorviZa.ViewModels
                 TreeNodeViewModel parent = null;
                 TreeNodeViewModel node = null;
                 //找到要删除控件删除权限
-                node = FindObjectInTree(DeviceCollection, deviceId, out parent);
+                node = FindObjectInTree(DeviceCollection, deviceId, ref parent);
                 if (node == null)
                 {
                     return false;
@@ -303,7 +303,7 @@ namespace LorviZa.ViewModels
                 TreeNodeViewModel parent = null;
                 TreeNodeViewModel node = null;
                 //找到要删除控件删除权限
-                node = FindObjectInTree(DeviceCollection, deviceId, out parent);
+                node = FindObjectInTree(DeviceCollection, deviceId, ref parent);
                 if (node == null)
                 {
                     return false;

@@ -720,7 +720,7 @@ namespace LorviZa.ViewModels
                             {
                                 // 選択していないもの存在のみ
                                 TreeNodeViewModel? parentInnerItem = null;
-                                TreeNodeViewModel? node1 = FindNodeInTree(DeviceCollection, innerItem.TreeNodeId, out parentInnerItem);
+                                TreeNodeViewModel? node1 = FindNodeInTree(DeviceCollection, innerItem.TreeNodeId, ref parentInnerItem);
 
                                 if (node1 != null && parentInnerItem != null && node1.IsCurrentSelected == true && parentInnerItem.IsCurrentSelected == false)
                                 {

@@ -196,7 +196,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     {
                         TreeNodeViewModel foundNode = null;
 
-                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, out foundNode);
+                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, ref foundNode);
                         if (foundObject != null)
                         {
                             foundObject.PowerStatus = enable ? 1 : 0;
@@ -243,7 +243,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     {
                         TreeNodeViewModel foundNode = null;
 
-                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, out foundNode);
+                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, ref foundNode);
                         if (foundObject != null)
                         {
                             foundObject.ShutterStatus = enable ? 1 : 0;
@@ -396,7 +396,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         {
             // 查找对象
             TreeNodeViewModel tempNode = null;
-            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, item, out tempNode);
+            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, item, ref tempNode);
             if (foundNode != null)
             {
                 if (foundNode.DeviceType == ObjectTypes.Projector)
@@ -586,8 +586,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             // Initialize Delete list
             foreach (var TreeNodeId in ListSelected)
             {
-                TreeNodeViewModel tempNode;
-                var nodeForConfirm = FindObjectInTree(DeviceCollection, TreeNodeId, out tempNode);
+                TreeNodeViewModel tempNode = null;
+                var nodeForConfirm = FindObjectInTree(DeviceCollection, TreeNodeId, ref tempNode);
                 if (nodeForConfirm == null)
                     continue;
 
@@ -655,7 +655,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             TreeNodeViewModel parentNode = null;
             // The single-node path works on the node under the right-click menu, which may differ
             // from the current selection.
-            foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, out parentNode);
+            foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, ref parentNode);
 
             if (foundNode != null)
             {
@@ -730,7 +730,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     {
         TreeNodeViewModel foundNode = null;
         TreeNodeViewModel parentNode = null;
-        foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, out parentNode);
+        foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, ref parentNode);
 
         if (foundNode != null)
         {
@@ -777,8 +777,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         if (ListSelected.Count == 1)
         {
             // 查找当前选中的节点
-            TreeNodeViewModel parentNode;
-            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, out parentNode);
+            TreeNodeViewModel parentNode = null;
+            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, ref parentNode);
 
             if (foundNode != null)
             {
@@ -852,8 +852,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             
             foreach (var objId in ListSelected)
             {
-                TreeNodeViewModel parentNode;
-                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+                TreeNodeViewModel parentNode = null;
+                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
                 if (foundNode != null)
                 {
                     foundNode.IsCurrentSelected = true;
@@ -871,8 +871,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         if (ListSelected.Count == 1)
         {
             // 查找当前选中的节点
-            TreeNodeViewModel parentNode;
-            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, out parentNode);
+            TreeNodeViewModel parentNode = null;
+            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, ref parentNode);
 
             if (foundNode != null)
             {
@@ -944,8 +944,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
             foreach (var objId in ListSelected)
             {
-                TreeNodeViewModel parentNode;
-                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+                TreeNodeViewModel parentNode = null;
+                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
                 if (foundNode != null)
                 {
                     foundNode.IsCurrentSelected = true;
@@ -962,8 +962,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
         foreach (var objId in ListSelected)
         {
-            TreeNodeViewModel parentNode;
-            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+            TreeNodeViewModel parentNode = null;
+            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
 
             if (foundNode != null)
             {

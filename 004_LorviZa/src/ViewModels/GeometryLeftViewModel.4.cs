@@ -28,7 +28,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
         // The node is looked up by the current selection, not by the updated object's id, so the
         // fields below are written to whichever node is selected.
-        foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, out parentNode);
+        foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, ref parentNode);
         if (foundNode != null)
         {
             if (objectInfo is CameraObject)
@@ -132,8 +132,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     {
         TreeNodeViewModel? suitNode = null;
         // suitNode is overwritten by the second lookup and not used afterwards.
-        TreeNodeViewModel? projetorNode = FindObjectInTree(DeviceCollection, projectorId, out suitNode);
-        TreeNodeViewModel? contentNode = FindObjectInTree(DeviceCollection, contentAreaId, out suitNode);
+        TreeNodeViewModel? projetorNode = FindObjectInTree(DeviceCollection, projectorId, ref suitNode);
+        TreeNodeViewModel? contentNode = FindObjectInTree(DeviceCollection, contentAreaId, ref suitNode);
 
         if (projetorNode is not null && contentNode is not null)
         {
@@ -154,8 +154,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     public void ProjectorUnlinkContentArea(string projectorId, string contentAreaId)
     {
         TreeNodeViewModel? suitNode = null;
-        TreeNodeViewModel? projetorNode = FindObjectInTree(DeviceCollection, projectorId, out suitNode);
-        TreeNodeViewModel? contentNode = FindObjectInTree(DeviceCollection, contentAreaId, out suitNode);
+        TreeNodeViewModel? projetorNode = FindObjectInTree(DeviceCollection, projectorId, ref suitNode);
+        TreeNodeViewModel? contentNode = FindObjectInTree(DeviceCollection, contentAreaId, ref suitNode);
 
         if (projetorNode is not null && contentNode is not null)
         {
@@ -434,7 +434,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         List<string> allProjectorIDs = new List<string>();
         
         TreeNodeViewModel suitNode = null;
-        TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, out suitNode);
+        TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, ref suitNode);
         if (outlineNode is not null)
         {
             if (outlineNode.DeviceType == ObjectTypes.ContentNode) // 如果选择内容领
@@ -478,7 +478,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         List<string> allProjectorIDs = new List<string>();
         
         TreeNodeViewModel suitNode = null;
-        TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, out suitNode);
+        TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, ref suitNode);
         if (outlineNode is not null)
         {
             if (outlineNode.DeviceType == ObjectTypes.ContentNode) // 如果选择内容领
@@ -565,7 +565,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         List<string> allProjectorIDs = new List<string>();
         
         TreeNodeViewModel suitNode = null;
-        TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, out suitNode);
+        TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, ref suitNode);
         if (outlineNode is not null)
         {
             if (outlineNode.DeviceType == ObjectTypes.ContentNode) // 如果选择内容领

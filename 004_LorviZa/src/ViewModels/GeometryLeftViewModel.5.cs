@@ -70,7 +70,7 @@ namespace LorviZa.ViewModels
                 {
                     TreeNodeViewModel targetNode = null;
                     TreeNodeViewModel parentNode = null;
-                    targetNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+                    targetNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
 
                     if (targetNode != null)
                     {

@@ -45,7 +45,7 @@ namespace LorviZa.ViewModels
                 TreeNodeViewModel? parentNode = null;
                 // The out parameter receives the node that contains the found node. Output nodes
                 // use it to roll their result up to the group node.
-                node = FindNodeInTree(DeviceCollection, updateNodeId, out parentNode);
+                node = FindNodeInTree(DeviceCollection, updateNodeId, ref parentNode);
                 if (node != null)
                 {
                     if (node.DeviceType == ObjectTypes.Camera)
@@ -144,7 +144,7 @@ namespace LorviZa.ViewModels
                                 // tasks[i] and FmpOutputs[i] share the same index, so result i
                                 // belongs to output i. An output with no node in the tree, or with
                                 // no containing node, is skipped.
-                                outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], out fmpDeviceNode);
+                                outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], ref fmpDeviceNode);
                                 if (outputDeviceNode != null)
                                 {
                                     if (fmpDeviceNode != null)
@@ -249,7 +249,7 @@ namespace LorviZa.ViewModels
                                         {
                                             TreeNodeViewModel? outputDeviceNode = null;
                                             TreeNodeViewModel? fmpDeviceNode = null;
-                                            outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], out fmpDeviceNode);
+                                            outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], ref fmpDeviceNode);
                                             if (outputDeviceNode != null)
                                             {
                                                 if (fmpDeviceNode != null)
@@ -293,7 +293,7 @@ namespace LorviZa.ViewModels
                                         TreeNodeViewModel? groupProductorDeviceNode = null;
                                         // The node that contains the projector gets the 0/2
                                         // summary, using the same rule as FMP groups.
-                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, out groupProductorDeviceNode);
+                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, ref groupProductorDeviceNode);
                                         if (projectorDeviceNode != null)
                                         {
                                             if (groupProductorDeviceNode != null)
@@ -381,7 +381,7 @@ namespace LorviZa.ViewModels
                                     {
                                         TreeNodeViewModel? projectorDeviceNode = null;
                                         TreeNodeViewModel? groupProductorDeviceNode = null;
-                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, out groupProductorDeviceNode);
+                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, ref groupProductorDeviceNode);
                                         if (projectorDeviceNode != null)
                                         {
                                             if (groupProductorDeviceNode != null)
@@ -444,7 +444,7 @@ namespace LorviZa.ViewModels
                     TreeNodeViewModel? targetNode = null;
                     // The returned node is the one whose status is set here, and the out value is
                     // not used.
-                    TreeNodeViewModel? parentTargetNode = FindNodeInTree(DeviceCollection, updateNodeData.Key, out targetNode);
+                    TreeNodeViewModel? parentTargetNode = FindNodeInTree(DeviceCollection, updateNodeData.Key, ref targetNode);
                     if (parentTargetNode != null)
                     {
                         // Any non-zero code sets the node to Warring. This includes 2 and codes

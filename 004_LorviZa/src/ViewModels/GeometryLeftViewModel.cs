@@ -287,8 +287,8 @@ namespace LorviZa.ViewModels
             // Both nodes are looked up in the tree as it is now, before anything is moved.
             // parentOP receives the node that currently holds the output, which is the processor
             // it is removed from below.
-            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, out parentRoot);
-            var fmpOutput = FindObjectInTree(this.DeviceCollection, fmpOutputId, out parentOP);
+            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, ref parentRoot);
+            var fmpOutput = FindObjectInTree(this.DeviceCollection, fmpOutputId, ref parentOP);
             if (fmpOutput != null)
             {
                 // The master data, not the tree node, supplies the output's ParentId. That id is
@@ -325,7 +325,7 @@ namespace LorviZa.ViewModels
                 {
                     // This looks for a processor node already under the content area, so outputs
                     // of one processor linked to the same area share a single processor node.
-                    var contentAreaFmp = FindObjectInTree(contentArea.ChildDevice, varFmpOutput.ParentId, out parentFMP);
+                    var contentAreaFmp = FindObjectInTree(contentArea.ChildDevice, varFmpOutput.ParentId, ref parentFMP);
                     this._statusChkSkipFlg = true;
                     //前回FMPOutputの親を削除
                     if (parentOP.ChildDevice != null)
@@ -388,7 +388,7 @@ namespace LorviZa.ViewModels
             TreeNodeViewModel parentRoot = null;
             TreeNodeViewModel parentFMP = null;
             TreeNodeViewModel parentContents = null;
-            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, out parentRoot);
+            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, ref parentRoot);
 
             try
             {
@@ -420,9 +420,9 @@ namespace LorviZa.ViewModels
             {
                 // parentContents is the processor node inside the content area. selectFmp is the
                 // output node inside it.
-                parentContents = FindObjectInTree(contentArea.ChildDevice, varFmpOutput.ParentId, out parentFMP);
+                parentContents = FindObjectInTree(contentArea.ChildDevice, varFmpOutput.ParentId, ref parentFMP);
 
-                var selectFmp = FindObjectInTree(contentArea.ChildDevice, varFmpOutput.ObjId, out parentFMP);
+                var selectFmp = FindObjectInTree(contentArea.ChildDevice, varFmpOutput.ObjId, ref parentFMP);
                 if (selectFmp != null && parentContents != null && parentContents.ChildDevice != null && parentContents.ChildDevice.Count > 0)
                 {
                     parentContents.ChildDevice.Remove(selectFmp);
@@ -470,8 +470,8 @@ namespace LorviZa.ViewModels
             TreeNodeViewModel parentCa = null;
             // Both lookups write to parentCa, so only the content area's parent survives. Neither
             // method uses it afterwards.
-            var camera = FindObjectInTree(this.DeviceCollection, cameraId, out parentCa);
-            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, out parentCa);
+            var camera = FindObjectInTree(this.DeviceCollection, cameraId, ref parentCa);
+            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, ref parentCa);
             if (camera != null)
             {
                 // The camera is taken off the root level and placed under the content area. Remove
@@ -495,8 +495,8 @@ namespace LorviZa.ViewModels
         public void CameraUnlinkContentArea(string cameraId, string contentAreaId)
         {
             TreeNodeViewModel parentCa = null;
-            var camera = FindObjectInTree(this.DeviceCollection, cameraId, out parentCa);
-            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, out parentCa);
+            var camera = FindObjectInTree(this.DeviceCollection, cameraId, ref parentCa);
+            var contentArea = FindObjectInTree(this.DeviceCollection, contentAreaId, ref parentCa);
             if (camera != null)
             {
                 // The camera is removed from the content area only when the area has children. It
@@ -547,8 +547,8 @@ namespace LorviZa.ViewModels
                 // ListSelected holds ids. Any id not found in the tree is skipped.
                 foreach (var s in ListSelected)
                 {
-                    TreeNodeViewModel node;
-                    var ch = FindObjectInTree(this.DeviceCollection, s, out node);
+                    TreeNodeViewModel node = null;
+                    var ch = FindObjectInTree(this.DeviceCollection, s, ref node);
                     if (ch != null && IsDeletable(ch))
                     {
                         showDel = true;
@@ -720,8 +720,8 @@ namespace LorviZa.ViewModels
             }
             foreach (string s in listSelected)
             {
-                TreeNodeViewModel node;
-                var ch = FindObjectInTree(this.DeviceCollection, s, out node);
+                TreeNodeViewModel node = null;
+                var ch = FindObjectInTree(this.DeviceCollection, s, ref node);
                 if (ch != null)
                 {
                     if (ch.DeviceType == ObjectTypes.DisplayDevice ||

@@ -39,7 +39,7 @@ namespace LorviZa.ViewModels
 
             // 加载PRJS文件
             PrjsConfig? geoPrjFile = null;
-            ret = GeoPrjFileUtils.LoadFile(filePath, ref geoPrjFile);
+            ret = GeoPrjFileUtils.LoadFile(filePath, out geoPrjFile);
             if (ret != 0)
             {
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
@@ -279,7 +279,7 @@ namespace LorviZa.ViewModels
             }
 
             // 加载文件到投影矩阵数据(GeoPrjFile)中
-            ret = GeoPrjFileUtils.LoadFile(filePath, ref geoPrjFile);
+            ret = GeoPrjFileUtils.LoadFile(filePath, out geoPrjFile);
             if (ret != 0)
             {
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);

@@ -839,7 +839,7 @@ namespace LorviZa.ViewModels
 
             PjDeviceControlService service = new PjDeviceControlService();
             int result = 0;
-            var pjDevice = service.SetupPjDevice(ipAddress, "", port, userId, ntPassword, pjPassword, ref result);
+            var pjDevice = service.SetupPjDevice(ipAddress, "", port, userId, ntPassword, pjPassword, out result);
 
             if (pjDevice != null)
             {
@@ -919,7 +919,7 @@ namespace LorviZa.ViewModels
                     PjDeviceControlService deviceService = new PjDeviceControlService();
                     int result = 0;
                     DateTime start = DateTime.Now;
-                    IIAPjDevice? pjDevice = deviceService.SetupPjDevice(ipAddress, "", portNo, userId, ntPassword, pjPassword, ref result);
+                    IIAPjDevice? pjDevice = deviceService.SetupPjDevice(ipAddress, "", portNo, userId, ntPassword, pjPassword, out result);
 
                     // The wait is the only timeout sign: a connect taking 10 seconds or more
                     // counts as no response.

@@ -757,7 +757,7 @@ namespace LorviZa.ViewModels
                 for (int j = 0; j < contentArea.PjLayoutInfo.PjLayoutList[i].DevicseID.Count; j++)
                 {
                     GeoObjFile geometricCorrectionParameter = null;
-                    GeoObjFileUtils.LoadFile(string.Format("{0}\\{1}\\projector_{2:D2}.obj", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, ++k), ref geometricCorrectionParameter);
+                    GeoObjFileUtils.LoadFile(string.Format("{0}\\{1}\\projector_{2:D2}.obj", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, ++k), out geometricCorrectionParameter);
 
                     // An AutoFlag of 0 marks a geometry correction that was not produced
                     // automatically. The first such file stops both loops, and the notice is shown

@@ -348,7 +348,7 @@ namespace LorviZa.ViewModels.Contents
             // Only the first camera layout is used to build the project, and its history receives
             // the result. At least one camera layout is required.
             CamLayout camLayout = contentsOutlineObject.CamLayoutInfo.CamLayoutList[0];
-            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, ref iiaAutoScreenProject, camLayout.CameraID!, ref targetPjIdList);
+            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, out iiaAutoScreenProject, camLayout.CameraID!, out targetPjIdList);
 
             iiaAutoScreenProject.WorkPath = _workFolderPath;
 
@@ -985,7 +985,7 @@ namespace LorviZa.ViewModels.Contents
                                             CamLayout camLayout = contentsOutlineObject.CamLayoutInfo.CamLayoutList[0];
 
                                             IIAAutoScreenProject? iiaAutoScreenProject = null;
-                                            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, ref iiaAutoScreenProject, camLayout.CameraID!, ref targetPjIdList);
+                                            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, out iiaAutoScreenProject, camLayout.CameraID!, out targetPjIdList);
 
                                             iiaAutoScreenProject.WorkPath = _workFolderPath;
 

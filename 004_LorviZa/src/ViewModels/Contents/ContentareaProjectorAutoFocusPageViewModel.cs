@@ -822,7 +822,7 @@ namespace LorviZa.ViewModels.Contents
                             controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN1, "DISPLAY GLID", "DISPLAY GLID - ON_OFF", valueSet);
                             controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN1, "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", valueSet);
                             int input = 0;
-                            controller.InputSelectController.GetInputSignalSelected(out input);
+                            controller.InputSelectController.GetInputSignalSelected(ref input);
                             valueSet = new IIAPjCmdValueSet() { valueIdx = input };
                             // Every step saves the current value under a fixed key, then forces a
                             // neutral value. RestoreProjectorSettingAfterAutoFocus replays only
@@ -916,7 +916,7 @@ namespace LorviZa.ViewModels.Contents
                             {
                                 // `input` is reused here as the out target for the current QPD
                                 // value. It no longer holds the input selection.
-                                controller.GetProjectorQPD(out input);
+                                controller.GetProjectorQPD(ref input);
                                 valueSet = new IIAPjCmdValueSet() { valueIdx = input };
                                 if (settings.ContainsKey("QPD"))
                                 {

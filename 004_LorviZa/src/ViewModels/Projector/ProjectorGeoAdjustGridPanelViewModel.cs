@@ -273,27 +273,27 @@ namespace LorviZa.ViewModels.Projector
 
 					string commandName = $"STORE TIME PC{storageType}";
 					List<IIAPjCmdValueSetOther> cmdValues = new List<IIAPjCmdValueSetOther>();
-					IIAPjCmdValueSetOther year;
+					IIAPjCmdValueSetOther year = null;
 					year.Type = 1;
 					year.Value = time.Year;
 					cmdValues.Add(year);
-					IIAPjCmdValueSetOther month;
+					IIAPjCmdValueSetOther month = null;
 					month.Type = 1;
 					month.Value = time.Month;
 					cmdValues.Add(month);
-					IIAPjCmdValueSetOther date;
+					IIAPjCmdValueSetOther date = null;
 					date.Type = 1;
 					date.Value = time.Day;
 					cmdValues.Add(date);
-					IIAPjCmdValueSetOther hour;
+					IIAPjCmdValueSetOther hour = null;
 					hour.Type = 1;
 					hour.Value = time.Hour;
 					cmdValues.Add(hour);
-					IIAPjCmdValueSetOther minute;
+					IIAPjCmdValueSetOther minute = null;
 					minute.Type = 1;
 					minute.Value = time.Minute;
 					cmdValues.Add(minute);
-					IIAPjCmdValueSetOther second;
+					IIAPjCmdValueSetOther second = null;
 					second.Type = 1;
 					second.Value = time.Second;
 					cmdValues.Add(second);
@@ -304,13 +304,13 @@ namespace LorviZa.ViewModels.Projector
 					{
 						List<IIAPjCmdValueSetOther> cmdValues2 = new List<IIAPjCmdValueSetOther>();
 						string commandName2 = $"GRID NUMBER PC{storageType}";
-						IIAPjCmdValueSetOther gridHor;
+						IIAPjCmdValueSetOther gridHor = null;
 						gridHor.Type = 1;
 						// The projector takes the number of grid points, which is one more than
 						// the panel's count of grid cells. For example, 16 cells send 17.
 						gridHor.Value = pjGridPage.dispOpeHorGridCount+1;
 						cmdValues2.Add(gridHor);
-						IIAPjCmdValueSetOther gridVer;
+						IIAPjCmdValueSetOther gridVer = null;
 						gridVer.Type = 1;
 						gridVer.Value = pjGridPage.dispOpeVerGridCount+1;
 						cmdValues2.Add(gridVer);
