@@ -915,7 +915,7 @@ namespace LorviZa.ViewModels
                 PjLayoutInformation pjLayoutInfo = contents.PjLayoutInfo;
                 // Aligned data is drawn once in aligned form and converted into rows, then the
                 // content area is switched to Free for good.
-                if (pjLayoutInfo.LayoutType == PjLayoutTypes.Align)
+                if (pjLayoutInfo.LayoutType == PjLayoutTypes.Aligned)
                 {
                     //配置レイアウト設定
                     this.IsAlignLayoutType = true;

@@ -681,7 +681,7 @@ namespace LorviZa.ViewModels
             {
                 // This page always forces the aligned layout type, both on the content and in the
                 // shared global flag.
-                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Align;
+                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
                 IsInit = false;
                 IsFreeLayoutType = false;
                 IsAlignLayoutType = true;

@@ -212,11 +212,11 @@ namespace LorviZa.ViewModels
             switch (device.ContentsOutlineTypes)
             {
                 // プロジェクター
-                case ContentsOutlineTypes.PROJECTOR:
+                case ContentsOutlineTypes.Projector:
                     DevicesTypeName = LanguageUtils.GetLanguageText("S_CA_Projector");
                     break;
                 // 映像切替器
-                case ContentsOutlineTypes.MEDIAPROC:
+                case ContentsOutlineTypes.FMP:
                     DevicesTypeName = LanguageUtils.GetLanguageText("S_CA_MediaProc");
                     break;
                 // For any other area type the type label keeps its previous text, while the name

@@ -264,7 +264,7 @@ namespace LorviZa.ViewModels
                 case ContentsOutlineTypes.Projector:
                     DevicesTypeName = LanguageUtils.GetLanguageText("S_CA_Projector");
                     break;
-                case ContentsOutlineTypes.MediaProcessor:
+                case ContentsOutlineTypes.FMP:
                     DevicesTypeName = LanguageUtils.GetLanguageText("S_CA_MediaProc");
                     break;
                 case ContentsOutlineTypes.ExtremeAp:

@@ -195,7 +195,7 @@ namespace LorviZa.ViewModels
 
             // Scene and perspective editing are only available for the perspective and isometric
             // viewports.
-            if (CommonGlobal.VPViewType != ViewPortType.Perspective && CommonGlobal.VPViewType != ViewPortType.Isometric)
+            if (CommonGlobal.VPViewType != ViewPortType.View3D && CommonGlobal.VPViewType != ViewPortType.Isometric)
             {
                 SceneIsEnabled = false;
                 CanPerspectiveEditEnabled = false;
@@ -574,7 +574,7 @@ namespace LorviZa.ViewModels
                     DimensionObject dimensionObj = obj as DimensionObject;
                     switch (dimensionObj.ViewPortType)
                     {
-                        case ViewPortType.Perspective:
+                        case ViewPortType.View3D:
                             if (contentDimensionItem != null && contentDimensionItem.ChildDevice != null)
                             {
                                 contentDimensionItem.ChildDevice.Add(deviceTree);
@@ -755,7 +755,7 @@ namespace LorviZa.ViewModels
 
             switch (viewType)
             {
-                case ViewPortType.Perspective:
+                case ViewPortType.View3D:
                     content.DeviceType = ObjectTypes.DimensionViewPanel_4K;
                     break;
                 case ViewPortType.Left:

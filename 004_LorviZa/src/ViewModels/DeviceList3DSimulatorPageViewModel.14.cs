@@ -83,10 +83,10 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
         /// </summary>
         private void AddContentDimensionViewObject()
         {
-            TreeNodeViewModel ThreeDViewObject = CreateDimensionViewTreeNodeViewModel("3D View", ViewPortType.VP_3D);
-            TreeNodeViewModel TopViewObject = CreateDimensionViewTreeNodeViewModel("Top View", ViewPortType.VP_TOP);
-            TreeNodeViewModel FrontViewObject = CreateDimensionViewTreeNodeViewModel("Front View", ViewPortType.VP_FRONT);
-            TreeNodeViewModel SideViewObject = CreateDimensionViewTreeNodeViewModel("Side View", ViewPortType.VP_SIDE);
+            TreeNodeViewModel ThreeDViewObject = CreateDimensionViewTreeNodeViewModel("3D View", ViewPortType.View3D);
+            TreeNodeViewModel TopViewObject = CreateDimensionViewTreeNodeViewModel("Top View", ViewPortType.TOP);
+            TreeNodeViewModel FrontViewObject = CreateDimensionViewTreeNodeViewModel("Front View", ViewPortType.FORWARD);
+            TreeNodeViewModel SideViewObject = CreateDimensionViewTreeNodeViewModel("Side View", ViewPortType.LEFT);
             DeviceCollection.Add(ThreeDViewObject);
             DeviceCollection.Add(TopViewObject);
             DeviceCollection.Add(FrontViewObject);
@@ -286,7 +286,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             else
             {
                 // 編集モードがOn⇒シーンアイテムは押下可能となる
-                if (CommonGlobal.VPViewType == ViewPortType.VP_3D || CommonGlobal.VPViewType == ViewPortType.STEL_VIEW)
+                if (CommonGlobal.VPViewType == ViewPortType.View3D || CommonGlobal.VPViewType == ViewPortType.STEL_VIEW)
                 {
                     if (CommonGlobal.VSViewMode == ViewModeType.Scene2D)
                     {

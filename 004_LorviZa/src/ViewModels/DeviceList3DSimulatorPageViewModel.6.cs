@@ -138,10 +138,10 @@ namespace LorviZa.ViewModels
                         // any message.
                         switch (mediaObject.ContentsOutlineTypes)
                         {
-                            case ContentsOutlineTypes.ContentsAreaProjector:
+                            case ContentsOutlineTypes.Projector:
                                 AddContentAreaProjector(mediaObject);
                                 break;
-                            case ContentsOutlineTypes.ContentsAreaMedia:
+                            case ContentsOutlineTypes.FMP:
                                 AddContentArea(mediaObject);
                                 break;
                         }
@@ -460,7 +460,7 @@ namespace LorviZa.ViewModels
                             // even though both have ObjectType ContentArea.
                             if (clipboardModel.Object is ContentsOutlineSimObject contentsModel)
                             {
-                                if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.ContentsAreaMedia)
+                                if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                                 {
                                     currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentsOutlineFMP);
                                     objNumMax = ginstance.Contentsarea_Media_Num;
@@ -508,10 +508,10 @@ namespace LorviZa.ViewModels
                                 mediaObject.ObjName = pasteName;
                                 switch (mediaObject.ContentsOutlineTypes)
                                 {
-                                    case ContentsOutlineTypes.ContentsAreaProjector:
+                                    case ContentsOutlineTypes.Projector:
                                         AddContentAreaProjector(mediaObject);
                                         break;
-                                    case ContentsOutlineTypes.ContentsAreaMedia:
+                                    case ContentsOutlineTypes.FMP:
                                         AddContentArea(mediaObject);
                                         break;
                                 }

@@ -239,7 +239,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                 {
                     // Layout items must pass the per-device delete check first. ItemDelete then
                     // asks for confirmation itself.
-                    if (deleteTreeNode.TreeType == TreeTypes.LAYOUT) // layout item , or overlay stitch item
+                    if (deleteTreeNode.TreeType == TreeTypes.Layout) // layout item , or overlay stitch item
                     {
                         if (!IsDeviceDelete(deleteObjID, TreeNodeOperation.Delete))
                         {
@@ -359,7 +359,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // A BOTH object appears in both the layout and the collection trees. Which copies are
             // removed depends on where the node sits and whether it also exists elsewhere in the
             // layout.
-            if (ComponentObj.TreeType == TreeTypes.BOTH)
+            if (ComponentObj.TreeType == TreeTypes.LayoutAndSystem)
             {
                 if (deleteTreeNode.TreeType == TreeTypes.COLLECTION)
                 {
@@ -371,7 +371,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         if (!IsSimDeviceLinked(deleteTreeNode))
                         {
                             DeleteDeviceInTree(deleteTreeNode.TreeNodeId);
-                            TreeTypes sibling = TreeTypes.LAYOUT;
+                            TreeTypes sibling = TreeTypes.Layout;
                             var opposedTreeNode = FindObjectInTree(DeviceCollection, deleteTreeNode.ObjectID, ref deleteParentNode, sibling);
                             if (opposedTreeNode != null)
                             {
@@ -424,7 +424,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                                 deleteItemParentNode?.ChildDevice?.Remove(item);
                             }
 
-                            TreeTypes sibling = TreeTypes.LAYOUT;
+                            TreeTypes sibling = TreeTypes.Layout;
                             var opposedTreeNode = FindObjectInTree(DeviceCollection, deleteTreeNode.ObjectID, ref deleteParentNode, sibling);
                             if (opposedTreeNode != null)
                             {
@@ -575,7 +575,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                 }
 
                 var ComponentObj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID);
-                if (ComponentObj.TreeType == TreeTypes.BOTH)
+                if (ComponentObj.TreeType == TreeTypes.LayoutAndSystem)
                 {
                     DeleteDeviceInTree(deleteTreeNode.TreeNodeId);
                     // For BOTH objects the opposite tree is derived from the node's own tree:
@@ -585,14 +585,14 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
 
                     if (deleteTreeNode.TreeType == TreeTypes.COLLECTION)
                     {
-                        sibling = TreeTypes.LAYOUT;
+                        sibling = TreeTypes.Layout;
                     }
-                    else if (deleteTreeNode.TreeType == TreeTypes.LAYOUT)
+                    else if (deleteTreeNode.TreeType == TreeTypes.Layout)
                     {
                         sibling = TreeTypes.COLLECTION;
                     }
 
-                    if (sibling == TreeTypes.LAYOUT)
+                    if (sibling == TreeTypes.Layout)
                     {
                         var opposedTreeNode = FindObjectInTree(DeviceCollection, deleteObjId, ref deleteParentNode, sibling);
                         if (opposedTreeNode != null)

@@ -80,8 +80,8 @@ namespace LorviZa.ViewModels
         }
         private Dictionary<LangTypes, string> _langItemSource = new Dictionary<LangTypes, string>()
             {
-                { LangTypes.J , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_J") },
-                { LangTypes.E , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_E") }
+                { LangTypes.ja_JP , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_J") },
+                { LangTypes.en_US , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_E") }
             };
 
         /// <summary>
@@ -238,8 +238,8 @@ namespace LorviZa.ViewModels
             // A new dictionary instance is assigned instead of editing entries, because the setter
             // raises change notification only when the reference changes.
             this.LangItemSource = new Dictionary<LangTypes, string>(){
-                { LangTypes.J , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_J") },
-                { LangTypes.E , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_E") }
+                { LangTypes.ja_JP , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_J") },
+                { LangTypes.en_US , LanguageUtils.GetLanguageText("C_AS_G_LanguageList_E") }
             };
         }
 

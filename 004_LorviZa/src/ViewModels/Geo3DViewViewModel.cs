@@ -90,25 +90,25 @@ namespace LorviZa.ViewModels
                 updateObjectMsg?.DeviceDoubleClickQuadWpf(CommonGlobal.VPViewType, "", (v) => { });
                 return;
             }
-            if (IsFrontView && CommonGlobal.VPViewType == VPViewType.FRONT)
+            if (IsFrontView && CommonGlobal.VPViewType == VPViewType.FORWARD)
             {
                 updateObjectMsg?.DeviceDoubleClickQuadWpf(CommonGlobal.VPViewType, "", (v) => { });
                 return;
             }
-            if (IsSideView && CommonGlobal.VPViewType == VPViewType.SIDE)
+            if (IsSideView && CommonGlobal.VPViewType == VPViewType.LEFT)
             {
                 updateObjectMsg?.DeviceDoubleClickQuadWpf(CommonGlobal.VPViewType, "", (v) => { });
                 return;
             }
 
             // Selecting the already active free view does nothing.
-            if (IsFreeView && CommonGlobal.VPViewType == VPViewType.FREE)
+            if (IsFreeView && CommonGlobal.VPViewType == VPViewType.View3D)
             {
                 return;
             }
 
             //四画面以外のとき、以降の処理をする
-            if (!(IsQuadView && CommonGlobal.VPViewType == VPViewType.FOUR_VIEWS))
+            if (!(IsQuadView && CommonGlobal.VPViewType == VPViewType.ThreeViews))
             {
                 //前回表示状況の記録
                 if (IsQuadView)
@@ -156,7 +156,7 @@ namespace LorviZa.ViewModels
                 // Also updates icons, title and CommonGlobal.VPViewType, which the early-return
                 // checks above compare against on the next call.
                 VPViewType viewMode = this.Get3DViewSwitchMode(IsFreeView, IsTopView, IsFrontView, IsSideView, IsQuadView);
-                toolsMsg?.SetViewPortTypeWpf(viewMode, VPViewType.FREE, (v) => { });
+                toolsMsg?.SetViewPortTypeWpf(viewMode, VPViewType.View3D, (v) => { });
             }
         }
 
@@ -327,12 +327,12 @@ namespace LorviZa.ViewModels
             QuadViewImagePath = "pack://application:,,,/Resources/icon_quad_view.png";
 
             // FREE is returned when no flag is set.
-            var viewMode = VPViewType.FREE;
+            var viewMode = VPViewType.View3D;
             if (isFreeView)
             {
                 //3D view
-                viewMode = VPViewType.FREE;
-                CommonGlobal.VPViewType = VPViewType.FREE;
+                viewMode = VPViewType.View3D;
+                CommonGlobal.VPViewType = VPViewType.View3D;
                 FreeViewImagePath = "pack://application:,,,/Resources/icon_3d_view_select.png";
                 MenuBarTitle = "";
             }
@@ -347,24 +347,24 @@ namespace LorviZa.ViewModels
             else if (isFrontView)
             {
                 //前 view
-                viewMode = VPViewType.FRONT;
-                CommonGlobal.VPViewType = VPViewType.FRONT;
+                viewMode = VPViewType.FORWARD;
+                CommonGlobal.VPViewType = VPViewType.FORWARD;
                 FrontViewImagePath = "pack://application:,,,/Resources/icon_front_view_select.png";
                 MenuBarTitle = LanguageUtils.GetLanguageText("CS_SL_Sim_Front_View_2D");
             }
             else if (isSideView)
             {
                 //横 view
-                viewMode = VPViewType.SIDE;
-                CommonGlobal.VPViewType = VPViewType.SIDE;
+                viewMode = VPViewType.LEFT;
+                CommonGlobal.VPViewType = VPViewType.LEFT;
                 SideViewImagePath = "pack://application:,,,/Resources/icon_side_view_select.png";
                 MenuBarTitle = LanguageUtils.GetLanguageText("CS_SL_Sim_Side_View_2D");
             }
             else if (isQuadView)
             {
                 //4画面 view
-                viewMode = VPViewType.FOUR_VIEWS;
-                CommonGlobal.VPViewType = VPViewType.FOUR_VIEWS;
+                viewMode = VPViewType.ThreeViews;
+                CommonGlobal.VPViewType = VPViewType.ThreeViews;
                 QuadViewImagePath = "pack://application:,,,/Resources/icon_quad_view_select.png";
                 MenuBarTitle = LanguageUtils.GetLanguageText("CS_SL_Sim_Quad_View");
             }
@@ -429,15 +429,15 @@ namespace LorviZa.ViewModels
                 }
                 else if (m == "Fwd")
                 {
-                    vpSide = VPViewType.FRONT;
+                    vpSide = VPViewType.FORWARD;
                 }
                 else
                 {
-                    vpSide = VPViewType.SIDE;
+                    vpSide = VPViewType.LEFT;
                 }
                 
                 WeakReferenceMessenger.Default.Send("true", MessageToken.PerspectiveEditEnabled);
-                toolsMsg?.SetViewPortTypeWpf(VPViewType.FREE, vpSide, (b) =>
+                toolsMsg?.SetViewPortTypeWpf(VPViewType.View3D, vpSide, (b) =>
                 {
                     // The 3D scene control is opened only after the tool confirms the viewport
                     // change.

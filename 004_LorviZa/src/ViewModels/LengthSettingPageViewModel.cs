@@ -21,9 +21,9 @@ namespace LorviZa.ViewModels
         private Dictionary<ApplicationSettingTypes.LengthTypes, string> _lengthItemSource = new()
         {
             {ApplicationSettingTypes.LengthTypes.Meter, LanguageUtils.GetLanguageText("CS_SIM_Unit_m")},
-            {ApplicationSettingTypes.LengthTypes.Millimeter, LanguageUtils.GetLanguageText("CS_SIM_Unit_mm")},
+            {ApplicationSettingTypes.LengthTypes.Millimeters, LanguageUtils.GetLanguageText("CS_SIM_Unit_mm")},
             {ApplicationSettingTypes.LengthTypes.Inches, LanguageUtils.GetLanguageText("CS_SIM_Unit_Inches")},
-            {ApplicationSettingTypes.LengthTypes.FeetAndInches, LanguageUtils.GetLanguageText("CS_SIM_Unit_FeetInches")},
+            {ApplicationSettingTypes.LengthTypes.FeetInches, LanguageUtils.GetLanguageText("CS_SIM_Unit_FeetInches")},
         };
 
         /// <summary>
@@ -50,9 +50,9 @@ namespace LorviZa.ViewModels
         public static Dictionary<ApplicationSettingTypes.LengthTypes, string[]> UnitToOptions = new()
         {
             {ApplicationSettingTypes.LengthTypes.Meter, new[] {"1mm", "10mm", "100mm"}},
-            {ApplicationSettingTypes.LengthTypes.Millimeter, new[] {"1mm", "10mm", "100mm"}},
+            {ApplicationSettingTypes.LengthTypes.Millimeters, new[] {"1mm", "10mm", "100mm"}},
             {ApplicationSettingTypes.LengthTypes.Inches, new[] {"0.1inch", "1inch", "10inch"}},
-            {ApplicationSettingTypes.LengthTypes.FeetAndInches, new[] {"0.1inch", "1inch", "10inch"}},
+            {ApplicationSettingTypes.LengthTypes.FeetInches, new[] {"0.1inch", "1inch", "10inch"}},
         };
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace LorviZa.ViewModels
             else
             {
                 _lengthType = ApplicationSettingTypes.LengthTypes.Meter;
-                _stepSizeType = ApplicationSettingTypes.StepSizeTypes.Small;
+                _stepSizeType = ApplicationSettingTypes.StepSizeTypes.Fine;
                 _selectedMouseModeIndex = 0;
                 _selectedOrbitIndex = 0;
                 // The default brightness is 100 when no saved settings exist.
@@ -275,9 +275,9 @@ namespace LorviZa.ViewModels
             LengthItemSource = new Dictionary<ApplicationSettingTypes.LengthTypes, string>()
             {
                 {ApplicationSettingTypes.LengthTypes.Meter, LanguageUtils.GetLanguageText("CS_SIM_Unit_m")},
-                {ApplicationSettingTypes.LengthTypes.Millimeter, LanguageUtils.GetLanguageText("CS_SIM_Unit_mm")},
+                {ApplicationSettingTypes.LengthTypes.Millimeters, LanguageUtils.GetLanguageText("CS_SIM_Unit_mm")},
                 {ApplicationSettingTypes.LengthTypes.Inches, LanguageUtils.GetLanguageText("CS_SIM_Unit_Inches")},
-                {ApplicationSettingTypes.LengthTypes.FeetAndInches, LanguageUtils.GetLanguageText("CS_SIM_Unit_FeetInches")},
+                {ApplicationSettingTypes.LengthTypes.FeetInches, LanguageUtils.GetLanguageText("CS_SIM_Unit_FeetInches")},
             };
             UpdateStepSizeSources();
             // The table is rebuilt with the stored index, and UpdateShortcutSources then rebuilds
@@ -298,16 +298,16 @@ namespace LorviZa.ViewModels
             StepSizeTypeSource = new Dictionary<ApplicationSettingTypes.StepSizeTypes, string>()
                 {
                     {
-                        ApplicationSettingTypes.StepSizeTypes.Small,
-                        GetStepWordsByLengthTypesAndStepSizes(ApplicationSettingTypes.StepSizeTypes.Small)
+                        ApplicationSettingTypes.StepSizeTypes.Fine,
+                        GetStepWordsByLengthTypesAndStepSizes(ApplicationSettingTypes.StepSizeTypes.Fine)
                     },
                     {
-                        ApplicationSettingTypes.StepSizeTypes.Middle,
-                        GetStepWordsByLengthTypesAndStepSizes(ApplicationSettingTypes.StepSizeTypes.Middle)
+                        ApplicationSettingTypes.StepSizeTypes.Medium,
+                        GetStepWordsByLengthTypesAndStepSizes(ApplicationSettingTypes.StepSizeTypes.Medium)
                     },
                     {
-                        ApplicationSettingTypes.StepSizeTypes.Large,
-                        GetStepWordsByLengthTypesAndStepSizes(ApplicationSettingTypes.StepSizeTypes.Large)
+                        ApplicationSettingTypes.StepSizeTypes.Coarse,
+                        GetStepWordsByLengthTypesAndStepSizes(ApplicationSettingTypes.StepSizeTypes.Coarse)
                     }
                 };
         }

@@ -403,7 +403,7 @@ namespace LorviZa.ViewModels
                     }
 
                     // コレクションの設定
-                    if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.Collection)
+                    if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.COLLECTION)
                     {
                         CollectItemEnable = true;
                         UnCollectItemEnable = true;
@@ -576,7 +576,7 @@ namespace LorviZa.ViewModels
                     foreach (var id in ObjectID)
                     {
                         var obj = MasterDataManager.Default.GetObject(id);
-                        if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.Collection)
+                        if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.COLLECTION)
                         {
                             coll = true;
                             break;

@@ -59,7 +59,7 @@ namespace LorviZa.ViewModels
         public string User2TempName { get; set; }
 
         private bool _uploadFlag = false;
-        private UpdateColorTemperatureType _updateType = UpdateColorTemperatureType.NONE;
+        private UpdateColorTemperatureType _updateType = UpdateColorTemperatureType.NotUpdated;
         private bool _isInitial = false;
         private bool _uploadCustomValueFlag = false;
 
@@ -150,7 +150,7 @@ namespace LorviZa.ViewModels
                         }
                     }
 
-                    if (CurMode == ColorTemperatureMode.CUSTOM)
+                    if (CurMode == ColorTemperatureMode.Custom)
                     {
                         MaxValue = res.max;
                         MinValue = res.min;
@@ -161,9 +161,9 @@ namespace LorviZa.ViewModels
                         // Outside CUSTOM mode, the slider range still comes from the custom
                         // parameter and the slider rests at its minimum. _isInitial stops this
                         // from being uploaded.
-                        if (_modeList != null && _modeList.Contains(ColorTemperatureMode.CUSTOM))
+                        if (_modeList != null && _modeList.Contains(ColorTemperatureMode.Custom))
                         {
-                            var customIndex = _modeList.IndexOf(ColorTemperatureMode.CUSTOM);
+                            var customIndex = _modeList.IndexOf(ColorTemperatureMode.Custom);
                             var customRes = _pjController.GetColorTemperatureCustomParam(customIndex);
 
                             if (customRes != null)
@@ -197,9 +197,9 @@ namespace LorviZa.ViewModels
                     LowBlue = tempWB.LowBlue;
                 }
 
-                if (_modeList != null && _modeList.Contains(ColorTemperatureMode.CUSTOM))
+                if (_modeList != null && _modeList.Contains(ColorTemperatureMode.Custom))
                 {
-                    var customIndex = _modeList.IndexOf(ColorTemperatureMode.CUSTOM);
+                    var customIndex = _modeList.IndexOf(ColorTemperatureMode.Custom);
                     var customRes = _pjController.GetColorTemperatureCustomParam(customIndex);
 
                     if (customRes != null)
@@ -226,16 +226,16 @@ namespace LorviZa.ViewModels
             // command.
             while (!_isStopUpdate)
             {
-                if (_uploadFlag == true && _updateType != UpdateColorTemperatureType.NONE)
+                if (_uploadFlag == true && _updateType != UpdateColorTemperatureType.NotUpdated)
                 {
                     // The flag is cleared before sending, so a change made during the send queues
                     // another pass.
                     _uploadFlag = false;
                     var type = _updateType;
 
-                    if (type == UpdateColorTemperatureType.CUSTOM)
+                    if (type == UpdateColorTemperatureType.CustomValue)
                     {
-                        var customIndex = _modeList.IndexOf(ColorTemperatureMode.CUSTOM);
+                        var customIndex = _modeList.IndexOf(ColorTemperatureMode.Custom);
 
                         if (customIndex >= 0)
                         {
@@ -248,22 +248,22 @@ namespace LorviZa.ViewModels
 
                         switch (type)
                         {
-                            case UpdateColorTemperatureType.HIGH_RED:
+                            case UpdateColorTemperatureType.HighRed:
                                 value = HighRed;
                                 break;
-                            case UpdateColorTemperatureType.HIGH_GREEN:
+                            case UpdateColorTemperatureType.HighGreen:
                                 value = HighGreen;
                                 break;
-                            case UpdateColorTemperatureType.HIGH_BLUE:
+                            case UpdateColorTemperatureType.HighBlue:
                                 value = HighBlue;
                                 break;
-                            case UpdateColorTemperatureType.LOW_RED:
+                            case UpdateColorTemperatureType.LowRed:
                                 value = LowRed;
                                 break;
-                            case UpdateColorTemperatureType.LOW_GREEN:
+                            case UpdateColorTemperatureType.LowGreen:
                                 value = LowGreen;
                                 break;
-                            case UpdateColorTemperatureType.LOW_BLUE:
+                            case UpdateColorTemperatureType.LowBlue:
                                 value = LowBlue;
                                 break;
                         }
@@ -296,7 +296,7 @@ namespace LorviZa.ViewModels
 
                         // Selecting CUSTOM sends nothing here. The custom value is sent through
                         // CurValue or DragCompleted.
-                        if (CurMode != ColorTemperatureMode.CUSTOM)
+                        if (CurMode != ColorTemperatureMode.Custom)
                         {
                             // A mode missing from the projector's list is not sent, but the
                             // white-balance read below still runs.
@@ -338,7 +338,7 @@ namespace LorviZa.ViewModels
                         int minus = CurValue % 100;
                         if (minus == 0)
                         {
-                            _updateType = UpdateColorTemperatureType.CUSTOM;
+                            _updateType = UpdateColorTemperatureType.CustomValue;
                             _uploadFlag = true;
                             break;
                         }
@@ -354,7 +354,7 @@ namespace LorviZa.ViewModels
                     if (HighRed >= HIGH_MIN && HighRed <= HIGH_MAX)
                     {
                         {
-                            _updateType = UpdateColorTemperatureType.HIGH_RED;
+                            _updateType = UpdateColorTemperatureType.HighRed;
                             _uploadFlag = true;
                         }
                     }
@@ -363,7 +363,7 @@ namespace LorviZa.ViewModels
                     if (HighGreen >= HIGH_MIN && HighGreen <= HIGH_MAX)
                     {
                         {
-                            _updateType = UpdateColorTemperatureType.HIGH_GREEN;
+                            _updateType = UpdateColorTemperatureType.HighGreen;
                             _uploadFlag = true;
                         }
                     }
@@ -372,7 +372,7 @@ namespace LorviZa.ViewModels
                     if (HighBlue >= HIGH_MIN && HighBlue <= HIGH_MAX)
                     {
                         {
-                            _updateType = UpdateColorTemperatureType.HIGH_BLUE;
+                            _updateType = UpdateColorTemperatureType.HighBlue;
                             _uploadFlag = true;
                         }
                     }
@@ -382,7 +382,7 @@ namespace LorviZa.ViewModels
                     if (LowRed >= LOW_MIN && LowRed <= LOW_MAX)
                     {
                         {
-                            _updateType = UpdateColorTemperatureType.LOW_RED;
+                            _updateType = UpdateColorTemperatureType.LowRed;
                             _uploadFlag = true;
                         }
                     }
@@ -391,7 +391,7 @@ namespace LorviZa.ViewModels
                     if (LowGreen >= LOW_MIN && LowGreen <= LOW_MAX)
                     {
                         {
-                            _updateType = UpdateColorTemperatureType.LOW_GREEN;
+                            _updateType = UpdateColorTemperatureType.LowGreen;
                             _uploadFlag = true;
                         }
                     }
@@ -400,7 +400,7 @@ namespace LorviZa.ViewModels
                     if (LowBlue >= LOW_MIN && LowBlue <= LOW_MAX)
                     {
                         {
-                            _updateType = UpdateColorTemperatureType.LOW_BLUE;
+                            _updateType = UpdateColorTemperatureType.LowBlue;
                             _uploadFlag = true;
                         }
                     }
@@ -432,7 +432,7 @@ namespace LorviZa.ViewModels
             _uploadCustomValueFlag = true;
             // Queues the custom value directly, because the last CurValue change during the drag
             // was skipped.
-            _updateType = UpdateColorTemperatureType.CUSTOM;
+            _updateType = UpdateColorTemperatureType.CustomValue;
             _uploadFlag = true;
         }
 

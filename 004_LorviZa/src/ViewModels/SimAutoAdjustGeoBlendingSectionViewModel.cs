@@ -919,7 +919,7 @@ namespace LorviZa.ViewModels
                                         foreach (var adjustDataList in projectorObj.AdjustInfo.WarpHistoryList[i]
                                                      .AdjustDataList)
                                         {
-                                            if (adjustDataList.AdjustDataType == AdjustDataTypes.Geometory)
+                                            if (adjustDataList.AdjustDataType == AdjustDataTypes.WarpData)
                                             {
                                                 hasGeoData = true;
                                                 break;
@@ -929,7 +929,7 @@ namespace LorviZa.ViewModels
                                         if (!hasGeoData)
                                         {
                                             var geoData = new WarpAdjustData();
-                                            geoData.AdjustDataType = AdjustDataTypes.Geometory;
+                                            geoData.AdjustDataType = AdjustDataTypes.WarpData;
                                             geoData.IsGeoEnable = 1;
                                             projectorObj.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(geoData);
                                         }

@@ -158,7 +158,7 @@ namespace LorviZa.ViewModels
 		/// <returns></returns>
 		private List<StructureTypes> NotStructureResizeList()
 		{
-			var NotresizeList = new List<StructureTypes> { StructureTypes.Person, StructureTypes.Light, StructureTypes.ImageMarker};
+			var NotresizeList = new List<StructureTypes> { StructureTypes.Human, StructureTypes.Light, StructureTypes.ImageMarker};
 			return NotresizeList;
 		}
 

@@ -1348,7 +1348,7 @@ namespace LorviZa.ViewModels
         {
             var lang = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese uses font size 14 for the mode labels and every other language uses 12.
-            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja ? 14 : 12;
+            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
     }
 }

@@ -1075,7 +1075,7 @@ namespace LorviZa.ViewModels.Common
             string descFilePath = "";
             var objHuman = new StructureObject();
             // StructureTypes.Humam is used exactly as it is declared.
-            objHuman.StructureType = StructureTypes.Humam;
+            objHuman.StructureType = StructureTypes.Human;
             var humaneObj = IIAObjectFactory.Default.CreateObject(objHuman) as StructureObject;
             if (humaneObj != null)
             {
@@ -1874,7 +1874,7 @@ namespace LorviZa.ViewModels.Common
 
                             var message = new DeviceTreeUpdateMessage
                             {
-                                DeviceType = ObjectTypes.CameraSim,
+                                DeviceType = ObjectTypes.Camera3D,
                                 Device = cameraList[i],
                                 ParentId = string.Empty
                             };
@@ -1996,7 +1996,7 @@ namespace LorviZa.ViewModels.Common
                     camera.TextureReceiver = hWnd;
                     var message = new DeviceTreeUpdateMessage
                     {
-                        DeviceType = ObjectTypes.CameraSim,
+                        DeviceType = ObjectTypes.Camera3D,
                         Device = camera,
                         ParentId = string.Empty
                     };
@@ -2157,7 +2157,7 @@ namespace LorviZa.ViewModels.Common
                 {
                     var message = new DeviceTreeUpdateMessage
                     {
-                        DeviceType = ObjectTypes.FMP,
+                        DeviceType = ObjectTypes.Fmp,
                         Device = deviceObject,
                         ParentId = string.Empty
                     };
@@ -2331,10 +2331,10 @@ namespace LorviZa.ViewModels.Common
 
             var outlineObj = new GarvoLio.Data.ContentsOutlineSimObject();
 
-            outlineObj.ContentsOutlineTypes = ContentsOutlineTypes.Media;
+            outlineObj.ContentsOutlineTypes = ContentsOutlineTypes.FMP;
             GarvoLio.Data.ContentsOutlineSimObject ContentsOutlineObj =
                 IIAObjectFactory.Default.CreateObjectContentsSim(outlineObj,
-                    ContentsOutlineTypes.Media) as GarvoLio.Data.ContentsOutlineSimObject;
+                    ContentsOutlineTypes.FMP) as GarvoLio.Data.ContentsOutlineSimObject;
 
             if (ContentsOutlineObj != null)
             {

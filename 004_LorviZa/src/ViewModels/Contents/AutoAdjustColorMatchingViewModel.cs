@@ -319,7 +319,7 @@ namespace LorviZa.ViewModels.Contents
 
             List<RmiaGeoColorMatchingTag> colorDataList = new List<RmiaGeoColorMatchingTag>();
 
-            AdjustResultTypes resultType = AdjustResultTypes.Error;
+            AdjustResultTypes resultType = AdjustResultTypes.AutoAdjustNG;
 
             // Exposureのエラー警告メッセージを表示するのに使用する情報を格納するリストの宣言
             List<ExposureInfoArea> resultList = new List<ExposureInfoArea>();
@@ -366,13 +366,13 @@ namespace LorviZa.ViewModels.Contents
                 rmiaCASettingInfo.CameraGammaValue = 0.45;
             }
 
-            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
             // Decrease-brightness, the target projector and its gamma are sent only in manual
             // mode. In Auto they keep their defaults.
             if (IsAdjustmentSettingAuto == false)
             {
-                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                 // The target is passed 1-based, so TargetPjIdx 0 is sent as 1.
                 rmiaCASettingInfo.TargetPjId = TargetPjIdx + 1; // Operaitonは1始まり=>装置内部で0始まりにしている。
                 // TargetPjIdx indexes ProjectorList, so the list must already be loaded and the
@@ -409,14 +409,14 @@ namespace LorviZa.ViewModels.Contents
                                                 switch (errCode)
                                                 {
                                                     case 0:
-                                                        resultType = AdjustResultTypes.Completed;
+                                                        resultType = AdjustResultTypes.AutoAdjustOK;
                                                         break;
                                                     case 3006:
                                                         // 続行可能なエラー
                                                         resultType = AdjustResultTypes.Warning;
                                                         break;
                                                     default:
-                                                        resultType = AdjustResultTypes.Error;
+                                                        resultType = AdjustResultTypes.AutoAdjustNG;
                                                         break;
                                                 }
                                             },
@@ -752,7 +752,7 @@ namespace LorviZa.ViewModels.Contents
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
                 // A new history entry is appended as Completed. The edited copy then replaces its
                 // ColorMatching, so the earlier attempt stays untouched.
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.Completed);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.AutoAdjustOK);
 
                 // The copy is assigned only after the entry has been appended, so it becomes the
                 // last entry and not the one it was copied from.
@@ -876,7 +876,7 @@ namespace LorviZa.ViewModels.Contents
                                                 return;
                                             }
                                             var camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
-                                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.Completed);
+                                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.AutoAdjustOK);
 
                                             // true makes SaveColorMatchingResult take the mode
                                             // from the settings recorded before auto adjustment,
@@ -920,7 +920,7 @@ namespace LorviZa.ViewModels.Contents
                         item.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + attempt;
                         // Only Completed and Warning entries get a result text. Any other value
                         // leaves Result empty.
-                        if (history.AdjustResult == AdjustResultTypes.Completed)
+                        if (history.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                         {
                             item.Result = LanguageUtils.GetLanguageText("GL_OK");
                         }
@@ -1000,11 +1000,11 @@ namespace LorviZa.ViewModels.Contents
                                             {
                                                 rmiaCASettingInfo.CameraGammaValue = 0.45;
                                             }
-                                            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+                                            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
                                             if (IsAdjustmentSettingAuto == false)
                                             {
-                                                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+                                                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                                                 rmiaCASettingInfo.TargetPjId = TargetPjIdx + 1; // Operaitonは1始まり=>装置内部で0始まりにしている。
                                                 ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                                                 rmiaCASettingInfo.PJGammaValue = pjController.GetProjectorGamma();

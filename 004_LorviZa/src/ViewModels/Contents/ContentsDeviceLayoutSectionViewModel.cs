@@ -62,7 +62,7 @@ namespace LorviZa.ViewModels.Contents
             if (contents != null)
             {
                 // Every load starts the page in free mode and enables automatic adjustment.
-                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.FreeMode;
+                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Free;
                 IsInit = false;
                 IsFreeLayoutType = true;
                 IsAlignLayoutType = false;
@@ -198,14 +198,14 @@ namespace LorviZa.ViewModels.Contents
             {
                 case "FreeMode":
                     {
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.FreeMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Free;
                         CommonGlobal.IsAlignLayoutType = false;
                         WeakReferenceMessenger.Default.Send("1", MessageToken.UpdateAutoAdjustEnable);
                         break;
                     }
                 case "AlignedMode":
                     {
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.AlignedMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
                         CommonGlobal.IsAlignLayoutType = true;
                         WeakReferenceMessenger.Default.Send("0", MessageToken.UpdateAutoAdjustEnable);
                         break;
@@ -230,7 +230,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         //初期化
                         IsInit = true;
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.FreeMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Free;
                         IsInit = false;
                         IsFreeLayoutType = true;
                         IsAlignLayoutType = false;
@@ -250,7 +250,7 @@ namespace LorviZa.ViewModels.Contents
                         OverlapHorNum = 0;
                         OverlapVerNum = 0;
                         FreeUnits = 1;
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.AlignedMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
                         IsInit = false;
                         IsFreeLayoutType = false;
                         IsAlignLayoutType = true;
@@ -456,7 +456,7 @@ namespace LorviZa.ViewModels.Contents
             // and the camera grid detection, so all of them are cleared.
             var controller = new AutoGeoEdgeblendingController();
             controller.ClearRecentlyGeoSetting(this.contents);
-            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL_DATA);
+            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.GEO_INITALIZED_DATA);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.EB_DATA_WITHOUT_BLK);
             ClearAllCameraDetectResult();
@@ -513,7 +513,7 @@ namespace LorviZa.ViewModels.Contents
             }
             var controller = new AutoGeoEdgeblendingController();
             controller.ClearRecentlyGeoSetting(this.contents);
-            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL_DATA);
+            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.GEO_INITALIZED_DATA);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.EB_DATA_WITHOUT_BLK);
             ClearAllCameraDetectResult();
@@ -647,7 +647,7 @@ namespace LorviZa.ViewModels.Contents
                             // FreeUnits change, even when the new value fails validation.
                             var controller = new AutoGeoEdgeblendingController();
                             controller.ClearRecentlyGeoSetting(this.contents);
-                            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL_DATA);
+                            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL);
                             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.GEO_INITALIZED_DATA);
                             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.EB_DATA_WITHOUT_BLK);
                             ClearAllCameraDetectResult();
@@ -961,7 +961,7 @@ namespace LorviZa.ViewModels.Contents
                 if (!contents.Is3DObject)
                 {
                     var info = contents.PjLayoutInfo;
-                    if (info.LayoutType == PjLayoutTypes.AlignedMode)
+                    if (info.LayoutType == PjLayoutTypes.Aligned)
                     {
                         HorUnits = info.PjLayoutNumH;
                         VerUnits = info.PjLayoutNumV;

@@ -300,7 +300,7 @@ namespace LorviZa.ViewModels.Contents
             // カメラレイアウトリスト一覧
             int retVal = 0;
             List<IIAColorData> colorDataList = new List<IIAColorData>();
-            AdjustResultTypes resultType = AdjustResultTypes.Error;
+            AdjustResultTypes resultType = AdjustResultTypes.AutoAdjustNG;
             List<ExposureInfoArea> retList = new List<ExposureInfoArea>();
 
             // 作業フォルダを作成
@@ -343,13 +343,13 @@ namespace LorviZa.ViewModels.Contents
                 settingInfo.CameraGammaValue = 0.45;
             }
 
-            settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+            settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
             // The target projector's settings are sent only in manual mode. TargetPjId is
             // one-based, while TargetPjIdx indexes ProjectorList from 0.
             if (IsAdjustmentSettingAuto == false)
             {
-                settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+                settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                 settingInfo.TargetPjId = TargetPjIdx + 1;
 
                 ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
@@ -373,13 +373,13 @@ namespace LorviZa.ViewModels.Contents
                     switch (retVal)
                     {
                         case 0:
-                            resultType = AdjustResultTypes.NoError;
+                            resultType = AdjustResultTypes.AutoAdjustOK;
                             break;
                         case 3006:
                             resultType = AdjustResultTypes.Error3006;
                             break;
                         default:
-                            resultType = AdjustResultTypes.Error;
+                            resultType = AdjustResultTypes.AutoAdjustNG;
                             break;
                     }
                 }, () =>
@@ -686,7 +686,7 @@ namespace LorviZa.ViewModels.Contents
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
                 // This appends a new entry and then replaces its colour data with the edited
                 // clone, so the source entry is never modified.
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.Color, AdjustResultTypes.NoError);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.Color, AdjustResultTypes.AutoAdjustOK);
                 camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching = colorMatching;
 
                 RefreshHistoryView(); // 作業履歴情報を表示
@@ -853,7 +853,7 @@ namespace LorviZa.ViewModels.Contents
                         item.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + strName;
                         // An error entry gets no result text, so its cell stays at the default of
                         // ExecuteResult.
-                        if(history.AdjustResult == AdjustResultTypes.NoError)
+                        if(history.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                         {
                             item.Result = LanguageUtils.GetLanguageText("GL_OK");
                             if (history.ColorMatching.CorrectionFlg == true)
@@ -929,11 +929,11 @@ namespace LorviZa.ViewModels.Contents
                     settingInfo.CameraGammaValue = 0.45;
                 }
 
-                settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+                settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
                 if (IsAdjustmentSettingAuto == false)
                 {
-                    settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+                    settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                     settingInfo.TargetPjId = TargetPjIdx + 1;
 
                     ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);

@@ -203,7 +203,7 @@ namespace LorviZa.ViewModels.Contents
                     ret = true;
                     if (dllErrorCode == (UInt32)EIF_AAS_Ret.EIF_E_AAS_GEO_Cur_OutOfArea)
                     {
-                        adjustHistory.AdjustResult = AdjustResultTypes.Successed_Adjust_OutOfArea;
+                        adjustHistory.AdjustResult = AdjustResultTypes.AutoAdjustCursorOutOfArea;
                     }
                 }
 

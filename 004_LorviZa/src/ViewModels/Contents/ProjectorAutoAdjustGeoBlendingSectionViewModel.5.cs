@@ -144,7 +144,7 @@ namespace LorviZa.ViewModels.Contents
                                             }
 
                                             // データ内データをメモリ領域にアップロードしてプロジェクタの「幾何補正のモード」をWARPに変更
-                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PC1);
+                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC1);
 
                                             // The store time is sent right after each import,
                                             // whatever the import returned, using the slot number
@@ -168,7 +168,7 @@ namespace LorviZa.ViewModels.Contents
                                             }
 
                                             // データ内データをメモリ領域にアップロードしてプロジェクタの「幾何補正のモード」をWARPに変更
-                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PC2);
+                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC2);
 
                                             SetSaveTime(2, pjController);
 
@@ -189,7 +189,7 @@ namespace LorviZa.ViewModels.Contents
                                             }
 
                                             // データ内データをメモリ領域にアップロードしてプロジェクタの「幾何補正のモード」をWARPに変更
-                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PC3);
+                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC3);
 
                                             SetSaveTime(3, pjController);
 

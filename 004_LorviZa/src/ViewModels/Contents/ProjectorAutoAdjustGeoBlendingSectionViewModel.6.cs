@@ -405,7 +405,7 @@ namespace LorviZa.ViewModels.Contents
                         string strTemp = mHistory.Name.Replace("Attempt", "");
                         mExeResult.Date = mHistory.UpdateTime;
                         mExeResult.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + strTemp;
-                        if (mHistory.AdjustResult == AdjustResultTypes.Error)
+                        if (mHistory.AdjustResult == AdjustResultTypes.AutoAdjustNG)
                         {
                             mExeResult.Result = LanguageUtils.GetLanguageText("O_CA_CL_Reliability_Fair");
                             mExeResult.ResultColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFEB8E03"));

@@ -726,7 +726,7 @@ namespace LorviZa.ViewModels.MultiControl
         {
             // Aspect and lens tables are always read from the English parameter set. Their names
             // and order do not follow the UI language.
-            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.LANG_ENG;
+            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.en_US;
             List<int> indexes = new List<int>();
             if (_modelDataLoader != null && (int)langIndex < _modelDataLoader._loaderManager.languageModelParameters.Count)
             {
@@ -819,7 +819,7 @@ namespace LorviZa.ViewModels.MultiControl
                 LogUtils.Error(ex);
                 return;
             }
-            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.LANG_ENG;
+            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.en_US;
             if (_modelDataLoader != null && (int)langIndex < _modelDataLoader._loaderManager.languageModelParameters.Count)
             {
                 foreach (var modelParameter in _modelDataLoader._loaderManager.languageModelParameters[(int)langIndex].modelParameters)
@@ -950,7 +950,7 @@ namespace LorviZa.ViewModels.MultiControl
             if (lensIndex == -1 || aspectIndex == -1)
                 return;
 
-            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.LANG_ENG;
+            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.en_US;
             if (_modelDataLoader != null && (int)langIndex < _modelDataLoader._loaderManager.languageModelParameters.Count)
             {
                 foreach (var modelParameter in _modelDataLoader._loaderManager.languageModelParameters[(int)langIndex].modelParameters)
@@ -1433,7 +1433,7 @@ namespace LorviZa.ViewModels.MultiControl
             // SelectScreenFormat are not changed for one projector.
             ObservableCollection<KeyValuePair<string, string>> screenFormatList = new ObservableCollection<KeyValuePair<string, string>>();
             KeyValuePair<string, string> selectScreenFormatDummy = new KeyValuePair<string, string>();
-            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.LANG_ENG;
+            ApplicationSettingTypes.LangTypes langIndex = ApplicationSettingTypes.LangTypes.en_US;
             if (_modelDataLoader != null && (int)langIndex < _modelDataLoader._loaderManager.languageModelParameters.Count)
             {
                 foreach (var modelParameter in _modelDataLoader._loaderManager.languageModelParameters[(int)langIndex].modelParameters)

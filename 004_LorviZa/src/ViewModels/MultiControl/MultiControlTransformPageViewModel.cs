@@ -981,7 +981,7 @@ namespace LorviZa.ViewModels.MultiControl
         {
             var lang = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese text uses a font size of 14 and every other language uses 12.
-            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.Japanese ? 14 : 12;
+            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
 
         public void UpdateObjectData()

@@ -214,7 +214,7 @@ namespace LorviZa.ViewModels.Projector
 				bool blnDataExist = false;
 				foreach (LorviZa.Model.AdjustData data in d.AdjustInfo.WarpHistoryList[d.AdjustInfo.GeoSaveInIndex].AdjustDataList)
 				{
-					if (data.AdjustDataType == AdjustDataTypes.Geo)
+					if (data.AdjustDataType == AdjustDataTypes.WarpData)
 					{
 						// Only the first Geo entry in the slot is used; any later Geo entries are
 						// ignored.
@@ -227,7 +227,7 @@ namespace LorviZa.ViewModels.Projector
 				// edits are saved into that slot.
 				if (!blnDataExist)
 				{
-					_data.AdjustDataType = AdjustDataTypes.Geo;
+					_data.AdjustDataType = AdjustDataTypes.WarpData;
 					d.AdjustInfo.WarpHistoryList[d.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
 				}
 				// Stays true until every property and the panel have been set from _data, so none

@@ -242,7 +242,7 @@ internal partial class EditPlaylistLeftPanelViewModel : ObservableRecipient
             model.IsLosed = !iIAMediaContent.IsExist();
 
 
-            if (model.ContentType == ContentsTypes.Photo)
+            if (model.ContentType == ContentsTypes.Image)
             {
 
                 // The factory creates the stored content and assigns its ContentsId. The model
@@ -469,7 +469,7 @@ internal partial class EditPlaylistLeftPanelViewModel : ObservableRecipient
         }
 
         // The new file is a photo. An existing image entry is updated in place.
-        if (model.ContentType == ContentsTypes.Photo)
+        if (model.ContentType == ContentsTypes.Image)
         {
             if (isimg)
             {

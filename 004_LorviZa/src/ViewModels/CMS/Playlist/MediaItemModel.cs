@@ -238,7 +238,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 {
                     // Only video has a real duration; other timeline content is shown as a fixed
                     // 10 seconds.
-                    if (ContentType == ContentsTypes.VIDEO)
+                    if (ContentType == ContentsTypes.Video)
                     {
                         // Floating-point division keeps fractions, e.g. 90090/30000 gives 3.003 s.
                         return TimeSpan.FromSeconds((double)this.iIAMediaContent.MediaContentInfo.Duration.llDuration / (double)this.iIAMediaContent.MediaContentInfo.Duration.llTimeScale);
@@ -259,7 +259,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
             {
                 if (iIAMediaContent != null)
                 {
-                    if (ContentType == ContentsTypes.VIDEO)
+                    if (ContentType == ContentsTypes.Video)
                     {
                         // Here the division is done on the integers first, so 90090/30000 gives 3
                         // s; a zero time scale throws.
@@ -347,7 +347,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         {
             get
             {
-                return ContentType == ContentsTypes.VIDEO;
+                return ContentType == ContentsTypes.Video;
             }
         }
 
@@ -355,7 +355,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         {
             get
             {
-                return ContentType == ContentsTypes.VIDEO;
+                return ContentType == ContentsTypes.Video;
             }
         }
 

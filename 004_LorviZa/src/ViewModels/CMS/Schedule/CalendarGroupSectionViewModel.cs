@@ -618,7 +618,7 @@ namespace LorviZa.ViewModels.CMS.Schedule
                             {
                                 // Only the first video item in each playlist is checked; every
                                 // branch below breaks out of the item loop.
-                                if (item.ContentsType == ContentsTypes.VideoContents)
+                                if (item.ContentsType == ContentsTypes.Video)
                                 {
                                     var media = CmsDataManager.Default.VideoList.FirstOrDefault(m => m.ContentsId == item.MediaId);
 

@@ -134,7 +134,7 @@ namespace LorviZa.ViewModels.Menu.Setting
 
                             // English shows month first, e.g. 03/15/2025; other languages show
                             // 2025/03/15 with the invariant culture so the separator stays "/".
-                            if (LangType == LangTypes.English)
+                            if (LangType == LangTypes.en_US)
                             {
                                 licenseModel.StartDate = licStartDateDateTime.ToString("MM/dd/yyyy");
                                 licenseModel.ExpirationDate = licEndDateDateTime.ToString("MM/dd/yyyy");

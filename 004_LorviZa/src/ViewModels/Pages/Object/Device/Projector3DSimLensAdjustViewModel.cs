@@ -106,7 +106,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         public void SetLensShiftAndZoomMaxMin()
         {
             ModelDataLoader ProDev = App.GetService<ModelDataLoader>();
-            ApplicationSettingTypes.LangTypes lang = ApplicationSettingTypes.LangTypes.English;
+            ApplicationSettingTypes.LangTypes lang = ApplicationSettingTypes.LangTypes.en_US;
             // The language is always English, so only that entry of languageModelParameters is
             // searched. If ProDev is null, the comparison is false and the whole lookup is
             // skipped.

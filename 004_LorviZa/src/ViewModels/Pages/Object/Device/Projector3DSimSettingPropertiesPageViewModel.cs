@@ -522,7 +522,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 return;
             }
             ////目前只实现了EN的简易需求
-            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.EN;
+            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.en_US;
             // Only the EN parameter set is read here, for every UI language.
             if (LangType < this._modelDataLoader?._loaderManager.languageModelParameters.Count)
             {
@@ -666,7 +666,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             {
                 return;
             }
-            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.EN;
+            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.en_US;
             if (LangType < this._modelDataLoader?._loaderManager.languageModelParameters.Count)
             {
                 foreach (var modelParameter in this._modelDataLoader._loaderManager.languageModelParameters[(int)LangType].modelParameters)

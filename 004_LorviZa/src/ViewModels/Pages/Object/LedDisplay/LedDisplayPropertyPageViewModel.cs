@@ -213,7 +213,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                         if (res is IntPtr && (IntPtr)res != System.IntPtr.Zero)
                         {
                             ledDisplayObject.TextureSender = (IntPtr)res;
-                            IIAController.Controller.LedDisplayController ledDisplayController = ProjectManager.GetInstance().GetController((ProjectManager.ControllerType.LED_DISP), ledDisplayObject.ObjId) as IIAController.Controller.LedDisplayController;
+                            IIAController.Controller.LedDisplayController ledDisplayController = ProjectManager.GetInstance().GetController((ProjectManager.ControllerType.LedDisplayController), ledDisplayObject.ObjId) as IIAController.Controller.LedDisplayController;
                             try
                             {
                                 if (ledDisplayController == null)

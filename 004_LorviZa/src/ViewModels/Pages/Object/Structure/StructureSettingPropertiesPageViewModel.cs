@@ -172,37 +172,37 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 {
                     IsShowColor = Visibility.Collapsed;
                 }
-                else if (structureObject.StructureType == StructureTypes.cube)
+                else if (structureObject.StructureType == StructureTypes.Cube)
                 {
                     // These assignments write the field directly, so no change notification is
                     // raised. The constructor's later steps do not depend on one.
                     _wColorkItems = ColorkItem.WColorkItems_Cube;
                 }
-                else if (structureObject.StructureType == StructureTypes.sphere)
+                else if (structureObject.StructureType == StructureTypes.Sphere)
                 {
                     _wColorkItems = ColorkItem.WColorkItems_Sphere;
                 }
-                else if (structureObject.StructureType == StructureTypes.cylinder)
+                else if (structureObject.StructureType == StructureTypes.Cylinder)
                 {
                     _wColorkItems = ColorkItem.WColorkItems_Cylinder;
                 }
-                else if (structureObject.StructureType == StructureTypes.pyramid)
+                else if (structureObject.StructureType == StructureTypes.Pyramid)
                 {
                     _wColorkItems = ColorkItem.WColorkItems_Pyramid;
                 }
-                else if (structureObject.StructureType == StructureTypes.cone)
+                else if (structureObject.StructureType == StructureTypes.Cone)
                 {
                     _wColorkItems = ColorkItem.WColorkItems_Cone;
                 }
-                else if (structureObject.StructureType == StructureTypes.plane)
+                else if (structureObject.StructureType == StructureTypes.Plane)
                 {
                     _wColorkItems = ColorkItem.WColorkItems_Plane;
                 }
-                else if (structureObject.StructureType == StructureTypes.torus)
+                else if (structureObject.StructureType == StructureTypes.Torus)
                 {
                     _wColorkItems = ColorkItem.WColorkItems_Torus;
                 }
-                else if (structureObject.StructureType == StructureTypes.human)
+                else if (structureObject.StructureType == StructureTypes.Human)
                 {
                     IsShowColor = Visibility.Visible;
                     IsShowImage = Visibility.Collapsed;
@@ -375,35 +375,35 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                     TilingY = structureProperties.TilingY;
                     IsFlipH = structureProperties.IsFlipH;
                     IsFlipV = structureProperties.IsFlipV;
-                    if (structureObject.StructureType == StructureTypes.cube)
+                    if (structureObject.StructureType == StructureTypes.Cube)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Cube;
                     }
-                    else if (structureObject.StructureType == StructureTypes.sphere)
+                    else if (structureObject.StructureType == StructureTypes.Sphere)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Sphere;
                     }
-                    else if (structureObject.StructureType == StructureTypes.cylinder)
+                    else if (structureObject.StructureType == StructureTypes.Cylinder)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Cylinder;
                     }
-                    else if (structureObject.StructureType == StructureTypes.pyramid)
+                    else if (structureObject.StructureType == StructureTypes.Pyramid)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Pyramid;
                     }
-                    else if (structureObject.StructureType == StructureTypes.cone)
+                    else if (structureObject.StructureType == StructureTypes.Cone)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Cone;
                     }
-                    else if (structureObject.StructureType == StructureTypes.plane)
+                    else if (structureObject.StructureType == StructureTypes.Plane)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Plane;
                     }
-                    else if (structureObject.StructureType == StructureTypes.torus)
+                    else if (structureObject.StructureType == StructureTypes.Torus)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Torus;
                     }
-                    else if (structureObject.StructureType == StructureTypes.human)
+                    else if (structureObject.StructureType == StructureTypes.Human)
                     {
                         WColorkItems = ColorkItem.WColorkItems_Human;
                     }

@@ -254,7 +254,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             {
                 if (structureObj.StructurePrefab != null)
                 {
-                    if (structureObj.StructureType == Model.StructureTypes.CYLINDER)
+                    if (structureObj.StructureType == Model.StructureTypes.Cylinder)
                     {
                         // 表示データ更新中のフラグを立てる(連動して値が変わることを防ぐ)
                         this.IsInit = true;

@@ -1303,7 +1303,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         {
             ApplicationSettingTypes.LangTypes curLanguage = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese text uses size 14. All other languages use 12.
-            RadioTextFontSize = curLanguage == ApplicationSettingTypes.LangTypes.JP ? 14 : 12;
+            RadioTextFontSize = curLanguage == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
         #endregion === プライベートメソッド ===
     }

@@ -674,7 +674,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // 参照を取得後、値を配置する
                     foreach (AdjustData adjData in outputDevice.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (adjData.AdjustDataType == AdjustDataTypes.Geometry)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjustData = (WarpAdjustData)adjData;
                             hasData = true;
@@ -684,7 +684,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // データがない場合、新規作成してデータを格納する
                     if (!hasData)
                     {
-                        warpAdjustData.AdjustDataType = AdjustDataTypes.Geometry;
+                        warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         outputDevice.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(warpAdjustData);
                     }
                 }
@@ -703,7 +703,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // 参照を取得後、値を配置する
                     foreach (AdjustData adjData in projectorDevice.AdjustInfo.WarpHistoryList[projectorDevice.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (adjData.AdjustDataType == AdjustDataTypes.Geometry)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjustData = (WarpAdjustData)adjData;
                             hasData = true;
@@ -713,7 +713,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // データがない場合、新規作成してデータを格納する
                     if (!hasData)
                     {
-                        warpAdjustData.AdjustDataType = AdjustDataTypes.Geometry;
+                        warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         projectorDevice.AdjustInfo.WarpHistoryList[projectorDevice.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(warpAdjustData);
                     }
                 }

@@ -101,16 +101,16 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
         // 単位リスト
         private Dictionary<ScreenUnit, string> _unitList = new Dictionary<ScreenUnit, string>()
         {
-            { ScreenUnit.WidthByHeight, LanguageUtils.GetLanguageText(S_Structure_WidthByHeight) },
-            { ScreenUnit.AspectRatio, LanguageUtils.GetLanguageText(S_Structure_AspectRatio) },
+            { ScreenUnit.Width_By_Height, LanguageUtils.GetLanguageText(S_Structure_WidthByHeight) },
+            { ScreenUnit.Aspect_Ratio, LanguageUtils.GetLanguageText(S_Structure_AspectRatio) },
         };
 
         // アスペクト比リスト
         private Dictionary<ScreenAspectRatio, string> _aspectRatioList = new Dictionary<ScreenAspectRatio, string>()
         {
-            { ScreenAspectRatio.Aspect_16_9, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_9) },
-            { ScreenAspectRatio.Aspect_16_10, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_10) },
-            { ScreenAspectRatio.Aspect_4_3, LanguageUtils.GetLanguageText(S_Structure_Aspect_4_3) },
+            { ScreenAspectRatio.Sixteen_Nine, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_9) },
+            { ScreenAspectRatio.Sixteen_Ten, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_10) },
+            { ScreenAspectRatio.Four_Three, LanguageUtils.GetLanguageText(S_Structure_Aspect_4_3) },
         };
 
         // 画面形状リスト
@@ -200,13 +200,13 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
                     {
                         IsWidthByHeight = true;
                         IsAspectRatio = false;
-                        UnitSelectIndex = ScreenUnit.WidthByHeight;
+                        UnitSelectIndex = ScreenUnit.Width_By_Height;
                     }
                     else
                     {
                         IsWidthByHeight = false;
                         IsAspectRatio = true;
-                        UnitSelectIndex = ScreenUnit.AspectRatio;
+                        UnitSelectIndex = ScreenUnit.Aspect_Ratio;
                     }
                 }
             }
@@ -294,8 +294,8 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
             var unitIndex = UnitSelectIndex;
             var UnitListDefine = new Dictionary<ScreenUnit, string>()
             {
-                { ScreenUnit.WidthByHeight, LanguageUtils.GetLanguageText(S_Structure_WidthByHeight) },
-                { ScreenUnit.AspectRatio, LanguageUtils.GetLanguageText(S_Structure_AspectRatio) },
+                { ScreenUnit.Width_By_Height, LanguageUtils.GetLanguageText(S_Structure_WidthByHeight) },
+                { ScreenUnit.Aspect_Ratio, LanguageUtils.GetLanguageText(S_Structure_AspectRatio) },
             };
             UnitList = UnitListDefine;
             UnitSelectIndex = unitIndex;
@@ -303,9 +303,9 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
             var aspectRatioIndex = AspectRatioSelectIndex;
             var AspectRatioListDefine = new Dictionary<ScreenAspectRatio, string>()
             {
-                { ScreenAspectRatio.Aspect_16_9, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_9) },
-                { ScreenAspectRatio.Aspect_16_10, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_10) },
-                { ScreenAspectRatio.Aspect_4_3, LanguageUtils.GetLanguageText(S_Structure_Aspect_4_3) },
+                { ScreenAspectRatio.Sixteen_Nine, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_9) },
+                { ScreenAspectRatio.Sixteen_Ten, LanguageUtils.GetLanguageText(S_Structure_Aspect_16_10) },
+                { ScreenAspectRatio.Four_Three, LanguageUtils.GetLanguageText(S_Structure_Aspect_4_3) },
             };
             AspectRatioList = AspectRatioListDefine;
             AspectRatioSelectIndex = aspectRatioIndex;
@@ -554,7 +554,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
             // updates themselves are not recorded; the unit change already produced its own undo
             // step.
             IsInit = true;
-            if (UnitSelectIndex == ScreenUnit.WidthByHeight)
+            if (UnitSelectIndex == ScreenUnit.Width_By_Height)
             {
                 IsWidthByHeight = true;
                 IsAspectRatio = false;
@@ -622,10 +622,10 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Screen
         public void InitSizeData()
         {
             IsInit = true;
-            UnitSelectIndex = ScreenUnit.WidthByHeight;
+            UnitSelectIndex = ScreenUnit.Width_By_Height;
             Width = 5.0;
             Height = 2.5;
-            AspectRatioSelectIndex = ScreenAspectRatio.Aspect_16_9;
+            AspectRatioSelectIndex = ScreenAspectRatio.Sixteen_Nine;
             // Diagonal is first set to a throwaway value under IsInit. The final assignment to 100
             // is then always a real change, so the generated setter raises one notification. That
             // notification records a single undo step and saves and sends every reset field
