@@ -94,17 +94,17 @@ namespace LorviZa.ViewModels.Pairing
         [RelayCommand]
         public void Loaded()
         {
-            if (ObjectTypes == ObjectTypes.CAMERA)
+            if (ObjectTypes == ObjectTypes.Camera)
             {
                 InitializeCameraData();
             }
-            else if (ObjectTypes == ObjectTypes.PJ)
+            else if (ObjectTypes == ObjectTypes.Projector)
             {
                 InitializePJData();
                 // All outputs start black. Selecting a node later makes only that one white.
                 SetProjectorTestPattern("Black");
             }
-            else if (ObjectTypes == ObjectTypes.FMP)
+            else if (ObjectTypes == ObjectTypes.Fmp)
             {
                 InitializeFMPData();
                 SetProjectorTestPattern("Black");
@@ -144,15 +144,15 @@ namespace LorviZa.ViewModels.Pairing
                 if (selectedItem != null)
                 {
                     SelectedItem = selectedItem;
-                    if (selectedItem.DeviceType == ObjectTypes.PJ)
+                    if (selectedItem.DeviceType == ObjectTypes.Projector)
                     {
                         SelectProjector(selectedItem.ObjectID);
                     }
-                    else if (selectedItem.DeviceType == ObjectTypes.CAMERA)
+                    else if (selectedItem.DeviceType == ObjectTypes.Camera)
                     {
 
                     }
-                    else if (selectedItem.DeviceType == ObjectTypes.FMP)
+                    else if (selectedItem.DeviceType == ObjectTypes.Fmp)
                     {
                         SelectFmpOutput(selectedItem.ObjectID);
                     }
@@ -339,7 +339,7 @@ namespace LorviZa.ViewModels.Pairing
             ProgressBarWindow.ShowDialog(() =>
             {
                 List<Task> taskList = new List<Task>();
-                if (ObjectTypes == ObjectTypes.FMP)
+                if (ObjectTypes == ObjectTypes.Fmp)
                 {
                     foreach (var item in MasterDataManager.Default.FmpOutputList)
                     {
@@ -354,7 +354,7 @@ namespace LorviZa.ViewModels.Pairing
                         }
                     }
                 }
-                else if (ObjectTypes == ObjectTypes.PJ)
+                else if (ObjectTypes == ObjectTypes.Projector)
                 {
                     foreach (var item in MasterDataManager.Default.ProjectorList)
                     {
@@ -458,7 +458,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
                     tree.DeviceName = objectInfo.ObjName + "(" + projectorObject.ProjectorInfo.IpAddress + ")";
                     tree.IpAddress = projectorObject.ProjectorInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.PJ;
+                    tree.DeviceType = ObjectTypes.Projector;
                     tree.ShowInfoIcon = true;
                     tree.IsSupportPairing = projectorObject.IsSupportPairing;
                     tree.PairingIsEnabled = projectorObject.PairingIsEnabled;
@@ -499,7 +499,7 @@ namespace LorviZa.ViewModels.Pairing
                         firstNode.ObjectID = tmpOutputObject.ObjId;
                         firstNode.DeviceName = tmpOutputObject.ObjName + "(" + tmpOutputObject.FmpInfo.IpAddress + ")";
                         firstNode.IpAddress = tmpOutputObject.FmpInfo.IpAddress;
-                        firstNode.DeviceType = ObjectTypes.FMP;
+                        firstNode.DeviceType = ObjectTypes.Fmp;
                         firstNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                         firstNode.IsSupportPairing = tmpOutputObject.IsSupportPairing;
                         firstNode.PairingIsEnabled = tmpOutputObject.PairingIsEnabled;
@@ -534,7 +534,7 @@ namespace LorviZa.ViewModels.Pairing
                     tree.ObjectID = tmpOutputObject.ObjId;
                     tree.DeviceName = tmpOutputObject.ObjName + "(" + tmpOutputObject.FmpInfo.IpAddress + ")";
                     tree.IpAddress = tmpOutputObject.FmpInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.FMP;
+                    tree.DeviceType = ObjectTypes.Fmp;
                     tree.IsSupportPairing = tmpOutputObject.IsSupportPairing;
                     tree.PairingIsEnabled = tmpOutputObject.PairingIsEnabled;
                     tree.PairingType = tmpOutputObject.PairingType;
@@ -566,7 +566,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
                     tree.DeviceName = objectInfo.ObjName + "(" + cameraObject.CameraInfo.IpAddress + ")";
                     tree.IpAddress = cameraObject.CameraInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.CAMERA;
+                    tree.DeviceType = ObjectTypes.Camera;
                     tree.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                     tree.IsSupportPairing = cameraObject.IsSupportPairing;
                     tree.PairingIsEnabled = cameraObject.PairingIsEnabled;
@@ -623,17 +623,17 @@ namespace LorviZa.ViewModels.Pairing
         {
             if (SelectedItem != null)
             {
-                if (ObjectTypes == ObjectTypes.CAMERA)
+                if (ObjectTypes == ObjectTypes.Camera)
                 {
                     CameraExport(SelectedItem);
                 }
-                else if (ObjectTypes == ObjectTypes.PJ)
+                else if (ObjectTypes == ObjectTypes.Projector)
                 {
                     ProjectorExport(SelectedItem);
                 }
-                else if (ObjectTypes == ObjectTypes.FMP)
+                else if (ObjectTypes == ObjectTypes.Fmp)
                 {
-                    if (SelectedItem.DeviceType == ObjectTypes.FMP)
+                    if (SelectedItem.DeviceType == ObjectTypes.Fmp)
                     {
                         FMPOutPutExport(SelectedItem);
                     }
@@ -950,7 +950,7 @@ namespace LorviZa.ViewModels.Pairing
         /// </summary>
         private void UnPairingSim()
         {
-            if (ObjectTypes == ObjectTypes.CAMERA)
+            if (ObjectTypes == ObjectTypes.Camera)
             {
                 // Only simulated objects, those with Is3DObject true, are searched. The onsite
                 // side is updated by the caller.
@@ -965,7 +965,7 @@ namespace LorviZa.ViewModels.Pairing
                     WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
                 }
             }
-            else if (ObjectTypes == ObjectTypes.PJ)
+            else if (ObjectTypes == ObjectTypes.Projector)
             {
                 var pairingtarget = MasterDataManager.Default.ProjectorList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
@@ -978,7 +978,7 @@ namespace LorviZa.ViewModels.Pairing
                     WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
                 }
             }
-            else if (ObjectTypes == ObjectTypes.FMP)
+            else if (ObjectTypes == ObjectTypes.Fmp)
             {
                 var pairingtarget = MasterDataManager.Default.FmpOutputList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
