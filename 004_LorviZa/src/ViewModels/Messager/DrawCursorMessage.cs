@@ -1,3 +1,5 @@
+using LorviZa.Model;
+using LorviZa.Utilities;
 using System.Windows;
 
 namespace LorviZa.ViewModels.Messager
@@ -10,13 +12,13 @@ namespace LorviZa.ViewModels.Messager
     {
         public int CameraId { get; set; }
 
-        public CoordinateType CoordinateType { get; set; }
+        public ContourUtil.CoordinatesType CoordinateType { get; set; }
 
         public Rect CursorRange { get; set; }
 
         public string? ShowImage { get; set; }
 
-        public ScreenType ScreenType { get; set; }
+        public ScreenTypes ScreenType { get; set; }
 
         /// <summary>
         /// Horizontal and vertical cursor counts used to split CursorRange into the grid.
