@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using System.Windows;
 using System.Windows.Input;
 
 namespace LorviZa.ViewModels;
@@ -31,6 +32,12 @@ public partial class StackListViewItemModel : ObservableObject
 
     [ObservableProperty]
     private bool _downEnabled = true;
+
+    /// <summary>
+    /// 上下移動・解除ボタンの表示（紐づいたプロジェクタがあるときだけ表示）
+    /// </summary>
+    [ObservableProperty]
+    private Visibility _isBtnShow = Visibility.Collapsed;
 
     public ICommand BtnUpCommand { get; set; }
 
