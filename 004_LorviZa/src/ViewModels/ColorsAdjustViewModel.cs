@@ -850,7 +850,7 @@ namespace LorviZa.ViewModels
             bool bRet = true;
             try
             {
-                IIAPjCmdValueSet? valueSetColorMatchValue = _controller.GetCustomCommand(VisualProtocolTypes.LiteProtocolType,"COLOR MATCHING","COLOR MATCHING", this._outputIndex);
+                IIAPjCmdValueSet? valueSetColorMatchValue = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,"COLOR MATCHING","COLOR MATCHING", this._outputIndex);
                 if (valueSetColorMatchValue != null)
                     ColorType = valueSetColorMatchValue.Value.valueIdx;
                 // The mode is read from the device before either table is loaded, because the
@@ -1104,17 +1104,17 @@ namespace LorviZa.ViewModels
             if (ColorType == 0)
             {
                 internalStruct.valueName = "OFF";
-                _controller.SetCustomCommand(VisualProtocolTypes.LiteProtocolType, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
             }
             else if (ColorType == 1)
             {
                 internalStruct.valueName = "3COLORS";
-                _controller.SetCustomCommand(VisualProtocolTypes.LiteProtocolType, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
             }
             else if (ColorType == 2)
             {
                 internalStruct.valueName = "7COLORS";
-                _controller.SetCustomCommand(VisualProtocolTypes.LiteProtocolType, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
             }
             ColorType = internalStruct.valueIdx;
 

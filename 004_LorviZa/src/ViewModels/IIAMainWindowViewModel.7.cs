@@ -441,7 +441,7 @@ namespace LorviZa.ViewModels
                 {
                     // The file's ControlMode is sent unchanged as the value index.
                     setValue.valueIdx = geoPrjFileFmp.FMP_EDGEBLENDING.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "EDGE BLENDING", "EDGE BLENDING", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", fmpOutputIndex, setValue);
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_EDGEBLENDING.FilePath))
                     {
@@ -457,7 +457,7 @@ namespace LorviZa.ViewModels
                 if (geoPrjFileFmp.FMP_BLACKLEVEL.hasNode)
                 {
                     setValue.valueIdx = geoPrjFileFmp.FMP_BLACKLEVEL.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "EDGE BLENDING", "EDGE BLENDING-MODE", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", fmpOutputIndex, setValue);
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_BLACKLEVEL.FilePath))
                     {
@@ -473,7 +473,7 @@ namespace LorviZa.ViewModels
                 if (geoPrjFileFmp.FMP_MASKING.hasNode)
                 {
                     setValue.valueIdx = geoPrjFileFmp.FMP_MASKING.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "BLANKING", "CUSTOM MASKING", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", fmpOutputIndex, setValue);
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_MASKING.FilePath))
                     {
@@ -489,7 +489,7 @@ namespace LorviZa.ViewModels
                 if (geoPrjFileFmp.FMP_COLORMATCHING.hasNode)
                 {
                     setValue.valueIdx = geoPrjFileFmp.FMP_COLORMATCHING.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "COLOR MATCHING", "COLOR MATCHING", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", fmpOutputIndex, setValue);
 
                     // Modes 1 and 2 both upload the 3-colour and the 7-colour maps, in that order.
                     if (geoPrjFileFmp.FMP_COLORMATCHING.ControlMode == 1 || geoPrjFileFmp.FMP_COLORMATCHING.ControlMode == 2)
@@ -604,7 +604,7 @@ namespace LorviZa.ViewModels
                 }
 
                 // 连接成功且机种分辨率匹配才能导入其它信息
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisualAproprietary1, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
                 // Only a 12-character MAC is accepted. Anything else skips the entry.
                 if (macAddress.Length != 12)
                 {
@@ -626,8 +626,8 @@ namespace LorviZa.ViewModels
                 }
                 macAddress = macAddress.ToUpper();
 
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisualAproprietary1, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref projectorModel);
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisualAproprietary1, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref projectorName);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref projectorModel);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref projectorName);
 
 
                 FmpObject? fmpObject = null;

@@ -543,9 +543,9 @@ namespace LorviZa.ViewModels
                         pjController.SetGeoGridPoint(true, 0, 0, null);
                         //Edge Blending - Marker - Edge Blending -Marker
                         valueSet.valueIdx = 0;
-                        pjController.SetCustomCommand(VisualProtocolTypes.PJSIMPLE_C_SET, "EDGE BLENDING", "EDGE BLENDING-MARKER", valueSet);
+                        pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MARKER", valueSet);
                         //Black Level Adjust - Black Border - Free Shape - Show: OFF - Black Level Free Shape
-                        pjController.SetCustomCommand(VisualProtocolTypes.PJSIMPLE_C_SET, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
+                        pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
                     }
                 }
             }

@@ -98,7 +98,7 @@ namespace LorviZa.ViewModels
             try
             {
                 // Any exception in this block is swallowed, so OnLoad always returns true.
-                var result = _controller.GetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex);
+                var result = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex);
                 if (result != null)
                 {
                     IsAllEnable = result.Value.valueIdx != 0;
@@ -196,7 +196,7 @@ namespace LorviZa.ViewModels
                     else
                     {
                         // 全体有効状態の初期化
-                        var result = _controller.GetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex);
+                        var result = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex);
                         if (result != null)
                         {
                             IsAllEnable = result.Value.valueIdx != 0;
@@ -276,13 +276,13 @@ namespace LorviZa.ViewModels
             if (pjCmdValueSet.valueIdx == 0)
             {
                 // 全体無効
-                _controller.SetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
                 _controller.SetMarker(OutputIndex, false);
             }
             else if (pjCmdValueSet.valueIdx == 1)
             {
                 // 全体有効
-                _controller.SetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
                 // IsInitLine becomes true only once CanvasToBitmap has met m_LineLeft. Until a
                 // mask has been rendered, enabling masking re-uploads the default mask image saved
                 // by DownLoadDefaultImg.

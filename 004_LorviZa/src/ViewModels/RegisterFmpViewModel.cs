@@ -794,7 +794,7 @@ public partial class RegisterFmpViewModel : ObservableObject
             string macAddr = "";
 
             IIAFmpDevice tempDevice = _fmpDeviceControlService.SetupFmpDevice(1, outputInfo, user, ntPassword, pjPassword);
-            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.FirmwareServices,
+            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                 "MAC ADDRESS", "MAC ADDRESS",
                 tempDevice.IFmpOutputList[0],
                 ref macAddr);
@@ -865,10 +865,10 @@ public partial class RegisterFmpViewModel : ObservableObject
                         // stay empty.
                         if (!string.IsNullOrEmpty(info.szMacAddress))
                         {
-                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.FirmwareServices,
+                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                                 "MODEL NAME", "MODEL NAME", tempDevice.IFmpOutputList[0],
                                 ref modelName);
-                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.FirmwareServices,
+                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                                 "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING",
                                 tempDevice.IFmpOutputList[0], ref nickName);
                         }

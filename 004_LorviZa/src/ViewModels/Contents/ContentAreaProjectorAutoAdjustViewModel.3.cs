@@ -72,7 +72,7 @@ namespace LorviZa.ViewModels.Contents
                                 // changed only after SetGeometoryMode has been sent with 1, so the
                                 // edge blending command goes out with 0.
                                 value.valueIdx = 0;
-                                fmpController.SetCustomCommand(LorviZa.Service.VisualProtocolTypes.FMP, "EDGE BLENDING",
+                                fmpController.SetCustomCommand(LorviZa.Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
                                     "EDGE BLENDING", fmpOutputIndex, value); //// 20211103 EdgeBlending block move cursor 対応
                             }
                             else

@@ -217,7 +217,7 @@ namespace LorviZa.ViewModels.Contents
                                     valueName = pair.Key
                                 };
 
-                                controller.SetCustomCommand(VisualProtocolTypes.NEW_PROTOCOL,
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                     "SCREEN SETTING", "SCREEN SETTING",
                                     screenSettingValue);
                                 break;

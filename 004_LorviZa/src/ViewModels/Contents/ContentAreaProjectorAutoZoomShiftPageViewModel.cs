@@ -1302,7 +1302,7 @@ namespace LorviZa.ViewModels.Contents
 
                                 if (pjController.LensController.IsSupportLensPositionZoom())
                                 {
-                                    IIAPjCmdValueSet? motorType = pjController.GetCustomCommand(VisualProtocolTypes.drs,
+                                    IIAPjCmdValueSet? motorType = pjController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                         "LENS ZOOM MOTOR TYPE", "LENS ZOOM MOTOR TYPE");
                                     // A motorless manual zoom lens is sent an absolute zoom of 0
                                     // and then polled until it reports DIRECT_ZOOM_MIN, with the
@@ -1728,9 +1728,9 @@ namespace LorviZa.ViewModels.Contents
                             cmdSet.valueIdx = 0;    //OFF
                             // The same value set with valueIdx 0 (OFF) is used for both overlay
                             // commands. It is replaced before the input is saved.
-                            controller.SetCustomCommand(VisualProtocolTypes.function,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DISPLAY GLID", "DISPLAY GLID - ON_OFF", cmdSet);
-                            controller.SetCustomCommand(VisualProtocolTypes.function,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", cmdSet);
 
                             int input = 0;
@@ -1946,7 +1946,7 @@ namespace LorviZa.ViewModels.Contents
 
                             // ブレンド無効にするやつ
                             cmdSet.valueIdx = 0;    //OFF
-                            controller.SetCustomCommand(VisualProtocolTypes.drs,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "EDGE BLENDING", "EDGE BLENDING", cmdSet);
                             if (po.AdjustInfo.PjEbHistory != null
                              && po.AdjustInfo.PjEbHistory.PjadjustDataList.Count > 0)
@@ -1956,7 +1956,7 @@ namespace LorviZa.ViewModels.Contents
 
                             // マスキング無効にするやつ
                             cmdSet.valueIdx = 0;    //OFF
-                            controller.SetCustomCommand(VisualProtocolTypes.drs,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "BLANKING", "CUSTOM MASKING", cmdSet);
                             for (int i = 0; i < 3; i++)
                             {
@@ -1992,7 +1992,7 @@ namespace LorviZa.ViewModels.Contents
                                     if (nameAndValueIndex.Key.Trim().Contains(ratio))
                                     {
                                         cmdSet = new IIAPjCmdValueSet() { valueIdx = nameAndValueIndex.Value, valueName = nameAndValueIndex.Key };
-                                        controller.SetCustomCommand(VisualProtocolTypes.drs,
+                                        controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                             "SCREEN SETTING", "SCREEN SETTING", cmdSet);
                                         break;
                                     }
@@ -2048,7 +2048,7 @@ namespace LorviZa.ViewModels.Contents
                             if (controller.IsSupportDeviceType_NX())
                             {
                                 // DynamicContrastNX
-                                cmdSet2 = controller.GetCustomCommand(VisualProtocolTypes.drs,
+                                cmdSet2 = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
 
                                 if (cmdSet2.HasValue)
@@ -2065,7 +2065,7 @@ namespace LorviZa.ViewModels.Contents
                                     // This reuses cmdSet, which may hold the screen setting's
                                     // name. Only valueIdx is set to 0 before sending.
                                     cmdSet.valueIdx = 0;    //OFF
-                                    controller.SetCustomCommand(VisualProtocolTypes.drs,
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                         "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", cmdSet);
                                 }
                             }
@@ -2153,7 +2153,7 @@ namespace LorviZa.ViewModels.Contents
 
                                 if (settings.ContainsKey("DynamicContrastNX"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.drs,
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                         "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", settings["DynamicContrastNX"]);
                                 }
 

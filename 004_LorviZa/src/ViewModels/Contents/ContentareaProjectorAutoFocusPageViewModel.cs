@@ -453,7 +453,7 @@ namespace LorviZa.ViewModels.Contents
                             if (item.Key.Trim().Contains(deviceScreenRatio))
                             {
                                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet() { valueIdx = item.Value, valueName = item.Key };
-                                controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING", valueSet);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", valueSet);
                                 break;
                             }
                         }
@@ -819,8 +819,8 @@ namespace LorviZa.ViewModels.Contents
 
                             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                             valueSet.valueIdx = 0;
-                            controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN1, "DISPLAY GLID", "DISPLAY GLID - ON_OFF", valueSet);
-                            controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN1, "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", valueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DISPLAY GLID", "DISPLAY GLID - ON_OFF", valueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", valueSet);
                             int input = 0;
                             controller.InputSelectController.GetInputSignalSelected(ref input);
                             valueSet = new IIAPjCmdValueSet() { valueIdx = input };
@@ -882,7 +882,7 @@ namespace LorviZa.ViewModels.Contents
                                 setValue.valueIdx = 0;
                                 controller.SetGeometoryMode(setValue);
                             }
-                            getValue = controller.GetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "EDGE BLENDING", "EDGE BLENDING");
+                            getValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                             if (getValue != null)
                             {
                                 if (settings.ContainsKey("EB"))
@@ -894,10 +894,10 @@ namespace LorviZa.ViewModels.Contents
                                     settings.Add("EB", getValue.Value);
                                 }
                                 setValue.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "EDGE BLENDING", "EDGE BLENDING", setValue);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setValue);
                             }
                             // get/set blanking
-                            getValue = controller.GetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "BLANKING", "CUSTOM MASKING");
+                            getValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                             if (getValue != null)
                             {
                                 if (settings.ContainsKey("Masking"))
@@ -909,7 +909,7 @@ namespace LorviZa.ViewModels.Contents
                                     settings.Add("Masking", getValue.Value);
                                 }
                                 setValue.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "BLANKING", "CUSTOM MASKING", setValue);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setValue);
                             }
 
                             if (controller.IsSupportDeviceType_QPD())
@@ -930,7 +930,7 @@ namespace LorviZa.ViewModels.Contents
                             }
                             // The current screen setting is saved before the step below overwrites
                             // it with the device's native aspect.
-                            getValue = controller.GetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING");
+                            getValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING");
                             if (getValue != null)
                             {
                                 if (settings.ContainsKey("ScreenSetting"))
@@ -971,7 +971,7 @@ namespace LorviZa.ViewModels.Contents
                                     if (item.Key.Trim().Contains(deviceScreenRatio))
                                     {
                                         setValue = new IIAPjCmdValueSet() { valueIdx = item.Value, valueName = item.Key };
-                                        controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING", setValue);
+                                        controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", setValue);
                                         break;
                                     }
                                 }
@@ -1054,15 +1054,15 @@ namespace LorviZa.ViewModels.Contents
                                 }
                                 if (settings.ContainsKey("EB"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "EDGE BLENDING", "EDGE BLENDING", settings["EB"]);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", settings["EB"]);
                                 }
                                 if (settings.ContainsKey("Masking"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "BLANKING", "CUSTOM MASKING", settings["Masking"]);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", settings["Masking"]);
                                 }
                                 if (settings.ContainsKey("ScreenSetting"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING", settings["ScreenSetting"]);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", settings["ScreenSetting"]);
                                 }
                             }));
                         }

@@ -314,7 +314,7 @@ namespace LorviZa.ViewModels.Contents
                                 {
                                     value.valueIdx = 0;
 
-                                    fmpController.SetCustomCommand(VisualProtocolTypes.FUNCTION, "EDGE BLENDING", "EDGE BLENDING",
+                                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING",
                                         op_num, value);
                                 }
 

@@ -1968,19 +1968,19 @@ namespace LorviZa.ViewModels.Contents
                                 // Within one task, setting and setting3 are reused for each
                                 // command in turn, so each value must be set just before its call.
                                 setting.valueIdx = 2;//BLACK SENSE OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "GAMMA", "GAMMA", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", setting);
 
                                 setting.valueIdx = 0;//DYNAMIC IRIS CONTROL OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "DYNAMIC CONTRAST", "DYNAMIC CONTRAST/IRIS", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST", "DYNAMIC CONTRAST/IRIS", setting);
 
                                 setting.valueIdx = 0;//DYNAMIC BLACK
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
 
                                 setting.valueIdx = 0;//ZOOM
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "ZOOM", "ZOOM-MODE", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE", setting);
 
                                 setting.valueIdx = 0;//ZOOM
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "ZOOM", "ZOOM-INTERLOCKED", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED", setting);
 
                                 setting3.Type = 1;
                                 setting3.Value = 100;
@@ -2026,13 +2026,13 @@ namespace LorviZa.ViewModels.Contents
                                 projector.SetGeometoryMode(setting);
 
                                 setting.valueIdx = 0;// Edge Blending OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "EDGE BLENDING", "EDGE BLENDING", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
 
                                 setting.valueIdx = 0;// Edge Blending Mode OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
 
                                 setting.valueIdx = 0;// Masking Mode OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "BLANKING", "CUSTOM MASKING", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
                             }
                             projector.SetStatusEnable(false);
                             // After SetStatusEnable(false), the task waits 500 ms before showing

@@ -1191,7 +1191,7 @@ namespace LorviZa.ViewModels.Contents
                                     if (fmpModel.FmpAdjustInfoList.Count == 0)
                                     {
                                         // ファイル読み込み、機器コマンドに送信
-                                        var ebonOff = controller.GetCustomCommand(VisualProtocolTypes.Pjlink, "EDGE BLENDING", "EDGE BLENDING", pjIndex);
+                                        var ebonOff = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", pjIndex);
                                         if (ebonOff != null)
                                         {
                                             // 判断条件

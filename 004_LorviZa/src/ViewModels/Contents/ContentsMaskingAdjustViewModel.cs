@@ -665,7 +665,7 @@ namespace LorviZa.ViewModels.Contents
                             // valueIdx 1 turns custom masking on and 0 turns it off, following
                             // IsAllEnable.
                             pCmdValueSet.valueIdx = IsAllEnable ? 1 : 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.Projector, "BLANKING", "CUSTOM MASKING", outputIndex, pCmdValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pCmdValueSet);
                         }
                     }
                 }

@@ -1984,7 +1984,7 @@ namespace LorviZa.ViewModels.Contents
                                     {
                                         geo = ret.Value.valueIdx;
                                     }
-                                    ret = controller!.GetCustomCommand(VisualProtocolTypes.VP, "EDGE BLENDING", "EDGE BLENDING");
+                                    ret = controller!.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                                     if (ret != null)
                                     {
                                         edgeBlending = ret.Value.valueIdx;

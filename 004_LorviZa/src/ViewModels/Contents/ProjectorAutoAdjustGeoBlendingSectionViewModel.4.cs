@@ -266,7 +266,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         valueSetting.valueIdx = 1;
                     }
-                    controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
+                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
                     controller.ImportBlendPrjFile(prjFile, true);
                     controller.SetBlackLevelGeoLink(true);
                     // The stored "before" EB value is replaced with the one just applied, so a
@@ -327,7 +327,7 @@ namespace LorviZa.ViewModels.Contents
                     // FreeShapeSaveIn >= 1. With a value of 1, selection 3 is chosen and upload
                     // slot 0 is used.
                     valueSetting.valueIdx = contents.FreeShapeSaveIn + 2;
-                    controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
+                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
 
                     IIAFmpCgiContent fmpContent = new IIAFmpCgiContent();
                     var fmpData = new IIAFmpCgiData();
@@ -454,7 +454,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     tmpSetting.valueIdx = 1;
                 }
-                controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", tmpSetting);
+                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", tmpSetting);
                 // Passes false here, where the upload path passes true.
                 controller.ImportBlendPrjFile(prjFile, false);
                 if (ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings.ContainsKey(deviceID))
@@ -509,7 +509,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 var valueSetting = new IIAPjCmdValueSet();
                 valueSetting.valueIdx = contents.FreeShapeSaveIn + 2;
-                controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
+                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
 
                 IIAFmpCgiContent fmpContent = new IIAFmpCgiContent();
                 var fmpData = new IIAFmpCgiData();

@@ -66,7 +66,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     IIAPjCmdValueSet cmdSet = new IIAPjCmdValueSet();
                     cmdSet.valueIdx = 0;
-                    projectorController.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", cmdSet);
+                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", cmdSet);
                 }
 
                 return;
@@ -308,7 +308,7 @@ namespace LorviZa.ViewModels.Contents
                     projectorController.ImportMaskLine((PjStorageType)this.contents.AutoMasking, cmdList, true, false);
                     var cmdSet = new IIAPjCmdValueSet();
                     cmdSet.valueIdx = this.contents.AutoMasking;
-                    projectorController.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", cmdSet);
+                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", cmdSet);
                 }
 
                 // 設定モデルへの反映
@@ -353,7 +353,7 @@ namespace LorviZa.ViewModels.Contents
                     IIAPjCmdValueSet cmdSet = new IIAPjCmdValueSet();
                     cmdSet.valueIdx = 0;
                     // マスキング設定OFFが必要
-                    projectorController.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", cmdSet);
+                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", cmdSet);
                 }
             }
         }

@@ -705,11 +705,11 @@ namespace LorviZa.ViewModels.FMP
                 valueSet.valueIdx = IsAllEnable ? 1 : 0;
                 if (valueSet.valueIdx == 0)
                 {
-                    _controller.SetCustomCommand(VisualProtocolTypes.EDGE, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
+                    _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
                 }
                 else if (valueSet.valueIdx == 1)
                 {
-                    _controller.SetCustomCommand(VisualProtocolTypes.EDGE, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
+                    _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
                 }
 
                 this.BlAdjustData.BlSetting.Enable = IsAllEnable ? 1 : 0;
@@ -946,7 +946,7 @@ namespace LorviZa.ViewModels.FMP
             try
             {
                 // edge blendingの表示／非表示
-                IIAPjCmdValueSet? edgeBlending = _controller.GetCustomCommand(VisualProtocolTypes.EDGE, "EDGE BLENDING", "EDGE BLENDING-MODE", OutputIndex);
+                IIAPjCmdValueSet? edgeBlending = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", OutputIndex);
                 if (edgeBlending != null)
                 {
                     // A valueIdx of 0 from the projector means disabled, and any other value means

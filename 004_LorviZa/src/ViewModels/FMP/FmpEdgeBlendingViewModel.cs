@@ -125,7 +125,7 @@ namespace LorviZa.ViewModels.FMP
                     }
 
                     // read box and set all UI by box value
-                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
+                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
                     _outputChanged = true;
                     if (enable != null)
                     {
@@ -147,7 +147,7 @@ namespace LorviZa.ViewModels.FMP
                 else
                 {
                     // read box and set all UI by box value
-                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
+                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
                     _outputChanged = true;
                     if (enable != null)
                     {
@@ -190,7 +190,7 @@ namespace LorviZa.ViewModels.FMP
                     if (pageMarkers != null)
                     {
                         pageMarkers.ShowRetouchMarkersFlg = IsShowRetouchMarkers && IsEbEnable;
-                        _controller.SetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", _outputIndex, new IIAPjCmdValueSet { valueIdx = IsEbEnable ? 1 : 0 });
+                        _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", _outputIndex, new IIAPjCmdValueSet { valueIdx = IsEbEnable ? 1 : 0 });
 
                         if (IsEbEnable)
                         {
@@ -574,7 +574,7 @@ namespace LorviZa.ViewModels.FMP
                                 // An output that has an info container but no history gets a fresh
                                 // entry. Its enable flag is read from the device and its four edge
                                 // locations are empty.
-                                var enable = controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                                var enable = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                                 if (enable != null)
                                 {
                                     ebAdjustData.EbSetting.Enable = (enable.Value.valueIdx != 0);
@@ -605,7 +605,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else
                         {
-                            var enable = controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                            var enable = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                             if (enable != null)
                             {
                                 ebAdjustData.EbSetting.Enable = (enable.Value.valueIdx != 0);

@@ -1186,7 +1186,7 @@ namespace LorviZa.ViewModels.Pairing
                     sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] = motoEBData.DeepClone();
                     EdgeBlendingAdjustData sakiEBData = (EdgeBlendingAdjustData)sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0];
                     pjCmdValueSet.valueIdx = 1;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
 
                     //Clear historical edge blending files first
                     try
@@ -1251,7 +1251,7 @@ namespace LorviZa.ViewModels.Pairing
                         ((EdgeBlendingAdjustData)sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0]).EbSetting.Enable = false;
                     }
                     pjCmdValueSet.valueIdx = 0;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
                 }
 
                 #endregion
@@ -1314,7 +1314,7 @@ namespace LorviZa.ViewModels.Pairing
                     sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0] = motoMaskData.DeepClone();
                     MaskAdjustData sakiMaskData = (MaskAdjustData)sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0];
                     pjCmdValueSet.valueIdx = 1;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
 
                     //Clear historical Blanking files first
                     try
@@ -1390,7 +1390,7 @@ namespace LorviZa.ViewModels.Pairing
                         ((MaskAdjustData)sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0]).MaskSetting.Enable = false;
                     }
                     pjCmdValueSet.valueIdx = 0;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
                 }
 
                 #endregion
@@ -2186,7 +2186,7 @@ namespace LorviZa.ViewModels.Pairing
                 pjCmdValueSet = new IIAPjCmdValueSet();
 
                 pjCmdValueSet.valueIdx = 0;
-                OutPutPairingController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", pjCmdValueSet);
+                OutPutPairingController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", pjCmdValueSet);
             }
         }
 

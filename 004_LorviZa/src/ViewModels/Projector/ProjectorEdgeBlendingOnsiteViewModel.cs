@@ -463,7 +463,7 @@ namespace LorviZa.ViewModels.Projector
                             // 0.
                             param.valueIdx = IsEbEnable && blackLevelOnsitePage._vm.MarkersChecked ? 1 : 0;
                             // Black Level：自由配置＞マーカー表示
-                            pjController.SetCustomCommand(VisualProtocolTypes.ISFMP, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", param);
+                            pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", param);
                             // グリッドの表示更新
                             if (IsEbEnable)
                             {

@@ -218,7 +218,7 @@ namespace LorviZa.ViewModels.Projector
             if ((_controller.iiaPjDevice != null) && ((uint)IIAMaskQpdOffType.IIA_MASKQPD_OFF_USE == _controller.iiaPjDevice.RmiaModelInfo.GeoMaskQpdOff))
             {
                 QPDVisibility = Visibility.Visible;
-                valueSet = _controller!.GetCustomCommand(VisualProtocolTypes.Pjlink, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE");
+                valueSet = _controller!.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE");
                 if (!string.IsNullOrEmpty(valueSet?.valueName))
                 {
                     // Any nonzero index reads as on.
@@ -381,7 +381,7 @@ namespace LorviZa.ViewModels.Projector
                         IIAPjCmdValueSet setVal = new();
                         setVal.valueIdx = IsGeoQPD ? 1 : 0;
 
-                        _controller.SetCustomCommand(VisualProtocolTypes.Pjlink, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", setVal);
+                        _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", setVal);
                     }
 
                     break;

@@ -310,7 +310,7 @@ namespace LorviZa.ViewModels.Projector
 						{
 							IIAPjCmdValueSet setValue = new IIAPjCmdValueSet();
 							setValue.valueIdx = 4;
-							_controller.SetCustomCommand(VisualProtocolTypes.PJLink2, "ASPECT", "ASPECT", setValue);
+							_controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT", setValue);
 						}
 					}
 					if (panel != null)

@@ -623,7 +623,7 @@ namespace LorviZa.ViewModels.Projector
                 }
                 _pjController.ImportMaskLine((PjStorageType)SaveInIndex, lineMaskInfoList, isLineEnable, isLineInvert);
                 // The valueIdx is the same 1-based slot the picture and lines were stored in.
-                _pjController.SetCustomCommand(VisualProtocolTypes.PANA_ASCII,
+                _pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                     "BLANKING", "CUSTOM MASKING",
                     new IIAPjCmdValueSet { valueIdx = SaveInIndex });
             }

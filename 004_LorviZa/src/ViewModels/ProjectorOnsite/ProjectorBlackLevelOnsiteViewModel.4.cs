@@ -1237,7 +1237,7 @@ public partial class ProjectorBlackLevelOnsiteViewModel : BasePageViewModel
 					IIAPjCmdValueSet customValueSet = new IIAPjCmdValueSet();
 					customValueSet.valueIdx = MarkersChecked ? 1 : 0;
 
-					this.pjController.SetCustomCommand(VisualProtocolTypes.NIO21, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", customValueSet);
+					this.pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", customValueSet);
 					this._edgeBlendingPanel.SetBlackLevelMarkerShow(MarkersChecked);
 				}
 

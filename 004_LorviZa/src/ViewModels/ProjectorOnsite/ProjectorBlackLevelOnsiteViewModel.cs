@@ -370,7 +370,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                     };
                 }
                 IIAPjCmdValueSet? blackLevelBlackBorderBlackLevelFreeShape = pjController.GetCustomCommand(
-                        VisualProtocolTypes.VISUAL_PROTOCOL_PJLINK
+                        VisualProtocolTypes.VisProtocol_MIS
                         , "EDGE BLENDING"
                         , "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE");
                 // The marker toggle is shown only when the projector defines the free-shape black

@@ -136,7 +136,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// </summary>
     /// <param name="obj"></param>
     [RelayCommand]
-    public void Loaded(Object obj)
+    public void Loaded(object obj)
     {
         // IsInit is set around the IsActive change; activation registers the messenger handlers in
         // OnActivated.
@@ -158,7 +158,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// </summary>
     /// <param name="obj"></param>
     [RelayCommand]
-    public void UnLoaded(Object obj)
+    public void UnLoaded(object obj)
     {
         // IsActive set to false runs OnDeactivated, which removes the messenger registrations.
         IsInit = true;
@@ -171,7 +171,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// </summary>
     /// <param name="obj"></param>
     [RelayCommand]
-    private void Play(Object obj)
+    private void Play(object obj)
     {
         PlayingFlag = true;
         // IsAniPlaying is static so the playing state outlives this page instance; UpdateShowData
@@ -207,7 +207,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// </summary>
     /// <param name="obj"></param>
     [RelayCommand]
-    private void Pause(Object obj)
+    private void Pause(object obj)
     {
         PlayingFlag = false;
         IsAniPlaying = false;
@@ -229,7 +229,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// </summary>
     /// <param name="obj"></param>
     [RelayCommand]
-    private void ExportClick(Object obj)
+    private void ExportClick(object obj)
     {
         //MP4ファイルパス取得
         string videoPath = Environment.ExpandEnvironmentVariables("%USERPROFILE%");
@@ -319,19 +319,19 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// </summary>
     /// <param name="obj"></param>
     [RelayCommand]
-    private void OpenFolderClick(Object obj)
+    private void OpenFolderClick(object obj)
     {
     }
 
     [RelayCommand]
-    private void IntervalValueChange(Object obj)
+    private void IntervalValueChange(object obj)
     {
         // The move time is stored on the first entry of the stage list, so that entry must exist.
         MasterDataManager.Default.StageList(true)[0].Interval = Interval;
     }
 
     [RelayCommand]
-    private void StayDurationValueChange(Object obj)
+    private void StayDurationValueChange(object obj)
     {
         // The hold time is stored on the first entry of the stage list as well.
         MasterDataManager.Default.StageList(true)[0].StayDuration = StayDuration;
@@ -431,7 +431,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
     /// エクスポート動画を実施する
     /// </summary>
     /// <param name="message"></param>
-    private void ExportVideoCallBack(Object[] message)
+    private void ExportVideoCallBack(object[] message)
     {
         // The message must hold exactly two entries, progress then success flag; anything else, or
         // a callback with no open progress dialog, is ignored.
