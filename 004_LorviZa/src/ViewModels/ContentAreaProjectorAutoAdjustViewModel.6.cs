@@ -15,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Wpf.Ui.Common;
 using Wpf.Ui.Common.Interfaces;
-using static LorviZa.ViewModels.ContentArea.ContentAreaSetting;
 
 namespace LorviZa.ViewModels
 {

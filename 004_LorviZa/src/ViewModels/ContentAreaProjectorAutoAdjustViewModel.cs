@@ -31,7 +31,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Wpf.Ui.Common;
 using Wpf.Ui.Common.Interfaces;
-using static LorviZa.SingletonModel.IIACommonDataByLang;
 using LorviZa.ViewModels.Contents;
 using LorviZa.SingletonModel;
 

@@ -15,8 +15,6 @@ using LorviZa.Utilities;
 using Point = System.Drawing.Point;
 using System.Timers;
 using IIAController.Controller;
-using static IIAController.Controller.ProjectorController;
-using IIAScreenSoftwareType = GarvoLio.SoftwareType;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
 using LorviZa.ViewModels.Contents;

@@ -40,7 +40,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Net.Sockets;
 using Wpf.Ui;
-using Wpf.Ui.Abstractions.Controls;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.ApplicationModels;

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using DeviceList3DSimulatorPageViewModel = LorviZa.ViewModels.Config.DeviceList3DSimulatorPageViewModel;
 using Application = System.Windows.Application;
 using LorviZa.Models;
 using GarvoLio.Data;

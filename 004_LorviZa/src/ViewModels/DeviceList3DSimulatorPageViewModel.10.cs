@@ -21,7 +21,6 @@ using Newtonsoft.Json;
 using System.Windows.Controls;
 using System.Windows;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
-using static LorviZa.ViewModels.DeviceListPageViewModel;
 using Newtonsoft.Json.Linq;
 using static System.Net.Mime.MediaTypeNames;
 using System.Runtime.CompilerServices;

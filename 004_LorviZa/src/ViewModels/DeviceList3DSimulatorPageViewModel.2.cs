@@ -26,7 +26,6 @@ using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
 using Application = System.Windows.Application;
 using Cursor = System.Windows.Input.Cursor;
-using DataObject = GarvoLio.Data.DataObject;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.Forms.MessageBox;
 using ViewModeType = LorviZa.Model.ViewModeType;

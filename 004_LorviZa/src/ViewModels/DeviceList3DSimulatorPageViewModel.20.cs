@@ -23,7 +23,6 @@ using CheckBox = System.Windows.Controls.CheckBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 using ListBox = System.Windows.Controls.ListBox;
 using MenuItem = System.Windows.Controls.MenuItem;
-using MessageBox = Wpf.Ui.Controls.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using NumberBox = Wpf.Ui.Controls.NumberBox;
 using TextBox = System.Windows.Controls.TextBox;

@@ -18,10 +18,8 @@ using System.Threading.Tasks;
 using static IIAController.Controller.MasterDataManager;
 using System.Windows;
 using System.Media;
-using Group = GarvoLio.Data.Group;
 using Point = System.Windows.Point;
 using static LorviZa.CommunicationMsg.UpdateObjectMsg;
-using static LorviZa.ViewModels.ProjectManagerPageViewModel;
 using System.Windows.Media;
 
 namespace LorviZa.ViewModels

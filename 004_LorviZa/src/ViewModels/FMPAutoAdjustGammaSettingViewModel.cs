@@ -13,7 +13,6 @@ using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Ext;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -23,7 +22,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
-using static LorviZa.Service.GarvoLio;
 
 namespace LorviZa.ViewModels
 {

@@ -19,8 +19,7 @@ using Point = System.Drawing.Point;
 using System.Net.Http.Json;
 using log4net;
 using Microsoft.Win32;
-using Wpf.Ui.Controls.NumberBox;
-using InfoBox = CoreSystemModule.InfoBox;
+using static Wpf.Ui.Controls.NumberBox;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.ViewModels

@@ -10,7 +10,6 @@ using LorviZa.Utilities;
 using Wpf.Ui.Controls;
 using LorviZa.Service;
 using LorviZa.Controller;
-using Settings = LorviZa.Utilities.Settings;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Windows;
 using System.Windows.Controls;
@@ -23,7 +22,6 @@ using System.Net.Http;
 using LorviZa.Model;
 using Newtonsoft.Json.Linq;
 using System.Net.NetworkInformation;
-using Wpf.Ui.Violeta.Controls;
 
 namespace LorviZa.ViewModels
 {

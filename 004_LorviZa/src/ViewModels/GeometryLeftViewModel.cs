@@ -16,7 +16,6 @@ using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 
-using IIAErrorHandling = LorviZa.ErrorHandling;
 using LorviZa.Views.Windows;
 
 #endregion

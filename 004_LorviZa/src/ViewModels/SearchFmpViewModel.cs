@@ -16,20 +16,13 @@ using System.Text.RegularExpressions;
 using System.Timers;
 using System.Windows;
 using GarvoLio;
-using static LorviZa.Utilities.IIAEnum;
-using static LorviZa.Utilities.Utility;
 using static LorviZa.ViewModels.SearchFmpViewModel;
 using System.Web;
-using static LorviZa.ViewModels.ColorMatching.WarpingControlViewModel;
 using System.Windows.Media.Media3D;
 using System.Runtime;
-using static LorviZa.Controller.CommonSetController;
-using static LorviZa.FmpRegister.FmpIpFrameViewModel;
 using System.Windows.Forms;
 using IIAService;
 using IIAController;
-using static Lorvolin.IpFetcher.Common.Const;
-using static IIASCommon.IIACommon.CommonConst;
 using LorviZa.SingletonModel;
 
 

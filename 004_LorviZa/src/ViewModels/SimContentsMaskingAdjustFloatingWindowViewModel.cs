@@ -10,12 +10,7 @@ using System;
 using System.Security.RightsManagement;
 using System.Windows;
 using System.Windows.Controls;
-using static LorviZa.Controller.CommonUiController;
-using static LorviZa.Controller.HistoryController;
 using static LorviZa.Controller.ProjectManager;
-using static LorviZa.Controller.SimCameraController;
-using static LorviZa.Controller.SimCanvasController;
-using static LorviZa.Controller.SimContentsController;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace LorviZa.ViewModels

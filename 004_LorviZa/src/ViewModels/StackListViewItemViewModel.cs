@@ -15,7 +15,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Runtime.CompilerServices;
 using static LorviZa.Model.ObjectTypes;
-using static GarvoLio.Data.ProjectorObjectSim;
 using GarvoLio.Data;
 using System;
 

@@ -12,16 +12,12 @@ using System.ComponentModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.Views.Windows;
 using System.Windows;
-using HL.Common.ViewModel.BackgroundWorker;
 using CommunityToolkit.Mvvm.Input;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using System.Windows.Interop;
 using System.Windows.Media;
-using HL.Common.Logic;
 using System.Windows.Controls;
-using ScalarStopMode = IIAService.CameraService.Status.ScalarStopMode;
-using ZoomDirection = IIAService.CameraService.Status.ZoomDirection;
 
 namespace LorviZa.ViewModels.Contents
 {

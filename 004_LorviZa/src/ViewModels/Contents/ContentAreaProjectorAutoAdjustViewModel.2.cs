@@ -29,8 +29,6 @@ using static LorviZa.Controller.ProjectManager;
 using static LorviZa.Utilities.LanguageUtils;
 using static LorviZa.Utilities.LogUtils;
 using static LorviZa.ViewModels.Common.AutoAdjustHelp;
-using static LorviZa.ViewModels.Contents.ContentAdjustControls.EdgeBlendFreeCornerViewModel;
-using ImageInfo = LorviZa.Model.ImageInfo;
 
 namespace LorviZa.ViewModels.Contents
 {

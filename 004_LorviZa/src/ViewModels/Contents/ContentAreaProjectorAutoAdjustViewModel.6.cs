@@ -5,7 +5,7 @@ using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
-using LorviZa.ViewModels.Camera.CheckPointResult;
+using static LorviZa.ViewModels.Camera.CheckPointResult;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
 using System;
@@ -16,9 +16,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Common;
-using static LorviZa.Service.IIACameraCommand;
-using static LorviZa.ViewModels.Common.LicensePopupModel;
-using static LorviZa.ViewModels.Contents.ContentAreaModel;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using HL.Common.Logic;
-using HL.Common.ViewModel.BackgroundWorker;
 using GarvoLio.Data;
 using log4net;
 using Microsoft.AspNetCore.Mvc;

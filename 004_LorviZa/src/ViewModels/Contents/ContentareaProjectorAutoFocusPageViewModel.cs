@@ -17,7 +17,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
-using MessageBox = Wpf.Ui.Controls.MessageBox;
 using Visibility = System.Windows.Visibility;
 using Wpf.Ui.Common;
 using IIAController.Controller;

@@ -24,9 +24,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static LorviZa.Model.AutoFocus;
-using static LorviZa.Model.PjModels;
-using static LorviZa.Views.Windows.ErrorMessageWindow;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels.Messager;
 

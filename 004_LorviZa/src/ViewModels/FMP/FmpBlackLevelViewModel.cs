@@ -14,8 +14,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Linq;
-using CommonUtil = LorviZa.Utilities.CommonUtil;
-using VSSInfo = LorviZa.Utilities.VSSInfo;
 using LorviZa.Views.Pages.FMP;
 using LorviZa.ViewModels.Common;
 using System.Resources;

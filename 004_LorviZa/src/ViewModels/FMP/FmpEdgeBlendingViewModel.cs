@@ -19,7 +19,6 @@ using System.Windows.Media;
 using LorviZa.Controls;
 using IIAController.Controller;
 using System.Windows;
-using static IIAController.Controller.Simpler.SimplerData;
 
 namespace LorviZa.ViewModels.FMP
 {

@@ -11,7 +11,6 @@ using static LorviZa.Utilities.LogUtils;
 using LorviZa.Model;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Utilities;
-using static LorviZa.IntegratedImageAdjust.DialogHelper;
 
 namespace LorviZa.ViewModels.FMP
 {

@@ -9,7 +9,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
 using System.ComponentModel;
 using System.Linq;
-using static LorviZa.IntegratedImageAdjust;
+using LorviZa.IntegratedImageAdjust;
 using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.ViewModels.FMP

@@ -5,8 +5,6 @@ using System.IO.Compression;
 using System.IO;
 using System.Windows;
 using LorviZa.ViewModels.Messager;
-using static LorviZa.Common.Constants;
-using static LorviZa.Common.ErrorCode;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Model;
 using LorviZa.Controller;

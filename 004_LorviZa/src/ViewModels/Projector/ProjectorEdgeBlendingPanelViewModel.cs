@@ -23,8 +23,6 @@ using Wpf.Ui.Controls;
 using LorviZa.Models;
 using IIAService;
 using static System.Windows.Forms.AxHost;
-using InputUpdateColora = IIAService.Connect.Fmp.Client.InputUpdateColora;
-using static GarvoLio.LogHelper;
 
 namespace LorviZa.ViewModels.Projector
 {

@@ -19,7 +19,6 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
-using Wpf.Ui.Input;
 
 namespace LorviZa.ViewModels.Projector
 {

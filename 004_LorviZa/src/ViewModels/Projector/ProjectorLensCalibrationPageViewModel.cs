@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Controller;
-using LorviZa.Controller.LensController;
+using static LorviZa.Controller.LensController;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;

@@ -28,7 +28,6 @@ using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using ArrowPolygon = LorviZa.Controls.ArrowPolygon;
 using System;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using System.Linq;

@@ -3,7 +3,7 @@ using System;
 using System.Threading.Tasks;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Controller.ProjectorEdgeBlendingController;
+using static LorviZa.Controller.ProjectorEdgeBlendingController;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;

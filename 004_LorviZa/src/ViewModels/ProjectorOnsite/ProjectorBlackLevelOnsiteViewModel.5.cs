@@ -13,7 +13,6 @@ using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Windows;
-using static LorviZa.Common.CommonEnum.ProjectorOnsiteCommonEnum;
 
 namespace LorviZa.ViewModels.ProjectorOnsite
 {

@@ -26,7 +26,6 @@ using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using System.CodeDom;
 using System.Reflection.Emit;
-using static LorviZa.ViewModels.Common.CommonItemAttributeUtils;
 
 namespace LorviZa.ViewModels.TestPattern
 {

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.CMS.Playlist
 {

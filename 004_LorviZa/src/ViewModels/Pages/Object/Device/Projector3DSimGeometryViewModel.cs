@@ -6,7 +6,6 @@ using System.Resources;
 using System.Security.Cryptography;
 using System.Threading.Channels;
 using System.Windows;
-using static LorviZa.Models.IIACommon;
 using String = System.String;
 
 namespace LorviZa.ViewModels.Pages.Object.Device

@@ -9,7 +9,6 @@ using LorviZa.ViewModels.Common;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using static LorviZa.ViewModels.Pages.Object.Structure.TransformExpandPageViewModel;
 using Wpf.Ui.Controls;
 using System.Linq;
 

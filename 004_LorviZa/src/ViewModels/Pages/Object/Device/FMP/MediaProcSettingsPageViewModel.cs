@@ -9,8 +9,6 @@ using LorviZa.Model;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
-using Wpf.Ui.Extensions;
-using static LorviZa.ViewModels.Define.SimValue;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.FMP
 {
