@@ -604,7 +604,7 @@ namespace LorviZa.ViewModels
                 }
 
                 // 连接成功且机种分辨率匹配才能导入其它信息
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], out macAddress);
                 // Only a 12-character MAC is accepted. Anything else skips the entry.
                 if (macAddress.Length != 12)
                 {
@@ -626,8 +626,8 @@ namespace LorviZa.ViewModels
                 }
                 macAddress = macAddress.ToUpper();
 
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref projectorModel);
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref projectorName);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], out projectorModel);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], out projectorName);
 
 
                 FmpObject? fmpObject = null;

@@ -797,7 +797,7 @@ public partial class RegisterFmpViewModel : ObservableObject
             _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                 "MAC ADDRESS", "MAC ADDRESS",
                 tempDevice.IFmpOutputList[0],
-                ref macAddr);
+                out macAddr);
             // Only a 12-character reply is taken as a MAC address. Any other length leaves the MAC
             // empty, and the device then shows as disabled in the list.
             if (macAddr.Length != 12)
@@ -867,10 +867,10 @@ public partial class RegisterFmpViewModel : ObservableObject
                         {
                             _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                                 "MODEL NAME", "MODEL NAME", tempDevice.IFmpOutputList[0],
-                                ref modelName);
+                                out modelName);
                             _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                                 "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING",
-                                tempDevice.IFmpOutputList[0], ref nickName);
+                                tempDevice.IFmpOutputList[0], out nickName);
                         }
 
                         info.devideInfoList[i].szIpAddress = projectorSettings[j].ProjectorAddress;

@@ -844,7 +844,7 @@ namespace LorviZa.ViewModels
             if (pjDevice != null)
             {
                 string macAddress = "";
-                service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", ref macAddress);
+                service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out macAddress);
                 // Only a bare 12-digit value is accepted, e.g. "0a1b2c3d4e5f" becomes
                 // "0A-1B-2C-3D-4E-5F". Any other length gives an empty MAC.
                 if (macAddress.Length != 12)
@@ -871,8 +871,8 @@ namespace LorviZa.ViewModels
 
                 if (!string.IsNullOrEmpty(macAddress))
                 {
-                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", ref model);
-                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", ref projectorName);
+                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out model);
+                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out projectorName);
                 }
 
                 service.ReleasePjDevice(pjDevice);
@@ -947,21 +947,21 @@ namespace LorviZa.ViewModels
                         if (string.IsNullOrEmpty(detectProjector.ModelName))
                         {
                             string model = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", ref model);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out model);
                             detectProjector.ModelName = model;
                         }
                         // 获取投影仪Name
                         if (string.IsNullOrEmpty(detectProjector.DeviceName))
                         {
                             string projectorName = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", ref projectorName);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out projectorName);
                             detectProjector.DeviceName = projectorName;
                         }
                         //获取投影仪MAC地址
                         if (string.IsNullOrEmpty(detectProjector.MacAddress))
                         {
                             string macAddress = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", ref macAddress);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out macAddress);
                             // 检查MAC地址值
                             if (macAddress.Length != 12)
                             {
@@ -989,7 +989,7 @@ namespace LorviZa.ViewModels
                         if (string.IsNullOrEmpty(detectProjector.SerialNo))
                         {
                             string serialNo = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "SERIAL NUMBER", "SERIAL NUMBER", ref serialNo);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "SERIAL NUMBER", "SERIAL NUMBER", out serialNo);
                             detectProjector.SerialNo = serialNo;
                         }
                         // 断开连接

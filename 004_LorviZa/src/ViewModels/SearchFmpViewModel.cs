@@ -667,7 +667,7 @@ namespace LorviZa.ViewModels
                 string retParam = "";
 
                 var fmpHandle = fmpDevCtrlService.SetupFmpDevice((short)FmpDeviceCategory.ConnectFmp, visualDeviceInfoList, userId, ntPass, pjPass);
-                fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpHandle.IFmpOutputList[0], ref retParam);
+                fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpHandle.IFmpOutputList[0], out retParam);
 
                 // The device must return the MAC as 12 hex characters with no separators; any
                 // other length is treated as unknown and the row becomes its own device.
@@ -728,8 +728,8 @@ namespace LorviZa.ViewModels
                             // MAC, the output is listed with empty model and name.
                             if (!(string.IsNullOrEmpty(fmpDeviceInfo.szMacAddress)))
                             {
-                                fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpHandle.IFmpOutputList[0], ref retModelParam);
-                                fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpHandle.IFmpOutputList[0], ref retNickNameParam);
+                                fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpHandle.IFmpOutputList[0], out retModelParam);
+                                fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpHandle.IFmpOutputList[0], out retNickNameParam);
                             }
 
                             fmpDeviceInfo.devideInfoList[i2].szIpAddress = projectorSettings[i].ProjectorAddress;
@@ -767,7 +767,7 @@ namespace LorviZa.ViewModels
                 visualDeviceInfoList[0].portNo = NT_CMD_PORT;
 
             var fmpHandle = fmpDevCtrlService.SetupFmpDevice((short)FmpDeviceCategory.ConnectFmp, visualDeviceInfoList, userId, ntPassword, pjPassword);
-            fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "FIRMWARE VERSION", "FIRMWARE VERSION", fmpHandle.IFmpOutputList[0], ref paramString);
+            fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "FIRMWARE VERSION", "FIRMWARE VERSION", fmpHandle.IFmpOutputList[0], out paramString);
             var ret = paramString;
             fmpDevCtrlService.ReleaseFmpDevice(fmpHandle);
             // A new service is created and disposed for each query, so each firmware read opens
