@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorviZa.Common;
-using LorviZa.Controller;
-using LorviZa.Module.Object;
 using LorviZa.Model;
-using LorviZa.Utility;
 /// <summary>
 /// 投射比、レンズシフトを使って、動的にレンダリングテクスチャを生成する。
 /// </summary>

@@ -2,19 +2,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using LorviZa.View3D;
-using LorviZa.View3D.Utility;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using System.Xml.Linq;
-using Battlehub.UIControls;
 using System.Transactions;
 using System.Threading.Tasks;
 using TMPro;
 using Debug = UnityEngine.Debug;
-using LorviZa.View3D.Share;
-using LorviZa.ModelConvert;
 
 namespace LorviZa.ShareMemoryLib
 {

@@ -5,8 +5,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Battlehub.RTCommon;
 using Battlehub.Utils;
-using LorviZa.UI.CameraManage;
-using LorviZa.UI.CameraManage.Item;
 using LorviZa.View3D;
 using TMPro;
 using Unity.VisualScripting;

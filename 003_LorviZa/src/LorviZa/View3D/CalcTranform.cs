@@ -1,4 +1,3 @@
-using LorviZa.Manager;
 using LorviZa.Model;
 using UnityEngine;
 

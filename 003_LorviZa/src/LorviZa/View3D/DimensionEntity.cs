@@ -2,17 +2,10 @@ using System.Collections.Generic;
 using LorviZa.Model;
 using UnityEngine;
 using UnityEngine.UI;
-using LorviZa.EventBehaviour;
-using LorviZa.Manager;
-using LorviZa.Common;
 using System;
-using LorviZa.Settings;
 using TMPro;
 using Battlehub.RTCommon;
-using Battlehub.UIControls;
-using GarvoLio.DataManagement;
 using GarvoLio.Enumeration;
-using GarvoLio.Extension;
 
 namespace LorviZa.View3D
 {

@@ -6,7 +6,6 @@ using Battlehub.RTHandles;
 using LorviZa.Model;
 using TMPro;
 using Unity.VisualScripting;
-using Unity.VisualScripting.Dependencies.NCalc;
 using UnityEngine;
 
 namespace LorviZa.View3D {

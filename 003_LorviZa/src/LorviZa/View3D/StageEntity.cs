@@ -8,9 +8,7 @@ using UnityEngine;
 using Battlehub.RTHandles;
 using System.Xml.Linq;
 using Battlehub.Utils;
-using static LorviZa.ModelManager.GarvoLioManager;
 using Battlehub.RTCommon;
-using Battlehub.RTGizmos;
 namespace LorviZa.View3D
 {
     public class StageEntity : BaseEntity

@@ -4,7 +4,6 @@ using TMPro;
 using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.UIElements;
 using Camera = UnityEngine.Camera;
 using Color = UnityEngine.Color;
 using Mesh = UnityEngine.Mesh;

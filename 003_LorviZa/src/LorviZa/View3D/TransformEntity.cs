@@ -37,11 +37,11 @@ namespace LorviZa.View3D
                 return usefulToolList; ;
             }
         }
-        private IIA.Model.IIAVector3 _center;
+        private LorviZa.Model.IIAVector3 _center;
         /// <summary>
         /// 中心点
         /// </summary>
-        public IIA.Model.IIAVector3 Center
+        public LorviZa.Model.IIAVector3 Center
         {
             get
             {
@@ -57,17 +57,17 @@ namespace LorviZa.View3D
                 {
                     // With no GameObject the value falls back to zero, not the stored config
                     // value.
-                    _center = new IIA.Model.IIAVector3(0, 0, 0);
+                    _center = new LorviZa.Model.IIAVector3(0, 0, 0);
                 }
                 return _center;
             }
         }
 
-        private IIA.Model.IIAVector3 _rotation;
+        private LorviZa.Model.IIAVector3 _rotation;
         /// <summary>
         /// 欧拉角
         /// </summary>
-        public IIA.Model.IIAVector3 Rotation
+        public LorviZa.Model.IIAVector3 Rotation
         {
             get
             {
@@ -77,16 +77,16 @@ namespace LorviZa.View3D
                 }
                 else
                 {
-                    _rotation = new IIA.Model.IIAVector3(0, 0, 0);
+                    _rotation = new LorviZa.Model.IIAVector3(0, 0, 0);
                 }
                 return _rotation;
             }
         }
-        private IIA.Model.IIAVector3 _scale;
+        private LorviZa.Model.IIAVector3 _scale;
         /// <summary>
         /// 体积
         /// </summary>
-        public IIA.Model.IIAVector3 Scale
+        public LorviZa.Model.IIAVector3 Scale
         {
             get
             {
@@ -99,7 +99,7 @@ namespace LorviZa.View3D
                 else
                 {
                     // With no GameObject scale reads as zero, not one.
-                    _scale = new IIA.Model.IIAVector3(0, 0, 0);
+                    _scale = new LorviZa.Model.IIAVector3(0, 0, 0);
                 }
                 return _scale;
             }

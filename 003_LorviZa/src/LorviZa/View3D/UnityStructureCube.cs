@@ -44,7 +44,7 @@ namespace LorviZa.View3D
         /// Scale maps to StructureSizeHandle rather than a transform scale, so dragging changes
         /// Size_X/Y/Z and rebuilds the mesh instead of scaling the object.
         /// </summary>
-        public override System.Collections.Generic.Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
+        public System.Collections.Generic.Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
         {
             get
             {
@@ -62,7 +62,7 @@ namespace LorviZa.View3D
         /// built before triangles, because CreateVertices sets topVerticesIndex and
         /// bottomVerticesIndex.
         /// </summary>
-        public override bool Create(StructurePrefabBase structurePrefab)
+        public bool Create(StructurePrefabBase structurePrefab)
         {
             if (structurePrefab is StructureCube)
             {
@@ -564,7 +564,7 @@ namespace LorviZa.View3D
         private float m_refSizeY = 1;
         private float m_refSizeZ = 1;
 
-        public override void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
         {
             if (tool == RuntimeTool.Scale && handle != null)
             {
@@ -579,7 +579,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public override void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
         {
             if (tool == RuntimeTool.Scale && handle != null)
             {
@@ -587,7 +587,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public override void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
         {
             if (tool == RuntimeTool.Scale && handle != null)
             {

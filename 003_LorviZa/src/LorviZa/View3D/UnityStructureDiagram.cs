@@ -31,7 +31,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// No Scale entry, so the scale tool offers no handle for this structure.
         /// </summary>
-        public override Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
+        public Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
         {
             get
             {
@@ -43,7 +43,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public override bool Create(StructurePrefabBase structurePrefab)
+        public bool Create(StructurePrefabBase structurePrefab)
         {
             if (structurePrefab is StructureDiagram)
             {
@@ -117,17 +117,17 @@ namespace LorviZa.View3D
             return unityMesh;
         }
 
-        public override void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
         {
             
         }
 
-        public override void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
         {
             
         }
 
-        public override void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
         {
             
         }

@@ -22,7 +22,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public override Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
+        public Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
         {
             get
             {
@@ -38,7 +38,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// Returns true even for a non-human structure, leaving StructureHuman unset in that case.
         /// </summary>
-        public override bool Create(StructurePrefabBase structurePrefab)
+        public bool Create(StructurePrefabBase structurePrefab)
         {
             if (structurePrefab is StructureHuman)
             {
@@ -49,17 +49,17 @@ namespace LorviZa.View3D
             return true;
         }
 
-        public override void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
         {
             
         }
 
-        public override void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
         {
            
         }
 
-        public override void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
         {
            
         }

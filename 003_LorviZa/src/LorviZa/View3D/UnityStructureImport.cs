@@ -20,7 +20,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public override Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
+        public Dictionary<RuntimeTool, EntityHandleTool> usefulToolList
         {
             get
             {
@@ -36,7 +36,7 @@ namespace LorviZa.View3D
         private float m_refY;
         private float m_refZ;
 
-        public override bool Create(StructurePrefabBase structurePrefab)
+        public bool Create(StructurePrefabBase structurePrefab)
         {
             return true;
         }
@@ -47,7 +47,7 @@ namespace LorviZa.View3D
         }
 
 
-        public override void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleBeforeDrag(RuntimeTool tool, BaseHandle handle)
         {
             if (tool == RuntimeTool.Scale && handle != null)
             {
@@ -60,7 +60,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public override void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleDrag(RuntimeTool tool, BaseHandle handle)
         {
             
         }
@@ -69,7 +69,7 @@ namespace LorviZa.View3D
         /// Clamps only once the drag ends, so the scale may leave the 0.1 to 1000 range while
         /// dragging and snaps back on release.
         /// </summary>
-        public override void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
+        public void OnHandleEndDrag(RuntimeTool tool, BaseHandle handle)
         {
             if (tool == RuntimeTool.Scale && handle != null)
             {

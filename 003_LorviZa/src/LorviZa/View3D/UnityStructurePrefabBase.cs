@@ -10,8 +10,8 @@ namespace LorviZa.View3D
     public interface UnityStructurePrefabBase
     {
         Dictionary<RuntimeTool, EntityHandleTool> usefulToolList { get; }
-        IIA.Model.StructureTypes StructureType { get; }
-        bool Create(IIA.Model.StructurePrefabBase structurePrefab);
+        LorviZa.Model.StructureTypes StructureType { get; }
+        bool Create(LorviZa.Model.StructurePrefabBase structurePrefab);
 
         /// <summary>
         /// Called in order: before the drag, on each drag frame, then when the drag ends.

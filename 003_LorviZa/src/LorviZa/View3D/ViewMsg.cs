@@ -1,6 +1,4 @@
 using UnityEngine;
-using HoloCore.Display;
-using HoloCore.Interaction.InteractSystem;
 
 namespace LorviZa.View3D
 { 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Video;
 
 namespace RenderHeads.Media.AVProMovieCapture
 {

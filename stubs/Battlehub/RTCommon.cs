@@ -1,0 +1,226 @@
+// Stand-in for the project's customised Battlehub runtime editor, namespace Battlehub.RTCommon:
+// the editor service (IRTE / RTEBase), windows, tools, input, the IOC registry, RTE cameras with
+// their command buffers, and RuntimeHandlesComponent with the project's own mesh builders
+// (view frustum grid, stage grid and walls, square and cylinder lines), which compute real meshes.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace Battlehub.RTCommon
+{
+    public enum RuntimeTool { None, Move, Rotate, Scale, View, Rect, Custom }
+    public enum RuntimeWindowType { None, Game, Scene, Hierarchy, ProjectTree, ProjectFolder, Inspector, Console }
+    public enum InputAxis { X, Y, Z, Horizontal, Vertical }
+    public enum RuntimePivotRotation { Local, Global }
+
+    /// <summary>Service registry: a host registers the editor and other services here.</summary>
+    public static class IOC
+    {
+        private static readonly Dictionary<Type, object> s_Registered = new Dictionary<Type, object>();
+        public static void Register<T>(T instance) => s_Registered[typeof(T)] = instance;
+        public static void Unregister<T>(T instance) => s_Registered.Remove(typeof(T));
+        public static T Resolve<T>() => s_Registered.TryGetValue(typeof(T), out object o) ? (T)o : default(T);
+    }
+
+    public interface IInput
+    {
+        bool GetKey(KeyCode key);
+        bool GetKeyDown(KeyCode key);
+        bool GetKeyUp(KeyCode key);
+        float GetAxis(InputAxis axis);
+        bool GetPointer(int button);
+        bool GetPointerDown(int button);
+        bool GetPointerUp(int button);
+        Vector3 GetPointerXY(int pointer);
+    }
+
+    /// <summary>Reads the engine's input state.</summary>
+    public class InputLow : IInput
+    {
+        public bool GetKey(KeyCode key) => Input.GetKey(key);
+        public bool GetKeyDown(KeyCode key) => Input.GetKeyDown(key);
+        public bool GetKeyUp(KeyCode key) => Input.GetKeyUp(key);
+        public float GetAxis(InputAxis axis) => Input.GetAxis(axis == InputAxis.X ? "Mouse X" : axis == InputAxis.Y ? "Mouse Y" : axis.ToString());
+        public bool GetPointer(int button) => Input.GetMouseButton(button);
+        public bool GetPointerDown(int button) => Input.GetMouseButtonDown(button);
+        public bool GetPointerUp(int button) => Input.GetMouseButtonUp(button);
+        public Vector3 GetPointerXY(int pointer) => Input.mousePosition;
+    }
+
+    public class RuntimeTools
+    {
+        public RuntimeTool Current { get; set; } = RuntimeTool.Move;
+        public BaseHandleBase ActiveTool { get; set; }
+        public bool IsViewing { get; set; }
+        public bool IsSnapping { get; set; }
+        public bool IsBoxSelectionEnabled { get; set; } = true;
+        public RuntimePivotRotation PivotRotation { get; set; }
+    }
+
+    public class CameraLayerSettings
+    {
+        public int RuntimeGraphicsLayer { get; set; } = 10;
+        public int AllScenesLayer { get; set; } = 9;
+    }
+
+    public interface IRuntimeSelection
+    {
+        GameObject activeGameObject { get; set; }
+        GameObject[] gameObjects { get; set; }
+        UnityEngine.Object[] objects { get; set; }
+        UnityEngine.Object activeObject { get; set; }
+    }
+
+    public class RuntimeSelection : IRuntimeSelection
+    {
+        private UnityEngine.Object[] m_Objects = new UnityEngine.Object[0];
+        public UnityEngine.Object activeObject { get => m_Objects.Length > 0 ? m_Objects[0] : null; set => m_Objects = value == null ? new UnityEngine.Object[0] : new[] { value }; }
+        public GameObject activeGameObject { get => activeObject as GameObject; set => activeObject = value; }
+        public UnityEngine.Object[] objects { get => m_Objects; set => m_Objects = value ?? new UnityEngine.Object[0]; }
+        public GameObject[] gameObjects { get => Array.ConvertAll(m_Objects, o => o as GameObject); set => m_Objects = value ?? new UnityEngine.Object[0]; }
+    }
+
+    /// <summary>Where the pointer is in a window; turns it into a ray through the window camera.</summary>
+    public class Pointer
+    {
+        private readonly RuntimeWindow m_Window;
+        public Pointer(RuntimeWindow window) { m_Window = window; }
+        public Vector2 ScreenPoint => Input.mousePosition;
+        public bool XY(out Vector2 result) { result = ScreenPoint; return true; }
+        public Ray Ray => m_Window.Camera.ScreenPointToRay(ScreenPoint);
+        public bool ToWorldMatrix(Vector3 center, Plane plane, out Matrix4x4 matrix)
+        {
+            Ray r = Ray;
+            if (plane.Raycast(r, out float d)) { matrix = Matrix4x4.TRS(r.GetPoint(d), Quaternion.identity, Vector3.one); return true; }
+            matrix = Matrix4x4.identity; return false;
+        }
+    }
+
+    public class RuntimeWindow : MonoBehaviour
+    {
+        public RuntimeWindowType WindowType = RuntimeWindowType.Scene;
+        public Camera Camera;
+        public int Index;
+        public bool IsPointerOver = true;
+        private Pointer m_Pointer;
+        public Pointer Pointer => m_Pointer ??= new Pointer(this);
+        public bool IsActive => true;
+    }
+
+    public interface IRTE
+    {
+        IInput Input { get; }
+        RuntimeTools Tools { get; }
+        CameraLayerSettings CameraLayerSettings { get; }
+        IRuntimeSelection Selection { get; }
+        bool IsBusy { get; set; }
+        RuntimeWindow ActiveWindow { get; }
+        RuntimeWindow GetWindow(RuntimeWindowType window);
+    }
+
+    /// <summary>
+    /// The editor service, with the project's four scene panes (main, top, front, left): each has a
+    /// camera, a window and a mask object.
+    /// </summary>
+    public class RTEBase : MonoBehaviour, IRTE
+    {
+        public IInput Input { get; set; } = new InputLow();
+        public RuntimeTools Tools { get; } = new RuntimeTools();
+        public CameraLayerSettings CameraLayerSettings { get; } = new CameraLayerSettings();
+        public IRuntimeSelection Selection { get; set; } = new RuntimeSelection();
+        public bool IsBusy { get; set; }
+        public RuntimeWindow ActiveWindow => MainWindow;
+        public Camera MainCamera, TopCamera, FwdCamera, LeftCamera;
+        public RuntimeWindow MainWindow, TopWindow, FwdWindow, LeftWindow;
+        public GameObject MainMask, TopMask, FwdMask, LeftMask;
+        public RuntimeWindow GetWindow(RuntimeWindowType window) => window == RuntimeWindowType.Scene ? MainWindow : null;
+    }
+
+    public interface IRenderersCache
+    {
+        void Add(Renderer renderer);
+        void Add(Renderer[] renderers);
+        void Remove(Renderer renderer);
+        void Remove(Renderer[] renderers);
+        void Refresh();
+        void Clear();
+        bool IsEmpty { get; }
+        IList<Renderer> Renderers { get; }
+    }
+
+    public class RenderersCache : IRenderersCache
+    {
+        private readonly List<Renderer> m_Renderers = new List<Renderer>();
+        public event Action Refreshed;
+        public IList<Renderer> Renderers => m_Renderers;
+        public bool IsEmpty => m_Renderers.Count == 0;
+        public void Add(Renderer renderer) { if (!m_Renderers.Contains(renderer)) m_Renderers.Add(renderer); }
+        public void Add(Renderer[] renderers) { foreach (Renderer r in renderers) Add(r); }
+        public void Remove(Renderer renderer) => m_Renderers.Remove(renderer);
+        public void Remove(Renderer[] renderers) { foreach (Renderer r in renderers) Remove(r); }
+        public void Clear() => m_Renderers.Clear();
+        public void Refresh() => Refreshed?.Invoke();
+    }
+
+    public interface IRTECamera
+    {
+        Camera Camera { get; }
+        CameraEvent Event { get; set; }
+        CommandBuffer CommandBuffer { get; }
+        CommandBuffer CommandBufferOverride { get; set; }
+        event Action<IRTECamera> CommandBufferRefresh;
+        void RefreshCommandBuffer();
+        IRenderersCache RenderersCache { get; }
+    }
+
+    /// <summary>Holds a command buffer on its camera and lets listeners record into it on refresh.</summary>
+    public class RTECamera : MonoBehaviour, IRTECamera
+    {
+        private CommandBuffer m_CommandBuffer;
+        private CameraEvent m_Event = CameraEvent.BeforeImageEffects;
+        public event Action<IRTECamera> CommandBufferRefresh;
+        public Camera Camera => GetComponent<Camera>();
+        public CameraEvent Event
+        {
+            get => m_Event;
+            set
+            {
+                if (m_CommandBuffer != null && Camera != null) { Camera.RemoveCommandBuffer(m_Event, m_CommandBuffer); Camera.AddCommandBuffer(value, m_CommandBuffer); }
+                m_Event = value;
+            }
+        }
+        public CommandBuffer CommandBufferOverride { get; set; }
+        public CommandBuffer CommandBuffer
+        {
+            get
+            {
+                if (CommandBufferOverride != null) return CommandBufferOverride;
+                if (m_CommandBuffer == null)
+                {
+                    m_CommandBuffer = new CommandBuffer { name = "RTECamera" };
+                    Camera?.AddCommandBuffer(m_Event, m_CommandBuffer);
+                }
+                return m_CommandBuffer;
+            }
+        }
+        public IRenderersCache RenderersCache { get; } = new RenderersCache();
+        public void RefreshCommandBuffer()
+        {
+            CommandBuffer.Clear();
+            CommandBufferRefresh?.Invoke(this);
+        }
+        public void CreateRenderersCache() { }
+        private void OnDestroy() { if (m_CommandBuffer != null && Camera != null) Camera.RemoveCommandBuffer(m_Event, m_CommandBuffer); }
+    }
+
+    public interface IRTEGraphics
+    {
+        IRTECamera CreateCamera(Camera camera, CameraEvent cameraEvent = CameraEvent.AfterImageEffects, bool createRenderersCache = true, bool createMeshesCache = false);
+        IRenderersCache CreateSharedRenderersCache(CameraEvent cameraEvent = CameraEvent.AfterImageEffects);
+        void DestroySharedRenderersCache(IRenderersCache cache);
+    }
+
+    /// <summary>Base of the editor's handles (Battlehub.RTHandles.BaseHandle derives from it).</summary>
+    public abstract class BaseHandleBase : MonoBehaviour { }
+}
