@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.IO;
+using LorviZa.Service;
 
 
 /***********************************************

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LorviZa.Model;
+using IndieMarc.TriplanarTerrain;
+using RenderHeads.Media.AVProMovieCapture;
 /// <summary>
 /// 投射比、レンズシフトを使って、動的にレンダリングテクスチャを生成する。
 /// </summary>

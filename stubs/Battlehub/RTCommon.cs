@@ -224,3 +224,15 @@ namespace Battlehub.RTCommon
     /// <summary>Base of the editor's handles (Battlehub.RTHandles.BaseHandle derives from it).</summary>
     public abstract class BaseHandleBase : MonoBehaviour { }
 }
+
+namespace Battlehub.RTCommon
+{
+    /// <summary>Per-object locks that keep the handles from moving, rotating or scaling along an axis.</summary>
+    public class LockAxes : MonoBehaviour
+    {
+        public bool PositionX, PositionY, PositionZ;
+        public bool RotationX, RotationY, RotationZ, RotationFree, RotationScreen;
+        public bool ScaleX, ScaleY, ScaleZ;
+        public bool PivotRotation;
+    }
+}

@@ -174,7 +174,7 @@ namespace Battlehub.RTCommon
         public IRTE Editor => IOC.Resolve<IRTE>();
         public RuntimeWindow Window;
         public Vector3 Pivot;
-        public virtual void Focus(FocusMode mode)
+        public virtual void Focus(Battlehub.RTHandles.FocusMode mode)
         {
             if (Window?.Camera == null) return;
             Window.Camera.transform.LookAt(Pivot);
@@ -185,7 +185,7 @@ namespace Battlehub.RTCommon
             Vector3 c = Vector3.zero;
             foreach (Transform t in targets) c += t.position;
             Pivot = c / targets.Length;
-            Focus(FocusMode.Selected);
+            Focus(Battlehub.RTHandles.FocusMode.Selected);
         }
     }
 

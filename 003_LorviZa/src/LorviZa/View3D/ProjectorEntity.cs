@@ -7,6 +7,7 @@ using LorviZa.Model;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
+using LorviZa.Service;
 
 namespace LorviZa.View3D
 {

@@ -12,6 +12,7 @@ using UnityEngine;
 using static GarvoLio.Data.StructureSettingProperties;
 using Debug = UnityEngine.Debug;
 using Mesh = UnityEngine.Mesh;
+using LorviZa.Service;
 
 namespace LorviZa.View3D
 {

@@ -5,6 +5,7 @@ using System.IO;
 using UnityEngine.Rendering;
 using Battlehub.Utils;
 using System;
+using LorviZa.Service;
 
 namespace LorviZa.View3D
 {

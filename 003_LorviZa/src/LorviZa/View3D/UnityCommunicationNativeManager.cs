@@ -1,6 +1,7 @@
 using System;
 using LorviZa.Model;
 using UnityEngine;
+using LorviZa.Service;
 namespace LorviZa.View3D
 {
 /// <summary>
