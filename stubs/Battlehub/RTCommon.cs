@@ -70,6 +70,7 @@ namespace Battlehub.RTCommon
         GameObject[] gameObjects { get; set; }
         UnityEngine.Object[] objects { get; set; }
         UnityEngine.Object activeObject { get; set; }
+        void Select(UnityEngine.Object activeObject, UnityEngine.Object[] selection);
     }
 
     public class RuntimeSelection : IRuntimeSelection
@@ -79,6 +80,14 @@ namespace Battlehub.RTCommon
         public GameObject activeGameObject { get => activeObject as GameObject; set => activeObject = value; }
         public UnityEngine.Object[] objects { get => m_Objects; set => m_Objects = value ?? new UnityEngine.Object[0]; }
         public GameObject[] gameObjects { get => Array.ConvertAll(m_Objects, o => o as GameObject); set => m_Objects = value ?? new UnityEngine.Object[0]; }
+        /// <summary>Selects the objects, with <paramref name="activeObject"/> first.</summary>
+        public void Select(UnityEngine.Object activeObject, UnityEngine.Object[] selection)
+        {
+            var list = new List<UnityEngine.Object>();
+            if (activeObject != null) list.Add(activeObject);
+            if (selection != null) foreach (var o in selection) if (o != null && !list.Contains(o)) list.Add(o);
+            m_Objects = list.ToArray();
+        }
     }
 
     /// <summary>Where the pointer is in a window; turns it into a ray through the window camera.</summary>
@@ -89,6 +98,7 @@ namespace Battlehub.RTCommon
         public Vector2 ScreenPoint => Input.mousePosition;
         public bool XY(out Vector2 result) { result = ScreenPoint; return true; }
         public Ray Ray => m_Window.Camera.ScreenPointToRay(ScreenPoint);
+        public static implicit operator Ray(Pointer pointer) => pointer.Ray;
         public bool ToWorldMatrix(Vector3 center, Plane plane, out Matrix4x4 matrix)
         {
             Ray r = Ray;
@@ -141,6 +151,7 @@ namespace Battlehub.RTCommon
     {
         void Add(Renderer renderer);
         void Add(Renderer[] renderers);
+        void Add(Renderer[] renderers, bool isOverlay, bool isOutline);
         void Remove(Renderer renderer);
         void Remove(Renderer[] renderers);
         void Refresh();
@@ -157,6 +168,7 @@ namespace Battlehub.RTCommon
         public bool IsEmpty => m_Renderers.Count == 0;
         public void Add(Renderer renderer) { if (!m_Renderers.Contains(renderer)) m_Renderers.Add(renderer); }
         public void Add(Renderer[] renderers) { foreach (Renderer r in renderers) Add(r); }
+        public void Add(Renderer[] renderers, bool isOverlay, bool isOutline) => Add(renderers);
         public void Remove(Renderer renderer) => m_Renderers.Remove(renderer);
         public void Remove(Renderer[] renderers) { foreach (Renderer r in renderers) Remove(r); }
         public void Clear() => m_Renderers.Clear();

@@ -5,6 +5,7 @@
 // them in the global namespace; the scene component and gizmo are in Battlehub.RTEditor.
 using System.Collections.Generic;
 using Battlehub.RTCommon;
+using Battlehub.RTHandles;
 using LorviZa.View3D;
 using UnityEngine;
 using UnityEngine.Events;
@@ -12,16 +13,11 @@ using UnityEngine.Events;
 namespace Battlehub.RTHandles
 {
     public enum FocusMode { Default, Selected, AllObjects }
-
-    public class PositionHandle : BaseHandle { }
-    public class RotationHandle : BaseHandle { }
-    public class ScaleHandle : BaseHandle { }
-    public class RectTool : BaseHandle { }
+    public enum RuntimeHandleAxis { None = 0, X = 1, Y = 2, Z = 4, XY = 8, XZ = 16, YZ = 32, Snap = 64, Screen = 128, Free = 256 }
 }
 
 namespace Battlehub.RTCommon
 {
-    public enum RuntimeHandleAxis { None = 0, X = 1, Y = 2, Z = 4, XY = 8, XZ = 16, YZ = 32, Snap = 64, Screen = 128, Free = 256 }
 
     public class LockObject
     {
@@ -37,6 +33,9 @@ namespace Battlehub.RTCommon
     /// </summary>
     public abstract class BaseHandle : BaseHandleBase
     {
+        private static readonly List<BaseHandle> s_All = new List<BaseHandle>();
+        /// <summary>Every handle that has woken up and is not destroyed.</summary>
+        public static BaseHandle[] AllHandles => s_All.ToArray();
         public BaseHandleUnityEvent BeforeDrag = new BaseHandleUnityEvent();
         public BaseHandleUnityEvent Drag = new BaseHandleUnityEvent();
         public BaseHandleUnityEvent Drop = new BaseHandleUnityEvent();
@@ -68,19 +67,20 @@ namespace Battlehub.RTCommon
         protected virtual float CurrentGridUnitSize => SizeOfGrid;
         protected float EffectiveGridUnitSize => SnapToGrid ? CurrentGridUnitSize : 0f;
         protected LockObject SharedLockObject { get; set; } = new LockObject();
-        protected bool IsWindowActive => Window != null && Window.IsActive;
+        public bool IsWindowActive => Window != null && Window.IsActive;
         public RuntimeHandleAxis SelectedAxis { get => m_SelectedAxis; set => m_SelectedAxis = value; }
         protected Plane DragPlane { get => m_DragPlane; set => m_DragPlane = value; }
 
         protected virtual void Awake()
         {
+            s_All.Add(this);
             RuntimeHandlesComponent.InitializeIfRequired(ref Appearance);
             if (Window == null && Editor != null) Window = Editor.GetWindow(RuntimeWindowType.Scene);
         }
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { EndDrag(); }
-        protected virtual void OnDestroy() { }
+        protected virtual void OnDestroy() { s_All.Remove(this); }
         protected virtual void Update() { UpdateOverride(); }
         protected virtual void UpdateOverride()
         {
@@ -129,6 +129,11 @@ namespace Battlehub.RTCommon
         }
         protected Plane GetDragPlane(Matrix4x4 matrix, Vector3 axis) => new Plane(matrix.MultiplyVector(axis).normalized, matrix.MultiplyPoint(Vector3.zero));
         protected bool GetPointOnDragPlane(Pointer pointer, out Vector3 point) => GetPointOnDragPlane(DragPlane, pointer, out point);
+        protected bool GetPointOnDragPlane(Ray ray, out Vector3 point)
+        {
+            if (DragPlane.Raycast(ray, out float d)) { point = ray.GetPoint(d); return true; }
+            point = Vector3.zero; return false;
+        }
         protected bool GetPointOnDragPlane(Plane plane, Pointer pointer, out Vector3 point)
         {
             Ray r = pointer.Ray;
@@ -149,7 +154,6 @@ namespace Battlehub.RTCommon
     {
         protected BaseHandle m_handle;
         protected IRTE m_editor;
-        public bool setSwitch;
         public BaseHandle Handle { get => m_handle; set => m_handle = value; }
 
         protected virtual void Start()
@@ -157,9 +161,13 @@ namespace Battlehub.RTCommon
             if (m_handle == null) m_handle = GetComponent<BaseHandle>();
             m_editor = m_handle != null ? m_handle.Editor : IOC.Resolve<IRTE>();
         }
+        private bool m_Switch = true;
+        /// <summary>Turns the input on or off; while off the handle is not dragged.</summary>
+        public void setSwitch(bool on) { m_Switch = on; }
+
         protected virtual void Update()
         {
-            if (m_handle == null || m_editor == null) return;
+            if (m_handle == null || m_editor == null || !m_Switch) return;
             if (BeginDragAction()) m_handle.BeginDrag();
             else if (EndDragAction()) m_handle.EndDrag();
             else if (m_handle.IsDragging) m_handle.Dragging();
@@ -167,6 +175,11 @@ namespace Battlehub.RTCommon
         protected virtual bool BeginDragAction() => m_editor.Input.GetPointerDown(0);
         protected virtual bool EndDragAction() => m_editor.Input.GetPointerUp(0);
     }
+
+    public class PositionHandle : BaseHandle { }
+    public class RotationHandle : BaseHandle { }
+    public class ScaleHandle : BaseHandle { }
+    public class RectTool : BaseHandle { }
 
     /// <summary>The scene view's camera controller: its pivot and the project's position/rotation setters.</summary>
     public class RuntimeSelectionComponent : MonoBehaviour
@@ -202,13 +215,14 @@ namespace Battlehub.RTEditor
             CameraTransform.position = position;
             cameraPositionChangeCallback?.Invoke(position);
         }
-        public void SetRotition(Quaternion rotation)
+        /// <summary>Turns the scene camera to the Euler angles.</summary>
+        public void SetRotition(Vector3 eulerAngles)
         {
             if (CameraTransform == null) return;
-            CameraTransform.rotation = rotation;
-            cameraRotationChangeCallback?.Invoke(rotation);
+            CameraTransform.eulerAngles = eulerAngles;
+            cameraRotationChangeCallback?.Invoke(CameraTransform.rotation);
         }
-        public void SetPositionAndRotition(Vector3 position, Quaternion rotation) { SetPosition(position); SetRotition(rotation); }
+        public void SetPositionAndRotition(Vector3 position, Vector3 eulerAngles) { SetPosition(position); SetRotition(eulerAngles); }
         public void SetCameraPositionAndPivot(Vector3 position, Vector3 pivot)
         {
             Pivot = pivot;

@@ -44,7 +44,9 @@ namespace TMPro
             set => m_Alignment = (TextAlignmentOptions)(((int)m_Alignment & 0xFF) | (int)value);
         }
         /// <summary>Estimated size of the text: half an em per character, one em per line.</summary>
-        public Vector2 GetPreferredValues()
+        public Vector2 GetPreferredValues() => GetPreferredValues(text);
+        public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues(text);
+        public Vector2 GetPreferredValues(string text)
         {
             string[] lines = (text ?? "").Split('\n');
             int longest = 0;

@@ -190,6 +190,8 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
         public void Stop(string name) { isPlaying = false; }
         public bool IsPlaying(string name) => isPlaying;
+        /// <summary>Applies the current state of the playing clip to the animated objects.</summary>
+        public void Sample() { }
     }
 
     public sealed class AudioClip : Object { }
@@ -202,6 +204,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
+        public void PlayOneShot(AudioClip clip) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
 }
@@ -426,6 +429,12 @@ namespace Unity.VisualScripting
 {
     public static class ComponentHolderProtocol
     {
+        /// <summary>The rect's bounds in its own space.</summary>
+        public static UnityEngine.Bounds CalculateRelativeRectTransformBounds(this UnityEngine.RectTransform transform)
+        {
+            UnityEngine.Rect r = transform.rect;
+            return new UnityEngine.Bounds(new UnityEngine.Vector3(r.center.x, r.center.y, 0f), new UnityEngine.Vector3(r.width, r.height, 0f));
+        }
         public static T GetOrAddComponent<T>(this UnityEngine.GameObject gameObject) where T : UnityEngine.Component
         {
             T c = gameObject.GetComponent<T>();

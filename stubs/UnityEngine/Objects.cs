@@ -75,6 +75,9 @@ namespace UnityEngine
 
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
         public static T FindObjectOfType<T>() where T : Object => FindFirstObjectByType<T>();
+        public static Object FindObjectOfType(Type type) =>
+            Scene.Roots.ToArray().SelectMany(r => r.transform.Walk()).Where(g => g.activeInHierarchy)
+                .SelectMany(g => new Object[] { g }.Concat(g.Components)).FirstOrDefault(o => type.IsInstanceOfType(o));
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None);
         public static T[] FindObjectsByType<T>(FindObjectsSortMode mode) where T : Object
         {
@@ -106,11 +109,13 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            Transform t = new Transform();
+            // A Transform subclass among the components (RectTransform) takes the place of the Transform.
+            Type transformType = Array.Find(components, c => typeof(Transform).IsAssignableFrom(c)) ?? typeof(Transform);
+            Transform t = (Transform)Activator.CreateInstance(transformType, true);
             t.m_GameObject = this;
             Components.Add(t);
             Scene.Roots.Add(this);
-            foreach (Type type in components) AddComponent(type);
+            foreach (Type type in components) if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
         }
 
         public Transform transform => (Transform)Components[0];

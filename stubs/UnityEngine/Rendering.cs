@@ -67,13 +67,17 @@ namespace UnityEngine
         public void GetColors(List<Color> c) { c.Clear(); c.AddRange(m_Colors); }
         public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_UV = uvs.ToArray(); else if (channel == 1) m_UV2 = uvs.ToArray(); }
         public void SetUVs(int channel, Vector2[] uvs) { if (channel == 0) m_UV = (Vector2[])uvs.Clone(); else if (channel == 1) m_UV2 = (Vector2[])uvs.Clone(); }
+        public void SetUVs(int channel, List<Vector3> uvs) => SetUVs(channel, uvs.ConvertAll(v => (Vector2)v));
+        public void GetUVs(int channel, List<Vector3> uvs) { uvs.Clear(); foreach (Vector2 v in channel == 0 ? m_UV : m_UV2) uvs.Add(v); }
         public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(channel == 0 ? m_UV : m_UV2); }
         public void SetTriangles(int[] t, int submesh) => SetTriangles(t, submesh, true);
         public void SetTriangles(int[] t, int submesh, bool calculateBounds) => SetIndices(t, MeshTopology.Triangles, submesh, calculateBounds);
         public void SetTriangles(List<int> t, int submesh) => SetIndices(t.ToArray(), MeshTopology.Triangles, submesh, true);
         public void SetTriangles(List<int> t, int submesh, bool calculateBounds) => SetIndices(t.ToArray(), MeshTopology.Triangles, submesh, calculateBounds);
+        public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(GetTriangles(submesh)); }
         public int[] GetTriangles(int submesh) => m_Topology[submesh] == MeshTopology.Triangles ? (int[])m_Indices[submesh].Clone() : new int[0];
         public void SetIndices(int[] indices, MeshTopology topology, int submesh) => SetIndices(indices, topology, submesh, true);
+        public void SetIndices(List<int> indices, MeshTopology topology, int submesh, bool calculateBounds) => SetIndices(indices.ToArray(), topology, submesh, calculateBounds);
         public void SetIndices(List<int> indices, MeshTopology topology, int submesh) => SetIndices(indices.ToArray(), topology, submesh, true);
         public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds)
         {
@@ -196,6 +200,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        /// <summary>Casts the ray against this collider's bounds only.</summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.RaycastOne(this, ray, out hitInfo, maxDistance);
         public Bounds bounds => GetComponent<Renderer>()?.bounds ?? new Bounds(transform.position, Vector3.zero);
     }
     public class MeshCollider : Collider
@@ -235,6 +241,7 @@ namespace UnityEngine
         public void SetFloat(int id, float v) => m_Props["#" + id] = v;
         public float GetFloat(string name) => Get(name, 0f);
         public void SetInt(string name, int v) => m_Props[name] = (float)v;
+        public void SetInteger(string name, int v) => m_Props[name] = (float)v;
         public int GetInt(string name) => (int)Get(name, 0f);
         public void SetColor(string name, Color v) => m_Props[name] = v;
         public void SetColor(int id, Color v) => m_Props["#" + id] = v;
@@ -383,6 +390,7 @@ namespace UnityEngine
         }
         public GateFitMode gateFit { get; set; } = GateFitMode.Horizontal;
         public DepthTextureMode depthTextureMode { get; set; }
+        public float stereoSeparation { get; set; } = 0.022f;
         public bool allowHDR { get; set; } = true;
         public bool allowMSAA { get; set; } = true;
         public bool useOcclusionCulling { get; set; } = true;
@@ -494,6 +502,7 @@ namespace UnityEngine
         public float bounceIntensity { get; set; } = 1f;
         public bool useColorTemperature { get; set; }
         public float colorTemperature { get; set; } = 6570f;
+        public uint renderingLayerMask { get; set; } = 1;
     }
 
     public static class GL
@@ -574,6 +583,13 @@ namespace UnityEngine
                 }
             }
             return hit;
+        }
+        internal static bool RaycastOne(Collider c, Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default(RaycastHit);
+            if (!IntersectBounds(ray, c.bounds, out float d) || d > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c, normal = -ray.direction };
+            return true;
         }
         private static bool IntersectBounds(Ray r, Bounds b, out float dist)
         {

@@ -1243,7 +1243,7 @@ namespace LorviZa.View3D
                 obj.transform.SetParent(gameObject.transform);
                 obj.transform.SetPositionAndRotation(cameraDisplay.transform.position, cameraDisplay.transform.rotation);
                 light = obj.AddComponent<Light>();
-                light.type = LightType.Spot;
+                light.type = UnityEngine.LightType.Spot;
                 light.shadows = LightShadows.Soft;
             }
             // Cookie aspect comes from the sensor size, so a SensorSizeY of zero would make it

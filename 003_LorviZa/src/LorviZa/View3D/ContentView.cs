@@ -102,7 +102,7 @@ public class ContentView : IView
       BaseEntity entity = EntityManager.Instance.FilterEntity(result);
       if (entity != null)
       {
-        if (entity.type == EntityType.Wall)
+        if (entity.type == (int)ObjectTypes.Stage)
           CreateEntityDir = (startHit.normal + raycastHit.normal) / 2;
       }
     }
@@ -178,7 +178,7 @@ public class ContentView : IView
       BaseEntity entity = EntityManager.Instance.FilterEntity(result);
       if (entity != null)
       {
-        if (entity.type == EntityType.Wall)
+        if (entity.type == (int)ObjectTypes.Stage)
         {
           startPoint = raycastHit.point;
           CreateEntityDir = raycastHit.normal;

@@ -47,10 +47,4 @@ namespace LorviZa.View3D
         TapelineView, // メジャー関連
     }
 
-    public enum ViewPortType
-    {
-        View3D,    // 3D表示。
-        ThreeViews, // 3面図表示。
-    }
-
 }

@@ -291,7 +291,7 @@ namespace LorviZa.View3D {
                 }
 
                 // カメラ
-                Camera mainCamera = ei.GetWindow(RuntimeWindowType.Scene).Camera;
+                Camera mainCamera = m_editor.GetWindow(RuntimeWindowType.Scene).Camera;
                 var targetWorldPos = this.gameObject.transform.position;
 
                 // カメラ方向
@@ -484,7 +484,7 @@ namespace LorviZa.View3D {
         // カメラから見るLEDディスプレイ表示面の視野角を更新
         private void UpdateDisPlayViewAng() {
             // 面からカメラへのベクトル
-            Vector3 displayToCamVec = (ei.GetWindow(RuntimeWindowType.Scene).Camera.transform.position - screen.transform.position).normalized;
+            Vector3 displayToCamVec = (m_editor.GetWindow(RuntimeWindowType.Scene).Camera.transform.position - screen.transform.position).normalized;
 
             // カメラ方向
             float verticalAngle = CalculateVerticalAngle(displayToCamVec, screen.transform.up);

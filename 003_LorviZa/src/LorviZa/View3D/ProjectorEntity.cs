@@ -465,7 +465,7 @@ namespace LorviZa.View3D
         {
             var go = new GameObject("component");
             projector = go.AddComponent<Light>();
-            projector.type = LightType.Spot;
+            projector.type = UnityEngine.LightType.Spot;
             projector.intensity = 10;
             projector.range = 1000;
             projector.cookie = cookie;
@@ -751,7 +751,7 @@ namespace LorviZa.View3D
             m_data.AdjustInfo.LensShiftH = shifth;
             if (projector)
             {
-                translationX = m_data.AdjustInfo.LensShiftH / 100f;
+                translationX = (float)(m_data.AdjustInfo.LensShiftH / 100f);
                 calcDataFisheye.LensShiftH = translationX;
                 CalculateProjectiveRatioDef();
             }
@@ -765,7 +765,7 @@ namespace LorviZa.View3D
                 // Shift is given in percent: 25 becomes 0.25 of the native image. The lens's
                 // vertical offset is added so that the frame and the LensShiftVp polygon share one
                 // frame.
-                translationY = m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV;
+                translationY = (float)(m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV);
                 calcDataFisheye.LensShiftV = translationY;
                 CalculateProjectiveRatioDef();
             }
@@ -803,8 +803,8 @@ namespace LorviZa.View3D
                 localLensShiftVps[i].y = m_data.ProjectorAndLensTypeObject.LensShiftVp[i].y + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV;
             }
 
-            translationY = m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV;
-            translationX = m_data.AdjustInfo.LensShiftH / 100f;
+            translationY = (float)(m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV);
+            translationX = (float)(m_data.AdjustInfo.LensShiftH / 100f);
 
             bool tmpFish = m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FISHEYE;
 
@@ -2521,7 +2521,7 @@ namespace LorviZa.View3D
                 GameObject.DestroyImmediate(projectorModel, true);
             }
 
-            projectorModel = StructurePrefabManager.Instance.CreateStructurePrefabImport(mlInfo);
+            projectorModel = StructurePrefabManager.Instance.CreateStructurePrefabImport(mlInfo, false, null, null);
             projectorModel.name = "ProjectorModel";
             projectorModel.transform.SetParent(_model.transform);
             projectorModel.transform.localRotation = Quaternion.identity;

@@ -129,7 +129,7 @@ namespace LorviZa.View3D
                     // before it is pushed, so the host receives the current view and not the last
                     // stored one.
                     SceneObject.ConfigInfo.Center = new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-                    SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localEulerAngles.iiaEularAngles();
+                    SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
                     SceneObject.Fov = EditorCamera.fieldOfView;
                     customPlayAniObj = false;
                     UpdateToWpf();
@@ -266,7 +266,7 @@ namespace LorviZa.View3D
             // The saved object is refreshed from wherever the camera stopped, then pushed to the
             // host.
             SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localEulerAngles.iiaEularAngles();
+            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
             SceneObject.Fov = EditorCamera.fieldOfView;
             Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
             Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
@@ -281,7 +281,7 @@ namespace LorviZa.View3D
         {
             yield return new WaitForSeconds(0);
             SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localEulerAngles.iiaEularAngles();
+            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
             SceneObject.Fov = EditorCamera.fieldOfView;
             Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
             Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
@@ -320,7 +320,7 @@ namespace LorviZa.View3D
                 EditorCamera.fieldOfView = playIngSceneList[playIngSceneList.Count - 1].Fov;
             }
             SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localEulerAngles.iiaEularAngles();
+            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
             SceneObject.Fov = EditorCamera.fieldOfView;
             Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
             Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);

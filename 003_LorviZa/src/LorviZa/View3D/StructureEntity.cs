@@ -135,7 +135,7 @@ namespace LorviZa.View3D
                     var importInfo = m_data.StructurePrefab as StructureImport;
 
                     MeshLoadService meshLoadService = new MeshLoadService();
-                    var meshResult = meshLoadService.LoadFile(importInfo.ModelFilePath);
+                    var meshResult = meshLoadService.LoadFile(importInfo.ModelFilePath, "");
 
                     // A failed load only sets FBXResult to false. Building the model continues
                     // with the same result.
@@ -1567,7 +1567,7 @@ namespace LorviZa.View3D
             }
 
             MeshLoadService meshLoadService = new MeshLoadService();
-            var meshResult = meshLoadService.LoadFile(path);
+            var meshResult = meshLoadService.LoadFile(path, "");
 
             if (meshResult == null || meshResult.mesh == null || meshResult.mesh.Count <= 0)
             {

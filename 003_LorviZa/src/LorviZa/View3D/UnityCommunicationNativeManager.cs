@@ -115,6 +115,16 @@ public class UnityCommunicationNativeManager
     return UnityCommunicationNative.GetVideoFrame(textureReceiver);
   }
 
+  public int GetTextureSenderRenderStatus(IntPtr textureSender)
+  {
+    return UnityCommunicationNative.GetTextureSenderRenderStatus(textureSender);
+  }
+
+  public void TextureSenderRenderFrame(IntPtr textureSender)
+  {
+    UnityCommunicationNative.TextureSenderRenderFrame(textureSender);
+  }
+
   public IntPtr OutputTextureImage()
   {
     return UnityCommunicationNative.OutputTextureImage();

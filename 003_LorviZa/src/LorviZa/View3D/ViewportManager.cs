@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Unity.VisualScripting;
+using LorviZa.Model;
 using UnityEngine;
 using UnityEngine.Rendering;
 
