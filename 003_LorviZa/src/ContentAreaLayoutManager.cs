@@ -461,22 +461,22 @@ public class ContentAreaLayoutManager : MonoBehaviour
 			Vector3 posOffset = new Vector3(scale * 0.5f, -scale * 0.5f, 0f);
 			startObj.SetActive(true);
 
-			if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.NONE)
+			if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape)
 			{
 				recrPos = new Vector3(center.x + rect.x - rect.width * 0.5f, rect.y + rect.height * 0.5f, startObj.transform.position.z);
 				posOffset = new Vector3(scale * 0.5f, -scale * 0.5f, 0f);
 			}
-			else if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.RIGHT_TO_LEFT)
+			else if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_Clockwise)
 			{
 				recrPos = new Vector3(center.x + rect.x + rect.width * 0.5f, rect.y + rect.height * 0.5f, startObj.transform.position.z);
 				posOffset = new Vector3(-scale * 0.5f, -scale * 0.5f, 0f);
 			}
-			else if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.BOTTOM_TO_TOP)
+			else if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
 			{
 				recrPos = new Vector3(center.x + rect.x + rect.width * 0.5f, rect.y - rect.height * 0.5f, startObj.transform.position.z);
 				posOffset = new Vector3(-scale * 0.5f, scale * 0.5f, 0f);
 			}
-			else if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.TOP_TO_BOTTOM)
+			else if (ImageDir == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_CounterClockwise)
 			{
 				recrPos = new Vector3(center.x + rect.x - rect.width * 0.5f, rect.y - rect.height * 0.5f, startObj.transform.position.z);
 				posOffset = new Vector3(scale * 0.5f, scale * 0.5f, 0f);

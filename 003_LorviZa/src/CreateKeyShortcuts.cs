@@ -40,7 +40,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -51,9 +51,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Multiple Select",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -66,7 +66,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Middle,
+                    MouseSource = MouseButtonTypes.MouseMiddle,
                     OperationType = OperationTypes.OnMouseHoldDrag,
                     
                 },TitleGroup = ""
@@ -79,7 +79,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.ScrollWheel,
+                    MouseSource = MouseButtonTypes.MouseWheel,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -92,7 +92,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseHold,
                     
                 },TitleGroup = ""
@@ -105,7 +105,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -116,9 +116,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Range Select",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDrag,
                     
                 },TitleGroup = ""
@@ -129,9 +129,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Orbit",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftAlt },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Alt },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDrag,
                     
                 },TitleGroup = ""
@@ -142,9 +142,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Dolly",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftAlt },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Alt },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseHold,
                     
                 },TitleGroup = ""
@@ -179,7 +179,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -190,9 +190,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Multiple Select",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -205,7 +205,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Middle,
+                    MouseSource = MouseButtonTypes.MouseMiddle,
                     OperationType = OperationTypes.OnMouseHoldDrag,
                     
                 },TitleGroup = ""
@@ -216,9 +216,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Pan",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftAlt },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Alt },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDrag,
                     
                 },TitleGroup = ""
@@ -231,7 +231,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.ScrollWheel,
+                    MouseSource = MouseButtonTypes.MouseWheel,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -254,9 +254,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "First Person Rotate",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftAlt },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Alt },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseHold,
                     
                 },TitleGroup = ""
@@ -269,7 +269,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -280,9 +280,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Range Select",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDrag,
                     
                 },TitleGroup = ""
@@ -295,7 +295,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDrag,
                     
                 },TitleGroup = ""
@@ -308,7 +308,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseHold,
                     
                 },TitleGroup = ""
@@ -338,7 +338,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -349,9 +349,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Multiple Select",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -364,7 +364,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Middle,
+                    MouseSource = MouseButtonTypes.MouseMiddle,
                     OperationType = OperationTypes.OnMouseHoldDrag,
                 },TitleGroup = ""
             },
@@ -376,7 +376,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.ScrollWheel,
+                    MouseSource = MouseButtonTypes.MouseWheel,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -389,7 +389,7 @@ public static class CreateKeyShortcuts
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Right,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnMouseDown,
                     
                 },TitleGroup = ""
@@ -400,9 +400,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Range Select",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Left,
+                    MouseSource = MouseButtonTypes.MouseLeft,
                     OperationType = OperationTypes.OnMouseDrag,
                     
                 },TitleGroup = ""
@@ -413,9 +413,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Orbit",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand },
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command },
                     UnityKeyboardKey = UnityKey.None,
-                    MouseSource = MouseButtonTypes.Middle,
+                    MouseSource = MouseButtonTypes.MouseMiddle,
                     OperationType = OperationTypes.OnMouseHoldDrag,
                     
                 },TitleGroup = ""
@@ -432,12 +432,12 @@ public static class CreateKeyShortcuts
             // New View Controls
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionTop2D,
+                Action = InputActionTypes.TopView2D,
                 DisplayName = "Top View (2D)",
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.Alpha1,
+                    UnityKeyboardKey = UnityKey.D1,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                 },
@@ -445,12 +445,12 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionFront2D,
+                Action = InputActionTypes.FrontView2D,
                 DisplayName = "Front View (2D)",
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.Alpha2,
+                    UnityKeyboardKey = UnityKey.D2,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                 },
@@ -458,12 +458,12 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionSide2D,
+                Action = InputActionTypes.SideView2D,
                 DisplayName = "Side View (2D)",
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.Alpha3,
+                    UnityKeyboardKey = UnityKey.D3,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                 },
@@ -471,12 +471,12 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionTop3D,
+                Action = InputActionTypes.TopView3D,
                 DisplayName = "Top View (3D)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftAlt},
-                    UnityKeyboardKey = UnityKey.Alpha1,
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Alt},
+                    UnityKeyboardKey = UnityKey.D1,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -484,12 +484,12 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionFront3D,
+                Action = InputActionTypes.FrontView3D,
                 DisplayName = "Front View (3D)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys>{UnityModifierKeys.LeftAlt},
-                    UnityKeyboardKey = UnityKey.Alpha2,
+                    UnityModifiers = new List<UnityModifierKeys>{UnityModifierKeys.Alt},
+                    UnityKeyboardKey = UnityKey.D2,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -497,12 +497,12 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionSide3D,
+                Action = InputActionTypes.SideView3D,
                 DisplayName = "Side View (3D)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys>{UnityModifierKeys.LeftAlt},
-                    UnityKeyboardKey = UnityKey.Alpha3,
+                    UnityModifiers = new List<UnityModifierKeys>{UnityModifierKeys.Alt},
+                    UnityKeyboardKey = UnityKey.D3,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -512,12 +512,12 @@ public static class CreateKeyShortcuts
 
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionFlip2D,
+                Action = InputActionTypes.FlipView,
                 DisplayName = "Flip View",
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.Alpha4,
+                    UnityKeyboardKey = UnityKey.D4,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -525,7 +525,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlection4Section,
+                Action = InputActionTypes.QuadView,
                 DisplayName = "Quad View",
                 Input = new InputCombination
                 {
@@ -538,7 +538,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionZoomToFitAll,
+                Action = InputActionTypes.FrameAll,
                 DisplayName = "Frame All",
                 Input = new InputCombination
                 {
@@ -551,11 +551,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionCameraBaseFront,
+                Action = InputActionTypes.CameraShiftFront,
                 DisplayName = "Camera Shift (Front)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.W,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -564,11 +564,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionCameraBaseBack,
+                Action = InputActionTypes.CameraShiftBack,
                 DisplayName = "Camera Shift (Back)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.S,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -577,11 +577,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionCameraBaseTop,
+                Action = InputActionTypes.CameraShiftTop,
                 DisplayName = "Camera Shift (Top)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.Q,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -595,7 +595,7 @@ public static class CreateKeyShortcuts
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.Alpha0,
+                    UnityKeyboardKey = UnityKey.D0,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -616,7 +616,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectFocus,
+                Action = InputActionTypes.FocusonSelection,
                 DisplayName = "Focus on Selection",
                 Input = new InputCombination
                 {
@@ -629,11 +629,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionCameraBaseBottom,
+                Action = InputActionTypes.CameraShiftBottom,
                 DisplayName = "Camera Shift (Bottom)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.E,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -642,11 +642,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionCameraBaseLeft,
+                Action = InputActionTypes.CameraShiftLeft,
                 DisplayName = "Camera Shift (Left)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.A,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -655,11 +655,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ViewSlectionCameraBaseRight,
+                Action = InputActionTypes.CameraShiftRight,
                 DisplayName = "Camera Shift (Right)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.D,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -670,7 +670,7 @@ public static class CreateKeyShortcuts
             // Edit Commands
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionRotateMode, // W
+                Action = InputActionTypes.RotateMode, // W
                 DisplayName = "Select Mode",
                 Input = new InputCombination
                 {
@@ -696,11 +696,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionCopy,
+                Action = InputActionTypes.Copy,
                 DisplayName = "Copy",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.C,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -709,11 +709,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionPaste,
+                Action = InputActionTypes.Paste,
                 DisplayName = "Paste",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.V,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -723,7 +723,7 @@ public static class CreateKeyShortcuts
 
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionShowHide, // H
+                Action = InputActionTypes.HideOrShow, // H
                 DisplayName = "Hide/Show",
                 Input = new InputCombination
                 {
@@ -736,7 +736,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdDimensionShow, // D
+                Action = InputActionTypes.HideOrShowDimensions, // D
                 DisplayName = "Hide/Show Dimensions",
                 Input = new InputCombination
                 {
@@ -749,7 +749,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionMoveMode,
+                Action = InputActionTypes.MoveMode,
                 DisplayName = "Move Mode",
                 Input = new InputCombination
                 {
@@ -762,7 +762,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdCmdSelectionResizeMode,
+                Action = InputActionTypes.ResizeMode,
                 DisplayName = "Resize Mode",
                 Input = new InputCombination
                 {
@@ -775,11 +775,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionDup,
+                Action = InputActionTypes.Duplicate,
                 DisplayName = "Duplicate",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.D,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -788,7 +788,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionDelete,
+                Action = InputActionTypes.Delete,
                 DisplayName = "Delete",
                 Input = new InputCombination
                 {
@@ -801,7 +801,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionLock,
+                Action = InputActionTypes.LockOrUnlock,
                 DisplayName = "Lock/Unlock",
                 Input = new InputCombination
                 {
@@ -814,11 +814,11 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.CmdSelectionGroup,
+                Action = InputActionTypes.GroupOrUngroup,
                 DisplayName = "Group/Ungroup",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
                     UnityKeyboardKey = UnityKey.G,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
@@ -833,7 +833,7 @@ public static class CreateKeyShortcuts
                 DisplayName = "Grid Snap 10x",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command},
                     UnityKeyboardKey = UnityKey.None,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.WhileHeld
@@ -845,7 +845,7 @@ public static class CreateKeyShortcuts
                 DisplayName = "Angle Snap 1°",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command},
                     UnityKeyboardKey = UnityKey.None,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.WhileHeld
@@ -857,7 +857,7 @@ public static class CreateKeyShortcuts
                 DisplayName = "Adjust Value 10x",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.RightCommand},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Command},
                     UnityKeyboardKey = UnityKey.None,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.While2Held
@@ -870,7 +870,7 @@ public static class CreateKeyShortcuts
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.UpArrow,
+                    UnityKeyboardKey = UnityKey.Up,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -883,7 +883,7 @@ public static class CreateKeyShortcuts
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.RightArrow,
+                    UnityKeyboardKey = UnityKey.Right,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -896,7 +896,7 @@ public static class CreateKeyShortcuts
                 DisplayName = "Grid Snap 100x",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl, UnityModifierKeys.RightCommand},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control, UnityModifierKeys.Command},
                     UnityKeyboardKey = UnityKey.None,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.WhileHeld
@@ -908,7 +908,7 @@ public static class CreateKeyShortcuts
                 DisplayName = "Angle Snap 15°",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl, UnityModifierKeys.RightCommand},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control, UnityModifierKeys.Command},
                     UnityKeyboardKey = UnityKey.None,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.WhileHeld
@@ -920,7 +920,7 @@ public static class CreateKeyShortcuts
                 DisplayName = "Adjust Value 100x",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.LeftControl, UnityModifierKeys.RightCommand},
+                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control, UnityModifierKeys.Command},
                     UnityKeyboardKey = UnityKey.None,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.While2Held
@@ -933,7 +933,7 @@ public static class CreateKeyShortcuts
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.DownArrow,
+                    UnityKeyboardKey = UnityKey.Down,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -946,7 +946,7 @@ public static class CreateKeyShortcuts
                 Input = new InputCombination
                 {
                     UnityModifiers = new List<UnityModifierKeys>(),
-                    UnityKeyboardKey = UnityKey.LeftArrow,
+                    UnityKeyboardKey = UnityKey.Left,
                     MouseSource = MouseButtonTypes.None,
                     OperationType = OperationTypes.OnKeyPress
                     
@@ -956,7 +956,7 @@ public static class CreateKeyShortcuts
             // Utilities
             new KeyShortcut
             {
-                Action = InputActionTypes.ScreenshotPng,
+                Action = InputActionTypes.TakeScreenshot,
                 DisplayName = "Take Screenshot",
                 Input = new InputCombination
                 {
@@ -969,7 +969,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ExportMenuShow,
+                Action = InputActionTypes.ShowExportMenu,
                 DisplayName = "Open Export Menu",
                 Input = new InputCombination
                 {
@@ -982,7 +982,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ScreenshotListShow,
+                Action = InputActionTypes.ShowScreenshotList,
                 DisplayName = "Open Screenshot List",
                 Input = new InputCombination
                 {
@@ -995,7 +995,7 @@ public static class CreateKeyShortcuts
             },
             new KeyShortcut
             {
-                Action = InputActionTypes.ShortcutListShow,
+                Action = InputActionTypes.ShowOrHideShortcutList,
                 DisplayName = "Open Shortcut List",
                 Input = new InputCombination
                 {

@@ -157,7 +157,7 @@ public class MainTestControl : MonoBehaviour
         //視点移動
         if (Input.GetKeyDown(KeyCode.Alpha1))
         {
-            ViewportManager.Instance.ViewPortType = ViewPortType.FOUR;
+            ViewportManager.Instance.ViewPortType = ViewPortType.ThreeViews;
         }
         if (Input.GetKeyDown(KeyCode.Alpha2))
         {

@@ -78,21 +78,21 @@ public class UnityStructureScreen : UnityStructurePrefabBase
         float height = 0;
         switch (StructureScreen.Unit)
         {
-            case ScreenUnit.METER_WIDTH_HEIGHT:
+            case ScreenUnit.Width_By_Height:
                 width = StructureScreen.Width;
                 height = StructureScreen.Height;
                 break;
-            case ScreenUnit.METER_DIAGONAL_RATIO:
+            case ScreenUnit.Aspect_Ratio:
                 float AspectRatioDouble = 0;
                 switch (StructureScreen.AspectRatio)
                 {
-                    case ScreenAspectRatio.RATIO_16_10:
+                    case ScreenAspectRatio.Sixteen_Ten:
                         AspectRatioDouble = 1.6f;
                         break;
-                    case ScreenAspectRatio.RATIO_16_9:
+                    case ScreenAspectRatio.Sixteen_Nine:
                         AspectRatioDouble = 16f / 9f;
                         break;
-                    case ScreenAspectRatio.RATIO_4_3:
+                    case ScreenAspectRatio.Four_Three:
                         AspectRatioDouble = 4f / 3f;
                         break;
                     default:
@@ -119,7 +119,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
         var divideCount = 1;
         int divideCountX = 0;
         int divideCountY = 0;
-        if (StructureScreen.ScreenHorScreenType != ScreenHorVerScreenType.PLANE || StructureScreen.ScreenVerScreenType != ScreenHorVerScreenType.PLANE)
+        if (StructureScreen.ScreenHorScreenType != ScreenHorVerScreenType.Flat || StructureScreen.ScreenVerScreenType != ScreenHorVerScreenType.Flat)
         {
             // A curved screen with a zero radius on either axis gives divideCount 0, so the arrays
             // are empty and the method returns before building.
@@ -129,8 +129,8 @@ public class UnityStructureScreen : UnityStructurePrefabBase
             }
             else
             {
-                divideCountX = StructureScreen.ScreenHorScreenType == ScreenHorVerScreenType.PLANE ? 0 : 1;
-                divideCountY = StructureScreen.ScreenVerScreenType == ScreenHorVerScreenType.PLANE ? 0 : 1;
+                divideCountX = StructureScreen.ScreenHorScreenType == ScreenHorVerScreenType.Flat ? 0 : 1;
+                divideCountY = StructureScreen.ScreenVerScreenType == ScreenHorVerScreenType.Flat ? 0 : 1;
             }
         }
         // A curved axis gets 50 segments and a flat axis gets 1, because a flat side needs no
@@ -170,10 +170,10 @@ public class UnityStructureScreen : UnityStructurePrefabBase
                 // Hor
                 switch (StructureScreen.ScreenHorScreenType)
                 {
-                    case ScreenHorVerScreenType.PLANE:
+                    case ScreenHorVerScreenType.Flat:
                         this.vertices[count] = new Vector3(normal_x, normal_y, 0);
                         break;
-                    case ScreenHorVerScreenType.CONCAVE:
+                    case ScreenHorVerScreenType.Concave:
                         // An infinite radius counts as flat; the z offset stays 0.
                         if (StructureScreen.HorCircleRadius != float.PositiveInfinity)
                         {
@@ -189,7 +189,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
                             this.vertices[count] = new Vector3(normal_x, normal_y, 0);
                         }
                         break;
-                    case ScreenHorVerScreenType.CONVEX:
+                    case ScreenHorVerScreenType.Convex:
                         if (StructureScreen.HorCircleRadius != float.PositiveInfinity)
                         {
                             // Convex negates the radius, so z bends the opposite way from concave.
@@ -208,7 +208,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
                 // Ver
                 switch (StructureScreen.ScreenVerScreenType)
                 {
-                    case ScreenHorVerScreenType.CONCAVE:
+                    case ScreenHorVerScreenType.Concave:
                         if (StructureScreen.VerCircleRadius != float.PositiveInfinity)
                         {
                             var theta = normal_y / StructureScreen.VerCircleRadius;
@@ -220,7 +220,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
                             this.vertices[count].z += differenceZ;
                         }
                         break;
-                    case ScreenHorVerScreenType.CONVEX:
+                    case ScreenHorVerScreenType.Convex:
                         if (StructureScreen.VerCircleRadius != float.PositiveInfinity)
                         {
                             var theta = normal_y / StructureScreen.VerCircleRadius * (-1);
@@ -230,7 +230,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
                             this.vertices[count].z += differenceZ;
                         }
                         break;
-                    case ScreenHorVerScreenType.PLANE:
+                    case ScreenHorVerScreenType.Flat:
                     default:
                         break;
                 }
@@ -348,7 +348,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
             //数値更新
             switch (StructureScreen.Unit)
             {
-                case ScreenUnit.METER_WIDTH_HEIGHT:
+                case ScreenUnit.Width_By_Height:
                     switch (structureSizeXY.SelectedAxis)
                     {
                         case RuntimeHandleAxis.X:
@@ -372,7 +372,7 @@ public class UnityStructureScreen : UnityStructurePrefabBase
                     StructureScreen.Width = Mathf.Clamp(StructureScreen.Width, 0.001f, StageEntity.StageSize.X);
                     StructureScreen.Height = Mathf.Clamp(StructureScreen.Height, 0.001f, StageEntity.StageSize.Y);
                     break;
-                case ScreenUnit.METER_DIAGONAL_RATIO:
+                case ScreenUnit.Aspect_Ratio:
                     switch (structureSizeXY.SelectedAxis)
                     {
                         case RuntimeHandleAxis.X:

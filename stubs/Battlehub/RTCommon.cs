@@ -143,7 +143,7 @@ namespace Battlehub.RTCommon
         public RuntimeWindow ActiveWindow => MainWindow;
         public Camera MainCamera, TopCamera, FwdCamera, LeftCamera;
         public RuntimeWindow MainWindow, TopWindow, FwdWindow, LeftWindow;
-        public GameObject MainMask, TopMask, FwdMask, LeftMask;
+        public UnityEngine.UI.Image MainMask, TopMask, FwdMask, LeftMask;
         public RuntimeWindow GetWindow(RuntimeWindowType window) => window == RuntimeWindowType.Scene ? MainWindow : null;
     }
 

@@ -207,7 +207,7 @@ namespace LorviZa.View3D
                 lineMesh.Clear();
                 InitPpoints();
 
-                if (m_data.Appearance.Type == Model.DimensionTypes._3D)
+                if (m_data.Appearance.Type == Model.DimensionTypes.Aligned)
                 {
                     UpdateLineMesh3d(lineMesh, pPoints);
                 }
@@ -332,7 +332,7 @@ namespace LorviZa.View3D
         {
             // This method draws only in the flat views; the perspective view uses UpdateLineMesh3d
             // instead.
-            if (pPoints.Count <= 0 || m_data.ViewPortType == ViewPortType.xyz)
+            if (pPoints.Count <= 0 || m_data.ViewPortType == ViewPortType.View3D)
             {
                 return;
             }
@@ -370,13 +370,13 @@ namespace LorviZa.View3D
             // carries DimensionEndPoint depends on the view and the direction.
             if (m_data.DimensionDirType == DimensionDirType.Perpendicular)
             {
-                if (m_data.ViewPortType == ViewPortType.xy)
+                if (m_data.ViewPortType == ViewPortType.TOP)
                 {
                     l1Point = new Vector3(m_data.DimensionEndPoint, 0, 0);
                     l2Point = new Vector3(m_data.DimensionEndPoint + addend, 0, 0);
                     
                 }
-                else if (m_data.ViewPortType == ViewPortType.xz)
+                else if (m_data.ViewPortType == ViewPortType.FORWARD)
                 {
                     l1Point = new Vector3(m_data.DimensionEndPoint, 0, 0);
                     l2Point = new Vector3(m_data.DimensionEndPoint + addend, 0, 0);
@@ -391,12 +391,12 @@ namespace LorviZa.View3D
             }
             else
             {
-                if (m_data.ViewPortType == ViewPortType.xy)
+                if (m_data.ViewPortType == ViewPortType.TOP)
                 {
                     l1Point = new Vector3(0, 0, m_data.DimensionEndPoint);
                     l2Point = new Vector3(0, 0,m_data.DimensionEndPoint + addend);
                 }
-                else if (m_data.ViewPortType == ViewPortType.xz)
+                else if (m_data.ViewPortType == ViewPortType.FORWARD)
                 {
                     l1Point = new Vector3(0, m_data.DimensionEndPoint, 0);
                    l2Point = new Vector3(0, m_data.DimensionEndPoint + addend, 0);
@@ -411,7 +411,7 @@ namespace LorviZa.View3D
 
             // Each line is given a second point 5 units along its run direction, so it can be used
             // as an infinite line for the perpendicular-foot projection below.
-            if (m_data.ViewPortType == ViewPortType.xy)
+            if (m_data.ViewPortType == ViewPortType.TOP)
             {
                 if (m_data.DimensionDirType == DimensionDirType.Perpendicular)
                 {
@@ -430,7 +430,7 @@ namespace LorviZa.View3D
                     l6Point = new Vector3(l2Point.x + -5, 0, l2Point.z);
                 }
             }
-              else if (m_data.ViewPortType == ViewPortType.xz)
+              else if (m_data.ViewPortType == ViewPortType.FORWARD)
                 {
                     if (m_data.DimensionDirType == DimensionDirType.Perpendicular)
                     {
@@ -471,17 +471,17 @@ namespace LorviZa.View3D
 
             for (int i = 0; i < pPoints.Count; i++)
             {
-                if (pPoints[i].viewPortType != ViewPortType.xyz)
+                if (pPoints[i].viewPortType != ViewPortType.View3D)
                 {
                     Vector3 curPos;
 
-                    if (pPoints[i].viewPortType == ViewPortType.xy)
+                    if (pPoints[i].viewPortType == ViewPortType.TOP)
                     {
                         // Each point is flattened onto the plane of its view before it is
                         // projected onto the dimension line.
                         curPos = new Vector3(pPoints[i].Position.x, 0, pPoints[i].Position.z);
                     }
-                    else if (pPoints[i].viewPortType == ViewPortType.xz)
+                    else if (pPoints[i].viewPortType == ViewPortType.FORWARD)
                     {
                         curPos = new Vector3(pPoints[i].Position.x, pPoints[i].Position.y, 0);
                     }
@@ -605,7 +605,7 @@ namespace LorviZa.View3D
                 {
                     Camera camera = GetCamera(ppoint.viewPortType);
 
-                    if (ppoint.viewPortType == ViewPortType.xyz)
+                    if (ppoint.viewPortType == ViewPortType.View3D)
                     {
                         // Labels are positioned in screen pixels, so the world midpoint is
                         // reprojected every tick as the camera moves.
@@ -620,7 +620,7 @@ namespace LorviZa.View3D
                         // chosen here.
                         if (m_data.DimensionDirType != DimensionDirType.Horizontal)
                         {
-                            if (ppoint.viewPortType == ViewPortType.xy)
+                            if (ppoint.viewPortType == ViewPortType.TOP)
                             {
                                 if (camera.transform.position.y > 0)
                                 {
@@ -646,7 +646,7 @@ namespace LorviZa.View3D
                                 }
                             }
                             else
-                            if (ppoint.viewPortType == ViewPortType.xz)
+                            if (ppoint.viewPortType == ViewPortType.FORWARD)
                             {
                                 if (camera.transform.position.z > 0)
                                 {
@@ -671,7 +671,7 @@ namespace LorviZa.View3D
                                     }
                                 }
                             }
-                            else if (ppoint.viewPortType == ViewPortType.yz)
+                            else if (ppoint.viewPortType == ViewPortType.LEFT)
                             {
                                 if (camera.transform.position.x > 0)
                                 {
@@ -699,7 +699,7 @@ namespace LorviZa.View3D
                         }
                         else
                         {
-                            if (ppoint.viewPortType == ViewPortType.xy)
+                            if (ppoint.viewPortType == ViewPortType.TOP)
                             {
                                 if (camera.transform.position.y > 0)
                                 {
@@ -710,7 +710,7 @@ namespace LorviZa.View3D
                                     quaternion = Quaternion.Euler(-90, 0, 0);
                                 }
                             }
-                            else if (ppoint.viewPortType == ViewPortType.xz)
+                            else if (ppoint.viewPortType == ViewPortType.FORWARD)
                             {
                                 if (camera.transform.position.z > 0)
                                 {
@@ -721,7 +721,7 @@ namespace LorviZa.View3D
                                     quaternion = Quaternion.Euler(0, 0, 0);
                                 }
                             }
-                            else if (ppoint.viewPortType == ViewPortType.yz)
+                            else if (ppoint.viewPortType == ViewPortType.LEFT)
                             {
                                 if (camera.transform.position.x > 0)
                                 {
@@ -750,7 +750,7 @@ namespace LorviZa.View3D
                         }
 
                         // In 3D appearance mode, labels in the flat views stay unrotated.
-                        if (m_data.Appearance.Type == Model.DimensionTypes._3D)
+                        if (m_data.Appearance.Type == Model.DimensionTypes.Aligned)
                         {
                             ppoint.root.transform.rotation = Quaternion.identity;
 
@@ -782,7 +782,7 @@ namespace LorviZa.View3D
 
             // In 2D the lines are rebuilt every tick because the tick offset depends on the
             // current zoom and window layout.
-            if (m_data.Appearance.Type != Model.DimensionTypes._3D)
+            if (m_data.Appearance.Type != Model.DimensionTypes.Aligned)
             {
                 UpdateLineMesh2d();
             }
@@ -956,22 +956,22 @@ namespace LorviZa.View3D
         {
             switch (viewPortType)
             {
-                case ViewPortType.xyz:
+                case ViewPortType.View3D:
                     {
                         obj.layer = lindex3DCam;
                     }
                     break;
-                case ViewPortType.xy:
+                case ViewPortType.TOP:
                     {
                         obj.layer = lindexTopCam;
                     }
                     break;
-                case ViewPortType.xz:
+                case ViewPortType.FORWARD:
                     {
                         obj.layer = lindexFwdCam;
                     }
                     break;
-                case ViewPortType.yz:
+                case ViewPortType.LEFT:
                     {
                         obj.layer = lindexLeftCam;
                     }
@@ -990,22 +990,22 @@ namespace LorviZa.View3D
 
             switch (viewPortType)
             {
-                case ViewPortType.xyz:
+                case ViewPortType.View3D:
                     {
                         lineRender.gameObject.layer = lindex3DCam;
                     }
                     break;
-                case ViewPortType.xy:
+                case ViewPortType.TOP:
                     {
                         lineRender.gameObject.layer = lindexTopCam;
                     }
                     break;
-                case ViewPortType.xz:
+                case ViewPortType.FORWARD:
                     {
                         lineRender.gameObject.layer = lindexFwdCam;
                     }
                     break;
-                case ViewPortType.yz:
+                case ViewPortType.LEFT:
                     {
                         lineRender.gameObject.layer = lindexLeftCam;
                     }
@@ -1057,19 +1057,19 @@ namespace LorviZa.View3D
         {
             Camera camera = null;
 
-            if (viewPortType == ViewPortType.xyz)
+            if (viewPortType == ViewPortType.View3D)
             {
                 camera = m_editor.MainCamera;
             }
-            else if (viewPortType == ViewPortType.xy)
+            else if (viewPortType == ViewPortType.TOP)
             {
                 camera = m_editor.TopCamera;
             }
-            else if (viewPortType == ViewPortType.xz)
+            else if (viewPortType == ViewPortType.FORWARD)
             {
                 camera = m_editor.FwdCamera;
             }
-            else if (viewPortType == ViewPortType.yz)
+            else if (viewPortType == ViewPortType.LEFT)
             {
                 camera = m_editor.LeftCamera;
             }
@@ -1085,19 +1085,19 @@ namespace LorviZa.View3D
         {
             Camera camera = null;
 
-            if (viewPortType == ViewPortType.xyz)
+            if (viewPortType == ViewPortType.View3D)
             {
                 camera = m_editor.MainCamera;
             }
-            else if (viewPortType == ViewPortType.xy)
+            else if (viewPortType == ViewPortType.TOP)
             {
                 camera = m_editor.TopCamera;
             }
-            else if (viewPortType == ViewPortType.xz)
+            else if (viewPortType == ViewPortType.FORWARD)
             {
                 camera = m_editor.FwdCamera;
             }
-            else if (viewPortType == ViewPortType.yz)
+            else if (viewPortType == ViewPortType.LEFT)
             {
                 camera = m_editor.LeftCamera;
             }
@@ -1109,19 +1109,19 @@ namespace LorviZa.View3D
         {
             RectTransform canvas = null;
 
-            if (viewPortType == ViewPortType.xyz)
+            if (viewPortType == ViewPortType.View3D)
             {
                 canvas = m_editor.MainMask.rectTransform;
             }
-            else if (viewPortType == ViewPortType.xy)
+            else if (viewPortType == ViewPortType.TOP)
             {
                 canvas = m_editor.TopMask.rectTransform;
             }
-            else if (viewPortType == ViewPortType.xz)
+            else if (viewPortType == ViewPortType.FORWARD)
             {
                 canvas = m_editor.FwdMask.rectTransform;
             }
-            else if (viewPortType == ViewPortType.yz)
+            else if (viewPortType == ViewPortType.LEFT)
             {
                 canvas = m_editor.LeftMask.rectTransform;
             }

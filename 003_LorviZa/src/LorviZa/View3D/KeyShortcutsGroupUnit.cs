@@ -145,11 +145,11 @@ namespace LorviZa.View3D
         {
             switch (buttonTypes)
             {
-                case MouseButtonTypes.MouseButtonLeft:
+                case MouseButtonTypes.MouseLeft:
                     return 0; // Left
-                case MouseButtonTypes.MouseButtonRight:
+                case MouseButtonTypes.MouseRight:
                     return 1; // Right
-                case MouseButtonTypes.MouseButtonMiddle:
+                case MouseButtonTypes.MouseMiddle:
                     return 2; // Middle
                 case MouseButtonTypes.MouseButton4:
                     return 3;

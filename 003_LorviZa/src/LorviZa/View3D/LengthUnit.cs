@@ -42,16 +42,16 @@ namespace LorviZa.View3D
             {
                 str = string.Format("({0},{1},{2})", pos.x.ToString("f2"), pos.y.ToString("f2"), pos.z.ToString("f2"));//f2;Decimal format numbers - two decimal degrees
             }
-            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Millimeter)
+            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Millimeters)
             {
                 str = string.Format("({0},{1},{2})", (pos.x * 1000).ToString("f0"), (pos.y * 1000).ToString("f0"), (pos.z * 1000).ToString("f0"));
             }
-            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Inch)
+            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Inches)
             {
                 // 39.37 inches per metre, an approximation of 39.3701.
                 str = string.Format("({0},{1},{2})", (pos.x * 39.37f).ToString("f1"), (pos.y * 39.37f).ToString("f1"), (pos.z * 39.37f).ToString("f1"));
             }
-            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Foot)
+            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.FeetInches)
             {
                 str = string.Format("({0},{1},{2})", ConvertMetersToFeetInches(pos.x), ConvertMetersToFeetInches(pos.y), ConvertMetersToFeetInches(pos.z));
             }
@@ -69,15 +69,15 @@ namespace LorviZa.View3D
             {
                 str = string.Format("{0}m", length.ToString("f2"));
             }
-            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Millimeter)
+            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Millimeters)
             {
                 str = string.Format("{0}mm", (length * 1000).ToString("f0"));
             }
-            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Inch)
+            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Inches)
             {
                 str = string.Format("{0}in", (length * 39.37f).ToString("f1"));
             }
-            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.Foot)
+            else if (LengthTypes == GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes.FeetInches)
             {
                 str = string.Format("{0}ft-in", ConvertMetersToFeetInches(length));
             }

@@ -135,7 +135,7 @@ namespace LorviZa.View3D
                     lockAxes.RotationY = false;
                     HandleEditor.Instance.RefreshHandle();
                     break;
-                case LorviZa.Model.LightType.Omni:
+                case LorviZa.Model.LightType.Point:
                     lightCom.type = UnityEngine.LightType.Point;
 
                     // A point light looks the same from every side, so all rotation is locked.

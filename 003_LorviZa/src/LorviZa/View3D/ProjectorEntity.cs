@@ -155,7 +155,7 @@ namespace LorviZa.View3D
         public override void Tick()
         {
             base.Tick();
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 SurfaceTick(surfaceInterval);
             }
@@ -490,7 +490,7 @@ namespace LorviZa.View3D
                     projector.intensity = 15;
                     projector.enabled = m_data.AppearanceObject.dispProjectionArea && !data.Hide;
                     break;
-                case EditModeType.EDIT:
+                case EditModeType.Edit:
                     SetIlluminance(m_data.AppearanceObject.illuminance);
                     projector.enabled = !data.Hide;
                     break;
@@ -502,7 +502,7 @@ namespace LorviZa.View3D
 
         private void CalculateProjectiveRatioDef()
         {
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 CalculateProjectiveRatio();
             }
@@ -716,7 +716,7 @@ namespace LorviZa.View3D
             if (projector)
             {
                 m_data.AppearanceObject.illuminance = illuminance;
-                if (editModeType == EditModeType.EDIT)//シミュレーションのみ
+                if (editModeType == EditModeType.Edit)//シミュレーションのみ
                 {
                     // illuminance is a percentage (100 = nominal). Intensity is only recomputed in
                     // EDIT mode, but the value is stored in every mode.
@@ -731,7 +731,7 @@ namespace LorviZa.View3D
         {
             if (projector)
             {
-                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                 {
                     // A standard lens converts the zoom value to a throw ratio. A fisheye ignores
                     // non-positive zoom and keeps the previous value.
@@ -783,7 +783,7 @@ namespace LorviZa.View3D
             try
             {
                 // Conversion failure falls back to a ratio of 1 rather than leaving a stale value.
-                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     projectiveRatio = GetCaluclateProjectiveRatio(lensType, System.Convert.ToSingle(lensType.Zoom));
                 else
                     projectiveRatio = System.Convert.ToSingle(lensType.Zoom);
@@ -806,7 +806,7 @@ namespace LorviZa.View3D
             translationY = (float)(m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV);
             translationX = (float)(m_data.AdjustInfo.LensShiftH / 100f);
 
-            bool tmpFish = m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FISHEYE;
+            bool tmpFish = m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FisheyeLens;
 
             if (isLensFisheye != tmpFish)
             {
@@ -820,7 +820,7 @@ namespace LorviZa.View3D
             }
 
 
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FISHEYE)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FisheyeLens)
             {
                 projectiveRatio = 1;
                 panelSizeFisheye.Diagonal = m_data.ProjectorAndLensTypeObject.PanelDiagonal;
@@ -890,7 +890,7 @@ namespace LorviZa.View3D
                 {
                     if (projector != null)
                     {
-                        if (editModeType == EditModeType.EDIT)
+                        if (editModeType == EditModeType.Edit)
                         {
                             if (data.Hide == false)
                             {
@@ -2328,7 +2328,7 @@ namespace LorviZa.View3D
                         projector.intensity = 15;
                         projector.enabled = m_data.AppearanceObject.dispProjectionArea && !data.Hide;
                         break;
-                    case EditModeType.EDIT:
+                    case EditModeType.Edit:
                         SetIlluminance(m_data.AppearanceObject.illuminance);
                         projector.enabled = !data.Hide;
                         break;
@@ -2668,7 +2668,7 @@ namespace LorviZa.View3D
             // bottom-left, with the origin at index 4. The fisheye branch reorders its samples
             // into the same ring.
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 float width = 10;
                 float im_width = width / projectiveRatio;
@@ -3024,7 +3024,7 @@ namespace LorviZa.View3D
             }
 
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 //set 5 points of stage
                 float width = 10;
@@ -3100,7 +3100,7 @@ namespace LorviZa.View3D
             Vector3 posx = GeoVs[GeoGridX - 1];
             Vector3 posxy = GeoVs[GeoGridX * GeoGridY - 1];
             Vector3 posy = GeoVs[GeoGridX * (GeoGridY - 1)];
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
 
                 // Standard lens: the normalised x runs right from corner 0 and y runs down from it
@@ -3170,7 +3170,7 @@ namespace LorviZa.View3D
         {
             Vector3[] posw5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
 
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 float width = 10;
                 float im_width = width / projectiveRatio;
@@ -3271,7 +3271,7 @@ namespace LorviZa.View3D
             }
 
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 //set 5 points of stage
                 float width = 10;
@@ -3364,7 +3364,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);
@@ -3397,7 +3397,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);
@@ -3432,7 +3432,7 @@ namespace LorviZa.View3D
         public List<List<Vector3>> GetNoGrid()
         {
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 //set 5 points of stage
                 float width = 10;
@@ -3521,7 +3521,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);
@@ -3555,7 +3555,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);

@@ -124,13 +124,13 @@ namespace LorviZa.View3D
 
                 // Transparent mode with full alpha (255) is changed to opaque. This change is
                 // written back into the data, so it is kept.
-                if (m_data.StructurePropertiesPrefab.RenderingModeSelectIndex == StructureSettingProperties.StructureSettingRenderingMode.TransparentThroug &&
+                if (m_data.StructurePropertiesPrefab.RenderingModeSelectIndex == StructureSettingProperties.StructureSettingRenderingMode.Transparent &&
                     m_data.StructurePropertiesPrefab.Alpha == 255)
                 {
-                    m_data.StructurePropertiesPrefab.RenderingModeSelectIndex = StructureSettingProperties.StructureSettingRenderingMode.OpaqueThroug;
+                    m_data.StructurePropertiesPrefab.RenderingModeSelectIndex = StructureSettingProperties.StructureSettingRenderingMode.Opaque;
                 }
 
-                if (m_data.StructureType == StructureTypes.StructureImport)
+                if (m_data.StructureType == StructureTypes.Import)
                 {
                     var importInfo = m_data.StructurePrefab as StructureImport;
 
@@ -485,10 +485,10 @@ namespace LorviZa.View3D
 
             // The same rule is applied before every refresh, so a later edit to full alpha also
             // switches the mode to opaque.
-            if (m_data.StructurePropertiesPrefab.RenderingModeSelectIndex == StructureSettingProperties.StructureSettingRenderingMode.TransparentThroug &&
+            if (m_data.StructurePropertiesPrefab.RenderingModeSelectIndex == StructureSettingProperties.StructureSettingRenderingMode.Transparent &&
                 m_data.StructurePropertiesPrefab.Alpha == 255)
             {
-                m_data.StructurePropertiesPrefab.RenderingModeSelectIndex = StructureSettingProperties.StructureSettingRenderingMode.OpaqueThroug;
+                m_data.StructurePropertiesPrefab.RenderingModeSelectIndex = StructureSettingProperties.StructureSettingRenderingMode.Opaque;
             }
 
             RefreshPrefabMesh();
@@ -500,7 +500,7 @@ namespace LorviZa.View3D
         /// </summary>
         private void RefreshPrefabMesh()
         {
-            if (m_data.StructureType != StructureTypes.StructureImport)
+            if (m_data.StructureType != StructureTypes.Import)
             {
                 if (m_data.StructureType == StructureTypes.Human)
                 {
@@ -917,7 +917,7 @@ namespace LorviZa.View3D
 
             if (properties != null)
             {
-                if (m_data.StructureType == StructureTypes.StructureImport)
+                if (m_data.StructureType == StructureTypes.Import)
                 {
                     if (meshRenderers != null)
                     {
@@ -1244,17 +1244,17 @@ namespace LorviZa.View3D
             Material NowShader = null;
             switch (type)
             {
-                case StructureSettingRenderingMode.OpaqueThroug:
+                case StructureSettingRenderingMode.Opaque:
                     NowShader = new Material(Resources.Load<UnityEngine.Material>("OpaqueMaterial"));
                     NowShader.SetFloat("_Rear", 0);
                     break;
-                case StructureSettingRenderingMode.TransparentThroug:
+                case StructureSettingRenderingMode.Transparent:
                     NowShader = new Material(Resources.Load<UnityEngine.Material>("TransparentMaterial"));
                     NowShader.SetFloat("_Rear", 0);
                     // The transparent variant also writes depth.
                     NowShader.SetFloat("_ZWrite", 1);
                     break;
-                case StructureSettingRenderingMode.SolidThroug:
+                case StructureSettingRenderingMode.Rear_Projection:
                     NowShader = new Material(Resources.Load<UnityEngine.Material>("OpaqueMaterial"));
                     NowShader.SetFloat("_Rear", 1);
                     break;
@@ -1358,7 +1358,7 @@ namespace LorviZa.View3D
                 return false;
             }
 
-            if (m_data.StructureType != StructureTypes.StructureImport)
+            if (m_data.StructureType != StructureTypes.Import)
             {
                 return false;
             }

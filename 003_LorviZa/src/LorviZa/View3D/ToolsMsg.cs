@@ -253,7 +253,7 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
-        /// The payload is [id]. Only entities of type ProjectorBox return their lens-shift state;
+        /// The payload is [id]. Only projector entities return their lens-shift state;
         /// everything else returns false.
         /// </summary>
         public object UpdateProLensShiftStateWpf(object daties)
@@ -265,13 +265,29 @@ namespace LorviZa.View3D
                 {
                     string id = (string)described[0];
                     BaseEntity bentity = EntityManager.Instance.Get(id);
-                    if (null != bentity && bentity.type == Model.ObjectTypes.ProjectorBox)
+                    if (null != bentity && bentity.type == (int)Model.ObjectTypes.Projector)
                     {
                         return ((ProjectorEntity)bentity).GetLensShiftState();
                     }
                 }
             }
 
+            return false;
+        }
+
+        /// <summary>
+        /// The payload is [KeyShortcutsGroup[] groups, int orbitType]: the groups replace the
+        /// current shortcuts.
+        /// </summary>
+        public object SetSimKeyShortcutsGroupWpf(object daties)
+        {
+            if (daties is object[] described && described.Length == 2 && described[0] is KeyShortcutsGroup[] groups)
+            {
+                KeyShortcutsGroupUnit.KeyShortcutsGroups = groups;
+                KeyShortcutsGroupUnit.OrbitType = (int)described[1];
+                KeyShortcutsGroupUnit.UpdateShortcuts();
+                return true;
+            }
             return false;
         }
     }

@@ -12,7 +12,7 @@ namespace LorviZa.View3D
     /// </summary>
     public class UnityStructureCube : UnityStructurePrefabBase
     {
-        private StructureTypes _structureTypes = StructureTypes.StructureCube;
+        private StructureTypes _structureTypes = StructureTypes.Cube;
         public StructureCube StructureCube;
         public StructureTypes StructureType
         {

@@ -13,7 +13,7 @@ namespace LorviZa.View3D
     /// </summary>
     public class UnityStructureDiagram : UnityStructurePrefabBase
     {
-        private StructureTypes _structureTypes = StructureTypes.StructureDiagram;
+        private StructureTypes _structureTypes = StructureTypes.Diagram;
         public StructureDiagram StructureDiagra;
         public StructureTypes StructureType
         {

@@ -12,7 +12,7 @@ namespace LorviZa.View3D
     public class UnityStructureHuman : UnityStructurePrefabBase
     {
 
-        private StructureTypes _structureTypes = StructureTypes.StructureHuman;
+        private StructureTypes _structureTypes = StructureTypes.Human;
         public StructureHuman StructureHuman;
         public StructureTypes StructureType
         {

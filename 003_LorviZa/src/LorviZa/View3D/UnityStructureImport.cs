@@ -11,7 +11,7 @@ namespace LorviZa.View3D
     /// </summary>
     public class UnityStructureImport : UnityStructurePrefabBase
     {
-        private StructureTypes _structureTypes = StructureTypes.StructureImport;
+        private StructureTypes _structureTypes = StructureTypes.Import;
         public StructureTypes StructureType
         {
             get

@@ -10,7 +10,7 @@ namespace LorviZa.View3D
     public class UnityStructurePlane : UnityStructurePrefabBase
     {
         public GarvoLio.Data.StructurePlane StructurePlane;
-        Model.StructureTypes _structureTypes = Model.StructureTypes.PlaneArea;
+        Model.StructureTypes _structureTypes = Model.StructureTypes.Plane;
         public Model.StructureTypes StructureType => _structureTypes;
 
         /// <summary>

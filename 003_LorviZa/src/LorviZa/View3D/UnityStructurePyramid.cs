@@ -11,7 +11,7 @@ namespace LorviZa.View3D
     public class UnityStructurePyramid : UnityStructurePrefabBase
     {
         public Model.StructurePyramid StructurePyramid;
-        Model.StructureTypes _structureTypes = Model.StructureTypes.PyramidalStructure;
+        Model.StructureTypes _structureTypes = Model.StructureTypes.Pyramid;
 
         public Model.StructureTypes StructureType => _structureTypes;
         /// <summary>

@@ -46,6 +46,11 @@ namespace LorviZa.View3D {
 
 		public RuntimeSceneComponent RuntimeSceneComponent => m_sceneComponent;
 
+		// The scene components of the top, front and left panes of the four-pane view.
+		public RuntimeSceneComponent RuntimeSceneComponentTop => (m_editor as RTEBase)?.TopWindow?.GetComponent<RuntimeSceneComponent>();
+		public RuntimeSceneComponent RuntimeSceneComponentFwd => (m_editor as RTEBase)?.FwdWindow?.GetComponent<RuntimeSceneComponent>();
+		public RuntimeSceneComponent RuntimeSceneComponentLeft => (m_editor as RTEBase)?.LeftWindow?.GetComponent<RuntimeSceneComponent>();
+
 		RuntimeSceneInput RuntimeSceneInput => m_sceneComponent.gameObject.GetComponent<RuntimeSceneInput>();
 
 		private EntityHandleTool currentHandleType;

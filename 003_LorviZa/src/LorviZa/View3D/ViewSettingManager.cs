@@ -60,10 +60,10 @@ namespace LorviZa.View3D
             bool orthographic = false;
             switch (_viewSetting.ViewMode)
             {
-                case Model.ViewModeType.PERSPECTIVE:
+                case Model.ViewModeType.Perspective:
                     orthographic = false;
                     break;
-                case Model.ViewModeType.ORTHOGPAHIC:
+                case Model.ViewModeType.Orthographic:
                     orthographic = true;
                     break;
             }
