@@ -35,7 +35,13 @@ namespace UnityEngine
         public int[] triangles
         {
             get => m_Indices.Where((_, i) => m_Topology[i] == MeshTopology.Triangles).SelectMany(a => a).ToArray();
-            set { Clear(false); m_Indices[0] = (int[])value.Clone(); RecalculateBounds(); }
+            set
+            {
+                // Replaces the index buffers with one triangle list; the vertex data stays.
+                m_Indices.Clear(); m_Indices.Add((int[])value.Clone());
+                m_Topology.Clear(); m_Topology.Add(MeshTopology.Triangles);
+                RecalculateBounds();
+            }
         }
         public int subMeshCount
         {
