@@ -7,13 +7,13 @@ using UnityEngine;
 
 namespace RenderHeads.Media.AVProMovieCapture
 {
-    public enum StopMode { None, FramesEncoded, SecondsEncoded, SecondsElapsed }
-    public enum AudioCaptureSource { None, Unity, Microphone, Manual, Wwise }
-    public enum OutputTarget { VideoFile, ImageSequence, NamedPipe }
+    public enum StopMode { None = 0, FramesEncoded = 1 }
+    public enum AudioCaptureSource { None = 0, Microphone = 2 }
+    public enum OutputTarget { VideoFile = 0, ImageSequence = 1 }
 
     public static class NativePlugin
     {
-        public enum Platform { Unknown = -2, Current = -1, Windows = 0, macOS = 1, iOS = 2, Android = 3 }
+        public enum Platform { Current = -1 }
     }
 
     public class VideoEncoderHints
@@ -29,7 +29,7 @@ namespace RenderHeads.Media.AVProMovieCapture
 
     public class FileWritingHandler
     {
-        public enum CompletionStatus { Success, Failed, Cancelled }
+        public enum CompletionStatus { Success = 0, Failed = 1 }
         public string Path { get; }
         public CompletionStatus Status { get; }
         public FileWritingHandler(string path, CompletionStatus status) { Path = path; Status = status; }
@@ -47,9 +47,9 @@ namespace RenderHeads.Media.AVProMovieCapture
 
     public class CaptureBase : MonoBehaviour
     {
-        public enum Resolution { POW2_8192x8192, HD_1920x1080, HD_1280x720, Original, Custom }
-        public enum DownScale { Original = 1, Half = 2, Quarter = 4, Eighth = 8, Sixteenth = 16, Custom = 100 }
-        public enum OutputPath { RelativeToProject, RelativeToPeristentData, Absolute, RelativeToDesktop, RelativeToPictures, RelativeToVideos, PhotoLibrary, RelativeToTemporaryCachePath }
+        public enum Resolution { Original = 3, Custom = 4 }
+        public enum DownScale { Original = 1, Custom = 100 }
+        public enum OutputPath { RelativeToProject = 0, Absolute = 2 }
 
         private readonly EncoderHints m_Hints = new EncoderHints();
         private bool m_Capturing;

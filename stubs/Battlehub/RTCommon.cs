@@ -9,10 +9,9 @@ using UnityEngine.Rendering;
 
 namespace Battlehub.RTCommon
 {
-    public enum RuntimeTool { None, Move, Rotate, Scale, View, Rect, Custom }
-    public enum RuntimeWindowType { None, Game, Scene, Hierarchy, ProjectTree, ProjectFolder, Inspector, Console }
-    public enum InputAxis { X, Y, Z, Horizontal, Vertical }
-    public enum RuntimePivotRotation { Local, Global }
+    public enum RuntimeTool { None = 0, Move = 1, Rotate = 2, Scale = 3, View = 4 }
+    public enum RuntimeWindowType { Scene = 2 }
+    public enum InputAxis { X = 0, Y = 1 }
 
     /// <summary>Service registry: a host registers the editor and other services here.</summary>
     public static class IOC
@@ -29,7 +28,6 @@ namespace Battlehub.RTCommon
         bool GetKeyDown(KeyCode key);
         bool GetKeyUp(KeyCode key);
         float GetAxis(InputAxis axis);
-        bool GetPointer(int button);
         bool GetPointerDown(int button);
         bool GetPointerUp(int button);
         Vector3 GetPointerXY(int pointer);
@@ -42,7 +40,6 @@ namespace Battlehub.RTCommon
         public bool GetKeyDown(KeyCode key) => Input.GetKeyDown(key);
         public bool GetKeyUp(KeyCode key) => Input.GetKeyUp(key);
         public float GetAxis(InputAxis axis) => Input.GetAxis(axis == InputAxis.X ? "Mouse X" : axis == InputAxis.Y ? "Mouse Y" : axis.ToString());
-        public bool GetPointer(int button) => Input.GetMouseButton(button);
         public bool GetPointerDown(int button) => Input.GetMouseButtonDown(button);
         public bool GetPointerUp(int button) => Input.GetMouseButtonUp(button);
         public Vector3 GetPointerXY(int pointer) => Input.mousePosition;
@@ -54,39 +51,29 @@ namespace Battlehub.RTCommon
         public BaseHandleBase ActiveTool { get; set; }
         public bool IsViewing { get; set; }
         public bool IsSnapping { get; set; }
-        public bool IsBoxSelectionEnabled { get; set; } = true;
-        public RuntimePivotRotation PivotRotation { get; set; }
     }
 
     public class CameraLayerSettings
     {
         public int RuntimeGraphicsLayer { get; set; } = 10;
-        public int AllScenesLayer { get; set; } = 9;
     }
 
     public interface IRuntimeSelection
     {
-        GameObject activeGameObject { get; set; }
-        GameObject[] gameObjects { get; set; }
-        UnityEngine.Object[] objects { get; set; }
-        UnityEngine.Object activeObject { get; set; }
+        UnityEngine.Object[] objects { get; }
         void Select(UnityEngine.Object activeObject, UnityEngine.Object[] selection);
     }
 
     public class RuntimeSelection : IRuntimeSelection
     {
-        private UnityEngine.Object[] m_Objects = new UnityEngine.Object[0];
-        public UnityEngine.Object activeObject { get => m_Objects.Length > 0 ? m_Objects[0] : null; set => m_Objects = value == null ? new UnityEngine.Object[0] : new[] { value }; }
-        public GameObject activeGameObject { get => activeObject as GameObject; set => activeObject = value; }
-        public UnityEngine.Object[] objects { get => m_Objects; set => m_Objects = value ?? new UnityEngine.Object[0]; }
-        public GameObject[] gameObjects { get => Array.ConvertAll(m_Objects, o => o as GameObject); set => m_Objects = value ?? new UnityEngine.Object[0]; }
+        public UnityEngine.Object[] objects { get; private set; } = new UnityEngine.Object[0];
         /// <summary>Selects the objects, with <paramref name="activeObject"/> first.</summary>
         public void Select(UnityEngine.Object activeObject, UnityEngine.Object[] selection)
         {
             var list = new List<UnityEngine.Object>();
             if (activeObject != null) list.Add(activeObject);
             if (selection != null) foreach (var o in selection) if (o != null && !list.Contains(o)) list.Add(o);
-            m_Objects = list.ToArray();
+            objects = list.ToArray();
         }
     }
 
@@ -96,20 +83,12 @@ namespace Battlehub.RTCommon
         private readonly RuntimeWindow m_Window;
         public Pointer(RuntimeWindow window) { m_Window = window; }
         public Vector2 ScreenPoint => Input.mousePosition;
-        public bool XY(out Vector2 result) { result = ScreenPoint; return true; }
         public Ray Ray => m_Window.Camera.ScreenPointToRay(ScreenPoint);
         public static implicit operator Ray(Pointer pointer) => pointer.Ray;
-        public bool ToWorldMatrix(Vector3 center, Plane plane, out Matrix4x4 matrix)
-        {
-            Ray r = Ray;
-            if (plane.Raycast(r, out float d)) { matrix = Matrix4x4.TRS(r.GetPoint(d), Quaternion.identity, Vector3.one); return true; }
-            matrix = Matrix4x4.identity; return false;
-        }
     }
 
     public class RuntimeWindow : MonoBehaviour
     {
-        public RuntimeWindowType WindowType = RuntimeWindowType.Scene;
         public Camera Camera;
         public int Index;
         public bool IsPointerOver = true;
@@ -125,7 +104,6 @@ namespace Battlehub.RTCommon
         CameraLayerSettings CameraLayerSettings { get; }
         IRuntimeSelection Selection { get; }
         bool IsBusy { get; set; }
-        RuntimeWindow ActiveWindow { get; }
         RuntimeWindow GetWindow(RuntimeWindowType window);
     }
 
@@ -140,7 +118,6 @@ namespace Battlehub.RTCommon
         public CameraLayerSettings CameraLayerSettings { get; } = new CameraLayerSettings();
         public IRuntimeSelection Selection { get; set; } = new RuntimeSelection();
         public bool IsBusy { get; set; }
-        public RuntimeWindow ActiveWindow => MainWindow;
         public Camera MainCamera, TopCamera, FwdCamera, LeftCamera;
         public RuntimeWindow MainWindow, TopWindow, FwdWindow, LeftWindow;
         public UnityEngine.UI.Image MainMask, TopMask, FwdMask, LeftMask;
@@ -163,7 +140,6 @@ namespace Battlehub.RTCommon
     public class RenderersCache : IRenderersCache
     {
         private readonly List<Renderer> m_Renderers = new List<Renderer>();
-        public event Action Refreshed;
         public IList<Renderer> Renderers => m_Renderers;
         public bool IsEmpty => m_Renderers.Count == 0;
         public void Add(Renderer renderer) { if (!m_Renderers.Contains(renderer)) m_Renderers.Add(renderer); }
@@ -172,7 +148,7 @@ namespace Battlehub.RTCommon
         public void Remove(Renderer renderer) => m_Renderers.Remove(renderer);
         public void Remove(Renderer[] renderers) { foreach (Renderer r in renderers) Remove(r); }
         public void Clear() => m_Renderers.Clear();
-        public void Refresh() => Refreshed?.Invoke();
+        public void Refresh() { }
     }
 
     public interface IRTECamera
@@ -242,9 +218,6 @@ namespace Battlehub.RTCommon
     /// <summary>Per-object locks that keep the handles from moving, rotating or scaling along an axis.</summary>
     public class LockAxes : MonoBehaviour
     {
-        public bool PositionX, PositionY, PositionZ;
-        public bool RotationX, RotationY, RotationZ, RotationFree, RotationScreen;
-        public bool ScaleX, ScaleY, ScaleZ;
-        public bool PivotRotation;
+        public bool RotationX, RotationY, RotationZ;
     }
 }

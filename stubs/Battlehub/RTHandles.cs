@@ -12,8 +12,8 @@ using UnityEngine.Events;
 
 namespace Battlehub.RTHandles
 {
-    public enum FocusMode { Default, Selected, AllObjects }
-    public enum RuntimeHandleAxis { None = 0, X = 1, Y = 2, Z = 4, XY = 8, XZ = 16, YZ = 32, Snap = 64, Screen = 128, Free = 256 }
+    public enum FocusMode { Default = 0, Selected = 1 }
+    public enum RuntimeHandleAxis { None = 0, X = 1, Y = 2, Z = 4, XY = 8, XZ = 16, YZ = 32, Free = 256 }
 }
 
 namespace Battlehub.RTCommon
@@ -21,8 +21,7 @@ namespace Battlehub.RTCommon
 
     public class LockObject
     {
-        public bool PositionX, PositionY, PositionZ, RotationX, RotationY, RotationZ, RotationFree, RotationScreen, ScaleX, ScaleY, ScaleZ;
-        public bool IsPositionLocked => PositionX && PositionY && PositionZ;
+        public bool PositionX, PositionY, PositionZ;
     }
 
 }
@@ -59,7 +58,6 @@ namespace Battlehub.RTCommon
         public IRTE Editor => IOC.Resolve<IRTE>();
         public virtual Transform[] Targets { get => m_Targets; set { m_Targets = value ?? new Transform[0]; if (m_Targets.Length > 0) Position = m_Targets[0].position; } }
         public Transform Target => m_Targets.Length > 0 ? m_Targets[0] : null;
-        public Transform[] RealTargets => m_Targets;
         public virtual Vector3 Position { get => transform.position; set => transform.position = value; }
         public virtual Quaternion Rotation { get => Target != null ? Target.rotation : transform.rotation; }
         public bool IsDragging => m_IsDragging;

@@ -48,5 +48,5 @@ namespace Battlehub.RTCommon
 
 namespace Battlehub.Utils.URP
 {
-    public enum SurfaceType { Opaque, Transparent }
+    public enum SurfaceType { Opaque = 0, Transparent = 1 }
 }

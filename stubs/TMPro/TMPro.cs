@@ -4,10 +4,9 @@ using UnityEngine;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100 }
-    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4, Justified = 8, Flush = 16, Geometry = 32 }
-    public enum VerticalAlignmentOptions { Top = 256, Middle = 512, Bottom = 1024, Baseline = 2048, Geometry = 4096, Capline = 8192 }
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16 }
+    public enum TextAlignmentOptions { TopLeft = 257, Center = 514 }
+    public enum HorizontalAlignmentOptions { Center = 2 }
+    public enum VerticalAlignmentOptions { Middle = 512 }
 
     public class TMP_FontAsset : ScriptableObject { }
 
@@ -22,12 +21,6 @@ namespace TMPro
         public string text { get; set; } = "";
         public float fontSize { get; set; } = 36f;
         public TMP_FontAsset font { get; set; }
-        public FontStyles fontStyle { get; set; }
-        public bool enableWordWrapping { get; set; } = true;
-        public bool enableAutoSizing { get; set; }
-        public Material fontMaterial { get; set; }
-        public float outlineWidth { get; set; }
-        public Color32 outlineColor { get; set; }
         public TextAlignmentOptions alignment
         {
             get => m_Alignment;
@@ -53,7 +46,6 @@ namespace TMPro
             foreach (string l in lines) if (l.Length > longest) longest = l.Length;
             return new Vector2(longest * fontSize * 0.5f, lines.Length * fontSize);
         }
-        public void ForceMeshUpdate() { }
     }
 
     public class TextMeshPro : TMP_Text

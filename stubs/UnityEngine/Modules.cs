@@ -28,7 +28,6 @@ namespace UnityEngine
         public static readonly HashSet<KeyCode> Released = new HashSet<KeyCode>();
         public static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Pressed.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Released.Contains(key);
@@ -36,8 +35,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => Pressed.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => Released.Contains(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static bool anyKey => Held.Count > 0;
-        public static bool anyKeyDown => Pressed.Count > 0;
     }
 
     public static class Screen
@@ -50,9 +47,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string dataPath = AppContext.BaseDirectory;
-        public static bool isPlaying = true;
-        public static int targetFrameRate = -1;
-        public static bool runInBackground;
         public static bool QuitRequested { get; private set; }
         public static void Quit() { QuitRequested = true; }
     }
@@ -70,9 +64,7 @@ namespace UnityEngine
         public static Object Load(string path) => Assets.TryGetValue(path, out Object o) ? o : null;
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum TextAnchor { UpperLeft = 0 }
 
     public class RectTransform : Transform
     {
@@ -87,22 +79,17 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
-        public RenderMode renderMode { get; set; }
-        public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
     }
 
     public class TextMesh : Component
     {
         public string text { get; set; }
-        public float characterSize { get; set; } = 1f;
         public int fontSize { get; set; }
         public Color color { get; set; } = Color.white;
         public TextAnchor anchor { get; set; }
-        public TextAlignment alignment { get; set; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
     public struct Keyframe
     {
@@ -118,8 +105,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { m_Keys.AddRange(keys.OrderBy(k => k.time)); }
         public Keyframe[] keys { get => m_Keys.ToArray(); set { m_Keys.Clear(); m_Keys.AddRange(value.OrderBy(k => k.time)); } }
         public int length => m_Keys.Count;
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe k) { m_Keys.Add(k); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); return m_Keys.IndexOf(k); }
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
@@ -144,9 +129,6 @@ namespace UnityEngine
         public float time { get; set; }
         public string functionName { get; set; }
         public string stringParameter { get; set; }
-        public int intParameter { get; set; }
-        public float floatParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
     }
 
     public sealed class AnimationClip : Object
@@ -154,42 +136,19 @@ namespace UnityEngine
         internal readonly Dictionary<(string path, Type type, string prop), AnimationCurve> Curves = new Dictionary<(string, Type, string), AnimationCurve>();
         internal readonly List<AnimationEvent> Events = new List<AnimationEvent>();
         public bool legacy { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public float frameRate { get; set; } = 60f;
         public float length => Curves.Values.SelectMany(c => c.keys).Select(k => k.time).DefaultIfEmpty(0f).Max();
-        public AnimationEvent[] events { get => Events.ToArray(); set { Events.Clear(); Events.AddRange(value); } }
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => Curves[(relativePath, type, propertyName)] = curve;
         public void AddEvent(AnimationEvent evt) => Events.Add(evt);
-        public void ClearCurves() => Curves.Clear();
-        public void EnsureQuaternionContinuity() { }
     }
 
-    public sealed class AnimationState
-    {
-        public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public AnimationClip clip { get; internal set; }
-        public string name { get; internal set; }
-    }
 
     public sealed class Animation : Behaviour
     {
-        private readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
-        public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
+        private readonly Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
         public bool isPlaying { get; private set; }
-        public AnimationState this[string name] => m_States.TryGetValue(name, out AnimationState s) ? s : null;
-        public void AddClip(AnimationClip c, string newName) { m_States[newName] = new AnimationState { clip = c, name = newName }; }
-        public void RemoveClip(string clipName) => m_States.Remove(clipName);
-        public void RemoveClip(AnimationClip c) { foreach (var k in m_States.Where(kv => kv.Value.clip == c).Select(kv => kv.Key).ToList()) m_States.Remove(k); }
-        public int GetClipCount() => m_States.Count;
-        public AnimationClip GetClip(string name) => this[name]?.clip;
-        public bool Play() { isPlaying = clip != null; return isPlaying; }
-        public bool Play(string animation) { isPlaying = m_States.ContainsKey(animation); return isPlaying; }
+        public void AddClip(AnimationClip c, string newName) { m_Clips[newName] = c; }
+        public bool Play(string animation) { isPlaying = m_Clips.ContainsKey(animation); return isPlaying; }
         public void Stop() { isPlaying = false; }
-        public void Stop(string name) { isPlaying = false; }
-        public bool IsPlaying(string name) => isPlaying;
         /// <summary>Applies the current state of the playing clip to the animated objects.</summary>
         public void Sample() { }
     }
@@ -198,10 +157,6 @@ namespace UnityEngine
     public sealed class AudioListener : Behaviour { }
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void PlayOneShot(AudioClip clip) { isPlaying = true; }
@@ -211,17 +166,17 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum GraphicsDeviceType { Direct3D11 = 2, Null = 4, Direct3D12 = 18, OpenGLCore = 17, Vulkan = 21, Metal = 16 }
-    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
-    public enum CameraEvent { BeforeDepthTexture, AfterDepthTexture, BeforeDepthNormalsTexture, AfterDepthNormalsTexture, BeforeGBuffer, AfterGBuffer, BeforeLighting, AfterLighting, BeforeFinalPass, AfterFinalPass, BeforeForwardOpaque, AfterForwardOpaque, BeforeImageEffectsOpaque, AfterImageEffectsOpaque, BeforeSkybox, AfterSkybox, BeforeForwardAlpha, AfterForwardAlpha, BeforeImageEffects, AfterImageEffects, AfterEverything }
-    public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
-    public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
-    public enum CullMode { Off, Front, Back }
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
-    public enum DefaultReflectionMode { Skybox, Custom }
-    public enum RenderQueue { Background = 1000, Geometry = 2000, AlphaTest = 2450, GeometryLast = 2500, Transparent = 3000, Overlay = 4000 }
-    public enum IndexFormat { UInt16, UInt32 }
+    public enum ShadowCastingMode { Off = 0, On = 1 }
+    public enum GraphicsDeviceType { Direct3D11 = 2 }
+    public enum CompareFunction { Less = 2, LessEqual = 4, Always = 8 }
+    public enum CameraEvent { AfterForwardAlpha = 17, BeforeImageEffects = 18, AfterImageEffects = 19 }
+    public enum TextureDimension { Tex2D = 2, Cube = 4 }
+    public enum BlendMode { SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+    public enum CullMode { Back = 2 }
+    public enum AmbientMode { Skybox = 0, Flat = 3 }
+    public enum DefaultReflectionMode { Skybox = 0, Custom = 1 }
+    public enum RenderQueue { Transparent = 3000 }
+    public enum IndexFormat { UInt32 = 1 }
 
     public static class OnDemandRendering
     {
@@ -233,13 +188,9 @@ namespace UnityEngine.Rendering
     {
         public readonly List<(Mesh mesh, Matrix4x4 matrix, Material material, int submesh, int pass)> Draws = new List<(Mesh, Matrix4x4, Material, int, int)>();
         public string name { get; set; }
-        public int sizeInBytes => Draws.Count;
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material) => Draws.Add((mesh, matrix, material, 0, -1));
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex) => Draws.Add((mesh, matrix, material, submeshIndex, -1));
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex, int shaderPass) => Draws.Add((mesh, matrix, material, submeshIndex, shaderPass));
-        public void DrawRenderer(Renderer renderer, Material material) { }
-        public void DrawRenderer(Renderer renderer, Material material, int submeshIndex) { }
-        public void DrawRenderer(Renderer renderer, Material material, int submeshIndex, int shaderPass) { }
         public void Clear() => Draws.Clear();
         public void Release() => Draws.Clear();
         public void Dispose() => Draws.Clear();
@@ -272,11 +223,7 @@ namespace UnityEngine.Rendering
 
     public class Volume : Behaviour
     {
-        public bool isGlobal { get; set; } = true;
-        public float weight { get; set; } = 1f;
-        public float priority { get; set; }
         private VolumeProfile m_Profile;
-        public VolumeProfile sharedProfile { get => m_Profile; set => m_Profile = value; }
         public VolumeProfile profile { get => m_Profile ??= new VolumeProfile(); set => m_Profile = value; }
     }
 }
@@ -286,19 +233,14 @@ namespace UnityEngine.Rendering.Universal
     public sealed class ColorAdjustments : VolumeComponent
     {
         public FloatParameter postExposure = new FloatParameter(0f);
-        public ClampedFloatParameter contrast = new ClampedFloatParameter(0f, -100f, 100f);
-        public ClampedFloatParameter saturation = new ClampedFloatParameter(0f, -100f, 100f);
-        public ColorParameter colorFilter = new ColorParameter(Color.white);
     }
 
     public class UniversalAdditionalCameraData : Behaviour
     {
         public bool renderShadows { get; set; } = true;
         public bool requiresDepthTexture { get; set; }
-        public bool requiresColorTexture { get; set; }
         public bool renderPostProcessing { get; set; }
         public LayerMask volumeLayerMask { get; set; } = 1;
-        public Transform volumeTrigger { get; set; }
     }
 
     public static class CameraExtensions
@@ -366,11 +308,9 @@ namespace UnityEngine.UI
     public class RawImage : Graphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
     public class Image : Graphic
     {
-        public float fillAmount { get; set; } = 1f;
     }
     public class Text : Graphic
     {
@@ -382,11 +322,10 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : Events.UnityEvent { }
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
-        public bool interactable { get; set; } = true;
     }
     public class ContentSizeFitter : Behaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { PreferredSize = 2 }
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
     }
@@ -409,19 +348,16 @@ namespace UnityEngine.EventSystems
     public class EventSystem : Behaviour
     {
         public static EventSystem current { get; set; }
-        public bool IsPointerOverGameObject() => false;
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
     public static class SceneManager
     {
         public static readonly List<string> Loaded = new List<string>();
         public static void LoadScene(string sceneName) => Loaded.Add(sceneName);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Loaded.Add(sceneName);
     }
 }
 

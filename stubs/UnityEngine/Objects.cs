@@ -11,11 +11,11 @@ using System.Reflection;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1, HideAndDontSave = 61 }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere = 0, Cube = 3, Plane = 4, Quad = 5 }
 
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None = 0 }
 
     public class Object
     {
@@ -122,7 +122,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => m_Active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value)
@@ -250,7 +249,6 @@ namespace UnityEngine
                 if (gameObject != null && gameObject.activeInHierarchy) Invoke(value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
 
         /// <summary>Calls an engine message (Awake, OnEnable, ...) that the script declares, as the engine does.</summary>
         internal void Invoke(string message)
@@ -271,21 +269,10 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         public readonly float Seconds;
         public WaitForSeconds(float seconds) { Seconds = seconds; }
-    }
-    public class WaitForSecondsRealtime
-    {
-        public readonly float Seconds;
-        public WaitForSecondsRealtime(float seconds) { Seconds = seconds; }
-    }
-    public sealed class WaitUntil
-    {
-        public readonly Func<bool> Predicate;
-        public WaitUntil(Func<bool> predicate) { Predicate = predicate; }
     }
 
     public class MonoBehaviour : Behaviour
@@ -311,9 +298,7 @@ namespace UnityEngine
                 if (!c.Routine.MoveNext()) Running.Remove(c);
         }
 
-        public static void print(object message) => Debug.Log(message);
         public void Invoke(string methodName, float time) => Invoke(methodName);
-        public void CancelInvoke() { }
     }
 
     public class Transform : Component, IEnumerable
@@ -328,7 +313,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => Children.Count;
         public Transform GetChild(int index) => Children[index];
-        public int GetSiblingIndex() => m_Parent != null ? m_Parent.Children.IndexOf(this) : Scene.Roots.IndexOf(gameObject);
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -336,10 +320,7 @@ namespace UnityEngine
             m_Parent.Children.Insert(Mathf.Clamp(index, 0, m_Parent.Children.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (Transform c in Children.ToArray()) c.SetParent(null); }
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         public Transform Find(string n)
         {
@@ -415,7 +396,6 @@ namespace UnityEngine
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
         public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { m_LocalPosition = p; localRotation = r; }
-        public void GetPositionAndRotation(out Vector3 p, out Quaternion r) { p = position; r = rotation; }
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
@@ -423,10 +403,7 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
-        public void Translate(Vector3 t) => position += TransformDirection(t);
-        public void Translate(Vector3 t, Space space) => position += space == Space.Self ? TransformDirection(t) : t;
         public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
         public void Rotate(Vector3 euler, Space space)
         {
@@ -436,12 +413,6 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -453,5 +424,5 @@ namespace UnityEngine
         internal override void OnDestroyInternal() => gameObject.OnDestroyInternal();
     }
 
-    public enum Space { World, Self }
+    public enum Space { Self = 1 }
 }

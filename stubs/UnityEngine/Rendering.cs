@@ -9,7 +9,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public enum MeshTopology { Triangles = 0, Lines = 3 }
 
     public sealed class Mesh : Object
     {
@@ -27,11 +27,8 @@ namespace UnityEngine
         public int vertexCount => m_Vertices.Length;
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
-        public Vector4[] tangents { get => (Vector4[])m_Tangents.Clone(); set => m_Tangents = (Vector4[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = (Vector2[])value.Clone(); }
-        public Vector2[] uv2 { get => (Vector2[])m_UV2.Clone(); set => m_UV2 = (Vector2[])value.Clone(); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])value.Clone(); }
-        public Color32[] colors32 { get => m_Colors.Select(c => (Color32)c).ToArray(); set => m_Colors = value.Select(c => (Color)c).ToArray(); }
         public int[] triangles
         {
             get => m_Indices.Where((_, i) => m_Topology[i] == MeshTopology.Triangles).SelectMany(a => a).ToArray();
@@ -68,8 +65,6 @@ namespace UnityEngine
         public void SetNormals(List<Vector3> n) => m_Normals = n.ToArray();
         public void SetNormals(Vector3[] n) => m_Normals = (Vector3[])n.Clone();
         public void GetNormals(List<Vector3> n) { n.Clear(); n.AddRange(m_Normals); }
-        public void SetColors(List<Color> c) => m_Colors = c.ToArray();
-        public void SetColors(Color[] c) => m_Colors = (Color[])c.Clone();
         public void GetColors(List<Color> c) { c.Clear(); c.AddRange(m_Colors); }
         public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_UV = uvs.ToArray(); else if (channel == 1) m_UV2 = uvs.ToArray(); }
         public void SetUVs(int channel, Vector2[] uvs) { if (channel == 0) m_UV = (Vector2[])uvs.Clone(); else if (channel == 1) m_UV2 = (Vector2[])uvs.Clone(); }
@@ -92,8 +87,6 @@ namespace UnityEngine
             m_Topology[submesh] = topology;
             if (calculateBounds) RecalculateBounds();
         }
-        public int[] GetIndices(int submesh) => (int[])m_Indices[submesh].Clone();
-        public MeshTopology GetTopology(int submesh) => m_Topology[submesh];
 
         public void RecalculateBounds()
         {
@@ -118,10 +111,7 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             m_Normals = n;
         }
-        public void RecalculateTangents() { m_Tangents = new Vector4[m_Vertices.Length]; }
         public void Optimize() { }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
 
         internal static Mesh CreatePrimitiveMesh(PrimitiveType type)
         {
@@ -174,7 +164,6 @@ namespace UnityEngine
         }
         public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => m_Materials = new[] { value }; }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])value.Clone(); }
         public Material[] materials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])value.Clone(); }
         public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
@@ -190,17 +179,11 @@ namespace UnityEngine
     {
         private Vector3[] m_Positions = new Vector3[0];
         public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, value); }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
         public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] positions) { m_Positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions) { Array.Copy(m_Positions, positions, Math.Min(positions.Length, m_Positions.Length)); return m_Positions.Length; }
     }
 
     public class Collider : Component
@@ -213,7 +196,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
     }
     public class BoxCollider : Collider
     {
@@ -225,7 +207,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) { lock (s_Ids) { if (!s_Ids.TryGetValue(name, out int id)) s_Ids[name] = id = s_Ids.Count + 1; return id; } }
     }
 
     public class Material : Object
@@ -238,41 +219,30 @@ namespace UnityEngine
         public int renderQueue { get; set; } = 2000;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
         private T Get<T>(string key, T fallback) => m_Props.TryGetValue(key, out object v) && v is T t ? t : fallback;
-        public bool HasProperty(string name) => m_Props.ContainsKey(name);
         public void SetFloat(string name, float v) => m_Props[name] = v;
         public void SetFloat(int id, float v) => m_Props["#" + id] = v;
-        public float GetFloat(string name) => Get(name, 0f);
         public void SetInt(string name, int v) => m_Props[name] = (float)v;
         public void SetInteger(string name, int v) => m_Props[name] = (float)v;
-        public int GetInt(string name) => (int)Get(name, 0f);
         public void SetColor(string name, Color v) => m_Props[name] = v;
         public void SetColor(int id, Color v) => m_Props["#" + id] = v;
         public Color GetColor(string name) => Get(name, Color.white);
         public void SetVector(string name, Vector4 v) => m_Props[name] = v;
-        public Vector4 GetVector(string name) => Get(name, Vector4.zero);
-        public void SetMatrix(string name, Matrix4x4 v) => m_Props[name] = v;
         public void SetTexture(string name, Texture v) => m_Props[name] = v;
         public void SetTexture(int id, Texture v) => m_Props["#" + id] = v;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTextureScale(string name, Vector2 v) => m_Props[name + "_ST.scale"] = v;
-        public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", Vector2.one);
-        public void SetTextureOffset(string name, Vector2 v) => m_Props[name + "_ST.offset"] = v;
-        public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", Vector2.zero);
         public void SetOverrideTag(string tag, string value) => m_Props["tag:" + tag] = value;
         public void EnableKeyword(string k) => m_Keywords.Add(k);
         public void DisableKeyword(string k) => m_Keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => m_Keywords.Contains(k);
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20 }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, BGRA32 = 14 }
+    public enum TextureWrapMode { Clamp = 1 }
+    public enum FilterMode { Bilinear = 1 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum RenderTextureReadWrite { Default = 0 }
 
     public class Texture : Object
     {
@@ -282,7 +252,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
         public TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
         /// <summary>A handle that stands for the GPU texture; the same for the texture's whole life.</summary>
         public IntPtr GetNativeTexturePtr() => m_NativePtr;
@@ -299,16 +268,12 @@ namespace UnityEngine
             m_Pixels = new Color[width * height];
         }
         public TextureFormat format { get; private set; }
-        public static Texture2D whiteTexture { get { Texture2D t = new Texture2D(4, 4); for (int i = 0; i < 16; i++) t.m_Pixels[i] = Color.white; return t; } }
-        public static Texture2D blackTexture { get { Texture2D t = new Texture2D(4, 4); for (int i = 0; i < 16; i++) t.m_Pixels[i] = Color.black; return t; } }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void SetPixels(int x, int y, int w, int h, Color[] colors)
         {
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
         }
-        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
         public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
         public Color32[] GetPixels32() => m_Pixels.Select(c => (Color32)c).ToArray();
         public void Apply() { }
@@ -316,18 +281,6 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Reinitialize(int w, int h) { width = w; height = h; m_Pixels = new Color[w * h]; return true; }
         public bool Resize(int w, int h) => Reinitialize(w, h);
-        public void LoadRawTextureData(byte[] data)
-        {
-            int bpp = format == TextureFormat.RGB24 ? 3 : 4;
-            for (int i = 0; i < m_Pixels.Length && i * bpp + bpp - 1 < data.Length; i++)
-            {
-                int o = i * bpp;
-                if (format == TextureFormat.BGRA32) m_Pixels[i] = new Color32(data[o + 2], data[o + 1], data[o], data[o + 3]);
-                else if (format == TextureFormat.ARGB32) m_Pixels[i] = new Color32(data[o + 1], data[o + 2], data[o + 3], data[o]);
-                else m_Pixels[i] = new Color32(data[o], data[o + 1], data[o + 2], bpp == 4 ? data[o + 3] : (byte)255);
-            }
-        }
-        public byte[] GetRawTextureData() { byte[] b = new byte[m_Pixels.Length * 4]; for (int i = 0; i < m_Pixels.Length; i++) { Color32 c = m_Pixels[i]; b[i * 4] = c.r; b[i * 4 + 1] = c.g; b[i * 4 + 2] = c.b; b[i * 4 + 3] = c.a; } return b; }
         /// <summary>Copies pixels of the active render target; the stand-in has no frame buffer, so it reads black.</summary>
         public void ReadPixels(Rect source, int destX, int destY) => SetPixels(destX, destY, (int)source.width, (int)source.height, new Color[(int)source.width * (int)source.height]);
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
@@ -344,16 +297,11 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
         public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
-        public bool isCubemap { get => dimension == TextureDimension.Cube; set => dimension = value ? TextureDimension.Cube : TextureDimension.Tex2D; }
+        public RenderTextureFormat format { get; set; }
         public static RenderTexture active { get; set; }
         private bool m_Created;
         public bool Create() { m_Created = true; return true; }
-        public bool IsCreated() => m_Created;
         public void Release() { m_Created = false; }
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
         public static RenderTexture GetTemporary(int width, int height, int depth) => new RenderTexture(width, height, depth);
@@ -361,19 +309,16 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture rt) { rt?.Release(); }
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {
-        public enum MonoOrStereoscopicEye { Left, Right, Mono }
-        public enum GateFitMode { Vertical = 1, Horizontal = 2, Fill = 3, Overscan = 4, None = 0 }
+        public enum MonoOrStereoscopicEye { Mono = 2 }
+        public enum GateFitMode { Horizontal = 2 }
 
         private readonly List<(CameraEvent evt, CommandBuffer buffer)> m_Buffers = new List<(CameraEvent, CommandBuffer)>();
 
         public static Camera main => FindObjectsByType<Camera>(FindObjectsSortMode.None).FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-        public static Camera[] allCameras => FindObjectsByType<Camera>(FindObjectsSortMode.None).Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -388,25 +333,18 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public bool usePhysicalProperties { get; set; }
         public Vector2 sensorSize { get; set; } = new Vector2(36f, 24f);
-        public Vector2 lensShift { get; set; }
         public float focalLength
         {
             get => sensorSize.y * 0.5f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
             set => fieldOfView = 2f * Mathf.Atan(sensorSize.y * 0.5f / value) * Mathf.Rad2Deg;
         }
         public GateFitMode gateFit { get; set; } = GateFitMode.Horizontal;
-        public DepthTextureMode depthTextureMode { get; set; }
         public float stereoSeparation { get; set; } = 0.022f;
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
         public int targetDisplay { get; set; }
         public int pixelWidth => targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width);
         public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height);
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight);
         private float? m_Aspect;
         public float aspect { get => m_Aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = null;
 
         private Matrix4x4? m_Projection;
         public Matrix4x4 projectionMatrix
@@ -415,16 +353,12 @@ namespace UnityEngine
             {
                 if (m_Projection.HasValue) return m_Projection.Value;
                 if (orthographic) return Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
-                Matrix4x4 p = Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-                p.m02 = lensShift.x * 2f; p.m12 = lensShift.y * 2f;
-                return p;
+                return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
             }
             set => m_Projection = value;
         }
-        public void ResetProjectionMatrix() => m_Projection = null;
         /// <summary>View matrix: camera space looks down -Z (OpenGL convention), as in the engine.</summary>
         public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.worldToLocalMatrix;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
@@ -448,7 +382,6 @@ namespace UnityEngine
         }
         public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z));
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z);
-        public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z);
         public Ray ViewportPointToRay(Vector3 v)
         {
             Vector3 a = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
@@ -458,36 +391,20 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
 
         public static float VerticalToHorizontalFieldOfView(float v, float aspectRatio) => 2f * Mathf.Atan(Mathf.Tan(v * Mathf.Deg2Rad * 0.5f) * aspectRatio) * Mathf.Rad2Deg;
-        public static float HorizontalToVerticalFieldOfView(float h, float aspectRatio) => 2f * Mathf.Atan(Mathf.Tan(h * Mathf.Deg2Rad * 0.5f) / aspectRatio) * Mathf.Rad2Deg;
-        public static float FocalLengthToFieldOfView(float focalLength, float sensorSize) => 2f * Mathf.Atan(sensorSize * 0.5f / focalLength) * Mathf.Rad2Deg;
-        public static float FieldOfViewToFocalLength(float fov, float sensorSize) => sensorSize * 0.5f / Mathf.Tan(fov * Mathf.Deg2Rad * 0.5f);
 
-        /// <summary>Number of frames rendered by this camera; the stand-in draws nothing.</summary>
-        public int RenderCount { get; private set; }
-        public void Render() => RenderCount++;
-        public bool RenderToCubemap(RenderTexture cube) { RenderCount++; return true; }
-        public bool RenderToCubemap(RenderTexture cube, int faceMask) { RenderCount++; return true; }
-        public bool RenderToCubemap(RenderTexture cube, int faceMask, MonoOrStereoscopicEye eye) { RenderCount++; return true; }
-        public bool RenderToCubemap(Cubemap cube) { RenderCount++; return true; }
+        public void Render() { }
+        public bool RenderToCubemap(RenderTexture cube) => true;
+        public bool RenderToCubemap(RenderTexture cube, int faceMask) => true;
+        public bool RenderToCubemap(RenderTexture cube, int faceMask, MonoOrStereoscopicEye eye) => true;
+        public bool RenderToCubemap(Cubemap cube) => true;
 
         public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) => m_Buffers.Add((evt, buffer));
         public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer) => m_Buffers.Remove((evt, buffer));
-        public void RemoveCommandBuffers(CameraEvent evt) => m_Buffers.RemoveAll(b => b.evt == evt);
-        public void RemoveAllCommandBuffers() => m_Buffers.Clear();
-        public CommandBuffer[] GetCommandBuffers(CameraEvent evt) => m_Buffers.Where(b => b.evt == evt).Select(b => b.buffer).ToArray();
-        public int commandBufferCount => m_Buffers.Count;
-        public void CopyFrom(Camera other)
-        {
-            fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
-            orthographic = other.orthographic; orthographicSize = other.orthographicSize; cullingMask = other.cullingMask;
-            clearFlags = other.clearFlags; backgroundColor = other.backgroundColor; rect = other.rect;
-            transform.SetPositionAndRotation(other.transform.position, other.transform.rotation);
-        }
     }
 
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
-    public enum LightShadows { None, Hard, Soft }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
+    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+    public enum LightShadows { None = 0, Soft = 2 }
+    public enum LightRenderMode { ForcePixel = 1 }
 
     public class Light : Behaviour
     {
@@ -498,27 +415,17 @@ namespace UnityEngine
         public float spotAngle { get; set; } = 30f;
         public float innerSpotAngle { get; set; } = 21.8f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
-        public float shadowBias { get; set; } = 0.05f;
-        public float shadowNormalBias { get; set; } = 0.4f;
         public LightRenderMode renderMode { get; set; }
         public int cullingMask { get; set; } = -1;
         public Texture cookie { get; set; }
-        public float cookieSize { get; set; } = 10f;
-        public float bounceIntensity { get; set; } = 1f;
-        public bool useColorTemperature { get; set; }
-        public float colorTemperature { get; set; } = 6570f;
         public uint renderingLayerMask { get; set; } = 1;
     }
 
     public static class GL
     {
-        public static int IssuedEvents;
-        public static void IssuePluginEvent(IntPtr callback, int eventID) { IssuedEvents++; }
+        public static void IssuePluginEvent(IntPtr callback, int eventID) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
-        public static void Flush() { }
-        public static bool wireframe { get; set; }
     }
 
     public static class Graphics
@@ -530,7 +437,6 @@ namespace UnityEngine
         public static void CopyTexture(Texture src, Texture dst) { }
         public static void CopyTexture(Texture src, int srcElement, int srcMip, Texture dst, int dstElement, int dstMip) { }
         public static void CopyTexture(Texture src, int srcElement, int srcMip, int srcX, int srcY, int srcWidth, int srcHeight, Texture dst, int dstElement, int dstMip, int dstX, int dstY) { }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
     }
 
 
@@ -542,9 +448,6 @@ namespace UnityEngine
         public static AmbientMode ambientMode { get; set; }
         public static float ambientIntensity { get; set; } = 1f;
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static Color ambientSkyColor { get; set; }
-        public static bool fog { get; set; }
-        public static float reflectionIntensity { get; set; } = 1f;
     }
 
     public struct RaycastHit
@@ -554,8 +457,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider?.transform;
-        public int triangleIndex { get; set; }
-        public Vector2 textureCoord { get; set; }
     }
 
     public struct LayerMask
@@ -564,9 +465,7 @@ namespace UnityEngine
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
         public static int NameToLayer(string layerName) => layerName switch { "Default" => 0, "TransparentFX" => 1, "Ignore Raycast" => 2, "Water" => 4, "UI" => 5, _ => -1 };
-        public static string LayerToName(int layer) => layer switch { 0 => "Default", 1 => "TransparentFX", 2 => "Ignore Raycast", 4 => "Water", 5 => "UI", _ => "" };
     }
 
     public static class Physics

@@ -78,7 +78,7 @@ namespace netDxf
 
 namespace netDxf.Units
 {
-    public enum DrawingUnits { Unitless = 0, Inches = 1, Feet = 2, Millimeters = 4, Centimeters = 5, Meters = 6, Kilometers = 7 }
+    public enum DrawingUnits { Unitless = 0, Meters = 6 }
 }
 
 namespace netDxf.Header
@@ -111,7 +111,6 @@ namespace netDxf.Entities
     public class Line : EntityObject
     {
         public Line() { }
-        public Line(Vector3 startPoint, Vector3 endPoint) { StartPoint = startPoint; EndPoint = endPoint; }
         public Vector3 StartPoint { get; set; }
         public Vector3 EndPoint { get; set; }
     }
@@ -146,8 +145,6 @@ namespace netDxf.Collections
         private readonly List<EntityObject> m_Entities = new List<EntityObject>();
         internal DrawingEntities(DxfDocument document) { m_Document = document; }
         public IEnumerable<EntityObject> All => m_Entities;
-        public IEnumerable<Line> Lines => m_Entities.OfType<Line>();
-        public IEnumerable<Face3D> Faces3D => m_Entities.OfType<Face3D>();
         /// <summary>Adds the entity; its layer joins the document's layers if it is not there yet.</summary>
         public void Add(EntityObject entity)
         {
