@@ -19,7 +19,6 @@ namespace RenderHeads.Media.AVProMovieCapture
     public class VideoEncoderHints
     {
         public bool useHardwareEncoding;
-        public uint averageBitrate;
     }
 
     public class EncoderHints

@@ -174,10 +174,7 @@ namespace Battlehub.RTCommon
         protected virtual bool EndDragAction() => m_editor.Input.GetPointerUp(0);
     }
 
-    public class PositionHandle : BaseHandle { }
-    public class RotationHandle : BaseHandle { }
     public class ScaleHandle : BaseHandle { }
-    public class RectTool : BaseHandle { }
 
     /// <summary>The scene view's camera controller: its pivot and the project's position/rotation setters.</summary>
     public class RuntimeSelectionComponent : MonoBehaviour

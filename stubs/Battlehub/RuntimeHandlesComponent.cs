@@ -20,7 +20,6 @@ namespace Battlehub.RTCommon
     {
         public RTHColors Colors = new RTHColors();
         public bool InvertZAxis;
-        public float HandleScale = 1f;
 
         /// <summary>Finds the component in the scene, or creates one, when the reference is empty.</summary>
         public static void InitializeIfRequired(ref RuntimeHandlesComponent appearance)

@@ -64,7 +64,6 @@ namespace UnityEngine
         public static Object Load(string path) => Assets.TryGetValue(path, out Object o) ? o : null;
     }
 
-    public enum TextAnchor { UpperLeft = 0 }
 
     public class RectTransform : Transform
     {
@@ -82,13 +81,6 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
     }
 
-    public class TextMesh : Component
-    {
-        public string text { get; set; }
-        public int fontSize { get; set; }
-        public Color color { get; set; } = Color.white;
-        public TextAnchor anchor { get; set; }
-    }
 
 
     public struct Keyframe
@@ -109,18 +101,6 @@ namespace UnityEngine
         {
             float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-        }
-        /// <summary>Cubic Hermite interpolation between the keys around <paramref name="time"/>.</summary>
-        public float Evaluate(float time)
-        {
-            if (m_Keys.Count == 0) return 0f;
-            if (time <= m_Keys[0].time) return m_Keys[0].value;
-            if (time >= m_Keys[m_Keys.Count - 1].time) return m_Keys[m_Keys.Count - 1].value;
-            int i = 0;
-            while (m_Keys[i + 1].time < time) i++;
-            Keyframe a = m_Keys[i], b = m_Keys[i + 1];
-            float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
-            return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
         }
     }
 
@@ -206,13 +186,9 @@ namespace UnityEngine.Rendering
         public T value;
         public bool overrideState;
         public VolumeParameter(T value) { this.value = value; }
-        public void Override(T x) { overrideState = true; value = x; }
         public static implicit operator T(VolumeParameter<T> p) => p.value;
     }
     public class FloatParameter : VolumeParameter<float> { public FloatParameter(float value) : base(value) { } }
-    public class ClampedFloatParameter : FloatParameter { public ClampedFloatParameter(float value, float min, float max) : base(value) { } }
-    public class MinFloatParameter : FloatParameter { public MinFloatParameter(float value, float min) : base(value) { } }
-    public class ColorParameter : VolumeParameter<Color> { public ColorParameter(Color value) : base(value) { } }
 
     public class VolumeProfile : ScriptableObject
     {
@@ -311,17 +287,6 @@ namespace UnityEngine.UI
     }
     public class Image : Graphic
     {
-    }
-    public class Text : Graphic
-    {
-        public string text { get; set; }
-        public int fontSize { get; set; }
-        public TextAnchor alignment { get; set; }
-    }
-    public class Button : Behaviour
-    {
-        public class ButtonClickedEvent : Events.UnityEvent { }
-        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
     public class ContentSizeFitter : Behaviour
     {

@@ -242,7 +242,6 @@ namespace UnityEngine
     public enum TextureWrapMode { Clamp = 1 }
     public enum FilterMode { Bilinear = 1 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
-    public enum RenderTextureReadWrite { Default = 0 }
 
     public class Texture : Object
     {
@@ -286,16 +285,11 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
     }
 
-    public class Cubemap : Texture
-    {
-        public Cubemap(int width, TextureFormat format, bool mipChain) { this.width = width; height = width; dimension = TextureDimension.Cube; }
-    }
 
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         public int depth { get; set; }
         public bool useMipMap { get; set; }
         public RenderTextureFormat format { get; set; }
@@ -396,7 +390,6 @@ namespace UnityEngine
         public bool RenderToCubemap(RenderTexture cube) => true;
         public bool RenderToCubemap(RenderTexture cube, int faceMask) => true;
         public bool RenderToCubemap(RenderTexture cube, int faceMask, MonoOrStereoscopicEye eye) => true;
-        public bool RenderToCubemap(Cubemap cube) => true;
 
         public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) => m_Buffers.Add((evt, buffer));
         public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer) => m_Buffers.Remove((evt, buffer));
