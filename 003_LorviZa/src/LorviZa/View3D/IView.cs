@@ -47,4 +47,5 @@ namespace LorviZa.View3D
         TapelineView, // メジャー関連
     }
 
+
 }
