@@ -82,7 +82,7 @@ namespace LorviZa.View3D
 
             EntityFactory.Instance.Register((int)ObjectTypes.Structure, (data) => { return new StructureEntity(data); });
 
-            EntityFactory.Instance.Register((int)ObjectTypes.ContentsOutline, (data) => { return new ContentsOutlineSimEntity(data); });
+            EntityFactory.Instance.Register((int)ObjectTypes.ContentsOutlineSim, (data) => { return new ContentsOutlineSimEntity(data); });
 
             EntityFactory.Instance.Register((int)ObjectTypes.Marker, (data) => { return new MarkerEntity(data); });
 
