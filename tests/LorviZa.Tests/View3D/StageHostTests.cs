@@ -1,0 +1,60 @@
+using System.Linq;
+using System.Reflection;
+using Battlehub.RTCommon;
+using LorviZa.Model;
+using LorviZa.View3D;
+using UnityEngine;
+using Xunit;
+
+namespace LorviZa.Tests.View3D
+{
+    // Plays the engine's part for the viewer: builds the scene the viewer expects (scene window with
+    // its camera, editor service, handle editor, boot object), starts it as the engine would, then
+    // sends a stage the way the host does and runs a frame.
+    public class StageHostTests
+    {
+        [Fact]
+        public void CreateIndoorStage_BuildsTheRoomAndDrawsItsGridInTheSceneCamera()
+        {
+            var camera = new GameObject("Main Camera").AddComponent<UnityEngine.Camera>();
+            var window = new GameObject("Scene Window").AddComponent<RuntimeWindow>();
+            window.Camera = camera;
+            var editor = new GameObject("RTE").AddComponent<RTEBase>();
+            editor.MainWindow = window;
+            editor.MainCamera = camera;
+            IOC.Register<IRTE>(editor);
+            new GameObject("HandleEditor").AddComponent<HandleEditor>();
+            new GameObject("Tools").AddComponent<Tools>();
+            LayerMask.Layers["IIAScene"] = 8;
+            var lightPrefab = new GameObject("Directional Light1");
+            lightPrefab.AddComponent<Light>();
+            Resources.Assets["Directional Light1"] = lightPrefab;
+            RenderSettings.sun = new GameObject("Directional Light").AddComponent<Light>();
+            RenderSettings.skybox = new Material(Shader.Find("Skybox/Procedural"));
+            var boot = new GameObject("Boot").AddComponent<Boot>();
+            typeof(Boot).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(boot, null);
+            ViewManager.Instance.Init();
+
+            var settings = new GarvoLio.Data.DeviceList3DSimulatorObject();
+            settings.ViewSettingObject.EditMode = EditModeType.Edit;
+            ShareMemoryMsgManager.Instance.UpdateObjectMsg.UpdateDeviceList3DSimulatorWpf(new[] { settings });
+            var stage = new StageObject { ObjId = "stage-1", ObjName = "Stage", ObjType = ObjectTypes.Stage };
+            stage.Property.Type = StageTypes.InDoor;
+            stage.Property.Size = new IIAVector3(10, 3, 8);
+            stage.Appearance.Stage.ShowGrid = true;
+            var created = ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(stage);
+
+            Assert.Equal(true, created);
+            var room = EntityManager.Instance.Get("stage-1").model.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(new UnityEngine.Vector3(-5, 0, -4), room.bounds.min);
+            Assert.Equal(new UnityEngine.Vector3(5, 3, 4), room.bounds.max);
+
+            Time.deltaTime = 0.2f;
+            ViewManager.Instance.Tick();
+            var grid = ViewManager.Instance.rteCamera_beforeImageEffects.CommandBuffer.Draws
+                .Single(d => d.material.shader.name == "Battlehub/RTHandles/Grid").mesh;
+            Assert.All(grid.vertices, v => Assert.True(v.x >= -5 && v.x <= 5 && v.y >= 0 && v.y <= 3 && v.z >= -4 && v.z <= 4));
+            Assert.Contains(grid.vertices, v => v.y == 0.01f);
+        }
+    }
+}
