@@ -90,7 +90,6 @@ namespace UnityEngine
         public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
-
     public struct Vector3 : IEquatable<Vector3>
     {
         public float x, y, z;
@@ -145,7 +144,6 @@ namespace UnityEngine
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
         public string ToString(string format) => $"({x.ToString(format)}, {y.ToString(format)}, {z.ToString(format)})";
     }
-
 
     public struct Vector4 : IEquatable<Vector4>
     {
@@ -224,7 +222,6 @@ namespace UnityEngine
             float h = angle * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
         }
-
 
         /// <summary>Rotation by z degrees around Z, then x around X, then y around Y.</summary>
         public static Quaternion Euler(float x, float y, float z) =>

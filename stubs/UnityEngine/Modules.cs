@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's smaller modules the 003/002 scripts call: Rendering, URP,
 // Events, UI, EventSystems, SceneManagement, input, screen, application, resources, animation,
-// audio and text mesh. Only the called members; state is plain fields a host can read or set.
+// audio, RectTransformUtility, and Unity.VisualScripting's GetOrAddComponent. Only the called
+// members; state is plain fields a host can read or set.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,7 +65,6 @@ namespace UnityEngine
         public static Object Load(string path) => Assets.TryGetValue(path, out Object o) ? o : null;
     }
 
-
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get; set; }
@@ -80,8 +80,6 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
     }
-
-
 
     public struct Keyframe
     {
@@ -120,7 +118,6 @@ namespace UnityEngine
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => Curves[(relativePath, type, propertyName)] = curve;
         public void AddEvent(AnimationEvent evt) => Events.Add(evt);
     }
-
 
     public sealed class Animation : Behaviour
     {
