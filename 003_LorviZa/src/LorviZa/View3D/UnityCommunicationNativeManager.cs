@@ -1,6 +1,7 @@
 using System;
 using LorviZa.Model;
 using UnityEngine;
+using LorviZa.Service;
 namespace LorviZa.View3D
 {
 /// <summary>
@@ -112,6 +113,16 @@ public class UnityCommunicationNativeManager
   public IntPtr GetVideoFrame(IntPtr textureReceiver)
   {
     return UnityCommunicationNative.GetVideoFrame(textureReceiver);
+  }
+
+  public int GetTextureSenderRenderStatus(IntPtr textureSender)
+  {
+    return UnityCommunicationNative.GetTextureSenderRenderStatus(textureSender);
+  }
+
+  public void TextureSenderRenderFrame(IntPtr textureSender)
+  {
+    UnityCommunicationNative.TextureSenderRenderFrame(textureSender);
   }
 
   public IntPtr OutputTextureImage()
