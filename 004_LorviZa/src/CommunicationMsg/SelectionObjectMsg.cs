@@ -7,6 +7,8 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System;
+using System.Linq;
 
 namespace LorviZa.CommunicationMsg
 {

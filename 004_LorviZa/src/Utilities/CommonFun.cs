@@ -1,5 +1,6 @@
 using LorviZa.Controller;
 using System.Windows;
+using System;
 
 namespace LorviZa.Utilities
 {

@@ -1,3 +1,4 @@
+using System;
 namespace LorviZa.Utilities
 {
     /// <summary>

@@ -10,6 +10,8 @@ using System.Windows.Controls;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {

@@ -1,5 +1,6 @@
 using LorviZa.Model;
 using System.Windows.Input;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {
@@ -64,117 +65,117 @@ namespace LorviZa.Utilities
                         // OperationType are the only things that distinguish these three entries.
                         // Likewise, Alt+LMB as a CLICK_DRAG is Orbit, while plain, Ctrl and Shift
                         // LMB clicks are selection actions.
-                        Action = InputActionTypes.OBJECT_SELECT,
+                        Action = InputActionTypes.Select,
                         DisplayName = "Select",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = ""
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.OBJECT_MULTIPLE_SELECT,
+                        Action = InputActionTypes.MultipleSelect,
                         DisplayName = "Multiple Select",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Control ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_PAN,
+                        Action = InputActionTypes.Pan,
                         DisplayName = "Pan",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MMB,
+                            MouseSource = MouseButtonTypes.MouseMiddle,
                             OperationType = OperationTypes.DRAG
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ZOOM,
+                        Action = InputActionTypes.Zoom,
                         DisplayName = "Zoom",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MW,
+                            MouseSource = MouseButtonTypes.MouseWheel,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FIRST_PERSON_ROTATE,
+                        Action = InputActionTypes.FirstPersonRotate,
                         DisplayName = "First Person Rotate",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.HOLD
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.Context_Menu,
+                        Action = InputActionTypes.ContextMenu,
                         DisplayName = "Context Menu",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.OBJECT_RANGE_SELECT,
+                        Action = InputActionTypes.RangeSelect,
                         DisplayName = "Range Select",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Shift ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ORBIT,
+                        Action = InputActionTypes.Orbit,
                         DisplayName = "Orbit",
                         Input = new()
                         {
                             Modifiers = [ModifierKeys.Alt ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK_DRAG,
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_DOLLY,
+                        Action = InputActionTypes.Dolly,
                         DisplayName = "Dolly",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Alt ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.HOLD
                         },
                         TitleGroup = "",
@@ -199,71 +200,71 @@ namespace LorviZa.Utilities
                         // context menu and as a HOLD for first-person rotate. Only OperationType
                         // separates each pair, so a dispatcher must wait long enough to classify
                         // the gesture before choosing the action.
-                        Action = InputActionTypes.OBJECT_SELECT,
+                        Action = InputActionTypes.Select,
                         DisplayName = "Select",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = ""
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.OBJECT_MULTIPLE_SELECT,
+                        Action = InputActionTypes.MultipleSelect,
                         DisplayName = "Multiple Select",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Control ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_PAN,
+                        Action = InputActionTypes.Pan,
                         DisplayName = "Pan",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MMB,
+                            MouseSource = MouseButtonTypes.MouseMiddle,
                             OperationType = OperationTypes.DRAG
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_PAN,
+                        Action = InputActionTypes.Pan,
                         DisplayName = "Pan",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Alt ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK_DRAG
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ZOOM,
+                        Action = InputActionTypes.Zoom,
                         DisplayName = "Zoom",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MW,
+                            MouseSource = MouseButtonTypes.MouseWheel,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ZOOM,
+                        Action = InputActionTypes.Zoom,
                         DisplayName = "Zoom",
                         Input = new()
                         {
@@ -276,63 +277,63 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FIRST_PERSON_ROTATE,
+                        Action = InputActionTypes.FirstPersonRotate,
                         DisplayName = "First Person Rotate",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.HOLD
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.Context_Menu,
+                        Action = InputActionTypes.ContextMenu,
                         DisplayName = "Context Menu",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.OBJECT_RANGE_SELECT,
+                        Action = InputActionTypes.RangeSelect,
                         DisplayName = "Range Select",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Shift ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ORBIT,
+                        Action = InputActionTypes.Orbit,
                         DisplayName = "Orbit",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Shift ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK_DRAG,
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_DOLLY,
+                        Action = InputActionTypes.Dolly,
                         DisplayName = "Dolly",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Alt ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.HOLD
                         },
                         TitleGroup = "",
@@ -353,90 +354,90 @@ namespace LorviZa.Utilities
                         // This scheme has no first-person rotate or dolly entries, so RMB is bound
                         // only to the context menu click. MMB drag pans without a modifier and
                         // orbits with Shift. Those two entries differ only in the modifier set.
-                        Action = InputActionTypes.OBJECT_SELECT,
+                        Action = InputActionTypes.Select,
                         DisplayName = "Select",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = ""
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.OBJECT_MULTIPLE_SELECT,
+                        Action = InputActionTypes.MultipleSelect,
                         DisplayName = "Multiple Select",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Control ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_PAN,
+                        Action = InputActionTypes.Pan,
                         DisplayName = "Pan",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MMB,
+                            MouseSource = MouseButtonTypes.MouseMiddle,
                             OperationType = OperationTypes.DRAG
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ZOOM,
+                        Action = InputActionTypes.Zoom,
                         DisplayName = "Zoom",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MW,
+                            MouseSource = MouseButtonTypes.MouseWheel,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.Context_Menu,
+                        Action = InputActionTypes.ContextMenu,
                         DisplayName = "Context Menu",
                         Input = new()
                         {
                             Modifiers = [],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.OBJECT_RANGE_SELECT,
+                        Action = InputActionTypes.RangeSelect,
                         DisplayName = "Range Select",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Shift ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.LMB,
+                            MouseSource = MouseButtonTypes.MouseLeft,
                             OperationType = OperationTypes.CLICK
                         },
                         TitleGroup = "",
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_ORBIT,
+                        Action = InputActionTypes.Orbit,
                         DisplayName = "Orbit",
                         Input = new()
                         {
                             Modifiers = [ ModifierKeys.Shift ],
                             KeyboardKey = Key.None,
-                            MouseSource = MouseButtonTypes.MMB,
+                            MouseSource = MouseButtonTypes.MouseMiddle,
                             OperationType = OperationTypes.DRAG
                         },
                         TitleGroup = "",
@@ -470,7 +471,7 @@ namespace LorviZa.Utilities
                         // Digits 1 to 3 alone pick the 2D views, and with Alt they pick the
                         // matching 3D views. That pair likewise needs an exact modifier
                         // comparison.
-                        Action = InputActionTypes.CAMERA_FOCUS_TOP_2D_VIEW,
+                        Action = InputActionTypes.TopView2D,
                         DisplayName = "Top View (2D)",
                         Input = new() {
                             Modifiers = [],
@@ -482,7 +483,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_FRONT_2D_VIEW,
+                        Action = InputActionTypes.FrontView2D,
                         DisplayName = "Front View (2D)",
                         Input = new() {
                             Modifiers = [],
@@ -494,7 +495,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_SIDE_2D_VIEW,
+                        Action = InputActionTypes.SideView2D,
                         DisplayName = "Side View (2D)",
                         Input = new() {
                             Modifiers = [],
@@ -506,7 +507,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_QUAD_VIEW,
+                        Action = InputActionTypes.QuadView,
                         DisplayName = "Quad View",
                         Input = new() {
                             Modifiers = [],
@@ -518,7 +519,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FRAME_ALL,
+                        Action = InputActionTypes.FrameAll,
                         DisplayName = "Frame All",
                         Input = new() {
                             Modifiers = [],
@@ -530,43 +531,43 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_SHIFT_FRONT_AXIS_VIEW,
+                        Action = InputActionTypes.CameraShiftFront,
                         DisplayName = "Camera Shift (Front)",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.W,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.None,
                         },
                         TitleGroup = "ViewControls"
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_SHIFT_BACK_AXIS_VIEW,
+                        Action = InputActionTypes.CameraShiftBack,
                         DisplayName = "Camera Shift (Back)",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.S,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.None,
                         },
                         TitleGroup = "ViewControls"
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_SHIFT_TOP_AXIS_VIEW,
+                        Action = InputActionTypes.CameraShiftTop,
                         DisplayName = "Camera Shift (Top)",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.Q,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.None,
                         },
                         TitleGroup = "ViewControls"
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_TOP_3D_VIEW,
+                        Action = InputActionTypes.TopView3D,
                         DisplayName = "Top View (3D)",
                         Input = new() {
                             Modifiers = [ModifierKeys.Alt],
@@ -578,7 +579,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_FRONT_3D_VIEW,
+                        Action = InputActionTypes.FrontView3D,
                         DisplayName = "Front View (3D)",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Alt ],
@@ -590,7 +591,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_SIDE_3D_VIEW,
+                        Action = InputActionTypes.SideView3D,
                         DisplayName = "Side View (3D)",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Alt ],
@@ -602,7 +603,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_VIEW_SETTINGS,
+                        Action = InputActionTypes.ToggleViewSettings,
                         DisplayName = "Toggle View Settings",
                         Input = new() {
                             Modifiers = [],
@@ -614,7 +615,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_FOCUS_OBJECT,
+                        Action = InputActionTypes.FocusonSelection,
                         DisplayName = "Focus on Selection",
                         Input = new() {
                             Modifiers = [],
@@ -626,36 +627,36 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_SHIFT_LEFT_AXIS_VIEW,
+                        Action = InputActionTypes.CameraShiftLeft,
                         DisplayName = "Camera Shift (Left)",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.A,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.None,
                         },
                         TitleGroup = "ViewControls"
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_SHIFT_RIGHT_AXIS_VIEW,
+                        Action = InputActionTypes.CameraShiftRight,
                         DisplayName = "Camera Shift (Right)",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.D,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.None,
                         },
                         TitleGroup = "ViewControls"
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.CAMERA_SHIFT_BOTTOM_AXIS_VIEW,
+                        Action = InputActionTypes.CameraShiftBottom,
                         DisplayName = "Camera Shift (Bottom)",
                         Input = new() {
                             Modifiers = [],
                             KeyboardKey = Key.E,
-                            MouseSource = MouseButtonTypes.RMB,
+                            MouseSource = MouseButtonTypes.MouseRight,
                             OperationType = OperationTypes.None,
                         },
                         TitleGroup = "ViewControls"
@@ -665,7 +666,7 @@ namespace LorviZa.Utilities
                     #region Edit
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.SELECT_MODE,
+                        Action = InputActionTypes.SelectMode,
                         DisplayName = "Select Mode",
                         Input = new() {
                             Modifiers = [],
@@ -677,7 +678,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.ROTATE_MODE,
+                        Action = InputActionTypes.RotateMode,
                         DisplayName = "Rotate Mode",
                         Input = new() {
                             Modifiers = [],
@@ -689,7 +690,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.DIMENSIONS_MODE,
+                        Action = InputActionTypes.DimensionsMode,
                         DisplayName = "Dimensions Mode",
                         Input = new() {
                             Modifiers = [],
@@ -701,7 +702,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.COPY,
+                        Action = InputActionTypes.Copy,
                         DisplayName = "Copy",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control ],
@@ -713,7 +714,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.PASTE,
+                        Action = InputActionTypes.Paste,
                         DisplayName = "Paste",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control],
@@ -725,7 +726,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.HIDE_SHOW,
+                        Action = InputActionTypes.HideOrShow,
                         DisplayName = "Hide/Show",
                         Input = new() {
                             Modifiers = [],
@@ -737,7 +738,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.MOVE_MODE,
+                        Action = InputActionTypes.MoveMode,
                         DisplayName = "Move Mode",
                         Input = new() {
                             Modifiers = [],
@@ -749,7 +750,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.RESIZE_MODE,
+                        Action = InputActionTypes.ResizeMode,
                         DisplayName = "Resize Mode",
                         Input = new() {
                             Modifiers = [],
@@ -761,7 +762,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.DUPLICATE_MODE,
+                        Action = InputActionTypes.Duplicate,
                         DisplayName = "Duplicate",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control],
@@ -773,7 +774,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.DELETE,
+                        Action = InputActionTypes.Delete,
                         DisplayName = "Delete",
                         Input = new() {
                             Modifiers = [],
@@ -785,7 +786,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.LOCK_UNLOCK,
+                        Action = InputActionTypes.LockOrUnlock,
                         DisplayName = "Lock/Unlock",
                         Input = new() {
                             Modifiers = [],
@@ -797,7 +798,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.GROUP_UNGROUP,
+                        Action = InputActionTypes.GroupOrUngroup,
                         DisplayName = "Group/Ungroup",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control ],
@@ -812,7 +813,7 @@ namespace LorviZa.Utilities
                     #region Transform Controls
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.GRID_SNAP_10X,
+                        Action = InputActionTypes.GridSnap10x,
                         DisplayName = "Grid Snap 10x",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Shift],
@@ -824,7 +825,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.ADJUST_VALUE_10X,
+                        Action = InputActionTypes.AdjustValue10x,
                         DisplayName = "Adjust Value 10x",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Shift],
@@ -836,7 +837,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.MOVE_UP_2D_VIEW,
+                        Action = InputActionTypes.MoveUpin2DView,
                         DisplayName = "Move Up in 2D View",
                         Input = new() {
                             Modifiers = [],
@@ -848,7 +849,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.MOVE_RIGHT_2D_VIEW,
+                        Action = InputActionTypes.MoveRightin2DView,
                         DisplayName = "Move Right in 2D View",
                         Input = new() {
                             Modifiers = [],
@@ -860,7 +861,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.GRID_SNAP_100X,
+                        Action = InputActionTypes.GridSnap100x,
                         DisplayName = "Grid Snap 100x",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control ,ModifierKeys.Shift],
@@ -872,7 +873,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.ADJUST_VALUE_100X,
+                        Action = InputActionTypes.AdjustValue100x,
                         DisplayName = "Adjust Value 100x",
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control, ModifierKeys.Shift],
@@ -884,7 +885,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.MOVE_DOWN_2D_VIEW,
+                        Action = InputActionTypes.MoveDownin2DView,
                         DisplayName = "Move Down in 2D View",
                         Input = new() {
                             Modifiers = [],
@@ -896,7 +897,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.MOVE_LEFT_2D_VIEW,
+                        Action = InputActionTypes.MoveLeftin2DView,
                         DisplayName = "Move Left in 2D View",
                         Input = new() {
                             Modifiers = [],
@@ -911,7 +912,7 @@ namespace LorviZa.Utilities
                     #region Utilities
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.TAKE_SCREENSHOT,
+                        Action = InputActionTypes.TakeScreenshot,
                         DisplayName = "Take Screenshot",
                         Input = new() {
                             Modifiers = [],
@@ -923,7 +924,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.GOTO_EXPORT_MENU,
+                        Action = InputActionTypes.ShowExportMenu,
                         DisplayName = "Show Export Menu",
                         Input = new() {
                             Modifiers = [],
@@ -935,7 +936,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.SHOW_SCREENSHOT_LIST,
+                        Action = InputActionTypes.ShowScreenshotList,
                         DisplayName = "Show Screenshot List",
                         Input = new() {
                             Modifiers = [],
@@ -947,7 +948,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.SHOW_HIDE_SHORTCUT_LIST,
+                        Action = InputActionTypes.ShowOrHideShortcutList,
                         DisplayName = "Show/Hide Shortcut List",
                         Input = new() {
                             Modifiers = [],
@@ -978,7 +979,7 @@ namespace LorviZa.Utilities
                         // until something assigns a new DisplayName or rebuilds the group. The
                         // other four groups use fixed English DisplayName strings, so only this
                         // group depends on the language lookup succeeding at startup.
-                        Action = InputActionTypes.SAVE_FILE,
+                        Action = InputActionTypes.SaveFile,
                         DisplayName = LanguageUtils.GetLanguageText("C_File_SaveFile"),
                         Input = new() {
                             Modifiers = [ModifierKeys.Control],
@@ -990,7 +991,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.UNDO,
+                        Action = InputActionTypes.Undo,
                         DisplayName = LanguageUtils.GetLanguageText("GL_Undo"),
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control],
@@ -1002,7 +1003,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.SHOW_HIDE_LEFT,
+                        Action = InputActionTypes.ShowOrHideLeftPanel,
                         DisplayName = LanguageUtils.GetLanguageText("CS_SL_Common_HideShow_Left"),
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control],
@@ -1014,7 +1015,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.SAVE_AS_FILE,
+                        Action = InputActionTypes.SaveAs,
                         DisplayName = LanguageUtils.GetLanguageText("C_File_SaveAs"),
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control, ModifierKeys.Shift],
@@ -1026,7 +1027,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.REDO,
+                        Action = InputActionTypes.Redo,
                         DisplayName = LanguageUtils.GetLanguageText("GL_Redo"),
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control],
@@ -1038,7 +1039,7 @@ namespace LorviZa.Utilities
                     },
                     new KeyShortcut()
                     {
-                        Action = InputActionTypes.SHOW_HIDE_RIGHT,
+                        Action = InputActionTypes.ShowOrHideRightPanel,
                         DisplayName = LanguageUtils.GetLanguageText("CS_SL_Common_HideShow_Right"),
                         Input = new() {
                             Modifiers = [ ModifierKeys.Control, ModifierKeys.Alt ],

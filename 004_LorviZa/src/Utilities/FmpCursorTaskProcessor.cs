@@ -6,6 +6,8 @@ using LorviZa.Views.Pages.Contents;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Linq;
+using System.Threading;
 
 namespace LorviZa.Utilities;
 

@@ -59,22 +59,22 @@ namespace LorviZa.Utilities
     public static readonly Dictionary<MouseButtonTypes, string> MouseButtonType = new()
         {
         { MouseButtonTypes.None, "" },
-        { MouseButtonTypes.LmbClick, "LMB Click" },
-        { MouseButtonTypes.RmbClick, "RMB Click" },
-        { MouseButtonTypes.MmbClick, "MMB Click" },
-        { MouseButtonTypes.WheelScroll, "MMB Wheel" },
+        { MouseButtonTypes.MouseLeft, "LMB Click" },
+        { MouseButtonTypes.MouseRight, "RMB Click" },
+        { MouseButtonTypes.MouseMiddle, "MMB Click" },
+        { MouseButtonTypes.MouseWheel, "MMB Wheel" },
       };
 
     public static readonly Dictionary<OperationTypes, string> OperationType = new()
         {
         { OperationTypes.None, "" },
-        { OperationTypes.LmbDrag, "LMB Drag" },
-        { OperationTypes.RmbDrag, "RMB Drag" },
-        { OperationTypes.MmbDrag, "MMB Drag" },
-        { OperationTypes.WheelScroll, "MMB Wheel" },
-        { OperationTypes.DragGizmo, "Drag Gizmo" },
-        { OperationTypes.StepClick, "Click Step Button" },
-        { OperationTypes.TrackPad, "Trackpad" }
+        { OperationTypes.MouseLeftDrag, "LMB Drag" },
+        { OperationTypes.MouseRightDrag, "RMB Drag" },
+        { OperationTypes.MouseMiddleDrag, "MMB Drag" },
+        { OperationTypes.MouseWheelDrag, "MMB Wheel" },
+        { OperationTypes.MouseDragGizmo, "Drag Gizmo" },
+        { OperationTypes.ClickStepButton, "Click Step Button" },
+        { OperationTypes.Trackpad, "Trackpad" }
       };
 
     public static readonly Dictionary<ModifierKeys, string> ModifierKey = new()
@@ -216,66 +216,66 @@ namespace LorviZa.Utilities
     public static readonly Dictionary<InputActionTypes, string> LanTextDic = new()
         {
             { InputActionTypes.None, "GL_Select" },
-            { InputActionTypes.MultiSelection, "CS_SL_Sim_Multiple_Select" },
+            { InputActionTypes.MultipleSelect, "CS_SL_Sim_Multiple_Select" },
             { InputActionTypes.Pan, "CS_SL_Sim_Pan" },
             { InputActionTypes.AutoAdjust, "O_PJ_AZS_AutoAdjust_Completed_Zoom" },
-            { InputActionTypes.RotateFistPerson, "CS_SL_Sim_Fist_Person_Rotate" },
-            { InputActionTypes.MenuContextClick, "CS_SL_Sim_Context_Menu" },
+            { InputActionTypes.FirstPersonRotate, "CS_SL_Sim_Fist_Person_Rotate" },
+            { InputActionTypes.ContextMenu, "CS_SL_Sim_Context_Menu" },
             { InputActionTypes.RangeSelect, "CS_SL_Sim_Range_Select" },
             { InputActionTypes.Orbit, "CS_SL_Sim_Orbit" },
             { InputActionTypes.Dolly, "CS_SL_Sim_Dolly" },
-            { InputActionTypes.Top2D, "CS_SL_Sim_Top_View_2D" },
-            { InputActionTypes.Front2D, "CS_SL_Sim_Front_View_2D" },
-            { InputActionTypes.Side2D, "CS_SL_Sim_Side_View_2D" },
-            { InputActionTypes.Top3D, "CS_SL_Sim_Top_View_3D" },
-            { InputActionTypes.Front3D, "CS_SL_Sim_Front_View_3D" },
-            { InputActionTypes.Side3D, "CS_SL_Sim_Side_View_3D" },
+            { InputActionTypes.TopView2D, "CS_SL_Sim_Top_View_2D" },
+            { InputActionTypes.FrontView2D, "CS_SL_Sim_Front_View_2D" },
+            { InputActionTypes.SideView2D, "CS_SL_Sim_Side_View_2D" },
+            { InputActionTypes.TopView3D, "CS_SL_Sim_Top_View_3D" },
+            { InputActionTypes.FrontView3D, "CS_SL_Sim_Front_View_3D" },
+            { InputActionTypes.SideView3D, "CS_SL_Sim_Side_View_3D" },
             { InputActionTypes.FlipView, "CS_SL_Sim_Flip_View" },
             { InputActionTypes.QuadView, "CS_SL_Sim_Quad_View" },
-            { InputActionTypes.FocusAll, "CS_SL_Sim_Focus_All" },
-            { InputActionTypes.ShiftCameraFront, "CS_SL_Sim_Camera_Shift_Front" },
-            { InputActionTypes.ShiftCameraBack, "CS_SL_Sim_Camera_Shift_Back" },
-            { InputActionTypes.ShiftCameraTop, "CS_SL_Sim_Camera_Shift_Top" },
+            { InputActionTypes.FrameAll, "CS_SL_Sim_Focus_All" },
+            { InputActionTypes.CameraShiftFront, "CS_SL_Sim_Camera_Shift_Front" },
+            { InputActionTypes.CameraShiftBack, "CS_SL_Sim_Camera_Shift_Back" },
+            { InputActionTypes.CameraShiftTop, "CS_SL_Sim_Camera_Shift_Top" },
             { InputActionTypes.None_P, "" },
-            { InputActionTypes.CycleIsometric3D, "CS_SL_Sim_Cycle_Insometric_3D" },
-            { InputActionTypes.ShowHideToggleViewSetting, "CS_SL_Sim_Toggle_View_Settings" },
-            { InputActionTypes.FocusSelection, "CS_SL_Sim_Focus_Selection" },
-            { InputActionTypes.ShiftCameraLeft, "CS_SL_Sim_Camera_Shift_Left" },
-            { InputActionTypes.ShiftCameraRight, "CS_SL_Sim_Camera_Shift_Right" },
-            { InputActionTypes.ShiftCameraBottom, "CS_SL_Sim_Camera_Shift_Bottom" },
+            { InputActionTypes.CycleIsometric, "CS_SL_Sim_Cycle_Insometric_3D" },
+            { InputActionTypes.ToggleViewSettings, "CS_SL_Sim_Toggle_View_Settings" },
+            { InputActionTypes.FocusonSelection, "CS_SL_Sim_Focus_Selection" },
+            { InputActionTypes.CameraShiftLeft, "CS_SL_Sim_Camera_Shift_Left" },
+            { InputActionTypes.CameraShiftRight, "CS_SL_Sim_Camera_Shift_Right" },
+            { InputActionTypes.CameraShiftBottom, "CS_SL_Sim_Camera_Shift_Bottom" },
             { InputActionTypes.SelectMode, "CS_SL_Sim_Select_Mode" },
             { InputActionTypes.RotateMode, "CS_SL_Sim_Rotate_Mode" },
-            { InputActionTypes.CopyObject, "S_DL_Copy" },
-            { InputActionTypes.PasteObject, "S_DL_Paste" },
-            { InputActionTypes.HideShow, "S_ShowHide" },
-            { InputActionTypes.ObjectMenuOpen, "" },
+            { InputActionTypes.Copy, "S_DL_Copy" },
+            { InputActionTypes.Paste, "S_DL_Paste" },
+            { InputActionTypes.HideOrShow, "S_ShowHide" },
+            { InputActionTypes.HideOrShowDimensions, "" },
             { InputActionTypes.DimensionsMode, "CS_SL_Sim_Dimensions_Mode" },
             { InputActionTypes.MoveMode, "CS_SL_Sim_Move_Mode" },
-            { InputActionTypes.ScaleMode, "CS_SL_Sim_Scale_Mode" },
-            { InputActionTypes.DuplicateObject, "S_DL_ContexMenu_Duplicate" },
-            { InputActionTypes.DeleteObject, "GL_Delete" },
-            { InputActionTypes.LockUnLockObject, "S_DL_LockUnlock" },
-            { InputActionTypes.GroupObject, "S_DL_Collect" },
-            { InputActionTypes.GridSnap10, "CS_SL_Sim_Grid_Snap_10" },
+            { InputActionTypes.ResizeMode, "CS_SL_Sim_Scale_Mode" },
+            { InputActionTypes.Duplicate, "S_DL_ContexMenu_Duplicate" },
+            { InputActionTypes.Delete, "GL_Delete" },
+            { InputActionTypes.LockOrUnlock, "S_DL_LockUnlock" },
+            { InputActionTypes.GroupOrUngroup, "S_DL_Collect" },
+            { InputActionTypes.GridSnap10x, "CS_SL_Sim_Grid_Snap_10" },
             { InputActionTypes.AngleSnap1, "CS_SL_Sim_Angle_Snap_1" },
-            { InputActionTypes.AdjustValueBy10, "CS_SL_Sim_Adjust_Value_10" },
-            { InputActionTypes.MoveVerticalUp2DView, "CS_SL_Sim_Move_Up_2DView" },
-            { InputActionTypes.MoveHorizontalRight2DView, "CS_SL_Sim_Move_Right_2DView" },
-            { InputActionTypes.GridSnap100, "CS_SL_Sim_Grid_Snap_100" },
+            { InputActionTypes.AdjustValue10x, "CS_SL_Sim_Adjust_Value_10" },
+            { InputActionTypes.MoveUpin2DView, "CS_SL_Sim_Move_Up_2DView" },
+            { InputActionTypes.MoveRightin2DView, "CS_SL_Sim_Move_Right_2DView" },
+            { InputActionTypes.GridSnap100x, "CS_SL_Sim_Grid_Snap_100" },
             { InputActionTypes.AngleSnap15, "CS_SL_Sim_Angle_Snap_15" },
-            { InputActionTypes.AdjustValueBy100, "CS_SL_Sim_Adjust_Value_100" },
-            { InputActionTypes.MoveVerticalDown2DView, "CS_SL_Sim_Move_Down_2DView" },
-            { InputActionTypes.MoveHorizontalLeft2DView, "CS_SL_Sim_Move_Left_2DView" },
+            { InputActionTypes.AdjustValue100x, "CS_SL_Sim_Adjust_Value_100" },
+            { InputActionTypes.MoveDownin2DView, "CS_SL_Sim_Move_Down_2DView" },
+            { InputActionTypes.MoveLeftin2DView, "CS_SL_Sim_Move_Left_2DView" },
       { InputActionTypes.None_Q, "CS_SL_Sim_Take_Screenshot" },
-            { InputActionTypes.ShowHideExportMenu, "CS_SL_Sim_Show_Export_Menu" },
-      { InputActionTypes.ShowHideScreenShotList, "CS_SL_Sim_Show_Screenshot_List" },
-      { InputActionTypes.ShowHideShortCutList, "CS_SL_Sim_Show_Hide_Shortcut_List" },
-      { InputActionTypes.SaveLayout, "C_File_SaveFile" },
-            { InputActionTypes.SaveLayoutAs, "C_File_SaveAs" },
+            { InputActionTypes.ShowExportMenu, "CS_SL_Sim_Show_Export_Menu" },
+      { InputActionTypes.ShowScreenshotList, "CS_SL_Sim_Show_Screenshot_List" },
+      { InputActionTypes.ShowOrHideShortcutList, "CS_SL_Sim_Show_Hide_Shortcut_List" },
+      { InputActionTypes.SaveFile, "C_File_SaveFile" },
+            { InputActionTypes.SaveAs, "C_File_SaveAs" },
             { InputActionTypes.Undo, "GL_Undo" },
             { InputActionTypes.Redo, "GL_Redo" },
-            { InputActionTypes.ShowHideFPSL, "CS_SL_Common_HideShow_Left" },
-            { InputActionTypes.ShowHideFPSR, "CS_SL_Common_HideShow_Right" },
+            { InputActionTypes.ShowOrHideLeftPanel, "CS_SL_Common_HideShow_Left" },
+            { InputActionTypes.ShowOrHideRightPanel, "CS_SL_Common_HideShow_Right" },
       };
     #endregion LanguageText
 
@@ -696,18 +696,18 @@ namespace LorviZa.Utilities
     {
       bool isKeyMatch = true;
 
-      // WheelScroll and None have no case, so they match any button event.
+      // MouseWheel and None have no case, so they match any button event.
       if (input.MouseSource != MouseButtonTypes.None)
       {
         switch (input.MouseSource) 
         { 
-          case MouseButtonTypes.LmbClick:
+          case MouseButtonTypes.MouseLeft:
             // The assignment has no effect beyond the return, and the result depends only on which
             // button changed.
             return isKeyMatch = (e.ChangedButton == MouseButton.Left);
-          case MouseButtonTypes.RmbClick:
+          case MouseButtonTypes.MouseRight:
             return isKeyMatch = (e.ChangedButton == MouseButton.Right);
-          case MouseButtonTypes.MmbClick:
+          case MouseButtonTypes.MouseMiddle:
             return isKeyMatch = (e.ChangedButton == MouseButton.Middle);
           default:
             return isKeyMatch;
@@ -886,9 +886,9 @@ namespace LorviZa.Utilities
       // GetAsyncKeyState accepts.
       switch (mbType)
       {
-        case MouseButtonTypes.LmbClick: return 0x01; // MK_LBUTTON
-        case MouseButtonTypes.RmbClick: return 0x02; // MK_RBUTTON
-        case MouseButtonTypes.MmbClick: return 0x04; // MB_MBUTTON
+        case MouseButtonTypes.MouseLeft: return 0x01; // MK_LBUTTON
+        case MouseButtonTypes.MouseRight: return 0x02; // MK_RBUTTON
+        case MouseButtonTypes.MouseMiddle: return 0x04; // MB_MBUTTON
 
         default: return -1; // Default value
       }

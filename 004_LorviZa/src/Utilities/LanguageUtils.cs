@@ -2,6 +2,8 @@ using GarvoLio.Enumeration;
 using System.Globalization;
 using System.Windows;
 using System.Collections.Generic;
+using System;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {

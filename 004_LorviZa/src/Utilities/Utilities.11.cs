@@ -10,6 +10,8 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace LorviZa.Utilities
 {

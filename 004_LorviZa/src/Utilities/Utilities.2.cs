@@ -261,7 +261,7 @@ namespace LorviZa.Utilities
                         else
                         {
                             setting.ebHistory = new EdgeBlendingAdjustData();
-                            var ebEnable = ct.GetCustomCommand(VisualProtocolTypes.UNICAST, "EDGE BLENDING", "EDGE BLENDING", index);
+                            var ebEnable = ct.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", index);
                             if (ebEnable != null)
                                 setting.ebHistory.EbSetting.Enable = ebEnable.Value.valueIdx == 1 ? true : false;
                             else
@@ -282,7 +282,7 @@ namespace LorviZa.Utilities
                             {
                                 setting.maskHistory.MaskSetting.Enable = ((MaskAdjustData)item.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0]).MaskSetting.Enable;
                             }
-                            var maskEnable = ct.GetCustomCommand(VisualProtocolTypes.UNICAST, "BLANKING", "CUSTOM MASKING", index);
+                            var maskEnable = ct.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", index);
                             if (maskEnable != null)
                                 setting.maskHistory.IsLineEnable = maskEnable.Value.valueIdx == 1 ? true : false;
                             else

@@ -6,6 +6,9 @@ using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.SingletonModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {
@@ -216,7 +219,7 @@ namespace LorviZa.Utilities
                         else
                         {
                             adjustSetting.ebHistory = new EdgeBlendingAdjustData();
-                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.FMP, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                             if (rtnValue.HasValue)
                             {
                                 // Edge blending is enabled only when the value index is 1.
@@ -247,7 +250,7 @@ namespace LorviZa.Utilities
                         {
                             adjustSetting.maskHistory = new MaskAdjustData();
 
-                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.FMP, "BLANKING","CUSTOM MASKING", outputIndex);
+                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING","CUSTOM MASKING", outputIndex);
                             if (rtnValue.HasValue)
                             {
                                 // The mask line display follows the mask enable state.
@@ -295,7 +298,7 @@ namespace LorviZa.Utilities
 
                             // The reported value index is stored directly as the color matching
                             // mode, or 0 when there is no answer.
-                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.FMP, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
+                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
                             if (rtnValue.HasValue)
                             {
                                 adjustSetting.cmHistory.ColorMatchingInfo.ColorMatchingMode = rtnValue.Value.valueIdx;
@@ -329,7 +332,7 @@ namespace LorviZa.Utilities
                         {
                             adjustSetting.blHistory = new BlackLevelAdjustData();
 
-                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.FMP, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
+                            rtnValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
                             if (rtnValue.HasValue)
                             {
                                 // The black level enable is an integer and keeps the raw value

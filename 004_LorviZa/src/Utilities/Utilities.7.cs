@@ -42,7 +42,7 @@ namespace LorviZa.Utilities
 				if (IsSend)
 				{
 					sendValue.valueIdx = fmpAdjustSetting.maskHistory.MaskSetting.Enable ? 1 : 0;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
 					if (File.Exists(fmpBaseDic + "Saved_manual_Mask.png"))
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
@@ -80,7 +80,7 @@ namespace LorviZa.Utilities
 				if (IsSend)
 				{
 					sendValue.valueIdx = fmpAdjustSetting.ebHistory.EbSetting.Enable ? 1 : 0;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
 					if (File.Exists(fmpBaseDic + "Saved_manual_Edgeblending.png"))
 					{
 						// Both edge-blend images may exist, but only the one matching ControlMode
@@ -146,7 +146,7 @@ namespace LorviZa.Utilities
 				{
 					// Colour matching sends the mode value itself rather than a 0/1 enable flag.
 					sendValue.valueIdx = fmpAdjustSetting.cmHistory.ColorMatchingInfo.ColorMatchingMode;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "COLOR MATCHING", "COLOR MATCHING", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", moduleIndex, sendValue);
 					if (File.Exists(Path.Combine(fmpBaseDic, "Saved_manual_ColorMatching_3Color.png")))
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
@@ -203,7 +203,7 @@ namespace LorviZa.Utilities
 					// EdgeMask data type, because it shares the device's edge-blend path. Here
 					// Enable is an integer, and only 1 counts as on.
 					sendValue.valueIdx = fmpAdjustSetting.blHistory.BlSetting.Enable == 1 ? 1 : 0;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "EDGE BLENDING", "EDGE BLENDING-MODE", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", moduleIndex, sendValue);
 
 					if (File.Exists(fmpBaseDic + "Saved_manual_BlackLevel.png"))
 					{
@@ -492,7 +492,7 @@ namespace LorviZa.Utilities
 				adjustInformation.MaskHistory.AdjustDataList.Add(fmpAdjustSetting.maskHistory);
 
 				sendValue.valueIdx = fmpAdjustSetting.maskHistory.MaskSetting.Enable ? 1 : 0;
-				fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
+				fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
 				if (File.Exists(fmpBaseDic + "Saved_manual_Mask.png"))
 				{
 					fmpController.ImportMaskPngFile(moduleIndex, Path.Combine(fmpBaseDic, "Saved_manual_Mask.png"));
@@ -516,7 +516,7 @@ namespace LorviZa.Utilities
 				adjustInformation.EbHistory.AdjustDataList.Add(fmpAdjustSetting.ebHistory);
 
 				sendValue.valueIdx = fmpAdjustSetting.ebHistory.EbSetting.Enable ? 1 : 0;
-				fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
+				fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
 				if (File.Exists(fmpBaseDic + "Saved_manual_Edgeblending.png"))
 				{
 					if (fmpAdjustSetting.ebHistory.EbSetting.ControlMode == 0)

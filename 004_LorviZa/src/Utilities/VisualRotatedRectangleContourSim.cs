@@ -8,6 +8,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System;
+using System.IO;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {

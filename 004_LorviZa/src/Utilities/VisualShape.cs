@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using static LorviZa.Utilities.ContourUtil;
+using System;
 
 namespace LorviZa.Utilities
 {

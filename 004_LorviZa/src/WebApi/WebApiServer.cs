@@ -12,6 +12,8 @@ using System.Globalization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using System.Threading.Tasks;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.WebApi
 {

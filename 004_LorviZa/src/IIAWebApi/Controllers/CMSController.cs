@@ -17,6 +17,9 @@ using log4net;
 using IIA.WebApi.DataModel;
 using GarvoLio.Data;
 using System.Threading.Tasks;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace IIAWebApi.Controllers;
 

@@ -9,6 +9,8 @@ using String = System.String;
 using AuthorizationHeaderValue = System.Net.Http.Headers.AuthenticationHeaderValue;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace IIAWebApi.Helper;
 

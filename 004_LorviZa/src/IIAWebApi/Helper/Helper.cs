@@ -16,6 +16,9 @@ using System.Text;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System;
+using System.IO;
+using System.Linq;
 namespace IIAWebApi.Helper
 {
     public class Helper : IIAWebApi.Interface.IHelper

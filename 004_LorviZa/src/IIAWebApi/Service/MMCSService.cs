@@ -4,6 +4,8 @@ using IIAWebApi.Interface;
 using System.Net.Http;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System;
+using System.Linq;
 
 namespace IIAWebApi.Service
 {

@@ -13,6 +13,10 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.CMS.Playlist;
 using System.Net.Http;
 using System.Threading.Tasks;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace IIAWebApi.Service
 {
