@@ -172,7 +172,7 @@ namespace LorviZa.Common
         /// <summary>
         /// VSビューポートの行列
         /// </summary>
-        public static ViewPortType VPViewType = ViewPortType.One;
+        public static ViewPortType VPViewType = ViewPortType.View3D;
 
         /*                                     PlayList の Resolution リスト                                    */
         public static Dictionary<string, Aspect> Playlist_Resolution = new Dictionary<string, Aspect>

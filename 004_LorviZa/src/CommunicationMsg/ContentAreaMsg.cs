@@ -53,7 +53,7 @@ namespace LorviZa.CommunicationMsg
                         DeviceTreeUpdateMessage message = new DeviceTreeUpdateMessage();
                         // An empty ParentId places the new content area at the top level of the
                         // device tree.
-                        message.DeviceType = ObjectTypes.ContenstAreaObject;
+                        message.DeviceType = ObjectTypes.ContentsOutlineSim;
                         message.Device = contentsOutline;
                         message.ParentId = string.Empty;
                         WeakReferenceMessenger.Default.Send(message, MessageToken.DeviceTreeUpadate);

@@ -476,7 +476,7 @@ namespace LorviZa.IntegratedImageAdjust
         private void ReadJson_Setting()
         {
 
-            LangTypes selectedLangType = LangTypes.English;
+            LangTypes selectedLangType = LangTypes.en_US;
             LengthTypes selectedLengthType = LengthTypes.Millimeter;
             StepSizeTypes selectStepSizeTypes = StepSizeTypes.P_Min_1;
 

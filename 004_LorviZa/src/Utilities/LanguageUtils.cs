@@ -17,8 +17,8 @@ namespace LorviZa.Utilities
         /// </summary>
         public static readonly Dictionary<ApplicationSettingTypes.LangTypes, string> langTypesMap = new()
         {
-            {ApplicationSettingTypes.LangTypes.Jp, "ja-JP"},
-            {ApplicationSettingTypes.LangTypes.En, "en-US"},
+            {ApplicationSettingTypes.LangTypes.ja_JP, "ja-JP"},
+            {ApplicationSettingTypes.LangTypes.en_US, "en-US"},
         };
         /// <summary>
         /// 言語リソースファイルパス
@@ -70,7 +70,7 @@ namespace LorviZa.Utilities
             else
             {
                 // A language type missing from the map falls back to en-US instead of throwing.
-                cultureStr = langTypesMap[ApplicationSettingTypes.LangTypes.En];
+                cultureStr = langTypesMap[ApplicationSettingTypes.LangTypes.en_US];
             }
 
             // The culture is built from the mapped name before the check below, so CurrentCulture
@@ -100,7 +100,7 @@ namespace LorviZa.Utilities
         /// <returns>OSの言語</returns>
         public static ApplicationSettingTypes.LangTypes GetOSLanguageType()
         {
-            ApplicationSettingTypes.LangTypes result = ApplicationSettingTypes.LangTypes.En;
+            ApplicationSettingTypes.LangTypes result = ApplicationSettingTypes.LangTypes.en_US;
             // Only an exact match with a mapped name counts, so en-GB or ja alone returns En.
             string osLang = CultureInfo.CurrentUICulture.ToString();
             foreach (KeyValuePair<ApplicationSettingTypes.LangTypes, string> item in langTypesMap)

@@ -106,7 +106,7 @@ internal class MediaFileHelper
      /// </summary>
      static MediaFileHelper() {
         TagetVideoFormat = new Service.VideoFormat();
-        TagetVideoFormat.FrameStruct = Service.VideoFrameStruct.Progressive;
+        TagetVideoFormat.FrameStruct = Service.VideoFrameStruct.FrmSt_Progressive;
         TagetVideoFormat.Resolution.Width = 1920;
         TagetVideoFormat.Resolution.Height = 1080;
         TagetVideoFormat.FrameRate.Frame = 30000;
@@ -115,7 +115,7 @@ internal class MediaFileHelper
         TagetVideoFormat.AspectRatio.Y = 9;
          
         TagetOnlineVideoFormat = new Service.VideoFormat();
-        TagetOnlineVideoFormat.FrameStruct = Service.VideoFrameStruct.Progressive;
+        TagetOnlineVideoFormat.FrameStruct = Service.VideoFrameStruct.FrmSt_Progressive;
         TagetOnlineVideoFormat.Resolution.Width = 1920;
         TagetOnlineVideoFormat.Resolution.Height = 1080;
         TagetOnlineVideoFormat.FrameRate.Frame = 30000;
@@ -124,7 +124,7 @@ internal class MediaFileHelper
         TagetOnlineVideoFormat.AspectRatio.Y = 9;
         //预览视频帧格式
         PreviewVideoFormat = new Service.VideoFormat();
-        PreviewVideoFormat.FrameStruct = Service.VideoFrameStruct.Progressive;
+        PreviewVideoFormat.FrameStruct = Service.VideoFrameStruct.FrmSt_Progressive;
         PreviewVideoFormat.Resolution.Width = 960;
         PreviewVideoFormat.Resolution.Height = 540;
         PreviewVideoFormat.FrameRate.Frame = 30000;
@@ -172,14 +172,14 @@ internal class MediaFileHelper
             overview.Resolution = $"{r.width}x{r.height}";
             overview.Width = r.width;
             overview.Height = r.height;
-            overview.ContentType = ContentsTypes.ImageContents;
+            overview.ContentType = ContentsTypes.Image;
         }
         else if (extension == ".mp4"
                  || extension == ".avi"
                  || extension == ".mov"
                  )
         {
-            overview.ContentType = Model.ContentsTypes.VideoContents;
+            overview.ContentType = Model.ContentsTypes.Video;
         }
 
         return overview;
@@ -207,7 +207,7 @@ internal class MediaFileHelper
             item.mediaContent = content;
             item.IsLosed = false;
             item.ContentId = id;
-            if (item.ContentType == ContentsTypes.ImageContents)
+            if (item.ContentType == ContentsTypes.Image)
             {
                 ImageContents ic = new ImageContents { ContentsType = item.ContentType };
                 var content2 = (ImageContents)CmsFactory.Defalut.CreateContent(ic);
@@ -232,7 +232,7 @@ internal class MediaFileHelper
                 }
                 item.ContentId = content2.ContentsId;
             }
-            else if (item.ContentType == ContentsTypes.VideoContents)
+            else if (item.ContentType == ContentsTypes.Video)
             {
                 VideoContents vc = new VideoContents { ContentsType = item.ContentType };
                 var content2 = (VideoContents)CmsFactory.Defalut.CreateContent(vc);
@@ -322,9 +322,9 @@ internal class MediaFileHelper
 
             // The file is missing, so the content is built from the overview data alone and no
             // media is opened.
-            if (fileOverview.ContentType == ContentsTypes.ImageContents)
+            if (fileOverview.ContentType == ContentsTypes.Image)
             {
-                ImageContents ic = new ImageContents() { ContentsType = ContentsTypes.ImageContents };
+                ImageContents ic = new ImageContents() { ContentsType = ContentsTypes.Image };
                 var content = (ImageContents)CmsFactory.Defalut.CreateContent(ic);
                 if (contentName != "")
                 {
@@ -346,9 +346,9 @@ internal class MediaFileHelper
                 }
                 item.ContentId = content.ContentsId;
             }
-            else if (fileOverview.ContentType == ContentsTypes.VideoContents)
+            else if (fileOverview.ContentType == ContentsTypes.Video)
             {
-                VideoContents vc = new VideoContents() { ContentsType = ContentsTypes.VideoContents };
+                VideoContents vc = new VideoContents() { ContentsType = ContentsTypes.Video };
                 var content = (VideoContents)CmsFactory.Defalut.CreateContent(vc);
                 if (contentName != "")
                 {
@@ -642,8 +642,8 @@ internal class MediaFileHelper
         // holds for the three converters below.
         var map = new Dictionary<MediaContentTypes, ContentsTypes>
         {
-            {MediaContentTypes.Video, ContentsTypes.VideoContents},
-            {MediaContentTypes.Image, ContentsTypes.ImageContents},
+            {MediaContentTypes.MediaContent_Video, ContentsTypes.Video},
+            {MediaContentTypes.MediaContent_Image, ContentsTypes.Image},
         };
         if (map.TryGetValue(value, out var result))
         {
@@ -660,8 +660,8 @@ internal class MediaFileHelper
     {
         var map = new Dictionary<ContentsTypes, MediaContentTypes>
         {
-            {ContentsTypes.VideoContents, MediaContentTypes.Video},
-            { ContentsTypes.ImageContents,MediaContentTypes.Image},
+            {ContentsTypes.Video, MediaContentTypes.MediaContent_Video},
+            { ContentsTypes.Image,MediaContentTypes.MediaContent_Image},
         };
         if (map.TryGetValue(value, out var result))
         {
@@ -678,9 +678,9 @@ internal class MediaFileHelper
     {
         var map = new Dictionary<Service.VideoFrameStruct, FrameStructureTypes>
         {
-            {Service.VideoFrameStruct.Top, FrameStructureTypes.Interlace_TOP},
-            {Service.VideoFrameStruct.Bottom, FrameStructureTypes.Interlace_BOTTOM},
-            {Service.VideoFrameStruct.Progressive, FrameStructureTypes.Progressive},
+            {Service.VideoFrameStruct.FrmSt_TopFieldFirst, FrameStructureTypes.TopFieldFirst},
+            {Service.VideoFrameStruct.FrmSt_BottomFieldFirst, FrameStructureTypes.BottomFieldFirst},
+            {Service.VideoFrameStruct.FrmSt_Progressive, FrameStructureTypes.Progressive},
         };
         if (map.TryGetValue(value, out var result))
         {
@@ -696,9 +696,9 @@ internal class MediaFileHelper
     {
         var map = new Dictionary<FrameStructureTypes, VideoFrameStruct>
         {
-            {FrameStructureTypes.Interlace_TOP, VideoFrameStruct.Top},
-            {FrameStructureTypes.Interlace_BOTTOM, VideoFrameStruct.Bottom},
-            {FrameStructureTypes.Progressive, VideoFrameStruct.Progressive},
+            {FrameStructureTypes.TopFieldFirst, VideoFrameStruct.FrmSt_TopFieldFirst},
+            {FrameStructureTypes.BottomFieldFirst, VideoFrameStruct.FrmSt_BottomFieldFirst},
+            {FrameStructureTypes.Progressive, VideoFrameStruct.FrmSt_Progressive},
         };
         if (map.TryGetValue(value, out var result))
         {
@@ -737,7 +737,7 @@ internal class MediaFileHelper
         string filename = Path.GetFileName(mediaFilePath);
         ///规格验证
         var media = ConvertToContentsTypes(mediaContent.MediaContentInfo.ContentType);
-        if (media == ContentsTypes.VideoContents)
+        if (media == ContentsTypes.Video)
         {
             // Videos shorter than MediaFileMinDuration are rejected, and this is checked before
             // any codec test.
@@ -918,7 +918,7 @@ internal class MediaFileHelper
                 return ErrorCode.CMS_AudioCodecErrorCode;
             }
         }
-        else if (media == ContentsTypes.ImageContents)
+        else if (media == ContentsTypes.Image)
         {
             //规格
             if ((extension == ".jpeg" || extension == ".jpg") &&
@@ -1114,7 +1114,7 @@ internal class MediaFileHelper
                 }
             }
         }
-        return ErrorCode.NoError;
+        return ErrorCode.None;
     }
 
 

@@ -214,7 +214,7 @@ namespace LorviZa.Utilities
                     return new MediaFileOverview()
                     {
                         ContentId = item.ContentsId,
-                        ContentType = ContentsTypes.VideoContents
+                        ContentType = ContentsTypes.Video
                     };
                 }
             }
@@ -227,7 +227,7 @@ namespace LorviZa.Utilities
                     return new MediaFileOverview()
                     {
                         ContentId = item.ContentsId,
-                        ContentType = ContentsTypes.ImageContents
+                        ContentType = ContentsTypes.Image
                     };
                 }
             }
@@ -301,7 +301,7 @@ namespace LorviZa.Utilities
                             //先创建一个播放列表对象
                             var playlistobject = new PlayListContents()
                             {
-                                ContentsType = ContentsTypes.PlayListContents,
+                                ContentsType = ContentsTypes.PlayList,
                                 ContentsId = CmsFactory.Defalut.GenerateObjectId(),
                                 VersionId = Guid.NewGuid().ToString()
                             };
@@ -500,7 +500,7 @@ namespace LorviZa.Utilities
                             //先创建一个时间表对象
                             var timetableobject = new TimeTableContents()
                             {
-                                ContentsType = ContentsTypes.TimetableContents,
+                                ContentsType = ContentsTypes.TimeTable,
                                 ContentsId = CmsFactory.Defalut.GenerateObjectId()
                             };
                             // Only the file name is kept as the key, unlike playlists which key on
@@ -538,7 +538,7 @@ namespace LorviZa.Utilities
                                 if ("list".Equals(type))
                                 {//播放表
                                     var playListInfo = new PlayListInformation();
-                                    playListInfo.ContentsType = ContentsTypes.PlayListInformation;
+                                    playListInfo.ContentsType = ContentsTypes.PlayListInfo;
                                     playListInfo.ContentsId = CmsFactory.Defalut.GenerateObjectId();
                                     // The entry is added before its children are read, so it stays
                                     // in the list even if later fields are missing.
@@ -634,7 +634,7 @@ namespace LorviZa.Utilities
             //先创建schedule对象
             var scheduleobject = new ScheduleContents()
             {
-                ContentsType = ContentsTypes.ScheduleContents
+                ContentsType = ContentsTypes.Schedule
             };
             // Each file becomes one DayInfoContents; a root named "weekday" marks a week entry,
             // any other root a single day.
@@ -650,7 +650,7 @@ namespace LorviZa.Utilities
                         XmlElement xmlroot = xmldoc.DocumentElement;
                         var dayInfo = new DayInfoContents()
                         {
-                            ContentsType = ContentsTypes.DayInfoContents
+                            ContentsType = ContentsTypes.DayInfo
                         };
                         try
                         {

@@ -145,7 +145,7 @@ namespace LorviZa.Utilities
                 for (int i = 0; i < contentsOutlineObject.PjLayoutInfo.PjLayoutList.Count; i++)
                 {
                     var pjLayout = contentsOutlineObject.PjLayoutInfo.PjLayoutList[i];
-                    var contourGridPointVt = Utilities.ContourUtil.CreateContourGridPoint(
+                    var contourGridPointVt = ContourUtil.CreateContourGridPoint(
                         new System.Windows.Point(pjLayout.StartX, pjLayout.StartY),
                         (int)pjLayout.LayoutWidth,
                         (int)pjLayout.LayoutHeight,
@@ -168,7 +168,7 @@ namespace LorviZa.Utilities
             else
             {
                 // 一枚のグリッドだけ更新時
-                var contourGridPointVt = Utilities.ContourUtil.CreateContourGridPoint(
+                var contourGridPointVt = ContourUtil.CreateContourGridPoint(
                     new System.Windows.Point(visualRotatedRectangleContour.Point1.X, visualRotatedRectangleContour.Point1.Y),
                     (int)visualRotatedRectangleContour.Width,
                     (int)visualRotatedRectangleContour.Height,

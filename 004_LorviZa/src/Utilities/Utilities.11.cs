@@ -287,8 +287,8 @@ namespace LorviZa.Utilities
         public static bool CompareResolution(string projectorId1, string projectorId2)
         {
             bool isSame = false;
-            ProjectorController srcController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorId1) as ProjectorController;
-            ProjectorController distController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorId2) as ProjectorController;
+            ProjectorController srcController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId1) as ProjectorController;
+            ProjectorController distController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId2) as ProjectorController;
 
             // Physical devices are compared first. Virtual devices are compared only when the two
             // projectors do not both have a physical device.
@@ -431,7 +431,7 @@ namespace LorviZa.Utilities
             // 1 means SHIFT v2 support, 2 means SHIFT UDLR support, and 3 applies when neither is
             // supported or there is no controller.
             int intSpeedType = 3;
-            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, objectId);
+            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objectId);
 
             if (controller?.LensController.IsSupportLens_SHIFT_v2() == true)
             {
@@ -455,7 +455,7 @@ namespace LorviZa.Utilities
         /// <returns></returns>
         public static List<KeyValuePair<string, int>> GetLensCalibrationType(string objectId)
         {
-            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, objectId);
+            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objectId);
             // Returns null when no projector controller exists for the id.
             return controller?.LensController.GetLensCalibrationCmdList();
         }
@@ -551,7 +551,7 @@ namespace LorviZa.Utilities
                 {
                     taskList.Add(Task.Run(() =>
                     {
-                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item.ObjId);
+                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.ObjId);
                         if (controller != null)
                         {
                             IIAPjStatus status = controller.GetExtStatus();
@@ -610,7 +610,7 @@ namespace LorviZa.Utilities
             List<uint> listStatus = new();
             foreach (var item in pjList)
             {
-                ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item.ObjId);
+                ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.ObjId);
                 // The controller is used without a null check, so an id with no projector
                 // controller throws here.
                 listStatus.Add(controller.PjStatus.ConnectStatus);

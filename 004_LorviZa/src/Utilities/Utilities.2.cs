@@ -45,7 +45,7 @@ namespace LorviZa.Utilities
             {
                 AppVersion = GetAppVersion(),
                 ProjectName = projectName,
-                DataType = SaveDataTypes.SIM,
+                DataType = SaveDataTypes.Sim,
                 CreateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 UpdateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
 
@@ -344,7 +344,7 @@ namespace LorviZa.Utilities
             {
                 AppVersion = GetAppVersion(),
                 ProjectName = projectName,
-                DataType = SaveDataTypes.CMS,
+                DataType = SaveDataTypes.Cms,
                 CreateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 UpdateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss")
             };
@@ -365,7 +365,7 @@ namespace LorviZa.Utilities
                 {
                     saveData.PlayListList.Add((PlayListContents)content);
                 }
-                else if (content.ContentsType == ContentsTypes.Timetable)
+                else if (content.ContentsType == ContentsTypes.TimeTable)
                 {
                     saveData.TimeTableList.Add((TimeTableContents)content);
                 }

@@ -41,7 +41,7 @@ namespace LorviZa.Utilities
             {
                 AppVersion = GetAppVersion(),
                 ProjectName = projectName,
-                DataType = SaveDataTypes.ONSite,
+                DataType = SaveDataTypes.OnSite,
                 CreateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 UpdateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
             };

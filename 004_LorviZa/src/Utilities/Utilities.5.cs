@@ -200,7 +200,7 @@ public partial class Utilities
                                             ExtId = _modelDataLoader.GetOriginalExtIdByModel(projector.ProjectorInfo.ModelName)
                                         };
 
-                                        var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projector.ObjId) as ProjectorController;
+                                        var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId) as ProjectorController;
                                         if (pjController == null)
                                         {
                                             throw new InvalidOperationException("Utilities.cs Create3DObject pjController is null");
@@ -551,7 +551,7 @@ public partial class Utilities
                         if (value is IntPtr texture && texture != IntPtr.Zero)
                         {
                             ledDisplayObject.TextureSender = texture;
-                            var ledDisplayController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplay, obj.ObjId) as LedDisplayController;
+                            var ledDisplayController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplayController, obj.ObjId) as LedDisplayController;
                             try
                             {
                                 if (ledDisplayController == null)

@@ -47,7 +47,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_Mask1;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Mask;
 						// The saved mask is uploaded before the working copies are touched, so a
 						// failed file shuffle never blocks the upload.
 						iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_Mask.png"));
@@ -90,7 +90,7 @@ namespace LorviZa.Utilities
 						{
 							var iiafmpcgi = new Service.IIAFmpCgiContent();
 							var iiafmpcgidata = new Service.IIAFmpCgiData();
-							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_EdgeBlend3;
+							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.EBMaskFile;
 							iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_Edgeblending.png"));
 							iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 							fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -118,7 +118,7 @@ namespace LorviZa.Utilities
 						{
 							var iiafmpcgi = new Service.IIAFmpCgiContent();
 							var iiafmpcgidata = new Service.IIAFmpCgiData();
-							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_EdgeBlend3;
+							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.EBMaskFile;
 							iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_ContentEdgeBlend.png"));
 							iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 							fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -151,7 +151,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_ColorMatching3;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.ColorMatching;
 						// Colour-matching images are read through GetBytesByImagePath; the other
 						// sections use File.ReadAllBytes.
 						iiafmpcgidata.Data = GetBytesByImagePath(Path.Combine(fmpBaseDic, "Saved_manual_ColorMatching_3Color.png"));
@@ -174,7 +174,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_ColorMatching7;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.ColorMatching;
 						iiafmpcgidata.Data = GetBytesByImagePath(Path.Combine(fmpBaseDic, "Saved_manual_ColorMatching_7Color.png"));
 						iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 						fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -209,7 +209,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_EdgeMask;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.BlackLevelPng;
 						iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_BlackLevel.png"));
 						iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 						fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -257,7 +257,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Custom_OBJ_File1;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.OBJ_FILE;
 						iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_Geo.obj"));
 						iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 						fmpController.UploadData(moduleIndex, iiafmpcgi);

@@ -85,12 +85,12 @@ namespace LorviZa.Utilities
                     BaseObject objData = MasterDataManager.Default.GetObject(id);
                     if (objData is ProjectorObject)
                     {
-                        ProjectorController? projCon = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, id) as ProjectorController;
+                        ProjectorController? projCon = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                         projCon?.StopRendering();
                     }
                     else if (objData is LedDisplayObject)
                     {
-                        LedDisplayController ledCon = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplay, id) as LedDisplayController;
+                        LedDisplayController ledCon = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplayController, id) as LedDisplayController;
                         ledCon?.StopRendering();
                     }
                 }
@@ -517,7 +517,7 @@ namespace LorviZa.Utilities
 
             foreach (var contents in CmsDataManager.Default.ContentsList)
             {
-                if (contents.ContentsType == ContentsTypes.IMAGE)
+                if (contents.ContentsType == ContentsTypes.Image)
                 {
                     ImageContents imageContents = (ImageContents)contents;
                     //ファイルやディレクトリの名前が間違っている場合に相対パスを正しいパス（絶対パス）に変換して、比較為に使用する。
@@ -532,7 +532,7 @@ namespace LorviZa.Utilities
                         result.Add(new string[] { imageContents.ContentsPath, imageContents.ContentsPath = imageContents.ContentsPath.Replace(oldWorkspaceFolder, newWorkspaceFolder), imageContents.ContentsId });
                     }
                 }
-                else if (contents.ContentsType == ContentsTypes.VIDEO)
+                else if (contents.ContentsType == ContentsTypes.Video)
                 {
                     VideoContents videoContents = (VideoContents)contents;
                     //ファイルやディレクトリの名前が間違っている場合に相対パスを正しいパス（絶対パス）に変換して、比較為に使用する。
@@ -543,7 +543,7 @@ namespace LorviZa.Utilities
                         result.Add(new string[] { videoContents.ContentsPath, videoContents.ContentsPath = videoContents.ContentsPath.Replace(oldWorkspaceFolder, newWorkspaceFolder), videoContents.ContentsId });
                     }
                 }
-                else if (contents.ContentsType == ContentsTypes.PLAY_LIST)
+                else if (contents.ContentsType == ContentsTypes.PlayList)
                 {
                     PlayListContents playListContents = (PlayListContents)contents;
 

@@ -151,7 +151,7 @@ namespace LorviZa.Utilities
 
             if (CType == ContoursType.Roi)
             {
-                if (_state == ShapeState.NotSelected || _state == ShapeState.WaitEdit)
+                if (_state == ShapeState.None || _state == ShapeState.WaitEdit)
                 {
                     return GetCursor(location);
                 }
@@ -340,7 +340,7 @@ namespace LorviZa.Utilities
         public abstract string KeysToString();
         public abstract VisualShape ToShape();
         private ContoursType _cType = ContoursType.None;
-        private GraphicTypes _graphicType = GraphicTypes.Shape;
+        private GraphicTypes _graphicType = GraphicTypes.None;
 
         public virtual void SetSeparateValue(double lenSeparate, DoSeparateType doSeparateType, SeparateType separateType) { }
 

@@ -100,7 +100,7 @@ namespace IIAWebApi.Service
                         // The object is created through the factory first, because the controller
                         // is looked up by the ObjId that the factory assigns.
                         var prectorObj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(projectorObject, false);
-                        ProjectorController projectorController = (ProjectorController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, prectorObj.ObjId);
+                        ProjectorController projectorController = (ProjectorController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, prectorObj.ObjId);
            
                         prectorObj.ProjectorInfo.IpAddress = deviceItemCollection[i].IpAddress;
                         prectorObj.ProjectorInfo.ModelName = deviceItemCollection[i].Model;
@@ -778,7 +778,7 @@ namespace IIAWebApi.Service
                         projectorObject.ProjectorInfo.Password = passwordNt;
 
                         var prectorObj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(projectorObject, false);
-                        ProjectorController projectorController = (ProjectorController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, prectorObj.ObjId);
+                        ProjectorController projectorController = (ProjectorController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, prectorObj.ObjId);
                        
                         // The result is false if any checked projector has a nonzero
                         // ConnectStatus. The loop still visits the rest.

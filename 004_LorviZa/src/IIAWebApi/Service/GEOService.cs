@@ -781,7 +781,7 @@ namespace IIAWebApi.Service
                             {
                                 // Shutters are opened in parallel, and the method blocks until
                                 // every call ends. A missing controller is skipped through ?.
-                                tasks.Add(Task.Run(() => ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId))?.SetShutter(false)));
+                                tasks.Add(Task.Run(() => ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId))?.SetShutter(false)));
                             }
                         }
 

@@ -186,7 +186,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
         /// <returns>Projector name list</returns>
         public ObservableCollection<KeyValuePair<string, string>> GetProjectorList()
         {
-            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.Ja;
+            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.ja_JP;
             ObservableCollection<KeyValuePair<string, string>> result = new ObservableCollection<KeyValuePair<string, string>>();
             // Only the Japanese data set is read. If the loader built fewer language sets than
             // that index, the list stays empty.
@@ -261,7 +261,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
         /// <returns></returns>
         public bool LensNameCheck(string projectorModelName, string lensName)
         {
-            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.Ja;
+            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.ja_JP;
             string pj_mame = GetProjectorNameForModel(projectorModelName);
             if ((int)lang < _loaderManager.languageModelParameters.Count)
             {
@@ -300,7 +300,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
         /// <returns>Lens name list</returns>
         public ObservableCollection<KeyValuePair<string, string>> GetLensList(string projectorModelName)
         {
-            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.Ja;
+            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.ja_JP;
             ObservableCollection<KeyValuePair<string, string>> result = new ObservableCollection<KeyValuePair<string, string>>();
             string pj_mame = GetProjectorNameForModel(projectorModelName);
             if ((int)lang < _loaderManager.languageModelParameters.Count)
@@ -385,7 +385,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
         /// <returns>Lens zoom default value</returns>
         public double GetDefaultZoomValue(LorviZa.Model.ProjectorObject? projectorObj)
         {
-            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.Ja;
+            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.ja_JP;
             if ((int)lang < _loaderManager.languageModelParameters.Count)
             {
                 foreach (ProjectorSettingSimulator.ProjectorModel.Json.ModelParameter model in _loaderManager.languageModelParameters[(int)lang].modelParameters)
@@ -409,7 +409,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
                                 try
                                 {
                                     // Fisheye lens
-                                    if (CheckLensType(lens) == LorviZa.Model.LensTypeEnum.Fisheye)
+                                    if (CheckLensType(lens) == LorviZa.Model.LensTypeEnum.FisheyeLens)
                                     {
                                         break;
                                     }
@@ -436,7 +436,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
         /// <remarks>Set the projection simulator etc. from the lens model setting info</remarks>
         public void GetLensConfigParams(string projectorModelName, string lensModelName, ref LorviZa.Model.ProjectorLensTypeObject lensTypeObject, ref LorviZa.Model.ProjectorObject projectorObj)
         {
-            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.Ja;
+            GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes lang = GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.ja_JP;
             string projectorNameStr = GetProjectorNameForModel(projectorModelName);
             string tmpLensNameStr = lensModelName;
             //レンズ名を変換
@@ -507,7 +507,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
                                 lensTypeObject.LensShiftOffsetV = lens.LensShiftOffsetV;
                                 lensTypeObject.LensType = CheckLensType(lens);
 
-                                if (lensTypeObject.LensType == LorviZa.Model.LensTypeEnum.Fisheye)
+                                if (lensTypeObject.LensType == LorviZa.Model.LensTypeEnum.FisheyeLens)
                                 {
                                     // Luminous flux
                                     lensTypeObject.Lumen = model.TecnicalParameter.Lumen;
@@ -783,10 +783,10 @@ namespace ProjectorSettingSimulator.ProjectorModel
             // 魚眼レンズ
             if (parameter.LensType.Equals("Fisheye"))
             {
-                return LorviZa.Model.LensTypeEnum.Fisheye;
+                return LorviZa.Model.LensTypeEnum.FisheyeLens;
             }
 
-            return LorviZa.Model.LensTypeEnum.Normal;
+            return LorviZa.Model.LensTypeEnum.ZoomLens;
         }
 
         /// <summary>
