@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using LorviZa.Model;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels;
 using LorviZa.Views.Windows;

@@ -4,7 +4,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System;

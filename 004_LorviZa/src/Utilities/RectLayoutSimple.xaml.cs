@@ -11,7 +11,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Media.Animation;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.Messaging;
@@ -20,7 +19,6 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Models;
 using Wpf.Ui;
-using static LorviZa.Configs.DeviceConfigs;
 
 namespace LorviZa.Utilities
 {

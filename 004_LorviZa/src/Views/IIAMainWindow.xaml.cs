@@ -16,7 +16,6 @@ using LorviZa.UnityLib;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.PropertyWindow;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using System;

@@ -1,11 +1,9 @@
 using CommunityToolkit.Mvvm.Messaging;
-using HELPER.Tools.language;
 using IIAController.Controller;
 using LorviZa.Common;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Services;
-using LorviZa.Services.Interface;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;

@@ -14,7 +14,6 @@ using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Services;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;

@@ -1,5 +1,4 @@
 using LorviZa.Controls;
-using LorviZa.Helpers;
 using LorviZa.Models;
 using LorviZa.SingletonModel;
 using LorviZa.ViewModels;

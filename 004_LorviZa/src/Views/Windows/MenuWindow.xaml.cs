@@ -2,8 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using log4net;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Services;
-using LorviZa.Shared.Helpers;
-using LorviZa.Shared.Messager;
 using LorviZa.ViewModels;
 using System;
 using System.Collections.Generic;

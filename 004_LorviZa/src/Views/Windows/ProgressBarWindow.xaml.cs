@@ -11,7 +11,6 @@ using Microsoft.Win32;
 using LorviZa.Model;
 using LorviZa.IntegratedImageAdjust;
 using Application = System.Windows.Application;
-using IIAService.Checker;
 using LorviZa.SingletonModel;
 using System.Windows.Controls;
 using Visibility = System.Windows.Visibility;

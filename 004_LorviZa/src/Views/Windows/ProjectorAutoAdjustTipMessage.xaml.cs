@@ -1,4 +1,3 @@
-using LorviZa.Localise;
 using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using System;

@@ -6,12 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using LorviZa.Extensions.DataResource;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using WpfApp = System.Windows.Application;
-using IndexDataMenuView = LorviZa.Views.UserControls.IndexDataMenuView;
 
 namespace LorviZa.Views.Windows
 {

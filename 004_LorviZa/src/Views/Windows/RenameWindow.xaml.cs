@@ -5,10 +5,8 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using LorviZa.Extensions.Logger;
 using LorviZa.Utilities;
 using MessageBox = System.Windows.MessageBox;
-using CheckBox = Wpf.Ui.Controls.CheckBox;
 using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Windows

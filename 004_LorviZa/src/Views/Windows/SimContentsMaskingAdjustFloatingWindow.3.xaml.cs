@@ -1,7 +1,6 @@
 using LorviZa.Common;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Resources;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using System;

@@ -12,12 +12,9 @@ using System.Windows.Threading;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Win32;
 using LorviZa.Controls;
-using LorviZa.Model.Common;
-using LorviZa.Model.MaskModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using WPFLocalizeExtension.Engine;
 
 namespace LorviZa.Views.Windows
 {

@@ -1,9 +1,7 @@
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Messages;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Pages.ProjectorSims;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,12 +12,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Mouse = System.Windows.Input.Mouse;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using LorviZa.ViewModels.Messages.FloatingWindowMessages;
-using static LorviZa.Constants.Constants_File;
-using LorviZa.Constants;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Windows.Media;
-using LorviZa.Services.SubWindowControl;
 using System.Windows.Interop;
 using LorviZa.Controls;
 

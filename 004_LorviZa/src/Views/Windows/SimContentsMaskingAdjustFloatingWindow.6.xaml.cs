@@ -13,10 +13,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using System.Windows.Threading;
 using System.Windows.Media;
-using LorviZa.Models.Entities.Project;
-using LorviZa.Services.Projects;
 using LorviZa.Services;
-using LorviZa.Utilities.FileHandles;
 
 namespace LorviZa.Views.Windows
 {

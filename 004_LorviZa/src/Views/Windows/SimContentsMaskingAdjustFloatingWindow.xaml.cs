@@ -16,14 +16,11 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Controls.UIElementMoveAction;
-using LorviZa.CoreResources;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.Windows;
 using Wpf.Ui.Mvvm.Contracts;
 
 namespace LorviZa.Views.Windows

@@ -23,8 +23,6 @@ using Point = System.Windows.Point;
 using static LorviZa.Views.Pages.Contents.ContentsCursorPanel;
 using LorviZa.ViewModels;
 using Size = System.Windows.Size;
-using static LorviZa.ViewModels.Contents.ContentsCursorViewModel;
-using LorviZa.Views.Windows.AlertWindow;
 using Newtonsoft.Json.Linq;
 
 namespace LorviZa.Views.Windows

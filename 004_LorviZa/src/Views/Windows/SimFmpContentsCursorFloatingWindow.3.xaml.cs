@@ -14,12 +14,8 @@ using LorviZa.Controls;
 using LorviZa.Controller;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels;
-using LorviZa.Views.Resource.Resource_ja_JP;
 using IIAController.Controller;
-using LorviZa.Constants;
-using LorviZa.Utilities.CategoryServiceUtils;
 using LorviZa.Views.Pages.Contents;
-using WpfAppCommon.Utils;
 using System.Windows.Threading;
 using System.Windows.Forms.VisualStyles;
 

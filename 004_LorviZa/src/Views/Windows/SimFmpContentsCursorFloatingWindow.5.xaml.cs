@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using LorviZa;
-using LorviZa.Resource;
 using System.Text.RegularExpressions;
 using LorviZa.Controller;
 using Point = System.Windows.Point;
@@ -20,12 +19,9 @@ using System.IO;
 using GarvoLio.Data;
 using LorviZa.Model;
 using IIAController.Controller;
-using GarvoLio.Model.UtilityMode;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Contents;
-using LorviZa.Command;
 using LorviZa.Service;
-using ToBoundBox = LorviZa.Views.Pages.Contents.ToBoundBox;
 using System.Windows.Threading;
 
 namespace LorviZa.Views.Windows

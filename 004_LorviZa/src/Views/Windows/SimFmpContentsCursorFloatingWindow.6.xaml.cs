@@ -26,7 +26,6 @@ using System.Windows.Input;
 using Point = System.Windows.Point;
 using Image = System.Windows.Controls.Image;
 using Window = System.Windows.Window;
-using GarvoLio.IIAObject;
 
 namespace LorviZa.Views.Windows
 {

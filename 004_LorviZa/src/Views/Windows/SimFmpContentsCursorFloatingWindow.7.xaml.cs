@@ -2,9 +2,7 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using log4net;
 using LorviZa.Controller;
-using LorviZa.Controller.SimAPI;
 using LorviZa.Model;
-using LorviZa.Properties;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
@@ -21,9 +19,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static LorviZa.Views.Pages.Contents.ContentsWeavingAdjustmentTestCtrl;
-using static LorviZa.Views.Pages.Contents.IntegratedAutoGeoEdgeblendButton;
-using static LorviZa.Views.Pages.Contents.IntegratedContentsSettingModeWindow;
 
 namespace LorviZa.Views.Windows
 {

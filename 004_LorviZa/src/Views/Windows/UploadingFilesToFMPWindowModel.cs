@@ -1,6 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using LorviZa.Model.Helpers;
-using LorviZa.Tools;
 
 namespace LorviZa.Views.Windows
 {

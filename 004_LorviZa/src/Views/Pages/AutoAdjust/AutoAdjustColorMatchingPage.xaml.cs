@@ -1,7 +1,6 @@
 using System;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.ViewModels.Contents;
-using LorviZa.ViewModels.Docking;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using LorviZa.Views.Pages.Camera;

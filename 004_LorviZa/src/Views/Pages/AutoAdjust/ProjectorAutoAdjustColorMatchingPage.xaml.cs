@@ -1,5 +1,4 @@
 using LorviZa.Controller;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Utilities;
@@ -12,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using static LorviZa.Utilities.Const.Const;
-using static LorviZa.Utilities.HttpApiClient;
 using ComboBox = System.Windows.Controls.ComboBox;
 using MessageBox = LorviZa.Views.Windows.MessageBoxWindow;
 

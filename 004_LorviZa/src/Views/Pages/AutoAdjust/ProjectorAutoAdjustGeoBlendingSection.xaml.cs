@@ -1,5 +1,4 @@
 using log4net;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Utilities;
@@ -16,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using TaskStatus = LorviZa.Utilities.Const.Const.TaskStatus;
 using ComboBox = System.Windows.Controls.ComboBox;
 using CheckBox = System.Windows.Controls.CheckBox;
 using LorviZa.Service;

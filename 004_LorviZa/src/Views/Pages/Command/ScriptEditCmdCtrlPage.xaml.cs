@@ -1,4 +1,3 @@
-using LorviZa.Extensions;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;

@@ -20,7 +20,6 @@ using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
-using LorviZa.Views.Windows.ContentWindow;
 using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages.Contents

@@ -13,18 +13,11 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Input;
 using Wpf.Ui.Controls;
-using static LorviZa.Utils.Common;
 using Microsoft.AspNetCore.Mvc;
-using LorviZa.Utils;
 using System.Diagnostics.CodeAnalysis;
-using LorviZa.Proxy.Interface;
 using System.Windows.Controls.Primitives;
 using DataGridTextColumn = System.Windows.Controls.DataGridTextColumn;
-using LorviZa.IntegratedImageAdjust.Helpers;
-using LorviZa.IntegratedImageAdjustProxy;
-using LorviZa.Proxy.Models;
 using System.Windows.Media.Animation;
-using LorviZa.ViewModels.MainWindow;
 using System.Threading.Channels;
 using Wpf.Ui.Controls;
 

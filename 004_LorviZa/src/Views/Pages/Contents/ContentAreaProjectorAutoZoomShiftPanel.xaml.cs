@@ -3,7 +3,6 @@ using log4net;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.Resources;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;

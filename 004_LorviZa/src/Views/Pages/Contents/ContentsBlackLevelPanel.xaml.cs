@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
-using LorviZa.Controls.CubicBezierPolygon;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Views.Windows;

@@ -6,11 +6,8 @@ using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.SingletonModel;
 using LorviZa.Utilities;
-using LorviZa.ViewLib;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;
-using LorviZa.ViewModels.Contents.Dialogues;
-using LorviZa.ViewModels.Dialogues;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System;
@@ -28,11 +25,9 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using static LorviZa.ViewModels.Contents.ContentsCursorPanelViewModel;
 using System.IO;
-using LorviZa.Views.Dialogues;
 using System.Windows.Media.Media3D;
 using Point = System.Windows.Point;
 using System.Windows.Controls.Primitives;
-using LorviZa.ViewModels.Content;
 using CommunityToolkit.Mvvm.Messaging;
 
 namespace LorviZa.Views.Pages.Contents

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.IntegratedImageAdjust.Common;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using System;

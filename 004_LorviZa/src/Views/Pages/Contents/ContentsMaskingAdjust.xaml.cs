@@ -1,7 +1,6 @@
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Controls.CubicBezierPolygon;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Utilities;

@@ -1,5 +1,4 @@
 using LorviZa.Controls;
-using LorviZa.CustomEvents;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;

@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controls;
-using LorviZa.Controls.CubicBezierPolygon;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Contents.ContentsMaskingAdjustViewModel;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
@@ -13,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using FastBitmap = LorviZa.Models.Contents.MaskingModel.FastBitmap;
 
 namespace LorviZa.Views.Pages.Contents
 {

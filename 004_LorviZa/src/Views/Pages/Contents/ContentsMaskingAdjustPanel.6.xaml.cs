@@ -9,9 +9,7 @@ using System.Windows.Media;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controls;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Contents.ContentsMaskingAdjustViewModel;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Properties;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using LorviZa.Controls;
 using LorviZa.Models;
-using LorviZa.Services.NativeMethod;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;

@@ -11,17 +11,14 @@ using System.Windows.Controls.Primitives;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Contents.ContentsMaskingAdjustViewModel;
 using System.Windows.Shapes;
 using System.Windows.Media.Animation;
 using System.Drawing.Drawing2D;
 using Image = System.Windows.Controls.Image;
-using LorviZa.Enums;
 using System.Windows.Media.Effects;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
 using Border = System.Windows.Controls.Border;
 using System.Windows.Media.Media3D;
-using LorviZa.Models.Parameter.IntegratedImageAdjust;
 using System.Windows.Interop;
 using LorviZa.Controls;
 using Point = System.Windows.Point;
@@ -29,16 +26,10 @@ using Size = System.Windows.Size;
 using System.Windows.Threading;
 using System;
 using System.Threading.Tasks;
-using GarvoLio.SubModels.MaskingModel.ContentsMask;
-using FileState = LorviZa.Enums.FileState;
-using GarvoLio.SubModels.AppSetting.MessageOutput.UI;
 using Wpf.Ui.Controls;
 using Line = System.Windows.Shapes.Line;
 using Brushes = System.Windows.Media.Brushes;
 using Pen = System.Windows.Media.Pen;
-using GarvoLio.SubModels.MaskingModel.ContentsMask.MouseInputInformations;
-using MouseInputModeType = GarvoLio.SubModels.MaskingModel.ContentsMask.MouseInputModeType;
-using MouseMoveInputMode = GarvoLio.SubModels.MaskingModel.ContentsMask.MouseMoveInputMode;
 
 
 

@@ -12,25 +12,18 @@ using LorviZa.Common;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using static LorviZa.Utilities.Utilities;
 using static LorviZa.Utilities.ContourUtil;
 using System.Windows.Resources;
-using LorviZa.VO;
 using System.Drawing;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
-using LorviZa.Model.ContentsCreate;
-using LorviZa.Resource.Strings;
 using IIAController.Controller;
 using ContentsOutlineObject = LorviZa.Model.ContentsOutlineObject;
 using LorviZa.Views.Pages;
 using System.Media;
-using LorviZa.Model.PJNW;
-using LorviZa.Models.RoiPien;
-using static LorviZa.ViewModels.Utilities.MainUtil;
 using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages.Contents {

@@ -1,6 +1,4 @@
 using LorviZa.Model;
-using LorviZa.Configs;
-using LorviZa.Service.Db.Sqlite;
 using LorviZa.Controls;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Contents;
@@ -9,8 +7,6 @@ using WPFUserControl = System.Windows.Controls.UserControl;
 using System;
 using System.Linq;
 using System.Windows.Controls;
-using VisualSoftwareSuite.Views.UserControls;
-using static LorviZa.Model.Constant;
 using System.Windows.Ink;
 using IIAController.Controller;
 using GarvoLio.Data;

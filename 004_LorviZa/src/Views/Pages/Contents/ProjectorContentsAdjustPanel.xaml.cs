@@ -9,7 +9,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Windows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

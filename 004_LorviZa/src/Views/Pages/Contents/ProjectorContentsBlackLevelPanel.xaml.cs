@@ -1,12 +1,8 @@
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Messages;
-using LorviZa.ModelProviders;
 using LorviZa.Service;
-using LorviZa.Settings;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Extensions;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -24,7 +20,6 @@ using log4net;
 using System.Windows.Media;
 using static LorviZa.Controller.ProjectManager;
 using Wpf.Ui.Controls;
-using LorviZa.Mementos;
 using LorviZa.Model;
 using CommunityToolkit.Mvvm.Messaging;
 

@@ -9,7 +9,6 @@ using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Models;
 using LorviZa.Views.Windows;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +29,6 @@ using Size = System.Windows.Size;
 using Line = System.Windows.Shapes.Line;
 using PointF = System.Drawing.PointF;
 using System.ComponentModel.DataAnnotations;
-using Wpf.Ui.Hardware;
 using Point = System.Windows.Point;
 using System.Windows.Controls.Primitives;
 

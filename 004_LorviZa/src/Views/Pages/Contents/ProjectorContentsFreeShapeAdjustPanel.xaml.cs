@@ -2,9 +2,7 @@ using Newtonsoft.Json.Linq;
 using LorviZa.Controller;
 using LorviZa.Models;
 using LorviZa.Model;
-using LorviZa.OfflineProcess;
 using LorviZa.ViewModels.Contents;
-using LorviZa.Views.Pages.Settings;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,7 +14,6 @@ using Wpf.Ui.Controls;
 
 namespace LorviZa.Views.Pages.Contents
 {
-    using static LorviZa.Controller.CommonController;
 
     /// <summary>
     /// ProjectorContentsFreeShapeAdjustPanel.xaml 的交互逻辑

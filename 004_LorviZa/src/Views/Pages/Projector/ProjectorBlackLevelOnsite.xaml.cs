@@ -1,5 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using LorviZa.Consts;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;

@@ -10,13 +10,11 @@ using LorviZa.ViewModels;
 using LorviZa.Views.Pages;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.ViewModels.Interface;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Windows;
 using Microsoft.Extensions.Logging;
-using LorviZa.Services.Interface;
 using log4net;
 
 namespace LorviZa.Views.Pages.Projector

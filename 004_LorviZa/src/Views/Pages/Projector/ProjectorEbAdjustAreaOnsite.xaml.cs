@@ -8,7 +8,6 @@ using LorviZa.ViewModels;
 using LorviZa.Views.Pages;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
-using LorviZa.ViewModels.Interface;
 using LorviZa.Model;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Windows;

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using LorviZa.Utilities;
-using LorviZa.Resource;
 
 namespace LorviZa.Views.Pages.Projector
 {

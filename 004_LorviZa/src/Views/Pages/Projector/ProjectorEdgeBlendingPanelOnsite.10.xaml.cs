@@ -1,43 +1,11 @@
-using IIAView.CorrectionPage.EdgeBlending;
 using LorviZa.Common;
-using LorviZa.Common.CommonModule;
-using LorviZa.Common.CommonModule.Command;
-using LorviZa.Common.CommonModule.HttpApi;
-using LorviZa.Common.CommonModule.messageViewerView;
-using LorviZa.Common.CommonModule.Model.Projector;
-using LorviZa.Common.CommonModule.View.Model.Contents;
-using LorviZa.Common.CommonModule.View.Model.CustomComponent;
-using LorviZa.Common.CommonModule.View.Model.Layout.Element;
-using LorviZa.Common.CommonModule.View.Model.Settings;
-using LorviZa.Common.CommonModule.ViewModel;
-using LorviZa.Common.CommonModule.ViewModel.Content.Multi;
-using LorviZa.Common.CommonModule.ViewModel.Content.Single;
-using LorviZa.Common.CommonModule.ViewModel.Content.Wipe;
-using LorviZa.Common.CommonModule.ViewModel.Menu.EdgeBlending;
-using LorviZa.Common.CommonModule.ViewModel.Menu.MultiContent;
-using LorviZa.Common.CommonModule.ViewModel.Menu.Preset;
-using LorviZa.Common.CommonModule.ViewModel.Menu.Projector;
-using LorviZa.Common.CommonModule.ViewModel.Menu.SelectSource;
-using LorviZa.Common.CommonModule.ViewModel.Menu.SingleContent;
-using LorviZa.Common.CommonModule.ViewModel.Menu.Wipe;
-using LorviZa.Common.CommonModule.ViewModel.Overlay;
-using LorviZa.Common.CommonModule.Views.Dialogs.AlertDialogView;
 using LorviZa.Controls;
-using LorviZa.Views.Dialogs;
-using LorviZa.Views.Dialogs.AlertDialog;
-using LorviZa.Views.Pages.Preset;
-using LorviZa.Views.Pages.SingleContent;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using VisualSoftwareSuite.Common;
 using static LorviZa.Common.CommonEnum;
-using static LorviZa.Common.CommonModule.CommonProcess.DialogProcess;
-using static LorviZa.Common.IIACommonModule;
-using static LorviZa.Common.SystemCommonConstants;
-using static LorviZa.MakeProperty.PropertyModule;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -1,12 +1,9 @@
-using LorviZa.Resx;
-using LorviZa.Configurations.Models;
 using LorviZa.Services;
 using LorviZa.ViewModels.Pages;
 using Image = System.Windows.Controls.Image;
 using System.Windows;
 using System.Windows.Controls;
 using LorviZa.Controls;
-using LorviZa.CPP_Interop;
 using LorviZa.Utilities;
 using System;
 using System.Linq;

@@ -12,7 +12,6 @@ using static LorviZa.Views.Pages.Projector.ProjectorEdgeBlendingPanelOnsite;
 using System.Linq.Expressions;
 using System.Windows.Media.Animation;
 using System.Media;
-using LorviZa.Enums;
 
 namespace LorviZa.Views.Pages.Projector
 {

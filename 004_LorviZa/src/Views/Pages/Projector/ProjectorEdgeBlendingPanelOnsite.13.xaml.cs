@@ -15,7 +15,6 @@ using LorviZa.Common;
 using static LorviZa.Common.CommonEnum;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Properties;
 using LorviZa.ViewModels;
 
 #nullable enable

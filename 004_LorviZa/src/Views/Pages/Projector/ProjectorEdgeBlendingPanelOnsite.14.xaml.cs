@@ -6,14 +6,8 @@ using System.Windows.Threading;
 using static LorviZa.Common.CommonEnum;
 using LorviZa.Common;
 using LorviZa.Controls;
-using LorviZa.Enums;
-using LorviZa.Enums.IIAMessage;
 using LorviZa.Model;
-using LorviZa.Model.ProjectorInterface;
-using LorviZa.Service.ProjectorInterface;
-using LorviZa.ViewModels.Pages.Projector;
 using Size = System.Windows.Size;
-using MeasurementConvert = LorviZa.Common.UnitConvert.MeasurementConvert;
 using System.Threading.Channels;
 using System.ComponentModel.Design;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Line = System.Windows.Shapes.Line;
 using LorviZa.Models;
 using LorviZa.Controls;
-using LorviZa.Services.Interfaces;
 using LorviZa.Services;
 using LorviZa.ViewModels.Pages;
 using log4net;

@@ -18,7 +18,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Line = System.Windows.Shapes.Line;
 using System.Windows.Controls.Primitives;
-using LorviZa.MessageBoxes;
 using System;
 using Point = System.Windows.Point;
 using DataGrid = System.Windows.Controls.DataGrid;

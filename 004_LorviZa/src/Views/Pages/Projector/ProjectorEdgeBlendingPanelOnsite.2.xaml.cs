@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Controls;
-using LorviZa.Views.DialogWindow;
 
 namespace LorviZa.Views.Pages.Projector
 {

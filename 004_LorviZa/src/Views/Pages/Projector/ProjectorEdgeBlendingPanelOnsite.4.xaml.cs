@@ -1,9 +1,7 @@
-using LorviZa.Common.Define;
 using LorviZa.Common;
 using LorviZa.Controls;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Windows;
 using log4net;
 using System.Windows;

@@ -7,16 +7,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
-using LorviZa.Code.Consts;
 using LorviZa.Controls;
-using LorviZa.Models.IIAException;
-using LorviZa.Services.Image;
-using LorviZa.Services.Image.Interface;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Projector;
-using LorviZa.Views.Dialog;
-using LorviZa.Views.Dialog.FreeModeAreaSetting;
 using Wpf.Ui.Controls;
 using MenuItem = System.Windows.Controls.MenuItem;
 namespace LorviZa.Views.Pages.Projector

@@ -1,10 +1,7 @@
 using LorviZa.Common;
-using LorviZa.Common.Helper;
 using LorviZa.Controls;
-using LorviZa.Converters;
 using LorviZa.Models;
 using LorviZa.ViewModels.Pages;
-using LorviZa.Views.Pages.Projector.Components;
 using System;
 using System.Diagnostics.Tracing;
 using System.IO.Packaging;

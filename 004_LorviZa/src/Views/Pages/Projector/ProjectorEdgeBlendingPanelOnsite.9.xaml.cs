@@ -1,8 +1,6 @@
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Controls;
-using LorviZa.Logging;
-using LorviZa.ViewModels.Pages.Projector;
 using System;
 using System.Linq;
 using System.Windows;

@@ -6,7 +6,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.Resources.Localize;
 using LorviZa.Service;
 using LorviZa.ViewModels.Projector;
 using System;

@@ -1,14 +1,11 @@
 using LorviZa.Controller;
-using LorviZa.Helper;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Resources.String;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.AutoAdjust;
-using LorviZa.Views.UserControl;
 using LorviZa.Views.Windows;
 using System;
 using System.Windows;

@@ -14,13 +14,11 @@ using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.Controls;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Pages.AutoOptimization.Dialogs;
 using System.Collections.Generic;
 using System.Windows.Interop;
 using System.Windows.Controls.Primitives;
 using LorviZa.ViewModels.Projector;
 using IIA = LorviZa.Controls;
-using LorviZa.Views.Windows.Dialogs;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 

@@ -13,7 +13,6 @@ namespace LorviZa.Views.Pages.Projector
     using LorviZa.Service;
     using LorviZa.Utilities;
     using LorviZa.ViewModels.Projector;
-    using LorviZa.Views.UserControls.Projector;
     using System.Windows.Resources;
 
     /// <summary>

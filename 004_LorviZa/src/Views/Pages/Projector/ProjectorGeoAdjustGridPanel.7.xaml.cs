@@ -12,19 +12,15 @@ using LorviZa.Controller;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Service;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Service.Exception;
 using LorviZa.ViewModels.Projector;
 using IIAController.Controller;
 using LorviZa.Model;
 using IIAController;
 using LorviZa.ViewModels;
-using LorviZa.Interface;
 using LorviZa.Utilities;
 using LorviZa.Models;
 using LorviZa.ViewModels.Pages;
 using static LorviZa.Controller.ProjectManager;
-using Wpf.Ui.Tray.Controls;
-using LorviZa.Resources.I18n;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -12,15 +12,9 @@ using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using LorviZa.Common;
 using LorviZa.Controls;
-using LorviZa.Controls.Mask;
-using LorviZa.Data.Common;
-using LorviZa.MGPControl;
-using LorviZa.MGPControl.Interface;
-using LorviZa.Services.Mask;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;
-using LorviZa.Views.Dialog;
 
 using Wpf.Ui.Controls;
 

@@ -21,21 +21,17 @@ using Wpf.Ui.Controls;
 using Canvas = System.Windows.Controls.Canvas;
 using Image = System.Windows.Controls.Image;
 using MouseButtons = System.Windows.Forms.MouseButtons;
-using static LorviZa.Model.BitmapHistoryObject;
 using LorviZa.Utilities;
 using System.Windows.Media.Imaging;
 using LorviZa.Model;
-using LorviZa.Resources.Localize;
 using Rect = System.Windows.Rect;
 using FontFamily = System.Windows.Media.FontFamily;
 using Size = System.Windows.Size;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.ViewModels.MessageBox;
 using LorviZa.ViewModels;
 using System.Windows.Threading;
 using System.IO;
 using Point = System.Windows.Point;
-using LorviZa.Interface;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace LorviZa.Views.Pages.Projector

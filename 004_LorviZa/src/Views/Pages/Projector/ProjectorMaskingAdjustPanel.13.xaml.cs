@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Tools.Controllers;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;

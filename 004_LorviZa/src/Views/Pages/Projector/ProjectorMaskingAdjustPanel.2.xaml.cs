@@ -1,13 +1,9 @@
-using CommunityToolkit.Diagnostics;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.VisualBasic;
 using LorviZa.Controls;
-using LorviZa.Controls.Input;
-using LorviZa.Messages;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Projector;
-using LorviZa.Views.UserControl;
 using System.IO;
 using System.Text.Json;
 using System.Windows;

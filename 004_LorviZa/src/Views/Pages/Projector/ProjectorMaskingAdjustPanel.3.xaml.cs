@@ -1,17 +1,9 @@
 #region
 
 
-using LorviZa.Adapters;
-using LorviZa.Commons;
 using LorviZa.Controls;
-using LorviZa.Helpers.Interaction;
-using LorviZa.Helpers.Win32;
 using LorviZa.Model;
-using LorviZa.Services.Common.DialogPage;
-using LorviZa.Services.Page.Local;
-using LorviZa.Services.Page.Remote;
 using LorviZa.ViewModels.Projector;
-using Lorvolin.Connect.VisualSoftwareLens.ULCS;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;

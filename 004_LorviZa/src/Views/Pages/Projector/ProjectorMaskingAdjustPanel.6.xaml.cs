@@ -13,19 +13,14 @@ using System.Windows.Shapes;
 using LorviZa.ViewModels.Projector;
 using Wpf.Ui.Controls;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.ViewModels.Messages;
 using Point = System.Windows.Point;
 using Color = System.Windows.Media.Color;
 using System.Windows.Threading;
 using static LorviZa.Common.CommonEnum;
 using static LorviZa.Controller.ProjectManager;
 using System.Linq;
-using GarvoLio.Model;
 using System.Windows.Media.Effects;
 using LorviZa.ViewModels;
-using LorviZa.ProjectorDevicesInterop;
-using LorviZa.Controls.CommandIO;
-using IIA.Service.Projector;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -16,15 +16,10 @@ using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using LorviZa.Service;
 using System.Threading.Channels;
-using TimelineThumbnailProvider = LorviZa.Common.TimelineThumbnailProvider;
-using PGMOutputParameters = LorviZa.Service.IIAPgmOutputParameters;
-using Lorvolin.ST.Components.Exchange;
 using System.IO.Compression;
-using LorviZa.Common.Exchange;
 using Newtonsoft.Json;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Media.Media3D;
-using ViewportManager = LorviZa.Common.ViewportManager;
 
 namespace LorviZa.Views.Pages.Projector
 {

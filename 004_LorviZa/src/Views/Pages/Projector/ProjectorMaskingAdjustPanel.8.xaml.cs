@@ -10,7 +10,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.Model.Entities;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;

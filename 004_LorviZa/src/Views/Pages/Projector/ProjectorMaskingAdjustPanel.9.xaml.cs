@@ -2,8 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Controls;
-using LorviZa.Services.Interface;
-using LorviZa.Services.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LorviZa.Model;
-using IIA.Authorization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -20,14 +19,10 @@ using Image = System.Windows.Controls.Image;
 using PathGeometry = System.Windows.Media.PathGeometry;
 using LorviZa.ViewModels.Projector;
 using System.Linq;
-using LorviZa.Scheluder;
 using System.Windows.Media;
 using LorviZa.Common;
-using IIA.Diagnostics;
 using LorviZa.Models;
-using static IIA.Controls.Dialog;
 using LorviZa.Controller;
-using ElementType = LorviZa.Controls.ElementType;
 
 
 namespace LorviZa.Views.Pages.Projector

@@ -12,7 +12,6 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Views.SubWindows;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.Views.Pages.Projector

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Setting;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using System;

@@ -1,5 +1,3 @@
-using LorviZa.ViewModels.AutoAdjust;
-using LorviZa.ViewModels.AutoAdjust.ColorBright;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Services;
 using System.Windows;

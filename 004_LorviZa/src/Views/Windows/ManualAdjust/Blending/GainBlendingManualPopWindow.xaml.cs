@@ -1,4 +1,3 @@
-using LorviZa.ViewModels.ManualAdjust;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
