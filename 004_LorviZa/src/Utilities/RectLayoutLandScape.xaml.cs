@@ -19,6 +19,7 @@ using System.Windows.Media;
 using GarvoLio.Data;
 using IIAController.Controller;
 using System.Buffers;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.Utilities
 {

@@ -16,6 +16,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Utilities
 {

@@ -19,6 +19,7 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Models;
 using Wpf.Ui;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Utilities
 {

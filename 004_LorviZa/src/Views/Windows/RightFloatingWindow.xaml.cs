@@ -16,6 +16,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Wpf.Ui.Common;
 using Wpf.Ui.Controls;
+using System;
+using System.Collections.Generic;
 using IApp = LorviZa.IntegratedImageAdjust.App;
 
 namespace LorviZa.Views.Windows

@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using LorviZa.Utilities;
 using LorviZa.Views.Pages;
 using LorviZa.SingletonModel;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.Views.Windows
 {

@@ -13,6 +13,8 @@ using LorviZa.Models;
 using System.Linq;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
+using System;
+using System.Collections.Generic;
 using TabControl = System.Windows.Controls.TabControl;
 
 

@@ -2,6 +2,7 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Command;
 using System.Windows;
 using System.Windows.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Command
 {

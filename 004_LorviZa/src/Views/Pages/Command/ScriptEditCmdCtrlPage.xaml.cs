@@ -8,6 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Command
 {

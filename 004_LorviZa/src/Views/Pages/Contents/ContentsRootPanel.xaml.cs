@@ -25,6 +25,7 @@ using ContentsOutlineObject = LorviZa.Model.ContentsOutlineObject;
 using LorviZa.Views.Pages;
 using System.Media;
 using Wpf.Ui.Controls;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Views.Pages.Contents {
     /// <summary>

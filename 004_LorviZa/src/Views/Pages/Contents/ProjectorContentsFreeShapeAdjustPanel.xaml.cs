@@ -11,6 +11,7 @@ using DrawingPoint = System.Drawing.Point;
 using LorviZa.Utilities;
 using System.Reflection.PortableExecutable;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Contents
 {

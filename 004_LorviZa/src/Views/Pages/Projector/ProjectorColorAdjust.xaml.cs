@@ -3,6 +3,7 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Projector;
 using System.Windows;
 using System.Windows.Controls;
+using System.Threading.Tasks;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using LorviZa.Utilities;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

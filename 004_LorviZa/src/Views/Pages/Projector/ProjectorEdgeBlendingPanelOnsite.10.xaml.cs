@@ -5,6 +5,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using LorviZa.Common.CommonEnum;
+using Wpf.Ui.Controls;
 using static LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector

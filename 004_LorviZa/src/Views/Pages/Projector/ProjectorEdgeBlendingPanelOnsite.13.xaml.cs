@@ -16,6 +16,7 @@ using static LorviZa.Common.CommonEnum;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
+using LorviZa.Common.CommonEnum;
 
 #nullable enable
 

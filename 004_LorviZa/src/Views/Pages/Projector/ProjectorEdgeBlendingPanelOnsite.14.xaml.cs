@@ -10,6 +10,7 @@ using LorviZa.Model;
 using Size = System.Windows.Size;
 using System.Threading.Channels;
 using System.ComponentModel.Design;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

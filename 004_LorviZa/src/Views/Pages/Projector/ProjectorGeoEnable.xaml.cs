@@ -7,6 +7,7 @@ using LorviZa.Service;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;
+using System;
 
 
 namespace LorviZa.Views.Pages.Projector

@@ -21,6 +21,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
+using LorviZa.Common.CommonEnum;
 using static LorviZa.ViewModels.Projector.ProjectorMaskingAdjustViewModel;
 using static LorviZa.Common.CommonEnum;
 using Path = System.IO.Path;

@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Wpf.Ui.Controls;
+using LorviZa.Common.CommonEnum;
 using static LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector

@@ -12,6 +12,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Wpf.Ui.Controls;
+using System;
 using Canvas = System.Windows.Controls.Canvas;
 using Point = System.Windows.Point;
 

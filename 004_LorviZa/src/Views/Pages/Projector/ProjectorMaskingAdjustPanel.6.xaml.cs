@@ -21,6 +21,7 @@ using static LorviZa.Controller.ProjectManager;
 using System.Linq;
 using System.Windows.Media.Effects;
 using LorviZa.ViewModels;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

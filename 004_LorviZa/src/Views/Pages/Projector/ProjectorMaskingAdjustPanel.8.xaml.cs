@@ -13,6 +13,9 @@ using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Projector;
 

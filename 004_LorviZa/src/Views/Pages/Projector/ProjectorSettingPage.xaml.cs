@@ -13,6 +13,7 @@ using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using LorviZa.Service;
+using System;
 
 namespace LorviZa.Views.Pages.Projector
 {
