@@ -567,8 +567,8 @@ namespace LorviZa.Utilities
 
                                 if (!string.IsNullOrEmpty(currentDeviceId))
                                 {
-                                    ProjectorController currentAreaDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, currentDeviceId) as ProjectorController;
-                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, data.DeviceID) as ProjectorController;
+                                    ProjectorController currentAreaDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, currentDeviceId) as ProjectorController;
+                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, data.DeviceID) as ProjectorController;
 
                                     if (currentAreaDevice.iiaPjDevice != null && newPjDevice.iiaPjDevice != null)
                                     {
@@ -601,7 +601,7 @@ namespace LorviZa.Utilities
                                 }
                                 else
                                 {
-                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, data.DeviceID) as ProjectorController;
+                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, data.DeviceID) as ProjectorController;
                                     if (!IsSimProjector)
                                     {
                                         if (newPjDevice.iiaPjDevice == null)

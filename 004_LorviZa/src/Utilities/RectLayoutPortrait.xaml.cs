@@ -662,8 +662,8 @@ namespace LorviZa.Utilities
                     // blocks the link.
                     if (!string.IsNullOrEmpty(tmpDeviceId))
                     {
-                        var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, tmpDeviceId) as ProjectorController;
-                        var newProjectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item.DeviceID) as ProjectorController;
+                        var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, tmpDeviceId) as ProjectorController;
+                        var newProjectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.DeviceID) as ProjectorController;
 
                         // Physical devices are compared first. Virtual devices are compared only
                         // when both projectors have one. When neither pair is complete, the drop
@@ -701,7 +701,7 @@ namespace LorviZa.Utilities
                         // This is the first projector for the content area, so there is nothing to
                         // match against. It only has to have a device of the kind this layout
                         // uses, physical or virtual.
-                        var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item.DeviceID) as ProjectorController;
+                        var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.DeviceID) as ProjectorController;
                         if (!IsSimProjector)
                         {
                             if (pjController.iiaPjDevice == null)

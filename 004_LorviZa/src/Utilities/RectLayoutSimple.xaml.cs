@@ -549,13 +549,13 @@ namespace LorviZa.Utilities
                                     // parent is one of this content area's layouts. The list is
                                     // then sorted by ObjNumId, so the lowest-numbered projector
                                     // already registered to a layout becomes the reference one.
-                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(false).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.PROJECTOR);
+                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(false).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Projector);
                                 }
                                 else if (IsSimProjector)
                                 {
                                     List<ContentsOutlineSimObject> contentsOutlineSimList = IIAController.Controller.MasterDataManager.Default.ContentAreaSimList(true);
                                     contentsOutlineSimObject = contentsOutlineSimList.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(_viewModel.PjLayoutId)));
-                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineSimObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.PROJECTOR);
+                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineSimObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Projector);
 
                                 }
                                 allObject = allObject.OrderBy(x => x.ObjNumId).ToList();
@@ -588,8 +588,8 @@ namespace LorviZa.Utilities
                                     }
                                     if (!string.IsNullOrEmpty(parentId))
                                     {
-                                        ProjectorController parentController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, parentId) as ProjectorController;
-                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, devItem.DeviceID) as ProjectorController;
+                                        ProjectorController parentController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, parentId) as ProjectorController;
+                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, devItem.DeviceID) as ProjectorController;
                                         // Both controllers must expose the same kind of device,
                                         // both real or both virtual. A mixed pair or a missing
                                         // device falls to the connection error.
@@ -630,7 +630,7 @@ namespace LorviZa.Utilities
                                         // nothing to compare against. The only check is that the
                                         // dragged projector has a device of the kind this box
                                         // uses.
-                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, devItem.DeviceID) as ProjectorController;
+                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, devItem.DeviceID) as ProjectorController;
                                         if (!IsSimProjector)
                                         {
                                             if (draggingController.iiaPjDevice == null)

@@ -382,11 +382,11 @@ namespace LorviZa.Views
                             var obj = MasterDataManager.Default.GetObject(id);
                             if (obj is ProjectorObject)
                             {
-                                (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, id) as ProjectorController)?.StopRendering();
+                                (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController)?.StopRendering();
                             }
                             else if (obj is LedDisplayObject)
                             {
-                                (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplay, id) as LedDisplayController)?.StopRendering();
+                                (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplayController, id) as LedDisplayController)?.StopRendering();
                             }
                         }
                         
@@ -441,11 +441,11 @@ namespace LorviZa.Views
                                 var obj = MasterDataManager.Default.GetObject(id);
                                 if(obj is ProjectorObject)
                                 {
-                                    (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, id) as ProjectorController)?.StopRendering();
+                                    (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController)?.StopRendering();
                                 }
                                 else if(obj is LedDisplayObject)
                                 {
-                                    (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplay, id) as LedDisplayController)?.StopRendering();
+                                    (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplayController, id) as LedDisplayController)?.StopRendering();
                                 }
                             }
 

@@ -95,7 +95,7 @@ namespace LorviZa.Views.Windows
 
                             // Every non-null device ID is assumed to map to a ProjectorController;
                             // the cast and the call below have no fallback.
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, deviceId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, deviceId);
 
                             var ret = controller.GetGeometoryMode();
                             // A null result skips this projector without changing isFirmUp, so
@@ -117,7 +117,7 @@ namespace LorviZa.Views.Windows
                                     isFirmUp = false;
                                     // For the remaining nonzero modes, a nonzero free-grid reading
                                     // also blocks keeping geometry.
-                                    ret = controller.GetCustomCommand(VisualProtocolTypes.PJLink_6a, "GEOMETRY", "GEOMETRY - FREE GRID(ON/OFF)");
+                                    ret = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_PJLink, "GEOMETRY", "GEOMETRY - FREE GRID(ON/OFF)");
                                     if (ret != null && ret.Value.valueIdx != 0)
                                     {
                                         // “2nd ON status” Impossible to keep
@@ -165,7 +165,7 @@ namespace LorviZa.Views.Windows
                                 continue;
 
 
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, deviceId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, deviceId);
 
                             if (controller.iiaPjDevice.RmiaModelInfo.FlexBlackLevelMode == 1)
                             {

@@ -240,7 +240,7 @@ namespace LorviZa.Views.Pages.Camera
                                 // Nothing checks it for -1, so the camera must already be in the
                                 // content area's layout.
                                 int ret = contentArea.CamLayoutInfo.CamLayoutList.FindIndex(item => item.CameraID.Equals(currentObject.ObjId));
-                                camController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, contentArea.CamLayoutInfo.CamLayoutList[ret].CameraID);
+                                camController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[ret].CameraID);
                                 // Each branch tells the calling page that it is returning from
                                 // here, by matching the concrete type of _backToPage.
                                 if (_vm.ExposureType == ExposureType.AutoAdjust)

@@ -253,7 +253,7 @@ namespace LorviZa.Views.Pages.Contents
 
                 if (!string.IsNullOrEmpty(_viewModel.ComDeviceSelectItem.CameraID))
                 {
-                    CameraController cc = (CameraController)(ProjectManager.GetInstance().GetController(global::LorviZa.Controller.ProjectManager.ControllerType.Camera, _viewModel.ComDeviceSelectItem.CameraID));
+                    CameraController cc = (CameraController)(ProjectManager.GetInstance().GetController(global::LorviZa.Controller.ProjectManager.ControllerType.CameraController, _viewModel.ComDeviceSelectItem.CameraID));
 
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(_viewModel.ComDeviceSelectItem.CameraID) is CameraObject cameraSetting)
                     {

@@ -531,7 +531,7 @@ namespace LorviZa.Views.Pages.Contents
 
                 CameraController? cameraController = ProjectManager
                     .GetInstance()
-                    .GetController(ProjectManager.ControllerType.Camera, info.CameraID)
+                    .GetController(ProjectManager.ControllerType.CameraController, info.CameraID)
                         as CameraController;
 
                 // USBカメラのとき

@@ -471,7 +471,7 @@ namespace LorviZa.Views.Pages.Contents
                 // second part of the AutoFocusReRun message.
                 if (camera.Equals("ALL") || cameraObject.ObjName.Equals(camera))
                 {
-                    if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraInfo.CameraID) is CameraController cameraController)
+                    if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.CameraID) is CameraController cameraController)
                     {
                         foreach (var area in cameraInfo.AutoFocusAreaList)
                         {
@@ -523,7 +523,7 @@ namespace LorviZa.Views.Pages.Contents
 
                                     if (isContainKeyStone)
                                     {
-                                        if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjLayout.DevicseID[layerIndex]) is ProjectorController projectorController)
+                                        if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjLayout.DevicseID[layerIndex]) is ProjectorController projectorController)
                                         {
                                             IIAAutoFocusParam autoFocusParam = new IIAAutoFocusParam();
                                             autoFocusParam.pIRmiaProjector = projectorController.iiaPjDevice.IRmiaProjector;
@@ -570,7 +570,7 @@ namespace LorviZa.Views.Pages.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var deviceID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) is ProjectorController projectorController)
+                            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) is ProjectorController projectorController)
                             {
                                 projectorController.SetShutter(shutter);
                                 if(!shutter)
@@ -588,7 +588,7 @@ namespace LorviZa.Views.Pages.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var deviceID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) is ProjectorController projectorController)
+                            if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) is ProjectorController projectorController)
                             {
                                 if (layerNum == j)
                                 {
@@ -622,7 +622,7 @@ namespace LorviZa.Views.Pages.Contents
                             var deviceID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                             if (IIAController.Controller.MasterDataManager.Default.GetObject(deviceID) is ProjectorObject projectorObject)
                             {
-                                if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) is ProjectorController projectorController)
+                                if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) is ProjectorController projectorController)
                                 {
                                     // With a camera name, the given state goes only to projectors
                                     // listed in that camera's target areas, and the others get the
@@ -664,7 +664,7 @@ namespace LorviZa.Views.Pages.Contents
                             var deviceID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                             if(IIAController.Controller.MasterDataManager.Default.GetObject(deviceID) is ProjectorObject projectorObject)
                             {
-                                if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) is ProjectorController projectorController)
+                                if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) is ProjectorController projectorController)
                                 {
                                     if (layerNum == j)
                                     {

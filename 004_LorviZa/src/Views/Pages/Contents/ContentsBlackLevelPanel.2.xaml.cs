@@ -161,7 +161,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
             return;
         }
         bool isCancel = false;
-        CameraController cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraInfo.ObjId);
+        CameraController cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.ObjId);
         ProgressBarWindow.ShowDialog(null, () =>
         {
             RmiaRect rect = CalcDetectGridRect(cameraInfo.ObjId);
@@ -404,11 +404,11 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
             {
                 if (iRet == 0)
                 {
-                    AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                    AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                 }
                 else
                 {
-                    AutoAdjustVm.SaveHistory(AdjustResultTypes.NG);
+                    AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustNG);
                 }
                 RefreshHistoryView();
                 SetHistoryBlackModelData();
@@ -515,7 +515,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
              // capture; a shorter wait can capture the old state.
              Thread.Sleep(2000);
 
-            CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, contentArea.CamLayoutInfo.CamLayoutList[0].CameraID) as CameraController;
+            CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[0].CameraID) as CameraController;
             if (cameraController != null)
             {
                 cameraController.Capture(previewImagePath);
@@ -598,7 +598,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
 
                 Thread.Sleep(2000);
                
-                CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, contentArea.CamLayoutInfo.CamLayoutList[0].CameraID) as CameraController;
+                CameraController cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[0].CameraID) as CameraController;
                 if (cameraController != null)
                 {
                     cameraController.Capture(previewImagePath);
@@ -676,11 +676,11 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
                     string hisName = history.Name.Replace("Attempt", "");
                     executeResult.Date = history.UpdateTime;
                     executeResult.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + hisName;
-                    if (history.AdjustResult == AdjustResultTypes.OK)
+                    if (history.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                     {
                         executeResult.Result = LanguageUtils.GetLanguageText("GL_OK");
                     }
-                    else if (history.AdjustResult == AdjustResultTypes.NG)
+                    else if (history.AdjustResult == AdjustResultTypes.AutoAdjustNG)
                     {
                         executeResult.Result = LanguageUtils.GetLanguageText("O_CA_NotCompleted");
                     }
@@ -952,7 +952,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
             for(int camLayoutIndex=0;camLayoutIndex< contentArea.CamLayoutInfo.CamLayoutList.Count;camLayoutIndex++)
             {
                 var camInfo = contentArea.CamLayoutInfo.CamLayoutList[camLayoutIndex];
-                CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camInfo.CameraID) as CameraController;
+                CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camInfo.CameraID) as CameraController;
 
                 if (cameraController != null)
                 {

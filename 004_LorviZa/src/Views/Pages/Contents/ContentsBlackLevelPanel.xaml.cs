@@ -90,7 +90,7 @@ namespace LorviZa.Views.Pages.Contents
                 // Only the first camera in the layout is used; a content with an empty
                 // CamLayoutList throws here, and a null content leaves ctlCamera null so the
                 // captures are skipped.
-                CameraController? ctlCamera = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, contentsOutlineObject?.CamLayoutInfo.CamLayoutList[0].CameraID) as CameraController;
+                CameraController? ctlCamera = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentsOutlineObject?.CamLayoutInfo.CamLayoutList[0].CameraID) as CameraController;
                 string workfolder = string.Format("{0}\\{1}\\testK\\Cam001", ProjectManager.GetInstance().GetWorkspace(), contentsOutlineObject?.ObjId);
                 // Returning from the manual ImagesPage keeps the camera settings chosen there;
                 // only a fresh entry reloads them from the previous step.

@@ -469,7 +469,7 @@ namespace LorviZa.Views.Pages.Contents
             // Every conversion here reads back cursor.json, which ChangeCursorCoordination writes
             // into the object's Cursor folder. Mode 4 is screen to camera and mode 3 is camera to
             // screen, as used throughout this page.
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 _viewModel.retsetCursorPoints.Clear();
                 // カーソルファイルを取得する
@@ -557,7 +557,7 @@ namespace LorviZa.Views.Pages.Contents
             path += "\\" + _objectId;
             //カーソル位置交換処理（画面→カメラ）
             result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 4);
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 // カーソルファイルを取得する
                 string fileName = path + "\\Cursor\\cursor.json";
@@ -619,14 +619,14 @@ namespace LorviZa.Views.Pages.Contents
         /// <summary> 画面上カーソルプロジェクター座標系へ変换 </summary>
         public int ConvertScreenCursorToPJ(ref List<ContentsOutlinePoint> crossCursorInfos)
         {
-            int result = (int)Result.RESULT_OK;
+            int result = (int)Result.PANA_IIA_OK;
             // Cursors are processed in ID order, so output entries follow cursor IDs. Cursors
             // lying outside every projector are skipped, not reported.
             foreach (var info in _viewModel.CursorCollenction.OrderBy(o => o.CursorID).ToList())
             {
                 int pjId = 0;
                 Point point = new Point();
-                if (result == (int)Result.RESULT_OK)
+                if (result == (int)Result.PANA_IIA_OK)
                 {
                     pjId = GetProjectId(info.ScreenCursorPos.X, info.ScreenCursorPos.Y, ref point, true);
                     if(pjId >= 0)
@@ -659,7 +659,7 @@ namespace LorviZa.Views.Pages.Contents
 
             //カーソル位置交換処理（カメラ→画面）
             result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 // カーソルファイルを取得する
                 string fileName = path + "\\Cursor\\cursor.json";
@@ -765,7 +765,7 @@ namespace LorviZa.Views.Pages.Contents
 
             //カーソル位置交換処理（画面→カメラ）
             result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 4);
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 // カメラ画角表示
                 Sketchpad.Visibility = Visibility.Visible;
@@ -1101,7 +1101,7 @@ namespace LorviZa.Views.Pages.Contents
             // Cursors are converted and redrawn before the canvas is made visible. On failure the
             // camera view stays shown and the scale is left unchanged.
             result = drawConvertedScreenCursor();
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 // 画面レイアウト表示
                 Sketchpad.Visibility = Visibility.Collapsed;
@@ -1642,7 +1642,7 @@ namespace LorviZa.Views.Pages.Contents
 
             //カーソル位置交換処理（カメラ→画面）
             result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 for (int i = ScreenLayoutCanvas.Children.Count - 1; i >= 0; i--)
                 {
@@ -2555,7 +2555,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 result = -1;
             }
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 if (SingletonModel.GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.IsNewGeoCorrectExecuteMode)
                 {
@@ -2815,7 +2815,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 }
             }
-            if (result == (int)Result.RESULT_OK)
+            if (result == (int)Result.PANA_IIA_OK)
             {
                 // geoinfo.txt is written only on success. A -1 result leaves any earlier file on
                 // disk.
@@ -3637,7 +3637,7 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns></returns>
         public int CalcScreenOrCameraCursor(CoordinatePositionConverterType mode, int camid)
         {
-            int result = (int)Result.RESULT_OK;
+            int result = (int)Result.PANA_IIA_OK;
 
             // ファイルを取得する
             string path = ProjectManager.GetInstance().GetWorkspace();
@@ -3710,7 +3710,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（カメラ→カメラ）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 5);
-                    if (result == (int)Result.RESULT_OK)
+                    if (result == (int)Result.PANA_IIA_OK)
                     {
                         // カーソルファイルを取得する
                         string cmserfileName = path + "\\Cursor\\cursor.json";
@@ -3736,7 +3736,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（カメラ→画面）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
-                    if (result == (int)Result.RESULT_OK)
+                    if (result == (int)Result.PANA_IIA_OK)
                     {
                         // カーソルファイルを取得する
                         string ccsfileName = path + "\\Cursor\\cursor.json";
@@ -3766,7 +3766,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（合成画像→カメラ）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 1);
-                    if (result == (int)Result.RESULT_OK)
+                    if (result == (int)Result.PANA_IIA_OK)
                     {
                         // カーソルファイルを取得する
                         string ciimfileName = path + "\\Cursor\\cursor.json";
@@ -3795,7 +3795,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（カメラ→画面）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
-                    if (result == (int)Result.RESULT_OK)
+                    if (result == (int)Result.PANA_IIA_OK)
                     {
                         // カーソルファイルを取得する
                         string cisfileName = path + "\\Cursor\\cursor.json";
@@ -3849,7 +3849,7 @@ namespace LorviZa.Views.Pages.Contents
             }
             switch (result)
             {
-                case (int)Result.RESULT_OK:
+                case (int)Result.PANA_IIA_OK:
                     break;
                 case (int)Result.RESULT_NG_000:
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_ReadGeoInfoErrorCode, "", "");

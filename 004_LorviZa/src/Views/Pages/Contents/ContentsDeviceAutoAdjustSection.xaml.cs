@@ -142,7 +142,7 @@ namespace LorviZa.Views.Pages.Contents
         // An empty CameraID skips the capture but still opens the images page.
         if (!string.IsNullOrEmpty(this._viewModel.ComDeviceSelectItem.CameraID))
         {
-          CameraController controller = (CameraController) ProjectManager.GetInstance().GetController(ControllerType.Camera, this._viewModel.ComDeviceSelectItem.CameraID);
+          CameraController controller = (CameraController) ProjectManager.GetInstance().GetController(ControllerType.CameraController, this._viewModel.ComDeviceSelectItem.CameraID);
           CameraObject mObject = MasterDataManager.Default.GetObject(this._viewModel.ComDeviceSelectItem.CameraID) as CameraObject;
           try
           {

@@ -523,7 +523,7 @@ namespace LorviZa.Views.Pages.Contents
                 () =>
                 {
                     var cameraObject = (IIAController.Controller.MasterDataManager.Default.GetObject(cameraId)) as CameraObject;
-                    var cameraController = (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraId)) as CameraController;
+                    var cameraController = (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraId)) as CameraController;
                     if (cameraObject == null)
                     {
                         DebugInfo.LogError("cameraObject is null");

@@ -208,7 +208,7 @@ namespace LorviZa.Views.Pages.Contents
                                     {
                                         if (_viewModel.AllProjectorList[i] is ProjectorObject projectorObject)
                                         {
-                                            ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorObject.ObjId) as ProjectorController;
+                                            ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorObject.ObjId) as ProjectorController;
                                             if (projectorObject.ObjId.Equals(dataContext.DeviceID) == true)
                                             {
                                                 // Only the last two digits are shown, e.g. ObjNumId
@@ -359,7 +359,7 @@ namespace LorviZa.Views.Pages.Contents
             IIAPjCmdValueSet iIAPjCmd = new IIAPjCmdValueSet();
             ProgressBarWindow.ShowDialog(() =>
             {
-                ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceItem.DeviceID) as ProjectorController;
+                ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceItem.DeviceID) as ProjectorController;
                 if (pc != null)
                 {
                     // Geometry is sent only for stored indexes 3 to 5, mapped to PC1 to PC3;
@@ -424,7 +424,7 @@ namespace LorviZa.Views.Pages.Contents
                         {
                             iIAPjCmd.valueName = "ON";
                         }
-                        pc.SetCustomCommand(VisualProtocolTypes.Pana, "EDGE BLENDING", "EDGE BLENDING", iIAPjCmd);
+                        pc.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", iIAPjCmd);
                     }
                     if (_viewModel._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))
                     {

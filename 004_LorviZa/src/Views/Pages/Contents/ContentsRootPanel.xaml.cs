@@ -334,7 +334,7 @@ namespace LorviZa.Views.Pages.Contents {
                                     });
                                 }
 
-                                if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Normal)
+                                if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                                 {
                                     for (int _i = 0; _i < SketchpadProjectorLayout.Children.Count; _i++)
                                     {
@@ -344,7 +344,7 @@ namespace LorviZa.Views.Pages.Contents {
                                             SketchpadProjectorLayout.Children.Remove(panel);
                                         }
                                     }
-                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Normal;
+                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape;
                                     var rectLayoutLandScape = new RectLayoutLandScape(vm)
                                     {
                                         LayoutType = 2,
@@ -356,7 +356,7 @@ namespace LorviZa.Views.Pages.Contents {
                                     Canvas.SetLeft(rectLayoutLandScape, pjLayoutViewModelList[i].Left);
                                     SketchpadProjectorLayout.Children.Add(rectLayoutLandScape);
                                 }
-                                else if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotation180)
+                                else if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                                 {
                                     for (int _i = 0; _i < SketchpadProjectorLayout.Children.Count; _i++)
                                     {
@@ -366,7 +366,7 @@ namespace LorviZa.Views.Pages.Contents {
                                             SketchpadProjectorLayout.Children.Remove(panel);
                                         }
                                     }
-                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Rotation180;
+                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped;
                                     var rectLayoutLandScape = new RectLayoutLandScape(vm)
                                     {
                                         LayoutType = 2,
@@ -456,7 +456,7 @@ namespace LorviZa.Views.Pages.Contents {
                                         BtnDelCommand = new RelayCommand<string>(vm.OnBtnDelClick),
                                     });
                                 }  
-                                vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Normal;
+                                vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape;
                                 var rectLayoutLandScape = new RectLayoutSimple(vm)
                                 {
                                     LayoutType = 2,

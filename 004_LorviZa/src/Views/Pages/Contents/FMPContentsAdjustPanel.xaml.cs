@@ -445,7 +445,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
 
                     CameraObject? camera = MasterDataManager.Default.GetObject(exposureInfoArea.CameraID) as CameraObject;
-                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera?.ObjId) as CameraController;
+                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera?.ObjId) as CameraController;
                     if (camera != null && controller != null)
                     {
                         // 90度ずつ階段状に回転させる。270度の時は押されたら0度に戻す。
@@ -502,7 +502,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
 
                     CameraObject? camera = MasterDataManager.Default.GetObject(exposureInfoArea.CameraID) as CameraObject;
-                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera?.ObjId) as CameraController;
+                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera?.ObjId) as CameraController;
                     if (camera != null && controller != null)
                     {
                         // The flag is written to the stored camera settings and to the row, so the
@@ -510,7 +510,7 @@ namespace LorviZa.Views.Pages.Contents
                         exposureInfoArea.IsFlip = camera.SettingInfo.IsFlip = true;
                         // The flip is always UpDown. Rotating afterwards keeps it through
                         // GetCamImageFlipTypes.
-                        controller.SetCamImageDirection(CamImageFlipTypes.UpDown, GetCamImageRotation(camera.SettingInfo.RotationAngle));
+                        controller.SetCamImageDirection(CamImageFlipTypes.Flip, GetCamImageRotation(camera.SettingInfo.RotationAngle));
                         if (!string.IsNullOrEmpty(exposureInfoArea.ContentAreaID))
                         {
                             // update the DataGridControl result image based on the button operation.
@@ -548,12 +548,12 @@ namespace LorviZa.Views.Pages.Contents
                     }
 
                     CameraObject? camera = MasterDataManager.Default.GetObject(exposureInfoArea.CameraID) as CameraObject;
-                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera?.ObjId) as CameraController;
+                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera?.ObjId) as CameraController;
                     if (camera != null && controller != null)
                     {
                         // update the UI cameracontrol info
                         exposureInfoArea.IsFlip = camera.SettingInfo.IsFlip = false;
-                        controller.SetCamImageDirection(CamImageFlipTypes.NotFlip, GetCamImageRotation(camera.SettingInfo.RotationAngle));
+                        controller.SetCamImageDirection(CamImageFlipTypes.None, GetCamImageRotation(camera.SettingInfo.RotationAngle));
                         if (!string.IsNullOrEmpty(exposureInfoArea.ContentAreaID))
                         {
                             // update the DataGridControl result image based on the button operation.
@@ -639,11 +639,11 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns>the rotation type of the camera image</returns>
         private CamImageRotationTypes GetCamImageRotation(int Rotation)
         {
-            CamImageRotationTypes rotationState = CamImageRotationTypes.NoRotation;
+            CamImageRotationTypes rotationState = CamImageRotationTypes.Rotation_0;
             switch (Rotation)
             {
                 case 0:
-                    rotationState = CamImageRotationTypes.NoRotation;
+                    rotationState = CamImageRotationTypes.Rotation_0;
                     break;
                 case 90:
                     rotationState = CamImageRotationTypes.Rotation90;
@@ -667,14 +667,14 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns>the flip type of the camera image</returns>
         private CamImageFlipTypes GetCamImageFlipTypes(bool isFlip)
         {
-            CamImageFlipTypes flipState = CamImageFlipTypes.NotFlip;
+            CamImageFlipTypes flipState = CamImageFlipTypes.None;
             if (isFlip)
             {
-                flipState = CamImageFlipTypes.UpDown;
+                flipState = CamImageFlipTypes.Flip;
             }
             else
             {
-                flipState = CamImageFlipTypes.NotFlip;
+                flipState = CamImageFlipTypes.None;
             }
             return flipState;
         }

@@ -835,7 +835,7 @@ namespace LorviZa.Views.Pages.Contents
                 if (cameraObject != null)
                 {
                     //カメラコントローラーの取得
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         //1 0度 → 2 90度 → 3 180度 → 4 270 度を繰り返す
@@ -891,7 +891,7 @@ namespace LorviZa.Views.Pages.Contents
                 if (cameraObject != null)
                 {
                     //カメラコントローラーの取得
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         // Flip and Stay write the same value to the stored camera setting and to
@@ -936,7 +936,7 @@ namespace LorviZa.Views.Pages.Contents
                 if (cameraObject != null)
                 {
                     //カメラコントローラーの取得
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         // Stay sets the camera back to unflipped and keeps the current rotation.
@@ -1025,7 +1025,7 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns>カメラデバイスで使う画像の形</returns>
         private CamImageFlipTypes GetCamImageFlipTypes(bool isFlip)
         {
-            CamImageFlipTypes camImageFlipTypes = CamImageFlipTypes.Stay;
+            CamImageFlipTypes camImageFlipTypes = CamImageFlipTypes.None;
 
             if (isFlip)
             {
@@ -1033,7 +1033,7 @@ namespace LorviZa.Views.Pages.Contents
             }
             else
             {
-                camImageFlipTypes = CamImageFlipTypes.Stay;
+                camImageFlipTypes = CamImageFlipTypes.None;
             }
 
             return camImageFlipTypes;

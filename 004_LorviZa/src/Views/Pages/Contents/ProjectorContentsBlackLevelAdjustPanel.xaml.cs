@@ -2651,7 +2651,7 @@ namespace LorviZa.Views.Pages.Contents
                 CameraController cameraController = null;
                 if (cameraModel != null)
                 {
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraModel.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraModel.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         // The angle cycles 0 → 90 → 180 → 270 → 0. The model, the exposure info
@@ -2717,7 +2717,7 @@ namespace LorviZa.Views.Pages.Contents
                 CameraController cameraController = null;
                 if (cameraModel != null)
                 {
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraModel.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraModel.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         exposureInfo.IsFlip
@@ -2725,7 +2725,7 @@ namespace LorviZa.Views.Pages.Contents
                             = true;
                         // Flip always means a vertical flip, whatever the current rotation, and
                         // rotation is reapplied with it.
-                        cameraController.SetCamImageDirection(CamImageFlipTypes.FlipVertical,
+                        cameraController.SetCamImageDirection(CamImageFlipTypes.Flip,
                             GetCamImageRotation(cameraModel.SettingInfo.RotationAngle));
                         if (!string.IsNullOrEmpty(exposureInfo.ContentAreaID))
                         {
@@ -2774,7 +2774,7 @@ namespace LorviZa.Views.Pages.Contents
                 CameraController cameraController = null;
                 if (cameraModel != null)
                 {
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraModel.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraModel.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         exposureInfo.IsFlip
@@ -2835,13 +2835,13 @@ namespace LorviZa.Views.Pages.Contents
 
         private CamImageRotationTypes GetCamImageRotation(int Rotation)
         {
-            CamImageRotationTypes rotation = CamImageRotationTypes.None;
+            CamImageRotationTypes rotation = CamImageRotationTypes.Rotation_0;
             switch (Rotation)
             {
                 // Any angle other than 90, 180 or 270 maps to no rotation.
                 default:
                 case 0:
-                    rotation = CamImageRotationTypes.None;
+                    rotation = CamImageRotationTypes.Rotation_0;
                     break;
                 case 90:
                     rotation = CamImageRotationTypes.RotateCw90;
@@ -2861,7 +2861,7 @@ namespace LorviZa.Views.Pages.Contents
             LorviZa.Service.CamImageFlipTypes camFlip = LorviZa.Service.CamImageFlipTypes.None;
             if (isFlip)
             {
-                camFlip = LorviZa.Service.CamImageFlipTypes.FlipVertical;
+                camFlip = LorviZa.Service.CamImageFlipTypes.Flip;
             }
             else
             {

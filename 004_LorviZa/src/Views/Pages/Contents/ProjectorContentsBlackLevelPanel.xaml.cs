@@ -135,7 +135,7 @@ namespace LorviZa.Views.Pages.Contents
                             var item = contentArea.CamLayoutInfo.CamLayoutList[i];
 
                             CameraController cameraController =
-                                ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                                ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
 
                             string outdir = string.Format("{0}\\{1}\\testK" +
                                 "\\" + "Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, i + 1);
@@ -242,7 +242,7 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         var item = contentArea.CamLayoutInfo.CamLayoutList[i];
                         CameraController cameraController =
-                            ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                            ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
 
                         string outdir = string.Format("{0}\\{1}\\testK" +
                             "\\" + "Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, i + 1);

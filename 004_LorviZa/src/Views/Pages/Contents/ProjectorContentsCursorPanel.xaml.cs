@@ -258,8 +258,8 @@ namespace LorviZa.Views.Pages.Contents
                         this.gridViewbox.Height = 1080;
                 }
 
-                if (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                    _contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                if (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                    _contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                 {
                     _pjDefaultWidth = 3840;
                     _pjDefaultHeight = 2160;
@@ -337,9 +337,9 @@ namespace LorviZa.Views.Pages.Contents
                                     // CursorID for the result to be applied.
                                     if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
                                     {
-                                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_180 && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
-                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_90 && mgrObj.CamLayoutInfo.CamLayoutNumH <= mgrObj.CamLayoutInfo.CamLayoutNumV))
+                                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
+                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise && mgrObj.CamLayoutInfo.CamLayoutNumH <= mgrObj.CamLayoutInfo.CamLayoutNumV))
                                         {
                                             cursor.CameraId = item.cam;
                                         }
@@ -406,9 +406,9 @@ namespace LorviZa.Views.Pages.Contents
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
                                     if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
                                     {
-                                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_180 && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
-                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_90 && mgrObj.CamLayoutInfo.CamLayoutNumH <= mgrObj.CamLayoutInfo.CamLayoutNumV))
+                                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
+                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise && mgrObj.CamLayoutInfo.CamLayoutNumH <= mgrObj.CamLayoutInfo.CamLayoutNumV))
                                         {
                                             cursor.CameraId = item.cam;
                                         }
@@ -465,9 +465,9 @@ namespace LorviZa.Views.Pages.Contents
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
                                     if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
                                     {
-                                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_180 && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
-                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_90 && mgrObj.CamLayoutInfo.CamLayoutNumH <= mgrObj.CamLayoutInfo.CamLayoutNumV))
+                                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
+                                                    (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise && mgrObj.CamLayoutInfo.CamLayoutNumH <= mgrObj.CamLayoutInfo.CamLayoutNumV))
                                         {
                                             cursor.CameraId = item.cam;
                                         }
@@ -859,8 +859,8 @@ namespace LorviZa.Views.Pages.Contents
             ContentsOutlineObject mgrObj = (ContentsOutlineObject)IIAController.Controller.MasterDataManager.Default.GetObject(_objectId);
             _pjLayoutJsonData = createPjLayoutJson();
 
-            if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                        mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+            if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                        mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 _pjDefaultWidth = 3840;
                 _pjDefaultHeight = 2160;
@@ -1188,19 +1188,19 @@ namespace LorviZa.Views.Pages.Contents
                         pj.n_vertical = mgrObj.PjLayoutInfo.PjLayoutNumV;
                         pj.horizontal = h;
                         pj.vertical = v;
-                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default)
+                        if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                         {
                             pj.rotation = 0;
                         }
-                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             pj.rotation = 180;
                         }
-                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_90)
+                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise)
                         {
                             pj.rotation = 90;
                         }
-                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_180)
+                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             // The Rotate_180 mode is written out as 270 degrees. The rotation
                             // helpers below rely on this value when they pick a formula.
@@ -1304,9 +1304,9 @@ namespace LorviZa.Views.Pages.Contents
                                 int camId = _viewModel.CurrentCamId;
                                 if (_contentsAreaObj != null)
                                 {
-                                    if (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180 ||
-                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_90 && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH < _contentsAreaObj.CamLayoutInfo.CamLayoutNumV) ||
-                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_180 && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH > _contentsAreaObj.CamLayoutInfo.CamLayoutNumV))
+                                    if (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped ||
+                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH < _contentsAreaObj.CamLayoutInfo.CamLayoutNumV) ||
+                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH > _contentsAreaObj.CamLayoutInfo.CamLayoutNumV))
                                     {
                                         camId = _contentsAreaObj.CamLayoutInfo.CamLayoutList.Count() - 1 - camId;
                                     }
@@ -2244,8 +2244,8 @@ namespace LorviZa.Views.Pages.Contents
 
             //キャリブライブラリにはOpenCV座標系で渡す必要がある
             // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
-            if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+            if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 iAutoScreenProject.ProjectorLayout.HorNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
                 iAutoScreenProject.ProjectorLayout.VerNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumV;
@@ -2291,7 +2291,7 @@ namespace LorviZa.Views.Pages.Contents
                         int pjHeight = (int)((ProjectorObject)pjObject).ProjectorInfo.ResolutionHeight; // pjLayout.ProjResHeight;
                         if (pjObject != null)
                         {
-                            var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, ((ProjectorObject)pjObject).ObjId);
+                            var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ((ProjectorObject)pjObject).ObjId);
                             var geoSetting = new IIAPjObject();
                             geoSetting.PjDevice = pjController.iiaPjDevice;
                             var para = new RmiaPjSetting();
@@ -2321,8 +2321,8 @@ namespace LorviZa.Views.Pages.Contents
                 blendingY = contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Auto ? -1 : contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Pixel;
             }
             // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
-            if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+            if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 rmiaProjectionInfo.EdgeBlendOverlap = new RmiaSize2D(blendingX, blendingY);
                 rmiaProjectionInfo.ScreenType = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
@@ -2333,13 +2333,13 @@ namespace LorviZa.Views.Pages.Contents
                 RmiaScreenType screenType = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
                 // A rotated wall swaps the curvature direction, so cylindrical and inverted-U
                 // screens trade types.
-                if (screenType == RmiaScreenType.Cylindrical)
+                if (screenType == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)
                 {
-                    screenType = RmiaScreenType.Inverted_U;
+                    screenType = RmiaScreenType.RmiaGCScreenType_VerticalCurve;
                 }
-                else if (screenType == RmiaScreenType.Inverted_U)
+                else if (screenType == RmiaScreenType.RmiaGCScreenType_VerticalCurve)
                 {
-                    screenType = RmiaScreenType.Cylindrical;
+                    screenType = RmiaScreenType.RmiaGCScreenType_HorizontalCurve;
                 }
                 rmiaProjectionInfo.ScreenType = screenType;
             }
@@ -2398,7 +2398,7 @@ namespace LorviZa.Views.Pages.Contents
                         var posStart = _autoGeoBlendController.PositionTranslate(indexPjLayoutStart * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.PjLayoutInfo.PjLayoutNumH, contentsOutlineObject.PjLayoutInfo.PjLayoutNumV, contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.OrientationModeSelectIndex);
                         var posEnd = _autoGeoBlendController.PositionTranslate(indexPjLayoutEnd * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.PjLayoutInfo.PjLayoutNumH, contentsOutlineObject.PjLayoutInfo.PjLayoutNumV, contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.OrientationModeSelectIndex);
                         RmiaCaptureRange captureRange = default;
-                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                         {
                             // Capture ranges are 1-based. The start and end are swapped per axis
                             // to match each orientation's direction.
@@ -2407,28 +2407,28 @@ namespace LorviZa.Views.Pages.Contents
                             captureRange.lVerStartIdx = posStart.Item2 + 1;
                             captureRange.lVerEndIdx = posEnd.Item2 + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             captureRange.lHorStartIdx = posEnd.Item1 + 1;
                             captureRange.lHorEndIdx = posStart.Item1 + 1;
                             captureRange.lVerStartIdx = posEnd.Item2 + 1;
                             captureRange.lVerEndIdx = posStart.Item2 + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_90)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise)
                         {
                             captureRange.lHorStartIdx = posStart.Item1 + 1;
                             captureRange.lHorEndIdx = posEnd.Item1 + 1;
                             captureRange.lVerStartIdx = posEnd.Item2 + 1;
                             captureRange.lVerEndIdx = posStart.Item2 + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotate_180)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             captureRange.lHorStartIdx = posEnd.Item1 + 1;
                             captureRange.lHorEndIdx = posStart.Item1 + 1;
                             captureRange.lVerStartIdx = posStart.Item2 + 1;
                             captureRange.lVerEndIdx = posEnd.Item2 + 1;
                         }
-                        var camController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_CAMERA, ((CameraObject)camObject).ObjId);
+                        var camController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ((CameraObject)camObject).ObjId);
                         camController.SetCaptureRange(captureRange);
                         var camSetting = new IIACamObject();
                         camSetting.AravisCamDevice = camController.iIAAravisCamDevice;
@@ -2449,8 +2449,8 @@ namespace LorviZa.Views.Pages.Contents
             //  CamLayoutNumH　 横軸
             //  CamLayoutNumV　  縦軸
             // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
-            if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+            if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 iAutoScreenProject.CursorLayout.HorNum = contentsOutlineObject.NumH;
                 iAutoScreenProject.CursorLayout.VerNum = contentsOutlineObject.NumV;
@@ -2472,8 +2472,8 @@ namespace LorviZa.Views.Pages.Contents
                     if (cursorType == 0)
                     {
                         var posCam = _autoGeoBlendController.PositionTranslate(countourOutPoint.LayoutNo, contentsOutlineObject.CamLayoutInfo.CamLayoutNumH, contentsOutlineObject.CamLayoutInfo.CamLayoutNumV, 1, contentsOutlineObject.OrientationModeSelectIndex);
-                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                            contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                            contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             // Camera cursors are sent with negative 1-based camera IDs, so camera
                             // 0 becomes -1. Projector cursors stay 0-based and non-negative.
@@ -2488,8 +2488,8 @@ namespace LorviZa.Views.Pages.Contents
                     else if (cursorType == 1)
                     {
                         var posCam = _autoGeoBlendController.PositionTranslate(countourOutPoint.LayoutNo, contentsOutlineObject.PjLayoutInfo.PjLayoutNumH, contentsOutlineObject.PjLayoutInfo.PjLayoutNumV, 1, contentsOutlineObject.OrientationModeSelectIndex);
-                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                            contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                            contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             cursor.PjOrCameraId = posCam.Item2 * contentsOutlineObject.PjLayoutInfo.PjLayoutNumH + posCam.Item1;
                         }
@@ -2508,8 +2508,8 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         // libに渡す前に回転座標と回転ID整合する
                         cursor.PjOrCameraId = 0;
-                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                            contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                        if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                            contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             // デフォルト、180はそのまま
                             var posNew = _autoGeoBlendController.CoordinateTranslate(countourOutPoint.ConfigInfo.Center.X, countourOutPoint.ConfigInfo.Center.Y, _stitchedImageWidth, _stitchedImageHeight, contentsOutlineObject.OrientationModeSelectIndex);
@@ -2579,8 +2579,8 @@ namespace LorviZa.Views.Pages.Contents
             {
                 if (contentsOutlineObject.IsHorizontalMode)
                 {
-                    if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                        contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                    if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                        contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                     {
                         layoutType = 1; //ヨコ ヨコ
                     }
@@ -2591,8 +2591,8 @@ namespace LorviZa.Views.Pages.Contents
                 }
                 else
                 {
-                    if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                        contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                    if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                        contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                     {
                         layoutType = 2; // タテ ヨコ
                     }
@@ -2645,7 +2645,7 @@ namespace LorviZa.Views.Pages.Contents
                                 var camObject = IIAController.Controller.MasterDataManager.Default.GetObject(camLayout.CameraID);
                                 if (camObject != null)
                                 {
-                                    var camCon = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_CAMERA, ((CameraObject)camObject).ObjId);
+                                    var camCon = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ((CameraObject)camObject).ObjId);
                                     var cap = new RmiaCaptureRange();
                                     camCon.GetCaptureRange(ref cap);
                                     sbContext.AppendLine(string.Format("{0}, {1}, {2}, {3},", cap.lHorStartIdx, cap.lHorEndIdx, cap.lVerStartIdx, cap.lVerEndIdx));
@@ -2699,8 +2699,8 @@ namespace LorviZa.Views.Pages.Contents
             }
             else if (_viewModel.HorGridNum >= 3 && _viewModel.VerGridNum == 2)
             {
-                if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                    contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                    contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                 {
                     pointCorrectType = 1;
                 }
@@ -2711,8 +2711,8 @@ namespace LorviZa.Views.Pages.Contents
             }
             else if (_viewModel.VerGridNum >= 3 && _viewModel.HorGridNum == 2)
             {
-                if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode._Default ||
-                    contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Instead180)
+                if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                    contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                 {
                     pointCorrectType = 2;
                 }
@@ -3349,7 +3349,7 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     foreach (var pjId in pjLayout.DevicseID)
                     {
-                        var prjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, pjId) as ProjectorController;
+                        var prjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjId) as ProjectorController;
 
                         if (prjController != null)
                         {
@@ -3365,11 +3365,11 @@ namespace LorviZa.Views.Pages.Contents
 
                             IIAPjCmdValueSet valueEdge = new IIAPjCmdValueSet();
                             valueEdge.valueIdx = 0;
-                            prjController.SetCustomCommand(VisualProtocolTypes.PJLINK_COMMANDTYPE_1, "EDGE BLENDING", "EDGE BLENDING", valueEdge);
+                            prjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_PJLink, "EDGE BLENDING", "EDGE BLENDING", valueEdge);
 
                             IIAPjCmdValueSet value2 = new IIAPjCmdValueSet();
                             value2.valueIdx = 0;
-                            prjController.SetCustomCommand(VisualProtocolTypes.PJLINK_COMMANDTYPE_1, "BLANKING", "CUSTOM MASKING", value2);
+                            prjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_PJLink, "BLANKING", "CUSTOM MASKING", value2);
                         }
                     }
                 }
@@ -3383,7 +3383,7 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     foreach (var pjId in pjLayout.DevicseID)
                     {
-                        var prjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, pjId) as ProjectorController;
+                        var prjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjId) as ProjectorController;
                         if (prjController != null)
                         {
                             int geoIndex = contentsAreaObj.CamLayoutInfo.CamLayoutList[0].GeoHistory[0].PjGeoStorageType[pjId];
@@ -3404,12 +3404,12 @@ namespace LorviZa.Views.Pages.Contents
                                 {
                                     valueEdge.valueIdx = 1;
                                 }
-                                prjController.SetCustomCommand(VisualProtocolTypes.PJLINK_COMMANDTYPE_1, "EDGE BLENDING", "EDGE BLENDING", valueEdge);
+                                prjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_PJLink, "EDGE BLENDING", "EDGE BLENDING", valueEdge);
                             }
 
                             IIAPjCmdValueSet value2 = new IIAPjCmdValueSet();
                             value2.valueIdx = blanking;
-                            prjController.SetCustomCommand(VisualProtocolTypes.PJLINK_COMMANDTYPE_1, "BLANKING", "CUSTOM MASKING", value2);
+                            prjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_PJLink, "BLANKING", "CUSTOM MASKING", value2);
                         }
                     }
                 }
@@ -3512,7 +3512,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 foreach (var pjObjId in pjLayout.DevicseID)
                 {
-                    ProjectorController? prjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, pjObjId);
+                    ProjectorController? prjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
                     IIAPjCmdValueSet value = new IIAPjCmdValueSet();
                     value.valueIdx = 0;
@@ -3539,7 +3539,7 @@ namespace LorviZa.Views.Pages.Contents
             foreach (var item in outputCursor)
             {
 
-                var prjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, item.Key);
+                var prjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.Key);
                 IIAPjCmdValueSet value = new IIAPjCmdValueSet();
                 IIACameraLinkCursor[] cursors = new IIACameraLinkCursor[pjMaxCursorNum];
                 for (int i = 0; i < pjMaxCursorNum; i++)
@@ -3639,7 +3639,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 foreach (var pjId in pjLayout.DevicseID)
                 {
-                    var prjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, pjId);
+                    var prjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjId);
                     IIAPjCmdValueSet value = new IIAPjCmdValueSet();
                     if (type == 0)
                     {
@@ -3673,7 +3673,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 foreach (var pjId in pjLayout.DevicseID)
                 {
-                    ProjectorController? prjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.TYPE_PROJECOTR, pjId);
+                    ProjectorController? prjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjId);
                     IIAPjCmdValueSet value = new IIAPjCmdValueSet();
                     value.valueIdx = 0; // enable
 

@@ -152,21 +152,21 @@ namespace LorviZa.Views.Pages.Projector
                     // the upload receives the list as a whole, so the count of three is kept even
                     // though the content is identical.
                     IIAFmpCgiData iIAFmpCgiData = new IIAFmpCgiData();
-                    iIAFmpCgiData.DataType = FmpCgiDataTypes.FREE_SHAPE_FILE;
+                    iIAFmpCgiData.DataType = FmpCgiDataTypes.FREESHAPE;
                     iIAFmpCgiData.Data = File.ReadAllBytes(binPath);
                     fmpCgiContent.FmpCgiDataList.Add(iIAFmpCgiData);
                     // R/G/B use same data
                     IIAFmpCgiData iIAFmpCgiData1 = new IIAFmpCgiData();
-                    iIAFmpCgiData1.DataType = FmpCgiDataTypes.FREE_SHAPE_FILE;
+                    iIAFmpCgiData1.DataType = FmpCgiDataTypes.FREESHAPE;
                     iIAFmpCgiData1.Data = File.ReadAllBytes(binPath);
                     fmpCgiContent.FmpCgiDataList.Add(iIAFmpCgiData1);
                     // R/G/B use same data
                     IIAFmpCgiData iIAFmpCgiData2 = new IIAFmpCgiData();
-                    iIAFmpCgiData2.DataType = FmpCgiDataTypes.FREE_SHAPE_FILE;
+                    iIAFmpCgiData2.DataType = FmpCgiDataTypes.FREESHAPE;
                     iIAFmpCgiData2.Data = File.ReadAllBytes(binPath);
                     fmpCgiContent.FmpCgiDataList.Add(iIAFmpCgiData2);
                     // upload to projector
-                    ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _vm.ObjectId) as ProjectorController;
+                    ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _vm.ObjectId) as ProjectorController;
                     // Without a controller the upload is skipped, but the local images are still
                     // replaced with the reset image.
                     if (controller != null)
@@ -175,7 +175,7 @@ namespace LorviZa.Views.Pages.Projector
                         // 3, so both stay tied to the same free-shape slot; changing the offset in
                         // one place only would upload to one slot and save the image under
                         // another.
-                        controller.UploadFreeShapeData(fmpCgiContent, _vm.EdgeBlendingIdx - 3, FmpCgiDataTypes.FREE_SHAPE_FILE);
+                        controller.UploadFreeShapeData(fmpCgiContent, _vm.EdgeBlendingIdx - 3, FmpCgiDataTypes.FREESHAPE);
                     }
 
                     // copy to adjust data image

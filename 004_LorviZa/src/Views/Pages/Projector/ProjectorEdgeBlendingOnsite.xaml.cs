@@ -1487,13 +1487,13 @@ public partial class ProjectorEdgeBlendingOnsite : Page
                 var fmpContent = new IIAFmpCgiContent();
                 var fmpData = new IIAFmpCgiData();
 
-                fmpData.DataType = FmpCgiDataTypes.FreeShapeData;
+                fmpData.DataType = FmpCgiDataTypes.FREESHAPE;
                 fmpData.Data = File.ReadAllBytes(tmpPath);
 
                 fmpContent.FmpCgiDataList.Add(fmpData);
 
                 var projectorController = ProjectManager.GetInstance()
-                        .GetController(ProjectManager.ControllerType.Projector, this._objectId) as ProjectorController;
+                        .GetController(ProjectManager.ControllerType.ProjectorController, this._objectId) as ProjectorController;
                 if (projectorController != null && this._viewModel != null)
                 {
                     // The mask number sent to the projector is EdgeBlendingIdx minus 3, so an
@@ -1501,7 +1501,7 @@ public partial class ProjectorEdgeBlendingOnsite : Page
                     // name two lines below uses the same offset, so the uploaded mask and the
                     // local copy stay paired.
                     projectorController.UploadFreeShapeData(fmpContent,
-                        this._viewModel.EdgeBlendingIdx - 3 /* FreeShape Mask 1-20*/, FmpCgiDataTypes.FreeShapeData);
+                        this._viewModel.EdgeBlendingIdx - 3 /* FreeShape Mask 1-20*/, FmpCgiDataTypes.FREESHAPE);
 
                     // This must use the same offset as the upload above. For example,
                     // EdgeBlendingIdx 5 writes eb_freeshape2.png.

@@ -292,7 +292,7 @@ namespace LorviZa.Views.Pages.Projector
                 }
             }
 
-            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId);
+            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
             // pjController is dereferenced here before the null check on the next line, so
             // GetController must return a ProjectorController for this ObjectId.
             pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
@@ -331,7 +331,7 @@ namespace LorviZa.Views.Pages.Projector
             // Projector data update
             _viewModel.UpdateShowData(objId);            
 
-            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, ObjectId);
+            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
 
             // A list of 6 upper adjustment points selects the 33-point free-shape limit; any other
             // count keeps 17.

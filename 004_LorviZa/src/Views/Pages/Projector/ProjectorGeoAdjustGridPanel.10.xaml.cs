@@ -33,7 +33,7 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
         {
             return;
         }
-        ProjectorController? controller = ProjectManager.GetInstance().GetController(ControllerType.Projector, _projectId) as ProjectorController;
+        ProjectorController? controller = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController;
         // Nothing is asked or reset unless the grid was edited by hand since the last save or
         // discard.
         if (controller != null && controller.IsManualGeoChanged)

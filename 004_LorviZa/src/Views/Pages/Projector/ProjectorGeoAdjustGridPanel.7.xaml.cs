@@ -311,7 +311,7 @@ namespace LorviZa.Views.Pages.Projector
             viewModel.GeoEnable = saveIndex > 0 ? true : false;
 
             //  SaveIn index is not 0 (is 1,2,3,4), set geometory correct need be true                      
-            ProjectorController pjController = ProjectManager.GetInstance().GetController(ControllerType.Projector, _projectId) as ProjectorController;
+            ProjectorController pjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController;
             if (pjController != null)
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
@@ -579,7 +579,7 @@ namespace LorviZa.Views.Pages.Projector
         /// <param name="gridNumV"></param>
         public void SendGridNumCmd(int gridNumH, int gridNumV)
         {
-            ProjectorController pjController = ProjectManager.GetInstance().GetController(ControllerType.Projector, _projectId) as ProjectorController;
+            ProjectorController pjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController;
             if (pjController != null)
             {
                 ProjectorGeoEnableViewModel projectorGeoAdjustViewModel = IntegratedImageAdjust.App.GetService<ProjectorGeoEnableViewModel>();
@@ -1004,7 +1004,7 @@ namespace LorviZa.Views.Pages.Projector
                     return;
                 }
 
-                ProjectorController pjController = ProjectManager.GetInstance().GetController(ControllerType.Projector, _projectId) as ProjectorController;
+                ProjectorController pjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController;
 
                 if (pjController != null)
                 {

@@ -231,7 +231,7 @@ namespace LorviZa.Views.Pages.Projector
                     bool dataIsExisted = false;
                     foreach (AdjustData fmpAdjustData in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (fmpAdjustData.AdjustDataType == AdjustDataTypes.Geometry)
+                        if (fmpAdjustData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjData = (WarpAdjustData)fmpAdjustData;
                             dataIsExisted = true;
@@ -241,7 +241,7 @@ namespace LorviZa.Views.Pages.Projector
 
                     if (!dataIsExisted)
                     {
-                        warpAdjData.AdjustDataType = AdjustDataTypes.Geometry;
+                        warpAdjData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(warpAdjData);
                     }
                 }
@@ -257,7 +257,7 @@ namespace LorviZa.Views.Pages.Projector
                     bool dataIsExisted = false;
                     foreach (AdjustData pjAdjustData in pjObj.AdjustInfo.WarpHistoryList[pjObj.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (pjAdjustData.AdjustDataType == AdjustDataTypes.Geometry)
+                        if (pjAdjustData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjData = (WarpAdjustData)pjAdjustData;
                             dataIsExisted = true;
@@ -267,7 +267,7 @@ namespace LorviZa.Views.Pages.Projector
 
                     if (!dataIsExisted)
                     {
-                        warpAdjData.AdjustDataType = AdjustDataTypes.Geometry;
+                        warpAdjData.AdjustDataType = AdjustDataTypes.WarpData;
                         pjObj.AdjustInfo.WarpHistoryList[pjObj.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(warpAdjData);
                     }
                 }
@@ -340,7 +340,7 @@ namespace LorviZa.Views.Pages.Projector
             RmiaUnitSize dispSize = new RmiaUnitSize { HorSize = dispGridHorCount, VerSize = dispGridVerCount };
             RmiaUnitSize dispSizeOpe = new RmiaUnitSize { HorSize = dispOpeHorGridCount, VerSize = dispOpeVerGridCount };
             RmiaUnitSize warpSize = new RmiaUnitSize();
-            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) as ProjectorController;
+            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) as ProjectorController;
             // Without a controller or device, warpSize stays at its default values.
             if (controller != null && controller.iiaPjDevice != null)
             {
@@ -373,7 +373,7 @@ namespace LorviZa.Views.Pages.Projector
                 var fmp = MasterDataManager.Default.GetObject(fmpOutput.ParentId) as FmpObject;
                 if (fmp != null)
                 {
-                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmp.ObjId);
+                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
                 }
             }
             return controller;

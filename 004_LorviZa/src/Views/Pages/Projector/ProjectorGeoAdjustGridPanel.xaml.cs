@@ -143,7 +143,7 @@ namespace LorviZa.Views.Pages.Projector
                     bool isFound = false;
                     foreach (var adjustData in projector.AdjustInfo.WarpHistoryList[index].AdjustDataList)
                     {
-                        if (adjustData.AdjustDataType == AdjustDataTypes.WarpAdjust)
+                        if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             data = (WarpAdjustData)adjustData;
                             isFound = true;
@@ -152,7 +152,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (!isFound)
                     {
-                        data.AdjustDataType = AdjustDataTypes.WarpAdjust;
+                        data.AdjustDataType = AdjustDataTypes.WarpData;
                         projector.AdjustInfo.WarpHistoryList[index].AdjustDataList.Add(data);
                     }
                     // A restore index of -1 means no aspect has been stored yet, so a default is
@@ -208,7 +208,7 @@ namespace LorviZa.Views.Pages.Projector
                 }
             }
 
-            var ctrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) as ProjectorController;
+            var ctrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) as ProjectorController;
             if (ctrl != null)
             {
                 // コマ数設定
@@ -515,11 +515,11 @@ namespace LorviZa.Views.Pages.Projector
 
                 if (host != null)
                 {
-                    if (host.FmpInfo.ImageDirection == ImageDirectionTypes.NORMAL)
+                    if (host.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape)
                     {
                         viewModel.FlipAngle = 0;
                     }
-                    else if (host.FmpInfo.ImageDirection == ImageDirectionTypes.HALF_TURN)
+                    else if (host.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                     {
                         viewModel.FlipAngle = 180;
                     }
@@ -542,11 +542,11 @@ namespace LorviZa.Views.Pages.Projector
                 ProjectorObject? host = dev as ProjectorObject;
                 if (host != null)
                 {
-                    if (host.ProjectorInfo.ImageDirection == ImageDirectionTypes.NORMAL)
+                    if (host.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
                     {
                         viewModel.FlipAngle = 0;
                     }
-                    else if (host.ProjectorInfo.ImageDirection == ImageDirectionTypes.HALF_TURN)
+                    else if (host.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape_Flipped)
                     {
                         viewModel.FlipAngle = 180;
                     }

@@ -169,7 +169,7 @@ namespace LorviZa.Views.Pages.Projector
                 // Takes the first Warp entry; any further Warp entries in the list are ignored.
                 foreach (var data in projectorObject.AdjustInfo.WarpHistoryList[projectorObject.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                 {
-                    if (data.AdjustDataType == AdjustDataTypes.Warp)
+                    if (data.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)data;
                         isDataCreated = true;
@@ -178,7 +178,7 @@ namespace LorviZa.Views.Pages.Projector
                 }
                 if (!isDataCreated)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.Warp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     // Example: GeoSaveInIndex 2 gives "manual_Geo_2.obj" inside the projector's
                     // object space.
                     string fileName = string.Format("manual_Geo_{0}.obj", projectorObject.AdjustInfo.GeoSaveInIndex);

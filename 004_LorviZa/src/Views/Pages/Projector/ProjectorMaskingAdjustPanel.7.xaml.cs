@@ -274,7 +274,7 @@ namespace LorviZa.Views.Pages.Projector
         {
             // If no projector controller is registered for _objectId, nothing is sent and no error
             // is reported.
-            ProjectorController ctrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _objectId) as ProjectorController;
+            ProjectorController ctrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _objectId) as ProjectorController;
             if (ctrl != null)
             {
                 // The marker bytes go out as a single CGI data entry of type PMMASKINGMARKERDATA.

@@ -249,7 +249,7 @@ namespace LorviZa.Views.Pages.Projector
                 }
                 // The rotation follows the projector's image direction. Any other direction value
                 // leaves FlipAngle as it was.
-                if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.NORMAL)
+                if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
                 {
                     m_ViewModel.FlipAngle = 0;
                 }

@@ -93,7 +93,7 @@ namespace LorviZa.Views.Pages.Projector
 
             this._vm.UpdateModeSetting();
             // Only the user presets can be renamed.
-            if (this._vm.CurMode == ColorTemperatureMode._User1 || this._vm.CurMode == ColorTemperatureMode._User2)
+            if (this._vm.CurMode == ColorTemperatureMode.USER1 || this._vm.CurMode == ColorTemperatureMode.USER2)
             {
                 this.renameBtn.IsEnabled = true;
             }
@@ -167,7 +167,7 @@ namespace LorviZa.Views.Pages.Projector
                     {
                         // The rename targets the view model's current mode, not the selected item;
                         // the label changes only if SetUserTempName succeeds.
-                        if (this._vm.CurMode == ColorTemperatureMode._User1 || this._vm.CurMode == ColorTemperatureMode._User2)
+                        if (this._vm.CurMode == ColorTemperatureMode.USER1 || this._vm.CurMode == ColorTemperatureMode.USER2)
                         {
                             if (this._vm.SetUserTempName(this._vm.CurMode, rw.newName))
                             {

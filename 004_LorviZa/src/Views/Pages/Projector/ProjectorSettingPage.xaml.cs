@@ -36,7 +36,7 @@ namespace LorviZa.Views.Pages.Projector
             {
                 // Refreshes the connection status before restoring the last menu tab the user had
                 // open for this device.
-                ProjectorController? pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, rfwvm.ShowDeviceId) as ProjectorController;
+                ProjectorController? pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, rfwvm.ShowDeviceId) as ProjectorController;
                 if (pj != null) { pj.UpdateConnectStatus(); }
                 this.RootNavigation.SelectedPageIndex = rfwvm.PjPreAdjustIdx;
             }
@@ -64,12 +64,12 @@ namespace LorviZa.Views.Pages.Projector
                 //公式対応のマスク解除対応のため下の追加をする前のページインデックスが"エッジブレンディング"なら"共通"のuserkeyを送信する
                 if (rfwvm.PjPreAdjustIdx == 3 && this.RootNavigation.SelectedPageIndex != 3)
                 {
-                    ProjectorController? pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, rfwvm.ShowDeviceId) as ProjectorController;
+                    ProjectorController? pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, rfwvm.ShowDeviceId) as ProjectorController;
                     if (pj != null)
                     {
                         IIAPjCmdValueSet valueSet = default;
                         valueSet.valueIdx = 0;
-                        pj.SetCustomCommand(VisualProtocolTypes.ADJUST, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
+                        pj.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
                     }
                 }
                 // Must run after the check above, which needs the index of the page being left.
