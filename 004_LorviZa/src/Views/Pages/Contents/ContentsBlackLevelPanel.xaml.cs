@@ -10,6 +10,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using static LorviZa.Controls.CubicBezierPolygon;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -18,6 +18,7 @@ using System.Windows.Media.Imaging;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Contents;
 using System.Windows.Documents;
+using static LorviZa.Controls.CubicBezierPolygon;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
+using static LorviZa.Controls.CubicBezierPolygon;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -25,6 +25,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Wpf.Ui.Appearance;
+using CommonEnum = LorviZa.Common.CommonEnum;
 using MessageBox = System.Windows.MessageBox;
 
 #endregion

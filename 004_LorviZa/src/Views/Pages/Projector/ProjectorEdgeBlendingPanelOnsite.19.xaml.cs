@@ -7,6 +7,7 @@ using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Controls;
 using LorviZa.Model;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

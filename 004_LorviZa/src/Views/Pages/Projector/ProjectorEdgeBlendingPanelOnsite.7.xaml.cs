@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using LorviZa.Common;
 using LorviZa.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector {
     public partial class ProjectorEdgeBlendingPanelOnsite : Wpf.Ui.Controls.UiPage {

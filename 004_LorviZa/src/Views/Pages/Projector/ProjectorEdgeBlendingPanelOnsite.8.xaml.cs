@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Xml.Linq;
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 using CheckBox = System.Windows.Controls.CheckBox;
 using Line = System.Windows.Shapes.Line;
 

@@ -17,6 +17,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;
 
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 using MenuItem = System.Windows.Controls.MenuItem;
 using ContextMenu = System.Windows.Controls.ContextMenu;

@@ -33,6 +33,7 @@ using System.Windows.Threading;
 using System.IO;
 using Point = System.Windows.Point;
 using Microsoft.Extensions.DependencyInjection;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -18,6 +18,7 @@ using LorviZa.Model;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 using Bitmap = System.Drawing.Bitmap;
 using Brushes = System.Windows.Media.Brushes;
 using DateTime = System.DateTime;

@@ -16,6 +16,7 @@ using LorviZa.ViewModels.Projector;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector;
 
