@@ -33,6 +33,7 @@ using System.Windows.Threading;
 using System.IO;
 using Point = System.Windows.Point;
 using Microsoft.Extensions.DependencyInjection;
+using MenuItem = System.Windows.Controls.MenuItem;
 using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
