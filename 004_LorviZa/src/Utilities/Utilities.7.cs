@@ -42,12 +42,12 @@ namespace LorviZa.Utilities
 				if (IsSend)
 				{
 					sendValue.valueIdx = fmpAdjustSetting.maskHistory.MaskSetting.Enable ? 1 : 0;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
 					if (File.Exists(fmpBaseDic + "Saved_manual_Mask.png"))
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_Mask1;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Mask;
 						// The saved mask is uploaded before the working copies are touched, so a
 						// failed file shuffle never blocks the upload.
 						iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_Mask.png"));
@@ -80,7 +80,7 @@ namespace LorviZa.Utilities
 				if (IsSend)
 				{
 					sendValue.valueIdx = fmpAdjustSetting.ebHistory.EbSetting.Enable ? 1 : 0;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
 					if (File.Exists(fmpBaseDic + "Saved_manual_Edgeblending.png"))
 					{
 						// Both edge-blend images may exist, but only the one matching ControlMode
@@ -90,7 +90,7 @@ namespace LorviZa.Utilities
 						{
 							var iiafmpcgi = new Service.IIAFmpCgiContent();
 							var iiafmpcgidata = new Service.IIAFmpCgiData();
-							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_EdgeBlend3;
+							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.EBMaskFile;
 							iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_Edgeblending.png"));
 							iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 							fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -118,7 +118,7 @@ namespace LorviZa.Utilities
 						{
 							var iiafmpcgi = new Service.IIAFmpCgiContent();
 							var iiafmpcgidata = new Service.IIAFmpCgiData();
-							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_EdgeBlend3;
+							iiafmpcgidata.DataType = Service.FmpCgiDataTypes.EBMaskFile;
 							iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_ContentEdgeBlend.png"));
 							iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 							fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -146,12 +146,12 @@ namespace LorviZa.Utilities
 				{
 					// Colour matching sends the mode value itself rather than a 0/1 enable flag.
 					sendValue.valueIdx = fmpAdjustSetting.cmHistory.ColorMatchingInfo.ColorMatchingMode;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "COLOR MATCHING", "COLOR MATCHING", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", moduleIndex, sendValue);
 					if (File.Exists(Path.Combine(fmpBaseDic, "Saved_manual_ColorMatching_3Color.png")))
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_ColorMatching3;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.ColorMatching;
 						// Colour-matching images are read through GetBytesByImagePath; the other
 						// sections use File.ReadAllBytes.
 						iiafmpcgidata.Data = GetBytesByImagePath(Path.Combine(fmpBaseDic, "Saved_manual_ColorMatching_3Color.png"));
@@ -174,7 +174,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_ColorMatching7;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.ColorMatching;
 						iiafmpcgidata.Data = GetBytesByImagePath(Path.Combine(fmpBaseDic, "Saved_manual_ColorMatching_7Color.png"));
 						iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 						fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -203,13 +203,13 @@ namespace LorviZa.Utilities
 					// EdgeMask data type, because it shares the device's edge-blend path. Here
 					// Enable is an integer, and only 1 counts as on.
 					sendValue.valueIdx = fmpAdjustSetting.blHistory.BlSetting.Enable == 1 ? 1 : 0;
-					fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "EDGE BLENDING", "EDGE BLENDING-MODE", moduleIndex, sendValue);
+					fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", moduleIndex, sendValue);
 
 					if (File.Exists(fmpBaseDic + "Saved_manual_BlackLevel.png"))
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Const_EdgeMask;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.BlackLevelPng;
 						iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_BlackLevel.png"));
 						iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 						fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -257,7 +257,7 @@ namespace LorviZa.Utilities
 					{
 						var iiafmpcgi = new Service.IIAFmpCgiContent();
 						var iiafmpcgidata = new Service.IIAFmpCgiData();
-						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.Custom_OBJ_File1;
+						iiafmpcgidata.DataType = Service.FmpCgiDataTypes.OBJ_FILE;
 						iiafmpcgidata.Data = File.ReadAllBytes(Path.Combine(fmpBaseDic, "Saved_manual_Geo.obj"));
 						iiafmpcgi.FmpCgiDataList.Add(iiafmpcgidata);
 						fmpController.UploadData(moduleIndex, iiafmpcgi);
@@ -492,7 +492,7 @@ namespace LorviZa.Utilities
 				adjustInformation.MaskHistory.AdjustDataList.Add(fmpAdjustSetting.maskHistory);
 
 				sendValue.valueIdx = fmpAdjustSetting.maskHistory.MaskSetting.Enable ? 1 : 0;
-				fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
+				fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", moduleIndex, sendValue);
 				if (File.Exists(fmpBaseDic + "Saved_manual_Mask.png"))
 				{
 					fmpController.ImportMaskPngFile(moduleIndex, Path.Combine(fmpBaseDic, "Saved_manual_Mask.png"));
@@ -516,7 +516,7 @@ namespace LorviZa.Utilities
 				adjustInformation.EbHistory.AdjustDataList.Add(fmpAdjustSetting.ebHistory);
 
 				sendValue.valueIdx = fmpAdjustSetting.ebHistory.EbSetting.Enable ? 1 : 0;
-				fmpController.SetCustomCommand(Service.VisualProtocolTypes.AcoBp, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
+				fmpController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", moduleIndex, sendValue);
 				if (File.Exists(fmpBaseDic + "Saved_manual_Edgeblending.png"))
 				{
 					if (fmpAdjustSetting.ebHistory.EbSetting.ControlMode == 0)
