@@ -27,6 +27,7 @@ using System.Windows.Shapes;
 using MessageToken = LorviZa.ViewModels.Messager.MessageToken;
 using MasterDataManager = IIAController.Controller.MasterDataManager;
 using LorviZa.ViewModels.Messager;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -664,7 +665,7 @@ namespace LorviZa.ViewModels.Contents
                             // valueIdx 1 turns custom masking on and 0 turns it off, following
                             // IsAllEnable.
                             pCmdValueSet.valueIdx = IsAllEnable ? 1 : 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.Projector, "BLANKING", "CUSTOM MASKING", outputIndex, pCmdValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pCmdValueSet);
                         }
                     }
                 }

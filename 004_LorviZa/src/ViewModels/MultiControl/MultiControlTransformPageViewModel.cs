@@ -17,6 +17,7 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using Wpf.Ui.Controls;
 using IIAController.Controller;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.MultiControl
 {
@@ -980,7 +981,7 @@ namespace LorviZa.ViewModels.MultiControl
         {
             var lang = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese text uses a font size of 14 and every other language uses 12.
-            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.Japanese ? 14 : 12;
+            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
 
         public void UpdateObjectData()

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using static GarvoLio.Enumeration.ApplicationSettingTypes;
 using static LorviZa.Utilities.Utilities;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Menu.Setting
 {
@@ -133,7 +134,7 @@ namespace LorviZa.ViewModels.Menu.Setting
 
                             // English shows month first, e.g. 03/15/2025; other languages show
                             // 2025/03/15 with the invariant culture so the separator stays "/".
-                            if (LangType == LangTypes.English)
+                            if (LangType == LangTypes.en_US)
                             {
                                 licenseModel.StartDate = licStartDateDateTime.ToString("MM/dd/yyyy");
                                 licenseModel.ExpirationDate = licEndDateDateTime.ToString("MM/dd/yyyy");
