@@ -3,6 +3,7 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
+using ContentAreaProjectorAutoAdjustViewModel = LorviZa.ViewModels.ContentAreaProjectorAutoAdjustViewModel;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using System;

@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;

@@ -1258,7 +1258,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             SendInfoAboutEnableGroup(true);
             IsShowPlayBtn = false;
             var currentTime = targetTime; 
-            float fps = MediaFileHelper.GetFps();
+            float fps = (float)MediaFileHelper.GetFps();
 
             if (playSyncViewItemControl != null)
             {

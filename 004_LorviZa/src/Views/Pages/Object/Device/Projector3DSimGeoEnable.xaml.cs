@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
+using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
 using System.Windows.Controls;

@@ -47,7 +47,7 @@ public partial class MediaProcSettingsPage : UiPage, IDisposable
     {
         // This is the counterpart of the activation message sent when a frame loads. It stops the
         // undo command from staying active once the page is gone.
-        WeakReferenceMessenger.Default.Send(false, MessageToken.SimUndoCommandDeactivate);
+        WeakReferenceMessenger.Default.Send<object, string>(false, MessageToken.SimUndoCommandDeactivate);
     }
 
     public void Dispose()
@@ -70,6 +70,6 @@ public partial class MediaProcSettingsPage : UiPage, IDisposable
 
     private void RootFrame_Loaded(object sender, RoutedEventArgs e)
     {
-        WeakReferenceMessenger.Default.Send(false, MessageToken.SimUndoCommandActivation);
+        WeakReferenceMessenger.Default.Send<object, string>(false, MessageToken.SimUndoCommandActivation);
     }
 }
