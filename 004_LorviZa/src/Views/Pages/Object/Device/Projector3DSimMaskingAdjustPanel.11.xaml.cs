@@ -748,6 +748,31 @@ namespace LorviZa.Views.Pages.Object.Device
         }
         #endregion
 
+        /// <summary>
+        /// Keeps handles, lines and borders the same size on screen after Scale changes: each
+        /// thumb is reset, and each stroke is the base thickness divided by Scale.
+        /// </summary>
+        public void ResetScale()
+        {
+            foreach (var item in m_Canvas.Children)
+            {
+                if (item is Thumb thumb)
+                {
+                    ResetThumb(thumb);
+                }
+                else if (item is Line line)
+                {
+                    line.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+                }
+            }
+            m_currentBezierBorder.StrokeThickness = 5 / m_ViewModel.Scale;
+            m_currentBorder.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+            m_BlendBorder.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+            gridContainerBorder.BorderThickness = new Thickness(2 / m_ViewModel.Scale);
+            if (m_currentBorder.StrokeDashArray != null)
+                m_currentBorder.StrokeDashArray = new DoubleCollection { 2 / m_ViewModel.Scale };
+        }
+
         private void ResetThumb(Thumb thumb)
         {
             TranslateTransform translateTransform = new TranslateTransform();
