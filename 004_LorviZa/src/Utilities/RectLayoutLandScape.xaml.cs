@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using LorviZa.Model;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels;
 using LorviZa.Views.Windows;
@@ -20,6 +19,7 @@ using System.Windows.Media;
 using GarvoLio.Data;
 using IIAController.Controller;
 using System.Buffers;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.Utilities
 {

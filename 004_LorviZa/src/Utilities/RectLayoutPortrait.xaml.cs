@@ -4,7 +4,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System;
@@ -17,6 +16,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Utilities
 {

@@ -12,8 +12,8 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Views.SubWindows;
 using LorviZa.Views.Windows;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.Views.Pages.Projector
 {
