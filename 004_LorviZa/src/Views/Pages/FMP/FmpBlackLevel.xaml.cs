@@ -2601,7 +2601,7 @@ namespace LorviZa.Views.Pages.FMP
             else
             {
                 // An empty guid clears the mask selection on the panel.
-                this.fmpBlackLevelPanel.SetMaskSelected("");
+                this.fmpBlackLevelPanel.SetMaskSelected("", false);
             }
 
             // Undoに追加(DataGridをマウスで操作したときのみ)

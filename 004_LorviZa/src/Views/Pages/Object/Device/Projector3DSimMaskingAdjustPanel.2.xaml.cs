@@ -322,7 +322,7 @@ namespace LorviZa.Views.Pages.Object.Device
                     {
                         SetMaskEnable("Line", false, false);
                     }
-                    SetMaskInvert("Line", false, false);
+                    SetMaskInvert("Line", false, false, 0d);
                 }
             }
         }

@@ -379,7 +379,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         undoMouseEvent.OwnerUIParts = this;
         // Point positions are captured both before and after the simulated drag, and all of it is
         // recorded as one undo step.
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: true);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: true);
         Point centerPoint = GetCenterPoint(selectedRectangles[0].Rectangle);
         Grid_MouseLeftButtonDown(centerPoint);
         centerPoint.X = h + paddingLeft;
@@ -390,7 +390,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         _isFromCoordinate = true;
         Grid_MouseLeftButtonUp(centerPoint);
         _isFromCoordinate = false;
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: false);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: false);
         undoMouseEvent.IsMouseUp = true;
         UndoUtils.Add(undoMouseEvent);
     }
@@ -403,7 +403,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         }
         UndoMouseEvent undoMouseEvent = new UndoMouseEvent();
         undoMouseEvent.OwnerUIParts = this;
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: true);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: true);
         Point centerPoint = GetCenterPoint(selectedRectangles[0].Rectangle);
         // A relative offset is turned into an absolute one using the point's original position,
         // minus the overview margin.
@@ -416,7 +416,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         _isFromCoordinate = true;
         Grid_MouseLeftButtonUp(centerPoint);
         _isFromCoordinate = false;
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: false);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: false);
         undoMouseEvent.IsMouseUp = true;
         UndoUtils.Add(undoMouseEvent);
     }

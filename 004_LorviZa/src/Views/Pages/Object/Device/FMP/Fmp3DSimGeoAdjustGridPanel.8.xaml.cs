@@ -320,7 +320,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     gridCanvas.AddChild(rectangle.Ellipse);
                     rectangle.IsBezierEnable = true;
                     CalcBezierOpePoint(rectangle);
-                    DrawMovingGridsBezierByOpePoint(rectangle);
+                    DrawMovingGridsBezierByOpePoint(rectangle, 0, 0);
                 }
             }
             // All points are recomputed after every converted point is applied, not per point.
