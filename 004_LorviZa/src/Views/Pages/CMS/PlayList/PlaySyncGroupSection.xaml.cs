@@ -105,13 +105,13 @@ namespace LorviZa.Views.Pages.CMS.PlayList
                 if (e != null && e.Data.GetData(typeof(FMPItemModel)) is FMPItemModel fmp)
                 {
                     //判断是否存在，存在则不添加
-                    if (((GroupContents)CmsDataManager.Default.GetContents(this.groupId.Text)).FmpList.Any(a => a.FmpInfo.IpAddress == fmp.FmpObj?.FmpInfo.IpAddress))
+                    if (((GarvoLio.Data.GroupContents)CmsDataManager.Default.GetContents(this.groupId.Text)).FmpList.Any(a => a.FmpInfo.IpAddress == fmp.FmpObj?.FmpInfo.IpAddress))
                         return;
 
                     // The player is first taken out of its source group's stored list and visible
                     // collection, and only then added to this group, so it is never listed in two
                     // groups.
-                    ((GroupContents)CmsDataManager.Default.GetContents(fmp.ParentId)).FmpList.Remove(fmp.FmpObj);
+                    ((GarvoLio.Data.GroupContents)CmsDataManager.Default.GetContents(fmp.ParentId)).FmpList.Remove(fmp.FmpObj);
 
                     var group = GroupSections.FirstOrDefault(gc => gc.GroupId == fmp.ParentId);
                     if (group != null)
@@ -131,7 +131,7 @@ namespace LorviZa.Views.Pages.CMS.PlayList
                     (DataContext as PlaySyncGroupSectionViewModel).FmpModelsCollection.Add(newFmpM);
                     // The stored group list is keyed by the new ParentId, which matches this
                     // section's groupId.
-                    ((GroupContents)CmsDataManager.Default.GetContents(newFmpM.ParentId)).FmpList.Add(newFmpM.FmpObj);
+                    ((GarvoLio.Data.GroupContents)CmsDataManager.Default.GetContents(newFmpM.ParentId)).FmpList.Add(newFmpM.FmpObj);
                 }
                 // Setting Effects to None after the drop stops the source from treating it as a
                 // move it must undo.
