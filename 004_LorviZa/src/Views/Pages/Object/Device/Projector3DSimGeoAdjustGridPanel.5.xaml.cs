@@ -124,6 +124,57 @@ namespace LorviZa.Views.Pages.Object.Device
         }
         #endregion
 
+        /// <summary>
+        /// The counterpart of disableBezier_MouseDown: every selected point without curved handles
+        /// gets the round marker, its handles and the lines around it redrawn. The selection
+        /// before and after is kept in bezierPointsUndo, which the caller adds to the undo list.
+        /// </summary>
+        private void SelectedRect2Bezier()
+        {
+            if (bezierPointsUndo == null)
+            {
+                bezierPointsUndo = new UndoGeoPointBezier();
+                bezierPointsUndo.OwnerUIParts = this;
+            }
+            bezierPointsUndo.EnableBezierAction = true;
+            bezierPointsUndo.OldSelectedRectangles = CloneRectList(selectedRectangles);
+
+            foreach (RectIntersection rect in selectedRectangles)
+            {
+                if (!rect.IsBezierEnable)
+                {
+                    gridCanvas.RemoveChild(rect.Rectangle);
+                    gridCanvas.AddChild(rect.Ellipse);
+                    rect.IsBezierEnable = true;
+                    CalcBezierOpePoint(rect);
+                    DrawMovingGridsBezierByOpePoint(rect, 0, 0);
+                }
+            }
+
+            _gridCalcNative.GridManager_RefreshAllPoint(_gridCalcHandle);
+            DeleteBezierOpePoint();
+            if (selectedRectangles.Count == 1)
+            {
+                ShowBezierOpePoint();
+            }
+
+            bezierPointsUndo.NewSelectedRectangles = CloneRectList(selectedRectangles);
+            viewModel.SendGeoWarpData();
+        }
+
+        /// <summary>
+        /// enableBezier MouseDown: SelectedRect2Bezier, then its undo entry is added once.
+        /// </summary>
+        private void enableBezier_MouseDown(object sender, RoutedEventArgs e)
+        {
+            SelectedRect2Bezier();
+            if (bezierPointsUndo != null)
+            {
+                UndoUtils.Add(bezierPointsUndo);
+                bezierPointsUndo = null;
+            }
+        }
+
         #region 格子、制御点の描画削除
         private void DrawOpeGridLine()
         {
