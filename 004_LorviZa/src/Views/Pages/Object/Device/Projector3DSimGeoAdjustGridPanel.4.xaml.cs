@@ -347,6 +347,70 @@ namespace LorviZa.Views.Pages.Object.Device
             viewModel.SendGeoWarpData();
         }
 
+        /// <summary>
+        /// Mirrors the correction top to bottom, the vertical counterpart of FlipHor: top and
+        /// bottom corners swap with their vertical offsets negated and horizontal ones kept,
+        /// linearity V and rotation are negated and pincushion U and D swap. In keystone, the
+        /// vertical rotation, shift and rotation are negated.
+        /// </summary>
+        public void FlipVer()
+        {
+            double buf = 0;
+            WarpAdjustData adjData = GetGeoWarpAdjData();
+            if (!_isKeyStone)
+            {
+                buf = adjData.FourCornerUL_H;
+                viewModel.FourCornerLTH = adjData.FourCornerBL_H;
+                viewModel.FourCornerLTH += 1e-07;
+                viewModel.FourCornerLBH = buf;
+                viewModel.FourCornerLBH += 1e-07;
+                buf = adjData.FourCornerUL_V;
+                viewModel.FourCornerLTV = -1 * adjData.FourCornerBL_V;
+                viewModel.FourCornerLTV += 1e-07;
+                viewModel.FourCornerLBV = -1 * buf;
+                viewModel.FourCornerLBV += 1e-07;
+                buf = adjData.FourCornerUR_H;
+                viewModel.FourCornerRTH = adjData.FourCornerBR_H;
+                viewModel.FourCornerRTH += 1e-07;
+                viewModel.FourCornerRBH = buf;
+                viewModel.FourCornerRBH += 1e-07;
+                buf = adjData.FourCornerUR_V;
+                viewModel.FourCornerRTV = -1 * adjData.FourCornerBR_V;
+                viewModel.FourCornerRTV += 1e-07;
+                viewModel.FourCornerRBV = -1 * buf;
+                viewModel.FourCornerRBV += 1e-07;
+
+                var msgV = new TransferValueMessage<int>(-1 * (int)adjData.LinearityV);
+                WeakReferenceMessenger.Default.Send(msgV, MessageToken.RefreshFmpGeo4CornerLinearityV);
+
+                buf = adjData.PincushionU;
+                var msgPU = new TransferValueMessage<int>((int)adjData.PincushionD);
+                WeakReferenceMessenger.Default.Send(msgPU, MessageToken.RefreshFmpGeo4CornerPincushionU);
+                var msgPD = new TransferValueMessage<int>((int)buf);
+                WeakReferenceMessenger.Default.Send(msgPD, MessageToken.RefreshFmpGeo4CornerPincushionD);
+
+                var msgR = new TransferValueMessage<double>((-1 * adjData.FourCornerRotation));
+                WeakReferenceMessenger.Default.Send(msgR, MessageToken.RefreshFmpGeo4CornerRotationFromPanel);
+            }
+            else
+            {
+                var msgV = new TransferValueMessage<double>(-1 * adjData.KeyStoneRotationX);
+                WeakReferenceMessenger.Default.Send(msgV, MessageToken.RefreshFmpGeoKeyStoneVK);
+                var msgB = new TransferValueMessage<double>(-1 * adjData.KeyStoneShiftY);
+                WeakReferenceMessenger.Default.Send(msgB, MessageToken.RefreshFmpGeoKeyStoneVB);
+                var msgR = new TransferValueMessage<double>((-1 * adjData.KeyStoneRotation));
+                WeakReferenceMessenger.Default.Send(msgR, MessageToken.RefreshFmpGeoKeyStoneRotationFromPanel);
+            }
+
+            bool IsBezier = false;
+            if (_geoAdjMode != 0)
+            {
+                IsBezier = true;
+            }
+            _gridCalcNative.GridManager_FlipV(_gridCalcHandle, IsBezier);
+            viewModel.SendGeoWarpData();
+        }
+
         private void flipVertical_MouseDown(object sender, RoutedEventArgs e)
         {
             // The selection lists are rebuilt from the mirrored Selected flags below, so they are
