@@ -138,10 +138,10 @@ namespace LorviZa.ViewModels
                         // any message.
                         switch (mediaObject.ContentsOutlineTypes)
                         {
-                            case ContentsOutlineTypes.ContentsAreaProjector:
+                            case ContentsOutlineTypes.Projector:
                                 AddContentAreaProjector(mediaObject);
                                 break;
-                            case ContentsOutlineTypes.ContentsAreaMedia:
+                            case ContentsOutlineTypes.FMP:
                                 AddContentArea(mediaObject);
                                 break;
                         }
@@ -460,7 +460,7 @@ namespace LorviZa.ViewModels
                             // even though both have ObjectType ContentArea.
                             if (clipboardModel.Object is ContentsOutlineSimObject contentsModel)
                             {
-                                if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.ContentsAreaMedia)
+                                if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                                 {
                                     currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentsOutlineFMP);
                                     objNumMax = ginstance.Contentsarea_Media_Num;
@@ -508,10 +508,10 @@ namespace LorviZa.ViewModels
                                 mediaObject.ObjName = pasteName;
                                 switch (mediaObject.ContentsOutlineTypes)
                                 {
-                                    case ContentsOutlineTypes.ContentsAreaProjector:
+                                    case ContentsOutlineTypes.Projector:
                                         AddContentAreaProjector(mediaObject);
                                         break;
-                                    case ContentsOutlineTypes.ContentsAreaMedia:
+                                    case ContentsOutlineTypes.FMP:
                                         AddContentArea(mediaObject);
                                         break;
                                 }
@@ -720,7 +720,7 @@ namespace LorviZa.ViewModels
                             {
                                 // 選択していないもの存在のみ
                                 TreeNodeViewModel? parentInnerItem = null;
-                                TreeNodeViewModel? node1 = FindNodeInTree(DeviceCollection, innerItem.TreeNodeId, out parentInnerItem);
+                                TreeNodeViewModel? node1 = FindNodeInTree(DeviceCollection, innerItem.TreeNodeId, ref parentInnerItem);
 
                                 if (node1 != null && parentInnerItem != null && node1.IsCurrentSelected == true && parentInnerItem.IsCurrentSelected == false)
                                 {
