@@ -1,4 +1,3 @@
-using LorviZa.Extensions;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
@@ -9,6 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.Command
 {

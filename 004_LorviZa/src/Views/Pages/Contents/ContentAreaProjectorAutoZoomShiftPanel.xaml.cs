@@ -3,7 +3,6 @@ using log4net;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.Resources;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
@@ -532,7 +531,7 @@ namespace LorviZa.Views.Pages.Contents
 
                 CameraController? cameraController = ProjectManager
                     .GetInstance()
-                    .GetController(ProjectManager.ControllerType.Camera, info.CameraID)
+                    .GetController(ProjectManager.ControllerType.CameraController, info.CameraID)
                         as CameraController;
 
                 // USBカメラのとき

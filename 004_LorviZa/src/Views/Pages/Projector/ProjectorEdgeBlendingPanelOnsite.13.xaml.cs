@@ -15,8 +15,8 @@ using LorviZa.Common;
 using static LorviZa.Common.CommonEnum;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Properties;
 using LorviZa.ViewModels;
+using LorviZa.Common.CommonEnum;
 
 #nullable enable
 

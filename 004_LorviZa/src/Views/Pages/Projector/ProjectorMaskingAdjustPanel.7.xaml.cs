@@ -16,15 +16,10 @@ using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using LorviZa.Service;
 using System.Threading.Channels;
-using TimelineThumbnailProvider = LorviZa.Common.TimelineThumbnailProvider;
-using PGMOutputParameters = LorviZa.Service.IIAPgmOutputParameters;
-using Lorvolin.ST.Components.Exchange;
 using System.IO.Compression;
-using LorviZa.Common.Exchange;
 using Newtonsoft.Json;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Media.Media3D;
-using ViewportManager = LorviZa.Common.ViewportManager;
 
 namespace LorviZa.Views.Pages.Projector
 {
@@ -279,7 +274,7 @@ namespace LorviZa.Views.Pages.Projector
         {
             // If no projector controller is registered for _objectId, nothing is sent and no error
             // is reported.
-            ProjectorController ctrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _objectId) as ProjectorController;
+            ProjectorController ctrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _objectId) as ProjectorController;
             if (ctrl != null)
             {
                 // The marker bytes go out as a single CGI data entry of type PMMASKINGMARKERDATA.

@@ -10,10 +10,13 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.Model.Entities;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector;
 
