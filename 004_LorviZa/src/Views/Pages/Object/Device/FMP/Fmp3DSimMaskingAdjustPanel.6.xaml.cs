@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controls;
 using LorviZa.Model;
