@@ -1969,7 +1969,7 @@ namespace LorviZa.ViewModels
 
             DrawCursorMessage drawCursorMessage = new DrawCursorMessage();
             drawCursorMessage.ContentID = contents.ObjId;
-            drawCursorMessage.CoordinateType = (CoordinateType)Coordinate;
+            drawCursorMessage.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
             var _mode = Coordinate;
 
             int id = 0;
@@ -1992,7 +1992,7 @@ namespace LorviZa.ViewModels
             drawCursorMessage.ShowImage = imagePath;
             drawCursorMessage.CursorRange = new Rect(new Point(0.1, 0.1), new Point(0.9, 0.9));
             drawCursorMessage.ShowGrid = true;
-            drawCursorMessage.ScreenType = (ScreenType)ScreenType;
+            drawCursorMessage.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             drawCursorMessage.CursorVerNum = VerGridNum;
             drawCursorMessage.CursorHorNum = HorGridNum;
             drawCursorMessage.ShowCursor = true;

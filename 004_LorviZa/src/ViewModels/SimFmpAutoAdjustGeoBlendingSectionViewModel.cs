@@ -1198,7 +1198,7 @@ namespace LorviZa.ViewModels
 
 
             DrawCursorMessage dcMessage = new DrawCursorMessage();
-            dcMessage.CoordinateType = (Messager.CoordinateType)Coordinate; //座標切替
+            dcMessage.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate; //座標切替
             if (Coordinate == 0) //カメラ
             {
                 int cameraId = TargetValueIdx; //カメラID
@@ -1226,7 +1226,7 @@ namespace LorviZa.ViewModels
                 dcMessage.ShowGrid = true;
             }
 
-            dcMessage.ScreenType = (Messager.ScreenType)ScreenType; //スクリーンタイプ
+            dcMessage.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType; //スクリーンタイプ
             dcMessage.CursorVerNum = VerGridNum; //グリッド行数
             dcMessage.CursorHorNum = HorGridNum; //グリッド列数
             dcMessage.ShowCursor = true; //カーソル表示・非表示

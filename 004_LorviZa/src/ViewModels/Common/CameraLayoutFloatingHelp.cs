@@ -1,5 +1,6 @@
 using LorviZa.Model;
 using GarvoLio.Data;
+using System;
 namespace LorviZa.ViewModels.Common;
 
 /// <summary>

@@ -1321,7 +1321,7 @@ namespace LorviZa.ViewModels.Contents
         {
             IsInit = true;
             DrawCursorMessage message = new DrawCursorMessage();
-            message.CoordinateType = (CoordinateType)Coordinate;
+            message.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
 
             if (Coordinate == 0)
             {
@@ -1346,7 +1346,7 @@ namespace LorviZa.ViewModels.Contents
                 message.ShowGrid = true;
             }
 
-            message.ScreenType = (ScreenType)ScreenType;
+            message.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             message.CursorVerNum = VerGridNum;
             message.CursorHorNum = HorGridNum;
             message.ShowCursor = true;

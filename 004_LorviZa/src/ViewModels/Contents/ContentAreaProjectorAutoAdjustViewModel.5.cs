@@ -686,7 +686,7 @@ namespace LorviZa.ViewModels.Contents
       Application.Current.Dispatcher.Invoke(new Action(() =>
       {
         // ファイルパスを設定する
-        string guid = IIA.Controller.ProjectManager.GetInstance().GetWorkspace() + "\\" + contents.ObjId;
+        string guid = LorviZa.Controller.ProjectManager.GetInstance().GetWorkspace() + "\\" + contents.ObjId;
         for (int i = 0; i < contents.CamLayoutInfo.CamLayoutList.Count; ++i)
         {
           // Camera folders are numbered from 1 with three digits; for example index 0 gives

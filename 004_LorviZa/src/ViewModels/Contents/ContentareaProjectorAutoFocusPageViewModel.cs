@@ -201,7 +201,7 @@ namespace LorviZa.ViewModels.Contents
                 ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents);
                 if (ExposureInfoOutPutResults.ToList().Where(x => !string.IsNullOrEmpty(x.ResultErrorCodel)).ToList().Count > 0)
                 {
-                    IIA.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CAM_ExposureErrorCode);
+                    LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CAM_ExposureErrorCode);
                     // A partial failure still counts as done, as long as fewer areas failed than
                     // the total.
                     if (ExposureInfoOutPutResults.ToList().Where(x => !string.IsNullOrEmpty(x.ResultErrorCodel)).ToList().Count < ExposureInfoOutPutResults.Count())
@@ -326,11 +326,11 @@ namespace LorviZa.ViewModels.Contents
                                                     // error.
                                                     if (result == 1001)
                                                     {
-                                                        IIA.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_AutoLayoutErrorCode);
+                                                        LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_AutoLayoutErrorCode);
                                                     }
                                                     else if (!string.IsNullOrEmpty(errorMessage))
                                                     {
-                                                        IIA.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_UnexpectedErrorCode);
+                                                        LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_UnexpectedErrorCode);
                                                     }
                                                     else
                                                     {
@@ -703,7 +703,7 @@ namespace LorviZa.ViewModels.Contents
             }
             if (!IsSupportAFTestPattern)
             {
-                IIA.Views.Windows.MessageBoxWindow.ShowInfoDialog(null, "NM_O_PJ_AF_Information_Tite", "NM_O_PJ_AF_Information_Content");
+                LorviZa.Views.Windows.MessageBoxWindow.ShowInfoDialog(null, "NM_O_PJ_AF_Information_Tite", "NM_O_PJ_AF_Information_Content");
                     
             }
 

@@ -105,7 +105,7 @@ namespace LorviZa.ViewModels.Contents
             // message can tell it is not a user edit. It is cleared again after Send returns.
             IsInit = true; // Avoid to the problem that the result of Auto-Adjust is reset when update auto-adjust result listview
             LorviZa.ViewModels.Messager.DrawCursorMessage message = new LorviZa.ViewModels.Messager.DrawCursorMessage();
-            message.CoordinateType = (LorviZa.ViewModels.Messager.CoordinateType)Coordinate;
+            message.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
             ContentsOutlineObject pageOutline = (ContentsOutlineObject)IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId);
             // The cursor margin is a tenth of one projector cell in normalized units. For example,
             // 2x1 projectors give hor = 0.05 and ver = 0.1, so the range is (0.05,0.1)-(0.95,0.9).
@@ -123,7 +123,7 @@ namespace LorviZa.ViewModels.Contents
                 message.CursorRange = new Rect(new Point(hor, ver), new Point((1 - hor), (1 - ver)));
                 message.ShowGrid = true;
             }
-            message.ScreenType = (LorviZa.ViewModels.Messager.ScreenType)ScreenType;
+            message.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             message.CursorVerNum = VerGridNum;
             message.CursorHorNum = HorGridNum;
             message.ShowCursor = true;

@@ -17,6 +17,7 @@ using IIAController.Controller;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace LorviZa.ViewModels.Contents;
 

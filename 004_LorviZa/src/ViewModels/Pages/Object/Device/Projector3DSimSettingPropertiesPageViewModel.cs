@@ -816,12 +816,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 if (content.CamLayoutInfo.CamLayoutList.Count > 0 && content.CamLayoutInfo.CamLayoutList[0].IsDetectGridDone)
                 {
 
-                    foreach (IIA.Model.PjLayout pjLayout in content.PjLayoutInfo.PjLayoutList)
+                    foreach (LorviZa.Model.PjLayout pjLayout in content.PjLayoutInfo.PjLayoutList)
                     {
                         foreach (string id in pjLayout.DevicseID)
                         {
                             ProjectorObject? otherPj = IIAController.Controller.MasterDataManager.Default.GetObject(id) as ProjectorObject;
-                            ProjectorController? otherCtrl = IIA.Controller.ProjectManager.GetInstance().GetController(id) as ProjectorController;
+                            ProjectorController? otherCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as ProjectorController;
 
 
                             // A listed device with no object or no controller blocks the switch.

@@ -282,7 +282,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
             }
             catch (System.InvalidOperationException ex)
             {
-                IIA.Utilities.LogUtils.Error(ex);
+                LorviZa.Utilities.LogUtils.Error(ex);
             }
 
             //字体的颜色
@@ -303,7 +303,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
             }
             catch (System.InvalidOperationException ex)
             {
-                IIA.Utilities.LogUtils.Error(ex);
+                LorviZa.Utilities.LogUtils.Error(ex);
             }
 
             // WPF独自通知
@@ -344,7 +344,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
                     }
                     catch (System.InvalidOperationException ex)
                     {
-                        IIA.Utilities.LogUtils.Error(ex);
+                        LorviZa.Utilities.LogUtils.Error(ex);
                     }
                     break;
                 case "Text":
@@ -366,7 +366,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
                     }
                     catch (System.InvalidOperationException ex)
                     {
-                        IIA.Utilities.LogUtils.Error(ex);
+                        LorviZa.Utilities.LogUtils.Error(ex);
                     }
 
                     // Assigning both the model and the bound property while IsInit is true keeps
@@ -406,9 +406,9 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
                     // through straight to the send below.
                     if (dt.ItemText.Equals("Other"))
                     {
-                        if (IIA.Common.CommonGlobal.colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        if (LorviZa.Common.CommonGlobal.colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            var color = IIA.Common.CommonGlobal.colorDialog.Color;
+                            var color = LorviZa.Common.CommonGlobal.colorDialog.Color;
                             // The first palette entry is "#FFE05B52" until a custom colour is
                             // added; when it differs, slot 0 already holds an earlier custom
                             // colour, so it is replaced instead of adding another entry. A custom
@@ -471,9 +471,9 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
                 // own exception.
                 if ((e.AddedItems[0] as ColorkItem).ItemText.Equals("Other"))
                 {
-                    if (IIA.Common.CommonGlobal.colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    if (LorviZa.Common.CommonGlobal.colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        var color = IIA.Common.CommonGlobal.colorDialog.Color;
+                        var color = LorviZa.Common.CommonGlobal.colorDialog.Color;
                         // Same rule as the line palette: slot 0 holds at most one custom colour,
                         // told apart from the default first entry by comparing against
                         // "#FFE05B52".

@@ -138,7 +138,7 @@ public partial class StageAppearancePageViewModel : BasePageViewModel
     public StageAppearancePageViewModel()
     {
         // The stage is read once here; later pushes to the engine write to this same instance.
-        Sobject = (StageObject)Controller.MasterDataManager.Default.GetObject(this.ObjectId);
+        Sobject = (StageObject)IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId);
         updateObjectMsg = CommunicationMsgManager.Default.GetMessage<UpdateObjectMsg>();
     }
     #endregion
@@ -368,7 +368,7 @@ public partial class StageAppearancePageViewModel : BasePageViewModel
         IsInit = true;
         base.UpdateShowData(message);
 
-        StageObject obj = (StageObject)Controller.MasterDataManager.Default.GetObject(message);
+        StageObject obj = (StageObject)IIAController.Controller.MasterDataManager.Default.GetObject(message);
         if (obj != null)
         {
             // ステージ外観表示
@@ -480,7 +480,7 @@ public partial class StageAppearancePageViewModel : BasePageViewModel
     }
     private void SaveChangeInfoExpand(string objID)
     {
-        StageObject baseObj = (StageObject)Controller.MasterDataManager.Default.GetObject(objID);
+        StageObject baseObj = (StageObject)IIAController.Controller.MasterDataManager.Default.GetObject(objID);
         if (baseObj == null)
         {
             return;
@@ -540,7 +540,7 @@ public partial class StageAppearancePageViewModel : BasePageViewModel
     }
     private void UpdateStageUserCoordinate(object obj)
     {
-        StageObject bObj = (StageObject)Controller.MasterDataManager.Default.GetObject(ObjectId);
+        StageObject bObj = (StageObject)IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId);
         if (bObj == null)
             return;
         
