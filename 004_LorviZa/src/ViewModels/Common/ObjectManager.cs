@@ -1,3 +1,4 @@
+using GarvoLio.Data;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
@@ -1266,7 +1267,7 @@ namespace LorviZa.ViewModels.Common
         }
 
         
-        public ObservableCollection<Camera>? getCameraObjectList()
+        public ObservableCollection<Camera3DInformation>? getCameraObjectList()
         {
             try
             {
@@ -1274,7 +1275,7 @@ namespace LorviZa.ViewModels.Common
 
                 // This returns null if the camera data cannot be loaded, and in that case the
                 // import stops silently.
-                return new ObservableCollection<Camera>((JsonConvert.DeserializeObject<GarvoLio.Data.CameraData>(CameraJson.LoadDataFromJson(), settings)).Cameras);
+                return new ObservableCollection<Camera3DInformation>((JsonConvert.DeserializeObject<GarvoLio.Data.CameraData>(CameraJson.LoadDataFromJson(), settings)).Cameras);
             }
             catch (Exception)
             {
@@ -1337,7 +1338,7 @@ namespace LorviZa.ViewModels.Common
             Dictionary<string, GeoSimConvProjLens> _geoSimConvProjLensList = readGeoSimConvProjLens();
             Dictionary<string, GeoSimConvCamera> _geoSimConvCameraList = readGeoSimConvCamera();
             Dictionary<string, GeoSimConvCameraLens> _geoSimConvCameraLensList = readGeoSimConvCameraLens();
-            ObservableCollection<Camera>? _cameraFullList = getCameraObjectList();
+            ObservableCollection<Camera3DInformation>? _cameraFullList = getCameraObjectList();
 
             if (_cameraFullList == null || _modelDataLoader == null)
             {

@@ -21,7 +21,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using LorviZa.IntegratedImageAdjust;
-using Format = LorviZa.Budi.Model.Format;
 using Image = System.Windows.Controls.Image;
 using LorviZa.ViewModels.Messager;
 

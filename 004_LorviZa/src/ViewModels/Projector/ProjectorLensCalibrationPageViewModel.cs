@@ -14,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
+using System;
 
 namespace LorviZa.ViewModels.Projector
 {
