@@ -33,6 +33,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using LorviZa.Services;
 using LorviZa.SingletonModel;
+using LorviZa.Common;
+using System.Threading;
 
 namespace LorviZa.ViewModels.Common
 {

@@ -13,6 +13,7 @@ using Wpf.Ui;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using IIAController.Controller;
 
 namespace LorviZa.ViewModels.Contents
 {
