@@ -14,9 +14,6 @@ namespace LorviZa.ViewModels
         {
             HOME = 0,
             SIM = 1,
-            ONSITE = 2,
-            PLAYLIST = 3,
-            SCHEDULE = 4,
         }
 
         /// <summary>
