@@ -12,6 +12,7 @@ using System.Windows.Media.Media3D;
 using System;
 using System.Collections.Generic;
 using LorviZa.SingletonModel;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {

@@ -13,6 +13,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Contents
 {

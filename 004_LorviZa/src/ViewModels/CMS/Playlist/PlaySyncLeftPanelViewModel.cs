@@ -227,7 +227,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 // IsSwitchPage is true only while the devices are being disconnected and is reset
                 // afterwards.
                 Utilities.Utilities.IsSwitchPage = true;
-                GroupSections.ForEach(group =>
+                GroupSections.ToList().ForEach(group =>
                 {
                     if (group.IsPlayonFMP)
                     {
@@ -265,7 +265,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
 
         private void RefreshReplaceLosedMedia()
         {
-            GroupSections.ForEach(group =>
+            GroupSections.ToList().ForEach(group =>
             {
                 group.PlaylistItemsCollection.ForEach(pl =>
                 {
@@ -382,7 +382,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         private void RefreshGroup()
         {
             // Sections are deactivated during the rebuild and reactivated at the end.
-            GroupSections.ForEach(group =>
+            GroupSections.ToList().ForEach(group =>
             {
                 group.IsActive = false;
             });
@@ -463,7 +463,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 }
             }
 
-            GroupSections.ForEach(group =>
+            GroupSections.ToList().ForEach(group =>
             {
                 group.IsActive = true;
             });
