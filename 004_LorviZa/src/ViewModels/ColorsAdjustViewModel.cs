@@ -862,7 +862,7 @@ namespace LorviZa.ViewModels
                 data = new byte[24];
                 uint data_size = 88;
                 uint output_data_size = 0;
-                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching3);
+                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching);
                 if (contentManual != null && contentManual.FmpCgiDataList.Count() > 0)
                 {
                     string fileName = "";
@@ -962,7 +962,7 @@ namespace LorviZa.ViewModels
                 // The same 24-byte buffer is reused for the 7-colour table. When ColorType is 1,
                 // the 3-colour bytes built above are overwritten here unless this download is
                 // empty.
-                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching7);
+                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching);
                 if (contentManual != null && contentManual.FmpCgiDataList.Count() > 0)
                 {
                     string fileName;
@@ -1143,12 +1143,12 @@ namespace LorviZa.ViewModels
             if (ColorType == 1)
             {
                 fileName = Controller.ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + "manual_ColorMatching_3Color.png";
-                cgiData.DataType = FmpCgiDataTypes.ColorMatching3;
+                cgiData.DataType = FmpCgiDataTypes.ColorMatching;
             }
             else if (ColorType == 2)
             {
                 fileName = Controller.ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + "manual_ColorMatching_7Color.png";
-                cgiData.DataType = FmpCgiDataTypes.ColorMatching7;
+                cgiData.DataType = FmpCgiDataTypes.ColorMatching;
             }
             // The old PNG is deleted first so that the bytes read back come only from this
             // ColorMatching_SetPngData call.

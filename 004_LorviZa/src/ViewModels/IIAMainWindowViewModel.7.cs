@@ -428,7 +428,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_GeoMetry;
+                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                         // The relative path is resolved against the file's folder. A path that
                         // leaves that folder throws.
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_GEOMETRY.FilePath));
@@ -463,7 +463,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_BlackLevel;
+                        fmpCgiData.DataType = FmpCgiDataTypes.BlackLevelPng;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_BLACKLEVEL.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);
@@ -479,7 +479,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_Mask;
+                        fmpCgiData.DataType = FmpCgiDataTypes.Mask;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_MASKING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);
@@ -498,7 +498,7 @@ namespace LorviZa.ViewModels
                         {
                             Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                             Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching1;
+                            fmpCgiData.DataType = FmpCgiDataTypes.ColorMatching;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath3Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
                             fmpController.UploadData(fmpOutputIndex, content);
@@ -507,7 +507,7 @@ namespace LorviZa.ViewModels
                         {
                             Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                             Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching2;
+                            fmpCgiData.DataType = FmpCgiDataTypes.ColorMatching;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath7Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
                             fmpController.UploadData(fmpOutputIndex, content);

@@ -975,7 +975,7 @@ namespace LorviZa.ViewModels.Contents
                     if (cameracontroller != null)
                     {
                         cameracontroller.GetCameraSetting(); // 常に最新の露出設定を取得する
-                        cameracontroller.SavePreCamSetting(ExposureType.COLOR_MATCH); // 現在の露出設定を保存する
+                        cameracontroller.SavePreCamSetting(ExposureType.ColorAdjust); // 現在の露出設定を保存する
                     }
                 }
 
@@ -1413,7 +1413,7 @@ namespace LorviZa.ViewModels.Contents
                     CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
-                        bool retflg = cameracontroller.GetCameraSettingFromPre(ExposureType.COLOR_MATCH);
+                        bool retflg = cameracontroller.GetCameraSettingFromPre(ExposureType.ColorAdjust);
                         if (retflg == true)
                         {
                             _adjustController.SwitchExposureSetting(ObjectId, true);                           

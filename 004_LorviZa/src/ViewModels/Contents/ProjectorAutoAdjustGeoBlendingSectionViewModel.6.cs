@@ -672,7 +672,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         Service.IIAFmpCgiContent mCommand = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData mCgiData = new Service.IIAFmpCgiData();
-                        mCgiData.DataType = Service.FmpCgiDataTypes.FreeShape;
+                        mCgiData.DataType = Service.FmpCgiDataTypes.FREESHAPE;
                         mCgiData.Data = File.ReadAllBytes(savePath);
                         mCommand.FmpCgiDataList.Add(mCgiData);
                         var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as Controller.ProjectorController;
@@ -681,7 +681,7 @@ namespace LorviZa.ViewModels.Contents
                             // The upload slot is FreeShapeSaveIn - 1, so a FreeShapeSaveIn of 1
                             // writes slot 0. A value of 0 would give -1, so this path assumes free
                             // shape is in use.
-                            mController.UploadFreeShapeData(mCommand, pageOutline.FreeShapeSaveIn - 1, Service.FmpCgiDataTypes.FreeShape);
+                            mController.UploadFreeShapeData(mCommand, pageOutline.FreeShapeSaveIn - 1, Service.FmpCgiDataTypes.FREESHAPE);
                             var mPjObject = IIAController.Controller.MasterDataManager.Default.GetObject(id) as ProjectorObject;
                             if (mPjObject != null)
                             {

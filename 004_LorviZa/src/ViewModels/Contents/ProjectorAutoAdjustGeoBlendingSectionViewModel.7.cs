@@ -113,7 +113,7 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                         // The index is zero-based and the file number is one-based with two
                         // digits. Index 0 becomes projector_01.prj.
                         var filePath = $"{geoHistoryDir}\\projector_{(deviceidx + 1):00}.prj";
-                        var proj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) as ProjectorController;
+                        var proj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
                         if (proj != null && File.Exists(filePath))
                         {
                             // The storage type is always read from the first history entry, not

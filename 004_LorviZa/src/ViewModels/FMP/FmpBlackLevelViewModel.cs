@@ -1115,7 +1115,7 @@ namespace LorviZa.ViewModels.FMP
         {
             IIAFmpCgiContent cgiContent = new IIAFmpCgiContent();
             IIAFmpCgiData cgiData = new IIAFmpCgiData();
-            cgiData.DataType = FmpCgiDataTypes.BLACKLEVEL;
+            cgiData.DataType = FmpCgiDataTypes.BlackLevelPng;
             cgiData.Data = imageData;
             cgiContent.FmpCgiDataList.Add(cgiData);
 
@@ -1891,7 +1891,7 @@ namespace LorviZa.ViewModels.FMP
             }
 
             IIAFmpCgiContent cgiInContent = new IIAFmpCgiContent();
-            cgiInContent = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.BLACKLEVEL);
+            cgiInContent = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.BlackLevelPng);
 
             if (cgiInContent != null)
             {

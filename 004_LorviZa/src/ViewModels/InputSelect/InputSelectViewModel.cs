@@ -191,7 +191,7 @@ namespace LorviZa.ViewModels.InputSelect
                                 result.Add(new Tuple<int, int, string, InputSignalCommandType>(item.Item1, value, group.Key + i1.ToString(), item.Item4));
                                 i1++;
                                 break;
-                            case InputSignalCommandType.CMD_Slot1:
+                            case InputSignalCommandType.Slot1:
 
                                 foreach (var item_data in group)
                                 {
@@ -207,7 +207,7 @@ namespace LorviZa.ViewModels.InputSelect
                                 result.Add(new Tuple<int, int, string, InputSignalCommandType>(item.Item1, value, group.Key + i2.ToString(), item.Item4));
                                 i2++;
                                 break;
-                            case InputSignalCommandType.CMD_Slot2:
+                            case InputSignalCommandType.Slot2:
 
                                 foreach (var item_data in group)
                                 {
@@ -328,14 +328,14 @@ namespace LorviZa.ViewModels.InputSelect
                         // from the main input of the same name.
                         if (!name.Contains(LanguageUtils.GetLanguageText("O_PJ_Input_SLOT_3rdParty")))
                         {
-                            if (s_item.Item4 == InputSignalCommandType.CMD_Slot1)
+                            if (s_item.Item4 == InputSignalCommandType.Slot1)
                             {
                                 // Takes the text after the first '1', trimmed. If the localized
                                 // text has no '1', Split returns a single element and [1] throws,
                                 // which the catch below absorbs.
                                 name = name + " " + LanguageUtils.GetLanguageText("O_PJ_Input_SLOT_DVI1").Split('1')[1].Trim(); //DVI1
                             }
-                            else if (s_item.Item4 == InputSignalCommandType.CMD_Slot2)
+                            else if (s_item.Item4 == InputSignalCommandType.Slot2)
                             {
                                 name = name + " " + LanguageUtils.GetLanguageText("O_PJ_Input_SLOT1_DVI2").Split('2')[1].Trim(); //DVI2
                             }
@@ -564,7 +564,7 @@ namespace LorviZa.ViewModels.InputSelect
                                 // When slot 2 produced rows, slot 1 rows are typed CMD_Slot2 and
                                 // slot 2 rows are typed CMD_3rdParty. This keeps their counters
                                 // and suffixes separate when the two lists are merged below.
-                                InputSignalCommandType command = slot2_array.Any() ? InputSignalCommandType.CMD_Slot2 : InputSignalCommandType.CMD_Slot1;
+                                InputSignalCommandType command = slot2_array.Any() ? InputSignalCommandType.Slot2 : InputSignalCommandType.Slot1;
                                 var ctrSlot1MappingList = CommonGlobal.SlotMappingDic["SLOT1"];
                                 var temp = item.SignalDatas.Where(c => c.Key.Contains(","));
 

@@ -1102,7 +1102,7 @@ namespace LorviZa.ViewModels.Pairing
                     {
                         IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
                         IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.Geo_Data;
+                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                         fmpCgiData.Data = File.ReadAllBytes(Path.Combine(motoBasePath, "manual_Geo.obj"));
                         fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                         onSitefmpController.UploadData(outputIndex, fmpCgiContent);

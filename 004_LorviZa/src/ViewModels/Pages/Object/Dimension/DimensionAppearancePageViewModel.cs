@@ -208,7 +208,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
             DimensionObject obj = (DimensionObject)MasterDataManager.Default.GetObject(message);
             if (obj != null)
             {
-                if (obj.Appearance.Type == DimensionTypes.LINE)
+                if (obj.Appearance.Type == DimensionTypes.Linear)
                 {
                     this.DimensionTypeIndex = 0;
                 }
@@ -248,7 +248,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
             DimensionObject obj = Dimensionobject;
             if (this.DimensionTypeIndex == 0)
             {
-                obj.Appearance.Type = DimensionTypes.LINE;
+                obj.Appearance.Type = DimensionTypes.Linear;
             }
             else if (this.DimensionTypeIndex == 1)
             {//类型为图时
@@ -323,7 +323,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
             {
                 case "Style":
                     this.DimensionTypeIndex = 0;
-                    dimensionObject.Appearance.Type = DimensionTypes.LINE;
+                    dimensionObject.Appearance.Type = DimensionTypes.Linear;
                     break;
                 case "Color":
                     // Looks up opaque white, which is the seventh preset, so on the unchanged

@@ -166,7 +166,7 @@ namespace LorviZa.ViewModels.Pages.Object.Stage
             StageObj.ObjId = ObjectId;
             if (IsIndoor == true)
             {
-                StageObj.Property.Type = StageTypes.Indoor;
+                StageObj.Property.Type = StageTypes.InDoor;
                 var y = StageObj.UserCoordinate.Y;
                 // An indoor stage limits the user coordinate's Y to the stage height. For example,
                 // with height 5 and Y at 7, Y becomes 5.
@@ -178,7 +178,7 @@ namespace LorviZa.ViewModels.Pages.Object.Stage
             }
             else
             {
-                StageObj.Property.Type = StageTypes.Outdoor;
+                StageObj.Property.Type = StageTypes.OutDoor;
             }
 
             // The size vector's component order is width, height, depth, which maps X to width, Y
@@ -196,11 +196,11 @@ namespace LorviZa.ViewModels.Pages.Object.Stage
 
             if (IsIndoor == true)
             {
-                StageObj.Property.Type = StageTypes.Indoor;
+                StageObj.Property.Type = StageTypes.InDoor;
             }
             else
             {
-                StageObj.Property.Type = StageTypes.Outdoor;
+                StageObj.Property.Type = StageTypes.OutDoor;
             }
 
             StageObj.Property.Size = new IIAVector3((float)Width, (float)Height, (float)Depth);
@@ -214,7 +214,7 @@ namespace LorviZa.ViewModels.Pages.Object.Stage
             var StageObj = (StageObject)MasterDataManager.Default.GetObject(ObjectId);
             if (StageObj != null)
             {
-                if (StageObj.Property.Type == StageTypes.Indoor)
+                if (StageObj.Property.Type == StageTypes.InDoor)
                 {
                     IsIndoor = true;
                 }
