@@ -72,7 +72,7 @@ namespace LorviZa.ViewModels.Projector
         bool _isPassiveFlg = false;
         private ProjectorController pjController = null;
 
-        private RmiaGeoEBBLMaunalTag rmiaGeoEBBLMaunalTag = null;
+        private RmiaGeoEBBLMaunalTag rmiaGeoEBBLMaunalTag = new RmiaGeoEBBLMaunalTag();
         /// <summary>
         /// スライダー動作自制
         /// </summary>

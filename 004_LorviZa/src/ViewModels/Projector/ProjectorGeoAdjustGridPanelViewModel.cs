@@ -273,27 +273,27 @@ namespace LorviZa.ViewModels.Projector
 
 					string commandName = $"STORE TIME PC{storageType}";
 					List<IIAPjCmdValueSetOther> cmdValues = new List<IIAPjCmdValueSetOther>();
-					IIAPjCmdValueSetOther year = null;
+					IIAPjCmdValueSetOther year = new IIAPjCmdValueSetOther();
 					year.Type = 1;
 					year.Value = time.Year;
 					cmdValues.Add(year);
-					IIAPjCmdValueSetOther month = null;
+					IIAPjCmdValueSetOther month = new IIAPjCmdValueSetOther();
 					month.Type = 1;
 					month.Value = time.Month;
 					cmdValues.Add(month);
-					IIAPjCmdValueSetOther date = null;
+					IIAPjCmdValueSetOther date = new IIAPjCmdValueSetOther();
 					date.Type = 1;
 					date.Value = time.Day;
 					cmdValues.Add(date);
-					IIAPjCmdValueSetOther hour = null;
+					IIAPjCmdValueSetOther hour = new IIAPjCmdValueSetOther();
 					hour.Type = 1;
 					hour.Value = time.Hour;
 					cmdValues.Add(hour);
-					IIAPjCmdValueSetOther minute = null;
+					IIAPjCmdValueSetOther minute = new IIAPjCmdValueSetOther();
 					minute.Type = 1;
 					minute.Value = time.Minute;
 					cmdValues.Add(minute);
-					IIAPjCmdValueSetOther second = null;
+					IIAPjCmdValueSetOther second = new IIAPjCmdValueSetOther();
 					second.Type = 1;
 					second.Value = time.Second;
 					cmdValues.Add(second);
@@ -304,13 +304,13 @@ namespace LorviZa.ViewModels.Projector
 					{
 						List<IIAPjCmdValueSetOther> cmdValues2 = new List<IIAPjCmdValueSetOther>();
 						string commandName2 = $"GRID NUMBER PC{storageType}";
-						IIAPjCmdValueSetOther gridHor = null;
+						IIAPjCmdValueSetOther gridHor = new IIAPjCmdValueSetOther();
 						gridHor.Type = 1;
 						// The projector takes the number of grid points, which is one more than
 						// the panel's count of grid cells. For example, 16 cells send 17.
 						gridHor.Value = pjGridPage.dispOpeHorGridCount+1;
 						cmdValues2.Add(gridHor);
-						IIAPjCmdValueSetOther gridVer = null;
+						IIAPjCmdValueSetOther gridVer = new IIAPjCmdValueSetOther();
 						gridVer.Type = 1;
 						gridVer.Value = pjGridPage.dispOpeVerGridCount+1;
 						cmdValues2.Add(gridVer);
