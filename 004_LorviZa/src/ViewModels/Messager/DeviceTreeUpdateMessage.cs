@@ -34,7 +34,7 @@ namespace LorviZa.ViewModels.Messager
         /// <summary>
         /// デバイス情報（使用者により｛物件詳細情報表示画面,情報表示とコンテンツエリアとの紐づけ及び初期設定連携画面,演出詳細設定画面,各デバイスの制御画面など｝の使い分けをお願いします。 e.g.物件詳細情報表示画面.DeviceManager内的物件詳細情報更新処理を参考お願いします.)
         /// </summary>
-        public object Device { get; set; }
+        public BaseObject Device { get; set; }
 
         /// <summary>
         /// 補足情報「このコントロールは初期が選択状態Only for FormCaptionBlock.Controlをtrue」
