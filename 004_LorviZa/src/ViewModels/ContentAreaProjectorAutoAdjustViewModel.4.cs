@@ -125,7 +125,7 @@ namespace LorviZa.ViewModels
             // Any orientation that is not one of the four listed modes keeps the LandScape
             // default.
             string orentation = "LandScape";
-            if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape || contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScapeFlipped)
+            if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape || contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 orentation = "LandScape";
             }

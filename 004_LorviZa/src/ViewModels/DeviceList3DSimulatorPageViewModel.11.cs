@@ -188,7 +188,7 @@ namespace LorviZa.ViewModels
                 IsParallel = true;
                 // The scene stays disabled in parallel view.
                 SceneIsEnabled = false;
-                _deviceList3DSimulatObjec.ViewSettingObject.ViewMode = ViewModeType.Parallel;
+                _deviceList3DSimulatObjec.ViewSettingObject.ViewMode = ViewModeType.Orthographic;
             }
 
             _deviceList3DSimulatObjec.ViewSettingObject.ShowListName = ShowListName = CommonGlobal.VSShowListName;

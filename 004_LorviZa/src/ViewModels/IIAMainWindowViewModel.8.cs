@@ -587,11 +587,11 @@ namespace LorviZa.ViewModels
             ProjectorBrightnessController.ProjectorBrightnessCommand cmd
                 = new ProjectorBrightnessController.ProjectorBrightnessCommand();
             cmd.commandType = commandType;
-            if (commandType == ProjectorBrightnessCommandType.Light)
+            if (commandType == ProjectorBrightnessCommandType.LightOutput)
             {
                 cmd.bLightOutput = value;
             }
-            else if (commandType == ProjectorBrightnessCommandType.MaxLightLevel)
+            else if (commandType == ProjectorBrightnessCommandType.MaxLightOuput)
             {
                 cmd.bMaxLightlevel = value;
             }

@@ -338,7 +338,7 @@ namespace LorviZa.ViewModels
                                                 }
                                             }
 
-                                            if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Normal)
+                                            if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape)
                                             {
                                                 // Maps a projector-local point into the whole
                                                 // content area. The projector's cell is column k %
@@ -349,7 +349,7 @@ namespace LorviZa.ViewModels
                                                 cursorPos.X = (vector2.X + k % contents.PjLayoutInfo.PjLayoutNumH) / (double)contents.PjLayoutInfo.PjLayoutNumH;
                                                 cursorPos.Y = (vector2.Y + k / contents.PjLayoutInfo.PjLayoutNumH) / (double)contents.PjLayoutInfo.PjLayoutNumV;
                                             }
-                                            else if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.RotatedCW)
+                                            else if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_Clockwise)
                                             {
                                                 // For a clockwise layout the local axes are swapped
                                                 // before placing the point in its cell: X comes from
@@ -357,7 +357,7 @@ namespace LorviZa.ViewModels
                                                 cursorPos.X = ((1 - vector2.Y) + k % contents.PjLayoutInfo.PjLayoutNumH) / (double)contents.PjLayoutInfo.PjLayoutNumH;
                                                 cursorPos.Y = (vector2.X + k / contents.PjLayoutInfo.PjLayoutNumH) / (double)contents.PjLayoutInfo.PjLayoutNumV;
                                             }
-                                            else if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.RotatedCCW)
+                                            else if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_CounterClockwise)
                                             {
                                                 // For a counter-clockwise layout, X comes from Y and
                                                 // Y comes from 1 - X, which is the inverse of the

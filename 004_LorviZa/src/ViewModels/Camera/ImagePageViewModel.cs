@@ -68,8 +68,8 @@ namespace LorviZa.ViewModels.Camera
 
         public Dictionary<ModeTypes, string> ModeSource { get; set; } = new Dictionary<ModeTypes, string>()
         {
-            { ModeTypes.AFF, "AF-F" },
-            { ModeTypes.AFS, "AF-S" },
+            { ModeTypes.AF_F, "AF-F" },
+            { ModeTypes.AF_S, "AF-S" },
             { ModeTypes.MF, "MF" },
         };
 
@@ -290,7 +290,7 @@ namespace LorviZa.ViewModels.Camera
 
             BaseController iBc = ProjectManager.GetInstance()
                 .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
-            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.RED,  (int) (RValue * 100), ColorOrBlack);
+            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.GainRed,  (int) (RValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
 
@@ -307,7 +307,7 @@ namespace LorviZa.ViewModels.Camera
 
             BaseController iBc = ProjectManager.GetInstance()
                 .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
-            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.GREEN,  (int) (GValue * 100), ColorOrBlack);
+            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.GainGreen,  (int) (GValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
 
@@ -324,7 +324,7 @@ namespace LorviZa.ViewModels.Camera
 
             BaseController iBc = ProjectManager.GetInstance()
                 .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
-            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.BLUE, (int) (BValue * 100), ColorOrBlack);
+            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.GainBlue, (int) (BValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
 
@@ -342,7 +342,7 @@ namespace LorviZa.ViewModels.Camera
             BaseController iBc = ProjectManager.GetInstance()
                 .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)
-                ?.SetGain(AravisCameraVideoProperty.ANALOG,  (int) (AnalogValue * 100), ColorOrBlack);
+                ?.SetGain(AravisCameraVideoProperty.GainAnalog,  (int) (AnalogValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
 
@@ -360,7 +360,7 @@ namespace LorviZa.ViewModels.Camera
             BaseController iBc = ProjectManager.GetInstance()
                 .GetController(ProjectManager.ControllerType.CameraController, ObjectId);
             (iBc as CameraController)
-                ?.SetGain(AravisCameraVideoProperty.DIGITAL,  (int) (DigitalValue * 100), ColorOrBlack);
+                ?.SetGain(AravisCameraVideoProperty.GainDigital,  (int) (DigitalValue * 100), ColorOrBlack);
             (iBc as CameraController)?.SavePreCamSetting(_exposureType);
         }
 
@@ -388,7 +388,7 @@ namespace LorviZa.ViewModels.Camera
             // ISO 400 sets DigitalValue to 400 and sends 40000 in hundredths.
             int value = Int32.Parse(AravisISOSource[SelectISOValue].Value);
             DigitalValue = value;
-            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.DIGITAL, value * 100, ColorOrBlack);
+            (iBc as CameraController)?.SetGain(AravisCameraVideoProperty.GainDigital, value * 100, ColorOrBlack);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace LorviZa.ViewModels.Camera
                 CamSettingInformation cameraAdjustSettings =
                     cameraObject.AutoAdjustSettingList[index];
 
-                IsGige = camInfo.DeviceType == CameraTypes.Gige;
+                IsGige = camInfo.DeviceType == CameraTypes.GiGE;
 
                 IsNikon = !IsGige;
 

@@ -58,7 +58,7 @@ namespace LorviZa.ViewModels.Camera
             CameraModel = cameraObject.CameraInfo.ModelName;
             CameraID = cameraObject.ObjName;
 
-            IsGige = cameraObject.CameraInfo.DeviceType == CameraTypes.GEV;
+            IsGige = cameraObject.CameraInfo.DeviceType == CameraTypes.GiGE;
 
             // Only GigE cameras have an address; for other types IpAddress keeps whatever the
             // previous camera left in it.
@@ -117,7 +117,7 @@ namespace LorviZa.ViewModels.Camera
                     WeakReferenceMessenger.Default.Send(updateDevice);
 
                     // Live view restarts last, passing whether the camera is GigE.
-                    cameraPage.StartLive(cameraObject.CameraInfo.DeviceType == CameraTypes.GEV);
+                    cameraPage.StartLive(cameraObject.CameraInfo.DeviceType == CameraTypes.GiGE);
                     
                 }
                 catch (InvalidOperationException ex)

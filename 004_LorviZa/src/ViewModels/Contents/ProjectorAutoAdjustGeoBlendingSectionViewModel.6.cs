@@ -596,12 +596,12 @@ namespace LorviZa.ViewModels.Contents
                         width = image.Width;
                         height = image.Height;
                     }
-                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape)
+                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                     {
                         width = image.Height;
                         height = image.Width;
                     }
-                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape_Reversal)
+                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                     {
                         width = image.Height;
                         height = image.Width;
@@ -624,11 +624,11 @@ namespace LorviZa.ViewModels.Contents
                         {
                             g.RotateTransform(180);
                         }
-                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape)
+                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                         {
                             g.RotateTransform(90);
                         }
-                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape_Reversal)
+                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             g.RotateTransform(270);
                         }

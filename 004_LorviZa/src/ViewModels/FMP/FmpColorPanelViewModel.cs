@@ -118,12 +118,12 @@ namespace LorviZa.ViewModels.FMP
                 // Text is rotated by the negative of the image angle so labels stay upright, e.g.
                 // Rear gives 180 and -180. Any other direction leaves the previous angles in
                 // place.
-                if (fmpoutObject.FmpInfo.ImageDirection == ImageDirectionTypes.Front)
+                if (fmpoutObject.FmpInfo.ImageDirection == ImageDirectionTypes.FRONT)
                 {
                     FlipAngle = 0;
                     TextflipAngle = 0;
                 }
-                else if (fmpoutObject.FmpInfo.ImageDirection == ImageDirectionTypes.Rear)
+                else if (fmpoutObject.FmpInfo.ImageDirection == ImageDirectionTypes.Back)
                 {
                     FlipAngle = 180;
                     TextflipAngle = -180;

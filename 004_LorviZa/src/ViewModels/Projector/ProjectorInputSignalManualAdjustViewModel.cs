@@ -214,7 +214,7 @@ namespace LorviZa.ViewModels.Projector
                 ProjectorInputSignalController.ProjectorInputSignalCommand cmd = new ProjectorInputSignalController.ProjectorInputSignalCommand();
                 switch (commandType)
                 {
-                    case ProjectorInputSignalCommandType.System:
+                    case ProjectorInputSignalCommandType.SystemSelector:
                         // The selected value is the device index stored in ItemIndex, so it is
                         // sent as it is.
                         keyValue = Convert.ToInt32(SystemSelectorSelectValue);

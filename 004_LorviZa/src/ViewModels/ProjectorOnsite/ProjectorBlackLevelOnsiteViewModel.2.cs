@@ -671,7 +671,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                 var edgeBlendingCommand = new ProjectorEdgeBlendingCommand()
                 {
                     commandCode = SEND_CODE,
-                    commandType = ProjectorEdgeBlendingCommandType.EdgeBlend,
+                    commandType = ProjectorEdgeBlendingCommandType.EdgeBlending,
                     edgeBlendData = _ebAdjustData
                 };
 

@@ -519,7 +519,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
             // previous item.
             switch (type)
             {
-                case MediaContentTypes.Video:
+                case MediaContentTypes.MediaContent_Video:
                     DurationNotInput = false;
                     RgbNotInput = false;
                     isImage = false;
@@ -531,7 +531,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     RgbNotInput = true;
                     isImage = false;
                     break;
-                case MediaContentTypes.Image:
+                case MediaContentTypes.MediaContent_Image:
                     DurationNotInput = true;
                     isImage = true;
                     InOutNotInput = false;

@@ -255,7 +255,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
                 obj.Appearance.Type = DimensionTypes.PICTURE;
                 // A picture dimension needs a direction, so NONE is replaced by BOTH when
                 // switching to picture; the direction is left as it is when going back to line.
-                if (obj.DimensionDirType == DimensionDirType.NONE)           //方向为无时
+                if (obj.DimensionDirType == DimensionDirType.None)           //方向为无时
                 {
                     obj.DimensionDirType = DimensionDirType.BOTH;      //默认方向变为X
                 }

@@ -70,7 +70,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
         {
             { StructureSettingProperties.StructureSettingRenderingMode.Opaque, LanguageUtils.GetLanguageText(S_Structure_Opaque)},
             { StructureSettingProperties.StructureSettingRenderingMode.Transparent, LanguageUtils.GetLanguageText(S_Structure_Transparent) },
-            { StructureSettingProperties.StructureSettingRenderingMode.RearProjection, LanguageUtils.GetLanguageText(S_Structure_RearProjection) },
+            { StructureSettingProperties.StructureSettingRenderingMode.Rear_Projection, LanguageUtils.GetLanguageText(S_Structure_RearProjection) },
         };
 
         string _baseMapPath = "";
@@ -327,7 +327,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             {
                 { StructureSettingProperties.StructureSettingRenderingMode.Opaque, LanguageUtils.GetLanguageText(S_Structure_Opaque)},
                 { StructureSettingProperties.StructureSettingRenderingMode.Transparent, LanguageUtils.GetLanguageText(S_Structure_Transparent) },
-                { StructureSettingProperties.StructureSettingRenderingMode.RearProjection, LanguageUtils.GetLanguageText(S_Structure_RearProjection) },
+                { StructureSettingProperties.StructureSettingRenderingMode.Rear_Projection, LanguageUtils.GetLanguageText(S_Structure_RearProjection) },
             };
             RenderingModeList = renderingModeList;
             RenderingModeSelectIndex = structureSettingRenderingMode;

@@ -213,7 +213,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
       this.StopReceivingImages();
 
       // 編集モードがSIMじゃない場合は、SIMメニューに遷移
-      if (CommonGlobal.VSEditMode == EditModeType.NONE)
+      if (CommonGlobal.VSEditMode == EditModeType.None)
       {
         CommonGlobal.VSEditMode = EditModeType.CalibrationView;
         WeakReferenceMessenger.Default.Send<object, string>("", MessageToken.UpdateEditModeSelectedSim);
