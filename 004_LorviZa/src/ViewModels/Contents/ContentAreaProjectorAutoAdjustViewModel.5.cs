@@ -521,7 +521,7 @@ namespace LorviZa.ViewModels.Contents
       var contentArea = contents;
 
       //調整実施前にエラーチェック
-      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents))
+      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents, 0))
       {
         return;
       }
@@ -712,7 +712,7 @@ namespace LorviZa.ViewModels.Contents
       var contentArea = contents;
 
       //調整実施前にエラーチェック
-      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents))
+      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents, 0))
       {
         return;
       }

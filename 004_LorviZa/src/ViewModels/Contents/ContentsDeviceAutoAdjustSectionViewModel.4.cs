@@ -363,7 +363,7 @@ namespace LorviZa.ViewModels.Contents
             ContentsOutlineObject contentArea = this.contents;
 
             // #34684 EOS C300 RSS 工場出荷 空き容量判定追加
-            if (!Utilities.CheckDiskSpaceForAutoAdjust(this.contents))
+            if (!Utilities.CheckDiskSpaceForAutoAdjust(this.contents, 0))
             {
                 return;
             }
@@ -579,7 +579,7 @@ namespace LorviZa.ViewModels.Contents
             ContentsOutlineObject contentArea = this.contents;
 
             // #34684 EOS C300 RSS 工場出荷 空き容量判定追加
-            if (!Utilities.CheckDiskSpaceForAutoAdjust(this.contents))
+            if (!Utilities.CheckDiskSpaceForAutoAdjust(this.contents, 0))
             {
                 return;
             }

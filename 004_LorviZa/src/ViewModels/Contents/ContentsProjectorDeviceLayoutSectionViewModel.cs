@@ -548,7 +548,7 @@ namespace LorviZa.ViewModels.Contents
                             if (del != 0)
                             {
                                 System.Drawing.Point objHV = new System.Drawing.Point(HorUnits, VerUnits);
-                                WeakReferenceMessenger.Default.Send(objHV, MessageToken.UpdateCanvasHW);
+                                WeakReferenceMessenger.Default.Send<object, string>(objHV, MessageToken.UpdateCanvasHW);
                             }
 
                             // Pixel overlap entry depends on the new grid and its links, so its
@@ -627,7 +627,7 @@ namespace LorviZa.ViewModels.Contents
                         sendDrawDeviceCommand_Rect();
 
                         System.Drawing.Point objHVOMSI = new System.Drawing.Point(HorUnits, VerUnits);
-                        WeakReferenceMessenger.Default.Send(objHVOMSI, MessageToken.UpdateCanvasHW);
+                        WeakReferenceMessenger.Default.Send<object, string>(objHVOMSI, MessageToken.UpdateCanvasHW);
                         break;
 
                     case nameof(IsProjection):
@@ -1743,7 +1743,7 @@ namespace LorviZa.ViewModels.Contents
 
                 sendDrawDeviceCommand_Rect();
                 System.Drawing.Point objHV = new System.Drawing.Point(HorUnits, VerUnits);
-                WeakReferenceMessenger.Default.Send(objHV, MessageToken.UpdateCanvasHW);
+                WeakReferenceMessenger.Default.Send<object, string>(objHV, MessageToken.UpdateCanvasHW);
                 if (DeviceList.Count > 0)
                 {
                     DeviceSelectItem = DeviceList.First();

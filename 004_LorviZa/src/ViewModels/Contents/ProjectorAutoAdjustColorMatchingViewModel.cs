@@ -289,7 +289,7 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // ディスク容量チェック
-            if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents))
+            if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents, 2))
             {
                 return;
             }

@@ -98,14 +98,14 @@ namespace LorviZa.ViewModels.Projector
         /// </summary>
         protected override void OnActivated()
         {
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftStartPos, (o, m) => { SetStartPos(0, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftEndPos, (o, m) => { SetEndPos(0, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperStartPos, (o, m) => { SetStartPos(1, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperEndPos, (o, m) => { SetEndPos(1, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRightStartPos, (o, m) => { SetStartPos(2, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRigntEndPos, (o, m) => { SetEndPos(2, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerStartPos, (o, m) => { SetStartPos(3, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerEndPos, (o, m) => { SetEndPos(3, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftStartPos, (o, m) => { SetStartPos(0, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftEndPos, (o, m) => { SetEndPos(0, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperStartPos, (o, m) => { SetStartPos(1, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperEndPos, (o, m) => { SetEndPos(1, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRightStartPos, (o, m) => { SetStartPos(2, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRigntEndPos, (o, m) => { SetEndPos(2, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerStartPos, (o, m) => { SetStartPos(3, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerEndPos, (o, m) => { SetEndPos(3, m); });
         }
 
         /// <summary>
