@@ -69,7 +69,7 @@ namespace LorviZa.ViewModels
                 projectorObjectCopy.AdjustInfo.LensRotate = projectorObject.AdjustInfo.LensRotate;
                 projectorObjectCopy.AdjustInfo.DistanceMin = projectorObject.AdjustInfo.DistanceMin;
                 projectorObjectCopy.AdjustInfo.ProjectionMethod = projectorObject.AdjustInfo.ProjectionMethod;
-                ProjectorLensTypeObject? projectorAndLensTypeObject = null;
+                ProjectorLensTypeObject projectorAndLensTypeObject = default;
                 projectorAndLensTypeObject = projectorObject.ProjectorAndLensTypeObject;
                 projectorObjectCopy.ProjectorAndLensTypeObject = projectorAndLensTypeObject;
             }

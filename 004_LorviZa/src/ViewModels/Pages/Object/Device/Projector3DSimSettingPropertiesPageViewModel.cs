@@ -64,7 +64,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         bool _isInitialize;
         private ModelDataLoader? _modelDataLoader;
         private ProjectorObject? _projectorObj;
-        private ProjectorLensTypeObject? _lensTypeObject;
+        private ProjectorLensTypeObject _lensTypeObject;
         private bool _isPropertyUpdatingPj = false;
         private bool _isPropertyUpdatingLens = false;
         private bool _loadScreenFormatList = false;
