@@ -68,6 +68,15 @@ namespace LorviZa.Service
         [DllImport(@"IIAGridCalc.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = @"iiagcGridManager_SetDispGridNum")]
         private static extern void iiagcGridManager_SetDispGridNum(IntPtr phGridCalcLib, ref RmiaUnitSize pDispGridSize);
 
+        [DllImport(@"IIAGridCalc.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = @"iiagcGridManager_GetRealGridSize")]
+        private static extern void iiagcGridManager_GetRealGridSize(IntPtr phGridCalcLib, ref RmiaUnitSize pRealGridSize);
+
+        [DllImport(@"IIAGridCalc.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = @"iiagcGridManager_GetOpeGridSize")]
+        private static extern void iiagcGridManager_GetOpeGridSize(IntPtr phGridCalcLib, ref RmiaUnitSize pOpeGridSize);
+
+        [DllImport(@"IIAGridCalc.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = @"iiagcGridManager_GetDispGridSize")]
+        private static extern void iiagcGridManager_GetDispGridSize(IntPtr phGridCalcLib, ref RmiaUnitSize pDispGridSize);
+
         /// <summary>
         /// Index order here is horizontal then vertical, the reverse of the Move* calls below.
         /// Swapping them gives the wrong point and no error.
@@ -285,6 +294,27 @@ namespace LorviZa.Service
         public void GridManager_SetDispGridNum(IntPtr phGridCalcLib, ref RmiaUnitSize pDispGridSize)
         {
             iiagcGridManager_SetDispGridNum(phGridCalcLib, ref pDispGridSize);
+        }
+
+        public RmiaUnitSize GridManager_GetRealGridSize(IntPtr phGridCalcLib)
+        {
+            RmiaUnitSize size = new RmiaUnitSize();
+            iiagcGridManager_GetRealGridSize(phGridCalcLib, ref size);
+            return size;
+        }
+
+        public RmiaUnitSize GridManager_GetOpeGridSize(IntPtr phGridCalcLib)
+        {
+            RmiaUnitSize size = new RmiaUnitSize();
+            iiagcGridManager_GetOpeGridSize(phGridCalcLib, ref size);
+            return size;
+        }
+
+        public RmiaUnitSize GridManager_GetDispGridSize(IntPtr phGridCalcLib)
+        {
+            RmiaUnitSize size = new RmiaUnitSize();
+            iiagcGridManager_GetDispGridSize(phGridCalcLib, ref size);
+            return size;
         }
 
         public void GridManager_SetGridPointPosition(IntPtr phGridCalcLib, UInt32 dwHorIdx, UInt32 dwVerIdx, double dHorPos, double dVerPos)

@@ -113,11 +113,12 @@ namespace LorviZa.Service
     }
 
     /// <summary>
-    /// A length of media time in milliseconds.
+    /// A length of media time: llDuration units of 1/llTimeScale second.
     /// </summary>
     public struct AvDuration
     {
         public long llDuration;
+        public long llTimeScale;
     }
 
     /// <summary>
@@ -278,6 +279,7 @@ namespace LorviZa.Service
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string szMacAddress;
+        public uint dwOutputNum;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public VisualDeviceInfo[] devideInfoList;
     }
@@ -322,6 +324,7 @@ namespace LorviZa.Service
     /// </summary>
     public struct DeviceParam
     {
+        public uint rsDeviceID;
         public uint deviceID;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
         public string nickName;

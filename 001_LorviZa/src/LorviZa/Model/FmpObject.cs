@@ -108,6 +108,11 @@ namespace LorviZa.Model
         public int IsConnectionDrServer { get; set; }
 
         /// <summary>
+        /// DrServerへ時刻を要求した時刻
+        /// </summary>
+        public long currentTimeMs { get; set; }
+
+        /// <summary>
         /// The dictionary, adjust list and output list are exposed read-only and created once here;
         /// callers change their contents, never the references.
         /// </summary>

@@ -750,6 +750,48 @@ namespace LorviZa.Controller
             }
         }
 
+        /// <summary>
+        /// Asks the device for its time; the send time is kept on the FmpObject (currentTimeMs)
+        /// so that the callback can measure the offset and the delay against it.
+        /// </summary>
+        public void GetSystemTime(Action<DRResponse> callback = null)
+        {
+            if (_fmpService != null)
+            {
+                string commandID = Guid.NewGuid().ToString();
+                if (callback != null)
+                {
+                    CmsDataManager.Default.AddDRCallBack(commandID, callback);
+                }
+                long llCurrentTime = GetCurrentTimeMs();
+                var fmp = MasterDataManager.Default.GetObject(Objectid) as FmpObject;
+                if (fmp != null)
+                {
+                    fmp.currentTimeMs = llCurrentTime;
+                }
+                DRResponse response = new DRResponse();
+                _fmpService.GetSystemTime(iiaFmpDevice.IFmpDevice, commandID, llCurrentTime, ref response);
+
+                DeviceIDSet deviceIDSet = new DeviceIDSet();
+                this.GetDRServerDeviceID(ref deviceIDSet);
+                Log.DRServerLog.LogInfo(string.Format("[GetSystemTime]   ID:{0}   DeviceID:{1}   CurrentTime:{2}   Address:{3}", commandID, deviceIDSet.DeviceID, llCurrentTime, iiaFmpDevice.DeviceInfo.szIpAddress));
+            }
+        }
+
+        // 遅延時間クリア
+        public void ResetDelayTimer()
+        {
+            DiffFromFmpMs = 0;
+            DelayMs = 0;
+        }
+
+        // 遅延時間設定
+        public void CalculateDelayTimer(long diffFromFmpMs, long delayMs)
+        {
+            DiffFromFmpMs = diffFromFmpMs;
+            DelayMs = delayMs;
+        }
+
         public void SelectPlayList(string szPlayListId, Action<DRResponse> callback = null)
         {
             if (_fmpService != null)
