@@ -210,6 +210,11 @@ namespace LorviZa.Service
             this._pjDeviceNative.PjCmdExecute_SetPower(this._pjDeviceHandle, iiaPjDevice.IRmiaProjector, enable);
         }
 
+        public bool GetShutter(IIAPjDevice iiaPjDevice)
+        {
+            return this._pjDeviceNative.PjCmdExecute_GetShutter(this._pjDeviceHandle, iiaPjDevice.IRmiaProjector);
+        }
+
         public void SetShutter(IIAPjDevice iiaPjDevice, bool enable)
         {
             this._pjDeviceNative.PjCmdExecute_SetShutter(this._pjDeviceHandle, iiaPjDevice.IRmiaProjector, enable);

@@ -159,6 +159,14 @@ namespace GarvoLio.Data
         public bool IsSolidLinked { get => _isSolidLinked; set => _isSolidLinked = value; }
 
         /// <summary>
+        /// BindingStates: 0 while no projector layout is bound.
+        /// </summary>
+        public enum PjLayoutBindingStates
+        {
+            Free = 0,
+        }
+
+        /// <summary>
         /// Orientation choices; the setting stores the enum value, so reordering the members
         /// changes what saved files mean.
         /// </summary>

@@ -10,6 +10,9 @@ namespace LorviZa.Model
     public class CamLayout : BaseObject
     {
         public string CameraID { get; set; } = string.Empty;
+        /// <summary>Row and column of the projector layout area the camera is linked to.</summary>
+        public int PjLayoutRow { get; set; }
+        public int PjLayoutColumn { get; set; }
 
         /// <summary> このカメラで撮影するプロジェクター (PjLayout.ObjId) </summary>
         public List<string> PjObjIdList { get; set; } = new List<string>();

@@ -179,6 +179,12 @@ namespace LorviZa.Model
             }
         }
 
+        /// <summary>
+        /// Row and column of this area in the projector layout (matched with CamLayout's).
+        /// </summary>
+        public int PjLayoutRow { get; set; }
+        public int PjLayoutColumn { get; set; }
+
         public bool FilterEnable
         {
             get

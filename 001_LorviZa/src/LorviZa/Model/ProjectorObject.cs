@@ -156,6 +156,12 @@ namespace LorviZa.Model
             set { _adjustInfo = value; }
         }
 
+        /// <summary>
+        /// マスク編集中のメモリー番号
+        /// </summary>
+        [JsonIgnore]
+        public int MaskWorkingSaveInIndex { get; set; }
+
         public ProjectorAppearanceObject AppearanceObject
         {
             get { return _appearanceObject; }

@@ -14,6 +14,14 @@ namespace LorviZa.Controller
     public class IIACommonUtility
     {
         /// <summary>
+        /// ProjectorInformation.BlkLevelGeoLinked: 0 when black level and geometry are not linked.
+        /// </summary>
+        public enum BlkLevelGeoLinkedState
+        {
+            NoLink = 0,
+        }
+
+        /// <summary>
         /// 暗号化・復号化用の１ブロックあたりの文字列長[byte]
         /// </summary>
         private const int MAX_BLOCK_LENGTH = 32;

@@ -217,6 +217,19 @@ namespace LorviZa.Controller
         }
 
         /// <summary>
+        /// Get Shutter (true: closed); false when not connected
+        /// </summary>
+        public bool GetShutterState()
+        {
+            bool ret = false;
+            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            {
+                ret = _pjService.GetShutter(iiaPjDevice);
+            }
+            return ret;
+        }
+
+        /// <summary>
         /// Enable/Disable Shutter
         /// </summary>
         /// <param name="enable"></param>
