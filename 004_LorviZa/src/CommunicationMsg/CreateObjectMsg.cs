@@ -7,6 +7,7 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Threading;
+using LorviZa.Extensions;
 
 namespace LorviZa.CommunicationMsg
 {

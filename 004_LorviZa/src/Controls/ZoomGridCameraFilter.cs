@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
+using LorviZa.Extensions;
 
 namespace LorviZa.Controls
 {

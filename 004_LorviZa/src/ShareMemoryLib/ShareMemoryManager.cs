@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
 using LorviZa.Utilities;
@@ -139,6 +141,17 @@ namespace LorviZa.ShareMemoryLib
                 }
                 LogUtils.Error($"ShareMemoryManager: {className}.{methodName} could not be sent");
             }
+        }
+
+        /// <summary>
+        /// Calls the viewer's method of the same class and name as the calling method (as the
+        /// viewer's own ShareMemoryManager does).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CallRemoteMethod(object message, Action<object> callback)
+        {
+            MethodBase caller = new StackTrace(false).GetFrame(1)?.GetMethod();
+            CallRemoteMethod(caller?.DeclaringType?.Name, caller?.Name, message, callback);
         }
 
         /// <summary>Registers an object whose public methods the viewer may call, by its class name.</summary>

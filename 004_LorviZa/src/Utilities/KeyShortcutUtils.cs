@@ -334,7 +334,7 @@ namespace LorviZa.Utilities
                       foreach (KeyShortcut item in rootNode.Shortcuts)
                       {
                         // Unity Keyboard key
-                        item.Input.UnityKeyboardKey = item.Input.KeyboardKey;
+                        item.Input.UnityKeyboardKey = (UnityKey)item.Input.KeyboardKey;
 
                         // Unity Keyboard modifers
                         item.Input.UnityModifiers = new List<UnityModifierKeys>();

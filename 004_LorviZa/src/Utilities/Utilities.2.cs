@@ -13,6 +13,7 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Windows;
 using SaveDataSim = LorviZa.Model.SaveDataSim;
+using LorviZa.Extensions;
 
 namespace LorviZa.Utilities
 {

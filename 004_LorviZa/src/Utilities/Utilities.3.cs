@@ -9,6 +9,7 @@ using LorviZa.SingletonModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LorviZa.Extensions;
 
 namespace LorviZa.Utilities
 {

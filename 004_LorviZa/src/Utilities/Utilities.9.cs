@@ -25,6 +25,7 @@ using LorviZa.Controls;
 using System.Security.Cryptography;
 using System.Xml.Linq;
 using System.Security.Cryptography.X509Certificates;
+using LorviZa.Extensions;
 
 namespace LorviZa.Utilities
 {

@@ -25,6 +25,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Size = System.Windows.Size;
 using Point = System.Windows.Point;
+using LorviZa.Extensions;
 
 namespace LorviZa.Utilities
 {

@@ -87,7 +87,7 @@ namespace IIAWebApi.Controllers
         public async Task<Microsoft.AspNetCore.Mvc.IActionResult> ImportProject(int project_id)
         {
             var result = await _project.ImportProject(project_id);
-            return StatusCodeExtend((int)result.State);
+            return StatusCodeExtend((int)result.State, result.Message);
         }
     }
 }
