@@ -135,9 +135,9 @@ public class CMSController : BaseController
             string strDuration = "";
             long filesize = 0;
             // Only static images and videos are processed among CMS contents
-            if ((cc.ContentsType == ContentsTypes.Video) || (cc.ContentsType == ContentsTypes.StillImage)) 
+            if ((cc.ContentsType == ContentsTypes.Video) || (cc.ContentsType == ContentsTypes.Image)) 
             {
-                if (cc.ContentsType == ContentsTypes.StillImage)
+                if (cc.ContentsType == ContentsTypes.Image)
                 {
                     ImageContents ec = cc as ImageContents ?? new ImageContents();
                     strPath = ec.ContentsPath;
@@ -201,7 +201,7 @@ public class CMSController : BaseController
             string strType = "";
             string strPath = "";
             string strDuration = "";
-            if (content.ContentsType == ContentsTypes.StillImage)
+            if (content.ContentsType == ContentsTypes.Image)
             {
                 ImageContents ec = content as ImageContents ?? new ImageContents();
                 strPath = ec.ContentsPath;

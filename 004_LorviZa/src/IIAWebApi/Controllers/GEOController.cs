@@ -118,7 +118,7 @@ namespace IIAWebApi.Controllers
         [HttpGet("camera_picture/{cameraId}")]
         public async Task<IActionResult> GetCameraPicture(string cameraId)
         {
-            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraId) as CameraController;
+            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraId) as CameraController;
             if (controller == null)
             {
                 return StatusCodeExtend(StatusCodes.Status500InternalServerError, IIAWebApi.Constant.MessageConstant.CameraNoHave);
@@ -192,7 +192,7 @@ namespace IIAWebApi.Controllers
 
                 AravisCameraInfo cameraInfo = cameraList[i];
                 CameraObject cameraRltInfo = new CameraObject();
-                cameraRltInfo.CameraInfo.DeviceType = CameraTypes.GIGE;
+                cameraRltInfo.CameraInfo.DeviceType = CameraTypes.GiGE;
                 cameraRltInfo.CameraInfo.DeviceId = cameraInfo.deviceId;
                 cameraRltInfo.CameraInfo.IpAddress = cameraInfo.ipAddress;
                 cameraRltInfo.CameraInfo.ModelName = cameraInfo.modelName;
@@ -201,7 +201,7 @@ namespace IIAWebApi.Controllers
 
                 CameraObject synsCamera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraRltInfo);
 
-                CameraController conCtrl = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, synsCamera.ObjId);
+                CameraController conCtrl = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, synsCamera.ObjId);
                 conCtrl.Connect(false);
             }
         }
@@ -289,7 +289,7 @@ namespace IIAWebApi.Controllers
 
                 ProjectorObject syncObj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(projectorInfo);
 
-                ProjectorController prController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, syncObj.ObjId);
+                ProjectorController prController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, syncObj.ObjId);
 
 
 
@@ -324,7 +324,7 @@ namespace IIAWebApi.Controllers
                     syncObj.ProjectorInfo.DeviceName = prController.GetDeviceName();
                     syncObj.ProjectorInfo.SerialNo = prController.GetSerialNo();
 
-                    IIAPjCmdValueSet? activation = prController.GetCustomCommand(VisualProtocolTypes.LEGACY, "GET ACTIVATION STATE", "GET ACTIVATION STATE");
+                    IIAPjCmdValueSet? activation = prController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GET ACTIVATION STATE", "GET ACTIVATION STATE");
                     if (activation.HasValue)
                     {
                         if (activation.HasValue && (activation.Value.valueIdx != 1))
@@ -372,7 +372,7 @@ namespace IIAWebApi.Controllers
                 string macAddress = "";
 
                 IIAFmpDevice fmpDevice = service.SetupFmpDevice(1, deviceInfos, userId, pjPassword, ntPassword);
-                service.GetCustomCommandParamString(VisualProtocolTypes.PJLINK, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
+                service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
                 if (macAddress.Length != 12)
                 {
                     macAddress = "";
@@ -433,8 +433,8 @@ namespace IIAWebApi.Controllers
                         string nickName = "";
                         if (!string.IsNullOrEmpty(tempFmpDeviceInfos.szMacAddress))
                         {
-                            service.GetCustomCommandParamString(VisualProtocolTypes.PJLINK, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref modelName);
-                            service.GetCustomCommandParamString(VisualProtocolTypes.PJLINK, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref nickName);
+                            service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref modelName);
+                            service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref nickName);
                         }
 
                         tempFmpDeviceInfos.devideInfoList[j].szIpAddress = projectorSettings[i].ProjectorAddress;
@@ -512,7 +512,7 @@ namespace IIAWebApi.Controllers
                 syncObj.FmpInfo.MacAddress = fmpDeviceInfo.szMacAddress;
                 syncObj.OutputNum = fmpDeviceInfo.dwOutputNum;
 
-                FmpController fmpCtrl = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, syncObj.ObjId);
+                FmpController fmpCtrl = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, syncObj.ObjId);
 
                 // FMPのIPアドレス設定
                 short nNum = (short)fmpDeviceInfo.dwOutputNum;
@@ -660,19 +660,19 @@ namespace IIAWebApi.Controllers
                 contentAreaList.configuration.projectorLayout.unitVertical = item.PjLayoutInfo.PjLayoutNumV;
                 contentAreaList.configuration.projectorLayout.stackLayer = item.PjLayoutInfo.PjLayoutNumS;
 
-                if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.NORMAL)
+                if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                 {
                     contentAreaList.configuration.projectorLayout.orientation = "LandScape";
                 }
-                else if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.NORMAL_FLIPPED)
+                else if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                 {
                     contentAreaList.configuration.projectorLayout.orientation = "LandScape Flipped";
                 }
-                else if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.PORTRAIT_CLOCKWISE)
+                else if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise)
                 {
                     contentAreaList.configuration.projectorLayout.orientation = "Portrait Clockwise";
                 }
-                else if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.PORTRAIT_COUNTER_CLOCKWISE)
+                else if (item.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_CounterClockwise)
                 {
                     contentAreaList.configuration.projectorLayout.orientation = "Portrait CounterClockwise";
                 }
@@ -758,7 +758,7 @@ namespace IIAWebApi.Controllers
                 viewModel.model = result_item.ProjectorInfo.ModelName;
                 viewModel.ipAddress = result_item.ProjectorInfo.IpAddress;
                 viewModel.port = (uint)result_item.ProjectorInfo.NTCtrlPort;
-                ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, result_item.ObjId) as ProjectorController;
+                ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, result_item.ObjId) as ProjectorController;
                 if (controller != null)
                 {
                     viewModel.status = controller.PjStatus.ConnectStatus == 0 ? "Connected" : "DisConnected";
@@ -777,7 +777,7 @@ namespace IIAWebApi.Controllers
                 viewModel.model = result_item.FmpInfo.ModelName;
                 viewModel.ipAddress = result_item.FmpInfo.IpAddress;
                 viewModel.port = (uint)result_item.FmpInfo.Port;
-                FmpController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, result_item.ObjId) as FmpController;
+                FmpController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, result_item.ObjId) as FmpController;
                 viewModel.outputCount = (int)result_item.OutputNum;
 
 
@@ -910,7 +910,7 @@ namespace IIAWebApi.Controllers
                 viewModel.id = result_item.ObjId;
                 viewModel.model = "Network";
                 viewModel.ipAddress = result_item.CameraInfo.IpAddress;
-                CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, result_item.ObjId) as CameraController;
+                CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, result_item.ObjId) as CameraController;
                 if (controller != null)
                 {
                     viewModel.status = controller.CameraStatus.ConnectStatus == 0 ? "Connected" : "DisConnected";
@@ -984,7 +984,7 @@ namespace IIAWebApi.Controllers
                     }
 
                     ProjectorObject baseObject = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceId);
+                    ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
                     if (controller == null)
                     {
                         continue;
@@ -1005,14 +1005,14 @@ namespace IIAWebApi.Controllers
                         }
 
                         value.valueIdx = 0;
-                        controller.SetCustomCommand(VisualProtocolTypes.PJLINK, "EDGE BLENDING", "EDGE BLENDING", value);
+                        controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", value);
                         if (baseObject.AdjustInfo.PjEbHistory != null && baseObject.AdjustInfo.PjEbHistory.PjadjustDataList.Count > 0)
                         {
                             ((PjEdgeBlendingAdjustData)baseObject.AdjustInfo.PjEbHistory.PjadjustDataList[0]).EbSetting.ControlMode = 0;
                         }
 
                         value.valueIdx = 0;
-                        controller.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", value);
+                        controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", value);
                         for (int k = 0; k < 3; k++)
                         {
                             if (baseObject.AdjustInfo.MaskBmpHistoryList[k] != null && baseObject.AdjustInfo.MaskBmpHistoryList[k].AdjustDataList.Count > 0)
@@ -1045,7 +1045,7 @@ namespace IIAWebApi.Controllers
                                 if (screenSetting.Key.Trim().Contains(aspect))
                                 {
                                     value = new IIAPjCmdValueSet { valueIdx = screenSetting.Value, valueName = screenSetting.Key };
-                                    controller.SetCustomCommand(VisualProtocolTypes.PJLINK, "SCREEN SETTING", "SCREEN SETTING", value);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", value);
                                     break;
                                 }
                             }
@@ -1085,7 +1085,7 @@ namespace IIAWebApi.Controllers
 
                         if (controller.IsSupportDeviceType_NX())
                         {
-                            IIAPjCmdValueSet? dynamicContrast = controller.GetCustomCommand(VisualProtocolTypes.PJLINK, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
+                            IIAPjCmdValueSet? dynamicContrast = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
                             if (dynamicContrast.HasValue)
                             {
                                 if (settings.ContainsKey("DynamicContrastNX"))
@@ -1097,7 +1097,7 @@ namespace IIAWebApi.Controllers
                                     settings.Add("DynamicContrastNX", dynamicContrast.Value);
                                 }
                                 value.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.PJLINK, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", value);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", value);
                             }
                         }
 
@@ -1398,19 +1398,19 @@ namespace IIAWebApi.Controllers
         private string GetOrientation(ContentsOutlineObject contentArea)
         {
             string orientation = "";
-            if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.NORMAL)
+            if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
             {
                 orientation = "LandScape";
             }
-            else if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.NORMAL_FLIPPED)
+            else if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 orientation = "LandScape Flipped";
             }
-            else if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.PORTRAIT_CLOCKWISE)
+            else if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise)
             {
                 orientation = "Portrait Clockwise";
             }
-            else if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.PORTRAIT_COUNTER_CLOCKWISE)
+            else if (contentArea.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_CounterClockwise)
             {
                 orientation = "Portrait CounterClockwise";
             }
@@ -1893,7 +1893,7 @@ namespace IIAWebApi.Controllers
         [HttpGet("camera-picture-auto-adjuest/{contentAreaId}/{cameraId}")]
         public IActionResult GetCameraPictureForAutoAdjuest(string contentAreaId, string cameraId, string testPattern)
         {
-            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraId) as CameraController;
+            var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraId) as CameraController;
             if (controller == null)
             {
                 return StatusCodeExtend(StatusCodes.Status500InternalServerError, Constant.MessageConstant.CameraNoHave);
@@ -1974,11 +1974,11 @@ namespace IIAWebApi.Controllers
                     val.valueIdx = 1;
                     controller.SetGeometoryMode(outputIndex, val);
                     val.valueIdx = 0;
-                    controller.SetCustomCommand(VisualProtocolTypes.PJLINK, "EDGE BLENDING", "EDGE BLENDING", outputIndex, val);
+                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, val);
                 }
                 else if (obj is ProjectorObject)
                 {
-                    ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceId);
+                    ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
                     tasks.Add(Task.Run(() => { controller.SetTestPattern(testPattern); }));
                 }
             }

@@ -541,7 +541,7 @@ namespace IIAWebApi.Controllers
                     return StatusCodeExtend(200,"",data);
                 }
                 // Non-OK store states are passed through as the HTTP status code.
-                return StatusCodeExtend((int)result.State);
+                return StatusCodeExtend((int)result.State, result.Message);
             }
             catch (Exception ex)
             {
@@ -573,12 +573,12 @@ namespace IIAWebApi.Controllers
                         var updateResult = await _project.UpdateProject(projectId, new UpdateProjectSimIdDataModel { sim_id = null });
                         if (updateResult.State != CustomizedStatusCode.Updated)
                         {
-                            return StatusCodeExtend((int)updateResult.State);
+                            return StatusCodeExtend((int)updateResult.State, updateResult.Message);
                         }
                     }
                     return StatusCodeExtend(200);
                 }
-                return StatusCodeExtend((int)result.State);
+                return StatusCodeExtend((int)result.State, result.Message);
             }
             catch (Exception ex)
             {
@@ -623,14 +623,14 @@ namespace IIAWebApi.Controllers
                         var updateResult = await _project.UpdateProject(data.projectId, new UpdateProjectSimIdDataModel { sim_id = result.simId });
                         if (updateResult.State != CustomizedStatusCode.Updated)
                         {
-                            return StatusCodeExtend((int)updateResult.State);
+                            return StatusCodeExtend((int)updateResult.State, updateResult.Message);
                         }
                     }
                     return StatusCodeExtend(200,"",result);
                 }
                 else
                 {
-                    return StatusCodeExtend((int)resp.State);
+                    return StatusCodeExtend((int)resp.State, resp.Message);
                 }
             }
             catch (Exception ex)

@@ -1512,7 +1512,7 @@ namespace IIAWebApi.Service
                 result.ResponseCode = 0;
                 return;
             }
-            FmpController controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmpItem.FmpObj.ObjId);
+            FmpController controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpItem.FmpObj.ObjId);
             if (controller != null)
             {
                 controller.SendPlaylist(cms, work, ref result);
@@ -1533,7 +1533,7 @@ namespace IIAWebApi.Service
                 result.ResponseCode = 0;
                 return;
             }
-            FmpController controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmpObjId);
+            FmpController controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObjId);
             if (controller != null)
             {
                 controller.SendCmsData(strCms, strWork, ref result);
@@ -2129,7 +2129,7 @@ namespace IIAWebApi.Service
                     fmpObject.FmpInfo.ModelName = fmpDeviceInfo.Model;
                     fmpObject.FmpInfo.HasHapCodec = FmpHelper.CheckHasHapCodec(fmpDeviceInfo.Model, fmpDeviceInfo.VersionText);
                     fmpObject.ObjName = fmpDeviceInfo.Name;
-                    FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmpObject.ObjId);
+                    FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
                     VisualDeviceInfo[] deviceArray = new VisualDeviceInfo[1];
                     deviceArray[0].szIpAddress = fmpObject.FmpInfo.IpAddress;
                     string UserId = fmpObject.FmpInfo.UserId;
@@ -2214,7 +2214,7 @@ namespace IIAWebApi.Service
                 reg_object.FmpInfo.Password = data.password;
                 reg_object.ObjName = data.name;
                 reg_object.IsConnectSuccess = true;
-                FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmpObject.ObjId);
+                FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
 
                 if (!resResult.Result)
                 {

@@ -142,7 +142,7 @@ namespace IIAWebApi.Service
                             // When the activation state reply holds a value other than 1 or 3,
                             // activation is forced with the model name and serial number. No reply
                             // skips this step.
-                            IIAPjCmdValueSet? valSet = projectorController.GetCustomCommand(VisualProtocolTypes.NT1, "GET ACTIVATION STATE", "GET ACTIVATION STATE");
+                            IIAPjCmdValueSet? valSet = projectorController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GET ACTIVATION STATE", "GET ACTIVATION STATE");
                             if (valSet.HasValue && valSet.Value.valueIdx != 1 && valSet.Value.valueIdx != 3)
                             {
                                 projectorController.ForceActivationUK20(prectorObj.ProjectorInfo.ModelName, prectorObj.ProjectorInfo.SerialNo);
@@ -305,7 +305,7 @@ namespace IIAWebApi.Service
 
                         var fmObj = (FmpObject)IIAObjectFactory.Default.CreateObject(fmpObject, false);
                         //Set default name
-                        var fmpController = (FmpController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmObj.ObjId);
+                        var fmpController = (FmpController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmObj.ObjId);
                         fmObj.FmpInfo.IpAddress = obj.devideInfoList[0].szIpAddress;
                         fmObj.FmpInfo.ModelName = obj.devideInfoList[0].szModelName;
                         fmObj.FmpInfo.SerialNo = obj.devideInfoList[0].szSerialNo;
@@ -465,7 +465,7 @@ namespace IIAWebApi.Service
                     {
                         var camObj = (AravisCameraInfo)cameraObj.CameraInfo;
                         var cameraObject = new CameraObject();
-                        cameraObject.CameraInfo.DeviceType = CameraTypes.Aravis;
+                        cameraObject.CameraInfo.DeviceType = CameraTypes.GiGE;
                         cameraObject.CameraInfo.DeviceId = camObj.deviceId;
                         cameraObject.CameraInfo.IpAddress = camObj.ipAddress;
                         cameraObject.CameraInfo.ModelName = camObj.modelName;
@@ -474,7 +474,7 @@ namespace IIAWebApi.Service
 
                         //Set default name
                         var camera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera.ObjId);
+                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId);
                         cameraController.Connect(false);
                         // The returned CameraObject is the local template, with its ObjId set from
                         // the controller. It is not the instance created by the factory.
@@ -500,7 +500,7 @@ namespace IIAWebApi.Service
 
                         //Set default name
                         var camera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera.ObjId);
+                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId);
                         cameraController.Connect(false);
                         cameraObject.ObjId = cameraController.Objectid;
 
@@ -577,7 +577,7 @@ namespace IIAWebApi.Service
             {
                 var camObj = (AravisCameraInfo)camera.CameraInfo;
                 var cameraObject = new CameraObject();
-                cameraObject.CameraInfo.DeviceType = CameraTypes.Aravis;
+                cameraObject.CameraInfo.DeviceType = CameraTypes.GiGE;
                 cameraObject.CameraInfo.DeviceId = camObj.deviceId;
                 cameraObject.CameraInfo.IpAddress = camObj.ipAddress;
                 cameraObject.CameraInfo.ModelName = camObj.modelName;
@@ -586,7 +586,7 @@ namespace IIAWebApi.Service
 
                 //Set default name
                 var camera2 = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera2.ObjId);
+                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera2.ObjId);
                 cameraController.Connect(false);
                 cameraObject.ObjId = cameraController.Objectid;
 
@@ -621,7 +621,7 @@ namespace IIAWebApi.Service
 
                 //Set default name
                 var camera2 = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera2.ObjId);
+                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera2.ObjId);
                 cameraController.Connect(false);
                 cameraObject.ObjId = cameraController.Objectid;
 
@@ -818,7 +818,7 @@ namespace IIAWebApi.Service
 
                         var fmObj = (FmpObject)IIAObjectFactory.Default.CreateObject(fmpObject, false);
 
-                        var fmpController = (FmpController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, fmObj.ObjId);
+                        var fmpController = (FmpController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmObj.ObjId);
 
                         // Only the first checked row is examined. Its count of outputs with
                         // ConnectStatus 0 must equal the number of rows passed in, and SearchFmp
@@ -847,7 +847,7 @@ namespace IIAWebApi.Service
                     {
                         var camObj = (AravisCameraInfo)cameraObj.CameraInfo;
                         var cameraObject = new CameraObject();
-                        cameraObject.CameraInfo.DeviceType = CameraTypes.Aravis;
+                        cameraObject.CameraInfo.DeviceType = CameraTypes.GiGE;
                         cameraObject.CameraInfo.DeviceId = camObj.deviceId;
                         cameraObject.CameraInfo.IpAddress = camObj.ipAddress;
                         cameraObject.CameraInfo.ModelName = camObj.modelName;
@@ -855,7 +855,7 @@ namespace IIAWebApi.Service
                         cameraObject.CameraInfo.SerialNo = camObj.serialNo;
 
                         var camera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera.ObjId);
+                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId);
                         if (cameraController.CameraStatus.ConnectStatus == 0)
                         {
                             result++;
@@ -872,7 +872,7 @@ namespace IIAWebApi.Service
                         cameraObject.CameraInfo.SerialNo = camObj.serialNo;
 
                         var camera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera.ObjId);
+                        var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId);
                         if (cameraController.CameraStatus.ConnectStatus == 0)
                         {
                             result++;
@@ -940,7 +940,7 @@ namespace IIAWebApi.Service
                         if (string.IsNullOrEmpty(detectProjector.ModelName))
                         {
                             String value = "";
-                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.NT1, "MODEL NAME", "MODEL NAME", out value);
+                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out value);
                             detectProjector.ModelName = value;
                         }
 
@@ -948,7 +948,7 @@ namespace IIAWebApi.Service
                         if (string.IsNullOrEmpty(detectProjector.DeviceName))
                         {
                             String value = "";
-                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.NT1, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out value);
+                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out value);
                             detectProjector.DeviceName = value;
                         }
 
@@ -956,7 +956,7 @@ namespace IIAWebApi.Service
                         if (string.IsNullOrEmpty(detectProjector.MacAddress))
                         {
                             String value = "";
-                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.NT1, "MAC ADDRESS", "MAC ADDRESS", out value);
+                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out value);
                             // Only a 12-character reply is reformatted, for example "0011aabbccdd"
                             // to "00-11-AA-BB-CC-DD". Any other length is stored as empty, and
                             // SearchProjector then disables the row.
@@ -987,7 +987,7 @@ namespace IIAWebApi.Service
                         if (string.IsNullOrEmpty(detectProjector.SerialNo))
                         {
                             String value = "";
-                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.NT1, "SERIAL NUMBER", "SERIAL NUMBER", out value);
+                            addProjector.GetCustomCommandParamString(device, VisualProtocolTypes.VisProtocol_MIS, "SERIAL NUMBER", "SERIAL NUMBER", out value);
                             detectProjector.SerialNo = value;
                         }
                         addProjector.ReleasePjDevice(device);
@@ -1036,7 +1036,7 @@ namespace IIAWebApi.Service
 
                 //MAC CHANGE
                 string macAddress = "";
-                addFmp.GetCustomCommandParamString(VisualProtocolTypes.NT2, "MAC ADDRESS", "MAC ADDRESS", device.IFmpOutputList[0], out macAddress);
+                addFmp.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", device.IFmpOutputList[0], out macAddress);
                 // Only a 12-character reply is accepted. Anything else becomes an empty MAC, and
                 // an empty MAC never matches an existing entry.
                 if (macAddress.Length != 12)
@@ -1106,8 +1106,8 @@ namespace IIAWebApi.Service
                             //model name & nickname
                             if (!string.IsNullOrEmpty(existedDevInfo.szMacAddress))
                             {
-                                addFmp.GetCustomCommandParamString(VisualProtocolTypes.NT2, "MODEL NAME", "MODEL NAME", device.IFmpOutputList[0], out outputModelName);
-                                addFmp.GetCustomCommandParamString(VisualProtocolTypes.NT2, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", device.IFmpOutputList[0], out outputSettingName);
+                                addFmp.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", device.IFmpOutputList[0], out outputModelName);
+                                addFmp.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", device.IFmpOutputList[0], out outputSettingName);
                             }
 
                             existedDevInfo.devideInfoList[devInfoIdx].szIpAddress = projectorSettings[i].ProjectorAddress;

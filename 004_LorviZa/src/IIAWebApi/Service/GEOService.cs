@@ -930,7 +930,7 @@ namespace IIAWebApi.Service
                 var camLayout = contents.CamLayoutInfo.CamLayoutList[i];
                 if (!string.IsNullOrEmpty(camLayout.CameraID))
                 {
-                    CameraController camControl = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID);
+                    CameraController camControl = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID);
                     // The folder format Cam{i:D3} must match the "000" format read back in
                     // RefreshLoadImageCallback.
                     String temperatureFilePath = string.Format("{0}\\{1}\\testK\\Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contents.ObjId, i + 1);
@@ -973,7 +973,7 @@ namespace IIAWebApi.Service
                 var camLayout = contents.CamLayoutInfo.CamLayoutList[i];
                 if (!string.IsNullOrEmpty(camLayout.CameraID))
                 {
-                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID)).StopCameraLive();
+                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID)).StopCameraLive();
                 }
             }
         }

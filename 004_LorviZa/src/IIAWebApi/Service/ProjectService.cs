@@ -181,7 +181,7 @@ namespace IIAWebApi.Service
             var ii = MediaFileHelper.GetThumbnail(curContentPath, 108, 64);
             item = new MediaItemModel(new MediaContent { Thnumbnail = ii.Item3 }, IIATimelineMediaContent);
 
-            if (item.ContentType == ContentsTypes.CONTENTS_IMAGE)
+            if (item.ContentType == ContentsTypes.Image)
             {
                 MediaFileOverview mediaFileOverview = new MediaFileOverview()
                 {
@@ -191,7 +191,7 @@ namespace IIAWebApi.Service
                     Height = item.Height,
                     FileSize = item.FileSize,
                     Name = curContentName,
-                    ContentType = ContentsTypes.CONTENTS_IMAGE
+                    ContentType = ContentsTypes.Image
                 };
 
                 //save media file model
@@ -199,7 +199,7 @@ namespace IIAWebApi.Service
                 MediaFileHelper.GenerateMediaItemModel(mediaFileOverview, ifilePath, mediaFileOverview.ContentId, mediaFileOverview.Name);
             }
 
-            if (item.ContentType == ContentsTypes.CONTENTS_VIDEO)
+            if (item.ContentType == ContentsTypes.Video)
             {
                 MediaFileOverview mediaFileOverview = new MediaFileOverview()
                 {
@@ -211,7 +211,7 @@ namespace IIAWebApi.Service
                     Fps = item.Fps,
                     FileSize = item.FileSize,
                     Name = curContentName,
-                    ContentType = ContentsTypes.CONTENTS_VIDEO
+                    ContentType = ContentsTypes.Video
                 };
 
                 //save media file model
@@ -226,7 +226,7 @@ namespace IIAWebApi.Service
             {
                 ContentsId = curPlaylistId,
                 ContentsName = curPlaylistName,
-                ContentsType = ContentsTypes.CONTENTS_PLAYLIST,
+                ContentsType = ContentsTypes.PlayList,
                 IsLosed = false,
                 ResoutionScale = curContentAspectRatio,
                 SelectedPlayItemListIndex = 0,
@@ -262,7 +262,7 @@ namespace IIAWebApi.Service
 
                 playDuration = (hhDuration * 60 * 60) + (mmDuration * 60) + ssDuration;
 
-                if (content.ContentsType == ContentsTypes.CONTENTS_IMAGE)
+                if (content.ContentsType == ContentsTypes.Image)
                 {
                     var image = CmsDataManager.Default.ImageList.FirstOrDefault(mm => mm.ContentsId == curContentId);
 
