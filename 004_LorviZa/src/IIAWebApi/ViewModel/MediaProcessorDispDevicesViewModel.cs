@@ -1,6 +1,24 @@
+using System.Collections.Generic;
+
 namespace IIAWebApi.ViewModel
 {
+    /// <summary>Request that puts media processor outputs, each with the projector it drives, into the projector layout.</summary>
     public class MediaProcessorDispDevicesViewModel
     {
+        public List<MediaProcessorOutputViewModel> outputs { get; set; } = new List<MediaProcessorOutputViewModel>();
+
+        public class MediaProcessorOutputViewModel
+        {
+            public string id { get; set; } = "";
+
+            public LayoutPositionViewModel layoutPosition { get; set; } = new LayoutPositionViewModel();
+
+            public ProjectorCredentialsViewModel projectorCredentials { get; set; } = new ProjectorCredentialsViewModel();
+        }
+
+        public class ProjectorCredentialsViewModel
+        {
+            public string projId { get; set; } = "";
+        }
     }
 }

@@ -1,0 +1,8 @@
+namespace IIAWebApi.ViewModel
+{
+    /// <summary>Outcomes of an adjustment run.</summary>
+    public class TaskResults
+    {
+        public OperationResult GeometryBlending { get; set; }
+    }
+}
