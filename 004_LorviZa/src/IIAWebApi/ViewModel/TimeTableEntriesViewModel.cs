@@ -8,5 +8,8 @@ namespace IIAWebApi.ViewModel
         public string startTime { get; set; } = "";
 
         public string endTime { get; set; } = "";
+
+        /// <summary>Passed on to the DB server as it came.</summary>
+        public string repeat { get; set; }
     }
 }
