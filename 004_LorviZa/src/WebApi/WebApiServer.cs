@@ -14,6 +14,7 @@ using Microsoft.Extensions.DependencyInjection;
 using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
+using Microsoft.Extensions.Hosting;
 
 namespace LorviZa.WebApi
 {

@@ -153,13 +153,13 @@ public class CMSController : BaseController
                     strPath = vc.ContentsPath;
                     strType = "movie";
                     VideoStreamInformation vsi = vc.VideoStreamList[0];
-                    if (CodecTypeValue.H264 == vsi.CodecType)
+                    if (CodecTypes.H264 == vsi.CodecType)
                         strFormat = "H264";
-                    else if (CodecTypeValue.DSHOW_CODEC_QDATA_H265 == vsi.CodecType)
+                    else if (CodecTypes.HEVC == vsi.CodecType)
                         strFormat = "HEVC";
-                    else if (CodecTypeValue.DXV3 == vsi.CodecType)
+                    else if (CodecTypes.HAP == vsi.CodecType)
                         strFormat = "HAP";
-                    else if (CodecTypeValue.AAC == vsi.CodecType)
+                    else if (CodecTypes.AAC == vsi.CodecType)
                         strFormat = "AAC";
                     else
                         strFormat = "OTHER";

@@ -142,7 +142,7 @@ namespace IIAWebApi.Controllers
 
             var cameraRltInfo = MasterDataManager.Default.GetObject(cameraId) as CameraObject;
 
-            if (File.Exists(filePath))
+            if (System.IO.File.Exists(filePath))
             {
                 destFilePath = filePath;
             }
@@ -582,7 +582,7 @@ namespace IIAWebApi.Controllers
                 ContentAreaListViewModel contentAreaList = new ContentAreaListViewModel();
                 contentAreaList.id = item.ObjId;
                 contentAreaList.name = item.ObjName;
-                contentAreaList.type = item.ContentsOutlineTypes == ContentsOutlineTypes.PROJECTOR ? "Projector" : "MediaProcessor";
+                contentAreaList.type = item.ContentsOutlineTypes == ContentsOutlineTypes.Projector ? "Projector" : "MediaProcessor";
                 foreach (PjLayout pjInfo in item.PjLayoutInfo.PjLayoutList)
                 {
 
@@ -655,7 +655,7 @@ namespace IIAWebApi.Controllers
                 ContentAreaDetailViewModel contentAreaList = new ContentAreaDetailViewModel();
                 contentAreaList.id = item.ObjId;
                 contentAreaList.name = item.ObjName;
-                contentAreaList.type = item.ContentsOutlineTypes == ContentsOutlineTypes.PROJECTOR ? "Projector" : "MediaProcessor";
+                contentAreaList.type = item.ContentsOutlineTypes == ContentsOutlineTypes.Projector ? "Projector" : "MediaProcessor";
                 contentAreaList.configuration.projectorLayout.unitHorizontal = item.PjLayoutInfo.PjLayoutNumH;
                 contentAreaList.configuration.projectorLayout.unitVertical = item.PjLayoutInfo.PjLayoutNumV;
                 contentAreaList.configuration.projectorLayout.stackLayer = item.PjLayoutInfo.PjLayoutNumS;
@@ -1345,7 +1345,7 @@ namespace IIAWebApi.Controllers
                         ObservableCollection<AutoAdjustPageContentModel> pageContents = new ObservableCollection<AutoAdjustPageContentModel>();
                         foreach (AutoAdjustPageContentModel pageContent in autoAdjustHelp.FMPShowDetectGridResult(i, pageContents, contents, (BlackLevelInfo)null, false, -1))
                         {
-                            foreach (CameraInfoArea cameraInfoArea in pageContent.CameraInfoAreas)
+                            foreach (LorviZa.ViewModels.Camera.CameraInfoArea cameraInfoArea in pageContent.CameraInfoAreas)
                             {
                                 detectionRates.Add(new DetectionRate { CameraName = pageContent.Time, Progress = cameraInfoArea.Progress });
                             }
@@ -1427,7 +1427,7 @@ namespace IIAWebApi.Controllers
                 {
                     contentAreaId = contentArea.ObjId,
                     contentAreaName = contentArea.ObjName,
-                    contentAreaType = contentArea.ContentsOutlineTypes == ContentsOutlineTypes.MP ? "MediaProcessor" : "Projector",
+                    contentAreaType = contentArea.ContentsOutlineTypes == ContentsOutlineTypes.FMP ? "MediaProcessor" : "Projector",
                     pjLayoutUnitHorizontal = contentArea.PjLayoutInfo.PjLayoutNumH,
                     pjLayoutUnitVertical = contentArea.PjLayoutInfo.PjLayoutNumV,
                     pjLayoutStackLayer = contentArea.PjLayoutInfo.PjLayoutNumS,
@@ -1926,7 +1926,7 @@ namespace IIAWebApi.Controllers
 
             var cameraRltInfo = MasterDataManager.Default.GetObject(cameraId) as CameraObject ?? new CameraObject();
 
-            if (File.Exists(filePath))
+            if (System.IO.File.Exists(filePath))
             {
                 destFilePath = filePath;
             }

@@ -47,7 +47,7 @@ namespace IIAWebApi.Service
             ResultModel<ContentDetailViewModel> result = new ResultModel<ContentDetailViewModel> { };
 
             IIATimelineMediaContent iIATimelineMedia = TimelineService.Instance.CreateMediaContent(path);
-            if (MediaFileHelper.GetMediaError(iIATimelineMedia, path) != MediaError.NoError)
+            if (MediaFileHelper.GetMediaError(iIATimelineMedia, path) != ErrorCode.None)
             {
                 result.State = CustomizedStatusCode.InternalServerError;
                 result.Message = "Media file codec information is wrong.";

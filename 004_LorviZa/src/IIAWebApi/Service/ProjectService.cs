@@ -170,7 +170,7 @@ namespace IIAWebApi.Service
             var IIATimelineMediaContent = TimelineService.Instance.CreateMediaContent(curContentPath);
 
             var isPathValid = MediaFileHelper.GetMediaError(IIATimelineMediaContent, curContentPath);
-            if (isPathValid != MediaError.NONE)
+            if (isPathValid != ErrorCode.NONE)
             {
                 return;
             }
