@@ -15,7 +15,6 @@ using CommunityToolkit.Mvvm.Messaging;
 
 using IIAController = LorviZa.Controller;
 using IIAServices = LorviZa.Services;
-using GarvoLio = LorviZa.Model;
 using Wpf.Ui;
 using Wpf.Ui.Mvvm.Contracts;
 using LorviZa.Controls;
@@ -1676,7 +1675,7 @@ namespace LorviZa.Views.Windows
             return blnIn;
         }
 
-        private GarvoLio.IIAPoint RotationScreenConvertToPjPosition(GarvoLio.IIAPoint cursorPoint, int pjId)
+        private Model.IIAPoint RotationScreenConvertToPjPosition(Model.IIAPoint cursorPoint, int pjId)
         {
             var res = GetPjResolution(pjId);
             var width = _pjDefaultWidth;
@@ -1698,7 +1697,7 @@ namespace LorviZa.Views.Windows
                     LogUtils.Error(exception);
                 }
             }
-            GarvoLio.IIAPoint point = new GarvoLio.IIAPoint();
+            Model.IIAPoint point = new Model.IIAPoint();
             if (rotation == 0)
             {
                 // Local layout pixels are scaled to the projector's native resolution. For
@@ -1732,9 +1731,9 @@ namespace LorviZa.Views.Windows
             return point;
         }
 
-        private GarvoLio.Resolution GetPjResolution(int id)
+        private Model.Resolution GetPjResolution(int id)
         {
-            GarvoLio.Resolution res = new Resolution();
+            Model.Resolution res = new Resolution();
 
             if (!(IIAController.Controller.MasterDataManager.Default.GetObject(this._objectId) is GarvoLio.Data.ContentsOutlineSimObject content))
             {
@@ -1745,7 +1744,7 @@ namespace LorviZa.Views.Windows
             // ProjectorObject, the resolution stays at its default value.
             id = id / content.PjLayoutInfo.PjLayoutNumS;
             string projectorId = content.PjLayoutInfo.PjLayoutList[id].DevicseID[0];
-            if (IIAController.Controller.MasterDataManager.Default.GetObject(projectorId) is GarvoLio.ProjectorObject projectorObject)
+            if (IIAController.Controller.MasterDataManager.Default.GetObject(projectorId) is Model.ProjectorObject projectorObject)
             {
                 res.Width = (int)projectorObject.ProjectorInfo.ResolutionWidth;
                 res.Height = (int)projectorObject.ProjectorInfo.ResolutionHeight;
@@ -1754,7 +1753,7 @@ namespace LorviZa.Views.Windows
             return res;
         }
 
-        public GarvoLio.IIAPoint NoRotationScreenConvertToPjPosition(GarvoLio.IIAPoint cursorPoint, int pjId)
+        public Model.IIAPoint NoRotationScreenConvertToPjPosition(Model.IIAPoint cursorPoint, int pjId)
         {
             var res = GetPjResolution(pjId);
             var pjInfoJson = _pjLayoutJsonData.pjInfoList?.FirstOrDefault(o => o.pj == pjId);
@@ -1774,7 +1773,7 @@ namespace LorviZa.Views.Windows
                     LogUtils.Error(exception);
                 }
             }
-            GarvoLio.IIAPoint point = new GarvoLio.IIAPoint();
+            Model.IIAPoint point = new Model.IIAPoint();
             // Unlike the rotating version, 90° and 270° only swap which native dimension each axis
             // scales to. The position itself is not transformed.
             if (rotation == 0 || rotation == 180)

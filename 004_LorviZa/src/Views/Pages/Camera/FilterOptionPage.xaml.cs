@@ -15,6 +15,7 @@ using System.Windows.Threading;
 using static LorviZa.ViewModels.Camera.FilterOptionPageViewModel;
 using LorviZa.Model;
 using IIAController;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.Views.Pages.Camera
 {

@@ -21,6 +21,7 @@ using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
+using ContentAreaProjectorAutoAdjustViewModel = LorviZa.ViewModels.Contents.ContentAreaProjectorAutoAdjustViewModel;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -20,6 +20,7 @@ using DataGridTextColumn = System.Windows.Controls.DataGridTextColumn;
 using System.Windows.Media.Animation;
 using System.Threading.Channels;
 using Wpf.Ui.Controls;
+using ContentAreaProjectorAutoAdjustViewModel = LorviZa.ViewModels.Contents.ContentAreaProjectorAutoAdjustViewModel;
 
 namespace LorviZa.Views.Pages.Contents
 {

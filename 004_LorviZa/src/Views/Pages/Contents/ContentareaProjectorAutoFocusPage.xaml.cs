@@ -20,6 +20,7 @@ using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Windows;
 using Wpf.Ui;
 using Wpf.Ui.Controls;
+using ContentAreaProjectorAutoAdjustViewModel = LorviZa.ViewModels.Contents.ContentAreaProjectorAutoAdjustViewModel;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using LorviZa.Common.CommonEnum;
 using Wpf.Ui.Controls;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -12,7 +12,7 @@ using Color = System.Windows.Media.Color;
 using Keyboard = System.Windows.Input.Keyboard;
 using LorviZa.Controls;
 using LorviZa.Common;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using LorviZa.Common;
 using LorviZa.Controls;
 using LorviZa.Model;

@@ -23,7 +23,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using LorviZa.Common.CommonEnum;
 using static LorviZa.ViewModels.Projector.ProjectorMaskingAdjustViewModel;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using Path = System.IO.Path;
 
 namespace LorviZa.Views.Pages.Projector

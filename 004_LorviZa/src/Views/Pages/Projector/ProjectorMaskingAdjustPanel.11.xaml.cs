@@ -16,7 +16,7 @@ using System.Windows.Media.Media3D;
 using Wpf.Ui.Controls;
 using LorviZa.Common.CommonEnum;
 using MenuItem = System.Windows.Controls.MenuItem;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -16,7 +16,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Point = System.Windows.Point;
 using Color = System.Windows.Media.Color;
 using System.Windows.Threading;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using static LorviZa.Controller.ProjectManager;
 using System.Linq;
 using System.Windows.Media.Effects;

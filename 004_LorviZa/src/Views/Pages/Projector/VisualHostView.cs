@@ -4,6 +4,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using LorviZa.Service;
 using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Views.Pages.Projector
 {
