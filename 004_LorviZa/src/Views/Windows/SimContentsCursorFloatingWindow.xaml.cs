@@ -13,7 +13,6 @@ using System.Windows.Media;
 using CommunityToolkit.Mvvm.Messaging;
 
 
-using IIAController = LorviZa.Controller;
 using IIAServices = LorviZa.Services;
 using Wpf.Ui;
 using Wpf.Ui.Mvvm.Contracts;
@@ -1307,13 +1306,13 @@ namespace LorviZa.Views.Windows
                         }
                         if (IIAController.Controller.MasterDataManager.Default.GetObject(id) is FmpObject)
                         {
-                            var fmpController = IIAController.BaseController.GetFmpControllerByOutput(id);
-                            var outputIndex = IIAController.BaseController.GetFmpOutputIndex(id);
+                            var fmpController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(id);
+                            var outputIndex = LorviZa.Controller.BaseController.GetFmpOutputIndex(id);
                             fmpController.SetPanelOuterFrameCameraLink(outputIndex, valueSet);
                         }
                         else
                         {
-                            var _proController = IIAController.ProjectManager.GetInstance().GetController(id) as IIAController.ProjectorController;
+                            var _proController = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as LorviZa.Controller.ProjectorController;
                             if (_proController != null)
                             {
                                 uint color = 0;
@@ -1374,13 +1373,13 @@ namespace LorviZa.Views.Windows
                         }
                         if (IIAController.Controller.MasterDataManager.Default.GetObject(id) is FmpObject)
                         {
-                            var fmpController = IIAController.BaseController.GetFmpControllerByOutput(id);
-                            var outputIndex = IIAController.BaseController.GetFmpOutputIndex(id);
+                            var fmpController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(id);
+                            var outputIndex = LorviZa.Controller.BaseController.GetFmpOutputIndex(id);
                             fmpController.SetDispCursorCameraLink(outputIndex, valueSet, cursors, gridNum);
                         }
                         else
                         {
-                            var proController = IIAController.ProjectManager.GetInstance().GetController(id) as IIAController.ProjectorController;
+                            var proController = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as LorviZa.Controller.ProjectorController;
                             if (proController != null)
                             {
                                 proController.SetDispCursorCameraLink(valueSet, cursors, gridNum);
@@ -1483,14 +1482,14 @@ namespace LorviZa.Views.Windows
                 for (int outputIndex = 0; outputIndex < contents.PjLayoutInfo.PjLayoutList.Count; outputIndex++)
                 {
                     var id = contents.PjLayoutInfo.PjLayoutList[outputIndex].DevicseID[0];
-                    IIAController.BaseController deviceController = null;
+                    LorviZa.Controller.BaseController deviceController = null;
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(id) is FmpObject)
                     {
-                       deviceController = IIAController.BaseController.GetFmpControllerByOutput(id);
+                       deviceController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(id);
                     }
                     else
                     {                       
-                        deviceController = IIAController.ProjectManager.GetInstance().GetController(id);
+                        deviceController = LorviZa.Controller.ProjectManager.GetInstance().GetController(id);
                     }
                     var index = outputIndex;
                     IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
@@ -1515,14 +1514,14 @@ namespace LorviZa.Views.Windows
                 {
                     var pjLayout = contents.PjLayoutInfo.PjLayoutList.FirstOrDefault(o => o.DevicseID[0].Equals(guidInfo.Key));
                     outputindex = contents.PjLayoutInfo.PjLayoutList.IndexOf(pjLayout);
-                    IIAController.BaseController deviceController = null;
+                    LorviZa.Controller.BaseController deviceController = null;
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(guidInfo.Key) is FmpObject)
                     {
-                        deviceController = IIAController.BaseController.GetFmpControllerByOutput(guidInfo.Key);
+                        deviceController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(guidInfo.Key);
                     }
                     else
                     {
-                        deviceController = IIAController.ProjectManager.GetInstance().GetController(guidInfo.Key);
+                        deviceController = LorviZa.Controller.ProjectManager.GetInstance().GetController(guidInfo.Key);
                     }
                     IIACameraLinkCursor[] cursors = new IIACameraLinkCursor[gridNum];
                     
@@ -1883,7 +1882,7 @@ namespace LorviZa.Views.Windows
 
             // The scale is restored from the project's saved camera UI state before the first
             // redraw.
-            _viewModel.Scale = IIAController.ProjectManager.GetInstance().CameraUIInfo.Scale;
+            _viewModel.Scale = LorviZa.Controller.ProjectManager.GetInstance().CameraUIInfo.Scale;
 
             ResetScale();
 

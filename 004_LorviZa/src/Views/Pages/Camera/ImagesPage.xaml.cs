@@ -198,7 +198,7 @@ namespace LorviZa.Views.Pages.Camera
                                 graphPanel.ObjectId = cameraInfo.ObjId;
                                 // The argument tells StartLive whether the camera is a GigE
                                 // device.
-                                graphPanel.StartLive(cameraInfo.CameraInfo.DeviceType == Model.CameraTypes.GigE);
+                                graphPanel.StartLive(cameraInfo.CameraInfo.DeviceType == Model.CameraTypes.GiGE);
                             }
                         }
                         else

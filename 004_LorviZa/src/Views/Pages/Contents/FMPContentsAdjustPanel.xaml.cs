@@ -646,13 +646,13 @@ namespace LorviZa.Views.Pages.Contents
                     rotationState = CamImageRotationTypes.Rotation_0;
                     break;
                 case 90:
-                    rotationState = CamImageRotationTypes.Rotation90;
+                    rotationState = CamImageRotationTypes.Rotation_90;
                     break;
                 case 180:
-                    rotationState = CamImageRotationTypes.Rotation180;
+                    rotationState = CamImageRotationTypes.Rotation_180;
                     break;
                 case 270:
-                    rotationState = CamImageRotationTypes.Rotation270;
+                    rotationState = CamImageRotationTypes.Rotation_270;
                     break;
                 default:
                     break;

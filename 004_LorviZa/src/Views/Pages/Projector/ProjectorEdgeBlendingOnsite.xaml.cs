@@ -534,16 +534,16 @@ public partial class ProjectorEdgeBlendingOnsite : Page
                 // leaves FlipAngle unchanged.
                 switch (projectorObject.ProjectorInfo.ImageDirection)
                 {
-                    case ImageDirectionTypes.Normal:
+                    case ImageDirectionTypes.Landscape:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 0;
                         break;
-                    case ImageDirectionTypes.Rotate180:
+                    case ImageDirectionTypes.Landscape_Flipped:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 180;
                         break;
-                    case ImageDirectionTypes.Rotate90:
+                    case ImageDirectionTypes.Portrait_Clockwise:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 90;
                         break;
-                    case ImageDirectionTypes.Rotate270:
+                    case ImageDirectionTypes.Portrait_Counterclockwise:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 270;
                         break;
                 }

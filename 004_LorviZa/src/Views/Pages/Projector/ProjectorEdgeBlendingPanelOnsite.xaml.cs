@@ -397,7 +397,7 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     _viewModel.FlipAngle = 0;
                 }
-                else if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.Vertical)
+                else if (_projectorObject.ProjectorInfo.ImageDirection == ImageDirectionTypes.VERTICAL)
                 {
                     _viewModel.FlipAngle = 180;
                 }

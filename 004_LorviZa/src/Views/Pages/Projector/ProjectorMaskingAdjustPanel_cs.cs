@@ -257,11 +257,11 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     m_ViewModel.FlipAngle = 180;
                 }
-                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.RIGHT90)
+                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Clockwise)
                 {
                     m_ViewModel.FlipAngle = 90;
                 }
-                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.LEFT90)
+                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Counterclockwise)
                 {
                     m_ViewModel.FlipAngle = 270;
                 }
