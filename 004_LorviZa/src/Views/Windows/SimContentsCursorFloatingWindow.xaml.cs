@@ -1046,7 +1046,7 @@ namespace LorviZa.Views.Windows
             // Normal and Mode2 (rotation 0 and 180) keep landscape 1920×1080 cells. The other
             // modes use portrait 1080×1920 cells, which matches the 90° and 270° rotations in
             // createPjLayoutJson.
-            if (contents.Sim_orientationModeSelectIndex == 0 || contents.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode2)
+            if (contents.Sim_orientationModeSelectIndex == 0 || contents.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 // 通常投写、天地逆
                 _pjDefaultWidth = 1920;
@@ -1924,19 +1924,19 @@ namespace LorviZa.Views.Windows
                         pjInfo.vertical = v;
                         // Only these four modes set a rotation. Any other value leaves the
                         // PjInfoJson default.
-                        if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Normal)
+                        if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape)
                         {
                             pjInfo.rotation = 0;
                         }
-                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode2)
+                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             pjInfo.rotation = 180;
                         }
-                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode1)
+                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_Clockwise)
                         {
                             pjInfo.rotation = 90;
                         }
-                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode3)
+                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_CounterClockwise)
                         {
                             pjInfo.rotation = 270;
                         }
