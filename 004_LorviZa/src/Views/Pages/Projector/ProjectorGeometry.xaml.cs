@@ -376,7 +376,7 @@ namespace LorviZa.Views.Pages.Projector
                 if (history != null)
                 {
                     // Undo goes back to FromPage and redo goes forward to ToPage.
-                    if (history.DataType == UndoDataType.UndoData)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         this.tabctl.SelectedIndex = history.FromPage;
                     }

@@ -18,6 +18,7 @@ using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
+using Messager = LorviZa.ViewModels.Messager;
 
 namespace LorviZa.Views.Pages.Projector
 {

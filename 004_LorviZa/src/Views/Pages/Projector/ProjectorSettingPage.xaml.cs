@@ -14,6 +14,7 @@ using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using LorviZa.ViewModels.Messager;
+using Messager = LorviZa.ViewModels.Messager;
 
 namespace LorviZa.Views.Pages.Projector
 {
