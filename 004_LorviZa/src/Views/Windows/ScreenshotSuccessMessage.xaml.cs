@@ -238,7 +238,7 @@ namespace LorviZa.Views.Windows
             if (owner == null)
                 owner = Application.Current.MainWindow;
             if (string.IsNullOrEmpty(closeButtonText))
-                closeButtonText = "GL_Close".GetLanguageText();
+                closeButtonText = LanguageUtils.GetLanguageText("GL_Close");
             ScreenshotSuccessMessage messageBox = new ScreenshotSuccessMessage(owner, title, content, confirmButtonText, closeButtonText)
             {
                 IsShowMessageContent = true,
@@ -266,11 +266,11 @@ namespace LorviZa.Views.Windows
             if (owner == null)
                 owner = Application.Current.MainWindow;
             if (string.IsNullOrEmpty(closeButtonText))
-                closeButtonText = "GL_Close".GetLanguageText();
+                closeButtonText = LanguageUtils.GetLanguageText("GL_Close");
             // Unlike the overload above, an empty confirm text here becomes the localized export
             // label, so the export button is always offered.
             if (string.IsNullOrEmpty(confirmButtonText))
-                confirmButtonText = "GL_Export".GetLanguageText();
+                confirmButtonText = LanguageUtils.GetLanguageText("GL_Export");
             var messageBox = new ScreenshotSuccessMessage(owner, title, content, confirmButtonText, closeButtonText)
             {
                 IsShowMessageContent = true,
@@ -353,12 +353,12 @@ namespace LorviZa.Views.Windows
         {
             if (owner == null)
                 owner = Application.Current.MainWindow;
-            var title = titleKey.GetLanguageText();
-            var content = contentKey.GetLanguageText();
+            var title = LanguageUtils.GetLanguageText(titleKey);
+            var content = LanguageUtils.GetLanguageText(contentKey);
             // These take resource keys, not display text. An empty confirm key hides the confirm
             // button.
-            var confirmButtonText = string.IsNullOrEmpty(confirmButtonTextKey) ? string.Empty : confirmButtonTextKey.GetLanguageText();
-            var closeButtonText = string.IsNullOrEmpty(closeButtonTextKey) ? "GL_Close".GetLanguageText() : closeButtonTextKey.GetLanguageText();
+            var confirmButtonText = string.IsNullOrEmpty(confirmButtonTextKey) ? string.Empty : LanguageUtils.GetLanguageText(confirmButtonTextKey);
+            var closeButtonText = string.IsNullOrEmpty(closeButtonTextKey) ? LanguageUtils.GetLanguageText("GL_Close") : LanguageUtils.GetLanguageText(closeButtonTextKey);
 
             var messageBox = new ScreenshotSuccessMessage(owner, title, content, confirmButtonText, closeButtonText)
             {
@@ -375,10 +375,10 @@ namespace LorviZa.Views.Windows
         {
             if (owner == null)
                 owner = Application.Current.MainWindow;
-            var title = titleKey.GetLanguageText();
-            var content = contentKey.GetLanguageText();
-            var confirmButtonText = string.IsNullOrEmpty(confirmButtonTextKey) ? string.Empty : confirmButtonTextKey.GetLanguageText();
-            var closeButtonText = string.IsNullOrEmpty(closeButtonTextKey) ? "GL_Close".GetLanguageText() : closeButtonTextKey.GetLanguageText();
+            var title = LanguageUtils.GetLanguageText(titleKey);
+            var content = LanguageUtils.GetLanguageText(contentKey);
+            var confirmButtonText = string.IsNullOrEmpty(confirmButtonTextKey) ? string.Empty : LanguageUtils.GetLanguageText(confirmButtonTextKey);
+            var closeButtonText = string.IsNullOrEmpty(closeButtonTextKey) ? LanguageUtils.GetLanguageText("GL_Close") : LanguageUtils.GetLanguageText(closeButtonTextKey);
 
             var messageBox = new ScreenshotSuccessMessage(owner, title, content, confirmButtonText, closeButtonText)
             {
@@ -403,15 +403,15 @@ namespace LorviZa.Views.Windows
             if (owner == null)
                 owner = Application.Current.MainWindow;
             if (string.IsNullOrEmpty(closeButtonText))
-                closeButtonText = "GL_Close".GetLanguageText();
+                closeButtonText = LanguageUtils.GetLanguageText("GL_Close");
 
 
             //エラーコードに基づいて、エラー情報の辞書からエラーの詳細を取得
             var errorInfo = ErrorCodeHelper.GetErrorInfo(errorCode);
-            var title = errorInfo.Title.GetLanguageText();
-            var contentHappen = errorInfo.HappenInfo.GetLanguageText();
-            var contentCause = errorInfo.CauseInfo.GetLanguageText();
-            var contentApproach = errorInfo.ApproachInfo.GetLanguageText();
+            var title = errorInfo.LanguageUtils.GetLanguageText(Title);
+            var contentHappen = errorInfo.LanguageUtils.GetLanguageText(HappenInfo);
+            var contentCause = errorInfo.LanguageUtils.GetLanguageText(CauseInfo);
+            var contentApproach = errorInfo.LanguageUtils.GetLanguageText(ApproachInfo);
 
             // Content is empty because this dialog shows the error grid instead of the plain text.
             var messageBox = new ScreenshotSuccessMessage(owner, title, "", confirmButtonText, closeButtonText)
@@ -450,16 +450,16 @@ namespace LorviZa.Views.Windows
             if (owner == null)
                 owner = Application.Current.MainWindow;
             if (string.IsNullOrEmpty(closeButtonText))
-                closeButtonText = "GL_Close".GetLanguageText();
+                closeButtonText = LanguageUtils.GetLanguageText("GL_Close");
 
 
             //エラーコードに基づいて、エラー情報の辞書からエラーの詳細を取得
             var errorInfo = ErrorCodeHelper.GetErrorInfo(errorCode);
-            var title = errorInfo.Title.GetLanguageText();
-            var contentHappen = errorInfo.HappenInfo.GetLanguageText();
-            var contentCause = errorInfo.CauseInfo.GetLanguageText();
-            var contentApproach = errorInfo.ApproachInfo.GetLanguageText();
-            var contentCodeStr = "GL_ErrorCode".GetLanguageText();
+            var title = errorInfo.LanguageUtils.GetLanguageText(Title);
+            var contentHappen = errorInfo.LanguageUtils.GetLanguageText(HappenInfo);
+            var contentCause = errorInfo.LanguageUtils.GetLanguageText(CauseInfo);
+            var contentApproach = errorInfo.LanguageUtils.GetLanguageText(ApproachInfo);
+            var contentCodeStr = LanguageUtils.GetLanguageText("GL_ErrorCode");
             var messageBox = new ScreenshotSuccessMessage(owner, title, "", confirmButtonText, closeButtonText)
             {
                 IsShowProgressBar = false,
@@ -537,7 +537,7 @@ namespace LorviZa.Views.Windows
             // Every confirm click opens the export image list window, whichever helper showed this
             // dialog. The dialog closes after that window returns.
             var exportWindow = new Views.Windows.ExportImageListRootWindow();
-            exportWindow.ShowDialogWindow();
+            PopWindowHelper.ShowDialogWindow(exportWindow);
             Close();
         }
 
@@ -550,7 +550,7 @@ namespace LorviZa.Views.Windows
         {
             // An abort is only recognised when the close button shows the localized abort text.
             // Any other close text just returns false.
-            if ((string)closeBtn.Content == "CMS_S_SendM_SendingSAbort".GetLanguageText())
+            if ((string)closeBtn.Content == LanguageUtils.GetLanguageText("CMS_S_SendM_SendingSAbort"))
             {
                 isAbort = true;
             }
