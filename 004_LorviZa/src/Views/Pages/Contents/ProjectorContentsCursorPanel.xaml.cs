@@ -335,7 +335,7 @@ namespace LorviZa.Views.Pages.Contents
                                     // orientation. DePositionTranslate maps each one back to
                                     // (column, row), and row * HorGridNum + column must equal
                                     // CursorID for the result to be applied.
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
                                                     (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
@@ -376,14 +376,14 @@ namespace LorviZa.Views.Pages.Contents
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         IIAPoint pos = new IIAPoint();
                                         var pjPos = _autoGeoBlendController.DePositionTranslate(item.pj, mgrObj.PjLayoutInfo.PjLayoutNumH, mgrObj.PjLayoutInfo.PjLayoutNumV, mgrObj.PjLayoutInfo.PjLayoutNumS, mgrObj.OrientationModeSelectIndex);
-                                        var pjId = pjPos.Y * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.X;
+                                        var pjId = pjPos.ver * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.hor;
                                         ConvertPjPoint2Screen(pjId, new IIAPoint() { X = item.cursor.X, Y = item.cursor.Y }, ref pos);
-                                        cursor.PosX = gridPos.X;
-                                        cursor.PosY = gridPos.Y;
+                                        cursor.PosX = gridPos.hor;
+                                        cursor.PosY = gridPos.ver;
                                         cursor.ScreenCursorPos = pos;
                                         break;
                                     }
@@ -404,7 +404,7 @@ namespace LorviZa.Views.Pages.Contents
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
                                                     (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
@@ -435,14 +435,14 @@ namespace LorviZa.Views.Pages.Contents
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         IIAPoint pos = new IIAPoint();
                                         var pjPos = _autoGeoBlendController.DePositionTranslate(item.pj, mgrObj.PjLayoutInfo.PjLayoutNumH, mgrObj.PjLayoutInfo.PjLayoutNumV, mgrObj.PjLayoutInfo.PjLayoutNumS, mgrObj.OrientationModeSelectIndex);
-                                        var pjId = pjPos.Y * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.X;
+                                        var pjId = pjPos.ver * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.hor;
                                         ConvertPjPoint2Screen(pjId, new IIAPoint() { X = item.cursor.X, Y = item.cursor.Y }, ref pos);
-                                        cursor.PosX = gridPos.X;
-                                        cursor.PosY = gridPos.Y;
+                                        cursor.PosX = gridPos.hor;
+                                        cursor.PosY = gridPos.ver;
                                         cursor.ScreenCursorPos = pos;
                                         break;
                                     }
@@ -463,7 +463,7 @@ namespace LorviZa.Views.Pages.Contents
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
                                                     (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && mgrObj.CamLayoutInfo.CamLayoutNumH >= mgrObj.CamLayoutInfo.CamLayoutNumV) ||
@@ -496,14 +496,14 @@ namespace LorviZa.Views.Pages.Contents
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         IIAPoint pos = new IIAPoint();
                                         var pjPos = _autoGeoBlendController.DePositionTranslate(item.pj, mgrObj.PjLayoutInfo.PjLayoutNumH, mgrObj.PjLayoutInfo.PjLayoutNumV, mgrObj.PjLayoutInfo.PjLayoutNumS, mgrObj.OrientationModeSelectIndex);
-                                        var pjId = pjPos.Y * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.X;
+                                        var pjId = pjPos.ver * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.hor;
                                         ConvertPjPoint2Screen(pjId, new IIAPoint() { X = item.cursor.X, Y = item.cursor.Y }, ref pos);
-                                        cursor.PosX = gridPos.X;
-                                        cursor.PosY = gridPos.Y;
+                                        cursor.PosX = gridPos.hor;
+                                        cursor.PosY = gridPos.ver;
                                         cursor.ScreenCursorPos = pos;
                                         break;
                                     }
@@ -524,14 +524,14 @@ namespace LorviZa.Views.Pages.Contents
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
-                                    if (gridPos.Y * _viewModel.HorGridNum + gridPos.X == cursor.CursorID)
+                                    if (gridPos.ver * _viewModel.HorGridNum + gridPos.hor == cursor.CursorID)
                                     {
                                         IIAPoint pos = new IIAPoint();
                                         var pjPos = _autoGeoBlendController.DePositionTranslate(item.pj, mgrObj.PjLayoutInfo.PjLayoutNumH, mgrObj.PjLayoutInfo.PjLayoutNumV, mgrObj.PjLayoutInfo.PjLayoutNumS, mgrObj.OrientationModeSelectIndex);
-                                        var pjId = pjPos.Y * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.X;
+                                        var pjId = pjPos.ver * mgrObj.PjLayoutInfo.PjLayoutNumH + pjPos.hor;
                                         ConvertPjPoint2Screen(pjId, new IIAPoint() { X = item.cursor.X, Y = item.cursor.Y }, ref pos);
-                                        cursor.PosX = gridPos.X;
-                                        cursor.PosY = gridPos.Y;
+                                        cursor.PosX = gridPos.hor;
+                                        cursor.PosY = gridPos.ver;
                                         cursor.ScreenCursorPos = pos;
                                         break;
                                     }
