@@ -3,12 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Battlehub.RTCommon;
 using Battlehub.Utils;
-using LorviZa.Log;
 using LorviZa.Model;
-using LorviZa.UIObject;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
+using LorviZa.Service;
 
 namespace LorviZa.View3D
 {
@@ -156,7 +155,7 @@ namespace LorviZa.View3D
         public override void Tick()
         {
             base.Tick();
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 SurfaceTick(surfaceInterval);
             }
@@ -466,7 +465,7 @@ namespace LorviZa.View3D
         {
             var go = new GameObject("component");
             projector = go.AddComponent<Light>();
-            projector.type = LightType.Spot;
+            projector.type = UnityEngine.LightType.Spot;
             projector.intensity = 10;
             projector.range = 1000;
             projector.cookie = cookie;
@@ -491,7 +490,7 @@ namespace LorviZa.View3D
                     projector.intensity = 15;
                     projector.enabled = m_data.AppearanceObject.dispProjectionArea && !data.Hide;
                     break;
-                case EditModeType.EDIT:
+                case EditModeType.Edit:
                     SetIlluminance(m_data.AppearanceObject.illuminance);
                     projector.enabled = !data.Hide;
                     break;
@@ -503,7 +502,7 @@ namespace LorviZa.View3D
 
         private void CalculateProjectiveRatioDef()
         {
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 CalculateProjectiveRatio();
             }
@@ -717,7 +716,7 @@ namespace LorviZa.View3D
             if (projector)
             {
                 m_data.AppearanceObject.illuminance = illuminance;
-                if (editModeType == EditModeType.EDIT)//シミュレーションのみ
+                if (editModeType == EditModeType.Edit)//シミュレーションのみ
                 {
                     // illuminance is a percentage (100 = nominal). Intensity is only recomputed in
                     // EDIT mode, but the value is stored in every mode.
@@ -732,7 +731,7 @@ namespace LorviZa.View3D
         {
             if (projector)
             {
-                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                 {
                     // A standard lens converts the zoom value to a throw ratio. A fisheye ignores
                     // non-positive zoom and keeps the previous value.
@@ -752,7 +751,7 @@ namespace LorviZa.View3D
             m_data.AdjustInfo.LensShiftH = shifth;
             if (projector)
             {
-                translationX = m_data.AdjustInfo.LensShiftH / 100f;
+                translationX = (float)(m_data.AdjustInfo.LensShiftH / 100f);
                 calcDataFisheye.LensShiftH = translationX;
                 CalculateProjectiveRatioDef();
             }
@@ -766,7 +765,7 @@ namespace LorviZa.View3D
                 // Shift is given in percent: 25 becomes 0.25 of the native image. The lens's
                 // vertical offset is added so that the frame and the LensShiftVp polygon share one
                 // frame.
-                translationY = m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV;
+                translationY = (float)(m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV);
                 calcDataFisheye.LensShiftV = translationY;
                 CalculateProjectiveRatioDef();
             }
@@ -784,7 +783,7 @@ namespace LorviZa.View3D
             try
             {
                 // Conversion failure falls back to a ratio of 1 rather than leaving a stale value.
-                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     projectiveRatio = GetCaluclateProjectiveRatio(lensType, System.Convert.ToSingle(lensType.Zoom));
                 else
                     projectiveRatio = System.Convert.ToSingle(lensType.Zoom);
@@ -804,10 +803,10 @@ namespace LorviZa.View3D
                 localLensShiftVps[i].y = m_data.ProjectorAndLensTypeObject.LensShiftVp[i].y + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV;
             }
 
-            translationY = m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV;
-            translationX = m_data.AdjustInfo.LensShiftH / 100f;
+            translationY = (float)(m_data.AdjustInfo.LensShiftV / 100f + m_data.ProjectorAndLensTypeObject.LensShiftOffsetV);
+            translationX = (float)(m_data.AdjustInfo.LensShiftH / 100f);
 
-            bool tmpFish = m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FISHEYE;
+            bool tmpFish = m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FisheyeLens;
 
             if (isLensFisheye != tmpFish)
             {
@@ -821,7 +820,7 @@ namespace LorviZa.View3D
             }
 
 
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FISHEYE)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.FisheyeLens)
             {
                 projectiveRatio = 1;
                 panelSizeFisheye.Diagonal = m_data.ProjectorAndLensTypeObject.PanelDiagonal;
@@ -891,7 +890,7 @@ namespace LorviZa.View3D
                 {
                     if (projector != null)
                     {
-                        if (editModeType == EditModeType.EDIT)
+                        if (editModeType == EditModeType.Edit)
                         {
                             if (data.Hide == false)
                             {
@@ -2329,7 +2328,7 @@ namespace LorviZa.View3D
                         projector.intensity = 15;
                         projector.enabled = m_data.AppearanceObject.dispProjectionArea && !data.Hide;
                         break;
-                    case EditModeType.EDIT:
+                    case EditModeType.Edit:
                         SetIlluminance(m_data.AppearanceObject.illuminance);
                         projector.enabled = !data.Hide;
                         break;
@@ -2522,7 +2521,7 @@ namespace LorviZa.View3D
                 GameObject.DestroyImmediate(projectorModel, true);
             }
 
-            projectorModel = StructurePrefabManager.Instance.CreateStructurePrefabImport(mlInfo);
+            projectorModel = StructurePrefabManager.Instance.CreateStructurePrefabImport(mlInfo, false, null, null);
             projectorModel.name = "ProjectorModel";
             projectorModel.transform.SetParent(_model.transform);
             projectorModel.transform.localRotation = Quaternion.identity;
@@ -2669,7 +2668,7 @@ namespace LorviZa.View3D
             // bottom-left, with the origin at index 4. The fisheye branch reorders its samples
             // into the same ring.
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 float width = 10;
                 float im_width = width / projectiveRatio;
@@ -3025,7 +3024,7 @@ namespace LorviZa.View3D
             }
 
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 //set 5 points of stage
                 float width = 10;
@@ -3101,7 +3100,7 @@ namespace LorviZa.View3D
             Vector3 posx = GeoVs[GeoGridX - 1];
             Vector3 posxy = GeoVs[GeoGridX * GeoGridY - 1];
             Vector3 posy = GeoVs[GeoGridX * (GeoGridY - 1)];
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
 
                 // Standard lens: the normalised x runs right from corner 0 and y runs down from it
@@ -3171,7 +3170,7 @@ namespace LorviZa.View3D
         {
             Vector3[] posw5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
 
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 float width = 10;
                 float im_width = width / projectiveRatio;
@@ -3272,7 +3271,7 @@ namespace LorviZa.View3D
             }
 
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 //set 5 points of stage
                 float width = 10;
@@ -3365,7 +3364,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);
@@ -3398,7 +3397,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);
@@ -3433,7 +3432,7 @@ namespace LorviZa.View3D
         public List<List<Vector3>> GetNoGrid()
         {
             Vector3[] pos5 = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+            if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
             {
                 //set 5 points of stage
                 float width = 10;
@@ -3522,7 +3521,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);
@@ -3556,7 +3555,7 @@ namespace LorviZa.View3D
                 {
                     int num = y_idx[y] * GeoGridX + x_idx[x];
                     Vector3 pos = GeoVs[num];
-                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.STANDARD)
+                    if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
                         pos.y = pos5[0].y - (pos.y) * Mathf.Abs(pos5[2].y - pos5[0].y);

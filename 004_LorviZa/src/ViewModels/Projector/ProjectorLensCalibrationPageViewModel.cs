@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Common;
 using LorviZa.Common.CommonEnum;
 using LorviZa.Controller;
-using LorviZa.Controller.LensController;
+using static LorviZa.Controller.LensController;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;
@@ -14,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
+using System;
 
 namespace LorviZa.ViewModels.Projector
 {
