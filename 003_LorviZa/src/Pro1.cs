@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorviZa.Common;
-using LorviZa.Controller;
-using LorviZa.Module.Object;
 using LorviZa.Model;
-using LorviZa.Utility;
+using IndieMarc.TriplanarTerrain;
+using RenderHeads.Media.AVProMovieCapture;
 /// <summary>
 /// 投射比、レンズシフトを使って、動的にレンダリングテクスチャを生成する。
 /// </summary>

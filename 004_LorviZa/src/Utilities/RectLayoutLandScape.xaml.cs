@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using LorviZa.Model;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels;
 using LorviZa.Views.Windows;
@@ -20,6 +19,7 @@ using System.Windows.Media;
 using GarvoLio.Data;
 using IIAController.Controller;
 using System.Buffers;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.Utilities
 {
@@ -567,8 +567,8 @@ namespace LorviZa.Utilities
 
                                 if (!string.IsNullOrEmpty(currentDeviceId))
                                 {
-                                    ProjectorController currentAreaDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, currentDeviceId) as ProjectorController;
-                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, data.DeviceID) as ProjectorController;
+                                    ProjectorController currentAreaDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, currentDeviceId) as ProjectorController;
+                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, data.DeviceID) as ProjectorController;
 
                                     if (currentAreaDevice.iiaPjDevice != null && newPjDevice.iiaPjDevice != null)
                                     {
@@ -601,7 +601,7 @@ namespace LorviZa.Utilities
                                 }
                                 else
                                 {
-                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, data.DeviceID) as ProjectorController;
+                                    ProjectorController newPjDevice = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, data.DeviceID) as ProjectorController;
                                     if (!IsSimProjector)
                                     {
                                         if (newPjDevice.iiaPjDevice == null)

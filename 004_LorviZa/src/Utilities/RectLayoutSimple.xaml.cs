@@ -11,7 +11,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Media.Animation;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.Messaging;
@@ -20,7 +19,7 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Models;
 using Wpf.Ui;
-using static LorviZa.Configs.DeviceConfigs;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Utilities
 {
@@ -550,13 +549,13 @@ namespace LorviZa.Utilities
                                     // parent is one of this content area's layouts. The list is
                                     // then sorted by ObjNumId, so the lowest-numbered projector
                                     // already registered to a layout becomes the reference one.
-                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(false).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.PROJECTOR);
+                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(false).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Projector);
                                 }
                                 else if (IsSimProjector)
                                 {
                                     List<ContentsOutlineSimObject> contentsOutlineSimList = IIAController.Controller.MasterDataManager.Default.ContentAreaSimList(true);
                                     contentsOutlineSimObject = contentsOutlineSimList.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(_viewModel.PjLayoutId)));
-                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineSimObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.PROJECTOR);
+                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineSimObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Projector);
 
                                 }
                                 allObject = allObject.OrderBy(x => x.ObjNumId).ToList();
@@ -589,8 +588,8 @@ namespace LorviZa.Utilities
                                     }
                                     if (!string.IsNullOrEmpty(parentId))
                                     {
-                                        ProjectorController parentController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, parentId) as ProjectorController;
-                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, devItem.DeviceID) as ProjectorController;
+                                        ProjectorController parentController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, parentId) as ProjectorController;
+                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, devItem.DeviceID) as ProjectorController;
                                         // Both controllers must expose the same kind of device,
                                         // both real or both virtual. A mixed pair or a missing
                                         // device falls to the connection error.
@@ -631,7 +630,7 @@ namespace LorviZa.Utilities
                                         // nothing to compare against. The only check is that the
                                         // dragged projector has a device of the kind this box
                                         // uses.
-                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, devItem.DeviceID) as ProjectorController;
+                                        ProjectorController draggingController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, devItem.DeviceID) as ProjectorController;
                                         if (!IsSimProjector)
                                         {
                                             if (draggingController.iiaPjDevice == null)

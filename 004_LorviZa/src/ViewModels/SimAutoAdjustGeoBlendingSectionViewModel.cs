@@ -919,7 +919,7 @@ namespace LorviZa.ViewModels
                                         foreach (var adjustDataList in projectorObj.AdjustInfo.WarpHistoryList[i]
                                                      .AdjustDataList)
                                         {
-                                            if (adjustDataList.AdjustDataType == AdjustDataTypes.Geometory)
+                                            if (adjustDataList.AdjustDataType == AdjustDataTypes.WarpData)
                                             {
                                                 hasGeoData = true;
                                                 break;
@@ -929,7 +929,7 @@ namespace LorviZa.ViewModels
                                         if (!hasGeoData)
                                         {
                                             var geoData = new WarpAdjustData();
-                                            geoData.AdjustDataType = AdjustDataTypes.Geometory;
+                                            geoData.AdjustDataType = AdjustDataTypes.WarpData;
                                             geoData.IsGeoEnable = 1;
                                             projectorObj.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(geoData);
                                         }
@@ -1969,7 +1969,7 @@ namespace LorviZa.ViewModels
 
             DrawCursorMessage drawCursorMessage = new DrawCursorMessage();
             drawCursorMessage.ContentID = contents.ObjId;
-            drawCursorMessage.CoordinateType = (CoordinateType)Coordinate;
+            drawCursorMessage.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
             var _mode = Coordinate;
 
             int id = 0;
@@ -1992,7 +1992,7 @@ namespace LorviZa.ViewModels
             drawCursorMessage.ShowImage = imagePath;
             drawCursorMessage.CursorRange = new Rect(new Point(0.1, 0.1), new Point(0.9, 0.9));
             drawCursorMessage.ShowGrid = true;
-            drawCursorMessage.ScreenType = (ScreenType)ScreenType;
+            drawCursorMessage.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             drawCursorMessage.CursorVerNum = VerGridNum;
             drawCursorMessage.CursorHorNum = HorGridNum;
             drawCursorMessage.ShowCursor = true;

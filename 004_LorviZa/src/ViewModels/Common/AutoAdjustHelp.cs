@@ -22,11 +22,11 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Windows.Controls;
 using LorviZa.Views;
-using static PresentationForm.HeaderListItem;
 using MessageBox = System.Windows.MessageBox;
-using DetectGridManual = LorviZa.Views.DetectGridManual;
 using System.Net.NetworkInformation;
 using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
+using IIA;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Common
 {

@@ -19,6 +19,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -1320,7 +1321,7 @@ namespace LorviZa.ViewModels.Contents
         {
             IsInit = true;
             DrawCursorMessage message = new DrawCursorMessage();
-            message.CoordinateType = (CoordinateType)Coordinate;
+            message.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
 
             if (Coordinate == 0)
             {
@@ -1345,7 +1346,7 @@ namespace LorviZa.ViewModels.Contents
                 message.ShowGrid = true;
             }
 
-            message.ScreenType = (ScreenType)ScreenType;
+            message.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             message.CursorVerNum = VerGridNum;
             message.CursorHorNum = HorGridNum;
             message.ShowCursor = true;

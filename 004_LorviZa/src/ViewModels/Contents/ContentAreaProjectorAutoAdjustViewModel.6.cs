@@ -5,7 +5,7 @@ using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
-using LorviZa.ViewModels.Camera.CheckPointResult;
+using static LorviZa.ViewModels.Camera.CheckPointResult;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
 using System;
@@ -16,9 +16,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Common;
-using static LorviZa.Service.IIACameraCommand;
-using static LorviZa.ViewModels.Common.LicensePopupModel;
-using static LorviZa.ViewModels.Contents.ContentAreaModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -217,7 +214,7 @@ namespace LorviZa.ViewModels.Contents
                                     valueName = pair.Key
                                 };
 
-                                controller.SetCustomCommand(VisualProtocolTypes.NEW_PROTOCOL,
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                     "SCREEN SETTING", "SCREEN SETTING",
                                     screenSettingValue);
                                 break;

@@ -17,7 +17,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
-using MessageBox = Wpf.Ui.Controls.MessageBox;
 using Visibility = System.Windows.Visibility;
 using Wpf.Ui.Common;
 using IIAController.Controller;
@@ -202,7 +201,7 @@ namespace LorviZa.ViewModels.Contents
                 ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents);
                 if (ExposureInfoOutPutResults.ToList().Where(x => !string.IsNullOrEmpty(x.ResultErrorCodel)).ToList().Count > 0)
                 {
-                    IIA.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CAM_ExposureErrorCode);
+                    LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CAM_ExposureErrorCode);
                     // A partial failure still counts as done, as long as fewer areas failed than
                     // the total.
                     if (ExposureInfoOutPutResults.ToList().Where(x => !string.IsNullOrEmpty(x.ResultErrorCodel)).ToList().Count < ExposureInfoOutPutResults.Count())
@@ -327,11 +326,11 @@ namespace LorviZa.ViewModels.Contents
                                                     // error.
                                                     if (result == 1001)
                                                     {
-                                                        IIA.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_AutoLayoutErrorCode);
+                                                        LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_AutoLayoutErrorCode);
                                                     }
                                                     else if (!string.IsNullOrEmpty(errorMessage))
                                                     {
-                                                        IIA.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_UnexpectedErrorCode);
+                                                        LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_UnexpectedErrorCode);
                                                     }
                                                     else
                                                     {
@@ -453,7 +452,7 @@ namespace LorviZa.ViewModels.Contents
                             if (item.Key.Trim().Contains(deviceScreenRatio))
                             {
                                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet() { valueIdx = item.Value, valueName = item.Key };
-                                controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING", valueSet);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", valueSet);
                                 break;
                             }
                         }
@@ -704,7 +703,7 @@ namespace LorviZa.ViewModels.Contents
             }
             if (!IsSupportAFTestPattern)
             {
-                IIA.Views.Windows.MessageBoxWindow.ShowInfoDialog(null, "NM_O_PJ_AF_Information_Tite", "NM_O_PJ_AF_Information_Content");
+                LorviZa.Views.Windows.MessageBoxWindow.ShowInfoDialog(null, "NM_O_PJ_AF_Information_Tite", "NM_O_PJ_AF_Information_Content");
                     
             }
 
@@ -819,10 +818,10 @@ namespace LorviZa.ViewModels.Contents
 
                             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                             valueSet.valueIdx = 0;
-                            controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN1, "DISPLAY GLID", "DISPLAY GLID - ON_OFF", valueSet);
-                            controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN1, "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", valueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DISPLAY GLID", "DISPLAY GLID - ON_OFF", valueSet);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", valueSet);
                             int input = 0;
-                            controller.InputSelectController.GetInputSignalSelected(out input);
+                            controller.InputSelectController.GetInputSignalSelected(ref input);
                             valueSet = new IIAPjCmdValueSet() { valueIdx = input };
                             // Every step saves the current value under a fixed key, then forces a
                             // neutral value. RestoreProjectorSettingAfterAutoFocus replays only
@@ -882,7 +881,7 @@ namespace LorviZa.ViewModels.Contents
                                 setValue.valueIdx = 0;
                                 controller.SetGeometoryMode(setValue);
                             }
-                            getValue = controller.GetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "EDGE BLENDING", "EDGE BLENDING");
+                            getValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                             if (getValue != null)
                             {
                                 if (settings.ContainsKey("EB"))
@@ -894,10 +893,10 @@ namespace LorviZa.ViewModels.Contents
                                     settings.Add("EB", getValue.Value);
                                 }
                                 setValue.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "EDGE BLENDING", "EDGE BLENDING", setValue);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setValue);
                             }
                             // get/set blanking
-                            getValue = controller.GetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "BLANKING", "CUSTOM MASKING");
+                            getValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
                             if (getValue != null)
                             {
                                 if (settings.ContainsKey("Masking"))
@@ -909,14 +908,14 @@ namespace LorviZa.ViewModels.Contents
                                     settings.Add("Masking", getValue.Value);
                                 }
                                 setValue.valueIdx = 0;
-                                controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "BLANKING", "CUSTOM MASKING", setValue);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setValue);
                             }
 
                             if (controller.IsSupportDeviceType_QPD())
                             {
                                 // `input` is reused here as the out target for the current QPD
                                 // value. It no longer holds the input selection.
-                                controller.GetProjectorQPD(out input);
+                                controller.GetProjectorQPD(ref input);
                                 valueSet = new IIAPjCmdValueSet() { valueIdx = input };
                                 if (settings.ContainsKey("QPD"))
                                 {
@@ -930,7 +929,7 @@ namespace LorviZa.ViewModels.Contents
                             }
                             // The current screen setting is saved before the step below overwrites
                             // it with the device's native aspect.
-                            getValue = controller.GetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING");
+                            getValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING");
                             if (getValue != null)
                             {
                                 if (settings.ContainsKey("ScreenSetting"))
@@ -971,7 +970,7 @@ namespace LorviZa.ViewModels.Contents
                                     if (item.Key.Trim().Contains(deviceScreenRatio))
                                     {
                                         setValue = new IIAPjCmdValueSet() { valueIdx = item.Value, valueName = item.Key };
-                                        controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING", setValue);
+                                        controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", setValue);
                                         break;
                                     }
                                 }
@@ -1054,15 +1053,15 @@ namespace LorviZa.ViewModels.Contents
                                 }
                                 if (settings.ContainsKey("EB"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "EDGE BLENDING", "EDGE BLENDING", settings["EB"]);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", settings["EB"]);
                                 }
                                 if (settings.ContainsKey("Masking"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "BLANKING", "CUSTOM MASKING", settings["Masking"]);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", settings["Masking"]);
                                 }
                                 if (settings.ContainsKey("ScreenSetting"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.Lorvolin_GEN3, "SCREEN SETTING", "SCREEN SETTING", settings["ScreenSetting"]);
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "SCREEN SETTING", "SCREEN SETTING", settings["ScreenSetting"]);
                                 }
                             }));
                         }

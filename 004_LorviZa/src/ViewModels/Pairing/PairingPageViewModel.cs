@@ -18,10 +18,8 @@ using LorviZa.Views.Windows;
 using SharpCompress.Archives;
 using System.Runtime.InteropServices;
 using static LorviZa.Controller.ProjectManager;
-using static LorviZa.Utilities.LocalUser;
 using IIAController.Controller;
 using GarvoLio.Enumeration;
-using Appearance = Wpf.Ui.Controls.Appearance;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using LorviZa.Model;
 using LorviZa.Utilities;
@@ -31,7 +29,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Views.Pages;
 
 using MessageBox = System.Windows.MessageBox;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using Newtonsoft.Json;
 using LorviZa.Common;
 using LorviZa.Service;
@@ -94,17 +92,17 @@ namespace LorviZa.ViewModels.Pairing
         [RelayCommand]
         public void Loaded()
         {
-            if (ObjectTypes == ObjectTypes.CAMERA)
+            if (ObjectTypes == ObjectTypes.Camera)
             {
                 InitializeCameraData();
             }
-            else if (ObjectTypes == ObjectTypes.PJ)
+            else if (ObjectTypes == ObjectTypes.Projector)
             {
                 InitializePJData();
                 // All outputs start black. Selecting a node later makes only that one white.
                 SetProjectorTestPattern("Black");
             }
-            else if (ObjectTypes == ObjectTypes.FMP)
+            else if (ObjectTypes == ObjectTypes.Fmp)
             {
                 InitializeFMPData();
                 SetProjectorTestPattern("Black");
@@ -144,15 +142,15 @@ namespace LorviZa.ViewModels.Pairing
                 if (selectedItem != null)
                 {
                     SelectedItem = selectedItem;
-                    if (selectedItem.DeviceType == ObjectTypes.PJ)
+                    if (selectedItem.DeviceType == ObjectTypes.Projector)
                     {
                         SelectProjector(selectedItem.ObjectID);
                     }
-                    else if (selectedItem.DeviceType == ObjectTypes.CAMERA)
+                    else if (selectedItem.DeviceType == ObjectTypes.Camera)
                     {
 
                     }
-                    else if (selectedItem.DeviceType == ObjectTypes.FMP)
+                    else if (selectedItem.DeviceType == ObjectTypes.Fmp)
                     {
                         SelectFmpOutput(selectedItem.ObjectID);
                     }
@@ -339,7 +337,7 @@ namespace LorviZa.ViewModels.Pairing
             ProgressBarWindow.ShowDialog(() =>
             {
                 List<Task> taskList = new List<Task>();
-                if (ObjectTypes == ObjectTypes.FMP)
+                if (ObjectTypes == ObjectTypes.Fmp)
                 {
                     foreach (var item in MasterDataManager.Default.FmpOutputList)
                     {
@@ -354,7 +352,7 @@ namespace LorviZa.ViewModels.Pairing
                         }
                     }
                 }
-                else if (ObjectTypes == ObjectTypes.PJ)
+                else if (ObjectTypes == ObjectTypes.Projector)
                 {
                     foreach (var item in MasterDataManager.Default.ProjectorList)
                     {
@@ -458,7 +456,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
                     tree.DeviceName = objectInfo.ObjName + "(" + projectorObject.ProjectorInfo.IpAddress + ")";
                     tree.IpAddress = projectorObject.ProjectorInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.PJ;
+                    tree.DeviceType = ObjectTypes.Projector;
                     tree.ShowInfoIcon = true;
                     tree.IsSupportPairing = projectorObject.IsSupportPairing;
                     tree.PairingIsEnabled = projectorObject.PairingIsEnabled;
@@ -499,7 +497,7 @@ namespace LorviZa.ViewModels.Pairing
                         firstNode.ObjectID = tmpOutputObject.ObjId;
                         firstNode.DeviceName = tmpOutputObject.ObjName + "(" + tmpOutputObject.FmpInfo.IpAddress + ")";
                         firstNode.IpAddress = tmpOutputObject.FmpInfo.IpAddress;
-                        firstNode.DeviceType = ObjectTypes.FMP;
+                        firstNode.DeviceType = ObjectTypes.Fmp;
                         firstNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                         firstNode.IsSupportPairing = tmpOutputObject.IsSupportPairing;
                         firstNode.PairingIsEnabled = tmpOutputObject.PairingIsEnabled;
@@ -534,7 +532,7 @@ namespace LorviZa.ViewModels.Pairing
                     tree.ObjectID = tmpOutputObject.ObjId;
                     tree.DeviceName = tmpOutputObject.ObjName + "(" + tmpOutputObject.FmpInfo.IpAddress + ")";
                     tree.IpAddress = tmpOutputObject.FmpInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.FMP;
+                    tree.DeviceType = ObjectTypes.Fmp;
                     tree.IsSupportPairing = tmpOutputObject.IsSupportPairing;
                     tree.PairingIsEnabled = tmpOutputObject.PairingIsEnabled;
                     tree.PairingType = tmpOutputObject.PairingType;
@@ -566,7 +564,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
                     tree.DeviceName = objectInfo.ObjName + "(" + cameraObject.CameraInfo.IpAddress + ")";
                     tree.IpAddress = cameraObject.CameraInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.CAMERA;
+                    tree.DeviceType = ObjectTypes.Camera;
                     tree.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                     tree.IsSupportPairing = cameraObject.IsSupportPairing;
                     tree.PairingIsEnabled = cameraObject.PairingIsEnabled;
@@ -623,17 +621,17 @@ namespace LorviZa.ViewModels.Pairing
         {
             if (SelectedItem != null)
             {
-                if (ObjectTypes == ObjectTypes.CAMERA)
+                if (ObjectTypes == ObjectTypes.Camera)
                 {
                     CameraExport(SelectedItem);
                 }
-                else if (ObjectTypes == ObjectTypes.PJ)
+                else if (ObjectTypes == ObjectTypes.Projector)
                 {
                     ProjectorExport(SelectedItem);
                 }
-                else if (ObjectTypes == ObjectTypes.FMP)
+                else if (ObjectTypes == ObjectTypes.Fmp)
                 {
-                    if (SelectedItem.DeviceType == ObjectTypes.FMP)
+                    if (SelectedItem.DeviceType == ObjectTypes.Fmp)
                     {
                         FMPOutPutExport(SelectedItem);
                     }
@@ -950,7 +948,7 @@ namespace LorviZa.ViewModels.Pairing
         /// </summary>
         private void UnPairingSim()
         {
-            if (ObjectTypes == ObjectTypes.CAMERA)
+            if (ObjectTypes == ObjectTypes.Camera)
             {
                 // Only simulated objects, those with Is3DObject true, are searched. The onsite
                 // side is updated by the caller.
@@ -965,7 +963,7 @@ namespace LorviZa.ViewModels.Pairing
                     WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
                 }
             }
-            else if (ObjectTypes == ObjectTypes.PJ)
+            else if (ObjectTypes == ObjectTypes.Projector)
             {
                 var pairingtarget = MasterDataManager.Default.ProjectorList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
@@ -978,7 +976,7 @@ namespace LorviZa.ViewModels.Pairing
                     WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
                 }
             }
-            else if (ObjectTypes == ObjectTypes.FMP)
+            else if (ObjectTypes == ObjectTypes.Fmp)
             {
                 var pairingtarget = MasterDataManager.Default.FmpOutputList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
@@ -1186,7 +1184,7 @@ namespace LorviZa.ViewModels.Pairing
                     sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] = motoEBData.DeepClone();
                     EdgeBlendingAdjustData sakiEBData = (EdgeBlendingAdjustData)sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0];
                     pjCmdValueSet.valueIdx = 1;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
 
                     //Clear historical edge blending files first
                     try
@@ -1251,7 +1249,7 @@ namespace LorviZa.ViewModels.Pairing
                         ((EdgeBlendingAdjustData)sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0]).EbSetting.Enable = false;
                     }
                     pjCmdValueSet.valueIdx = 0;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
                 }
 
                 #endregion
@@ -1314,7 +1312,7 @@ namespace LorviZa.ViewModels.Pairing
                     sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0] = motoMaskData.DeepClone();
                     MaskAdjustData sakiMaskData = (MaskAdjustData)sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0];
                     pjCmdValueSet.valueIdx = 1;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
 
                     //Clear historical Blanking files first
                     try
@@ -1390,7 +1388,7 @@ namespace LorviZa.ViewModels.Pairing
                         ((MaskAdjustData)sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0]).MaskSetting.Enable = false;
                     }
                     pjCmdValueSet.valueIdx = 0;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
                 }
 
                 #endregion
@@ -2186,7 +2184,7 @@ namespace LorviZa.ViewModels.Pairing
                 pjCmdValueSet = new IIAPjCmdValueSet();
 
                 pjCmdValueSet.valueIdx = 0;
-                OutPutPairingController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", pjCmdValueSet);
+                OutPutPairingController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", pjCmdValueSet);
             }
         }
 

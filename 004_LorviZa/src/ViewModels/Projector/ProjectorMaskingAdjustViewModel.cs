@@ -28,7 +28,6 @@ using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using ArrowPolygon = LorviZa.Controls.ArrowPolygon;
 using System;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using System.Linq;
@@ -623,7 +622,7 @@ namespace LorviZa.ViewModels.Projector
                 }
                 _pjController.ImportMaskLine((PjStorageType)SaveInIndex, lineMaskInfoList, isLineEnable, isLineInvert);
                 // The valueIdx is the same 1-based slot the picture and lines were stored in.
-                _pjController.SetCustomCommand(VisualProtocolTypes.PANA_ASCII,
+                _pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                     "BLANKING", "CUSTOM MASKING",
                     new IIAPjCmdValueSet { valueIdx = SaveInIndex });
             }

@@ -21,6 +21,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.PlayList;
 using LorviZa.Views.Windows;
 using ErrorCode = LorviZa.Utilities.ErrorCode;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.CMS.Playlist;
 
@@ -241,7 +242,7 @@ internal partial class EditPlaylistLeftPanelViewModel : ObservableRecipient
             model.IsLosed = !iIAMediaContent.IsExist();
 
 
-            if (model.ContentType == ContentsTypes.Photo)
+            if (model.ContentType == ContentsTypes.Image)
             {
 
                 // The factory creates the stored content and assigns its ContentsId. The model
@@ -468,7 +469,7 @@ internal partial class EditPlaylistLeftPanelViewModel : ObservableRecipient
         }
 
         // The new file is a photo. An existing image entry is updated in place.
-        if (model.ContentType == ContentsTypes.Photo)
+        if (model.ContentType == ContentsTypes.Image)
         {
             if (isimg)
             {

@@ -20,8 +20,8 @@ using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
-using LorviZa.Views.Windows.ContentWindow;
 using Wpf.Ui.Controls;
+using ContentAreaProjectorAutoAdjustViewModel = LorviZa.ViewModels.Contents.ContentAreaProjectorAutoAdjustViewModel;
 
 namespace LorviZa.Views.Pages.Contents
 {
@@ -254,7 +254,7 @@ namespace LorviZa.Views.Pages.Contents
 
                 if (!string.IsNullOrEmpty(_viewModel.ComDeviceSelectItem.CameraID))
                 {
-                    CameraController cc = (CameraController)(ProjectManager.GetInstance().GetController(global::LorviZa.Controller.ProjectManager.ControllerType.Camera, _viewModel.ComDeviceSelectItem.CameraID));
+                    CameraController cc = (CameraController)(ProjectManager.GetInstance().GetController(global::LorviZa.Controller.ProjectManager.ControllerType.CameraController, _viewModel.ComDeviceSelectItem.CameraID));
 
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(_viewModel.ComDeviceSelectItem.CameraID) is CameraObject cameraSetting)
                     {

@@ -1,7 +1,6 @@
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Controls.CubicBezierPolygon;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Utilities;
@@ -19,6 +18,7 @@ using System.Windows.Media.Imaging;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Contents;
 using System.Windows.Documents;
+using static LorviZa.Controls.CubicBezierPolygon;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -12,26 +12,20 @@ using LorviZa.Common;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using static LorviZa.Utilities.Utilities;
 using static LorviZa.Utilities.ContourUtil;
 using System.Windows.Resources;
-using LorviZa.VO;
 using System.Drawing;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
-using LorviZa.Model.ContentsCreate;
-using LorviZa.Resource.Strings;
 using IIAController.Controller;
 using ContentsOutlineObject = LorviZa.Model.ContentsOutlineObject;
-using LorviZa.Views.Common;
+using LorviZa.Views.Pages;
 using System.Media;
-using LorviZa.Model.PJNW;
-using LorviZa.Models.RoiPien;
-using static LorviZa.ViewModels.Utilities.MainUtil;
 using Wpf.Ui.Controls;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Views.Pages.Contents {
     /// <summary>
@@ -340,7 +334,7 @@ namespace LorviZa.Views.Pages.Contents {
                                     });
                                 }
 
-                                if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Normal)
+                                if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                                 {
                                     for (int _i = 0; _i < SketchpadProjectorLayout.Children.Count; _i++)
                                     {
@@ -350,7 +344,7 @@ namespace LorviZa.Views.Pages.Contents {
                                             SketchpadProjectorLayout.Children.Remove(panel);
                                         }
                                     }
-                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Normal;
+                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape;
                                     var rectLayoutLandScape = new RectLayoutLandScape(vm)
                                     {
                                         LayoutType = 2,
@@ -362,7 +356,7 @@ namespace LorviZa.Views.Pages.Contents {
                                     Canvas.SetLeft(rectLayoutLandScape, pjLayoutViewModelList[i].Left);
                                     SketchpadProjectorLayout.Children.Add(rectLayoutLandScape);
                                 }
-                                else if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotation180)
+                                else if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                                 {
                                     for (int _i = 0; _i < SketchpadProjectorLayout.Children.Count; _i++)
                                     {
@@ -372,7 +366,7 @@ namespace LorviZa.Views.Pages.Contents {
                                             SketchpadProjectorLayout.Children.Remove(panel);
                                         }
                                     }
-                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Rotation180;
+                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped;
                                     var rectLayoutLandScape = new RectLayoutLandScape(vm)
                                     {
                                         LayoutType = 2,
@@ -462,7 +456,7 @@ namespace LorviZa.Views.Pages.Contents {
                                         BtnDelCommand = new RelayCommand<string>(vm.OnBtnDelClick),
                                     });
                                 }  
-                                vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Normal;
+                                vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape;
                                 var rectLayoutLandScape = new RectLayoutSimple(vm)
                                 {
                                     LayoutType = 2,

@@ -13,8 +13,6 @@ using WIN = System.Windows.Input;
 using System.Windows.Media.Imaging;
 using LorviZa.Model;
 using LorviZa.ViewModels.Messager;
-using LorviZa.DataAccess.Service;
-using LorviZa.DataAccess;
 using System.IO;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Utilities;
@@ -22,10 +20,7 @@ using LorviZa.Controller;
 using IIAController.Controller;
 using LorviZa.Controls;
 using static LorviZa.Controls.CubicBezierPolygon;
-using IIAController.ViewModels.Contents;
-using LorviZa.AppLauncher;
 using LorviZa.ViewModels.Common;
-using LorviZa.Controls.CustomControl.CustomImageListBox;
 using LorviZa.Service;
 using WPF = System.Windows.Input;
 
@@ -450,7 +445,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
 
                     CameraObject? camera = MasterDataManager.Default.GetObject(exposureInfoArea.CameraID) as CameraObject;
-                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera?.ObjId) as CameraController;
+                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera?.ObjId) as CameraController;
                     if (camera != null && controller != null)
                     {
                         // 90度ずつ階段状に回転させる。270度の時は押されたら0度に戻す。
@@ -507,7 +502,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
 
                     CameraObject? camera = MasterDataManager.Default.GetObject(exposureInfoArea.CameraID) as CameraObject;
-                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera?.ObjId) as CameraController;
+                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera?.ObjId) as CameraController;
                     if (camera != null && controller != null)
                     {
                         // The flag is written to the stored camera settings and to the row, so the
@@ -515,7 +510,7 @@ namespace LorviZa.Views.Pages.Contents
                         exposureInfoArea.IsFlip = camera.SettingInfo.IsFlip = true;
                         // The flip is always UpDown. Rotating afterwards keeps it through
                         // GetCamImageFlipTypes.
-                        controller.SetCamImageDirection(CamImageFlipTypes.UpDown, GetCamImageRotation(camera.SettingInfo.RotationAngle));
+                        controller.SetCamImageDirection(CamImageFlipTypes.Flip, GetCamImageRotation(camera.SettingInfo.RotationAngle));
                         if (!string.IsNullOrEmpty(exposureInfoArea.ContentAreaID))
                         {
                             // update the DataGridControl result image based on the button operation.
@@ -553,12 +548,12 @@ namespace LorviZa.Views.Pages.Contents
                     }
 
                     CameraObject? camera = MasterDataManager.Default.GetObject(exposureInfoArea.CameraID) as CameraObject;
-                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camera?.ObjId) as CameraController;
+                    CameraController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera?.ObjId) as CameraController;
                     if (camera != null && controller != null)
                     {
                         // update the UI cameracontrol info
                         exposureInfoArea.IsFlip = camera.SettingInfo.IsFlip = false;
-                        controller.SetCamImageDirection(CamImageFlipTypes.NotFlip, GetCamImageRotation(camera.SettingInfo.RotationAngle));
+                        controller.SetCamImageDirection(CamImageFlipTypes.None, GetCamImageRotation(camera.SettingInfo.RotationAngle));
                         if (!string.IsNullOrEmpty(exposureInfoArea.ContentAreaID))
                         {
                             // update the DataGridControl result image based on the button operation.
@@ -644,20 +639,20 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns>the rotation type of the camera image</returns>
         private CamImageRotationTypes GetCamImageRotation(int Rotation)
         {
-            CamImageRotationTypes rotationState = CamImageRotationTypes.NoRotation;
+            CamImageRotationTypes rotationState = CamImageRotationTypes.Rotation_0;
             switch (Rotation)
             {
                 case 0:
-                    rotationState = CamImageRotationTypes.NoRotation;
+                    rotationState = CamImageRotationTypes.Rotation_0;
                     break;
                 case 90:
-                    rotationState = CamImageRotationTypes.Rotation90;
+                    rotationState = CamImageRotationTypes.Rotation_90;
                     break;
                 case 180:
-                    rotationState = CamImageRotationTypes.Rotation180;
+                    rotationState = CamImageRotationTypes.Rotation_180;
                     break;
                 case 270:
-                    rotationState = CamImageRotationTypes.Rotation270;
+                    rotationState = CamImageRotationTypes.Rotation_270;
                     break;
                 default:
                     break;
@@ -672,14 +667,14 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns>the flip type of the camera image</returns>
         private CamImageFlipTypes GetCamImageFlipTypes(bool isFlip)
         {
-            CamImageFlipTypes flipState = CamImageFlipTypes.NotFlip;
+            CamImageFlipTypes flipState = CamImageFlipTypes.None;
             if (isFlip)
             {
-                flipState = CamImageFlipTypes.UpDown;
+                flipState = CamImageFlipTypes.Flip;
             }
             else
             {
-                flipState = CamImageFlipTypes.NotFlip;
+                flipState = CamImageFlipTypes.None;
             }
             return flipState;
         }

@@ -9,7 +9,6 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Windows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -26,6 +25,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Wpf.Ui.Controls;
+using MenuItem = System.Windows.Controls.MenuItem;
 
 
 namespace LorviZa.Views.Pages.Contents
@@ -836,7 +836,7 @@ namespace LorviZa.Views.Pages.Contents
                 if (cameraObject != null)
                 {
                     //カメラコントローラーの取得
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         //1 0度 → 2 90度 → 3 180度 → 4 270 度を繰り返す
@@ -892,7 +892,7 @@ namespace LorviZa.Views.Pages.Contents
                 if (cameraObject != null)
                 {
                     //カメラコントローラーの取得
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         // Flip and Stay write the same value to the stored camera setting and to
@@ -937,7 +937,7 @@ namespace LorviZa.Views.Pages.Contents
                 if (cameraObject != null)
                 {
                     //カメラコントローラーの取得
-                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, cameraObject.ObjId) as CameraController;
+                    cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraObject.ObjId) as CameraController;
                     if (cameraController != null)
                     {
                         // Stay sets the camera back to unflipped and keeps the current rotation.
@@ -1026,7 +1026,7 @@ namespace LorviZa.Views.Pages.Contents
         /// <returns>カメラデバイスで使う画像の形</returns>
         private CamImageFlipTypes GetCamImageFlipTypes(bool isFlip)
         {
-            CamImageFlipTypes camImageFlipTypes = CamImageFlipTypes.Stay;
+            CamImageFlipTypes camImageFlipTypes = CamImageFlipTypes.None;
 
             if (isFlip)
             {
@@ -1034,7 +1034,7 @@ namespace LorviZa.Views.Pages.Contents
             }
             else
             {
-                camImageFlipTypes = CamImageFlipTypes.Stay;
+                camImageFlipTypes = CamImageFlipTypes.None;
             }
 
             return camImageFlipTypes;

@@ -25,6 +25,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Wpf.Ui.Appearance;
+using CommonEnum = LorviZa.Common.CommonEnum;
 using MessageBox = System.Windows.MessageBox;
 
 #endregion
@@ -533,16 +534,16 @@ public partial class ProjectorEdgeBlendingOnsite : Page
                 // leaves FlipAngle unchanged.
                 switch (projectorObject.ProjectorInfo.ImageDirection)
                 {
-                    case ImageDirectionTypes.Normal:
+                    case ImageDirectionTypes.Landscape:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 0;
                         break;
-                    case ImageDirectionTypes.Rotate180:
+                    case ImageDirectionTypes.Landscape_Flipped:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 180;
                         break;
-                    case ImageDirectionTypes.Rotate90:
+                    case ImageDirectionTypes.Portrait_Clockwise:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 90;
                         break;
-                    case ImageDirectionTypes.Rotate270:
+                    case ImageDirectionTypes.Portrait_Counterclockwise:
                         this.projectorEdgeBlendingPanel._viewModel.FlipAngle = 270;
                         break;
                 }
@@ -1487,13 +1488,13 @@ public partial class ProjectorEdgeBlendingOnsite : Page
                 var fmpContent = new IIAFmpCgiContent();
                 var fmpData = new IIAFmpCgiData();
 
-                fmpData.DataType = FmpCgiDataTypes.FreeShapeData;
+                fmpData.DataType = FmpCgiDataTypes.FREESHAPE;
                 fmpData.Data = File.ReadAllBytes(tmpPath);
 
                 fmpContent.FmpCgiDataList.Add(fmpData);
 
                 var projectorController = ProjectManager.GetInstance()
-                        .GetController(ProjectManager.ControllerType.Projector, this._objectId) as ProjectorController;
+                        .GetController(ProjectManager.ControllerType.ProjectorController, this._objectId) as ProjectorController;
                 if (projectorController != null && this._viewModel != null)
                 {
                     // The mask number sent to the projector is EdgeBlendingIdx minus 3, so an
@@ -1501,7 +1502,7 @@ public partial class ProjectorEdgeBlendingOnsite : Page
                     // name two lines below uses the same offset, so the uploaded mask and the
                     // local copy stay paired.
                     projectorController.UploadFreeShapeData(fmpContent,
-                        this._viewModel.EdgeBlendingIdx - 3 /* FreeShape Mask 1-20*/, FmpCgiDataTypes.FreeShapeData);
+                        this._viewModel.EdgeBlendingIdx - 3 /* FreeShape Mask 1-20*/, FmpCgiDataTypes.FREESHAPE);
 
                     // This must use the same offset as the upload above. For example,
                     // EdgeBlendingIdx 5 writes eb_freeshape2.png.

@@ -522,7 +522,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 return;
             }
             ////目前只实现了EN的简易需求
-            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.EN;
+            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.en_US;
             // Only the EN parameter set is read here, for every UI language.
             if (LangType < this._modelDataLoader?._loaderManager.languageModelParameters.Count)
             {
@@ -666,7 +666,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             {
                 return;
             }
-            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.EN;
+            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.en_US;
             if (LangType < this._modelDataLoader?._loaderManager.languageModelParameters.Count)
             {
                 foreach (var modelParameter in this._modelDataLoader._loaderManager.languageModelParameters[(int)LangType].modelParameters)
@@ -816,12 +816,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 if (content.CamLayoutInfo.CamLayoutList.Count > 0 && content.CamLayoutInfo.CamLayoutList[0].IsDetectGridDone)
                 {
 
-                    foreach (IIA.Model.PjLayout pjLayout in content.PjLayoutInfo.PjLayoutList)
+                    foreach (LorviZa.Model.PjLayout pjLayout in content.PjLayoutInfo.PjLayoutList)
                     {
                         foreach (string id in pjLayout.DevicseID)
                         {
                             ProjectorObject? otherPj = IIAController.Controller.MasterDataManager.Default.GetObject(id) as ProjectorObject;
-                            ProjectorController? otherCtrl = IIA.Controller.ProjectManager.GetInstance().GetController(id) as ProjectorController;
+                            ProjectorController? otherCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as ProjectorController;
 
 
                             // A listed device with no object or no controller blocks the switch.
