@@ -1127,7 +1127,7 @@ namespace LorviZa.CommunicationMsg
                                 }
 
                                 // Height
-                                if (stage.Property.Type == StageTypes.Indoor && structureScreen.Height > stage.Property.Size.Y)
+                                if (stage.Property.Type == StageTypes.InDoor && structureScreen.Height > stage.Property.Size.Y)
                                 {
                                     structureScreen.Height = stage.Property.Size.Y;
                                     isFinished = true;
@@ -1156,7 +1156,7 @@ namespace LorviZa.CommunicationMsg
                                 }
 
                                 // Y
-                                if (stage.Property.Type == StageTypes.Indoor && structureCube.Size_Y > stage.Property.Size.Y)
+                                if (stage.Property.Type == StageTypes.InDoor && structureCube.Size_Y > stage.Property.Size.Y)
                                 {
                                     structureCube.Size_Y = stage.Property.Size.Y;
                                     isFinished = true;

@@ -477,7 +477,7 @@ namespace LorviZa.IntegratedImageAdjust
         {
 
             LangTypes selectedLangType = LangTypes.en_US;
-            LengthTypes selectedLengthType = LengthTypes.Millimeter;
+            LengthTypes selectedLengthType = LengthTypes.Millimeters;
             StepSizeTypes selectStepSizeTypes = StepSizeTypes.P_Min_1;
 
             // Get the directory PATH
@@ -518,7 +518,7 @@ namespace LorviZa.IntegratedImageAdjust
                 // reset to millimetres and the smallest step.
                 if (!Enum.IsDefined(typeof(LengthTypes), selectedLengthType))
                 {
-                    selectedLengthType = LengthTypes.Millimeter;
+                    selectedLengthType = LengthTypes.Millimeters;
                 }
 
                 if (!Enum.IsDefined(typeof(StepSizeTypes), selectStepSizeTypes))

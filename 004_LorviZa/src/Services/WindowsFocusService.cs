@@ -235,7 +235,7 @@ namespace LorviZa.Services
                     myData = multiControl.SelectElement;
                 }
 
-                WeakReferenceMessenger.Default.Send<object>(myData, MessageToken.MenuItemCopy);
+                WeakReferenceMessenger.Default.Send<object, string>(myData, MessageToken.MenuItemCopy);
             }
             //貼り付け
             else if (IsPasteMode(e))
@@ -249,7 +249,7 @@ namespace LorviZa.Services
                     myData = multiControl.SelectElement;
                 }
 
-                WeakReferenceMessenger.Default.Send<object>(myData, MessageToken.MenuItemPaste);
+                WeakReferenceMessenger.Default.Send<object, string>(myData, MessageToken.MenuItemPaste);
                 // Daleyd briefly suppresses the frame-based shortcut checks after a paste.
                 Daleyd();
             }
@@ -266,9 +266,9 @@ namespace LorviZa.Services
                 }
 
                 //まずはコピー
-                WeakReferenceMessenger.Default.Send<object>(myData, MessageToken.MenuItemCopy);
+                WeakReferenceMessenger.Default.Send<object, string>(myData, MessageToken.MenuItemCopy);
                 //そのあと貼り付け
-                WeakReferenceMessenger.Default.Send<object>(myData, MessageToken.MenuItemPaste);
+                WeakReferenceMessenger.Default.Send<object, string>(myData, MessageToken.MenuItemPaste);
                 Daleyd();
             }
             //削除
@@ -291,7 +291,7 @@ namespace LorviZa.Services
                     myData,
                 };
 
-                WeakReferenceMessenger.Default.Send<List<object>>(data, MessageToken.MenuItemDelete);
+                WeakReferenceMessenger.Default.Send<List<object>, string>(data, MessageToken.MenuItemDelete);
             }
             //表示/未表示
             else if (IsShowHideMode(e))
@@ -305,7 +305,7 @@ namespace LorviZa.Services
                     myData = multiControl.SelectElement;
                 }
 
-                WeakReferenceMessenger.Default.Send<object>(myData, MessageToken.MenuShowHide);
+                WeakReferenceMessenger.Default.Send<object, string>(myData, MessageToken.MenuShowHide);
             }
             //ロック
             else if (IsLockMode(e))
@@ -319,12 +319,12 @@ namespace LorviZa.Services
                     myData = multiControl.SelectElement;
                 }
 
-                WeakReferenceMessenger.Default.Send<object>(myData, MessageToken.MenuItemLock);
+                WeakReferenceMessenger.Default.Send<object, string>(myData, MessageToken.MenuItemLock);
             }
             //すべてを表示
             else if (IsFrameAllMode(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("", MessageToken.MenuItemFrameAll);
+                WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.MenuItemFrameAll);
             }
             //フォーカス
             else if (IsFocusonSelectionMode(e))
@@ -341,72 +341,72 @@ namespace LorviZa.Services
                 // is selected.
                 if (myData != null && myData.Count > 0)
                 {
-                    WeakReferenceMessenger.Default.Send<string>(myData[0], MessageToken.MenuItemFocusonSelection);
+                    WeakReferenceMessenger.Default.Send<string, string>(myData[0], MessageToken.MenuItemFocusonSelection);
                 }
                 else
                 {
-                    WeakReferenceMessenger.Default.Send<string>("", MessageToken.MenuItemFocusonSelection);
+                    WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.MenuItemFocusonSelection);
                 }
             }
             //2D画面→3D画面（フリー）
             else if (IsFreeView(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("View3D", MessageToken.MenuBarViewPortType);
+                WeakReferenceMessenger.Default.Send<string, string>("View3D", MessageToken.MenuBarViewPortType);
             }
             //2D画面→3D画面（上から）
             else if (IsTopView2D(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("Top", MessageToken.MenuBarViewPortType);
+                WeakReferenceMessenger.Default.Send<string, string>("Top", MessageToken.MenuBarViewPortType);
             }
             //2D画面→3D画面（正面から）
             else if (IsFrontView2D(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("Fwd", MessageToken.MenuBarViewPortType);
+                WeakReferenceMessenger.Default.Send<string, string>("Fwd", MessageToken.MenuBarViewPortType);
             }
             //2D画面→3D画面（横から）
             else if (IsSideView2D(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("Left", MessageToken.MenuBarViewPortType);
+                WeakReferenceMessenger.Default.Send<string, string>("Left", MessageToken.MenuBarViewPortType);
             }
             //3D画面→2D画面（上から）
             else if (IsTopView3D(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("Top", MessageToken.MenuBarViewPortType3D);
+                WeakReferenceMessenger.Default.Send<string, string>("Top", MessageToken.MenuBarViewPortType3D);
             }
             //3D画面→2D画面（正面から）
             else if (IsFrontView3D(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("Fwd", MessageToken.MenuBarViewPortType3D);
+                WeakReferenceMessenger.Default.Send<string, string>("Fwd", MessageToken.MenuBarViewPortType3D);
             }
             //3D画面→2D画面（横から）
             else if (IsSideView3D(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("Left", MessageToken.MenuBarViewPortType3D);
+                WeakReferenceMessenger.Default.Send<string, string>("Left", MessageToken.MenuBarViewPortType3D);
             }
             //4分割ビュー
             else if (IsQuadView(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("FourViews", MessageToken.MenuBarViewPortType);
+                WeakReferenceMessenger.Default.Send<string, string>("FourViews", MessageToken.MenuBarViewPortType);
             }
             //ビュー設定の切り替え
             else if (IsToggleViewSettings(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("", MessageToken.EditModeChange);
+                WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.EditModeChange);
             }
             //スクリーンショット撮影
             else if (IsTakeScreenshot(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("", MessageToken.MenuBarTakeScreenshot);
+                WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.MenuBarTakeScreenshot);
             }
             //スクリーンショット一覧を表示する
             else if (IsShowScreenshotList(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("", MessageToken.MenuBarShowExportMenu);
+                WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.MenuBarShowExportMenu);
             }
             //エクスポートメニューを表示する
             else if (IsShowExportMenu(e))
             {
-                WeakReferenceMessenger.Default.Send<string>("", MessageToken.MenuBarShowExportMenu);
+                WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.MenuBarShowExportMenu);
             }
             //ショートカットキー一覧を表示する
             else if (IsShowOrHideShortcutList(e))
@@ -466,7 +466,7 @@ namespace LorviZa.Services
                     myData,
                 };
 
-                WeakReferenceMessenger.Default.Send<List<object>>(data, MessageToken.MenuItemCollection);
+                WeakReferenceMessenger.Default.Send<List<object>, string>(data, MessageToken.MenuItemCollection);
             }
         }
 
@@ -1038,7 +1038,7 @@ namespace LorviZa.Services
 
         public void SendToolsTypeChange(string selectType)
         {
-            WeakReferenceMessenger.Default.Send<string>(selectType, MessageToken.SetToolsTypeChange);
+            WeakReferenceMessenger.Default.Send<string, string>(selectType, MessageToken.SetToolsTypeChange);
         }
 
         #endregion

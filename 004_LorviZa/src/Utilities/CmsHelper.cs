@@ -109,7 +109,7 @@ namespace LorviZa.Utilities
                                                                          // counted are left alone.
                                                                          for (var i = currentIndex; i < fmpItemLists.Count; i++)
                                                                          {
-                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                                                                                  fmpItemLists[i].FmpObj.ObjId) as FmpController;
                                                                              // Flag 1 asks each remaining controller to stop
                                                                              // sending. The wait below holds until the runner has
@@ -132,7 +132,7 @@ namespace LorviZa.Utilities
                                                                          // stopped at once.
                                                                          for (var i = currentIndex; i < fmpItemLists.Count; i++)
                                                                          {
-                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                                                                                  fmpItemLists[i].FmpObj.ObjId) as FmpController;
                                                                              fmpController?.Cms_SetEndSendFlag(0);
                                                                          }
@@ -342,7 +342,7 @@ namespace LorviZa.Utilities
                     // until the runner sets isAllTaskComplete, and then the flags are reset to 0.
                     for (var i = currentIndex; i < fmpItemLists.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmpItemLists[i].FmpObj.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(1);
                     }
@@ -359,7 +359,7 @@ namespace LorviZa.Utilities
 
                     for (var i = currentIndex; i < fmpItemLists.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmpItemLists[i].FmpObj.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(0);
                     }
@@ -553,7 +553,7 @@ namespace LorviZa.Utilities
                     // end-send flag, not just the ones still waiting.
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(1);
                     }
@@ -570,7 +570,7 @@ namespace LorviZa.Utilities
 
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(0);
                     }
@@ -749,7 +749,7 @@ namespace LorviZa.Utilities
                     isAbort = true; //送信喪失
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(1);
                     }
@@ -766,7 +766,7 @@ namespace LorviZa.Utilities
 
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(0);
                     }
@@ -904,7 +904,7 @@ namespace LorviZa.Utilities
                 result.ResponseCode = 0;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 fmpItem.FmpObj.ObjId) as FmpController;
             if (fmpController != null)
             {
@@ -928,7 +928,7 @@ namespace LorviZa.Utilities
                 userdata = string.Empty;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 fmpItem.FmpObj.ObjId) as FmpController;
             if (fmpController != null)
             {
@@ -947,7 +947,7 @@ namespace LorviZa.Utilities
                 userdata = string.Empty;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 objId) as FmpController;
             if (fmpController != null)
             {
@@ -1043,7 +1043,7 @@ namespace LorviZa.Utilities
                 result.ResponseCode = 0;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 fmpItem.Fmp.ObjId) as FmpController;
             if (fmpController != null)
             {
@@ -1131,7 +1131,7 @@ namespace LorviZa.Utilities
                         updateDateTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                         label = item.ContentsName,
                         filePath = item.SourcePath.Replace(@"\", "/"),
-                        ContentType = (item.ContentsType == ContentsTypes.Movie) ? "video" : "still",
+                        ContentType = (item.ContentsType == ContentsTypes.Video) ? "video" : "still",
                         thumbnail = "thumbnail",
                         duration = (int)item.Duration,
                         fadein = (int)item.FadeInTime,
@@ -1217,7 +1217,7 @@ namespace LorviZa.Utilities
                             // The default duration is filled only for movies that have none yet.
                             // It is the stream duration divided by its timescale, so 900000 /
                             // 90000 gives 10.
-                            if (item.ContentsType == ContentsTypes.Movie && item.DefaultDuration <= 0)
+                            if (item.ContentsType == ContentsTypes.Video && item.DefaultDuration <= 0)
                             {
                                 //MediaControlServiceからデータ取得
                                 item.DefaultDuration = data.MediaContentInfo.Duration.llDuration / data.MediaContentInfo.Duration.llTimeScale;
@@ -1234,7 +1234,7 @@ namespace LorviZa.Utilities
                             if (CmsDataManager.Default.GetContentThumbnail(item.ContentsId) == null &&
                                 CmsDataManager.Default.GetContentThumbnail(item.MediaId) == null)
                             {
-                                if (item.ContentsType == ContentsTypes.Movie)
+                                if (item.ContentsType == ContentsTypes.Video)
                                 {
                                     LorviZa.Service.VideoResolution res;
                                     res.Width = 192;
@@ -1350,7 +1350,7 @@ namespace LorviZa.Utilities
                             }
 
                             item.ContentsType = MediaFileHelper.ConvertToContentsTypes(data.MediaContentInfo.ContentType);
-                            if (item.ContentsType == ContentsTypes.Movie && item.DefaultDuration <= 0)
+                            if (item.ContentsType == ContentsTypes.Video && item.DefaultDuration <= 0)
                             {
                                 //MediaControlServiceからデータ取得
                                 item.DefaultDuration = data.MediaContentInfo.Duration.llDuration / data.MediaContentInfo.Duration.llTimeScale;
@@ -1363,7 +1363,7 @@ namespace LorviZa.Utilities
                             if (CmsDataManager.Default.GetContentThumbnail(item.ContentsId) == null &&
                                 CmsDataManager.Default.GetContentThumbnail(item.MediaId) == null)
                             {
-                                if (item.ContentsType == ContentsTypes.Movie)
+                                if (item.ContentsType == ContentsTypes.Video)
                                 {
                                     LorviZa.Service.VideoResolution res;
                                     res.Width = 192;
@@ -1518,7 +1518,7 @@ namespace LorviZa.Utilities
             {
                 foreach (PlayItemInformation item in playList.PlayItemList)
                 {
-                    if (item.ContentsType == ContentsTypes.Movie)
+                    if (item.ContentsType == ContentsTypes.Video)
                     {
                         VideoContents media = CmsDataManager.Default.VideoList.FirstOrDefault(m => m.ContentsId == item.MediaId);
                         // Only the first video stream's codec is checked, and the scan stops at
@@ -1629,7 +1629,7 @@ namespace LorviZa.Utilities
             // An empty string is returned for unknown ids or non-movie media. For movies, only the
             // first stream's codec is named.
             VideoContents video = CmsDataManager.Default.VideoList.FirstOrDefault(m => m.ContentsId == mediaId);
-            if (video != null && video.ContentsType == ContentsTypes.Movie)
+            if (video != null && video.ContentsType == ContentsTypes.Video)
             {
                 switch (video.VideoStreamList[0].CodecType)
                 {

@@ -9,6 +9,7 @@ using LorviZa.Views.Windows;
 using System.Windows;
 using System.Windows.Threading;
 using Wpf.Ui.Mvvm.Contracts;
+using System;
 
 
 
@@ -51,7 +52,7 @@ class FmpHelper {
     /// <param name="fmp"></param>
     /// <returns></returns>
     public static int ConnectDrServer(FmpObject fmp) {
-        FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmp.ObjId);
+        FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
         var fmpIp = IpHelper.GetSameNetworkSegmentIP(fmp.FmpInfo.IpAddress);
         if (fmpIp is null) {
             // Dialogs are marshalled to the UI thread because this method may run on a worker
@@ -112,7 +113,7 @@ class FmpHelper {
     /// <param name="isLoop">isLoop</param>
     /// <param name="dwPos">dwPos</param>
     public static void SendInfo(FmpObject fmp, PlaylistItemModel item, bool isLoop, long dwPos) {
-        FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmp.ObjId);
+        FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
         var fileName = item.PlaylistContent.ContentsName + "--(" + item.PlaylistContent.VersionId + ")";
         // Duration is in seconds and dwPos is in microseconds. A position at or past the end wraps
         // when looping, e.g. 10 s and 12,500,000 gives 2,500,000. Without looping it is clamped to
@@ -210,7 +211,7 @@ class FmpHelper {
     /// <param name="item">item</param>
     /// <param name="dwPos">dwPos</param>
     public static void ChangePlaylist(FmpObject fmp, PlaylistItemModel item, long dwPos) {
-        FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmp.ObjId);
+        FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
         var fileName = item.PlaylistContent.ContentsName + "--(" + item.PlaylistContent.VersionId + ")";
         if (item.PlaylistContent.Duration * 1000 * 1000 <= dwPos) {
             if (GetLoopStatus()) {

@@ -13,6 +13,7 @@ using IIAController.Controller;
 using CommunityToolkit.Mvvm.Messaging;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace LorviZa.Utilities
 {
@@ -26,7 +27,7 @@ namespace LorviZa.Utilities
         /// </summary>
         public static readonly Dictionary<ApplicationSettingTypes.LengthTypes, float> lengthTypeValuesMap = new()
         {
-            {ApplicationSettingTypes.LengthTypes.M, 1f},
+            {ApplicationSettingTypes.LengthTypes.Meter, 1f},
             {ApplicationSettingTypes.LengthTypes.Mm, 1000f},
             {ApplicationSettingTypes.LengthTypes.Inch, 39.37f},
             {ApplicationSettingTypes.LengthTypes.Millimeter3DSim, -1f}
@@ -35,7 +36,7 @@ namespace LorviZa.Utilities
         /// <summary>
         /// setting type
         /// </summary>
-        private static ApplicationSettingTypes.LengthTypes lengthType = ApplicationSettingTypes.LengthTypes.M;
+        private static ApplicationSettingTypes.LengthTypes lengthType = ApplicationSettingTypes.LengthTypes.Meter;
 
         /// <summary>
         /// IsHide3DCallback
@@ -47,7 +48,7 @@ namespace LorviZa.Utilities
         /// </summary>
         public static readonly Dictionary<ApplicationSettingTypes.StepSizeTypes, float> stepSizeTypesMap = new()
         {
-            {ApplicationSettingTypes.StepSizeTypes.S, 1f},
+            {ApplicationSettingTypes.StepSizeTypes.Fine, 1f},
             {ApplicationSettingTypes.StepSizeTypes.M, 10},
             {ApplicationSettingTypes.StepSizeTypes.L, 100},
         };
@@ -55,11 +56,11 @@ namespace LorviZa.Utilities
         /// <summary>
         /// setting type
         /// </summary>
-        private static ApplicationSettingTypes.StepSizeTypes stepSizeType = ApplicationSettingTypes.StepSizeTypes.S;
+        private static ApplicationSettingTypes.StepSizeTypes stepSizeType = ApplicationSettingTypes.StepSizeTypes.Fine;
         /// <summary>
         /// setting type
         /// </summary>
-        private static ApplicationSettingTypes.StepSizeTypes multiple = ApplicationSettingTypes.StepSizeTypes.S;
+        private static ApplicationSettingTypes.StepSizeTypes multiple = ApplicationSettingTypes.StepSizeTypes.Fine;
 
         /// <summary>
         /// update projector lens transmittance asynchronously thread safe

@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using static LorviZa.ViewModels.Messager.MessageToken;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {

@@ -142,7 +142,7 @@ namespace LorviZa.Utilities
                     var obj = MasterDataManager.Default.GetObject(id);
                     if (obj is ProjectorObject)
                     {
-                        var projectoremu = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                        var projectoremu = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                         projectoremu?.StopRendering();
                     }
                     else if (obj is LedDisplayObject)
@@ -304,7 +304,7 @@ namespace LorviZa.Utilities
                 if (!ObjChild.Is3DObject)
                 {
                     // The hard cast throws if no PJ controller is registered for this id.
-                    var CurrentProjectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, ObjChild.ObjId);
+                    var CurrentProjectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjChild.ObjId);
                     if (CurrentProjectorController.PjStatus.ConnectStatus == 0)
                         data += string.Format("{0},{1},{2},{3},{4},{5},{6},{7}\r\n", "",
                         ObjChild.ProjectorInfo.ModelName, ObjChild.ProjectorInfo.DeviceName,

@@ -86,9 +86,9 @@ namespace LorviZa.Utilities
                     var info4 = saveDataSim.ProjectorList.FindAll(x => x.Is3DObject);
                     var info5 = saveDataSim.CameraObjects.FindAll(x => x.Is3DObject);
                     var info6 = saveDataSim.LightList.FindAll(x => x.Is3DObject);
-                    var info7 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType != StructureTypes.ImportObj);
+                    var info7 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType != StructureTypes.Import);
                     var info12 = saveDataSim.LedDisplayList.FindAll(x => x.Is3DObject);
-                    var info8 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType == StructureTypes.ImportObj);
+                    var info8 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType == StructureTypes.Import);
 
                     int countContent = info1.Count();
                     int countImage = info2.Count();
@@ -495,9 +495,9 @@ namespace LorviZa.Utilities
         private static void AddContentDimensionViewObject(ObservableCollection<TreeNodeViewModel> treeNodeList)
         {
             TreeNodeViewModel view3D = CreateDimensionViewTreeNodeViewModel("3D View", ViewPortType.View3D);
-            TreeNodeViewModel topView = CreateDimensionViewTreeNodeViewModel("Top View", ViewPortType.TopView);
-            TreeNodeViewModel frontView = CreateDimensionViewTreeNodeViewModel("Front View", ViewPortType.FrontView);
-            TreeNodeViewModel sideView = CreateDimensionViewTreeNodeViewModel("Side View", ViewPortType.SideView);
+            TreeNodeViewModel topView = CreateDimensionViewTreeNodeViewModel("Top View", ViewPortType.TOP);
+            TreeNodeViewModel frontView = CreateDimensionViewTreeNodeViewModel("Front View", ViewPortType.FORWARD);
+            TreeNodeViewModel sideView = CreateDimensionViewTreeNodeViewModel("Side View", ViewPortType.LEFT);
             treeNodeList.Add(view3D);
             treeNodeList.Add(topView);
             treeNodeList.Add(frontView);
@@ -520,13 +520,13 @@ namespace LorviZa.Utilities
                 case ViewPortType.View3D:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimContent;
                     break;
-                case ViewPortType.TopView:
+                case ViewPortType.TOP:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimTopView;
                     break;
-                case ViewPortType.FrontView:
+                case ViewPortType.FORWARD:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimFrontView;
                     break;
-                case ViewPortType.SideView:
+                case ViewPortType.LEFT:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimSideView;
                     break;
             }

@@ -20,6 +20,8 @@ using IIAController.Controller;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System;
+using System.Collections.Generic;
+using System.IO;
 
 namespace LorviZa.Utilities;
 
@@ -41,7 +43,7 @@ public partial class Utilities
             itemsToAdd.Clear();
         }
 
-        List<Model.ObjectTypes> objectTypes = new List<Model.ObjectTypes>() { Model.ObjectTypes.Projector, Model.ObjectTypes.Switcher, Model.ObjectTypes.FMP, Model.ObjectTypes.StereoCamera, Model.ObjectTypes.LedDisplay };
+        List<Model.ObjectTypes> objectTypes = new List<Model.ObjectTypes>() { Model.ObjectTypes.Projector, Model.ObjectTypes.Switcher, Model.ObjectTypes.Fmp, Model.ObjectTypes.StereoCamera, Model.ObjectTypes.LedDisplay };
 
         foreach (var tn in treeNodeList)
         {
@@ -50,7 +52,7 @@ public partial class Utilities
             {
                 bool flg = true;
 
-                if (tn.DeviceType == Model.ObjectTypes.FMP)
+                if (tn.DeviceType == Model.ObjectTypes.Fmp)
                 {
                     // An FMP can appear under several tree nodes with the same ObjectID. Only its
                     // first occurrence in depth-first order becomes an Object node, and later ones
@@ -410,7 +412,7 @@ public partial class Utilities
 
                     break;
 
-                case Model.ObjectTypes.FMP:
+                case Model.ObjectTypes.Fmp:
                     var deviceObject = obj as Model.FmpObject;
                     try
                     {
@@ -427,7 +429,7 @@ public partial class Utilities
                         });
 
                         // SetupVirtualDevice
-                        var fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, deviceObject.ObjId);
+                        var fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, deviceObject.ObjId);
                         // An FMP is set up with exactly 4 outputs. The VisualDeviceInfo array is
                         // passed with 4 unset elements.
                         VisualDeviceInfo[] vdi = new VisualDeviceInfo[4];

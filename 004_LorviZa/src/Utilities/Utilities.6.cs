@@ -294,7 +294,7 @@ namespace LorviZa.Utilities
 
 							if (controller == null)
 							{
-								ProjectManager.ControllerType type = ProjectManager.ControllerType.Fmp;
+								ProjectManager.ControllerType type = ProjectManager.ControllerType.FmpController;
 								controller = ProjectManager.GetInstance().CreateController(type, obj.ObjId) as FmpController;
 							}
 
@@ -365,15 +365,15 @@ namespace LorviZa.Utilities
             AdjustData adjust = data;
             // A null result leaves the mask enable flag at its default. Any valueIdx other than 0
             // counts as enabled.
-            IIAPjCmdValueSet? maskParam = fmpController.GetCustomCommand(VisualProtocolTypes.WEB_PROTOCOL_T, "BLANKING", "CUSTOM MASKING", OutputIndex);
+            IIAPjCmdValueSet? maskParam = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex);
 
             if (maskParam != null)
             {
                 data.MaskSetting.Enable = (maskParam?.valueIdx == 0) ? false : true;
             }
 
-            adjust.AdjustDataType = AdjustDataTypes.Mask;
-            fmpAdjustInfo.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.Mask;
+            adjust.AdjustDataType = AdjustDataTypes.MaskAdjustData;
+            fmpAdjustInfo.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskAdjustData;
             fmpAdjustInfo.MaskHistory.AdjustDataList.Add(adjust);
 
             IIAFmpCgiContent? cgiData = new IIAFmpCgiContent();
@@ -423,14 +423,14 @@ namespace LorviZa.Utilities
             EdgeBlendingAdjustData data = new EdgeBlendingAdjustData();
             AdjustData adjust = data;
 
-            IIAPjCmdValueSet? ebParam = fmpController.GetCustomCommand(VisualProtocolTypes.WEB_PROTOCOL_T, "EDGE BLENDING", "EDGE BLENDING", OutputIndex);
+            IIAPjCmdValueSet? ebParam = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", OutputIndex);
             if (ebParam != null)
             {
                 data.EbSetting.Enable = ebParam?.valueIdx == 0 ? false : true;
             }
 
-            adjust.AdjustDataType = AdjustDataTypes.EdgeBlending;
-            fmpAdjustInfo.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlending;
+            adjust.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
+            fmpAdjustInfo.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
             fmpAdjustInfo.EbHistory.AdjustDataList.Add(adjust);
 
             IIAFmpCgiContent? cgiData = new IIAFmpCgiContent();
@@ -488,9 +488,9 @@ namespace LorviZa.Utilities
         {
             ColorMatchingAdjustData data = new ColorMatchingAdjustData();
             AdjustData adjust = data;
-            adjust.AdjustDataType = AdjustDataTypes.ColorMatching;
+            adjust.AdjustDataType = AdjustDataTypes.ColorMatchingData;
 
-            IIAPjCmdValueSet? cmParam = fmpController.GetCustomCommand(VisualProtocolTypes.WEB_PROTOCOL_T, "COLOR MATCHING", "COLOR MATCHING", OutputIndex);
+            IIAPjCmdValueSet? cmParam = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", OutputIndex);
             
             if (cmParam != null)
             {
@@ -498,7 +498,7 @@ namespace LorviZa.Utilities
                 data.ColorMatchingInfo.ColorMatchingMode = (int)cmParam?.valueIdx;
             }
 
-            fmpAdjustInfo.CmHistory.CurrentAdjustDataType = AdjustDataTypes.ColorMatching;
+            fmpAdjustInfo.CmHistory.CurrentAdjustDataType = AdjustDataTypes.ColorMatchingData;
             fmpAdjustInfo.CmHistory.AdjustDataList.Add(adjust);
 
             IIAFmpCgiContent? cgiData = new IIAFmpCgiContent();
@@ -581,9 +581,9 @@ namespace LorviZa.Utilities
         {
             BlackLevelAdjustData data = new BlackLevelAdjustData();
             AdjustData adjust = data;
-            adjust.AdjustDataType = AdjustDataTypes.BlackLevel;
+            adjust.AdjustDataType = AdjustDataTypes.BlackLevelData;
 
-            IIAPjCmdValueSet? blParam = fmpController.GetCustomCommand(VisualProtocolTypes.WEB_PROTOCOL_T, "EDGE BLENDING", "EDGE BLENDING-MODE", OutputIndex);
+            IIAPjCmdValueSet? blParam = fmpController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", OutputIndex);
             if (blParam != null)
             {
                 // The raw mode index is stored as the black level enable value, not mapped to true
@@ -591,7 +591,7 @@ namespace LorviZa.Utilities
                 data.BlSetting.Enable = (int)blParam?.valueIdx;
             }
 
-            fmpAdjustInfo.BlHistory.CurrentAdjustDataType = AdjustDataTypes.BlackLevel;
+            fmpAdjustInfo.BlHistory.CurrentAdjustDataType = AdjustDataTypes.BlackLevelData;
             fmpAdjustInfo.BlHistory.AdjustDataList.Add(adjust);
 
             IIAFmpCgiContent? cgiData = new IIAFmpCgiContent();

@@ -693,7 +693,7 @@ namespace LorviZa.Utilities
 			}
 			ConfirmSavePage confirmSavePage = new ConfirmSavePage();
 			confirmSavePage.ShowDialog();
-			if (confirmSavePage.ConfirmResult == ConfirmSavePage.ConfirmResultType.Cancel)
+			if (confirmSavePage.ConfirmResult == ConfirmSavePage.ConfirmResultType.Close)
 			{
 				return false;
 			}
@@ -721,7 +721,7 @@ namespace LorviZa.Utilities
 			}
 			ConfirmSavePage confirmSavePage = new ConfirmSavePage();
 			confirmSavePage.ShowDialog();
-			if (confirmSavePage.ConfirmResult == ConfirmSavePage.ConfirmResultType.Cancel)
+			if (confirmSavePage.ConfirmResult == ConfirmSavePage.ConfirmResultType.Close)
 			{
 				return 2;
 			}

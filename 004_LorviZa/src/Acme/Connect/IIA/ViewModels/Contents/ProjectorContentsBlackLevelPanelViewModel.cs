@@ -386,7 +386,7 @@ namespace LorviZa.ViewModels.Contents
                 for (int i = 0; i < pj_count; i++)
                 {
                     string pj_devicse_id = contents.PjLayoutInfo.PjLayoutList[pj_lay_idx].DevicseID[i];
-                    var pjc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, pj_devicse_id);
+                    var pjc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj_devicse_id);
                     var geometryModeInfo = pjc.GetGeometoryMode();
                     if (geometryModeInfo != null)
                     {
@@ -605,7 +605,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         if (!string.IsNullOrEmpty(id))
                         {
-                            var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                            var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                             if (pj != null && pj.IsSupportBlackLevelGeoLink())
                             {
                                 pj.SetBlackLevelGeoLink(IsCheckGeoLinked);
@@ -762,7 +762,7 @@ namespace LorviZa.ViewModels.Contents
                         {
                             if (!string.IsNullOrEmpty(id))
                             {
-                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                 if (pj != null && pj.IsSupportBlackLevelGeoLink())
                                 {
                                     pj.SetBlackLevelGeoLink(true);
@@ -922,7 +922,7 @@ namespace LorviZa.ViewModels.Contents
                             {
                                 if (!string.IsNullOrEmpty(id))
                                 {
-                                    var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                    var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                     if (pj != null && pj.IsSupportBlackLevelGeoLink())
                                     {
                                         GeoLinkedEnabled = true;
@@ -1026,7 +1026,7 @@ namespace LorviZa.ViewModels.Contents
                                 {
                                     if (!string.IsNullOrEmpty(id))
                                     {
-                                        var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                        var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                         if (pj != null)
                                         {
                                             if (pj.iiaPjDevice.RmiaModelInfo.FlexBlackLevelMode == 0x01)
@@ -1676,7 +1676,7 @@ namespace LorviZa.ViewModels.Contents
                         {
                             if (!string.IsNullOrEmpty(id))
                             {
-                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                 if (pj != null && pj.IsSupportBlackLevelGeoLink())
                                 {
                                     GeoLinkedEnabled = true;
