@@ -72,8 +72,8 @@ namespace LorviZa
             await Task.CompletedTask;
 
             // Guards against opening a second main window if the host is started again while a
-            // MainWindow already exists.
-            if (!Application.Current.Windows.OfType<MainWindow>().Any()
+            // IIAMainWindow already exists.
+            if (!Application.Current.Windows.OfType<Views.IIAMainWindow>().Any()
                 && _serviceProvider != null)
             {
                 // A type that is not registered comes back as null; the floating windows are only

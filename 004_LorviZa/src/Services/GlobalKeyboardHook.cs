@@ -24,8 +24,8 @@ namespace LorviZa.Services
     /// <summary>
     /// Watches the keyboard across windows (the 3D viewer's too) by polling the key states. Poll
     /// is called once per rendered frame; each key that went down since the last poll raises
-    /// KeyPressed once, with the modifiers held at that moment. Nothing is raised while isStart is
-    /// false.
+    /// KeyPressed once, with the modifiers held at that moment. Nothing is raised while isStart or
+    /// isEnable is false (isEnable is cleared while a menu is open).
     /// </summary>
     public class GlobalKeyboardHook : IDisposable
     {
@@ -41,6 +41,8 @@ namespace LorviZa.Services
         private bool disposed;
 
         public bool isStart = false;
+
+        public bool isEnable = true;
 
         public event EventHandler<KeyPressedEventArgs> KeyPressed;
 
@@ -65,7 +67,7 @@ namespace LorviZa.Services
                 bool down = IsDown(vk);
                 bool pressed = down && !wasDown[vk];
                 wasDown[vk] = down;
-                if (pressed && isStart)
+                if (pressed && isStart && isEnable)
                 {
                     KeyPressed?.Invoke(this, new KeyPressedEventArgs(key, CurrentModifiers()));
                 }
