@@ -51,7 +51,7 @@ namespace LorviZa.Utilities
                                                                      "",
                                                                      LanguageUtils.GetLanguageText("CMS_S_SendM_SendingSAbort"), true,                    //送信を中止 / Abort
                                                                      ProgressMessageBoxWindow.IconType.Info,
-                                                                     runnerAction: () =>                                                                  //送信実行
+                                                                     work: () =>                                                                  //送信実行
                                                                      {
                                                                          //送信データ作成
                                                                          var strCms = string.Empty;
@@ -287,7 +287,7 @@ namespace LorviZa.Utilities
             var isAllTaskComplete = false;
             UploadingFilesToFMPWindow.UploadingPlayList(messageBox,
                 groupId,
-                runnerAction: () =>                                                                  //送信実行
+                work: () =>                                                                  //送信実行
                 {
                     //送信データ作成
                     var strCms = string.Empty;
@@ -507,7 +507,7 @@ namespace LorviZa.Utilities
                 "",
                 LanguageUtils.GetLanguageText("CMS_S_SendM_SendingSAbort"), true,                    //送信を中止 / Abort
                 ProgressMessageBoxWindow.IconType.Info,
-                runnerAction: () =>                                                                  //送信実行
+                work: () =>                                                                  //送信実行
                 {
                     //送信データ中間情報ファイル生成
                     var strCms = string.Empty;
@@ -717,7 +717,7 @@ namespace LorviZa.Utilities
             //中止バナー表示
             UploadingFilesToFMPWindow.UploadingSchedule(messageBox,
                 groupId,
-                runnerAction: () =>                                                                  //送信実行
+                work: () =>                                                                  //送信実行
                 {
                     //送信データ作成
                     var strCms = string.Empty;
@@ -1244,7 +1244,7 @@ namespace LorviZa.Utilities
                                     // used before trying to render a new one.
                                     if (File.Exists(ThumbnailPath))
                                     {
-                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                     }
                                     else
                                     {
@@ -1254,7 +1254,7 @@ namespace LorviZa.Utilities
                                         // the item always has a thumbnail.
                                         if (TimelineService.Instance.CreateMediaContentThumbnail(data.CIntPtr, 5000, ref res, ThumbnailPath, useCode))
                                         {
-                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                         }
                                         else
                                         {
@@ -1267,7 +1267,7 @@ namespace LorviZa.Utilities
                                 {
                                     // For non-movie items the source file itself is used as the
                                     // thumbnail.
-                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).ImgSource);
+                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).bmp);
                                 }
                             }
                         }
@@ -1282,7 +1282,7 @@ namespace LorviZa.Utilities
                             {
                                 if (File.Exists(ThumbnailPath))
                                 {
-                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                 }
                                 else
                                 {
@@ -1371,7 +1371,7 @@ namespace LorviZa.Utilities
 
                                     if (File.Exists(ThumbnailPath))
                                     {
-                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                     }
                                     else
                                     {
@@ -1379,7 +1379,7 @@ namespace LorviZa.Utilities
                                         var useCode = GlobalSettingModeService.Instance.GlobalSettingModes.PlayListSettingDatas.CodeSettingIsChecked;
                                         if (TimelineService.Instance.CreateMediaContentThumbnail(data.CIntPtr, 5000, ref res, ThumbnailPath, useCode))
                                         {
-                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                         }
                                         else
                                         {
@@ -1390,7 +1390,7 @@ namespace LorviZa.Utilities
                                 }
                                 else
                                 {
-                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).ImgSource);
+                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).bmp);
                                 }
                             }
                         }
@@ -1403,7 +1403,7 @@ namespace LorviZa.Utilities
                             //サムネイル作成
                             if (CmsDataManager.Default.GetContentThumbnail(item.MediaId) == null && File.Exists(ThumbnailPath))
                             {
-                                CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                             }
                         }
                     });

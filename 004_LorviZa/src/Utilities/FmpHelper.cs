@@ -139,7 +139,7 @@ class FmpHelper {
                     if (a.ResponseCode.Equals("OK")) {
                         // Seek PlayList
                         var delayMs = fmpController.GetDelayCommandTimeMs();
-                        fmpController.SeekPlayList(delayMs.seekCursorTime, dwPos, b => {
+                        fmpController.SeekPlayList(delayMs.Item1, dwPos, b => {
                             if (!b.ResponseCode.Equals("OK")) {
                                 if (b.ResponseCode.Equals("TIMEOUT")) {
                                     // On every failure, listeners are told to refresh this
@@ -233,7 +233,7 @@ class FmpHelper {
                     if (a.ResponseCode.Equals("OK")) {
                         // Seek PlayList
                         var res = fmpController.GetDelayCommandTimeMs();
-                        fmpController.SeekPlayList(res.seekCursorTime, dwPos, b => {
+                        fmpController.SeekPlayList(res.Item1, dwPos, b => {
                             if (!b.ResponseCode.Equals("OK")) {
                                 if (b.ResponseCode.Equals("TIMEOUT")) {
                                     WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);

@@ -17,6 +17,7 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using IIAWebApi.Model;
 using IIAWebApi.ViewModel;
+using LorviZa.Models;
 
 namespace IIAWebApi.Controllers
 {

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using static LorviZa.ViewModels.RegisterCameraViewModel;
 using static LorviZa.ViewModels.RegisterFmpViewModel;
 using static LorviZa.ViewModels.RegisterProjectorViewModel;
+using LorviZa.Models;
 
 namespace IIAWebApi.Service
 {

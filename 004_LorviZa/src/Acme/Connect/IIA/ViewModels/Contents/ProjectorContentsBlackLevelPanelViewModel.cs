@@ -298,7 +298,7 @@ namespace LorviZa.ViewModels.Contents
             // the original, and marked as the latest.
             if (DataGridItemSource.Count == 0)
             {
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     if (AutoAdjustVm == null)
                         AutoAdjustVm = new ProjectorContentsAutoAdjustPanelViewModel();
@@ -566,7 +566,7 @@ namespace LorviZa.ViewModels.Contents
             var state = (bool?)obj;
             if (!state.Value)
             {
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     AutoAdjustVm.AllFmpSetTestPattern("OFF");
                 });
@@ -749,7 +749,7 @@ namespace LorviZa.ViewModels.Contents
                 return;
             }
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 // Geo-link is forced on for every supporting projector before correction starts,
                 // whatever the checkbox says.
@@ -806,7 +806,7 @@ namespace LorviZa.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
@@ -828,7 +828,7 @@ namespace LorviZa.ViewModels.Contents
                 if (iRet == 0 || iRet == 7006)
                 {
                     //先讀回Projector Serach結果
-                    ProgressBarWindow.ShowDialog(execAction: () =>
+                    ProgressBarWindow.ShowDialog(work: () =>
                     {
                         AutoAdjustVm.StoreProjectorSetting2History(workFolderPath,contents);
                         //將結果碼塞回History「成功 / 失敗」
@@ -988,7 +988,7 @@ namespace LorviZa.ViewModels.Contents
                 return;
             }
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 _autoGeoBlendController.SwitchExposureSetting(contents!.ObjId, false);
             });
@@ -1005,7 +1005,7 @@ namespace LorviZa.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
@@ -1062,7 +1062,7 @@ namespace LorviZa.ViewModels.Contents
                 //無論Result最後成功失敗都當作一個history紀錄。
                 if (iRet == 0 || iRet == 7006)
                 {
-                    ProgressBarWindow.ShowDialog(execAction: () =>
+                    ProgressBarWindow.ShowDialog(work: () =>
                     {
                         if (iRet == 0)
                         {
@@ -1649,7 +1649,7 @@ namespace LorviZa.ViewModels.Contents
 
             string saveFolderPath = string.Format("{0}\\{1}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId);
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 AutoAdjustVm.SetAllFmpBlackLevelOnOff(true);
                 _autoGeoBlendController.UpdateProjectorEBOldSetting(ObjectId, true);
@@ -2061,7 +2061,7 @@ namespace LorviZa.ViewModels.Contents
         {
             bool isChecked = false;
             List<string> pjModel = new List<string>();
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 // The check runs only in monochrome mode. Test patterns are turned off first, then
                 // any projector the feature-point check lists is reported as unsupported.
@@ -2129,7 +2129,7 @@ namespace LorviZa.ViewModels.Contents
             int result = 0;
             _autoAdjust._isCancel = isCancel;
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
@@ -2290,7 +2290,7 @@ namespace LorviZa.ViewModels.Contents
 
             bool isCancel = false;
             int result = 0;
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
