@@ -11,3 +11,14 @@ namespace Wpf.Ui.Common.Interfaces
         void OnNavigatedFrom();
     }
 }
+
+namespace Wpf.Ui.Common.Interfaces
+{
+    /// <summary>
+    /// A view that exposes its view model.
+    /// </summary>
+    public interface INavigableView<out T>
+    {
+        T ViewModel { get; }
+    }
+}
