@@ -408,10 +408,10 @@ namespace LorviZa.Views.Windows
 
             //エラーコードに基づいて、エラー情報の辞書からエラーの詳細を取得
             var errorInfo = ErrorCodeHelper.GetErrorInfo(errorCode);
-            var title = errorInfo.LanguageUtils.GetLanguageText(Title);
-            var contentHappen = errorInfo.LanguageUtils.GetLanguageText(HappenInfo);
-            var contentCause = errorInfo.LanguageUtils.GetLanguageText(CauseInfo);
-            var contentApproach = errorInfo.LanguageUtils.GetLanguageText(ApproachInfo);
+            var title = LanguageUtils.GetLanguageText(errorInfo.Title);
+            var contentHappen = LanguageUtils.GetLanguageText(errorInfo.HappenInfo);
+            var contentCause = LanguageUtils.GetLanguageText(errorInfo.CauseInfo);
+            var contentApproach = LanguageUtils.GetLanguageText(errorInfo.ApproachInfo);
 
             // Content is empty because this dialog shows the error grid instead of the plain text.
             var messageBox = new ScreenshotSuccessMessage(owner, title, "", confirmButtonText, closeButtonText)
@@ -455,10 +455,10 @@ namespace LorviZa.Views.Windows
 
             //エラーコードに基づいて、エラー情報の辞書からエラーの詳細を取得
             var errorInfo = ErrorCodeHelper.GetErrorInfo(errorCode);
-            var title = errorInfo.LanguageUtils.GetLanguageText(Title);
-            var contentHappen = errorInfo.LanguageUtils.GetLanguageText(HappenInfo);
-            var contentCause = errorInfo.LanguageUtils.GetLanguageText(CauseInfo);
-            var contentApproach = errorInfo.LanguageUtils.GetLanguageText(ApproachInfo);
+            var title = LanguageUtils.GetLanguageText(errorInfo.Title);
+            var contentHappen = LanguageUtils.GetLanguageText(errorInfo.HappenInfo);
+            var contentCause = LanguageUtils.GetLanguageText(errorInfo.CauseInfo);
+            var contentApproach = LanguageUtils.GetLanguageText(errorInfo.ApproachInfo);
             var contentCodeStr = LanguageUtils.GetLanguageText("GL_ErrorCode");
             var messageBox = new ScreenshotSuccessMessage(owner, title, "", confirmButtonText, closeButtonText)
             {

@@ -199,7 +199,7 @@ namespace LorviZa.Views.Windows
                     // These codes and any unknown code show the generic "not completed" text
                     // rather than a coded error dialog.
                     case 2003:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                     case 2004:
                         // 2004	D_GeoCorrectErrorCode	幾何補正処理に失敗した
@@ -222,11 +222,11 @@ namespace LorviZa.Views.Windows
                         break;
 
                     case 2102:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
 
                     case 2103:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
 
                     case 2104:
@@ -240,7 +240,7 @@ namespace LorviZa.Views.Windows
                         break;
 
                     default:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                 }
             }

@@ -503,7 +503,7 @@ namespace LorviZa.Views.Windows
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_CursorOutOfAreaErrorCode);
                     break;
                 default:
-                    MessageBoxWindow.ShowDialog((Window)null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                    MessageBoxWindow.ShowDialog((Window)null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                     break;
             }
         }
@@ -568,7 +568,7 @@ namespace LorviZa.Views.Windows
                         MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_CursorOutOfAreaErrorCode);
                         break;
                     default:
-                        MessageBoxWindow.ShowDialog((Window)null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog((Window)null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                 }
             }

@@ -101,7 +101,7 @@ namespace LorviZa.Views.Pages.Contents {
         public void MovePjlayoutItemUp(DeviceInfoItem deviceInfo) {
             //repeat if the same
             //IIA-20547 B024-【中-コンテンツ作成】プロジェクター30台登録済みマスターに対して上下の矢印をクリックしたときに台数が重複する事象が複数回発生する
-            foreach (Object panel in SketchpadProjectorLayout.Children) {
+            foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();
                 if (panel is RectLayoutLandScape rectLayout) {
@@ -139,7 +139,7 @@ namespace LorviZa.Views.Pages.Contents {
 
         //Layout上下移動
         public void MovePjlayoutItemDown(DeviceInfoItem deviceInfo) {
-            foreach (Object panel in SketchpadProjectorLayout.Children) {
+            foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();
                 if (panel is RectLayoutLandScape rectLayout) {
@@ -172,7 +172,7 @@ namespace LorviZa.Views.Pages.Contents {
 
         //Layout登録解除
         public void PjlayoutItemUnregister(DeviceInfoItem deviceInfo) {
-            foreach (Object panel in SketchpadProjectorLayout.Children) {
+            foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();
                 if (panel is RectLayoutLandScape rectLayout) {

@@ -1064,7 +1064,7 @@ namespace LorviZa.Views.Pages.Contents
                 ((MenuItem)contextMenu.Items[1]).Header = LanguageUtils.GetLanguageText("O_FMP_DeletePoint");
                 ((MenuItem)contextMenu.Items[2]).Header = LanguageUtils.GetLanguageText("O_FMP_CM_BC_Enable");
                 ((MenuItem)contextMenu.Items[3]).Header = LanguageUtils.GetLanguageText("O_FMP_CM_BC_Disable");
-                foreach (Object obj in contextMenu.Items)
+                foreach (object obj in contextMenu.Items)
                 {
                     MenuItem? menuItem = obj as MenuItem;
                     if (menuItem != null)
@@ -1523,7 +1523,7 @@ namespace LorviZa.Views.Pages.Contents
             Thumb thumb = (Thumb)sender;
             AnchorPoint anchor = m_anchorPoints.Where(o => o.Key == thumb.DataContext.ToString()).Single();
             var length = m_anchorPoints.Where(p => p.Tag == anchor.Tag).ToList().Count;
-            foreach (Object menu in thumb.ContextMenu.Items)
+            foreach (object menu in thumb.ContextMenu.Items)
             {
                 MenuItem? menuItem = menu as MenuItem;
                 if (menuItem != null)
@@ -1714,7 +1714,7 @@ namespace LorviZa.Views.Pages.Contents
             m_CurrentPolygonPoint = e.GetPosition(m_currentBezierBorder);
             m_currentBezierBorder.ContextMenu.IsOpen = true;
             var length = m_anchorPoints.Where(p => p.Tag == (string)m_currentBezierBorder.Tag).ToList().Count;
-            foreach (Object menu in m_currentBezierBorder.ContextMenu.Items)
+            foreach (object menu in m_currentBezierBorder.ContextMenu.Items)
             {
                 MenuItem? menuItem = menu as MenuItem;
                 if (menuItem != null)

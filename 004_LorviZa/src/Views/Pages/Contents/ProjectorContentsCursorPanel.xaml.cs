@@ -590,7 +590,7 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         if (ret != 0)
                         {
-                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         }
                         break;
                     }

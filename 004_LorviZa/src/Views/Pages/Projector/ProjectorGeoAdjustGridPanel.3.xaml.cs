@@ -207,14 +207,14 @@ namespace LorviZa.Views.Pages.Projector
                 || e.KeyStates == Keyboard.GetKeyStates(Key.Add))
             {
                 // Zoom keys are handled here but are not moves, so no synthetic drag follows.
-                gridZoomIn_Click(new Object(), new RoutedEventArgs());
+                gridZoomIn_Click(new object(), new RoutedEventArgs());
                 isEventHandled = true;
                 _isMoveKey = false;
             }
             else if (e.KeyStates == Keyboard.GetKeyStates(Key.OemMinus)
                 || e.KeyStates == Keyboard.GetKeyStates(Key.Subtract))
             {
-                gridZoomOut_Click(new Object(), new RoutedEventArgs());
+                gridZoomOut_Click(new object(), new RoutedEventArgs());
                 isEventHandled = true;
                 _isMoveKey = false;
             }

@@ -58,17 +58,17 @@ namespace LorviZa.Views.Pages.Projector
         private bool _isPageLoaded;
 
         #region operation grid lines
-        private readonly Line _bezierOpeLineLeft = new Line();
-        private readonly Line _bezierOpeLineRight = new Line();
-        private readonly Line _bezierOpeLineTop = new Line();
-        private readonly Line _bezierOpeLineBottom = new Line();
+        private Line _bezierOpeLineLeft = new Line();
+        private Line _bezierOpeLineRight = new Line();
+        private Line _bezierOpeLineTop = new Line();
+        private Line _bezierOpeLineBottom = new Line();
         #endregion
 
         #region bezier operation point
-        private readonly Rectangle _bezierOpePointLeft = new Rectangle();
-        private readonly Rectangle _bezierOpePointRight = new Rectangle();
-        private readonly Rectangle _bezierOpePointTop = new Rectangle();
-        private readonly Rectangle _bezierOpePointBottom = new Rectangle();
+        private Rectangle _bezierOpePointLeft = new Rectangle();
+        private Rectangle _bezierOpePointRight = new Rectangle();
+        private Rectangle _bezierOpePointTop = new Rectangle();
+        private Rectangle _bezierOpePointBottom = new Rectangle();
         private bool _isBezierMode;
         private bool _isUpdateCursor;
         private bool _isFromCoordinate;
