@@ -15,6 +15,7 @@ using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
 using System;
 using System.Collections.Generic;
+using LorviZa.Extensions;
 using TabControl = System.Windows.Controls.TabControl;
 
 

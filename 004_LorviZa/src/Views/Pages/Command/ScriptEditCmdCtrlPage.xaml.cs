@@ -10,6 +10,8 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System;
 using System.Linq;
+using System.Collections.Generic;
+using LorviZa.Extensions;
 
 namespace LorviZa.Views.Pages.Command
 {

@@ -29,6 +29,7 @@ using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using LorviZa.Views.Windows.AutoAdjust.BlackLev;
+using LorviZa.Extensions;
 using ProjectManager = LorviZa.Controller.ProjectManager;
 
 namespace LorviZa.Views.Pages.Contents;
