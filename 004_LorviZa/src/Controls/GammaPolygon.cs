@@ -27,6 +27,7 @@ namespace LorviZa.Controls
                 _pointCollection.CollectionChanged -= PointCollectionChanged;
                 _pointCollection = value ?? new ObservableCollection<Point>();
                 _pointCollection.CollectionChanged += PointCollectionChanged;
+                InvalidateMeasure();
                 InvalidateVisual();
             }
         }
@@ -52,6 +53,7 @@ namespace LorviZa.Controls
 
         private void PointCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            InvalidateMeasure();
             InvalidateVisual();
         }
     }
