@@ -168,7 +168,7 @@ namespace LorviZa.Views.Pages.Contents
                 iRet = _vm.AutoAdjustVm.DownloadAllFmpDefaultImg(_vm.BaseWorkPath);
                 if (iRet == 0)
                 {
-                    _vm.AutoAdjustVm.SaveHistory(AdjustResultTypes.Success);
+                    _vm.AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                     _vm.SaveLatestData(0);
                 }
             }

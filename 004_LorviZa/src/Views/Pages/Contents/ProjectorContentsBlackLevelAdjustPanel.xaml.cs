@@ -2844,13 +2844,13 @@ namespace LorviZa.Views.Pages.Contents
                     rotation = CamImageRotationTypes.Rotation_0;
                     break;
                 case 90:
-                    rotation = CamImageRotationTypes.RotateCw90;
+                    rotation = CamImageRotationTypes.Rotation_90;
                     break;
                 case 180:
-                    rotation = CamImageRotationTypes.RotateCw180;
+                    rotation = CamImageRotationTypes.Rotation_180;
                     break;
                 case 270:
-                    rotation = CamImageRotationTypes.RotateCw270;
+                    rotation = CamImageRotationTypes.Rotation_270;
                     break;
             }
             return rotation;
