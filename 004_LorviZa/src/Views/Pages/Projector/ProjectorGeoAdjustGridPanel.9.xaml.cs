@@ -551,7 +551,7 @@ namespace LorviZa.Views.Pages.Projector
         {
 
             // UndoHistory の出所を識別する
-            if (!Object.ReferenceEquals(message.OwnerUIParts, this))
+            if (!object.ReferenceEquals(message.OwnerUIParts, this))
             {
                 // Every page receives every undo message, so only messages this page created are
                 // handled. The result is always 0.
