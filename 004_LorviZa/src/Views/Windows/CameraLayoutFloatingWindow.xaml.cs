@@ -1454,7 +1454,7 @@ namespace LorviZa.Views.Windows
             }
             catch (Exception ex)
             {
-                Log.Error("CameraLayoutFloatingWindow.UpdateSubWinSizeAndPos.Error" + ex.Message);
+                LogUtils.Error("CameraLayoutFloatingWindow.UpdateSubWinSizeAndPos.Error" + ex.Message);
             }
         }
 

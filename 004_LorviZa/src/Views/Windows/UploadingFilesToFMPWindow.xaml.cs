@@ -170,7 +170,7 @@ namespace LorviZa.Views.Windows
 				// update result info to UI
 				Application.Current.Dispatcher.Invoke(new Action(() =>
 				{
-					UploadingFilesGrops.ForEach(x => {
+					UploadingFilesGrops.ToList().ForEach(x => {
 						// update UI
 						x.Runed_UpdateUIControl();
 					});
@@ -224,7 +224,7 @@ namespace LorviZa.Views.Windows
 				// update result info to UI
 				Application.Current.Dispatcher.Invoke(new Action(() =>
 				{
-					UploadingFilesGrops.ForEach(x => {
+					UploadingFilesGrops.ToList().ForEach(x => {
 						// update UI
 						x.Runed_UpdateUIControl();
 					});

@@ -118,12 +118,12 @@ namespace LorviZa.Views.Pages.Contents
             _viewModel.CursorLayoutChange += viewModel_CursorLayoutChange;
             this.InitializeComponent();
 
-            WeakReferenceMessenger.Default.Register<string>(this, MessageToken.SelectPageChangeAction,
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.SelectPageChangeAction,
                 (o,m) =>
                 {
                     selectPageChgAct(m);
                 });
-            WeakReferenceMessenger.Default.Register<string>(this, MessageToken.HideFirstEnterCanvas,
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.HideFirstEnterCanvas,
                 (o, m) =>
                 {
                     HideFirstEnterCanvas();
