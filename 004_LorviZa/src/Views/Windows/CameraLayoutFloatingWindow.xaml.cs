@@ -1454,7 +1454,7 @@ namespace LorviZa.Views.Windows
             }
             catch (Exception ex)
             {
-                LogUtils.Error("CameraLayoutFloatingWindow.UpdateSubWinSizeAndPos.Error" + ex.Message);
+                Utilities.LogUtils.Error("CameraLayoutFloatingWindow.UpdateSubWinSizeAndPos.Error" + ex.Message);
             }
         }
 
