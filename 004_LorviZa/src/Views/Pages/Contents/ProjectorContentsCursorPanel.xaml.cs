@@ -118,12 +118,12 @@ namespace LorviZa.Views.Pages.Contents
             _viewModel.CursorLayoutChange += viewModel_CursorLayoutChange;
             this.InitializeComponent();
 
-            WeakReferenceMessenger.Default.Register<string>(this, MessageToken.SelectPageChangeAction,
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.SelectPageChangeAction,
                 (o,m) =>
                 {
                     selectPageChgAct(m);
                 });
-            WeakReferenceMessenger.Default.Register<string>(this, MessageToken.HideFirstEnterCanvas,
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.HideFirstEnterCanvas,
                 (o, m) =>
                 {
                     HideFirstEnterCanvas();
@@ -590,7 +590,7 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         if (ret != 0)
                         {
-                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         }
                         break;
                     }
