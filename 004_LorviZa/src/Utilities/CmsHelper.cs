@@ -51,7 +51,7 @@ namespace LorviZa.Utilities
                                                                      "",
                                                                      LanguageUtils.GetLanguageText("CMS_S_SendM_SendingSAbort"), true,                    //送信を中止 / Abort
                                                                      ProgressMessageBoxWindow.IconType.Info,
-                                                                     runnerAction: () =>                                                                  //送信実行
+                                                                     work: () =>                                                                  //送信実行
                                                                      {
                                                                          //送信データ作成
                                                                          var strCms = string.Empty;
@@ -109,7 +109,7 @@ namespace LorviZa.Utilities
                                                                          // counted are left alone.
                                                                          for (var i = currentIndex; i < fmpItemLists.Count; i++)
                                                                          {
-                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                                                                                  fmpItemLists[i].FmpObj.ObjId) as FmpController;
                                                                              // Flag 1 asks each remaining controller to stop
                                                                              // sending. The wait below holds until the runner has
@@ -132,7 +132,7 @@ namespace LorviZa.Utilities
                                                                          // stopped at once.
                                                                          for (var i = currentIndex; i < fmpItemLists.Count; i++)
                                                                          {
-                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                                                                             var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                                                                                  fmpItemLists[i].FmpObj.ObjId) as FmpController;
                                                                              fmpController?.Cms_SetEndSendFlag(0);
                                                                          }
@@ -287,7 +287,7 @@ namespace LorviZa.Utilities
             var isAllTaskComplete = false;
             UploadingFilesToFMPWindow.UploadingPlayList(messageBox,
                 groupId,
-                runnerAction: () =>                                                                  //送信実行
+                work: () =>                                                                  //送信実行
                 {
                     //送信データ作成
                     var strCms = string.Empty;
@@ -342,7 +342,7 @@ namespace LorviZa.Utilities
                     // until the runner sets isAllTaskComplete, and then the flags are reset to 0.
                     for (var i = currentIndex; i < fmpItemLists.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmpItemLists[i].FmpObj.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(1);
                     }
@@ -359,7 +359,7 @@ namespace LorviZa.Utilities
 
                     for (var i = currentIndex; i < fmpItemLists.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmpItemLists[i].FmpObj.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(0);
                     }
@@ -507,7 +507,7 @@ namespace LorviZa.Utilities
                 "",
                 LanguageUtils.GetLanguageText("CMS_S_SendM_SendingSAbort"), true,                    //送信を中止 / Abort
                 ProgressMessageBoxWindow.IconType.Info,
-                runnerAction: () =>                                                                  //送信実行
+                work: () =>                                                                  //送信実行
                 {
                     //送信データ中間情報ファイル生成
                     var strCms = string.Empty;
@@ -553,7 +553,7 @@ namespace LorviZa.Utilities
                     // end-send flag, not just the ones still waiting.
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(1);
                     }
@@ -570,7 +570,7 @@ namespace LorviZa.Utilities
 
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(0);
                     }
@@ -717,7 +717,7 @@ namespace LorviZa.Utilities
             //中止バナー表示
             UploadingFilesToFMPWindow.UploadingSchedule(messageBox,
                 groupId,
-                runnerAction: () =>                                                                  //送信実行
+                work: () =>                                                                  //送信実行
                 {
                     //送信データ作成
                     var strCms = string.Empty;
@@ -749,7 +749,7 @@ namespace LorviZa.Utilities
                     isAbort = true; //送信喪失
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(1);
                     }
@@ -766,7 +766,7 @@ namespace LorviZa.Utilities
 
                     for (var i = 0; i < fmplist.Count; i++)
                     {
-                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+                        var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmplist[i].Fmp.ObjId) as FmpController;
                         fmpController?.Cms_SetEndSendFlag(0);
                     }
@@ -904,7 +904,7 @@ namespace LorviZa.Utilities
                 result.ResponseCode = 0;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 fmpItem.FmpObj.ObjId) as FmpController;
             if (fmpController != null)
             {
@@ -928,7 +928,7 @@ namespace LorviZa.Utilities
                 userdata = string.Empty;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 fmpItem.FmpObj.ObjId) as FmpController;
             if (fmpController != null)
             {
@@ -947,7 +947,7 @@ namespace LorviZa.Utilities
                 userdata = string.Empty;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 objId) as FmpController;
             if (fmpController != null)
             {
@@ -1043,7 +1043,7 @@ namespace LorviZa.Utilities
                 result.ResponseCode = 0;
                 return;
             }
-            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp,
+            var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                 fmpItem.Fmp.ObjId) as FmpController;
             if (fmpController != null)
             {
@@ -1131,7 +1131,7 @@ namespace LorviZa.Utilities
                         updateDateTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                         label = item.ContentsName,
                         filePath = item.SourcePath.Replace(@"\", "/"),
-                        ContentType = (item.ContentsType == ContentsTypes.Movie) ? "video" : "still",
+                        ContentType = (item.ContentsType == ContentsTypes.Video) ? "video" : "still",
                         thumbnail = "thumbnail",
                         duration = (int)item.Duration,
                         fadein = (int)item.FadeInTime,
@@ -1217,7 +1217,7 @@ namespace LorviZa.Utilities
                             // The default duration is filled only for movies that have none yet.
                             // It is the stream duration divided by its timescale, so 900000 /
                             // 90000 gives 10.
-                            if (item.ContentsType == ContentsTypes.Movie && item.DefaultDuration <= 0)
+                            if (item.ContentsType == ContentsTypes.Video && item.DefaultDuration <= 0)
                             {
                                 //MediaControlServiceからデータ取得
                                 item.DefaultDuration = data.MediaContentInfo.Duration.llDuration / data.MediaContentInfo.Duration.llTimeScale;
@@ -1234,7 +1234,7 @@ namespace LorviZa.Utilities
                             if (CmsDataManager.Default.GetContentThumbnail(item.ContentsId) == null &&
                                 CmsDataManager.Default.GetContentThumbnail(item.MediaId) == null)
                             {
-                                if (item.ContentsType == ContentsTypes.Movie)
+                                if (item.ContentsType == ContentsTypes.Video)
                                 {
                                     LorviZa.Service.VideoResolution res;
                                     res.Width = 192;
@@ -1244,7 +1244,7 @@ namespace LorviZa.Utilities
                                     // used before trying to render a new one.
                                     if (File.Exists(ThumbnailPath))
                                     {
-                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                     }
                                     else
                                     {
@@ -1254,7 +1254,7 @@ namespace LorviZa.Utilities
                                         // the item always has a thumbnail.
                                         if (TimelineService.Instance.CreateMediaContentThumbnail(data.CIntPtr, 5000, ref res, ThumbnailPath, useCode))
                                         {
-                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                         }
                                         else
                                         {
@@ -1267,7 +1267,7 @@ namespace LorviZa.Utilities
                                 {
                                     // For non-movie items the source file itself is used as the
                                     // thumbnail.
-                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).ImgSource);
+                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).bmp);
                                 }
                             }
                         }
@@ -1282,7 +1282,7 @@ namespace LorviZa.Utilities
                             {
                                 if (File.Exists(ThumbnailPath))
                                 {
-                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                 }
                                 else
                                 {
@@ -1350,7 +1350,7 @@ namespace LorviZa.Utilities
                             }
 
                             item.ContentsType = MediaFileHelper.ConvertToContentsTypes(data.MediaContentInfo.ContentType);
-                            if (item.ContentsType == ContentsTypes.Movie && item.DefaultDuration <= 0)
+                            if (item.ContentsType == ContentsTypes.Video && item.DefaultDuration <= 0)
                             {
                                 //MediaControlServiceからデータ取得
                                 item.DefaultDuration = data.MediaContentInfo.Duration.llDuration / data.MediaContentInfo.Duration.llTimeScale;
@@ -1363,7 +1363,7 @@ namespace LorviZa.Utilities
                             if (CmsDataManager.Default.GetContentThumbnail(item.ContentsId) == null &&
                                 CmsDataManager.Default.GetContentThumbnail(item.MediaId) == null)
                             {
-                                if (item.ContentsType == ContentsTypes.Movie)
+                                if (item.ContentsType == ContentsTypes.Video)
                                 {
                                     LorviZa.Service.VideoResolution res;
                                     res.Width = 192;
@@ -1371,7 +1371,7 @@ namespace LorviZa.Utilities
 
                                     if (File.Exists(ThumbnailPath))
                                     {
-                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                        CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                     }
                                     else
                                     {
@@ -1379,7 +1379,7 @@ namespace LorviZa.Utilities
                                         var useCode = GlobalSettingModeService.Instance.GlobalSettingModes.PlayListSettingDatas.CodeSettingIsChecked;
                                         if (TimelineService.Instance.CreateMediaContentThumbnail(data.CIntPtr, 5000, ref res, ThumbnailPath, useCode))
                                         {
-                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                            CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                                         }
                                         else
                                         {
@@ -1390,7 +1390,7 @@ namespace LorviZa.Utilities
                                 }
                                 else
                                 {
-                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).ImgSource);
+                                    CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(item.SourcePath, 108, 64).bmp);
                                 }
                             }
                         }
@@ -1403,7 +1403,7 @@ namespace LorviZa.Utilities
                             //サムネイル作成
                             if (CmsDataManager.Default.GetContentThumbnail(item.MediaId) == null && File.Exists(ThumbnailPath))
                             {
-                                CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).ImgSource);
+                                CmsDataManager.Default.AddContentThumbnail(item.MediaId, MediaFileHelper.GetThumbnail(ThumbnailPath, 108, 64).bmp);
                             }
                         }
                     });
@@ -1518,7 +1518,7 @@ namespace LorviZa.Utilities
             {
                 foreach (PlayItemInformation item in playList.PlayItemList)
                 {
-                    if (item.ContentsType == ContentsTypes.Movie)
+                    if (item.ContentsType == ContentsTypes.Video)
                     {
                         VideoContents media = CmsDataManager.Default.VideoList.FirstOrDefault(m => m.ContentsId == item.MediaId);
                         // Only the first video stream's codec is checked, and the scan stops at
@@ -1629,7 +1629,7 @@ namespace LorviZa.Utilities
             // An empty string is returned for unknown ids or non-movie media. For movies, only the
             // first stream's codec is named.
             VideoContents video = CmsDataManager.Default.VideoList.FirstOrDefault(m => m.ContentsId == mediaId);
-            if (video != null && video.ContentsType == ContentsTypes.Movie)
+            if (video != null && video.ContentsType == ContentsTypes.Video)
             {
                 switch (video.VideoStreamList[0].CodecType)
                 {

@@ -135,9 +135,9 @@ public class CMSController : BaseController
             string strDuration = "";
             long filesize = 0;
             // Only static images and videos are processed among CMS contents
-            if ((cc.ContentsType == ContentsTypes.Video) || (cc.ContentsType == ContentsTypes.StillImage)) 
+            if ((cc.ContentsType == ContentsTypes.Video) || (cc.ContentsType == ContentsTypes.Image)) 
             {
-                if (cc.ContentsType == ContentsTypes.StillImage)
+                if (cc.ContentsType == ContentsTypes.Image)
                 {
                     ImageContents ec = cc as ImageContents ?? new ImageContents();
                     strPath = ec.ContentsPath;
@@ -153,13 +153,13 @@ public class CMSController : BaseController
                     strPath = vc.ContentsPath;
                     strType = "movie";
                     VideoStreamInformation vsi = vc.VideoStreamList[0];
-                    if (CodecTypeValue.H264 == vsi.CodecType)
+                    if (CodecTypes.H264 == vsi.CodecType)
                         strFormat = "H264";
-                    else if (CodecTypeValue.DSHOW_CODEC_QDATA_H265 == vsi.CodecType)
+                    else if (CodecTypes.HEVC == vsi.CodecType)
                         strFormat = "HEVC";
-                    else if (CodecTypeValue.DXV3 == vsi.CodecType)
+                    else if (CodecTypes.HAP == vsi.CodecType)
                         strFormat = "HAP";
-                    else if (CodecTypeValue.AAC == vsi.CodecType)
+                    else if (CodecTypes.AAC == vsi.CodecType)
                         strFormat = "AAC";
                     else
                         strFormat = "OTHER";
@@ -201,7 +201,7 @@ public class CMSController : BaseController
             string strType = "";
             string strPath = "";
             string strDuration = "";
-            if (content.ContentsType == ContentsTypes.StillImage)
+            if (content.ContentsType == ContentsTypes.Image)
             {
                 ImageContents ec = content as ImageContents ?? new ImageContents();
                 strPath = ec.ContentsPath;
