@@ -428,7 +428,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_GeoMetry;
+                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                         // The relative path is resolved against the file's folder. A path that
                         // leaves that folder throws.
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_GEOMETRY.FilePath));
@@ -463,7 +463,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_BlackLevel;
+                        fmpCgiData.DataType = FmpCgiDataTypes.BlackLevelPng;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_BLACKLEVEL.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);
@@ -479,7 +479,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_Mask;
+                        fmpCgiData.DataType = FmpCgiDataTypes.Mask;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_MASKING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);
@@ -498,7 +498,7 @@ namespace LorviZa.ViewModels
                         {
                             Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                             Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching1;
+                            fmpCgiData.DataType = FmpCgiDataTypes.ColorMatching;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath3Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
                             fmpController.UploadData(fmpOutputIndex, content);
@@ -507,7 +507,7 @@ namespace LorviZa.ViewModels
                         {
                             Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                             Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching2;
+                            fmpCgiData.DataType = FmpCgiDataTypes.ColorMatching;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath7Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
                             fmpController.UploadData(fmpOutputIndex, content);
@@ -604,7 +604,7 @@ namespace LorviZa.ViewModels
                 }
 
                 // 连接成功且机种分辨率匹配才能导入其它信息
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], out macAddress);
                 // Only a 12-character MAC is accepted. Anything else skips the entry.
                 if (macAddress.Length != 12)
                 {
@@ -626,8 +626,8 @@ namespace LorviZa.ViewModels
                 }
                 macAddress = macAddress.ToUpper();
 
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref projectorModel);
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref projectorName);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], out projectorModel);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], out projectorName);
 
 
                 FmpObject? fmpObject = null;

@@ -1,10 +1,11 @@
+using GarvoLio.Data;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using IIAController.Controller;
 using LorviZa.CommunicationMsg;
-using LorviZa.Common.CommonGlobal;
+using static LorviZa.Common.CommonGlobal;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
@@ -22,7 +23,6 @@ using System.Windows.Media;
 using Wpf.Ui.Mvvm.Contracts;
 using static LorviZa.Controller.ProjectManager;
 using static LorviZa.IntegratedImageAdjust.App;
-using static LorviZa.IntegratedImageAdjust.Common.IIAGlobal;
 using static LorviZa.Utilities.LanguageUtils;
 using static LorviZa.Utilities.PopWindowHelper;
 using static LorviZa.Utilities.Utilities;
@@ -33,6 +33,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using LorviZa.Services;
 using LorviZa.SingletonModel;
+using LorviZa.Common;
+using System.Threading;
 
 namespace LorviZa.ViewModels.Common
 {
@@ -1267,7 +1269,7 @@ namespace LorviZa.ViewModels.Common
         }
 
         
-        public ObservableCollection<Camera>? getCameraObjectList()
+        public ObservableCollection<Camera3DInformation>? getCameraObjectList()
         {
             try
             {
@@ -1275,7 +1277,7 @@ namespace LorviZa.ViewModels.Common
 
                 // This returns null if the camera data cannot be loaded, and in that case the
                 // import stops silently.
-                return new ObservableCollection<Camera>((JsonConvert.DeserializeObject<GarvoLio.Data.CameraData>(CameraJson.LoadDataFromJson(), settings)).Cameras);
+                return new ObservableCollection<Camera3DInformation>((JsonConvert.DeserializeObject<GarvoLio.Data.CameraData>(CameraJson.LoadDataFromJson(), settings)).Cameras);
             }
             catch (Exception)
             {
@@ -1338,7 +1340,7 @@ namespace LorviZa.ViewModels.Common
             Dictionary<string, GeoSimConvProjLens> _geoSimConvProjLensList = readGeoSimConvProjLens();
             Dictionary<string, GeoSimConvCamera> _geoSimConvCameraList = readGeoSimConvCamera();
             Dictionary<string, GeoSimConvCameraLens> _geoSimConvCameraLensList = readGeoSimConvCameraLens();
-            ObservableCollection<Camera>? _cameraFullList = getCameraObjectList();
+            ObservableCollection<Camera3DInformation>? _cameraFullList = getCameraObjectList();
 
             if (_cameraFullList == null || _modelDataLoader == null)
             {

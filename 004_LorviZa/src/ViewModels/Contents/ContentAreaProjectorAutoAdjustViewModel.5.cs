@@ -521,7 +521,7 @@ namespace LorviZa.ViewModels.Contents
       var contentArea = contents;
 
       //調整実施前にエラーチェック
-      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents))
+      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents, 0))
       {
         return;
       }
@@ -686,7 +686,7 @@ namespace LorviZa.ViewModels.Contents
       Application.Current.Dispatcher.Invoke(new Action(() =>
       {
         // ファイルパスを設定する
-        string guid = IIA.Controller.ProjectManager.GetInstance().GetWorkspace() + "\\" + contents.ObjId;
+        string guid = LorviZa.Controller.ProjectManager.GetInstance().GetWorkspace() + "\\" + contents.ObjId;
         for (int i = 0; i < contents.CamLayoutInfo.CamLayoutList.Count; ++i)
         {
           // Camera folders are numbered from 1 with three digits; for example index 0 gives
@@ -712,7 +712,7 @@ namespace LorviZa.ViewModels.Contents
       var contentArea = contents;
 
       //調整実施前にエラーチェック
-      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents))
+      if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents, 0))
       {
         return;
       }

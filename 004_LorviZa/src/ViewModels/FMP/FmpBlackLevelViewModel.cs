@@ -14,8 +14,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Linq;
-using CommonUtil = LorviZa.Utilities.CommonUtil;
-using VSSInfo = LorviZa.Utilities.VSSInfo;
 using LorviZa.Views.Pages.FMP;
 using LorviZa.ViewModels.Common;
 using System.Resources;
@@ -1117,7 +1115,7 @@ namespace LorviZa.ViewModels.FMP
         {
             IIAFmpCgiContent cgiContent = new IIAFmpCgiContent();
             IIAFmpCgiData cgiData = new IIAFmpCgiData();
-            cgiData.DataType = FmpCgiDataTypes.BLACKLEVEL;
+            cgiData.DataType = FmpCgiDataTypes.BlackLevelPng;
             cgiData.Data = imageData;
             cgiContent.FmpCgiDataList.Add(cgiData);
 
@@ -1893,7 +1891,7 @@ namespace LorviZa.ViewModels.FMP
             }
 
             IIAFmpCgiContent cgiInContent = new IIAFmpCgiContent();
-            cgiInContent = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.BLACKLEVEL);
+            cgiInContent = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.BlackLevelPng);
 
             if (cgiInContent != null)
             {

@@ -18,10 +18,8 @@ using LorviZa.Views.Windows;
 using SharpCompress.Archives;
 using System.Runtime.InteropServices;
 using static LorviZa.Controller.ProjectManager;
-using static LorviZa.Utilities.LocalUser;
 using IIAController.Controller;
 using GarvoLio.Enumeration;
-using Appearance = Wpf.Ui.Controls.Appearance;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using LorviZa.Model;
 using LorviZa.Utilities;
@@ -31,7 +29,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Views.Pages;
 
 using MessageBox = System.Windows.MessageBox;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using Newtonsoft.Json;
 using LorviZa.Common;
 using LorviZa.Service;
@@ -1104,7 +1102,7 @@ namespace LorviZa.ViewModels.Pairing
                     {
                         IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
                         IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.Geo_Data;
+                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                         fmpCgiData.Data = File.ReadAllBytes(Path.Combine(motoBasePath, "manual_Geo.obj"));
                         fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                         onSitefmpController.UploadData(outputIndex, fmpCgiContent);

@@ -3,7 +3,7 @@ using System;
 using System.Threading.Tasks;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Controller.ProjectorEdgeBlendingController;
+using static LorviZa.Controller.ProjectorEdgeBlendingController;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
@@ -671,7 +671,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                 var edgeBlendingCommand = new ProjectorEdgeBlendingCommand()
                 {
                     commandCode = SEND_CODE,
-                    commandType = ProjectorEdgeBlendingCommandType.EdgeBlend,
+                    commandType = ProjectorEdgeBlendingCommandType.EdgeBlending,
                     edgeBlendData = _ebAdjustData
                 };
 

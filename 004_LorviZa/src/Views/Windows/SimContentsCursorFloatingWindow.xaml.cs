@@ -13,9 +13,7 @@ using System.Windows.Media;
 using CommunityToolkit.Mvvm.Messaging;
 
 
-using IIAController = LorviZa.Controller;
 using IIAServices = LorviZa.Services;
-using GarvoLio = LorviZa.Model;
 using Wpf.Ui;
 using Wpf.Ui.Mvvm.Contracts;
 using LorviZa.Controls;
@@ -1048,7 +1046,7 @@ namespace LorviZa.Views.Windows
             // Normal and Mode2 (rotation 0 and 180) keep landscape 1920×1080 cells. The other
             // modes use portrait 1080×1920 cells, which matches the 90° and 270° rotations in
             // createPjLayoutJson.
-            if (contents.Sim_orientationModeSelectIndex == 0 || contents.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode2)
+            if (contents.Sim_orientationModeSelectIndex == 0 || contents.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
             {
                 // 通常投写、天地逆
                 _pjDefaultWidth = 1920;
@@ -1308,13 +1306,13 @@ namespace LorviZa.Views.Windows
                         }
                         if (IIAController.Controller.MasterDataManager.Default.GetObject(id) is FmpObject)
                         {
-                            var fmpController = IIAController.BaseController.GetFmpControllerByOutput(id);
-                            var outputIndex = IIAController.BaseController.GetFmpOutputIndex(id);
+                            var fmpController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(id);
+                            var outputIndex = LorviZa.Controller.BaseController.GetFmpOutputIndex(id);
                             fmpController.SetPanelOuterFrameCameraLink(outputIndex, valueSet);
                         }
                         else
                         {
-                            var _proController = IIAController.ProjectManager.GetInstance().GetController(id) as IIAController.ProjectorController;
+                            var _proController = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as LorviZa.Controller.ProjectorController;
                             if (_proController != null)
                             {
                                 uint color = 0;
@@ -1375,13 +1373,13 @@ namespace LorviZa.Views.Windows
                         }
                         if (IIAController.Controller.MasterDataManager.Default.GetObject(id) is FmpObject)
                         {
-                            var fmpController = IIAController.BaseController.GetFmpControllerByOutput(id);
-                            var outputIndex = IIAController.BaseController.GetFmpOutputIndex(id);
+                            var fmpController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(id);
+                            var outputIndex = LorviZa.Controller.BaseController.GetFmpOutputIndex(id);
                             fmpController.SetDispCursorCameraLink(outputIndex, valueSet, cursors, gridNum);
                         }
                         else
                         {
-                            var proController = IIAController.ProjectManager.GetInstance().GetController(id) as IIAController.ProjectorController;
+                            var proController = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as LorviZa.Controller.ProjectorController;
                             if (proController != null)
                             {
                                 proController.SetDispCursorCameraLink(valueSet, cursors, gridNum);
@@ -1484,14 +1482,14 @@ namespace LorviZa.Views.Windows
                 for (int outputIndex = 0; outputIndex < contents.PjLayoutInfo.PjLayoutList.Count; outputIndex++)
                 {
                     var id = contents.PjLayoutInfo.PjLayoutList[outputIndex].DevicseID[0];
-                    IIAController.BaseController deviceController = null;
+                    LorviZa.Controller.BaseController deviceController = null;
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(id) is FmpObject)
                     {
-                       deviceController = IIAController.BaseController.GetFmpControllerByOutput(id);
+                       deviceController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(id);
                     }
                     else
                     {                       
-                        deviceController = IIAController.ProjectManager.GetInstance().GetController(id);
+                        deviceController = LorviZa.Controller.ProjectManager.GetInstance().GetController(id);
                     }
                     var index = outputIndex;
                     IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
@@ -1516,14 +1514,14 @@ namespace LorviZa.Views.Windows
                 {
                     var pjLayout = contents.PjLayoutInfo.PjLayoutList.FirstOrDefault(o => o.DevicseID[0].Equals(guidInfo.Key));
                     outputindex = contents.PjLayoutInfo.PjLayoutList.IndexOf(pjLayout);
-                    IIAController.BaseController deviceController = null;
+                    LorviZa.Controller.BaseController deviceController = null;
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(guidInfo.Key) is FmpObject)
                     {
-                        deviceController = IIAController.BaseController.GetFmpControllerByOutput(guidInfo.Key);
+                        deviceController = LorviZa.Controller.BaseController.GetFmpControllerByOutput(guidInfo.Key);
                     }
                     else
                     {
-                        deviceController = IIAController.ProjectManager.GetInstance().GetController(guidInfo.Key);
+                        deviceController = LorviZa.Controller.ProjectManager.GetInstance().GetController(guidInfo.Key);
                     }
                     IIACameraLinkCursor[] cursors = new IIACameraLinkCursor[gridNum];
                     
@@ -1676,7 +1674,7 @@ namespace LorviZa.Views.Windows
             return blnIn;
         }
 
-        private GarvoLio.IIAPoint RotationScreenConvertToPjPosition(GarvoLio.IIAPoint cursorPoint, int pjId)
+        private Model.IIAPoint RotationScreenConvertToPjPosition(Model.IIAPoint cursorPoint, int pjId)
         {
             var res = GetPjResolution(pjId);
             var width = _pjDefaultWidth;
@@ -1698,7 +1696,7 @@ namespace LorviZa.Views.Windows
                     LogUtils.Error(exception);
                 }
             }
-            GarvoLio.IIAPoint point = new GarvoLio.IIAPoint();
+            Model.IIAPoint point = new Model.IIAPoint();
             if (rotation == 0)
             {
                 // Local layout pixels are scaled to the projector's native resolution. For
@@ -1732,9 +1730,9 @@ namespace LorviZa.Views.Windows
             return point;
         }
 
-        private GarvoLio.Resolution GetPjResolution(int id)
+        private Model.Resolution GetPjResolution(int id)
         {
-            GarvoLio.Resolution res = new Resolution();
+            Model.Resolution res = new Resolution();
 
             if (!(IIAController.Controller.MasterDataManager.Default.GetObject(this._objectId) is GarvoLio.Data.ContentsOutlineSimObject content))
             {
@@ -1745,7 +1743,7 @@ namespace LorviZa.Views.Windows
             // ProjectorObject, the resolution stays at its default value.
             id = id / content.PjLayoutInfo.PjLayoutNumS;
             string projectorId = content.PjLayoutInfo.PjLayoutList[id].DevicseID[0];
-            if (IIAController.Controller.MasterDataManager.Default.GetObject(projectorId) is GarvoLio.ProjectorObject projectorObject)
+            if (IIAController.Controller.MasterDataManager.Default.GetObject(projectorId) is Model.ProjectorObject projectorObject)
             {
                 res.Width = (int)projectorObject.ProjectorInfo.ResolutionWidth;
                 res.Height = (int)projectorObject.ProjectorInfo.ResolutionHeight;
@@ -1754,7 +1752,7 @@ namespace LorviZa.Views.Windows
             return res;
         }
 
-        public GarvoLio.IIAPoint NoRotationScreenConvertToPjPosition(GarvoLio.IIAPoint cursorPoint, int pjId)
+        public Model.IIAPoint NoRotationScreenConvertToPjPosition(Model.IIAPoint cursorPoint, int pjId)
         {
             var res = GetPjResolution(pjId);
             var pjInfoJson = _pjLayoutJsonData.pjInfoList?.FirstOrDefault(o => o.pj == pjId);
@@ -1774,7 +1772,7 @@ namespace LorviZa.Views.Windows
                     LogUtils.Error(exception);
                 }
             }
-            GarvoLio.IIAPoint point = new GarvoLio.IIAPoint();
+            Model.IIAPoint point = new Model.IIAPoint();
             // Unlike the rotating version, 90° and 270° only swap which native dimension each axis
             // scales to. The position itself is not transformed.
             if (rotation == 0 || rotation == 180)
@@ -1884,7 +1882,7 @@ namespace LorviZa.Views.Windows
 
             // The scale is restored from the project's saved camera UI state before the first
             // redraw.
-            _viewModel.Scale = IIAController.ProjectManager.GetInstance().CameraUIInfo.Scale;
+            _viewModel.Scale = LorviZa.Controller.ProjectManager.GetInstance().CameraUIInfo.Scale;
 
             ResetScale();
 
@@ -1926,19 +1924,19 @@ namespace LorviZa.Views.Windows
                         pjInfo.vertical = v;
                         // Only these four modes set a rotation. Any other value leaves the
                         // PjInfoJson default.
-                        if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Normal)
+                        if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape)
                         {
                             pjInfo.rotation = 0;
                         }
-                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode2)
+                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             pjInfo.rotation = 180;
                         }
-                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode1)
+                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_Clockwise)
                         {
                             pjInfo.rotation = 90;
                         }
-                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Mode3)
+                        else if (ct.Sim_orientationModeSelectIndex == GarvoLio.Data.ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Portrait_CounterClockwise)
                         {
                             pjInfo.rotation = 270;
                         }
