@@ -382,7 +382,7 @@ namespace LorviZa.Views.Pages.FMP
             }
 
             // Thumbs start hidden and only show for the selected polygon.
-            foreach (var item in this.m_anchorPoints.Where(p => p.Polygon_FmpBlacklevel_GUID.Equals(refa.guid)).ToList())
+            foreach (var item in this.m_anchorPoints.Where(p => p.Tag.Equals(refa.guid)).ToList())
             {
                 Thumb addp = item.Draw();
                 addp.Visibility = Visibility.Hidden;
@@ -465,7 +465,7 @@ namespace LorviZa.Views.Pages.FMP
 
             // Anchors from an earlier load of the same guid are dropped before new ones are added.
             // Otherwise the thumb list would hold both sets.
-            foreach (AnchorPoint item in m_anchorPoints.Where(p => p.Polygon_FmpBlacklevel_GUID.Equals(refa.guid)).ToList())
+            foreach (AnchorPoint item in m_anchorPoints.Where(p => p.Tag.Equals(refa.guid)).ToList())
             {
                 this.m_Canvas.Children.Remove(item.Thumb);
                 this.m_anchorPoints.Remove(item);
@@ -485,7 +485,7 @@ namespace LorviZa.Views.Pages.FMP
                 this.m_anchorPoints.Add(anchorpoint);
             }
 
-            List<AnchorPoint> anchorPointFull = this.m_anchorPoints.Where(p => p.Polygon_FmpBlacklevel_GUID.Equals(refa.guid)).ToList();
+            List<AnchorPoint> anchorPointFull = this.m_anchorPoints.Where(p => p.Tag.Equals(refa.guid)).ToList();
             for (int i = 0; i < anchorPointFull.Count; i++)
             {
                 var item = anchorPointFull[i];

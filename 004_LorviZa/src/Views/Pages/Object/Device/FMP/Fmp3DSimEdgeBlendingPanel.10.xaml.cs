@@ -364,7 +364,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 // The view-model method is named by a string. Renaming or changing its signature
                 // is not caught by the compiler and shows up only when this call runs.
-                Utilities.Utilities.InvokeMethod(_viewModel, "SetEBIndividualMarker", msg);
+                Utilities.Utilities.InvokeMethod(_viewModel, "SetEBIndividualMarker", new object[] { msg });
             }
         }
         /// <summary>

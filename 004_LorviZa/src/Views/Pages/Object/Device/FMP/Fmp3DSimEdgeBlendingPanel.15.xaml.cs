@@ -241,11 +241,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // DownloadData and the background is redrawn from the downloaded file.
             if (File.Exists(imageFilepath))
             {
-                Utilities.Utilities.InvokeMethod(this._viewModel, "UploadData", imageFilepath);
+                Utilities.Utilities.InvokeMethod(this._viewModel, "UploadData", new object[] { imageFilepath });
             }
             else
             {
-                Utilities.Utilities.InvokeMethod(this._viewModel, "DownloadData", this._ebAdjustData.ImagePath);
+                Utilities.Utilities.InvokeMethod(this._viewModel, "DownloadData", new object[] { this._ebAdjustData.ImagePath });
                 SetBackgroundImage(true);
             }
         }

@@ -495,7 +495,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         // _ebAdjustData.ImagePath, so ImagePath is expected to be relative to that
                         // space.
                         Utilities.Utilities.InvokeMethod(_viewModel, "UploadData",
-                            ProjectManager.GetInstance().GetObjectSpace(_baseObject) + _ebAdjustData.ImagePath);
+                            new object[] { ProjectManager.GetInstance().GetObjectSpace(_baseObject) + _ebAdjustData.ImagePath });
                     }
                     GC.Collect();
                 }
@@ -661,7 +661,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // With old data the points are rebuilt from scratch: the existing thumbs and
                 // bezier lines are taken off the canvas first, so the new points are not drawn on
                 // top of the old ones.
-                Utilities.Utilities.InvokeMethod(_viewModel, "DownloadData", _ebAdjustData.ImagePath);
+                Utilities.Utilities.InvokeMethod(_viewModel, "DownloadData", new object[] { _ebAdjustData.ImagePath });
 
                 foreach (var anchorPoint in _anchorPointList)
                 {
@@ -692,7 +692,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 //エッジブレンデングマーカーの初期化
                 InitEbMarker();
 
-                Utilities.Utilities.InvokeMethod(_viewModel, "InitEdgeBlendingPos");
+                Utilities.Utilities.InvokeMethod(_viewModel, "InitEdgeBlendingPos", null);
 
                 ResetScale();
 
@@ -728,7 +728,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // something else requests it.
                 LoadPointsAndLines();
 
-                Utilities.Utilities.InvokeMethod(_viewModel, "InitEdgeBlendingPos");
+                Utilities.Utilities.InvokeMethod(_viewModel, "InitEdgeBlendingPos", null);
                 ResetScale();
 
                 _gammaList[0] = _ebAdjustData.EbGamma.GammaL;

@@ -195,7 +195,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // merged into fewer sends.
                     _isSendToUnity = false;
                     Thread.Sleep(500);
-                    Utilities.Utilities.InvokeMethod(viewModel, "SendToUnity");
+                    Utilities.Utilities.InvokeMethod(viewModel, "SendToUnity", null);
                 }
             }
         }
@@ -335,7 +335,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // The after-state is taken only after the conversion, so undo and redo can switch
             // between the two selections.
             bezierPointsUndo.NewSelectedRectangles = CloneRectList(selectedRectangles);
-            Utilities.Utilities.InvokeMethod(viewModel, "SendGeoWarpData");
+            Utilities.Utilities.InvokeMethod(viewModel, "SendGeoWarpData", null);
         }
 
         private void OnSmoothModeBtnClick(object sender, RoutedEventArgs e)
@@ -756,7 +756,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 RestoreBezierOpePoint();
                 ShowCoordinate();
             }
-            Utilities.Utilities.InvokeMethod(viewModel, "SendGeoWarpData");
+            Utilities.Utilities.InvokeMethod(viewModel, "SendGeoWarpData", null);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 // Called by name because viewModel is untyped; the view model types chosen below
                 // are expected to provide this method.
-                LorviZa.Utilities.Utilities.InvokeMethod(this.viewModel, "SetFmpGeoKeystone", isKeyStone);
+                LorviZa.Utilities.Utilities.InvokeMethod(this.viewModel, "SetFmpGeoKeystone", new object[] { isKeyStone });
             }
         }
 
