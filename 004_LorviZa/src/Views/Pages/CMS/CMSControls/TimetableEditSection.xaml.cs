@@ -332,14 +332,14 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     // The stored duration is raised to at least 1800 s, matching the minimum
                     // height from CalInsertPosition.
                     plCvItem.playListInfo.Duration = ConvertTimeFormatToSeconds(item.Duration) < 1800 ? 1800 : ConvertTimeFormatToSeconds(item.Duration);
-                    plCvItem.playListInfo.PlayListContentId = item.PlayListId;
+                    plCvItem.playListInfo.PlayListContentId = item.Id;
                     plCvItem.IsEditMode = true;
                     plCvItem.Height = height;
                     plCvItem.Width = ITEM_CV_WIDTH;
                     plCvItem.ItemImg = item.DescImage;
                     plCvItem.ItemTitle = item.Title;
                     plCvItem.ItemDur = plCvItem.playListInfo.Duration < 1800 ? ConvertSecondsToTimeFormat(1800) : item.Duration;
-                    plCvItem.IsShowHAP = CmsHelper.PlayListContainHAPVideo(item.PlayListId);
+                    plCvItem.IsShowHAP = CmsHelper.PlayListContainHAPVideo(item.Id);
                     Canvas.SetTop(plCvItem, cvTop);
                     Canvas.SetLeft(plCvItem, 80);
 

@@ -184,7 +184,7 @@ namespace LorviZa.Views.Pages.Menu.Settings
 
             // These messages tell open views to reload time format, calendar, language text and
             // length values after the save.
-            WeakReferenceMessenger.Default.Send<string>(string.Empty, MessageToken.ChgTimeTableTimeFormat);
+            WeakReferenceMessenger.Default.Send<string, string>(string.Empty, MessageToken.ChgTimeTableTimeFormat);
             WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.CalendarLoaded);
             WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.SettingUpdateLangText);
             WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.LengthValueUpdate);

@@ -490,7 +490,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // If nothing is selected, the guid keeps its default value and is still sent.
             if (guid != null)
             {
-                WeakReferenceMessenger.Default.Send<string>(guid, MessageToken.MaskUpdateMarker);
+                WeakReferenceMessenger.Default.Send<string, string>(guid, MessageToken.MaskUpdateMarker);
             }
         }
 
