@@ -364,7 +364,7 @@ namespace LorviZa.Views.Pages
                             {
                                 geoPjCmd.valueName = "ON";
                             }
-                            controller.SetCustomCommand(VisualProtocolTypes.VP_MANUAL_JP, "EDGE BLENDING", "EDGE BLENDING", geoPjCmd);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", geoPjCmd);
 
                         }
                         if (_vm._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))

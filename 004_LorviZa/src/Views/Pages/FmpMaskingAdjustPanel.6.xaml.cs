@@ -615,7 +615,7 @@ namespace LorviZa.Views.Pages
             }
             else
             {
-                MoveElement(m_currentSeletedUIelement, left: left * unit, top: top * unit);
+                MoveElement(m_currentSeletedUIelement, x: left * unit, y: top * unit);
             }
             e.Handled = true;
         }

@@ -642,7 +642,18 @@ namespace LorviZa.Views.Pages
             // returns, and then the values are copied out.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                ret = _gridCalcNative.GetCursorPosByTouch(ref px, ref py);
+                // No native touch-cursor query exists; as in the sibling grid panels, the position is the
+                // centre of the first selected point, scaled from the padded canvas, or -1 with none.
+                if (selectedRectangles.Count > 0)
+                {
+                    Point pt = GetCenterPoint(selectedRectangles[0].Rectangle);
+                    px = (int)((pt.X - paddingLeft) * realScaleX);
+                    py = (int)((pt.Y - paddingTop) * realScaleY);
+                }
+                else
+                {
+                    ret = -1;
+                }
             });
             x = px;
             y = py;

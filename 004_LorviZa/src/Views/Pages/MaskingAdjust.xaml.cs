@@ -242,7 +242,7 @@ namespace LorviZa.Views.Pages
                     // happens back on this background thread so the UI is not blocked.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        marker = maskingAdjustViewModel.UpdateProjectingMarkersVss(maskingAdjustPanel!, info.guid);
+                        marker = maskingAdjustViewModel.UpdateProjectingMarkersVss(maskingAdjustPanel!, info.guid, info.enable);
                     });
 
                     if (marker != null)

@@ -57,7 +57,7 @@ namespace LorviZa.Views.Pages.Object
                     // instead.
                     if (items == null || items.Count <= 0)
                     {
-                        MessageBoxWindow.ShowErrorDialog(ErrorCode: ErrorCode.CMS_TimelineErrorCode);
+                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CMS_TimelineErrorCode);
                         return;
                     }
                     var owner = App.GetService<INavigationWindow>() as Window;
@@ -299,7 +299,7 @@ namespace LorviZa.Views.Pages.Object
                 // confirms the error dialog.
                 if (MediaFileHelper.GetPlayPathError(playListContent))
                 {
-                    if (MessageBoxWindow.ShowErrorDialog(ErrorCode: ErrorCode.CMS_PlayPathErrorCode) != true)
+                    if (MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CMS_PlayPathErrorCode) != true)
                     {
                         return;
                     }

@@ -87,11 +87,11 @@ namespace LorviZa.Views.Pages.Object.Device
                 if ((int)Utilities.Utilities.GetFieldValueByName(_viewModel, "BlendingTabIdx") != this.tabctl.SelectedIndex)
                 {
                     object currentId = Utilities.Utilities.GetFieldValueByName(_viewModel, "ObjectId");
-                    _ = Utilities.Utilities.InvokeMethod(_viewModel, "ClearCurrentMarker", new object[] { currentId });
+                    Utilities.Utilities.InvokeMethod(_viewModel, "ClearCurrentMarker", new object[] { currentId });
                     // 非同期で他のマーカーをクリア
                     _ = Task.Run(() =>
                     {
-                        _ = Utilities.Utilities.InvokeMethod(_viewModel, "ClearOtherMarker", new object[] { currentId });
+                        Utilities.Utilities.InvokeMethod(_viewModel, "ClearOtherMarker", new object[] { currentId });
                     });
                 }
                 // Always written, so the view model tracks the tab even when the index is
