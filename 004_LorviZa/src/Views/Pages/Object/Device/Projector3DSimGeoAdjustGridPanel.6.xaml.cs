@@ -171,6 +171,35 @@ public partial class Projector3DSimGeoAdjustGridPanel : BasePage
     }
 
     /// <summary>
+    /// 操作グリッド（制御点）呼び出し関数: copies the horizontal and vertical lines of the operation
+    /// grid out of unmanaged memory into warpDataOpeH / warpDataOpeV, laid out as in DispGridCallback
+    /// (row i of the horizontal buffer starts i * horGridSize entries in, column k of the vertical one
+    /// k * verGridSize entries in), and hands them to the canvas. As many rows and columns are read as
+    /// the arrays were allocated with for the operation grid. The point buffer pWarpDataP is not read.
+    /// </summary>
+    public void OpeGridCallback(nint pWarpDataP, nint pWarpDataH, nint pWarpDataV, uint horGridSize, uint verGridSize)
+    {
+        int size = Marshal.SizeOf(typeof(LorviZa.Service.RmiaPosition2D));
+        int opeRows = warpDataOpeH.GetLength(0);
+        for (int i = 0; i < opeRows; i++)
+        {
+            for (int j = 0; j < horGridSize; j++)
+            {
+                warpDataOpeH[i, j] = Marshal.PtrToStructure<LorviZa.Service.RmiaPosition2D>(new IntPtr(pWarpDataH.ToInt64() + (i * horGridSize + j) * size));
+            }
+        }
+        int opeCols = warpDataOpeV.GetLength(0);
+        for (int k = 0; k < opeCols; k++)
+        {
+            for (int l = 0; l < verGridSize; l++)
+            {
+                warpDataOpeV[k, l] = Marshal.PtrToStructure<LorviZa.Service.RmiaPosition2D>(new IntPtr(pWarpDataV.ToInt64() + (k * verGridSize + l) * size));
+            }
+        }
+        gridCanvas.SetOpeWarpData(warpDataOpeH, (int)horGridSize, opeRows, warpDataOpeV, opeCols, (int)verGridSize, realScaleX, realScaleY, paddingLeft, paddingTop, _zoom);
+    }
+
+    /// <summary>
     /// 获取以 FHD 为统一尺寸的显示格点数据回调
     /// </summary>
     /// <param name="pWarpDataH">格子水平格点数据指针</param>
