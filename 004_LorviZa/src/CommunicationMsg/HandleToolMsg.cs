@@ -6,6 +6,7 @@ using LorviZa.ShareMemoryLib;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
 using System;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.CommunicationMsg
 {

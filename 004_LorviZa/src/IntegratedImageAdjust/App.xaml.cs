@@ -189,7 +189,7 @@ namespace LorviZa.IntegratedImageAdjust
                 services.AddScoped<Fmp3DSimGeoEnableViewModel>();
                 services.AddScoped<Fmp3DSimGeoGridSettingViewModel>();
                 services.AddScoped<Fmp3DSimGeoBasicAdjustViewModel>();
-                services.AddScoped<Fmp3DSimBlendingViewModel>();
+                services.AddScoped<Fmp3DSimEdgeBlendingViewModel>();
                 services.AddScoped<Fmp3DSimEdgeBlendingPanel>();
                 services.AddScoped<Fmp3DSimMaskingAdjustPanel>();
 

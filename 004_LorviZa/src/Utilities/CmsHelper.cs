@@ -100,7 +100,7 @@ namespace LorviZa.Utilities
                                                                          }
 
                                                                          isAllTaskComplete = true;
-                                                                     }, cancelAction: () => //中断ボタンを押した
+                                                                     }, abortwork: () => //中断ボタンを押した
                                                                      {
                                                                          Mouse.SetCursor(Cursors.Wait);
                                                                          isAbort = true;
@@ -138,7 +138,7 @@ namespace LorviZa.Utilities
                                                                          }
 
                                                                          Mouse.SetCursor(Cursors.Arrow);
-                                                                     }, uiAction: (progressBar) =>
+                                                                     }, processWork: (progressBar) =>
                                                                      {
                                                                          //進捗表示更新
                                                                          if (!isAllTaskComplete)
@@ -334,7 +334,7 @@ namespace LorviZa.Utilities
                     }
 
                     isAllTaskComplete = true;
-                }, cancelAction: () => //中断ボタンを押した
+                }, abortwork: () => //中断ボタンを押した
                 {
                     Mouse.SetCursor(Cursors.Wait);
                     isAbort = true;
@@ -365,7 +365,7 @@ namespace LorviZa.Utilities
                     }
 
                     Mouse.SetCursor(Cursors.Arrow);
-                }, uiAction: (progressBar) =>
+                }, processWork: (progressBar) =>
                     {
                         //進捗表示更新
                         if (!isAllTaskComplete)
@@ -391,7 +391,7 @@ namespace LorviZa.Utilities
 
                             progressBar.UploadProgressForBarValue = allSize == 0 ? 0 : (double)upSize / allSize * 100;
                         }
-                    }, uploadFinishAction: model =>
+                    }, resultWork: model =>
                     {
                         System.Threading.Thread.Sleep(200);
                         //送信データ削除
@@ -545,7 +545,7 @@ namespace LorviZa.Utilities
                     }
                     //結果表示
                     isAllTaskComplete = true;
-                }, cancelAction: () =>
+                }, abortwork: () =>
                 {
                     Mouse.SetCursor(Cursors.Wait);
                     isAbort = true; //送信喪失
@@ -576,7 +576,7 @@ namespace LorviZa.Utilities
                     }
 
                     Mouse.SetCursor(Cursors.Arrow);
-                }, uiAction: (progressBar) =>
+                }, processWork: (progressBar) =>
                     {
                         //進捗表示更新
                         upSize = 0;
@@ -743,7 +743,7 @@ namespace LorviZa.Utilities
                     }
                     //結果表示
                     isAllTaskComplete = true;
-                }, cancelAction: () =>
+                }, abortwork: () =>
                 {
                     Mouse.SetCursor(Cursors.Wait);
                     isAbort = true; //送信喪失
@@ -772,7 +772,7 @@ namespace LorviZa.Utilities
                     }
 
                     Mouse.SetCursor(Cursors.Arrow);
-                }, uiAction: (model) =>
+                }, processWork: (model) =>
                     {
                         //進捗表示更新
                         upSize = 0;
@@ -806,7 +806,7 @@ namespace LorviZa.Utilities
                         // The bar shows the summed sent size over device count times allSize, and
                         // stays at 0 until a total has been seen.
                         model.UploadProgressForBarValue = (allSize == 0) ? 0 : (double)upSize / ((double)fmplist.Count * allSize) * 100;
-                    }, uploadFinishAction: model =>
+                    }, resultWork: model =>
                     {
                         //送信データ削除
                         System.Threading.Thread.Sleep(200);

@@ -180,7 +180,7 @@ namespace LorviZa.Utilities
                         {
                             if (fmpOutput.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Count > 0)
                             {
-                                adjustSetting.warpHistory = fmpOutput.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList[0];
+                                adjustSetting.warpHistory = (WarpAdjustData)fmpOutput.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList[0];
                             }
                         }
                         else
@@ -215,7 +215,7 @@ namespace LorviZa.Utilities
                             fmpOutput.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Count > 0 &&
                             fileExisted)
                         {                            
-                            adjustSetting.ebHistory = fmpOutput.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0];
+                            adjustSetting.ebHistory = (EdgeBlendingAdjustData)fmpOutput.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0];
                         }
                         else
                         {
@@ -245,7 +245,7 @@ namespace LorviZa.Utilities
                             fmpOutput.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Count > 0 &&
                             fileExisted)
                         {
-                            adjustSetting.maskHistory = fmpOutput.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0];
+                            adjustSetting.maskHistory = (MaskAdjustData)fmpOutput.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0];
                         }
                         else
                         {
@@ -273,7 +273,7 @@ namespace LorviZa.Utilities
                         if (fmpOutput.FmpAdjustInfoList.Count() > 0 &&
                             fmpOutput.FmpAdjustInfoList[0].WbHistory.AdjustDataList.Count > 0)
                         {
-                            adjustSetting.wbHistory = fmpOutput.FmpAdjustInfoList[0].WbHistory.AdjustDataList[0];
+                            adjustSetting.wbHistory = (WhiteBalanceAdjustData)fmpOutput.FmpAdjustInfoList[0].WbHistory.AdjustDataList[0];
                         }
                         else
                         {
@@ -291,7 +291,7 @@ namespace LorviZa.Utilities
                             fmpOutput.FmpAdjustInfoList[0].CmHistory.AdjustDataList.Count > 0 &&
                             fileExisted)
                         {
-                            adjustSetting.cmHistory = fmpOutput.FmpAdjustInfoList[0].CmHistory.AdjustDataList[0];
+                            adjustSetting.cmHistory = (ColorMatchingAdjustData)fmpOutput.FmpAdjustInfoList[0].CmHistory.AdjustDataList[0];
                         }
                         else
                         {
@@ -327,7 +327,7 @@ namespace LorviZa.Utilities
                             fmpOutput.FmpAdjustInfoList[0].BlHistory.AdjustDataList.Count > 0 &&
                             fileExisted)
                         {                            
-                            adjustSetting.blHistory = fmpOutput.FmpAdjustInfoList[0].BlHistory.AdjustDataList[0];
+                            adjustSetting.blHistory = (BlackLevelAdjustData)fmpOutput.FmpAdjustInfoList[0].BlHistory.AdjustDataList[0];
                         }
                         else
                         {
@@ -352,7 +352,7 @@ namespace LorviZa.Utilities
                         if (fmpOutput.FmpAdjustInfoList.Count() > 0 &&
                             fmpOutput.FmpAdjustInfoList[0].UniHistory.AdjustDataList.Count > 0)
                         {
-                            adjustSetting.uniHistory = fmpOutput.FmpAdjustInfoList[0].UniHistory.AdjustDataList[0];
+                            adjustSetting.uniHistory = (UniformityAdjustData)fmpOutput.FmpAdjustInfoList[0].UniHistory.AdjustDataList[0];
                         }
                         else
                         {

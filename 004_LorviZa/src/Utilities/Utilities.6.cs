@@ -715,7 +715,7 @@ namespace LorviZa.Utilities
             // within that list's range.
             _gridManager.GridManager_GetGeoObjData(_hManager, _device.IFmpOutputList.ElementAt(iFmpOutputIndex).IFmpOutput);
             _gridManager.GridManager_SetGeoFilePath(_hManager, getgeoObjFile);
-            _gridManager.GridManager_SendGeoObjData(_hManager, _device.IFmpOutputList.ElementAt(iFmpOutputIndex).IFmpOutput, (Int16)VisualErrorCode.VISUAL_ERROR_SUCCEEDED);
+            _gridManager.GridManager_SendGeoObjData(_hManager, _device.IFmpOutputList.ElementAt(iFmpOutputIndex).IFmpOutput, 0 /* storage type, as the other callers pass */);
             // There is a fixed 400 ms pause after sending before the Saved_ object file is copied.
             Thread.Sleep(400);
 

@@ -682,7 +682,7 @@ namespace LorviZa.Utilities
                     catch (UnauthorizedAccessException ex)
                     {
                         // メインウインドウタイトルを変えた値に戻す
-                        ViewModels.Utilities.SetMainViewTitle(oldProjectName);
+                        WeakReferenceMessenger.Default.Send(oldProjectName, MessageToken.SetMainViewTitle);
 
                         // [課題管理-0218]
                         MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileWriteErrorCode, "", "");
@@ -754,14 +754,14 @@ namespace LorviZa.Utilities
                         {
                             // Workspace and CMS folders are copied, not moved. The old project's
                             // copy is deleted only when it was an unsaved new project.
-                            CopyDirectory(workspaceSourceFolder, workspaceTargetFolder);
+                            CopyDirectory(workspaceSourceFolder, workspaceTargetFolder, true);
                         }
 
                         var cmsSourceFolder = Path.Combine(oldProjectFolder, "CMS");
                         var cmsTargetFolder = Path.Combine(projectFolder, "CMS");
                         if (Directory.Exists(cmsSourceFolder))
                         {
-                            CopyDirectory(cmsSourceFolder, cmsTargetFolder);
+                            CopyDirectory(cmsSourceFolder, cmsTargetFolder, true);
                         }
 
                         if (ProjectManager.GetInstance().IsNewProject)
@@ -805,7 +805,7 @@ namespace LorviZa.Utilities
                 else
                 {
                     // メインウインドウ最大化/最小化 復帰できるように値を変えた値に戻す
-                    ViewModels.Utilities.SetMainViewTitle(projectName);
+                    WeakReferenceMessenger.Default.Send(projectName, MessageToken.SetMainViewTitle);
                     ret = true;
                 }
             }

@@ -1435,11 +1435,11 @@ namespace LorviZa.Utilities
         /// </summary>
         private void CalcRectanglePoint(Point point1, Point point2, Point point3, ref Point point4)
         {
-            point1.X = Utilities.GetNumberDouble(point1.X);
-            point1.Y = Utilities.GetNumberDouble(point1.Y);
+            point1.X = Utilities.GetNumberDouble(point1.X, 6);
+            point1.Y = Utilities.GetNumberDouble(point1.Y, 6);
 
-            point2.X = Utilities.GetNumberDouble(point2.X);
-            point2.Y = Utilities.GetNumberDouble(point2.Y);
+            point2.X = Utilities.GetNumberDouble(point2.X, 6);
+            point2.Y = Utilities.GetNumberDouble(point2.Y, 6);
 
             if (point2.Y == point1.Y)
             {

@@ -17,6 +17,7 @@ using static LorviZa.ViewModels.RegisterCameraViewModel;
 using static LorviZa.ViewModels.RegisterFmpViewModel;
 using static LorviZa.ViewModels.RegisterProjectorViewModel;
 using LorviZa.Models;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace IIAWebApi.Service
 {
