@@ -11,7 +11,7 @@ namespace IIAWebApi.ViewModel
 
         public string type { get; set; } = "";
 
-        public ContentAreaConfiguration configuration { get; set; } = new ContentAreaConfiguration();
+        public ConfigurationViewModel configuration { get; set; } = new ConfigurationViewModel();
 
         public List<string> displayDevices { get; set; } = new List<string>();
 
@@ -19,31 +19,6 @@ namespace IIAWebApi.ViewModel
 
         public string status { get; set; } = "";
 
-        public class ContentAreaConfiguration
-        {
-            public ProjectorLayoutModel projectorLayout { get; set; } = new ProjectorLayoutModel();
-
-            public CameraLayoutModel cameraLayout { get; set; } = new CameraLayoutModel();
-        }
-
-        public class ProjectorLayoutModel
-        {
-            public int unitHorizontal { get; set; }
-
-            public int unitVertical { get; set; }
-
-            public int stackLayer { get; set; }
-
-            public string orientation { get; set; } = "";
-        }
-
-        public class CameraLayoutModel
-        {
-            public string layoutType { get; set; } = "";
-
-            public int unitCount { get; set; }
-
-            public string arrangementDirection { get; set; } = "";
-        }
+        public string lastAdjustedAt { get; set; } = "";
     }
 }

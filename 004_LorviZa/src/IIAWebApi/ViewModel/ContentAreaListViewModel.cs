@@ -16,5 +16,7 @@ namespace IIAWebApi.ViewModel
         public List<string> cameras { get; set; } = new List<string>();
 
         public string status { get; set; } = "";
+
+        public string lastAdjustedAt { get; set; } = "";
     }
 }
