@@ -8,32 +8,15 @@ using Xunit;
 
 namespace LorviZa.Tests.View3D
 {
-    // Plays the engine's part for the viewer: builds the scene the viewer expects (scene window with
-    // its camera, editor service, handle editor, boot object), starts it as the engine would, then
-    // sends a stage the way the host does and runs a frame.
+    // Plays the engine's part for the viewer: starts the scene the viewer expects, then sends a stage
+    // the way the host does and runs a frame.
+    [Collection("Viewer scene")]
     public class StageHostTests
     {
         [Fact]
         public void CreateIndoorStage_BuildsTheRoomAndDrawsItsGridInTheSceneCamera()
         {
-            var camera = new GameObject("Main Camera").AddComponent<UnityEngine.Camera>();
-            var window = new GameObject("Scene Window").AddComponent<RuntimeWindow>();
-            window.Camera = camera;
-            var editor = new GameObject("RTE").AddComponent<RTEBase>();
-            editor.MainWindow = window;
-            editor.MainCamera = camera;
-            IOC.Register<IRTE>(editor);
-            new GameObject("HandleEditor").AddComponent<HandleEditor>();
-            new GameObject("Tools").AddComponent<Tools>();
-            LayerMask.Layers["IIAScene"] = 8;
-            var lightPrefab = new GameObject("Directional Light1");
-            lightPrefab.AddComponent<Light>();
-            Resources.Assets["Directional Light1"] = lightPrefab;
-            RenderSettings.sun = new GameObject("Directional Light").AddComponent<Light>();
-            RenderSettings.skybox = new Material(Shader.Find("Skybox/Procedural"));
-            var boot = new GameObject("Boot").AddComponent<Boot>();
-            typeof(Boot).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(boot, null);
-            ViewManager.Instance.Init();
+            ViewerScene.Start();
 
             var settings = new GarvoLio.Data.DeviceList3DSimulatorObject();
             settings.ViewSettingObject.EditMode = EditModeType.Edit;

@@ -110,6 +110,73 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
+        /// 視野タイプ設定
+        /// </summary>
+        public object SetViewPortTypeWpf(object daties)
+        {
+            // The payload is [ViewPortType layout, ViewPortType side]: the layout goes to the
+            // viewport manager; with the 3D layout, a flat side (TOP, FORWARD, LEFT) turns the 3D
+            // view's camera to look as that flat view does.
+            if (null != daties && daties is object[])
+            {
+                object[] described = (object[])daties;
+                if (described.Length == 2 && described[0] is ViewPortType && described[1] is ViewPortType)
+                {
+                    ViewPortType layout = (ViewPortType)described[0];
+                    ViewPortType side = (ViewPortType)described[1];
+                    ViewportManager.Instance.ViewPortType = layout;
+                    if (layout == ViewPortType.View3D && (side == ViewPortType.TOP || side == ViewPortType.FORWARD || side == ViewPortType.LEFT))
+                    {
+                        ViewManager.Instance.RuntimeSceneComponent?.SetRotition(ViewportManager.FlatViewRotation(side).eulerAngles);
+                    }
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// 長さ単位設定
+        /// </summary>
+        public object SetSimLengthUnitTypeWpf(object lengthType)
+        {
+            // Dimension labels read LengthUnit.LengthTypes and redraw when it changes.
+            if (null != lengthType && lengthType is GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes)
+            {
+                LengthUnit.LengthTypes = (GarvoLio.Enumeration.ApplicationSettingTypes.LengthTypes)lengthType;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// スクリーンショット作成
+        /// </summary>
+        public object CreateScreenshotWpf(object path)
+        {
+            // true means the capture has started; the saved path (empty on failure) follows
+            // through CreateScreenshotCallBackUnity once the frame is drawn.
+            if (null != path && path is string && null != ScreenshotToTexture.Instance)
+            {
+                ScreenshotToTexture.Instance.TakeScreenshot((string)path, CreateScreenshotCallBackUnity);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Tells the host where the screenshot was saved, or an empty path if saving failed. The
+        /// reply is ignored.
+        /// </summary>
+        public void CreateScreenshotCallBackUnity(string createPath)
+        {
+            ShareMemoryLib.ShareMemoryManager.Instance.CallRemoteMethod(createPath, (result) =>
+            {
+
+            });
+        }
+
+        /// <summary>
         /// 原点移動同期
         /// </summary>
         public object MovingOriginWpf(object daties)

@@ -288,6 +288,23 @@ namespace LorviZa.View3D
                     }
 
                     break;
+                case ViewPortType.TOP:
+                case ViewPortType.FORWARD:
+                case ViewPortType.LEFT:
+                    // One flat view fills the screen, placed as its pane is in the four-pane layout;
+                    // the other cameras are off.
+                    var flatCamera = viewPortType == ViewPortType.TOP ? cameraTopView : viewPortType == ViewPortType.FORWARD ? cameraForwordView : cameraLeftView;
+                    foreach (var viewCamera in new[] { cameraTopView, cameraForwordView, cameraLeftView, editorView })
+                    {
+                        viewCameraStateDic[viewCamera] = viewCamera == flatCamera;
+                    }
+                    flatCamera.rect = new Rect(0, 0, 1, 1);
+
+                    var flatInfo = BoundsInfo(flatCamera, entityTransformArray);
+                    rotation = FlatViewRotation(viewPortType);
+                    flatCamera.transform.position = flatInfo.center + rotation * Vector3.back * flatInfo.distance;
+                    flatCamera.transform.rotation = rotation;
+                    break;
             }
 
 
@@ -321,6 +338,16 @@ namespace LorviZa.View3D
             {
                 editorView.enabled = viewState;
             }
+        }
+
+        /// <summary>
+        /// The way a flat view looks, as its pane does in the four-pane layout: top looks down, front
+        /// looks back, side looks right.
+        /// </summary>
+        public static Quaternion FlatViewRotation(ViewPortType flatView)
+        {
+            var direction = flatView == ViewPortType.TOP ? Vector3.down : flatView == ViewPortType.FORWARD ? Vector3.back : Vector3.right;
+            return Quaternion.LookRotation(direction, Vector3.up);
         }
 
         /// <summary>

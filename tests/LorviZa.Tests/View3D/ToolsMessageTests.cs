@@ -1,0 +1,70 @@
+using System.IO;
+using System.Linq;
+using GarvoLio.Enumeration;
+using LorviZa.Model;
+using LorviZa.View3D;
+using UnityEngine;
+using Xunit;
+
+namespace LorviZa.Tests.View3D
+{
+    // Messages the host sends to the viewer's tools handler, handed to the viewer's own dispatch as
+    // the shared-memory link hands them over.
+    [Collection("Viewer scene")]
+    public class ToolsMessageTests
+    {
+        // The host's view switch: a flat view fills the screen alone; back in the 3D layout with a
+        // side named, the 3D view's camera turns to look as that side's view does.
+        [Fact]
+        public void SetViewPortType_ShowsTheFlatViewAloneAndTurnsThe3DViewToTheNamedSide()
+        {
+            ViewerScene.Start();
+            ViewerScene.Dispatch("ToolsMsg", "SetRunStateWpf", true);
+
+            ViewerScene.Dispatch("ToolsMsg", "SetViewPortTypeWpf", new object[] { ViewPortType.TOP, ViewPortType.View3D });
+
+            var cameras = Object.FindObjectsByType<UnityEngine.Camera>(FindObjectsSortMode.None);
+            var top = cameras.Single(c => c.name == "TopView");
+            var main = cameras.Single(c => c.name == "Main Camera");
+            Assert.True(top.enabled);
+            Assert.Equal(new Rect(0, 0, 1, 1), top.rect);
+            Assert.Equal(-1f, top.transform.forward.y, 4);
+            Assert.False(main.enabled);
+            Assert.False(cameras.Single(c => c.name == "ForwordView").enabled);
+
+            ViewerScene.Dispatch("ToolsMsg", "SetViewPortTypeWpf", new object[] { ViewPortType.View3D, ViewPortType.FORWARD });
+
+            Assert.True(main.enabled);
+            Assert.False(top.enabled);
+            Assert.Equal(-1f, main.transform.forward.z, 4);
+        }
+
+        // The host's length-unit setting reaches the dimension labels' text.
+        [Fact]
+        public void SetSimLengthUnitType_DimensionLengthsAreWrittenInThatUnit()
+        {
+            ViewerScene.Start();
+
+            ViewerScene.Dispatch("ToolsMsg", "SetSimLengthUnitTypeWpf", ApplicationSettingTypes.LengthTypes.Millimeters);
+
+            Assert.Equal("1250mm", LengthUnit.LengthFormmat(1.25f));
+        }
+
+        // The host's screenshot: once the frame is drawn, a PNG of the screen is at the path it sent.
+        [Fact]
+        public void CreateScreenshot_WritesAPngOfTheScreenToTheHostsPath()
+        {
+            ViewerScene.Start();
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
+
+            ViewerScene.Dispatch("ToolsMsg", "CreateScreenshotWpf", path);
+            ScreenshotToTexture.Instance.StepCoroutines();
+
+            var png = new Texture2D(2, 2);
+            Assert.True(png.LoadImage(File.ReadAllBytes(path)));
+            Assert.Equal(Screen.width, png.width);
+            Assert.Equal(Screen.height, png.height);
+            File.Delete(path);
+        }
+    }
+}
