@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Reflection;
-using Battlehub.RTCommon;
 using LorviZa.Model;
 using LorviZa.View3D;
 using UnityEngine;
@@ -18,9 +16,6 @@ namespace LorviZa.Tests.View3D
         {
             ViewerScene.Start();
 
-            var settings = new GarvoLio.Data.DeviceList3DSimulatorObject();
-            settings.ViewSettingObject.EditMode = EditModeType.Edit;
-            ShareMemoryMsgManager.Instance.UpdateObjectMsg.UpdateDeviceList3DSimulatorWpf(new[] { settings });
             var stage = new StageObject { ObjId = "stage-1", ObjName = "Stage", ObjType = ObjectTypes.Stage };
             stage.Property.Type = StageTypes.InDoor;
             stage.Property.Size = new IIAVector3(10, 3, 8);

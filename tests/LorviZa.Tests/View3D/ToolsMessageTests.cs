@@ -66,5 +66,27 @@ namespace LorviZa.Tests.View3D
             Assert.Equal(Screen.height, png.height);
             File.Delete(path);
         }
+
+        // The host's "rotate about a point": the reply holds the object's present place and
+        // heading turned by the angle about the given center, for the host to store and send back.
+        [Fact]
+        public void CalcCenteredRotation_TurnsTheObjectsPlaceAndHeadingAboutTheCenter()
+        {
+            ViewerScene.Start();
+            var marker = new MarkerObject { ObjId = "marker-turn", ObjName = "Marker", ObjType = ObjectTypes.Marker };
+            marker.ConfigInfo.Center = new IIAVector3(3, 0, 1);
+            marker.ConfigInfo.IsCreate = false;
+            ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(marker);
+            var turn = new CenteredRotationObject { AngleMode = 0, RotationCenter = new IIAVector3(1, 0, 1), RotationAngle = 90 };
+
+            var reply = (object[])ShareMemoryMsgManager.Instance.UpdateObjectMsg.CalcCenteredRotationWpf(new object[] { "marker-turn", turn });
+
+            var center = (IIAVector3)reply[1];
+            var rotation = (IIAVector3)reply[2];
+            Assert.Equal("marker-turn", reply[0]);
+            Assert.Equal(1f, center.X, 4);
+            Assert.Equal(-1f, center.Z, 4);
+            Assert.Equal(90f, rotation.Y, 4);
+        }
     }
 }

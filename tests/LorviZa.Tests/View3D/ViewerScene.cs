@@ -48,6 +48,10 @@ namespace LorviZa.Tests.View3D
             typeof(Boot).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(boot, null);
             ViewManager.Instance.Init();
             ViewportManager.Instance.Init();
+            // The host's first message: the simulator settings, which every entity reads when built.
+            var settings = new GarvoLio.Data.DeviceList3DSimulatorObject();
+            settings.ViewSettingObject.EditMode = LorviZa.Model.EditModeType.Edit;
+            ShareMemoryMsgManager.Instance.UpdateObjectMsg.UpdateDeviceList3DSimulatorWpf(new[] { settings });
             started = true;
         }
 

@@ -17,9 +17,8 @@ namespace LorviZa.View3D
 
             IIAVector3[] signs = GetSigns(centerRotation);
             IIAVector3[] mtks = GetMtks(centerRotation);
-            // Only the centre component on the rotation axis, selected by signs[0], is subtracted.
-            // The matrix leaves that component unchanged anyway, so the subtraction and the later
-            // addition cancel.
+            // signs[0] keeps the centre components across the rotation axis (X and Z for mode 0),
+            // so the point is turned about the rotation centre, not about the origin.
             resultPoint.X = startPoint.X - centerRotation.RotationCenter.X*signs[0].X;
             resultPoint.Y = startPoint.Y - centerRotation.RotationCenter.Y * signs[0].Y;
             resultPoint.Z = startPoint.Z - centerRotation.RotationCenter.Z * signs[0].Z;

@@ -104,6 +104,86 @@ namespace LorviZa.View3D
             return false;
         }
         /// <summary>
+        /// wpfのCenterとRotation一括変更通知を受けて、受信処理実施
+        /// </summary>
+        /// <param name="daties"></param>
+        /// <returns></returns>
+        public object UpdateConfigInfo_CenterRotationWpf(object daties)
+        {
+            // Payload { string[] objIds, IIAVector3[] centers, IIAVector3[] rotations }, aligned by
+            // index, with the same rules as the center and rotation handlers.
+            if (daties != null && daties is object[])
+            {
+                var datas = (object[])daties;
+                if (datas.Length == 3)
+                {
+                    var objIds = (string[])datas[0];
+                    var centers = (IIAVector3[])datas[1];
+                    var rotations = (IIAVector3[])datas[2];
+                    bool isOk = true;
+                    var baseEntities = EntityManager.Instance.Get(objIds);
+                    if (baseEntities != null && baseEntities.Length == centers.Length && baseEntities.Length == rotations.Length)
+                    {
+                        for (int i = 0; i < baseEntities.Length; i++)
+                        {
+                            if (baseEntities[i] is TransformEntity)
+                            {
+                                isOk = (((TransformEntity)baseEntities[i]).RefreshCenter(centers[i], true)) && isOk;
+                                isOk = (((TransformEntity)baseEntities[i]).RefreshRotation(rotations[i], true)) && isOk;
+                            }
+                        }
+                        return isOk;
+                    }
+                }
+            }
+            return false;
+        }
+        /// <summary>
+        /// wpfからの中心位置と姿勢の問い合わせ
+        /// </summary>
+        /// <param name="daties"></param>
+        /// <returns></returns>
+        public object SelectConfigInfo_CenterRotationWpf(object daties)
+        {
+            // The payload is the id array; the reply is { ids, centers, rotations } of the
+            // entities that have a transform, in the shape the Unity senders use. Anything else
+            // gets null, which the host reads as nothing found.
+            if (daties != null && daties is string[])
+            {
+                TransformEntity[] transformEntities = EntityManager.Instance.Get((string[])daties).OfType<TransformEntity>().ToArray();
+                string[] objIdArray = transformEntities.Select(entity => entity.objId).ToArray();
+                IIAVector3[] centerArray = transformEntities.Select(entity => entity.Center).ToArray();
+                IIAVector3[] rotationArray = transformEntities.Select(entity => entity.Rotation).ToArray();
+                return new object[] { objIdArray, centerArray, rotationArray };
+            }
+            return null;
+        }
+        /// <summary>
+        /// wpfからの中心回転計算
+        /// </summary>
+        /// <param name="daties"></param>
+        /// <returns></returns>
+        public object CalcCenteredRotationWpf(object daties)
+        {
+            // Payload { string objId, CenteredRotationObject }. The entity's present center and
+            // rotation are turned about the given center; the reply is { objId, center, rotation },
+            // which the host stores and then sends back as the object's new center and rotation.
+            if (daties != null && daties is object[])
+            {
+                var datas = (object[])daties;
+                if (datas.Length == 2 && datas[0] is string && datas[1] is CenteredRotationObject)
+                {
+                    string objId = (string)datas[0];
+                    if (EntityManager.Instance.Get(objId) is TransformEntity transformEntity)
+                    {
+                        IIAVector3[] result = CalcTranform.CalcCenterAndRotation((CenteredRotationObject)datas[1], transformEntity.Center, transformEntity.Rotation);
+                        return new object[] { objId, result[0], result[1] };
+                    }
+                }
+            }
+            return false;
+        }
+        /// <summary>
         /// wpfのScale変更通知を受けて、受信処理実施
         /// </summary>
         /// <param name="daties"></param>
