@@ -8,10 +8,10 @@ using Xunit;
 
 namespace LorviZa.Tests.View3D
 {
-    // Messages the host sends to the viewer's tools handler, handed to the viewer's own dispatch as
-    // the shared-memory link hands them over.
+    // Messages the host sends to the viewer, handed to the viewer's own dispatch as the shared-memory
+    // link hands them over (where the test reads the reply, straight to the handler).
     [Collection("Viewer scene")]
-    public class ToolsMessageTests
+    public class HostMessageTests
     {
         // The host's view switch: a flat view fills the screen alone; back in the 3D layout with a
         // side named, the 3D view's camera turns to look as that side's view does.
