@@ -166,8 +166,9 @@ namespace LorviZa.View3D
 
         /// <summary>
         /// Tells the host where the screenshot was saved, or an empty path if saving failed. The
-        /// reply is ignored.
+        /// reply is ignored. Not inlined, so the link reads this method's name as the message.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CreateScreenshotCallBackUnity(string createPath)
         {
             ShareMemoryLib.ShareMemoryManager.Instance.CallRemoteMethod(createPath, (result) =>
