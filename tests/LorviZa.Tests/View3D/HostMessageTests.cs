@@ -88,5 +88,27 @@ namespace LorviZa.Tests.View3D
             Assert.Equal(-1f, center.Z, 4);
             Assert.Equal(90f, rotation.Y, 4);
         }
+
+        // The host's "focus on selection" in a flat view: the flat view's camera moves over the
+        // object.
+        [Fact]
+        public void DeviceDoubleClickQuad_FramesTheObjectInTheFlatView()
+        {
+            ViewerScene.Start();
+            ViewerScene.Dispatch("ToolsMsg", "SetRunStateWpf", true);
+            ViewerScene.Dispatch("ToolsMsg", "SetViewPortTypeWpf", new object[] { ViewPortType.TOP, ViewPortType.View3D });
+            var marker = new MarkerObject { ObjId = "marker-frame", ObjName = "Marker", ObjType = ObjectTypes.Marker };
+            marker.ConfigInfo.Center = new IIAVector3(-4, 0, 6);
+            marker.ConfigInfo.IsCreate = false;
+            ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(marker);
+
+            ViewerScene.Dispatch("UpdateObjectMsg", "DeviceDoubleClickQuadWpf", new object[] { ViewPortType.TOP, "marker-frame" });
+
+            var top = Object.FindObjectsByType<UnityEngine.Camera>(FindObjectsSortMode.None).Single(c => c.name == "TopView");
+            Assert.True(top.enabled);
+            Assert.Equal(-4f, top.transform.position.x, 3);
+            Assert.Equal(6f, top.transform.position.z, 3);
+            Assert.True(top.transform.position.y > 0);
+        }
     }
 }

@@ -184,6 +184,37 @@ namespace LorviZa.View3D
             return false;
         }
         /// <summary>
+        /// 2Dカメラメモ　クリック連携
+        /// </summary>
+        /// <param name="daties"></param>
+        /// <returns></returns>
+        public object DeviceDoubleClickQuadWpf(object daties)
+        {
+            // Payload { ViewPortType, string objId }: frames that object, or every object when the
+            // id is empty, in the flat views and, when the layout shows it, the 3D view.
+            if (daties != null && daties is object[])
+            {
+                var datas = (object[])daties;
+                if (datas.Length == 2 && datas[0] is ViewPortType && datas[1] is string)
+                {
+                    var viewPortType = (ViewPortType)datas[0];
+                    var objId = (string)datas[1];
+                    BaseEntity[] targets = string.IsNullOrEmpty(objId) ? EntityManager.Instance.EntityList.ToArray() : EntityManager.Instance.Get(new string[] { objId });
+                    var transforms = targets.Where(entity => entity.gameObject != null).Select(entity => entity.gameObject.transform).ToArray();
+                    if (transforms.Length > 0)
+                    {
+                        ViewportManager.Instance.Frame(targets);
+                        if (viewPortType == ViewPortType.View3D || viewPortType == ViewPortType.ThreeViews)
+                        {
+                            ViewManager.Instance.RuntimeSceneComponent?.Focus(transforms);
+                        }
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+        /// <summary>
         /// wpfのScale変更通知を受けて、受信処理実施
         /// </summary>
         /// <param name="daties"></param>

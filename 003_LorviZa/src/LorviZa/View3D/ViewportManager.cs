@@ -94,6 +94,16 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
+        /// Frames the given entities in the flat views, as a selection change does in the four-pane
+        /// layout; the next selection change frames the selection again.
+        /// </summary>
+        public void Frame(BaseEntity[] entities)
+        {
+            seletionTargets = entities;
+            Refresh();
+        }
+
+        /// <summary>
         /// Destroys only the three cameras this class created. Camera.main belongs to the scene and
         /// is left alone.
         /// </summary>
