@@ -1,16 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using IIAController.Service;
 using GarvoLio.Data;
-using IIAService.MessageDataModel;
-using LorviZa.BaseSubController;
-using LorviZa.Interfaces;
 using LorviZa.Model;
-using LorviZa.Model.Communicate.Toolbar;
-using LorviZa.Model.Selection;
-using LorviZa.Service.Imp;
 using LorviZa.ShareMemoryLib;
-using LorviZa.ViewModels.HandleMode;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
@@ -61,7 +53,7 @@ namespace LorviZa.CommunicationMsg
                         DeviceTreeUpdateMessage message = new DeviceTreeUpdateMessage();
                         // An empty ParentId places the new content area at the top level of the
                         // device tree.
-                        message.DeviceType = ObjectTypes.ContenstAreaObject;
+                        message.DeviceType = ObjectTypes.ContentsOutlineSim;
                         message.Device = contentsOutline;
                         message.ParentId = string.Empty;
                         WeakReferenceMessenger.Default.Send(message, MessageToken.DeviceTreeUpadate);

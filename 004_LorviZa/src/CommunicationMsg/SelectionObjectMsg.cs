@@ -6,6 +6,9 @@ using LorviZa.ShareMemoryLib;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
 using System.Reflection;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.CommunicationMsg
 {

@@ -1,4 +1,3 @@
-using Microsoft.DwayneNeed.Numerics;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using System;
@@ -15,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
+using LorviZa.Extensions;
 
 namespace LorviZa.Controls
 {

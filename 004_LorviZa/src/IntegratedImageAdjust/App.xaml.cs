@@ -40,15 +40,12 @@ using LorviZa.Views.Pages.Object.Device.FMP;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.ViewModels.Pages.Object.Device;
 using LorviZa.ViewModels.Pages.Object.Device.FMP;
-using LorviZa.ViewModels.Pages.Object.Device.LedDisplay;
 using LorviZa.ViewModels.FMP;
 using LorviZa.Views.Windows.ColorMatching;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Controller.ColorMatching;
 using GarvoLio.Enumeration;
 using static GarvoLio.Enumeration.ApplicationSettingTypes;
 using LorviZa.ViewModels.CMS.Playlist;
-using MahApps.Metro.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Projector;
 
@@ -479,8 +476,8 @@ namespace LorviZa.IntegratedImageAdjust
         private void ReadJson_Setting()
         {
 
-            LangTypes selectedLangType = LangTypes.English;
-            LengthTypes selectedLengthType = LengthTypes.Millimeter;
+            LangTypes selectedLangType = LangTypes.en_US;
+            LengthTypes selectedLengthType = LengthTypes.Millimeters;
             StepSizeTypes selectStepSizeTypes = StepSizeTypes.P_Min_1;
 
             // Get the directory PATH
@@ -521,7 +518,7 @@ namespace LorviZa.IntegratedImageAdjust
                 // reset to millimetres and the smallest step.
                 if (!Enum.IsDefined(typeof(LengthTypes), selectedLengthType))
                 {
-                    selectedLengthType = LengthTypes.Millimeter;
+                    selectedLengthType = LengthTypes.Millimeters;
                 }
 
                 if (!Enum.IsDefined(typeof(StepSizeTypes), selectStepSizeTypes))

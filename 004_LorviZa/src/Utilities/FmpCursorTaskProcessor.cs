@@ -3,6 +3,11 @@ using System.Diagnostics;
 using LorviZa.Controller;
 using LorviZa.Service;
 using LorviZa.Views.Pages.Contents;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Linq;
+using System.Threading;
 
 namespace LorviZa.Utilities;
 

@@ -1,6 +1,9 @@
 using LorviZa.Models;
 using CommunityToolkit.Mvvm.Messaging;
 using static LorviZa.ViewModels.Messager.MessageToken;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {

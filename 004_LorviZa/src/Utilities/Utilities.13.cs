@@ -5,16 +5,11 @@ using Newtonsoft.Json.Linq;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Dialogs;
-using LorviZa.Enums;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.SingletonModel;
-using LorviZa.Toolkits.SwitchPage;
-using LorviZa.Utilities.Dialogs;
 using LorviZa.ViewModels;
 using LorviZa.Views;
-using LorviZa.Views.Dialogs;
 using LorviZa.Views.Windows;
 using System.Collections;
 using System.IO;
@@ -24,7 +19,8 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Web;
 using System.Windows;
-using Runtime = LorviZa.Model.Runtime;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Utilities
 {
@@ -146,7 +142,7 @@ namespace LorviZa.Utilities
                     var obj = MasterDataManager.Default.GetObject(id);
                     if (obj is ProjectorObject)
                     {
-                        var projectoremu = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                        var projectoremu = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                         projectoremu?.StopRendering();
                     }
                     else if (obj is LedDisplayObject)
@@ -308,7 +304,7 @@ namespace LorviZa.Utilities
                 if (!ObjChild.Is3DObject)
                 {
                     // The hard cast throws if no PJ controller is registered for this id.
-                    var CurrentProjectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, ObjChild.ObjId);
+                    var CurrentProjectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjChild.ObjId);
                     if (CurrentProjectorController.PjStatus.ConnectStatus == 0)
                         data += string.Format("{0},{1},{2},{3},{4},{5},{6},{7}\r\n", "",
                         ObjChild.ProjectorInfo.ModelName, ObjChild.ProjectorInfo.DeviceName,

@@ -1,12 +1,9 @@
 using IIAController.Controller;
 using log4net;
 using LorviZa.Controller;
-using LorviZa.Devices.Orbits;
-using LorviZa.Extensions;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels;
-using LorvolinConnect.Unicast.FMP.Ethernet;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,8 +12,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Windows;
-using WIA_LN_CALIB_CTRL;
 using SaveDataSim = LorviZa.Model.SaveDataSim;
+using LorviZa.Extensions;
 
 namespace LorviZa.Utilities
 {
@@ -49,7 +46,7 @@ namespace LorviZa.Utilities
             {
                 AppVersion = GetAppVersion(),
                 ProjectName = projectName,
-                DataType = SaveDataTypes.SIM,
+                DataType = SaveDataTypes.Sim,
                 CreateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 UpdateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
 
@@ -265,7 +262,7 @@ namespace LorviZa.Utilities
                         else
                         {
                             setting.ebHistory = new EdgeBlendingAdjustData();
-                            var ebEnable = ct.GetCustomCommand(VisualProtocolTypes.UNICAST, "EDGE BLENDING", "EDGE BLENDING", index);
+                            var ebEnable = ct.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", index);
                             if (ebEnable != null)
                                 setting.ebHistory.EbSetting.Enable = ebEnable.Value.valueIdx == 1 ? true : false;
                             else
@@ -286,7 +283,7 @@ namespace LorviZa.Utilities
                             {
                                 setting.maskHistory.MaskSetting.Enable = ((MaskAdjustData)item.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0]).MaskSetting.Enable;
                             }
-                            var maskEnable = ct.GetCustomCommand(VisualProtocolTypes.UNICAST, "BLANKING", "CUSTOM MASKING", index);
+                            var maskEnable = ct.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", index);
                             if (maskEnable != null)
                                 setting.maskHistory.IsLineEnable = maskEnable.Value.valueIdx == 1 ? true : false;
                             else
@@ -348,7 +345,7 @@ namespace LorviZa.Utilities
             {
                 AppVersion = GetAppVersion(),
                 ProjectName = projectName,
-                DataType = SaveDataTypes.CMS,
+                DataType = SaveDataTypes.Cms,
                 CreateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 UpdateTime = DateTime.Now.ToUniversalTime().ToString("yyyy/MM/dd HH:mm:ss")
             };
@@ -369,7 +366,7 @@ namespace LorviZa.Utilities
                 {
                     saveData.PlayListList.Add((PlayListContents)content);
                 }
-                else if (content.ContentsType == ContentsTypes.Timetable)
+                else if (content.ContentsType == ContentsTypes.TimeTable)
                 {
                     saveData.TimeTableList.Add((TimeTableContents)content);
                 }

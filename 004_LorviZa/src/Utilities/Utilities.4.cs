@@ -15,14 +15,10 @@ using GarvoLio.Data;
 using LorviZa.SingletonModel;
 using IIAController.Controller;
 using static LorviZa.Controller.ProjectManager;
-using LorviZa.Main;
-using LorviZa.Updates;
 using LorviZa.Views.Windows;
 using static LorviZa.ViewModels.DeviceList3DSimulatorPageViewModel;
 using LorviZa.Controls;
 using LorviZa.CommunicationMsg;
-using LorviZa.UserControls.PanelSettings;
-using LorviZa.UserControls.GlobalSettings.VirtualResolution;
 using LorviZa.IntegratedImageAdjust;
 using IIAService;
 using LorviZa.Services;
@@ -30,7 +26,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Forms.Design;
 using System.Threading;
 using System.Windows.Input;
-using static LorviZa.Main.SceneUtils;
 using System.Windows.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.TextFormatting;
@@ -46,19 +41,11 @@ using Rectangle = System.Windows.Shapes.Rectangle;
 using TreeView = System.Windows.Controls.TreeView;
 using Path = System.IO.Path;
 using System.Windows.Markup;
-using IIA_Data;
 using ListView = System.Windows.Controls.ListView;
 using Clipboard = System.Windows.Clipboard;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using MouseWheelEventArgs = System.Windows.Input.MouseWheelEventArgs;
-using GotoChildLayoutMsg = IIA_Data.GotoChildLayoutMsg;
-using GarvoLio.DataModel;
-using GarvoLio.Utilities;
-using ViewFileMOdel = LorviZa.Model.ViewFileModel;
-using IIAController.Controller.Project;
-using IIAController.Controller.Global;
-using IIAController.Controller.Filer;
 
 namespace LorviZa.Utilities
 {
@@ -99,9 +86,9 @@ namespace LorviZa.Utilities
                     var info4 = saveDataSim.ProjectorList.FindAll(x => x.Is3DObject);
                     var info5 = saveDataSim.CameraObjects.FindAll(x => x.Is3DObject);
                     var info6 = saveDataSim.LightList.FindAll(x => x.Is3DObject);
-                    var info7 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType != StructureTypes.ImportObj);
+                    var info7 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType != StructureTypes.Import);
                     var info12 = saveDataSim.LedDisplayList.FindAll(x => x.Is3DObject);
-                    var info8 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType == StructureTypes.ImportObj);
+                    var info8 = saveDataSim.StructureList.FindAll(x => x.Is3DObject && x.StructureType == StructureTypes.Import);
 
                     int countContent = info1.Count();
                     int countImage = info2.Count();
@@ -508,9 +495,9 @@ namespace LorviZa.Utilities
         private static void AddContentDimensionViewObject(ObservableCollection<TreeNodeViewModel> treeNodeList)
         {
             TreeNodeViewModel view3D = CreateDimensionViewTreeNodeViewModel("3D View", ViewPortType.View3D);
-            TreeNodeViewModel topView = CreateDimensionViewTreeNodeViewModel("Top View", ViewPortType.TopView);
-            TreeNodeViewModel frontView = CreateDimensionViewTreeNodeViewModel("Front View", ViewPortType.FrontView);
-            TreeNodeViewModel sideView = CreateDimensionViewTreeNodeViewModel("Side View", ViewPortType.SideView);
+            TreeNodeViewModel topView = CreateDimensionViewTreeNodeViewModel("Top View", ViewPortType.TOP);
+            TreeNodeViewModel frontView = CreateDimensionViewTreeNodeViewModel("Front View", ViewPortType.FORWARD);
+            TreeNodeViewModel sideView = CreateDimensionViewTreeNodeViewModel("Side View", ViewPortType.LEFT);
             treeNodeList.Add(view3D);
             treeNodeList.Add(topView);
             treeNodeList.Add(frontView);
@@ -533,13 +520,13 @@ namespace LorviZa.Utilities
                 case ViewPortType.View3D:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimContent;
                     break;
-                case ViewPortType.TopView:
+                case ViewPortType.TOP:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimTopView;
                     break;
-                case ViewPortType.FrontView:
+                case ViewPortType.FORWARD:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimFrontView;
                     break;
-                case ViewPortType.SideView:
+                case ViewPortType.LEFT:
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimSideView;
                     break;
             }

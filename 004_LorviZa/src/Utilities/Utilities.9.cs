@@ -17,7 +17,6 @@ using LorviZa.Service;
 using LorviZa.ViewModels;
 using LorviZa.Views.Windows;
 using LorviZa.SingletonModel;
-using LorviZa.Extensions;
 using Newtonsoft.Json;
 using System.Net.Http;
 using LorviZa.Views.Pages;
@@ -26,6 +25,7 @@ using LorviZa.Controls;
 using System.Security.Cryptography;
 using System.Xml.Linq;
 using System.Security.Cryptography.X509Certificates;
+using LorviZa.Extensions;
 
 namespace LorviZa.Utilities
 {

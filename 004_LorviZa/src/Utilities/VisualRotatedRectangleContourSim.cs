@@ -7,6 +7,9 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System;
+using System.IO;
+using System.Linq;
 
 namespace LorviZa.Utilities
 {

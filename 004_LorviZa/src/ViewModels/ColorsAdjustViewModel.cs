@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Utils.Common;
 using LorviZa.ViewModels.Common;
 using System;
 using System.Collections;
@@ -851,7 +850,7 @@ namespace LorviZa.ViewModels
             bool bRet = true;
             try
             {
-                IIAPjCmdValueSet? valueSetColorMatchValue = _controller.GetCustomCommand(VisualProtocolTypes.LiteProtocolType,"COLOR MATCHING","COLOR MATCHING", this._outputIndex);
+                IIAPjCmdValueSet? valueSetColorMatchValue = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,"COLOR MATCHING","COLOR MATCHING", this._outputIndex);
                 if (valueSetColorMatchValue != null)
                     ColorType = valueSetColorMatchValue.Value.valueIdx;
                 // The mode is read from the device before either table is loaded, because the
@@ -863,7 +862,7 @@ namespace LorviZa.ViewModels
                 data = new byte[24];
                 uint data_size = 88;
                 uint output_data_size = 0;
-                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching3);
+                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching);
                 if (contentManual != null && contentManual.FmpCgiDataList.Count() > 0)
                 {
                     string fileName = "";
@@ -963,7 +962,7 @@ namespace LorviZa.ViewModels
                 // The same 24-byte buffer is reused for the 7-colour table. When ColorType is 1,
                 // the 3-colour bytes built above are overwritten here unless this download is
                 // empty.
-                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching7);
+                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching);
                 if (contentManual != null && contentManual.FmpCgiDataList.Count() > 0)
                 {
                     string fileName;
@@ -1105,17 +1104,17 @@ namespace LorviZa.ViewModels
             if (ColorType == 0)
             {
                 internalStruct.valueName = "OFF";
-                _controller.SetCustomCommand(VisualProtocolTypes.LiteProtocolType, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
             }
             else if (ColorType == 1)
             {
                 internalStruct.valueName = "3COLORS";
-                _controller.SetCustomCommand(VisualProtocolTypes.LiteProtocolType, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
             }
             else if (ColorType == 2)
             {
                 internalStruct.valueName = "7COLORS";
-                _controller.SetCustomCommand(VisualProtocolTypes.LiteProtocolType, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", this._outputIndex, internalStruct);
             }
             ColorType = internalStruct.valueIdx;
 
@@ -1144,12 +1143,12 @@ namespace LorviZa.ViewModels
             if (ColorType == 1)
             {
                 fileName = Controller.ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + "manual_ColorMatching_3Color.png";
-                cgiData.DataType = FmpCgiDataTypes.ColorMatching3;
+                cgiData.DataType = FmpCgiDataTypes.ColorMatching;
             }
             else if (ColorType == 2)
             {
                 fileName = Controller.ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + "manual_ColorMatching_7Color.png";
-                cgiData.DataType = FmpCgiDataTypes.ColorMatching7;
+                cgiData.DataType = FmpCgiDataTypes.ColorMatching;
             }
             // The old PNG is deleted first so that the bytes read back come only from this
             // ColorMatching_SetPngData call.

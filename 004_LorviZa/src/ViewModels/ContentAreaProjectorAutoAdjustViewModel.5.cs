@@ -17,11 +17,11 @@ using System.Windows.Media;
 using Wpf.Ui.Common.Interfaces;
 using System.IO;
 using IIAController.Controller;
-using LorviZa.Extensions;
 using LorviZa.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels
 {

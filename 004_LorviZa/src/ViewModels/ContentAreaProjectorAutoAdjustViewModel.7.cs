@@ -6,19 +6,17 @@ using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
 using Newtonsoft.Json;
 using LorviZa.Model;
-using LorviZa.Enums;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Camera;
-using LorviZa.Controller.GeoBlendSubcontroller;
 using LorviZa.Utilities;
 using LorviZa.Views.Windows;
-using LorviZa.Manager;
 using LorviZa.Controller;
 using Wpf.Ui.Common.Interfaces;
 namespace LorviZa.ViewModels
 {
     public partial class ContentAreaProjectorAutoAdjustViewModel : BasePageViewModel, INavigationAware
     {
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustviewModel.2.cs
         /// <summary>
         /// Handles a tab change on the auto-adjust page; the argument is matched against
         /// AutoAdjustTab values, and anything else only resets the color mode and switch state.
@@ -95,5 +93,6 @@ namespace LorviZa.ViewModels
                     break;
             }
         }
+#endif
     }
 }

@@ -7,22 +7,14 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorviZa.CommunicationMsg;
-using LorviZa.CommunicationService;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
-using LorviZa.UIEnum;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Data;
-using LorviZa.Views.Enums;
-using LorviZa.Views.Interface;
 using LorviZa.Views.Pages;
-using LorviZa.Views.UserClass;
-using LorviZa.Views.UserControls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -39,8 +31,8 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Wpf.Ui.Common;
 using Wpf.Ui.Common.Interfaces;
-using static LorviZa.SingletonModel.IIACommonDataByLang;
 using LorviZa.ViewModels.Contents;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {
@@ -68,8 +60,10 @@ namespace LorviZa.ViewModels
         [ObservableProperty]
         private string _statusMsg = "Camera settings are not complete";
 
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.6.cs
         [ObservableProperty]
         private SymbolRegular _hintMsgIcon = SymbolRegular.Warning24;
+#endif
 
         [ObservableProperty]
         private System.Windows.Media.Brush _iconColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00b7f1"));

@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using Wpf.Ui.Common.Interfaces;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels
 {
@@ -313,7 +314,7 @@ namespace LorviZa.ViewModels
                 return;
             }
             FilterOptionPage filterOptionPage = new FilterOptionPage(cameraArea);
-            filterOptionPage.FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Sim;
+            filterOptionPage.FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Simulation;
             filterOptionPage.Owner = Application.Current.MainWindow;
             filterOptionPage.Loaded += FilterOptionPage_Loaded;
             filterOptionPage.Closed += FilterOptionPage_Closed;

@@ -11,23 +11,14 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Controller.Message;
-using LorviZa.DialogService;
-using LorviZa.Localize;
 using LorviZa.Model;
-using LorviZa.Model.Dao;
-using LorviZa.Model.PlaybackInfo;
 using LorviZa.Models;
-using LorviZa.SerialPort;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.TaskListControl;
 using LorviZa.Views;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Windows;
-using LorviZa.Windows;
 using GarvoLio.Data;
 using IIAController;
 using IIAController.Controller;
@@ -481,7 +472,7 @@ namespace LorviZa.ViewModels
                     // selected one shows its number.
                     Parallel.For(0, AllProjectorList.Count, i =>
                     {
-                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, AllProjectorList[i].ObjId);
+                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, AllProjectorList[i].ObjId);
                         if (pjController != null)
                         {
                             pjController.HideProjectorNumber();
@@ -497,7 +488,7 @@ namespace LorviZa.ViewModels
                 {
                     Parallel.For(0, AllProjectorList.Count, i =>
                     {
-                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, AllProjectorList[i].ObjId);
+                        ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, AllProjectorList[i].ObjId);
                         if (pjController != null)
                         {
                             pjController.SetTestPattern("OFF");
@@ -690,7 +681,7 @@ namespace LorviZa.ViewModels
             {
                 // This page always forces the aligned layout type, both on the content and in the
                 // shared global flag.
-                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Align;
+                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
                 IsInit = false;
                 IsFreeLayoutType = false;
                 IsAlignLayoutType = true;

@@ -12,7 +12,6 @@ using IIAController.Controller;
 using GarvoLio.Data;
 using Microsoft.AspNetCore.Mvc;
 using LorviZa.Controller;
-using LorviZa.Interfaces;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Utilities;
@@ -30,11 +29,9 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorviZa.ViewModels.Contents;
-using LorviZa.Views.Pages.TvWallPages;
 using System.Security.Cryptography;
 using System.Windows.Media;
 using log4net.Appender;
-using LorviZa.RestAPI;
 using System.Windows;
 using Wpf.Ui.Controls;
 using Microsoft.AspNetCore.Builder;
@@ -43,7 +40,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Net.Sockets;
 using Wpf.Ui;
-using Wpf.Ui.Abstractions.Controls;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.ApplicationModels;
@@ -629,7 +625,7 @@ namespace LorviZa.ViewModels
 
                         if (projectorObject != null)
                         {
-                            ProjectorController projectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorObject.ObjId);
+                            ProjectorController projectorController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorObject.ObjId);
                             if (!string.IsNullOrEmpty(projectorObject.ParentId))
                             {
                                 // Only the last two digits are shown, e.g. ObjNumId 123 shows 23.

@@ -1,9 +1,7 @@
 using IIAController.Controller;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Config;
 using LorviZa.ViewModels.Contents;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
@@ -12,12 +10,10 @@ using System.Linq;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using DeviceList3DSimulatorPageViewModel = LorviZa.ViewModels.Config.DeviceList3DSimulatorPageViewModel;
 using Application = System.Windows.Application;
 using LorviZa.Models;
-using LorviZa.Views.Pages.Config;
 using GarvoLio.Data;
-using LorviZa.Common.Constants;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels;
 
@@ -94,7 +90,7 @@ public partial class ContentAreaProjectorLayoutPageViewModel : BasePageViewModel
         }
         // Existing projectors plus unfilled slots must not exceed the configured maximum; for
         // example, 14 existing plus 3 empty against a limit of 16 blocks the dialog.
-        if (MasterDataManager.Default.GetObjectNum(ObjectTypes.PROJECTOR) + lockPjCount > GlobalSettingModeService.Instance.globalObjNumMode.Projector_Num)
+        if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Projector) + lockPjCount > GlobalSettingModeService.Instance.globalObjNumMode.Projector_Num)
         {
             MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
             return;

@@ -5,7 +5,6 @@ using GarvoLio.Data;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Helpers;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
@@ -189,14 +188,14 @@ namespace LorviZa.ViewModels
                 IsParallel = true;
                 // The scene stays disabled in parallel view.
                 SceneIsEnabled = false;
-                _deviceList3DSimulatObjec.ViewSettingObject.ViewMode = ViewModeType.Parallel;
+                _deviceList3DSimulatObjec.ViewSettingObject.ViewMode = ViewModeType.Orthographic;
             }
 
             _deviceList3DSimulatObjec.ViewSettingObject.ShowListName = ShowListName = CommonGlobal.VSShowListName;
 
             // Scene and perspective editing are only available for the perspective and isometric
             // viewports.
-            if (CommonGlobal.VPViewType != ViewPortType.Perspective && CommonGlobal.VPViewType != ViewPortType.Isometric)
+            if (CommonGlobal.VPViewType != ViewPortType.View3D && CommonGlobal.VPViewType != ViewPortType.Isometric)
             {
                 SceneIsEnabled = false;
                 CanPerspectiveEditEnabled = false;
@@ -575,7 +574,7 @@ namespace LorviZa.ViewModels
                     DimensionObject dimensionObj = obj as DimensionObject;
                     switch (dimensionObj.ViewPortType)
                     {
-                        case ViewPortType.Perspective:
+                        case ViewPortType.View3D:
                             if (contentDimensionItem != null && contentDimensionItem.ChildDevice != null)
                             {
                                 contentDimensionItem.ChildDevice.Add(deviceTree);
@@ -756,7 +755,7 @@ namespace LorviZa.ViewModels
 
             switch (viewType)
             {
-                case ViewPortType.Perspective:
+                case ViewPortType.View3D:
                     content.DeviceType = ObjectTypes.DimensionViewPanel_4K;
                     break;
                 case ViewPortType.Left:

@@ -26,7 +26,6 @@ using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
 using Application = System.Windows.Application;
 using Cursor = System.Windows.Input.Cursor;
-using DataObject = GarvoLio.Data.DataObject;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.Forms.MessageBox;
 using ViewModeType = LorviZa.Model.ViewModeType;
@@ -60,7 +59,7 @@ namespace LorviZa.ViewModels
                 if (IsSceneClick.Color == (Color)ColorConverter.ConvertFromString("#FF204652"))
                 {
                     IsSceneClick = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#353535"));
-                    PageUtilities.RightPanelNavigatePage(PageType.EmptyPage.ToString(), "");
+                    PageUtilities.RightPanelNavigatePage("EmptyPage", "");
                 }
                 SceneIsEnabled = false;
                 SceneCardIsExpanded = false;
@@ -243,7 +242,7 @@ namespace LorviZa.ViewModels
             CommunicationMsgManager.Default.GetMessage<SelectionObjectMsg>().SelectionObjectWpf(null);
             // This assumes the default scene already exists at index 0, which Loaded ensures by
             // creating one when the list is empty.
-            PageUtilities.RightPanelNavigatePage(PageType.Scene.ToString(), IIAController.Controller.MasterDataManager.Default.SceneList(true)[0].ObjId);
+            PageUtilities.RightPanelNavigatePage("Scene", IIAController.Controller.MasterDataManager.Default.SceneList(true)[0].ObjId);
             WeakReferenceMessenger.Default.Send(IIAController.Controller.MasterDataManager.Default.SceneList(true)[0].ObjId, MessageToken.SetIsSelectState);
             WeakReferenceMessenger.Default.Send<object, string>("", MessageToken.CameraZoomInPagesClose);
         }

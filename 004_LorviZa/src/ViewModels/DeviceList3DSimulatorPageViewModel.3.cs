@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using GarvoLio.Data;
 using GarvoLio.Enumeration;
 using log4net;
-using LorviZa.Commands;
 using LorviZa.Model;
 using LorviZa.Views;
 using System;
@@ -834,7 +833,7 @@ namespace LorviZa.ViewModels
                         modelTreeNodeModel.DeleteMenuItemEnable = false;
                         modelTreeNodeModel.PairingMenuItemEnable = modelTreeNodeModel.PairingIsEnabled;
                         modelTreeNodeModel.UnpairingMenuItemEnable = false;
-                        if (modelTreeNodeModel.PairingType == PairingTypes.Paried)
+                        if (modelTreeNodeModel.PairingType == PairingTypes.Paired)
                         {
                             modelTreeNodeModel.UnpairingMenuItemEnable = true;
                         }
@@ -911,7 +910,7 @@ namespace LorviZa.ViewModels
                     modelTreeNodeModel.DeleteMenuItemEnable = false;
                     modelTreeNodeModel.PairingMenuItemEnable = true;
                     modelTreeNodeModel.UnpairingMenuItemEnable = false;
-                    if (modelTreeNodeModel.PairingType == PairingTypes.Paried)
+                    if (modelTreeNodeModel.PairingType == PairingTypes.Paired)
                     {
                         modelTreeNodeModel.UnpairingMenuItemEnable = true;
                     }
@@ -954,7 +953,7 @@ namespace LorviZa.ViewModels
                 {
                     modelTreeNodeModel.PairingMenuItemEnable = true;
                     modelTreeNodeModel.UnpairingMenuItemEnable = false;
-                    if (modelTreeNodeModel.PairingType == PairingTypes.Paried)
+                    if (modelTreeNodeModel.PairingType == PairingTypes.Paired)
                     {
                         modelTreeNodeModel.UnpairingMenuItemEnable = true;
                     }

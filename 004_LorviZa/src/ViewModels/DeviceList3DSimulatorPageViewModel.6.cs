@@ -1,26 +1,18 @@
 using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
-using IIAController.Controller.Contents;
-using IIAController.Controller.Log;
-using IIAController.Controller.utils.Common;
-using IIAController.Model;
-using GarvoLio.Context;
 using GarvoLio.Data;
-using IIAService.Adjust.Core.Model;
-using LorviZa.Controller.Contents;
-using LorviZa.Messenger;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
-using LorviZa.UndoRedoManager.Command;
-using LorviZa.UndoRedoManager.Command.Files;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Pages;
-using LorviZa.ViewModels.Windows;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using System.Windows;
 using System.Windows.Media.Media3D;
+using System;
+using System.Collections.Generic;
+using LorviZa.SingletonModel;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {
@@ -77,7 +69,7 @@ namespace LorviZa.ViewModels
                 projectorObjectCopy.AdjustInfo.LensRotate = projectorObject.AdjustInfo.LensRotate;
                 projectorObjectCopy.AdjustInfo.DistanceMin = projectorObject.AdjustInfo.DistanceMin;
                 projectorObjectCopy.AdjustInfo.ProjectionMethod = projectorObject.AdjustInfo.ProjectionMethod;
-                ProjectorLensTypeObject? projectorAndLensTypeObject = null;
+                ProjectorLensTypeObject projectorAndLensTypeObject = default;
                 projectorAndLensTypeObject = projectorObject.ProjectorAndLensTypeObject;
                 projectorObjectCopy.ProjectorAndLensTypeObject = projectorAndLensTypeObject;
             }
@@ -134,7 +126,7 @@ namespace LorviZa.ViewModels
             // 根据剪贴板类型得到当前对象类型，根据不同类型创建
             switch (clipboardModel.ObjectType)
             {
-                case ObjectTypes.ContentArea:
+                case ObjectTypes.ContentsOutline:
                     // Every type except Projector is cloned through JSON before it is added, so
                     // the object added to the scene never shares references with the clipboard
                     // instance and a second paste of the same data yields a separate object.
@@ -147,17 +139,17 @@ namespace LorviZa.ViewModels
                         // any message.
                         switch (mediaObject.ContentsOutlineTypes)
                         {
-                            case ContentsOutlineTypes.ContentsAreaProjector:
+                            case ContentsOutlineTypes.Projector:
                                 AddContentAreaProjector(mediaObject);
                                 break;
-                            case ContentsOutlineTypes.ContentsAreaMedia:
+                            case ContentsOutlineTypes.FMP:
                                 AddContentArea(mediaObject);
                                 break;
                         }
                     }
                     break;
 
-                case ObjectTypes.ContentLight:
+                case ObjectTypes.Light:
                     LightObject? lightObject = ObjectUtils.CloneJson(clipboardModel.Object as LightObject);
                     if (lightObject != null)
                     {
@@ -185,7 +177,7 @@ namespace LorviZa.ViewModels
                     ObjectManager.GetInstance().AddVirtualProjector(projectorObject!);
                     break;
 
-                case ObjectTypes.FMP:
+                case ObjectTypes.Fmp:
                     FmpObject? myMemorySharingFile = ObjectUtils.CloneJson(clipboardModel.Object as FmpObject);
                     if (myMemorySharingFile != null)
                     {
@@ -300,7 +292,7 @@ namespace LorviZa.ViewModels
 
                     switch (baseObject.ObjType)
                     {
-                        case ObjectTypes.ContentArea:
+                        case ObjectTypes.ContentsOutline:
                             // Each object is snapshotted at copy time, so later edits to the
                             // source do not change what gets pasted.
                             ContentsOutlineSimObject? contentsOutlineSimObject = MasterDataManager.Default.GetObject(objId) as ContentsOutlineSimObject;
@@ -310,11 +302,11 @@ namespace LorviZa.ViewModels
                             CameraObject? cameraObject = MasterDataManager.Default.GetObject(objId) as CameraObject;
                             clipboardModel.Object = ObjectUtils.CloneJson(cameraObject) as BaseObject;
                             break;
-                        case ObjectTypes.FMP:
+                        case ObjectTypes.Fmp:
                             FmpObject? fmpObject = MasterDataManager.Default.GetObject(objId) as FmpObject;
                             clipboardModel.Object = ObjectUtils.CloneJson(fmpObject) as BaseObject;
                             break;
-                        case ObjectTypes.ContentLight:
+                        case ObjectTypes.Light:
                             LightObject? lightObject = MasterDataManager.Default.GetObject(objId) as LightObject;
                             clipboardModel.Object = ObjectUtils.CloneJson(lightObject) as BaseObject;
                             break;
@@ -439,8 +431,8 @@ namespace LorviZa.ViewModels
                             objNumMax = ginstance.Projector_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
-                        case ObjectTypes.FMP:
-                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.FMP);
+                        case ObjectTypes.Fmp:
+                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.Fmp);
                             objNumMax = ginstance.Media_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
@@ -449,8 +441,8 @@ namespace LorviZa.ViewModels
                             objNumMax = ginstance.LedDisplay_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
-                        case ObjectTypes.ContentLight:
-                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentLight);
+                        case ObjectTypes.Light:
+                            currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.Light);
                             objNumMax = ginstance.Light_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
@@ -464,19 +456,19 @@ namespace LorviZa.ViewModels
                             objNumMax = ginstance.Structure_Num;
                             isLower = currentObjNum < objNumMax;
                             break;
-                        case ObjectTypes.ContentArea:
+                        case ObjectTypes.ContentsOutline:
                             // Media and projector content areas have separate limits and counts,
                             // even though both have ObjectType ContentArea.
                             if (clipboardModel.Object is ContentsOutlineSimObject contentsModel)
                             {
-                                if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.ContentsAreaMedia)
+                                if (contentsModel.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                                 {
-                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentAreaMedia);
+                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentsOutlineFMP);
                                     objNumMax = ginstance.Contentsarea_Media_Num;
                                 }
                                 else
                                 {
-                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentAreaProjector);
+                                    currentObjNum = objManagerInstance.GetObjectNum(ObjectTypes.ContentsOutlineProjector);
                                     objNumMax = ginstance.Contentsarea_Projector_Num;
                                 }
                                 isLower = currentObjNum < objNumMax;
@@ -510,24 +502,24 @@ namespace LorviZa.ViewModels
                     // アイテムタイプに応じて貼り付けを行う
                     switch (clipboardModel.ObjectType)
                     {
-                        case ObjectTypes.ContentArea:
+                        case ObjectTypes.ContentsOutline:
                             ContentsOutlineSimObject? mediaObject = ObjectUtils.CloneJson(clipboardModel.Object as ContentsOutlineSimObject);
                             if (mediaObject != null)
                             {
                                 mediaObject.ObjName = pasteName;
                                 switch (mediaObject.ContentsOutlineTypes)
                                 {
-                                    case ContentsOutlineTypes.ContentsAreaProjector:
+                                    case ContentsOutlineTypes.Projector:
                                         AddContentAreaProjector(mediaObject);
                                         break;
-                                    case ContentsOutlineTypes.ContentsAreaMedia:
+                                    case ContentsOutlineTypes.FMP:
                                         AddContentArea(mediaObject);
                                         break;
                                 }
                             }
                             break;
 
-                        case ObjectTypes.ContentLight:
+                        case ObjectTypes.Light:
                             LightObject? lightObject = ObjectUtils.CloneJson(clipboardModel.Object as LightObject);
                             if (lightObject != null)
                             {
@@ -556,7 +548,7 @@ namespace LorviZa.ViewModels
                             ObjectManager.GetInstance().AddVirtualProjector(projectorObject);
                             break;
 
-                        case ObjectTypes.FMP:
+                        case ObjectTypes.Fmp:
                             FmpObject? myMemorySharingFile = ObjectUtils.CloneJson(clipboardModel.Object as FmpObject);
                             if (myMemorySharingFile != null)
                             {
@@ -729,7 +721,7 @@ namespace LorviZa.ViewModels
                             {
                                 // 選択していないもの存在のみ
                                 TreeNodeViewModel? parentInnerItem = null;
-                                TreeNodeViewModel? node1 = FindNodeInTree(DeviceCollection, innerItem.TreeNodeId, out parentInnerItem);
+                                TreeNodeViewModel? node1 = FindNodeInTree(DeviceCollection, innerItem.TreeNodeId, ref parentInnerItem);
 
                                 if (node1 != null && parentInnerItem != null && node1.IsCurrentSelected == true && parentInnerItem.IsCurrentSelected == false)
                                 {

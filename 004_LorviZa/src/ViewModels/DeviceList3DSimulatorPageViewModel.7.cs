@@ -13,7 +13,6 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Service.Interface;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
@@ -240,7 +239,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                 {
                     // Layout items must pass the per-device delete check first. ItemDelete then
                     // asks for confirmation itself.
-                    if (deleteTreeNode.TreeType == TreeTypes.LAYOUT) // layout item , or overlay stitch item
+                    if (deleteTreeNode.TreeType == TreeTypes.Layout) // layout item , or overlay stitch item
                     {
                         if (!IsDeviceDelete(deleteObjID, TreeNodeOperation.Delete))
                         {
@@ -304,7 +303,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
 
                         // With any dimension collection selected, the shift-key option is turned
                         // off for the collection filter.
-                        var dimensionCount = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.DIMENSION).Where(coll => coll.IsCurrentSelected).ToList().Count;
+                        var dimensionCount = DeviceCollection.Where(node => node.DeviceType == ObjectTypes.Dimension).Where(coll => coll.IsCurrentSelected).ToList().Count;
                         if (dimensionCount >= 1)
                         {
                             isShowOk = false;
@@ -350,7 +349,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // Keep the camera object before it is removed so the delete callback can reset its
             // TextureReceiver.
             CameraObject obj= null;
-            if(deleteTreeNode.DeviceType == ObjectTypes.CAMERA)
+            if(deleteTreeNode.DeviceType == ObjectTypes.Camera)
             {
                 obj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID) as CameraObject;
             }
@@ -360,7 +359,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // A BOTH object appears in both the layout and the collection trees. Which copies are
             // removed depends on where the node sits and whether it also exists elsewhere in the
             // layout.
-            if (ComponentObj.TreeType == TreeTypes.BOTH)
+            if (ComponentObj.TreeType == TreeTypes.LayoutAndSystem)
             {
                 if (deleteTreeNode.TreeType == TreeTypes.COLLECTION)
                 {
@@ -372,7 +371,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         if (!IsSimDeviceLinked(deleteTreeNode))
                         {
                             DeleteDeviceInTree(deleteTreeNode.TreeNodeId);
-                            TreeTypes sibling = TreeTypes.LAYOUT;
+                            TreeTypes sibling = TreeTypes.Layout;
                             var opposedTreeNode = FindObjectInTree(DeviceCollection, deleteTreeNode.ObjectID, ref deleteParentNode, sibling);
                             if (opposedTreeNode != null)
                             {
@@ -425,7 +424,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                                 deleteItemParentNode?.ChildDevice?.Remove(item);
                             }
 
-                            TreeTypes sibling = TreeTypes.LAYOUT;
+                            TreeTypes sibling = TreeTypes.Layout;
                             var opposedTreeNode = FindObjectInTree(DeviceCollection, deleteTreeNode.ObjectID, ref deleteParentNode, sibling);
                             if (opposedTreeNode != null)
                             {
@@ -570,13 +569,13 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (deleteTreeNode != null)
             {
                 CameraObject obj =null;
-                if(deleteTreeNode.DeviceType == ObjectTypes.CAMERA)
+                if(deleteTreeNode.DeviceType == ObjectTypes.Camera)
                 {
                     obj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID) as CameraObject;
                 }
 
                 var ComponentObj = MasterDataManager.Default.GetObject(deleteTreeNode.ObjectID);
-                if (ComponentObj.TreeType == TreeTypes.BOTH)
+                if (ComponentObj.TreeType == TreeTypes.LayoutAndSystem)
                 {
                     DeleteDeviceInTree(deleteTreeNode.TreeNodeId);
                     // For BOTH objects the opposite tree is derived from the node's own tree:
@@ -586,14 +585,14 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
 
                     if (deleteTreeNode.TreeType == TreeTypes.COLLECTION)
                     {
-                        sibling = TreeTypes.LAYOUT;
+                        sibling = TreeTypes.Layout;
                     }
-                    else if (deleteTreeNode.TreeType == TreeTypes.LAYOUT)
+                    else if (deleteTreeNode.TreeType == TreeTypes.Layout)
                     {
                         sibling = TreeTypes.COLLECTION;
                     }
 
-                    if (sibling == TreeTypes.LAYOUT)
+                    if (sibling == TreeTypes.Layout)
                     {
                         var opposedTreeNode = FindObjectInTree(DeviceCollection, deleteObjId, ref deleteParentNode, sibling);
                         if (opposedTreeNode != null)
@@ -690,7 +689,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             if (IsOnlySingleCollection)
             {
                 objectName = DeviceCollection
-                    .Where(node => node.DeviceType == ObjectTypes.DIMENSION)
+                    .Where(node => node.DeviceType == ObjectTypes.Dimension)
                     .Where(coll => coll.IsCurrentSelected)
                     .ToList()[0].ObjectID;
             }

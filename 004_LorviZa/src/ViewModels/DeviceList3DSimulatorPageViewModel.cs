@@ -2,17 +2,14 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using IIAController.IIAResource;
 using GarvoLio.Data;
 using log4net;
 using LorviZa.CommunicationMsg;
 using LorviZa.Common;
-using LorviZa.Controllers;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Service;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,10 +18,8 @@ using System.Threading.Tasks;
 using static IIAController.Controller.MasterDataManager;
 using System.Windows;
 using System.Media;
-using Group = GarvoLio.Data.Group;
 using Point = System.Windows.Point;
 using static LorviZa.CommunicationMsg.UpdateObjectMsg;
-using static LorviZa.ViewModels.ProjectManagerPageViewModel;
 using System.Windows.Media;
 
 namespace LorviZa.ViewModels

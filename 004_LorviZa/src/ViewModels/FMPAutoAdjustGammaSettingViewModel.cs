@@ -2,22 +2,17 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using IIAController.Controller;
 using log4net;
 using LorviZa.Controller;
-using LorviZa.Controller.Enums;
-using LorviZa.Framework;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Windows;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Ext;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -27,14 +22,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
-using static LorviZa.Service.GarvoLio;
 
 namespace LorviZa.ViewModels
 {
     /// <summary>
     /// 画面非表示調整のビューモデルクラス
     /// </summary>
-    public class FMPAutoAdjustGammaSettingViewModel : BasePageViewModel
+    public partial class FMPAutoAdjustGammaSettingViewModel : BasePageViewModel
     {
         public System.Action<List<BlendingArea>> UpdateGammaArea;
 

@@ -5,22 +5,16 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
-using IIAController.GeometryAdjustModule;
 using GarvoLio;
-using GarvoLio.ViewBaseModel;
 using LorviZa.Controller;
-using LorviZa.DBAccess;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.CMSWebAPIService.Model;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.AssetManagement;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Pages.Adjustment;
 using LorviZa.Views.Pages.Command;
 using LorviZa.Views.Pages.TestPattern;
 using LorviZa.Views.Windows;
@@ -181,7 +175,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -202,7 +196,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     {
                         TreeNodeViewModel foundNode = null;
 
-                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, out foundNode);
+                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, ref foundNode);
                         if (foundObject != null)
                         {
                             foundObject.PowerStatus = enable ? 1 : 0;
@@ -233,7 +227,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -249,7 +243,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     {
                         TreeNodeViewModel foundNode = null;
 
-                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, out foundNode);
+                        TreeNodeViewModel foundObject = FindObjectInTree(DeviceCollection, pjId, ref foundNode);
                         if (foundObject != null)
                         {
                             foundObject.ShutterStatus = enable ? 1 : 0;
@@ -279,7 +273,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -315,7 +309,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
                 foreach (var pjId in pjList)
                 {
-                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+                    var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
                     try
                     {
                         if (pjController == null)
@@ -402,14 +396,14 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         {
             // 查找对象
             TreeNodeViewModel tempNode = null;
-            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, item, out tempNode);
+            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, item, ref tempNode);
             if (foundNode != null)
             {
                 if (foundNode.DeviceType == ObjectTypes.Projector)
                 {
                     result.Add(foundNode.ObjectID);
                 }
-                else if (foundNode.DeviceType == ObjectTypes.ContentArea || foundNode.DeviceType == ObjectTypes.L_PROJECTOR || foundNode.DeviceType == ObjectTypes.R_PROJECTOR)
+                else if (foundNode.DeviceType == ObjectTypes.ContentsOutline || foundNode.DeviceType == ObjectTypes.L_PROJECTOR || foundNode.DeviceType == ObjectTypes.R_PROJECTOR)
                 {
                     if (foundNode.ChildDevice == null)
                     {
@@ -592,15 +586,15 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             // Initialize Delete list
             foreach (var TreeNodeId in ListSelected)
             {
-                TreeNodeViewModel tempNode;
-                var nodeForConfirm = FindObjectInTree(DeviceCollection, TreeNodeId, out tempNode);
+                TreeNodeViewModel tempNode = null;
+                var nodeForConfirm = FindObjectInTree(DeviceCollection, TreeNodeId, ref tempNode);
                 if (nodeForConfirm == null)
                     continue;
 
                 // && binds tighter than ||, so each line is one device type checked against its
                 // own link test.
                 var flgImlinked = nodeForConfirm.DeviceType == ObjectTypes.Camera && MasterDataManager.Default.CameraIsLinked(nodeForConfirm.ObjectID) ||
-                    nodeForConfirm.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.FmpIsLinked(nodeForConfirm.ObjectID) ||
+                    nodeForConfirm.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.FmpIsLinked(nodeForConfirm.ObjectID) ||
                     nodeForConfirm.DeviceType == ObjectTypes.Projector && MasterDataManager.Default.ProjectorIsLinked(nodeForConfirm.ObjectID) ||
                     nodeForConfirm.DeviceType == ObjectTypes.FmpOutput && MasterDataManager.Default.FmpOutputIsLinked(nodeForConfirm.ObjectID);
 
@@ -612,7 +606,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 {
                     continue;
                 }
-                else if ((nodeForConfirm.DeviceType == ObjectTypes.ContentArea || nodeForConfirm.DeviceType == ObjectTypes.R_PROJECTOR)
+                else if ((nodeForConfirm.DeviceType == ObjectTypes.ContentsOutline || nodeForConfirm.DeviceType == ObjectTypes.R_PROJECTOR)
                     && nodeForConfirm.ChildDevice != null && nodeForConfirm.ChildDevice.Count > 0)
                 {
                     continue;
@@ -661,7 +655,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             TreeNodeViewModel parentNode = null;
             // The single-node path works on the node under the right-click menu, which may differ
             // from the current selection.
-            foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, out parentNode);
+            foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, ref parentNode);
 
             if (foundNode != null)
             {
@@ -670,7 +664,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     MessageBoxWindow.ShowWarningDialog(null, "GL_Warning", "WM_OnSite_LinkedDeviceDel_Content");
                     return;
                 }
-                if (foundNode.DeviceType == ObjectTypes.FMP && MasterDataManager.Default.FmpIsLinked(foundNode.ObjectID))
+                if (foundNode.DeviceType == ObjectTypes.Fmp && MasterDataManager.Default.FmpIsLinked(foundNode.ObjectID))
                 {
                     MessageBoxWindow.ShowWarningDialog(null, "GL_Warning", "WM_OnSite_LinkedDeviceDel_Content");
                     return;
@@ -686,7 +680,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     return;
                 }
                 string msgText;
-                if (foundNode.DeviceType == ObjectTypes.ContentArea)
+                if (foundNode.DeviceType == ObjectTypes.ContentsOutline)
                 {
                     msgText = LanguageUtils.GetLanguageText("O_Delete_Msg_CArea");
                 }
@@ -707,7 +701,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
                     // Deleting an FMP also removes its outputs, so the callback also runs when the
                     // shown node is one of those outputs.
-                    if (foundNode.DeviceType == ObjectTypes.FMP)
+                    if (foundNode.DeviceType == ObjectTypes.Fmp)
                     {
                         bool isFmpDelete = false;
                         if (foundNode.ChildDevice != null)
@@ -736,7 +730,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     {
         TreeNodeViewModel foundNode = null;
         TreeNodeViewModel parentNode = null;
-        foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, out parentNode);
+        foundNode = FindNodeInTree(DeviceCollection, _contentMenuSelectedNodeId, ref parentNode);
 
         if (foundNode != null)
         {
@@ -783,8 +777,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         if (ListSelected.Count == 1)
         {
             // 查找当前选中的节点
-            TreeNodeViewModel parentNode;
-            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, out parentNode);
+            TreeNodeViewModel parentNode = null;
+            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, ref parentNode);
 
             if (foundNode != null)
             {
@@ -858,8 +852,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             
             foreach (var objId in ListSelected)
             {
-                TreeNodeViewModel parentNode;
-                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+                TreeNodeViewModel parentNode = null;
+                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
                 if (foundNode != null)
                 {
                     foundNode.IsCurrentSelected = true;
@@ -877,8 +871,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         if (ListSelected.Count == 1)
         {
             // 查找当前选中的节点
-            TreeNodeViewModel parentNode;
-            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, out parentNode);
+            TreeNodeViewModel parentNode = null;
+            TreeNodeViewModel foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, ref parentNode);
 
             if (foundNode != null)
             {
@@ -950,8 +944,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
             foreach (var objId in ListSelected)
             {
-                TreeNodeViewModel parentNode;
-                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+                TreeNodeViewModel parentNode = null;
+                TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
                 if (foundNode != null)
                 {
                     foundNode.IsCurrentSelected = true;
@@ -968,8 +962,8 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
         foreach (var objId in ListSelected)
         {
-            TreeNodeViewModel parentNode;
-            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, out parentNode);
+            TreeNodeViewModel parentNode = null;
+            TreeNodeViewModel foundNode = FindObjectInTree(DeviceCollection, objId, ref parentNode);
 
             if (foundNode != null)
             {

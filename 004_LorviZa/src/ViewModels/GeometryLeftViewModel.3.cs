@@ -7,16 +7,13 @@ using LorviZa.Views.Pages;
 using System.Windows;
 using Wpf.Ui.Controls;
 using System.Collections.ObjectModel;
-using LorviZa.Views.Controls;
 using IIAController.Controller;
 using System.Windows.Controls;
-using LorviZa.Controller.Projector;
 using LorviZa.Common;
 using CommunityToolkit.Mvvm.Messaging;
 using static LorviZa.Controller.ProjectManager;
 using System.Windows.Input;
 using LorviZa.Models;
-using LorviZa.Models.Count;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
@@ -27,6 +24,8 @@ using Wpf.Ui.Mvvm.Contracts;
 using IIAService.Service;
 using log4net;
 using Swashbuckle.AspNetCore.SwaggerGen;
+using CommonEnum = LorviZa.Common.CommonEnum;
+using LorviZa.IntegratedImageAdjust;
 
 namespace LorviZa.ViewModels
 {
@@ -222,7 +221,7 @@ namespace LorviZa.ViewModels
         {
             // The controller is cast directly to ProjectorController, so pjId must name a
             // projector with a registered controller.
-            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
             // The tree is changed only when ConnectStatus is 0. Every tree node with this object
             // ID is not updated, only the first one found.
             if (ctrl.PjStatus.ConnectStatus == 0)
@@ -246,7 +245,7 @@ namespace LorviZa.ViewModels
         {
             // Same lookup as the shutter update. For ConnectStatus 0, the first node found with
             // this object ID gets PowerStatus 1.
-            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.Projector, pjId);
+            var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
             if (ctrl.PjStatus.ConnectStatus == 0)
             {
                 // ツリー内の該当プロジェクタとFMP出力を取得

@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LorviZa.Configuration;
 using LorviZa.Controller;
-using LorviZa.Factories;
-using LorviZa.Interfaces;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views.Pages;
@@ -13,16 +10,7 @@ using IIAController;
 using IIAController.Controller;
 using LorviZa.Model;
 using LorviZa.Views;
-using LorviZa.Connect;
 using LorviZa.Views.Windows;
-using LorviZa.Geometry;
-using LorviZa.ViewModels.Controls;
-using LorviZa.Server;
-using LorviZa.Views.Controls;
-using LorviZa.Domain;
-using LorviZa.Types;
-using ControllerInterface.Common;
-using LorviZa.Model.Domain.Fmp;
 
 using Task = System.Threading.Tasks.Task;
 
@@ -57,7 +45,7 @@ namespace LorviZa.ViewModels
                 TreeNodeViewModel? parentNode = null;
                 // The out parameter receives the node that contains the found node. Output nodes
                 // use it to roll their result up to the group node.
-                node = FindNodeInTree(DeviceCollection, updateNodeId, out parentNode);
+                node = FindNodeInTree(DeviceCollection, updateNodeId, ref parentNode);
                 if (node != null)
                 {
                     if (node.DeviceType == ObjectTypes.Camera)
@@ -118,7 +106,7 @@ namespace LorviZa.ViewModels
                             }
                         }
                     }
-                    else if (node.DeviceType == ObjectTypes.FmpModel)
+                    else if (node.DeviceType == ObjectTypes.Fmp)
                     {
                         FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(node.ObjectID);
                         if (fmpObject != null)
@@ -156,7 +144,7 @@ namespace LorviZa.ViewModels
                                 // tasks[i] and FmpOutputs[i] share the same index, so result i
                                 // belongs to output i. An output with no node in the tree, or with
                                 // no containing node, is skipped.
-                                outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], out fmpDeviceNode);
+                                outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], ref fmpDeviceNode);
                                 if (outputDeviceNode != null)
                                 {
                                     if (fmpDeviceNode != null)
@@ -195,7 +183,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (TreeNodeViewModel item in node.ChildDevice)
                             {
-                                if (item.DeviceType == ObjectTypes.FmpModel)
+                                if (item.DeviceType == ObjectTypes.Fmp)
                                 {
                                     FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(item.ObjectID);
                                     if (fmpObject != null)
@@ -252,7 +240,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (TreeNodeViewModel item in node.ChildDevice)
                             {
-                                if (item.DeviceType == ObjectTypes.FmpModel)
+                                if (item.DeviceType == ObjectTypes.Fmp)
                                 {
                                     FmpObject? fmpObject = (FmpObject?)MasterDataManager.Default.GetObject(item.ObjectID);
                                     if (fmpObject != null)
@@ -261,7 +249,7 @@ namespace LorviZa.ViewModels
                                         {
                                             TreeNodeViewModel? outputDeviceNode = null;
                                             TreeNodeViewModel? fmpDeviceNode = null;
-                                            outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], out fmpDeviceNode);
+                                            outputDeviceNode = FindObjectInTree(DeviceCollection, fmpObject.FmpOutputs[i], ref fmpDeviceNode);
                                             if (outputDeviceNode != null)
                                             {
                                                 if (fmpDeviceNode != null)
@@ -305,7 +293,7 @@ namespace LorviZa.ViewModels
                                         TreeNodeViewModel? groupProductorDeviceNode = null;
                                         // The node that contains the projector gets the 0/2
                                         // summary, using the same rule as FMP groups.
-                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, out groupProductorDeviceNode);
+                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, ref groupProductorDeviceNode);
                                         if (projectorDeviceNode != null)
                                         {
                                             if (groupProductorDeviceNode != null)
@@ -393,7 +381,7 @@ namespace LorviZa.ViewModels
                                     {
                                         TreeNodeViewModel? projectorDeviceNode = null;
                                         TreeNodeViewModel? groupProductorDeviceNode = null;
-                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, out groupProductorDeviceNode);
+                                        projectorDeviceNode = FindObjectInTree(DeviceCollection, projectorObject.ObjId, ref groupProductorDeviceNode);
                                         if (projectorDeviceNode != null)
                                         {
                                             if (groupProductorDeviceNode != null)
@@ -456,7 +444,7 @@ namespace LorviZa.ViewModels
                     TreeNodeViewModel? targetNode = null;
                     // The returned node is the one whose status is set here, and the out value is
                     // not used.
-                    TreeNodeViewModel? parentTargetNode = FindNodeInTree(DeviceCollection, updateNodeData.Key, out targetNode);
+                    TreeNodeViewModel? parentTargetNode = FindNodeInTree(DeviceCollection, updateNodeData.Key, ref targetNode);
                     if (parentTargetNode != null)
                     {
                         // Any non-zero code sets the node to Warring. This includes 2 and codes
@@ -572,7 +560,7 @@ namespace LorviZa.ViewModels
                 {
                     // An id with no matching projector controller returns null and is skipped
                     // through ?.
-                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item);
+                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item);
                     projectorController?.SetOsdEnable(enable);
                 }
             });
@@ -594,7 +582,7 @@ namespace LorviZa.ViewModels
                 {
                     // Ids without a projector controller are skipped, so a mixed selection changes
                     // only the projectors that have one.
-                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, item);
+                    ProjectorController? projectorController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item);
                     projectorController?.SetStatusEnable(enable);
                 }
             });

@@ -18,7 +18,6 @@ using System.IO;
 using System.Linq;
 using System.Timers;
 using System.Windows;
-using IIAService = LorviZa.Service;
 
 namespace LorviZa.ViewModels
 {
@@ -40,7 +39,7 @@ namespace LorviZa.ViewModels
 
             // 加载PRJS文件
             PrjsConfig? geoPrjFile = null;
-            ret = GeoPrjFileUtils.LoadFile(filePath, ref geoPrjFile);
+            ret = GeoPrjFileUtils.LoadFile(filePath, out geoPrjFile);
             if (ret != 0)
             {
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
@@ -280,7 +279,7 @@ namespace LorviZa.ViewModels
             }
 
             // 加载文件到投影矩阵数据(GeoPrjFile)中
-            ret = GeoPrjFileUtils.LoadFile(filePath, ref geoPrjFile);
+            ret = GeoPrjFileUtils.LoadFile(filePath, out geoPrjFile);
             if (ret != 0)
             {
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_PrjsErrorCode);
@@ -427,9 +426,9 @@ namespace LorviZa.ViewModels
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_GEOMETRY.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_GeoMetry;
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
+                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                         // The relative path is resolved against the file's folder. A path that
                         // leaves that folder throws.
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_GEOMETRY.FilePath));
@@ -442,12 +441,12 @@ namespace LorviZa.ViewModels
                 {
                     // The file's ControlMode is sent unchanged as the value index.
                     setValue.valueIdx = geoPrjFileFmp.FMP_EDGEBLENDING.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "EDGE BLENDING", "EDGE BLENDING", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", fmpOutputIndex, setValue);
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_EDGEBLENDING.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
                         fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_EdgeBlend;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_EDGEBLENDING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
@@ -458,13 +457,13 @@ namespace LorviZa.ViewModels
                 if (geoPrjFileFmp.FMP_BLACKLEVEL.hasNode)
                 {
                     setValue.valueIdx = geoPrjFileFmp.FMP_BLACKLEVEL.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "EDGE BLENDING", "EDGE BLENDING-MODE", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", fmpOutputIndex, setValue);
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_BLACKLEVEL.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_BlackLevel;
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
+                        fmpCgiData.DataType = FmpCgiDataTypes.BlackLevelPng;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_BLACKLEVEL.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);
@@ -474,13 +473,13 @@ namespace LorviZa.ViewModels
                 if (geoPrjFileFmp.FMP_MASKING.hasNode)
                 {
                     setValue.valueIdx = geoPrjFileFmp.FMP_MASKING.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "BLANKING", "CUSTOM MASKING", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", fmpOutputIndex, setValue);
 
                     if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_MASKING.FilePath))
                     {
-                        IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                        IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_Mask;
+                        Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                        Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
+                        fmpCgiData.DataType = FmpCgiDataTypes.Mask;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_MASKING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);
@@ -490,25 +489,25 @@ namespace LorviZa.ViewModels
                 if (geoPrjFileFmp.FMP_COLORMATCHING.hasNode)
                 {
                     setValue.valueIdx = geoPrjFileFmp.FMP_COLORMATCHING.ControlMode;
-                    fmpController.SetCustomCommand(VisualProtocolTypes.VisualAproprietary1, "COLOR MATCHING", "COLOR MATCHING", fmpOutputIndex, setValue);
+                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", fmpOutputIndex, setValue);
 
                     // Modes 1 and 2 both upload the 3-colour and the 7-colour maps, in that order.
                     if (geoPrjFileFmp.FMP_COLORMATCHING.ControlMode == 1 || geoPrjFileFmp.FMP_COLORMATCHING.ControlMode == 2)
                     {
                         //3COLOR of Smoothing Map
                         {
-                            IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                            IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching1;
+                            Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                            Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
+                            fmpCgiData.DataType = FmpCgiDataTypes.ColorMatching;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath3Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
                             fmpController.UploadData(fmpOutputIndex, content);
                         }
 
                         {
-                            IIAService.IIAFmpCgiContent content = new IIAService.IIAFmpCgiContent();
-                            IIAService.IIAFmpCgiData fmpCgiData = new IIAService.IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_ColorMatching2;
+                            Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
+                            Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
+                            fmpCgiData.DataType = FmpCgiDataTypes.ColorMatching;
                             fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_COLORMATCHING.FilePath7Color));
                             content.FmpCgiDataList.Add(fmpCgiData);
                             fmpController.UploadData(fmpOutputIndex, content);
@@ -605,7 +604,7 @@ namespace LorviZa.ViewModels
                 }
 
                 // 连接成功且机种分辨率匹配才能导入其它信息
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisualAproprietary1, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], out macAddress);
                 // Only a 12-character MAC is accepted. Anything else skips the entry.
                 if (macAddress.Length != 12)
                 {
@@ -627,8 +626,8 @@ namespace LorviZa.ViewModels
                 }
                 macAddress = macAddress.ToUpper();
 
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisualAproprietary1, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref projectorModel);
-                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisualAproprietary1, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref projectorName);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], out projectorModel);
+                deviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], out projectorName);
 
 
                 FmpObject? fmpObject = null;
@@ -703,7 +702,7 @@ namespace LorviZa.ViewModels
                 string userId = "";
                 string password = "";
                 FmpObject fmpObject = item.Value;
-                FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FMP, fmpObject.ObjId);
+                FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
                 short nOutpuNum = (short)fmpObject.OutputNum;
                 // The array is sized by OutputNum, which is 4 for objects made above, while the
                 // loop runs over FmpOutputs.

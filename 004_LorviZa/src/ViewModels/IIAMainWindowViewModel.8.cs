@@ -16,9 +16,7 @@ using LorviZa.Utilities;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Service;
-using LorviZa.Views.Controls.Main;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Manager;
 using System.Collections.Concurrent;
 using System.Windows.Controls;
 using LorviZa.ViewModels.Common;
@@ -104,8 +102,8 @@ namespace LorviZa.ViewModels
                         maskData.MaskList.Add(new MaskDataModel() { isEnable = true, type = 4, countIndex = 0, zIndex = 0, guid = "Default", filepath = "manual_Mask_old.png" });
                     }
 
-                    maskData.AdjustDataType = AdjustDataTypes.MASK;
-                    adjust.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MASK;
+                    maskData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
+                    adjust.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskAdjustData;
                     adjust.MaskHistory.AdjustDataList.Add(maskData);
 
                     string maskFile = Path.Combine(prjFileDir, selectItem.FMP_MASKING.FilePath);
@@ -125,12 +123,12 @@ namespace LorviZa.ViewModels
                 {
                     EdgeBlendingAdjustData ebData = new EdgeBlendingAdjustData();
                     ebData.EbSetting.Enable = (selectItem.FMP_EDGEBLENDING.ControlMode == 0) ? false : true;
-                    ebData.AdjustDataType = AdjustDataTypes.EDGEBLENDING;
+                    ebData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     // The image path is set even when no blending file is copied. The entry can
                     // then name a file that is absent from the workspace.
                     ebData.ImagePath = ("manual_Edgeblending.png");
 
-                    adjust.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGEBLENDING;
+                    adjust.EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                     adjust.EbHistory.AdjustDataList.Add(ebData);
 
                     string file = Path.Combine(prjFileDir, selectItem.FMP_EDGEBLENDING.FilePath);
@@ -151,8 +149,8 @@ namespace LorviZa.ViewModels
                     // loaded into the colour-matching data.
                     cmData.ColorMatchingInfo.Isload = false;
                     cmData.ColorMatchingInfo.ColorMatchingMode = selectItem.FMP_COLORMATCHING.ControlMode;
-                    cmData.AdjustDataType = AdjustDataTypes.COLORMATCHING;
-                    adjust.CmHistory.CurrentAdjustDataType = AdjustDataTypes.COLORMATCHING;
+                    cmData.AdjustDataType = AdjustDataTypes.ColorMatchingData;
+                    adjust.CmHistory.CurrentAdjustDataType = AdjustDataTypes.ColorMatchingData;
                     adjust.CmHistory.AdjustDataList.Add(cmData);
 
                     string file = Path.Combine(prjFileDir, selectItem.FMP_COLORMATCHING.FilePath3Color);
@@ -524,7 +522,7 @@ namespace LorviZa.ViewModels
             ProjectorController pjController = new ProjectorController();
             // The cast assumes the PJ controller type. A missing controller gives null and skips
             // the device commands.
-            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, objId);
+            pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, objId);
 
             if (null != pjController
                 && pjController.PjStatus.ConnectStatus == 0)
@@ -545,9 +543,9 @@ namespace LorviZa.ViewModels
                         pjController.SetGeoGridPoint(true, 0, 0, null);
                         //Edge Blending - Marker - Edge Blending -Marker
                         valueSet.valueIdx = 0;
-                        pjController.SetCustomCommand(VisualProtocolTypes.PJSIMPLE_C_SET, "EDGE BLENDING", "EDGE BLENDING-MARKER", valueSet);
+                        pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MARKER", valueSet);
                         //Black Level Adjust - Black Border - Free Shape - Show: OFF - Black Level Free Shape
-                        pjController.SetCustomCommand(VisualProtocolTypes.PJSIMPLE_C_SET, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
+                        pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-BLACKLEVEL FREE SHAPE", valueSet);
                     }
                 }
             }
@@ -562,7 +560,7 @@ namespace LorviZa.ViewModels
                 bool foundWarp = false;
                 foreach (AdjustData adjustData in pjObj.AdjustInfo.WarpHistoryList[0].AdjustDataList)
                 {
-                    if (adjustData.AdjustDataType == AdjustDataTypes.WARP)
+                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         warpAdjustData = (WarpAdjustData)adjustData;
                         foundWarp = true;
@@ -589,11 +587,11 @@ namespace LorviZa.ViewModels
             ProjectorBrightnessController.ProjectorBrightnessCommand cmd
                 = new ProjectorBrightnessController.ProjectorBrightnessCommand();
             cmd.commandType = commandType;
-            if (commandType == ProjectorBrightnessCommandType.Light)
+            if (commandType == ProjectorBrightnessCommandType.LightOutput)
             {
                 cmd.bLightOutput = value;
             }
-            else if (commandType == ProjectorBrightnessCommandType.MaxLightLevel)
+            else if (commandType == ProjectorBrightnessCommandType.MaxLightOuput)
             {
                 cmd.bMaxLightlevel = value;
             }

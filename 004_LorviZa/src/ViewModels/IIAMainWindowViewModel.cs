@@ -6,11 +6,8 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Extensions;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Services;
-using LorviZa.SingletonModel;
-using LorviZa.Tools;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
@@ -29,6 +26,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Mvvm.Contracts;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {

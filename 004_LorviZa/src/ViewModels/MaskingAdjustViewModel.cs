@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using IIAController.Controller;
 using Newtonsoft.Json;
 using LorviZa.Common;
-using LorviZa.Common.Common;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
@@ -26,6 +25,10 @@ using Ellipse = System.Windows.Shapes.Ellipse;
 using Image = System.Windows.Controls.Image;
 using Line = System.Windows.Shapes.Line;
 using Point = System.Windows.Point;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace LorviZa.ViewModels
 {
@@ -95,7 +98,7 @@ namespace LorviZa.ViewModels
             try
             {
                 // Any exception in this block is swallowed, so OnLoad always returns true.
-                var result = _controller.GetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex);
+                var result = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex);
                 if (result != null)
                 {
                     IsAllEnable = result.Value.valueIdx != 0;
@@ -103,10 +106,10 @@ namespace LorviZa.ViewModels
                 // As in UpdateShowData, the field itself is added to the history, not a copy.
                 var newdata = m_maskAdjustData;
                 AdjustData data = newdata;
-                data.AdjustDataType = AdjustDataTypes.MaskType;
+                data.AdjustDataType = AdjustDataTypes.MaskAdjustData;
 
                 var adjustInfo = new FmpAdjustInformation();
-                adjustInfo.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskType;
+                adjustInfo.MaskHistory.CurrentAdjustDataType = AdjustDataTypes.MaskAdjustData;
                 adjustInfo.MaskHistory.AdjustDataList.Add(data);
 
                 // With no output object, the new history entry is created but never stored.
@@ -193,7 +196,7 @@ namespace LorviZa.ViewModels
                     else
                     {
                         // 全体有効状態の初期化
-                        var result = _controller.GetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex);
+                        var result = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex);
                         if (result != null)
                         {
                             IsAllEnable = result.Value.valueIdx != 0;
@@ -202,7 +205,7 @@ namespace LorviZa.ViewModels
                         // edits to the field show in the stored history.
                         var newdata = m_maskAdjustData;
                         AdjustData data = newdata;
-                        data.AdjustDataType = AdjustDataTypes.MaskType;
+                        data.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                         m_fmpOutputObject.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Add(data);
                         // The device's default image is fetched only when no saved mask exists for
                         // this output.
@@ -273,13 +276,13 @@ namespace LorviZa.ViewModels
             if (pjCmdValueSet.valueIdx == 0)
             {
                 // 全体無効
-                _controller.SetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
                 _controller.SetMarker(OutputIndex, false);
             }
             else if (pjCmdValueSet.valueIdx == 1)
             {
                 // 全体有効
-                _controller.SetCustomCommand(VisualProtocolTypes.VSSMasking, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
+                _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", OutputIndex, pjCmdValueSet);
                 // IsInitLine becomes true only once CanvasToBitmap has met m_LineLeft. Until a
                 // mask has been rendered, enabling masking re-uploads the default mask image saved
                 // by DownLoadDefaultImg.

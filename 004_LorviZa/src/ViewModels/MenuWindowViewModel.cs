@@ -302,7 +302,7 @@ namespace LorviZa.ViewModels
                             // is Pairing.
                             PairingMenuItemEnable = ct.PairingIsEnabled;
                             UnpairingMenuItemEnable = false;
-                            if (ct.PairingType == PairingTypes.Pairing)
+                            if (ct.PairingType == PairingTypes.Paired)
                             {
                                 UnpairingMenuItemEnable = true;
                             }
@@ -385,7 +385,7 @@ namespace LorviZa.ViewModels
                         var p = (ProjectorObject)obj;
                         PairingMenuItemEnable = true;
                         UnpairingMenuItemEnable = false;
-                        if (p.PairingType == PairingTypes.Pairing)
+                        if (p.PairingType == PairingTypes.Paired)
                         {
                             UnpairingMenuItemEnable = true;
                         }
@@ -396,14 +396,14 @@ namespace LorviZa.ViewModels
                         var c = (CameraObject)obj;
                         PairingMenuItemEnable = true;
                         UnpairingMenuItemEnable = false;
-                        if (c.PairingType == PairingTypes.Pairing)
+                        if (c.PairingType == PairingTypes.Paired)
                         {
                             UnpairingMenuItemEnable = true;
                         }
                     }
 
                     // コレクションの設定
-                    if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.Collection)
+                    if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.COLLECTION)
                     {
                         CollectItemEnable = true;
                         UnCollectItemEnable = true;
@@ -576,7 +576,7 @@ namespace LorviZa.ViewModels
                     foreach (var id in ObjectID)
                     {
                         var obj = MasterDataManager.Default.GetObject(id);
-                        if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.Collection)
+                        if (obj.TreeType == TreeTypes.Organization || obj.TreeType == TreeTypes.COLLECTION)
                         {
                             coll = true;
                             break;

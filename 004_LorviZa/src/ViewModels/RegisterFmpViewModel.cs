@@ -19,12 +19,12 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Views;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
 using Forms = System.Windows.Forms;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels;
 
@@ -429,7 +429,7 @@ public partial class RegisterFmpViewModel : ObservableObject
                     // FMPコントローラーを作成
                     FmpController fmpControl =
                         (FmpController)ProjectManager.GetInstance()
-                            .GetController(ProjectManager.ControllerType.FMP, fmp.ObjId);
+                            .GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
 
                     short outputNum = (short)item.dwOutputNum;
                     VisualDeviceInfo[] outputInfo = new VisualDeviceInfo[outputNum];
@@ -794,10 +794,10 @@ public partial class RegisterFmpViewModel : ObservableObject
             string macAddr = "";
 
             IIAFmpDevice tempDevice = _fmpDeviceControlService.SetupFmpDevice(1, outputInfo, user, ntPassword, pjPassword);
-            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.FirmwareServices,
+            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                 "MAC ADDRESS", "MAC ADDRESS",
                 tempDevice.IFmpOutputList[0],
-                ref macAddr);
+                out macAddr);
             // Only a 12-character reply is taken as a MAC address. Any other length leaves the MAC
             // empty, and the device then shows as disabled in the list.
             if (macAddr.Length != 12)
@@ -865,12 +865,12 @@ public partial class RegisterFmpViewModel : ObservableObject
                         // stay empty.
                         if (!string.IsNullOrEmpty(info.szMacAddress))
                         {
-                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.FirmwareServices,
+                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                                 "MODEL NAME", "MODEL NAME", tempDevice.IFmpOutputList[0],
-                                ref modelName);
-                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.FirmwareServices,
+                                out modelName);
+                            _fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS,
                                 "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING",
-                                tempDevice.IFmpOutputList[0], ref nickName);
+                                tempDevice.IFmpOutputList[0], out nickName);
                         }
 
                         info.devideInfoList[i].szIpAddress = projectorSettings[j].ProjectorAddress;

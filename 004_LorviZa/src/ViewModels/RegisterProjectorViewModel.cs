@@ -2,9 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Common;
-using LorviZa.Constants;
 using LorviZa.Controller;
-using LorviZa.Helpers;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
@@ -20,6 +18,9 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
+using System;
+using System.IO;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels
 {
@@ -434,7 +435,7 @@ namespace LorviZa.ViewModels
                         // the new object's id; the fields are then set again on the returned
                         // object.
                         ProjectorObject pj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(prjdevice);
-                        ProjectorController ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pj.ObjId);
+                        ProjectorController ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj.ObjId);
                         pj.ProjectorInfo.IpAddress = this.DeviceItemCollection[i].IpAddress;
                         pj.ProjectorInfo.ModelName = this.DeviceItemCollection[i].Model;
                         pj.ProjectorInfo.MacAddress = this.DeviceItemCollection[i].MacAddress;
@@ -470,7 +471,7 @@ namespace LorviZa.ViewModels
                             pj.ProjectorInfo.UniAdjustmentRangeMax = ctrl.iiaPjDevice.RmiaModelInfo.UniAdjustmentRangeMax;
                             pj.ProjectorInfo.GeoCursorSelect = ctrl.iiaPjDevice.RmiaModelInfo.GeoCursorSelect;
                             //获取激活状态
-                            IIAPjCmdValueSet? receiver = ctrl.GetCustomCommand(VisualProtocolTypes.RMIA_CMD, "GET ACTIVATION STATE", "GET ACTIVATION STATE");
+                            IIAPjCmdValueSet? receiver = ctrl.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GET ACTIVATION STATE", "GET ACTIVATION STATE");
                             if (receiver != null)
                             {
                                 // Units whose activation value is neither 1 nor 3 are
@@ -838,12 +839,12 @@ namespace LorviZa.ViewModels
 
             PjDeviceControlService service = new PjDeviceControlService();
             int result = 0;
-            var pjDevice = service.SetupPjDevice(ipAddress, "", port, userId, ntPassword, pjPassword, ref result);
+            var pjDevice = service.SetupPjDevice(ipAddress, "", port, userId, ntPassword, pjPassword, out result);
 
             if (pjDevice != null)
             {
                 string macAddress = "";
-                service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "MAC ADDRESS", "MAC ADDRESS", ref macAddress);
+                service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out macAddress);
                 // Only a bare 12-digit value is accepted, e.g. "0a1b2c3d4e5f" becomes
                 // "0A-1B-2C-3D-4E-5F". Any other length gives an empty MAC.
                 if (macAddress.Length != 12)
@@ -870,8 +871,8 @@ namespace LorviZa.ViewModels
 
                 if (!string.IsNullOrEmpty(macAddress))
                 {
-                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "MODEL NAME", "MODEL NAME", ref model);
-                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", ref projectorName);
+                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out model);
+                    service.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out projectorName);
                 }
 
                 service.ReleasePjDevice(pjDevice);
@@ -918,7 +919,7 @@ namespace LorviZa.ViewModels
                     PjDeviceControlService deviceService = new PjDeviceControlService();
                     int result = 0;
                     DateTime start = DateTime.Now;
-                    IIAPjDevice? pjDevice = deviceService.SetupPjDevice(ipAddress, "", portNo, userId, ntPassword, pjPassword, ref result);
+                    IIAPjDevice? pjDevice = deviceService.SetupPjDevice(ipAddress, "", portNo, userId, ntPassword, pjPassword, out result);
 
                     // The wait is the only timeout sign: a connect taking 10 seconds or more
                     // counts as no response.
@@ -946,21 +947,21 @@ namespace LorviZa.ViewModels
                         if (string.IsNullOrEmpty(detectProjector.ModelName))
                         {
                             string model = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "MODEL NAME", "MODEL NAME", ref model);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out model);
                             detectProjector.ModelName = model;
                         }
                         // 获取投影仪Name
                         if (string.IsNullOrEmpty(detectProjector.DeviceName))
                         {
                             string projectorName = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", ref projectorName);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out projectorName);
                             detectProjector.DeviceName = projectorName;
                         }
                         //获取投影仪MAC地址
                         if (string.IsNullOrEmpty(detectProjector.MacAddress))
                         {
                             string macAddress = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "MAC ADDRESS", "MAC ADDRESS", ref macAddress);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out macAddress);
                             // 检查MAC地址值
                             if (macAddress.Length != 12)
                             {
@@ -988,7 +989,7 @@ namespace LorviZa.ViewModels
                         if (string.IsNullOrEmpty(detectProjector.SerialNo))
                         {
                             string serialNo = "";
-                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.PJLINK, "SERIAL NUMBER", "SERIAL NUMBER", ref serialNo);
+                            deviceService.GetCustomCommandParamString(pjDevice, VisualProtocolTypes.VisProtocol_MIS, "SERIAL NUMBER", "SERIAL NUMBER", out serialNo);
                             detectProjector.SerialNo = serialNo;
                         }
                         // 断开连接

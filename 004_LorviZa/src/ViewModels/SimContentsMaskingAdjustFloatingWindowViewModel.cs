@@ -2,11 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controller;
-using LorviZa.Manager;
-using LorviZa.Messager;
 using LorviZa.Model;
-using LorviZa.Model.Request;
-using LorviZa.Model.Response;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
@@ -14,12 +10,7 @@ using System;
 using System.Security.RightsManagement;
 using System.Windows;
 using System.Windows.Controls;
-using static LorviZa.Controller.CommonUiController;
-using static LorviZa.Controller.HistoryController;
 using static LorviZa.Controller.ProjectManager;
-using static LorviZa.Controller.SimCameraController;
-using static LorviZa.Controller.SimCanvasController;
-using static LorviZa.Controller.SimContentsController;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace LorviZa.ViewModels

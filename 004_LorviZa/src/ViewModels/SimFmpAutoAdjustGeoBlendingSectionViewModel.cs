@@ -13,13 +13,13 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {
@@ -1198,7 +1198,7 @@ namespace LorviZa.ViewModels
 
 
             DrawCursorMessage dcMessage = new DrawCursorMessage();
-            dcMessage.CoordinateType = (Messager.CoordinateType)Coordinate; //座標切替
+            dcMessage.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate; //座標切替
             if (Coordinate == 0) //カメラ
             {
                 int cameraId = TargetValueIdx; //カメラID
@@ -1226,7 +1226,7 @@ namespace LorviZa.ViewModels
                 dcMessage.ShowGrid = true;
             }
 
-            dcMessage.ScreenType = (Messager.ScreenType)ScreenType; //スクリーンタイプ
+            dcMessage.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType; //スクリーンタイプ
             dcMessage.CursorVerNum = VerGridNum; //グリッド行数
             dcMessage.CursorHorNum = HorGridNum; //グリッド列数
             dcMessage.ShowCursor = true; //カーソル表示・非表示

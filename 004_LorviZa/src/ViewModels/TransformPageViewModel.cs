@@ -5,13 +5,13 @@ using GarvoLio.Enumeration;
 using LorviZa.CommunicationMsg;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels
 {
@@ -1035,7 +1035,7 @@ namespace LorviZa.ViewModels
                         IIAVector3 pos;
                         // OldData restores the value from before the change (undo); any other data
                         // type applies the value after it (redo).
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             pos = (IIAVector3)objKind.OldTransformDate;
                         }
@@ -1054,7 +1054,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Rotation:
                         IsInit = true;
                         IIAVector3 rot;
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             rot = (IIAVector3)objKind.OldTransformDate;
                         }
@@ -1073,7 +1073,7 @@ namespace LorviZa.ViewModels
                     case TransformOperate.Scale:
                         IsInit = true;
                         IIAVector3 sca;
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             sca = (IIAVector3)objKind.OldTransformDate;
                         }
@@ -1094,7 +1094,7 @@ namespace LorviZa.ViewModels
                         // PositionRotation entries store a ConfigInformation holding both center
                         // and rotation, not a single vector.
                         ConfigInformation config = null;
-                        if (message.DataType == UndoDataType.OldData)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             config = (ConfigInformation)objKind.OldTransformDate;
                         }
@@ -1348,7 +1348,7 @@ namespace LorviZa.ViewModels
         {
             var lang = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese uses font size 14 for the mode labels and every other language uses 12.
-            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja ? 14 : 12;
+            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
     }
 }

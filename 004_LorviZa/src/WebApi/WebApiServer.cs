@@ -9,6 +9,12 @@ using Microsoft.OpenApi.Models;
 using LorviZa.Controller;
 using LorviZa.SingletonModel;
 using System.Globalization;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using System.Threading.Tasks;
+using System;
+using System.Collections.Generic;
+using Microsoft.Extensions.Hosting;
 
 namespace LorviZa.WebApi
 {

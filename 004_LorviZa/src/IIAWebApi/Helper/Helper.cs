@@ -14,6 +14,11 @@ using IIAWebApi.Constant;
 using IIA.WebApi.DataModel;
 using System.Text;
 using System.Security.Cryptography;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System;
+using System.IO;
+using System.Linq;
 namespace IIAWebApi.Helper
 {
     public class Helper : IIAWebApi.Interface.IHelper

@@ -6,8 +6,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Localization;
-using LorviZa.Utilities.LogUtilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -29,7 +27,6 @@ using Microsoft.Extensions.Options;
 using IIAWebApi.Constant;
 using IIAWebApi.Model;
 using Path = System.IO.Path;
-using static IIAWebApi.Constant.ResponseConstant;
 
 
 using CustomizedStatusCode = IIAWebApi.Constant.CustomizedStatusCode;
@@ -37,7 +34,6 @@ using CustomizedStatusCode = IIAWebApi.Constant.CustomizedStatusCode;
 using Point = System.Drawing.Point;
 using Size = System.Windows.Size;
 using Newtonsoft.Json.Linq;
-using LorviZa.Model.Helpers;
 
 
 namespace IIAWebApi.Service
@@ -785,7 +781,7 @@ namespace IIAWebApi.Service
                             {
                                 // Shutters are opened in parallel, and the method blocks until
                                 // every call ends. A missing controller is skipped through ?.
-                                tasks.Add(Task.Run(() => ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId))?.SetShutter(false)));
+                                tasks.Add(Task.Run(() => ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId))?.SetShutter(false)));
                             }
                         }
 
@@ -934,7 +930,7 @@ namespace IIAWebApi.Service
                 var camLayout = contents.CamLayoutInfo.CamLayoutList[i];
                 if (!string.IsNullOrEmpty(camLayout.CameraID))
                 {
-                    CameraController camControl = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID);
+                    CameraController camControl = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID);
                     // The folder format Cam{i:D3} must match the "000" format read back in
                     // RefreshLoadImageCallback.
                     String temperatureFilePath = string.Format("{0}\\{1}\\testK\\Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contents.ObjId, i + 1);
@@ -977,7 +973,7 @@ namespace IIAWebApi.Service
                 var camLayout = contents.CamLayoutInfo.CamLayoutList[i];
                 if (!string.IsNullOrEmpty(camLayout.CameraID))
                 {
-                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID)).StopCameraLive();
+                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID)).StopCameraLive();
                 }
             }
         }

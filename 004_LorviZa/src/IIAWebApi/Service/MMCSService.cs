@@ -2,6 +2,10 @@ using IIAWebApi.Constant;
 using IIAWebApi.DataModel;
 using IIAWebApi.Interface;
 using System.Net.Http;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System;
+using System.Linq;
 
 namespace IIAWebApi.Service
 {

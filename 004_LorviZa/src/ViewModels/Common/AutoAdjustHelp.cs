@@ -9,33 +9,24 @@ using Newtonsoft.Json;
 using LorviZa.ViewModels.Camera;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Extensions;
 using System.Linq;
 using GarvoLio.Data;
 using LorviZa.Utilities;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
-using GarvoLio.ProjectJsonObject;
-using LorviZa.Views.Management;
-using LorviZa.ViewModels.Calibration;
 using LorviZa.Views.Windows;
 using System.Windows.Resources;
 using System.IO;
-using LorviZa.ViewModels.Management;
-using LorviZa.ViewModels.Management.DetectGridStatus;
-using IIA.Helpers;
-using IIA;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Windows.Controls;
 using LorviZa.Views;
-using static PresentationForm.HeaderListItem;
 using MessageBox = System.Windows.MessageBox;
-using DetectGridManual = LorviZa.Views.DetectGridManual;
-using LorviZa.Helpers.Common;
 using System.Net.NetworkInformation;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
+using IIA;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Common
 {
@@ -204,7 +195,7 @@ namespace LorviZa.ViewModels.Common
 
                 // Live view is restarted only for HieCam devices, and this happens even when an
                 // earlier step returned an error.
-                var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraID);
+                var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraID);
                 var cameraObject = MasterDataManager.Default.GetObject(cameraID) as CameraObject;
                 if (cameraObject?.CameraInfo.DeviceType == CameraTypes.HieCam)
                 {

@@ -1,20 +1,19 @@
+using GarvoLio.Data;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using IIAController.Controller;
 using LorviZa.CommunicationMsg;
-using LorviZa.Common.CommonGlobal;
+using static LorviZa.Common.CommonGlobal;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Services.Contracts;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device.Camera;
-using LorviZa.ViewModels.Pages.Object.Device.LedDisplay;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Windows;
 using ProjectorSettingSimulator.ProjectorModel;
@@ -24,11 +23,18 @@ using System.Windows.Media;
 using Wpf.Ui.Mvvm.Contracts;
 using static LorviZa.Controller.ProjectManager;
 using static LorviZa.IntegratedImageAdjust.App;
-using static LorviZa.IntegratedImageAdjust.Common.IIAGlobal;
 using static LorviZa.Utilities.LanguageUtils;
 using static LorviZa.Utilities.PopWindowHelper;
 using static LorviZa.Utilities.Utilities;
 using Camera = GarvoLio.Data.Camera3DInformation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using LorviZa.Services;
+using LorviZa.SingletonModel;
+using LorviZa.Common;
+using System.Threading;
 
 namespace LorviZa.ViewModels.Common
 {
@@ -111,7 +117,7 @@ namespace LorviZa.ViewModels.Common
         /// </summary>
         public void AddVirtualFMP()
         {
-            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;
@@ -1071,7 +1077,7 @@ namespace LorviZa.ViewModels.Common
             string descFilePath = "";
             var objHuman = new StructureObject();
             // StructureTypes.Humam is used exactly as it is declared.
-            objHuman.StructureType = StructureTypes.Humam;
+            objHuman.StructureType = StructureTypes.Human;
             var humaneObj = IIAObjectFactory.Default.CreateObject(objHuman) as StructureObject;
             if (humaneObj != null)
             {
@@ -1263,7 +1269,7 @@ namespace LorviZa.ViewModels.Common
         }
 
         
-        public ObservableCollection<Camera>? getCameraObjectList()
+        public ObservableCollection<Camera3DInformation>? getCameraObjectList()
         {
             try
             {
@@ -1271,7 +1277,7 @@ namespace LorviZa.ViewModels.Common
 
                 // This returns null if the camera data cannot be loaded, and in that case the
                 // import stops silently.
-                return new ObservableCollection<Camera>((JsonConvert.DeserializeObject<GarvoLio.Data.CameraData>(CameraJson.LoadDataFromJson(), settings)).Cameras);
+                return new ObservableCollection<Camera3DInformation>((JsonConvert.DeserializeObject<GarvoLio.Data.CameraData>(CameraJson.LoadDataFromJson(), settings)).Cameras);
             }
             catch (Exception)
             {
@@ -1334,7 +1340,7 @@ namespace LorviZa.ViewModels.Common
             Dictionary<string, GeoSimConvProjLens> _geoSimConvProjLensList = readGeoSimConvProjLens();
             Dictionary<string, GeoSimConvCamera> _geoSimConvCameraList = readGeoSimConvCamera();
             Dictionary<string, GeoSimConvCameraLens> _geoSimConvCameraLensList = readGeoSimConvCameraLens();
-            ObservableCollection<Camera>? _cameraFullList = getCameraObjectList();
+            ObservableCollection<Camera3DInformation>? _cameraFullList = getCameraObjectList();
 
             if (_cameraFullList == null || _modelDataLoader == null)
             {
@@ -1870,7 +1876,7 @@ namespace LorviZa.ViewModels.Common
 
                             var message = new DeviceTreeUpdateMessage
                             {
-                                DeviceType = ObjectTypes.CameraSim,
+                                DeviceType = ObjectTypes.Camera3D,
                                 Device = cameraList[i],
                                 ParentId = string.Empty
                             };
@@ -1992,7 +1998,7 @@ namespace LorviZa.ViewModels.Common
                     camera.TextureReceiver = hWnd;
                     var message = new DeviceTreeUpdateMessage
                     {
-                        DeviceType = ObjectTypes.CameraSim,
+                        DeviceType = ObjectTypes.Camera3D,
                         Device = camera,
                         ParentId = string.Empty
                     };
@@ -2123,7 +2129,7 @@ namespace LorviZa.ViewModels.Common
         /// </summary>
         public void AddFMP(FmpObject fmpObject = null)
         {
-            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.FMP) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
+            if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Fmp) >= GlobalSettingModeService.Instance.globalObjNumMode.Media_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
                 return;
@@ -2153,7 +2159,7 @@ namespace LorviZa.ViewModels.Common
                 {
                     var message = new DeviceTreeUpdateMessage
                     {
-                        DeviceType = ObjectTypes.FMP,
+                        DeviceType = ObjectTypes.Fmp,
                         Device = deviceObject,
                         ParentId = string.Empty
                     };
@@ -2327,10 +2333,10 @@ namespace LorviZa.ViewModels.Common
 
             var outlineObj = new GarvoLio.Data.ContentsOutlineSimObject();
 
-            outlineObj.ContentsOutlineTypes = ContentsOutlineTypes.Media;
+            outlineObj.ContentsOutlineTypes = ContentsOutlineTypes.FMP;
             GarvoLio.Data.ContentsOutlineSimObject ContentsOutlineObj =
                 IIAObjectFactory.Default.CreateObjectContentsSim(outlineObj,
-                    ContentsOutlineTypes.Media) as GarvoLio.Data.ContentsOutlineSimObject;
+                    ContentsOutlineTypes.FMP) as GarvoLio.Data.ContentsOutlineSimObject;
 
             if (ContentsOutlineObj != null)
             {

@@ -17,6 +17,10 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -315,7 +319,7 @@ namespace LorviZa.ViewModels.Contents
 
             List<RmiaGeoColorMatchingTag> colorDataList = new List<RmiaGeoColorMatchingTag>();
 
-            AdjustResultTypes resultType = AdjustResultTypes.Error;
+            AdjustResultTypes resultType = AdjustResultTypes.AutoAdjustNG;
 
             // Exposureのエラー警告メッセージを表示するのに使用する情報を格納するリストの宣言
             List<ExposureInfoArea> resultList = new List<ExposureInfoArea>();
@@ -344,7 +348,7 @@ namespace LorviZa.ViewModels.Contents
             // Only the first camera layout is used to build the project, and its history receives
             // the result. At least one camera layout is required.
             CamLayout camLayout = contentsOutlineObject.CamLayoutInfo.CamLayoutList[0];
-            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, ref iiaAutoScreenProject, camLayout.CameraID!, ref targetPjIdList);
+            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, out iiaAutoScreenProject, camLayout.CameraID!, out targetPjIdList);
 
             iiaAutoScreenProject.WorkPath = _workFolderPath;
 
@@ -362,18 +366,18 @@ namespace LorviZa.ViewModels.Contents
                 rmiaCASettingInfo.CameraGammaValue = 0.45;
             }
 
-            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
             // Decrease-brightness, the target projector and its gamma are sent only in manual
             // mode. In Auto they keep their defaults.
             if (IsAdjustmentSettingAuto == false)
             {
-                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                 // The target is passed 1-based, so TargetPjIdx 0 is sent as 1.
                 rmiaCASettingInfo.TargetPjId = TargetPjIdx + 1; // Operaitonは1始まり=>装置内部で0始まりにしている。
                 // TargetPjIdx indexes ProjectorList, so the list must already be loaded and the
                 // index must be within its range.
-                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                 rmiaCASettingInfo.PJGammaValue = pjController.GetProjectorGamma();
             }
 
@@ -405,14 +409,14 @@ namespace LorviZa.ViewModels.Contents
                                                 switch (errCode)
                                                 {
                                                     case 0:
-                                                        resultType = AdjustResultTypes.Completed;
+                                                        resultType = AdjustResultTypes.AutoAdjustOK;
                                                         break;
                                                     case 3006:
                                                         // 続行可能なエラー
                                                         resultType = AdjustResultTypes.Warning;
                                                         break;
                                                     default:
-                                                        resultType = AdjustResultTypes.Error;
+                                                        resultType = AdjustResultTypes.AutoAdjustNG;
                                                         break;
                                                 }
                                             },
@@ -433,7 +437,7 @@ namespace LorviZa.ViewModels.Contents
                                                         // the lines below write to the last entry. This call
                                                         // must therefore come first, or the settings would
                                                         // be written onto the previous attempt.
-                                                        _adjustController.SaveAutoAdjustHistory(_workFolderPath, contentsOutlineObject, camLayout.ColorHistory, AdjustDataTypes.ColorMatching, resultType);
+                                                        _adjustController.SaveAutoAdjustHistory(_workFolderPath, contentsOutlineObject, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, resultType);
 
                                                         // Save history data after execute.
                                                         camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching.MaxLightFlg = this.IsMaxLightChecked;
@@ -748,7 +752,7 @@ namespace LorviZa.ViewModels.Contents
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
                 // A new history entry is appended as Completed. The edited copy then replaces its
                 // ColorMatching, so the earlier attempt stays untouched.
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatching, AdjustResultTypes.Completed);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.AutoAdjustOK);
 
                 // The copy is assigned only after the entry has been appended, so it becomes the
                 // last entry and not the one it was copied from.
@@ -786,7 +790,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     // 使用されているProjectorのコントローラーを検索
                     string strPjId = area.PjLayoutInfo.PjLayoutList[z].DevicseID[x];
-                    ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, strPjId);
+                    ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strPjId);
                     if (pjController != null)
                     {
                         // The first projector sets the reference light source group. Any later
@@ -872,7 +876,7 @@ namespace LorviZa.ViewModels.Contents
                                                 return;
                                             }
                                             var camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
-                                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatching, AdjustResultTypes.Completed);
+                                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.AutoAdjustOK);
 
                                             // true makes SaveColorMatchingResult take the mode
                                             // from the settings recorded before auto adjustment,
@@ -916,7 +920,7 @@ namespace LorviZa.ViewModels.Contents
                         item.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + attempt;
                         // Only Completed and Warning entries get a result text. Any other value
                         // leaves Result empty.
-                        if (history.AdjustResult == AdjustResultTypes.Completed)
+                        if (history.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                         {
                             item.Result = LanguageUtils.GetLanguageText("GL_OK");
                         }
@@ -956,7 +960,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 // Checking to perform all exposure adjustment.
                 // Open work window
-                List<ExposureInfoArea> resultList = _autoExposure.ExposureExecute("1", contentsOutlineObject, 0, ExposureType.Normal, new RmiaRect());
+                List<ExposureInfoArea> resultList = _autoExposure.ExposureExecute("1", contentsOutlineObject, 0, ExposureType.NORMAL, new RmiaRect());
 
                 // メッセージダイアログ表示スルー条件
                 // Cancelを選択した。
@@ -981,7 +985,7 @@ namespace LorviZa.ViewModels.Contents
                                             CamLayout camLayout = contentsOutlineObject.CamLayoutInfo.CamLayoutList[0];
 
                                             IIAAutoScreenProject? iiaAutoScreenProject = null;
-                                            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, ref iiaAutoScreenProject, camLayout.CameraID!, ref targetPjIdList);
+                                            errCode = _adjustController.CreateAutoScreenProject(contentsOutlineObject, out iiaAutoScreenProject, camLayout.CameraID!, out targetPjIdList);
 
                                             iiaAutoScreenProject.WorkPath = _workFolderPath;
 
@@ -996,13 +1000,13 @@ namespace LorviZa.ViewModels.Contents
                                             {
                                                 rmiaCASettingInfo.CameraGammaValue = 0.45;
                                             }
-                                            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+                                            rmiaCASettingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
                                             if (IsAdjustmentSettingAuto == false)
                                             {
-                                                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.ON : RmiaCAFlag.OFF;
+                                                rmiaCASettingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                                                 rmiaCASettingInfo.TargetPjId = TargetPjIdx + 1; // Operaitonは1始まり=>装置内部で0始まりにしている。
-                                                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                                                ProjectorController pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                                                 rmiaCASettingInfo.PJGammaValue = pjController.GetProjectorGamma();
                                             }
 
@@ -1046,7 +1050,7 @@ namespace LorviZa.ViewModels.Contents
                                             for (int i = 0; i < _contents.CamLayoutInfo.CamLayoutList.Count; i++)
                                             {
                                                 CamLayout layout = _contents.CamLayoutInfo.CamLayoutList[i];
-                                                CameraController camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, layout.CameraID) as CameraController;
+                                                CameraController camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, layout.CameraID) as CameraController;
                                                 if (camController != null)
                                                 {
                                                     // Update Camera Setting
@@ -1116,7 +1120,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 dstPath += @"\color_matching_capture.png";
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
-                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                 if (camController != null)
                 {
                     // The still capture is taken first and live view is stopped afterwards.
@@ -1302,7 +1306,7 @@ namespace LorviZa.ViewModels.Contents
             int mode = 0;
 
             // 使用されているProjectorのコントローラーを検索
-            ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR,
+            ProjectorController? pjController = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController,
                                                                                                                  ProjectorList[pjIdx].DeviceID);
             if (pjController != null)
             {

@@ -5,7 +5,6 @@ using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Models;
 using LorviZa.ViewModels.Common;
@@ -20,6 +19,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -1321,7 +1321,7 @@ namespace LorviZa.ViewModels.Contents
         {
             IsInit = true;
             DrawCursorMessage message = new DrawCursorMessage();
-            message.CoordinateType = (CoordinateType)Coordinate;
+            message.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
 
             if (Coordinate == 0)
             {
@@ -1346,7 +1346,7 @@ namespace LorviZa.ViewModels.Contents
                 message.ShowGrid = true;
             }
 
-            message.ScreenType = (ScreenType)ScreenType;
+            message.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             message.CursorVerNum = VerGridNum;
             message.CursorHorNum = HorGridNum;
             message.ShowCursor = true;
@@ -1992,7 +1992,7 @@ namespace LorviZa.ViewModels.Contents
                 for (int i = 0; i < contents.CamLayoutInfo.CamLayoutList.Count; i++)
                 {
                     CamLayout layout = contents.CamLayoutInfo.CamLayoutList[i];
-                    var camCtr = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, layout.CameraID) as CameraController;
+                    var camCtr = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, layout.CameraID) as CameraController;
                     if (camCtr is not null)
                     {
                         // 前回の露出固定の設定を取得

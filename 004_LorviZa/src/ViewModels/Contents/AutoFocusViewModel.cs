@@ -2,7 +2,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Singleton;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Camera;
@@ -12,24 +11,13 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.Views.Windows;
-using IIAService.CameraService;
 using System.Windows;
-using HL.Common.ViewModel.BackgroundWorker;
 using CommunityToolkit.Mvvm.Input;
-using IIAService.CameraService.Status;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using System.Windows.Interop;
-using IIAService.CameraService.ProjectionArea;
-using LorviZa.Views.UserControls;
-using IIAService.CameraConfig;
-using IIAService.CameraService.ImageProcess;
 using System.Windows.Media;
-using HL.Common.Logic;
-using IIAService.Common;
 using System.Windows.Controls;
-using ScalarStopMode = IIAService.CameraService.Status.ScalarStopMode;
-using ZoomDirection = IIAService.CameraService.Status.ZoomDirection;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -11,7 +11,6 @@ using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Contents.ContentAdjustControls;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages;
 using LorviZa.Views.Pages.Camera;
@@ -30,8 +29,6 @@ using static LorviZa.Controller.ProjectManager;
 using static LorviZa.Utilities.LanguageUtils;
 using static LorviZa.Utilities.LogUtils;
 using static LorviZa.ViewModels.Common.AutoAdjustHelp;
-using static LorviZa.ViewModels.Contents.ContentAdjustControls.EdgeBlendFreeCornerViewModel;
-using ImageInfo = LorviZa.Model.ImageInfo;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -736,7 +733,7 @@ namespace LorviZa.ViewModels.Contents
                     if (!string.IsNullOrEmpty(item.CameraID))
                     {
                         //カメライブ画をストップ
-                        CameraController cameraController = ProjectManager.GetInstance().GetController(ControllerType.CAMERA, item.CameraID) as CameraController;
+                        CameraController cameraController = ProjectManager.GetInstance().GetController(ControllerType.CameraController, item.CameraID) as CameraController;
                         try
                         {
                             if (cameraController == null)

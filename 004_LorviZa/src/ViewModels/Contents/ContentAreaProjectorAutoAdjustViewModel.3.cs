@@ -72,13 +72,13 @@ namespace LorviZa.ViewModels.Contents
                                 // changed only after SetGeometoryMode has been sent with 1, so the
                                 // edge blending command goes out with 0.
                                 value.valueIdx = 0;
-                                fmpController.SetCustomCommand(LorviZa.Service.VisualProtocolTypes.FMP, "EDGE BLENDING",
+                                fmpController.SetCustomCommand(LorviZa.Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
                                     "EDGE BLENDING", fmpOutputIndex, value); //// 20211103 EdgeBlending block move cursor 対応
                             }
                             else
                             {
                                 ProjectorController controller = (ProjectorController)ProjectManager.GetInstance()
-                                    .GetController(VisualProtocolTypes.PROJECTOR, deviceID);
+                                    .GetController(VisualProtocolTypes.ProjectorController, deviceID);
                                 controller.SetTestPattern("White");
                             }
 
@@ -109,7 +109,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string deviceID = contents.CamLayoutInfo.CamLayoutList[camsort].CameraID;
                         CameraController controller = (CameraController)ProjectManager.GetInstance()
-                            .GetController(VisualProtocolTypes.CAMERA, deviceID);
+                            .GetController(VisualProtocolTypes.CameraController, deviceID);
 
                         string ContentsPath = ProjectManager.GetInstance().GetWorkspace();
                         ContentsPath = $@"{ContentsPath}\{contents.ObjId}";
@@ -164,7 +164,7 @@ namespace LorviZa.ViewModels.Contents
                     else if (obj is ProjectorObject)
                     {
                         ProjectorController controller = (ProjectorController)ProjectManager.GetInstance()
-                            .GetController(VisualProtocolTypes.PROJECTOR, deviceID);
+                            .GetController(VisualProtocolTypes.ProjectorController, deviceID);
 
                         if (testPattern != null)
                         {

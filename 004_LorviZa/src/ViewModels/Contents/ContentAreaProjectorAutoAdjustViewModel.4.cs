@@ -10,12 +10,9 @@ using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.View.Contents;
-using LorviZa.View.Projector;
 using LorviZa.ViewModels.Projector;
 using Wpf.Ui.Common;
 using static LorviZa.ViewModels.Camera.CheckPointResult;
-using LorviZa.View.Common;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Input;
@@ -736,7 +733,7 @@ namespace LorviZa.ViewModels.Contents
                 //ライブを止める
                 if (!string.IsNullOrEmpty(contentsOutlineObject.CamLayoutInfo.CamLayoutList[i].CameraID))
                 {
-                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA,
+                    ((CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController,
                       contentsOutlineObject.CamLayoutInfo.CamLayoutList[i].CameraID)).StopCameraLive();
                 }
             }

@@ -2,16 +2,12 @@ using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Presenter;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
-using LorviZa.ViewModels.Camera.CheckPointResult;
+using static LorviZa.ViewModels.Camera.CheckPointResult;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Frame;
 using LorviZa.Views.Pages;
-using LorviZa.Views.Pages.AutoGeoBlending;
-using LorviZa.Views.Pages.ProjectorDialog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,9 +16,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Common;
-using static LorviZa.Service.IIACameraCommand;
-using static LorviZa.ViewModels.Common.LicensePopupModel;
-using static LorviZa.ViewModels.Contents.ContentAreaModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -174,7 +167,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var deviceId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                     var device = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR_CONTROLLER, deviceId);
+                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
                     controller.SetProjectorQPD(1);
                     controller.SetStatusEnable(false);
@@ -221,7 +214,7 @@ namespace LorviZa.ViewModels.Contents
                                     valueName = pair.Key
                                 };
 
-                                controller.SetCustomCommand(VisualProtocolTypes.NEW_PROTOCOL,
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                     "SCREEN SETTING", "SCREEN SETTING",
                                     screenSettingValue);
                                 break;
@@ -250,7 +243,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     var deviceId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
                     var device = (ProjectorObject)MasterDataManager.Default.GetObject(deviceId);
-                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR_CONTROLLER, deviceId);
+                    var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId);
 
                     void ActionMethod()
                     {

@@ -1,18 +1,12 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using HL.Common.Logic;
-using HL.Common.ViewModel.BackgroundWorker;
 using GarvoLio.Data;
-using IIAService.CameraService.Status;
-using IIAService.Common;
-using IIAService.Model;
 using log4net;
 using Microsoft.AspNetCore.Mvc;
 using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Singleton;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
@@ -30,6 +24,7 @@ using Wpf.Ui.Common.Interfaces;
 using Brushes = System.Windows.Media.Brushes;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels.Contents
 {

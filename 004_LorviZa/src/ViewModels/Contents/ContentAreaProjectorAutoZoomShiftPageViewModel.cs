@@ -29,6 +29,7 @@ using GarvoLio.Data;
 using LorviZa.Models;
 using Wpf.Ui.Common;
 using System.ComponentModel;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -550,7 +551,7 @@ namespace LorviZa.ViewModels.Contents
                             if (_manualCamSetupPage._vm.CameraID == CAMERA_ID_ALL || _manualCamSetupPage._vm.CameraID == camId)
                             {
                                 CameraController? cc = ProjectManager.GetInstance()
-                                    .GetController(ProjectManager.ControllerType.camera, camId) as CameraController;
+                                    .GetController(ProjectManager.ControllerType.CameraController, camId) as CameraController;
 
                                 string tempCapturePath = string.Format("{0}\\{1}\\testK\\Cam{2:D3}",
                                     ProjectManager.GetInstance().GetWorkspace(),
@@ -1224,7 +1225,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string id = contents.PjLayoutInfo.PjLayoutList[index1].DevicseID[index2];
                         ProjectorController? pjController = ProjectManager.GetInstance()
-                            .GetController(ProjectManager.ControllerType.projector, id) as ProjectorController;
+                            .GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                         if (pjController != null)
                         {
                             // Each projector gets its own task. Task.WaitAll below blocks the
@@ -1301,7 +1302,7 @@ namespace LorviZa.ViewModels.Contents
 
                                 if (pjController.LensController.IsSupportLensPositionZoom())
                                 {
-                                    IIAPjCmdValueSet? motorType = pjController.GetCustomCommand(VisualProtocolTypes.drs,
+                                    IIAPjCmdValueSet? motorType = pjController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                         "LENS ZOOM MOTOR TYPE", "LENS ZOOM MOTOR TYPE");
                                     // A motorless manual zoom lens is sent an absolute zoom of 0
                                     // and then polled until it reports DIRECT_ZOOM_MIN, with the
@@ -1714,7 +1715,7 @@ namespace LorviZa.ViewModels.Contents
                     }
 
                     ProjectorObject? po = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(id);
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                     if (controller != null)
                     {
                         tasks.Add(Task.Run(() =>
@@ -1727,9 +1728,9 @@ namespace LorviZa.ViewModels.Contents
                             cmdSet.valueIdx = 0;    //OFF
                             // The same value set with valueIdx 0 (OFF) is used for both overlay
                             // commands. It is replaced before the input is saved.
-                            controller.SetCustomCommand(VisualProtocolTypes.function,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DISPLAY GLID", "DISPLAY GLID - ON_OFF", cmdSet);
-                            controller.SetCustomCommand(VisualProtocolTypes.function,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DISPLAY CURSOR", "DISPLAY CURSOR - ON_OFF", cmdSet);
 
                             int input = 0;
@@ -1762,7 +1763,7 @@ namespace LorviZa.ViewModels.Contents
                 if (!string.IsNullOrEmpty(camId))
                 {
                     CameraController? cc = ProjectManager.GetInstance()
-                        .GetController(ProjectManager.ControllerType.camera, camId) as CameraController;
+                        .GetController(ProjectManager.ControllerType.CameraController, camId) as CameraController;
 
                     // Folder index i+1 follows the layout position, as in the capture after manual
                     // exposure, but here the file is auto_zoomshift.png.
@@ -1794,7 +1795,7 @@ namespace LorviZa.ViewModels.Contents
                 for (int index2 = 0; index2 < contents.PjLayoutInfo.PjLayoutList[index1].DevicseID.Count; index2++)
                 {
                     string id = contents.PjLayoutInfo.PjLayoutList[index1].DevicseID[index2];
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                     if (controller != null)
                     {
                         tasks.Add(Task.Run(() =>
@@ -1829,7 +1830,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         settings = ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings[id];
 
-                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                         if (controller != null && settings.ContainsKey("OutsideInput1"))
                         {
                             tasks.Add(Task.Run(() =>
@@ -1916,7 +1917,7 @@ namespace LorviZa.ViewModels.Contents
                     }
 
                     ProjectorObject? po = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(id);
-                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                    ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
 
                     if (controller != null)
                     {
@@ -1945,7 +1946,7 @@ namespace LorviZa.ViewModels.Contents
 
                             // ブレンド無効にするやつ
                             cmdSet.valueIdx = 0;    //OFF
-                            controller.SetCustomCommand(VisualProtocolTypes.drs,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "EDGE BLENDING", "EDGE BLENDING", cmdSet);
                             if (po.AdjustInfo.PjEbHistory != null
                              && po.AdjustInfo.PjEbHistory.PjadjustDataList.Count > 0)
@@ -1955,7 +1956,7 @@ namespace LorviZa.ViewModels.Contents
 
                             // マスキング無効にするやつ
                             cmdSet.valueIdx = 0;    //OFF
-                            controller.SetCustomCommand(VisualProtocolTypes.drs,
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "BLANKING", "CUSTOM MASKING", cmdSet);
                             for (int i = 0; i < 3; i++)
                             {
@@ -1991,7 +1992,7 @@ namespace LorviZa.ViewModels.Contents
                                     if (nameAndValueIndex.Key.Trim().Contains(ratio))
                                     {
                                         cmdSet = new IIAPjCmdValueSet() { valueIdx = nameAndValueIndex.Value, valueName = nameAndValueIndex.Key };
-                                        controller.SetCustomCommand(VisualProtocolTypes.drs,
+                                        controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                             "SCREEN SETTING", "SCREEN SETTING", cmdSet);
                                         break;
                                     }
@@ -2047,7 +2048,7 @@ namespace LorviZa.ViewModels.Contents
                             if (controller.IsSupportDeviceType_NX())
                             {
                                 // DynamicContrastNX
-                                cmdSet2 = controller.GetCustomCommand(VisualProtocolTypes.drs,
+                                cmdSet2 = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
 
                                 if (cmdSet2.HasValue)
@@ -2064,7 +2065,7 @@ namespace LorviZa.ViewModels.Contents
                                     // This reuses cmdSet, which may hold the screen setting's
                                     // name. Only valueIdx is set to 0 before sending.
                                     cmdSet.valueIdx = 0;    //OFF
-                                    controller.SetCustomCommand(VisualProtocolTypes.drs,
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                         "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", cmdSet);
                                 }
                             }
@@ -2120,7 +2121,7 @@ namespace LorviZa.ViewModels.Contents
                         settings = ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings[id];
 
                         ProjectorObject? po = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(id);
-                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.projector, id);
+                        ProjectorController? controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id);
                         if (controller != null)
                         {
                             tasks.Add(Task.Run(() =>
@@ -2152,7 +2153,7 @@ namespace LorviZa.ViewModels.Contents
 
                                 if (settings.ContainsKey("DynamicContrastNX"))
                                 {
-                                    controller.SetCustomCommand(VisualProtocolTypes.drs,
+                                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                         "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", settings["DynamicContrastNX"]);
                                 }
 

@@ -11,6 +11,9 @@ using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Messager;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -161,7 +164,7 @@ namespace LorviZa.ViewModels.Contents
                                 var camObj = IIAController.Controller.MasterDataManager.Default.GetObject(camId) as CameraObject;
                                 if (camObj != null)
                                 {
-                                    var camerController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camObj.ObjId) as CameraController;
+                                    var camerController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camObj.ObjId) as CameraController;
                                     if (camerController != null)
                                     {
                                         //camエンジンが止まっていない場合、止まる必要がある

@@ -1,3 +1,4 @@
+using LorviZa.SingletonModel;
 namespace LorviZa.ViewModels.Contents
 {
     using CommunityToolkit.Mvvm.Messaging;
@@ -5,7 +6,6 @@ namespace LorviZa.ViewModels.Contents
     using Wpf.Ui.Common.Interfaces;
     using System.Collections.Generic;
     using LorviZa.Model;
-    using LorviZa.SingletonModel;
     using LorviZa.ViewModels.Camera;
     using LorviZa.ViewModels.Common;
     using LorviZa.ViewModels.Messager;
@@ -13,7 +13,6 @@ namespace LorviZa.ViewModels.Contents
     using LorviZa.Service;
     using LorviZa.Utilities;
     using LorviZa.Views.Pages.Contents;
-    using LorviZa.Views.Pages.Dialog.OutputMessage;
     using LorviZa.Views.Windows;
     using System;
     using Newtonsoft.Json;
@@ -22,8 +21,6 @@ namespace LorviZa.ViewModels.Contents
     using System.Linq;
     using System.IO;
     using System.Windows.Threading;
-    using LorviZa.ViewModels.Common.Contents;
-    using LorviZa.ViewModels.OutputMessageDialog;
     using System.Threading;
 
     /// <summary>
@@ -317,7 +314,7 @@ namespace LorviZa.ViewModels.Contents
                                 {
                                     value.valueIdx = 0;
 
-                                    fmpController.SetCustomCommand(VisualProtocolTypes.FUNCTION, "EDGE BLENDING", "EDGE BLENDING",
+                                    fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING",
                                         op_num, value);
                                 }
 
@@ -393,7 +390,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         var camID = contents.CamLayoutInfo.CamLayoutList[i].CameraID;
 
-                        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camID);
+                        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camID);
                         string filepath = ProjectManager.GetInstance().GetWorkspace();
                         filepath = filepath + "\\" + contents.ObjId;
                         var imagePath = string.Format("{0}\\testK\\Cam{1}\\cursor_adjust.png", filepath, (i + 1).ToString("000"));
@@ -517,7 +514,7 @@ namespace LorviZa.ViewModels.Contents
 
             if (camera != null)
             {
-                CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camera.ObjId) as CameraController;
+                CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId) as CameraController;
                 cameraController?.StopCameraLive();
                 if (cameraController != null)
                 {
@@ -571,7 +568,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (!string.IsNullOrEmpty(data.CamLayoutInfo.CamLayoutList[i].CameraID))
                 {
-                    var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, data.CamLayoutInfo.CamLayoutList[i].CameraID);
+                    var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, data.CamLayoutInfo.CamLayoutList[i].CameraID);
                     cameraController.StopCameraLive();
                 }
             }
@@ -596,7 +593,7 @@ namespace LorviZa.ViewModels.Contents
                     CamLayout item = contentArea.CamLayoutInfo.CamLayoutList[i];
                     if (!string.IsNullOrEmpty(item.CameraID))
                     {
-                        var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                        var cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
                         // The folder uses the one-based layout position, so an empty layout slot
                         // still occupies its number.
                         var path = string.Format("{0}\\{1}\\testK\\Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, i + 1);

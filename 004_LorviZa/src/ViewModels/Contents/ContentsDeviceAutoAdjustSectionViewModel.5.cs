@@ -9,18 +9,11 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LorviZa.Common;
-using LorviZa.Common.Const;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Sever;
-using LorviZa.ServiceAccessObject;
 using LorviZa.Services;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Main;
-using LorviZa.Views.Camera;
-using LorviZa.Views.Camera.ContentsStep;
-using LorviZa.OpenCVUtils.Implement;
 using Wpf.Ui.Common;
 using Wpf.Ui.Common.Interfaces;
 using System.Windows;
@@ -43,10 +36,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// 初期化中フラグ
     /// </summary>
     private bool isInitiation = false;
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// サーバイベント情報
     /// </summary>
     private ServerEvent? serverEvent;
+#endif
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// ステータスメッセージ
     /// </summary>
@@ -57,11 +53,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// </summary>
     [ObservableProperty]
     private int _cameraUnits = 0;
+#endif
     /// <summary>
     /// 検出設定欄の初期値
     /// </summary>
     [ObservableProperty]
     private double _detectionRate = 0.95;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// カメラ設置数
     /// </summary>
@@ -77,11 +75,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// </summary>
     [ObservableProperty]
     private ObservableCollection<PjLayout> _detectionList = new();
+#endif
     /// <summary>
     /// 検出結果のアイコン
     /// </summary>
     [ObservableProperty]
     private SymbolRegular _hintMsgIcon = SymbolRegular.Warning28;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// 検出結果のアイコン
     /// </summary>
@@ -97,11 +97,13 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     /// </summary>
     [ObservableProperty]
     private bool _isVerticalAlignmentMode;
+#endif
     /// <summary>
     /// タブページの表示
     /// </summary>
     [ObservableProperty]
     private int _tabSelectIndex = 0;
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.cs
     /// <summary>
     /// COM一覧
     /// </summary>
@@ -273,8 +275,10 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             inNavigate = false;
         }
     }
+#endif
 
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// リセットボタン押下時の処理
     /// </summary>
@@ -338,6 +342,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         VerModeEnabled = config.UiSetting.Automatic.VerModeEnabled;
         R360ModeEnabled = config.UiSetting.Automatic.R360ModeEnabled;
     }
+#endif
 
     /// <summary>
     /// ボタン OKをクリックした場合、自動調整のモードを変更する
@@ -368,6 +373,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         }
     }
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
     /// <summary>
     /// カメラ一覧の読込処理
     /// </summary>
@@ -407,7 +413,9 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         // handled in SerialPortResult.
         ServerComm(ServerConst.AUTO_ADJUST_STATUS);
     }
+#endif
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// プロシジャでCOMシリアルを発行する
     /// </summary>
@@ -420,7 +428,9 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         serverRecv.ComPortName = ComDeviceSelectItem?.Name ?? "";
         await ServerSend.ServerCommTask(serverRecv);
     }
+#endif
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
     /// <summary>
     /// 台形補正レンズシフト_自動調整ページに遷移する
     /// </summary>
@@ -463,7 +473,9 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
 
         logger.LogInformation(StringLiterals.LOG_AUTO_ADJUST_WARNING_001);
     }
+#endif
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// プロシジャでCOMシリアル通信の結果を取得する
     /// </summary>
@@ -830,9 +842,11 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         Common.Utils.ShowToastMessage(StringLiterals.AUTO_ADJUST_WARNING_001, Wpf.Ui.Common.SymbolRegular.Warning24);
         logger.LogInformation(StringLiterals.LOG_AUTO_ADJUST_WARNING_001);
     }
+#endif
 
     #region [露出調整レベル設定]
 
+#if false // left out: another design (server link, AutoAdjustState, StringLiterals) that no file defines; nothing else calls it (README)
     /// <summary>
     /// 「初めて」モードかを判定する
     /// </summary>
@@ -853,6 +867,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             return true;
         }
     }
+#endif
 
     #endregion
 }

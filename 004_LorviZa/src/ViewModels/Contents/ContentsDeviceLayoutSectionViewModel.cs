@@ -19,6 +19,7 @@ using LorviZa.Utilities;
 using LorviZa.Controller;
 using LorviZa.ViewModels.Messager;
 using System.Threading.Tasks;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -61,7 +62,7 @@ namespace LorviZa.ViewModels.Contents
             if (contents != null)
             {
                 // Every load starts the page in free mode and enables automatic adjustment.
-                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.FreeMode;
+                contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Free;
                 IsInit = false;
                 IsFreeLayoutType = true;
                 IsAlignLayoutType = false;
@@ -74,7 +75,7 @@ namespace LorviZa.ViewModels.Contents
             this.ProjectorRegistrationItemSource.CollectionChanged += ProjectorRegistrationItemSource_CollectionChanged;
             if (this.ProjectorRegistrationItemSource.Count == 0)
             {
-                List<BaseObject> projectors = MasterDataManager.Default.AllObjectList(false).FindAll((x) => { return x.ObjType.Equals(ObjectTypes.PROJECTOR); });
+                List<BaseObject> projectors = MasterDataManager.Default.AllObjectList(false).FindAll((x) => { return x.ObjType.Equals(ObjectTypes.Projector); });
                 if (projectors != null && projectors.Count > 0)
                 {
                     foreach (ProjectorObject projector in projectors)
@@ -174,7 +175,7 @@ namespace LorviZa.ViewModels.Contents
                 // en未疎明解消ISでは、非表示に処理を変更する。値を持つ必要が無い。
                 Parallel.For(0, this.ProjectorRegistrationItemSource.Count, (i) =>
                 {
-                    var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
+                    var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
                     if (projector != null)
                     {
                         projector.SetTestPattern("OFF");
@@ -197,14 +198,14 @@ namespace LorviZa.ViewModels.Contents
             {
                 case "FreeMode":
                     {
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.FreeMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Free;
                         CommonGlobal.IsAlignLayoutType = false;
                         WeakReferenceMessenger.Default.Send("1", MessageToken.UpdateAutoAdjustEnable);
                         break;
                     }
                 case "AlignedMode":
                     {
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.AlignedMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
                         CommonGlobal.IsAlignLayoutType = true;
                         WeakReferenceMessenger.Default.Send("0", MessageToken.UpdateAutoAdjustEnable);
                         break;
@@ -229,7 +230,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         //初期化
                         IsInit = true;
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.FreeMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Free;
                         IsInit = false;
                         IsFreeLayoutType = true;
                         IsAlignLayoutType = false;
@@ -249,7 +250,7 @@ namespace LorviZa.ViewModels.Contents
                         OverlapHorNum = 0;
                         OverlapVerNum = 0;
                         FreeUnits = 1;
-                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.AlignedMode;
+                        contents.PjLayoutInfo.LayoutType = PjLayoutTypes.Aligned;
                         IsInit = false;
                         IsFreeLayoutType = false;
                         IsAlignLayoutType = true;
@@ -455,7 +456,7 @@ namespace LorviZa.ViewModels.Contents
             // and the camera grid detection, so all of them are cleared.
             var controller = new AutoGeoEdgeblendingController();
             controller.ClearRecentlyGeoSetting(this.contents);
-            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL_DATA);
+            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.GEO_INITALIZED_DATA);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.EB_DATA_WITHOUT_BLK);
             ClearAllCameraDetectResult();
@@ -512,7 +513,7 @@ namespace LorviZa.ViewModels.Contents
             }
             var controller = new AutoGeoEdgeblendingController();
             controller.ClearRecentlyGeoSetting(this.contents);
-            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL_DATA);
+            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.GEO_INITALIZED_DATA);
             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.EB_DATA_WITHOUT_BLK);
             ClearAllCameraDetectResult();
@@ -646,7 +647,7 @@ namespace LorviZa.ViewModels.Contents
                             // FreeUnits change, even when the new value fails validation.
                             var controller = new AutoGeoEdgeblendingController();
                             controller.ClearRecentlyGeoSetting(this.contents);
-                            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL_DATA);
+                            controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.ALL);
                             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.GEO_INITALIZED_DATA);
                             controller.ClearAutoAdjustHistory(this.contents, AdjustDataTypes.EB_DATA_WITHOUT_BLK);
                             ClearAllCameraDetectResult();
@@ -960,7 +961,7 @@ namespace LorviZa.ViewModels.Contents
                 if (!contents.Is3DObject)
                 {
                     var info = contents.PjLayoutInfo;
-                    if (info.LayoutType == PjLayoutTypes.AlignedMode)
+                    if (info.LayoutType == PjLayoutTypes.Aligned)
                     {
                         HorUnits = info.PjLayoutNumH;
                         VerUnits = info.PjLayoutNumV;
@@ -1530,12 +1531,12 @@ namespace LorviZa.ViewModels.Contents
             {
                 switch (baseObject.ObjType)
                 {
-                    case ObjectTypes.PROJECTOR:
+                    case ObjectTypes.Projector:
                         {
                             showName = baseObject.ObjName;
                             break;
                         }
-                    case ObjectTypes.FMPOUTPUT:
+                    case ObjectTypes.FmpOutput:
                         {
                             showName = MasterDataManager.Default.GetObject(baseObject.ParentId).ObjName + " - " + baseObject.ObjName;
                             break;
@@ -1596,7 +1597,7 @@ namespace LorviZa.ViewModels.Contents
         {
             // Candidate devices are media players whose ParentId is this area or empty.
             List<BaseObject> allFmpOutpus = MasterDataManager.Default.AllObjectList(false)
-                      .FindAll(o => (o.ParentId == ObjectId || string.IsNullOrEmpty(o.ParentId)) && o.ObjType == ObjectTypes.FMP);
+                      .FindAll(o => (o.ParentId == ObjectId || string.IsNullOrEmpty(o.ParentId)) && o.ObjType == ObjectTypes.Fmp);
             //用途クリア
             List<DeviceInfoItem> deleteList = new List<DeviceInfoItem>();
 
@@ -1636,7 +1637,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (!DeviceList.ToList().Exists((o) => { return o.DeviceID == device.ObjId; }))
                 {
-                    if (device.ObjType == ObjectTypes.PROJECTOR)
+                    if (device.ObjType == ObjectTypes.Projector)
                     {
                         DeviceInfoItem newDeviceInfo = new DeviceInfoItem();
                         newDeviceInfo.DeviceID = device.ObjId;
@@ -1799,7 +1800,7 @@ namespace LorviZa.ViewModels.Contents
               var projectorList = this.ProjectorRegistrationItemSource.Where(x => x.IsProjectorEnableItem).ToList();
               Parallel.For(0, projectorList.Count, (i) =>
               {
-                  var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorList[i].ProjectorObjectId);
+                  var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorList[i].ProjectorObjectId);
                   if (projector != null)
                   {
                       if (this.ProjectorSelectItem == null)
@@ -1843,7 +1844,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     Parallel.For(0, this.ProjectorRegistrationItemSource.Count, (i) =>
                     {
-                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
+                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, this.ProjectorRegistrationItemSource[i].ProjectorObjectId);
                         if (projector != null)
                         {
                             projector.SetTestPattern("Black");
@@ -1868,7 +1869,7 @@ namespace LorviZa.ViewModels.Contents
                     }
                     Parallel.For(0, projectorList.Count, (i) =>
                     {
-                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorList[i].ProjectorObjectId);
+                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorList[i].ProjectorObjectId);
                         if (projector != null)
                         {
                             if (this.ProjectorSelectItem != null && !string.IsNullOrEmpty(this.ProjectorSelectItem.ProjectorObjectId) && projectorList[i].ProjectorObjectId.Equals(this.ProjectorSelectItem.ProjectorObjectId))
@@ -1916,7 +1917,7 @@ namespace LorviZa.ViewModels.Contents
                                     // projectors finish before any picture setting is reset.
                                     taskList.Add(Task.Run(() =>
                                     {
-                                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId);
+                                        var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                                         projector?.SetShutter(false);
                                         projector?.SetTestPattern("OFF");
                                     }));
@@ -1958,7 +1959,7 @@ namespace LorviZa.ViewModels.Contents
                         var pjGeometrySetting = new Dictionary<string, object>();
                         taskList.Add(Task.Run(() =>
                         {
-                            var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, pjObjId);
+                            var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                             {
                                 var setting = new IIAPjCmdValueSet();
                                 var setting2 = new IIAPjCmdValueSetOther[1];
@@ -1967,19 +1968,19 @@ namespace LorviZa.ViewModels.Contents
                                 // Within one task, setting and setting3 are reused for each
                                 // command in turn, so each value must be set just before its call.
                                 setting.valueIdx = 2;//BLACK SENSE OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "GAMMA", "GAMMA", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", setting);
 
                                 setting.valueIdx = 0;//DYNAMIC IRIS CONTROL OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "DYNAMIC CONTRAST", "DYNAMIC CONTRAST/IRIS", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST", "DYNAMIC CONTRAST/IRIS", setting);
 
                                 setting.valueIdx = 0;//DYNAMIC BLACK
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
 
                                 setting.valueIdx = 0;//ZOOM
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "ZOOM", "ZOOM-MODE", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE", setting);
 
                                 setting.valueIdx = 0;//ZOOM
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "ZOOM", "ZOOM-INTERLOCKED", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED", setting);
 
                                 setting3.Type = 1;
                                 setting3.Value = 100;
@@ -2025,13 +2026,13 @@ namespace LorviZa.ViewModels.Contents
                                 projector.SetGeometoryMode(setting);
 
                                 setting.valueIdx = 0;// Edge Blending OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "EDGE BLENDING", "EDGE BLENDING", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
 
                                 setting.valueIdx = 0;// Edge Blending Mode OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
 
                                 setting.valueIdx = 0;// Masking Mode OFF
-                                projector.SetCustomCommand(VisualProtocolTypes.VISUALMESSAGE, "BLANKING", "CUSTOM MASKING", setting);
+                                projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
                             }
                             projector.SetStatusEnable(false);
                             // After SetStatusEnable(false), the task waits 500 ms before showing

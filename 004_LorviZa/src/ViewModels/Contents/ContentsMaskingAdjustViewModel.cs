@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
@@ -27,6 +26,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using MessageToken = LorviZa.ViewModels.Messager.MessageToken;
 using MasterDataManager = IIAController.Controller.MasterDataManager;
+using LorviZa.ViewModels.Messager;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -664,7 +665,7 @@ namespace LorviZa.ViewModels.Contents
                             // valueIdx 1 turns custom masking on and 0 turns it off, following
                             // IsAllEnable.
                             pCmdValueSet.valueIdx = IsAllEnable ? 1 : 0;
-                            fmpController.SetCustomCommand(VisualProtocolTypes.Projector, "BLANKING", "CUSTOM MASKING", outputIndex, pCmdValueSet);
+                            fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pCmdValueSet);
                         }
                     }
                 }
@@ -724,7 +725,7 @@ namespace LorviZa.ViewModels.Contents
 
                     // Exposure switching is invoked once for each camera whose controller reports
                     // a setting taken over from the previous state.
-                    var cameraCtrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, camLayout.CameraID) as CameraController;
+                    var cameraCtrl = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameraCtrl != null)
                     {
                         if (cameraCtrl.GetCameraSettingFromPre(ExposureType.Exposure))
@@ -935,7 +936,7 @@ namespace LorviZa.ViewModels.Contents
             Thread.Sleep(1000);
 
             //Main相機的TestPattern設定
-            CameraController cameraCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(LorviZa.Controller.ProjectManager.ControllerType.Camera, this.SelectCameraID) as CameraController;
+            CameraController cameraCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(LorviZa.Controller.ProjectManager.ControllerType.CameraController, this.SelectCameraID) as CameraController;
             //content 目錄下的檔案
             var tempFolderPath = string.Format(@"{0}\{1}", Controller.ProjectManager.GetInstance().GetWorkspace(), IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId)?.ObjId);
             // CreateDirectory does nothing if the folder exists, so repeated loads reuse the same

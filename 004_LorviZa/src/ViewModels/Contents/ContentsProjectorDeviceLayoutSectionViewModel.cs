@@ -27,7 +27,7 @@ namespace LorviZa.ViewModels.Contents
     /// grid in the ContentsOutlineObject's PjLayoutInfo, and the flat LinkedDeviceList that binds
     /// each stack slot to a projector.
     /// </summary>
-    public class ContentsProjectorDeviceLayoutSectionViewModel : BasePageViewModel
+    public partial class ContentsProjectorDeviceLayoutSectionViewModel : BasePageViewModel
     {
         private ContentAreaMsg updateObjectMsg;
         /// <summary>
@@ -548,7 +548,7 @@ namespace LorviZa.ViewModels.Contents
                             if (del != 0)
                             {
                                 System.Drawing.Point objHV = new System.Drawing.Point(HorUnits, VerUnits);
-                                WeakReferenceMessenger.Default.Send(objHV, MessageToken.UpdateCanvasHW);
+                                WeakReferenceMessenger.Default.Send<object, string>(objHV, MessageToken.UpdateCanvasHW);
                             }
 
                             // Pixel overlap entry depends on the new grid and its links, so its
@@ -627,7 +627,7 @@ namespace LorviZa.ViewModels.Contents
                         sendDrawDeviceCommand_Rect();
 
                         System.Drawing.Point objHVOMSI = new System.Drawing.Point(HorUnits, VerUnits);
-                        WeakReferenceMessenger.Default.Send(objHVOMSI, MessageToken.UpdateCanvasHW);
+                        WeakReferenceMessenger.Default.Send<object, string>(objHVOMSI, MessageToken.UpdateCanvasHW);
                         break;
 
                     case nameof(IsProjection):
@@ -1743,7 +1743,7 @@ namespace LorviZa.ViewModels.Contents
 
                 sendDrawDeviceCommand_Rect();
                 System.Drawing.Point objHV = new System.Drawing.Point(HorUnits, VerUnits);
-                WeakReferenceMessenger.Default.Send(objHV, MessageToken.UpdateCanvasHW);
+                WeakReferenceMessenger.Default.Send<object, string>(objHV, MessageToken.UpdateCanvasHW);
                 if (DeviceList.Count > 0)
                 {
                     DeviceSelectItem = DeviceList.First();
@@ -1984,7 +1984,7 @@ namespace LorviZa.ViewModels.Contents
                                     {
                                         geo = ret.Value.valueIdx;
                                     }
-                                    ret = controller!.GetCustomCommand(VisualProtocolTypes.VP, "EDGE BLENDING", "EDGE BLENDING");
+                                    ret = controller!.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                                     if (ret != null)
                                     {
                                         edgeBlending = ret.Value.valueIdx;

@@ -6,15 +6,11 @@ using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Messages;
-using LorviZa.Views.Contents;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using LorviZa.Views.Windows.AutoAdjust.BlackLev;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Messages;
 using LorviZa.Views.Pages.Projector;
-using LorviZa.Views.Pages.Projector.AutoAdjust;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -28,9 +24,8 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static LorviZa.Model.AutoFocus;
-using static LorviZa.Model.PjModels;
-using static LorviZa.Views.Windows.ErrorMessageWindow;
+using LorviZa.IntegratedImageAdjust;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -294,7 +289,7 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // ディスク容量チェック
-            if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents))
+            if (!Utilities.Utilities.CheckDiskSpaceForAutoAdjust(contents, 2))
             {
                 return;
             }
@@ -302,7 +297,7 @@ namespace LorviZa.ViewModels.Contents
             // カメラレイアウトリスト一覧
             int retVal = 0;
             List<IIAColorData> colorDataList = new List<IIAColorData>();
-            AdjustResultTypes resultType = AdjustResultTypes.Error;
+            AdjustResultTypes resultType = AdjustResultTypes.AutoAdjustNG;
             List<ExposureInfoArea> retList = new List<ExposureInfoArea>();
 
             // 作業フォルダを作成
@@ -345,16 +340,16 @@ namespace LorviZa.ViewModels.Contents
                 settingInfo.CameraGammaValue = 0.45;
             }
 
-            settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+            settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
             // The target projector's settings are sent only in manual mode. TargetPjId is
             // one-based, while TargetPjIdx indexes ProjectorList from 0.
             if (IsAdjustmentSettingAuto == false)
             {
-                settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+                settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                 settingInfo.TargetPjId = TargetPjIdx + 1;
 
-                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                 settingInfo.PJGammaValue = projcontroller.GetProjectorGamma();
             }
 
@@ -375,13 +370,13 @@ namespace LorviZa.ViewModels.Contents
                     switch (retVal)
                     {
                         case 0:
-                            resultType = AdjustResultTypes.NoError;
+                            resultType = AdjustResultTypes.AutoAdjustOK;
                             break;
                         case 3006:
                             resultType = AdjustResultTypes.Error3006;
                             break;
                         default:
-                            resultType = AdjustResultTypes.Error;
+                            resultType = AdjustResultTypes.AutoAdjustNG;
                             break;
                     }
                 }, () =>
@@ -688,7 +683,7 @@ namespace LorviZa.ViewModels.Contents
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
                 // This appends a new entry and then replaces its colour data with the edited
                 // clone, so the source entry is never modified.
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.Color, AdjustResultTypes.NoError);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.Color, AdjustResultTypes.AutoAdjustOK);
                 camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching = colorMatching;
 
                 RefreshHistoryView(); // 作業履歴情報を表示
@@ -720,7 +715,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         string pjID = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
 
-                        ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjID);
+                        ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
                         if (projcontroller != null)
                         {
                             // The first projector sets the reference light-source group. Any later
@@ -855,7 +850,7 @@ namespace LorviZa.ViewModels.Contents
                         item.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + strName;
                         // An error entry gets no result text, so its cell stays at the default of
                         // ExecuteResult.
-                        if(history.AdjustResult == AdjustResultTypes.NoError)
+                        if(history.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                         {
                             item.Result = LanguageUtils.GetLanguageText("GL_OK");
                             if (history.ColorMatching.CorrectionFlg == true)
@@ -931,14 +926,14 @@ namespace LorviZa.ViewModels.Contents
                     settingInfo.CameraGammaValue = 0.45;
                 }
 
-                settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+                settingInfo.nLightOutputFlag = IsMaxLightChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
 
                 if (IsAdjustmentSettingAuto == false)
                 {
-                    settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.enOn : RmiaCAFlag.enOff;
+                    settingInfo.nDecreaseBrightnessFlag = IsDecreaseBrightnessChecked ? RmiaCAFlag.RmiaCAFlag_ON : RmiaCAFlag.RmiaCAFlag_OFF;
                     settingInfo.TargetPjId = TargetPjIdx + 1;
 
-                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[TargetPjIdx].DeviceID);
+                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[TargetPjIdx].DeviceID);
                     settingInfo.PJGammaValue = projcontroller.GetProjectorGamma();
                 }
 
@@ -976,11 +971,11 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
 
-                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
                         cameracontroller.GetCameraSetting(); // 常に最新の露出設定を取得する
-                        cameracontroller.SavePreCamSetting(ExposureType.COLOR_MATCH); // 現在の露出設定を保存する
+                        cameracontroller.SavePreCamSetting(ExposureType.ColorAdjust); // 現在の露出設定を保存する
                     }
                 }
 
@@ -1045,7 +1040,7 @@ namespace LorviZa.ViewModels.Contents
                 imageFile += "\\color_matching_capture.png";
 
                 CamLayout item = _contents.CamLayoutInfo.CamLayoutList[i];
-                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                CameraController? camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
                 if (camController != null)
                 {
                     // Live view is stopped after the still capture.
@@ -1186,7 +1181,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else
                 {
-                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjID);
+                    ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
                     if (projcontroller != null)
                     {
                         IIAPjCmdValueSet? valueset = projcontroller.GetColorMatchingMode();
@@ -1249,7 +1244,7 @@ namespace LorviZa.ViewModels.Contents
         private int GetColorMatchingMode(int pjIdx)
         {
             int mode = 0;
-            ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, ProjectorList[pjIdx].DeviceID);
+            ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ProjectorList[pjIdx].DeviceID);
             if (projcontroller != null)
             {
                 IIAPjCmdValueSet? valueset = projcontroller.GetColorMatchingMode();
@@ -1415,10 +1410,10 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[i];
 
-                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) as CameraController;
+                    CameraController? cameracontroller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameracontroller != null)
                     {
-                        bool retflg = cameracontroller.GetCameraSettingFromPre(ExposureType.COLOR_MATCH);
+                        bool retflg = cameracontroller.GetCameraSettingFromPre(ExposureType.ColorAdjust);
                         if (retflg == true)
                         {
                             _adjustController.SwitchExposureSetting(ObjectId, true);                           

@@ -2,9 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Models.Project;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.General;
 using LorviZa.ViewModels.Messager;
 using System;
 using System.Collections.Generic;
@@ -16,10 +14,7 @@ using System.IO;
 using System.Xml.Linq;
 using SharpCompress.Readers;
 using SharpCompress.Archives;
-using LorviZa.ViewModels.Auth;
 using System.Windows.Controls;
-using LorviZa.ViewModels.Controls;
-using LorviZa.Configurations;
 using LorviZa.Controller;
 using LorviZa.Services;
 using LorviZa.Common;
@@ -27,6 +22,7 @@ using LorviZa.Utilities;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Service;
 using LorviZa.Views.Pages;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -53,7 +49,7 @@ namespace LorviZa.ViewModels.Contents
                         var pj = MasterDataManager.Default.GetObject(projectorId) as ProjectorObject;
                         if (pj != null)
                         {
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 if (activePj == j)
@@ -118,7 +114,7 @@ namespace LorviZa.ViewModels.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var projectorId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 controller.SetShutter(shutter);
@@ -137,7 +133,7 @@ namespace LorviZa.ViewModels.Contents
                         for (int j = 0; j < contents.PjLayoutInfo.PjLayoutList[i].DevicseID.Count(); j++)
                         {
                             var projectorId = contents.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, projectorId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorId);
                             if (controller != null)
                             {
                                 if (activePj == j)
@@ -195,7 +191,7 @@ namespace LorviZa.ViewModels.Contents
                         }
                         else if (baseObject is ProjectorObject)
                         {
-                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId);
+                            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
                             if (testPattern != null)
                             {
@@ -225,7 +221,7 @@ namespace LorviZa.ViewModels.Contents
             // are not checked.
             bool ret = true;
             ProjectorObject projector = MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null)
             {
                 IIAPjCmdValueSet valueSetting = new IIAPjCmdValueSet();
@@ -270,7 +266,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         valueSetting.valueIdx = 1;
                     }
-                    controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
+                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
                     controller.ImportBlendPrjFile(prjFile, true);
                     controller.SetBlackLevelGeoLink(true);
                     // The stored "before" EB value is replaced with the one just applied, so a
@@ -291,10 +287,10 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // IIARmia
                         var pjData = new PjEdgeBlendingAdjustData();
-                        pjData.AdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        pjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         Utilities.Utilities.GetIIARmiaGeoEBBLMaunalData(pjData, controller, CommonEnum.EdgeBlendingFrameType.ALL);
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Clear();
-                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Add(pjData);
                     }
                 }
@@ -318,7 +314,7 @@ namespace LorviZa.ViewModels.Contents
             ProjectorObject projector = MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
 
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null)
             {
                 // Looks for projector_NN.png in place of .prj. Nothing happens on the device if
@@ -331,7 +327,7 @@ namespace LorviZa.ViewModels.Contents
                     // FreeShapeSaveIn >= 1. With a value of 1, selection 3 is chosen and upload
                     // slot 0 is used.
                     valueSetting.valueIdx = contents.FreeShapeSaveIn + 2;
-                    controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
+                    controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
 
                     IIAFmpCgiContent fmpContent = new IIAFmpCgiContent();
                     var fmpData = new IIAFmpCgiData();
@@ -363,10 +359,10 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // IIARmia
                         var pjData = new PjEdgeBlendingAdjustData();
-                        pjData.AdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        pjData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         Utilities.Utilities.GetIIARmiaGeoEBBLMaunalData(pjData, controller, CommonEnum.EdgeBlendingFrameType.ALL);
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Clear();
-                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EDGE_BLENDING_MANUAL;
+                        projector.AdjustInfo.PjEbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         projector.AdjustInfo.PjEbHistory.PjadjustDataList.Add(pjData);
                     }
                 }
@@ -407,7 +403,7 @@ namespace LorviZa.ViewModels.Contents
 
             string prjFile = $"{forlderPath}\\projector_" + string.Format("{0:D2}", tmpPjIndex + 1) + ".prj";
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null && File.Exists(prjFile))
             {
                 int geoMemoryIndex = contents.CamLayoutInfo.CamLayoutList[0].GeoHistory[0].PjGeoStorageType[deviceID];
@@ -458,7 +454,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     tmpSetting.valueIdx = 1;
                 }
-                controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", tmpSetting);
+                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", tmpSetting);
                 // Passes false here, where the upload path passes true.
                 controller.ImportBlendPrjFile(prjFile, false);
                 if (ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings.ContainsKey(deviceID))
@@ -508,12 +504,12 @@ namespace LorviZa.ViewModels.Contents
 
             string freeShapePng = $"{forlderPath}\\projector_" + string.Format("{0:D2}", tmpPjIndex + 1) + ".png";
 
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceID) as ProjectorController;
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
             if (controller != null && File.Exists(freeShapePng))
             {
                 var valueSetting = new IIAPjCmdValueSet();
                 valueSetting.valueIdx = contents.FreeShapeSaveIn + 2;
-                controller.SetCustomCommand(VisualProtocolTypes.VISUAL_PROTOCOL_CUSTION, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
+                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", valueSetting);
 
                 IIAFmpCgiContent fmpContent = new IIAFmpCgiContent();
                 var fmpData = new IIAFmpCgiData();

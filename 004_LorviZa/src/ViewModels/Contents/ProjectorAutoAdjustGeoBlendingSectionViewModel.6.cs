@@ -105,7 +105,7 @@ namespace LorviZa.ViewModels.Contents
             // message can tell it is not a user edit. It is cleared again after Send returns.
             IsInit = true; // Avoid to the problem that the result of Auto-Adjust is reset when update auto-adjust result listview
             LorviZa.ViewModels.Messager.DrawCursorMessage message = new LorviZa.ViewModels.Messager.DrawCursorMessage();
-            message.CoordinateType = (LorviZa.ViewModels.Messager.CoordinateType)Coordinate;
+            message.CoordinateType = (LorviZa.Utilities.ContourUtil.CoordinatesType)Coordinate;
             ContentsOutlineObject pageOutline = (ContentsOutlineObject)IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId);
             // The cursor margin is a tenth of one projector cell in normalized units. For example,
             // 2x1 projectors give hor = 0.05 and ver = 0.1, so the range is (0.05,0.1)-(0.95,0.9).
@@ -123,7 +123,7 @@ namespace LorviZa.ViewModels.Contents
                 message.CursorRange = new Rect(new Point(hor, ver), new Point((1 - hor), (1 - ver)));
                 message.ShowGrid = true;
             }
-            message.ScreenType = (LorviZa.ViewModels.Messager.ScreenType)ScreenType;
+            message.ScreenType = (LorviZa.Model.ScreenTypes)ScreenType;
             message.CursorVerNum = VerGridNum;
             message.CursorHorNum = HorGridNum;
             message.ShowCursor = true;
@@ -405,7 +405,7 @@ namespace LorviZa.ViewModels.Contents
                         string strTemp = mHistory.Name.Replace("Attempt", "");
                         mExeResult.Date = mHistory.UpdateTime;
                         mExeResult.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + strTemp;
-                        if (mHistory.AdjustResult == AdjustResultTypes.Error)
+                        if (mHistory.AdjustResult == AdjustResultTypes.AutoAdjustNG)
                         {
                             mExeResult.Result = LanguageUtils.GetLanguageText("O_CA_CL_Reliability_Fair");
                             mExeResult.ResultColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFEB8E03"));
@@ -596,12 +596,12 @@ namespace LorviZa.ViewModels.Contents
                         width = image.Width;
                         height = image.Height;
                     }
-                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape)
+                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                     {
                         width = image.Height;
                         height = image.Width;
                     }
-                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape_Reversal)
+                    else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                     {
                         width = image.Height;
                         height = image.Width;
@@ -624,11 +624,11 @@ namespace LorviZa.ViewModels.Contents
                         {
                             g.RotateTransform(180);
                         }
-                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape)
+                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                         {
                             g.RotateTransform(90);
                         }
-                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Landscape_Reversal)
+                        else if (contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                         {
                             g.RotateTransform(270);
                         }
@@ -672,16 +672,16 @@ namespace LorviZa.ViewModels.Contents
                     {
                         Service.IIAFmpCgiContent mCommand = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData mCgiData = new Service.IIAFmpCgiData();
-                        mCgiData.DataType = Service.FmpCgiDataTypes.FreeShape;
+                        mCgiData.DataType = Service.FmpCgiDataTypes.FREESHAPE;
                         mCgiData.Data = File.ReadAllBytes(savePath);
                         mCommand.FmpCgiDataList.Add(mCgiData);
-                        var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, id) as Controller.ProjectorController;
+                        var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as Controller.ProjectorController;
                         if (mController != null)
                         {
                             // The upload slot is FreeShapeSaveIn - 1, so a FreeShapeSaveIn of 1
                             // writes slot 0. A value of 0 would give -1, so this path assumes free
                             // shape is in use.
-                            mController.UploadFreeShapeData(mCommand, pageOutline.FreeShapeSaveIn - 1, Service.FmpCgiDataTypes.FreeShape);
+                            mController.UploadFreeShapeData(mCommand, pageOutline.FreeShapeSaveIn - 1, Service.FmpCgiDataTypes.FREESHAPE);
                             var mPjObject = IIAController.Controller.MasterDataManager.Default.GetObject(id) as ProjectorObject;
                             if (mPjObject != null)
                             {

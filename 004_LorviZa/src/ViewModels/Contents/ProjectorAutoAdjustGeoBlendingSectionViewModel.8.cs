@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Win32;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Model.Database;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
@@ -43,7 +42,7 @@ namespace LorviZa.ViewModels.Contents
             // still lets the file be read and the model be updated, with only the commands
             // skipped.
             var projectorObj = IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId) as ProjectorObject;
-            var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, pjObjId) as ProjectorController;
+            var projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId) as ProjectorController;
             if (projectorObj == null)
             {
                 try
@@ -67,7 +66,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     IIAPjCmdValueSet cmdSet = new IIAPjCmdValueSet();
                     cmdSet.valueIdx = 0;
-                    projectorController.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", cmdSet);
+                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", cmdSet);
                 }
 
                 return;
@@ -309,7 +308,7 @@ namespace LorviZa.ViewModels.Contents
                     projectorController.ImportMaskLine((PjStorageType)this.contents.AutoMasking, cmdList, true, false);
                     var cmdSet = new IIAPjCmdValueSet();
                     cmdSet.valueIdx = this.contents.AutoMasking;
-                    projectorController.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", cmdSet);
+                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", cmdSet);
                 }
 
                 // 設定モデルへの反映
@@ -354,7 +353,7 @@ namespace LorviZa.ViewModels.Contents
                     IIAPjCmdValueSet cmdSet = new IIAPjCmdValueSet();
                     cmdSet.valueIdx = 0;
                     // マスキング設定OFFが必要
-                    projectorController.SetCustomCommand(VisualProtocolTypes.PJLINK, "BLANKING", "CUSTOM MASKING", cmdSet);
+                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", cmdSet);
                 }
             }
         }
@@ -443,7 +442,7 @@ namespace LorviZa.ViewModels.Contents
                         {
                             if (baseObject is ProjectorObject)
                             {
-                                var proController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, deviceId) as ProjectorController;
+                                var proController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceId) as ProjectorController;
                                 if (null != proController)
                                 {
                                     proController.SetProjectorQPD(1);
@@ -468,7 +467,7 @@ namespace LorviZa.ViewModels.Contents
                     CamLayout camLayout = this.contents.CamLayoutInfo.CamLayoutList[i];
                     // Every camera in the layout that loads its preset triggers
                     // SwitchExposureSetting again for this page.
-                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, camLayout.CameraID) is CameraController cameraController)
+                    if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) is CameraController cameraController)
                     {
                         if (cameraController.GetCameraSettingFromPre(ExposureType.IntegratedImageAdjust))
                         {

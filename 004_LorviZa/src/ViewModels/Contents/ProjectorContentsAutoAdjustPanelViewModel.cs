@@ -7,17 +7,13 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Model.Common;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Contents.Content;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Setting;
-using LorviZa.Views.Contents;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Common.Interfaces;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Contents
 {
@@ -1123,7 +1119,7 @@ namespace LorviZa.ViewModels.Contents
       {
         // Black判定
         var camLayout = contents.CamLayoutInfo.CamLayoutList[0];
-        return _autoController.SaveAutoAdjustHistory(contents, camLayout.BlackLevelHistory, AdjustDataTypes.eBlackLevel, result);
+        return _autoController.SaveAutoAdjustHistory(contents, camLayout.BlackLevelHistory, AdjustDataTypes.BlackLevelData, result);
       }
       else
       {
@@ -1143,7 +1139,7 @@ namespace LorviZa.ViewModels.Contents
       {
         // Black判定
         var camLayout = contents.CamLayoutInfo.CamLayoutList[0];
-        return _autoController.SaveAutoAdjustHistory(srcFolder, contents, camLayout.BlackLevelHistory, AdjustDataTypes.eBlackLevel, result);
+        return _autoController.SaveAutoAdjustHistory(srcFolder, contents, camLayout.BlackLevelHistory, AdjustDataTypes.BlackLevelData, result);
       }
       else
       {

@@ -1,16 +1,7 @@
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Service.Helpers;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.VisualManagement.ViewModels.SettingViewModel;
-using LorviZa.VisualManagement.Views;
-using LorviZa.VisualManagement.Views.SettingPageView;
-using Lorvolin.Connect.IIAController.CamImageSetting.ViewModels;
-using Lorvolin.Connect.IIAController.Controller;
-using Lorvolin.Connect.IIAController.Controller.MessageSettings;
-using Lorvolin.Connect.IIAController.Model;
-using Lorvolin.Connect.IIAService.FileHandlingUtils;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -18,12 +9,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using LorviZa.Service.Helpers.FileSystems;
 using Wpf.Ui;
-using LorviZa.Model.Messager;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using IIAController.Controller;
 
 namespace LorviZa.ViewModels.Contents
 {

@@ -14,8 +14,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Linq;
-using CommonUtil = LorviZa.Utilities.CommonUtil;
-using VSSInfo = LorviZa.Utilities.VSSInfo;
 using LorviZa.Views.Pages.FMP;
 using LorviZa.ViewModels.Common;
 using System.Resources;
@@ -705,11 +703,11 @@ namespace LorviZa.ViewModels.FMP
                 valueSet.valueIdx = IsAllEnable ? 1 : 0;
                 if (valueSet.valueIdx == 0)
                 {
-                    _controller.SetCustomCommand(VisualProtocolTypes.EDGE, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
+                    _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
                 }
                 else if (valueSet.valueIdx == 1)
                 {
-                    _controller.SetCustomCommand(VisualProtocolTypes.EDGE, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
+                    _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", this.OutputIndex, valueSet);
                 }
 
                 this.BlAdjustData.BlSetting.Enable = IsAllEnable ? 1 : 0;
@@ -842,7 +840,7 @@ namespace LorviZa.ViewModels.FMP
                     // Enable
                     if (value.PropertyName == "IsAllEnable")
                     {
-                        if (history.DataType == UndoDataTypes.OldValue)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             IsAllEnable = value.OldValue.BoolValue;
                         }
@@ -872,7 +870,7 @@ namespace LorviZa.ViewModels.FMP
                 // リセット判定
                 if (!history.IsReset)
                 {
-                    if (history.DataType == UndoDataTypes.OldValue)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         // The passive flag stops these writes from adding history or running
                         // linked propagation. The Last fields are set as well, so the next linked
@@ -946,7 +944,7 @@ namespace LorviZa.ViewModels.FMP
             try
             {
                 // edge blendingの表示／非表示
-                IIAPjCmdValueSet? edgeBlending = _controller.GetCustomCommand(VisualProtocolTypes.EDGE, "EDGE BLENDING", "EDGE BLENDING-MODE", OutputIndex);
+                IIAPjCmdValueSet? edgeBlending = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", OutputIndex);
                 if (edgeBlending != null)
                 {
                     // A valueIdx of 0 from the projector means disabled, and any other value means
@@ -1008,9 +1006,9 @@ namespace LorviZa.ViewModels.FMP
 
                 BlackLevelAdjustData tempData = this.BlAdjustData;
                 // ブラックレベルモードのみ
-                tempData.AdjustDataType = AdjustDataTypes.BLACKLEVEL;
+                tempData.AdjustDataType = AdjustDataTypes.BlackLevelData;
                 FmpAdjustInformation adjustInfo = new FmpAdjustInformation();
-                adjustInfo.BlHistory.CurrentAdjustDataType = AdjustDataTypes.BLACKLEVEL;
+                adjustInfo.BlHistory.CurrentAdjustDataType = AdjustDataTypes.BlackLevelData;
                 adjustInfo.BlHistory.AdjustDataList.Add(tempData);
                 fmpOutputObject.FmpAdjustInfoList.Add(adjustInfo);
 
@@ -1038,8 +1036,8 @@ namespace LorviZa.ViewModels.FMP
 
                     BlackLevelAdjustData tempData = this.BlAdjustData;
                     // ブラックレベルモードのみ
-                    tempData.AdjustDataType = AdjustDataTypes.BLACKLEVEL;
-                    fmpOutputObject.FmpAdjustInfoList[0].BlHistory.CurrentAdjustDataType = AdjustDataTypes.BLACKLEVEL;
+                    tempData.AdjustDataType = AdjustDataTypes.BlackLevelData;
+                    fmpOutputObject.FmpAdjustInfoList[0].BlHistory.CurrentAdjustDataType = AdjustDataTypes.BlackLevelData;
 
                     fmpOutputObject.FmpAdjustInfoList[0].BlHistory.AdjustDataList.Add(tempData);
                 }
@@ -1117,7 +1115,7 @@ namespace LorviZa.ViewModels.FMP
         {
             IIAFmpCgiContent cgiContent = new IIAFmpCgiContent();
             IIAFmpCgiData cgiData = new IIAFmpCgiData();
-            cgiData.DataType = FmpCgiDataTypes.BLACKLEVEL;
+            cgiData.DataType = FmpCgiDataTypes.BlackLevelPng;
             cgiData.Data = imageData;
             cgiContent.FmpCgiDataList.Add(cgiData);
 
@@ -1893,7 +1891,7 @@ namespace LorviZa.ViewModels.FMP
             }
 
             IIAFmpCgiContent cgiInContent = new IIAFmpCgiContent();
-            cgiInContent = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.BLACKLEVEL);
+            cgiInContent = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.BlackLevelPng);
 
             if (cgiInContent != null)
             {

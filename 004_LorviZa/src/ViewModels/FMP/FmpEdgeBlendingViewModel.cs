@@ -6,7 +6,6 @@ using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.Views.Controls.FMP;
 using LorviZa.Views.Pages.FMP;
 using LorviZa.Views.Windows;
 using System;
@@ -20,7 +19,6 @@ using System.Windows.Media;
 using LorviZa.Controls;
 using IIAController.Controller;
 using System.Windows;
-using static IIAController.Controller.Simpler.SimplerData;
 
 namespace LorviZa.ViewModels.FMP
 {
@@ -126,7 +124,7 @@ namespace LorviZa.ViewModels.FMP
                     }
 
                     // read box and set all UI by box value
-                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
+                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
                     _outputChanged = true;
                     if (enable != null)
                     {
@@ -141,14 +139,14 @@ namespace LorviZa.ViewModels.FMP
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
-                    adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
-                    outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                    adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
+                    outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                     outputObject.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjustData);
                 }
                 else
                 {
                     // read box and set all UI by box value
-                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
+                    var enable = _controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", _outputIndex);
                     _outputChanged = true;
                     if (enable != null)
                     {
@@ -160,9 +158,9 @@ namespace LorviZa.ViewModels.FMP
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
-                    adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                    adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                     FmpAdjustInformation adjustInfo = new FmpAdjustInformation();
-                    adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                    adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                     adjustInfo.EbHistory.AdjustDataList.Add(adjustData);
                     outputObject.FmpAdjustInfoList.Add(adjustInfo);
                 }
@@ -191,7 +189,7 @@ namespace LorviZa.ViewModels.FMP
                     if (pageMarkers != null)
                     {
                         pageMarkers.ShowRetouchMarkersFlg = IsShowRetouchMarkers && IsEbEnable;
-                        _controller.SetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", _outputIndex, new IIAPjCmdValueSet { valueIdx = IsEbEnable ? 1 : 0 });
+                        _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", _outputIndex, new IIAPjCmdValueSet { valueIdx = IsEbEnable ? 1 : 0 });
 
                         if (IsEbEnable)
                         {
@@ -575,7 +573,7 @@ namespace LorviZa.ViewModels.FMP
                                 // An output that has an info container but no history gets a fresh
                                 // entry. Its enable flag is read from the device and its four edge
                                 // locations are empty.
-                                var enable = controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                                var enable = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                                 if (enable != null)
                                 {
                                     ebAdjustData.EbSetting.Enable = (enable.Value.valueIdx != 0);
@@ -599,14 +597,14 @@ namespace LorviZa.ViewModels.FMP
                                     ebAdjustData.EbSetting.RetouchMarkerColor = 0;
                                 }
                                 AdjustData adjustData = ebAdjustData;
-                                adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
-                                outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                                adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
+                                outputObject.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                                 outputObject.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(adjustData);
                             }
                         }
                         else
                         {
-                            var enable = controller.GetCustomCommand(VisualProtocolTypes.VP_INDEPENDENCY, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
+                            var enable = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
                             if (enable != null)
                             {
                                 ebAdjustData.EbSetting.Enable = (enable.Value.valueIdx != 0);
@@ -630,9 +628,9 @@ namespace LorviZa.ViewModels.FMP
                                 ebAdjustData.EbSetting.RetouchMarkerColor = 0;
                             }
                             AdjustData adjustData = ebAdjustData;
-                            adjustData.AdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                            adjustData.AdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                             FmpAdjustInformation adjustInfo = new FmpAdjustInformation();
-                            adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.ADJUST_TYPE_EDGE_BLENDING;
+                            adjustInfo.EbHistory.CurrentAdjustDataType = Model.AdjustDataTypes.EdgeBlendingData;
                             adjustInfo.EbHistory.AdjustDataList.Add(adjustData);
                             outputObject.FmpAdjustInfoList.Add(adjustInfo);
                         }

@@ -11,7 +11,6 @@ using static LorviZa.Utilities.LogUtils;
 using LorviZa.Model;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Utilities;
-using static LorviZa.IntegratedImageAdjust.DialogHelper;
 
 namespace LorviZa.ViewModels.FMP
 {
@@ -189,7 +188,7 @@ namespace LorviZa.ViewModels.FMP
                 // change the device's stored adjustment data directly.
                 foreach (var adjustData in device.FmpAdjustInfoList.ElementAt<FmpAdjustInformation>(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (adjustData.AdjustDataType == AdjustDataTypes.Warp) // Warp= 0
+                    if (adjustData.AdjustDataType == AdjustDataTypes.WarpData) // Warp= 0
                     {
                         _data = (WarpAdjustData)adjustData;
                         advDataIsExist = true;
@@ -201,7 +200,7 @@ namespace LorviZa.ViewModels.FMP
                 // attached to the device.
                 if (advDataIsExist == false)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.Warp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     device.FmpAdjustInfoList.ElementAt<FmpAdjustInformation>(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
             }
@@ -370,7 +369,7 @@ namespace LorviZa.ViewModels.FMP
                         {
                             // Undo restores OldValue. Any other data type is treated as redo and
                             // applies NewValue.
-                            if (history.DataType == UndoHistory.DataTypes.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 this.IsAutoRecuction = propertyHistory.OldValue.BoolValue;
                             }
@@ -381,7 +380,7 @@ namespace LorviZa.ViewModels.FMP
                         }
                         else if (propertyHistory.PropertyName == "RotateDegree")
                         {
-                            if (history.DataType == UndoHistory.DataTypes.Undo)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 this.RotateDegree = propertyHistory.OldValue.DoubleValue;
                             }

@@ -12,14 +12,12 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Base;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Dialog;
 using LorviZa.ViewModels.Messager;
 using Wpf.Ui.Controls;
 using IIAController.Controller;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.MultiControl
 {
@@ -236,7 +234,7 @@ namespace LorviZa.ViewModels.MultiControl
             foreach (var id in ids)
             {
                 var GeneralObject = MasterDataManager.Default.GetObject(id) as GeneralObject;
-                if (GeneralObject != null && MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.COLLECT)
+                if (GeneralObject != null && MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.Collection)
                 {
                     generalObjList.Add(GeneralObject);
                 }
@@ -321,7 +319,7 @@ namespace LorviZa.ViewModels.MultiControl
             foreach (var id in ids)
             {
                 var GeneralObject = MasterDataManager.Default.GetObject(id) as GeneralObject;
-                if (GeneralObject!=null&&MasterDataManager.Default.GetObject(id).ObjType!=ObjectTypes.COLLECT)
+                if (GeneralObject!=null&&MasterDataManager.Default.GetObject(id).ObjType!=ObjectTypes.Collection)
                 {
                     generalObjList.Add(GeneralObject);
                 }
@@ -476,7 +474,7 @@ namespace LorviZa.ViewModels.MultiControl
                     }
                     // Collect objects are dropped from what is sent, so the ids and vectors lists
                     // stay the same length and in the same order.
-                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.COLLECT)
+                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.Collection)
                     {
                         remainIds.Add(id);
                         vector3s.Add(vector3);
@@ -526,7 +524,7 @@ namespace LorviZa.ViewModels.MultiControl
                     {
                         vector3.Z = GeneralObject.ConfigInfo.Rotation.Z;
                     }
-                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.COLLECT)
+                    if (MasterDataManager.Default.GetObject(id).ObjType != ObjectTypes.Collection)
                     {
                         remainIds.Add(id);
                         vector3s.Add(vector3);
@@ -722,7 +720,7 @@ namespace LorviZa.ViewModels.MultiControl
                             // A Position entry stores a bare IIAVector3. A Rotation entry stores a
                             // ConfigInformation holding both center and rotation. The casts depend
                             // on that pairing made in CreateTransformUndoHistory.
-                            if (message.DataType == NotifyDataType.Undo)
+                            if (message.DataType == HistoryType.Undo)
                             {
                                 transformdata = (IIAVector3)item.OldTransformDate;
                             }
@@ -736,7 +734,7 @@ namespace LorviZa.ViewModels.MultiControl
                             {
                                 GeneralObject.ConfigInfo.Center = transformdata;
                             }
-                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.COLLECT)
+                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.Collection)
                             {
                                 strObjId.Add(item.ObjId);
                                 vector3.Add(transformdata);
@@ -754,7 +752,7 @@ namespace LorviZa.ViewModels.MultiControl
                         foreach (var item in tmpMsg.TransformList)
                         {
                             ConfigInformation transformdata = null;
-                            if (message.DataType == NotifyDataType.Undo)
+                            if (message.DataType == HistoryType.Undo)
                             {
                                 transformdata = (ConfigInformation)item.OldTransformDate;
                             }
@@ -769,7 +767,7 @@ namespace LorviZa.ViewModels.MultiControl
                                 GeneralObject.ConfigInfo.Center = transformdata.Center;
                                 GeneralObject.ConfigInfo.Rotation = transformdata.Rotation;
                             }
-                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.COLLECT)
+                            if (MasterDataManager.Default.GetObject(item.ObjId).ObjType != ObjectTypes.Collection)
                             {
                                 strObjId.Add(item.ObjId);
                                 vector3.Add(transformdata.Center);
@@ -860,7 +858,7 @@ namespace LorviZa.ViewModels.MultiControl
             }
             if (objectList.Count() != IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.Count)
             {
-                var remainIds = IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.Where(objId => IIAController.Controller.MasterDataManager.Default.GetObject(objId)?.ObjType == ObjectTypes.COLLECT).ToList();
+                var remainIds = IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.Where(objId => IIAController.Controller.MasterDataManager.Default.GetObject(objId)?.ObjType == ObjectTypes.Collection).ToList();
                 if (remainIds.Count != 0)
                 {
                     foreach (string id in remainIds)
@@ -983,7 +981,7 @@ namespace LorviZa.ViewModels.MultiControl
         {
             var lang = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese text uses a font size of 14 and every other language uses 12.
-            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.Japanese ? 14 : 12;
+            RadioTextFontSize = lang == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
 
         public void UpdateObjectData()

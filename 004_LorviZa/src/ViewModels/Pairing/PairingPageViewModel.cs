@@ -9,40 +9,30 @@ using System.Windows.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Common;
-using LorviZa.Constants;
 using LorviZa.Controller;
-using LorviZa.Helpers;
-using LorviZa.Lang;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Test;
 using LorviZa.Views.Windows;
 using SharpCompress.Archives;
 using System.Runtime.InteropServices;
 using static LorviZa.Controller.ProjectManager;
-using static LorviZa.Utilities.LocalUser;
 using IIAController.Controller;
 using GarvoLio.Enumeration;
-using Appearance = Wpf.Ui.Controls.Appearance;
 using ContextMenu = System.Windows.Controls.ContextMenu;
-using LorviZa.Constants;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using System.Xml.Linq;
 using LorviZa.ViewModels.Messager;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Pages;
 
 using MessageBox = System.Windows.MessageBox;
-using static LorviZa.Common.CommonEnum;
-using LorviZa.Views.Manager;
+using LorviZa.Common.CommonEnum;
 using Newtonsoft.Json;
 using LorviZa.Common;
 using LorviZa.Service;
-using LorviZa.Service.Converter;
 using LorviZa.Views.Pages;
 using LorviZa.Controller;
 using System;
@@ -51,6 +41,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Pairing
 {
@@ -101,17 +92,17 @@ namespace LorviZa.ViewModels.Pairing
         [RelayCommand]
         public void Loaded()
         {
-            if (ObjectTypes == ObjectTypes.CAMERA)
+            if (ObjectTypes == ObjectTypes.Camera)
             {
                 InitializeCameraData();
             }
-            else if (ObjectTypes == ObjectTypes.PJ)
+            else if (ObjectTypes == ObjectTypes.Projector)
             {
                 InitializePJData();
                 // All outputs start black. Selecting a node later makes only that one white.
                 SetProjectorTestPattern("Black");
             }
-            else if (ObjectTypes == ObjectTypes.FMP)
+            else if (ObjectTypes == ObjectTypes.Fmp)
             {
                 InitializeFMPData();
                 SetProjectorTestPattern("Black");
@@ -151,15 +142,15 @@ namespace LorviZa.ViewModels.Pairing
                 if (selectedItem != null)
                 {
                     SelectedItem = selectedItem;
-                    if (selectedItem.DeviceType == ObjectTypes.PJ)
+                    if (selectedItem.DeviceType == ObjectTypes.Projector)
                     {
                         SelectProjector(selectedItem.ObjectID);
                     }
-                    else if (selectedItem.DeviceType == ObjectTypes.CAMERA)
+                    else if (selectedItem.DeviceType == ObjectTypes.Camera)
                     {
 
                     }
-                    else if (selectedItem.DeviceType == ObjectTypes.FMP)
+                    else if (selectedItem.DeviceType == ObjectTypes.Fmp)
                     {
                         SelectFmpOutput(selectedItem.ObjectID);
                     }
@@ -213,7 +204,7 @@ namespace LorviZa.ViewModels.Pairing
                 return false;
             }
             CameraObject cameraObject = (CameraObject)MasterDataManager.Default.GetObject(objId);
-            CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ControllerType.IIA_CAM, objId);
+            CameraController controller = (CameraController)ProjectManager.GetInstance().GetController(ControllerType.CameraController, objId);
             if (IsCheck)
             {
                 controller.UpdateConnectStatus();
@@ -237,7 +228,7 @@ namespace LorviZa.ViewModels.Pairing
             {
                 return false;
             }
-            ProjectorController controller = ProjectManager.GetInstance().GetController(ControllerType.PJ, objId)
+            ProjectorController controller = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, objId)
                 as ProjectorController;
             try
             {
@@ -281,7 +272,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (item.Is3DObject == false)
                     {
                         ProjectorObject projectorObject = (ProjectorObject)MasterDataManager.Default.GetObject(item.ObjId);
-                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, item.ObjId);
+                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, item.ObjId);
                         // Only the chosen projector shows white and all the others show black, so
                         // the operator can tell which physical unit it is.
                         if (item.ObjId.Equals(SelectpjObjId))
@@ -346,7 +337,7 @@ namespace LorviZa.ViewModels.Pairing
             ProgressBarWindow.ShowDialog(() =>
             {
                 List<Task> taskList = new List<Task>();
-                if (ObjectTypes == ObjectTypes.FMP)
+                if (ObjectTypes == ObjectTypes.Fmp)
                 {
                     foreach (var item in MasterDataManager.Default.FmpOutputList)
                     {
@@ -361,14 +352,14 @@ namespace LorviZa.ViewModels.Pairing
                         }
                     }
                 }
-                else if (ObjectTypes == ObjectTypes.PJ)
+                else if (ObjectTypes == ObjectTypes.Projector)
                 {
                     foreach (var item in MasterDataManager.Default.ProjectorList)
                     {
                         if (item.Is3DObject == false)
                         {
                             ProjectorObject projectorObject = (ProjectorObject)MasterDataManager.Default.GetObject(item.ObjId);
-                            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, item.ObjId);
+                            ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, item.ObjId);
                             taskList.Add(Task.Run(() =>
                             {
                                 controller.SetTestPattern(model);
@@ -465,7 +456,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
                     tree.DeviceName = objectInfo.ObjName + "(" + projectorObject.ProjectorInfo.IpAddress + ")";
                     tree.IpAddress = projectorObject.ProjectorInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.PJ;
+                    tree.DeviceType = ObjectTypes.Projector;
                     tree.ShowInfoIcon = true;
                     tree.IsSupportPairing = projectorObject.IsSupportPairing;
                     tree.PairingIsEnabled = projectorObject.PairingIsEnabled;
@@ -506,7 +497,7 @@ namespace LorviZa.ViewModels.Pairing
                         firstNode.ObjectID = tmpOutputObject.ObjId;
                         firstNode.DeviceName = tmpOutputObject.ObjName + "(" + tmpOutputObject.FmpInfo.IpAddress + ")";
                         firstNode.IpAddress = tmpOutputObject.FmpInfo.IpAddress;
-                        firstNode.DeviceType = ObjectTypes.FMP;
+                        firstNode.DeviceType = ObjectTypes.Fmp;
                         firstNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                         firstNode.IsSupportPairing = tmpOutputObject.IsSupportPairing;
                         firstNode.PairingIsEnabled = tmpOutputObject.PairingIsEnabled;
@@ -541,7 +532,7 @@ namespace LorviZa.ViewModels.Pairing
                     tree.ObjectID = tmpOutputObject.ObjId;
                     tree.DeviceName = tmpOutputObject.ObjName + "(" + tmpOutputObject.FmpInfo.IpAddress + ")";
                     tree.IpAddress = tmpOutputObject.FmpInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.FMP;
+                    tree.DeviceType = ObjectTypes.Fmp;
                     tree.IsSupportPairing = tmpOutputObject.IsSupportPairing;
                     tree.PairingIsEnabled = tmpOutputObject.PairingIsEnabled;
                     tree.PairingType = tmpOutputObject.PairingType;
@@ -573,7 +564,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
                     tree.DeviceName = objectInfo.ObjName + "(" + cameraObject.CameraInfo.IpAddress + ")";
                     tree.IpAddress = cameraObject.CameraInfo.IpAddress;
-                    tree.DeviceType = ObjectTypes.CAMERA;
+                    tree.DeviceType = ObjectTypes.Camera;
                     tree.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                     tree.IsSupportPairing = cameraObject.IsSupportPairing;
                     tree.PairingIsEnabled = cameraObject.PairingIsEnabled;
@@ -630,17 +621,17 @@ namespace LorviZa.ViewModels.Pairing
         {
             if (SelectedItem != null)
             {
-                if (ObjectTypes == ObjectTypes.CAMERA)
+                if (ObjectTypes == ObjectTypes.Camera)
                 {
                     CameraExport(SelectedItem);
                 }
-                else if (ObjectTypes == ObjectTypes.PJ)
+                else if (ObjectTypes == ObjectTypes.Projector)
                 {
                     ProjectorExport(SelectedItem);
                 }
-                else if (ObjectTypes == ObjectTypes.FMP)
+                else if (ObjectTypes == ObjectTypes.Fmp)
                 {
-                    if (SelectedItem.DeviceType == ObjectTypes.FMP)
+                    if (SelectedItem.DeviceType == ObjectTypes.Fmp)
                     {
                         FMPOutPutExport(SelectedItem);
                     }
@@ -655,7 +646,7 @@ namespace LorviZa.ViewModels.Pairing
             if (simItem != null)
             {
                 CameraObject onsiteObject = (CameraObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                if (onsiteObject.PairingType == PairingTypes.Pairing)
+                if (onsiteObject.PairingType == PairingTypes.Paired)
                 {
                     bool? result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("S_Pairing_Overwrite"), LanguageUtils.GetLanguageText("S_Pairing_Already"),
                          LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
@@ -728,7 +719,7 @@ namespace LorviZa.ViewModels.Pairing
             if (simItem != null)
             {
                 ProjectorObject onsiteObject = (ProjectorObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                if (onsiteObject.PairingType == PairingTypes.Pairing)
+                if (onsiteObject.PairingType == PairingTypes.Paired)
                 {
                     bool? result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("S_Pairing_Overwrite"), LanguageUtils.GetLanguageText("S_Pairing_Already"),
                          LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
@@ -780,7 +771,7 @@ namespace LorviZa.ViewModels.Pairing
             if (simItem != null)
             {
                 FmpOutput onsiteObject = (FmpOutput)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                if (onsiteObject.PairingType == PairingTypes.Pairing)
+                if (onsiteObject.PairingType == PairingTypes.Paired)
                 {
                     bool? result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("S_Pairing_Overwrite"), LanguageUtils.GetLanguageText("S_Pairing_Already"),
                          LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
@@ -840,10 +831,10 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.CameraList.FirstOrDefault(item => !item.Is3DObject && item.ObjId.Equals(camera.PairingID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                 }
 
-                camera.PairingType = PairingTypes.Unpair;
+                camera.PairingType = PairingTypes.NotPaired;
                 camera.PairingID = string.Empty;
 
                 if (pairingtarget != null)
@@ -851,7 +842,7 @@ namespace LorviZa.ViewModels.Pairing
                     TreeNodeViewModel targetnode = FindObjectInTree(DeviceCollection, pairingtarget.ObjId, ref parentNode);
                     if (targetnode != null)
                     {
-                        targetnode.PairingType = PairingTypes.Unpair;
+                        targetnode.PairingType = PairingTypes.NotPaired;
                     }
                 }
             }
@@ -860,10 +851,10 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.ProjectorList.FirstOrDefault(item => !item.Is3DObject && item.ObjId.Equals(projector.PairingID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                 }
 
-                projector.PairingType = PairingTypes.Unpair;
+                projector.PairingType = PairingTypes.NotPaired;
                 projector.PairingID = string.Empty;
 
                 if (pairingtarget != null)
@@ -871,7 +862,7 @@ namespace LorviZa.ViewModels.Pairing
                     TreeNodeViewModel targetnode = FindObjectInTree(DeviceCollection, pairingtarget.ObjId, ref parentNode);
                     if (targetnode != null)
                     {
-                        targetnode.PairingType = PairingTypes.Unpair;
+                        targetnode.PairingType = PairingTypes.NotPaired;
                     }
                 }
             }
@@ -880,10 +871,10 @@ namespace LorviZa.ViewModels.Pairing
                 var pairingtarget = MasterDataManager.Default.FmpOutputList.FirstOrDefault(item => !item.Is3DObject && item.ObjId.Equals(fmp.PairingID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                 }
 
-                fmp.PairingType = PairingTypes.Unpair;
+                fmp.PairingType = PairingTypes.NotPaired;
                 fmp.PairingID = string.Empty;
 
                 if (pairingtarget != null)
@@ -891,7 +882,7 @@ namespace LorviZa.ViewModels.Pairing
                     TreeNodeViewModel targetnode = FindObjectInTree(DeviceCollection, pairingtarget.ObjId, ref parentNode);
                     if (targetnode != null)
                     {
-                        targetnode.PairingType = PairingTypes.Unpair;
+                        targetnode.PairingType = PairingTypes.NotPaired;
                     }
                 }
             }
@@ -905,21 +896,21 @@ namespace LorviZa.ViewModels.Pairing
 
             if (obj is CameraObject camera)
             {
-                camera.PairingType = PairingTypes.Pairing;
+                camera.PairingType = PairingTypes.Paired;
                 camera.PairingID = SelectedItem.ObjectID;
 
                 CameraObject Pairingobj = (CameraObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                Pairingobj.PairingType = PairingTypes.Pairing;
+                Pairingobj.PairingType = PairingTypes.Paired;
 
-                SelectedItem.PairingType = PairingTypes.Pairing;
+                SelectedItem.PairingType = PairingTypes.Paired;
             }
             if (obj is ProjectorObject projector)
             {
-                projector.PairingType = PairingTypes.Pairing;
+                projector.PairingType = PairingTypes.Paired;
                 projector.PairingID = SelectedItem.ObjectID;
 
                 ProjectorObject Pairingobj = (ProjectorObject)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                Pairingobj.PairingType = PairingTypes.Pairing;
+                Pairingobj.PairingType = PairingTypes.Paired;
 
                 // The three steps run in one progress dialog in this order: geometry, then
                 // masking, then edge blending.
@@ -930,19 +921,19 @@ namespace LorviZa.ViewModels.Pairing
                     ProjectorEdgeBlendingOutPutPairing(projector, Pairingobj);
                 });
 
-                SelectedItem.PairingType = PairingTypes.Pairing;
+                SelectedItem.PairingType = PairingTypes.Paired;
             }
             if (obj is FmpOutput fmp)
             {
-                fmp.PairingType = PairingTypes.Pairing;
+                fmp.PairingType = PairingTypes.Paired;
                 fmp.PairingID = SelectedItem.ObjectID;
 
                 FmpOutput Pairingobj = (FmpOutput)MasterDataManager.Default.GetObject(SelectedItem.ObjectID);
-                Pairingobj.PairingType = PairingTypes.Pairing;
+                Pairingobj.PairingType = PairingTypes.Paired;
 
                 FmpOutputPairing(fmp, Pairingobj);
 
-                SelectedItem.PairingType = PairingTypes.Pairing;
+                SelectedItem.PairingType = PairingTypes.Paired;
             }
             List<object> sendList = new List<object>();
             // A message tag of "1" means paired and "0" means unpaired, followed by the simulated
@@ -957,14 +948,14 @@ namespace LorviZa.ViewModels.Pairing
         /// </summary>
         private void UnPairingSim()
         {
-            if (ObjectTypes == ObjectTypes.CAMERA)
+            if (ObjectTypes == ObjectTypes.Camera)
             {
                 // Only simulated objects, those with Is3DObject true, are searched. The onsite
                 // side is updated by the caller.
                 var pairingtarget = MasterDataManager.Default.CameraList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
                     List<object> sendList1 = new List<object>();
                     sendList1.Add("0");
@@ -972,12 +963,12 @@ namespace LorviZa.ViewModels.Pairing
                     WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
                 }
             }
-            else if (ObjectTypes == ObjectTypes.PJ)
+            else if (ObjectTypes == ObjectTypes.Projector)
             {
                 var pairingtarget = MasterDataManager.Default.ProjectorList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
                     List<object> sendList1 = new List<object>();
                     sendList1.Add("0");
@@ -985,12 +976,12 @@ namespace LorviZa.ViewModels.Pairing
                     WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
                 }
             }
-            else if (ObjectTypes == ObjectTypes.FMP)
+            else if (ObjectTypes == ObjectTypes.Fmp)
             {
                 var pairingtarget = MasterDataManager.Default.FmpOutputList.FirstOrDefault(item => item.Is3DObject && !string.IsNullOrEmpty(item.PairingID) && item.PairingID.Equals(SelectedItem.ObjectID));
                 if (pairingtarget != null)
                 {
-                    pairingtarget.PairingType = PairingTypes.Unpair;
+                    pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
                     List<object> sendList1 = new List<object>();
                     sendList1.Add("0");
@@ -1055,7 +1046,7 @@ namespace LorviZa.ViewModels.Pairing
                             if (motoStatus == 1)
                             {
                                 AdjustData motoAdjestData = new WarpAdjustData();
-                                motoAdjestData.AdjustDataType = AdjustDataTypes.Geo_Warp;
+                                motoAdjestData.AdjustDataType = AdjustDataTypes.WarpData;
                                 sakiObj.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Add(motoAdjestData);
                             }
                         }
@@ -1067,7 +1058,7 @@ namespace LorviZa.ViewModels.Pairing
                             sakiObj.FmpAdjustInfoList[0].WarpHistoryList[0] = new AdjustHistory();
 
                             AdjustData motoAdjestData = new WarpAdjustData();
-                            motoAdjestData.AdjustDataType = AdjustDataTypes.Geo_Warp;
+                            motoAdjestData.AdjustDataType = AdjustDataTypes.WarpData;
                             sakiObj.FmpAdjustInfoList[0].WarpHistoryList[0].AdjustDataList.Add(motoAdjestData);
                         }
                     }
@@ -1077,7 +1068,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (motoStatus == 1)
                     {
                         AdjustData motoAdjestData = new WarpAdjustData();
-                        motoAdjestData.AdjustDataType = AdjustDataTypes.Geo_Warp;
+                        motoAdjestData.AdjustDataType = AdjustDataTypes.WarpData;
                         FmpAdjustInformation fmpAdjust = new FmpAdjustInformation();
                         fmpAdjust.WarpHistoryList[0] = new AdjustHistory();
                         fmpAdjust.WarpHistoryList[0].AdjustDataList.Add(motoAdjestData);
@@ -1111,7 +1102,7 @@ namespace LorviZa.ViewModels.Pairing
                     {
                         IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
                         IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.Geo_Data;
+                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
                         fmpCgiData.Data = File.ReadAllBytes(Path.Combine(motoBasePath, "manual_Geo.obj"));
                         fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                         onSitefmpController.UploadData(outputIndex, fmpCgiContent);
@@ -1169,7 +1160,7 @@ namespace LorviZa.ViewModels.Pairing
                         if (motoStatus == 1)
                         {
                             AdjustData motoAdjestData = new EdgeBlendingAdjustData();
-                            motoAdjestData.AdjustDataType = AdjustDataTypes.Edge_Blending;
+                            motoAdjestData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                             sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Add(motoAdjestData);
                         }
                     }
@@ -1179,7 +1170,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (motoStatus == 1)
                     {
                         AdjustData motoAdjestData = new EdgeBlendingAdjustData();
-                        motoAdjestData.AdjustDataType = AdjustDataTypes.Edge_Blending;
+                        motoAdjestData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
                         FmpAdjustInformation fmpAdjust = new FmpAdjustInformation();
                         fmpAdjust.EbHistory.AdjustDataList.Add(motoAdjestData);
                         sakiObj.FmpAdjustInfoList.Add(fmpAdjust);
@@ -1193,7 +1184,7 @@ namespace LorviZa.ViewModels.Pairing
                     sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] = motoEBData.DeepClone();
                     EdgeBlendingAdjustData sakiEBData = (EdgeBlendingAdjustData)sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0];
                     pjCmdValueSet.valueIdx = 1;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
 
                     //Clear historical edge blending files first
                     try
@@ -1258,7 +1249,7 @@ namespace LorviZa.ViewModels.Pairing
                         ((EdgeBlendingAdjustData)sakiObj.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0]).EbSetting.Enable = false;
                     }
                     pjCmdValueSet.valueIdx = 0;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, pjCmdValueSet);
                 }
 
                 #endregion
@@ -1297,7 +1288,7 @@ namespace LorviZa.ViewModels.Pairing
                         if (motoStatus == 1)
                         {
                             AdjustData motoAdjestData = new MaskAdjustData();
-                            motoAdjestData.AdjustDataType = AdjustDataTypes.Mask;
+                            motoAdjestData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                             sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Add(motoAdjestData);
                         }
                     }
@@ -1307,7 +1298,7 @@ namespace LorviZa.ViewModels.Pairing
                     if (motoStatus == 1)
                     {
                         AdjustData motoAdjestData = new MaskAdjustData();
-                        motoAdjestData.AdjustDataType = AdjustDataTypes.Mask;
+                        motoAdjestData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                         FmpAdjustInformation fmpAdjust = new FmpAdjustInformation();
                         fmpAdjust.MaskHistory.AdjustDataList.Add(motoAdjestData);
                         sakiObj.FmpAdjustInfoList.Add(fmpAdjust);
@@ -1321,7 +1312,7 @@ namespace LorviZa.ViewModels.Pairing
                     sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0] = motoMaskData.DeepClone();
                     MaskAdjustData sakiMaskData = (MaskAdjustData)sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0];
                     pjCmdValueSet.valueIdx = 1;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
 
                     //Clear historical Blanking files first
                     try
@@ -1397,7 +1388,7 @@ namespace LorviZa.ViewModels.Pairing
                         ((MaskAdjustData)sakiObj.FmpAdjustInfoList[0].MaskHistory.AdjustDataList[0]).MaskSetting.Enable = false;
                     }
                     pjCmdValueSet.valueIdx = 0;
-                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.EPSON, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
+                    onSitefmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, pjCmdValueSet);
                 }
 
                 #endregion
@@ -1763,7 +1754,7 @@ namespace LorviZa.ViewModels.Pairing
             bool isMask = false;
 
 
-            var desPJController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, onsiteObject.ObjId);
+            var desPJController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, onsiteObject.ObjId);
             OpencvUtilController controller = new OpencvUtilController();
             int maskSaveIn = simObject.AdjustInfo.MaskSaveInIndex;
             // The old-mask file name carries the save-in index, so each of the three slots keeps
@@ -1792,7 +1783,7 @@ namespace LorviZa.ViewModels.Pairing
 
                     // In the processing order, create a temporary data first and modify the line type
                     onsiteMaskData = (MaskAdjustData)simMaskData.DeepClone();
-                    onsiteMaskData.AdjustDataType = AdjustDataTypes.Mask;
+                    onsiteMaskData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                     onsiteMaskData.RequiresSending = false;
 
                     // Add initialization line handling
@@ -2065,7 +2056,7 @@ namespace LorviZa.ViewModels.Pairing
             // the same codes for the onsite device.
             int motoStatus = 0;//0 Empty matching; 1 Matching; 2 Did not match
             int sakiStatus = 0;
-            ProjectorController OutPutPairingController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.PJ, outPutPairingObj.ObjId);
+            ProjectorController OutPutPairingController = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, outPutPairingObj.ObjId);
             AdjustData pjAdjustData;
             pjAdjustData = new PjEdgeBlendingAdjustData();
             pjAdjustData.AdjustDataType = AdjustDataTypes.PJ;
@@ -2193,7 +2184,7 @@ namespace LorviZa.ViewModels.Pairing
                 pjCmdValueSet = new IIAPjCmdValueSet();
 
                 pjCmdValueSet.valueIdx = 0;
-                OutPutPairingController.SetCustomCommand(VisualProtocolTypes.EPSON, "EDGE BLENDING", "EDGE BLENDING", pjCmdValueSet);
+                OutPutPairingController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", pjCmdValueSet);
             }
         }
 

@@ -18,7 +18,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using IIAController = IIAController.Controller;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Projector
 {
@@ -98,14 +98,14 @@ namespace LorviZa.ViewModels.Projector
         /// </summary>
         protected override void OnActivated()
         {
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftStartPos, (o, m) => { SetStartPos(0, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftEndPos, (o, m) => { SetEndPos(0, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperStartPos, (o, m) => { SetStartPos(1, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperEndPos, (o, m) => { SetEndPos(1, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRightStartPos, (o, m) => { SetStartPos(2, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRigntEndPos, (o, m) => { SetEndPos(2, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerStartPos, (o, m) => { SetStartPos(3, m); });
-            this.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerEndPos, (o, m) => { SetEndPos(3, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftStartPos, (o, m) => { SetStartPos(0, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLeftEndPos, (o, m) => { SetEndPos(0, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperStartPos, (o, m) => { SetStartPos(1, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbUpperEndPos, (o, m) => { SetEndPos(1, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRightStartPos, (o, m) => { SetStartPos(2, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbRigntEndPos, (o, m) => { SetEndPos(2, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerStartPos, (o, m) => { SetStartPos(3, m); });
+            Messenger.Register<TransferValueMessage<int>, string>(this, MessageToken.LinkFmpEbLowerEndPos, (o, m) => { SetEndPos(3, m); });
         }
 
         /// <summary>
@@ -150,14 +150,14 @@ namespace LorviZa.ViewModels.Projector
                 if (pjController == null)
                 {
                     // Controller取得
-                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId);
+                    pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId);
                     pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
                 }
             });
             // The lookup uses the local projectID, which is empty when no floating window is
             // found. If no object is found, the resolution keeps its initial values and the
             // movable range is worked out from them.
-            pjObject = IIAController.MasterDataManager.Default.GetObject(projectID) as ProjectorObject;
+            pjObject = IIAController.Controller.MasterDataManager.Default.GetObject(projectID) as ProjectorObject;
             if (pjObject != null)
             {
                 _resolutionInfo = new Resolution();

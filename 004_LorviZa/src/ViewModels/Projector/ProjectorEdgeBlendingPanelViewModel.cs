@@ -6,14 +6,11 @@ using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Projector;
-using LorviZa.ViewModels.Start;
 using LorviZa.Views.Pages.Projector;
-using LorviZa.WiFiManager;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio;
-using IIAService.Connect.Fmp.Image;
 using System;
 using System.Drawing;
 using System.IO;
@@ -24,15 +21,8 @@ using System.Windows.Forms;
 using System.Windows.Media.Media3D;
 using Wpf.Ui.Controls;
 using LorviZa.Models;
-using IIAController.Service;
-using IIAService.Connect.Fmp.Client;
-using GarvoLio.Models;
 using IIAService;
 using static System.Windows.Forms.AxHost;
-using IIAController.Util;
-using IIAService.Connect.LumiWB.Om;
-using InputUpdateColora = IIAService.Connect.Fmp.Client.InputUpdateColora;
-using static GarvoLio.LogHelper;
 
 namespace LorviZa.ViewModels.Projector
 {

@@ -10,7 +10,6 @@ using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Views.Windows;
-using GarvoLio = LorviZa.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -25,8 +24,8 @@ namespace LorviZa.ViewModels.Projector
 		#region メンバ変数
 
 		public IIAGridCalcNative _gridCalcNative;
-		public GarvoLio.BaseObject? _baseObject;
-		private GarvoLio.ProjectorObject? _projectorObject;
+		public Model.BaseObject? _baseObject;
+		private Model.ProjectorObject? _projectorObject;
 
 		#endregion
 		public nint _gridCalcHandle = IntPtr.Zero;
@@ -196,12 +195,12 @@ namespace LorviZa.ViewModels.Projector
 				_gridCalcHandle  = _gridCalcNative.InitProjectorDeviceLibrary();
 			}
             _baseObject = IIAController.Controller.MasterDataManager.Default.GetObject(strObjId);
-			_projectorObject = _baseObject as GarvoLio.ProjectorObject;
+			_projectorObject = _baseObject as Model.ProjectorObject;
 			if (_projectorObject != null)
 			{
 				DevicesName = _projectorObject.ObjName;
 			}
-			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 			if (controller != null)
 			{
@@ -240,7 +239,7 @@ namespace LorviZa.ViewModels.Projector
 			// inside the object's folder.
 			var storeFileName = $"manual_Geo_{SaveInIndex}.obj";
 			_gridCalcNative.GridManager_SetGeoFilePath(_gridCalcHandle, ProjectManager.GetInstance().GetObjectSpace(_baseObject) + storeFileName);
-			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+			var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 			if (controller is not null && controller.iiaPjDevice is not null)
 			{
@@ -274,27 +273,27 @@ namespace LorviZa.ViewModels.Projector
 
 					string commandName = $"STORE TIME PC{storageType}";
 					List<IIAPjCmdValueSetOther> cmdValues = new List<IIAPjCmdValueSetOther>();
-					IIAPjCmdValueSetOther year;
+					IIAPjCmdValueSetOther year = new IIAPjCmdValueSetOther();
 					year.Type = 1;
 					year.Value = time.Year;
 					cmdValues.Add(year);
-					IIAPjCmdValueSetOther month;
+					IIAPjCmdValueSetOther month = new IIAPjCmdValueSetOther();
 					month.Type = 1;
 					month.Value = time.Month;
 					cmdValues.Add(month);
-					IIAPjCmdValueSetOther date;
+					IIAPjCmdValueSetOther date = new IIAPjCmdValueSetOther();
 					date.Type = 1;
 					date.Value = time.Day;
 					cmdValues.Add(date);
-					IIAPjCmdValueSetOther hour;
+					IIAPjCmdValueSetOther hour = new IIAPjCmdValueSetOther();
 					hour.Type = 1;
 					hour.Value = time.Hour;
 					cmdValues.Add(hour);
-					IIAPjCmdValueSetOther minute;
+					IIAPjCmdValueSetOther minute = new IIAPjCmdValueSetOther();
 					minute.Type = 1;
 					minute.Value = time.Minute;
 					cmdValues.Add(minute);
-					IIAPjCmdValueSetOther second;
+					IIAPjCmdValueSetOther second = new IIAPjCmdValueSetOther();
 					second.Type = 1;
 					second.Value = time.Second;
 					cmdValues.Add(second);
@@ -305,13 +304,13 @@ namespace LorviZa.ViewModels.Projector
 					{
 						List<IIAPjCmdValueSetOther> cmdValues2 = new List<IIAPjCmdValueSetOther>();
 						string commandName2 = $"GRID NUMBER PC{storageType}";
-						IIAPjCmdValueSetOther gridHor;
+						IIAPjCmdValueSetOther gridHor = new IIAPjCmdValueSetOther();
 						gridHor.Type = 1;
 						// The projector takes the number of grid points, which is one more than
 						// the panel's count of grid cells. For example, 16 cells send 17.
 						gridHor.Value = pjGridPage.dispOpeHorGridCount+1;
 						cmdValues2.Add(gridHor);
-						IIAPjCmdValueSetOther gridVer;
+						IIAPjCmdValueSetOther gridVer = new IIAPjCmdValueSetOther();
 						gridVer.Type = 1;
 						gridVer.Value = pjGridPage.dispOpeVerGridCount+1;
 						cmdValues2.Add(gridVer);
@@ -365,7 +364,7 @@ namespace LorviZa.ViewModels.Projector
 			{
 				var storeFileName = $"manual_Geo_{SaveInIndex}.obj";
 				_gridCalcNative.GridManager_SetGeoFilePath(_gridCalcHandle, ProjectManager.GetInstance().GetObjectSpace(_baseObject) + storeFileName);
-				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 				if (controller is not null && controller.iiaPjDevice is not null)
 				{
@@ -398,7 +397,7 @@ namespace LorviZa.ViewModels.Projector
 			int ret = -1;
 			ProgressBarWindow.ShowDialog(null, () =>
 			{
-				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+				var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
 				if (controller is not null && controller.iiaPjDevice is not null)
 				{

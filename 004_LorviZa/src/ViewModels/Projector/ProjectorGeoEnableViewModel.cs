@@ -12,6 +12,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using GarvoLio = LorviZa.Model;
+using LorviZa.IntegratedImageAdjust;
 
 
 namespace LorviZa.ViewModels.Projector
@@ -109,7 +110,7 @@ namespace LorviZa.ViewModels.Projector
                     bool find = false;
                     foreach (AdjustData adjustData in data.AdjustInfo.WarpHistoryList[i].AdjustDataList)
                     {
-                        if (adjustData.AdjustDataType == AdjustDataTypes.Warp)
+                        if (adjustData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             _data[i] = (WarpAdjustData)adjustData;
                             find = true;
@@ -119,7 +120,7 @@ namespace LorviZa.ViewModels.Projector
 
                     if (!find)
                     {
-                        _data[i].AdjustDataType = AdjustDataTypes.Warp;
+                        _data[i].AdjustDataType = AdjustDataTypes.WarpData;
                         data.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(_data[i]);
                     }
 
@@ -128,7 +129,7 @@ namespace LorviZa.ViewModels.Projector
 
             // The controller is looked up per object, so it must be refreshed whenever the shown
             // object changes, before any device call.
-            _controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, StrObjId);
+            _controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, StrObjId);
 
         }
 
@@ -217,7 +218,7 @@ namespace LorviZa.ViewModels.Projector
             if ((_controller.iiaPjDevice != null) && ((uint)IIAMaskQpdOffType.IIA_MASKQPD_OFF_USE == _controller.iiaPjDevice.RmiaModelInfo.GeoMaskQpdOff))
             {
                 QPDVisibility = Visibility.Visible;
-                valueSet = _controller!.GetCustomCommand(VisualProtocolTypes.Pjlink, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE");
+                valueSet = _controller!.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE");
                 if (!string.IsNullOrEmpty(valueSet?.valueName))
                 {
                     // Any nonzero index reads as on.
@@ -380,7 +381,7 @@ namespace LorviZa.ViewModels.Projector
                         IIAPjCmdValueSet setVal = new();
                         setVal.valueIdx = IsGeoQPD ? 1 : 0;
 
-                        _controller.SetCustomCommand(VisualProtocolTypes.Pjlink, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", setVal);
+                        _controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE", setVal);
                     }
 
                     break;

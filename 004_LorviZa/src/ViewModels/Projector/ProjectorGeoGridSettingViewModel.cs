@@ -9,19 +9,16 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Custom;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.SettingConfigurations;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Projector;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
-using Wpf.Ui.Input;
 
 namespace LorviZa.ViewModels.Projector
 {
@@ -720,7 +717,7 @@ namespace LorviZa.ViewModels.Projector
                     bool isdata = false;
                     foreach (var item in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (item.AdjustDataType == AdjustDataTypes.Warp)
+                        if (item.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             adjustData = (WarpAdjustData)item;
                             isdata = true;
@@ -729,7 +726,7 @@ namespace LorviZa.ViewModels.Projector
                     }
                     if (!isdata)
                     {
-                        adjustData.AdjustDataType = AdjustDataTypes.Warp;
+                        adjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(adjustData);
                     }
                 }
@@ -746,7 +743,7 @@ namespace LorviZa.ViewModels.Projector
                         bool isdata = false;
                         foreach (var item in project.AdjustInfo.WarpHistoryList[store.SaveInIndex - 1].AdjustDataList)
                         {
-                            if (item.AdjustDataType == AdjustDataTypes.Warp)
+                            if (item.AdjustDataType == AdjustDataTypes.WarpData)
                             {
                                 adjustData = (WarpAdjustData)item;
                                 isdata = true;
@@ -755,7 +752,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         if (!isdata)
                         {
-                            adjustData.AdjustDataType = AdjustDataTypes.Warp;
+                            adjustData.AdjustDataType = AdjustDataTypes.WarpData;
                             project.AdjustInfo.WarpHistoryList[store.SaveInIndex - 1].AdjustDataList.Add(adjustData);
                         }
                     }
@@ -779,7 +776,7 @@ namespace LorviZa.ViewModels.Projector
                 _data = GetGeoWarpAdjData();
 
                 // プロジェクターコントローラーを取得する
-                if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, _projectId) is ProjectorController controller)
+                if(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId) is ProjectorController controller)
                 {
                     var store = App.GetService<ProjectorGeoEnableViewModel>();
                     if (store != null)
@@ -968,7 +965,7 @@ namespace LorviZa.ViewModels.Projector
                     {
                         if (item.PropertyName == nameof(IsSquare))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 IsSquare = item.OldValue.BoolValue;
                             }
@@ -979,7 +976,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         else if (item.PropertyName == nameof(GridNumHor))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 GridNumHor = item.OldValue.IntValue;
                             }
@@ -990,7 +987,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         else if (item.PropertyName == nameof(GridNumVer))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 GridNumVer = item.OldValue.IntValue;
                             }
@@ -1001,7 +998,7 @@ namespace LorviZa.ViewModels.Projector
                         }
                         else if (item.PropertyName == nameof(GridNumIdx))
                         {
-                            if (h.DataType == UndoOperationType.Undo)
+                            if (h.DataType == HistoryType.Undo)
                             {
                                 GridNumIdx = item.OldValue.IntValue;
                             }
@@ -1014,7 +1011,7 @@ namespace LorviZa.ViewModels.Projector
 
                     // Detailed grid data is restored only on undo. On redo the panel is left to
                     // rebuild from the new counts.
-                    if (h.DataType == UndoOperationType.Undo)
+                    if (h.DataType == HistoryType.Undo)
                     {
                         ProjectorGeoAdjustGridPanel? geoAdjustGridPanel = App.GetService<ProjectorGeoAdjustGridPanel>();
                         if (geoAdjustGridPanel != null)

@@ -27,7 +27,6 @@ using System.Windows.Resources;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Views.Dialogs;
 using LorviZa.Views.Pages.Projector;
 using System.Windows.Controls;
 using static LorviZa.Views.Pages.Projector.ProjectorGeoAdjustGridPanel;
@@ -215,7 +214,7 @@ namespace LorviZa.ViewModels.Projector
 				bool blnDataExist = false;
 				foreach (LorviZa.Model.AdjustData data in d.AdjustInfo.WarpHistoryList[d.AdjustInfo.GeoSaveInIndex].AdjustDataList)
 				{
-					if (data.AdjustDataType == AdjustDataTypes.Geo)
+					if (data.AdjustDataType == AdjustDataTypes.WarpData)
 					{
 						// Only the first Geo entry in the slot is used; any later Geo entries are
 						// ignored.
@@ -228,7 +227,7 @@ namespace LorviZa.ViewModels.Projector
 				// edits are saved into that slot.
 				if (!blnDataExist)
 				{
-					_data.AdjustDataType = AdjustDataTypes.Geo;
+					_data.AdjustDataType = AdjustDataTypes.WarpData;
 					d.AdjustInfo.WarpHistoryList[d.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
 				}
 				// Stays true until every property and the panel have been set from _data, so none
@@ -267,7 +266,7 @@ namespace LorviZa.ViewModels.Projector
 			}
 			// The controller is looked up even when the object is not a projector and may be null.
 			// Every send checks it first.
-			_controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, strObjId) as LorviZa.Controller.ProjectorController;
+			_controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, strObjId) as LorviZa.Controller.ProjectorController;
 		}
 		#endregion
 		#region Private Functions
@@ -311,7 +310,7 @@ namespace LorviZa.ViewModels.Projector
 						{
 							IIAPjCmdValueSet setValue = new IIAPjCmdValueSet();
 							setValue.valueIdx = 4;
-							_controller.SetCustomCommand(VisualProtocolTypes.PJLink2, "ASPECT", "ASPECT", setValue);
+							_controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT", setValue);
 						}
 					}
 					if (panel != null)
@@ -672,7 +671,7 @@ namespace LorviZa.ViewModels.Projector
 					{
 						if (v.PropertyName == nameof(IsShowAspectRatio))
 						{
-							if (history.DataType == UndoRedoDataTypes.Undo)
+							if (history.DataType == HistoryType.Undo)
 							{
 								// Restoring a value goes through the property setter, so
 								// OnPropertyChanged runs again. It resends the aspect command,
@@ -686,7 +685,7 @@ namespace LorviZa.ViewModels.Projector
 						}
 						else if (v.PropertyName == nameof(AspectRatioIdx))
 						{
-							if (history.DataType == UndoRedoDataTypes.Undo)
+							if (history.DataType == HistoryType.Undo)
 							{
 								AspectRatioIdx = v.OldValue.IntValue;
 							}

@@ -28,7 +28,6 @@ using Size = System.Windows.Size;
 using Image = System.Windows.Controls.Image;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using ArrowPolygon = LorviZa.Controls.ArrowPolygon;
 using System;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using System.Linq;
@@ -36,6 +35,7 @@ using System.Windows.Media;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.Projector
 {
@@ -204,7 +204,7 @@ namespace LorviZa.ViewModels.Projector
             this._pjObjId = strObjId;
             // ProjectorObject取得
             _projectorObject = IIAController.Controller.MasterDataManager.Default.GetObject(strObjId) as ProjectorObject;
-            _pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECTOR, _projectorObject?.ObjId) as ProjectorController;
+            _pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectorObject?.ObjId) as ProjectorController;
 
             if (_pjController == null)
             {
@@ -477,7 +477,7 @@ namespace LorviZa.ViewModels.Projector
         public MaskAdjustData ConvertToMaskAdjustData(IIAMaskData iIAMaskData, bool isEnabled)
         {
             MaskAdjustData temp = new MaskAdjustData();
-            temp.AdjustDataType = AdjustDataTypes.Mask;
+            temp.AdjustDataType = AdjustDataTypes.MaskAdjustData;
             temp.IsInitLine = true;
             temp.MaskSetting.Enable = isEnabled;
             temp.MaskSetting.QPD = IsQPDOn;
@@ -622,7 +622,7 @@ namespace LorviZa.ViewModels.Projector
                 }
                 _pjController.ImportMaskLine((PjStorageType)SaveInIndex, lineMaskInfoList, isLineEnable, isLineInvert);
                 // The valueIdx is the same 1-based slot the picture and lines were stored in.
-                _pjController.SetCustomCommand(VisualProtocolTypes.PANA_ASCII,
+                _pjController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                     "BLANKING", "CUSTOM MASKING",
                     new IIAPjCmdValueSet { valueIdx = SaveInIndex });
             }

@@ -3,22 +3,15 @@ using System;
 using System.Threading.Tasks;
 using LorviZa.Common;
 using LorviZa.Controller;
-using LorviZa.Controller.ProjectorEdgeBlendingController;
-using LorviZa.Interface;
-using LorviZa.Mark;
+using static LorviZa.Controller.ProjectorEdgeBlendingController;
 using LorviZa.Model;
-using LorviZa.Resources;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Common.Popups;
-using LorviZa.ViewModels.Dialog;
 using LorviZa.Views;
-using LorviZa.Views.Component.MultipleImportMark;
-using LorviZa.Views.UserControls;
 using LorviZa.Views.Windows;
 using Form = System.Windows.Forms.Form;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
-using LorviZa.ViewModels.Common.PopupChildViews;
 
 namespace LorviZa.ViewModels.ProjectorOnsite
 {
@@ -678,7 +671,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                 var edgeBlendingCommand = new ProjectorEdgeBlendingCommand()
                 {
                     commandCode = SEND_CODE,
-                    commandType = ProjectorEdgeBlendingCommandType.EdgeBlend,
+                    commandType = ProjectorEdgeBlendingCommandType.EdgeBlending,
                     edgeBlendData = _ebAdjustData
                 };
 

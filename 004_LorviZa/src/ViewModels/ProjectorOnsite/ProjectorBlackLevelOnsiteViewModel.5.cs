@@ -6,38 +6,13 @@ using System.Windows;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using LorviZa.Common;
-using LorviZa.Common.ColorUniformityTable;
-using LorviZa.Common.ColorUniformityTableForRubber;
 using LorviZa.Common.CommonEnum;
-using LorviZa.Common.DataManager;
 using LorviZa.Controller;
-using LorviZa.Dao.Converter;
-using LorviZa.Dao.DaoFactory;
-using LorviZa.Dao.Props;
-using LorviZa.Destination;
-using LorviZa.Dialogs.Messages;
-using LorviZa.Mapper;
 using LorviZa.Model;
-using LorviZa.Model.Domain;
-using LorviZa.Model.Event;
-using LorviZa.Model.Event.ProjectorOnsite;
 using LorviZa.Models;
-using LorviZa.Models.EnumData;
-using LorviZa.Pages;
-using LorviZa.Pages.Models;
-using LorviZa.Port;
-using LorviZa.Properties;
-using LorviZa.Resources.DisplayMessageManager;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.ControllerOnsite;
-using LorviZa.ViewModels.Navigation;
-using LorviZa.ViewModels.Panel;
-using LorviZa.ViewModels.Popup;
-using LorviZa.ViewModels.Status;
-using LorviZa.Views.Panels;
 using LorviZa.Views.Windows;
-using static LorviZa.Common.CommonEnum.ProjectorOnsiteCommonEnum;
 
 namespace LorviZa.ViewModels.ProjectorOnsite
 {
@@ -599,6 +574,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         #endregion
 
         #region Onsite flags
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         /// <summary>
         /// Changing either flag also raises change notification for IsBlackBorderColorEnable, which
         /// depends on both.
@@ -616,19 +592,23 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         public bool _patternChecked;
+#endif
         #endregion
 
 
         #region Marker screen data
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         [ObservableProperty]
         public bool _isShowMarker;
 
         [ObservableProperty]
         public bool _isEnableMarker;
+#endif
         #endregion
 
 
         #region Edge blending mode data
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.cs
         [ObservableProperty]
         public int _edgeBlendingIdx;
 
@@ -640,6 +620,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
         [ObservableProperty]
         public int _modeSelectIndex;
+#endif
         #endregion
     }
 }

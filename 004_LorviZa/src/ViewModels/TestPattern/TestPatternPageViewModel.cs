@@ -1,14 +1,9 @@
 using LorviZa.Controller;
-using LorviZa.Core.Logs;
 using LorviZa.Models;
-using LorviZa.Models.TestPattern;
 using LorviZa.Service;
-using LorviZa.Telnet;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Controller;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.TestPattern;
-using LorviZa.Views.Common;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;
@@ -24,19 +19,13 @@ using Bitmap = System.Drawing.Bitmap;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.PowerSupply;
 using static LorviZa.Controller.ProjectManager;
-using LorviZa.ViewModels.TemperatureMonitoring;
 using Newtonsoft.Json.Linq;
 using Microsoft.Extensions.Logging;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using System.CodeDom;
-using LorviZa.ViewModels.FourCorners;
-using LorviZa.Controller.Interfaces;
 using System.Reflection.Emit;
-using static LorviZa.ViewModels.Common.CommonItemAttributeUtils;
-using LorviZa.ViewModels.RemoteControl;
 
 namespace LorviZa.ViewModels.TestPattern
 {
@@ -374,7 +363,7 @@ namespace LorviZa.ViewModels.TestPattern
             // may come back null, so a single id can drive one, both or neither.
             var lFmpController = this.GetFmpControllerByOutput(deviceObjectId);
             int lIndex = this.GetFmpOutputIndex(deviceObjectId);
-            ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, deviceObjectId) as ProjectorController;
+            ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
 
             // The CustomPattern names come only from the FMP list, and each maps to a fixed third
             // argument: "CustomPattern 0" to 2, and 1, 2, 3 to 3, 4, 5. These names never reach
@@ -416,7 +405,7 @@ namespace LorviZa.ViewModels.TestPattern
                 {
                     lTasks.Add(Task.Run(() =>
                     {
-                        ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, lDeviceId) as ProjectorController;
+                        ProjectorController? lPjController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, lDeviceId) as ProjectorController;
                         lPjController?.SetTestPattern("OFF");
                     }));
                 }
@@ -469,7 +458,7 @@ namespace LorviZa.ViewModels.TestPattern
             // still sent with number 0.
             int lNo = 0;
 
-            ProjectorController? lFmpController = ProjectManager.GetInstance().GetController(ControllerType.PROJECTOR, deviceObjectId) as ProjectorController;
+            ProjectorController? lFmpController = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, deviceObjectId) as ProjectorController;
 
             if(null != lFmpController)
             {

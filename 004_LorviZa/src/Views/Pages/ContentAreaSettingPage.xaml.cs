@@ -7,14 +7,12 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio.Data;
 using LorviZa.Common;
-using LorviZa.Common.Events;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
-using LorviZa.Views.Contents;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Common;
 using Wpf.Ui.Controls;
@@ -51,7 +49,7 @@ public partial class ContentAreaSettingPage : UiPage, IDisposable
         var pj = contents.PjLayoutInfo;
         // An aligned layout is drawn once as aligned, each layout is trimmed to one device slot,
         // and then the layout is switched to Free for good.
-        if (pj.LayoutType == PjLayoutTypes.Align)
+        if (pj.LayoutType == PjLayoutTypes.Aligned)
         {
             // The global flag stays true only while the aligned drawing data is built and sent.
             CommonGlobal.IsAlignLayoutType = true;

@@ -1,5 +1,4 @@
 using LorviZa.Service;
-using LorviZa.UnityLib;
 using LorviZa.ViewModels;
 using System;
 using System.Linq;
@@ -14,6 +13,7 @@ using Wpf.Ui.Common.Interfaces;
 using Wpf.Ui.Mvvm.Contracts;
 using Wpf.Ui.Mvvm.Services;
 using LorviZa.Services;
+using LorviZa.UnityLib;
 using LorviZa.IntegratedImageAdjust;
 
 #nullable disable

@@ -3,12 +3,9 @@ using IIAController.Controller;
 using GarvoLio;
 using LorviZa.Controls;
 using LorviZa.Models;
-using LorviZa.Models.Notifiers;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Models;
-using LorviZa.Views.SubViews;
 using System;
 using System.Buffers.Text;
 using System.Collections.ObjectModel;
@@ -29,7 +26,6 @@ using Wpf.Ui.Controls;
 using Cursor = System.Windows.Input.Cursor;
 using Cursors = System.Windows.Input.Cursors;
 using Ellipse = System.Windows.Shapes.Ellipse;
-using InputController = IIAController.Controller.InputController;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using UserControl = System.Windows.Controls.UserControl;
 using Point = System.Windows.Point;
@@ -200,7 +196,7 @@ namespace LorviZa.Views.Pages
                     // Stride can exceed width*4 because rows may be padded, so the native blend is
                     // given the stride.
                     int stride = bitmapData.Stride;
-                    _ = new OpencvUtilController().PolygonMaskBlend(bitmapData.Scan0, width, height, stride, rect.Item4, gradation);
+                    new OpencvUtilController().PolygonMaskBlend(bitmapData.Scan0, width, height, stride, rect.Item4, gradation);
 
                     // The bits are unlocked before conversion so the bitmap is readable again by
                     // managed code.
@@ -367,7 +363,7 @@ namespace LorviZa.Views.Pages
                     BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
                     int stride = bitmapData.Stride;
-                    _ = new OpencvUtilController().EllipseMaskBlend(bitmapData.Scan0, bitmapWidth, bitmapHeight, stride, gradation);
+                    new OpencvUtilController().EllipseMaskBlend(bitmapData.Scan0, bitmapWidth, bitmapHeight, stride, gradation);
 
                     bitmap.UnlockBits(bitmapData);
                     m_currentellipse.Fill = new ImageBrush(ConvertBitmapToBitmapSource(bitmap));

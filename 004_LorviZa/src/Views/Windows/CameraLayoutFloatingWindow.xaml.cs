@@ -1,11 +1,9 @@
 using CommunityToolkit.Mvvm.Messaging;
-using HELPER.Tools.language;
 using IIAController.Controller;
 using LorviZa.Common;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Services;
-using LorviZa.Services.Interface;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -1456,7 +1454,7 @@ namespace LorviZa.Views.Windows
             }
             catch (Exception ex)
             {
-                Log.Error("CameraLayoutFloatingWindow.UpdateSubWinSizeAndPos.Error" + ex.Message);
+                Utilities.LogUtils.Error("CameraLayoutFloatingWindow.UpdateSubWinSizeAndPos.Error" + ex.Message);
             }
         }
 

@@ -23,8 +23,6 @@ using Point = System.Windows.Point;
 using static LorviZa.Views.Pages.Contents.ContentsCursorPanel;
 using LorviZa.ViewModels;
 using Size = System.Windows.Size;
-using static LorviZa.ViewModels.Contents.ContentsCursorViewModel;
-using LorviZa.Views.Windows.AlertWindow;
 using Newtonsoft.Json.Linq;
 
 namespace LorviZa.Views.Windows
@@ -138,7 +136,7 @@ namespace LorviZa.Views.Windows
                         MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_CursorOutOfAreaErrorCode);
                         break;
                     default:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                 }
 

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Wpf = Wpf.Ui.Controls;
 using System.Windows.Media;
-using IIAController.Data;
-using IIAController.Util;
 using GarvoLio.Data;
 using System.Linq;
 using log4net;
@@ -19,11 +17,9 @@ using System.Windows.Input;
 using LorviZa.ViewModels.Contents;
 using LorviZa.Controller;
 using System.Drawing;
-using IIAService.Logger;
 using Font = System.Drawing.Font;
 using Point = System.Windows.Point;
 using Brushes = System.Windows.Media.Brushes;
-using LorviZa.UserControls;
 using System.Windows.Documents;
 using LorviZa.Views.Pages.Contents;
 
@@ -31,6 +27,7 @@ namespace LorviZa.Views.Windows
 {
     public partial class SimFmpContentsCursorFloatingWindow : Window
     {
+#if false // duplicate piece: the copy built is in SimFmpContentsCursorFloatingWindow.7.xaml.cs
         enum CursorActionMode
         {
             CursorActionMode_NONE,
@@ -39,6 +36,7 @@ namespace LorviZa.Views.Windows
             CursorActionMode_PenMiddleButton,
             CursorActionMode_PenRightButton,
         }
+#endif
 
         /// <summary>
         /// Converts a keyboard step in projector pixels into layout-canvas units for the projector
@@ -201,7 +199,7 @@ namespace LorviZa.Views.Windows
                     // These codes and any unknown code show the generic "not completed" text
                     // rather than a coded error dialog.
                     case 2003:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                     case 2004:
                         // 2004	D_GeoCorrectErrorCode	幾何補正処理に失敗した
@@ -224,11 +222,11 @@ namespace LorviZa.Views.Windows
                         break;
 
                     case 2102:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
 
                     case 2103:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
 
                     case 2104:
@@ -242,7 +240,7 @@ namespace LorviZa.Views.Windows
                         break;
 
                     default:
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                 }
             }

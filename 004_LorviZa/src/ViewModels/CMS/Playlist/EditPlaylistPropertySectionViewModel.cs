@@ -5,7 +5,6 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.CMS.MediaLibrary;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.PlayList;
 using System;
@@ -520,7 +519,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
             // previous item.
             switch (type)
             {
-                case MediaContentTypes.Video:
+                case MediaContentTypes.MediaContent_Video:
                     DurationNotInput = false;
                     RgbNotInput = false;
                     isImage = false;
@@ -532,7 +531,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     RgbNotInput = true;
                     isImage = false;
                     break;
-                case MediaContentTypes.Image:
+                case MediaContentTypes.MediaContent_Image:
                     DurationNotInput = true;
                     isImage = true;
                     InOutNotInput = false;

@@ -6,8 +6,6 @@ using GarvoLio.Data;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Service;
-using LorviZa.Service.AClient;
-using LorviZa.Service.Command;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views;
@@ -233,7 +231,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                                 if (item.IsConnectionDrServer == 1)
                                 {
                                     FmpController fmp = (FmpController)ProjectManager.GetInstance()
-                                                                .GetController(ProjectManager.ControllerType.Fmp, item.FmpObj.ObjId);
+                                                                .GetController(ProjectManager.ControllerType.FmpController, item.FmpObj.ObjId);
                                                               
                                     if (FmpHelper.DRServerCommandCheck())
                                     {
@@ -805,7 +803,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
           // and marked as failed.
           if (timerFmpConnectionCollection.FirstOrDefault(item => item.FmpObj?.ObjId == fmpId) == null)//filter timer connection
           {
-            FmpController? fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, FmpModelsCollection[i].FmpObj.ObjId) as FmpController;
+            FmpController? fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, FmpModelsCollection[i].FmpObj.ObjId) as FmpController;
             // send a DR command to disconnect from the DR server
             if (fmpController != null)
             {
@@ -1147,7 +1145,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         {
           if (item.IsConnectionDrServer != 1)
           {
-            FmpController fmp = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Fmp, item.FmpObj.ObjId);
+            FmpController fmp = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, item.FmpObj.ObjId);
             DeviceParam TargetDevice = FmpHelper.FindTargetFmpByIp(item.Ip, Count, ReceivedParamArray);
             // A nonzero gobalAddr is how a player is recognised as registered on the distribution
             // server. Until it appears, TryNumber keeps counting.

@@ -5,7 +5,6 @@ using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Utilities.LogModule;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.CMS.CMSControls;
 using System;
@@ -13,7 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels.CMS.Playlist
 {

@@ -1,10 +1,10 @@
+using LorviZa.SingletonModel;
 namespace LorviZa.ViewModels.CMS.Schedule
 {
     using CommunityToolkit.Mvvm.ComponentModel;
     using CommunityToolkit.Mvvm.Input;
     using CommunityToolkit.Mvvm.Messaging;
     using LorviZa.Model;
-    using LorviZa.SingletonModel;
     using LorviZa.Utilities;
     using LorviZa.ViewModels.Common;
     using LorviZa.ViewModels.Messager;

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
@@ -17,6 +16,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using MediaColor = System.Windows.Media.Color;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.CMS.Schedule
 {

@@ -12,11 +12,11 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.SingletonModel;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.CMS.Schedule
 {

@@ -7,17 +7,15 @@ using System.Collections.Generic;
 using System.Linq;
 using LorviZa.Controls;
 using LorviZa.ViewModels.Camera;
-using LorviZa.Controllers;
-using LorviZa.Views.Pages.Controls;
 using Wpf.Ui.Controls;
 using LorviZa.Services;
 using GarvoLio.Data;
-using GarvoLio.Controller;
 using LorviZa.Utilities;
 using System.Windows.Threading;
 using static LorviZa.ViewModels.Camera.FilterOptionPageViewModel;
 using LorviZa.Model;
 using IIAController;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.Views.Pages.Camera
 {

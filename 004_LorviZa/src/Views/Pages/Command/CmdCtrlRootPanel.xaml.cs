@@ -1,9 +1,7 @@
 using LorviZa.Controls;
-using LorviZa.Enums;
 using LorviZa.Services;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
-using LorviZa.ViewModels.Calibrate;
 using LorviZa.ViewModels.Contents;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -11,12 +9,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using LorviZa.ViewModels.Command;
 using LorviZa.Controller;
-using LorviZa.GlobalConsts;
 using LorviZa.Models;
-using LorviZa.Extensions;
 using System.Linq;
 using LorviZa.Views.Windows;
 using Wpf.Ui.Controls;
+using System;
+using System.Collections.Generic;
+using LorviZa.Extensions;
 using TabControl = System.Windows.Controls.TabControl;
 
 

@@ -1,4 +1,3 @@
-using LorviZa.Extensions;
 using LorviZa.Models;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
@@ -9,6 +8,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using LorviZa.Extensions;
 
 namespace LorviZa.Views.Pages.Command
 {

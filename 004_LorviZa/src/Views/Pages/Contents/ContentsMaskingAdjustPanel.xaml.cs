@@ -5,12 +5,10 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
-using LorviZa.Contracts;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.BlendAdjust;
 using LorviZa.ViewModels.Contents;
 using LorviZa.Views.Windows;
 using System;
@@ -525,7 +523,7 @@ namespace LorviZa.Views.Pages.Contents
                 () =>
                 {
                     var cameraObject = (IIAController.Controller.MasterDataManager.Default.GetObject(cameraId)) as CameraObject;
-                    var cameraController = (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, cameraId)) as CameraController;
+                    var cameraController = (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraId)) as CameraController;
                     if (cameraObject == null)
                     {
                         DebugInfo.LogError("cameraObject is null");

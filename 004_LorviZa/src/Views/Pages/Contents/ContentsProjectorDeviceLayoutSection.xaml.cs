@@ -1,13 +1,10 @@
 using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using Newtonsoft.Json.Linq;
-using LorviZa.Constant;
 using LorviZa.Controller;
-using LorviZa.Infrastructure;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Properties;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Messager;
@@ -23,7 +20,6 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using Wpf.Ui.Controls;
 using DataFormats = System.Windows.DataFormats;
-using IContentsModel = LorviZa.Model.IContentsModel;
 using ListView = System.Windows.Controls.ListView;
 using ListViewItem = System.Windows.Controls.ListViewItem;
 using MenuItem = System.Windows.Controls.MenuItem;
@@ -212,7 +208,7 @@ namespace LorviZa.Views.Pages.Contents
                                     {
                                         if (_viewModel.AllProjectorList[i] is ProjectorObject projectorObject)
                                         {
-                                            ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, projectorObject.ObjId) as ProjectorController;
+                                            ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorObject.ObjId) as ProjectorController;
                                             if (projectorObject.ObjId.Equals(dataContext.DeviceID) == true)
                                             {
                                                 // Only the last two digits are shown, e.g. ObjNumId
@@ -363,7 +359,7 @@ namespace LorviZa.Views.Pages.Contents
             IIAPjCmdValueSet iIAPjCmd = new IIAPjCmdValueSet();
             ProgressBarWindow.ShowDialog(() =>
             {
-                ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceItem.DeviceID) as ProjectorController;
+                ProjectorController pc = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceItem.DeviceID) as ProjectorController;
                 if (pc != null)
                 {
                     // Geometry is sent only for stored indexes 3 to 5, mapped to PC1 to PC3;
@@ -428,7 +424,7 @@ namespace LorviZa.Views.Pages.Contents
                         {
                             iIAPjCmd.valueName = "ON";
                         }
-                        pc.SetCustomCommand(VisualProtocolTypes.Pana, "EDGE BLENDING", "EDGE BLENDING", iIAPjCmd);
+                        pc.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", iIAPjCmd);
                     }
                     if (_viewModel._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))
                     {

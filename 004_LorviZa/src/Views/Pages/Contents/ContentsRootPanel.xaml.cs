@@ -12,26 +12,20 @@ using LorviZa.Common;
 using LorviZa.Models;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Shape;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using static LorviZa.Utilities.Utilities;
 using static LorviZa.Utilities.ContourUtil;
 using System.Windows.Resources;
-using LorviZa.VO;
 using System.Drawing;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
-using LorviZa.Model.ContentsCreate;
-using LorviZa.Resource.Strings;
 using IIAController.Controller;
 using ContentsOutlineObject = LorviZa.Model.ContentsOutlineObject;
-using LorviZa.Views.Common;
+using LorviZa.Views.Pages;
 using System.Media;
-using LorviZa.Model.PJNW;
-using LorviZa.Models.RoiPien;
-using static LorviZa.ViewModels.Utilities.MainUtil;
 using Wpf.Ui.Controls;
+using LorviZa.ViewModels;
 
 namespace LorviZa.Views.Pages.Contents {
     /// <summary>
@@ -107,7 +101,7 @@ namespace LorviZa.Views.Pages.Contents {
         public void MovePjlayoutItemUp(DeviceInfoItem deviceInfo) {
             //repeat if the same
             //IIA-20547 B024-【中-コンテンツ作成】プロジェクター30台登録済みマスターに対して上下の矢印をクリックしたときに台数が重複する事象が複数回発生する
-            foreach (Object panel in SketchpadProjectorLayout.Children) {
+            foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();
                 if (panel is RectLayoutLandScape rectLayout) {
@@ -145,7 +139,7 @@ namespace LorviZa.Views.Pages.Contents {
 
         //Layout上下移動
         public void MovePjlayoutItemDown(DeviceInfoItem deviceInfo) {
-            foreach (Object panel in SketchpadProjectorLayout.Children) {
+            foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();
                 if (panel is RectLayoutLandScape rectLayout) {
@@ -178,7 +172,7 @@ namespace LorviZa.Views.Pages.Contents {
 
         //Layout登録解除
         public void PjlayoutItemUnregister(DeviceInfoItem deviceInfo) {
-            foreach (Object panel in SketchpadProjectorLayout.Children) {
+            foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();
                 if (panel is RectLayoutLandScape rectLayout) {
@@ -340,7 +334,7 @@ namespace LorviZa.Views.Pages.Contents {
                                     });
                                 }
 
-                                if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Normal)
+                                if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape)
                                 {
                                     for (int _i = 0; _i < SketchpadProjectorLayout.Children.Count; _i++)
                                     {
@@ -350,7 +344,7 @@ namespace LorviZa.Views.Pages.Contents {
                                             SketchpadProjectorLayout.Children.Remove(panel);
                                         }
                                     }
-                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Normal;
+                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape;
                                     var rectLayoutLandScape = new RectLayoutLandScape(vm)
                                     {
                                         LayoutType = 2,
@@ -362,7 +356,7 @@ namespace LorviZa.Views.Pages.Contents {
                                     Canvas.SetLeft(rectLayoutLandScape, pjLayoutViewModelList[i].Left);
                                     SketchpadProjectorLayout.Children.Add(rectLayoutLandScape);
                                 }
-                                else if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Rotation180)
+                                else if (_viewModel.contents.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
                                 {
                                     for (int _i = 0; _i < SketchpadProjectorLayout.Children.Count; _i++)
                                     {
@@ -372,7 +366,7 @@ namespace LorviZa.Views.Pages.Contents {
                                             SketchpadProjectorLayout.Children.Remove(panel);
                                         }
                                     }
-                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Rotation180;
+                                    vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped;
                                     var rectLayoutLandScape = new RectLayoutLandScape(vm)
                                     {
                                         LayoutType = 2,
@@ -462,7 +456,7 @@ namespace LorviZa.Views.Pages.Contents {
                                         BtnDelCommand = new RelayCommand<string>(vm.OnBtnDelClick),
                                     });
                                 }  
-                                vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.Normal;
+                                vm.OrientationModeSelectIndex = ContentsOutlineObject.Layout_RenderingModeListMode.LandScape;
                                 var rectLayoutLandScape = new RectLayoutSimple(vm)
                                 {
                                     LayoutType = 2,

@@ -1,12 +1,8 @@
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Messages;
-using LorviZa.ModelProviders;
 using LorviZa.Service;
-using LorviZa.Settings;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Extensions;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
@@ -24,7 +20,6 @@ using log4net;
 using System.Windows.Media;
 using static LorviZa.Controller.ProjectManager;
 using Wpf.Ui.Controls;
-using LorviZa.Mementos;
 using LorviZa.Model;
 using CommunityToolkit.Mvvm.Messaging;
 
@@ -140,7 +135,7 @@ namespace LorviZa.Views.Pages.Contents
                             var item = contentArea.CamLayoutInfo.CamLayoutList[i];
 
                             CameraController cameraController =
-                                ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                                ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
 
                             string outdir = string.Format("{0}\\{1}\\testK" +
                                 "\\" + "Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, i + 1);
@@ -247,7 +242,7 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         var item = contentArea.CamLayoutInfo.CamLayoutList[i];
                         CameraController cameraController =
-                            ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAMERA, item.CameraID) as CameraController;
+                            ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, item.CameraID) as CameraController;
 
                         string outdir = string.Format("{0}\\{1}\\testK" +
                             "\\" + "Cam{2:D3}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId, i + 1);

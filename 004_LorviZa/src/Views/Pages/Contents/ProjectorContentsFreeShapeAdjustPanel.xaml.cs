@@ -2,9 +2,7 @@ using Newtonsoft.Json.Linq;
 using LorviZa.Controller;
 using LorviZa.Models;
 using LorviZa.Model;
-using LorviZa.OfflineProcess;
 using LorviZa.ViewModels.Contents;
-using LorviZa.Views.Pages.Settings;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,10 +11,10 @@ using DrawingPoint = System.Drawing.Point;
 using LorviZa.Utilities;
 using System.Reflection.PortableExecutable;
 using Wpf.Ui.Controls;
+using System;
 
 namespace LorviZa.Views.Pages.Contents
 {
-    using static LorviZa.Controller.CommonController;
 
     /// <summary>
     /// ProjectorContentsFreeShapeAdjustPanel.xaml 的交互逻辑

@@ -6,7 +6,6 @@ using LorviZa.Controls;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Properties;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
@@ -21,6 +20,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Bitmap = System.Drawing.Bitmap;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Linq;
 
 namespace LorviZa.Views.Pages.FMP
 {
@@ -162,7 +165,7 @@ namespace LorviZa.Views.Pages.FMP
                             bool enable;
                             // BeforeData means an undo is being applied and OldValue is restored.
                             // Otherwise a redo applies NewValue.
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 enable = undoProperty.OldValue.BoolValue;
                             }
@@ -175,7 +178,7 @@ namespace LorviZa.Views.Pages.FMP
                             this.allEnable_tgSwitch.IsChecked = enable;
                             break;
                         case "SliderBrightness":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 this.viewModel.SliderBrightness = undoProperty.OldValue.IntValue;
                             }
@@ -185,7 +188,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             break;
                         case "ModeIdx":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 // Setting the combo index runs CbxMode_SelectionChanged. No new
                                 // history is added because the drop-down is not open.
@@ -205,7 +208,7 @@ namespace LorviZa.Views.Pages.FMP
                             BrightnessLinkedSymbolIcon_MouseLeftButtonDown(null, null);
                             break;
                         case "FilteringMethod":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 // Setting the combo index runs CbxMethod_SelectionChanged. No new
                                 // history is added because the drop-down is not open.
@@ -217,7 +220,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             break;
                         case "Strength":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 this.viewModel.Strength = undoProperty.OldValue.IntValue;
                             }
@@ -227,7 +230,7 @@ namespace LorviZa.Views.Pages.FMP
                             }
                             break;
                         case "BorderWidth":
-                            if (undoPropertyList.DataType == UndoUtils.DataType.BeforeData)
+                            if (undoPropertyList.DataType == HistoryType.Undo)
                             {
                                 this.viewModel.BorderWidth = undoProperty.OldValue.IntValue;
                             }
@@ -254,7 +257,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelChangeSelectionHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelChangeSelectionHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -284,7 +287,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelLayerUpHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelLayerUpHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -316,7 +319,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelLayerDownHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelLayerDownHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -348,7 +351,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelAddCustomPolygonHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelAddCustomPolygonHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -384,7 +387,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelChangeCustomPolygonEnableHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelChangeCustomPolygonEnableHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -422,7 +425,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelDeleteCustomPolygonHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelDeleteCustomPolygonHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -461,7 +464,7 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     // Reset以外
 
-                    if (undoFmpBlackLevelChangeColorsHistory.DataType == UndoUtils.DataType.BeforeData)
+                    if (undoFmpBlackLevelChangeColorsHistory.DataType == HistoryType.Undo)
                     {
                         // Before done.
 
@@ -528,7 +531,7 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     // Resetの時はSliderのValueChangedイベントで処理するのでここではSliderのValueのみセットする
 
-                    if (undoFmpBlackLevelChangeColorsHistory.DataType == UndoUtils.DataType.BeforeData)
+                    if (undoFmpBlackLevelChangeColorsHistory.DataType == HistoryType.Undo)
                     {
                         // Before done.
 
@@ -580,7 +583,7 @@ namespace LorviZa.Views.Pages.FMP
                     return 0;
                 }
 
-                if (undoFmpBlackLevelBatchChangePolygonsHistory.DataType == UndoUtils.DataType.BeforeData)
+                if (undoFmpBlackLevelBatchChangePolygonsHistory.DataType == HistoryType.Undo)
                 {
                     // Before done.
 
@@ -2598,7 +2601,7 @@ namespace LorviZa.Views.Pages.FMP
             else
             {
                 // An empty guid clears the mask selection on the panel.
-                this.fmpBlackLevelPanel.SetMaskSelected("");
+                this.fmpBlackLevelPanel.SetMaskSelected("", false);
             }
 
             // Undoに追加(DataGridをマウスで操作したときのみ)

@@ -15,7 +15,6 @@ using Point = System.Windows.Point;
 using System.Linq;
 using System.Collections.Generic;
 using MessageBox = System.Windows.MessageBox;
-using LorviZa.Properties;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 
@@ -384,12 +383,12 @@ namespace LorviZa.Views.Pages.FMP
             }
         }
 
-        private void Thumb_Add_Click(Object? sender, RoutedEventArgs? e)
+        private void Thumb_Add_Click(object? sender, RoutedEventArgs? e)
         {
             AddPointFromPoint("");
         }
 
-        private void Thumb_EnbaleBezier_Click(Object? sender, RoutedEventArgs? e)
+        private void Thumb_EnbaleBezier_Click(object? sender, RoutedEventArgs? e)
         {
             var menuHandler = new UndoFmpBLEnableBezier();
             //保存来自其他位置的曲线数据
@@ -621,7 +620,7 @@ namespace LorviZa.Views.Pages.FMP
                 // Handles are identified by their type, left or right, rather than by a guid,
                 // since there is only one shared pair.
                 undoHistory.MovedThumbGuid = null;
-                undoHistory.MovedThumbType = thumb == m_BezierPoint1.Thumb ? FmpBlackLevelSelectableElementType.BezierPoint_Left : FmpBlackLevelSelectableElementType.BezierPoint_Right;
+                undoHistory.MovedThumbType = thumb == m_BezierPoint1.Thumb ? FmpBlackLevelSelectableElementType.BezierPoint1 : FmpBlackLevelSelectableElementType.BezierPoint2;
                 undoHistory.OldPosition = _oldPosition;
                 undoHistory.NewPosition = position2;
 

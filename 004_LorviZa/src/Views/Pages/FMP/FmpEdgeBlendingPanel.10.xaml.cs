@@ -8,13 +8,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using LorviZa.Command;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.ViewModels.FMP;
-using LorviZa.ViewModels.Usecontrol;
 using LorviZa.Views.Windows;
 using System.Drawing;
 using Rectangle = System.Drawing.Rectangle;
@@ -22,10 +20,7 @@ using Point = System.Windows.Point;
 using Color = System.Windows.Media.Color;
 using PixelFormat = System.Windows.Media.PixelFormat;
 using IIAController.Controller;
-using LorviZa.Resources.Languages;
-using static LorviZa.Controller.LogController;
 using System.Windows.Threading;
-using Point2d = LorviZa.Service.Point2d;
 
 namespace LorviZa.Views.Pages.FMP
 {
@@ -614,7 +609,7 @@ namespace LorviZa.Views.Pages.FMP
                 }
 
                 // 消しゴムと描画の判定
-                if (_editMode == EditMode.Draw)
+                if (_editMode == EditMode.Fix)
                 {
                     controller.FixFmpEdgeBlendingImage(imageFolder, pointxy.ToArray(), pointxy.Count, false);
                 }

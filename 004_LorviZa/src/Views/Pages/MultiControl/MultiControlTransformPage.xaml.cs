@@ -1,8 +1,5 @@
-using LorviZa.Common.Utils;
 using LorviZa.Controls;
-using LorviZa.Resources.Localization;
 using LorviZa.Utilities;
-using LorviZa.Utilities.Command;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.MultiControl;
 using Wpf.Ui.Controls;
@@ -11,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using LorviZa.Models;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
 using System.Windows.Controls;
 
 namespace LorviZa.Views.Pages.MultiControl

@@ -9,18 +9,17 @@ using LorviZa.Views.Windows;
 using LorviZa.IntegratedImageAdjust;
 using System.Windows;
 using System.Windows.Controls;
+using System.Collections.Generic;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using IIA.Service;
 using LorviZa.Models;
-using LorviZa.ViewModels.Pages.CMS;
-using LorviZa.ViewModels.Services;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Common;
 using Wpf.Ui.Controls;
 using Wpf.Ui.Mvvm.Contracts;
+using System.Linq;
 namespace LorviZa.Views.Pages.Object
 {
     /// <summary>

@@ -1,10 +1,7 @@
 using LorviZa.Common;
-using LorviZa.Common.Helper;
 using LorviZa.Controls;
-using LorviZa.Converters;
 using LorviZa.Models;
 using LorviZa.ViewModels.Pages;
-using LorviZa.Views.Pages.Projector.Components;
 using System;
 using System.Diagnostics.Tracing;
 using System.IO.Packaging;
@@ -14,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Xml.Linq;
 using Wpf.Ui.Controls;
+using CommonEnum = LorviZa.Common.CommonEnum;
 using CheckBox = System.Windows.Controls.CheckBox;
 using Line = System.Windows.Shapes.Line;
 

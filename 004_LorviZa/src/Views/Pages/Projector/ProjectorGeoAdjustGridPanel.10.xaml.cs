@@ -1,14 +1,11 @@
 using LorviZa.Controller;
-using LorviZa.Helper;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
-using LorviZa.Resources.String;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.AutoAdjust;
-using LorviZa.Views.UserControl;
 using LorviZa.Views.Windows;
 using System;
 using System.Windows;
@@ -36,7 +33,7 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
         {
             return;
         }
-        ProjectorController? controller = ProjectManager.GetInstance().GetController(ControllerType.Projector, _projectId) as ProjectorController;
+        ProjectorController? controller = ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController;
         // Nothing is asked or reset unless the grid was edited by hand since the last save or
         // discard.
         if (controller != null && controller.IsManualGeoChanged)

@@ -14,7 +14,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Wpf.Ui.Controls;
-using static LorviZa.Common.CommonEnum;
+using LorviZa.Common.CommonEnum;
+using MenuItem = System.Windows.Controls.MenuItem;
+using LorviZa.Common.CommonEnum;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -17,8 +17,8 @@ using LorviZa.ViewModels;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Projector;
 using LorviZa.Views.Pages.Contents;
-using LorviZa.Views.SubWindows;
 using LorviZa.Views.Windows;
+using Messager = LorviZa.ViewModels.Messager;
 
 namespace LorviZa.Views.Pages.Projector
 {

@@ -3,6 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using LorviZa.Service;
+using System;
+using System.Collections.Generic;
 
 namespace LorviZa.Views.Pages.Projector
 {

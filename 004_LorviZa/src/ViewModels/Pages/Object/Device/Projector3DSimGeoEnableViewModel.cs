@@ -1,18 +1,14 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Utils;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.WarpAdjustHelper;
 using LorviZa.Views.Pages.Object.Device;
 using System;
 using System.Windows;
-using GarvoLio = LorviZa.Model;
 
 namespace LorviZa.ViewModels.Pages.Object.Device
 {
@@ -33,7 +29,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         [ObservableProperty]
         string _savedTime = "";
 
-        Model.WarpAdjustData[] _data = new GarvoLio.WarpAdjustData[3];
+        Model.WarpAdjustData[] _data = new Model.WarpAdjustData[3];
 
         UndoGeSaveIn undoHistory = new UndoGeSaveIn();
 
@@ -46,9 +42,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         {
             // Fresh objects are made on each load so data from an earlier object does not carry
             // over when GetObject finds nothing.
-            _data[0] = new GarvoLio.WarpAdjustData();
-            _data[1] = new GarvoLio.WarpAdjustData();
-            _data[2] = new GarvoLio.WarpAdjustData();
+            _data[0] = new Model.WarpAdjustData();
+            _data[1] = new Model.WarpAdjustData();
+            _data[2] = new Model.WarpAdjustData();
 
             StrObjId = strObjId;
 
@@ -63,11 +59,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         obj.AdjustInfo.WarpHistoryList[i] = new AdjustHistory();
 
                     bool bFind = false;
-                    foreach (GarvoLio.AdjustData data in obj.AdjustInfo.WarpHistoryList[i].AdjustDataList)
+                    foreach (Model.AdjustData data in obj.AdjustInfo.WarpHistoryList[i].AdjustDataList)
                     {
-                        if (data.AdjustDataType == AdjustDataTypes.WarpAdjustData)
+                        if (data.AdjustDataType == AdjustDataTypes.WarpData)
                         {
-                            _data[i] = (GarvoLio.WarpAdjustData)data;
+                            _data[i] = (Model.WarpAdjustData)data;
                             bFind = true;
                             break;
                         }
@@ -76,14 +72,14 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     // history so that later edits are kept.
                     if (!bFind)
                     {
-                        _data[i].AdjustDataType = AdjustDataTypes.WarpAdjustData;
+                        _data[i].AdjustDataType = AdjustDataTypes.WarpData;
                         obj.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(_data[i]);
                     }
                 }
 
                 // The slot index is taken from GeoSaveInIndex, while SaveInIndex below is one
                 // higher; 0 means correction is off and 1 to 3 name slots 0 to 2.
-                Model.WarpAdjustData nameData = obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList[0] as GarvoLio.WarpAdjustData;
+                Model.WarpAdjustData nameData = obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList[0] as Model.WarpAdjustData;
                 if (nameData != null && nameData.IsGeoEnable == 1)
                 {
                     SaveInIndex = obj.AdjustInfo.GeoSaveInIndex + 1;

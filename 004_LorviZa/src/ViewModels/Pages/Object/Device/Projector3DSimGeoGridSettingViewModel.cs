@@ -833,7 +833,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     bool exists = false;
                     foreach (var d in output.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (d.AdjustDataType == AdjustDataTypes.Warp)
+                        if (d.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             // The first Warp entry is used and later ones are ignored.
                             data = (WarpAdjustData)d;
@@ -844,7 +844,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                     if (!exists)
                     {
-                        data.AdjustDataType = AdjustDataTypes.Warp;
+                        data.AdjustDataType = AdjustDataTypes.WarpData;
                         output.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(data);
                     }
                 }
@@ -859,7 +859,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     bool exists = false;
                     foreach (var d in projector.AdjustInfo.WarpHistoryList[projector.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (d.AdjustDataType == AdjustDataTypes.Warp)
+                        if (d.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             data = (WarpAdjustData)d;
                             exists = true;
@@ -869,7 +869,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                     if (!exists)
                     {
-                        data.AdjustDataType = AdjustDataTypes.Warp;
+                        data.AdjustDataType = AdjustDataTypes.WarpData;
                         projector.AdjustInfo.WarpHistoryList[projector.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(data);
                     }
                 }
@@ -1087,7 +1087,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 {
                     if (value.PropertyName == nameof(IsSquare))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             IsSquare = value.OldValue.BoolValue;
                         }
@@ -1098,7 +1098,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else if (value.PropertyName == nameof(GridNumHor))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             GridNumHor = value.OldValue.IntValue;
                         }
@@ -1109,7 +1109,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else if (value.PropertyName == nameof(GridNumVer))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             GridNumVer = value.OldValue.IntValue;
                         }
@@ -1120,7 +1120,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else if (value.PropertyName == nameof(GridNumIdx))
                     {
-                        if (history.DataType == UndoDataType.Undo)
+                        if (history.DataType == HistoryType.Undo)
                         {
                             GridNumIdx = value.OldValue.IntValue;
                         }
@@ -1133,7 +1133,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                 // The stored grid shapes are restored only on undo. On redo the panel is rebuilt
                 // from the reapplied counts.
-                if (history.DataType == UndoDataType.Undo)
+                if (history.DataType == HistoryType.Undo)
                 {
                     // 幾何補正グリッド表示
                     Projector3DSimGeoAdjustGridPanel geoAdjustGridPanel = App.GetService<Projector3DSimGeoAdjustGridPanel>();

@@ -163,7 +163,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 bool isMatch = false;
                 foreach (AdjustData ad in obj.AdjustInfo.WarpHistoryList[0].AdjustDataList)
                 {
-                    if (ad.AdjustDataType == AdjustDataTypes.WarpAdjust)
+                    if (ad.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)ad;
                         isMatch = true;
@@ -176,7 +176,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // history.
                 if (!isMatch)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.WarpAdjust;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     obj.AdjustInfo.WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
 
@@ -516,7 +516,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         {
                             // Undo restores the old value. Any other data type is treated as redo
                             // and applies the new value.
-                            if (u.DataType == UndoDataType.UNDO)
+                            if (u.DataType == HistoryType.Undo)
                             {
                                 IsShowAspectRatio = v.OldValue.BoolValue;
                             }
@@ -527,7 +527,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         }
                         else if (v.PropertyName == nameof(AspectRatioIdx))
                         {
-                            if (u.DataType == UndoDataType.UNDO)
+                            if (u.DataType == HistoryType.Undo)
                             {
                                 AspectRatioIdx = v.OldValue.IntValue;
                             }

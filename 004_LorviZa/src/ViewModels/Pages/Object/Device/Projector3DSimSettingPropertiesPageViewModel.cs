@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
-using LorviZa.Messager;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
@@ -65,7 +64,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         bool _isInitialize;
         private ModelDataLoader? _modelDataLoader;
         private ProjectorObject? _projectorObj;
-        private ProjectorLensTypeObject? _lensTypeObject;
+        private ProjectorLensTypeObject _lensTypeObject;
         private bool _isPropertyUpdatingPj = false;
         private bool _isPropertyUpdatingLens = false;
         private bool _loadScreenFormatList = false;
@@ -523,7 +522,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 return;
             }
             ////目前只实现了EN的简易需求
-            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.EN;
+            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.en_US;
             // Only the EN parameter set is read here, for every UI language.
             if (LangType < this._modelDataLoader?._loaderManager.languageModelParameters.Count)
             {
@@ -667,7 +666,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             {
                 return;
             }
-            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.EN;
+            uint LangType = (uint)GarvoLio.Enumeration.ApplicationSettingTypes.LangTypes.en_US;
             if (LangType < this._modelDataLoader?._loaderManager.languageModelParameters.Count)
             {
                 foreach (var modelParameter in this._modelDataLoader._loaderManager.languageModelParameters[(int)LangType].modelParameters)
@@ -817,12 +816,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 if (content.CamLayoutInfo.CamLayoutList.Count > 0 && content.CamLayoutInfo.CamLayoutList[0].IsDetectGridDone)
                 {
 
-                    foreach (IIA.Model.PjLayout pjLayout in content.PjLayoutInfo.PjLayoutList)
+                    foreach (LorviZa.Model.PjLayout pjLayout in content.PjLayoutInfo.PjLayoutList)
                     {
                         foreach (string id in pjLayout.DevicseID)
                         {
                             ProjectorObject? otherPj = IIAController.Controller.MasterDataManager.Default.GetObject(id) as ProjectorObject;
-                            ProjectorController? otherCtrl = IIA.Controller.ProjectManager.GetInstance().GetController(id) as ProjectorController;
+                            ProjectorController? otherCtrl = LorviZa.Controller.ProjectManager.GetInstance().GetController(id) as ProjectorController;
 
 
                             // A listed device with no object or no controller blocks the switch.

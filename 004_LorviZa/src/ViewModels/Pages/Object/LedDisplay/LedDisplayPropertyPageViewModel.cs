@@ -2,15 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using IIAController.Controller;
-using LorviZa.Communication;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.Model;
-using LorviZa.Resources.String.Languages;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.MainPage;
-using LorviZa.ViewModels.Pages.Object.Device.LedDisplay;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Input;
 using LorviZa.Utilities;
@@ -217,7 +213,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                         if (res is IntPtr && (IntPtr)res != System.IntPtr.Zero)
                         {
                             ledDisplayObject.TextureSender = (IntPtr)res;
-                            IIAController.Controller.LedDisplayController ledDisplayController = ProjectManager.GetInstance().GetController((ProjectManager.ControllerType.LED_DISP), ledDisplayObject.ObjId) as IIAController.Controller.LedDisplayController;
+                            IIAController.Controller.LedDisplayController ledDisplayController = ProjectManager.GetInstance().GetController((ProjectManager.ControllerType.LedDisplayController), ledDisplayObject.ObjId) as IIAController.Controller.LedDisplayController;
                             try
                             {
                                 if (ledDisplayController == null)

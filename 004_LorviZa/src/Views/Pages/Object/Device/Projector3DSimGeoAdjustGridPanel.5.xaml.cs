@@ -1,13 +1,8 @@
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using LorviZa.Common.Log;
 using LorviZa.Controls;
-using LorviZa.Custom.Classes;
 using LorviZa.Models;
-using LorviZa.Model.Browser;
-using LorviZa.Refrection;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Browser;
 using LorviZa.ViewModels;
 using Microsoft.AspNetCore.Localization;
 using Point = System.Windows.Point;
@@ -19,8 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using STORM = LorviZa.Models.BrowserModel;
-using LorviZa.Model.UpdateController;
 
 namespace LorviZa.Views.Pages.Object.Device
 {
@@ -130,6 +123,57 @@ namespace LorviZa.Views.Pages.Object.Device
 
         }
         #endregion
+
+        /// <summary>
+        /// The counterpart of disableBezier_MouseDown: every selected point without curved handles
+        /// gets the round marker, its handles and the lines around it redrawn. The selection
+        /// before and after is kept in bezierPointsUndo, which the caller adds to the undo list.
+        /// </summary>
+        private void SelectedRect2Bezier()
+        {
+            if (bezierPointsUndo == null)
+            {
+                bezierPointsUndo = new UndoGeoPointBezier();
+                bezierPointsUndo.OwnerUIParts = this;
+            }
+            bezierPointsUndo.EnableBezierAction = true;
+            bezierPointsUndo.OldSelectedRectangles = CloneRectList(selectedRectangles);
+
+            foreach (RectIntersection rect in selectedRectangles)
+            {
+                if (!rect.IsBezierEnable)
+                {
+                    gridCanvas.RemoveChild(rect.Rectangle);
+                    gridCanvas.AddChild(rect.Ellipse);
+                    rect.IsBezierEnable = true;
+                    CalcBezierOpePoint(rect);
+                    DrawMovingGridsBezierByOpePoint(rect, 0, 0);
+                }
+            }
+
+            _gridCalcNative.GridManager_RefreshAllPoint(_gridCalcHandle);
+            DeleteBezierOpePoint();
+            if (selectedRectangles.Count == 1)
+            {
+                ShowBezierOpePoint();
+            }
+
+            bezierPointsUndo.NewSelectedRectangles = CloneRectList(selectedRectangles);
+            viewModel.SendGeoWarpData();
+        }
+
+        /// <summary>
+        /// enableBezier MouseDown: SelectedRect2Bezier, then its undo entry is added once.
+        /// </summary>
+        private void enableBezier_MouseDown(object sender, RoutedEventArgs e)
+        {
+            SelectedRect2Bezier();
+            if (bezierPointsUndo != null)
+            {
+                UndoUtils.Add(bezierPointsUndo);
+                bezierPointsUndo = null;
+            }
+        }
 
         #region 格子、制御点の描画削除
         private void DrawOpeGridLine()

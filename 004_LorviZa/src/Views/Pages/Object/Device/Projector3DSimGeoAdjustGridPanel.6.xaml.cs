@@ -3,15 +3,12 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Events.Messages;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
-using LorviZa.Validators;
 using LorviZa.ViewModels.Messager;
 using LorviZa.ViewModels.Pages.Object.Device;
-using LorviZa.ViewModels.Pages.Object.Device.Settings;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;
@@ -286,7 +283,7 @@ public partial class Projector3DSimGeoAdjustGridPanel : BasePage
     public void SetFmpGeoEnable(bool enable)
     {
         viewModel.GeoEnable = enable;
-        (ProjectManager.GetInstance().GetController(ControllerType.Mp, _projectId) as ProjectorController)?.SetGeometryMode(enable ? 2 : 1);
+        (ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, _projectId) as ProjectorController)?.SetGeometryMode(enable ? 2 : 1);
         
         _gridCalcNative.GridManager_SetGeoAdjEnable(_gridCalcHandle, enable);
         

@@ -7,15 +7,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using LorviZa.Controls;
-using LorviZa.Exceptions;
 using LorviZa.Model;
-using LorviZa.ObjectModel;
-using LorviZa.Resources.Pages.ContentsPage;
-using LorviZa.Services.State;
-using LorviZa.Services.System;
 using LorviZa.Utilities;
-using LorviZa.Views.Pages.FlowChart;
-using LorviZa.Views.Pages.Object.Device.Projector;
 using SharpCompress.Common;
 using System;
 using System.Collections.Generic;
@@ -754,6 +747,31 @@ namespace LorviZa.Views.Pages.Object.Device
             m_ViewModel.Scale = Math.Max(0.1, Math.Min(1, m_ViewModel.Scale + 0.01));
         }
         #endregion
+
+        /// <summary>
+        /// Keeps handles, lines and borders the same size on screen after Scale changes: each
+        /// thumb is reset, and each stroke is the base thickness divided by Scale.
+        /// </summary>
+        public void ResetScale()
+        {
+            foreach (var item in m_Canvas.Children)
+            {
+                if (item is Thumb thumb)
+                {
+                    ResetThumb(thumb);
+                }
+                else if (item is Line line)
+                {
+                    line.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+                }
+            }
+            m_currentBezierBorder.StrokeThickness = 5 / m_ViewModel.Scale;
+            m_currentBorder.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+            m_BlendBorder.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+            gridContainerBorder.BorderThickness = new Thickness(2 / m_ViewModel.Scale);
+            if (m_currentBorder.StrokeDashArray != null)
+                m_currentBorder.StrokeDashArray = new DoubleCollection { 2 / m_ViewModel.Scale };
+        }
 
         private void ResetThumb(Thumb thumb)
         {

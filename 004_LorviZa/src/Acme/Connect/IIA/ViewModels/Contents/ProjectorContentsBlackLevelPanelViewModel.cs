@@ -1,18 +1,14 @@
-using Acme.Connect.IIA.Controller;
-using Acme.Connect.IIA.Controls;
-using Acme.Connect.IIA.CONTRL;
-using Acme.Connect.IIA.Model;
-using Acme.Connect.IIA.Models;
-using Acme.Connect.IIA.Service;
-using Acme.Connect.IIA.Utilities;
-using Acme.Connect.IIA.ViewModels.Common;
-using Acme.Connect.IIA.ViewModels.Messager;
-using Acme.Connect.IIA.Views.Pages;
-using Acme.Connect.IIA.Views.Pages.Contents;
-using Acme.Connect.IIA.Views.Windows;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.BlkWalShp;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.Exposure;
-using Acme.Connect.IIA.Views.Windows.AutoAdust.GeoEdgeBlk;
+using LorviZa.Controller;
+using LorviZa.Controls;
+using LorviZa.Model;
+using LorviZa.Models;
+using LorviZa.Service;
+using LorviZa.Utilities;
+using LorviZa.ViewModels.Common;
+using LorviZa.ViewModels.Messager;
+using LorviZa.Views.Pages;
+using LorviZa.Views.Pages.Contents;
+using LorviZa.Views.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -29,19 +25,14 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
-using Acme.Connect.IIA.Properties;
-using Acme.Connect.IIA.Model.Data;
-using Amateras.Services;
-using Acme.Connect.IIA.ViewModels.Camera;
+using LorviZa.ViewModels.Camera;
 using IIAController.Controller;
-using Acme.Connect.IIA.Common;
+using LorviZa.Common;
 using GarvoLio.Data;
-using Acme.Connect.IIA.Commons;
 using System.Windows.Media.Converters;
-using IIACommon;
-using Acme.Connect.IIA.SingletonModel;
+using LorviZa.SingletonModel;
 
-namespace Acme.Connect.IIA.ViewModels.Contents
+namespace LorviZa.ViewModels.Contents
 {
     /// <summary>
     /// Auto black leevl setting的class
@@ -307,7 +298,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
             // the original, and marked as the latest.
             if (DataGridItemSource.Count == 0)
             {
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     if (AutoAdjustVm == null)
                         AutoAdjustVm = new ProjectorContentsAutoAdjustPanelViewModel();
@@ -395,7 +386,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                 for (int i = 0; i < pj_count; i++)
                 {
                     string pj_devicse_id = contents.PjLayoutInfo.PjLayoutList[pj_lay_idx].DevicseID[i];
-                    var pjc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, pj_devicse_id);
+                    var pjc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj_devicse_id);
                     var geometryModeInfo = pjc.GetGeometoryMode();
                     if (geometryModeInfo != null)
                     {
@@ -575,7 +566,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
             var state = (bool?)obj;
             if (!state.Value)
             {
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     AutoAdjustVm.AllFmpSetTestPattern("OFF");
                 });
@@ -614,7 +605,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                     {
                         if (!string.IsNullOrEmpty(id))
                         {
-                            var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                            var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                             if (pj != null && pj.IsSupportBlackLevelGeoLink())
                             {
                                 pj.SetBlackLevelGeoLink(IsCheckGeoLinked);
@@ -758,7 +749,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                 return;
             }
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 // Geo-link is forced on for every supporting projector before correction starts,
                 // whatever the checkbox says.
@@ -771,7 +762,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                         {
                             if (!string.IsNullOrEmpty(id))
                             {
-                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                 if (pj != null && pj.IsSupportBlackLevelGeoLink())
                                 {
                                     pj.SetBlackLevelGeoLink(true);
@@ -815,7 +806,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
@@ -837,7 +828,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                 if (iRet == 0 || iRet == 7006)
                 {
                     //先讀回Projector Serach結果
-                    ProgressBarWindow.ShowDialog(execAction: () =>
+                    ProgressBarWindow.ShowDialog(work: () =>
                     {
                         AutoAdjustVm.StoreProjectorSetting2History(workFolderPath,contents);
                         //將結果碼塞回History「成功 / 失敗」
@@ -931,7 +922,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                             {
                                 if (!string.IsNullOrEmpty(id))
                                 {
-                                    var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                    var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                     if (pj != null && pj.IsSupportBlackLevelGeoLink())
                                     {
                                         GeoLinkedEnabled = true;
@@ -997,7 +988,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                 return;
             }
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 _autoGeoBlendController.SwitchExposureSetting(contents!.ObjId, false);
             });
@@ -1014,7 +1005,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(execAction: () =>
+                ProgressBarWindow.ShowDialog(work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
@@ -1035,7 +1026,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                                 {
                                     if (!string.IsNullOrEmpty(id))
                                     {
-                                        var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                        var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                         if (pj != null)
                                         {
                                             if (pj.iiaPjDevice.RmiaModelInfo.FlexBlackLevelMode == 0x01)
@@ -1071,7 +1062,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                 //無論Result最後成功失敗都當作一個history紀錄。
                 if (iRet == 0 || iRet == 7006)
                 {
-                    ProgressBarWindow.ShowDialog(execAction: () =>
+                    ProgressBarWindow.ShowDialog(work: () =>
                     {
                         if (iRet == 0)
                         {
@@ -1658,7 +1649,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
 
             string saveFolderPath = string.Format("{0}\\{1}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId);
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 AutoAdjustVm.SetAllFmpBlackLevelOnOff(true);
                 _autoGeoBlendController.UpdateProjectorEBOldSetting(ObjectId, true);
@@ -1685,7 +1676,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
                         {
                             if (!string.IsNullOrEmpty(id))
                             {
-                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PJ, id) as ProjectorController;
+                                var pj = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, id) as ProjectorController;
                                 if (pj != null && pj.IsSupportBlackLevelGeoLink())
                                 {
                                     GeoLinkedEnabled = true;
@@ -2070,7 +2061,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
         {
             bool isChecked = false;
             List<string> pjModel = new List<string>();
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 // The check runs only in monochrome mode. Test patterns are turned off first, then
                 // any projector the feature-point check lists is reported as unsupported.
@@ -2138,7 +2129,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
             int result = 0;
             _autoAdjust._isCancel = isCancel;
 
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
@@ -2299,7 +2290,7 @@ namespace Acme.Connect.IIA.ViewModels.Contents
 
             bool isCancel = false;
             int result = 0;
-            ProgressBarWindow.ShowDialog(execAction: () =>
+            ProgressBarWindow.ShowDialog(work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {

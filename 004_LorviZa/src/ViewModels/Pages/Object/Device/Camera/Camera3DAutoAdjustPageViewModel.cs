@@ -7,18 +7,15 @@ using Newtonsoft.Json;
 using LorviZa.Common;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
-using LorviZa.Extensions;
 using LorviZa.Model;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.WPFUI;
 using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Pages.Object.Device;
 using LorviZa.Views.Pages.Object.Device.Camera;
-using LorviZa.Views.Utility;
 using LorviZa.Views.Windows;
 using System;
 using System.Collections.Generic;
@@ -35,6 +32,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using CameraInfoArea = LorviZa.ViewModels.Camera.CameraInfoArea;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 {
@@ -169,7 +167,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 
       var sPages = new FilterOptionPage(cameraArea)
       {
-        FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Sim,
+        FilterOptionType = FilterOptionPageViewModel.FilterOptionTypes.Simulation,
         Owner = Application.Current.MainWindow,
       };
 
@@ -215,7 +213,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
       this.StopReceivingImages();
 
       // 編集モードがSIMじゃない場合は、SIMメニューに遷移
-      if (CommonGlobal.VSEditMode == EditModeType.NONE)
+      if (CommonGlobal.VSEditMode == EditModeType.None)
       {
         CommonGlobal.VSEditMode = EditModeType.CalibrationView;
         WeakReferenceMessenger.Default.Send<object, string>("", MessageToken.UpdateEditModeSelectedSim);
@@ -254,7 +252,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         }
         result = _autoGeoBlendController.ExecuteDetectGridOnsiteWithCamera(ObjectId, mode, null, null);
 
-        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Camera, ObjectId);
+        var cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, ObjectId);
         var cameraObj = IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId) as CameraObject;
         try
         {

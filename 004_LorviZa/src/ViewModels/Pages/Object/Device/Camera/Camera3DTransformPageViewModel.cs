@@ -2,7 +2,6 @@ using LorviZa.CommunicationMsg;
 using LorviZa.Common;
 using LorviZa.Controller;
 using LorviZa.Models;
-using LorviZa.Properties.Strings;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
@@ -19,12 +18,12 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Model;
 using System.Collections.ObjectModel;
-using LorviZa.SingletonModel;
 using LorviZa.Views.Windows;
 using GarvoLio.Enumeration;
 using System.IO;
 using LorviZa.Views.Pages.Object.Device;
 using System.Threading;
+using LorviZa.SingletonModel;
 
 namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 {
@@ -1304,7 +1303,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         {
             ApplicationSettingTypes.LangTypes curLanguage = (ApplicationSettingTypes.LangTypes)GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.LangType;
             // Japanese text uses size 14. All other languages use 12.
-            RadioTextFontSize = curLanguage == ApplicationSettingTypes.LangTypes.JP ? 14 : 12;
+            RadioTextFontSize = curLanguage == ApplicationSettingTypes.LangTypes.ja_JP ? 14 : 12;
         }
         #endregion === プライベートメソッド ===
     }

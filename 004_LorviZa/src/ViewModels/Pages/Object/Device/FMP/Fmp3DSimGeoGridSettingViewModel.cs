@@ -674,7 +674,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // 参照を取得後、値を配置する
                     foreach (AdjustData adjData in outputDevice.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                     {
-                        if (adjData.AdjustDataType == AdjustDataTypes.Geometry)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjustData = (WarpAdjustData)adjData;
                             hasData = true;
@@ -684,7 +684,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // データがない場合、新規作成してデータを格納する
                     if (!hasData)
                     {
-                        warpAdjustData.AdjustDataType = AdjustDataTypes.Geometry;
+                        warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         outputDevice.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(warpAdjustData);
                     }
                 }
@@ -703,7 +703,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // 参照を取得後、値を配置する
                     foreach (AdjustData adjData in projectorDevice.AdjustInfo.WarpHistoryList[projectorDevice.AdjustInfo.GeoSaveInIndex].AdjustDataList)
                     {
-                        if (adjData.AdjustDataType == AdjustDataTypes.Geometry)
+                        if (adjData.AdjustDataType == AdjustDataTypes.WarpData)
                         {
                             warpAdjustData = (WarpAdjustData)adjData;
                             hasData = true;
@@ -713,7 +713,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // データがない場合、新規作成してデータを格納する
                     if (!hasData)
                     {
-                        warpAdjustData.AdjustDataType = AdjustDataTypes.Geometry;
+                        warpAdjustData.AdjustDataType = AdjustDataTypes.WarpData;
                         projectorDevice.AdjustInfo.WarpHistoryList[projectorDevice.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(warpAdjustData);
                     }
                 }
@@ -820,7 +820,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     {
                         if (value.PropertyName == "IsSquare")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 IsSquare = value.OldValue.BoolValue;
                             }
@@ -831,7 +831,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (value.PropertyName == "GridNumHor")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumHor = value.OldValue.IntValue;
                             }
@@ -842,7 +842,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (value.PropertyName == "GridNumVer")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumVer = value.OldValue.IntValue;
                             }
@@ -853,7 +853,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                         else if (value.PropertyName == "GridNumIdx")
                         {
-                            if (history.DataType == UndoOperation.DataTypes.Old)
+                            if (history.DataType == HistoryType.Undo)
                             {
                                 GridNumIdx = value.OldValue.IntValue;
                             }
@@ -865,7 +865,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     }
 
                     // 値を戻づし、画面を更新する
-                    if (history.DataType == UndoOperation.DataTypes.Old)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         Fmp3DSimGeoAdjustGridPanel? geoAdjustGridPanel = App.GetService<Fmp3DSimGeoAdjustGridPanel>();
                         if (geoAdjustGridPanel is not null)

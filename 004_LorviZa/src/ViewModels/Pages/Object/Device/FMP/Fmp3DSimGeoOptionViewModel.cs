@@ -1,15 +1,12 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Enums;
 using LorviZa.IntegratedImageAdjust;
-using LorviZa.Middleware.EventManager.Models;
 using LorviZa.Model;
 using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Messager;
-using LorviZa.ViewModels.Pages.Object.Device.Components;
 using LorviZa.Views.Pages.Object.Device.FMP;
 using System;
 using System.Collections.ObjectModel;
@@ -161,7 +158,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // ignored.
                 foreach (AdjustData data in fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList)
                 {
-                    if (data.AdjustDataType == AdjustDataTypes.Warp)
+                    if (data.AdjustDataType == AdjustDataTypes.WarpData)
                     {
                         _data = (WarpAdjustData)data;
                         bFound = true;
@@ -174,7 +171,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // through this same reference.
                 if (!bFound)
                 {
-                    _data.AdjustDataType = AdjustDataTypes.Warp;
+                    _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
 

@@ -1,6 +1,5 @@
 using log4net;
 using Newtonsoft.Json.Linq;
-using NX.IIA.Data;
 using LorviZa.Controller;
 using LorviZa.Controls;
 using LorviZa.Models;
@@ -22,15 +21,11 @@ using System.Windows.Shapes;
 using Wpf.Ui.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Model;
-using LorviZa.ViewModels.Device;
-using LorviZa.Views.Widget;
-using LorviZa.Views.Object.Device.FMP;
-using LorviZa.Layouter;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
 namespace LorviZa.Views.Pages.Object.Device.FMP;
 
-public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage, global::System.Windows.Markup.IComponentConnector
+public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.BasePage
 {
     /// <summary>
     /// Native callback that copies the display warp grid out of unmanaged memory and hands it to
@@ -384,7 +379,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage,
         undoMouseEvent.OwnerUIParts = this;
         // Point positions are captured both before and after the simulated drag, and all of it is
         // recorded as one undo step.
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: true);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: true);
         Point centerPoint = GetCenterPoint(selectedRectangles[0].Rectangle);
         Grid_MouseLeftButtonDown(centerPoint);
         centerPoint.X = h + paddingLeft;
@@ -395,7 +390,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage,
         _isFromCoordinate = true;
         Grid_MouseLeftButtonUp(centerPoint);
         _isFromCoordinate = false;
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: false);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: false);
         undoMouseEvent.IsMouseUp = true;
         UndoUtils.Add(undoMouseEvent);
     }
@@ -408,7 +403,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage,
         }
         UndoMouseEvent undoMouseEvent = new UndoMouseEvent();
         undoMouseEvent.OwnerUIParts = this;
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: true);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: true);
         Point centerPoint = GetCenterPoint(selectedRectangles[0].Rectangle);
         // A relative offset is turned into an absolute one using the point's original position,
         // minus the overview margin.
@@ -421,7 +416,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Base.BasePage,
         _isFromCoordinate = true;
         Grid_MouseLeftButtonUp(centerPoint);
         _isFromCoordinate = false;
-        CollectUndoPointsInfo(undoMouseEvent, isBefore: false);
+        CollectUndoPointsInfo(undoMouseEvent, isOld: false);
         undoMouseEvent.IsMouseUp = true;
         UndoUtils.Add(undoMouseEvent);
     }

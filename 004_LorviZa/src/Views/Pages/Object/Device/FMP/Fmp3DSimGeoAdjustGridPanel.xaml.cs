@@ -15,18 +15,11 @@ using Wpf.Ui.Controls;
 
 using LorviZa.Controller;
 using LorviZa.Controls;
-using LorviZa.Enumeration;
-using LorviZa.Event;
 using LorviZa.Model;
 using LorviZa.Models;
-using LorviZa.Resources;
 using LorviZa.Service;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.Common;
-using LorviZa.ViewModels.Device.Entities.Options;
-using LorviZa.ViewModels.Device.FMP;
-using LorviZa.ViewModels.Dialog;
-using LorviZa.Views.Controls;
 using LorviZa.Views.Windows;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
@@ -36,6 +29,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
     /// </summary>
     public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
     {
+        // Grid modes set by SetGeoAdjustMode: 0 on the overall (basic) tab, 1 on the bezier tab.
+        private enum GEO_ADJ_MODE_TYPES { OVERALL_ADJ_TAB = 0, BEZIER_ADJ_TAB = 1 }
+
         #region 定数
 
         bool _isShowGuideLine = true;
@@ -461,7 +457,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                         // Directions other than the four handled here leave the current flip angle
                         // unchanged.
-                        if (output.FmpInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (output.FmpInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             Utilities.Utilities.InvokeMethod(viewModel, "SetFlipAngle", new object[] { 0 });
                         }
@@ -489,7 +485,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     if (proj != null)
                     {
-                        if (proj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Normal)
+                        if (proj.ProjectorInfo.ImageDirection == ImageDirectionTypes.Landscape)
                         {
                             Utilities.Utilities.InvokeMethod(viewModel, "SetFlipAngle", new object[] { 0 });
                         }

@@ -12,13 +12,10 @@ using Wpf.Ui.Controls;
 using LorviZa.Controls;
 using LorviZa.Model;
 using LorviZa.Utilities;
-using LorviZa.ViewModels.Object.Device.FMP;
 using System.Windows.Input;
-using LorviZa.Resource;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using Line = System.Windows.Shapes.Line;
-using Wpf.Ui.Input;
 using IIAService;
 using System.Windows;
 using MessageBox = System.Windows.MessageBox;
@@ -28,8 +25,6 @@ using Brushes = System.Windows.Media.Brushes;
 using Panel = System.Windows.Controls.Panel;
 using Image = System.Windows.Controls.Image;
 using LorviZa.Service;
-using LorviZa.Xml.VsfGeo.Common;
-using LorviZa.Interface;
 
 namespace LorviZa.Views.Pages.Object.Device.FMP
 {
@@ -247,8 +242,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             m_BlendPoint.Key = polygon.Tag.ToString();
             // The bounding box origin is relative to the polygon, so the canvas offset is added to
             // place the handle in canvas coordinates.
-            m_BlendPoint.X = left + polygonPoints.point.X + (m_BlendMaxWidth - m_BlendBorder.Width) / 2;
-            m_BlendPoint.Y = top + polygonPoints.point.Y + (m_BlendMaxHeight - m_BlendBorder.Height) / 2;
+            m_BlendPoint.X = left + polygonPoints.offsetPoint.X + (m_BlendMaxWidth - m_BlendBorder.Width) / 2;
+            m_BlendPoint.Y = top + polygonPoints.offsetPoint.Y + (m_BlendMaxHeight - m_BlendBorder.Height) / 2;
             // Z-index + 1 keeps the handle and border drawn above the shape they edit.
             m_BlendPoint.Zindex = zindex + 1;
             m_BlendPoint.Move();
@@ -275,7 +270,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         // The ratio recomputed from the border equals gradation. The native call
                         // writes straight into the locked buffer, so the bits must stay locked
                         // until it returns.
-                        new OpencvUtilController().PolygonMaskBlend(dstBmpData.Scan0, dstWidth, dstHeight, dstStride, polygonPoints.pointList, m_BlendBorder.Width / m_BlendMaxWidth);
+                        new OpencvUtilController().PolygonMaskBlend(dstBmpData.Scan0, dstWidth, dstHeight, dstStride, polygonPoints.drawingPointCollection, m_BlendBorder.Width / m_BlendMaxWidth);
 
                         // UnlockBits must come before the bitmap is encoded, or the save sees a
                         // locked image.
@@ -459,35 +454,35 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // A polygon's visible box can start away from its Canvas position, so the test
                     // uses the shifted box and then maps the clamped value back to dstleft and
                     // dsttop.
-                    double imageLeft = dstleft + polygonPoints.point.X;
-                    double imageTop = dsttop + polygonPoints.point.Y;
+                    double imageLeft = dstleft + polygonPoints.offsetPoint.X;
+                    double imageTop = dsttop + polygonPoints.offsetPoint.Y;
 
                     if (imageLeft < (_canvas.Width - gridContainer.Width) / 2)
                     {
                         imageLeft = (_canvas.Width - gridContainer.Width) / 2;
-                        dstleft = imageLeft - polygonPoints.point.X;
+                        dstleft = imageLeft - polygonPoints.offsetPoint.X;
                     }
                     if (imageTop < (_canvas.Height - gridContainer.Height) / 2)
                     {
                         imageTop = (_canvas.Height - gridContainer.Height) / 2;
-                        dsttop = imageTop - polygonPoints.point.Y;
+                        dsttop = imageTop - polygonPoints.offsetPoint.Y;
                     }
                     // The extra 1 keeps the box one unit inside the bottom and right edges, unlike
                     // the ellipse and image case.
                     if (imageTop + polygonPoints.height > (_canvas.Height - (_canvas.Height - gridContainer.Height) / 2) - 1)
                     {
                         imageTop = (gridContainer.Height + _canvas.Height) / 2 - polygonPoints.height - 1f;
-                        dsttop = imageTop - polygonPoints.point.Y;
+                        dsttop = imageTop - polygonPoints.offsetPoint.Y;
                     }
                     if (imageLeft + polygonPoints.width > (_canvas.Width - (_canvas.Width - gridContainer.Width) / 2) - 1)
                     {
                         imageLeft = (gridContainer.Width + _canvas.Width) / 2 - polygonPoints.width - 1f;
-                        dstleft = imageLeft - polygonPoints.point.X;
+                        dstleft = imageLeft - polygonPoints.offsetPoint.X;
                     }
                 }
                 else
                 {
-                    Logger.Error("cubicBezierPolygon is null");
+                    LogUtils.Error("cubicBezierPolygon is null");
                 }
 
             }
@@ -697,7 +692,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 }
                 else
                 {
-                    Logger.Error("thumb is null");
+                    LogUtils.Error("thumb is null");
                 }
             }
             else
