@@ -171,9 +171,9 @@ public partial class ProjectorMaskingAdjustPanel
     {
         if (sender is ContextMenu contextMenu)
         {
-            ((MenuItem)contextMenu.Items[0]).Header = LanguageUtils.GetLanguageText(nameof(LanguageData.id.GL_Reset));
-            ((MenuItem)contextMenu.Items[1]).Header = LanguageUtils.GetLanguageText(nameof(LanguageData.id.GL_FlipVertical));
-            ((MenuItem)contextMenu.Items[2]).Header = LanguageUtils.GetLanguageText(nameof(LanguageData.id.GL_FlipHorizontal));
+            ((MenuItem)contextMenu.Items[0]).Header = LanguageUtils.GetLanguageText("GL_Reset");
+            ((MenuItem)contextMenu.Items[1]).Header = LanguageUtils.GetLanguageText("GL_FlipVertical");
+            ((MenuItem)contextMenu.Items[2]).Header = LanguageUtils.GetLanguageText("GL_FlipHorizontal");
 
             ((MenuItem)contextMenu.Items[0]).IsEnabled = _maskAdjustData is not null && _maskAdjustData.MaskSetting.Enable;
             ((MenuItem)contextMenu.Items[1]).IsEnabled = _maskAdjustData is not null && _maskAdjustData.MaskSetting.Enable;
