@@ -262,7 +262,7 @@ namespace LorviZa.Controls
                 {
                     // A false dialog result ends the application; true or no result continues
                     // after the error is logged.
-                    var dialogResult = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(errCode: ErrorCode.C_UnexpectedFatalerrorErrorCode, strCountinue: LanguageUtils.GetLanguageText("GL_Continue"), strEnd: LanguageUtils.GetLanguageText("GL_End"));
+                    var dialogResult = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
                     if (dialogResult.HasValue)
                     {
                         if (dialogResult == false)

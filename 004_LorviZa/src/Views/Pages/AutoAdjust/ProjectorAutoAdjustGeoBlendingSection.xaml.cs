@@ -93,9 +93,9 @@ namespace LorviZa.Views.Pages.AutoAdjust
                 }
                 catch (InvalidOperationException ex)
                 {
-                    var result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(errorCode: ErrorCode.C_UnexpectedFatalerrorErrorCode,
-                           confirmOK: LanguageUtils.GetLanguageText("GL_Continue"),
-                           btnExit: LanguageUtils.GetLanguageText("GL_End")
+                    var result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode,
+                           LanguageUtils.GetLanguageText("GL_Continue"),
+                           LanguageUtils.GetLanguageText("GL_End")
                            );
                     if (result != null)
                     {

@@ -158,7 +158,7 @@ namespace LorviZa.Views.Pages.Projector
                             catch (InvalidOperationException ex)
                             {
                                 // 例外を記録して継続可能
-                                LogUtils.Error(ex, onDebug: null);
+                                LogUtils.Error(ex, null);
                             }
                         }
                     }
@@ -178,7 +178,7 @@ namespace LorviZa.Views.Pages.Projector
                 catch (InvalidOperationException ex)
                 {
                     // 例外を記録して継続可能
-                    LogUtils.Error(ex, onDebug: null);
+                    LogUtils.Error(ex, null);
                 }
             }
 
@@ -236,7 +236,7 @@ namespace LorviZa.Views.Pages.Projector
                 catch (InvalidOperationException ex)
                 {
                     // 例外を記録して継続可能
-                    LogUtils.Error(ex, onDebug: null);
+                    LogUtils.Error(ex, null);
                 }
             }
         }
