@@ -209,24 +209,24 @@ namespace LorviZa.ViewModels
                     {
                         if (IsHorizontalMode == true)
                         {
-                            CameraUnitsMin = limits[0].min;
-                            CameraUnitsMax = limits[0].max;
+                            CameraUnitsMin = limits[0].next_row;
+                            CameraUnitsMax = limits[0].next_col;
                         }
                         else
                         {
-                            CameraUnitsMin = limits[1].min;
-                            CameraUnitsMax = limits[1].max;
+                            CameraUnitsMin = limits[1].next_row;
+                            CameraUnitsMax = limits[1].next_col;
                         }
                         HorModeEnabled = true;
                         VerModeEnabled = true;
                     }
                     else
                     {
-                        CameraUnitsMin = limits[0].min;
-                        CameraUnitsMax = limits[0].max;
+                        CameraUnitsMin = limits[0].next_row;
+                        CameraUnitsMax = limits[0].next_col;
                         // With a single entry, its type fixes the direction and disables the other
                         // radio button.
-                        if (limits[0].type.Equals(VectorState.Horizontal.ToString()))
+                        if (limits[0].direction.Equals(VectorState.Horizontal.ToString()))
                         {
                             IsHorizontalMode = HorModeEnabled = true;
                             VerModeEnabled = false;
@@ -248,7 +248,7 @@ namespace LorviZa.ViewModels
                 // This reads the normal-limits table by the same key, so a grid that is in the 360
                 // table must also be in the normal table, or the lookup throws
                 // KeyNotFoundException.
-                if (LayoutTypeDictionary.CameraLimitsNormal[(pjLayoutNumH, pjLayoutNumV)][0].type.Equals(VectorState.Horizontal.ToString()))
+                if (LayoutTypeDictionary.CameraLimitsNormal[(pjLayoutNumH, pjLayoutNumV)][0].direction.Equals(VectorState.Horizontal.ToString()))
                 {
                     IsHorizontalMode = HorModeEnabled = true;
                     VerModeEnabled = false;
@@ -313,16 +313,16 @@ namespace LorviZa.ViewModels
                 // limits.
                 if (limits.Count > 1)
                 {
-                    CameraUnitsMin = limits[0].min;
-                    CameraUnitsMax = limits[0].max;
+                    CameraUnitsMin = limits[0].next_row;
+                    CameraUnitsMax = limits[0].next_col;
                     HorModeEnabled = true;
                     VerModeEnabled = true;
                 }
                 else
                 {
-                    CameraUnitsMin = limits[0].min;
-                    CameraUnitsMax = limits[0].max;
-                    if (limits[0].type.Equals(VectorState.Horizontal.ToString()))
+                    CameraUnitsMin = limits[0].next_row;
+                    CameraUnitsMax = limits[0].next_col;
+                    if (limits[0].direction.Equals(VectorState.Horizontal.ToString()))
                     {
                         IsHorizontalMode = HorModeEnabled = true;
                         VerModeEnabled = false;
@@ -396,9 +396,9 @@ namespace LorviZa.ViewModels
                     // allowed one. blnInit hides this forced change from the change handlers.
                     if (limits.Count == 1)
                     {
-                        if (!limits[0].type.Equals(type))
+                        if (!limits[0].direction.Equals(type))
                         {
-                            if (limits[0].type.Equals(VectorState.Horizontal.ToString()))
+                            if (limits[0].direction.Equals(VectorState.Horizontal.ToString()))
                             {
                                 this.blnInit = true;
                                 IsHorizontalMode = true;
@@ -434,9 +434,9 @@ namespace LorviZa.ViewModels
                     // FirstOrDefault on a list of tuples gives default values when no entry has
                     // this type, which sets the limits to 0 to 0. The same holds for the lookups
                     // below.
-                    var item = limits.FirstOrDefault(item => item.type.Equals(type));
-                    CameraUnitsMin = item.min;
-                    CameraUnitsMax = item.max;
+                    var item = limits.FirstOrDefault(item => item.direction.Equals(type));
+                    CameraUnitsMin = item.next_row;
+                    CameraUnitsMax = item.next_col;
                 }
             }
             else if (LayoutType == 1)
@@ -458,9 +458,9 @@ namespace LorviZa.ViewModels
                         VerModeEnabled = true;
                     }
 
-                    var item = limits.FirstOrDefault(item => item.type.Equals(type));
-                    CameraUnitsMin = item.min;
-                    CameraUnitsMax = item.max;
+                    var item = limits.FirstOrDefault(item => item.direction.Equals(type));
+                    CameraUnitsMin = item.next_row;
+                    CameraUnitsMax = item.next_col;
                 }
             }
             else if (LayoutType == 2)
@@ -480,9 +480,9 @@ namespace LorviZa.ViewModels
 
                     if (limits.Count == 1)
                     {
-                        if (!limits[0].type.Equals(type))
+                        if (!limits[0].direction.Equals(type))
                         {
-                            if (limits[0].type.Equals(VectorState.Horizontal.ToString()))
+                            if (limits[0].direction.Equals(VectorState.Horizontal.ToString()))
                             {
                                 this.blnInit = true;
                                 IsHorizontalMode = true;
@@ -504,9 +504,9 @@ namespace LorviZa.ViewModels
                     HorModeEnabled = false;
                     VerModeEnabled = false;
 
-                    var item = limits.FirstOrDefault(item => item.type.Equals(type));
-                    CameraUnitsMin = item.min;
-                    CameraUnitsMax = item.max;
+                    var item = limits.FirstOrDefault(item => item.direction.Equals(type));
+                    CameraUnitsMin = item.next_row;
+                    CameraUnitsMax = item.next_col;
                 }
             }
 
@@ -677,7 +677,7 @@ namespace LorviZa.ViewModels
                 {
                     if (isCancel)
                     {
-                        Views.Windows.MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Warning, Utilities.LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"));
+                        Views.Windows.MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Warning, Utilities.LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"), null);
                     }
                     else
                     {
@@ -825,7 +825,7 @@ namespace LorviZa.ViewModels
                 {
                     if (isCancel)
                     {
-                        Views.Windows.MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Warning, Utilities.LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"));
+                        Views.Windows.MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Warning, Utilities.LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"), null);
                     }
                     else
                     {

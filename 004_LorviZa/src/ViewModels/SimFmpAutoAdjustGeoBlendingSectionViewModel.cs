@@ -327,14 +327,14 @@ namespace LorviZa.ViewModels
                         MessageBoxWindow.ShowDialog(
                             null,
                             MessageBoxWindow.IconType.Success,
-                            LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
+                            LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"), null);
                     }
                     else
                     {
                         MessageBoxWindow.ShowDialog(
                             null,
                             MessageBoxWindow.IconType.Error,
-                            LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                            LanguageUtils.GetLanguageText("O_CA_M_NotComleted"), null);
                     }
                 },
                 LanguageUtils.GetLanguageText("O_CA_GB_Running"),
@@ -513,7 +513,7 @@ namespace LorviZa.ViewModels
                         MessageBoxWindow.ShowDialog(
                             null,
                             MessageBoxWindow.IconType.Success,
-                            LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
+                            LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"), null);
                     }
                     else
                     {
@@ -549,7 +549,7 @@ namespace LorviZa.ViewModels
                                 MessageBoxWindow.ShowDialog(
                                     null,
                                     MessageBoxWindow.IconType.Error,
-                                    LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                                    LanguageUtils.GetLanguageText("O_CA_M_NotComleted"), null);
                                 break;
                         }
                     }
