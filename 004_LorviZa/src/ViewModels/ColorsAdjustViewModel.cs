@@ -824,17 +824,17 @@ namespace LorviZa.ViewModels
                     // ColorAdjustData is added to the history as it stands, before OnLoad fills
                     // it. The values written into it later go to this same entry.
                     var data = ColorAdjustData;
-                    data.AdjustDataType = AdjustDataTypes.CmHistory;
-                    fmpOutputObject.FmpAdjustInfoList[0].CmHistory.CurrentAdjustDataType = AdjustDataTypes.CmHistory;
+                    data.AdjustDataType = AdjustDataTypes.ColorMatchingData;
+                    fmpOutputObject.FmpAdjustInfoList[0].CmHistory.CurrentAdjustDataType = AdjustDataTypes.ColorMatchingData;
                     fmpOutputObject.FmpAdjustInfoList[0].CmHistory.AdjustDataList.Add(data);
                 }
             }
             else
             {
                 var data = ColorAdjustData;
-                data.AdjustDataType = AdjustDataTypes.CmHistory;
+                data.AdjustDataType = AdjustDataTypes.ColorMatchingData;
                 FmpAdjustInformation input = new FmpAdjustInformation();
-                input.CmHistory.CurrentAdjustDataType = AdjustDataTypes.CmHistory;
+                input.CmHistory.CurrentAdjustDataType = AdjustDataTypes.ColorMatchingData;
                 input.CmHistory.AdjustDataList.Add(data);
                 fmpOutputObject.FmpAdjustInfoList.Add(input);
             }

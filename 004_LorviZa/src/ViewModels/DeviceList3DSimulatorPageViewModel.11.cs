@@ -564,10 +564,10 @@ namespace LorviZa.ViewModels
                 // Content areas hang under the dimension view panel for their viewport, never at
                 // the root. If that panel is absent or has no child list, the node is not placed
                 // in the tree but is still reported below.
-                var contentDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionViewPanel_4K);
-                var leftProjectorDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionViewPanel_Left);
-                var centerProjectorDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionViewPanel_Center);
-                var rightProjectorDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionViewPanel_Right);
+                var contentDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.Dimension3DView);
+                var leftProjectorDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionTopView);
+                var centerProjectorDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionFrontView);
+                var rightProjectorDimensionItem = DeviceCollection.FirstOrDefault(item => item.DeviceType == ObjectTypes.DimensionSideView);
 
                 if (obj is DimensionObject)
                 {
@@ -581,21 +581,21 @@ namespace LorviZa.ViewModels
                                 contentDimensionItem.IsExpaned = true;
                             }
                             break;
-                        case ViewPortType.Left:
+                        case ViewPortType.TOP:
                             if (leftProjectorDimensionItem != null && leftProjectorDimensionItem.ChildDevice != null)
                             {
                                 leftProjectorDimensionItem.ChildDevice.Add(deviceTree);
                                 leftProjectorDimensionItem.IsExpaned = true;
                             }
                             break;
-                        case ViewPortType.Center:
+                        case ViewPortType.FORWARD:
                             if (centerProjectorDimensionItem != null && centerProjectorDimensionItem.ChildDevice != null)
                             {
                                 centerProjectorDimensionItem.ChildDevice.Add(deviceTree);
                                 centerProjectorDimensionItem.IsExpaned = true;
                             }
                             break;
-                        case ViewPortType.Right:
+                        case ViewPortType.LEFT:
                             if (rightProjectorDimensionItem != null && rightProjectorDimensionItem.ChildDevice != null)
                             {
                                 rightProjectorDimensionItem.ChildDevice.Add(deviceTree);
@@ -657,7 +657,7 @@ namespace LorviZa.ViewModels
             // created later have a parent to attach to.
             if (obj.ObjType == ObjectTypes.UhdcServer)
             {
-                if (!_deviceCollection.Any(item => item.DeviceType == ObjectTypes.DimensionViewPanel_4K))
+                if (!_deviceCollection.Any(item => item.DeviceType == ObjectTypes.Dimension3DView))
                 {
                     AddContentDimensionViewObject();
                 }
@@ -756,16 +756,16 @@ namespace LorviZa.ViewModels
             switch (viewType)
             {
                 case ViewPortType.View3D:
-                    content.DeviceType = ObjectTypes.DimensionViewPanel_4K;
+                    content.DeviceType = ObjectTypes.Dimension3DView;
                     break;
-                case ViewPortType.Left:
-                    content.DeviceType = ObjectTypes.DimensionViewPanel_Left;
+                case ViewPortType.TOP:
+                    content.DeviceType = ObjectTypes.DimensionTopView;
                     break;
-                case ViewPortType.Center:
-                    content.DeviceType = ObjectTypes.DimensionViewPanel_Center;
+                case ViewPortType.FORWARD:
+                    content.DeviceType = ObjectTypes.DimensionFrontView;
                     break;
-                case ViewPortType.Right:
-                    content.DeviceType = ObjectTypes.DimensionViewPanel_Right;
+                case ViewPortType.LEFT:
+                    content.DeviceType = ObjectTypes.DimensionSideView;
                     break;
                 default:
                     break;

@@ -50,7 +50,7 @@ namespace LorviZa.ViewModels
             node = FindObjectInTree(DeviceCollection, currentId, ref parentNode);
             if (node != null)
             {
-                if (node.DeviceType != ObjectTypes.Device && node.DeviceType != ObjectTypes.Video)
+                if (node.DeviceType != ObjectTypes.DEVICE && node.DeviceType != ObjectTypes.Video)
                 {
                     if (node.DeviceType == ObjectTypes.Camera)
                     {
@@ -109,7 +109,7 @@ namespace LorviZa.ViewModels
                 // one stays disabled for new pairings, and any other is opened up again because a
                 // slot may just have been freed.
                 DeviceCollection.ToList().ForEach(item => {
-                    if (item.DeviceType == ObjectTypes.Device || item.DeviceType == ObjectTypes.Video)
+                    if (item.DeviceType == ObjectTypes.DEVICE || item.DeviceType == ObjectTypes.Video)
                     {
                         if (IsCurrentItemFullyPaired(item))
                         {
@@ -173,7 +173,7 @@ namespace LorviZa.ViewModels
                 bool canDelete = true;
                 bool canShowHide = true; // Default to true unless disabled
 
-                if (objType == ObjectTypes.Device || objType == ObjectTypes.Video)
+                if (objType == ObjectTypes.DEVICE || objType == ObjectTypes.Video)
                 {
                     // Disable Copy and Delete for Device or Video if they have child nodes
                     if (node.ChildDevice != null &&
@@ -313,7 +313,7 @@ namespace LorviZa.ViewModels
                 bool canDelete = true;
                 bool canShowHide = true; // Default to true unless disabled
 
-                if (objType == ObjectTypes.Device || objType == ObjectTypes.Video)
+                if (objType == ObjectTypes.DEVICE || objType == ObjectTypes.Video)
                 {
                     // Disable Copy and Delete for Device or Video if they have child nodes
                     if (node.ChildDevice != null &&

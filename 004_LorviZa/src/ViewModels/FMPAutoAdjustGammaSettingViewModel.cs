@@ -909,7 +909,7 @@ namespace LorviZa.ViewModels
                 byte[] bytes = GetBytesByImagePath(path);
                 IIAFmpCgiContent requestContent = new IIAFmpCgiContent();
                 IIAFmpCgiData whiteObj = new IIAFmpCgiData();
-                whiteObj.DataType = FmpCgiDataTypes.Imgcmx;
+                whiteObj.DataType = FmpCgiDataTypes.ColorMatching;
                 whiteObj.Data = bytes;
                 requestContent.FmpCgiDataList.Add(whiteObj);
                 fmpController.UploadData(outputindex, requestContent);

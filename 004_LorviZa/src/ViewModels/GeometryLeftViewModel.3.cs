@@ -184,7 +184,7 @@ namespace LorviZa.ViewModels
                         if (!(Keyboard.IsKeyDown(Key.LeftAlt) || Keyboard.IsKeyDown(Key.RightAlt)))
                             return false;
                         break;
-                    case UnityModifierKeys.Cmd:
+                    case UnityModifierKeys.Command:
                         if (!(Keyboard.IsKeyDown(Key.LWin) || Keyboard.IsKeyDown(Key.RWin)))
                             return false;
                         break;
@@ -660,7 +660,7 @@ namespace LorviZa.ViewModels
             viewModels.ObjectID = tempValue.ObjId;
             viewModels.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             viewModels.DeviceName = tempValue.ObjName;
-            viewModels.DeviceType = ObjectTypes.ContentsOutlineOnlyProjector;
+            viewModels.DeviceType = ObjectTypes.ContentsOutlineProjector;
             DeviceCollection.Add(viewModels);
             //ツリー上に何か存在すればヒント画面非表示
             if (this.DeviceCollection.Count > 0)

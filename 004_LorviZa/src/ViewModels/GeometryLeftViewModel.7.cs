@@ -131,7 +131,7 @@ namespace LorviZa.ViewModels
                 // name shown both by its FMP controller and by its projector controller. The "as"
                 // cast yields null when the registered controller is not a ProjectorController,
                 // and that case is skipped.
-                var proController = ProjectManager.GetInstance().GetController((ProjectManager.ControllerType)ObjectTypes.OUTPUT, outputId) as ProjectorController;
+                var proController = ProjectManager.GetInstance().GetController((ProjectManager.ControllerType)ObjectTypes.FmpOutput, outputId) as ProjectorController;
                 proController?.ShowName();
                 #endregion
             }

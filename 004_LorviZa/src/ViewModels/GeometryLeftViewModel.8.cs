@@ -53,7 +53,7 @@ namespace LorviZa.ViewModels
                         uint statusCode = DoUpdateCameraConnectStatus(node.ObjectID);
                         updateList.Add(node.TreeNodeId, statusCode);
                     }
-                    else if (node.DeviceType == ObjectTypes.Output)
+                    else if (node.DeviceType == ObjectTypes.FmpOutput)
                     {
                         uint statusCode = DoUpdateFmpConnectStatus(node.ObjectID);
                         updateList.Add(node.TreeNodeId, statusCode);
@@ -470,10 +470,10 @@ namespace LorviZa.ViewModels
                                     // no dialog.
                                     case 0xFFFF0001://Timeout connect
                                         result++;
-                                        if (parentTargetNode.DeviceType == ObjectTypes.Output)
+                                        if (parentTargetNode.DeviceType == ObjectTypes.FmpOutput)
                                         {
-                                            if (!projectConnectList.ContainsKey((0xFFFF0001, ObjectTypes.Output)))
-                                                projectConnectList.Add((0xFFFF0001, ObjectTypes.Output), ErrorCode.F_ConnectionTOErrorCode);
+                                            if (!projectConnectList.ContainsKey((0xFFFF0001, ObjectTypes.FmpOutput)))
+                                                projectConnectList.Add((0xFFFF0001, ObjectTypes.FmpOutput), ErrorCode.F_ConnectionTOErrorCode);
                                         }
                                         else if (parentTargetNode.DeviceType == ObjectTypes.Camera)
                                         {

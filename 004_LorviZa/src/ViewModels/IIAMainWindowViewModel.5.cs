@@ -357,7 +357,7 @@ namespace LorviZa.ViewModels
                             // Slot 0 goes to the OnOff storage, slot 1 to Mem1, and slot 2 to
                             // Mem2. The order of this mapping has to stay in line with the
                             // ControlMode numbering used at the end.
-                            projController.ImportMaskLine(PjStorageType.OnOff, info0, isLinelEnable, isLinelInvert);
+                            projController.ImportMaskLine(PjStorageType.PjStorage_PC1, info0, isLinelEnable, isLinelInvert);
 
                             //PNG画像登録##########
                             var src_mask_bmp_tmp_path = dataFolderPath + "manual_Mask_0.png";
@@ -381,7 +381,7 @@ namespace LorviZa.ViewModels
                             output_bmp.UnlockBits(dst_bmp_Data);
                             // The file is uploaded only after it has been written. Reversing these
                             // two steps would upload a stale or missing file.
-                            projController.ImportMaskPngFile(PjStorageType.OnOff, src_mask_bmp_tmp_path);
+                            projController.ImportMaskPngFile(PjStorageType.PjStorage_PC1, src_mask_bmp_tmp_path);
 
                             //ライン情報登録##########
                             var info1 = new List<IIALineMaskInfo>();
@@ -390,7 +390,7 @@ namespace LorviZa.ViewModels
                             info1.Add(new IIALineMaskInfo() { isAvailable = geoPrjFile.MASKING_FIXED2.ENABLE_1 == 1, StartPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED2.END2_X_1, Y = geoPrjFile.MASKING_FIXED2.END2_Y_1 }, EndPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED2.END1_X_1, Y = geoPrjFile.MASKING_FIXED2.END1_Y_1 } });
                             info1.Add(new IIALineMaskInfo() { isAvailable = geoPrjFile.MASKING_FIXED2.ENABLE_2 == 1, StartPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED2.END2_X_2, Y = geoPrjFile.MASKING_FIXED2.END2_Y_2 }, EndPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED2.END1_X_2, Y = geoPrjFile.MASKING_FIXED2.END1_Y_2 } });
                             info1.Add(new IIALineMaskInfo() { isAvailable = geoPrjFile.MASKING_FIXED2.ENABLE_3 == 1, StartPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED2.END1_X_3, Y = geoPrjFile.MASKING_FIXED2.END1_Y_3 }, EndPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED2.END2_X_3, Y = geoPrjFile.MASKING_FIXED2.END2_Y_3 } });
-                            projController.ImportMaskLine(PjStorageType.Mem1, info1, isLinelEnable2, isLinelInvert2);
+                            projController.ImportMaskLine(PjStorageType.PjStorage_PC2, info1, isLinelEnable2, isLinelInvert2);
 
                             //PNG画像登録##########
                             var src_mask_bmp_tmp_path2 = dataFolderPath + "manual_Mask_1.png";
@@ -407,7 +407,7 @@ namespace LorviZa.ViewModels
                                 src_mask_bmp_tmp_path2
                             );
                             output_bmp2.UnlockBits(dst_bmp_Data2);
-                            projController.ImportMaskPngFile(PjStorageType.Mem1, src_mask_bmp_tmp_path2);
+                            projController.ImportMaskPngFile(PjStorageType.PjStorage_PC2, src_mask_bmp_tmp_path2);
 
                             //ライン情報登録##########
                             var info2 = new List<IIALineMaskInfo>();
@@ -416,7 +416,7 @@ namespace LorviZa.ViewModels
                             info2.Add(new IIALineMaskInfo() { isAvailable = geoPrjFile.MASKING_FIXED3.ENABLE_1 == 1, StartPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED3.END2_X_1, Y = geoPrjFile.MASKING_FIXED3.END2_Y_1 }, EndPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED3.END1_X_1, Y = geoPrjFile.MASKING_FIXED3.END1_Y_1 } });
                             info2.Add(new IIALineMaskInfo() { isAvailable = geoPrjFile.MASKING_FIXED3.ENABLE_2 == 1, StartPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED3.END2_X_2, Y = geoPrjFile.MASKING_FIXED3.END2_Y_2 }, EndPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED3.END1_X_2, Y = geoPrjFile.MASKING_FIXED3.END1_Y_2 } });
                             info2.Add(new IIALineMaskInfo() { isAvailable = geoPrjFile.MASKING_FIXED3.ENABLE_3 == 1, StartPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED3.END1_X_3, Y = geoPrjFile.MASKING_FIXED3.END1_Y_3 }, EndPos = new RmiaPosition2D() { X = geoPrjFile.MASKING_FIXED3.END2_X_3, Y = geoPrjFile.MASKING_FIXED3.END2_Y_3 } });
-                            projController.ImportMaskLine(PjStorageType.Mem2, info2, isLinelEnable3, isLinelInvert3);
+                            projController.ImportMaskLine(PjStorageType.PjStorage_PC3, info2, isLinelEnable3, isLinelInvert3);
 
                             //PNG画像登録##########
                             var src_mask_bmp_tmp_path3 = dataFolderPath + "manual_Mask_2.png";
@@ -433,7 +433,7 @@ namespace LorviZa.ViewModels
                                 src_mask_bmp_tmp_path3
                             );
                             output_bmp3.UnlockBits(dst_bmp_Data3);
-                            projController.ImportMaskPngFile(PjStorageType.Mem2, src_mask_bmp_tmp_path3);
+                            projController.ImportMaskPngFile(PjStorageType.PjStorage_PC3, src_mask_bmp_tmp_path3);
 
                             // どれを使うか保存
                             projController.SetMaskingSaveIn(0); //問い合わせしておくと編集できる

@@ -447,7 +447,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_EdgeBlend;
+                        fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_EDGEBLENDING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);

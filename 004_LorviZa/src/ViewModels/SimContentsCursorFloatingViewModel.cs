@@ -365,7 +365,7 @@ namespace LorviZa.ViewModels
                                                 cursorPos.X = (vector2.Y + k % contents.PjLayoutInfo.PjLayoutNumH) / (double)contents.PjLayoutInfo.PjLayoutNumH;
                                                 cursorPos.Y = ((1 - vector2.X) + k / contents.PjLayoutInfo.PjLayoutNumH) / (double)contents.PjLayoutInfo.PjLayoutNumV;
                                             }
-                                            else if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.Rotated180)
+                                            else if (contents.Sim_orientationModeSelectIndex == ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.LandScape_Flipped)
                                             {
                                                 // A 180-degree layout flips both axes inside the
                                                 // cell. The cell offset itself stays unrotated.
