@@ -249,7 +249,7 @@ namespace LorviZa.ViewModels
                         var obj2 = MasterDataManager.Default.AllObjectList().FirstOrDefault(x => { return x.ObjId.Equals(device.DeviceID); });
                         if (obj2 is ProjectorObject)
                         {
-                            ((ProjectorObject)obj2).ProjectorInfo.ImageDirection = OrientationModeSelectIndex;
+                            ((ProjectorObject)obj2).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
                         }
                     }
                 }

@@ -338,7 +338,7 @@ namespace LorviZa.ViewModels
                     BaseObject projector = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FirstOrDefault(x => x.ObjId.Equals(device.DeviceID));
                     if (projector is ProjectorObject)
                     {
-                        (projector as ProjectorObject).ProjectorInfo.ImageDirection = OrientationModeSelectIndex;
+                        (projector as ProjectorObject).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
                     }
                 }
             }
@@ -477,7 +477,7 @@ namespace LorviZa.ViewModels
                     // ProjectorObject.
                     if (!string.IsNullOrEmpty(deviceId))
                     {
-                        ((ProjectorObject)IIAController.Controller.MasterDataManager.Default.GetObject(deviceId)).ProjectorInfo.ImageDirection = OrientationModeSelectIndex;
+                        ((ProjectorObject)IIAController.Controller.MasterDataManager.Default.GetObject(deviceId)).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
                     }
                 }
             }

@@ -518,7 +518,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         // プロジェクター
                         if (item.DeviceType == ObjectTypes.Light)
                         {
-                            if (item.PairingType is PairingTypes.Pair)
+                            if (item.PairingType is PairingTypes.Paired)
                             {
                                 continue;
                             }
@@ -530,7 +530,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         }
                         else if (item.DeviceType == ObjectTypes.Projector)
                         {
-                            if (item.PairingType is PairingTypes.Pair)
+                            if (item.PairingType is PairingTypes.Paired)
                             {
                                 continue;
                             }

@@ -52,7 +52,7 @@ namespace LorviZa.ViewModels
                 newProjectorContentAreaObj.PjLayoutInfo.PjLayoutNumH = sourceContentArea.PjLayoutInfo.PjLayoutNumH;
                 newProjectorContentAreaObj.PjLayoutInfo.PjLayoutNumV = sourceContentArea.PjLayoutInfo.PjLayoutNumV;
                 newProjectorContentAreaObj.PjLayoutInfo.PjLayoutNumS = sourceContentArea.PjLayoutInfo.PjLayoutNumS;
-                newProjectorContentAreaObj.OrientationModeSelectIndex = sourceContentArea.Sim_orientationModeSelectIndex;
+                newProjectorContentAreaObj.OrientationModeSelectIndex = (ContentsOutlineObject.Layout_RenderingModeListMode)sourceContentArea.Sim_orientationModeSelectIndex;
                 // The list is emptied before it is refilled from the source. A list prefilled by
                 // the factory would otherwise duplicate cells.
                 newProjectorContentAreaObj.PjLayoutInfo.PjLayoutList.Clear();

@@ -77,7 +77,7 @@ namespace LorviZa.ViewModels
 
                 _selectedNodeId = selectednode.TreeNodeId;
 
-                InputCombination inputCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.ShiftSelect);
+                InputCombination inputCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.RangeSelect);
                 InputCombination inputCombination1 = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.ShiftClick);
                 bool bKeyShortcutUtils = AreUnityModifiersPressed(inputCombination);
                 bool bKeyShortcutUtils1 = AreUnityModifiersPressed(inputCombination1);

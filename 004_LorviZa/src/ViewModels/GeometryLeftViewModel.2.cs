@@ -192,7 +192,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
                     // The tree icon is updated only when the projector reports a successful
                     // connection, so an unreachable projector keeps its last shown state.
-                    if (pjController.PjStatus.ConnectStatus == (uint)ProjectorController.PROJECTOR_CONNECTSTATUS.Success)
+                    if (pjController.PjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
                     {
                         TreeNodeViewModel foundNode = null;
 
@@ -239,7 +239,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                         return;
                     }
                     pjController.SetShutter(enable);
-                    if (pjController.PjStatus.ConnectStatus == (uint)ProjectorController.PROJECTOR_CONNECTSTATUS.Success)
+                    if (pjController.PjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
                     {
                         TreeNodeViewModel foundNode = null;
 

@@ -776,7 +776,7 @@ namespace LorviZa.ViewModels
                                 contentsOutlineSimObject.PjLayoutInfo.PjLayoutNumH,
                                 contentsOutlineSimObject.PjLayoutInfo.PjLayoutNumV,
                                 contentsOutlineSimObject.PjLayoutInfo.PjLayoutNumS,
-                                contentsOutlineSimObject.Sim_orientationModeSelectIndex);
+                                (ContentsOutlineObject.Layout_RenderingModeListMode)contentsOutlineSimObject.Sim_orientationModeSelectIndex);
                             var projectorIndex = 0;
                             if ((contentsOutlineSimObject.Sim_orientationModeSelectIndex ==
                                  ContentsOutlineSimObject.Sim_Layout_RenderingModeListMode.OWH_HorizontalWall)
