@@ -442,12 +442,12 @@ namespace LorviZa.ViewModels.Command
                         }
                         else
                         {
-                            logContent = "O_PJ_CmndCtrl_Log_AuthErr".GetLanguageText();
+                            logContent = LanguageUtils.GetLanguageText("O_PJ_CmndCtrl_Log_AuthErr");
                         }
                         //Timeout
                         if (string.IsNullOrEmpty(logContent) || retCode != 0)
                         {
-                            logContent = "O_PJ_CmndCtrl_Log_TimeOut".GetLanguageText();
+                            logContent = LanguageUtils.GetLanguageText("O_PJ_CmndCtrl_Log_TimeOut");
                         }
                         //Get Project Name
                         var projectorObj = MasterDataManager.Default.GetObject(controller.Objectid);

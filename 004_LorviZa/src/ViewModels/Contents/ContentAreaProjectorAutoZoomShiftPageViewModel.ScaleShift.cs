@@ -250,15 +250,15 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 8;
                 _currentStatusMsgKey = "O_PJ_AZS_Status8";
-                StatusMsg = _currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(_currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
 
                 // 成功
                 MessageBoxWindow.ShowDialog(null,
                     MessageBoxWindow.IconType.Success,
-                    "SM_O_PJ_AZS_Completed_Title".GetLanguageText(),
-                    "SM_O_PJ_AZS_Completed_Content".GetLanguageText());
+                    LanguageUtils.GetLanguageText("SM_O_PJ_AZS_Completed_Title"),
+                    LanguageUtils.GetLanguageText("SM_O_PJ_AZS_Completed_Content"));
 
                 // 検出結果を再表示する
                 CameraInfoOutPutResults.Clear();
@@ -279,7 +279,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 7;
                 _currentStatusMsgKey = "O_PJ_AZS_Status7";
-                StatusMsg = _currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(_currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.O_Projector_AutoAdjust_AutoZoomShift_ZoomErrorCode);    // ズーム失敗
@@ -288,7 +288,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 7;
                 _currentStatusMsgKey = "O_PJ_AZS_Status7";
-                StatusMsg = _currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(_currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.O_Projector_AutoAdjust_AutoZoomShift_ShiftErrorCode);   // シフト失敗

@@ -420,7 +420,7 @@ namespace LorviZa.ViewModels.Contents
                 // 現在のステータスメッセージを取得する。
                 if (!string.IsNullOrEmpty(_currentStatusMsgKey))
                 {
-                    StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                    StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 }
 
                 // The "ALL" entry is the only list item with a translatable text. Camera entries
@@ -1119,10 +1119,10 @@ namespace LorviZa.ViewModels.Contents
                     }
                 }));
             },
-            "O_CAM_FP_Detecting".GetLanguageText(),
-            "O_CAM_FP_DMsg".GetLanguageText(),
+            LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"),
+            LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"),
             false,
-            "GL_Abort".GetLanguageText());
+            LanguageUtils.GetLanguageText("GL_Abort"));
         }
 
         /// <summary>
@@ -1187,10 +1187,10 @@ namespace LorviZa.ViewModels.Contents
                             }
                         }));
                     },
-                    "O_CAM_FP_Detecting".GetLanguageText(),
-                    "O_CAM_FP_DMsg".GetLanguageText(),
+                    LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"),
+                    LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"),
                     false,
-                    "GL_Abort".GetLanguageText());
+                    LanguageUtils.GetLanguageText("GL_Abort"));
                 }
             }
         }
@@ -1426,8 +1426,8 @@ namespace LorviZa.ViewModels.Contents
             {
                 StopAutoAdjust();
             },
-            "O_PJ_AZS_Running_AutoAdjust_Tite".GetLanguageText(),
-            "O_PJ_AZS_Running_AutoAdjust_Msg".GetLanguageText(),
+            LanguageUtils.GetLanguageText("O_PJ_AZS_Running_AutoAdjust_Tite"),
+            LanguageUtils.GetLanguageText("O_PJ_AZS_Running_AutoAdjust_Msg"),
             true,
             string.Empty,
             () =>
@@ -1621,7 +1621,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 1;
                 _currentStatusMsgKey = "O_PJ_AZS_Status1";
-                StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 return;
@@ -1635,7 +1635,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 2;
                 _currentStatusMsgKey = "O_PJ_AZS_Status2";
-                StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 return;
@@ -1646,7 +1646,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 3;
                 _currentStatusMsgKey = "O_PJ_AZS_Status3";
-                StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 return;
@@ -1660,7 +1660,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 4;
                 _currentStatusMsgKey = "O_PJ_AZS_Status4";
-                StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 return;
@@ -1671,7 +1671,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 _currentStatus = 5;
                 _currentStatusMsgKey = "O_PJ_AZS_Status5";
-                StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 return;
@@ -1681,7 +1681,7 @@ namespace LorviZa.ViewModels.Contents
                 // 6:正常に実行中の状態
                 _currentStatus = 6;
                 _currentStatusMsgKey = "O_PJ_AZS_Status6";
-                StatusMsg = this._currentStatusMsgKey.GetLanguageText();
+                StatusMsg = LanguageUtils.GetLanguageText(this._currentStatusMsgKey);
                 HintMsgIcon = SymbolRegular.Warning32;
                 IconColor = _iconBrush;
                 return;
