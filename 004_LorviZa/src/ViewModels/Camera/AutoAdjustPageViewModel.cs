@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using IIAController.Controller;
 using GarvoLio.Data;
+using LorviZa.Extensions;
 using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Models;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using IIAController.Controller;
 using Newtonsoft.Json;
+using LorviZa.Extensions;
 using LorviZa.ViewModels.Camera;
 using LorviZa.Controller;
 using LorviZa.Model;
@@ -912,7 +913,7 @@ namespace LorviZa.ViewModels.Common
                     var projectId = contentArea.PjLayoutInfo.PjLayoutList[layoutIndex].DevicseID[i];
                     allTasks.Add(Task.Run(() =>
                     {
-                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PROJECT, projectId);
+                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectId);
                         // Devices without a controller are skipped.
                         controller?.SetStatusEnable(false);
                         //Waring Block Thread

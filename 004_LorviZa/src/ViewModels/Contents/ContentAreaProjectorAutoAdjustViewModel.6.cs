@@ -247,10 +247,11 @@ namespace LorviZa.ViewModels.Contents
 
                     void ActionMethod()
                     {
-                        var qpdValue = controller.GetQPDCommand();
+                        int qpdValue = 0;
+                        controller.GetProjectorQPD(ref qpdValue);
 
                         //Step 2 = QPD,OFF
-                        if (qpdValue.valueIdx == (int)QpdMode.OFF)
+                        if (qpdValue == (int)QPD_MODE.OFF)
                         {
                             hasQPDOffProjector = true;
                         }

@@ -172,7 +172,7 @@ namespace LorviZa.ViewModels.Contents
         {
             var contents = (ContentsOutlineObject)MasterDataManager.Default.GetObject(ObjectId);
 
-            return _autoController.SetAllFmpOutputSettingOff(contents);
+            return _autoController.SetAllFmpOutputSettingOff(contents, null);
         }
 
         public int SetAllFmpOutputSettingGeoOn()

@@ -63,7 +63,7 @@ namespace LorviZa.ViewModels.Contents
                     new Action(delegate
                     {
                         DeviceService deviceService = new DeviceService();
-                        CameraController cameraController = ProjectManager.GetInstance().GetController<CameraController>(ProjectManager.ControllerType.CameraController, cameraArea.CameraId);
+                        CameraController cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraArea.CameraID);
 
                         // The live-image list and the filter list are both read once, before any
                         // projector is contacted, so every handler below sees the same snapshot.

@@ -589,7 +589,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         {
             if (contentArea.CamLayoutInfo.CamLayoutList[i].CameraID == cameraArea.CameraID)
             {
-                var result = contentArea.CamLayoutInfo.CamLayoutList[i].PjObjectFilterList.FirstOrDefault(j => j.CameraId == cameraArea.CameraID && j.PjId == cameraArea.PjId);
+                var result = contentArea.CamLayoutInfo.CamLayoutList[i].PjObjectFilterList.FirstOrDefault(j => j.PjObjId == cameraArea.PjObjID);
                 try
                 {
                     // A camera layout with no filter entry for this camera and projector pair is

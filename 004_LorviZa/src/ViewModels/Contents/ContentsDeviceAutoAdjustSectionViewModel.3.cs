@@ -322,7 +322,7 @@ namespace LorviZa.ViewModels.Contents
                             }
                             else
                             {
-                                var ptzController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.PTZ, key);
+                                var ptzController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, key);
                                 
                             }
 

@@ -331,7 +331,7 @@ namespace LorviZa.ViewModels.Contents
                                     // has finished.
                                     ListTask.Add(Task.Run(() =>
                                     {
-                                        var controller = ProjectManager.GetInstance().GetController<ProjectorController>(ProjectManager.ControllerType.ProjectorController, pjObjId);
+                                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                                         if (controller != null && Common.AutoAdjustHelp.IsShutterOrBlackstatus(pjObjId, controller))
                                         {
                                             // The shutter is only opened when it currently reads

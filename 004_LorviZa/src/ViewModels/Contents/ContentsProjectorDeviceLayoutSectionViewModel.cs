@@ -1577,7 +1577,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     Parallel.For(0, AllProjectorList.Count, i =>
                     {
-                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Local, AllProjectorList[i].ObjId);
+                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, AllProjectorList[i].ObjId);
                         if (controller != null)
                         {
                             controller.HideProjectorNumber();
@@ -1593,7 +1593,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     Parallel.For(0, AllProjectorList.Count, i =>
                     {
-                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Local, AllProjectorList[i].ObjId);
+                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, AllProjectorList[i].ObjId);
                         if (controller != null)
                         {
                             controller.SetTestPattern("OFF");
@@ -1965,7 +1965,7 @@ namespace LorviZa.ViewModels.Contents
                             }
                             if (!_projectorSettingDic.ContainsKey(_DeviceInfoItem.DeviceID))
                             {
-                                var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Local, _DeviceInfoItem.DeviceID) as ProjectorController;
+                                var controller = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _DeviceInfoItem.DeviceID) as ProjectorController;
                                 // −1 means the projector gave no value. Geometry index 3, 4 or 5,
                                 // or edge-blending index 1, marks the device as having geometry
                                 // set.
@@ -2099,7 +2099,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         tasks.Add(Task.Run(() =>
                         {
-                            ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Local, item.ObjId)).SetPower(true);
+                            ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.ObjId)).SetPower(true);
                             WeakReferenceMessenger.Default.Send(item.ObjId, MessageToken.ProjectorPowerStatusByPjBL);
                         }));
                     }
@@ -2121,7 +2121,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         tasks.Add(Task.Run(() =>
                         {
-                            ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Local, item.ObjId)).SetShutter(false);
+                            ((ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, item.ObjId)).SetShutter(false);
                             WeakReferenceMessenger.Default.Send(item.ObjId, MessageToken.ProjectorShutterStatusByPjBL);
                         }));
                     }
@@ -2245,7 +2245,7 @@ namespace LorviZa.ViewModels.Contents
                     var projector = AllProjectorList[i] as ProjectorObject;
                     if (projector != null)
                     {
-                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Local, projector.ObjId);
+                        var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId);
                         if (!string.IsNullOrEmpty(projector.ParentId))
                         {
                             // Projector numbers are shown modulo 100, so they fit two digits.

@@ -397,7 +397,7 @@ namespace LorviZa.ViewModels.Contents
 
                             // SaveAutoAdjustHistory appends the new entry. The lines below all
                             // address the last element, so this call must come before them.
-                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, contents, camLayout.ColorHistory, AdjustDataTypes.Color, resultType);
+                            _adjustController.SaveAutoAdjustHistory(_workFolderPath, contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, resultType);
                             camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching.MaxLightFlg = IsMaxLightChecked;
                             camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching.TargetFlg = !IsAdjustmentSettingAuto;
                             camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching.DecreaseBrightnessFlg = IsDecreaseBrightnessChecked;
@@ -683,7 +683,7 @@ namespace LorviZa.ViewModels.Contents
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
                 // This appends a new entry and then replaces its colour data with the edited
                 // clone, so the source entry is never modified.
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.Color, AdjustResultTypes.AutoAdjustOK);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData, AdjustResultTypes.AutoAdjustOK);
                 camLayout.ColorHistory[camLayout.ColorHistory.Count - 1].ColorMatching = colorMatching;
 
                 RefreshHistoryView(); // 作業履歴情報を表示
@@ -807,7 +807,7 @@ namespace LorviZa.ViewModels.Contents
                 // 作業履歴情報を保存
                 CamLayout camLayout = _contents.CamLayoutInfo.CamLayoutList[0];
 
-                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.Color);
+                _adjustController.SaveAutoAdjustHistory(_workFolderPath, _contents, camLayout.ColorHistory, AdjustDataTypes.ColorMatchingData);
 
                 // orgFlg true makes each projector's colour mode come from the settings saved
                 // before auto adjustment, so entry 0 records the untouched state.

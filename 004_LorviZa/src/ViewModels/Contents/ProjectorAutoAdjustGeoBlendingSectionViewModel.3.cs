@@ -171,7 +171,7 @@ namespace LorviZa.ViewModels.Contents
                 // Index 1 is removed rather than 0 so the "Original" entry at the head of the list
                 // is always kept; the oldest attempt after it is dropped together with its folder.
                 var removeItem = historys[1];
-                ProjectFileUtils.SafeDeleteDirectory(Path.Combine(rootDir, AUTO_ADJUST_HISTORY_FOLDER_NAME, key, removeItem.Name));
+                ProjectFileUtils.SafeDeleteDirectory(Path.Combine(rootDir, AUTO_ADJUST_HISTORY_FOLDER_NAME, key, removeItem.Name), true);
                 historys.RemoveAt(1);
             }
 
@@ -440,10 +440,10 @@ namespace LorviZa.ViewModels.Contents
             // 調整実行
             ProgressBarWindow.ShowDialog(null, () =>
             {
-                iIAAutoScreenProject = _adjustController.CreateIIAAutoScreenProject();
-                iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAdjustTempDir(contents.ObjId);
+                iIAAutoScreenProject = _adjustController.CreateIIAAutoScreenProject(contents);
+                iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustGeoTempDir(contents.ObjId);
 
-                errorCode = _adjustController.ExecuteAutoAdjust(iIAAutoScreenProject);
+                errorCode = (int)_adjustController.ExecuteAutoAdjust(iIAAutoScreenProject);
             }, () =>
             {
             },
@@ -591,7 +591,7 @@ namespace LorviZa.ViewModels.Contents
 
                                 if (isProjectorTarget)
                                 {
-                                    var projectorPropertyVm = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.GEO, pjLayout.DevicseID[currentLayer]) as ProjectorController;
+                                    var projectorPropertyVm = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjLayout.DevicseID[currentLayer]) as ProjectorController;
                                     if (projectorPropertyVm != null)
                                     {
                                         var rectParam = new IIAAutoFocusParam();

@@ -251,7 +251,7 @@ namespace LorviZa.ViewModels.Contents
                     controller.SetGeometoryMode(valueSetting);
                     // Geometry mode must be set before the import so the .prj lands in the
                     // selected memory.
-                    if (controller.ImportPrjFile(prjFile, PjStorageType.USER) != 0)
+                    if (controller.ImportPrjFile(prjFile, (PjStorageType)(valueSetting.valueIdx - 2)) != 0)
                     {
                         ret = false;
                     }
@@ -424,7 +424,7 @@ namespace LorviZa.ViewModels.Contents
                         setting.valueIdx = 3;
                         controller.SetGeometoryMode(setting);
 
-                        ret = controller.ImportPrjFile(prjFile, PjStorageType.USER);
+                        ret = controller.ImportPrjFile(prjFile, PjStorageType.PjStorage_PC1);
                     }
                 }
                 else
@@ -432,7 +432,7 @@ namespace LorviZa.ViewModels.Contents
                     IIAPjCmdValueSet setting = new IIAPjCmdValueSet();
                     setting.valueIdx = geoMemoryIndex + 2;
                     controller.SetGeometoryMode(setting);
-                    ret = controller.ImportPrjFile(prjFile, PjStorageType.USER);
+                    ret = controller.ImportPrjFile(prjFile, (PjStorageType)(setting.valueIdx - 2));
                 }
 
                 // Keeps the work folder's projector file in step with what was restored. Copy
@@ -570,7 +570,7 @@ namespace LorviZa.ViewModels.Contents
                     // NumS entries. Example in a single landscape mode: NumH 2, NumS 1, left 1,
                     // top 0, index 1 gives 0 + 1 + 0 = 1, so projector_02_FS.prj is copied to
                     // projector_02.prj.
-                    if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Single_LandScape || contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Single_Portrait)
+                    if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape || contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Single_Portrait)
                     {
                         destIndex = (top * contentsOutlineObject.PjLayoutInfo.PjLayoutNumH * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) +
                             (left * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS) + (index % contentsOutlineObject.PjLayoutInfo.PjLayoutNumS);

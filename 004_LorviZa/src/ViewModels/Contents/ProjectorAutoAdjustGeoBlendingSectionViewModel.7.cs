@@ -138,7 +138,7 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                                     var inGeoMode = new IIAPjCmdValueSet();
                                     inGeoMode.valueIdx = 3;
                                     proj.SetGeometoryMode(inGeoMode);
-                                    ret = proj.ImportPrjFile(filePath, PjStorageType.Bank1);
+                                    ret = proj.ImportPrjFile(filePath, PjStorageType.PjStorage_PC1);
                                 }
                             }
                             else
@@ -150,7 +150,7 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                                 // branch uses for free 1.
                                 inGeoMode.valueIdx = type + 2;
                                 proj.SetGeometoryMode(inGeoMode);
-                                ret = proj.ImportPrjFile(filePath, PjStorageType.Bank1);
+                                ret = proj.ImportPrjFile(filePath, PjStorageType.PjStorage_PC1);
                             }
                         }
                     }));

@@ -697,7 +697,7 @@ namespace LorviZa.ViewModels.MultiControl
             }
             if (!isDetectedGrid)
             {
-                SelectImageDirectionIdx = (int)ImageDirectionTypes.None;
+                SelectImageDirectionIdx = (int)ImageDirectionTypes.Landscape;
             }
 
             // The projection method is always reset to FrontDesk, whether or not a grid was found.

@@ -471,7 +471,7 @@ namespace LorviZa.ViewModels.Pairing
             else if (objectInfo is FmpObject)
             {
                 FmpObject fmpObject = objectInfo as FmpObject;
-                tree.DeviceType = ObjectTypes.FMP_DEVICE;
+                tree.DeviceType = ObjectTypes.Fmp;
                 tree.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                 try
                 {
@@ -1211,7 +1211,7 @@ namespace LorviZa.ViewModels.Pairing
                         {
                             IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
                             IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.EM_Data;
+                            fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
                             fmpCgiData.Data = File.ReadAllBytes(Path.Combine(motoBasePath, "manual_Edgeblending.png"));
                             fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                             onSitefmpController.UploadData(outputIndex, fmpCgiContent);
@@ -1229,7 +1229,7 @@ namespace LorviZa.ViewModels.Pairing
                         {
                             IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
                             IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                            fmpCgiData.DataType = FmpCgiDataTypes.EM_Data;
+                            fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
                             fmpCgiData.Data = File.ReadAllBytes(Path.Combine(motoBasePath, "ContentEdgeBlend.png"));
                             fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                             onSitefmpController.UploadData(outputIndex, fmpCgiContent);
@@ -1335,7 +1335,7 @@ namespace LorviZa.ViewModels.Pairing
                     {
                         IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
                         IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.Blanking;
+                        fmpCgiData.DataType = FmpCgiDataTypes.Mask;
                         fmpCgiData.Data = File.ReadAllBytes(Path.Combine(motoBasePath, "manual_Mask.png"));
                         fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                         onSitefmpController.UploadData(outputIndex, fmpCgiContent);

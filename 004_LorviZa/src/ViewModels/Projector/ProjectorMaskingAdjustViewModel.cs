@@ -1203,7 +1203,7 @@ namespace LorviZa.ViewModels.Projector
                 Y = top
             };
             // Every segment gets the same color, width and attribute.
-            markerLineInfo.Color = new Color_RGB
+            markerLineInfo.Color = new RmiaColorRGB
             {
                 R = (byte)0,
                 G = (byte)183,
@@ -1233,7 +1233,7 @@ namespace LorviZa.ViewModels.Projector
                 X = width + left,
                 Y = height + top
             };
-            markerLineInfo.Color = new Color_RGB
+            markerLineInfo.Color = new RmiaColorRGB
             {
                 R = (byte)0,
                 G = (byte)183,
@@ -1263,7 +1263,7 @@ namespace LorviZa.ViewModels.Projector
                 X = left,
                 Y = height + top
             };
-            markerLineInfo.Color = new Color_RGB
+            markerLineInfo.Color = new RmiaColorRGB
             {
                 R = (byte)0,
                 G = (byte)183,
@@ -1293,7 +1293,7 @@ namespace LorviZa.ViewModels.Projector
                 X = left,
                 Y = top
             };
-            markerLineInfo.Color = new Color_RGB
+            markerLineInfo.Color = new RmiaColorRGB
             {
                 R = (byte)0,
                 G = (byte)183,

@@ -148,7 +148,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 IsInit = false;
 
                 structureObject = (StructureObject)data;
-                if (structureObject.StructureType == StructureTypes.simulator3dplane)
+                if (structureObject.StructureType == StructureTypes.Plane)
                 {
                     IsShowColor = Visibility.Collapsed;
                     IsShowSurfaceOption = Visibility.Collapsed;
@@ -157,7 +157,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                     Metalic = 0;
                     Smoothness = 0;
                 }
-                else if (structureObject.StructureType == StructureTypes.model3dplane)
+                else if (structureObject.StructureType == StructureTypes.Plane)
                 {
                     IsShowColor = Visibility.Collapsed;
                     IsShowRenderingMode = Visibility.Collapsed;
@@ -429,7 +429,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             structureProperties.RenderingModeSelectIndex = RenderingModeSelectIndex;
             // A simulator3dplane always shows a base map, whatever the IsEnabledBaseMap setting
             // says.
-            if (structureObject.StructureType == StructureTypes.simulator3dplane)
+            if (structureObject.StructureType == StructureTypes.Plane)
             {
                 structureProperties.IsEnabledBaseMap = true;
             }
@@ -502,7 +502,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             }
             structureProperties.RenderingModeSelectIndex = RenderingModeSelectIndex;
 
-            if (structureObject.StructureType == StructureTypes.simulator3dplane)
+            if (structureObject.StructureType == StructureTypes.Plane)
             {
                 structureProperties.IsEnabledBaseMap = true;
             }

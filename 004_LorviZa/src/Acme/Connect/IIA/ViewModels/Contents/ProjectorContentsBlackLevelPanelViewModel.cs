@@ -309,14 +309,14 @@ namespace LorviZa.ViewModels.Contents
                         // tried again on the next update.
                         if (AutoAdjustVm.ReadAllProjectorDefaultPrj(BaseWorkPath) == 0)
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                             SaveLatestData(0);
                         }
                     }
                     else
                     {
                         DownloadBlackLevelFreeShapeData();
-                        AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                        AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                         SaveLatestData(0);
                     }
                 });
@@ -599,7 +599,7 @@ namespace LorviZa.ViewModels.Contents
             }
             contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
             {
-                if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                 {
                     foreach (var id in x.DevicseID)
                     {
@@ -756,7 +756,7 @@ namespace LorviZa.ViewModels.Contents
                 _autoGeoBlendController.SwitchExposureSetting(contents!.ObjId, false);
                 contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
                 {
-                    if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                    if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                     {
                         foreach (var id in x.DevicseID)
                         {
@@ -834,11 +834,11 @@ namespace LorviZa.ViewModels.Contents
                         //將結果碼塞回History「成功 / 失敗」
                         if (iRet == 0)
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                         }
                         else
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.NG);
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustNG);
                         }
                     });
                     RefreshHistoryView();
@@ -916,7 +916,7 @@ namespace LorviZa.ViewModels.Contents
                     _autoGeoBlendController.RestoreAllFmpOutputSetting(contents!, ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings, (RestoreSettingType)a);
                     contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
                     {
-                        if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                        if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             foreach (var id in x.DevicseID)
                             {
@@ -1020,7 +1020,7 @@ namespace LorviZa.ViewModels.Contents
                         bool existLinkedBlack = false;
                         contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
                         {
-                            if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                            if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                             {
                                 foreach (var id in x.DevicseID)
                                 {
@@ -1066,11 +1066,11 @@ namespace LorviZa.ViewModels.Contents
                     {
                         if (iRet == 0)
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.OK,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
                         }
                         else
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.NG,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustNG,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
                         }
                     });
                     RefreshHistoryView();
@@ -1477,11 +1477,11 @@ namespace LorviZa.ViewModels.Contents
                         var index = item.Name.Replace("Attempt", "");
                         result.Date = item.UpdateTime;
                         result.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + index;
-                        if (item.AdjustResult == AdjustResultTypes.OK)
+                        if (item.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                         {
                             result.Result = LanguageUtils.GetLanguageText("GL_OK");
                         }
-                        else if (item.AdjustResult == AdjustResultTypes.NG)
+                        else if (item.AdjustResult == AdjustResultTypes.AutoAdjustNG)
                         {
                             result.Result = LanguageUtils.GetLanguageText("O_CA_NotCompleted");
                         }
@@ -1670,7 +1670,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     // Geo-link is turned back on only in the whole-screen case. The black test
                     // pattern is set for every layout either way.
-                    if (contentArea.FreeShapeSaveIn == 0 && contentArea.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                    if (contentArea.FreeShapeSaveIn == 0 && contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                     {
                         foreach (var id in x.DevicseID)
                         {
@@ -1698,7 +1698,7 @@ namespace LorviZa.ViewModels.Contents
                     // The capture path follows the CamNNN folder pattern with a 1-based index, for
                     // example testK\Cam001.
                     string imgFileFullPath = string.Format("{0}\\testK\\Cam" + (i + 1).ToString("000") + "\\ContentsArea_Capture.png", saveFolderPath);
-                    CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAM, camLayout.CameraID) as CameraController;
+                    CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameraController != null)
                     {
                         cameraController.Capture(imgFileFullPath);
@@ -2022,7 +2022,7 @@ namespace LorviZa.ViewModels.Contents
                 return;
             }
 
-            ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents, 1, ExposureType.RESERVED, default(RmiaRect));
+            ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents, 1, ExposureType.BlackLevel, default(RmiaRect));
             // On any camera error, each camera's exposure flag is set individually from its own
             // result. Without errors, every returned camera is marked done.
             if (ExposureInfoOutPutResults.ToList().Where(x => string.IsNullOrEmpty(x.ResultErrorCodel) == false).ToList().Count() > 0)
@@ -2468,10 +2468,10 @@ namespace LorviZa.ViewModels.Contents
                 for (int i = 0; i < contents.CamLayoutInfo.CamLayoutList.Count; i++)
                 {
                     var camLayout = contents.CamLayoutInfo.CamLayoutList[i];
-                    var camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAM, camLayout.CameraID) as CameraController;
+                    var camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (camController != null)
                     {
-                        var ok = camController.GetCameraSettingFromPre(ExposureType.RESERVED);
+                        var ok = camController.GetCameraSettingFromPre(ExposureType.BlackLevel);
                         // Any camera that loads its previous setting switches the exposure
                         // setting. The "Last" option is enabled if at least one camera succeeded.
                         if (ok)

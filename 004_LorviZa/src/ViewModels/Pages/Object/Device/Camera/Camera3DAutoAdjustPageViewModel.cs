@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using IIAController.Controller;
 using GarvoLio.Data;
 using Newtonsoft.Json;
+using LorviZa.Extensions;
 using LorviZa.Common;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;

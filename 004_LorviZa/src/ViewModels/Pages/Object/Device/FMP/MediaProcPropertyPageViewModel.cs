@@ -394,7 +394,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                             WeakReferenceMessenger.Default.Send<FmpOutLinkToContenArea, string>(param, MessageToken.FMPProjectorOutLinkToContenAreaSim);
                             // If no projector controller exists, the layout and message are still
                             // updated but no render link is made.
-                            ProjectorController projectorController = ProjectManager.GetInstance().GetController(typeId: ProjectManager.ControllerType.ProjectorController, objId: newprojctionId) as ProjectorController;
+                            ProjectorController projectorController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, newprojctionId) as ProjectorController;
                             if (projectorController != null)
                             {
                                 // Rendering 비디오 연결
@@ -798,7 +798,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 IIAController.Controller.MasterDataManager.Default.DeleteObject(key);
             }
 
-            FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, objId: fmpObject.ObjId);
+            FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
             // Rendering is stopped per index while FmpOutputs still holds the old count. After
             // Clear that count would be zero.
             for (int i = 0; i < fmpObject.FmpOutputs.Count; i++)
