@@ -459,15 +459,15 @@ namespace LorviZa.ViewModels.Contents
                             IsInit = true;
                             EdgeBlending = true;
                             IsInit = false;
-                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
+                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, string.Empty, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
                         }
                         else
                         {
-                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         }
                     },
                     title: LanguageUtils.GetLanguageText("O_CA_GB_Running"),
-                    message: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
+                    content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
             }
             else
             {
@@ -784,7 +784,7 @@ namespace LorviZa.ViewModels.Contents
 
                             RefreshHistoryView();
 
-                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
+                            MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, string.Empty, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
                         }
                         else
                         {
@@ -819,13 +819,13 @@ namespace LorviZa.ViewModels.Contents
                                 default:
                                     // Any code not listed above gets the generic not-completed
                                     // message.
-                                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                                     break;
                             }
                         }
                     },
                     title: LanguageUtils.GetLanguageText("O_CA_GB_Running"),
-                    message: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
+                    content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
 
 
             if (result == 0)
@@ -1169,7 +1169,7 @@ namespace LorviZa.ViewModels.Contents
                     }
                 },
                 title: LanguageUtils.GetLanguageText("O_CA_GB_Running"),
-                message: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
+                content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
 
             // History 存在しない場合はcursorをsaveする
             if (noHistory)
@@ -1556,7 +1556,7 @@ namespace LorviZa.ViewModels.Contents
                         }
                     },
                     title: LanguageUtils.GetLanguageText("O_CA_GB_Running"),
-                    message: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
+                    content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"));
         }
 
         /// <summary>

@@ -293,11 +293,11 @@ namespace LorviZa.ViewModels.Contents
                             CurrentHistoryIndex = SelectedHistoryIndex;
                         }
                         
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, string.Empty, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
                     }
                     else
                     {
-                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                     }
                 },
                 LanguageUtils.GetLanguageText("O_CA_GB_Running"),

@@ -383,7 +383,7 @@ namespace LorviZa.ViewModels.Contents
                     }
                     else
                     {
-                        MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
+                        MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Success, string.Empty, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"));
                     }
                 }
                 else
@@ -412,7 +412,7 @@ namespace LorviZa.ViewModels.Contents
                             MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_CursorOutOfAreaErrorCode);
                             break;
                         default:
-                            MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                            MessageBoxWindow.ShowDialog(null, Views.Windows.MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                             break;
                     }
                 }

@@ -363,7 +363,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     CursorPanelView.SetEdgeBlendingEnable(EdgeBlending);
                 }
-            }, LanguageUtils.GetLanguageText("O_CA_GB_Running"), LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isCancel: false);
+            }, LanguageUtils.GetLanguageText("O_CA_GB_Running"), LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isEnabledBtn: false);
         }
 
         public void RefreshHistoryView()

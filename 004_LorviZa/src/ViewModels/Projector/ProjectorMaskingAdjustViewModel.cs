@@ -643,8 +643,8 @@ namespace LorviZa.ViewModels.Projector
             
             // The work runs under the progress dialog. Panel updates happen in
             // WhenUpdateShowTaskDone after the work finishes.
-            ProgressBarWindow.ShowDialog(parentWindow: null, processing: UpdateShowTask,
-            whenDone: WhenUpdateShowTaskDone);
+            ProgressBarWindow.ShowDialog(null, UpdateShowTask,
+            WhenUpdateShowTaskDone);
             
             _isRefresh = false;
         }

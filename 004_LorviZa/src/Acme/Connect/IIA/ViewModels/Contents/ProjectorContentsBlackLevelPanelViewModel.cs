@@ -806,16 +806,16 @@ namespace LorviZa.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(work: () =>
+                ProgressBarWindow.ShowDialog(owner: null, work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
                     iRet = _autoGeoBlendController.ExecuteBlackCorrect(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack);
-                }, cancelAction: () =>
+                }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
                     isCancel = true;
-                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"));
+                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"));
 
                 // A cancel skips both the history entry and the final settings restore, because
                 // the condition after the loop needs !isCancel.
@@ -1005,7 +1005,7 @@ namespace LorviZa.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(work: () =>
+                ProgressBarWindow.ShowDialog(owner: null, work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
@@ -1046,11 +1046,11 @@ namespace LorviZa.ViewModels.Contents
                     // The free-shape slot passed on is zero-based: FreeShapeSaveIn 1 becomes slot
                     // 0.
                     iRet = _autoGeoBlendController.ExecuteBlackCorrectFreeShape(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack, contents.FreeShapeSaveIn - 1, targetMode);
-                }, cancelAction: () =>
+                }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
                     isCancel = true;
-                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"));
+                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"));
 
                 // A cancel skips both the history entry and the final settings restore, because
                 // the condition after the loop needs !isCancel.
@@ -1649,7 +1649,7 @@ namespace LorviZa.ViewModels.Contents
 
             string saveFolderPath = string.Format("{0}\\{1}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId);
 
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 AutoAdjustVm.SetAllFmpBlackLevelOnOff(true);
                 _autoGeoBlendController.UpdateProjectorEBOldSetting(ObjectId, true);
@@ -1784,9 +1784,9 @@ namespace LorviZa.ViewModels.Contents
                         }
                     });
                 }
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
-            }, title: string.Empty, content: string.Empty, isCancelable: false, cancelButtonTitle: string.Empty, cancelAction: null);
+            }, title: string.Empty, content: string.Empty, isEnabledBtn: false, cancelBtnContent: string.Empty, continuework: null);
 
             // The history entry is indexed by the grid row. This relies on the grid being built
             // from the same list in the same order.
@@ -2061,7 +2061,7 @@ namespace LorviZa.ViewModels.Contents
         {
             bool isChecked = false;
             List<string> pjModel = new List<string>();
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 // The check runs only in monochrome mode. Test patterns are turned off first, then
                 // any projector the feature-point check lists is reported as unsupported.
@@ -2074,7 +2074,7 @@ namespace LorviZa.ViewModels.Contents
                         isChecked = true;
                     }
                 }
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
                 if (isChecked)
                 {
@@ -2129,7 +2129,7 @@ namespace LorviZa.ViewModels.Contents
             int result = 0;
             _autoAdjust._isCancel = isCancel;
 
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
@@ -2180,7 +2180,7 @@ namespace LorviZa.ViewModels.Contents
                 // folder for the later correction run.
                 _autoGeoBlendController.TranslateAndCopyPointCsv(contentArea, srcDir, tmpSaveDir);
                 CopyGeoPrjFile(srcDir, tmpSaveDir);
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
                 if (result == 0)
                 {
@@ -2224,7 +2224,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     IsDetectionDone = true;
                 }
-            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"), cancelAction: () =>
+            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"), continuework: () =>
             {
                 if (isCancel == false)
                 {
@@ -2290,7 +2290,7 @@ namespace LorviZa.ViewModels.Contents
 
             bool isCancel = false;
             int result = 0;
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
@@ -2339,7 +2339,7 @@ namespace LorviZa.ViewModels.Contents
                 string tmpSaveDir = ProjectFileUtils.GetAutoAjustBlkTempDir(contentArea.ObjId);
                 _autoGeoBlendController.TranslateAndCopyPointCsv(contentArea, srcDir, tmpSaveDir);
                 CopyGeoPrjFile(srcDir, tmpSaveDir);
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
                 if (result == 0)
                 {
@@ -2380,7 +2380,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     IsDetectionDone = true;
                 }
-            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"), cancelAction: () =>
+            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"), continuework: () =>
             {
                 if (isCancel == false)
                 {
