@@ -48,6 +48,7 @@ using static GarvoLio.Enumeration.ApplicationSettingTypes;
 using LorviZa.ViewModels.CMS.Playlist;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Projector;
+using LorviZa.ViewModels.Menu.Setting;
 
 namespace LorviZa.IntegratedImageAdjust
 {

@@ -743,21 +743,21 @@ namespace LorviZa.Services
         /// </summary>
         public bool IsMoveMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.Move, e);
+            return IsMode(InputActionTypes.MoveMode, e);
         }
         /// <summary>
         /// 回転
         /// </summary>
         public bool IsRotateMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.Rotate, e);
+            return IsMode(InputActionTypes.RotateMode, e);
         }
         /// <summary>
         /// 拡大・縮小
         /// </summary>
         public bool IsResizeMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.Resize, e);
+            return IsMode(InputActionTypes.ResizeMode, e);
         }
         /// <summary>
         /// コピー
@@ -797,14 +797,14 @@ namespace LorviZa.Services
         /// </summary>
         public bool IsShowHideMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.ShowHide, e);
+            return IsMode(InputActionTypes.HideOrShow, e);
         }
         /// <summary>
         /// ロック
         /// </summary>
         public bool IsLockMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.Lock, e);
+            return IsMode(InputActionTypes.LockOrUnlock, e);
         }
         /// <summary>
         /// すべてを表示
@@ -818,14 +818,14 @@ namespace LorviZa.Services
         /// </summary>
         public bool IsFocusonSelectionMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.Focus, e);
+            return IsMode(InputActionTypes.FocusonSelection, e);
         }
         /// <summary>
         /// 2D画面→3D画面（フリー）
         /// </summary>
         public bool IsFreeView(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.View3D, e);
+            return IsMode(InputActionTypes.FreeView3D, e);
         }
         /// <summary>
         /// 2D画面→3D画面（上から）
@@ -940,7 +940,7 @@ namespace LorviZa.Services
         /// </summary>
         public bool IsDimensionsMode(KeyPressedEventArgs e)
         {
-            return IsMode(InputActionTypes.Dimensions, e);
+            return IsMode(InputActionTypes.DimensionsMode, e);
         }
 
         /// <summary>

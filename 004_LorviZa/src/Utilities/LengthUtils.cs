@@ -29,8 +29,8 @@ namespace LorviZa.Utilities
         public static readonly Dictionary<ApplicationSettingTypes.LengthTypes, float> lengthTypeValuesMap = new()
         {
             {ApplicationSettingTypes.LengthTypes.Meter, 1f},
-            {ApplicationSettingTypes.LengthTypes.Mm, 1000f},
-            {ApplicationSettingTypes.LengthTypes.Inch, 39.37f},
+            {ApplicationSettingTypes.LengthTypes.Millimeters, 1000f},
+            {ApplicationSettingTypes.LengthTypes.Inches, 39.37f},
             {ApplicationSettingTypes.LengthTypes.Millimeter3DSim, -1f}
         };
 
@@ -50,8 +50,8 @@ namespace LorviZa.Utilities
         public static readonly Dictionary<ApplicationSettingTypes.StepSizeTypes, float> stepSizeTypesMap = new()
         {
             {ApplicationSettingTypes.StepSizeTypes.Fine, 1f},
-            {ApplicationSettingTypes.StepSizeTypes.M, 10},
-            {ApplicationSettingTypes.StepSizeTypes.L, 100},
+            {ApplicationSettingTypes.StepSizeTypes.Medium, 10},
+            {ApplicationSettingTypes.StepSizeTypes.Coarse, 100},
         };
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace LorviZa.Utilities
                     }
                     else if (obj is LedDisplayObject)
                     {
-                        var ledemu = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LED, id) as LedDisplayController;
+                        var ledemu = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedDisplayController, id) as LedDisplayController;
                         ledemu?.StopRendering();
                     }
 

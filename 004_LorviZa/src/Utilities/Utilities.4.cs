@@ -521,13 +521,13 @@ namespace LorviZa.Utilities
                     viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimContent;
                     break;
                 case ViewPortType.TOP:
-                    viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimTopView;
+                    viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionTopView;
                     break;
                 case ViewPortType.FORWARD:
-                    viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimFrontView;
+                    viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionFrontView;
                     break;
                 case ViewPortType.LEFT:
-                    viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSimSideView;
+                    viewTreeNodeViewModel.DeviceType = ObjectTypes.DimensionSideView;
                     break;
             }
 

@@ -146,7 +146,7 @@ public partial class Utilities
                             // parameter, which replaces the local reference. Every later line,
                             // including the result handler below, works on that returned instance
                             // rather than on obj.
-                            _modelDataLoader.GetLensConfigParams(projector.ProjectorInfo.ModelName, projector.ProjectorInfo.LensName, out projectorLensTypeObject, out projector);
+                            _modelDataLoader.GetLensConfigParams(projector.ProjectorInfo.ModelName, projector.ProjectorInfo.LensName, ref projectorLensTypeObject, ref projector);
                             projectorLensTypeObject.LensTransmittance = _modelDataLoader.GetLensTransmittanceByName(projector.ProjectorInfo.LensName, projector.ProjectorInfo.ModelName);
                             projectorLensTypeObject.aspect.x = projector.ProjectorInfo.ScreenFormat.X;
                             projectorLensTypeObject.aspect.y = projector.ProjectorInfo.ScreenFormat.Y;

@@ -305,7 +305,7 @@ namespace LorviZa.Utilities
 							string userId = obj.FmpInfo.UserId;
 							string userPass = obj.FmpInfo.Password;
 							// The same decrypted password is passed for both password arguments.
-							controller?.SetupDevice((Int16)VisualProtocolTypes.NTCONTROL_PROTOCOL_T, setFmpInfo, userId, userPass, userPass);
+							controller?.SetupDevice((Int16)VisualProtocolTypes.VisProtocol_MIS, setFmpInfo, userId, userPass, userPass);
 						}
 						CmsDataManager.Default.AddContent(group);
 					}
@@ -658,7 +658,7 @@ namespace LorviZa.Utilities
 
             WarpAdjustData warpAdjust = new WarpAdjustData();
             AdjustData adjust = warpAdjust;
-            adjust.AdjustDataType = AdjustDataTypes.Warp;
+            adjust.AdjustDataType = AdjustDataTypes.WarpData;
 
             // When no mode can be read, geometry is treated as disabled, the same as a valueIdx of
             // 0.

@@ -373,7 +373,7 @@ namespace IIAWebApi.Controllers
                 string macAddress = "";
 
                 IIAFmpDevice fmpDevice = service.SetupFmpDevice(1, deviceInfos, userId, pjPassword, ntPassword);
-                service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], ref macAddress);
+                service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpDevice.IFmpOutputList[0], out macAddress);
                 if (macAddress.Length != 12)
                 {
                     macAddress = "";
@@ -434,8 +434,8 @@ namespace IIAWebApi.Controllers
                         string nickName = "";
                         if (!string.IsNullOrEmpty(tempFmpDeviceInfos.szMacAddress))
                         {
-                            service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], ref modelName);
-                            service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], ref nickName);
+                            service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", fmpDevice.IFmpOutputList[0], out modelName);
+                            service.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", fmpDevice.IFmpOutputList[0], out nickName);
                         }
 
                         tempFmpDeviceInfos.devideInfoList[j].szIpAddress = projectorSettings[i].ProjectorAddress;

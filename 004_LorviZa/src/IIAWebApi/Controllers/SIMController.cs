@@ -576,7 +576,7 @@ namespace IIAWebApi.Controllers
                             return StatusCodeExtend((int)updateResult.State, updateResult.Message);
                         }
                     }
-                    return StatusCodeExtend(200);
+                    return StatusCodeExtend(200, "");
                 }
                 return StatusCodeExtend((int)result.State, result.Message);
             }

@@ -354,7 +354,7 @@ namespace IIAWebApi.Service
                             IIAPjCmdValueSet sSeriesModelName;
                             sSeriesModelName = new IIAPjCmdValueSet();
 
-                            fmpController.GetFmpModelInfo(j, out sSeriesModelName);
+                            fmpController.GetFmpModelInfo(j, ref sSeriesModelName);
 
                             //  入力解像度を変更する
                             if (sSeriesModelName.valueName.Equals("FullHD"))

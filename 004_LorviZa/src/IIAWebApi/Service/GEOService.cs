@@ -382,7 +382,7 @@ namespace IIAWebApi.Service
             LorviZa.Model.ContentsOutlineObject contents = new LorviZa.Model.ContentsOutlineObject();
             contents.ObjId = objectId;
             contents.Is3DObject = false;
-            contents.ObjType = LorviZa.Model.ObjectTypes.contents;
+            contents.ObjType = LorviZa.Model.ObjectTypes.ContentsOutline;
             contents.ContentsOutlineTypes = contentsOutlineTypes;
             ((LorviZa.Model.ContentsOutlineObject)objectParam).ContentsOutlineTypes = contentsOutlineTypes;
             contents.PjLayoutInfo.LayoutType = LorviZa.Model.PjLayoutTypes.Normal;
@@ -425,7 +425,7 @@ namespace IIAWebApi.Service
             // A Contents controller is registered under the same id, so the object and its
             // controller share one key.
             LorviZa.Controller.ProjectManager.GetInstance()
-                          .CreateController(LorviZa.Controller.ProjectManager.ControllerType.Contents, objectId);
+                          .CreateController(LorviZa.Controller.ProjectManager.ControllerType.ContentOutlineController, objectId);
             return contents;
         }
 

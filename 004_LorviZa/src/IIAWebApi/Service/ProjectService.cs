@@ -170,7 +170,7 @@ namespace IIAWebApi.Service
             var IIATimelineMediaContent = TimelineService.Instance.CreateMediaContent(curContentPath);
 
             var isPathValid = MediaFileHelper.GetMediaError(IIATimelineMediaContent, curContentPath);
-            if (isPathValid != ErrorCode.NONE)
+            if (isPathValid != ErrorCode.None)
             {
                 return;
             }
