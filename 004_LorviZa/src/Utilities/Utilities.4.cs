@@ -204,7 +204,7 @@ namespace LorviZa.Utilities
                         obj.ObjNumId = projectorIndex;
                     }
                     MasterDataManager.Default.AddObject(obj);
-                    ControllerType type = ControllerType.PROJECTOR_WPF;
+                    ControllerType type = ControllerType.ProjectorController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
@@ -223,7 +223,7 @@ namespace LorviZa.Utilities
                     // FmpController.
                     if (ProjectManager.GetInstance().GetController(obj.ObjId) is not FmpController)
                     {
-                        ControllerType type = ControllerType.CONTENT;
+                        ControllerType type = ControllerType.ContentOutlineController;
                         ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                     }
                 }
@@ -233,21 +233,21 @@ namespace LorviZa.Utilities
                 foreach (var obj in saveDataSim.ContentsOutlineSimObjects)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    ControllerType type = ControllerType.ContentsOutlineSim;
+                    ControllerType type = ControllerType.ContentOutlineSimController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
                 foreach (var obj in saveDataSim.CameraObjects)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    ControllerType type = ControllerType.CAMERA_WPF;
+                    ControllerType type = ControllerType.CameraController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
                 foreach (var obj in saveDataSim.StageList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    ControllerType type = ControllerType.STAGE;
+                    ControllerType type = ControllerType.StageController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
@@ -261,35 +261,35 @@ namespace LorviZa.Utilities
                 foreach (var obj in saveDataSim.LightList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    ControllerType type = ControllerType.LIGHT_WPF;
+                    ControllerType type = ControllerType.LightController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
                 foreach (var obj in saveDataSim.StructureList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    ControllerType type = ControllerType.STRUCT;
+                    ControllerType type = ControllerType.StructureController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
                 foreach (var obj in saveDataSim.SceneList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    var type = ControllerType.SCENE;
+                    var type = ControllerType.SceneController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
                 foreach (var obj in saveDataSim.LedDisplayList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    var type = ControllerType.LED_DISPLAY;
+                    var type = ControllerType.LedDisplayController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
                 foreach (var obj in saveDataSim.DimensionList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    var type = ControllerType.DIMENSION;
+                    var type = ControllerType.DimensionController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 
@@ -297,7 +297,7 @@ namespace LorviZa.Utilities
                 foreach (var obj in saveDataSim.CollectList)
                 {
                     MasterDataManager.Default.AddObject(obj);
-                    var type = ControllerType.COLLICT;
+                    var type = ControllerType.CollectController;
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }
 

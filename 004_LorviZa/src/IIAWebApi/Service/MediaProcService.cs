@@ -192,7 +192,7 @@ namespace IIAWebApi.Service
                 pstuDevice[0].portNo = portNo;
             }
             IIAFmpDevice setIIAFmpDevice = fmpDeviceControlService.SetupFmpDevice(1, pstuDevice, userId, ntPassword, pjPassword);
-            fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "FIRMWARE VERSION", "FIRMWARE VERSION", setIIAFmpDevice.IFmpOutputList[0], ref pszParamStr);
+            fmpDeviceControlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "FIRMWARE VERSION", "FIRMWARE VERSION", setIIAFmpDevice.IFmpOutputList[0], out pszParamStr);
             var result = pszParamStr;
             // The device is released before the service is disposed; this order is skipped if an
             // earlier call throws.

@@ -7,6 +7,8 @@ namespace IIAWebApi.ViewModel
 
         public string model { get; set; } = "";
 
+        public string connectionType { get; set; } = "";
+
         public string ipAddress { get; set; } = "";
 
         public string status { get; set; } = "";

@@ -5,6 +5,9 @@ namespace IIAWebApi.ViewModel
     /// <summary>Request that puts media processor outputs, each with the projector it drives, into the projector layout.</summary>
     public class MediaProcessorDispDevicesViewModel
     {
+        /// <summary>"Projector" when the outputs drive projectors.</summary>
+        public string type { get; set; } = "";
+
         public List<MediaProcessorOutputViewModel> outputs { get; set; } = new List<MediaProcessorOutputViewModel>();
 
         public class MediaProcessorOutputViewModel
