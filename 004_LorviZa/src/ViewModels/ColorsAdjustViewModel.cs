@@ -862,7 +862,7 @@ namespace LorviZa.ViewModels
                 data = new byte[24];
                 uint data_size = 88;
                 uint output_data_size = 0;
-                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching);
+                contentManual = _controller.DownloadData(_outputIndex, (int)FmpCgiDataTypes.ColorMatching);
                 if (contentManual != null && contentManual.FmpCgiDataList.Count() > 0)
                 {
                     string fileName = "";
@@ -962,7 +962,7 @@ namespace LorviZa.ViewModels
                 // The same 24-byte buffer is reused for the 7-colour table. When ColorType is 1,
                 // the 3-colour bytes built above are overwritten here unless this download is
                 // empty.
-                contentManual = _controller.DownloadData(_outputIndex, (uint)(int)FmpCgiDataTypes.ColorMatching);
+                contentManual = _controller.DownloadData(_outputIndex, (int)FmpCgiDataTypes.ColorMatching);
                 if (contentManual != null && contentManual.FmpCgiDataList.Count() > 0)
                 {
                     string fileName;

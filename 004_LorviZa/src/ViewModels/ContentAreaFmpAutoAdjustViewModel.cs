@@ -22,6 +22,7 @@ using LorviZa.Controller;
 using LorviZa.Views.Windows;
 using LorviZa.Common;
 using LorviZa.Views.Pages.Camera;
+using LorviZa.Extensions;
 using LorviZa.Utilities;
 using Newtonsoft.Json;
 using LorviZa.ViewModels.Camera;

@@ -17,6 +17,7 @@ using System.Windows.Media;
 using Wpf.Ui.Common.Interfaces;
 using System.IO;
 using IIAController.Controller;
+using LorviZa.Extensions;
 using LorviZa.Utilities;
 using System;
 using System.Collections.Generic;

@@ -148,6 +148,19 @@ namespace LorviZa.ViewModels
         public Action<bool> UpdateHorVerMode;
         public Action<int> UpdateUnits;
         public Action<int> UpdateColorModel;
+
+        /// <summary>
+        /// Device whose monitor choice page StartAutoAdjust has opened; empty again once that page has called back.
+        /// </summary>
+        private string mMonitorID = string.Empty;
+
+        /// <summary>
+        /// Called back by the monitor choice page when the choice for mMonitorID is done: ends that device's wait in StartAutoAdjust.
+        /// </summary>
+        private void ProjectorlayoutCallback()
+        {
+            mMonitorID = string.Empty;
+        }
         public Action<bool> DataGridSelectIndex;
         public Action RefreshDataGrid;
 

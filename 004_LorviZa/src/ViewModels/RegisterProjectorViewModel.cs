@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System;
 using System.IO;
+using System.Linq;
 using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace LorviZa.ViewModels

@@ -666,7 +666,7 @@ namespace LorviZa.ViewModels
                 string pjPass = projectorSettings[i].PjPassword;
                 string retParam = "";
 
-                var fmpHandle = fmpDevCtrlService.SetupFmpDevice((short)FmpDeviceCategory.ConnectFmp, visualDeviceInfoList, userId, ntPass, pjPass);
+                var fmpHandle = fmpDevCtrlService.SetupFmpDevice((short)visualDeviceInfoList.Length, visualDeviceInfoList, userId, ntPass, pjPass);
                 fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", fmpHandle.IFmpOutputList[0], out retParam);
 
                 // The device must return the MAC as 12 hex characters with no separators; any
@@ -766,7 +766,7 @@ namespace LorviZa.ViewModels
             if (visualDeviceInfoList[0].portNo == 0)
                 visualDeviceInfoList[0].portNo = NT_CMD_PORT;
 
-            var fmpHandle = fmpDevCtrlService.SetupFmpDevice((short)FmpDeviceCategory.ConnectFmp, visualDeviceInfoList, userId, ntPassword, pjPassword);
+            var fmpHandle = fmpDevCtrlService.SetupFmpDevice((short)visualDeviceInfoList.Length, visualDeviceInfoList, userId, ntPassword, pjPassword);
             fmpDevCtrlService.GetCustomCommandParamString(VisualProtocolTypes.VisProtocol_MIS, "FIRMWARE VERSION", "FIRMWARE VERSION", fmpHandle.IFmpOutputList[0], out paramString);
             var ret = paramString;
             fmpDevCtrlService.ReleaseFmpDevice(fmpHandle);
