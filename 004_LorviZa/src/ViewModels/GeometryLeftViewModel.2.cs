@@ -448,26 +448,14 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     var item = MasterDataManager.Default.GetObject(projectorID);
                     if (item == null)
                         continue;
-                    // The caption is placed at the centre of the projector's moved viewing area.
-                    // For example, a 1920 by 1080 area gives top 540 and left 960, truncated to
-                    // int.
-                    var top = ((Projector)item).HorizontalViewingByMove.Height / 2;
-                    var left = ((Projector)item).HorizontalViewingByMove.Width / 2;
-                    // Top and left are read on the calling thread; only the send runs on a task.
+                    // Each projector shows its number on its screen (ProjectorController.ShowName).
                     tasks.Add(Task.Run(() =>
                     {
-                        PJTestPatternController testPatternController = new PJTestPatternController(projectorID);
-                        IIAProjectorTestPatternEntity testPattern = new IIAProjectorTestPatternEntity();
-
-                        testPattern.nCmdId = (int)ProjectorCmd.TestPattern;
-                        testPattern.nCmdValue = (int)ProjectorTestPattern.Caption;
-                        testPattern.nTopPosition = (int)top;
-                        testPattern.nLeftPosition = (int)left;
-
-                        testPatternController.SetTestPattern(testPattern);
+                        var pjController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projectorID) as ProjectorController;
+                        pjController?.ShowName();
                     }));
                 }
-                // The dialog stays open until every projector has been sent its caption.
+                // The dialog stays open until every projector has been sent the command.
                 Task.WaitAll(tasks.ToArray());
             });
         }
@@ -477,7 +465,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     private void TestPatternOn()
     {
         // When OFF is the chosen pattern there is nothing to turn on; use TestPatternOff instead.
-        if (CurrentTestPatternCmdName == IIAProJectorTestPattern.OFF.ToString())
+        if (CurrentTestPatternCmdName == "OFF")
             return;
         if (!string.IsNullOrEmpty(_selectedNodeId))
         {
@@ -513,7 +501,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 {
                     tasks.Add(Task.Run(() =>
                     {
-                        SendTestPattern(pjId, IIAProJectorTestPattern.OFF.ToString());
+                        SendTestPattern(pjId, "OFF");
                     }));
                 }
                 Task.WaitAll(tasks.ToArray());
