@@ -784,11 +784,11 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         CameraController CameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, objId);
         CameraController.UpdateConnectStatus();
         state = CameraController.CameraStatus.ConnectStatus;
-        // A connected camera reporting an error battery state is returned as State.Error instead
+        // A connected camera reporting an error battery state is returned as BUTTERY_LOW (1, the battery error) instead
         // of its connection state.
-        if (CameraController.CameraStatus.ConnectStatus == (uint)DriverState.Connected && CameraController.CameraStatus.ButteryStatus == (uint)State.Error)
+        if (CameraController.CameraStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED && CameraController.CameraStatus.ButteryStatus == (uint)IIAConnectionStatus.BUTTERY_LOW)
         {
-            state = (uint)State.Error;
+            state = (uint)IIAConnectionStatus.BUTTERY_LOW;
         }
         return state;
     }

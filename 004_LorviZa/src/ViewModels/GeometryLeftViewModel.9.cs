@@ -60,7 +60,7 @@ namespace LorviZa.ViewModels {
         MasterDataManager.Default.SetMultiControlObject(ListSelected);
 
         // 単体選択or複数選択
-        if (ListSelected.Count <= Constants.CommonValues.IntZero + Constants.CommonValues.IntOne)
+        if (ListSelected.Count <= 1)
         {
           // --単体選択--
 
