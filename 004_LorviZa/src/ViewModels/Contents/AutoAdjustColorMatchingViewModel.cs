@@ -960,7 +960,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 // Checking to perform all exposure adjustment.
                 // Open work window
-                List<ExposureInfoArea> resultList = _autoExposure.ExposureExecute("1", contentsOutlineObject, 0, ExposureType.NORMAL, new RmiaRect());
+                List<ExposureInfoArea> resultList = _autoExposure.ExposureExecute("1", contentsOutlineObject, 0, ExposureType.NORMAL, new RmiaRect()).ToList();
 
                 // メッセージダイアログ表示スルー条件
                 // Cancelを選択した。

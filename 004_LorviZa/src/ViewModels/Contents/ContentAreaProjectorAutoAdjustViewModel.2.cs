@@ -77,8 +77,8 @@ namespace LorviZa.ViewModels.Contents
         [RelayCommand]
         public void StartAutoAdjust(object obj)
         {
-            int result = (int)IIAPjNWProc.IIAResCode.NormalEndCode;
-            uint errorCode = (uint)ErrorCode.NormalEndCode;
+            int result = (int)Result.PANA_IIA_OK;
+            uint errorCode = (uint)ErrorCode.None;
 
             // オブジェクト処理中か判定
             if (WeakReferenceMessenger.Default.Send(new UpdateDeviceRequestMessage(ObjectId)).Response.Equals("False")) return;
@@ -128,26 +128,26 @@ namespace LorviZa.ViewModels.Contents
 
                 // Each step below runs only while errorCode is still the normal code, so the first
                 // failure skips every later step but the restore.
-                if (errorCode == (uint)ErrorCode.NormalEndCode)
+                if (errorCode == (uint)ErrorCode.None)
                 {
                     if (!CheckAllProjectorQPD())
                     {
-                        errorCode = (uint)ErrorCode.KEEP_PROJECTOR_ERROR_CODE;
+                        errorCode = (uint)ErrorCode.PJ_QPDSettingErrorCode;
                     }
                 }
 
-                if (errorCode == (uint)ErrorCode.NormalEndCode)
+                if (errorCode == (uint)ErrorCode.None)
                 {
                     // A half-second pause after the projector check comes before the cursor
                     // capture.
                     Thread.Sleep(500);
                     result = DoCaptureForCursorAdjust();
-                    if (result != (int)IIAPjNWProc.IIAResCode.NormalEndCode)
+                    if (result != (int)Result.PANA_IIA_OK)
                     {
-                        errorCode = (uint)ErrorCode.CAM_CursorErrorCode;
+                        errorCode = (uint)ErrorCode.D_CursorErrorCode;
                     }
                 }
-                if (errorCode == (uint)ErrorCode.NormalEndCode)
+                if (errorCode == (uint)ErrorCode.None)
                 {
                     // Test patterns are switched off and the temporary adjustment folder is
                     // deleted only on success.
@@ -157,7 +157,7 @@ namespace LorviZa.ViewModels.Contents
 
                 // Saved output settings are restored on any failure and also after a mixed-model
                 // run, even when the run succeeded.
-                if (errorCode != (uint)ErrorCode.NormalEndCode || (isMixModelTypes))
+                if (errorCode != (uint)ErrorCode.None || (isMixModelTypes))
                 {
                     _autoGeoBlendController.RestoreAllOutputSetting(contentObject,
                         ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings, RestoreSettingType.BeforeAutoAdjustProjector, true);
@@ -176,7 +176,7 @@ namespace LorviZa.ViewModels.Contents
                     contents.IsFromAZS = (int)SimpleAutoFlag.AUTO_FALG;
                 }
 
-                if (errorCode != (uint)ErrorCode.NormalEndCode)
+                if (errorCode != (uint)ErrorCode.None)
                 {
                     // The navigation to the projector adjust page happens only when no error was
                     // recorded.

@@ -2189,7 +2189,7 @@ namespace LorviZa.ViewModels.Contents
             var cameraId = this.SelectedCameraID.ToString();
             if (cameraId != null)
             {
-                _autoExposure.ExposureExecute(cameraId, contents);
+                _autoExposure.ExposureExecute(cameraId, contents, 0, LorviZa.Model.ExposureType.NORMAL);
             }
 
             ProgressBarWindow.ShowDialog(null, () =>

@@ -198,7 +198,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 // The exposure results replace the bound collection. IsExposureDone becomes true
                 // when at least one area succeeded, even after the error dialog has been shown.
-                ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents);
+                ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents, 0, ExposureType.NORMAL);
                 if (ExposureInfoOutPutResults.ToList().Where(x => !string.IsNullOrEmpty(x.ResultErrorCodel)).ToList().Count > 0)
                 {
                     LorviZa.Views.Windows.MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CAM_ExposureErrorCode);

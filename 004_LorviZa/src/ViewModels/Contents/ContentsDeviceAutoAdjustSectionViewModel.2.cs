@@ -272,7 +272,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
                 ret = DoCaptureForCursorAdjust();
                 if (ret != 0)
                 {
-                    errorCode = ErrorCode.LO_CA_GB_AdjustingCursorAdjust;
+                    errorCode = ErrorCode.D_CursorErrorCode;
                 }
             }
             if (errorCode == ErrorCode.None)
@@ -298,7 +298,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
                 // finishedAction.
                 if (ret != 0 && ret != 2009)
                 {
-                    errorCode = ErrorCode.CA_CreateSyncEdgeAndGeoFailErrorCode;
+                    errorCode = ErrorCode.D_AutoLayoutErrorCode;
                 }
             }
 

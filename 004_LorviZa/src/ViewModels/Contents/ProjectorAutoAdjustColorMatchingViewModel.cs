@@ -893,7 +893,7 @@ namespace LorviZa.ViewModels.Contents
 
             if (needInitExposure == true)
             {
-                List<ExposureInfoArea> retList = _autoExposure.ExposureExecute("1", contents, 0, ExposureType.NORMAL, new RmiaRect());
+                List<ExposureInfoArea> retList = _autoExposure.ExposureExecute("1", contents, 0, ExposureType.NORMAL, new RmiaRect()).ToList();
                 // An empty result from the initial exposure means it failed or was abandoned, so
                 // colour exposure is not attempted.
                 if (retList.Count == 0)

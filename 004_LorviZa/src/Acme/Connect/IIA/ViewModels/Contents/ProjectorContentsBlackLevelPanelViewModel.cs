@@ -371,7 +371,7 @@ namespace LorviZa.ViewModels.Contents
                 if (TargetAreaIdx == 1)
                 {
                     projectorContentsBlackLevelAdjustPanel.SetMask(true);
-                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false);
+                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                 }
                 else
                 {
@@ -1802,7 +1802,7 @@ namespace LorviZa.ViewModels.Contents
                     projectorContentsBlackLevelAdjustPanel.RemoveUIElement(_polygonGuid);
                     projectorContentsBlackLevelAdjustPanel.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage,
                           historyData!.BlackLevelData!.PointCollection, historyData!.BlackLevelData!.ContrlPointCollection, historyData!.BlackLevelData!.CanvasLeft, historyData!.BlackLevelData!.CanvasTop);
-                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false);
+                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                     Polygon.Add(_polygonGuid, projectorContentsBlackLevelAdjustPanel.GetCurrentpolygon);
                 }
                 else
