@@ -45,17 +45,17 @@ namespace LorviZa.ViewModels.Contents
         // the starting limits; with a single entry the orientation is fixed to that entry's mode.
         if (limitValues.Count > 1)
         {
-          CameraUnitsMin = limitValues[0].Min;
-          CameraUnitsMax = limitValues[0].Max;
+          CameraUnitsMin = limitValues[0].Item1;
+          CameraUnitsMax = limitValues[0].Item2;
           HorModeEnabled = true;
           VerModeEnabled = true;
         }
         else
         {
-          CameraUnitsMin = limitValues[0].Min;
-          CameraUnitsMax = limitValues[0].Max;
+          CameraUnitsMin = limitValues[0].Item1;
+          CameraUnitsMax = limitValues[0].Item2;
 
-          if (limitValues[0].Mode.Equals("Horizontal"))
+          if (limitValues[0].Item3.Equals("Horizontal"))
           {
             IsHorizontalMode = true;
             HorModeEnabled = true;
@@ -110,9 +110,9 @@ namespace LorviZa.ViewModels.Contents
 
           if (limitValues.Count == 1)
           {
-            if (!limitValues[0].Mode.Equals(mode))
+            if (!limitValues[0].Item3.Equals(mode))
             {
-              if (limitValues[0].Mode.Equals("Horizontal"))
+              if (limitValues[0].Item3.Equals("Horizontal"))
               {
                 // blnInit is raised around the IsHorizontalMode change so that the change is
                 // treated as initialisation rather than as a user toggle; it is lowered again
@@ -150,9 +150,9 @@ namespace LorviZa.ViewModels.Contents
           }
           // FirstOrDefault gives null when no entry has this mode; the Min and Max reads below
           // assume the dictionary always has an entry for the mode picked here.
-          var defaultValue = limitValues.FirstOrDefault(item => item.Mode.Equals(mode));
-          CameraUnitsMin = defaultValue.Min;
-          CameraUnitsMax = defaultValue.Max;
+          var defaultValue = limitValues.FirstOrDefault(item => item.Item3.Equals(mode));
+          CameraUnitsMin = defaultValue.Item1;
+          CameraUnitsMax = defaultValue.Item2;
         }
       }
       else if (LayoutType == 1)
@@ -173,9 +173,9 @@ namespace LorviZa.ViewModels.Contents
             HorModeEnabled = false;
             VerModeEnabled = true;
           }
-          var defaultValue = limitValues.FirstOrDefault(item => item.Mode.Equals(mode));
-          CameraUnitsMin = defaultValue.Min;
-          CameraUnitsMax = defaultValue.Max;
+          var defaultValue = limitValues.FirstOrDefault(item => item.Item3.Equals(mode));
+          CameraUnitsMin = defaultValue.Item1;
+          CameraUnitsMax = defaultValue.Item2;
         }
       }
       else if (LayoutType == 2)
@@ -196,9 +196,9 @@ namespace LorviZa.ViewModels.Contents
 
           if (limitValues.Count == 1)
           {
-            if (!limitValues[0].Mode.Equals(mode))
+            if (!limitValues[0].Item3.Equals(mode))
             {
-              if (limitValues[0].Mode.Equals("Horizontal"))
+              if (limitValues[0].Item3.Equals("Horizontal"))
               {
                 blnInit = true;
                 IsHorizontalMode = true;
@@ -219,9 +219,9 @@ namespace LorviZa.ViewModels.Contents
           HorModeEnabled = false;
           VerModeEnabled = false;
 
-          var defaultValue = limitValues.FirstOrDefault(item => item.Mode.Equals(mode));
-          CameraUnitsMin = defaultValue.Min;
-          CameraUnitsMax = defaultValue.Max;
+          var defaultValue = limitValues.FirstOrDefault(item => item.Item3.Equals(mode));
+          CameraUnitsMin = defaultValue.Item1;
+          CameraUnitsMax = defaultValue.Item2;
         }
       }
 

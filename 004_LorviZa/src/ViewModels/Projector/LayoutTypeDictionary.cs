@@ -31,6 +31,10 @@ namespace LorviZa.ViewModels.Projector
         /// Any other count, including 0, has no key.
         /// </summary>
         public static Dictionary<int, List<(int camRow, int camCol)>> FMPCameraLimitsNormal = [];
+        /// <summary>Layout type (ContentsOutlineObject.LayoutType) of the 360-degree setups.</summary>
+        public const int LayoutType360deg = 1;
+        /// <summary>Layout type of the one-camera-per-unit setups.</summary>
+        public const int LayoutType1by1 = 2;
 
         /// <summary>
         /// Instances hold no state, because all four tables are static and shared. Building an
