@@ -272,7 +272,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
                 ret = DoCaptureForCursorAdjust();
                 if (ret != 0)
                 {
-                    errorCode = ErrorCode.LO_CA_GB_AdjustingCursorAdjust;
+                    errorCode = ErrorCode.D_CursorErrorCode;
                 }
             }
             if (errorCode == ErrorCode.None)
@@ -298,7 +298,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
                 // finishedAction.
                 if (ret != 0 && ret != 2009)
                 {
-                    errorCode = ErrorCode.CA_CreateSyncEdgeAndGeoFailErrorCode;
+                    errorCode = ErrorCode.D_AutoLayoutErrorCode;
                 }
             }
 
@@ -589,7 +589,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         {
             if (contentArea.CamLayoutInfo.CamLayoutList[i].CameraID == cameraArea.CameraID)
             {
-                var result = contentArea.CamLayoutInfo.CamLayoutList[i].PjObjectFilterList.FirstOrDefault(j => j.CameraId == cameraArea.CameraID && j.PjId == cameraArea.PjId);
+                var result = contentArea.CamLayoutInfo.CamLayoutList[i].PjObjectFilterList.FirstOrDefault(j => j.PjObjId == cameraArea.PjObjID);
                 try
                 {
                     // A camera layout with no filter entry for this camera and projector pair is

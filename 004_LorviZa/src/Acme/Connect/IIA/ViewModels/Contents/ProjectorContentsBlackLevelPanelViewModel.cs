@@ -309,14 +309,14 @@ namespace LorviZa.ViewModels.Contents
                         // tried again on the next update.
                         if (AutoAdjustVm.ReadAllProjectorDefaultPrj(BaseWorkPath) == 0)
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                             SaveLatestData(0);
                         }
                     }
                     else
                     {
                         DownloadBlackLevelFreeShapeData();
-                        AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                        AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                         SaveLatestData(0);
                     }
                 });
@@ -371,7 +371,7 @@ namespace LorviZa.ViewModels.Contents
                 if (TargetAreaIdx == 1)
                 {
                     projectorContentsBlackLevelAdjustPanel.SetMask(true);
-                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false);
+                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                 }
                 else
                 {
@@ -599,7 +599,7 @@ namespace LorviZa.ViewModels.Contents
             }
             contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
             {
-                if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                 {
                     foreach (var id in x.DevicseID)
                     {
@@ -756,7 +756,7 @@ namespace LorviZa.ViewModels.Contents
                 _autoGeoBlendController.SwitchExposureSetting(contents!.ObjId, false);
                 contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
                 {
-                    if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                    if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                     {
                         foreach (var id in x.DevicseID)
                         {
@@ -806,16 +806,16 @@ namespace LorviZa.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(work: () =>
+                ProgressBarWindow.ShowDialog(owner: null, work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
                     iRet = _autoGeoBlendController.ExecuteBlackCorrect(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack);
-                }, cancelAction: () =>
+                }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
                     isCancel = true;
-                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"));
+                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"));
 
                 // A cancel skips both the history entry and the final settings restore, because
                 // the condition after the loop needs !isCancel.
@@ -834,11 +834,11 @@ namespace LorviZa.ViewModels.Contents
                         //將結果碼塞回History「成功 / 失敗」
                         if (iRet == 0)
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.OK);
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK);
                         }
                         else
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.NG);
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustNG);
                         }
                     });
                     RefreshHistoryView();
@@ -916,7 +916,7 @@ namespace LorviZa.ViewModels.Contents
                     _autoGeoBlendController.RestoreAllFmpOutputSetting(contents!, ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings, (RestoreSettingType)a);
                     contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
                     {
-                        if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                        if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                         {
                             foreach (var id in x.DevicseID)
                             {
@@ -1005,7 +1005,7 @@ namespace LorviZa.ViewModels.Contents
             do
             {
                 //進行AutoGeometry並等待結果。
-                ProgressBarWindow.ShowDialog(work: () =>
+                ProgressBarWindow.ShowDialog(owner: null, work: () =>
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
@@ -1020,7 +1020,7 @@ namespace LorviZa.ViewModels.Contents
                         bool existLinkedBlack = false;
                         contents.PjLayoutInfo.PjLayoutList.ForEach(x =>
                         {
-                            if (contents.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                            if (contents.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                             {
                                 foreach (var id in x.DevicseID)
                                 {
@@ -1046,11 +1046,11 @@ namespace LorviZa.ViewModels.Contents
                     // The free-shape slot passed on is zero-based: FreeShapeSaveIn 1 becomes slot
                     // 0.
                     iRet = _autoGeoBlendController.ExecuteBlackCorrectFreeShape(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack, contents.FreeShapeSaveIn - 1, targetMode);
-                }, cancelAction: () =>
+                }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
                     isCancel = true;
-                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"));
+                }, title: LanguageUtils.GetLanguageText("O_CA_GB_Running"), content: LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"));
 
                 // A cancel skips both the history entry and the final settings restore, because
                 // the condition after the loop needs !isCancel.
@@ -1066,11 +1066,11 @@ namespace LorviZa.ViewModels.Contents
                     {
                         if (iRet == 0)
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.OK,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustOK,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
                         }
                         else
                         {
-                            AutoAdjustVm.SaveHistory(AdjustResultTypes.NG,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
+                            AutoAdjustVm.SaveHistory(AdjustResultTypes.AutoAdjustNG,ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId));
                         }
                     });
                     RefreshHistoryView();
@@ -1477,11 +1477,11 @@ namespace LorviZa.ViewModels.Contents
                         var index = item.Name.Replace("Attempt", "");
                         result.Date = item.UpdateTime;
                         result.Name = LanguageUtils.GetLanguageText("O_CA_GB_Adjust_Attempt") + index;
-                        if (item.AdjustResult == AdjustResultTypes.OK)
+                        if (item.AdjustResult == AdjustResultTypes.AutoAdjustOK)
                         {
                             result.Result = LanguageUtils.GetLanguageText("GL_OK");
                         }
-                        else if (item.AdjustResult == AdjustResultTypes.NG)
+                        else if (item.AdjustResult == AdjustResultTypes.AutoAdjustNG)
                         {
                             result.Result = LanguageUtils.GetLanguageText("O_CA_NotCompleted");
                         }
@@ -1649,7 +1649,7 @@ namespace LorviZa.ViewModels.Contents
 
             string saveFolderPath = string.Format("{0}\\{1}", ProjectManager.GetInstance().GetWorkspace(), contentArea.ObjId);
 
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 AutoAdjustVm.SetAllFmpBlackLevelOnOff(true);
                 _autoGeoBlendController.UpdateProjectorEBOldSetting(ObjectId, true);
@@ -1670,7 +1670,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     // Geo-link is turned back on only in the whole-screen case. The black test
                     // pattern is set for every layout either way.
-                    if (contentArea.FreeShapeSaveIn == 0 && contentArea.ContentsOutlineTypes == ContentsOutlineTypes.PJBright)
+                    if (contentArea.FreeShapeSaveIn == 0 && contentArea.ContentsOutlineTypes == ContentsOutlineTypes.Projector)
                     {
                         foreach (var id in x.DevicseID)
                         {
@@ -1698,7 +1698,7 @@ namespace LorviZa.ViewModels.Contents
                     // The capture path follows the CamNNN folder pattern with a 1-based index, for
                     // example testK\Cam001.
                     string imgFileFullPath = string.Format("{0}\\testK\\Cam" + (i + 1).ToString("000") + "\\ContentsArea_Capture.png", saveFolderPath);
-                    CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAM, camLayout.CameraID) as CameraController;
+                    CameraController? cameraController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (cameraController != null)
                     {
                         cameraController.Capture(imgFileFullPath);
@@ -1784,9 +1784,9 @@ namespace LorviZa.ViewModels.Contents
                         }
                     });
                 }
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
-            }, title: string.Empty, content: string.Empty, isCancelable: false, cancelButtonTitle: string.Empty, cancelAction: null);
+            }, title: string.Empty, content: string.Empty, isEnabledBtn: false, cancelBtnContent: string.Empty, continuework: null);
 
             // The history entry is indexed by the grid row. This relies on the grid being built
             // from the same list in the same order.
@@ -1802,7 +1802,7 @@ namespace LorviZa.ViewModels.Contents
                     projectorContentsBlackLevelAdjustPanel.RemoveUIElement(_polygonGuid);
                     projectorContentsBlackLevelAdjustPanel.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage,
                           historyData!.BlackLevelData!.PointCollection, historyData!.BlackLevelData!.ContrlPointCollection, historyData!.BlackLevelData!.CanvasLeft, historyData!.BlackLevelData!.CanvasTop);
-                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false);
+                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                     Polygon.Add(_polygonGuid, projectorContentsBlackLevelAdjustPanel.GetCurrentpolygon);
                 }
                 else
@@ -2022,7 +2022,7 @@ namespace LorviZa.ViewModels.Contents
                 return;
             }
 
-            ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents, 1, ExposureType.RESERVED, default(RmiaRect));
+            ExposureInfoOutPutResults = _autoExposure.ExposureExecute(SelectValue, contents, 1, ExposureType.BlackLevel, default(RmiaRect));
             // On any camera error, each camera's exposure flag is set individually from its own
             // result. Without errors, every returned camera is marked done.
             if (ExposureInfoOutPutResults.ToList().Where(x => string.IsNullOrEmpty(x.ResultErrorCodel) == false).ToList().Count() > 0)
@@ -2061,7 +2061,7 @@ namespace LorviZa.ViewModels.Contents
         {
             bool isChecked = false;
             List<string> pjModel = new List<string>();
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 // The check runs only in monochrome mode. Test patterns are turned off first, then
                 // any projector the feature-point check lists is reported as unsupported.
@@ -2074,7 +2074,7 @@ namespace LorviZa.ViewModels.Contents
                         isChecked = true;
                     }
                 }
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
                 if (isChecked)
                 {
@@ -2129,7 +2129,7 @@ namespace LorviZa.ViewModels.Contents
             int result = 0;
             _autoAdjust._isCancel = isCancel;
 
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
@@ -2180,7 +2180,7 @@ namespace LorviZa.ViewModels.Contents
                 // folder for the later correction run.
                 _autoGeoBlendController.TranslateAndCopyPointCsv(contentArea, srcDir, tmpSaveDir);
                 CopyGeoPrjFile(srcDir, tmpSaveDir);
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
                 if (result == 0)
                 {
@@ -2224,7 +2224,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     IsDetectionDone = true;
                 }
-            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"), cancelAction: () =>
+            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"), continuework: () =>
             {
                 if (isCancel == false)
                 {
@@ -2290,7 +2290,7 @@ namespace LorviZa.ViewModels.Contents
 
             bool isCancel = false;
             int result = 0;
-            ProgressBarWindow.ShowDialog(work: () =>
+            ProgressBarWindow.ShowDialog(owner: null, work: () =>
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
@@ -2339,7 +2339,7 @@ namespace LorviZa.ViewModels.Contents
                 string tmpSaveDir = ProjectFileUtils.GetAutoAjustBlkTempDir(contentArea.ObjId);
                 _autoGeoBlendController.TranslateAndCopyPointCsv(contentArea, srcDir, tmpSaveDir);
                 CopyGeoPrjFile(srcDir, tmpSaveDir);
-            }, execFinishAction: () =>
+            }, completeWork: () =>
             {
                 if (result == 0)
                 {
@@ -2380,7 +2380,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     IsDetectionDone = true;
                 }
-            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isCancelable: true, cancelButtonTitle: LanguageUtils.GetLanguageText("GL_Abort"), cancelAction: () =>
+            }, title: LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), content: LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), isEnabledBtn: true, cancelBtnContent: LanguageUtils.GetLanguageText("GL_Abort"), continuework: () =>
             {
                 if (isCancel == false)
                 {
@@ -2468,10 +2468,10 @@ namespace LorviZa.ViewModels.Contents
                 for (int i = 0; i < contents.CamLayoutInfo.CamLayoutList.Count; i++)
                 {
                     var camLayout = contents.CamLayoutInfo.CamLayoutList[i];
-                    var camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CAM, camLayout.CameraID) as CameraController;
+                    var camController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) as CameraController;
                     if (camController != null)
                     {
-                        var ok = camController.GetCameraSettingFromPre(ExposureType.RESERVED);
+                        var ok = camController.GetCameraSettingFromPre(ExposureType.BlackLevel);
                         // Any camera that loads its previous setting switches the exposure
                         // setting. The "Last" option is enabled if at least one camera succeeded.
                         if (ok)
