@@ -743,14 +743,14 @@ namespace LorviZa.ViewModels
                 var virtualAutoAdjustObj = _adjustController.CreateIIAAutoScreenProjectVirtual(contentsOutlineSimObject);
                 virtualAutoAdjustObj.WorkPath = workDir;
                 errorCode = _adjustController.ExecuteAutoAdjust(virtualAutoAdjustObj);
-                // Only the low 16 bits carry the library result code. NOERR_OUT_OF_AREA there
+                // Only the low 16 bits carry the library result code. EIF_E_AAS_GEO_Cur_OutOfArea there
                 // still counts as success, but the history entry is marked as a warning.
                 dllErrorCode = errorCode & 0x0000ffff;
 
-                if (errorCode == 0 || dllErrorCode == (uint)IIAResultCode.NOERR_OUT_OF_AREA)
+                if (errorCode == 0 || dllErrorCode == (uint)EIF_AAS_Ret.EIF_E_AAS_GEO_Cur_OutOfArea)
                 {
                     result = true;
-                    if (dllErrorCode == (uint)IIAResultCode.NOERR_OUT_OF_AREA)
+                    if (dllErrorCode == (uint)EIF_AAS_Ret.EIF_E_AAS_GEO_Cur_OutOfArea)
                     {
                         adjustHistory.AdjustResult = AdjustResultTypes.Warning;
                     }
@@ -1029,7 +1029,7 @@ namespace LorviZa.ViewModels
                     }
 
                     
-                    if (dllErrorCode == (uint)IIAResultCode.NOERR_OUT_OF_AREA)
+                    if (dllErrorCode == (uint)EIF_AAS_Ret.EIF_E_AAS_GEO_Cur_OutOfArea)
                     {
                         MessageBoxWindow.ShowWarningDialog(null, 
                             "WM_O_GB_OutOfArea_Title", "WM_O_GB_OutOfArea_Content");
@@ -1354,7 +1354,7 @@ namespace LorviZa.ViewModels
                 };
 
                 // CreateMaskPng takes the upper pair first, then left, right and lower.
-                var result = openCvUtilController.CreateMaskPng(endPoint2, endPoint3, endPoint0, endPoint1,
+                openCvUtilController.CreateMaskPng(endPoint2, endPoint3, endPoint0, endPoint1,
                     endPoint4, endPoint5, endPoint6, endPoint7,
                     (int)projectorObj.ProjectorInfo.ResolutionWidth,
                     (int)projectorObj.ProjectorInfo.ResolutionHeight, destImagePath);
