@@ -151,7 +151,7 @@ namespace LorviZa.ViewModels
 
             // Registered as a weak reference, so this subscription alone does not keep the view
             // model alive.
-            WeakReferenceMessenger.Default.Register<string>(
+            WeakReferenceMessenger.Default.Register<string, string>(
               this, MessageToken.SimContentsMaskingAdjustFloatingWinShow, (o, m) =>
               {
                   setVisibility(m);

@@ -353,13 +353,13 @@ namespace LorviZa.ViewModels
 
                     if (GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.IsNewGeoCorrectExecuteMode)
                     {
-                        // The two calls differ only in the isNewGeoMode flag, which is taken from
+                        // The two calls differ only in the new geo-correct mode flag, which is taken from
                         // the application config.
-                        result = _simAdjustController.ExecuteMaskingOnsitePrepare(SelectCameraID, isNewGeoMode: true);
+                        result = _simAdjustController.ExecuteMaskingOnsitePrepare(SelectCameraID, true);
                     }
                     else
                     {
-                        result = _simAdjustController.ExecuteMaskingOnsitePrepare(SelectCameraID, isNewGeoMode: false);
+                        result = _simAdjustController.ExecuteMaskingOnsitePrepare(SelectCameraID, false);
                     }
                     // This is set even when preparation fails, so a failed preparation is not
                     // retried on the next visit.
