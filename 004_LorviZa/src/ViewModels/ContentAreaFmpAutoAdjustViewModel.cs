@@ -800,8 +800,8 @@ namespace LorviZa.ViewModels
                         AutoAdjustDetectionItem item = new AutoAdjustDetectionItem();
                         item.Detection = DetectionType(setting.Detection).ToString();
                         item.CameraID = setting.CameraId;
-                        LorviZa.Model.CameraObject obj = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(setting.CameraId);
-                        item.CameraName = obj.ObjName;
+                        LorviZa.Model.CameraObject cameraObj = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(setting.CameraId);
+                        item.CameraName = cameraObj.ObjName;
                         item.DetectionTextColor = setting.DetectionTextColor;
                         item.ExposureTextColor = setting.ExposureTextColor;
                         item.Index = setting.Index;
@@ -838,8 +838,8 @@ namespace LorviZa.ViewModels
                         AutoAdjustDetectionItem item = new AutoAdjustDetectionItem();
                         item.Detection = DetectionType(setting.Detection).ToString();
                         item.CameraID = setting.CameraId;
-                        LorviZa.Model.CameraObject obj = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(setting.CameraId);
-                        item.CameraName = obj.ObjName;
+                        LorviZa.Model.CameraObject cameraObj = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(setting.CameraId);
+                        item.CameraName = cameraObj.ObjName;
                         item.DetectionTextColor = setting.DetectionTextColor;
                         item.ExposureTextColor = setting.ExposureTextColor;
                         item.Index = setting.Index;

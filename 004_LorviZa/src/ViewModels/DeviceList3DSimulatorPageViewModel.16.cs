@@ -292,7 +292,7 @@ namespace LorviZa.ViewModels
                     // folder name.
                     var original = ProjectManager.GetInstance().GetWorkspace() + @"\" + sourceContentArea.ObjId + @"\AutoAdustHistory";
                     var destPath = ProjectManager.GetInstance().GetWorkspace() + @"\" + newProjectorContentAreaObj.ObjId + $@"\AutoAdustHistory";
-                    Utilities.Utilities.CopyDirectory(original, destPath);
+                    Utilities.Utilities.CopyDirectory(original, destPath, true);
                 }
 
                 #endregion

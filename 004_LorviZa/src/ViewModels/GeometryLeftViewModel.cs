@@ -699,11 +699,8 @@ namespace LorviZa.ViewModels
         [RelayCommand]
         public async Task SelectedChanged(Object obj)
         {
-            // The center view reloads first, then the tree info list is updated, and the test
-            // pattern command state is awaited last.
-            this.GeometryCenterViewModel.ReloadSelectedNodeInfo();
-            UpdateTreeInfoList();
-            await this.UpdateCurrentTestPatternCmdState();
+            // The tree's selection is handled by SelectionChangeAsync.
+            await SelectionChangeAsync(obj);
         }
 
         /// <summary>

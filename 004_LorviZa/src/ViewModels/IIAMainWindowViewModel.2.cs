@@ -111,7 +111,7 @@ namespace LorviZa.ViewModels
                 return;
             }
 
-            if (filePath.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(filePath))
             {
                 // An empty path falls back to the recent file of the first working project, so at
                 // least one working project must exist here.
@@ -255,8 +255,8 @@ namespace LorviZa.ViewModels
                                 {
                                     // Settings are sent before the reload so the device reloads
                                     // the new geometry.
-                                    SendSettingToFmpOutput(fmpOutput, geoPrjFile, directory.FullName);
-                                    ReloadFmpData(fmpOutput, geoPrjFile, directory.FullName);
+                                    SendSettingToFmpOutput(fmpOutput, geoPrjFile, directory.FullName, false);
+                                    ReloadFmpData(fmpOutput, geoPrjFile, directory.FullName, false);
                                 }
                             }
                         }
