@@ -520,7 +520,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         {
             testPatternType = "Projector";
         }
-        var testPatternPage = new TestPatternPage(canEdit: canEdit, isRestored: false, deviceType: testPatternType);
+        var testPatternPage = new TestPatternPage(customUploadEnable: canEdit, is3d: false, Model: testPatternType);
         // An empty type means the FMP test pattern list is shown, so it is reset before use.
         if (string.IsNullOrEmpty(testPatternType))
         {
@@ -833,7 +833,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
 
                 // 2.1 在当前父节点的子节点集合中查找选中项
-                MoveSelectedBlockInCollection(nodes, group.Value, moveUp: true);
+                MoveSelectedBlockInCollection(nodes, group.Value, isMoveUp: true);
             }
             // 取消之前的选中状态
             UnSelectedNode(DeviceCollection);
@@ -925,7 +925,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                 }
 
                 // 2.1 在当前父节点的子节点集合中查找选中项
-                MoveSelectedBlockInCollection(nodes, group.Value, moveUp: false);
+                MoveSelectedBlockInCollection(nodes, group.Value, isMoveUp: false);
             }
             // 取消之前的选中状态
             UnSelectedNode(DeviceCollection);

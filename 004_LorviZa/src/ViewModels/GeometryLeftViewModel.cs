@@ -308,9 +308,9 @@ namespace LorviZa.ViewModels
                     // error and leaves the tree unchanged.
                     bool? result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(
                         owner: null,
-                        titleCode: ErrorCode.C_UnexpectedFatalerrorErrorCode,
-                        buttonText1: LanguageUtils.GetLanguageText("GL_Continue"),
-                        buttonText2: LanguageUtils.GetLanguageText("GL_End"));
+                        errorCode: ErrorCode.C_UnexpectedFatalerrorErrorCode,
+                        confirmButtonText: LanguageUtils.GetLanguageText("GL_Continue"),
+                        closeButtonText: LanguageUtils.GetLanguageText("GL_End"));
                     if (result != null && result == false)
                     {
                         Application.Current.Shutdown();
@@ -403,9 +403,9 @@ namespace LorviZa.ViewModels
                 // the application down, and otherwise the unlink is abandoned after logging.
                 bool? result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(
                     owner: null,
-                    titleCode: ErrorCode.C_UnexpectedFatalerrorErrorCode,
-                    buttonText1: LanguageUtils.GetLanguageText("GL_Continue"),
-                    buttonText2: LanguageUtils.GetLanguageText("GL_End"));
+                    errorCode: ErrorCode.C_UnexpectedFatalerrorErrorCode,
+                    confirmButtonText: LanguageUtils.GetLanguageText("GL_Continue"),
+                    closeButtonText: LanguageUtils.GetLanguageText("GL_End"));
                 if (result != null && result == false)
                 {
                     Application.Current.Shutdown();

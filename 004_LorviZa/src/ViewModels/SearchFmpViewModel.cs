@@ -365,7 +365,7 @@ namespace LorviZa.ViewModels
                             string pass = fmp.FmpInfo.Password;
                             // The same password is passed for both credential slots of the device
                             // setup.
-                            fmpCtrl.SetupDevice((short)Connect.FmpDeviceCategory.ConnectFmp, visualDeviceInfoList, userId, pass, pass);
+                            fmpCtrl.SetupDevice((short)visualDeviceInfoList.Length, visualDeviceInfoList, userId, pass, pass);
 
                             registerFmpList.Add(fmp);
                         }
