@@ -65,7 +65,7 @@ namespace LorviZa.ViewModels
                 // true.
                 if (prjObject == null || IsOneSite == false)
                 {
-                    MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_Prj_ProjectorErrorCode);
+                    MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_Prj_PJErrorCode);
                     ret = -1;
                 }
             }
@@ -372,6 +372,23 @@ namespace LorviZa.ViewModels
                 }
             }
 
+            return ret;
+        }
+
+        /// <summary>
+        /// Sends the settings of one projector entry of a project file to that projector: geometry,
+        /// edge blending and black level, masking, then colour. Stops at the first step that does not
+        /// return 0 and returns its value.
+        /// </summary>
+        private int SendSettingToProjector(string deviceId, PrjsListItem geoPrjFile)
+        {
+            int ret = SendGeometryToProjector(deviceId, geoPrjFile);
+            if (ret == 0)
+                ret = SendEdgeBlendingBlackLevelToProjector(deviceId, geoPrjFile);
+            if (ret == 0)
+                ret = SendMaskingToProjector(deviceId, geoPrjFile);
+            if (ret == 0)
+                ret = SendColorToProjector(deviceId, geoPrjFile);
             return ret;
         }
 

@@ -1181,10 +1181,10 @@ namespace LorviZa.ViewModels
         /// </summary>
         private void Refresh()
         {
-            ProgressBarWindow.ShowDialog(null, doBeforeCommand: () =>
+            ProgressBarWindow.ShowDialog(null, work: () =>
             {
                 UpdateShowData(_pjObjId);
-            }, doAfterCommand: () =>
+            }, completeWork: () =>
             {
                 if (uniformityAdjustPanel != null)
                 {
