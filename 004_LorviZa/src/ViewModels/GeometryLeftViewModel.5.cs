@@ -104,7 +104,7 @@ namespace LorviZa.ViewModels
                 Dictionary<string, uint> updateList = new Dictionary<string, uint>();
                 ProgressBarWindow.ShowDialog(null, () =>
                 {
-                    UpdateConnectionStatus(updateNodeId);
+                    DoUpdateDeviceConnectStatusThread(updateNodeId, isSkipCam);
                 });
 
             }
