@@ -178,10 +178,10 @@ namespace LorviZa.Views.Pages.Projector
             _bezierLineLowerBorderBlack.Refresh();
 
             //Refresh Tag shape.
-            pointLowerBorderBlack3.X = _bezierLineLowerBorderBlack.GetPoint(isVerticalLine: true, _canvas.Width / 2.0).X;
+            pointLowerBorderBlack3.X = _bezierLineLowerBorderBlack.GetPoint(isHor: true, _canvas.Width / 2.0).X;
             // GetPoint is evaluated at the canvas's horizontal centre, so the LowerBorderBlack3
             // marker always sits where the curve crosses the middle column.
-            pointLowerBorderBlack3.Y = _bezierLineLowerBorderBlack.GetPoint(isVerticalLine: true, _canvas.Width / 2.0).Y;
+            pointLowerBorderBlack3.Y = _bezierLineLowerBorderBlack.GetPoint(isHor: true, _canvas.Width / 2.0).Y;
             pointLowerBorderBlack3.Move();
 
             // The shown handle and its guide line are redrawn only when the selected anchor uses a
@@ -298,10 +298,10 @@ namespace LorviZa.Views.Pages.Projector
             _bezierLineLeftBorderBlack.Refresh();
 
             //Refresh Tag shape.
-            pointLeftBorderBlack3.X = _bezierLineLeftBorderBlack.GetPoint(isVerticalLine: false, _canvas.Height / 2.0).X;
+            pointLeftBorderBlack3.X = _bezierLineLeftBorderBlack.GetPoint(isHor: false, _canvas.Height / 2.0).X;
             // The LeftBorderBlack3 marker is put back where the curve crosses the canvas's
             // vertical middle.
-            pointLeftBorderBlack3.Y = _bezierLineLeftBorderBlack.GetPoint(isVerticalLine: false, _canvas.Height / 2.0).Y;
+            pointLeftBorderBlack3.Y = _bezierLineLeftBorderBlack.GetPoint(isHor: false, _canvas.Height / 2.0).Y;
             pointLeftBorderBlack3.Move();
 
             // Only X is copied to the shown handle, because this border moves horizontally and the
@@ -408,10 +408,10 @@ namespace LorviZa.Views.Pages.Projector
             _bezierLineLeftBorderBlack.Refresh();
 
             //Refresh Tag shape.
-            pointLeftBorderBlack3.X = _bezierLineLeftBorderBlack.GetPoint(isVerticalLine: false, _canvas.Height / 2.0).X;
+            pointLeftBorderBlack3.X = _bezierLineLeftBorderBlack.GetPoint(isHor: false, _canvas.Height / 2.0).X;
             // The shared LeftBorderBlack3 marker is recomputed from the whole curve, so it also
             // moves when only one end moves.
-            pointLeftBorderBlack3.Y = _bezierLineLeftBorderBlack.GetPoint(isVerticalLine: false, _canvas.Height / 2.0).Y;
+            pointLeftBorderBlack3.Y = _bezierLineLeftBorderBlack.GetPoint(isHor: false, _canvas.Height / 2.0).Y;
             pointLeftBorderBlack3.Move();
 
             if (pointLeftBorderBlack2.IsEnableBezier)
@@ -513,10 +513,10 @@ namespace LorviZa.Views.Pages.Projector
             _bezierLineUpperBorderBlack.Refresh();
 
             //Refresh Tag shape.
-            pointUpperBorderBlack3.X = _bezierLineUpperBorderBlack.GetPoint(isVerticalLine: true, _canvas.Width / 2.0).X;
+            pointUpperBorderBlack3.X = _bezierLineUpperBorderBlack.GetPoint(isHor: true, _canvas.Width / 2.0).X;
             // The UpperBorderBlack3 marker is placed where the curve crosses the canvas's
             // horizontal centre.
-            pointUpperBorderBlack3.Y = _bezierLineUpperBorderBlack.GetPoint(isVerticalLine: true, _canvas.Width / 2.0).Y;
+            pointUpperBorderBlack3.Y = _bezierLineUpperBorderBlack.GetPoint(isHor: true, _canvas.Width / 2.0).Y;
             pointUpperBorderBlack3.Move();
 
             // Only Y is copied to the shown handle, because this border moves vertically.

@@ -109,7 +109,7 @@ namespace LorviZa.Views.Pages.Projector
                     // for 25304 below.
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateRightAdjustmentPoints = MidpointMovedForRightAdjustmentAllPoints();
+                        isUpdateRightAdjustmentPoints = MidpointMovedForRightAdjustmentAllPoints(0);
                     }
                     lastPositon = rightStart;
                     // true marks this as a start-position update. The point passed is the absolute
@@ -152,7 +152,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateRightAdjustmentPoints = MidpointMovedForRightAdjustmentAllPoints();
+                        isUpdateRightAdjustmentPoints = MidpointMovedForRightAdjustmentAllPoints(0);
                     }
                     lastPositon = rightEnd;
                     // Width is sent as end minus start. For example, a start at X 40 and an end at
@@ -202,7 +202,7 @@ namespace LorviZa.Views.Pages.Projector
                     {
                         // An upper edit checks the lower edge's adjustment points, which can lead
                         // to the send for 25404.
-                        isUpdateLowerAdjustmentPoints = MidpointMovedForLowerAdjustmentAllPoints();
+                        isUpdateLowerAdjustmentPoints = MidpointMovedForLowerAdjustmentAllPoints(0);
                     }
                     lastPositon = lowerEnd;
                     UpdateEdgeBlendingValue(EdgeBlendingFrameType.UpperFrame, true, new IIAPoint { X = lowerEnd.X, Y = lowerEnd.Y });
@@ -243,7 +243,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateLowerAdjustmentPoints = MidpointMovedForLowerAdjustmentAllPoints();
+                        isUpdateLowerAdjustmentPoints = MidpointMovedForLowerAdjustmentAllPoints(0);
                     }
                     lastPositon = lowerStart;
                     UpdateEdgeBlendingValue(EdgeBlendingFrameType.UpperFrame, false, new IIAPoint { X = lowerStart.X, Y = lowerStart.Y - midUpper.Y });
@@ -291,7 +291,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isLeftAdjustmentPointsMoved = MidpointMovedForLeftAdjustmentAllPoints();
+                        isLeftAdjustmentPointsMoved = MidpointMovedForLeftAdjustmentAllPoints(0);
                     }
                     lastPositon = leftStart;
                     // The right start is sent as its distance from the canvas's right side. For
@@ -337,7 +337,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isLeftAdjustmentPointsMoved = MidpointMovedForLeftAdjustmentAllPoints();
+                        isLeftAdjustmentPointsMoved = MidpointMovedForLeftAdjustmentAllPoints(0);
                     }
                     lastPositon = leftEnd;
                     // This reduces to midRight.X minus leftEnd.X, the width measured leftward from
@@ -383,7 +383,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateUpperAdjustmentPoints = MidpointMovedForUpperAdjustmentAllPoints();
+                        isUpdateUpperAdjustmentPoints = MidpointMovedForUpperAdjustmentAllPoints(0);
                     }
                     lastPositon = upperEnd;
                     // The lower start is sent as its distance from the canvas's bottom edge.
@@ -425,7 +425,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateUpperAdjustmentPoints = MidpointMovedForUpperAdjustmentAllPoints();
+                        isUpdateUpperAdjustmentPoints = MidpointMovedForUpperAdjustmentAllPoints(0);
                     }
                     lastPositon = upperStart;
                     // This reduces to midLower.Y minus upperStart.Y, the lower blend's height
@@ -835,7 +835,7 @@ namespace LorviZa.Views.Pages.Projector
                     MidpointMovedForLeftAdjustmentAllPoints(tmpValue);
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateRightAdjustmentPoints = MidpointMovedForRightAdjustmentAllPoints();
+                        isUpdateRightAdjustmentPoints = MidpointMovedForRightAdjustmentAllPoints(0);
                     }
                     lastPositon = leftEnd3;
                     if (GeometryChecked)
@@ -866,7 +866,7 @@ namespace LorviZa.Views.Pages.Projector
                     }
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateLowerAdjustmentPoints = MidpointMovedForLowerAdjustmentAllPoints();
+                        isUpdateLowerAdjustmentPoints = MidpointMovedForLowerAdjustmentAllPoints(0);
                     }
                     lastPositon = upperEnd4;
                     if (GeometryChecked)
@@ -894,7 +894,7 @@ namespace LorviZa.Views.Pages.Projector
                     MidpointMovedForRightAdjustmentAllPoints(tmpValue);
                     if (IsShowAdjustmentPoints)
                     {
-                        isLeftAdjustmentPointsMoved = MidpointMovedForLeftAdjustmentAllPoints();
+                        isLeftAdjustmentPointsMoved = MidpointMovedForLeftAdjustmentAllPoints(0);
                     }
                     lastPositon = rightEnd3;
                     if (GeometryChecked)
@@ -923,7 +923,7 @@ namespace LorviZa.Views.Pages.Projector
                     MidpointMovedForLowerAdjustmentAllPoints(tmpValue);
                     if (IsShowAdjustmentPoints)
                     {
-                        isUpdateUpperAdjustmentPoints = MidpointMovedForUpperAdjustmentAllPoints();
+                        isUpdateUpperAdjustmentPoints = MidpointMovedForUpperAdjustmentAllPoints(0);
                     }
                     lastPositon = leftEnd3_;
                     if (GeometryChecked)

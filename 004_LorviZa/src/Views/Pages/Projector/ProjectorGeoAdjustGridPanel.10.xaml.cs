@@ -77,7 +77,7 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                                     {
                                         // An empty base grid means this slot has no edit to send,
                                         // so it is skipped.
-                                        if (projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0].BaseGridData.Count > 0)
+                                        if ((projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0] as WarpAdjustData).BaseGridData.Count > 0)
                                         {
                                             // The slot numbers sent here are 1-based, while the
                                             // history index is 0-based.
@@ -85,8 +85,8 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                                             // The restore copies are taken only after a successful
                                             // send. A later cancel then rolls back to these sent
                                             // values, not older ones.
-                                            projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0].OptionAspectIndexForRestore = projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0].OptionAspectIndex;
-                                            projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0].OptionAspectRatioCheckForRestore = projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0].OptionAspectRatioCheck;
+                                            (projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0] as WarpAdjustData).OptionAspectIndexForRestore = (projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0] as WarpAdjustData).OptionAspectIndex;
+                                            (projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheckForRestore = (projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheck;
                                         }
                                     }
                                 }
@@ -95,7 +95,7 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                             {
                                 if (projectorModel.AdjustInfo.WarpHistoryList[0] != null && projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList.Count > 0)
                                 {
-                                    projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0].BaseGridData.Clear();
+                                    (projectorModel.AdjustInfo.WarpHistoryList[0].AdjustDataList[0] as WarpAdjustData).BaseGridData.Clear();
                                 }
                             }
                             if (targetPcList.Contains("PC2"))
@@ -104,11 +104,11 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                                 {
                                     if (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList.Count > 0)
                                     {
-                                        if (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0].BaseGridData.Count > 0)
+                                        if ((projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0] as WarpAdjustData).BaseGridData.Count > 0)
                                         {
                                             _geoSetting.SendGeoWarpData(2, false);
-                                            projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0].OptionAspectIndexForRestore = projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0].OptionAspectIndex;
-                                            projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0].OptionAspectRatioCheckForRestore = projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0].OptionAspectRatioCheck;
+                                            (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0] as WarpAdjustData).OptionAspectIndexForRestore = (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0] as WarpAdjustData).OptionAspectIndex;
+                                            (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheckForRestore = (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheck;
                                         }
                                     }
                                 }
@@ -117,7 +117,7 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                             {
                                 if (projectorModel.AdjustInfo.WarpHistoryList[1] != null && projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList.Count > 0)
                                 {
-                                    projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0].BaseGridData.Clear();
+                                    (projectorModel.AdjustInfo.WarpHistoryList[1].AdjustDataList[0] as WarpAdjustData).BaseGridData.Clear();
                                 }
                             }
                             if (targetPcList.Contains("PC3"))
@@ -126,11 +126,11 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                                 {
                                     if (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList.Count > 0)
                                     {
-                                        if (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0].BaseGridData.Count > 0)
+                                        if ((projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0] as WarpAdjustData).BaseGridData.Count > 0)
                                         {
                                             _geoSetting.SendGeoWarpData(3, false);
-                                            projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0].OptionAspectIndexForRestore = projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0].OptionAspectIndex;
-                                            projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0].OptionAspectRatioCheckForRestore = projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0].OptionAspectRatioCheck;
+                                            (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0] as WarpAdjustData).OptionAspectIndexForRestore = (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0] as WarpAdjustData).OptionAspectIndex;
+                                            (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheckForRestore = (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheck;
                                         }
                                     }
                                 }
@@ -140,7 +140,7 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                             {
                                 if (projectorModel.AdjustInfo.WarpHistoryList[2] != null && projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList.Count > 0)
                                 {
-                                    projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0].BaseGridData.Clear();
+                                    (projectorModel.AdjustInfo.WarpHistoryList[2].AdjustDataList[0] as WarpAdjustData).BaseGridData.Clear();
                                 }
                             }
                         }
@@ -157,9 +157,9 @@ public partial class ProjectorGeoAdjustGridPanel : BasePage
                     // recorded at the last save. The unsaved grid is then dropped.
                     if (projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex] != null && projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList.Count > 0)
                     {
-                        projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0].OptionAspectIndex = projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0].OptionAspectIndexForRestore;
-                        projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0].OptionAspectRatioCheck = projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0].OptionAspectRatioCheckForRestore;
-                        projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0].BaseGridData.Clear();
+                        (projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0] as WarpAdjustData).OptionAspectIndex = (projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0] as WarpAdjustData).OptionAspectIndexForRestore;
+                        (projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheck = (projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0] as WarpAdjustData).OptionAspectRatioCheckForRestore;
+                        (projectorModel.AdjustInfo.WarpHistoryList[viewModel.SaveInIndex].AdjustDataList[0] as WarpAdjustData).BaseGridData.Clear();
                     }
                 }
                 // A "SaveIn" message skips resending the geometry mode. The mode is also left
