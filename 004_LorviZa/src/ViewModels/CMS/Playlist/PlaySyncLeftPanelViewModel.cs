@@ -231,7 +231,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 {
                     if (group.IsPlayonFMP)
                     {
-                        group.FmpModelsCollection.ForEach(model =>
+                        group.FmpModelsCollection.ToList().ForEach(model =>
                         {
                             if (model.IsConnectionDrServer == 1)
                             {
@@ -267,7 +267,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         {
             GroupSections.ToList().ForEach(group =>
             {
-                group.PlaylistItemsCollection.ForEach(pl =>
+                group.PlaylistItemsCollection.ToList().ForEach(pl =>
                 {
                     pl.UpdateContent();
                 });

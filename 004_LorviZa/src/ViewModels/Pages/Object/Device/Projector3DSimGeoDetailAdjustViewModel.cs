@@ -177,8 +177,8 @@ public partial class Projector3DSimGeoDetailAdjustViewModel : ObservableRecipien
         base.OnPropertyChanged(e);
         // The grid panel is looked up on every property change. When it is not registered, values
         // are still clamped and rounded, but no control point moves.
-        IntegratedImageAdjust.Views.Pages.Object.Device.Projector3DSimGeoAdjustGridPanel? control =
-            IntegratedImageAdjust.App.GetService<IntegratedImageAdjust.Views.Pages.Object.Device.Projector3DSimGeoAdjustGridPanel>();
+        LorviZa.Views.Pages.Object.Device.Projector3DSimGeoAdjustGridPanel? control =
+            IntegratedImageAdjust.App.GetService<LorviZa.Views.Pages.Object.Device.Projector3DSimGeoAdjustGridPanel>();
 
         switch (e.PropertyName)
         {

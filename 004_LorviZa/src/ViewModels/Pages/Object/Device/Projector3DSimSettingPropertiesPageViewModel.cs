@@ -531,7 +531,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     if (modelParameter.ModelName == this.SelectProjector.Key)
                     {
                         ObservableCollection<KeyValuePair<string, string>> items = new ObservableCollection<KeyValuePair<string, string>>();
-                        foreach (AspectRatio pair in modelParameter.TecnicalParameter.AspectRatio)
+                        foreach (var pair in modelParameter.TecnicalParameter.AspectRatio)
                         {
                             items.Add(new KeyValuePair<string, string>(pair.AspectRatioName, pair.AspectRatioName));
                         }
@@ -960,7 +960,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             {
                 ProjectorController newController = new ProjectorController();
 
-                int majorId, minorId, extId;
+                string majorId, minorId, extId;
                 majorId = this._modelDataLoader.GetOriginalMajorIdByModel(modelStr);
                 minorId = this._modelDataLoader.GetOriginalMinorIdByModel(modelStr);
                 extId = this._modelDataLoader.GetOriginalExtIdByModel(modelStr);

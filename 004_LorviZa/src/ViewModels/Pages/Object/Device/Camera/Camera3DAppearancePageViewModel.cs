@@ -138,7 +138,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                                     {
                                         ColorkItems.Insert(0, new ColorkItem()
                                         {
-                                            ItemColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(alpha: color.A, red: color.R, green: color.G, blue: color.B))
+                                            ItemColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B))
                                         });
                                     }
                                     else
@@ -146,7 +146,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                                         ColorkItems.RemoveAt(0);
                                         ColorkItems.Insert(0, new ColorkItem()
                                         {
-                                            ItemColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(alpha: color.A, red: color.R, green: color.G, blue: color.B))
+                                            ItemColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B))
                                         });
                                     }
 

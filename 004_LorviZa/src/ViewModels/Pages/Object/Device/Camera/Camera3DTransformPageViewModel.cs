@@ -1179,7 +1179,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                     // 位置
                     case TransformOperate.Position:
                         IsInit = true;
-                        if (message.DataType == UndoHistory.UndoHistoryType.Undo)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             newData = (IIAVector3)tempUndoHistory.OldTransformDate;
                         }
@@ -1200,7 +1200,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                     // 回転
                     case TransformOperate.Rotation:
                         IsInit = true;
-                        if (message.DataType == UndoHistory.UndoHistoryType.Undo)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             newData = (IIAVector3)tempUndoHistory.OldTransformDate;
                         }
@@ -1222,7 +1222,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                     case TransformOperate.PositionRotation:
                         IsInit = true;
                         ConfigInformation configInfo = null;
-                        if (message.DataType == UndoHistory.UndoHistoryType.Undo)
+                        if (message.DataType == HistoryType.Undo)
                         {
                             configInfo = (ConfigInformation)tempUndoHistory.OldTransformDate;
                         }

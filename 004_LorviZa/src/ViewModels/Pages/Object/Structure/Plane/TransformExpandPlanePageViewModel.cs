@@ -278,7 +278,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Plane
                     StructurePlane structure = null;
                     // Previous restores the snapshot taken before the edit; any other type
                     // reapplies the one taken after it.
-                    if (message.DataType == AddUndoHistoryType.Previous)
+                    if (message.DataType == HistoryType.Undo)
                     {
                         structure = history.OldTransformDate as StructurePlane;
                     }
