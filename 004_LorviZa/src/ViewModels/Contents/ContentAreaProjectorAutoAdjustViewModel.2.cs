@@ -101,7 +101,7 @@ namespace LorviZa.ViewModels.Contents
                 // than one projector is present and the FreeShape dialog returned true.
                 contentObject.CamLayoutInfo.CamLayoutList[0].IsReDetectGridForGeo = true;
                 //FreeShape float调整时，使用Black Level draw调整Blend的情况，黑色mask位置错乱， 清除碰撞检测，Black Level draw调整使用最新录影画面
-                if (contentObject.BindingStates != (int)SyncEdgeBlendTypes.Free)
+                if (contentObject.BindingStates != (int)GarvoLio.Data.ContentsOutlineSimObject.PjLayoutBindingStates.Free)
                 {
                     // Black level history is cleared only when the binding state is not Free, so
                     // the Black Level draw step works from the latest captured image.
@@ -151,7 +151,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     // Test patterns are switched off and the temporary adjustment folder is
                     // deleted only on success.
-                    SetAllTestPattern(contents, PjTestPatternTypes.OFF.ToString());
+                    SetAllTestPattern(contents, "OFF");
                     ProjectFileUtils.DeleteAutoAjustTempDir(contentObject.ObjId);
                 }
 
@@ -184,7 +184,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else
                 {
-                    PageUtilities.RightPanelNavigatePage(RightPages.ContentsAdjustProjector.ToString(), ObjectId);
+                    PageUtilities.RightPanelNavigatePage("ContentsAdjustProjector2D", ObjectId);
                 }
             }, LanguageUtils.GetLanguageText("O_CA_GB_Running"),
             LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), false, "", null);
