@@ -1548,7 +1548,7 @@ namespace LorviZa.ViewModels.Contents
                                         {
                                             valueIdx = EdgeBlending == true ? 1 : 0,
                                         };
-                                        fmpController.SetCustomCommand(VisualProtocolTypes.Test_Command, "EDGE BLENDING", "EDGE BLENDING", idx, vs);
+                                        fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", idx, vs);
                                     }
                                 }
 

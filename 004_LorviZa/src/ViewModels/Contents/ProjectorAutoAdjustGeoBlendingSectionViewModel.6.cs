@@ -322,11 +322,11 @@ namespace LorviZa.ViewModels.Contents
                                     settingItem.valueIdx = 0; // Off
                                 }
 
-                                Controller.SetCustomCommand(Service.VisualProtocolTypes.Cgi, "EDGE BLENDING", "EDGE BLENDING", OutputID, settingItem);
+                                Controller.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", OutputID, settingItem);
                             }
                             else if (baseObject is ProjectorObject)
                             {
-                                var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.Projector, deviceID) as ProjectorController;
+                                var mController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, deviceID) as ProjectorController;
                                 if (mController is not null)
                                 {
                                     Service.IIAPjCmdValueSet settingItem = new Service.IIAPjCmdValueSet();
@@ -350,7 +350,7 @@ namespace LorviZa.ViewModels.Contents
                                         settingItem.valueIdx = 0; // Off
                                     }
 
-                                    mController.SetCustomCommand(Service.VisualProtocolTypes.Cgi, "EDGE BLENDING", "EDGE BLENDING", settingItem);
+                                    mController.SetCustomCommand(Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", settingItem);
                                 }
                             }
                         }

@@ -1610,7 +1610,7 @@ namespace LorviZa.ViewModels.Pairing
 
                     // This is sent only after the store time and grid number, so the device has
                     // both before the geometry data arrives.
-                    iiaGridCalcNative.GridManager_SendGeoObjDataSync(src, desPJController.iiaPjDevice.IRmiaProjector, (uint)saveIn + 1);
+                    iiaGridCalcNative.GridManager_SendGeoObjDataSync(src, desPJController.iiaPjDevice.IRmiaProjector, saveIn + 1);
 
                     // This clears and shrinks srcWarpData, which is now the object stored in the
                     // destination history. That means the onsite record keeps only a 2 x 2 grid.

@@ -149,7 +149,7 @@ namespace LorviZa.ViewModels.Projector
             if (device != null)
             {
                 this.DeviceName = device.ObjName!;
-                ProjectorInfo projectorInfo = device.ProjectorInfo;
+                ProjectorInformation projectorInfo = device.ProjectorInfo;
                 // Each mounting direction sets the image angle and the text angle to opposite
                 // values, so the text cancels out the image rotation; for example 180 with -180.
                 if (projectorInfo.ImageDirection == ImageDirectionTypes.BACK_DOWN_FLIP)

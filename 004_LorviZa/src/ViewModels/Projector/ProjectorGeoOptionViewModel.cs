@@ -204,7 +204,7 @@ namespace LorviZa.ViewModels.Projector
 			this.StrObjId = strObjId;
 			//讀取記錄數據
 
-			IIADevice iiaDevice = MasterDataManager.Default.GetObject(strObjId);
+			LorviZa.Model.BaseObject iiaDevice = MasterDataManager.Default.GetObject(strObjId);
 			LorviZa.Model.ProjectorObject d = iiaDevice as LorviZa.Model.ProjectorObject;
 			if (d != null)
 			{

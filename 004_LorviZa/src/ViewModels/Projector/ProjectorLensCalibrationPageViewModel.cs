@@ -129,10 +129,9 @@ namespace LorviZa.ViewModels.Projector
 
                 if (pjController != null)
                 {
-                    // The returned task is discarded. Results arrive through
-                    // OnLensCalibrationCompleted, possibly more than once, so the dialog does not
-                    // wait for calibration to finish.
-                    _ = pjController.LensController.SendCalibrationCmd(lensCommand.lLensCalibration, OnLensCalibrationCompleted);
+                    // Results arrive through OnLensCalibrationCompleted, possibly more than once,
+                    // so the dialog does not wait for calibration to finish.
+                    pjController.LensController.SendCalibrationCmd(lensCommand.lLensCalibration, OnLensCalibrationCompleted);
                 }
             });
         }

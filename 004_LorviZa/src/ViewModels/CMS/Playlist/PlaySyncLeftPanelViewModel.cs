@@ -235,7 +235,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                         {
                             if (model.IsConnectionDrServer == 1)
                             {
-                                var fmpController = (FmpController)ProjectManager.GetInstance().GetController(ControllerType.FMP, model.FmpObj.ObjId);
+                                var fmpController = (FmpController)ProjectManager.GetInstance().GetController(ControllerType.FmpController, model.FmpObj.ObjId);
                                 // The disconnect command is sent only when DRServerCommandCheck
                                 // passes. The local remote-server flags are cleared in either
                                 // case.

@@ -198,7 +198,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 case StructureTypes.Diagram:
                     DevicesTypeName = LanguageUtils.GetLanguageText("S_Structure_Diagram");
                     break;
-                case StructureTypes.Diagram:
+                case StructureTypes.Import:
                     DevicesTypeName = LanguageUtils.GetLanguageText("S_Structure_Import");
                     break;
                 case StructureTypes.ToFloor:

@@ -810,7 +810,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
-                    iRet = _autoGeoBlendController.ExecuteBlackCorrect(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack);
+                    iRet = _autoGeoBlendController.ExecuteBlackCorrect(iIAAutoScreenProject, adjustTime, ref resultList, onBlackCorrectLoadImageCallBack);
                 }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
@@ -1045,7 +1045,7 @@ namespace LorviZa.ViewModels.Contents
                     }
                     // The free-shape slot passed on is zero-based: FreeShapeSaveIn 1 becomes slot
                     // 0.
-                    iRet = _autoGeoBlendController.ExecuteBlackCorrectFreeShape(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack, contents.FreeShapeSaveIn - 1, targetMode);
+                    iRet = _autoGeoBlendController.ExecuteBlackCorrectFreeShape(iIAAutoScreenProject, adjustTime, ref resultList, onBlackCorrectLoadImageCallBack, contents.FreeShapeSaveIn - 1, targetMode);
                 }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
