@@ -1916,7 +1916,7 @@ namespace LorviZa.ViewModels.Contents
                     BaseObject deviceObj = MasterDataManager.Default.AllObjectList().FirstOrDefault(x => x.ObjId.Equals(device.DeviceID));
                     if (deviceObj is ProjectorObject)
                     {
-                        ((ProjectorObject)deviceObj).ProjectorInfo.ImageDirection = OrientationModeSelectIndex;
+                        ((ProjectorObject)deviceObj).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
                     }
                 }
             }
@@ -2079,7 +2079,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     if (!string.IsNullOrEmpty(item))
                     {
-                        ((ProjectorObject)MasterDataManager.Default.GetObject(item)).ProjectorInfo.ImageDirection = OrientationModeSelectIndex;
+                        ((ProjectorObject)MasterDataManager.Default.GetObject(item)).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
                     }
                 }
             }

@@ -135,59 +135,59 @@ namespace LorviZa.ViewModels.FMP
                         // With no saved location for this side, the zone starts at 0 and ends at a
                         // tenth of the side, for example 192 for a width of 1920. That new object
                         // is then saved into the history so later edits persist.
-                        if (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationL == null)
+                        if ((output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationL == null)
                         {
                             EndPos = _resolutionInfo.Width / 10;
                             _ebLocation.End = EndPos;
-                            output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationL = _ebLocation;
+                            (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationL = _ebLocation;
                         }
                         else
                         {
                             // The stored object is shared rather than copied, so later edits to
                             // Start and End write through to the history.
-                            _ebLocation = output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationL;
+                            _ebLocation = (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationL;
                             StartPos = _ebLocation.Start;
                             EndPos = _ebLocation.End;
                         }
                         break;
                     case 1:
-                        if (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationT == null)
+                        if ((output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationT == null)
                         {
                             EndPos = _resolutionInfo.Height / 10;
                             _ebLocation.End = EndPos;
-                            output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationT = _ebLocation;
+                            (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationT = _ebLocation;
                         }
                         else
                         {
-                            _ebLocation = output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationT;
+                            _ebLocation = (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationT;
                             StartPos = _ebLocation.Start;
                             EndPos = _ebLocation.End;
                         }
                         break;
                     case 2:
-                        if (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationR == null)
+                        if ((output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationR == null)
                         {
                             EndPos = _resolutionInfo.Width / 10;
                             _ebLocation.End = EndPos;
-                            output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationR = _ebLocation;
+                            (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationR = _ebLocation;
                         }
                         else
                         {
-                            _ebLocation = output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationR;
+                            _ebLocation = (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationR;
                             StartPos = _ebLocation.Start;
                             EndPos = _ebLocation.End;
                         }
                         break;
                     case 3:
-                        if (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationB == null)
+                        if ((output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationB == null)
                         {
                             EndPos = _resolutionInfo.Height / 10;
                             _ebLocation.End = EndPos;
-                            output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationB = _ebLocation;
+                            (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationB = _ebLocation;
                         }
                         else
                         {
-                            _ebLocation = output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbLocationB;
+                            _ebLocation = (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbLocationB;
                             StartPos = _ebLocation.Start;
                             EndPos = _ebLocation.End;
                         }

@@ -52,7 +52,7 @@ namespace LorviZa.ViewModels.FMP
             {
                 // This holds the shared history object, so later writes to _ebGamma persist
                 // directly.
-                _ebGamma = output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0].EbGamma;
+                _ebGamma = (output.FmpAdjustInfoList[0].EbHistory.AdjustDataList[0] as EdgeBlendingAdjustData).EbGamma;
                 switch (_location)
                 {
                     case 0:
