@@ -606,7 +606,7 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                     allSameSpec = false;
                     break;
                 }
-                MasterObject? obj = MasterDataManager.Default.GetObject(dev);
+                BaseObject? obj = MasterDataManager.Default.GetObject(dev);
                 if (obj is ProjectorObject proj)
                 {
                     // 異なるスペックのプロジェクターは機能比較しない
