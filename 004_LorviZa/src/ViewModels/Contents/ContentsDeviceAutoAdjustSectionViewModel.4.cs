@@ -423,14 +423,14 @@ namespace LorviZa.ViewModels.Contents
                 var colorMode = GetDetectGridMode(this.IsColorModeChecked, this.IsMonochromeChecked, this.IsGraycodeChecked);
                 // isCancel is captured by value at this point, so a cancel made later reaches the
                 // run only through CancelDetectGridOnsiteWithCamera.
-                result = this._autoAdjust.ALLAutoAdjustExecute(contentArea, colorMode, isCancel, this._autoGeoBlendController, null as IProgressBar, this.refreshLoadImageCallback);
+                result = this._autoAdjust.ALLAutoAdjustExecute(contentArea, colorMode, isCancel, this._autoGeoBlendController, null, this.refreshLoadImageCallback);
 
                 // 自動調整終わると、カメラライブモード停止
                 this.ALLStopCameraLive();
             },
             () =>
             {
-                if (result == (int)Error.ERROR_SUCCESS)
+                if (result == 0)
                 {
                     // AutoAdjustPageに、カメラError問題の表示
                     this.CameraInfoOutPutResults.Clear();
@@ -627,11 +627,11 @@ namespace LorviZa.ViewModels.Contents
                 // PJのOSD2をオフにする
                 AutoAdjustHelp.SetContentAreaProjectorOSD2Off(contentArea);
 
-                result = this._autoAdjust.CameraIDAutoAdjustExecute(cameraID, contentArea, this.IsColorModeChecked, isCancel, this._autoGeoBlendController, null as IProgressBar);
+                result = this._autoAdjust.CameraIDAutoAdjustExecute(cameraID, contentArea, this.IsColorModeChecked, isCancel, this._autoGeoBlendController, null);
             },
             () =>
             {
-                if (result == (int)Error.ERROR_SUCCESS)
+                if (result == 0)
                 {
                     this.CameraInfoOutPutResults.Clear();
                     // Only the layout entries for this camera are marked. The re-detect flags for
