@@ -48,6 +48,7 @@ using static GarvoLio.Enumeration.ApplicationSettingTypes;
 using LorviZa.ViewModels.CMS.Playlist;
 using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.ViewModels.Projector;
+using LorviZa.ViewModels.Menu.Setting;
 
 namespace LorviZa.IntegratedImageAdjust
 {
@@ -189,7 +190,7 @@ namespace LorviZa.IntegratedImageAdjust
                 services.AddScoped<Fmp3DSimGeoEnableViewModel>();
                 services.AddScoped<Fmp3DSimGeoGridSettingViewModel>();
                 services.AddScoped<Fmp3DSimGeoBasicAdjustViewModel>();
-                services.AddScoped<Fmp3DSimBlendingViewModel>();
+                services.AddScoped<Fmp3DSimEdgeBlendingViewModel>();
                 services.AddScoped<Fmp3DSimEdgeBlendingPanel>();
                 services.AddScoped<Fmp3DSimMaskingAdjustPanel>();
 

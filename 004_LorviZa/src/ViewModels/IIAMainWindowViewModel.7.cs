@@ -65,7 +65,7 @@ namespace LorviZa.ViewModels
                 // true.
                 if (prjObject == null || IsOneSite == false)
                 {
-                    MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_Prj_ProjectorErrorCode);
+                    MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileImportError_Prj_PJErrorCode);
                     ret = -1;
                 }
             }
@@ -376,6 +376,23 @@ namespace LorviZa.ViewModels
         }
 
         /// <summary>
+        /// Sends the settings of one projector entry of a project file to that projector: geometry,
+        /// edge blending and black level, masking, then colour. Stops at the first step that does not
+        /// return 0 and returns its value.
+        /// </summary>
+        private int SendSettingToProjector(string deviceId, PrjsListItem geoPrjFile)
+        {
+            int ret = SendGeometryToProjector(deviceId, geoPrjFile);
+            if (ret == 0)
+                ret = SendEdgeBlendingBlackLevelToProjector(deviceId, geoPrjFile);
+            if (ret == 0)
+                ret = SendMaskingToProjector(deviceId, geoPrjFile);
+            if (ret == 0)
+                ret = SendColorToProjector(deviceId, geoPrjFile);
+            return ret;
+        }
+
+        /// <summary>
         /// When singlePrj is true, the first entry is used. Otherwise the entry whose
         /// ProjectorAddress equals the output's IP is used, and if none matches nothing is sent.
         /// </summary>
@@ -447,7 +464,7 @@ namespace LorviZa.ViewModels
                     {
                         Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                         Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.FmpCgiData_EdgeBlend;
+                        fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
                         fmpCgiData.Data = File.ReadAllBytes(GetPrjDataFilePath(prjFileDir, geoPrjFileFmp.FMP_EDGEBLENDING.FilePath));
                         content.FmpCgiDataList.Add(fmpCgiData);
                         fmpController.UploadData(fmpOutputIndex, content);

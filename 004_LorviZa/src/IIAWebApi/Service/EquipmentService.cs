@@ -17,6 +17,7 @@ using static LorviZa.ViewModels.RegisterCameraViewModel;
 using static LorviZa.ViewModels.RegisterFmpViewModel;
 using static LorviZa.ViewModels.RegisterProjectorViewModel;
 using LorviZa.Models;
+using CommonEnum = LorviZa.Common.CommonEnum;
 
 namespace IIAWebApi.Service
 {
@@ -353,7 +354,7 @@ namespace IIAWebApi.Service
                             IIAPjCmdValueSet sSeriesModelName;
                             sSeriesModelName = new IIAPjCmdValueSet();
 
-                            fmpController.GetFmpModelInfo(j, out sSeriesModelName);
+                            fmpController.GetFmpModelInfo(j, ref sSeriesModelName);
 
                             //  入力解像度を変更する
                             if (sSeriesModelName.valueName.Equals("FullHD"))
