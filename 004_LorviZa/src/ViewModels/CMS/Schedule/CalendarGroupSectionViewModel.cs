@@ -626,7 +626,7 @@ namespace LorviZa.ViewModels.CMS.Schedule
                                     {
                                         // A playlist goes into the list once, and only when the
                                         // first stream of that first video is HAP.
-                                        if (media.VideoStreamList[0].CodecType != eCodecType.CODEC_TYPE_HAP || result.Contains(playList))
+                                        if (media.VideoStreamList[0].CodecType != CodecTypes.HAP || result.Contains(playList))
                                         {
                                             break;
                                         }
