@@ -661,7 +661,7 @@ namespace LorviZa.ViewModels.Contents
                 ProjectManager.ControllerType.CameraController, camlayout.CameraID) as CameraController;
           if (controller != null)
           {
-            bool resultflag = controller.GetCameraSettingFromPre(ExposureType.ConstantExposure);
+            bool resultflag = controller.GetCameraSettingFromPre(LorviZa.Model.ExposureType.ConstantExposure);
             if (resultflag)
             {
               _autoGeoBlendController.SwitchExposureSetting(this.ObjectId, true);
@@ -823,7 +823,7 @@ namespace LorviZa.ViewModels.Contents
     {
       _autoExposure.Stacks = Convert.ToInt32(SelectStacks);
       var ExposureInfoAreaList = _autoExposure.ExposureExecute(ComDeviceSelectItem.CameraID,
-          contents, 0, ExposureType.ConstantExposure);
+          contents, 0, LorviZa.Model.ExposureType.ConstantExposure);
       // The camera info list is replaced only when exposure returned entries, and on the UI thread
       // because the list is bound to the view.
       if (ExposureInfoAreaList.Count > 0)

@@ -235,7 +235,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         public void AutoSetUpToCamera()
         {
-            ObservableCollection<ExposureInfoArea> ExposureInfoAreaList = this._autoExposure.ExposureExecute(this.ComDeviceSelectItem.CameraID, this.contents, 0, ExposureType.Camera);
+            ObservableCollection<ExposureInfoArea> ExposureInfoAreaList = this._autoExposure.ExposureExecute(this.ComDeviceSelectItem.CameraID, this.contents, 0, LorviZa.Model.ExposureType.Camera);
             // An empty exposure result leaves the panel's previous camera info in place, but the
             // messages and detection state are still refreshed.
             if (ExposureInfoAreaList.Count != 0)
@@ -371,7 +371,7 @@ namespace LorviZa.ViewModels.Contents
             bool isCancel = false;
             int result = 0;
 
-            ProgressBarWindow.ShowDialog(
+            ProgressBarWindow.ShowDialog(null,
             () =>
             {
                 if (contentArea == null)
@@ -587,7 +587,7 @@ namespace LorviZa.ViewModels.Contents
             bool isCancel = false;
             int result = 0;
 
-            ProgressBarWindow.ShowDialog(
+            ProgressBarWindow.ShowDialog(null,
             () =>
             {
                 if (contentArea == null)
@@ -700,7 +700,7 @@ namespace LorviZa.ViewModels.Contents
                     var camLayout = this.contents.CamLayoutInfo.CamLayoutList[index];
                     if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) is CameraController camCtrl)
                     {
-                        bool isLast = camCtrl.GetCameraSettingFromPre(ExposureType.Camera);
+                        bool isLast = camCtrl.GetCameraSettingFromPre(LorviZa.Model.ExposureType.Camera);
                         if (isLast)
                         {
                             this._autoGeoBlendController.SwitchExposureSetting(this.ObjectId, true);
