@@ -235,7 +235,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         public void AutoSetUpToCamera()
         {
-            ObservableCollection<ExposureInfoArea> ExposureInfoAreaList = this._autoExposure.ExposureExecute(this.ComDeviceSelectItem.CameraID, this.contents, 0, ExposureType.Camera);
+            ObservableCollection<ExposureInfoArea> ExposureInfoAreaList = this._autoExposure.ExposureExecute(this.ComDeviceSelectItem.CameraID, this.contents, 0, LorviZa.Model.ExposureType.Camera);
             // An empty exposure result leaves the panel's previous camera info in place, but the
             // messages and detection state are still refreshed.
             if (ExposureInfoAreaList.Count != 0)
@@ -371,7 +371,7 @@ namespace LorviZa.ViewModels.Contents
             bool isCancel = false;
             int result = 0;
 
-            ProgressBarWindow.ShowDialog(
+            ProgressBarWindow.ShowDialog(null,
             () =>
             {
                 if (contentArea == null)
@@ -423,14 +423,14 @@ namespace LorviZa.ViewModels.Contents
                 var colorMode = GetDetectGridMode(this.IsColorModeChecked, this.IsMonochromeChecked, this.IsGraycodeChecked);
                 // isCancel is captured by value at this point, so a cancel made later reaches the
                 // run only through CancelDetectGridOnsiteWithCamera.
-                result = this._autoAdjust.ALLAutoAdjustExecute(contentArea, colorMode, isCancel, this._autoGeoBlendController, null as IProgressBar, this.refreshLoadImageCallback);
+                result = this._autoAdjust.ALLAutoAdjustExecute(contentArea, colorMode, isCancel, this._autoGeoBlendController, null, this.refreshLoadImageCallback);
 
                 // 自動調整終わると、カメラライブモード停止
                 this.ALLStopCameraLive();
             },
             () =>
             {
-                if (result == (int)Error.ERROR_SUCCESS)
+                if (result == 0)
                 {
                     // AutoAdjustPageに、カメラError問題の表示
                     this.CameraInfoOutPutResults.Clear();
@@ -587,7 +587,7 @@ namespace LorviZa.ViewModels.Contents
             bool isCancel = false;
             int result = 0;
 
-            ProgressBarWindow.ShowDialog(
+            ProgressBarWindow.ShowDialog(null,
             () =>
             {
                 if (contentArea == null)
@@ -627,11 +627,11 @@ namespace LorviZa.ViewModels.Contents
                 // PJのOSD2をオフにする
                 AutoAdjustHelp.SetContentAreaProjectorOSD2Off(contentArea);
 
-                result = this._autoAdjust.CameraIDAutoAdjustExecute(cameraID, contentArea, this.IsColorModeChecked, isCancel, this._autoGeoBlendController, null as IProgressBar);
+                result = this._autoAdjust.CameraIDAutoAdjustExecute(cameraID, contentArea, this.IsColorModeChecked, isCancel, this._autoGeoBlendController, null);
             },
             () =>
             {
-                if (result == (int)Error.ERROR_SUCCESS)
+                if (result == 0)
                 {
                     this.CameraInfoOutPutResults.Clear();
                     // Only the layout entries for this camera are marked. The re-detect flags for
@@ -700,7 +700,7 @@ namespace LorviZa.ViewModels.Contents
                     var camLayout = this.contents.CamLayoutInfo.CamLayoutList[index];
                     if (ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID) is CameraController camCtrl)
                     {
-                        bool isLast = camCtrl.GetCameraSettingFromPre(ExposureType.Camera);
+                        bool isLast = camCtrl.GetCameraSettingFromPre(LorviZa.Model.ExposureType.Camera);
                         if (isLast)
                         {
                             this._autoGeoBlendController.SwitchExposureSetting(this.ObjectId, true);
