@@ -55,10 +55,10 @@ namespace LorviZa.Controls
             }
         }
 
-        public AnchorPoint(double x, double y, AnchorPointType type, string tag, int zIndex, Brush borderBrush, Brush fillBrush) : this(x, y, type, tag, zIndex)
+        public AnchorPoint(double x, double y, AnchorPointType controlPosition, string Tag, int zIndex, Brush borderBrush, Brush brush) : this(x, y, controlPosition, Tag, zIndex)
         {
             _borderBrush = borderBrush;
-            _fillBrush = fillBrush;
+            _fillBrush = brush;
         }
 
         public double X { get; set; }

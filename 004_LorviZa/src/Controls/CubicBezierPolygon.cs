@@ -71,6 +71,11 @@ namespace LorviZa.Controls
 
         public double CanvasTop { get; set; }
 
+        /// <summary>Half the gaps between the canvas and the letterboxed camera image it shows.</summary>
+        public double TopDiff { get; set; }
+
+        public double LeftDiff { get; set; }
+
         /// <summary>The zoom of the view when the shape was placed, relative to the image.</summary>
         public double InitPolygonScale { get; set; } = 1.0;
 
@@ -93,15 +98,22 @@ namespace LorviZa.Controls
         /// Rebuilds the outline from the vertices and control points. With _isCheckPoint, the
         /// outline is kept as it is while the control points do not number two for each vertex
         /// (a point being added). justSelf redraws this shape only, without asking its panel to
-        /// lay out again.
+        /// lay out again. isSwitchFeather (the points changed while the fill may switch between
+        /// plain and feathered) rebuilds the canvas-coordinate mask outline too, if one was made;
+        /// refreshAI makes it at once, so that the bounds and mask are current before a blend
+        /// image is drawn for them.
         /// </summary>
-        public void Refresh(bool justSelf = false, bool _isCheckPoint = false)
+        public void Refresh(bool justSelf = false, bool _isCheckPoint = false, bool isSwitchFeather = false, bool refreshAI = false)
         {
             if (_isCheckPoint && ContrlPointCollection.Count != 2 * PointCollection.Count)
             {
                 return;
             }
             DefineGeometry();
+            if (refreshAI || (isSwitchFeather && _maskGeometry != null))
+            {
+                DefineMaskGeometry();
+            }
             if (!justSelf)
             {
                 InvalidateMeasure();

@@ -255,7 +255,14 @@ namespace LorviZa.Common.CommonEnum
         None = 0,
         Line,
         Bitmap,
-        All
+        All,
+
+        /// <summary>
+        /// The upper layer, the line mask, and the layer under it, the bitmap mask: the same
+        /// uploads as Line and Bitmap.
+        /// </summary>
+        Upper = Line,
+        Under = Bitmap
     }
 
     public enum DeviceOptionType
@@ -414,5 +421,14 @@ namespace LorviZa.Common.CommonEnum
         Group_B = 2,
         Group_C = 3,
         Group_D = 4
+    }
+
+    /// <summary>
+    /// Edge-blending control modes (EdgeBlendingSetting.ControlMode, an int): 0 blends no edge,
+    /// 1 and 2 blend the edges, 3 and up are free shapes.
+    /// </summary>
+    public static class EBControlMode
+    {
+        public const int SimpleMode = 0;
     }
 }
