@@ -319,5 +319,9 @@ namespace LorviZa.Utilities
         O_Projector_AutoAdjust_AutoZoomShift_ZoomErrorCode,
         /// <summary>AZS自動調整シフトエラー</summary>
         O_Projector_AutoAdjust_AutoZoomShift_ShiftErrorCode,
+        /// <summary>No table entry: the dialog shows the message its caller passes.</summary>
+        Code_0,
+        /// <summary>自動調整テストパターン切替え応答なし (no table entry)</summary>
+        LO_PROG_LongTimeNoResponseErrorCode_LoadingMsg,
     }
 }

@@ -57,6 +57,12 @@ namespace LorviZa.Utilities
             logger.Error(message);
         }
 
+        /// <summary>Logs a caught exception at error level: ex.Error().</summary>
+        public static void Error(this Exception exception)
+        {
+            Error(exception, null);
+        }
+
         /// <summary>
         /// Takes no exception, unlike the other levels.
         /// </summary>
