@@ -457,7 +457,7 @@ namespace LorviZa.Utilities
                                             if (vector.Length > 0)
                                             {
                                                 contour.SetOperation(Operations.Move);
-                                                if (contour.State == ShapeState.Normal)
+                                                if (contour.State == ShapeState.None)
                                                 {
                                                     contour.BaseMove(vector);
                                                 }
@@ -471,7 +471,7 @@ namespace LorviZa.Utilities
                                         case Operations.Move:
                                             {
                                                 Vector moveVector = point.ToInteger() - _lastLocation.ToInteger();
-                                                if (contour.State == ShapeState.Normal)
+                                                if (contour.State == ShapeState.None)
                                                 {
                                                     contour.BaseMove(moveVector);
                                                 }
@@ -488,7 +488,7 @@ namespace LorviZa.Utilities
                                             break;
 
                                         case Operations.Resize:
-                                            if (contour.State == ShapeState.Normal)
+                                            if (contour.State == ShapeState.None)
                                             {
                                                 contour.BaseResize(point);
                                             }
@@ -500,7 +500,7 @@ namespace LorviZa.Utilities
                                             break;
                                         case Operations.ResizeInternal:
                                         case Operations.ResizeExternal:
-                                            if (contour.State == ShapeState.Normal)
+                                            if (contour.State == ShapeState.None)
                                             {
                                                 contour.BaseResize(point);
                                             }
@@ -675,7 +675,7 @@ namespace LorviZa.Utilities
                         if (vector.Length > 0)
                         {
                             selectShape.SetOperation(Operations.Move);
-                            if (selectShape.State == ShapeState.Normal)
+                            if (selectShape.State == ShapeState.None)
                             {
                                 selectShape.BaseMove(vector);
                             }

@@ -163,7 +163,7 @@ namespace LorviZa.Utilities
         #region event 
         private void canvas_KeyUp(object sender, KeyEventArgs e)
         {
-            if (_state == ControlState.Draw)
+            if (_state == ControlState.DonotEdit)
             {
                 if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
                 {
@@ -315,7 +315,7 @@ namespace LorviZa.Utilities
                     {
                         // A new shape is created only in Draw state on empty space. Otherwise a
                         // hit decides the operation from where the shape was grabbed.
-                        if (_state == ControlState.Draw && contour == null)
+                        if (_state == ControlState.DonotEdit && contour == null)
                         {
                             contour = CreateContour(_viewTool, mousept);
                             if (contour != null)
@@ -395,7 +395,7 @@ namespace LorviZa.Utilities
             // instead.
             double x = Convert.ToInt32(mousept.X);
             double y = Convert.ToInt32(mousept.Y);
-            if (_state == ControlState.Draw || State == ControlState.ShowEnd)
+            if (_state == ControlState.DonotEdit || State == ControlState.ShowEnd)
             {
                 if (e.LeftButton == MouseButtonState.Pressed && _isDragging)
                 {
@@ -432,7 +432,7 @@ namespace LorviZa.Utilities
                                             if (Math.Abs(v.Length) > 0)
                                             {
                                                 contour.SetOperation(Operations.Move);
-                                                if (contour.State == ShapeState.Draw)
+                                                if (contour.State == ShapeState.None)
                                                 {
                                                     contour.BaseMove(v);
                                                 }
@@ -446,7 +446,7 @@ namespace LorviZa.Utilities
                                     case Operations.Move:
                                         {
                                             Vector v = CommonFun.ToInteger(mousept) - CommonFun.ToInteger(_lastLocation);
-                                            if (contour.State == ShapeState.Draw)
+                                            if (contour.State == ShapeState.None)
                                             {
                                                 contour.BaseMove(v);
                                             }
@@ -465,7 +465,7 @@ namespace LorviZa.Utilities
                                         }
                                     case Operations.Resize:
                                         {
-                                            if (contour.State == ShapeState.Draw)
+                                            if (contour.State == ShapeState.None)
                                             {
                                                 contour.BaseResize(mousept);
                                             }
@@ -478,7 +478,7 @@ namespace LorviZa.Utilities
                                     case Operations.ResizeInternal:
                                     case Operations.ResizeExternal:
                                         {
-                                            if (contour.State == ShapeState.Draw)
+                                            if (contour.State == ShapeState.None)
                                             {
                                                 contour.BaseResize(mousept);
                                             }
@@ -615,7 +615,7 @@ namespace LorviZa.Utilities
                 if (Math.Abs(v.Length) > 0)
                 {
                     contour.SetOperation(Operations.Move);
-                    if (contour.State == ShapeState.Draw)
+                    if (contour.State == ShapeState.None)
                     {
                         contour.BaseMove(v);
                     }

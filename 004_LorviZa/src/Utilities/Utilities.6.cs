@@ -35,6 +35,7 @@ namespace LorviZa.Utilities
                 {
                     existingData = File.ReadAllText(jsonFilePath);
                     saveDataOnsite = JsonConvert.DeserializeObject<SaveDataOnsite>(existingData);
+                    onsiteFolder = Path.GetDirectoryName(jsonFilePath);
                 }
                 catch (Exception)
                 {
@@ -71,8 +72,8 @@ namespace LorviZa.Utilities
                 foreach (ContentsOutlineObject obj in saveDataOnsite.ContentOutlineObjects)
                 {
                     IIAController.Controller.MasterDataManager.Default.AddObject(obj);
-                    ProjectManager.ControllerType type = ProjectManager.ControllerType.OnsiteCompositionInput;
-                    // Each content outline needs an on-site composition input controller, keyed by
+                    ProjectManager.ControllerType type = ProjectManager.ControllerType.ContentOutlineController;
+                    // Each content outline needs a content outline controller, keyed by
                     // the same ObjId it was registered with.
                     ProjectManager.GetInstance().CreateController(type, obj.ObjId);
                 }

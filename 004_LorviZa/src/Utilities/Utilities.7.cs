@@ -16,6 +16,29 @@ namespace LorviZa.Utilities
 	{
 		#region UloadDataCache
 		/// <summary>
+		/// Applies the saved adjustments of each loaded media processor output (the
+		/// FmpAdjustSetting.vssfmp that SaveOneSiteJson wrote in OnSite\&lt;id&gt;\), and sends them to
+		/// the device when IsSend is set. An output without a file or not registered is skipped.
+		/// </summary>
+		private static void fmpTransfer()
+		{
+			foreach (var fmpoutput in saveDataOnsite.FmpOutputs)
+			{
+				string fmpBaseDic = onsiteFolder + "\\OnSite\\" + fmpoutput.ObjId + "\\";
+				string json = fmpBaseDic + "FmpAdjustSetting.vssfmp";
+				if (File.Exists(json))
+				{
+					var adjustSetting = Newtonsoft.Json.JsonConvert.DeserializeObject<FmpAdjustSetting>(File.ReadAllText(json));
+					var existFmpOutput = MasterDataManager.Default.FmpOutputList.Find(c => c.ObjId == fmpoutput.ObjId);
+					if (existFmpOutput != null && adjustSetting != null)
+					{
+						SetFmpOutPutAdjustSetting(existFmpOutput, adjustSetting, fmpBaseDic, IsSend);
+					}
+				}
+			}
+		}
+
+		/// <summary>
 		/// Builds a fresh adjustment record from the saved settings and appends it to the output's
 		/// list, so each call adds one more entry. When IsSend is true it also pushes the enable
 		/// states and saved files to the device. fmpBaseDic is joined both by plain concatenation

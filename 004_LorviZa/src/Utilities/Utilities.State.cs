@@ -12,6 +12,9 @@ namespace LorviZa.Utilities
         /// <summary>The on-site data read by ReadJson_Onsite.</summary>
         private static SaveDataOnsite saveDataOnsite;
 
+        /// <summary>The folder of the on-site file read by ReadJson_Onsite; each output's adjustments are in OnSite\&lt;id&gt;\ below it.</summary>
+        private static string onsiteFolder;
+
         /// <summary>The device tree built from the loaded file, for the left panel.</summary>
         private static ObservableCollection<GeometryLeftViewModel.TreeNodeViewModel> TreeNodeList = new ObservableCollection<GeometryLeftViewModel.TreeNodeViewModel>();
 

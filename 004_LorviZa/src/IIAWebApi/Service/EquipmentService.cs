@@ -299,10 +299,9 @@ namespace IIAWebApi.Service
                         var fmpObject = new FmpObject();
 
                         fmpObject.FmpInfo.IpAddress = obj.devideInfoList[0].szIpAddress;
-                        // The output count is first taken from the model name so the factory can
-                        // create that many FmpOutputs. It is then replaced by the detected count
-                        // below.
-                        fmpObject.OutputNum = (uint)AppCommon.Instance().IIAService.ConvertFmpTypeToOutputMax(obj.devideInfoList[0].szModelName);
+                        // The object is created with room for four outputs, as the other FMP
+                        // registrations do. It is then replaced by the detected count below.
+                        fmpObject.OutputNum = 4;
 
 
                         var fmObj = (FmpObject)IIAObjectFactory.Default.CreateObject(fmpObject, false);
@@ -345,7 +344,7 @@ namespace IIAWebApi.Service
                         // マルチ表示確認の場合に使用
                         if (AppCommon.Instance().IIAService.GetServiceResultCode(setupResult) == (uint)IIAServiceResult.IIA_FORCED_CONNECT)
                         {
-                            fmpController.iiaFmpDevice.multiType = MultiTypes.NoMulti;
+                            fmpController.GetIIAFmpDevice().multiType = MultiTypes.NoMulti;
                         }
 
                         for (int j = 0; j < obj.dwOutputNum; j++)
@@ -918,11 +917,11 @@ namespace IIAWebApi.Service
 
                     DateTime onConnect = DateTime.Now;
                     var device = addProjector.SetupPjDevice(ipAddress, "", portNo, userId, ntPassword, pjPassword, out state);
-                    // The whole SetupPjDevice call is timed. A call that takes at least
-                    // PjNetworkTimeoutMsec counts as no response (0), even if it returned a
-                    // device.
+                    // The whole SetupPjDevice call is timed. A call that takes 10 seconds or
+                    // more counts as no response (0), even if it returned a device, as in the
+                    // projector registration.
                     var responseTime = (DateTime.Now - onConnect).TotalMilliseconds;
-                    if(responseTime>= AppCommon.Instance().IIAService.PjNetworkTimeoutMsec)
+                    if(responseTime>= 10000)
                     { 
                         detectProjector.ResponseState = 0;
                     }
