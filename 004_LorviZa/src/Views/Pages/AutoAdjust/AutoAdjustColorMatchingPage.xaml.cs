@@ -95,7 +95,7 @@ namespace LorviZa.Views.Pages.AutoAdjust
                 if (_manualCamSetupPage == null)
                 {
                     _manualCamSetupPage = new ImagesPage();
-                    _manualCamSetupPage.Type = BaseImageViewModel.ImageType.ManualExposure;
+                    _manualCamSetupPage.Type = 4;   // manual exposure, as ProjectorAutoAdjustColorMatchingPage passes
                     _manualCamSetupPage.BackToPage = this;
                 }
 

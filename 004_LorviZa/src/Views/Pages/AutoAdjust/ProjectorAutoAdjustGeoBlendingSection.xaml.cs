@@ -177,7 +177,7 @@ namespace LorviZa.Views.Pages.AutoAdjust
                     }
                 }
                 AutoGeoEdgeblendingController autoGeoEdgeblendingController = new AutoGeoEdgeblendingController();
-                autoGeoEdgeblendingController.SetAllOutputSettingOff(_contentOulineObj);
+                autoGeoEdgeblendingController.SetAllOutputSettingOff(_contentOulineObj, null);
             }
             else
             {

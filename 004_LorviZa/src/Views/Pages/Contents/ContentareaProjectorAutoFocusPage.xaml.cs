@@ -328,7 +328,7 @@ namespace LorviZa.Views.Pages.Contents
         {
             // A "False" response from the device update request aborts the run before any shutter
             // or pattern changes.
-            var message = WeakReferenceMessenger.Default.Send(new Models.UpdateDeviceRequestMessage(_viewModel.ObjectId, true));
+            var message = WeakReferenceMessenger.Default.Send(new ViewModels.Messager.UpdateDeviceRequestMessage(_viewModel.ObjectId, true));
             if (message.Response.Equals("False"))
             {
                 return;

@@ -3344,7 +3344,7 @@ namespace LorviZa.Views.Pages.Contents
                     foreach (string outputId in pjLayout.DevicseID)
                     {
                         int layoutNo = 0;
-                        IIAController.Controller.MasterDataManager.Default.GetPJLayoutByFmpOutputId(outputId, ref layoutNo);
+                        IIAController.Controller.MasterDataManager.Default.GetPJLayoutByFmpOutputId(outputId, out layoutNo);
                         for (int v = 0; v < _viewModel.VerGridNum; v++)
                         {
                             for (int h = 0; h < _viewModel.HorGridNum; h++)

@@ -167,7 +167,7 @@ namespace LorviZa.Views.Pages.Contents
         if (this._manualCamSetupPage == null)
         {
           this._manualCamSetupPage = new ImagesPage();
-          this._manualCamSetupPage.Type = ImagesPage.AdjustType.AutoAdjust;
+          this._manualCamSetupPage.Type = 0;   // auto adjust, as ContentAreaProjectorAutoAdjustPage passes
           this._manualCamSetupPage.BackToPage = this;
         }
         this._manualCamSetupPage._vm.CameraID = this._viewModel.ComDeviceSelectItem.CameraID;

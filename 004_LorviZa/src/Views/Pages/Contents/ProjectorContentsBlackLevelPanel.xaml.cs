@@ -35,7 +35,7 @@ namespace LorviZa.Views.Pages.Contents
         public Dictionary<string, CubicBezierPolygon> PolygonList { get; set; }
         private readonly SolidColorBrush m_BorderColorBrush = new();
 
-        double m_borderThickness = ApplicationSettings.Instance.BorderThickness4x3;
+        double m_borderThickness = 2;
 
         private string cameraId;//背景プレビュープレビューカメラ
         private CameraSettingsGraph graphPanel;
@@ -502,7 +502,7 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     _manualCamSetupPage = new ImagesPage();
 
-                    _manualCamSetupPage.Type = ImagesCtrlType.CameraSetup_Blacklevel;
+                    _manualCamSetupPage.Type = 1;   // black setup, as ContentsBlackLevelPanel passes
                     // BackToPage lets the setup page navigate back here; the flag checked in
                     // Page_Loaded then decides whether the return path is taken.
                     _manualCamSetupPage.BackToPage = this;

@@ -401,7 +401,7 @@ namespace LorviZa.Views.Pages.Projector
 
             // An undo moves from the New state back to the Old one, and a redo moves the other
             // way.
-            if (history.DataType == (int)UndoGeoWarpDataBase.DataTypeEnum.UNDO)
+            if (history.DataType == HistoryType.Undo)
             {
                 selectedRect = history.OldSelectedRectangles;
 
@@ -466,7 +466,7 @@ namespace LorviZa.Views.Pages.Projector
                 List<RectIntersection>? clonedGrids;
                 RmiaPosition2D[]? readGrimData;
 
-                if (history.DataType == (int)UndoGeoWarpDataBase.DataTypeEnum.UNDO)
+                if (history.DataType == HistoryType.Undo)
                 {
                     clonedGrids = history.OldOptGridRectangles;
                     readGrimData = history.OldRealGridData;
@@ -663,7 +663,7 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     // Undo restores the Old selection and repeats the opposite of the recorded
                     // action. Redo restores the New selection and repeats the action itself.
-                    if (history.DataType == (int)UndoGeoPointBezier.DataTypeEnum.UNDO)
+                    if (history.DataType == HistoryType.Undo)
                     {
                         RestoreSelectedRect(history.OldSelectedRectangles);
 

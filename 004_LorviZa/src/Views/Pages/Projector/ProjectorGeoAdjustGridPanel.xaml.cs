@@ -160,8 +160,8 @@ namespace LorviZa.Views.Pages.Projector
                     // state are restored.
                     if (data.OptionAspectIndexForRestore == -1)
                     {
-                        int rWidth = projector.ProjectorInfo.ResolutionWidth;
-                        int rHeight = projector.ProjectorInfo.ResolutionHeight;
+                        int rWidth = (int)projector.ProjectorInfo.ResolutionWidth;
+                        int rHeight = (int)projector.ProjectorInfo.ResolutionHeight;
                         double rWHRate = ((double)rWidth) / ((double)rHeight);
                         // Exact equality works here because both sides are correctly rounded
                         // quotients, so equal ratios give the same double. For example, 1920x1080
