@@ -52,7 +52,7 @@ namespace LorviZa.ViewModels
                 // from other threads.
                 App.Current.Dispatcher.Invoke(() =>
                 {
-                    var result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
+                    var result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
                     // A null result, meaning the dialog was closed without a choice, is handled
                     // like continue.
                     if (result.HasValue)
@@ -221,12 +221,12 @@ namespace LorviZa.ViewModels
                     }
                 }
 
-                contents.BindingStates = ContentAreaProjectorLayoutPageStatus.Bingding;
+                contents.BindingStates = 1;    // binding changed, as ContentAreaProjectorLayoutPageViewModel.4 marks it
                 // isDealAll was set to true above, so this branch is not reached from this loop.
                 // The else branch redraws once on the final entry.
                 if (!isDealAll)
                 {
-                    NotifyUnityToLayoutProjectorAll(contents.ObjId);
+                    NotifyUnityToLayoutProjectorAll(contents.ObjId, false);
                 }
                 else if (isDeal)
                 {
@@ -307,7 +307,7 @@ namespace LorviZa.ViewModels
             if (HorUnits == int.Parse(msg))
             {
                 NotifyUnityToContentsOutlineSim(ObjectId);
-                NotifyUnityToLayoutProjectorAll(ObjectId);
+                NotifyUnityToLayoutProjectorAll(ObjectId, false);
             }
         }
         public override void NeedUpdateLangText()

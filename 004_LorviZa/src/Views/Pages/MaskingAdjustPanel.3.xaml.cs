@@ -409,8 +409,8 @@ namespace LorviZa.Views.Pages
                 m_currentBezierBorder.ContrlPointCollection = m_currentpolygon.ContrlPointCollection;
                 SetBezierLineVisibility(false);
 
-                m_currentpolygon.Refresh(isSwitchFeather: true);
-                m_currentBezierBorder.Refresh(isSwitchFeather: true);
+                m_currentpolygon.Refresh(true);
+                m_currentBezierBorder.Refresh(true);
 
                 // While the blend point is shown, the gradation border and ratio are resent;
                 // otherwise the mask and the selection preview are rebuilt directly.

@@ -88,7 +88,7 @@ namespace LorviZa.Views.Windows
             // 0 is stored as 1.
             int newFreeShapeSaveIn = 0;
             // Update freeShapeSaveIn when modeless OK is pressed
-            MasterObject masterObject = (IIAController.Controller.MasterDataManager.Default.GetObject(_viewModel.ObjectId));
+            BaseObject masterObject = (IIAController.Controller.MasterDataManager.Default.GetObject(_viewModel.ObjectId));
             {
                 if (masterObject is ContentsOutlineObject)
                 {

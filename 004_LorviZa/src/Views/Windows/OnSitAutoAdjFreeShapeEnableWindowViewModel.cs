@@ -77,7 +77,7 @@ namespace LorviZa.Views.Windows
 
             bool isFirmUp = true;
 
-            MasterObject masterObject = (IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId));
+            BaseObject masterObject = (IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId));
             if (masterObject is ContentsOutlineObject)
             {
                 ContentsOutlineObject condition = (ContentsOutlineObject)masterObject;
@@ -149,7 +149,7 @@ namespace LorviZa.Views.Windows
             bool flexLevel2 = false;
             bool flexLevel3 = false;
 
-            MasterObject masterObject = (IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId));
+            BaseObject masterObject = (IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId));
             if (masterObject is ContentsOutlineObject)
             {
                 ContentsOutlineObject condition = (ContentsOutlineObject)masterObject;

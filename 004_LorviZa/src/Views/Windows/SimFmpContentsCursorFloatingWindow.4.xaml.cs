@@ -111,7 +111,7 @@ namespace LorviZa.Views.Windows
         {
             // The geometry ini file is written before ChangeCursorCoordination runs, so the
             // controller reads the current settings.
-            OutputGeoIniFile();
+            OutputGeoIniFile(0);
             string avwPath = ProjectManager.GetInstance().GetWorkspace();
             avwPath = avwPath + "\\" + _objectId;
             int ret = _autoGeoBlendController.ChangeCursorCoordination(_objectId, 3);

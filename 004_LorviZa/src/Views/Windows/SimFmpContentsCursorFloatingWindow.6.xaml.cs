@@ -427,13 +427,13 @@ namespace LorviZa.Views.Windows
                                 // The check keeps only cursors whose ID is inside the chosen band;
                                 // for type 2 that is 100 through 199. A cursor for which
                                 // GetCrossCursorInfo returns nonzero is skipped.
-                                if (GetCrossCursorInfo(i, j, out cursorInfo) == 0 &&
+                                if (GetCrossCursorInfo(i, j, ref cursorInfo) == 0 &&
                                     cursorInfo.CursorID >= ((showCursorType - 1) * 100) && cursorInfo.CursorID < showCursorType * 100)
                                 {
                                     // A cursor is assigned to this output only when its screen
                                     // position maps to the same projector ID that the output's
                                     // layout reports.
-                                    if (GetProjectId(cursorInfo.ScreenCursorPos.X, cursorInfo.ScreenCursorPos.Y, out pointScreen, false) == fmpId)
+                                    if (GetProjectId(cursorInfo.ScreenCursorPos.X, cursorInfo.ScreenCursorPos.Y, ref pointScreen, false) == fmpId)
                                     {
                                         if (cursorInfoForDevice.ContainsKey(outputId))
                                         {
@@ -503,7 +503,7 @@ namespace LorviZa.Views.Windows
                             // slot 98 sends 99, and slot 99 sends 0.
                             cursors[k].gridNo = (byte)((k + 1) % 100);
                             Point cursorPoint = new Point();
-                            int projectId = (GetProjectId(itemPair.Value[j].ScreenCursorPos.X, itemPair.Value[j].ScreenCursorPos.Y, out cursorPoint, true));
+                            int projectId = (GetProjectId(itemPair.Value[j].ScreenCursorPos.X, itemPair.Value[j].ScreenCursorPos.Y, ref cursorPoint, true));
                             IIAPoint pj = RotationScreenConvertToPjPosition(new IIAPoint() {X = cursorPoint.X, Y = cursorPoint.Y }, projectId);
                             
                             // The casts to UInt32 drop the fractional part of the projector

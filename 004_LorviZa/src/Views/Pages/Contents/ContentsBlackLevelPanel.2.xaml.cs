@@ -112,7 +112,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
                     { 
                         _maskingView.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage,576, 324, 760, 340);
                         _maskingView.SetMask(true);
-                        _maskingView.SetMaskSelected(_polygonGuid, true, false);
+                        _maskingView.SetMaskSelected(_polygonGuid, true, false, 1, false);
                         Polygon.Add(_polygonGuid, _maskingView.GetCurrentpolygon);
                     }
                     _maskingView.m_ViewModel.ToolbarVisible = "Visible";
@@ -634,7 +634,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
                     Polygon.Remove(_polygonGuid);
                     _maskingView.RemoveUIElement(_polygonGuid);
                     _maskingView.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage, blackLevelDataModel.BlackLevelData.PointCollection, blackLevelDataModel.BlackLevelData.ContrlPointCollection, blackLevelDataModel.BlackLevelData.CanvasLeft, blackLevelDataModel.BlackLevelData.CanvasTop);
-                    _maskingView.SetMaskSelected(_polygonGuid, true, false);
+                    _maskingView.SetMaskSelected(_polygonGuid, true, false, 1, false);
                     Polygon.Add(_polygonGuid, _maskingView.GetCurrentpolygon);
                 }
                 else if (Polygon.Count >0)

@@ -369,7 +369,7 @@ namespace LorviZa.Views.Pages.Contents
                 showCamera(true);
 
                 // min/max取得
-                _vm.AutoSetup();
+                _vm.AutoSetup(null);
 
                 showCamera(false);
             }

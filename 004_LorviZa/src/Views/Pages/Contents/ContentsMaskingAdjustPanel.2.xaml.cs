@@ -409,7 +409,7 @@ public partial class ContentsMaskingAdjustPanel
                     // page's selection does not change.
                     if (polygon.CustomAddShapUIType == CubicBezierPolygon.AddShapeUIType.BlackLevelPage)
                     {
-                        SetMaskSelected(selectValue.Key, true, false,1);
+                        SetMaskSelected(selectValue.Key, true, false,1, false);
                         return;
                     }
                 }

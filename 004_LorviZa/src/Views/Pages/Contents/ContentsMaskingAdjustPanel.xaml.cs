@@ -298,7 +298,7 @@ namespace LorviZa.Views.Pages.Contents
                     int boundrectHeight = (int)boundrectInfo.height;// (宽度：) bottom ry
 
                     //ここはブレンドのPointCollectionの平行移動する（外接矩形のleft topを(0,0)とする)
-                    var maskLocalPointCollection = boundrectInfo.boundRectLocalPointCollection;
+                    var maskLocalPointCollection = boundrectInfo.drawingPointCollection;
 
                     System.Drawing.Bitmap bmp = null;
                     try

@@ -638,7 +638,7 @@ namespace LorviZa.Views.Pages.Contents
                         _blackLevelAdjustPanel.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage,
                         576, 324, 760, 340);
                         _blackLevelAdjustPanel.SetMask(true);
-                        _blackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true);
+                        _blackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                         // GetCurrentpolygon is read right after AddPolygon, so it is taken to be
                         // the polygon just added; the order must stay.
                         PolygonList.Add(_polygonGuid, _blackLevelAdjustPanel.GetCurrentpolygon);

@@ -435,7 +435,7 @@ namespace LorviZa.Views.Pages.Projector
                 // The path is a plain concatenation, so ImagePath must carry any separator it
                 // needs after the object folder.
                 var imagePath = ProjectManager.GetInstance().GetObjectSpace(_projectorObject) + _ebAdjustData.ImagePath; ;
-                if (_ebAdjustData.EbSetting.ControlMode == ProjectorEdgeBlendingControlMode.EdgeLine)
+                if (_ebAdjustData.EbSetting.ControlMode == (int)ProjectorEdgeBlendingControlMode.EdgeLine)
                 {
                     // In EdgeLine mode, markers are redrawn only while _lineFlg is non-zero.
                     // Contents and Individual modes recompute blending instead.
@@ -444,8 +444,8 @@ namespace LorviZa.Views.Pages.Projector
                         UpdateProjectingMarkers();
                     }
                 }
-                else if (_ebAdjustData.EbSetting.ControlMode == ProjectorEdgeBlendingControlMode.EdgeContents ||
-                    _ebAdjustData.EbSetting.ControlMode == ProjectorEdgeBlendingControlMode.EdgeIndividual)
+                else if (_ebAdjustData.EbSetting.ControlMode == (int)ProjectorEdgeBlendingControlMode.EdgeContents ||
+                    _ebAdjustData.EbSetting.ControlMode == (int)ProjectorEdgeBlendingControlMode.EdgeIndividual)
                 {
                     CalcContentBlending();
                 }

@@ -707,6 +707,21 @@ namespace LorviZa.Views.Pages.Projector
             return points.OrderBy(x => x.Y).ToList();
         }
 
+        public List<Point> GetLowerAdjustmentPoints()
+        {
+            List<Point> points = new List<Point>();
+            // Tag に "LowerAdjustment_Points" を含むポイントを取得
+            foreach (var anchorPoint in _anchorPointList)
+            {
+                if (anchorPoint.Tag.Contains("LowerAdjustment_Points"))
+                {
+                    points.Add(new Point(anchorPoint.X, anchorPoint.Y));
+                }
+            }
+            // X 軸の左方向にソートして返す
+            return points.OrderBy(x => x.X).ToList();
+        }
+
         #endregion
     }
 }

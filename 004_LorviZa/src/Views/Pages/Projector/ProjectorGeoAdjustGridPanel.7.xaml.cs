@@ -588,7 +588,7 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     string strValueString = string.Format("GRID NUMBER PC{0}",projectorGeoAdjustViewModel.SaveInIndex);
                     List<IIAPjCmdValueSetOther> inPara = new List<IIAPjCmdValueSetOther>();
-                    IIAPjCmdValueSetOther valueSetOther;
+                    IIAPjCmdValueSetOther valueSetOther = new IIAPjCmdValueSetOther();
                     valueSetOther.Type = 1;
                     // The device takes point counts, which are the grid counts plus one.
                     valueSetOther.Value = gridNumH + 1;

@@ -809,7 +809,7 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     // The mask is uploaded only on key release, not on every repeat of KeyDown;
                     // the upload type follows whether the line mask is shown.
-                    UpdateMask((this.m_LineLeft.Visibility == Visibility.Visible ? CommonEnum.MaskingUploadType.Upper : CommonEnum.MaskingUploadType.Under));
+                    UpdateMask((this.m_LineLeft.Visibility == Visibility.Visible ? CommonEnum.MaskingUploadType.Line : CommonEnum.MaskingUploadType.Bitmap));
                     UpdateSeletecdMask(string.Empty);
                 }
                 m_isSendMarker = true;

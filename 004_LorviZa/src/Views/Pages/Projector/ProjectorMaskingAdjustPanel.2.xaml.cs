@@ -263,7 +263,7 @@ namespace LorviZa.Views.Pages.Projector
             }
             if (_maskAdjustData.IsLineInvert == true)
             {
-                SetMaskInvert("Line", true, false);
+                SetMaskInvert("Line", true, false, 0d);
             }
         }
 

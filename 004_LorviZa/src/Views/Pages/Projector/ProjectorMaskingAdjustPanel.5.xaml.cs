@@ -175,7 +175,7 @@ namespace LorviZa.Views.Pages.Projector
                     // The bounds must be read after the points are refreshed. Otherwise
                     // GetboundRectWidthHeight would measure the polygon before its loaded points
                     // take effect.
-                    m_currentpolygon.Refresh(refreshPointOnly: true);
+                    m_currentpolygon.Refresh(true);
                     var borderRect = m_currentpolygon.GetboundRectWidthHeight();
                     var width = (int)borderRect.width;
                     var height = (int)borderRect.height;
@@ -193,7 +193,7 @@ namespace LorviZa.Views.Pages.Projector
 
                         int stride = bitmapData.Stride;
                         OpencvUtilController opencvUtilController = new OpencvUtilController();
-                        opencvUtilController.PolygonMaskBlend(bitmapData.Scan0, width, height, stride, borderRect.pointlist, gradation);
+                        opencvUtilController.PolygonMaskBlend(bitmapData.Scan0, width, height, stride, borderRect.drawingPointCollection, gradation);
 
                         // The bits must be unlocked before the bitmap is converted. Converting
                         // while still locked would read a bitmap that is still being written

@@ -280,7 +280,7 @@ namespace LorviZa.Views.Pages.Projector
                 // The marker bytes go out as a single CGI data entry of type PMMASKINGMARKERDATA.
                 IIAFmpCgiContent content = new IIAFmpCgiContent();
                 IIAFmpCgiData cgidata = new IIAFmpCgiData();
-                cgidata.DataType = FmpCgiDataTypes.PMMASKINGMARKERDATA;
+                cgidata.DataType = FmpCgiDataTypes.Mask;
                 cgidata.Data = data;
                 content.FmpCgiDataList.Add(cgidata);
                 ctrl.SendMaskingMarkerData(content);
