@@ -221,7 +221,7 @@ namespace LorviZa.ViewModels
                     }
                 }
 
-                contents.BindingStates = 1;    // binding changed, as ContentAreaProjectorLayoutPageViewModel.4 marks it
+                contents.BindingStates = 1;
                 // isDealAll was set to true above, so this branch is not reached from this loop.
                 // The else branch redraws once on the final entry.
                 if (!isDealAll)

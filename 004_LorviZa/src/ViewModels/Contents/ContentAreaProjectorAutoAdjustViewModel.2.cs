@@ -77,8 +77,8 @@ namespace LorviZa.ViewModels.Contents
         [RelayCommand]
         public void StartAutoAdjust(object obj)
         {
-            int result = (int)IIAPjNWProc.IIAResCode.NormalEndCode;
-            uint errorCode = (uint)ErrorCode.NormalEndCode;
+            int result = (int)Result.PANA_IIA_OK;
+            uint errorCode = (uint)ErrorCode.None;
 
             // オブジェクト処理中か判定
             if (WeakReferenceMessenger.Default.Send(new UpdateDeviceRequestMessage(ObjectId)).Response.Equals("False")) return;
@@ -101,7 +101,7 @@ namespace LorviZa.ViewModels.Contents
                 // than one projector is present and the FreeShape dialog returned true.
                 contentObject.CamLayoutInfo.CamLayoutList[0].IsReDetectGridForGeo = true;
                 //FreeShape float调整时，使用Black Level draw调整Blend的情况，黑色mask位置错乱， 清除碰撞检测，Black Level draw调整使用最新录影画面
-                if (contentObject.BindingStates != (int)SyncEdgeBlendTypes.Free)
+                if (contentObject.BindingStates != (int)GarvoLio.Data.ContentsOutlineSimObject.PjLayoutBindingStates.Free)
                 {
                     // Black level history is cleared only when the binding state is not Free, so
                     // the Black Level draw step works from the latest captured image.
@@ -128,36 +128,36 @@ namespace LorviZa.ViewModels.Contents
 
                 // Each step below runs only while errorCode is still the normal code, so the first
                 // failure skips every later step but the restore.
-                if (errorCode == (uint)ErrorCode.NormalEndCode)
+                if (errorCode == (uint)ErrorCode.None)
                 {
                     if (!CheckAllProjectorQPD())
                     {
-                        errorCode = (uint)ErrorCode.KEEP_PROJECTOR_ERROR_CODE;
+                        errorCode = (uint)ErrorCode.PJ_QPDSettingErrorCode;
                     }
                 }
 
-                if (errorCode == (uint)ErrorCode.NormalEndCode)
+                if (errorCode == (uint)ErrorCode.None)
                 {
                     // A half-second pause after the projector check comes before the cursor
                     // capture.
                     Thread.Sleep(500);
                     result = DoCaptureForCursorAdjust();
-                    if (result != (int)IIAPjNWProc.IIAResCode.NormalEndCode)
+                    if (result != (int)Result.PANA_IIA_OK)
                     {
-                        errorCode = (uint)ErrorCode.CAM_CursorErrorCode;
+                        errorCode = (uint)ErrorCode.D_CursorErrorCode;
                     }
                 }
-                if (errorCode == (uint)ErrorCode.NormalEndCode)
+                if (errorCode == (uint)ErrorCode.None)
                 {
                     // Test patterns are switched off and the temporary adjustment folder is
                     // deleted only on success.
-                    SetAllTestPattern(contents, PjTestPatternTypes.OFF.ToString());
+                    SetAllTestPattern(contents, "OFF");
                     ProjectFileUtils.DeleteAutoAjustTempDir(contentObject.ObjId);
                 }
 
                 // Saved output settings are restored on any failure and also after a mixed-model
                 // run, even when the run succeeded.
-                if (errorCode != (uint)ErrorCode.NormalEndCode || (isMixModelTypes))
+                if (errorCode != (uint)ErrorCode.None || (isMixModelTypes))
                 {
                     _autoGeoBlendController.RestoreAllOutputSetting(contentObject,
                         ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings, RestoreSettingType.BeforeAutoAdjustProjector, true);
@@ -176,7 +176,7 @@ namespace LorviZa.ViewModels.Contents
                     contents.IsFromAZS = (int)SimpleAutoFlag.AUTO_FALG;
                 }
 
-                if (errorCode != (uint)ErrorCode.NormalEndCode)
+                if (errorCode != (uint)ErrorCode.None)
                 {
                     // The navigation to the projector adjust page happens only when no error was
                     // recorded.
@@ -184,7 +184,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else
                 {
-                    PageUtilities.RightPanelNavigatePage(RightPages.ContentsAdjustProjector.ToString(), ObjectId);
+                    PageUtilities.RightPanelNavigatePage("ContentsAdjustProjector2D", ObjectId);
                 }
             }, LanguageUtils.GetLanguageText("O_CA_GB_Running"),
             LanguageUtils.GetLanguageText("O_CA_GB_Running_Msg_PleaseWait"), false, "", null);

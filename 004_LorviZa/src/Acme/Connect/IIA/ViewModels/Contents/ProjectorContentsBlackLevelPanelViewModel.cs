@@ -371,7 +371,7 @@ namespace LorviZa.ViewModels.Contents
                 if (TargetAreaIdx == 1)
                 {
                     projectorContentsBlackLevelAdjustPanel.SetMask(true);
-                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false);
+                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                 }
                 else
                 {
@@ -810,7 +810,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     iIAAutoScreenProject = _autoGeoBlendController.CreateIIAAutoScreenProjectForAutoGeo(contents, 1);
                     iIAAutoScreenProject.WorkPath = ProjectFileUtils.GetAutoAjustBlkTempDir(contents.ObjId!);
-                    iRet = _autoGeoBlendController.ExecuteBlackCorrect(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack);
+                    iRet = _autoGeoBlendController.ExecuteBlackCorrect(iIAAutoScreenProject, adjustTime, ref resultList, onBlackCorrectLoadImageCallBack);
                 }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
@@ -1045,7 +1045,7 @@ namespace LorviZa.ViewModels.Contents
                     }
                     // The free-shape slot passed on is zero-based: FreeShapeSaveIn 1 becomes slot
                     // 0.
-                    iRet = _autoGeoBlendController.ExecuteBlackCorrectFreeShape(iIAAutoScreenProject, adjustTime, out resultList, onBlackCorrectLoadImageCallBack, contents.FreeShapeSaveIn - 1, targetMode);
+                    iRet = _autoGeoBlendController.ExecuteBlackCorrectFreeShape(iIAAutoScreenProject, adjustTime, ref resultList, onBlackCorrectLoadImageCallBack, contents.FreeShapeSaveIn - 1, targetMode);
                 }, continuework: () =>
                 {
                     _autoGeoBlendController.StopBlackCorrect(iIAAutoScreenProject);
@@ -1802,7 +1802,7 @@ namespace LorviZa.ViewModels.Contents
                     projectorContentsBlackLevelAdjustPanel.RemoveUIElement(_polygonGuid);
                     projectorContentsBlackLevelAdjustPanel.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage,
                           historyData!.BlackLevelData!.PointCollection, historyData!.BlackLevelData!.ContrlPointCollection, historyData!.BlackLevelData!.CanvasLeft, historyData!.BlackLevelData!.CanvasTop);
-                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false);
+                    projectorContentsBlackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                     Polygon.Add(_polygonGuid, projectorContentsBlackLevelAdjustPanel.GetCurrentpolygon);
                 }
                 else
