@@ -401,7 +401,7 @@ namespace LorviZa.ViewModels.Contents
           var con = GetFmpControllerByOutput(fmpId);
           var index = GetFmpOutputIndex(fmpId);
           var fmpCgiContent = new IIAFmpCgiContent();
-          fmpCgiContent = con.DownloadData(index, (int)IIAServiceConstInfo.LowDataType.LowDataType_BlackLevelTestpattrn);
+          fmpCgiContent = con.DownloadData(index, (int)FmpCgiDataTypes.BlackLevelPng);
           if (fmpCgiContent != null && fmpCgiContent.FmpCgiDataList.Count() > 0)
           {
             // The PNG is numbered by layout row, 1-based with two digits, for example row 0 gives
