@@ -231,11 +231,11 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 {
                     if (group.IsPlayonFMP)
                     {
-                        group.FmpModelsCollection.ForEach(model =>
+                        group.FmpModelsCollection.ToList().ForEach(model =>
                         {
                             if (model.IsConnectionDrServer == 1)
                             {
-                                var fmpController = (FmpController)ProjectManager.GetInstance().GetController(ControllerType.FMP, model.FmpObj.ObjId);
+                                var fmpController = (FmpController)ProjectManager.GetInstance().GetController(ControllerType.FmpController, model.FmpObj.ObjId);
                                 // The disconnect command is sent only when DRServerCommandCheck
                                 // passes. The local remote-server flags are cleared in either
                                 // case.
@@ -267,7 +267,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
         {
             GroupSections.ToList().ForEach(group =>
             {
-                group.PlaylistItemsCollection.ForEach(pl =>
+                group.PlaylistItemsCollection.ToList().ForEach(pl =>
                 {
                     pl.UpdateContent();
                 });
