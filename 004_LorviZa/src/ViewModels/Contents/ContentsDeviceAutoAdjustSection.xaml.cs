@@ -197,7 +197,6 @@ namespace LorviZa.ViewModels.Contents
             updateMsg();
         }
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.6.cs
         [RelayCommand]
         public void Zoom(object obj)
         {
@@ -222,7 +221,6 @@ namespace LorviZa.ViewModels.Contents
 
             PopWindowHelper.ShowDialogWindow(new ZoomInPages(imgPath));
         }
-#endif
 
         /// <summary>
         /// Reloads the page from the master data. blnInit stays true while this runs and is reset

@@ -305,6 +305,7 @@ namespace LorviZa.ViewModels.Contents
 #endif
 
 
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSection.xaml.cs (this one is another version of the tab-selection detection)
         /// <summary>
         /// Same detection flow as tab selection, but it runs only while the first auto-adjust tab
         /// (index 0) is active, with no check on panel visibility.
@@ -345,5 +346,6 @@ namespace LorviZa.ViewModels.Contents
                 }
             }
         }
+#endif
     }
 }
