@@ -465,8 +465,8 @@ namespace LorviZa.Service
     {
         public byte isOnOff;
         public byte gridNo;
-        public ushort positionX;
-        public ushort positionY;
+        public uint positionX;
+        public uint positionY;
         public byte colorR;
         public byte colorG;
         public byte colorB;
@@ -629,10 +629,20 @@ namespace LorviZa.Service
     }
 
     /// <summary>
-    /// Result code of the virtual projector operations: 0 is success.
+    /// Result code of the virtual projector operations and of the cursor arrangement
+    /// (ChangeCursorCoordination): 0 is success. The NG codes are the ones the other cursor and
+    /// geometry callers compare as numbers, each tied to the same error dialog.
     /// </summary>
     public enum Result
     {
         PANA_IIA_OK = 0,
+        RESULT_NG_000 = 2001,       // geometry information read error
+        RESULT_NG_002 = 2002,       // point-cloud csv read error
+        RESULT_NG_004 = 2004,       // geometry correction error
+        RESULT_NG_005 = 2005,       // cursor calculation error
+        RESULT_NG_006 = 2006,       // out of area
+        RESULT_NG_100 = 2101,       // argument error
+        RESULT_NG_10 = 2104,        // camera transformation error
+        RESULT_NG_200_10 = 2105,    // cursor outside the calculable area
     }
 }
