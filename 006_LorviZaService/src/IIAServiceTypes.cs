@@ -392,19 +392,25 @@ namespace LorviZa.Service
     public delegate void DRConnectStatusCallBack(ref int status);
 
     /// <summary>
-    /// The kind of a CGI data item sent to or read from an FMP or projector.
+    /// The kind of a CGI data item sent to or read from an FMP or projector. The numbers are the
+    /// ones the FMP downloads pass as plain ints (BasePageViewModel, FmpEdgeBlendingViewModel,
+    /// Utilities.6): 1 geometry OBJ, 3 edge-blend image, 4 black level, 5 mask, 6 and 7 the
+    /// 3-colour and 7-colour matching images. No caller shows a number for the free-shape kinds,
+    /// which only select the projector's free-shape routine.
     /// </summary>
     public enum FmpCgiDataTypes
     {
-        FmpFileType_Geo = 0,
-        PJFile,
-        Mask,
-        ColorMatching,
-        BlackLevelPng,
-        EBMaskFile,
-        OBJ_FILE,
-        FREESHAPE,
-        FOURCC_FREESHAPE_R_NODE,
+        FmpFileType_Geo = 1,
+        OBJ_FILE = 1,
+        PJFile = 3,                 // projector_NN.png, the same file uploaded as EBMaskFile
+        EBMaskFile = 3,
+        BlackLevelPng = 4,
+        Mask = 5,
+        ColorMatching3 = 6,
+        ColorMatching7 = 7,
+        ColorMatching = 7,          // 005 reads and writes the 7-colour table (red to white) with it
+        FREESHAPE = 8,
+        FOURCC_FREESHAPE_R_NODE = 9,
     }
 
     /// <summary>
