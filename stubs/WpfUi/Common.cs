@@ -31,6 +31,7 @@ namespace Wpf.Ui.Common
         Checkmark24,
         CheckmarkCircle20,
         CheckmarkCircle24,
+        CheckmarkCircle28A,
         ChevronRight20,
         CircleHint24,
         Delete24,
