@@ -29,6 +29,7 @@ namespace LorviZa.ViewModels.Contents
 {
     public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewModel
     {
+#if false // left out: FilterOption talks to the projectors through a DeviceService (live-image and fan-filter requests over TCP) that no part defines; no caller binds FilterOptionCommand
         /// <summary>
         /// Opens the filter options dialog for one camera area and, on OK, sends a live-pixel
         /// request to each projector of the content area, then merges the returned images once the
@@ -161,6 +162,7 @@ namespace LorviZa.ViewModels.Contents
                     LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), false, LanguageUtils.GetLanguageText("GL_Abort"), null);
             }
         }
+#endif
 
         /// <summary>
         /// Deviceで、方向を選択する場合

@@ -195,6 +195,34 @@ namespace LorviZa.Views.Pages.Projector
         }
 
         /// <summary>
+        /// Operation grid (control points) callback: copies the horizontal and vertical lines of the
+        /// operation grid out of unmanaged memory into warpDataOpeH / warpDataOpeV, laid out as in
+        /// DispGridCallback, and hands them to the canvas, as GeoAdjustGridPanel does. As many rows
+        /// and columns are read as the arrays were allocated with. pWarpDataP is not read.
+        /// </summary>
+        public void OpeGridCallback(IntPtr pWarpDataP, IntPtr pWarpDataH, IntPtr pWarpDataV, uint horGridSize, uint verGridSize)
+        {
+            int size = Marshal.SizeOf(typeof(RmiaPosition2D));
+            int opeRows = warpDataOpeH.GetLength(0);
+            for (int i = 0; i < opeRows; i++)
+            {
+                for (int j = 0; j < horGridSize; j++)
+                {
+                    warpDataOpeH[i, j] = Marshal.PtrToStructure<RmiaPosition2D>(new IntPtr(pWarpDataH.ToInt64() + (i * horGridSize + j) * size));
+                }
+            }
+            int opeCols = warpDataOpeV.GetLength(0);
+            for (int k = 0; k < opeCols; k++)
+            {
+                for (int l = 0; l < verGridSize; l++)
+                {
+                    warpDataOpeV[k, l] = Marshal.PtrToStructure<RmiaPosition2D>(new IntPtr(pWarpDataV.ToInt64() + (k * verGridSize + l) * size));
+                }
+            }
+            gridCanvas.SetOpeWarpData(warpDataOpeH, (int)horGridSize, opeRows, warpDataOpeV, opeCols, (int)verGridSize, realScaleX, realScaleY, paddingLeft, paddingTop, _zoom);
+        }
+
+        /// <summary>
         /// Show Gird with mirror by receive opt grid warpdata
         /// </summary>
         /// <param name="pWarpDataH"></param>
