@@ -12,5 +12,12 @@ namespace LorviZa.Model
         LEFT,      // 側面図 (LeftCamera)
         FPV,       // 一人称視点
         None,      // 未設定
+        // Views the program compares with and never sets (DeviceList3DSimulatorPageViewModel).
+        WORLD,
+        USER1,
+        Isometric,
+        STEL_VIEW,
+        ViewPort1,
+        ViewPort2,
     }
 }
