@@ -392,19 +392,25 @@ namespace LorviZa.Service
     public delegate void DRConnectStatusCallBack(ref int status);
 
     /// <summary>
-    /// The kind of a CGI data item sent to or read from an FMP or projector.
+    /// The kind of a CGI data item sent to or read from an FMP or projector. The numbers are the
+    /// ones the FMP downloads pass as plain ints (BasePageViewModel, FmpEdgeBlendingViewModel,
+    /// Utilities.6): 1 geometry OBJ, 3 edge-blend image, 4 black level, 5 mask, 6 and 7 the
+    /// 3-colour and 7-colour matching images. No caller shows a number for the free-shape kinds,
+    /// which only select the projector's free-shape routine.
     /// </summary>
     public enum FmpCgiDataTypes
     {
-        FmpFileType_Geo = 0,
-        PJFile,
-        Mask,
-        ColorMatching,
-        BlackLevelPng,
-        EBMaskFile,
-        OBJ_FILE,
-        FREESHAPE,
-        FOURCC_FREESHAPE_R_NODE,
+        FmpFileType_Geo = 1,
+        OBJ_FILE = 1,
+        PJFile = 3,                 // projector_NN.png, the same file uploaded as EBMaskFile
+        EBMaskFile = 3,
+        BlackLevelPng = 4,
+        Mask = 5,
+        ColorMatching3 = 6,
+        ColorMatching7 = 7,
+        ColorMatching = 7,          // 005 reads and writes the 7-colour table (red to white) with it
+        FREESHAPE = 8,
+        FOURCC_FREESHAPE_R_NODE = 9,
     }
 
     /// <summary>
@@ -465,8 +471,8 @@ namespace LorviZa.Service
     {
         public byte isOnOff;
         public byte gridNo;
-        public ushort positionX;
-        public ushort positionY;
+        public uint positionX;
+        public uint positionY;
         public byte colorR;
         public byte colorG;
         public byte colorB;
@@ -629,10 +635,20 @@ namespace LorviZa.Service
     }
 
     /// <summary>
-    /// Result code of the virtual projector operations: 0 is success.
+    /// Result code of the virtual projector operations and of the cursor arrangement
+    /// (ChangeCursorCoordination): 0 is success. The NG codes are the ones the other cursor and
+    /// geometry callers compare as numbers, each tied to the same error dialog.
     /// </summary>
     public enum Result
     {
         PANA_IIA_OK = 0,
+        RESULT_NG_000 = 2001,       // geometry information read error
+        RESULT_NG_002 = 2002,       // point-cloud csv read error
+        RESULT_NG_004 = 2004,       // geometry correction error
+        RESULT_NG_005 = 2005,       // cursor calculation error
+        RESULT_NG_006 = 2006,       // out of area
+        RESULT_NG_100 = 2101,       // argument error
+        RESULT_NG_10 = 2104,        // camera transformation error
+        RESULT_NG_200_10 = 2105,    // cursor outside the calculable area
     }
 }
