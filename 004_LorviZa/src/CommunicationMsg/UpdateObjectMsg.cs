@@ -1103,11 +1103,11 @@ namespace LorviZa.CommunicationMsg
                     {
                         // These structure types are never clamped here.
                         case StructureTypes.HeadSphere: continue;
-                        case StructureTypes.Sphere: continue;
-                        case StructureTypes.Cylinder: continue;
-                        case StructureTypes.Cone: continue;
-                        case StructureTypes.Pyramid: continue;
-                        case StructureTypes.Torus: continue;
+                        case StructureTypes.PropSphere: continue;
+                        case StructureTypes.PropCylinder: continue;
+                        case StructureTypes.PropCone: continue;
+                        case StructureTypes.PropPyramid: continue;
+                        case StructureTypes.PropTorus: continue;
                         case StructureTypes.Plane: continue;
                         case StructureTypes.Screen:
                             {

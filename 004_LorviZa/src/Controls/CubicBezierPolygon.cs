@@ -101,9 +101,10 @@ namespace LorviZa.Controls
         /// lay out again. isSwitchFeather (the points changed while the fill may switch between
         /// plain and feathered) rebuilds the canvas-coordinate mask outline too, if one was made;
         /// refreshAI makes it at once, so that the bounds and mask are current before a blend
-        /// image is drawn for them.
+        /// image is drawn for them. refreshPointOnly, like justSelf, rebuilds the outline from the
+        /// points without a new layout.
         /// </summary>
-        public void Refresh(bool justSelf = false, bool _isCheckPoint = false, bool isSwitchFeather = false, bool refreshAI = false)
+        public void Refresh(bool justSelf = false, bool _isCheckPoint = false, bool isSwitchFeather = false, bool refreshAI = false, bool refreshPointOnly = false)
         {
             if (_isCheckPoint && ContrlPointCollection.Count != 2 * PointCollection.Count)
             {
@@ -114,7 +115,7 @@ namespace LorviZa.Controls
             {
                 DefineMaskGeometry();
             }
-            if (!justSelf)
+            if (!justSelf && !refreshPointOnly)
             {
                 InvalidateMeasure();
             }
