@@ -431,4 +431,15 @@ namespace LorviZa.Common.CommonEnum
     {
         public const int SimpleMode = 0;
     }
+
+    /// <summary>
+    /// The same modes as the area pages name them: Native (0) leaves the blending to the device;
+    /// Off (1) is set when every enabled area's curve is Disable (SetControlModeValue), and shows
+    /// Disable again.
+    /// </summary>
+    public static class EbControlMode
+    {
+        public const int Native = 0;
+        public const int Off = 1;
+    }
 }
