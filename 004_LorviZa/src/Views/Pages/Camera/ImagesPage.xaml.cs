@@ -246,7 +246,7 @@ namespace LorviZa.Views.Pages.Camera
                                 if (_vm.ExposureType == ExposureType.AutoAdjust)
                                 {
                                     // プロジェクタ自動微調整の関連処理
-                                    ContentAreaProjectorAutoAdjustPage page1 = _backToPage as ContentAreaProjectorAutoAdjustPage;
+                                    Contents.ContentAreaProjectorAutoAdjustPage page1 = _backToPage as Contents.ContentAreaProjectorAutoAdjustPage;
                                     if (page1 != null)
                                     {
                                         page1.IsFromImagesPage = true;

@@ -35,7 +35,7 @@ namespace LorviZa.Views.Pages.Contents
         public Dictionary<string, CubicBezierPolygon> PolygonList { get; set; }
         private readonly SolidColorBrush m_BorderColorBrush = new();
 
-        double m_borderThickness = 2;
+        double m_borderThickness = ApplicationSettings.Instance.BorderThickness4x3;
 
         private string cameraId;//背景プレビュープレビューカメラ
         private CameraSettingsGraph graphPanel;
