@@ -84,7 +84,7 @@ namespace LorviZa.Views.Pages.Contents
             _viewModel.isUpload = true;
             // Raising this name once on release lets the view model act on the final slider value
             // instead of on every step of the drag.
-            _viewModel.OnPropertyChanged(nameof(_viewModel.RotationSlider_PreviewMouseLeftButtonUp));
+            _viewModel.OnPropertyChanged("RotationSlider_PreviewMouseLeftButtonUp");
         }
 
         private void TargetRotationSlider_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -97,7 +97,7 @@ namespace LorviZa.Views.Pages.Contents
         private void TargetRotationSlider_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             _viewModel.isUpload = true;
-            _viewModel.OnPropertyChanged(nameof(_viewModel.TargetRotationSlider_PreviewMouseLeftButtonUp));
+            _viewModel.OnPropertyChanged("TargetRotationSlider_PreviewMouseLeftButtonUp");
         }
 
         private void cmbTarget_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
