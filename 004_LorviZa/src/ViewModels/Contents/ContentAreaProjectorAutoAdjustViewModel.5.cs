@@ -542,12 +542,12 @@ namespace LorviZa.ViewModels.Contents
         bool hasThreeEdgeBlending = ShowAutoAdjustFreeShapeEnableWindow();  // #549 3枚幅対応警告ダイアログの表示
 
         // The delegate captures isCancel by value at this point, so a later Abort press does not
-        // change the flag passed into AutoAdjustExecute; cancellation reaches the running work
+        // change the flag passed into ALLAutoAdjustExecute; cancellation reaches the running work
         // only through CancelDetectGridOnsiteWithCamera.
         var autoAdjusting = () =>
         {
           //自動調整実行
-          result = _autoAdjust.AutoAdjustExecute(contentArea, IsColorModeChecked, isCancel, _autoGeoBlendController);
+          result = _autoAdjust.ALLAutoAdjustExecute(contentArea, IsColorModeChecked ? 0 : 1, isCancel, _autoGeoBlendController);
         };
 
         //エッジブレンディング3枚取得警告

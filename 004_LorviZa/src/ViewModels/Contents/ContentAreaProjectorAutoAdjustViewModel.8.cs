@@ -71,6 +71,7 @@ namespace LorviZa.ViewModels.Contents
             }));
         }
 
+#if false // left out: logs through a controller field and opens a cancel dialog (MessageBoxWindow.ShowCancelDownloadDialog, GetWindow, pageId) that no part defines; nothing calls it
         /// <summary>
         /// Runs detection and exposure balance for every camera in the content area on a worker
         /// task, then shows the outcome on the UI thread. A cancel dialog is opened right after the
@@ -200,5 +201,6 @@ namespace LorviZa.ViewModels.Contents
                     }
                 });
         }
+#endif
     }
 }

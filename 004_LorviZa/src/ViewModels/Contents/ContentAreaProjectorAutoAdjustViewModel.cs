@@ -446,6 +446,7 @@ namespace LorviZa.ViewModels.Contents
             }
         }
 
+#if false // left out: re-runs placement through AutoPlacement/StartAutoPlacement/EdidManager and messages that no part defines; nothing binds FilterCheckedCommand
         /// <summary>
         /// Turns every detection filter for the given camera on or off to match its activate
         /// checkbox, then runs detection again inside a progress dialog.
@@ -513,5 +514,6 @@ namespace LorviZa.ViewModels.Contents
                 }
             }, LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), false, LanguageUtils.GetLanguageText("GL_Abort"));
         } 
+#endif
     }
 }

@@ -534,6 +534,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
 
         checkStatus();
     }
+#if false // left out: re-detects through RequestCommon/CommandFactory requests that no part defines (the other copy in .6.cs needs PjFilterState/SetAllCameraDefaultCurrent, also defined nowhere); nothing binds FilterCheckedCommand
     [RelayCommand]
     private void FilterChecked(object obj)
     {
@@ -679,4 +680,5 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             }
         }), LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"), LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"), false, LanguageUtils.GetLanguageText("GL_Abort"));
     }
+#endif
 }
