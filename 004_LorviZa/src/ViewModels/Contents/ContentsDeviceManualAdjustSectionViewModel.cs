@@ -842,7 +842,7 @@ namespace LorviZa.ViewModels.Contents
 
                         var fmpCgiContent = new IIAFmpCgiContent();
                         var fmpCgiData = new IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.Image;
+                        fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
 
                         // Sends the edge image saved earlier by DownloadImage back to each device.
                         // This is how undo restores the device's image from before the
@@ -1175,7 +1175,7 @@ namespace LorviZa.ViewModels.Contents
 
                                 var fmpCgiContent = new IIAFmpCgiContent();
                                 var fmpCgiData = new IIAFmpCgiData();
-                                fmpCgiData.DataType = FmpCgiDataTypes.Image;
+                                fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
 
                                 fmpCgiData.Data = File.ReadAllBytes(dataFilePath);
                                 fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
@@ -2460,7 +2460,7 @@ namespace LorviZa.ViewModels.Contents
 
                                         var fmpCgiContent = new IIAFmpCgiContent();
                                         var fmpCgiData = new IIAFmpCgiData();
-                                        fmpCgiData.DataType = FmpCgiDataTypes.Grid3D;
+                                        fmpCgiData.DataType = FmpCgiDataTypes.FmpFileType_Geo;
 
                                         fmpCgiData.Data = File.ReadAllBytes(geoFilePath);// ファイル名
 

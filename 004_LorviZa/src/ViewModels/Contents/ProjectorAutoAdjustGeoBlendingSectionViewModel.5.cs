@@ -726,7 +726,7 @@ namespace LorviZa.ViewModels.Contents
                     if (pjController != null && projectorObj != null)
                     {
                         // FreeShapeSaveIn is 1-based while the download index is 0-based.
-                        imageData = pjController.DownloadFreeShapeData(contents.FreeShapeSaveIn - 1, FmpCgiDataTypes.EdgeBlending);
+                        imageData = pjController.DownloadFreeShapeData(contents.FreeShapeSaveIn - 1, FmpCgiDataTypes.FREESHAPE);
                         if (imageData != null && imageData.FmpCgiDataList.Count > 0)
                         {
                             if (imageData.FmpCgiDataList[0].Data.Count() > 0)

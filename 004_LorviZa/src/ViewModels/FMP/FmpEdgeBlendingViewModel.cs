@@ -698,7 +698,7 @@ namespace LorviZa.ViewModels.FMP
                 var pngImageData = GetBytesByImagePath(path);
                 var fmpCgiWriteContent = new IIAFmpCgiContent();
                 var fmpCgiWriteData = new IIAFmpCgiData();
-                fmpCgiWriteData.DataType = FmpCgiDataTypes.DATA_TYPE_CGI_RECORD2;
+                fmpCgiWriteData.DataType = FmpCgiDataTypes.EBMaskFile;
                 fmpCgiWriteData.Data = pngImageData;
                 fmpCgiWriteContent.FmpCgiDataList.Add(fmpCgiWriteData);
                 controller.UploadData(index, fmpCgiWriteContent);
