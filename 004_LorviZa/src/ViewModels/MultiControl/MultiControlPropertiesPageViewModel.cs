@@ -1085,8 +1085,8 @@ namespace LorviZa.ViewModels.MultiControl
                                     break;
                                 }
 
-                                bool isDisplayDeviceA = (otherPj.ProjectorInfo.DisplayDevice == (int)OnOffType.ON);
-                                bool isDisplayDeviceB = (newDevice.RmiaModelInfo.DisplayDevice == (int)OnOffType.ON);
+                                bool isDisplayDeviceA = (otherPj.ProjectorInfo.DisplayDevice == (int)LorviZa.ViewModels.Contents.DeviceDisplayType.CameraOutput);
+                                bool isDisplayDeviceB = (newDevice.RmiaModelInfo.DisplayDevice == (int)LorviZa.ViewModels.Contents.DeviceDisplayType.CameraOutput);
 
                                 if (isDisplayDeviceA != isDisplayDeviceB)
                                 {
