@@ -36,6 +36,7 @@ namespace LorviZa.ViewModels.Contents
     {
         #region 被框数量确认页面生成
 
+#if false // left out: runs a FilterOptionPage.DoACTprocess that the page does not have; nothing binds FilterOptionCommand
         /// <summary>
         /// 被框数量确认页面生成
         /// </summary>
@@ -65,6 +66,7 @@ namespace LorviZa.ViewModels.Contents
                  LorviZa.Utilities.LanguageUtils.GetLanguageText("GL_Abort"), null);
             }
         }
+#endif
 
         #endregion
 

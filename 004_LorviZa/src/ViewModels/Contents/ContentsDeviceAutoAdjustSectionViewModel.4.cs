@@ -303,6 +303,7 @@ namespace LorviZa.ViewModels.Contents
             return retStandby;
         }
 
+#if false // left out: checks each projector through an AutoAdjustHelp.IsShutterOrBlackstatus that no part defines and whose test no caller shows; nothing calls CheckedPJShutterOrStandBy
         /// <summary>
         /// CheckedPJShutterOrStandBy
         /// </summary>
@@ -354,6 +355,7 @@ namespace LorviZa.ViewModels.Contents
 
             return retStandby;
         }
+#endif
 
         /// <summary>
         /// StartDetection
