@@ -98,11 +98,11 @@ namespace LorviZa.ViewModels
 
         /// <summary>
         /// Async void, so callers get no result or exceptions from here; ImportManyPrj reports 0
-        /// for version 4 files as soon as this starts, before the user has answered the dialog.
+        /// for version 4 files as soon as the file check starts, before any setting is sent.
         /// </summary>
         private async void ImportManyPrj4Projector(string filePath)
         {
-            var result = await MessageBoxWindow.ShowDialogAsync(LanguageUtils.GetLanguageText("WM_OnSite_ODL_Title"),
+            var result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("WM_OnSite_ODL_Title"),
                 LanguageUtils.GetLanguageText("WM_OnSite_ODL_Content"),
                 LanguageUtils.GetLanguageText("GL_OK"), LanguageUtils.GetLanguageText("GL_Cancel"));
 
@@ -113,9 +113,9 @@ namespace LorviZa.ViewModels
 
             if (string.IsNullOrEmpty(filePath))
             {
-                // An empty path falls back to the recent file of the first working project, so at
-                // least one working project must exist here.
-                filePath = App.AppConfig.WorkingProjects[0].RecentFiles ?? "";
+                // An empty path falls back to the first recently opened project, so at least one
+                // recently opened project must exist here.
+                filePath = SingletonModel.GlobalRecentlyOpenedService.Instance.RecentlyOpenedFileItems[0].ProjectSavePath ?? "";
             }
             if (!File.Exists(filePath))
             {
@@ -135,35 +135,35 @@ namespace LorviZa.ViewModels
             // start from an empty on-site state.
             Utilities.Utilities.ClearOnsiteObject();
             var directory = Directory.GetParent(filePath);
+            PrjsConfig? geoPrjFile = null;
 
             try
             {
                 await Task.Run(() =>
                 {
-                    // The project's parent directory holds the files to verify. One verify-param
-                    // command is logged per device, with restart status and that device's id.
-                    var verifyparammanylistproject = APIGetVerifyParamActionCommand(directory.FullName);
+                    // The file is read and verified. One verify-param line is logged per projector
+                    // entry, with that entry's address.
+                    var verifyparammanylistproject = GeoPrjFileUtils.LoadFile(filePath, out geoPrjFile) == 0 ? geoPrjFile.PROJECTOR_ADDRESS ?? new List<PrjsListItem>() : new List<PrjsListItem>();
                     foreach (var item in verifyparammanylistproject)
                     {
-                        GetCMDLogAsyncByKey("Project/verifyparam", (long)ModuleSubCMD.CMD_STATUS_RESTART,
-                                      JsonConvert.SerializeObject(NetHttpHelper.WithList(item)), 0, item.Device.DeviceId);
+                        LogUtils.Info("Project/verifyparam " + item.PROJECTOR_ADDRESS);
                     }
                 });
             }
             catch (Exception e)
             {
                 // A verification failure is only logged, so the settings push below still runs.
-                LogHelper.Default.WriteException(e.ToString());
+                LogUtils.Error(e.ToString());
             }
 
-            // Settings are pushed to every projector device in parallel, and the device data is
-            // then reloaded.
-            await ProgressBarWindow.ShowDialogAsync(null, () =>
+            // Each projector entry's settings are pushed to the projector whose IP equals the
+            // entry's address; an entry with no such projector is skipped.
+            ProgressBarWindow.ShowDialog(null, () =>
             {
-                var sendResult = ParrallelCall<string>.Execute(IIAController.Controller.MasterDataManager.Default.GetAllProjectorDevices().Select(d => d.DeviceId), SendSettingToProjectorOutput);
-                sendResult = sendResult || ParrallelCall<string>.Execute(IIAController.Controller.MasterDataManager.Default.GetAllProjectorDevices().Select(d => d.DeviceId), ReloadProjectorData);
-                return Task.FromResult(sendResult);
-            }, UpdateUIAfterImportManyPrj, filePath, forceRefresh: true);
+                foreach (var item in geoPrjFile?.PROJECTOR_ADDRESS ?? new List<PrjsListItem>())
+                    foreach (var pj in IIAController.Controller.MasterDataManager.Default.ProjectorList.Where(p => p.ProjectorInfo.IpAddress == item.PROJECTOR_ADDRESS))
+                        SendSettingToProjector(pj.ObjId, item);
+            }, () => WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.ImportPrjEnd));
         }
 
         private int ImportManyPrj4Fmp(string filePath)
