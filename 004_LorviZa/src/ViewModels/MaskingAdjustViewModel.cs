@@ -227,7 +227,7 @@ namespace LorviZa.ViewModels
         {
             IIAFmpCgiContent revData = new IIAFmpCgiContent();
             // ダウンロードコマンド送信(TestPattern = 0x05)
-            revData = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.TestPattern);
+            revData = _controller.DownloadData(OutputIndex, (int)FmpCgiDataTypes.Mask);
             // Returns false when the device returns nothing or an empty list. In that case any
             // existing file is left untouched.
             if (revData != null)
@@ -300,7 +300,7 @@ namespace LorviZa.ViewModels
                         IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
 
                         IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-                        fmpCgiData.DataType = FmpCgiDataTypes.TestPattern;
+                        fmpCgiData.DataType = FmpCgiDataTypes.Mask;
                         fmpCgiData.Data = data;
                         fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
                         // データ送信
@@ -371,7 +371,7 @@ namespace LorviZa.ViewModels
             IIAFmpCgiContent fmpCgiContent = new IIAFmpCgiContent();
 
             IIAFmpCgiData fmpCgiData = new IIAFmpCgiData();
-            fmpCgiData.DataType = FmpCgiDataTypes.TestPattern;
+            fmpCgiData.DataType = FmpCgiDataTypes.Mask;
             fmpCgiData.Data = imageData;
             fmpCgiContent.FmpCgiDataList.Add(fmpCgiData);
             // データ送信
