@@ -559,14 +559,13 @@ namespace LorviZa.ViewModels
                         if (result)
                         {
                             var message = LanguageUtils.GetLanguageText("GL_TransoformSuccessful");
-                            // The error dialog with Code_0 and a custom message is used here only
-                            // to show a success message.
-                            MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                            // A plain message dialog with no title shows the success message.
+                            MessageBoxWindow.ShowDialog(null, "", message);
                         }
                         else
                         {
                             var message = LanguageUtils.GetLanguageText("CFE_WarningManualImport");
-                            MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                            MessageBoxWindow.ShowDialog(null, "", message);
                         }
                     });
 
@@ -614,12 +613,12 @@ namespace LorviZa.ViewModels
                         if (result)
                         {
                             var message = LanguageUtils.GetLanguageText("GL_TransoformSuccessful");
-                            MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                            MessageBoxWindow.ShowDialog(null, "", message);
                         }
                         else
                         {
                             var message = LanguageUtils.GetLanguageText("CFE_WarningManualImport");
-                            MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                            MessageBoxWindow.ShowDialog(null, "", message);
                         }
                     });
 
@@ -664,12 +663,12 @@ namespace LorviZa.ViewModels
                         if (result)
                         {
                             var message = LanguageUtils.GetLanguageText("GL_TransoformSuccessful");
-                            MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                            MessageBoxWindow.ShowDialog(null, "", message);
                         }
                         else
                         {
                             var message = LanguageUtils.GetLanguageText("CFE_WarningManualImport");
-                            MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                            MessageBoxWindow.ShowDialog(null, "", message);
                         }
                     });
                 }
@@ -700,12 +699,12 @@ namespace LorviZa.ViewModels
                     if (result)
                     {
                         var message = LanguageUtils.GetLanguageText("GL_TransoformSuccessful");
-                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                        MessageBoxWindow.ShowDialog(null, "", message);
                     }
                     else
                     {
                         var message = LanguageUtils.GetLanguageText("CFE_WarningManualImport");
-                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                        MessageBoxWindow.ShowDialog(null, "", message);
                     }
                 });
 
@@ -724,12 +723,12 @@ namespace LorviZa.ViewModels
                     if (result)
                     {
                         var message = LanguageUtils.GetLanguageText("GL_TransoformSuccessful");
-                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                        MessageBoxWindow.ShowDialog(null, "", message);
                     }
                     else
                     {
                         var message = LanguageUtils.GetLanguageText("CFE_WarningManualImport");
-                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                        MessageBoxWindow.ShowDialog(null, "", message);
                     }
                 });
 
@@ -748,12 +747,12 @@ namespace LorviZa.ViewModels
                     if (result)
                     {
                         var message = LanguageUtils.GetLanguageText("GL_TransoformSuccessful");
-                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                        MessageBoxWindow.ShowDialog(null, "", message);
                     }
                     else
                     {
                         var message = LanguageUtils.GetLanguageText("CFE_WarningManualImport");
-                        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.Code_0, "", "", message);
+                        MessageBoxWindow.ShowDialog(null, "", message);
                     }
                 });
 
