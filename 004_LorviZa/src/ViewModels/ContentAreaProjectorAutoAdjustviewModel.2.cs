@@ -154,7 +154,7 @@ namespace LorviZa.ViewModels
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             mMonitorID = deviceId;
-                            ((MainWindow)System.Windows.Application.Current.MainWindow).RightPanelNavigateFrame.NavigateService.Navigate(
+                            App.GetService<RightFloatingWindow>().WorkAreaRight.Navigate(
                             new ChooseMonitorForAutoAdjustPage(deviceId, UpdateLayoutType, ProjectorlayoutCallback)
                             { ViewModel = this });
                         });
