@@ -1,4 +1,5 @@
 using System.Linq;
+using LorviZa.Controller;
 
 namespace LorviZa.Views.Pages.Projector
 {
@@ -49,6 +50,32 @@ namespace LorviZa.Views.Pages.Projector
             point.X = _bezierLineLowerBorderBlack.GetPoint(true, _canvas.Width / 2).X;
             point.Y = _bezierLineLowerBorderBlack.GetPoint(true, _canvas.Width / 2).Y;
             point.Move();
+        }
+            /// <summary>
+        /// Free-shape modes (ControlMode 3 and up) show the stored free-shape mask of the edge-blending
+        /// tab: eb_freeshape{ControlMode - 3}.png is copied onto the panel image (ImagePath), which
+        /// SetBackgroundImage then shows, as the edge-blending page does after a free-shape upload.
+        /// </summary>
+        private void ShowEBFreeShape()
+        {
+            ShowFreeShapeImage($"eb_freeshape{_ebAdjustData.EbSetting.ControlMode - 3}.png");
+        }
+
+        /// <summary>
+        /// The black-level tab's counterpart of ShowEBFreeShape: bl_freeshape{ControlMode - 3}.png.
+        /// </summary>
+        private void ShowBLFreeShape()
+        {
+            ShowFreeShapeImage($"bl_freeshape{_ebAdjustData.EbSetting.ControlMode - 3}.png");
+        }
+
+        private void ShowFreeShapeImage(string fileName)
+        {
+            string objectSpace = ProjectManager.GetInstance().GetObjectSpace(_projectorObject);
+            if (System.IO.File.Exists(objectSpace + fileName))
+            {
+                System.IO.File.Copy(objectSpace + fileName, objectSpace + _ebAdjustData.ImagePath, true);
+            }
         }
     }
 }
