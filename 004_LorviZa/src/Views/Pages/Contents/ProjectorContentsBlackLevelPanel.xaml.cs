@@ -35,7 +35,7 @@ namespace LorviZa.Views.Pages.Contents
         public Dictionary<string, CubicBezierPolygon> PolygonList { get; set; }
         private readonly SolidColorBrush m_BorderColorBrush = new();
 
-        double m_borderThickness = ApplicationSettings.Instance.BorderThickness4x3;
+        double m_borderThickness = 2;
 
         private string cameraId;//背景プレビュープレビューカメラ
         private CameraSettingsGraph graphPanel;
@@ -502,7 +502,7 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     _manualCamSetupPage = new ImagesPage();
 
-                    _manualCamSetupPage.Type = ImagesCtrlType.CameraSetup_Blacklevel;
+                    _manualCamSetupPage.Type = 1;   // black setup, as ContentsBlackLevelPanel passes
                     // BackToPage lets the setup page navigate back here; the flag checked in
                     // Page_Loaded then decides whether the return path is taken.
                     _manualCamSetupPage.BackToPage = this;
@@ -638,7 +638,7 @@ namespace LorviZa.Views.Pages.Contents
                         _blackLevelAdjustPanel.AddPolygon(_polygonGuid, 1, CubicBezierPolygon.AddShapeUIType.BlackLevelPage,
                         576, 324, 760, 340);
                         _blackLevelAdjustPanel.SetMask(true);
-                        _blackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true);
+                        _blackLevelAdjustPanel.SetMaskSelected(_polygonGuid, true, false, 1.0, false);
                         // GetCurrentpolygon is read right after AddPolygon, so it is taken to be
                         // the polygon just added; the order must stay.
                         PolygonList.Add(_polygonGuid, _blackLevelAdjustPanel.GetCurrentpolygon);
