@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using LorviZa.Model;
+using LorviZa.SingletonModel;
 using LorviZa.ViewModels.Common;
 using LorviZa.Views;
 using System.Net.Http;
