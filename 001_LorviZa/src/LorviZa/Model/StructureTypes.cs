@@ -79,5 +79,11 @@ namespace LorviZa.Model
         defaultstructure = 35,
         ShieldPlane = 36,
         Stroke = 37,
+        // Props that the program never clamps to the stage (UpdateObjectMsg), apart from the plain shapes above.
+        PropSphere = 38,
+        PropCylinder = 39,
+        PropCone = 40,
+        PropPyramid = 41,
+        PropTorus = 42,
     }
 }
