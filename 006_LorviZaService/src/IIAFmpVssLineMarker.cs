@@ -51,5 +51,14 @@ namespace LorviZa.Service
 		{
 			_mode = mode;
 		}
+		/// <summary>
+		/// A marker line's attribute (MarkerLineInfo.Attribute): 0 is a line without attribute, as the
+		/// other senders set it.
+		/// </summary>
+		public enum StatusInA
+		{
+			OFF = 0,
+			ON = 1,
+		}
 	}
 }
