@@ -235,7 +235,7 @@ namespace LorviZa.ViewModels.FMP
             IIAFmpCgiContent iiaFmpCgiContent = new IIAFmpCgiContent();
 
             // Download settings from FMP
-            iiaFmpCgiContent = _controller.DownloadData(_outputIndex, (int)FmpCgiDataTypes.FMP_CGI_TYPE_FMP_SETTING);
+            iiaFmpCgiContent = _controller.DownloadData(_outputIndex, (int)FmpCgiDataTypes.EBMaskFile);
 
             // Write data to stream
             String filePath = String.Empty;
@@ -280,7 +280,7 @@ namespace LorviZa.ViewModels.FMP
                 IIAFmpCgiData iiaFmpCgiData = new IIAFmpCgiData();
                 // The data is tagged with the same setting type that DownloadData requests, so a
                 // saved file can be sent back unchanged.
-                iiaFmpCgiData.DataType = FmpCgiDataTypes.FMP_CGI_TYPE_FMP_SETTING;
+                iiaFmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
                 iiaFmpCgiData.Data = fmpSetting;
                 iiaFmpCgiContent.FmpCgiDataList.Add(iiaFmpCgiData);
                 // Upload settings to FMP
