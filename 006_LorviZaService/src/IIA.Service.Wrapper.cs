@@ -540,6 +540,7 @@ namespace LorviZa.Service
         MediaContent_Image = 2,
         MediaContent_Sound = 3,
         MediaContent_Color = 4,
+        Muted_Video = 5,    // video without sound (playlist editor); next free number, no caller shows another
     }
 
     public struct MediaVideoInfo

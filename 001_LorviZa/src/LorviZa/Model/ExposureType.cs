@@ -22,5 +22,7 @@ namespace LorviZa.Model
         NORMAL = 10,
         Preset = 11,
         Smoothly = 12,
+        ConstantExposure = 13,
+        Camera = 14,
     }
 }

@@ -125,6 +125,7 @@ namespace LorviZa.Controller
 
     public enum QPD_MODE
     {
+        OFF = 0,        // SetProjectorQPD(0) switches quad pixel drive off, as the masking page does
         FULLHD = 1,
     }
 
