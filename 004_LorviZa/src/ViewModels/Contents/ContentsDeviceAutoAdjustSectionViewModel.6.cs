@@ -89,7 +89,7 @@ namespace LorviZa.ViewModels.Contents
             return DetectGridMode;
         }
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs, ContentsDeviceAutoAdjustSection.xaml.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs, ContentsDeviceAutoAdjustSection.xaml.cs (FilterChecked: this copy needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere; the .2.cs copy is left out too)
         /// <summary>
         /// Runs grid detection and the check-point pass for one camera area, only while the camera
         /// info panel is shown.
