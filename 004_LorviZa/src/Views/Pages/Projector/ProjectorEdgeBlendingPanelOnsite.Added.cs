@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using LorviZa.Common.CommonEnum;
+using LorviZa.Controls;
 using LorviZa.Controller;
 
 namespace LorviZa.Views.Pages.Projector
@@ -51,7 +54,31 @@ namespace LorviZa.Views.Pages.Projector
             point.Y = _bezierLineLowerBorderBlack.GetPoint(true, _canvas.Width / 2).Y;
             point.Move();
         }
-            /// <summary>
+        /// <summary>
+        /// 判断黑边不能超过设定值: limits the shift of a judged move so that the frame's black border
+        /// stays between its own canvas edge and the opposite black border, the bounds the
+        /// MidpointMovedFor*BorderBlack methods clamp at. The panel holds no other limit value, so
+        /// with isInit set (a user edit) the variation is returned unchanged.
+        /// </summary>
+        private double UnLinkMidpointMovedChanged(EdgeBlendingFrameType frame, double variation, bool isInit)
+        {
+            if (isInit)
+            {
+                return variation;
+            }
+            bool horizontal = frame == EdgeBlendingFrameType.LeftFrame || frame == EdgeBlendingFrameType.RightFrame;
+            bool nearEdge = frame == EdgeBlendingFrameType.LeftFrame || frame == EdgeBlendingFrameType.UpperFrame;
+            string opposite = frame switch { EdgeBlendingFrameType.LeftFrame => "Right", EdgeBlendingFrameType.RightFrame => "Left", EdgeBlendingFrameType.UpperFrame => "Lower", _ => "Upper" };
+            Func<string, double> pos = tag => { AnchorPoint p = _anchorPointList.Single(o => o.Tag.Equals(tag)); return horizontal ? p.X : p.Y; };
+            string own = frame.ToString().Replace("Frame", "");
+            double own1 = pos(own + "BorderBlack1"), own2 = pos(own + "BorderBlack2");
+            double opp1 = pos(opposite + "BorderBlack1"), opp2 = pos(opposite + "BorderBlack2");
+            double low = (nearEdge ? 0d : Math.Max(opp1, opp2)) - Math.Min(own1, own2);
+            double high = (nearEdge ? Math.Min(opp1, opp2) : (horizontal ? _canvas.Width : _canvas.Height)) - Math.Max(own1, own2);
+            return Math.Max(low, Math.Min(high, variation));
+        }
+
+        /// <summary>
         /// Free-shape modes (ControlMode 3 and up) show the stored free-shape mask of the edge-blending
         /// tab: eb_freeshape{ControlMode - 3}.png is copied onto the panel image (ImagePath), which
         /// SetBackgroundImage then shows, as the edge-blending page does after a free-shape upload.
