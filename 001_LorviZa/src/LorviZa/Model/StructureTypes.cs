@@ -79,5 +79,11 @@ namespace LorviZa.Model
         defaultstructure = 35,
         ShieldPlane = 36,
         Stroke = 37,
+        // Prop shapes, which UpdateObjectMsg never clamps to the stage, unlike Sphere..Torus
+        PropSphere = 38,
+        PropCylinder = 39,
+        PropCone = 40,
+        PropPyramid = 41,
+        PropTorus = 42,
     }
 }

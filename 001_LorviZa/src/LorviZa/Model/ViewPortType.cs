@@ -19,5 +19,6 @@ namespace LorviZa.Model
         STEL_VIEW,
         ViewPort1,
         ViewPort2,
+        AR,        // a dimension set to it is not shown (DimensionAppearancePageViewModel)
     }
 }
