@@ -79,7 +79,7 @@ namespace LorviZa.Model
         defaultstructure = 35,
         ShieldPlane = 36,
         Stroke = 37,
-        // Props that the program never clamps to the stage (UpdateObjectMsg), apart from the plain shapes above.
+        // Prop shapes, which UpdateObjectMsg never clamps to the stage, unlike Sphere..Torus
         PropSphere = 38,
         PropCylinder = 39,
         PropCone = 40,
