@@ -2088,7 +2088,7 @@ namespace LorviZa.ViewModels.FMP
 
                                 info.Width = (ushort)this.LineWidth;
 
-                                info.Attribute = (int)IIAFmpVssLineAttributeDefs.LINE_NO_ATTRIBUTE;
+                                info.Attribute = (int)IIAFmpVssLineMarker.StatusInA.OFF;
                                 infoList.Add(info);
                             }
                             break;

@@ -818,7 +818,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 255;
                 mkData.Color.B = 0;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_DOTLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.ON;
                 data.LineInfoList.Add(mkData);
                 // solid line
                 var anchorStart1 = new AnchorPoint { X = eb.MarkerSolidStr.Anchor.X, Y = eb.MarkerSolidStr.Anchor.Y };
@@ -844,7 +844,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 255;
                 mkData.Color.B = 0;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_SOLIDLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.OFF;
                 data.LineInfoList.Add(mkData);
             }
             if (_ebAdjustData.EbLocationT != null && _ebAdjustData.EbLocationT.Enable)
@@ -874,7 +874,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 255;
                 mkData.Color.B = 255;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_DOTLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.ON;
                 data.LineInfoList.Add(mkData);
                 // solid line
                 var anchorStart1 = new AnchorPoint { X = eb.MarkerSolidStr.Anchor.X, Y = eb.MarkerSolidStr.Anchor.Y };
@@ -900,7 +900,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 255;
                 mkData.Color.B = 255;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_SOLIDLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.OFF;
                 data.LineInfoList.Add(mkData);
             }
             if (_ebAdjustData.EbLocationR != null && _ebAdjustData.EbLocationR.Enable)
@@ -930,7 +930,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 128;
                 mkData.Color.B = 128;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_DOTLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.ON;
                 data.LineInfoList.Add(mkData);
                 // solid line
                 var anchorStart1 = new AnchorPoint { X = eb.MarkerSolidStr.Anchor.X, Y = eb.MarkerSolidStr.Anchor.Y };
@@ -956,7 +956,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 128;
                 mkData.Color.B = 128;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_SOLIDLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.OFF;
                 data.LineInfoList.Add(mkData);
             }
             if (_ebAdjustData.EbLocationB != null && _ebAdjustData.EbLocationB.Enable)
@@ -986,7 +986,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 180;
                 mkData.Color.B = 0;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_DOTLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.ON;
                 data.LineInfoList.Add(mkData);
                 // solid line
                 var anchorStart1 = new AnchorPoint { X = eb.MarkerSolidStr.Anchor.X, Y = eb.MarkerSolidStr.Anchor.Y };
@@ -1012,7 +1012,7 @@ namespace LorviZa.ViewModels.FMP
                 mkData.Color.G = 180;
                 mkData.Color.B = 0;
                 mkData.Width = (ushort)(_ebAdjustData.EbSetting.LineWidth);
-                mkData.Attribute = (byte)FmpLinkEdgeBlendingAreaInformation.EDGE_BLENDING_AREA_SOLIDLINE;
+                mkData.Attribute = (byte)IIAFmpVssLineMarker.StatusInA.OFF;
                 data.LineInfoList.Add(mkData);
             }
             return data;
