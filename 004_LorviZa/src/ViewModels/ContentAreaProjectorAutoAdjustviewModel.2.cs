@@ -13,6 +13,7 @@ using LorviZa.ViewModels.Camera;
 using LorviZa.ViewModels.Common;
 using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
+using LorviZa.Views.Pages.AutoAdjust;
 using LorviZa.Views.Pages.Camera;
 using LorviZa.Views.Windows;
 using System;
