@@ -41,6 +41,11 @@ namespace LorviZa.ViewModels.CMS
             public bool IsShowHAP { get; set; }
 
             /// <summary>
+            /// プレイリストの素材が失われているか
+            /// </summary>
+            public bool IsLosed { get; set; }
+
+            /// <summary>
             /// 再生ボタンの表示（マウスが行の上にあるときだけ表示）
             /// </summary>
             [ObservableProperty]
@@ -74,6 +79,7 @@ namespace LorviZa.ViewModels.CMS
                     DescImage = MediaFileHelper.GetPlaylistThumbnail(playlist),
                     Duration = TimeSpan.FromSeconds(playlist.Duration).ToString(@"hh\:mm\:ss"),
                     IsShowHAP = CmsHelper.PlayListContainHAPVideo(playlist.ContentsId),
+                    IsLosed = playlist.IsLosed,
                 };
                 foreach (PlayItemInformation item in playlist.PlayItemList.OrderBy(it => it.PlayBackStaTime))
                 {

@@ -131,7 +131,7 @@ namespace LorviZa.Views.Pages.Object.Device
                         }
                         else if (obj is FmpOutput)
                         {
-                            _viewModel = IntegratedImageAdjust.App.GetService<Fmp3DSimBlendingViewModel>();        // FMP
+                            _viewModel = IntegratedImageAdjust.App.GetService<ViewModels.FMP.FmpBlendingViewModel>();        // FMP
                         }
                     }
                     else

@@ -98,7 +98,7 @@ namespace LorviZa.Views.Pages.Object.Device
         private int _selectedPointEndRow;
         private int _selectedPointEndCol;
 
-        private Projector3DSimGeoAdjustGridPanelViewModel viewModel = new Projector3DSimGeoAdjustGridPanelViewModel();
+        private ViewModels.Projector.ProjectorGeoAdjustGridPanelViewModel viewModel = new ViewModels.Projector.ProjectorGeoAdjustGridPanelViewModel();
 
         private IIAGridCalcNative _gridCalcNative;
         private IntPtr _gridCalcHandle = IntPtr.Zero;

@@ -279,11 +279,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         {
                             if (dataObj is ProjectorObject)
                             {
-                                viewModel = new Projector3DSimGeoAdjustGridPanelViewModel();
+                                viewModel = new ViewModels.Projector.ProjectorGeoAdjustGridPanelViewModel();
                             }
                             else if (dataObj is FmpOutput)
                             {
-                                viewModel = new Fmp3DSimGeoAdjustGridPanelViewModel();
+                                viewModel = new GeoAdjustGridPanelViewModel();
                             }
                         }
                         else
