@@ -411,6 +411,12 @@ namespace LorviZa.Service
         ColorMatching = 7,          // 005 reads and writes the 7-colour table (red to white) with it
         FREESHAPE = 8,
         FOURCC_FREESHAPE_R_NODE = 9,
+        // Test pattern images (default, CustomPattern 1/2/3). The code shows no number for them:
+        // the next free values.
+        TEST_PATTERN1024x768 = 10,
+        TEST_PATTERN1920x1080 = 11,
+        TEST_PATTERN2048x1080 = 12,
+        TEST_PATTERN3840x2160 = 13,
     }
 
     /// <summary>

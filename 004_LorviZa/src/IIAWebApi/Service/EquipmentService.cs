@@ -340,12 +340,14 @@ namespace IIAWebApi.Service
                         }
 
 
-                        var setupResult = fmpController.SetupDevice(num, network, userId, uid, pwd);
+                        fmpController.SetupDevice(num, network, userId, uid, pwd);
+#if false // left out: SetupDevice returns nothing, and no part defines a forced-connect result code, IIAFmpDevice.multiType or MultiTypes (nothing reads a multi type)
                         // マルチ表示確認の場合に使用
                         if (AppCommon.Instance().IIAService.GetServiceResultCode(setupResult) == (uint)IIAServiceResult.IIA_FORCED_CONNECT)
                         {
                             fmpController.GetIIAFmpDevice().multiType = MultiTypes.NoMulti;
                         }
+#endif
 
                         for (int j = 0; j < obj.dwOutputNum; j++)
                         {

@@ -622,21 +622,21 @@ namespace LorviZa.ViewModels.TestPattern
                     // USER is the default type. The type is narrowed to USER1 to USER3 by exact
                     // pattern name after the item is added, so any other name, such as "USER TEST
                     // PATTERN 1", is uploaded with the plain USER type.
-                    ifData.DataType = FmpCgiDataTypes.CGI_FMP_IMG_DATA_TP_USER;
+                    ifData.DataType = FmpCgiDataTypes.TEST_PATTERN1024x768;
                     ifData.Data = fileByte;
                     ifCgiContent.FmpCgiDataList.Add(ifData);
 
                     if (patternName == "CustomPattern 1")
                     {
-                        ifData.DataType = FmpCgiDataTypes.CGI_FMP_IMG_DATA_TP_USER1;
+                        ifData.DataType = FmpCgiDataTypes.TEST_PATTERN1920x1080;
                     }
                     else if (patternName == "CustomPattern 2")
                     {
-                        ifData.DataType = FmpCgiDataTypes.CGI_FMP_IMG_DATA_TP_USER2;
+                        ifData.DataType = FmpCgiDataTypes.TEST_PATTERN2048x1080;
                     }
                     else if (patternName == "CustomPattern 3")
                     {
-                        ifData.DataType = FmpCgiDataTypes.CGI_FMP_IMG_DATA_TP_USER3;
+                        ifData.DataType = FmpCgiDataTypes.TEST_PATTERN3840x2160;
                     }
                     // If no FMP controller is found for the output, the upload is skipped without
                     // any error being raised.

@@ -140,6 +140,8 @@ namespace LorviZa.Controller
                     {
                         for (int stack = 0; stack < stack_num; stack++)
                         {
+                            // Cancel() stops the renders still to come.
+                            if (_cancelAction) continue;
                             // Flat index into the geometry results, stack fastest and then column,
                             // then row: with HorNum 3 and StackNum 2, row 1, col 2, stack 1 gives
                             // ((3*1+2)*2)+1 = 11. The result list has to be ordered the same way,
@@ -201,8 +203,17 @@ namespace LorviZa.Controller
             }
 
             _isFirst = false;
+            _cancelAction = false;
             return GeoResult.ErrorCode;
 
+        }
+
+        /// <summary>
+        /// Asks a running ExecuteAutoAdjust to skip the projector renders it has not started.
+        /// </summary>
+        public void Cancel()
+        {
+            _cancelAction = true;
         }
 
         /// <summary>
