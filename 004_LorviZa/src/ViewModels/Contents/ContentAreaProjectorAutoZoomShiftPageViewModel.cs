@@ -1667,7 +1667,7 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // 5:Face to Face以外のレイアウトはサポート対象外
-            if (_autoAdjustViewModel.LayoutType != LayoutType.FaceToFace)
+            if (_autoAdjustViewModel.LayoutType != 0) // 0: the normal layout (ContentAreaProjectorAutoAdjustPage.LayoutType), taken as face to face
             {
                 _currentStatus = 5;
                 _currentStatusMsgKey = "O_PJ_AZS_Status5";

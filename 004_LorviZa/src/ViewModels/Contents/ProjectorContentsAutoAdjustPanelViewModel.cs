@@ -335,7 +335,7 @@ namespace LorviZa.ViewModels.Contents
 
         var outlinePrj = new NavigateNewPageRequestMessage();
         outlinePrj.ObjectId = ObjectId;
-        outlinePrj.PageIndex = (int)NewPageIndex.ContentsOutlineProjectorPage;
+        outlinePrj.PageIndex = 3; // the content area page, as ContentsSimAutoAdjustPanelViewModel sends on exit
         WeakReferenceMessenger.Default.Send(outlinePrj);
 
         // 执行终止处理
