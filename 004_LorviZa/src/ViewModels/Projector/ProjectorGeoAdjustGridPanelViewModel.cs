@@ -26,6 +26,7 @@ namespace LorviZa.ViewModels.Projector
 		public IIAGridCalcNative _gridCalcNative;
 		public Model.BaseObject? _baseObject;
 		private Model.ProjectorObject? _projectorObject;
+		[ObservableProperty] private bool _simLock = true;
 
 		#endregion
 		public nint _gridCalcHandle = IntPtr.Zero;
@@ -183,6 +184,18 @@ namespace LorviZa.ViewModels.Projector
 		{
 			_gridCalcNative.FinishLibrary(_gridCalcHandle);
 		}
+		/// <summary>
+		/// デバイス情報のデータ更新 (SimLock true: the device can be edited, as ContentAreaProjectorSettingPageViewModel sets it)
+		/// </summary>
+		public void UpadataDivicesLock()
+		{
+			if (_projectorObject == null)
+			{
+				return;
+			}
+			SimLock = !_projectorObject.Lock;
+		}
+
 		/// <summary>プロジェクター情報更新処理</summary>
 		/// <param name="strObjId">更新値を取得するプロジェクターオブジェクトID</param>
 		public override void UpdateShowData(String strObjId)
