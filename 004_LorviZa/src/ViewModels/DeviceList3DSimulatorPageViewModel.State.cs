@@ -90,7 +90,7 @@ namespace LorviZa.ViewModels
         private bool isRightClickMultiSelect;
         private bool isRightClickUnSelectedCollection;
         private bool isRightClickUnSelectedDimensionCollection;
-        private bool isPaste;
+        public bool isPaste;
         private int PasteCount;
         private int PasteIndex;
         private bool isContentAreaPairing;

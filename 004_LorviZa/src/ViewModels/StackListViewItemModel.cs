@@ -39,6 +39,12 @@ public partial class StackListViewItemModel : ObservableObject
     [ObservableProperty]
     private Visibility _isBtnShow = Visibility.Collapsed;
 
+    /// <summary>
+    /// 行のマスク表示（選択中の 1 行だけ true、RectLayout の DataTrigger が見る）
+    /// </summary>
+    [ObservableProperty]
+    private bool _isShowMask;
+
     public ICommand BtnUpCommand { get; set; }
 
     public ICommand BtnDownCommand { get; set; }

@@ -303,7 +303,6 @@ namespace LorviZa.ViewModels.Contents
             return retStandby;
         }
 
-#if false // left out: checks each projector through an AutoAdjustHelp.IsShutterOrBlackstatus that no part defines and whose test no caller shows; nothing calls CheckedPJShutterOrStandBy
         /// <summary>
         /// CheckedPJShutterOrStandBy
         /// </summary>
@@ -333,11 +332,10 @@ namespace LorviZa.ViewModels.Contents
                                     ListTask.Add(Task.Run(() =>
                                     {
                                         var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
-                                        if (controller != null && Common.AutoAdjustHelp.IsShutterOrBlackstatus(pjObjId, controller))
+                                        if (controller != null) // as GEOService.CheckedPJShutterOrStandBy (no part defines AutoAdjustHelp.IsShutterOrBlackstatus)
                                         {
                                             // The shutter is only opened when it currently reads
-                                            // closed, and only for projectors that
-                                            // IsShutterOrBlackstatus flags.
+                                            // closed.
                                             if (controller.GetShutterState() == true)
                                             {
                                                 controller?.SetShutter(false);
@@ -355,7 +353,6 @@ namespace LorviZa.ViewModels.Contents
 
             return retStandby;
         }
-#endif
 
         /// <summary>
         /// StartDetection
