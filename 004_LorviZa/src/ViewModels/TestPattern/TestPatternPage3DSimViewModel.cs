@@ -619,9 +619,9 @@ namespace LorviZa.ViewModels.TestPattern
                     var fileByte = File.ReadAllBytes(filePath);
                     var ifCgiContent = new IIAFmpCgiContent();
                     var ifData = new IIAFmpCgiData();
-                    // USER is the default type. The type is narrowed to USER1 to USER3 by exact
-                    // pattern name after the item is added, so any other name, such as "USER TEST
-                    // PATTERN 1", is uploaded with the plain USER type.
+                    // TEST_PATTERN1024x768 is the default type (as TestPatternPageViewModel). The type is
+                    // narrowed by exact pattern name after the item is added, so any other name, such
+                    // as "USER TEST PATTERN 1", is uploaded with the default type.
                     ifData.DataType = FmpCgiDataTypes.TEST_PATTERN1024x768;
                     ifData.Data = fileByte;
                     ifCgiContent.FmpCgiDataList.Add(ifData);
