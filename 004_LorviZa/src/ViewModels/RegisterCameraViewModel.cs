@@ -1,7 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using LorviZa.Controller;
 using LorviZa.Model;
+using LorviZa.Models;
 using LorviZa.Service;
 using LorviZa.Views.Windows;
 using System;
@@ -320,7 +322,7 @@ namespace LorviZa.ViewModels
             for (int i = 0; i < camList.Count; i++)
             {
                 // Only registered USB entries are compared; other types never count as a match.
-                if(camList[i].CameraInfo.DeviceType == CameraTypes.USB)
+                if(camList[i].CameraInfo.DeviceType == CameraTypes.Nikon)
                 {
                     if(camList[i].CameraInfo.Vendor == nikonCamInfo.vendor
                         && camList[i].CameraInfo.ModelName == nikonCamInfo.model
@@ -334,6 +336,44 @@ namespace LorviZa.ViewModels
             }
 
             return isAlreadyExist;
+        }
+
+        /// <summary>
+        /// Registers each checked camera as a camera object, as the other register dialogs do
+        /// (View: RegisterCameraPanel). The controller connects it by its DeviceType.
+        /// </summary>
+        /// <returns>true: the dialog closes</returns>
+        public bool OnConnectClick()
+        {
+            foreach (CameraDeviceModel device in DeviceItemCollection)
+            {
+                if (!device.IsChecked)
+                {
+                    continue;
+                }
+                CameraObject cameraObject = new CameraObject();
+                if (device.CameraInfo is NikonCameraInfo nikon)
+                {
+                    cameraObject.CameraInfo.DeviceType = CameraTypes.Nikon;
+                    cameraObject.CameraInfo.Vendor = nikon.vendor;
+                    cameraObject.CameraInfo.ModelName = nikon.model;
+                    cameraObject.CameraInfo.SerialNo = nikon.serialNo;
+                }
+                else if (device.CameraInfo is AravisCameraInfo aravis)
+                {
+                    cameraObject.CameraInfo.DeviceType = CameraTypes.GiGE;
+                    cameraObject.CameraInfo.DeviceId = aravis.deviceId;
+                    cameraObject.CameraInfo.IpAddress = aravis.ipAddress;
+                    cameraObject.CameraInfo.Vendor = aravis.vendor;
+                    cameraObject.CameraInfo.ModelName = aravis.modelName;
+                    cameraObject.CameraInfo.SerialNo = aravis.serialNo;
+                }
+                var obj = IIAObjectFactory.Default.CreateObject(cameraObject);
+                RegisterDeviceEndCommand message = new RegisterDeviceEndCommand();
+                message.objectInfo = obj;
+                WeakReferenceMessenger.Default.Send(message); // 装置登録完了
+            }
+            return true;
         }
 
         private void GetLocalIPAddressWithNetworkInterface()

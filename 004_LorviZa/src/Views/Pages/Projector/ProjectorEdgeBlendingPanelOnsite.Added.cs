@@ -13,6 +13,15 @@ namespace LorviZa.Views.Pages.Projector
         /// simple edge-line mode without background image, 1 contents, 2 individual; 3 and up are
         /// the free-shape masks (ControlMode - 3), as the drawing code of this panel reads them.
         /// </summary>
+        /// <summary>
+        /// Whether the projector is told which black-level adjustment point is selected (the
+        /// view model's marker check box).
+        /// </summary>
+        public void SetBlackLevelMarkerShow(bool show)
+        {
+            _isBlackLevelMarkerShow = show;
+        }
+
         private enum ProjectorEdgeBlendingControlMode
         {
             EdgeLine = 0,
