@@ -1,4 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using GarvoLio.Data;
+using LorviZa.Controls;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media;
@@ -52,5 +54,55 @@ namespace LorviZa.ViewModels.Camera
 
         [ObservableProperty]
         private Brush _textColor;
+
+        /// <summary>
+        /// 設定済みのフィルター（一覧の行とズームグリッドの輪郭）
+        /// </summary>
+        public ObservableCollection<FilterCubicBezierPolygon> FilterBezierPolygons { get; set; } =
+            new ObservableCollection<FilterCubicBezierPolygon>();
+
+        /// <summary>
+        /// 一覧で選択中のフィルター
+        /// </summary>
+        [ObservableProperty]
+        private FilterCubicBezierPolygon _filterSelcetValue;
+
+        /// <summary>
+        /// Builds the outline of a stored filter from its points, tagged with guid, and adds it to
+        /// the zoom grid and to the list. A filter with no points gets a rectangle of width x
+        /// height at (locationLeft, locationTop). The row is named "Mask" and the two-digit index.
+        /// </summary>
+        public void AddPolygon(string guid, ZoomGridCameraFilter zoomGrid, double width, double height, double locationLeft, double locationTop, IIAPointFilterInfo filter)
+        {
+            CubicBezierPolygon polygon = new CubicBezierPolygon()
+            {
+                Stroke = Brushes.Yellow,
+                StrokeThickness = 2,
+                Fill = Brushes.Transparent,
+                Tag = guid
+            };
+            if (filter.iIAPoints != null && filter.iIAPoints.Count > 0)
+            {
+                foreach (var point in filter.iIAPoints)
+                {
+                    polygon.PointCollection.Add(new Point(point.X, point.Y));
+                }
+            }
+            else
+            {
+                polygon.PointCollection.Add(new Point(locationLeft, locationTop));
+                polygon.PointCollection.Add(new Point(locationLeft + width, locationTop));
+                polygon.PointCollection.Add(new Point(locationLeft + width, locationTop + height));
+                polygon.PointCollection.Add(new Point(locationLeft, locationTop + height));
+            }
+            // The grid subscribes to the collection when it is set, so it is set before the add.
+            zoomGrid.BezierPolygons ??= new ObservableCollection<CubicBezierPolygon>();
+            zoomGrid.BezierPolygons.Add(polygon);
+            FilterBezierPolygons.Add(new FilterCubicBezierPolygon()
+            {
+                FilterBezierPolygon = polygon,
+                FilterName = $"Mask{filter.Index:D2}"
+            });
+        }
     }
 }
