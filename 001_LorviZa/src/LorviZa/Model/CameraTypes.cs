@@ -35,7 +35,6 @@ namespace LorviZa.Model
         SRG300SE = 21,
         Sapphire = 22,
         Standard = 23,
-        USB = 24,
         VHR = 25,
         Worker = 26,
     }
