@@ -77,6 +77,18 @@ namespace LorviZa.Service
         }
 
         /// <summary>
+        /// LEDピンの点灯/消灯. Sets one pin of a connected hub and keeps the device's pin list in step.
+        /// </summary>
+        public void SetLedPinStatus(IIALedHubDevice device, int pinIndex, LedPinStatusTypes status)
+        {
+            this._ledDeviceNative.LedHub_SetLedPinStatus(this._ledDeviceHandle, device.ILedHub, pinIndex, (int)status);
+            if (pinIndex < device.LedPin.Count)
+            {
+                device.LedPin[pinIndex].PinStatus = status;
+            }
+        }
+
+        /// <summary>
         /// Builds the device object of a hub handle: connect parameter, pin count and pin states.
         /// </summary>
         private IIALedHubDevice ReadLedHubDevice(IntPtr handleLedHub)

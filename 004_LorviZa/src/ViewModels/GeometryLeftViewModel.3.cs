@@ -816,6 +816,8 @@ namespace LorviZa.ViewModels
                     m.Reply("true");
                 }
             });
+            // An opened project rebuilds the tree from the master data.
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.ReInitValues, (r, m) => InitializeData());
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.ContentsProjectorUpdateStack, (r, m) =>
             {
                 // 不要な通信を行わないため、選択中のオブジェクトのみ更新

@@ -257,18 +257,18 @@ public partial class GeometryLeftViewModel : BasePageViewModel
     private bool CheckParentTreeNode(ObjectTypes parentType, ObjectTypes chirldType)
     {
         bool flag = false;
-        if (parentType == ObjectTypes.ContentNode) // Content
+        if (IsContentNode(parentType)) // Content
         {
-            if (chirldType == ObjectTypes.ProjectorNode || chirldType == ObjectTypes.CameraNode
-                || chirldType == ObjectTypes.LedHubNode || chirldType == ObjectTypes.FmpNode)
+            if (chirldType == ObjectTypes.Projector || chirldType == ObjectTypes.Camera
+                || chirldType == ObjectTypes.LedHub || chirldType == ObjectTypes.Fmp)
             {
                 flag = true;
             }
         }
 
-        if (parentType == ObjectTypes.FmpNode)
+        if (parentType == ObjectTypes.Fmp)
         {
-            if (chirldType == ObjectTypes.ProjectorNode)
+            if (chirldType == ObjectTypes.Projector)
             {
                 flag = true;
             }
@@ -294,7 +294,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         if (objectInfo is ProjectorObject )
         {
             var projectorObject = objectInfo as ProjectorObject;
-            dviceNode.DeviceType = ObjectTypes.ProjectorNode;
+            dviceNode.DeviceType = ObjectTypes.Projector;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             dviceNode.ShowInfoIcon = true;
             try
@@ -318,7 +318,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         else if (objectInfo is FmpObject)
         {
             var fmpObject = objectInfo as FmpObject;
-            dviceNode.DeviceType = ObjectTypes.FmpNode;
+            dviceNode.DeviceType = ObjectTypes.Fmp;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             dviceNode.ShowInfoIcon = true;
             try
@@ -346,7 +346,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     outputNode.ObjectID = outputObj.ObjId;
                     outputNode.DeviceName = outputObj.ObjName;
                     outputNode.IpAddress = outputObj.FmpInfo.IpAddress;
-                    outputNode.DeviceType = ObjectTypes.FmpOutputNode;
+                    outputNode.DeviceType = ObjectTypes.FmpOutput;
                     outputNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
                     dviceNode.ChildDevice.Add(outputNode);
                 }
@@ -355,7 +355,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         else if (objectInfo is FmpOutput)
         {
             var fmpOutput = objectInfo as FmpOutput;
-            dviceNode.DeviceType = ObjectTypes.FmpOutputNode;
+            dviceNode.DeviceType = ObjectTypes.FmpOutput;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             try
             {
@@ -379,7 +379,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         else if (objectInfo is CameraObject)
         {
             var cameraObject = objectInfo as CameraObject;
-            dviceNode.DeviceType = ObjectTypes.CameraNode;
+            dviceNode.DeviceType = ObjectTypes.Camera;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             dviceNode.ShowInfoIcon = true;
             try
@@ -401,7 +401,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         else if (objectInfo is LedHubObject)
         {
             var ledhubObject = objectInfo as LedHubObject;
-            dviceNode.DeviceType = ObjectTypes.LedHubNode;
+            dviceNode.DeviceType = ObjectTypes.LedHub;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             dviceNode.ShowInfoIcon = true;
             try
@@ -420,13 +420,22 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             
             dviceNode.IpAddress = ledhubObject.LedHubInfo.IpAddress; 
         }
-        else if (objectInfo is ContentsOutlineObject)
+        else if (objectInfo is ContentsOutlineObject contentsOutline)
         {
-            dviceNode.DeviceType = ObjectTypes.ContentNode;
+            dviceNode.DeviceType = contentsOutline.ContentsOutlineTypes == ContentsOutlineTypes.ContentAreaOnlyProjector
+                ? ObjectTypes.ContentsOutlineProjector : ObjectTypes.ContentsOutline;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             dviceNode.ShowInfoIcon = true;
         }
         return dviceNode;
+    }
+
+    /// <summary>
+    /// A content area node, of either kind (processor or projector-only).
+    /// </summary>
+    private static bool IsContentNode(ObjectTypes nodeType)
+    {
+        return nodeType == ObjectTypes.ContentsOutline || nodeType == ObjectTypes.ContentsOutlineProjector;
     }
 
     private List<string> GeFmpDevicseSubID(string selectNodeId)
@@ -437,7 +446,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, ref suitNode);
         if (outlineNode is not null)
         {
-            if (outlineNode.DeviceType == ObjectTypes.ContentNode) // 如果选择内容领
+            if (IsContentNode(outlineNode.DeviceType)) // 如果选择内容领
             {
                 ContentsOutlineObject? curContentsOutline = IIAController.Controller.MasterDataManager.Default.GetObject(outlineNode.ObjectID) as ContentsOutlineObject;
                 try
@@ -481,7 +490,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, ref suitNode);
         if (outlineNode is not null)
         {
-            if (outlineNode.DeviceType == ObjectTypes.ContentNode) // 如果选择内容领
+            if (IsContentNode(outlineNode.DeviceType)) // 如果选择内容领
             {
                 if (outlineNode.ChildDevice != null)
                 {
@@ -490,7 +499,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     // not listed.
                     foreach (TreeNodeViewModel device in outlineNode.ChildDevice)
                     {
-                        if (device.DeviceType == ObjectTypes.FmpNode)
+                        if (device.DeviceType == ObjectTypes.Fmp)
                         {
                             if (device.ChildDevice is not null)
                             {
@@ -538,7 +547,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     }
                 }
             }
-            else if (outlineNode.DeviceType == ObjectTypes.FmpNode)
+            else if (outlineNode.DeviceType == ObjectTypes.Fmp)
             {
                 if (outlineNode.ChildDevice is not null)
                 {
@@ -548,11 +557,11 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     }
                 }
             }
-            else if (outlineNode.DeviceType == ObjectTypes.FmpOutputNode)
+            else if (outlineNode.DeviceType == ObjectTypes.FmpOutput)
             {
                 allProjectorIDs.Add(outlineNode.ObjectID);
             }
-            else if (outlineNode.DeviceType == ObjectTypes.ProjectorNode)
+            else if (outlineNode.DeviceType == ObjectTypes.Projector)
             {
                 allProjectorIDs.Add(outlineNode.ObjectID);
             }
@@ -568,7 +577,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         TreeNodeViewModel outlineNode = FindNodeInTree(this.DeviceCollection, selectNodeId, ref suitNode);
         if (outlineNode is not null)
         {
-            if (outlineNode.DeviceType == ObjectTypes.ContentNode) // 如果选择内容领
+            if (IsContentNode(outlineNode.DeviceType)) // 如果选择内容领
             {
                 // For a content area the ids come from the layouts' DevicseSubID lists, not from
                 // the tree's children, so outputs not shown in the tree are included.
@@ -609,7 +618,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                     }
                 }
             }
-            else if (outlineNode.DeviceType == ObjectTypes.ProjectorNode)
+            else if (outlineNode.DeviceType == ObjectTypes.Projector)
             {
                 allProjectorIDs.Add(outlineNode.ObjectID);
             }

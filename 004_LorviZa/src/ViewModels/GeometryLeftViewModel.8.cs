@@ -172,7 +172,7 @@ namespace LorviZa.ViewModels
                             }
                         }
                     }
-                    else if (node.DeviceType == ObjectTypes.Scenario)
+                    else if (node.DeviceType == ObjectTypes.ContentsOutline)
                     {
                         // All device probes go into one list in the order the children are
                         // enumerated. Cameras are probed synchronously on this thread and kept in
@@ -328,7 +328,7 @@ namespace LorviZa.ViewModels
                         }
                     }
                     //MARK: Geometry
-                    else if (node.DeviceType == ObjectTypes.Geometry)
+                    else if (node.DeviceType == ObjectTypes.ContentsOutlineProjector)
                     {
                         // Same two-pass scheme as the scenario branch, for projectors and cameras
                         // only. Cameras are again probed one at a time, before WaitAll.

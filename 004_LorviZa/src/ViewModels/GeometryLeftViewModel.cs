@@ -200,6 +200,7 @@ namespace LorviZa.ViewModels
 
             // Events are registered before DeviceCollection is read for the hint flag.
             this.RegisterEvent();
+            this.InitializeData();
             if (this.DeviceCollection.Count > 0)
             {
                 this.IsShowHintView = false;

@@ -368,7 +368,7 @@ namespace LorviZa.ViewModels
                     cameraObject.CameraInfo.ModelName = aravis.modelName;
                     cameraObject.CameraInfo.SerialNo = aravis.serialNo;
                 }
-                var obj = IIAObjectFactory.Default.CreateObject(cameraObject);
+                var obj = IIAObjectFactory.Default.CreateObject(cameraObject, is3DObject: false);
                 RegisterDeviceEndCommand message = new RegisterDeviceEndCommand();
                 message.objectInfo = obj;
                 WeakReferenceMessenger.Default.Send(message); // 装置登録完了

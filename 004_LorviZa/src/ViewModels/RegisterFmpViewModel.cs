@@ -416,7 +416,7 @@ public partial class RegisterFmpViewModel : ObservableObject
                     fmpObject.OutputNum = 4;
                     // モデルオブジェクトを作成
                     FmpObject fmp =
-                        (FmpObject)IIAObjectFactory.Default.CreateObject(fmpObject);
+                        (FmpObject)IIAObjectFactory.Default.CreateObject(fmpObject, is3DObject: false);
 
                     fmp.FmpInfo.IpAddress = item.devideInfoList[0].szIpAddress;
                     fmp.FmpInfo.ModelName = item.devideInfoList[0].szModelName;

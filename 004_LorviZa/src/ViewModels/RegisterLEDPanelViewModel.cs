@@ -200,9 +200,11 @@ namespace LorviZa.ViewModels
                 ledHubObject.LedHubInfo.Port = PortNo;
                 ledHubObject.LedHubInfo.UserName = UserId;
                 ledHubObject.LedHubInfo.PassWord = Password;
-                var obj = IIAObjectFactory.Default.CreateObject(ledHubObject);
+                var obj = IIAObjectFactory.Default.CreateObject(ledHubObject, is3DObject: false);
                 // The controller is looked up by the ObjId of the object the factory just created.
                 LedHubController controller = (LedHubController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.LedHubController, obj.ObjId);
+                // The controller keeps the connected hub for its pin commands.
+                controller.ConnectLED(UserId, Password, StartIp, PortNo);
 
                 RegisterDeviceEndCommand message = new RegisterDeviceEndCommand();
                 message.objectInfo = obj;

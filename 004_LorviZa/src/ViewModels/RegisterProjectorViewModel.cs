@@ -435,7 +435,7 @@ namespace LorviZa.ViewModels
                         // Registration goes through the factory, and the controller is fetched by
                         // the new object's id; the fields are then set again on the returned
                         // object.
-                        ProjectorObject pj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(prjdevice);
+                        ProjectorObject pj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(prjdevice, is3DObject: false);
                         ProjectorController ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj.ObjId);
                         pj.ProjectorInfo.IpAddress = this.DeviceItemCollection[i].IpAddress;
                         pj.ProjectorInfo.ModelName = this.DeviceItemCollection[i].Model;
@@ -450,6 +450,8 @@ namespace LorviZa.ViewModels
                         // Connects before reading IDs, resolution and model data; if iiaPjDevice
                         // stays null those stay unset, but the unit is still announced.
                         ctrl.SetupPjDevice(pj.ProjectorInfo.IpAddress, pj.ProjectorInfo.DeviceName, pj.ProjectorInfo.NTCtrlPort, pj.ProjectorInfo.UserId, pj.ProjectorInfo.Password, pj.ProjectorInfo.PasswordPjLink);
+                        // The commands below are gated on the connection status, which only this refreshes.
+                        ctrl.UpdateConnectStatus();
 
                         RegisterDeviceEndCommand regCmd = new RegisterDeviceEndCommand();
                         if (ctrl.iiaPjDevice != null)

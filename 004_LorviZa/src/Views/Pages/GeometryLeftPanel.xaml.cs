@@ -745,6 +745,8 @@ namespace LorviZa.Views.Pages
             if (grid != null)
             {
                 var node = grid.DataContext as GeometryLeftViewModel.TreeNodeViewModel;
+                // Rename and delete act on the node whose menu is opened.
+                viewModel.MouseRightButtonUp(node);
                 // The context menu is suppressed only when both Delete and Rename are collapsed,
                 // so no empty menu is shown.
                 if (node != null && node.IsGridMenuItemShow == Visibility.Collapsed && node.IsGridMenuItemUpdateNameShow == Visibility.Collapsed)

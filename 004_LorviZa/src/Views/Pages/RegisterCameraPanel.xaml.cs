@@ -54,5 +54,10 @@ namespace LorviZa.Views.Pages
             var window = Window.GetWindow(this); ;
             window.Close();
         }
+
+        private void NetAdapter_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel?.NetAdapterSelectChangedCommand.Execute(null);
+        }
     }
 }

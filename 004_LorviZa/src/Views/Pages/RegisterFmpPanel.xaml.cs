@@ -228,6 +228,12 @@ namespace LorviZa.Views.Pages
                 }
                 inputValue = inputValue.Remove(0, 1);
             }
+            viewModel.Password = textBox.Password;
+        }
+
+        private void NetAdapter_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel?.NetAdapterSelectChangedCommand.Execute(null);
         }
 
         /// <summary>

@@ -52,5 +52,10 @@ namespace LorviZa.Views.Pages
             var window = Window.GetWindow(this); ;
             window.Close();
         }
+
+        private void password_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            viewModel.Password = ((Wpf.Ui.Controls.PasswordBox)sender).Password;
+        }
     }
 }

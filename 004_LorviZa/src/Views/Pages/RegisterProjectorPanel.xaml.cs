@@ -175,6 +175,7 @@ namespace LorviZa.Views.Pages
                 }
                 str = str.Remove(0, 1);
             }
+            viewModel!.Password = textBox.Password;
         }
 
         /// <summary>
@@ -347,6 +348,11 @@ namespace LorviZa.Views.Pages
             }
 
             SearchIsEnabledChanged();
+        }
+
+        private void NetAdapter_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel?.NetAdapterSelectChangedCommand.Execute(null);
         }
 
         private void TextBox_IPAddressPreviewTextInput(object sender, TextCompositionEventArgs e)

@@ -717,6 +717,12 @@ namespace LorviZa.Controller
             // オブジェクトタイプのセット。
             newLedHubObject.ObjType = ObjectTypes.LedHub;
 
+            // Address and credentials of the hub, as the projector and FMP objects carry theirs.
+            var info = (objectParam as LedHubObject).LedHubInfo;
+            newLedHubObject.LedHubInfo.IpAddress = info.IpAddress;
+            newLedHubObject.LedHubInfo.Port = info.Port;
+            newLedHubObject.LedHubInfo.UserName = info.UserName;
+            newLedHubObject.LedHubInfo.PassWord = info.PassWord;
 
             // コントローラ生成。
             ProjectManager.GetInstance().CreateController(ProjectManager.ControllerType.LedHubController, objectId);

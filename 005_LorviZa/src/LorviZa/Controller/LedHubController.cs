@@ -8,6 +8,7 @@ namespace LorviZa.Controller
     public class LedHubController : BaseController
     {
         private LedHubDeviceControlService ledHubDeviceControlService;
+        private IIALedHubDevice _ledHubDevice;
         private Object _currentData;
         private Object _viewProperty;
 
@@ -37,7 +38,26 @@ namespace LorviZa.Controller
             param.dwIpAddr = ipUint;
             // ushort.Parse throws on non-numeric text or a value outside 0 to 65535.
             param.wPortNo = ushort.Parse(port);
-            return ledHubDeviceControlService.SetupLedHubDevice(param);
+            _ledHubDevice = ledHubDeviceControlService.SetupLedHubDevice(param);
+            return _ledHubDevice;
+        }
+
+        /// <summary>
+        /// LEDピンの点灯/消灯. A hub not connected yet (e.g. after a project is opened) is connected
+        /// first with the address and credentials of its object; nothing is sent when that fails.
+        /// </summary>
+        /// <param name="pinIndex">ピン番号</param>
+        /// <param name="isOn">点灯</param>
+        public void SetLedPinStatus(int pinIndex, bool isOn)
+        {
+            if (_ledHubDevice == null && IIAController.Controller.MasterDataManager.Default.GetObject(Objectid) is LedHubObject hub)
+            {
+                ConnectLED(hub.LedHubInfo.UserName, hub.LedHubInfo.PassWord, hub.LedHubInfo.IpAddress, hub.LedHubInfo.Port);
+            }
+            if (_ledHubDevice != null)
+            {
+                ledHubDeviceControlService.SetLedPinStatus(_ledHubDevice, pinIndex, isOn ? LedPinStatusTypes.LedPinStatus_ON : LedPinStatusTypes.LedPinStatus_OFF);
+            }
         }
 
         /// <summary>

@@ -20,8 +20,6 @@ public partial class LEDRootPanel : Page
         if (checkBox is not null)
         {
             var name = checkBox.Name;
-            // All twelve names fall through to a bare break, so clicking a card checkbox currently
-            // has no effect here.
             switch (name)
             {
                 case "cbNo0":
@@ -36,6 +34,10 @@ public partial class LEDRootPanel : Page
                 case "cbNo9":
                 case "cbNo10":
                 case "cbNo11":
+                    // The pin of the hub shown in the right panel follows its check box.
+                    var showDeviceId = LorviZa.IntegratedImageAdjust.App.GetService<LorviZa.ViewModels.RightFloatingWindowViewModel>()?.ShowDeviceId;
+                    var controller = LorviZa.Controller.ProjectManager.GetInstance().GetController(LorviZa.Controller.ProjectManager.ControllerType.LedHubController, showDeviceId) as LorviZa.Controller.LedHubController;
+                    controller?.SetLedPinStatus(int.Parse(name.Substring("cbNo".Length)), checkBox.IsChecked == true);
                     break;
             }
         }
