@@ -26,6 +26,8 @@ namespace LorviZa.ViewModels.Contents
         public ContentsProjectorDeviceAutoAdjustResultViewModel()
         {
             this.CameraList.Clear();
+            // The content area shown in the right panel (ObjectId is set by the base constructor).
+            this.Contents = IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId) as ContentsOutlineObject;
             if (this.Contents != null)
             {
                 // Entries are added in CamLayoutList order, so CameraList keeps the same order as

@@ -44,6 +44,8 @@ namespace LorviZa.Views.Pages
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.ImportPrjEnd, (o, p) => {
                 RefreshPage();
             });
+            // The page opens on the projector's current brightness settings.
+            RefreshPage();
         }
 
         private void RefreshPage()

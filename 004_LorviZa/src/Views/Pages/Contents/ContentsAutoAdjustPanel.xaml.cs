@@ -3,6 +3,7 @@ using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Common;
 using Wpf.Ui.Controls.Interfaces;
@@ -83,6 +84,14 @@ namespace LorviZa.Views.Pages.Contents
                 // "false" even when the target is unknown.
                 WeakReferenceMessenger.Default.Send("false", MessageToken.SelectPageChangeAction);
             }
+        }
+
+        /// <summary>
+        /// The view model follows the page shown (its sections test it, e.g. for the black level page).
+        /// </summary>
+        private void OnNavigated(object sender, RoutedEventArgs e)
+        {
+            _viewModel.ShowContentsIndex = AutoAdjustNavigation.SelectedPageIndex;
         }
     }
 }

@@ -100,4 +100,12 @@ public partial class ProjectorContentsAutoAdjustPanel : Page
             AutoAdjustNavigation.SelectedPageIndex = 1;
         }
     }
+
+    /// <summary>
+    /// The view model follows the page shown (its sections test it, e.g. for the black level page).
+    /// </summary>
+    private void OnNavigated(object sender, RoutedEventArgs e)
+    {
+        _viewModel.ShowContentsIndex = AutoAdjustNavigation.SelectedPageIndex;
+    }
 }
