@@ -40,6 +40,8 @@ namespace LorviZa.Views.Pages
 
             graphPanel = App.GetService<CameraSettingsGraph>();
             this.DataContext = ViewModel;
+            // Opens on the first page, shown once the frame is loaded.
+            RootNavigation.SelectedPageIndex = 0;
         }
 
         /// <summary>

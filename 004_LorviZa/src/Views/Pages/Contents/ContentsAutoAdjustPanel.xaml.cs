@@ -27,6 +27,8 @@ namespace LorviZa.Views.Pages.Contents
             DataContext = _viewModel;
 
             InitializeComponent();
+            // Opens on the first step, shown once the frame is loaded.
+            AutoAdjustNavigation.SelectedPageIndex = 0;
         }
 
         /// <summary>

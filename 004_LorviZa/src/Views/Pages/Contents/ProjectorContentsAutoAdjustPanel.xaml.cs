@@ -28,6 +28,8 @@ public partial class ProjectorContentsAutoAdjustPanel : Page
         // on first load.
         DataContext = _viewModel;
         InitializeComponent();
+        // Opens on the first step unless Page_Loaded picks another.
+        AutoAdjustNavigation.SelectedPageIndex = 0;
     }
 
     /// <summary>

@@ -21,6 +21,8 @@ namespace LorviZa.Views.Pages.FMP
             viewModel = new FmpDeviceRightPanelViewModel();
             InitializeComponent();
             DataContext = viewModel;
+            // Opens on the first page, shown once the frame is loaded.
+            FmpDeviceNavigation.SelectedPageIndex = 0;
         }
     }
 }

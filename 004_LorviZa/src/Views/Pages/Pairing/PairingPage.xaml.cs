@@ -64,8 +64,15 @@ namespace LorviZa.Views.Pages.Pairing
         /// </summary>
         private void DeviceTree_Loaded(object sender, RoutedEventArgs e)
         {
+            // The candidates are listed for the object type the opener set.
+            viewModel.Loaded();
             // Expand all root items
             ExpandAllTreeViewItems(DeviceTree);
+        }
+
+        private void DeviceTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            viewModel.SelectedChangedCommand.Execute(e);
         }
     }
 }
