@@ -200,6 +200,7 @@ namespace LorviZa.IntegratedImageAdjust
                 services.AddScoped<ProjectorGeoGridSettingViewModel>();
                 services.AddScoped<ProjectorGeoBasicAdjustViewModel>();
                 services.AddScoped<ProjectorBlendingViewModel>();
+                services.AddScoped<ProjectorColorAdjustViewModel>();
                 services.AddScoped<ProjectorEdgeBlendingPanelOnsite>();
                 services.AddScoped<ProjectorMaskingAdjustPanel>();
                 services.AddTransient<ProjectorEdgeBlendingOnsite>();
@@ -301,6 +302,8 @@ namespace LorviZa.IntegratedImageAdjust
         /// <param name="e"></param>
         private void OnStartup(object sender, StartupEventArgs e)
         {
+            // LogUtils writes through log4net; its one file appender is set up here, before the first log.
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppContext.BaseDirectory, "log4net.config")));
             LogUtils.Info("App OnStartup");
 
             var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
