@@ -201,26 +201,29 @@ namespace LorviZa.Utilities
                     try
                     {
                         GlobalSettingMode globalSettingMode = (GlobalSettingMode)jsonSerializer.Deserialize(file, typeof(GlobalSettingMode));
-                        if (globalSettingMode == null) { return; }
-                        GlobalSettingModeService.Instance.GlobalSettingModes = globalSettingMode;
-                        GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.ServiceModeStatus = false;
-                        GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.ServiceUseTransmittance = false;
+                        if (globalSettingMode != null)
+                        {
+                            GlobalSettingModeService.Instance.GlobalSettingModes = globalSettingMode;
+                            GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.ServiceModeStatus = false;
+                            GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.ServiceUseTransmittance = false;
+                        }
                     }
                     catch (Exception ex)
                     {
                         ;
                     }
-                    if (string.IsNullOrEmpty(GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath))
-                    {
-                        GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath = Utilities.GetDefaultProjectSaveFolder();
-                    }
-                    else
-                    {
-                        if (IsMyDocumentsInOneDrive(GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath))
-                        {
-                            GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lorvolin", "VisualSoftwareSuite"));
-                        }
-                    }
+                }
+            }
+            // Also on a first run, with no file yet: the default project is made under this folder.
+            if (string.IsNullOrEmpty(GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath))
+            {
+                GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath = Utilities.GetDefaultProjectSaveFolder();
+            }
+            else
+            {
+                if (IsMyDocumentsInOneDrive(GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath))
+                {
+                    GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lorvolin", "VisualSoftwareSuite"));
                 }
             }
         }
