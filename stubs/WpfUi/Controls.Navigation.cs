@@ -103,12 +103,19 @@ namespace Wpf.Ui.Controls
 
         public bool Navigate(int pageIndex)
         {
-            if (pageIndex < 0 || pageIndex >= Items.Count || Items[pageIndex] is not INavigationItem item)
+            if (pageIndex < 0 || pageIndex >= Items.Count || Items[pageIndex] is not INavigationItem item
+                || !NavigateTo(item, item.PageType))
             {
                 return false;
             }
 
-            return NavigateTo(item, item.PageType);
+            // An item selected by its index runs its command, as a click on it does.
+            if (item is ButtonBase button && button.Command != null && button.Command.CanExecute(button.CommandParameter))
+            {
+                button.Command.Execute(button.CommandParameter);
+            }
+
+            return true;
         }
 
         /// <summary>

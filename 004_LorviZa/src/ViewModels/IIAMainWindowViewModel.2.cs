@@ -208,8 +208,8 @@ namespace LorviZa.ViewModels
                         result = updateUI(filePath, geoPrjFile, fmpMap, lfwvm, result);
                     }
                     // If the geometry page is already loaded, no Navigated event will follow, so
-                    // the update runs at once instead of waiting.
-                    if (((lfwvm.WorkAreaLeft as ContentControl).Content as FrameworkElement).DataContext is GeometryLeftViewModel)
+                    // the update runs at once instead of waiting; a frame still empty waits too.
+                    if (((lfwvm.WorkAreaLeft as ContentControl).Content as FrameworkElement)?.DataContext is GeometryLeftViewModel)
                     {
                         UpdateActionFMP(null, null);
                     }

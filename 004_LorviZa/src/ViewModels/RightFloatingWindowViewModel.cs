@@ -53,6 +53,12 @@ namespace LorviZa.ViewModels
         [ObservableProperty]
         double _currentScreenH = SystemParameters.PrimaryScreenHeight;
 
+        /// <summary>
+        /// 表示状態（左フローティングウィンドウと同じく "1"・"2" のページで表示）
+        /// </summary>
+        [ObservableProperty]
+        private Visibility _isShowStatus = Visibility.Collapsed;
+
         public event EventHandler<Visibility>? ShowChange;
 
         protected virtual void OnShowChange(Visibility visibility)
@@ -74,6 +80,11 @@ namespace LorviZa.ViewModels
 
         protected override void OnActivated()
         {
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.FloatingWinShow, (o, m) =>
+            {
+                IsShowStatus = m == "1" || m == "2" ? Visibility.Visible : Visibility.Collapsed;
+                OnShowChange(IsShowStatus);
+            });
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.FloatingWinChangeSize, (o, m) =>
             {
                 OnPositionChange();

@@ -84,6 +84,13 @@ namespace LorviZa.Views
 
             SetPageService(pageService);
 
+            // The keyed menus sit in Resources, outside the window's tree, so they are given the
+            // view model here for their items' command bindings.
+            foreach (var menu in Resources.Values.OfType<ContextMenu>())
+            {
+                menu.DataContext = viewModel;
+            }
+
 
 
             // The navigation service drives the same control that the page service was just
@@ -716,7 +723,7 @@ namespace LorviZa.Views
                 case "home":
                     index = 0;
                     break;
-                case "3dsim":
+                case "sim3d":
                     index = 1;
                     break;
                 case "onsite":
