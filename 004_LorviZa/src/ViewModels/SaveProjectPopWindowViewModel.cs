@@ -1,5 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using LorviZa.Controller;
+using LorviZa.SingletonModel;
 using System;
 
 namespace LorviZa.ViewModels
@@ -20,6 +22,15 @@ namespace LorviZa.ViewModels
         /// </summary>
         [ObservableProperty]
         private string _savePath;
+
+        /// <summary>
+        /// The dialog opens on the current project's name and the last save folder.
+        /// </summary>
+        public SaveProjectPopWindowViewModel()
+        {
+            TitleName = ProjectManager.GetInstance().ProjectName;
+            SavePath = GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath;
+        }
 
         /// <summary>
         /// Set by the window; closes it.

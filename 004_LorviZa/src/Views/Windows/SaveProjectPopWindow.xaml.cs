@@ -50,6 +50,15 @@ namespace LorviZa.Views.Windows
 		}
 
 		/// <summary>
+		/// OK: the name and folder stay in the view model, where SaveVSSFile reads them once the
+		/// dialog has returned true.
+		/// </summary>
+		private void btnOk_Click(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
+
+		/// <summary>
 		/// TextBoxのTextChangedイベント
 		/// </summary>
 		/// <param name="sender"></param>
