@@ -65,8 +65,9 @@ namespace LorviZa.Utilities
         /// </summary>
         /// <param name="projectId">The ID of the project.</param>
         /// <param name="projectName">The name of the project.</param>
+        /// <returns>The folder the project was extracted into.</returns>
         /// <exception cref="InvalidOperationException">Thrown when an error occurs during the download or decompression process.</exception>
-        public void DownloadAndDecompressFile(string projectId, string projectName, string targetFolderPath, DownloadProgressCallback progressCallback = null, CancellationToken cancellationToken = default)
+        public string DownloadAndDecompressFile(string projectId, string projectName, string targetFolderPath, DownloadProgressCallback progressCallback = null, CancellationToken cancellationToken = default)
         {
             // Get project default path
             string projectPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
@@ -91,7 +92,7 @@ namespace LorviZa.Utilities
                 DownloadFile(projectId, fileName, tempFile, progressCallback, cancellationToken);
 
                 // 2.Decompress the file.
-                DecompressZipToFolderAsync(tempFile, savePath, projectName, true, null, globalToken);
+                return DecompressZipToFolderAsync(tempFile, savePath, projectName, true, null, globalToken);
             }
             catch (Exception ex)
             {
@@ -243,8 +244,9 @@ namespace LorviZa.Utilities
         /// <param name="overwriteExisting">Whether to overwrite existing files.Default true.</param>
         /// /// <param name="progressCallback">Decompress progress callback.</param>
         /// <param name="cancellationToken">Cancellation token to cancel the long-running operation.</param>
+        /// <returns>The numbered folder the archive was extracted into.</returns>
         /// <exception cref="OperationCanceledException">The operation was canceled.</exception>
-        private static void DecompressZipToFolderAsync(string sourceZipPath, string targetExtractRootDir, string extractRootName, bool overwriteExisting = true, DownloadProgressCallback progressCallback = null, CancellationToken cancellationToken = default)
+        private static string DecompressZipToFolderAsync(string sourceZipPath, string targetExtractRootDir, string extractRootName, bool overwriteExisting = true, DownloadProgressCallback progressCallback = null, CancellationToken cancellationToken = default)
         {
             // Each download goes into a fresh numbered folder under the target root, so the
             // extracted project never mixes with an earlier copy.
@@ -301,6 +303,8 @@ namespace LorviZa.Utilities
                     }
                 }
             }
+
+            return targetFolderPath;
         }
 
         /// <summary>

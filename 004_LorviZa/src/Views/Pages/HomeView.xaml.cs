@@ -84,5 +84,17 @@ namespace LorviZa.Views.Pages
                 CloudHelper.FillCloudFile(cloudFileList, GlobalCloudFileService.CloudFileItems);
             }
         }
+
+        /// <summary>
+        /// Cloud login; once it succeeds, the cloud list is fetched again as at load.
+        /// </summary>
+        private void CustomBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (new LoginWindow(Window.GetWindow(this)).ShowDialog() == true)
+            {
+                VssCloudInfo.Instance.IsLoggedIn = true;
+                Window_Loaded(sender, e);
+            }
+        }
     }
 }
