@@ -51,6 +51,9 @@ namespace LorviZa.Views.Windows
         {
             // The setting is only written on OK. Cancel leaves the service mode as it was.
             CommonGlobal.ServiceModeStatus = SMChecked.IsChecked.GetValueOrDefault();
+            // Lens transmittance is used only in service mode; saving the settings then loads the
+            // lens data (SaveAppSettings -> LoadProjectorLensTransmittance).
+            CommonGlobal.ServiceUseTransmittance = CommonGlobal.ServiceModeStatus && UTChecked.IsChecked.GetValueOrDefault();
             DialogResult = true;
             Close();
         }
@@ -85,6 +88,7 @@ namespace LorviZa.Views.Windows
         {
             Isinit = true;
             SMChecked.IsChecked = GlobalSettingModeService.Instance.GlobalSettingModes.GeneralSettingDatas.ServiceModeStatus;
+            UTChecked.IsChecked = CommonGlobal.ServiceUseTransmittance;
             Isinit = false;
         }
     }
