@@ -170,7 +170,7 @@ namespace LorviZa.IntegratedImageAdjust
                 services.AddScoped<ContentsRootPanel>();
                 services.AddScoped<ContentsProjectorDeviceAutoAdjustResultPage>();
 
-                services.AddSingleton<Views.Pages.Menu.Help.SoftwareLicensePage>();
+                services.AddTransient<Views.Pages.Menu.Help.SoftwareLicensePage>();
 
                 // Geometry
                 services.AddScoped<ModelDataLoader>();
