@@ -23,8 +23,28 @@ STUB_API void iiacamdAravisManager_Initialize(void *phCamDeviceLib, void *phArav
 {
 }
 
+STUB_API int32_t iiacamdAravisManager_GetStatus(void *phCamDeviceLib, void *phAravisManager)
+{
+    int32_t v;
+    stub_get(phAravisManager, "Status", &v, sizeof v);
+    return v;
+}
+
 STUB_API void iiacamdAravisManager_Stop(void *phCamDeviceLib, void *phAravisManager)
 {
+}
+
+STUB_API int32_t iiacamdAravisManager_GetResultNum(void *phCamDeviceLib, void *phAravisManager)
+{
+    int32_t v;
+    stub_get(phAravisManager, "ResultNum", &v, sizeof v);
+    return v;
+}
+
+STUB_API void iiacamdAravisManager_GetResult(void *phCamDeviceLib, void *phAravisManager, int32_t idx, AravisCameraInfo *pCamInfo)
+{
+    char key[96]; snprintf(key, sizeof key, "Result/%d", (int)idx);
+    stub_get(phAravisManager, key, pCamInfo, sizeof *pCamInfo);
 }
 
 STUB_API void iiacamdAravisManager_Finalize(void *phCamDeviceLib, void *phAravisManager)
@@ -41,8 +61,33 @@ STUB_API void *iiacamdCreateNikonManager(void *phCamDeviceLib)
     return stub_new(0);
 }
 
+STUB_API void iiacamdNikonCameraManager_Initialize(void *phCamDeviceLib, void *phNikonCameraManager, const char *pszName)
+{
+    stub_sets(phNikonCameraManager, "Name", pszName);
+}
+
+STUB_API int32_t iiacamdNikonCameraManager_GetStatus(void *phCamDeviceLib, void *phNikonCameraManager)
+{
+    int32_t v;
+    stub_get(phNikonCameraManager, "Status", &v, sizeof v);
+    return v;
+}
+
 STUB_API void iiacamdNikonCameraManager_Stop(void *phCamDeviceLib, void *phNikonCameraManager)
 {
+}
+
+STUB_API int32_t iiacamdNikonCameraManager_GetResultNum(void *phCamDeviceLib, void *phNikonCameraManager)
+{
+    int32_t v;
+    stub_get(phNikonCameraManager, "ResultNum", &v, sizeof v);
+    return v;
+}
+
+STUB_API void iiacamdNikonCameraManager_GetResult(void *phCamDeviceLib, void *phNikonCameraManager, int32_t idx, NikonCameraInfo *pCamInfo)
+{
+    char key[96]; snprintf(key, sizeof key, "Result/%d", (int)idx);
+    stub_get(phNikonCameraManager, key, pCamInfo, sizeof *pCamInfo);
 }
 
 STUB_API void iiacamdNikonCameraManager_Finalize(void *phCamDeviceLib, void *phNikonCameraManager)

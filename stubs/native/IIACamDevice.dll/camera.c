@@ -49,23 +49,6 @@ STUB_API void iiacamdAravisManager_Start(void *phCamDeviceLib, void *phAravisMan
     search_done(phAravisManager, &info, sizeof info);
 }
 
-STUB_API int32_t iiacamdAravisManager_GetStatus(void *phCamDeviceLib, void *phAravisManager)
-{
-    return (int32_t)stub_geti(phAravisManager, "Status");
-}
-
-STUB_API int32_t iiacamdAravisManager_GetResultNum(void *phCamDeviceLib, void *phAravisManager)
-{
-    return (int32_t)stub_geti(phAravisManager, "ResultNum");
-}
-
-STUB_API void iiacamdAravisManager_GetResult(void *phCamDeviceLib, void *phAravisManager, int32_t idx, AravisCameraInfo *pCamInfo)
-{
-    char key[32];
-    snprintf(key, sizeof key, "Result/%d", (int)idx);
-    stub_get(phAravisManager, key, pCamInfo, sizeof *pCamInfo);
-}
-
 /* The camera the manager makes keeps the information it was made with, at the camera's resolution. */
 STUB_API void *iiacamdAravisManager_CreateCamera(void *phCamDeviceLib, void *phAravisManager, AravisCameraInfo pCamInfo)
 {
@@ -95,11 +78,6 @@ STUB_API void iiacamdAravisCamera_CaptureToFile(void *phCamDeviceLib, void *phAr
     write_blank_bmp(outFilePath, info.resolution.Width, info.resolution.Height);
 }
 
-STUB_API void iiacamdNikonCameraManager_Initialize(void *phCamDeviceLib, void *phNikonCameraManager, const char *pszName)
-{
-    stub_sets(phNikonCameraManager, "Name", pszName);
-}
-
 STUB_API void iiacamdNikonCameraManager_Start(void *phCamDeviceLib, void *phNikonCameraManager, void *pUserData)
 {
     char driver[64];
@@ -115,23 +93,6 @@ STUB_API void iiacamdNikonCameraManager_Start(void *phCamDeviceLib, void *phNiko
     stub_strcpy(info.model, sizeof info.model, "D5100");
     stub_strcpy(info.serialNo, sizeof info.serialNo, "0001");
     search_done(phNikonCameraManager, &info, sizeof info);
-}
-
-STUB_API int32_t iiacamdNikonCameraManager_GetStatus(void *phCamDeviceLib, void *phNikonCameraManager)
-{
-    return (int32_t)stub_geti(phNikonCameraManager, "Status");
-}
-
-STUB_API int32_t iiacamdNikonCameraManager_GetResultNum(void *phCamDeviceLib, void *phNikonCameraManager)
-{
-    return (int32_t)stub_geti(phNikonCameraManager, "ResultNum");
-}
-
-STUB_API void iiacamdNikonCameraManager_GetResult(void *phCamDeviceLib, void *phNikonCameraManager, int32_t idx, NikonCameraInfo *pCamInfo)
-{
-    char key[32];
-    snprintf(key, sizeof key, "Result/%d", (int)idx);
-    stub_get(phNikonCameraManager, key, pCamInfo, sizeof *pCamInfo);
 }
 
 STUB_API void *iiacamdNikonCameraManager_CreateCamera(void *phCamDeviceLib, void *phNikonCameraManager, NikonCameraInfo pCamInfo)
