@@ -83,6 +83,23 @@ static inline int stubfile_write_plain_png(const char *path, int w, int h, unsig
     return rc;
 }
 
+/* Writes a 24-bit BMP of w x h pixels of one grey level. Returns 0, or -1 when the file can't be written. */
+static inline int stubfile_write_plain_bmp(const char *path, int w, int h, unsigned char level)
+{
+    FILE *f = (path && w > 0 && h > 0) ? fopen(path, "wb") : NULL;
+    if (f == NULL) return -1;
+    uint32_t row = ((uint32_t)w * 3 + 3) & ~3u, size = 54 + row * (uint32_t)h;
+    unsigned char hdr[54] = { 'B', 'M' }, *line = (unsigned char *)calloc(row, 1);
+    uint32_t fields[] = { size, 0, 54, 40, (uint32_t)w, (uint32_t)h, 1 | 24 << 16, 0, row * (uint32_t)h, 2835, 2835, 0, 0 };
+    for (int i = 0; i < 13; i++)
+        for (int b = 0; b < 4; b++) hdr[2 + i * 4 + b] = (unsigned char)(fields[i] >> (8 * b));
+    memset(line, level, (size_t)w * 3);
+    fwrite(hdr, 1, 54, f);
+    for (int y = 0; y < h; y++) fwrite(line, 1, row, f);
+    free(line);
+    return fclose(f) == 0 ? 0 : -1;
+}
+
 /* Writes a warp grid of (hor + 1) x (ver + 1) points, rows top down, as the geometry OBJ the program reads:
  * grid size, projector size, the points as v, their place in the grid as vt, and a face per cell. */
 static inline int stubfile_write_grid_obj(const char *path, const RmiaPosition2D *pts, int hor, int ver, int width, int height)
