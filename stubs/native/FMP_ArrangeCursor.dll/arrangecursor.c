@@ -7,11 +7,8 @@
 STUB_API int32_t ArrangeCursor(const char *filePath, int32_t mode, int32_t second)
 {
     fmp_geoinfo g;
-    if (fmpwork_read(filePath, &g) != 0) return -1;
-    char *path = stubfile_join(filePath, '\\', "Cursor\\cursor.json");
-    FILE *f = fopen(path, "w");
-    free(path);
-    if (f == NULL) { fmpwork_free(&g); return -1; }
+    FILE *f = fmpwork_create(filePath, "Cursor\\cursor.json", &g);
+    if (f == NULL) return -1;
     static const int corners[4] = { 0, 1, 3, 2 };
     fputs("{ \"cursor_info\": [", f);
     for (int k = 0; k < g.ncursor; k++) {

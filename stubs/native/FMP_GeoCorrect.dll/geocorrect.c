@@ -26,11 +26,8 @@ STUB_API int32_t GeoCorrect(const char *filePath, int32_t second)
 STUB_API int32_t CreateProjectorLayout(const char *pointFileDir)
 {
     fmp_geoinfo g;
-    if (fmpwork_read(pointFileDir, &g) != 0) return -1;
-    char *path = stubfile_join(pointFileDir, '\\', "pjLayout.json");
-    FILE *f = fopen(path, "w");
-    free(path);
-    if (f == NULL) { fmpwork_free(&g); return -1; }
+    FILE *f = fmpwork_create(pointFileDir, "pjLayout.json", &g);
+    if (f == NULL) return -1;
     fprintf(f, "{\n\"max_horizontal\": %d, \"max_vertical\": %d, \"n_pj\": %d", g.hor - 1, g.ver - 1, g.hor * g.ver);
     for (int i = 0; i < g.hor * g.ver; i++)
         fprintf(f, ",\n\"pj_%d\": { \"flip\": 0, \"horizontal\": %d, \"n_horizontal\": 1, \"n_vertical\": 1, \"pj\": %d, \"rotation\": 0, \"vertical\": %d }",

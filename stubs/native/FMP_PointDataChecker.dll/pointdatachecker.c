@@ -7,11 +7,8 @@
 STUB_API int32_t CheckPointData(const char *filePath)
 {
     fmp_geoinfo g;
-    if (fmpwork_read(filePath, &g) != 0) return -1;
-    char *path = stubfile_join(filePath, '\\', "checkpoint.json");
-    FILE *f = fopen(path, "w");
-    free(path);
-    if (f == NULL) { fmpwork_free(&g); return -1; }
+    FILE *f = fmpwork_create(filePath, "checkpoint.json", &g);
+    if (f == NULL) return -1;
     int found = 0;
     fputs("{ \"camera\": [", f);
     for (int c = 0; c < g.cams; c++) fprintf(f, "%s{ \"camera_id\": %d, \"is_flip\": false, \"roate\": 0 }", c ? ", " : "", c);

@@ -60,6 +60,17 @@ static inline int fmpwork_read(const char *dir, fmp_geoinfo *g)
 
 static inline void fmpwork_free(fmp_geoinfo *g) { free(g->res); free(g->cursor); }
 
+/* Reads dir's geoinfo.txt into g and opens dir\name for writing; NULL (and g freed) when either fails. */
+static inline FILE *fmpwork_create(const char *dir, const char *name, fmp_geoinfo *g)
+{
+    if (fmpwork_read(dir, g) != 0) return NULL;
+    char *path = stubfile_join(dir, '\\', name);
+    FILE *f = fopen(path, "w");
+    free(path);
+    if (f == NULL) fmpwork_free(g);
+    return f;
+}
+
 /* Layout position i (row by row) is shown by the first projector of its stack. */
 static inline int fmpwork_width(const fmp_geoinfo *g, int i) { int w = g->res[i * g->stack][0]; return w > 0 ? w : 1920; }
 static inline int fmpwork_height(const fmp_geoinfo *g, int i) { int h = g->res[i * g->stack][1]; return h > 0 ? h : 1080; }
