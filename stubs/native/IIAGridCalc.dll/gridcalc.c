@@ -153,10 +153,11 @@ static void gc_notify(gridcalc *g)
 
 static void gc_changed(gridcalc *g, int fit) { gc_compute(g, fit); gc_notify(g); }
 
-/* The control points that moves address: the operation grid, or the display (brick) grid when it is the finer. */
+/* The control points that moves address: the operation grid, or the display (brick) grid when the operation
+ * grid is a single cell, as the panels set it in brick mode. */
 static RmiaUnitSize gc_control(gridcalc *g)
 {
-    return (g->disp.HorSize * g->disp.VerSize > g->ope.HorSize * g->ope.VerSize) ? g->disp : g->ope;
+    return (g->ope.HorSize <= 1 && g->ope.VerSize <= 1) ? g->disp : g->ope;
 }
 
 /* Moves control points [verS..verE] x [horS..horE] by (dx, dy); the flags tell a point pushed past the
