@@ -377,7 +377,8 @@ namespace LorviZa.Service
 
     public enum DR_ConnectStatus
     {
-        DR_CLIENT_STS_CONNECT_OK = 0,
+        // 2 is connected, as CmsDataManager.ConnectStatusCallBack reads the status.
+        DR_CLIENT_STS_CONNECT_OK = 2,
     }
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
