@@ -627,7 +627,7 @@ namespace LorviZa.ViewModels
             var contentObj = new ContentsOutlineObject();
             // The factory creates the master-data object. The tree node takes its ID and name, and
             // the returned ID lets the caller address the new area.
-            var tempValue = LorviZa.Controller.IIAObjectFactory.Default.CreateObjectContents(contentObj, ContentsOutlineTypes.ContentArea) as ContentsOutlineObject;
+            var tempValue = LorviZa.Controller.IIAObjectFactory.Default.CreateObjectContents(contentObj, ContentsOutlineTypes.FMP) as ContentsOutlineObject;
             TreeNodeViewModel viewModels = new TreeNodeViewModel();
             viewModels.ObjectID = tempValue.ObjId;
             viewModels.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
@@ -655,7 +655,7 @@ namespace LorviZa.ViewModels
             var contentObj = new ContentsOutlineObject();
             // Same as AddContentArea, but the area is created as projector-only and gets the
             // matching node type.
-            var tempValue = LorviZa.Controller.IIAObjectFactory.Default.CreateObjectContents(contentObj, ContentsOutlineTypes.ContentAreaOnlyProjector) as ContentsOutlineObject;
+            var tempValue = LorviZa.Controller.IIAObjectFactory.Default.CreateObjectContents(contentObj, ContentsOutlineTypes.Projector) as ContentsOutlineObject;
             TreeNodeViewModel viewModels = new TreeNodeViewModel();
             viewModels.ObjectID = tempValue.ObjId;
             viewModels.ChildDevice = new ObservableCollection<TreeNodeViewModel>();

@@ -422,7 +422,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         }
         else if (objectInfo is ContentsOutlineObject contentsOutline)
         {
-            dviceNode.DeviceType = contentsOutline.ContentsOutlineTypes == ContentsOutlineTypes.ContentAreaOnlyProjector
+            dviceNode.DeviceType = contentsOutline.ContentsOutlineTypes == ContentsOutlineTypes.Projector
                 ? ObjectTypes.ContentsOutlineProjector : ObjectTypes.ContentsOutline;
             dviceNode.ChildDevice = new ObservableCollection<TreeNodeViewModel>();
             dviceNode.ShowInfoIcon = true;

@@ -1,0 +1,146 @@
+using System.Linq;
+using IIAController.Controller;
+using LorviZa.Controller;
+using LorviZa.Model;
+using LorviZa.Service;
+using Xunit;
+
+namespace LorviZa.Tests.OnSite
+{
+    /// <summary>
+    /// The on-site projector jobs, from the register dialog's calls through ProjectorController and its
+    /// sub-controllers onto the IIAPjDevice stand-in, at this machine's address.
+    /// </summary>
+    [Collection("On-site devices")]
+    public class ProjectorJobsTests
+    {
+        /// <summary>
+        /// Registers the projector a search finds, as RegisterProjectorViewModel.OnConnectClick does.
+        /// </summary>
+        internal static ProjectorController Register(out ProjectorObject projector)
+        {
+            DetectProjectorInfo unit = Assert.Single(new ProjectorScanController().SearchDevice("dispadmin", "", 1024, "127.0.0.1"));
+            var param = new ProjectorObject();
+            param.ProjectorInfo.IpAddress = unit.IpAddress;
+            projector = (ProjectorObject)IIAObjectFactory.Default.CreateObject(param, is3DObject: false);
+            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId);
+            controller.SetupPjDevice(unit.IpAddress, unit.DeviceName, 1024, "dispadmin", "", "");
+            controller.UpdateConnectStatus();
+            return controller;
+        }
+
+        [Fact]
+        public void SearchedProjector_IsRegisteredAsConnectedOnSiteDevice()
+        {
+            ProjectorController controller = Register(out ProjectorObject projector);
+
+            Assert.Equal("127.0.0.1", projector.ProjectorInfo.IpAddress);
+            Assert.Same(projector, MasterDataManager.Default.GetObject(projector.ObjId));
+            Assert.Contains(projector, MasterDataManager.Default.ProjectorList.Where(p => !p.Is3DObject));
+            Assert.Equal(IIAConnectionStatus.CONNECTED, controller.PjStatus.ConnectStatus);
+            Assert.Equal(IIAConnectionStatus.CONNECTED, controller.InputSelectController.PjServiceConnectStatus);
+        }
+
+        [Fact]
+        public void PowerShutterOsdStatusNameAndColourPattern_ReachTheProjector()
+        {
+            ProjectorController controller = Register(out _);
+
+            controller.SetPower(false);
+            controller.SetShutter(true);
+            controller.SetOsdEnable(false);
+            controller.SetStatusEnable(true);
+            controller.ShowName();
+            controller.SetTestPattern("ColorPattern");
+
+            IIAPjStatus status = controller.GetExtStatus();
+            Assert.False(status.Power);
+            Assert.True(status.Shutter);
+            Assert.False(status.OsdEnable);
+            Assert.Equal(1, controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DISPLAY STATUS MENU", "DISPLAY STATUS MENU")!.Value.valueIdx);
+            Assert.Equal(1, controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DISPLAY PROJECTOR NO", "DISPLAY PROJECTOR NO")!.Value.valueIdx);
+            Assert.Equal(1, controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "CAMERA LINK", "CAMERA LINK - DISPLAY TEST PATTERN")!.Value.valueIdx);
+        }
+
+        [Fact]
+        public void CommandLineAndInputSelection_ReachTheProjector()
+        {
+            ProjectorController controller = Register(out _);
+
+            string reply = string.Empty;
+            Assert.Equal(0, controller.CommandControlController.SendCommand("QPW", ref reply));
+            Assert.Equal("QPW", reply);
+
+            controller.InputSelectController.OnSetCommand(2);
+            int selected = -1;
+            Assert.Equal(0, controller.InputSelectController.GetInputSignalSelected(ref selected));
+            Assert.Equal(2, selected);
+        }
+
+        [Fact]
+        public void GeometryModeAndGridMove_ReachTheProjectorAndTheGrid()
+        {
+            ProjectorController controller = Register(out _);
+
+            controller.SetGeometoryMode(new IIAPjCmdValueSet { valueIdx = 3 });
+            var mode = new IIAPjCmdValueSet();
+            controller.GetGeometryMode(ref mode);
+            Assert.Equal(3, mode.valueIdx);
+            // A geometry mode other than off first puts Quad Pixel Drive to Full HD.
+            Assert.Equal((int)QPD_MODE.FULLHD, controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE")!.Value.valueIdx);
+
+            // The grid panel's move of the middle control point of a 2 x 2 grid.
+            var grid = new IIAGridCalcNative();
+            var lib = grid.InitProjectorLibrary();
+            var res = new RmiaUnitSize { HorSize = 1920, VerSize = 1080 };
+            var cells = new RmiaUnitSize { HorSize = 2, VerSize = 2 };
+            grid.GridManager_SetParam(lib, ref res, ref res, ref cells, ref cells, ref cells, 0, 0, true);
+            bool overX = false, overY = false;
+            grid.GridManager_MovePoint(lib, 1, 1, 10, -5, ref overX, ref overY);
+            var points = new RmiaPosition2D[9];
+            grid.GridManager_GetGeometryGridData(lib, points);
+            grid.FinishLibrary(lib);
+
+            Assert.Equal(970, points[4].X, 6);
+            Assert.Equal(535, points[4].Y, 6);
+            Assert.Equal(0, points[0].X, 6);
+        }
+
+        [Fact]
+        public void AdjustmentPageSettings_ReachTheProjector()
+        {
+            ProjectorController controller = Register(out _);
+
+            controller.LensController.SendLensPositionZoomCmd(420);
+            bool isOk = false;
+            Assert.Equal(420, controller.LensController.GetLensZoomCmd(ref isOk)[0]);
+
+            controller.BrightnessController.SendProjectorMaxLightOutputCmd(80);
+            Assert.Equal(80, controller.BrightnessController.GetProjectorMaxLightOutputCmd()[0]);
+
+            controller.InputSignalController.SendProjectorAspectCmd(3);
+            int aspect = -1;
+            controller.InputSignalController.GetProjectorAspectCmd(ref aspect);
+            Assert.Equal(3, aspect);
+
+            Assert.True(controller.SetUniformityFlexbleCorrection(2));
+            Assert.Equal(2, controller.GetUniformityFlexbleCorrection()!.Value.valueIdx);
+
+            var edgeBlend = new PjEdgeBlendingAdjustData
+            {
+                EbLocationL = new EdgeBlendingLocation(),
+                EbLocationT = new EdgeBlendingLocation(),
+                EbLocationR = new EdgeBlendingLocation(),
+                EbLocationB = new EdgeBlendingLocation(),
+            };
+            edgeBlend.EbLocationL.Enable = true;
+            edgeBlend.EbLocationL.Start = 10;
+            edgeBlend.EbLocationL.End = 200;
+            controller.EdgeBlendingController.SendProjectorRmiaEBBLAllManualInfoCmd(edgeBlend, 0);
+            RmiaGeoEBBLMaunalTag read = controller.EdgeBlendingController.GetProjectorRmiaGeoEBBLMaunalInfoCmd();
+            Assert.Equal(1, read.EBLocationTag.LEFT.ENABLE);
+            Assert.Equal(10, read.EBLocationTag.LEFT.START);
+            Assert.Equal(200, read.EBLocationTag.LEFT.WIDTH);
+        }
+    }
+}
