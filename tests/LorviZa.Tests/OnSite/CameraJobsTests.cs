@@ -12,7 +12,6 @@ namespace LorviZa.Tests.OnSite
     /// Registering a network camera as RegisterCameraViewModel does, then the camera page's connection and
     /// capture, onto the IIACamDevice stand-in at this machine's address.
     /// </summary>
-    [Collection("On-site devices")]
     public class CameraJobsTests
     {
         [Fact]

@@ -12,7 +12,6 @@ namespace LorviZa.Tests.OnSite
     /// Registering a media processor and an LED hub as their dialogs do, then the output and hub pages' calls,
     /// onto the IIAFmpDevice and IIALedDevice stand-ins at this machine's address.
     /// </summary>
-    [Collection("On-site devices")]
     public class ProcessorAndHubJobsTests
     {
         [Fact]

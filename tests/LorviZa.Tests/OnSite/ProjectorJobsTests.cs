@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using IIAController.Controller;
 using LorviZa.Controller;
@@ -5,13 +6,16 @@ using LorviZa.Model;
 using LorviZa.Service;
 using Xunit;
 
+// The device tests register objects in the process-wide MasterDataManager and ProjectManager, which other
+// tests also count and clear: test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LorviZa.Tests.OnSite
 {
     /// <summary>
     /// The on-site projector jobs, from the register dialog's calls through ProjectorController and its
     /// sub-controllers onto the IIAPjDevice stand-in, at this machine's address.
     /// </summary>
-    [Collection("On-site devices")]
     public class ProjectorJobsTests
     {
         /// <summary>
@@ -39,6 +43,22 @@ namespace LorviZa.Tests.OnSite
             Assert.Contains(projector, MasterDataManager.Default.ProjectorList.Where(p => !p.Is3DObject));
             Assert.Equal(IIAConnectionStatus.CONNECTED, controller.PjStatus.ConnectStatus);
             Assert.Equal(IIAConnectionStatus.CONNECTED, controller.InputSelectController.PjServiceConnectStatus);
+        }
+
+        [Fact]
+        public void DeletedProjectors_ReleaseTheirControllersOnce()
+        {
+            Register(out ProjectorObject connected);
+            var unconnected = (ProjectorObject)IIAObjectFactory.Default.CreateObject(new ProjectorObject(), is3DObject: false);
+
+            // The tree's delete: the object and its controller go; a never connected projector has no device.
+            MasterDataManager.Default.DeleteObject(connected.ObjId);
+            MasterDataManager.Default.DeleteObject(unconnected.ObjId);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            Assert.Null(MasterDataManager.Default.GetObject(connected.ObjId));
+            Assert.Null(ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, unconnected.ObjId));
         }
 
         [Fact]

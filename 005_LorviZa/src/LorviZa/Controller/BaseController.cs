@@ -106,6 +106,9 @@ namespace LorviZa.Controller
             {
                 this._cmdQueue.Clear();
             }
+            // Released once: a controller released when its object is deleted is not released
+            // again by the finalizer, after its services are gone.
+            GC.SuppressFinalize(this);
         }
 
         public static uint IpStringToUint(string ipString)
