@@ -25,7 +25,16 @@ namespace Wpf.Ui.Controls
         public NavigationStore()
         {
             AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnItemClick));
-            Loaded += (s, e) => NavigatePending();
+            Loaded += (s, e) =>
+            {
+                // As in WPF-UI, where SelectedPageIndex starts at 0, the first item's page is
+                // shown when nothing was selected before the control came up.
+                if (Current == null && Items.Count > 0)
+                {
+                    SelectedPageIndex = 0;
+                }
+                NavigatePending();
+            };
         }
 
         /// <summary>

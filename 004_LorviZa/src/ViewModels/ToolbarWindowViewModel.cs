@@ -137,6 +137,8 @@ namespace LorviZa.ViewModels
 			ShowDeviceId = string.Empty;
 			// The visibility indexes are fixed at construction.
 			showIndexs = new List<string>() { "1" };
+			// Taken here, so that a tool shortcut works before the toolbar window has loaded.
+			handleToolMsg = CommunicationMsgManager.Default.GetMessage<HandleToolMsg>();
 		}
 
 		/// <summary>
@@ -296,7 +298,6 @@ namespace LorviZa.ViewModels
 				ResizeImagePath = "pack://application:,,,/Resources/icon_tool_scale.png";
 				type = 3;
 			}
-			// handleToolMsg is set by the Loaded command; a tool change before Loaded throws here.
 			this.handleToolMsg!.ChangeControlHandleWpf(type, (v) =>
 			{
 				WeakReferenceMessenger.Default.Send<string, string>(string.Empty, MessageToken.SetIsSelectState_CallBack);
