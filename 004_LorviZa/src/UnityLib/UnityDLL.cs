@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Runtime.InteropServices;
 using LorviZa.ShareMemoryLib;
 using LorviZa.Utilities;
@@ -17,6 +16,9 @@ namespace LorviZa.UnityLib
     {
         [DllImport("UnityPlayer.dll", CharSet = CharSet.Unicode)]
         private static extern int UnityMain(IntPtr hInstance, IntPtr hPrevInstance, [MarshalAs(UnmanagedType.LPWStr)] string lpCmdLine, int nShowCmd);
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
+        private static extern IntPtr GetModuleHandle(string lpModuleName);
 
         [DllImport("user32.dll")]
         private static extern bool MoveWindow(IntPtr handle, int x, int y, int width, int height, bool redraw);
@@ -50,7 +52,8 @@ namespace LorviZa.UnityLib
         public UnityDLL(IntPtr parentHwnd)
         {
             string commandLine = $"-parentHWND {parentHwnd.ToInt64()} {ShareMemoryManager.Instance.GetLinkMsg()}";
-            IntPtr hInstance = Process.GetCurrentProcess().Handle;
+            // The player takes the module handle of the program, as WinMain's hInstance.
+            IntPtr hInstance = GetModuleHandle(null);
             int result = UnityMain(hInstance, IntPtr.Zero, commandLine, 1);
             LogUtils.Info($"UnityDLL: the 3D viewer ended ({result})");
         }

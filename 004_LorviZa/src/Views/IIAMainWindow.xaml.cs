@@ -684,6 +684,23 @@ namespace LorviZa.Views
             }
         }
 
+        /// <summary>
+        /// An item of unityCM: sends its token (Tag) with the objects of the viewer's right click,
+        /// as the menu window's items do.
+        /// </summary>
+        private void UnityMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            WeakReferenceMessenger.Default.Send<object, string>(App.GetService<MenuWindowViewModel>()?.ObjectID, (string)((FrameworkElement)sender).Tag);
+        }
+
+        /// <summary>
+        /// Delete, collect and uncollect take the objects as { true, ids }, as the menu window sends them.
+        /// </summary>
+        private void UnityMenuListItem_Click(object sender, RoutedEventArgs e)
+        {
+            WeakReferenceMessenger.Default.Send(new System.Collections.Generic.List<object> { true, App.GetService<MenuWindowViewModel>()?.ObjectID }, (string)((FrameworkElement)sender).Tag);
+        }
+
         private void save_MouseDown(object sender, MouseButtonEventArgs e)
         {
             Utilities.Utilities.SaveVSSFile(this);

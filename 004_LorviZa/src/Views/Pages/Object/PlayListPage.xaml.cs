@@ -326,6 +326,19 @@ namespace LorviZa.Views.Pages.Object
             }
         }
 
+        /// <summary>
+        /// From the 3D simulation a playlist is picked by double-clicking it: the pick goes out as
+        /// SelectPlaylistMessage, which this page (preview) and the 3D object list (shown
+        /// contents) receive.
+        /// </summary>
+        private void TreeView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (IsFrom3DSim && (sender as TreeView)?.SelectedItem is TimetableLeftPanelViewModel.ContentItemModel item && item.Children.Count > 0)
+            {
+                WeakReferenceMessenger.Default.Send(new SelectPlaylistMessage { PlaylistId = item.Id });
+            }
+        }
+
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             // The messenger registration is removed before the window closes, so a later message
