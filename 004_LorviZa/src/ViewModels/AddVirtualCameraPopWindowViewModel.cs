@@ -66,16 +66,30 @@ namespace LorviZa.ViewModels
         }
 
         /// <summary>
-        /// Adds a camera of the chosen model and lens, filled as the properties page fills it.
+        /// Adds a camera of the chosen model and lens.
         /// </summary>
         [RelayCommand]
-        private void Add()
+        protected virtual void Add()
+        {
+            CameraObject? camera = BuildCamera(DeviceName);
+            if (camera != null)
+            {
+                ObjectManager.GetInstance().AddCamera(camera);
+                OnCloseRequest();
+            }
+        }
+
+        /// <summary>
+        /// A camera of the chosen model and lens, filled as the properties page fills it; null
+        /// while none is chosen.
+        /// </summary>
+        protected CameraObject? BuildCamera(string name)
         {
             if (SelectCamera == null || SelectLens == null)
             {
-                return;
+                return null;
             }
-            var camera = new CameraObject { Is3DObject = true, ObjName = DeviceName };
+            var camera = new CameraObject { Is3DObject = true, ObjName = name };
             camera.CameraInfo.ModelName = SelectCamera.Name;
             camera.CameraInfo.DeviceType = SelectCamera.CameraTypes;
             camera.CameraInfo.LensName = SelectLens.LensName;
@@ -92,8 +106,7 @@ namespace LorviZa.ViewModels
             camera.CameraInfo.FishEye = SelectLens.FishEye;
             camera.SettingInfo.ResolutionWidth = (int)SelectCamera.PixelCountX;
             camera.SettingInfo.ResolutionHeight = (int)SelectCamera.PixelCountY;
-            ObjectManager.GetInstance().AddCamera(camera);
-            OnCloseRequest();
+            return camera;
         }
 
         [RelayCommand]

@@ -387,7 +387,7 @@ namespace LorviZa.ViewModels
                 return;
             }
             var wind = (System.Windows.Window)App.GetService<INavigationWindow>();
-            var viewModel = new AddAndLinkVirtualCameraPopWindow()
+            var viewModel = new AddAndLinkVirtualCameraPopWindow(this.ObjectId)
             {
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
                 Owner = wind

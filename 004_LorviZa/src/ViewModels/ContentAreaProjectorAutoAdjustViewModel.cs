@@ -483,7 +483,7 @@ namespace LorviZa.ViewModels
 
             Window window = (Window)App.GetService<Wpf.Ui.Mvvm.Contracts.INavigationWindow>();
 
-            var dlg = new Views.Windows.AddAndLinkVirtualCameraPopWindow()
+            var dlg = new Views.Windows.AddAndLinkVirtualCameraPopWindow(ObjectId)
             {
                 WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner,
                 Owner = window,

@@ -1956,19 +1956,19 @@ namespace LorviZa.ViewModels.Common
         /// <summary>
         /// Add Vivirtual Camera method
         /// </summary>
-        public void AddCamera(CameraObject cameraObject = null)
+        public CameraObject AddCamera(CameraObject cameraObject = null)
         {
             if (MasterDataManager.Default.GetObjectNum(ObjectTypes.Camera) >= GlobalSettingModeService.Instance.globalObjNumMode.Camera_Num)
             {
                 MessageBoxWindow.ShowWarningDialog(null, ErrorCode.S_MaximumNumErrorCode);
-                return;
+                return null;
             }
             var objCamera = new CameraObject();
             var camera = IIAObjectFactory.Default.CreateObject(objCamera) as CameraObject;
 
             if (camera == null)
             {
-                return;
+                return null;
             }
             if (cameraObject != null)
             {
@@ -2005,6 +2005,7 @@ namespace LorviZa.ViewModels.Common
                     WeakReferenceMessenger.Default.Send<DeviceTreeUpdateMessage, string>(message, MessageToken.DeviceTreeUpadate);
                 }
             });
+            return camera;
         }
 
         /// <summary>
