@@ -7,6 +7,7 @@ namespace LorviZa.Tests.Controllers
     /// <summary>
     /// The object store keeps the devices of a project by id and lists them by kind.
     /// </summary>
+    [Collection("Object store")]
     public class MasterDataManagerTests
     {
         [Fact]

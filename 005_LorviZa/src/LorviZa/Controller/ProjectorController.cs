@@ -1544,8 +1544,11 @@ namespace LorviZa.Controller
             this._warpController.Release();
             this._inputSignalController.Release();
             // The device is released after the cleanup commands, and the service is disposed last,
-            // after its device has been freed.
-            _pjService.ReleasePjDevice(iiaPjDevice);
+            // after its device has been freed. A virtual projector has no device to release.
+            if (iiaPjDevice != null)
+            {
+                _pjService.ReleasePjDevice(iiaPjDevice);
+            }
             _pjService.Dispose();
             _pjVirtualService.ReleasePjDevice(iiaPjVirtualDevice);
         }
