@@ -109,6 +109,10 @@ namespace IIAWebApi.Constant
 		/// </summary>
 		public Task TaskObject { get; set; }
         public AutoGeoEdgeblendingController Controller { get; set; }
+        /// <summary>
+        /// What the task found (per-device results), read back by its status route.
+        /// </summary>
+        public object Results { get; set; }
 	}
     public class AppSettings
     {

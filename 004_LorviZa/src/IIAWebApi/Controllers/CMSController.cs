@@ -37,6 +37,11 @@ public class CMSController : BaseController
     private readonly IProjectService _project;
     private readonly IUserContextProxy _userContextProxy;
 
+    /// <summary>
+    /// The local preview the API started (one at a time, as the program's preview window).
+    /// </summary>
+    private static LorviZa.Views.Windows.PlayListPreViewWindow? localPreview;
+
     public CMSController(IHelper helper, ICMSSerivce service, IConfiguration config, IMediaProcService mediaProcService, IDigestAuthHelper digestAuthHelper, IProjectService project, IUserContextProxy userContextProxy)
     {
         _helper = helper;
@@ -381,7 +386,28 @@ public class CMSController : BaseController
     [HttpPost("playlists/{playlist_id}/preview/local/start")]
     public async Task<IActionResult> StartPlayListPreview(string playlist_id, string aspectRatio)
     {
-        return StatusCodeExtend(200, "start ok");
+        if (!CmsDataManager.Default.PlayListList.Any(mm => mm.ContentsId == playlist_id))
+        {
+            return StatusCodeExtend(400, "play list is not found.");
+        }
+        // The preview window of the program plays the playlist on this machine's screen; its
+        // Loaded handler opens the player, so Play is queued behind it.
+        var dispatcher = System.Windows.Application.Current.Dispatcher;
+        var window = dispatcher.Invoke(() =>
+        {
+            localPreview?.Close();
+            var preview = new LorviZa.Views.Windows.PlayListPreViewWindow(playlist_id);
+            preview.Closed += (s, e) => { if (localPreview == preview) localPreview = null; };
+            localPreview = preview;
+            preview.Show();
+            return preview;
+        });
+        bool playing = dispatcher.Invoke(() =>
+        {
+            window.Play();
+            return window.IsPlaying;
+        }, System.Windows.Threading.DispatcherPriority.Background);
+        return playing ? StatusCodeExtend(200, "start ok") : StatusCodeExtend(500, "start error");
     }
 
     /// <summary>
@@ -392,6 +418,13 @@ public class CMSController : BaseController
     [HttpPost("playlists/{playlist_id}/preview/local/stop")]
     public async Task<IActionResult> StopPlayListPreview(string playlist_id)
     {
+        var preview = localPreview;
+        if (preview == null || preview.PlayListId != playlist_id)
+        {
+            return StatusCodeExtend(400, "play list is not previewed.");
+        }
+        // Closing the window stops and releases its player.
+        System.Windows.Application.Current.Dispatcher.Invoke(() => preview.Close());
         return StatusCodeExtend(200, "stop ok");
     }
 
@@ -411,9 +444,9 @@ public class CMSController : BaseController
                     currentGroup = group;
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -571,9 +604,9 @@ public class CMSController : BaseController
                 {
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -631,9 +664,9 @@ public class CMSController : BaseController
                 {
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -685,9 +718,9 @@ public class CMSController : BaseController
                 {
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -741,9 +774,9 @@ public class CMSController : BaseController
                 {
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -798,9 +831,9 @@ public class CMSController : BaseController
                 {
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -853,9 +886,9 @@ public class CMSController : BaseController
                 {
                     currentFmp = group.FmpList.
                         FirstOrDefault(mm => mm.ObjId == media_processor_id);
-                    if (currentFmp == null)
+                    bFind = currentFmp != null;
+                    if (bFind)
                     {
-                        bFind = false;
                         break;
                     }
                 }
@@ -902,7 +935,13 @@ public class CMSController : BaseController
     [HttpGet("playlists/preview/status")]
     public async Task<IActionResult> PlayListStatus()
     {
-        return StatusCodeExtend(200, "");
+        var preview = localPreview;
+        if (preview == null)
+        {
+            return StatusCodeExtend(200, "stopped");
+        }
+        bool playing = System.Windows.Application.Current.Dispatcher.Invoke(() => preview.IsPlaying);
+        return StatusCodeExtend(200, playing ? "playing" : "paused", preview.PlayListId);
     }
 
     #endregion

@@ -943,9 +943,9 @@ namespace IIAWebApi.Controllers
         /// <param name="data"></param>
         /// <returns></returns>
         [HttpPost("content-areas/{contentAreaId}/auto-adjustments/exposure")]
-        public async Task<IActionResult> CreateAutoAdjustment([FromBody] AutoAdjustmentViewModel data)
+        public async Task<IActionResult> CreateAutoAdjustment(string contentAreaId, [FromBody] AutoAdjustmentViewModel data)
         {
-            var result = await _geoService.CreateAutoAdjustment(data);
+            var result = await _geoService.CreateAutoAdjustment(contentAreaId, data, contents => PreProcess(contents, OperationType.ExposureAdjust));
             return StatusCodeExtend((int)result.State, result.Message, result.Data);
         }
 
@@ -954,9 +954,9 @@ namespace IIAWebApi.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet("auto-adjustments/exposure/{taskId}")]
-        public async Task<IActionResult> GetExposureTask()
+        public async Task<IActionResult> GetExposureTask(string taskId)
         {
-            var result = await _geoService.GetExposureTask();
+            var result = await _geoService.GetExposureTask(taskId);
             return StatusCodeExtend((int)result.State, result.Message, result.Data);
         }
 
@@ -1140,6 +1140,9 @@ namespace IIAWebApi.Controllers
             var contents = MasterDataManager.Default.GetObject(contentAreaId) as ContentsOutlineObject;
             if (contents != null)
             {
+                // The status route reads this task and the per-projector results kept on it.
+                var vssTask = new Constant.VssTask { TaskType = Constant.VssTaskType.AutoZoomShift, TaskId = contentAreaId, Status = Constant.VssTaskStatus.Start };
+                Constant.APIManager.AddTask(vssTask);
                 var autoGeo = new AutoGeoEdgeblendingController();
                 IIAAutoScreenProject screenProject = autoGeo.CreateIIAAutoScreenProjectColorMatching(contents);
                 RmiaAutoZoomShiftInfo[] zoomShiftInfos = new RmiaAutoZoomShiftInfo[contents.PjLayoutInfo.PjLayoutList.SelectMany(n => n.DevicseID).Count()];
@@ -1219,6 +1222,8 @@ namespace IIAWebApi.Controllers
                         status = StatusCodes.Status400BadRequest;
                     }
                 }
+                vssTask.Results = adjustResults.ToList();
+                vssTask.Status = status == StatusCodes.Status200OK ? Constant.VssTaskStatus.Success : Constant.VssTaskStatus.Fail;
             }
 
             return StatusCodeExtend(status, "");
@@ -1229,10 +1234,16 @@ namespace IIAWebApi.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet("auto-adjustments/auto-zoom-shift/{taskId}")]
-        public async Task<IActionResult> GetAutoZoomShift()
+        public async Task<IActionResult> GetAutoZoomShift(string taskId)
         {
-            var result = await _geoService.GetFeatureDetection();
-            return StatusCodeExtend((int)result.State, result.Message, result.Data);
+            Constant.VssTask vssTask = Constant.APIManager.GetTask(taskId, Constant.VssTaskType.AutoZoomShift);
+            if (vssTask == null)
+            {
+                return StatusCodeExtend(StatusCodes.Status500InternalServerError, "");
+            }
+            string taskStatus = vssTask.Status == Constant.VssTaskStatus.Success ? "Completed"
+                : vssTask.Status == Constant.VssTaskStatus.Start ? "InProgress" : "Error";
+            return StatusCodeExtend(StatusCodes.Status200OK, taskStatus, vssTask.Results as List<AZSAutoLensAdjustResult> ?? new List<AZSAutoLensAdjustResult>());
         }
 
         /// <summary>
@@ -1830,9 +1841,9 @@ namespace IIAWebApi.Controllers
         /// <param name="request">The request.</param>
         /// <returns></returns>
         [HttpPut("{contentAreaId}/adjustment-results/save")]
-        public async Task<IActionResult> SaveAdjustmentResults([FromBody] ViewModel.AdjustmentSaveRequest request)
+        public async Task<IActionResult> SaveAdjustmentResults(string contentAreaId, [FromBody] ViewModel.AdjustmentSaveRequest request)
         {
-            var result = await _geoService.SaveAdjustmentResults(request);
+            var result = await _geoService.SaveAdjustmentResults(contentAreaId, request);
             return StatusCodeExtend((int)result.State, result.Message, result.Data);
         }
 

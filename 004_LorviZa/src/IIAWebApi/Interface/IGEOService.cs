@@ -37,11 +37,14 @@ namespace IIAWebApi.Interface
 
         Task<ResultModel<ContentAreaDetailViewModel>> ConnectCameraLayout(string contentAreaId, CameraDevicesViewModel data);
 
-        Task<ResultModel<ContentsOutlineObject>> CreateAutoAdjustment(AutoAdjustmentViewModel data);
+        /// <summary>
+        /// Starts the exposure task of a content area; prepare sets its projectors up first.
+        /// </summary>
+        Task<ResultModel<ExposureTask>> CreateAutoAdjustment(string contentAreaId, AutoAdjustmentViewModel data, System.Action<ContentsOutlineObject> prepare);
 
         Task<ResultModel<ContentsOutlineObject>> CreateFeatureDetection(CameraDetectionConfig data);
 
-        Task<ResultModel<ExposureTask>> GetExposureTask();
+        Task<ResultModel<ExposureTask>> GetExposureTask(string taskId);
 
         /// <summary>
         /// Returns the exposure task, so callers poll GetExposureTask for its progress.
@@ -52,6 +55,6 @@ namespace IIAWebApi.Interface
 
         Task<ResultModel<AdjustmentsTaskRunStatus>> GetAdjustments();
 
-        Task<ResultModel<AdjustmentSaveResponse>> SaveAdjustmentResults(AdjustmentSaveRequest request);
+        Task<ResultModel<AdjustmentSaveResponse>> SaveAdjustmentResults(string contentAreaId, AdjustmentSaveRequest request);
     }
 }

@@ -1193,20 +1193,83 @@ namespace IIAWebApi.Service
 
         }
 
-        public async Task<ResultModel<ContentsOutlineObject>> CreateAutoAdjustment(AutoAdjustmentViewModel data)
-        {
-            ResultModel<ContentsOutlineObject> result = new ResultModel<ContentsOutlineObject>();
-            var request = new ContentAreaBaseViewModel();
-            return result;
-
-        }
-
-        public async Task<ResultModel<ExposureTask>> GetExposureTask()
+        public async Task<ResultModel<ExposureTask>> CreateAutoAdjustment(string contentAreaId, AutoAdjustmentViewModel data, Action<LorviZa.Model.ContentsOutlineObject> prepare)
         {
             var result = new ResultModel<ExposureTask>();
-            var request = new ContentAreaBaseViewModel();
-            return result;
+            var contents = IIAController.Controller.MasterDataManager.Default.GetObject(contentAreaId) as LorviZa.Model.ContentsOutlineObject;
+            if (contents == null || contents.CamLayoutInfo.CamLayoutList.Count == 0)
+            {
+                result.State = CustomizedStatusCode.InternalServerError;
+                result.Message = "ContentArea は存在しません";
+                return result;
+            }
+            var running = APIManager.GetTask(contentAreaId, VssTaskType.Exposure);
+            if (running != null && running.Status == VssTaskStatus.Start)
+            {
+                result.Data = ToExposureTask(running);
+                return result;
+            }
 
+            var vssTask = new VssTask { TaskType = VssTaskType.Exposure, TaskId = contentAreaId, Status = VssTaskStatus.Start };
+            var results = new List<ExposureCameraResult>();
+            vssTask.Results = results;
+            APIManager.AddTask(vssTask);
+            // As the program's exposure page: projectors set up, OSD off, then each camera's
+            // colour exposure through its controller; the result text is kept on the layout.
+            vssTask.TaskObject = Task.Run(() =>
+            {
+                try
+                {
+                    prepare(contents);
+                    AutoAdjustHelp.SetContentAreaProjectorOSD2Off(contents);
+                    foreach (var camLayout in contents.CamLayoutInfo.CamLayoutList)
+                    {
+                        if (!string.IsNullOrEmpty(data?.CameraId) && camLayout.CameraID != data.CameraId)
+                        {
+                            continue;
+                        }
+                        var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camLayout.CameraID);
+                        int errorCode = controller.ExecuteAutoExposureColorOnsite(camLayout.CameraID, LorviZa.Model.ExposureType.NORMAL);
+                        camLayout.ExposureResults = errorCode == 0 ? "" : errorCode.ToString();
+                        camLayout.IsExposureGridDone = true;
+                        var camera = IIAController.Controller.MasterDataManager.Default.GetObject(camLayout.CameraID) as CameraObject;
+                        results.Add(new ExposureCameraResult { CameraId = camLayout.CameraID, CameraName = camera?.ObjName ?? "", ErrorCode = errorCode });
+                    }
+                    vssTask.Status = results.Count > 0 && results.All(r => r.ErrorCode == 0) ? VssTaskStatus.Success : VssTaskStatus.Fail;
+                }
+                catch (Exception ex)
+                {
+                    LogUtils.Error(ex);
+                    vssTask.Status = VssTaskStatus.Fail;
+                }
+            });
+            result.Data = ToExposureTask(vssTask);
+            return result;
+        }
+
+        public async Task<ResultModel<ExposureTask>> GetExposureTask(string taskId)
+        {
+            var result = new ResultModel<ExposureTask>();
+            var vssTask = APIManager.GetTask(taskId, VssTaskType.Exposure);
+            if (vssTask == null)
+            {
+                result.State = CustomizedStatusCode.InternalServerError;
+                result.Message = "task not found";
+                return result;
+            }
+            result.Data = ToExposureTask(vssTask);
+            return result;
+        }
+
+        private static ExposureTask ToExposureTask(VssTask vssTask)
+        {
+            return new ExposureTask
+            {
+                TaskId = vssTask.TaskId,
+                Status = vssTask.Status == VssTaskStatus.Start ? ExposureTaskStatus.InProgress
+                    : vssTask.Status == VssTaskStatus.Success ? ExposureTaskStatus.Completed : ExposureTaskStatus.Failed,
+                Results = ((List<ExposureCameraResult>)vssTask.Results).ToList(),
+            };
         }
 
 
@@ -1242,9 +1305,20 @@ namespace IIAWebApi.Service
         }
 
 
-        public async Task<ResultModel<AdjustmentSaveResponse>> SaveAdjustmentResults(AdjustmentSaveRequest request)
+        public async Task<ResultModel<AdjustmentSaveResponse>> SaveAdjustmentResults(string contentAreaId, AdjustmentSaveRequest request)
         {
             ResultModel<AdjustmentSaveResponse> result = new ResultModel<AdjustmentSaveResponse>();
+            if (!(IIAController.Controller.MasterDataManager.Default.GetObject(contentAreaId) is LorviZa.Model.ContentsOutlineObject))
+            {
+                result.State = CustomizedStatusCode.InternalServerError;
+                result.Message = "ContentArea は存在しません";
+                return result;
+            }
+            // The detect grids and the auto-adjustment history go to the area's final data, as
+            // the program saves them with the project.
+            bool saved = ProjectFileUtils.SaveAutoAdjustFile(contentAreaId) == 0;
+            result.State = saved ? CustomizedStatusCode.Ok : CustomizedStatusCode.InternalServerError;
+            result.Data = new AdjustmentSaveResponse { ContentAreaId = contentAreaId, Saved = saved };
             return result;
         }
         #endregion

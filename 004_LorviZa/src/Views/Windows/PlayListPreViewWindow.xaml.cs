@@ -161,6 +161,23 @@ namespace LorviZa.Views.Windows
             playerSlider.Value = currentTime / playListContents.DurationD * 100;
         }
 
+        /// <summary>
+        /// The playlist shown and whether it plays: the web API's local preview reports both.
+        /// </summary>
+        public string PlayListId => PlayListContentId;
+        public bool IsPlaying => isPlaying;
+
+        /// <summary>
+        /// Plays from the web API as the play button does; only a paused or stopped player starts.
+        /// </summary>
+        public void Play()
+        {
+            if (!isPlaying && iIATimelinePlayer != null)
+            {
+                PlayOrPause_Click(btnPlayOrStop, null);
+            }
+        }
+
         private void PlayOrPause_Click(object sender, RoutedEventArgs e)
         {
             // The button icon doubles as the play state: Play24 means paused or stopped.
