@@ -65,6 +65,11 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     this.IsSelectedItemChanged = true;
                     SetProperty(ref _selectedItem, value);
                     this.IsSelectedItemChanged = false;
+                    // The view section shows the playlist selected here.
+                    if (value != null)
+                    {
+                        WeakReferenceMessenger.Default.Send(value, MessageToken.ChangeSelectedPlaylist);
+                    }
                 }
             }
         }

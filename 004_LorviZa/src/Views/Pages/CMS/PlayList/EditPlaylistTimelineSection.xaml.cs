@@ -40,6 +40,15 @@ namespace LorviZa.Views.Pages.CMS.PlayList
         }
 
         /// <summary>
+        /// The resolution box follows the selected playlist; a change, whether chosen or brought by
+        /// a newly selected playlist, goes to the view model's SelectionChanged.
+        /// </summary>
+        private void cmbResolution_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.SelectionChangedCommand.Execute(sender);
+        }
+
+        /// <summary>
         /// The timeline is always cleared first, so with no selection it stays empty rather than
         /// showing stale items.
         /// </summary>
