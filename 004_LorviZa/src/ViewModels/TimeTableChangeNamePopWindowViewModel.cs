@@ -1,7 +1,10 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using System;
 using LorviZa.Model;
+using LorviZa.Utilities;
+using LorviZa.ViewModels.Messager;
 
 namespace LorviZa.ViewModels
 {
@@ -15,9 +18,18 @@ namespace LorviZa.ViewModels
         /// </summary>
         public TimeTableContents TimeTable { get; }
 
+        /// <summary>
+        /// The new name, starting as the current one.
+        /// </summary>
+        [ObservableProperty]
+        private string _name;
+
+        public int InputMaxLength => Utilities.Utilities.InputMaxLength;
+
         public TimeTableChangeNamePopWindowViewModel(TimeTableContents timeTable)
         {
             TimeTable = timeTable;
+            _name = timeTable.ContentsName;
         }
 
         /// <summary>
@@ -33,6 +45,30 @@ namespace LorviZa.ViewModels
         [RelayCommand]
         private void Close()
         {
+            OnCloseRequest();
+        }
+
+        /// <summary>
+        /// Sends the timetable's new name, with its tag colour, to the timetable sections; the
+        /// section of this timetable writes it to the CMS data and its header.
+        /// </summary>
+        [RelayCommand]
+        private void Rename()
+        {
+            if (!AddTimeTablePopWindowViewModel.IsNameAccepted(Name))
+            {
+                return;
+            }
+            var updated = new TimeTableContents
+            {
+                ContentsId = TimeTable.ContentsId,
+                ContentsName = Name.Trim(),
+                TagColorA = TimeTable.TagColorA,
+                TagColorR = TimeTable.TagColorR,
+                TagColorG = TimeTable.TagColorG,
+                TagColorB = TimeTable.TagColorB,
+            };
+            WeakReferenceMessenger.Default.Send(new TransferValueMessage<TimeTableContents>(updated), MessageToken.TimeTableInfoUpdated);
             OnCloseRequest();
         }
     }

@@ -212,6 +212,9 @@ namespace LorviZa.ViewModels.CMS.Schedule
                     IsSat = true;
                     IsSun = true;
                 }
+
+                // The month and week pages drop the day clicked under the previous mode.
+                WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.SetSelectMode);
             }
         }
 

@@ -20,5 +20,13 @@ namespace LorviZa.Views.Pages.CMS.Schedule
             DataContext = _viewModel;
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A date picked in the calendar box moves the month or week shown.
+        /// </summary>
+        private void calendar_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
+        {
+            _viewModel.SelectedDateChangedCommand.Execute(_viewModel.CalendarDate);
+        }
     }
 }

@@ -37,6 +37,39 @@ namespace LorviZa.Views.Pages.CMS.Schedule
             this.datePicker1.SelectedDateFormat = DatePickerFormat.Short;
             this.datePicker2.SelectedDateFormat = DatePickerFormat.Short;
             this.datePicker3.SelectedDateFormat = DatePickerFormat.Short;
+
+            // The repeat button shows the other mode of SelectedMode, which the one-day button binds.
+            _viewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(CalendarPropertySectionViewModel.SelectedMode))
+                {
+                    RepeatDate.IsChecked = !_viewModel.SelectedMode;
+                }
+            };
+        }
+
+        /// <summary>
+        /// The mode buttons, date pickers and timetable box hand their event to the view model's
+        /// commands, which read the button's name or the selection's added and removed items.
+        /// </summary>
+        private void Mode_Checked(object sender, RoutedEventArgs e) => Run(_viewModel.RadioButtonCheckedCommand, e);
+
+        private void datePicker1_SelectedDateChanged(object sender, SelectionChangedEventArgs e) => Run(_viewModel.StartDateTimeChangeCommand, e);
+
+        private void datePicker2_SelectedDateChanged(object sender, SelectionChangedEventArgs e) => Run(_viewModel.StartTimeChangeCommand, e);
+
+        private void datePicker3_SelectedDateChanged(object sender, SelectionChangedEventArgs e) => Run(_viewModel.EndTimeChangeCommand, e);
+
+        private void cmbTimeTable_DropDownOpened(object sender, EventArgs e) => Run(_viewModel.OpenDropDownCommand, e);
+
+        private void cmbTimeTable_SelectionChanged(object sender, SelectionChangedEventArgs e) => Run(_viewModel.SpecifyRepeatedlyChangeCommand, e);
+
+        private static void Run(System.Windows.Input.ICommand command, object args)
+        {
+            if (command.CanExecute(args))
+            {
+                command.Execute(args);
+            }
         }
 
         /// <summary>

@@ -32,6 +32,15 @@ namespace LorviZa.Views.Pages.CMS.Schedule
         /// Each hour uses four rows: a full line, the label, a dashed half-hour line and a spacer.
         /// That makes 96 rows plus one closing row (97).
         /// </summary>
+        /// <summary>
+        /// A press, leave and release on a day header reach the view model as its day commands.
+        /// </summary>
+        private void DayItem_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) => ((CalendarWeekPageViewModel)DataContext).DayItemMouseDownCommand.Execute(((FrameworkElement)sender).DataContext);
+
+        private void DayItem_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e) => ((CalendarWeekPageViewModel)DataContext).DayItemMouseLeaveCommand.Execute(((FrameworkElement)sender).DataContext);
+
+        private void DayItem_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e) => ((CalendarWeekPageViewModel)DataContext).DayItemMouseUpCommand.Execute(((FrameworkElement)sender).DataContext);
+
         void InitTimeGrid()
         {
             // Set the number of Rows in the Grid.

@@ -1,8 +1,10 @@
+using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.DwayneNeed.Extensions;
 using LorviZa.Controller;
 using LorviZa.IntegratedImageAdjust;
 using LorviZa.Utilities;
 using LorviZa.ViewModels.CMS;
+using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Windows;
 using System;
 using System.Linq;
@@ -42,6 +44,8 @@ namespace LorviZa.Views.Pages.CMS.Schedule
             DataContext = ViewModel;
             InitializeComponent();
             content.Width = 384;
+            // Playlists added, renamed or replaced on the playlist page are shown here again.
+            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.RefreshPlayList, (o, m) => ViewModel.LoadPlaylists());
         }
 
         private void btnCollapsed_Click(object sender, RoutedEventArgs e)
