@@ -3,20 +3,10 @@
 // API sends in tables, one per resource path, and answers create/update/delete/select on them; with
 // --data <file> the tables are loaded from and saved to that JSON file.
 //   dotnet run --project stubs/DbRestService -- --urls http://127.0.0.1:5180 [--data db.json]
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
 
 var builder = WebApplication.CreateBuilder(args);
-if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-{
-    builder.WebHost.UseUrls("http://127.0.0.1:5180");
-}
+builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5180");
 var app = builder.Build();
 var store = new Store(builder.Configuration["data"]);
 

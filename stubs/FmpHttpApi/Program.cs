@@ -3,21 +3,12 @@
 // answers {"status":"success"} and keeps the playlist name, loop and play state it was given. The web API
 // calls "http://<FMP IP>/ext/...", so it listens on port 80 of the address the FMP is registered with.
 //   dotnet run --project stubs/FmpHttpApi -- --urls http://127.0.0.1:80 [--user U --password P]
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
 
 var builder = WebApplication.CreateBuilder(args);
-if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-{
-    builder.WebHost.UseUrls("http://127.0.0.1:80");
-}
+builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:80");
 var app = builder.Build();
 string user = builder.Configuration["user"];
 string password = builder.Configuration["password"];

@@ -3,21 +3,12 @@
 // /EWS/AwsWebService.svc/MMCS_EWS/). Start checks the user and the upper-case SHA-256 of the password
 // (--user/--password) and opens a session; the devices it reports are the addresses given with --devices.
 //   dotnet run --project stubs/MmcsService -- --urls http://127.0.0.1:5190 --user U --password P --devices 127.0.0.1,127.0.0.2
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
 
 var builder = WebApplication.CreateBuilder(args);
-if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-{
-    builder.WebHost.UseUrls("http://127.0.0.1:5190");
-}
+builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5190");
 var app = builder.Build();
 string user = builder.Configuration["user"] ?? "";
 string passwordHash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(builder.Configuration["password"] ?? "")));
