@@ -1233,7 +1233,10 @@ namespace IIAWebApi.Service
                         camLayout.ExposureResults = errorCode == 0 ? "" : errorCode.ToString();
                         camLayout.IsExposureGridDone = true;
                         var camera = IIAController.Controller.MasterDataManager.Default.GetObject(camLayout.CameraID) as CameraObject;
-                        results.Add(new ExposureCameraResult { CameraId = camLayout.CameraID, CameraName = camera?.ObjName ?? "", ErrorCode = errorCode });
+                        lock (results)
+                        {
+                            results.Add(new ExposureCameraResult { CameraId = camLayout.CameraID, CameraName = camera?.ObjName ?? "", ErrorCode = errorCode });
+                        }
                     }
                     vssTask.Status = results.Count > 0 && results.All(r => r.ErrorCode == 0) ? VssTaskStatus.Success : VssTaskStatus.Fail;
                 }
@@ -1263,13 +1266,17 @@ namespace IIAWebApi.Service
 
         private static ExposureTask ToExposureTask(VssTask vssTask)
         {
-            return new ExposureTask
+            var results = (List<ExposureCameraResult>)vssTask.Results;
+            lock (results)
             {
-                TaskId = vssTask.TaskId,
-                Status = vssTask.Status == VssTaskStatus.Start ? ExposureTaskStatus.InProgress
-                    : vssTask.Status == VssTaskStatus.Success ? ExposureTaskStatus.Completed : ExposureTaskStatus.Failed,
-                Results = ((List<ExposureCameraResult>)vssTask.Results).ToList(),
-            };
+                return new ExposureTask
+                {
+                    TaskId = vssTask.TaskId,
+                    Status = vssTask.Status == VssTaskStatus.Start ? ExposureTaskStatus.InProgress
+                        : vssTask.Status == VssTaskStatus.Success ? ExposureTaskStatus.Completed : ExposureTaskStatus.Failed,
+                    Results = results.ToList(),
+                };
+            }
         }
 
 
