@@ -2,11 +2,11 @@
 // (UriConstant.Initialize; Helper.CreateToDB/UpdateToDB/DeleteToDB/SelectToDB). It keeps the records the
 // API sends in tables, one per resource path, and answers create/update/delete/select on them; with
 // --data <file> the tables are loaded from and saved to that JSON file.
-//   dotnet run --project stubs/DbRestService -- --urls http://127.0.0.1:5180 [--data db.json]
+//   dotnet run --project stubs/DbRestService -- --urls http://127.0.0.1:5081 [--data db.json]
 using System.Text.Json.Nodes;
 
 var builder = WebApplication.CreateBuilder(args);
-builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5180");
+builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5081");
 var app = builder.Build();
 var store = new Store(builder.Configuration["data"]);
 

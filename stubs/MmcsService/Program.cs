@@ -2,13 +2,13 @@
 // AppConstants.MMCSUri (MMCSService: Start, GetDeviceIdList, GetDeviceDetail, End under
 // /EWS/AwsWebService.svc/MMCS_EWS/). Start checks the user and the upper-case SHA-256 of the password
 // (--user/--password) and opens a session; the devices it reports are the addresses given with --devices.
-//   dotnet run --project stubs/MmcsService -- --urls http://127.0.0.1:5190 --user U --password P --devices 127.0.0.1,127.0.0.2
+//   dotnet run --project stubs/MmcsService -- --urls http://127.0.0.1:5082 --user user --password password --devices 127.0.0.2
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 
 var builder = WebApplication.CreateBuilder(args);
-builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5190");
+builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5082");
 var app = builder.Build();
 string user = builder.Configuration["user"] ?? "";
 string passwordHash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(builder.Configuration["password"] ?? "")));
