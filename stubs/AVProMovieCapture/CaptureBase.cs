@@ -1,7 +1,8 @@
 // Stand-in for the AVPro Movie Capture plugin's runtime API (RenderHeads.Media.AVProMovieCapture):
 // CaptureBase with the settings, events and statistics that 002 and IIAVideoCapture use, and the
-// types it names. There is no encoder here: a capture counts the frames a host reports with
-// CaptureFrame, and when it stops it reports that no file was written (CompletionStatus.Failed).
+// types it names. There is no encoder here: a capture counts one frame each frame (LateUpdate),
+// and when it stops it reports success once the frame limit was reached, failure when stopped
+// before (no file is written either way).
 using System;
 using UnityEngine;
 
@@ -91,25 +92,28 @@ namespace RenderHeads.Media.AVProMovieCapture
             return true;
         }
 
-        /// <summary>Counts one captured frame (the host calls this in place of the render loop); stops on the frame limit.</summary>
-        public void CaptureFrame()
+        /// <summary>Counts one captured frame at the end of each frame, in place of the render loop; stops on the frame limit.</summary>
+        private void LateUpdate()
         {
             if (!m_Capturing) return;
             CaptureStats.FramesTotal++;
             CaptureStats.NumEncodedFrames++;
             CaptureStats.FPS = FrameRate;
             CaptureStats.TotalEncodedSeconds = (uint)(CaptureStats.NumEncodedFrames / Math.Max(1f, FrameRate));
-            if (StopMode == StopMode.FramesEncoded && StopAfterFramesElapsed > 0 && CaptureStats.NumEncodedFrames >= StopAfterFramesElapsed) StopCapture();
+            if (FrameLimitReached) StopCapture();
         }
 
-        /// <summary>Share of the frame limit captured so far, in percent.</summary>
-        public float GetProgress() => StopMode == StopMode.FramesEncoded && StopAfterFramesElapsed > 0 ? 100f * CaptureStats.NumEncodedFrames / StopAfterFramesElapsed : 0f;
+        private bool FrameLimitReached => StopMode == StopMode.FramesEncoded && StopAfterFramesElapsed > 0 && CaptureStats.NumEncodedFrames >= StopAfterFramesElapsed;
+
+        /// <summary>Share of the frame limit captured so far, from 0 to 1.</summary>
+        public float GetProgress() => StopMode == StopMode.FramesEncoded && StopAfterFramesElapsed > 0 ? (float)CaptureStats.NumEncodedFrames / StopAfterFramesElapsed : 0f;
 
         public void StopCapture(bool skipPendingFrames = false, bool ignorePendingFileWrites = false, bool flushAudio = true)
         {
             if (!m_Capturing) return;
             m_Capturing = false;
-            CompletedFileWritingAction?.Invoke(new FileWritingHandler(LastFilePath, FileWritingHandler.CompletionStatus.Failed));
+            var status = FrameLimitReached ? FileWritingHandler.CompletionStatus.Success : FileWritingHandler.CompletionStatus.Failed;
+            CompletedFileWritingAction?.Invoke(new FileWritingHandler(LastFilePath, status));
         }
     }
 }

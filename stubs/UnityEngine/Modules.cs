@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's smaller modules the 003/002 scripts call: Rendering, URP,
 // Events, UI, EventSystems, SceneManagement, input, screen, application, resources, animation,
 // audio, RectTransformUtility, and Unity.VisualScripting's GetOrAddComponent. Only the called
-// members; state is plain fields a host can read or set.
+// members; state is plain fields a host can read or set. Animation plays its clips' transform
+// curves and events; SceneManager builds the scenes a host registers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,6 +96,22 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { m_Keys.AddRange(keys.OrderBy(k => k.time)); }
         public Keyframe[] keys { get => m_Keys.ToArray(); set { m_Keys.Clear(); m_Keys.AddRange(value.OrderBy(k => k.time)); } }
         public int length => m_Keys.Count;
+        /// <summary>The curve's value at the time: cubic Hermite between the keys around it, held beyond the ends.</summary>
+        public float Evaluate(float time)
+        {
+            if (m_Keys.Count == 0) return 0f;
+            if (time <= m_Keys[0].time) return m_Keys[0].value;
+            for (int i = 1; i < m_Keys.Count; i++)
+            {
+                Keyframe a = m_Keys[i - 1], b = m_Keys[i];
+                if (time > b.time) continue;
+                float dt = b.time - a.time;
+                if (dt <= 0f) return b.value;
+                float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+                return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (3 * t2 - 2 * t3) * b.value + (t3 - t2) * dt * b.inTangent;
+            }
+            return m_Keys[m_Keys.Count - 1].value;
+        }
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
@@ -117,17 +134,87 @@ namespace UnityEngine
         public float length => Curves.Values.SelectMany(c => c.keys).Select(k => k.time).DefaultIfEmpty(0f).Max();
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => Curves[(relativePath, type, propertyName)] = curve;
         public void AddEvent(AnimationEvent evt) => Events.Add(evt);
+
+        /// <summary>Sets the transforms the clip animates (localPosition, localRotation) to the curves' values at the time.</summary>
+        public void SampleAnimation(GameObject go, float time)
+        {
+            foreach (var group in Curves.Where(c => c.Key.type == typeof(Transform)).GroupBy(c => c.Key.path))
+            {
+                Transform t = group.Key == "" ? go.transform : go.transform.Find(group.Key);
+                if (t == null) continue;
+                Vector3 p = t.localPosition;
+                Quaternion r = t.localRotation;
+                foreach (var curve in group)
+                {
+                    float v = curve.Value.Evaluate(time);
+                    switch (curve.Key.prop)
+                    {
+                        case "localPosition.x": p.x = v; break;
+                        case "localPosition.y": p.y = v; break;
+                        case "localPosition.z": p.z = v; break;
+                        case "localRotation.x": r.x = v; break;
+                        case "localRotation.y": r.y = v; break;
+                        case "localRotation.z": r.z = v; break;
+                        case "localRotation.w": r.w = v; break;
+                    }
+                }
+                t.localPosition = p;
+                t.localRotation = r;
+            }
+        }
     }
 
+    /// <summary>
+    /// Plays one clip at a time on its GameObject: each frame (Update) moves the clip's time on by
+    /// Time.deltaTime, samples its curves and sends the events passed to the GameObject's
+    /// components, as the engine does; the clip stops at its end.
+    /// </summary>
     public sealed class Animation : Behaviour
     {
         private readonly Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
-        public bool isPlaying { get; private set; }
+        private AnimationClip m_Playing;
+        private float m_Time;
+        public bool isPlaying => m_Playing != null;
         public void AddClip(AnimationClip c, string newName) { m_Clips[newName] = c; }
-        public bool Play(string animation) { isPlaying = m_Clips.ContainsKey(animation); return isPlaying; }
-        public void Stop() { isPlaying = false; }
+        public bool Play(string animation)
+        {
+            if (!m_Clips.TryGetValue(animation, out AnimationClip clip)) return false;
+            m_Playing = clip;
+            m_Time = 0f;
+            return true;
+        }
+        public void Stop() { m_Playing = null; }
         /// <summary>Applies the current state of the playing clip to the animated objects.</summary>
-        public void Sample() { }
+        public void Sample() { m_Playing?.SampleAnimation(gameObject, m_Time); }
+
+        private void Update()
+        {
+            AnimationClip clip = m_Playing;
+            if (clip == null) return;
+            float from = m_Time;
+            m_Time += Time.deltaTime;
+            Sample();
+            foreach (AnimationEvent evt in clip.Events.Where(e => e.time >= from && e.time < m_Time).OrderBy(e => e.time).ToArray())
+            {
+                if (m_Playing != clip) return;
+                SendEvent(evt);
+            }
+            if (m_Playing == clip && m_Time >= clip.length) Stop();
+        }
+
+        /// <summary>Calls the event's function on the components that declare it, with the event, its string or nothing, as the method takes.</summary>
+        private void SendEvent(AnimationEvent evt)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (Component c in gameObject.GetComponents<Component>())
+            {
+                System.Reflection.MethodInfo m = c.GetType().GetMethod(evt.functionName, flags);
+                if (m == null) continue;
+                var parameters = m.GetParameters();
+                object[] args = parameters.Length == 0 ? null : new object[] { parameters[0].ParameterType == typeof(string) ? evt.stringParameter : (object)evt };
+                m.Invoke(c, args);
+            }
+        }
     }
 
     public sealed class AudioClip : Object { }
@@ -316,10 +403,30 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.SceneManagement
 {
+    public enum LoadSceneMode { Single = 0 }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
+    /// <summary>
+    /// Scenes are not stored here: a host registers, under a scene's name, the code that builds it
+    /// (<see cref="Builders"/>, in place of the build settings). LoadScene builds that scene and then
+    /// tells the <see cref="sceneLoaded"/> listeners, as the engine does once a scene's objects are awake.
+    /// </summary>
     public static class SceneManager
     {
         public static readonly List<string> Loaded = new List<string>();
-        public static void LoadScene(string sceneName) => Loaded.Add(sceneName);
+        public static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
+        public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static void LoadScene(string sceneName)
+        {
+            Loaded.Add(sceneName);
+            if (!Builders.TryGetValue(sceneName, out Action build)) return;
+            build();
+            sceneLoaded?.Invoke(new Scene { name = sceneName }, LoadSceneMode.Single);
+        }
     }
 }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's object model (UnityEngine.Object, GameObject, Component, Transform,
 // Behaviour, MonoBehaviour). A scene is a plain tree of GameObjects, each holding its components;
 // Transform computes local and world placement for real. There is no player loop: a host that plays
-// the engine's part calls the scripts' Start/Update itself.
+// the engine's part calls the scripts' Start/Update itself and steps their coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -138,6 +138,8 @@ namespace UnityEngine
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
+            // As in the engine, a UI component brings a RectTransform in place of the Transform.
+            if (c is UI.Graphic && !(transform is RectTransform)) Components[0] = transform.ToRectTransform();
             Components.Add(c);
             if (c is Behaviour b)
             {
@@ -261,13 +263,45 @@ namespace UnityEngine
         }
     }
 
-    public class Coroutine
+    public class YieldInstruction { }
+
+    public class Coroutine : YieldInstruction
     {
         internal IEnumerator Routine;
-        internal Coroutine(IEnumerator routine) { Routine = routine; }
+        /// <summary>The routine and the routines it yields, innermost on top.</summary>
+        private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+        private Coroutine m_WaitingFor;
+        private float m_WaitUntil;
+        internal bool Done;
+        internal Coroutine(IEnumerator routine) { Routine = routine; m_Stack.Push(routine); }
+
+        /// <summary>
+        /// Runs the routine up to its next wait, as the engine does each frame: a yielded
+        /// IEnumerator runs at once as a nested routine, a yielded Coroutine is waited for until it
+        /// ends, WaitForSeconds waits by Time.time, anything else waits one frame. False once it ends.
+        /// </summary>
+        internal bool Step()
+        {
+            if ((m_WaitingFor != null && !m_WaitingFor.Done) || Time.time < m_WaitUntil) return true;
+            m_WaitingFor = null;
+            while (m_Stack.Count > 0)
+            {
+                IEnumerator top = m_Stack.Peek();
+                if (!top.MoveNext()) { m_Stack.Pop(); continue; }
+                switch (top.Current)
+                {
+                    case IEnumerator nested: m_Stack.Push(nested); continue;
+                    case Coroutine other when other.Done: continue;
+                    case Coroutine other: m_WaitingFor = other; return true;
+                    case WaitForSeconds wait: m_WaitUntil = Time.time + wait.Seconds; return true;
+                    default: return true;
+                }
+            }
+            Done = true;
+            return false;
+        }
     }
 
-    public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -283,19 +317,25 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             Coroutine c = new Coroutine(routine);
-            // As in the engine, the routine runs at once up to its first yield.
-            if (routine.MoveNext()) Running.Add(c);
+            // As in the engine, the routine runs at once up to its first wait.
+            if (c.Step()) Running.Add(c);
             return c;
         }
         public void StopCoroutine(Coroutine routine) { Running.Remove(routine); }
         public void StopCoroutine(IEnumerator routine) { Running.RemoveAll(c => c.Routine == routine); }
         public void StopAllCoroutines() { Running.Clear(); }
 
-        /// <summary>Advances each running coroutine by one frame.</summary>
+        /// <summary>Advances each running coroutine by one frame; as in the engine, one that throws is logged and ends.</summary>
         public void StepCoroutines()
         {
             foreach (Coroutine c in Running.ToArray())
-                if (!c.Routine.MoveNext()) Running.Remove(c);
+            {
+                if (!Running.Contains(c)) continue;
+                bool running;
+                try { running = c.Step(); }
+                catch (Exception e) { Debug.LogError(e); running = false; }
+                if (!running) Running.Remove(c);
+            }
         }
 
         public void Invoke(string methodName, float time) => Invoke(methodName);
@@ -332,6 +372,18 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
+        }
+
+        /// <summary>A RectTransform in this one's place: the same placement, parent and children.</summary>
+        internal RectTransform ToRectTransform()
+        {
+            Transform rect = new RectTransform();
+            rect.m_GameObject = m_GameObject;
+            rect.m_LocalPosition = m_LocalPosition; rect.m_LocalRotation = m_LocalRotation; rect.m_LocalScale = m_LocalScale;
+            rect.m_Parent = m_Parent;
+            if (m_Parent != null) m_Parent.Children[m_Parent.Children.IndexOf(this)] = rect;
+            foreach (Transform child in Children) { child.m_Parent = rect; rect.Children.Add(child); }
+            return (RectTransform)rect;
         }
 
         internal IEnumerable<GameObject> Walk()

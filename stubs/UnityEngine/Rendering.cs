@@ -415,7 +415,13 @@ namespace UnityEngine
 
     public static class GL
     {
-        public static void IssuePluginEvent(IntPtr callback, int eventID) { }
+        [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+        private delegate void RenderingEvent(int eventID);
+        /// <summary>Calls the native plugin's render-event callback (a <c>void(*)(int)</c>) with the event id, as the render thread would.</summary>
+        public static void IssuePluginEvent(IntPtr callback, int eventID)
+        {
+            if (callback != IntPtr.Zero) System.Runtime.InteropServices.Marshal.GetDelegateForFunctionPointer<RenderingEvent>(callback)(eventID);
+        }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
     }
