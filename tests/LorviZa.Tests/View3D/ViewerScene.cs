@@ -1,8 +1,9 @@
+using System;
 using System.Collections;
 using System.Reflection;
-using Battlehub.RTCommon;
 using LorviZa.ShareMemoryLib;
 using LorviZa.View3D;
+using LorviZa.ViewerHost;
 using UnityEngine;
 using Xunit;
 
@@ -13,9 +14,9 @@ namespace LorviZa.Tests.View3D
     [CollectionDefinition("Viewer scene")]
     public class ViewerSceneCollection { }
 
-    // Plays the engine's part for the viewer: builds the scene the viewer expects (scene window with
-    // its camera, editor service, grid, handle editor, screenshot and selection tools, boot object)
-    // and starts it once, as the engine would.
+    // Starts the viewer once through the example host (examples/ViewerHost), which plays the engine's
+    // part, with the program's first messages: the handshake's library handle, on which Boot has the
+    // main scene built and starts its views, then the simulator settings that every entity reads.
     internal static class ViewerScene
     {
         private static bool started;
@@ -23,36 +24,20 @@ namespace LorviZa.Tests.View3D
         public static void Start()
         {
             if (started) return;
-            var camera = new GameObject("Main Camera").AddComponent<UnityEngine.Camera>();
-            camera.gameObject.tag = "MainCamera";
-            var window = new GameObject("Scene Window").AddComponent<RuntimeWindow>();
-            window.Camera = camera;
-            window.gameObject.AddComponent<Battlehub.RTEditor.RuntimeSceneComponent>().Window = window;
-            var editor = new GameObject("RTE").AddComponent<RTEBase>();
-            editor.MainWindow = window;
-            editor.MainCamera = camera;
-            IOC.Register<IRTE>(editor);
-            new GameObject("SceneGrid").AddComponent<SceneGrid>();
-            new GameObject("HandleEditor").AddComponent<HandleEditor>();
-            new GameObject("Tools").AddComponent<Tools>();
-            new GameObject("SelectFlatTool").AddComponent<SelectFlatTool>().gameObject.AddComponent<MeshRenderer>();
-            var screenshot = new GameObject("Screenshot").AddComponent<ScreenshotToTexture>();
-            typeof(ScreenshotToTexture).GetField("gameObjects", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screenshot, new GameObject[0]);
-            LayerMask.Layers["IIAScene"] = 8;
-            var lightPrefab = new GameObject("Directional Light1");
-            lightPrefab.AddComponent<Light>();
-            Resources.Assets["Directional Light1"] = lightPrefab;
-            RenderSettings.sun = new GameObject("Directional Light").AddComponent<Light>();
-            RenderSettings.skybox = new Material(Shader.Find("Skybox/Procedural"));
-            var boot = new GameObject("Boot").AddComponent<Boot>();
-            typeof(Boot).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(boot, null);
-            ViewManager.Instance.Init();
-            ViewportManager.Instance.Init();
-            // The host's first message: the simulator settings, which every entity reads when built.
+            started = true;
+            EngineHost.Start(requestMode: true);
+            Dispatch("UnityCommunicationMsg", "SetLibraryIntPtr", IntPtr.Zero);
             var settings = new GarvoLio.Data.DeviceList3DSimulatorObject();
             settings.ViewSettingObject.EditMode = LorviZa.Model.EditModeType.Edit;
-            ShareMemoryMsgManager.Instance.UpdateObjectMsg.UpdateDeviceList3DSimulatorWpf(new[] { settings });
-            started = true;
+            Dispatch("UpdateObjectMsg", "UpdateDeviceList3DSimulatorWpf", new[] { settings });
+            EngineHost.Frame();
+        }
+
+        // Runs the host's frames for the given time, a tenth of a second each.
+        public static void Run(float seconds)
+        {
+            Time.deltaTime = 0.1f;
+            for (float t = 0; t < seconds; t += Time.deltaTime) EngineHost.Frame();
         }
 
         // Hands a message from the host to the viewer's shared-memory dispatch, which calls the
