@@ -47,6 +47,8 @@ namespace LorviZa.View3D
             // since incoming messages create entities straight away.
             EntityManager.Instance.Init();
             EntityFactoryRegisterHandle();
+            // The views start once the main scene's objects (editor, grid, handles) are awake.
+            SceneManager.sceneLoaded += OnMainSceneLoaded;
 
             // In request mode the main scene is not loaded here; it is loaded later by a call to
             // LoadStartScene.
@@ -60,10 +62,17 @@ namespace LorviZa.View3D
         void Update()
         {
             EntityManager.Instance.Tick();
+            if (mainSceneLoaded) ViewManager.Instance.Tick();
+        }
+
+        void OnApplicationFocus(bool focus)
+        {
+            if (mainSceneLoaded) ViewManager.Instance.OnApplicationFocus(focus);
         }
 
         void OnDestroy()
         {
+            SceneManager.sceneLoaded -= OnMainSceneLoaded;
             EntityManager.Instance.Release();
             EntityFactory.Instance.Release();
             ShareMemoryMsgManager.Instance.Release();
@@ -82,7 +91,7 @@ namespace LorviZa.View3D
 
             EntityFactory.Instance.Register((int)ObjectTypes.Structure, (data) => { return new StructureEntity(data); });
 
-            EntityFactory.Instance.Register((int)ObjectTypes.ContentsOutlineSim, (data) => { return new ContentsOutlineSimEntity(data); });
+            EntityFactory.Instance.Register((int)ObjectTypes.ContentsOutline, (data) => { return new ContentsOutlineSimEntity(data); });
 
             EntityFactory.Instance.Register((int)ObjectTypes.Marker, (data) => { return new MarkerEntity(data); });
 
@@ -97,11 +106,31 @@ namespace LorviZa.View3D
             EntityFactory.Instance.Register((int)ObjectTypes.Stage, (data) => { return new StageEntity(data); });
 
             EntityFactory.Instance.Register((int)ObjectTypes.MeshSelectArea, (data) => { return new MeshSelectAreaEntity(data); });
+
+            EntityFactory.Instance.Register((int)ObjectTypes.LedDisplay, (data) => { return new LedDisplayEntity(data); });
+
+            EntityFactory.Instance.Register((int)ObjectTypes.Dimension, (data) => { return new DimensionEntity(data); });
         }
 
         public void LoadStartScene()
         {
             SceneManager.LoadScene(MainScenesName);
+        }
+
+        private bool mainSceneLoaded;
+
+        /// <summary>
+        /// Starts the views, the viewports and the scene list's camera sync on the main scene's
+        /// editor, then enters the select view, so clicks in the scene select objects.
+        /// </summary>
+        private void OnMainSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.name != MainScenesName) return;
+            ViewManager.Instance.Init();
+            ViewportManager.Instance.Init();
+            SceneOption.Instance.Init();
+            ViewManager.Instance.EnterView(ViewType.SelectView);
+            mainSceneLoaded = true;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using GarvoLio.Data;
 using LorviZa.Model;
 using LorviZa.ShareMemoryLib;
+using System.Runtime.CompilerServices;
 
 namespace LorviZa.View3D
 {
@@ -13,6 +14,7 @@ namespace LorviZa.View3D
         /// Sends the creation result back to the companion app; the reply callback ignores whatever
         /// comes back.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreateContentAreaUnity( bool result, object resultValue)
         {
             var datas = new object[]
@@ -403,6 +405,19 @@ namespace LorviZa.View3D
                 var objIds = uiEntities.Select<TransformEntity, string>((entity) => { return entity.objId; }).ToArray();
                 var conigInfos = uiEntities.Select<TransformEntity, ConfigInformation>((entity) => { return ((CameraObject)entity.data).ConfigInfo; }).ToArray();
                 return new object[] { objIds, conigInfos };
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Unlinks every projector from the content area: { content id, null, null }.
+        /// </summary>
+        public object LayoutProjectorUnLinkAllByContentIdWpf(object daties)
+        {
+            if (daties is object[] objs && objs.Length == 3 && EntityManager.Instance.Get(objs[0] as string) is ContentsOutlineSimEntity entity)
+            {
+                entity.UnLinkAllProjectors();
+                return true;
             }
             return false;
         }

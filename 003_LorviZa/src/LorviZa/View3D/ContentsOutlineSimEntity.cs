@@ -371,6 +371,16 @@ namespace LorviZa.View3D
             return result;
         }
 
+        /// <summary>Leaves every layout cell without projectors, as the host unlinks them all from the area.</summary>
+        public void UnLinkAllProjectors()
+        {
+            foreach (var layout in m_data.PjLayoutInfo?.PjLayoutList ?? new List<PjLayout>())
+            {
+                layout.DevicseID?.Clear();
+                layout.DevicseSubID?.Clear();
+            }
+        }
+
         private List<ProjectorEntity> LaidOutProjectors()
         {
             var ids = (m_data.PjLayoutInfo?.PjLayoutList ?? new List<PjLayout>()).SelectMany(l => l.DevicseID ?? new List<string>());

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using GarvoLio.Data;
 using LorviZa.Model;
 using LorviZa.ShareMemoryLib;
@@ -25,7 +26,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// Result i matches input i. Projectors give their sender handle, cameras their receiver
         /// handle, structures the FBX result and other types a bool; a failed create gives
-        /// IntPtr.Zero or false.
+        /// IntPtr.Zero or false. CreateObjectWpf answers the same, LED displays with their sender.
         /// </summary>
         public object CreateObjectsWpf(object baseObjects)
         {
@@ -78,6 +79,9 @@ namespace LorviZa.View3D
                         break;
                     case ObjectTypes.Camera:
                         result = entity != null ? ((CameraEntity)entity).Receiver : IntPtr.Zero;
+                        break;
+                    case ObjectTypes.LedDisplay:
+                        result = entity != null ? ((LedDisplayEntity)entity).Sender : IntPtr.Zero;
                         break;
                     case ObjectTypes.Structure:
                         result = entity != null ? ((StructureEntity)entity).FBXResult : false;
@@ -144,6 +148,7 @@ namespace LorviZa.View3D
         /// Asks the remote side for objects and creates them locally from whatever array it
         /// returns.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreateObjectsUnity(BaseObject[] baseObjects)
         {
             object baseObjectsObj = baseObjects;
@@ -159,6 +164,19 @@ namespace LorviZa.View3D
             });
         }
 
+        /// <summary>
+        /// Tells the host of objects picked here that it is to create (dimensions measured in the
+        /// scene); the host gives them ids and sends them back through CreateObjectWpf.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void WillCreateObjectsUnity(BaseObject[] baseObjects)
+        {
+            ShareMemoryManager.Instance.CallRemoteMethod(baseObjects, (result) =>
+            {
+            });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreateObjectUnity(BaseObject baseObject)
         {
             object baseObjectObj = baseObject;

@@ -1,6 +1,7 @@
 using System.Linq;
 using LorviZa.Model;
 using LorviZa.ShareMemoryLib;
+using System.Runtime.CompilerServices;
 
 namespace LorviZa.View3D
 {
@@ -35,6 +36,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// Deletes the ids returned by the remote call; individual delete results are discarded.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteObjectsUnity(string[] objIds)
         {
             object objIdsObj = objIds;
@@ -51,6 +53,7 @@ namespace LorviZa.View3D
             });
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteObjectUnity(string objId)
         {
             object objIdObj = objId;

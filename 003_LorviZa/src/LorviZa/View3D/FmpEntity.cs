@@ -93,5 +93,54 @@ namespace LorviZa.View3D
                 callback?.Invoke(_gameObject);
             }
         }
+
+        /// <summary>The projectors this processor's outputs feed, each drawn as a line from the processor to it.</summary>
+        private readonly Dictionary<string, LineRenderer> projectorLinks = new Dictionary<string, LineRenderer>();
+
+        /// <summary>Moves an output's link from the old projector to the new one; either id may be empty.</summary>
+        public void RelinkProjector(string oldProjectorId, string newProjectorId)
+        {
+            UnlinkProjector(oldProjectorId);
+            if (string.IsNullOrEmpty(newProjectorId) || projectorLinks.ContainsKey(newProjectorId))
+            {
+                return;
+            }
+            var line = new GameObject("ProjectorLink").AddComponent<LineRenderer>();
+            line.transform.SetParent(_gameObject.transform);
+            line.gameObject.layer = LayerMask.NameToLayer("IIAScene");
+            line.material = new Material(Shader.Find("Universal Render Pipeline/Unlit")) { color = Color.blue };
+            line.startWidth = line.endWidth = 0.01f;
+            line.positionCount = 2;
+            projectorLinks.Add(newProjectorId, line);
+            Tick();
+        }
+
+        public void ClearProjectorLinks()
+        {
+            foreach (var projectorId in new List<string>(projectorLinks.Keys))
+            {
+                UnlinkProjector(projectorId);
+            }
+        }
+
+        private void UnlinkProjector(string projectorId)
+        {
+            if (projectorId != null && projectorLinks.Remove(projectorId, out LineRenderer line))
+            {
+                GameObject.Destroy(line.gameObject);
+            }
+        }
+
+        /// <summary>Keeps each link line's ends on the processor and its projector as they move.</summary>
+        public override void Tick()
+        {
+            base.Tick();
+            foreach (var link in projectorLinks)
+            {
+                var projector = EntityManager.Instance.Get(link.Key);
+                link.Value.SetPosition(0, _gameObject.transform.position);
+                link.Value.SetPosition(1, projector != null ? projector.gameObject.transform.position : _gameObject.transform.position);
+            }
+        }
     }
 }

@@ -2,6 +2,8 @@ using Battlehub.RTCommon;
 using LorviZa.ShareMemoryLib;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace LorviZa.View3D
 {
@@ -24,6 +26,7 @@ namespace LorviZa.View3D
         }
 
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ChangeControlHandleUnity(int toolType)
         {
             System.Object toolHash = toolType;
@@ -40,17 +43,41 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
-        /// Reports the start of a handle drag. Only the first entity's objId is sent, with the tool
-        /// as an int. A null or empty list sends nothing.
+        /// Host-to-Unity: dimension mode on or off. On, the measuring view picks the dimension's
+        /// points and announces it (TapelineView); off, the select view is back.
         /// </summary>
+        public object EnableDimensionWpf(object enable)
+        {
+            if (null != enable && enable is bool)
+            {
+                if ((bool)enable)
+                {
+                    PPointManager.Instance.OpenPpointEdit();
+                }
+                else
+                {
+                    PPointManager.Instance.ClosePpointEdit();
+                }
+                ViewManager.Instance.EnterView((bool)enable ? ViewType.TapelineView : ViewType.SelectView);
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Reports the start of a handle drag. The entities' objIds are sent, with the tool as an
+        /// int. A null or empty list sends nothing.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void HandleBeginDragUnity(List<TransformEntity> entities, EntityHandleTool toolType)
         {
             if (null == entities) return;
 
             if (entities.Count == 0) return;
 
-            // The payload order is [objId, tool]; the host reads it by position.
-            System.Object[] daties = { entities[0].objId, (int)toolType };
+            // The payload order is [objIds, tool]; the host reads it by position.
+            System.Object[] daties = { entities.Select(entity => entity.objId).ToArray(), (int)toolType };
 
             ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
             {
@@ -61,13 +88,14 @@ namespace LorviZa.View3D
         /// Reports the end of a handle drag with the same payload as HandleBeginDragUnity. A null
         /// or empty list sends nothing.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void HandleEndDragUnity(List<TransformEntity> entities, EntityHandleTool toolType)
         {
             if (null == entities) return;
 
             if (entities.Count == 0) return;
 
-            System.Object[] daties = { entities[0].objId, (int)toolType };
+            System.Object[] daties = { entities.Select(entity => entity.objId).ToArray(), (int)toolType };
 
             ShareMemoryManager.Instance.CallRemoteMethod(daties, (toolTypeHash) =>
             {
@@ -77,6 +105,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// 原点移動ドラッグ開始イベント
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OriginBeginDragUnity()
         {
             // These drag notifications carry no data. The call itself is the event, and the reply
@@ -91,6 +120,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// 原点移動ドラッグ終了イベント
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OriginEndDragUnity()
         {
             System.Object[] daties = null;
@@ -103,6 +133,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// 寸法線移動ドラッグ開始イベント
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DisPoint1BeginDragUnity()
         {
             System.Object[] daties = null;
@@ -115,6 +146,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// 寸法線移動ドラッグ終了イベント
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DisPoint1EndDragUnity()
         {
             System.Object[] daties = null;
@@ -127,6 +159,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// 寸法線移動ドラッグ開始イベント
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DisPoint2BeginDragUnity()
         {
             System.Object[] daties = null;
@@ -139,6 +172,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// 寸法線移動ドラッグ終了イベント
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DisPoint2EndDragUnity()
         {
             System.Object[] daties = null;

@@ -299,6 +299,7 @@ namespace LorviZa.View3D
 
                 //投影方式設定
                 SetProjectionMethod(m_data.AdjustInfo.ProjectionMethod);
+                SetImageDirection((int)m_data.ProjectorInfo.ImageDirection);
                 //投影画像設定
                 SetProjectorImage(null);
 
@@ -746,7 +747,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public void SetLensShiftH(int shifth)
+        public void SetLensShiftH(double shifth)
         {
             m_data.AdjustInfo.LensShiftH = shifth;
             if (projector)
@@ -757,7 +758,7 @@ namespace LorviZa.View3D
             }
         }
 
-        public void SetLensShiftV(int shiftv)
+        public void SetLensShiftV(double shiftv)
         {
             m_data.AdjustInfo.LensShiftV = shiftv;
             if (projector)
@@ -895,7 +896,12 @@ namespace LorviZa.View3D
                             if (data.Hide == false)
                             {
                                 if (sender != IntPtr.Zero)
+                                {
+                                    // The plugin first uploads the frames the image provider
+                                    // rendered into the senders' textures, then the image is baked.
+                                    GL.IssuePluginEvent(UnityCommunicationNativeManager.Instance.UpdateTextureImage(), 0);
                                     UpdateProjectorImage();
+                                }
                                 yield return new WaitForSeconds(0.05f);
                             }
                         }
@@ -2624,6 +2630,10 @@ namespace LorviZa.View3D
 
         public void SetImageDirection(int imageDirection)
         {
+            m_data.ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)imageDirection;
+            // As the projection method, the direction is baked into the cookie at once.
+            shader.SetInteger("_ImageDirection", imageDirection);
+            Graphics.Blit(projectorImage, cookie, shader);
         }
 
         public void SetProjectorInformation(ProjectorInformation projectorInformation, ProjectorLensTypeObject projectorLensTypeObject, AdjustInformation adjustInformation)

@@ -1,6 +1,7 @@
 using LorviZa.Model;
 using UnityEngine;
 using System;
+using System.Runtime.CompilerServices;
 
 namespace LorviZa.View3D
 {
@@ -46,6 +47,7 @@ namespace LorviZa.View3D
         }
 
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SelectionObjectsUnity(string[] objIds)
         {
             object ids = objIds;
@@ -59,6 +61,7 @@ namespace LorviZa.View3D
             });
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SelectionObjectUnity(string objId, Action<string> callBack = null)
         {
             // An empty id is sent as null, so the host receives a clear-selection request rather
@@ -84,6 +87,7 @@ namespace LorviZa.View3D
             });
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RightClickObjectUnity(string[] objId, IIAVector2 screenPos)
         {
             // 解像度情報を通常解像度に修正

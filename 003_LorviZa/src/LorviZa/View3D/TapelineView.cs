@@ -1,4 +1,5 @@
 using Battlehub.RTCommon;
+using LorviZa.Model;
 using System.Collections.Generic;
 using TMPro;
 using Unity.VisualScripting;
@@ -368,6 +369,17 @@ namespace LorviZa.View3D
                 {
                     var count = lines.Count;
                 }
+            }
+            // In dimension mode the right click ends the measurement: the chain's points become a
+            // dimension that the host creates.
+            if (PPointManager.Instance.IsEnabled && lines != null && lines.Count > 0)
+            {
+                var points = new List<Vector3> { lines[0].startPos.matrix.GetPosition() };
+                lines.ForEach(line => points.Add(line.endPos.matrix.GetPosition()));
+                var dimension = new DimensionObject { ObjType = ObjectTypes.Dimension, ViewPortType = ViewPortType.View3D };
+                dimension.PPoints = points.ConvertAll(p => new IIAVector3(p.x, p.y, p.z)).ToArray();
+                ShareMemoryMsgManager.Instance.CreateObjectMsg.WillCreateObjectsUnity(new BaseObject[] { dimension });
+                DestoryLines();
             }
         }
 

@@ -294,6 +294,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// Reports export progress and state to the host. The reply is ignored.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ExportDxfCallBackUnity(float progress, bool state)
         {
             System.Object[] daties = { progress, state };
@@ -311,6 +312,7 @@ namespace LorviZa.View3D
         /// <summary>
         /// Pushes a projector's lens-shift state to the host. The payload order is [objId, state].
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LensShiftStateChangeUnity(string objId, bool state)
         {
             System.Object[] daties = { objId, state };

@@ -4,6 +4,7 @@ using System.Linq;
 using LorviZa.Model;
 using LorviZa.ShareMemoryLib;
 using GarvoLio.Data;
+using System.Runtime.CompilerServices;
 
 
 namespace LorviZa.View3D
@@ -323,6 +324,7 @@ namespace LorviZa.View3D
         /// 端末から位置情報更新通知メッセージ
         /// </summary>
         /// <param name="transformEntities"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateConfigInfo_CenterUnity(TransformEntity[] transformEntities, bool isDraging = true)
         {
             // A null array sends nothing and produces no callback.
@@ -378,6 +380,7 @@ namespace LorviZa.View3D
         /// 端末から姿勢情報更新通知メッセージ
         /// </summary>
         /// <param name="transformEntities"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateConfigInfo_RotationUnity(TransformEntity[] transformEntities, bool isDraging = true)
         {
             if (transformEntities != null)
@@ -388,7 +391,10 @@ namespace LorviZa.View3D
                 {
                     string[] objIdArray = transformEntities.Select(entity => entity.objId).ToArray();
                     IIAVector3[] rotationArray = transformEntities.Select(entity => entity.Rotation).ToArray();
-                    var param = new object[] { objIdArray, rotationArray };
+                    IIAVector3[] centerArray = transformEntities.Select(entity => entity.Center).ToArray();
+                    // The host stores each object's rotation with its center, which a rotation
+                    // about the handle's pivot moves too.
+                    var param = new object[] { objIdArray, rotationArray, centerArray };
                     // False blocks further drag sends. True (final send) makes any pending drag
                     // reply stale.
                     isRotationBack = !isDraging;
@@ -424,6 +430,7 @@ namespace LorviZa.View3D
         /// 端末から拡大縮小情報更新通知メッセージ
         /// </summary>
         /// <param name="transformEntities"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateConfigInfo_ScaleUnity(TransformEntity[] transformEntities, bool isDraging = true)
         {
             if (transformEntities != null)
@@ -472,6 +479,7 @@ namespace LorviZa.View3D
         /// 端末から半円情報更新通知メッセージ
         /// </summary>
         /// <param name="transformEntities"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateConfigInfo_CircleUnity(TransformEntity[] transformEntities, bool isDraging = true)
         {
             // Every element must be a ContentsOutlineSimEntity. The casts below throw for any
@@ -561,6 +569,7 @@ namespace LorviZa.View3D
         /// 端末から四角情報更新通知メッセージ
         /// </summary>
         /// <param name="transformEntities"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateConfigInfo_RectUnity(TransformEntity[] transformEntities, bool isDraging = true)
         {
             // Sends center and scale together, so a rectangle edit is committed or rolled back as
@@ -614,6 +623,7 @@ namespace LorviZa.View3D
         /// </summary>
         /// <param name="entities"></param>
         /// <param name="CoordinatePosArray"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateStage_UserCoordinateUnity(BaseEntity[] entities, Vector3[] CoordinatePosArray, System.Action callback = null)
         {
             // Nothing is sent unless both arrays exist and have the same length.
@@ -708,6 +718,7 @@ namespace LorviZa.View3D
         /// 端末から構造物Prefab情報更新通知メッセージ(Unity -> wpf)
         /// </summary>
         /// <param name="objIDArray"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateStructurePrefabUnity(string[] objIDArray, StructurePrefabBase[] prefabDataArray, bool isDraging = true)
         {
             // Nothing is sent unless both arrays exist and have the same length.
@@ -779,6 +790,7 @@ namespace LorviZa.View3D
         /// 端末からのカメラ位置通知メッセージ
         /// </summary>
         /// <param name="center"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateCameraCenterUnity(Vector3 center)
         {
             // Reports the camera position without throttling. The reply is ignored.
@@ -789,6 +801,7 @@ namespace LorviZa.View3D
         /// 端末からのカメラ姿勢通知メッセージ
         /// </summary>
         /// <param name="rotation"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateCameraRotationUnity(Quaternion rotation)
         {
             // The quaternion is converted to Euler angles for the message. The reply is ignored.
@@ -897,6 +910,67 @@ namespace LorviZa.View3D
                     ViewSettingManager.Instance.ViewSetting = deviceList3DSimulatorObjArray[0].ViewSettingObject;
                     return true;
                 }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// wpfのLEDディスプレイ情報を受けて、受信処理実施
+        /// </summary>
+        public object UpdateLedDisplayWpf(object daties)
+        {
+            return RefreshEntities(daties);
+        }
+
+        /// <summary>
+        /// wpfの寸法線情報を受けて、受信処理実施
+        /// </summary>
+        public object UpdateDimensionWpf(object daties)
+        {
+            return RefreshEntities(daties);
+        }
+
+        /// <summary>
+        /// Refreshes each entity from the host's object of the same id; true only when every object
+        /// names an entity.
+        /// </summary>
+        private bool RefreshEntities(object daties)
+        {
+            if (daties is BaseObject[] objs && objs.Length != 0)
+            {
+                bool isOk = true;
+                foreach (var obj in objs)
+                {
+                    isOk &= EntityManager.Instance.RefreshEntity(obj);
+                }
+                return isOk;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// FMPと投影機の接続: { old projector id, linked projector id, FMP id }; either projector id
+        /// may be empty.
+        /// </summary>
+        public object UpdateFMPLinkPJWPF(object daties)
+        {
+            if (daties is object[] ids && ids.Length == 3 && EntityManager.Instance.Get(ids[2] as string) is FmpEntity fmp)
+            {
+                fmp.RelinkProjector(ids[0] as string, ids[1] as string);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// FMPの接続を全て解除: { FMP id }.
+        /// </summary>
+        public object ClearFMPLinkPJWPF(object daties)
+        {
+            if (daties is object[] ids && ids.Length == 1 && EntityManager.Instance.Get(ids[0] as string) is FmpEntity fmp)
+            {
+                fmp.ClearProjectorLinks();
+                return true;
             }
             return false;
         }
@@ -1057,6 +1131,7 @@ namespace LorviZa.View3D
         /// カメラ情報更新通知メッセージ
         /// </summary>
         /// <param name="sceneObjArray"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateSceneUnity(SceneObject[] sceneObjArray, bool customPlayAniObj, bool isDraging = true)
         {
             // Same drag throttling as the transform sends, keyed on isSceneCameraBack.
@@ -1156,6 +1231,7 @@ namespace LorviZa.View3D
         /// シーン変化通知メッセージ
         /// </summary>
         /// <param name="sceneID"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void PlaySceneChangeUnity(string sceneID)
         {
             if (sceneID != null)
@@ -1206,6 +1282,7 @@ namespace LorviZa.View3D
         /// Export Video中の進捗状況を報告通知メッセージ
         /// </summary>
         /// <param name="progress"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ExportVideoCallBackUnity(float progress, bool state)
         {
             // Wire layout: { float progress, bool state }. The reply is ignored.
@@ -1387,6 +1464,7 @@ namespace LorviZa.View3D
         /// 測距メッセージ
         /// </summary>
         /// <param name="p1"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateStage_RangingUnity(Vector3 p1, Vector3 p2, float distance)
         {
             // Wire layout: { IIAVector3 p1, IIAVector3 p2, float distance }. The distance is sent

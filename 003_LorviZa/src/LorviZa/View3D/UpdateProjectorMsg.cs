@@ -144,7 +144,7 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
-        /// Expects { string[] ids, int verticalShift }. The horizontal handler below takes the same
+        /// Expects { string[] ids, double verticalShift }. The horizontal handler below takes the same
         /// shape.
         /// </summary>
         public object UpdateProjector_LensShiftVWpf(object daties)
@@ -162,7 +162,7 @@ namespace LorviZa.View3D
                             return false;
                         }
 
-                        int projectorLensShiftV = (int)(dt_info[1]);
+                        double projectorLensShiftV = System.Convert.ToDouble(dt_info[1]);
                         bool result = true;
                         var entitys = EntityManager.Instance.Get(ids);
                         if (entitys != null && entitys.Length >= 0)
@@ -184,7 +184,7 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
-        /// Expects { string[] ids, int horizontalShift }.
+        /// Expects { string[] ids, double horizontalShift }.
         /// </summary>
         public object UpdateProjector_LensShiftHWpf(object daties)
         {
@@ -201,7 +201,7 @@ namespace LorviZa.View3D
                             return false;
                         }
 
-                        int projectorLensShiftH = (int)(dt_info[1]);
+                        double projectorLensShiftH = System.Convert.ToDouble(dt_info[1]);
                         bool result = true;
                         var entitys = EntityManager.Instance.Get(ids);
                         if (entitys != null && entitys.Length >= 0)
