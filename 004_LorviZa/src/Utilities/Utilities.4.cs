@@ -157,7 +157,7 @@ namespace LorviZa.Utilities
 
                 // The device list view is switched to render mode, with names hidden, before any
                 // object is registered.
-                deviceList3DSimulatorObject.ViewSettingObject.EditMode = EditModeType.Render;
+                deviceList3DSimulatorObject.ViewSettingObject.EditMode = EditModeType.PREVIEW;
                 deviceList3DSimulatorObject.ViewSettingObject.ShowListName = false;
                 message.UpdateDeviceList3DSimulatorWpf(deviceList3DSimulatorObject, (state) => { });
 

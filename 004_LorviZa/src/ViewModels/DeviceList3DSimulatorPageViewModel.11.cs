@@ -124,11 +124,11 @@ namespace LorviZa.ViewModels
         /// </summary>
         private void ReInit(String str = "")
         {
-            CommonGlobal.VSEditMode = EditModeType.Surface;
+            CommonGlobal.VSEditMode = EditModeType.PREVIEW;
             IsSurface = true;
             IsShading = false;
             ImageControlEnable = false;
-            _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.Surface;
+            _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.PREVIEW;
 
             CommonGlobal.VSViewMode = ViewModeType.Perspective;
             IsPerspective = true;
@@ -162,18 +162,18 @@ namespace LorviZa.ViewModels
         private void InitViewSetting()
         {
             //Edit Mode
-            if (CommonGlobal.VSEditMode == EditModeType.Surface)
+            if (CommonGlobal.VSEditMode == EditModeType.PREVIEW)
             {
                 IsSurface = true;
                 IsShading = false;
-                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.Surface;
+                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.PREVIEW;
             }
             else
             {
-                // Any edit mode other than Surface maps to View here.
+                // Any edit mode other than PREVIEW maps to Edit here.
                 IsSurface = false;
                 IsShading = true;
-                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.View;
+                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.Edit;
             }
             //View Mode
             if (CommonGlobal.VSViewMode == ViewModeType.Perspective)

@@ -226,14 +226,14 @@ namespace LorviZa.ViewModels
             if (IsSurface)
             {
                 // Edit at the surface
-                CommonGlobal.VSEditMode = EditModeType.Surface;
-                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.Surface;
+                CommonGlobal.VSEditMode = EditModeType.PREVIEW;
+                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.PREVIEW;
             }
             else
             {
                 // Position edit
-                CommonGlobal.VSEditMode = EditModeType.Position;
-                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.Position;
+                CommonGlobal.VSEditMode = EditModeType.Edit;
+                _deviceList3DSimulatObjec.ViewSettingObject.EditMode = EditModeType.Edit;
             }
 
 
