@@ -58,7 +58,7 @@ namespace LorviZa.ViewerHost
             SceneManager.Builders[MainScene] = BuildMainScene;
 
             var boot = new GameObject("Boot").AddComponent<Boot>();
-            SetField(boot, "canvas", new GameObject("Canvas").AddComponent<Canvas>());
+            SetField(boot, "canvas", new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>());
             boot.MainScenesName = MainScene;
             boot.requestMode = requestMode;
             Frame();

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
+using Battlehub.RTCommon;
 using LorviZa.ShareMemoryLib;
 using LorviZa.View3D;
 using LorviZa.ViewerHost;
@@ -30,7 +32,34 @@ namespace LorviZa.Tests.View3D
             var settings = new GarvoLio.Data.DeviceList3DSimulatorObject();
             settings.ViewSettingObject.EditMode = LorviZa.Model.EditModeType.Edit;
             Dispatch("UpdateObjectMsg", "UpdateDeviceList3DSimulatorWpf", new[] { settings });
+            Dispatch("ToolsMsg", "SetRunStateWpf", true);
             EngineHost.Frame();
+        }
+
+        // The running 3D view alone, its editor camera placed as given.
+        public static void ShowSceneView(Vector3 position, Vector3 eulerAngles = default)
+        {
+            Dispatch("ToolsMsg", "SetRunStateWpf", true);
+            Dispatch("ToolsMsg", "SetViewPortTypeWpf", new object[] { LorviZa.Model.ViewPortType.View3D, LorviZa.Model.ViewPortType.View3D });
+            IOC.Resolve<IRTE>().GetWindow(RuntimeWindowType.Scene).Camera.transform.SetPositionAndRotation(position, Quaternion.Euler(eulerAngles));
+        }
+
+        // A mouse click at the screen point: pressed in one frame, released in the next.
+        public static void Click(Vector3 screenPoint, int button)
+        {
+            Input.mousePosition = screenPoint;
+            Input.Pressed.Add(KeyCode.Mouse0 + button);
+            EngineHost.Frame();
+            Input.Released.Add(KeyCode.Mouse0 + button);
+            EngineHost.Frame();
+        }
+
+        // Plays the program's answer to the viewer's last message: the callback waiting for it runs.
+        public static void Reply(object answer)
+        {
+            var pending = (IDictionary)typeof(ShareMemoryManager).GetField("ResultProxyDic", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            object last = pending.Values.Cast<object>().Last();
+            ((Action<object>)last.GetType().GetField("Callback").GetValue(last))(answer);
         }
 
         // Runs the host's frames for the given time, a tenth of a second each.
