@@ -2,11 +2,20 @@
 // (UriConstant.Initialize; Helper.CreateToDB/UpdateToDB/DeleteToDB/SelectToDB). It keeps the records the
 // API sends in tables, one per resource path, and answers create/update/delete/select on them; with
 // --data <file> the tables are loaded from and saved to that JSON file.
-//   dotnet run --project stubs/DbRestService -- --urls http://127.0.0.1:5081 [--data db.json]
+// It also stands in for the cloud that the desktop program reaches at the same address (AppConfiguration:
+// LoginUrl, VssProjectDbUrl, GetStorageInfoUrl, Get(Upload|Download)PresignedUrl, DeleteProjectAllSourceUrl):
+// sign-in checks --user/--password and gives a token the later calls carry; the upload and download links
+// point back here, where the archives are kept in a new temporary folder up to --quota bytes (10 GiB); the
+// project list and storage info are what was uploaded. Sign-ins, list and archives last while it runs.
+//   dotnet run --project stubs/DbRestService -- --urls http://127.0.0.1:5081 [--data db.json] --user user --password password
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Http.Features;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5081");
+// A project archive may be larger than the default request limits.
+builder.WebHost.ConfigureKestrel(kestrel => kestrel.Limits.MaxRequestBodySize = null);
+builder.Services.Configure<FormOptions>(form => form.MultipartBodyLengthLimit = long.MaxValue);
 var app = builder.Build();
 var store = new Store(builder.Configuration["data"]);
 
@@ -25,7 +34,22 @@ app.Map("/api/{**path}", async (HttpContext http, string path) =>
     return store.Handle(http.Request.Method, "api/" + path.TrimEnd('/'), query, body);
 });
 
+var cloud = new Cloud(builder.Configuration["user"], builder.Configuration["password"], long.Parse(builder.Configuration["quota"] ?? "10737418240"));
+app.MapPost("/api/system/login", async (HttpRequest request) => cloud.Login(await JsonNode.ParseAsync(request.Body)));
+app.MapGet("/api/vss-project", (HttpRequest request) => cloud.Signed(request, (_, _) => cloud.List()));
+app.MapGet("/api/vss-project/storage-info", (HttpRequest request) => cloud.Signed(request, (account, _) => cloud.StorageInfo(account)));
+app.MapGet("/api/vss-project/{name}", (HttpRequest request, string name) => cloud.Signed(request, (_, _) => cloud.Find(name)));
+app.MapPost("/api/vss-project", (HttpRequest request) => cloud.Signed(request, (_, body) => cloud.Add(body)));
+app.MapDelete("/api/vss-project/{id}", (HttpRequest request, string id) => cloud.Signed(request, (_, _) => cloud.Delete(id, false)));
+app.MapDelete("/api/projects/delete-all-source", (HttpRequest request) => cloud.Signed(request, (_, body) => cloud.Delete(body?["projectId"]?.ToString(), true)));
+app.MapPost("/api/aws-bucket-project/get-upload-presigned", (HttpRequest request) => cloud.Signed(request, (_, body) => cloud.UploadLinks(body, Origin(request))));
+app.MapPost("/api/aws-bucket-project/get-download-presigned", (HttpRequest request) => cloud.Signed(request, (_, body) => cloud.DownloadLink(body, Origin(request))));
+app.MapPost("/storage", async (HttpRequest request) => await cloud.Receive(await request.ReadFormAsync()));
+app.MapGet("/storage/{ticket}", (string ticket) => cloud.Fetch(ticket));
+
 app.Run();
+
+static string Origin(HttpRequest request) => $"{request.Scheme}://{request.Host}";
 
 /// <summary>The tables, each a list of JSON records, and the request rules over them.</summary>
 class Store
@@ -282,4 +306,146 @@ class Store
         }
         return result;
     }
+}
+
+/// <summary>
+/// The desktop program's cloud: the signed-in tokens, the project records (project_id, project_name and the
+/// vss_* fields the program posts) and each project's archives, "vss" and "mpcdi", in a folder of its own.
+/// The presigned links carry a ticket that names the archive, as a storage bucket's signed links would.
+/// </summary>
+class Cloud
+{
+    readonly string user, password, folder;
+    readonly long quota;
+    readonly Dictionary<string, string> tokens = new();
+    readonly Dictionary<string, string> tickets = new();
+    readonly List<JsonObject> projects = new();
+
+    public Cloud(string user, string password, long quota)
+    {
+        (this.user, this.password, this.quota) = (user, password, quota);
+        folder = Directory.CreateTempSubdirectory("DbRestService").FullName;
+    }
+
+    /// <summary>No account is built in: with no --user nobody signs in.</summary>
+    public IResult Login(JsonNode body)
+    {
+        string account = body?["account"]?.ToString();
+        if (string.IsNullOrEmpty(user) || account != user || body?["password"]?.ToString() != password)
+        {
+            return Results.Json(new { StatusCode = 401 }, statusCode: 401);
+        }
+        string token = Guid.NewGuid().ToString();
+        lock (tokens) tokens[token] = account;
+        return Results.Json(new { StatusCode = 200, AccountName = account, TokenInfo = token });
+    }
+
+    /// <summary>Runs a call for the account whose token the request carries (401 without one), with its JSON body.</summary>
+    public async Task<IResult> Signed(HttpRequest request, Func<string, JsonNode, IResult> call)
+    {
+        string account;
+        lock (tokens) account = tokens.GetValueOrDefault(request.Headers["tokeninfo"].ToString());
+        if (account == null)
+        {
+            return Results.Unauthorized();
+        }
+        var body = request.ContentLength > 0 ? await JsonNode.ParseAsync(request.Body) : null;
+        lock (projects) return call(account, body);
+    }
+
+    public IResult List() => Results.Text(new JsonArray(projects.Select(p => p.DeepClone()).ToArray()).ToJsonString(), "application/json");
+
+    public IResult Find(string name)
+    {
+        var project = projects.FirstOrDefault(p => p["project_name"]?.ToString() == name);
+        return project == null ? Results.NotFound() : Results.Text(project.ToJsonString(), "application/json");
+    }
+
+    public IResult Add(JsonNode body)
+    {
+        var project = body.DeepClone().AsObject();
+        project["project_id"] = Guid.NewGuid().ToString();
+        project["project_name"] = body["vss_project_name"]?.DeepClone();
+        projects.Add(project);
+        return Results.Text(project.ToJsonString(), "application/json", statusCode: 201);
+    }
+
+    /// <summary>Removes a project's record, and with its archives when all its sources go.</summary>
+    public IResult Delete(string id, bool archives)
+    {
+        var project = projects.FirstOrDefault(p => p["project_id"]?.ToString() == id);
+        if (project == null)
+        {
+            return Results.NotFound();
+        }
+        projects.Remove(project);
+        if (archives && Directory.Exists(Archives(project["project_name"]?.ToString())))
+        {
+            Directory.Delete(Archives(project["project_name"]?.ToString()), true);
+        }
+        return Results.Ok();
+    }
+
+    public IResult StorageInfo(string account) => Results.Json(new { account, usedSize = Used(null), totalSzie = quota });
+
+    /// <summary>Links for the project's two archives, refused when they would pass the quota.</summary>
+    public IResult UploadLinks(JsonNode body, string origin)
+    {
+        string name = body?["projectName"]?.ToString();
+        if (string.IsNullOrEmpty(name) || Used(name) + (long)body["uploadFileSize"] > quota)
+        {
+            return Results.Json(new { code = 413 }, statusCode: 413);
+        }
+        Directory.CreateDirectory(Archives(name));
+        object Link(string archive) => new { uploadUrl = origin + "/storage", formFields = new Dictionary<string, string> { ["ticket"] = Ticket(name, archive) }, objectKey = name + "/" + archive };
+        return Results.Json(new { code = 200, vss = Link("vss"), mpcdi = Link("mpcdi") });
+    }
+
+    /// <summary>The program (appType 1) gets the project's own archive; another application its MPCDI.</summary>
+    public IResult DownloadLink(JsonNode body, string origin)
+    {
+        var project = projects.FirstOrDefault(p => p["project_id"]?.ToString() == body?["projectId"]?.ToString());
+        string archive = (int?)body?["appType"] == 1 ? "vss" : "mpcdi";
+        if (project == null || !File.Exists(Path.Combine(Archives(project["project_name"]?.ToString()), archive)))
+        {
+            return Results.Json(new { code = 404 }, statusCode: 404);
+        }
+        return Results.Json(new { code = 200, downloadUrl = origin + "/storage/" + Ticket(project["project_name"].ToString(), archive) });
+    }
+
+    /// <summary>The form post an upload link is sent: its ticket field and the archive as "file".</summary>
+    public async Task<IResult> Receive(IFormCollection form)
+    {
+        string path;
+        lock (tickets) path = tickets.GetValueOrDefault(form["ticket"].ToString());
+        if (path == null || form.Files["file"] == null)
+        {
+            return Results.StatusCode(403);
+        }
+        using (var file = File.Create(path))
+        {
+            await form.Files["file"].CopyToAsync(file);
+        }
+        return Results.NoContent();
+    }
+
+    public IResult Fetch(string ticket)
+    {
+        string path;
+        lock (tickets) path = tickets.GetValueOrDefault(ticket);
+        return path != null && File.Exists(path) ? Results.File(path, "application/zip") : Results.StatusCode(403);
+    }
+
+    string Ticket(string name, string archive)
+    {
+        string ticket = Guid.NewGuid().ToString("N");
+        lock (tickets) tickets[ticket] = Path.Combine(Archives(name), archive);
+        return ticket;
+    }
+
+    string Archives(string name) => Path.Combine(folder, Uri.EscapeDataString(name));
+
+    /// <summary>Bytes stored, leaving out the named project's archives (which an upload replaces).</summary>
+    long Used(string except) => Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories)
+        .Where(f => except == null || Path.GetDirectoryName(f) != Archives(except)).Sum(f => new FileInfo(f).Length);
 }
