@@ -86,10 +86,12 @@ namespace LorviZa.Views.Pages
         }
 
         /// <summary>
-        /// Cloud login; once it succeeds, the cloud list is fetched again as at load.
+        /// Cloud login; once it succeeds, the cloud list is fetched again as at load. Without the
+        /// cloud licence (IsHide, set by LicenseUtility) there is no cloud, as at load.
         /// </summary>
         private void CustomBtn_Click(object sender, RoutedEventArgs e)
         {
+            if (VssCloudInfo.Instance.IsHide) { return; }
             if (new LoginWindow(Window.GetWindow(this)).ShowDialog() == true)
             {
                 VssCloudInfo.Instance.IsLoggedIn = true;
