@@ -1544,7 +1544,8 @@ namespace LorviZa.Controller
             this._warpController.Release();
             this._inputSignalController.Release();
             // The device is released after the cleanup commands, and the service is disposed last,
-            // after its device has been freed. A projector that never connected has no device.
+            // after its device has been freed. A virtual projector, or one that never connected, has no
+            // device to release.
             if (iiaPjDevice != null)
             {
                 _pjService.ReleasePjDevice(iiaPjDevice);
