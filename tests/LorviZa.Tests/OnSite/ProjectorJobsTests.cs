@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Model;
@@ -30,6 +31,9 @@ namespace LorviZa.Tests.OnSite
             var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId);
             controller.SetupPjDevice(unit.IpAddress, unit.DeviceName, 1024, "dispadmin", "", "");
             controller.UpdateConnectStatus();
+            // The set-up reads the projector's pattern list in the background; the commands that
+            // follow (and the release on delete) use it.
+            Assert.True(SpinWait.SpinUntil(() => controller.TestPatternList != null, 5000));
             return controller;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using IIAController.Controller;
 using LorviZa.Controller;
@@ -9,10 +10,11 @@ using Xunit;
 namespace LorviZa.Tests.OnSite
 {
     /// <summary>
-    /// Registering a media processor and an LED hub as their dialogs do, then the output and hub pages' calls,
-    /// onto the IIAFmpDevice and IIALedDevice stand-ins at this machine's address.
+    /// Registering a media processor, an LED hub and a camera as their dialogs do, then the output, hub and
+    /// camera pages' calls, onto the IIAFmpDevice, IIALedDevice and IIACamDevice stand-ins at this machine's
+    /// address.
     /// </summary>
-    public class ProcessorAndHubJobsTests
+    public class ProcessorHubAndCameraJobsTests
     {
         [Fact]
         public void SearchedProcessor_IsRegisteredWithItsOutputsAndTakesOutputSettings()
@@ -61,6 +63,36 @@ namespace LorviZa.Tests.OnSite
             Assert.Equal((int)LedPinStatusTypes.LedPinStatus_ON, native.LedHub_GetLedPinStatus(lib, device.ILedHub, 5));
             Assert.Equal((int)LedPinStatusTypes.LedPinStatus_OFF, native.LedHub_GetLedPinStatus(lib, device.ILedHub, 3));
             native.FinishLibrary(lib);
+        }
+
+        [Fact]
+        public void SearchedCamera_IsRegisteredOnSiteConnectsAndCaptures()
+        {
+            AravisCameraInfo found = Assert.Single(new CameraScanController().SearchGigeCamera("127.0.0.1"));
+            var param = new CameraObject();
+            param.CameraInfo.DeviceType = CameraTypes.GiGE;
+            param.CameraInfo.DeviceId = found.deviceId;
+            param.CameraInfo.IpAddress = found.ipAddress;
+            param.CameraInfo.ModelName = found.modelName;
+
+            var camera = (CameraObject)IIAObjectFactory.Default.CreateObject(param, is3DObject: false);
+            var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera.ObjId);
+            controller.UpdateConnectStatus();
+
+            Assert.False(camera.Is3DObject);
+            Assert.Equal("127.0.0.1", camera.CameraInfo.IpAddress);
+            Assert.Equal(IIAConnectionStatus.CONNECTED, controller.CameraStatus.ConnectStatus);
+
+            string path = Path.Combine(Path.GetTempPath(), "lorviza_capture_" + Guid.NewGuid().ToString("N") + ".bmp");
+            try
+            {
+                controller.Capture(path);
+                Assert.True(new FileInfo(path).Length > 0);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
