@@ -3,6 +3,7 @@ using LorviZa.ViewModels.Contents;
 using LorviZa.ViewModels.Messager;
 using LorviZa.Utilities;
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Common;
 using Wpf.Ui.Controls.Interfaces;
@@ -26,6 +27,8 @@ namespace LorviZa.Views.Pages.Contents
             DataContext = _viewModel;
 
             InitializeComponent();
+            // Opens on the first step, shown once the frame is loaded.
+            AutoAdjustNavigation.SelectedPageIndex = 0;
         }
 
         /// <summary>
@@ -83,6 +86,14 @@ namespace LorviZa.Views.Pages.Contents
                 // "false" even when the target is unknown.
                 WeakReferenceMessenger.Default.Send("false", MessageToken.SelectPageChangeAction);
             }
+        }
+
+        /// <summary>
+        /// The view model follows the page shown (its sections test it, e.g. for the black level page).
+        /// </summary>
+        private void OnNavigated(object sender, RoutedEventArgs e)
+        {
+            _viewModel.ShowContentsIndex = AutoAdjustNavigation.SelectedPageIndex;
         }
     }
 }

@@ -28,6 +28,8 @@ public partial class ProjectorContentsAutoAdjustPanel : Page
         // on first load.
         DataContext = _viewModel;
         InitializeComponent();
+        // Opens on the first step unless Page_Loaded picks another.
+        AutoAdjustNavigation.SelectedPageIndex = 0;
     }
 
     /// <summary>
@@ -99,5 +101,13 @@ public partial class ProjectorContentsAutoAdjustPanel : Page
             // mixed resolutions, otherwise the navigation keeps its own default.
             AutoAdjustNavigation.SelectedPageIndex = 1;
         }
+    }
+
+    /// <summary>
+    /// The view model follows the page shown (its sections test it, e.g. for the black level page).
+    /// </summary>
+    private void OnNavigated(object sender, RoutedEventArgs e)
+    {
+        _viewModel.ShowContentsIndex = AutoAdjustNavigation.SelectedPageIndex;
     }
 }
