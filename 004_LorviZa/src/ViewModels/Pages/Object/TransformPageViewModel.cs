@@ -651,9 +651,9 @@ namespace LorviZa.ViewModels.Pages.Object
 			{
 				StructureObject structure = (StructureObject)generalObject;
 				String sType = structure.StructureType.ToString();
-				// The expand page path is built from the structure type name; every "{0}" is
-				// replaced.
-				String fileName = "Structure/{0}/TransformExpand{0}Page.xaml";
+				// The expand page path is built from the structure type name, relative to this
+				// page: the pages stand flat in Structure/, the cone's one folder up.
+				String fileName = structure.StructureType == StructureTypes.Cone ? "../TransformExpand{0}Page.xaml" : "Structure/TransformExpand{0}Page.xaml";
 				fileName = fileName.Replace("{0}", sType);
 				Uri uri = new Uri(fileName, UriKind.Relative);
 
