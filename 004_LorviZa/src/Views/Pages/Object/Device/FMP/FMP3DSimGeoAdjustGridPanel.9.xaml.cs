@@ -53,7 +53,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
         menu.Items.Add(CreateMenuItem("Reset", reset_MouseDown));
         menu.Items.Add(CreateMenuItem("Flip Vertical", flipVertical_MouseDown));
         menu.Items.Add(CreateMenuItem("Flip Horizontal", flipHorizontal_MouseDown));
-        ContextMenu = menu;
+        Resources.Add("gridPanelMenu", menu);
 
         disBezier = CreateButton("Edit", OnEditModeBtnClick);
         enBezier = CreateButton("Smooth", OnSmoothModeBtnClick);
