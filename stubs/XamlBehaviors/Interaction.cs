@@ -1,5 +1,5 @@
 // Stand-in for the XAML behaviors library: Interaction.Triggers with EventTrigger and InvokeCommandAction,
-// which run a command when an event of the element fires.
+// which run a command (with the event's arguments, if asked) when an event of the element fires.
 using System;
 using System.Collections.Specialized;
 using System.Reflection;
@@ -125,11 +125,17 @@ namespace Microsoft.Xaml.Behaviors
             set => SetValue(CommandParameterProperty, value);
         }
 
+        /// <summary>
+        /// When true, the event's arguments are the command's parameter instead of CommandParameter.
+        /// </summary>
+        public bool PassEventArgsToCommand { get; set; }
+
         internal void Invoke(EventArgs e)
         {
-            if (Command != null && Command.CanExecute(CommandParameter))
+            object parameter = PassEventArgsToCommand ? e : CommandParameter;
+            if (Command != null && Command.CanExecute(parameter))
             {
-                Command.Execute(CommandParameter);
+                Command.Execute(parameter);
             }
         }
 

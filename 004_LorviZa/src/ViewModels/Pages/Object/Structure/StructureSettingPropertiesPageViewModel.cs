@@ -157,7 +157,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                     Metalic = 0;
                     Smoothness = 0;
                 }
-                else if (structureObject.StructureType == StructureTypes.Plane)
+                else if (structureObject.StructureType == StructureTypes.Import)
                 {
                     IsShowColor = Visibility.Collapsed;
                     IsShowRenderingMode = Visibility.Collapsed;
