@@ -64,5 +64,30 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 e.Handled = true;
             }
         }
+
+        /// <summary>
+        /// The model, mode and resolution lists run the view model command in their Tag only for a
+        /// choice made in an open drop-down (the ones it sets in turn included), so the values that
+        /// LoadedCommand shows do not rebuild the outputs.
+        /// </summary>
+        private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (isDropDownOpen && ((FrameworkElement)sender).Tag is ICommand command)
+            {
+                command.Execute(null);
+            }
+        }
+
+        /// <summary>
+        /// A projector chosen in an output's drop-down is linked to that output.
+        /// </summary>
+        private void Device_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (isDropDownOpen && sender is ComboBox { DataContext: FmpOutputItem output } comboBox)
+            {
+                _vm.FmpOutput = output;
+                _vm.LinkedToDevice(comboBox.SelectedItem);
+            }
+        }
     }
 }
