@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using IIAController.Controller;
 using LorviZa.Controller;
 using LorviZa.Model;
@@ -41,9 +42,7 @@ namespace LorviZa.Tests.Sim3D
         {
             var store = MasterDataManager.Default;
             store.Clear();
-            var projector = (ProjectorObject)IIAObjectFactory.Default.CreateObject(new ProjectorObject());
-            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId);
-            controller.SetupPjVirtualDevice("CommandXML", "PT-VSIM", IntPtr.Zero, new PjInfo4Rmia());
+            var (projector, controller) = CreateVirtualProjector();
 
             Assert.Equal(0, controller.ImportObjFile("manual_Geo.obj"));
             Assert.Equal(0, controller.SetGeometryMode(2));
@@ -52,6 +51,51 @@ namespace LorviZa.Tests.Sim3D
             Assert.True(projector.AdjustInfo.GeoSwitchState);
             Assert.True(projector.AdjustInfo.BlendSwitchState);
             store.Clear();
+        }
+
+        /// <summary>
+        /// The simulated auto adjustment (DoAutoGeo of the sim auto-adjust section) hands the library
+        /// a content area's virtual projectors, virtual cameras and cursors, and each projector
+        /// renders the geometry correction that comes back. The content area itself holds WPF
+        /// points, which do not load here, so the test lays the library's project out as
+        /// CreateIIAAutoScreenProjectVirtual does for a one-projector, one-camera area with 2 x 2
+        /// cursors.
+        /// </summary>
+        [Fact]
+        public void ASimulatedAutoAdjustmentCorrectsAndRendersEachVirtualProjector()
+        {
+            var store = MasterDataManager.Default;
+            store.Clear();
+            var (_, controller) = CreateVirtualProjector();
+            var project = new IIAAutoScreenProject { Coordinate = 1, WorkPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) };
+            project.ProjectorLayout.HorNum = project.ProjectorLayout.VerNum = project.ProjectorLayout.StackNum = 1;
+            project.ProjectorLayout.SetProjector(0, 0, 0, new IIAPjObject { PjVirtual = controller.iiaPjVirtualDevice, RmiaPjSetting = new RmiaPjSetting { PjResolution = { Width = 1920, Height = 1080 } } });
+            project.CameraLayout.HorNum = project.CameraLayout.VerNum = project.CameraLayout.CameraLayoutShape = 1;
+            var range = new RmiaCaptureRange { lHorStartIdx = 1, lHorEndIdx = 1, lVerStartIdx = 1, lVerEndIdx = 1 };
+            project.CameraLayout.SetCamera(0, 0, new IIACamObject { CamVirtual = new CamVirtualControlService().CreateCamVirtual(IntPtr.Zero, range) });
+            project.CursorLayout.HorNum = project.CursorLayout.VerNum = 2;
+            for (int i = 0; i < 4; i++)
+            {
+                project.CursorLayout.SetCursor(i / 2, i % 2, new IIACursor { CursorPos = new RmiaPosition2D(i % 2 * 1920, i / 2 * 1080) });
+            }
+
+            IIAGeoCorrectResult result = new GeoCorrectService().GeoCorrectVirtual(project, null);
+
+            Assert.Equal(0u, result.ErrorCode);
+            IIAWarpData warp = Assert.Single(result.GCResultPjList).WarpDataList[0];
+            Assert.NotEqual(IntPtr.Zero, warp.IRmiaGeoAdjustInfo);
+            Assert.True(warp.GridSizeHor > 0 && warp.GridSizeVer > 0);
+            Assert.Equal(0u, new AutoGeoEdgeblendingController().ExecuteAutoAdjust(project));
+            Directory.Delete(project.WorkPath, true);
+            store.Clear();
+        }
+
+        private static (ProjectorObject, ProjectorController) CreateVirtualProjector()
+        {
+            var projector = (ProjectorObject)IIAObjectFactory.Default.CreateObject(new ProjectorObject());
+            var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId);
+            controller.SetupPjVirtualDevice("CommandXML", "PT-VSIM", IntPtr.Zero, new PjInfo4Rmia());
+            return (projector, controller);
         }
     }
 }
