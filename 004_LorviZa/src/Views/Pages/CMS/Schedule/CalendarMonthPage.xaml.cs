@@ -21,10 +21,6 @@ namespace LorviZa.Views.Pages.CMS.Schedule
         }
 
         /// <summary>
-        /// Deactivates the view model and drops the DataContext so bindings release it. The page
-        /// must not be reused after this.
-        /// </summary>
-        /// <summary>
         /// A press, leave and release on a day cell reach the view model as its day commands.
         /// </summary>
         private void DayItem_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) => _viewModel.DayItemMouseDownCommand.Execute(((FrameworkElement)sender).DataContext);
@@ -33,6 +29,10 @@ namespace LorviZa.Views.Pages.CMS.Schedule
 
         private void DayItem_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e) => _viewModel.DayItemMouseUpCommand.Execute(((FrameworkElement)sender).DataContext);
 
+        /// <summary>
+        /// Deactivates the view model and drops the DataContext so bindings release it. The page
+        /// must not be reused after this.
+        /// </summary>
         public void Dispose()
         {
             _viewModel.IsActive = false;
