@@ -1,7 +1,8 @@
 // Stand-in for the MMCS device-monitoring service that the web API's MMCS route calls at
 // AppConstants.MMCSUri (MMCSService: Start, GetDeviceIdList, GetDeviceDetail, End under
 // /EWS/AwsWebService.svc/MMCS_EWS/). Start checks the user and the upper-case SHA-256 of the password
-// (--user/--password) and opens a session; the devices it reports are the addresses given with --devices.
+// (--user/--password) and opens a session (no account is built in: with no --user nobody signs in); the devices
+// it reports are the addresses given with --devices.
 //   dotnet run --project stubs/MmcsService -- --urls http://127.0.0.1:5082 --user user --password password --devices 127.0.0.2
 using System.Security.Cryptography;
 using System.Text;
@@ -20,7 +21,7 @@ const string ews = "/EWS/AwsWebService.svc/MMCS_EWS/";
 app.MapPost(ews + "Start", async (HttpRequest request) =>
 {
     var body = await JsonNode.ParseAsync(request.Body);
-    if (body?["user"]?.ToString() != user || (string.IsNullOrEmpty(user) ? false : body?["password"]?.ToString() != passwordHash))
+    if (string.IsNullOrEmpty(user) || body?["user"]?.ToString() != user || body?["password"]?.ToString() != passwordHash)
     {
         return Results.Json(new { Result = 1001, Info = new { SessionId = "" } });
     }
