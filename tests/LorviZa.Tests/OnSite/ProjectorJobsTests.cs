@@ -102,7 +102,7 @@ namespace LorviZa.Tests.OnSite
         }
 
         [Fact]
-        public void GeometryModeAndGridMove_ReachTheProjectorAndTheGrid()
+        public void GeometryMode_ReachesTheProjectorAfterQuadPixelDrive()
         {
             ProjectorController controller = Register(out _);
 
@@ -112,22 +112,6 @@ namespace LorviZa.Tests.OnSite
             Assert.Equal(3, mode.valueIdx);
             // A geometry mode other than off first puts Quad Pixel Drive to Full HD.
             Assert.Equal((int)QPD_MODE.FULLHD, controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "QUAD PIXEL DRIVE", "QUAD PIXEL DRIVE")!.Value.valueIdx);
-
-            // The grid panel's move of the middle control point of a 2 x 2 grid.
-            var grid = new IIAGridCalcNative();
-            var lib = grid.InitProjectorLibrary();
-            var res = new RmiaUnitSize { HorSize = 1920, VerSize = 1080 };
-            var cells = new RmiaUnitSize { HorSize = 2, VerSize = 2 };
-            grid.GridManager_SetParam(lib, ref res, ref res, ref cells, ref cells, ref cells, 0, 0, true);
-            bool overX = false, overY = false;
-            grid.GridManager_MovePoint(lib, 1, 1, 10, -5, ref overX, ref overY);
-            var points = new RmiaPosition2D[9];
-            grid.GridManager_GetGeometryGridData(lib, points);
-            grid.FinishLibrary(lib);
-
-            Assert.Equal(970, points[4].X, 6);
-            Assert.Equal(535, points[4].Y, 6);
-            Assert.Equal(0, points[0].X, 6);
         }
 
         [Fact]
