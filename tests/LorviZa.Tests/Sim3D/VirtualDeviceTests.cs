@@ -94,7 +94,7 @@ namespace LorviZa.Tests.Sim3D
         {
             var projector = (ProjectorObject)IIAObjectFactory.Default.CreateObject(new ProjectorObject());
             var controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, projector.ObjId);
-            controller.SetupPjVirtualDevice("CommandXML", "PT-VSIM", IntPtr.Zero, new PjInfo4Rmia());
+            controller.SetupPjVirtualDevice("CommandXML", "VPJ-1000", IntPtr.Zero, new PjInfo4Rmia());
             return (projector, controller);
         }
     }
