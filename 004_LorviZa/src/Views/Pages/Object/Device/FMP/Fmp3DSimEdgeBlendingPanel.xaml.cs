@@ -125,6 +125,22 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// </summary>
         private bool _isStopUpload = false;
 
+#if false // duplicate piece: the fields built are the ones Fmp3DSimEdgeBlendingPanel.xaml generates
+        /// <summary>
+        /// 画面要素
+        /// </summary>
+        internal Wpf.Ui.Controls.Button selectBtn;
+        internal Wpf.Ui.Controls.Button bezierBtn;
+        internal Grid grid;
+        internal ScrollViewer mainsv;
+        internal Viewbox gridViewbox;
+        internal Canvas gridContainer;
+        internal Border gridContainerBorder;
+        internal Border gridOutSideBorder;
+        internal ZoomCanvas _canvas;
+        internal Border _canvasBorder;
+        internal Grid LockGrid;
+#endif
         #endregion
 
         //--------------------------------------
