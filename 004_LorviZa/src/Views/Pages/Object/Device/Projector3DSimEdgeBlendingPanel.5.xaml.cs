@@ -66,8 +66,17 @@ namespace LorviZa.Views.Pages.Object.Device
             }
         }
 
+        /// <summary>
+        /// An anchor's right-click selects it; its menu turns its bezier curve on or off, as the FMP panel's does.
+        /// </summary>
         private void AddContentMenu(Thumb m_thumb)
         {
+            m_thumb.MouseRightButtonDown += Thumb_MouseRightButtonDown;
+            var menuItemEnable = new MenuItem { Header = LorviZa.Utilities.LanguageUtils.GetLanguageText("O_FMP_CM_BC_Enable") };
+            menuItemEnable.Click += Thumb_EnableBezier_Click;
+            var menuItemDisable = new MenuItem { Header = LorviZa.Utilities.LanguageUtils.GetLanguageText("O_FMP_CM_BC_Disable") };
+            menuItemDisable.Click += Thumb_DisableBezier_Click;
+            m_thumb.ContextMenu = new ContextMenu { Items = { menuItemEnable, menuItemDisable } };
         }
 
         /// <summary>
