@@ -76,17 +76,6 @@ namespace LorviZa.Views.Windows
         private Point _lastMousePosition;
         private bool _isDragging = false;
 
-        internal Grid GridBorder;
-        internal ScrollViewer mainsv;
-        internal Viewbox gridViewbox;
-        internal ZoomCanvas Sketchpad;
-        internal Image bci;
-        internal Border selectArea_Camera;
-        internal ZoomCanvas ScreenLayoutCanvas;
-        internal Border ScreenLayoutBorder;
-        internal Border selectArea_Projector;
-        internal Grid ScreenLayoutGrid;
-        internal StackPanel ZoomPanel;
 
         public SimFmpContentsCursorFloatingWindow(SimFmpContentsCursorFloatingViewModel vm, IWindowsFocusService windowsFocusService)
         {
