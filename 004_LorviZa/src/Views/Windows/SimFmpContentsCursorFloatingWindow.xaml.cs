@@ -76,6 +76,19 @@ namespace LorviZa.Views.Windows
         private Point _lastMousePosition;
         private bool _isDragging = false;
 
+#if false // duplicate piece: the fields built are the ones SimFmpContentsCursorFloatingWindow.xaml generates
+        internal Grid GridBorder;
+        internal ScrollViewer mainsv;
+        internal Viewbox gridViewbox;
+        internal ZoomCanvas Sketchpad;
+        internal Image bci;
+        internal Border selectArea_Camera;
+        internal ZoomCanvas ScreenLayoutCanvas;
+        internal Border ScreenLayoutBorder;
+        internal Border selectArea_Projector;
+        internal Grid ScreenLayoutGrid;
+        internal StackPanel ZoomPanel;
+#endif
 
         public SimFmpContentsCursorFloatingWindow(SimFmpContentsCursorFloatingViewModel vm, IWindowsFocusService windowsFocusService)
         {
