@@ -147,6 +147,8 @@ namespace LorviZa.Views.Pages.Projector
         /// <param name="m_thumb"></param>
         private void AddContentMenu(Thumb m_thumb)
         {
+            // The canvas's menu acts on the anchor that a right-click selects.
+            m_thumb.MouseRightButtonDown += Thumb_MouseRightButtonDown;
         }
 
         /// <summary>
