@@ -642,15 +642,5 @@ namespace LorviZa.Views.Pages.FMP
         private Point? _keyboradMoveStartPosition = null;
         #endregion
 
-        #region Layout
-        internal BezierToolBar toolBar;
-        internal ScrollViewer mainsv;
-        internal Viewbox gridViewbox;
-        internal Canvas gridContainer;
-        internal Border gridContainerBorder;
-        internal Border gridOutSideBorder;
-        internal ZoomCanvas _canvas;
-        internal VisualHostViewBorder gridCanvas;
-        #endregion
     }
 }
