@@ -642,5 +642,17 @@ namespace LorviZa.Views.Pages.FMP
         private Point? _keyboradMoveStartPosition = null;
         #endregion
 
+#if false // duplicate piece: the fields built are the ones FmpBlackLevelPanel.xaml generates
+        #region Layout
+        internal BezierToolBar toolBar;
+        internal ScrollViewer mainsv;
+        internal Viewbox gridViewbox;
+        internal Canvas gridContainer;
+        internal Border gridContainerBorder;
+        internal Border gridOutSideBorder;
+        internal ZoomCanvas _canvas;
+        internal VisualHostViewBorder gridCanvas;
+        #endregion
+#endif
     }
 }
