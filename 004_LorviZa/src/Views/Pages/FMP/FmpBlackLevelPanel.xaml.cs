@@ -642,6 +642,7 @@ namespace LorviZa.Views.Pages.FMP
         private Point? _keyboradMoveStartPosition = null;
         #endregion
 
+#if false // duplicate piece: the fields built are the ones FmpBlackLevelPanel.xaml generates
         #region Layout
         internal BezierToolBar toolBar;
         internal ScrollViewer mainsv;
@@ -652,5 +653,6 @@ namespace LorviZa.Views.Pages.FMP
         internal ZoomCanvas _canvas;
         internal VisualHostViewBorder gridCanvas;
         #endregion
+#endif
     }
 }
