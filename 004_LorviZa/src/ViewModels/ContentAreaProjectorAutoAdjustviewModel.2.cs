@@ -126,7 +126,7 @@ namespace LorviZa.ViewModels
         /// </summary>
         /// <param name="obj"></param>
         [RelayCommand]
-        public void StartAutoAdjust(object obj)
+        public async Task StartAutoAdjust(object obj)
         {
             var _focusService = App.GetService<LorviZa.Services.IWindowsFocusService>() as LorviZa.Services.WindowsFocusService;
             if (_focusService != null)
@@ -171,10 +171,10 @@ namespace LorviZa.ViewModels
                 }
             }
 
-            // This blocks the calling thread until every device's loop above has ended. The steps
-            // below (navigate back, unregister, lock Unity objects, disable toolbar) run only
-            // after all devices are done.
-            Task.WaitAll(tasks.ToArray());
+            // The steps below (navigate back, unregister, lock Unity objects, disable toolbar) run
+            // only after every device's loop above has ended. The wait is awaited, not blocked on:
+            // the command runs on the UI thread, which each task's Dispatcher.Invoke needs.
+            await Task.WhenAll(tasks);
 
             PageUtilities.RightPanelNavigatePage("ContentsSimAdjust", ObjectId);
             WeakReferenceMessenger.Default.Send<string, string>(string.Empty, MessageToken.UnregisterAll);
