@@ -47,10 +47,6 @@ STUB_API void iiacamdAravisManager_GetResult(void *phCamDeviceLib, void *phAravi
     stub_get(phAravisManager, key, pCamInfo, sizeof *pCamInfo);
 }
 
-STUB_API void iiacamdAravisManager_Finalize(void *phCamDeviceLib, void *phAravisManager)
-{
-}
-
 STUB_API void iiacamdReleaseAravisManager(void *phCamDeviceLib, void *phAravisManager)
 {
     stub_free(phAravisManager);
@@ -90,10 +86,6 @@ STUB_API void iiacamdNikonCameraManager_GetResult(void *phCamDeviceLib, void *ph
     stub_get(phNikonCameraManager, key, pCamInfo, sizeof *pCamInfo);
 }
 
-STUB_API void iiacamdNikonCameraManager_Finalize(void *phCamDeviceLib, void *phNikonCameraManager)
-{
-}
-
 STUB_API void iiacamdReleaseNikonManager(void *phCamDeviceLib, void *phNikonCameraManager)
 {
     stub_free(phNikonCameraManager);
@@ -106,18 +98,6 @@ STUB_API void *iiacamdCreateRmiaCamera(void *phCamDeviceLib)
 
 STUB_API void iiacamdRmiaCamera_Initialize(void *phCamDeviceLib, void *phRmiaCamera)
 {
-}
-
-STUB_API void iiacamdRmiaCamera_SetLayout(void *phCamDeviceLib, void *phRmiaCamera, int32_t VerIdx, int32_t HorIdx)
-{
-    stub_set(phRmiaCamera, "VerIdx", &VerIdx, sizeof VerIdx);
-    stub_set(phRmiaCamera, "HorIdx", &HorIdx, sizeof HorIdx);
-}
-
-STUB_API void iiacamdRmiaCamera_GetLayout(void *phCamDeviceLib, void *phRmiaCamera, int32_t *verIdx, int32_t *horIdx)
-{
-    stub_get(phRmiaCamera, "VerIdx", verIdx, sizeof *verIdx);
-    stub_get(phRmiaCamera, "HorIdx", horIdx, sizeof *horIdx);
 }
 
 STUB_API void iiacamdRmiaCamera_SetCaptureRange(void *phCamDeviceLib, void *phRmiaCamera, RmiaCaptureRange pPjCapRange)
@@ -140,39 +120,9 @@ STUB_API void *iiacamdRmiaCamera_GetCameraOperator(void *phCamDeviceLib, void *p
     return stub_getp(phRmiaCamera, "CameraOperator");
 }
 
-STUB_API void *iiacamdRmiaCamera_GetCameraSettingManager(void *phCamDeviceLib, void *phRmiaCamera)
-{
-    return stub_child(phRmiaCamera, "CameraSettingManager");
-}
-
-STUB_API void *iiacamdRmiaCamera_GetLookUpTableManager(void *phCamDeviceLib, void *phRmiaCamera)
-{
-    return stub_child(phRmiaCamera, "LookUpTableManager");
-}
-
-STUB_API void iiacamdRmiaCamera_Finalize(void *phCamDeviceLib, void *phRmiaCamera)
-{
-}
-
 STUB_API void iiacamdReleaseRmiaCamera(void *phCamDeviceLib, void *phRmiaCamera)
 {
     stub_free(phRmiaCamera);
-}
-
-STUB_API void iiacamdAravisCamera_GetRegion(void *phCamDeviceLib, void *phAravisCamera, int32_t *x, int32_t *y, int32_t *width, int32_t *height)
-{
-    stub_get(phAravisCamera, "X", x, sizeof *x);
-    stub_get(phAravisCamera, "Y", y, sizeof *y);
-    stub_get(phAravisCamera, "Width", width, sizeof *width);
-    stub_get(phAravisCamera, "Height", height, sizeof *height);
-}
-
-STUB_API void iiacamdAravisCamera_SetRegion(void *phCamDeviceLib, void *phAravisCamera, int32_t x, int32_t y, int32_t width, int32_t height)
-{
-    stub_set(phAravisCamera, "X", &x, sizeof x);
-    stub_set(phAravisCamera, "Y", &y, sizeof y);
-    stub_set(phAravisCamera, "Width", &width, sizeof width);
-    stub_set(phAravisCamera, "Height", &height, sizeof height);
 }
 
 STUB_API void iiacamdAravisCamera_GetCameraInfo(void *phCamDeviceLib, void *phAravisCamera, AravisCameraInfo *pCamInfo)
@@ -200,12 +150,6 @@ STUB_API void iiacamdAravisCamera_GetGainRange(void *phCamDeviceLib, void *phAra
     { char key[96]; snprintf(key, sizeof key, "MaxValue/%d", (int)gainType); stub_get(phAravisCamera, key, pMaxValue, sizeof *pMaxValue); }
 }
 
-STUB_API void iiacamdAravisCamera_GetExposureTimeRange(void *phCamDeviceLib, void *phAravisCamera, double *pMinValue, double *pMaxValue)
-{
-    stub_get(phAravisCamera, "MinValue", pMinValue, sizeof *pMinValue);
-    stub_get(phAravisCamera, "MaxValue", pMaxValue, sizeof *pMaxValue);
-}
-
 STUB_API void iiacamdAravisCamera_Finalize(void *phCamDeviceLib, void *phAravisCamera)
 {
 }
@@ -215,25 +159,9 @@ STUB_API void iiacamdReleaseAravisCamera(void *phCamDeviceLib, void *phAravisCam
     stub_free(phAravisCamera);
 }
 
-STUB_API void iiacamdNikonCamera_SetCameraInfo(void *phCamDeviceLib, void *phNikonCamera, NikonCameraInfo pCameraInfo)
-{
-    stub_set(phNikonCamera, "CameraInfo", &pCameraInfo, sizeof pCameraInfo);
-}
-
-STUB_API void iiacamdNikonCamera_GetCameraInfo(void *phCamDeviceLib, void *phNikonCamera, NikonCameraInfo *pCameraInfo)
-{
-    stub_get(phNikonCamera, "CameraInfo", pCameraInfo, sizeof *pCameraInfo);
-}
-
 STUB_API void iiacamdNikonCamera_SetCameraPropertyInt(void *phCamDeviceLib, void *phNikonCamera, int32_t propID, int64_t value)
 {
     char key[96]; snprintf(key, sizeof key, "CameraPropertyInt/%d", (int)propID);
-    stub_set(phNikonCamera, key, &value, sizeof value);
-}
-
-STUB_API void iiacamdNikonCamera_SetCameraPropertyDouble(void *phCamDeviceLib, void *phNikonCamera, int32_t propID, double value)
-{
-    char key[96]; snprintf(key, sizeof key, "CameraPropertyDouble/%d", (int)propID);
     stub_set(phNikonCamera, key, &value, sizeof value);
 }
 
@@ -251,14 +179,6 @@ STUB_API int64_t iiacamdNikonCamera_GetCameraPropertyInt(void *phCamDeviceLib, v
     return v;
 }
 
-STUB_API double iiacamdNikonCamera_GetCameraPropertyDouble(void *phCamDeviceLib, void *phNikonCamera, int32_t propID)
-{
-    char key[96]; snprintf(key, sizeof key, "CameraPropertyDouble/%d", (int)propID);
-    double v;
-    stub_get(phNikonCamera, key, &v, sizeof v);
-    return v;
-}
-
 STUB_API void iiacamdNikonCamera_GetCameraPropertyString(void *phCamDeviceLib, void *phNikonCamera, int32_t propID, NikonStringBuffer *value)
 {
     char key[96]; snprintf(key, sizeof key, "CameraPropertyString/%d", (int)propID);
@@ -270,12 +190,7 @@ STUB_API uint32_t iiacamdNikonCamera_CheckConnectStatus(void *phCamDeviceLib, vo
     return 0;
 }
 
-STUB_API void iiacamdNikonCamera_Finalize(void *phCamDeviceLib, void *phNikonCamera)
-{
-}
-
 STUB_API void iiacamdReleaseNikonCamera(void *phCamDeviceLib, void *phNikonCamera)
 {
     stub_free(phNikonCamera);
 }
-

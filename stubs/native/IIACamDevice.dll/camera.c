@@ -66,11 +66,6 @@ STUB_API void iiacamdAravisCamera_GetPixelFormatList(void *phCamDeviceLib, void 
     if (outPixelFormatNum != NULL) *outPixelFormatNum = 0;
 }
 
-STUB_API void *iiacamdAravisCamera_Capture(void *phCamDeviceLib, void *phAravisCamera, BOOL32 isMonoMode)
-{
-    return NULL;
-}
-
 STUB_API void iiacamdAravisCamera_CaptureToFile(void *phCamDeviceLib, void *phAravisCamera, BOOL32 isMonoMode, const char *outFilePath)
 {
     AravisCameraInfo info;

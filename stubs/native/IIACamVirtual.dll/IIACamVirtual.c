@@ -23,18 +23,6 @@ STUB_API void iiacamvRmiaCamera_Initialize(void *phCamVirtualLib, void *phRmiaCa
 {
 }
 
-STUB_API void iiacamvRmiaCamera_SetLayout(void *phCamVirtualLib, void *phRmiaCamera, int32_t VerIdx, int32_t HorIdx)
-{
-    stub_set(phRmiaCamera, "VerIdx", &VerIdx, sizeof VerIdx);
-    stub_set(phRmiaCamera, "HorIdx", &HorIdx, sizeof HorIdx);
-}
-
-STUB_API void iiacamvRmiaCamera_GetLayout(void *phCamVirtualLib, void *phRmiaCamera, int32_t *verIdx, int32_t *horIdx)
-{
-    stub_get(phRmiaCamera, "VerIdx", verIdx, sizeof *verIdx);
-    stub_get(phRmiaCamera, "HorIdx", horIdx, sizeof *horIdx);
-}
-
 STUB_API void iiacamvRmiaCamera_SetCaptureRange(void *phCamVirtualLib, void *phRmiaCamera, RmiaCaptureRange *pPjCapRange)
 {
     if (pPjCapRange != NULL) stub_set(phRmiaCamera, "CaptureRange", pPjCapRange, sizeof *pPjCapRange);
@@ -45,22 +33,7 @@ STUB_API void iiacamvRmiaCamera_GetCaptureRange(void *phCamVirtualLib, void *phR
     stub_get(phRmiaCamera, "CaptureRange", pPjCapRange, sizeof *pPjCapRange);
 }
 
-STUB_API void *iiacamvRmiaCamera_GetCameraSettingManager(void *phCamVirtualLib, void *phRmiaCamera)
-{
-    return stub_child(phRmiaCamera, "CameraSettingManager");
-}
-
-STUB_API void *iiacamvRmiaCamera_GetLookUpTableManager(void *phCamVirtualLib, void *phRmiaCamera)
-{
-    return stub_child(phRmiaCamera, "LookUpTableManager");
-}
-
-STUB_API void iiacamvRmiaCamera_Finalize(void *phCamVirtualLib, void *phRmiaCamera)
-{
-}
-
 STUB_API void iiacamvReleaseRmiaCamera(void *phCamVirtualLib, void *phRmiaCamera)
 {
     stub_free(phRmiaCamera);
 }
-

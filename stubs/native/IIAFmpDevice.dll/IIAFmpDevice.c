@@ -57,32 +57,6 @@ STUB_API void iiafmpReleaseFmpCgiContent(void *phFmpDeviceLib, void *phFmpCgiCon
     stub_free(phFmpCgiContent);
 }
 
-STUB_API void *iiafmpCreateMultipleMarker(void *phFmpDeviceLib)
-{
-    return stub_new(0);
-}
-
-STUB_API void iiafmpReleaseMultipleMarker(void *phFmpDeviceLib, void *phMultipleMarker)
-{
-    stub_free(phMultipleMarker);
-}
-
-STUB_API void iiafmpMultipleMarker_GetColor(void *phFmpDeviceLib, void *phMultipleMarker, RmiaColorRGB *pColor)
-{
-    stub_get(phMultipleMarker, "Color", pColor, sizeof *pColor);
-}
-
-STUB_API void iiafmpMultipleMarker_SetColor(void *phFmpDeviceLib, void *phMultipleMarker, RmiaColorRGB *pColor)
-{
-    if (pColor != NULL) stub_set(phMultipleMarker, "Color", pColor, sizeof *pColor);
-}
-
-STUB_API void iiafmpMultipleMarker_SetCornerMarker(void *phFmpDeviceLib, void *phMultipleMarker, int32_t cornerType, MarkerPointInfo *pMarkerPoint)
-{
-    stub_set(phMultipleMarker, "CornerType", &cornerType, sizeof cornerType);
-    if (pMarkerPoint != NULL) stub_set(phMultipleMarker, "MarkerPoint", pMarkerPoint, sizeof *pMarkerPoint);
-}
-
 STUB_API void *iiafmpCreateIndividualMarker(void *phFmpDeviceLib)
 {
     return stub_new(0);
@@ -170,16 +144,6 @@ STUB_API void iiafmpdFmpCms_SetEndSendFlag(void *phFmpDeviceLib, void *phIFmpDev
     stub_set(phIFmpDevice, "EndSendFlag", &endFlag, sizeof endFlag);
 }
 
-STUB_API void iiafmpdFmpCms_SetDeviceParam(void *phFmpDeviceLib, void *phIFmpDevice, FmpCmsInfo *pFmpCmsInfo)
-{
-    if (pFmpCmsInfo != NULL) stub_set(phIFmpDevice, "DeviceParam", pFmpCmsInfo, sizeof *pFmpCmsInfo);
-}
-
-STUB_API void iiafmpdFmpDR_SetDeviceParam(void *phFmpDeviceLib, void *phIFmpDevice, FmpDRInfo *pFmpDRInfo)
-{
-    if (pFmpDRInfo != NULL) stub_set(phIFmpDevice, "DeviceParam", pFmpDRInfo, sizeof *pFmpDRInfo);
-}
-
 STUB_API void iiafmpdFmpCmdExecute_GetGeometoryMode(void *phFmpDeviceLib, void *phIFmpOutput, IIAPjCmdValueSet *pCmdValueSet)
 {
     stub_get(phIFmpOutput, "GeometoryMode", pCmdValueSet, sizeof *pCmdValueSet);
@@ -225,4 +189,3 @@ STUB_API uint32_t iiafmpdFmpCmdExecute_CheckConnectStatus(void *phFmpDeviceLib, 
 {
     return 0;
 }
-

@@ -89,12 +89,6 @@ STUB_API void iiafmpFmpDevice_GetDeviceInfoByAddress(void *phFmpDeviceLib, FmpIn
     if (fmpDeviceInfo != NULL) sim_device_info(fmpDeviceInfo, fmpInfo.szIpAddress, fmpInfo.wPortNo, NULL);
 }
 
-STUB_API void iiafmpdFmpCms_GetDeviceInfo(void *phFmpDeviceLib, void *phIFmpDevice, ResResult *result, VisualDeviceInfo *pFmpDeviceInfo)
-{
-    sim_result_ok(result);
-    stub_get(phIFmpDevice, "DeviceInfo", pFmpDeviceInfo, sizeof *pFmpDeviceInfo);
-}
-
 /* The projector behind an output: the output's device, with the model and settings it is made with. */
 STUB_API void *iiafmpCreateRmiaProjector(void *phFmpDeviceLib, void *phFmpOutput, RmiaModelInfo modelInfo, RmiaPjSetting fmpSetting)
 {
@@ -244,14 +238,6 @@ STUB_API void iiafmpdFmpCgiExecute_Download(void *phFmpDeviceLib, void *phIFmpOu
 
 /* --- markers --- */
 
-STUB_API void iiafmpMultipleMarker_AddMiddleMarker(void *phFmpDeviceLib, void *phMultipleMarker, int32_t edgeType, MarkerPointInfo *pMarkerPoint)
-{
-    char key[32];
-    snprintf(key, sizeof key, "MiddleMarker/%d/%u", (int)edgeType, (unsigned)stub_list_count(phMultipleMarker, "MiddleMarkers"));
-    if (pMarkerPoint != NULL) stub_set(phMultipleMarker, key, pMarkerPoint, sizeof *pMarkerPoint);
-    stub_list_add(phMultipleMarker, "MiddleMarkers", NULL);
-}
-
 STUB_API void iiafmpIndividualMarker_AddEdgeMarker(void *phFmpDeviceLib, void *phIndividualMarker, int32_t edgeType, MarkerPointInfo *pMarkerSolidStart, MarkerPointInfo *pMarkerSolidEnd, MarkerPointInfo *pMarkerDotStart, MarkerPointInfo *pMarkerDotEnd)
 {
     MarkerPointInfo points[4] = { { { 0 } } };
@@ -271,16 +257,6 @@ STUB_API void iiafmpVssLineMarker_AddLineMarker(void *phFmpDeviceLib, void *phVs
     stub_list_add(phVssLineMarker, "LineMarkers", NULL);
 }
 
-/* The markers' command strings are the device protocol's: none is written. */
-static void no_command(int32_t *pdwCmdLength)
-{
-    if (pdwCmdLength != NULL) *pdwCmdLength = 0;
-}
-
-STUB_API void iiafmpMultipleMarker_WriteCmdString(void *phFmpDeviceLib, void *phMultipleMarker, uint8_t *pszCmdString, int32_t dwBufferSize, int32_t *pdwCmdLength) { no_command(pdwCmdLength); }
-STUB_API void iiafmpIndividualMarker_WriteCmdString(void *phFmpDeviceLib, void *phIndividualMarker, uint8_t *pszCmdString, int32_t dwBufferSize, int32_t *pdwCmdLength) { no_command(pdwCmdLength); }
-STUB_API void iiafmpVssLineMarker_WriteCmdString(void *phFmpDeviceLib, void *phVssLineMarker, uint8_t *pszCmdString, int32_t dwBufferSize, int32_t *pdwCmdLength) { no_command(pdwCmdLength); }
-
 /* --- CMS --- */
 
 STUB_API void iiafmpdFmpCms_SendCmsData(void *phFmpDeviceLib, void *phIFmpDevice, const char *szCmsFolder, const char *szWorkFolder, ResResult *result)
@@ -292,11 +268,6 @@ STUB_API void iiafmpdFmpCms_SendCmsData(void *phFmpDeviceLib, void *phIFmpDevice
 STUB_API void iiafmpdFmpCms_SendPlayListData(void *phFmpDeviceLib, void *phIFmpDevice, const char *szCmsFolder, const char *szWorkFolder, ResResult *result)
 {
     stub_sets(phIFmpDevice, "PlayListFolder", szCmsFolder);
-    sim_result_ok(result);
-}
-
-STUB_API void iiafmpdFmpCmsExecute_DeletePlayListData(void *phFmpDeviceLib, void *phIFmpDevice, const char *playListId, ResResult *result)
-{
     sim_result_ok(result);
 }
 

@@ -58,12 +58,6 @@ STUB_API int32_t iiafmpdFmpDR_ConnectToServer(void *phFmpDeviceLib, FmpDRInfo ph
     return 0;
 }
 
-STUB_API int32_t iiafmpdFmpDR_DisConnect(void *phFmpDeviceLib)
-{
-    dr.connected = 0;
-    return 0;
-}
-
 STUB_API int32_t iiafmpdFmpDR_GetDeviceList(void *phFmpDeviceLib, uint32_t *deviceCount, DeviceParam *deviceList)
 {
     /* The callers' arrays hold at least 10 entries; a count passed in is the array's size. */

@@ -68,43 +68,6 @@ STUB_API void iiaimgpImageRender_SetRenderSetting(void *phImageProviderLib, void
     stub_setp(phImageRender, "RenderSetting", phIRenderSetting);
 }
 
-STUB_API void iiaimgpImageRender_SetEBStatus(void *phImageProviderLib, void *phImageRender, uint16_t idx, ImageProviderEBStatus *pEBStatus)
-{
-    char key[96]; snprintf(key, sizeof key, "EBStatus/%d", (int)idx);
-    if (pEBStatus != NULL) stub_set(phImageRender, key, pEBStatus, sizeof *pEBStatus);
-}
-
-STUB_API void iiaimgpImageRender_SetBmpMask(void *phImageProviderLib, void *phImageRender, void *pIGeoMaskFrame)
-{
-    stub_setp(phImageRender, "BmpMask", pIGeoMaskFrame);
-}
-
-STUB_API void iiaimgpImageRender_SetBmpMaskByPath(void *phImageProviderLib, void *phImageRender, const char *pszFilePath)
-{
-    stub_sets(phImageRender, "BmpMaskByPath", pszFilePath);
-}
-
-STUB_API void iiaimgpImageRender_SetLineMask(void *phImageProviderLib, void *phImageRender, void *pIGeoMaskLine)
-{
-    stub_setp(phImageRender, "LineMask", pIGeoMaskLine);
-}
-
-STUB_API void iiaimgpImageRender_SetLineMaskByLine(void *phImageProviderLib, void *phImageRender, uint16_t idx, ImageProviderLine *pMaskLine)
-{
-    char key[96]; snprintf(key, sizeof key, "LineMaskByLine/%d", (int)idx);
-    if (pMaskLine != NULL) stub_set(phImageRender, key, pMaskLine, sizeof *pMaskLine);
-}
-
-STUB_API void iiaimgpImageRender_SetUniformityFlexible(void *phImageProviderLib, void *phImageRender, void *pIGeoUniformFlex)
-{
-    stub_setp(phImageRender, "UniformityFlexible", pIGeoUniformFlex);
-}
-
-STUB_API void iiaimgpImageRender_SetUniformityGradient(void *phImageProviderLib, void *phImageRender, void *pIGeoUniformGrad)
-{
-    stub_setp(phImageRender, "UniformityGradient", pIGeoUniformGrad);
-}
-
 STUB_API void iiaimgpImageRender_SetGeometryMode(void *phImageProviderLib, void *phImageRender, int32_t mode)
 {
     stub_set(phImageRender, "GeometryMode", &mode, sizeof mode);
@@ -119,8 +82,3 @@ STUB_API void iiaimgpImageRender_SetMaskingMode(void *phImageProviderLib, void *
 {
     stub_set(phImageRender, "MaskingMode", &mode, sizeof mode);
 }
-
-STUB_API void iiaimgpImageRender_Finalize(void *phImageProviderLib, void *phImageRender)
-{
-}
-

@@ -70,10 +70,6 @@ STUB_API void iiaimgpImageRender_SendVideoFrame(void *phImageProviderLib, void *
     if (frame != NULL && sender != NULL) stub_set(sender, "Frame", frame, sizeof *frame + frame->size);
 }
 
-STUB_API void iiaimgpImageRender_SendAudioFrame(void *phImageProviderLib, void *phImageRender, uint16_t wStreamID, void *phIAudioFrame)
-{
-}
-
 STUB_API void iiaimgpImageRender_ImportObjFile(void *phImageProviderLib, void *phImageRender, const char *pszFilePath, int32_t igeoOption)
 {
     stub_sets(phImageRender, "ObjFile", pszFilePath);

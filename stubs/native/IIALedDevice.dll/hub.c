@@ -30,10 +30,6 @@ STUB_API BOOL32 iialedLedHub_Connect(void *phLedDeviceLib, void *phLedHub, LedCo
     return 1;
 }
 
-STUB_API void iialedLedHub_Disconnect(void *phLedDeviceLib, void *phLedHub)
-{
-}
-
 STUB_API int32_t iialedLedHub_GetLedPinNum(void *phLedDeviceLib, void *phLedHub)
 {
     return SIM_PIN_NUM;

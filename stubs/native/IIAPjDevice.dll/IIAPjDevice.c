@@ -19,69 +19,6 @@ STUB_API void iiapjdSetXmlDirectry(void *phPjDeviceLib, const char *pszXmlDirect
     stub_sets(phPjDeviceLib, "XmlDirectry", pszXmlDirectry);
 }
 
-STUB_API void *iiapjdGetGridPointManager(void *phPjDeviceLib, void *phIRmiaProjector)
-{
-    return stub_child(phIRmiaProjector, "GridPointManager");
-}
-
-STUB_API void *iiapjdGetGeoAdjustInfoManager(void *phPjDeviceLib, void *phIRmiaProjector)
-{
-    return stub_child(phIRmiaProjector, "GeoAdjustInfoManager");
-}
-
-STUB_API void *iiapjdGetLookUpTableManager(void *phPjDeviceLib, void *phIRmiaProjector)
-{
-    return stub_child(phIRmiaProjector, "LookUpTableManager");
-}
-
-STUB_API void *iiapjdGetColorInfoManager(void *phPjDeviceLib, void *phIRmiaProjector)
-{
-    return stub_child(phIRmiaProjector, "ColorInfoManager");
-}
-
-STUB_API void *iiapjdGetBlackLevelInfoManager(void *phPjDeviceLib, void *phIRmiaProjector)
-{
-    return stub_child(phIRmiaProjector, "BlackLevelInfoManager");
-}
-
-STUB_API void *iiapjdCreateRmiaGridPoint(void *phPjDeviceLib)
-{
-    return stub_new(0);
-}
-
-STUB_API void iiapjdRmiaGridPoint_Initialize(void *phPjDeviceLib, void *phIRmiaGridPoint, int32_t CameraID, int32_t ProjectorID, const char *pszName)
-{
-    stub_set(phIRmiaGridPoint, "CameraID", &CameraID, sizeof CameraID);
-    stub_set(phIRmiaGridPoint, "ProjectorID", &ProjectorID, sizeof ProjectorID);
-    stub_sets(phIRmiaGridPoint, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaGridPoint_SetGridPointInfo(void *phPjDeviceLib, void *phIRmiaGridPoint, RmiaGridPointInfo pGridPointInfo)
-{
-    stub_set(phIRmiaGridPoint, "GridPointInfo", &pGridPointInfo, sizeof pGridPointInfo);
-}
-
-STUB_API void iiapjdRmiaGridPoint_SetDetectPoint(void *phPjDeviceLib, void *phIRmiaGridPoint, int32_t HorIdx, int32_t VerIdx, RmiaDetectPoint pDetectPoint)
-{
-    char key[96]; snprintf(key, sizeof key, "DetectPoint/%d/%d", (int)HorIdx, (int)VerIdx);
-    stub_set(phIRmiaGridPoint, key, &pDetectPoint, sizeof pDetectPoint);
-}
-
-STUB_API void iiapjdRmiaGridPoint_GetGridPointInfo(void *phPjDeviceLib, void *phIRmiaGridPoint, RmiaGridPointInfo *pGridPointInfo)
-{
-    stub_get(phIRmiaGridPoint, "GridPointInfo", pGridPointInfo, sizeof *pGridPointInfo);
-}
-
-STUB_API void iiapjdRmiaGridPoint_GetDetectPoint(void *phPjDeviceLib, void *phIRmiaGridPoint, int32_t HorIdx, int32_t VerIdx, RmiaDetectPoint *pDetectPoint)
-{
-    char key[96]; snprintf(key, sizeof key, "DetectPoint/%d/%d", (int)HorIdx, (int)VerIdx);
-    stub_get(phIRmiaGridPoint, key, pDetectPoint, sizeof *pDetectPoint);
-}
-
-STUB_API void iiapjdRmiaGridPoint_Finalize(void *phPjDeviceLib, void *phIRmiaGridPoint)
-{
-}
-
 STUB_API void *iiapjdCreateRmiaGeoAdjustInfo(void *phPjDeviceLib)
 {
     return stub_new(0);
@@ -93,48 +30,12 @@ STUB_API void iiapjdRmiaGeoAdjustInfo_Initialize(void *phPjDeviceLib, void *phIR
     stub_sets(phIRmiaGeoAdjustInfo, "Name", pszName);
 }
 
-STUB_API void iiapjdRmiaGeoAdjustInfo_SetHeaderInfo(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, RmiaGeoVersionTag *pVersionTag, RmiaGeoProjectorAddressTag *pProjectorAddressTag, RmiaGeoProjectorTag *pProjectorTag, RmiaGeoAutoCalibTag *pAutoCalibTag, RmiaGeoGeometrySettingTag *pGeometrySettingTag)
-{
-    if (pVersionTag != NULL) stub_set(phIRmiaGeoAdjustInfo, "VersionTag", pVersionTag, sizeof *pVersionTag);
-    if (pProjectorAddressTag != NULL) stub_set(phIRmiaGeoAdjustInfo, "ProjectorAddressTag", pProjectorAddressTag, sizeof *pProjectorAddressTag);
-    if (pProjectorTag != NULL) stub_set(phIRmiaGeoAdjustInfo, "ProjectorTag", pProjectorTag, sizeof *pProjectorTag);
-    if (pAutoCalibTag != NULL) stub_set(phIRmiaGeoAdjustInfo, "AutoCalibTag", pAutoCalibTag, sizeof *pAutoCalibTag);
-    if (pGeometrySettingTag != NULL) stub_set(phIRmiaGeoAdjustInfo, "GeometrySettingTag", pGeometrySettingTag, sizeof *pGeometrySettingTag);
-}
-
-STUB_API void iiapjdRmiaGeoAdjustInfo_GetHeaderInfo(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, RmiaGeoVersionTag *pVersionTag, RmiaGeoProjectorAddressTag *pProjectorAddressTag, RmiaGeoProjectorTag *pProjectorTag, RmiaGeoAutoCalibTag *pAutoCalibTag, RmiaGeoGeometrySettingTag *pGeometrySettingTag)
-{
-    stub_get(phIRmiaGeoAdjustInfo, "VersionTag", pVersionTag, sizeof *pVersionTag);
-    stub_get(phIRmiaGeoAdjustInfo, "ProjectorAddressTag", pProjectorAddressTag, sizeof *pProjectorAddressTag);
-    stub_get(phIRmiaGeoAdjustInfo, "ProjectorTag", pProjectorTag, sizeof *pProjectorTag);
-    stub_get(phIRmiaGeoAdjustInfo, "AutoCalibTag", pAutoCalibTag, sizeof *pAutoCalibTag);
-    stub_get(phIRmiaGeoAdjustInfo, "GeometrySettingTag", pGeometrySettingTag, sizeof *pGeometrySettingTag);
-}
-
-STUB_API void iiapjdRmiaGeoAdjustInfo_SetOtherScreen(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, int32_t idx, void *pIOtherScreenTag)
-{
-    char key[96]; snprintf(key, sizeof key, "OtherScreen/%d", (int)idx);
-    stub_setp(phIRmiaGeoAdjustInfo, key, pIOtherScreenTag);
-}
-
-STUB_API void iiapjdRmiaGeoAdjustInfo_SetEdgeBlendInfo(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, RmiaGeoEdgeBlendSettingTag pEBSettingTag, RmiaGeoEdgeBlendLocationTag pEBLocationTag, RmiaGeoEdgeBlendBrightInsideTag pEBBrightInsideTag, RmiaGeoEdgeBlendGammaDataTag pEBGammaDataTag)
-{
-    stub_set(phIRmiaGeoAdjustInfo, "EBSettingTag", &pEBSettingTag, sizeof pEBSettingTag);
-    stub_set(phIRmiaGeoAdjustInfo, "EBLocationTag", &pEBLocationTag, sizeof pEBLocationTag);
-    stub_set(phIRmiaGeoAdjustInfo, "EBBrightInsideTag", &pEBBrightInsideTag, sizeof pEBBrightInsideTag);
-    stub_set(phIRmiaGeoAdjustInfo, "EBGammaDataTag", &pEBGammaDataTag, sizeof pEBGammaDataTag);
-}
-
 STUB_API void iiapjdRmiaGeoAdjustInfo_GetEdgeBlendInfo(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, RmiaGeoEdgeBlendSettingTag *pEBSettingTag, RmiaGeoEdgeBlendLocationTag *pEBLocationTag, RmiaGeoEdgeBlendBrightInsideTag *pEBBrightInsideTag, RmiaGeoEdgeBlendGammaDataTag *pEBGammaDataTag)
 {
     stub_get(phIRmiaGeoAdjustInfo, "EBSettingTag", pEBSettingTag, sizeof *pEBSettingTag);
     stub_get(phIRmiaGeoAdjustInfo, "EBLocationTag", pEBLocationTag, sizeof *pEBLocationTag);
     stub_get(phIRmiaGeoAdjustInfo, "EBBrightInsideTag", pEBBrightInsideTag, sizeof *pEBBrightInsideTag);
     stub_get(phIRmiaGeoAdjustInfo, "EBGammaDataTag", pEBGammaDataTag, sizeof *pEBGammaDataTag);
-}
-
-STUB_API void iiapjdRmiaGeoAdjustInfo_Finalize(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo)
-{
 }
 
 STUB_API void iiapjdRmiaGeoOtherScreenTag_Initialize(void *phPjDeviceLib, void *phIRmiaGeoOtherScreenTag)
@@ -145,59 +46,6 @@ STUB_API void iiapjdRmiaGeoOtherScreenTag_GetScreenPos(void *phPjDeviceLib, void
 {
     char key[96]; snprintf(key, sizeof key, "ScreenPos/%d/%d", (int)lUnitY, (int)lUnitX);
     stub_get(phIRmiaGeoOtherScreenTag, key, pPosition, sizeof *pPosition);
-}
-
-STUB_API void iiapjdRmiaGeoOtherScreenTag_Finalize(void *phPjDeviceLib, void *phIRmiaGeoOtherScreenTag)
-{
-}
-
-STUB_API void iiapjdRmiaLookUpTable_Initialize(void *phPjDeviceLib, void *phIRmiaLookUpTable, int32_t SrcID, int32_t DstID, const char *pszName)
-{
-    stub_set(phIRmiaLookUpTable, "SrcID", &SrcID, sizeof SrcID);
-    stub_set(phIRmiaLookUpTable, "DstID", &DstID, sizeof DstID);
-    stub_sets(phIRmiaLookUpTable, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaLookUpTable_SetUnitSize(void *phPjDeviceLib, void *phIRmiaLookUpTable, int32_t lUnitSizeHor, int32_t lUnitSizeVer)
-{
-    stub_set(phIRmiaLookUpTable, "UnitSizeHor", &lUnitSizeHor, sizeof lUnitSizeHor);
-    stub_set(phIRmiaLookUpTable, "UnitSizeVer", &lUnitSizeVer, sizeof lUnitSizeVer);
-}
-
-STUB_API void iiapjdRmiaLookUpTable_GetUnitSize(void *phPjDeviceLib, void *phIRmiaLookUpTable, int32_t *plUnitSizeHor, int32_t *plUnitSizeVer)
-{
-    stub_get(phIRmiaLookUpTable, "UnitSizeHor", plUnitSizeHor, sizeof *plUnitSizeHor);
-    stub_get(phIRmiaLookUpTable, "UnitSizeVer", plUnitSizeVer, sizeof *plUnitSizeVer);
-}
-
-STUB_API void iiapjdRmiaLookUpTable_SetLutItem(void *phPjDeviceLib, void *phIRmiaLookUpTable, int32_t lUnitX, int32_t lUnitY, RmiaLUT2D pLutItem)
-{
-    char key[96]; snprintf(key, sizeof key, "LutItem/%d/%d", (int)lUnitX, (int)lUnitY);
-    stub_set(phIRmiaLookUpTable, key, &pLutItem, sizeof pLutItem);
-}
-
-STUB_API void iiapjdRmiaLookUpTable_GetLutItem(void *phPjDeviceLib, void *phIRmiaLookUpTable, int32_t lUnitX, int32_t lUnitY, RmiaLUT2D *pLutItem)
-{
-    char key[96]; snprintf(key, sizeof key, "LutItem/%d/%d", (int)lUnitX, (int)lUnitY);
-    stub_get(phIRmiaLookUpTable, key, pLutItem, sizeof *pLutItem);
-}
-
-STUB_API void iiapjdRmiaLookUpTable_Finalize(void *phPjDeviceLib, void *phIRmiaLookUpTable)
-{
-}
-
-STUB_API void *iiapjdCreateRmiaLookUpTableList(void *phPjDeviceLib)
-{
-    return stub_new(0);
-}
-
-STUB_API void iiapjdRmiaLookUpTableList_Initialize(void *phPjDeviceLib, void *phIRmiaLookUpTableList, const char *pszName)
-{
-    stub_sets(phIRmiaLookUpTableList, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaLookUpTableList_Finalize(void *phPjDeviceLib, void *phIRmiaLookUpTableList)
-{
 }
 
 STUB_API void *iiapjdCreateRmiaGeoColorInfo(void *phPjDeviceLib)
@@ -211,20 +59,6 @@ STUB_API void iiapjdRmiaGeoColorInfo_Initialize(void *phPjDeviceLib, void *phIRm
     stub_sets(phIRmiaGeoColorInfo, "Name", pszName);
 }
 
-STUB_API void iiapjdRmiaGeoColorInfo_SetHeaderInfo(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoVersionTag pVersionTag, RmiaGeoProjectorAddressTag pProjectorAddressTag, RmiaGeoProjectorTag pProjectorTag)
-{
-    stub_set(phIRmiaGeoColorInfo, "VersionTag", &pVersionTag, sizeof pVersionTag);
-    stub_set(phIRmiaGeoColorInfo, "ProjectorAddressTag", &pProjectorAddressTag, sizeof pProjectorAddressTag);
-    stub_set(phIRmiaGeoColorInfo, "ProjectorTag", &pProjectorTag, sizeof pProjectorTag);
-}
-
-STUB_API void iiapjdRmiaGeoColorInfo_GetHeaderInfo(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoVersionTag *pVersionTag, RmiaGeoProjectorAddressTag *pProjectorAddressTag, RmiaGeoProjectorTag *pProjectorTag)
-{
-    stub_get(phIRmiaGeoColorInfo, "VersionTag", pVersionTag, sizeof *pVersionTag);
-    stub_get(phIRmiaGeoColorInfo, "ProjectorAddressTag", pProjectorAddressTag, sizeof *pProjectorAddressTag);
-    stub_get(phIRmiaGeoColorInfo, "ProjectorTag", pProjectorTag, sizeof *pProjectorTag);
-}
-
 STUB_API void iiapjdRmiaGeoColorInfo_SetColorMatching(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoColorMatchingTag pColorMatchingTag)
 {
     stub_set(phIRmiaGeoColorInfo, "ColorMatching", &pColorMatchingTag, sizeof pColorMatchingTag);
@@ -233,11 +67,6 @@ STUB_API void iiapjdRmiaGeoColorInfo_SetColorMatching(void *phPjDeviceLib, void 
 STUB_API void iiapjdRmiaGeoColorInfo_GetColorMatching(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoColorMatchingTag *pColorMatchingTag)
 {
     stub_get(phIRmiaGeoColorInfo, "ColorMatching", pColorMatchingTag, sizeof *pColorMatchingTag);
-}
-
-STUB_API void iiapjdRmiaGeoColorInfo_SetPicture(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoPictureTag pPictureTag)
-{
-    stub_set(phIRmiaGeoColorInfo, "Picture", &pPictureTag, sizeof pPictureTag);
 }
 
 STUB_API void iiapjdRmiaGeoColorInfo_GetPicture(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoPictureTag *pPictureTag)
@@ -258,20 +87,6 @@ STUB_API void iiapjdRmiaGeoBlackLevelInfo_Initialize(void *phPjDeviceLib, void *
 {
     stub_set(phIRmiaGeoBlackLevelInfo, "ProjectorID", &ProjectorID, sizeof ProjectorID);
     stub_sets(phIRmiaGeoBlackLevelInfo, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaGeoBlackLevelInfo_SetHeaderInfo(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoVersionTag pVersionTag, RmiaGeoProjectorAddressTag pProjectorAddressTag, RmiaGeoProjectorTag pProjectorTag)
-{
-    stub_set(phIRmiaGeoColorInfo, "VersionTag", &pVersionTag, sizeof pVersionTag);
-    stub_set(phIRmiaGeoColorInfo, "ProjectorAddressTag", &pProjectorAddressTag, sizeof pProjectorAddressTag);
-    stub_set(phIRmiaGeoColorInfo, "ProjectorTag", &pProjectorTag, sizeof pProjectorTag);
-}
-
-STUB_API void iiapjdRmiaGeoBlackLevelInfo_GetHeaderInfo(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, RmiaGeoVersionTag *pVersionTag, RmiaGeoProjectorAddressTag *pProjectorAddressTag, RmiaGeoProjectorTag *pProjectorTag)
-{
-    stub_get(phIRmiaGeoColorInfo, "VersionTag", pVersionTag, sizeof *pVersionTag);
-    stub_get(phIRmiaGeoColorInfo, "ProjectorAddressTag", pProjectorAddressTag, sizeof *pProjectorAddressTag);
-    stub_get(phIRmiaGeoColorInfo, "ProjectorTag", pProjectorTag, sizeof *pProjectorTag);
 }
 
 STUB_API void iiapjdRmiaGeoBlackLevelInfo_SetEdgeBlendInfo(void *phPjDeviceLib, void *phIRmiaGeoBlackLevelInfo, RmiaGeoEdgeBlendSettingTag *pEBSettingTag, RmiaGeoEdgeBlendLocationTag *pEBLocationTag, RmiaGeoEdgeBlendBrightInsideTag *pEBBrightInsideTag, RmiaGeoEdgeBlendBrightOutsideTag *pEBBrightOutsideTag)
@@ -300,10 +115,6 @@ STUB_API void iiapjdRmiaGeoBlackLevelInfo_GetGeoBlackLevelInfo(void *phPjDeviceL
     stub_get(phIRmiaGeoBlackLevelInfo, "GeoBlackLevelInfo", pBLLocationTag, sizeof *pBLLocationTag);
 }
 
-STUB_API void iiapjdRmiaGeoBlackLevelInfo_Finalize(void *phPjDeviceLib, void *phIRmiaGeoBlackLevelInfo)
-{
-}
-
 STUB_API void *iiapjdCreateRmiaGeoMaskFrame(void *phPjDeviceLib)
 {
     return stub_new(0);
@@ -330,16 +141,6 @@ STUB_API void iiapjdRmiaGeoMaskLine_Initialize(void *phPjDeviceLib, void *phIRmi
 {
     stub_set(phIRmiaGeoMaskLine, "ProjectorID", &iProjectorID, sizeof iProjectorID);
     stub_sets(phIRmiaGeoMaskLine, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaGeoMaskLine_GetProjectorID(void *phPjDeviceLib, void *phIRmiaGeoMaskLine, int32_t *iProjectorID)
-{
-    stub_get(phIRmiaGeoMaskLine, "ProjectorID", iProjectorID, sizeof *iProjectorID);
-}
-
-STUB_API void iiapjdRmiaGeoMaskLine_SetFrameSize(void *phPjDeviceLib, void *phIRmiaGeoMaskLine, RmiaUnitSize *pFrameSize)
-{
-    if (pFrameSize != NULL) stub_set(phIRmiaGeoMaskLine, "FrameSize", pFrameSize, sizeof *pFrameSize);
 }
 
 STUB_API void iiapjdRmiaGeoMaskLine_GetFrameSize(void *phPjDeviceLib, void *phRmiaGeoMaskLine, RmiaUnitSize *pFrameSize)
@@ -382,20 +183,10 @@ STUB_API void *iiapjdCreateRmiaGeoUniformityFlexible(void *phPjDeviceLib)
     return stub_new(0);
 }
 
-STUB_API void iiapjdRemoveRmiaGeoUniformityFlexible(void *phPjDeviceLib, void *phIRmiaGeoUniformityFlexible)
-{
-    stub_free(phIRmiaGeoUniformityFlexible);
-}
-
 STUB_API void iiapjdRmiaGeoUniformityFlexible_Initialize(void *phPjDeviceLib, void *phIRmiaGeoMaskLine, int32_t iProjectorID, const char *pszName)
 {
     stub_set(phIRmiaGeoMaskLine, "ProjectorID", &iProjectorID, sizeof iProjectorID);
     stub_sets(phIRmiaGeoMaskLine, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaGeoUniformityFlexible_SetFlexibleMode(void *phPjDeviceLib, void *phIRmiaGeoUniformityFlexible, BOOL32 bMode)
-{
-    stub_set(phIRmiaGeoUniformityFlexible, "FlexibleMode", &bMode, sizeof bMode);
 }
 
 STUB_API void iiapjdRmiaGeoUniformityFlexible_GetFlexibleMode(void *phPjDeviceLib, void *phIRmiaGeoUniformityFlexible, BOOL32 *bMode)
@@ -408,21 +199,10 @@ STUB_API void *iiapjdCreateRmiaGeoUniformityGradient(void *phPjDeviceLib)
     return stub_new(0);
 }
 
-STUB_API void iiapjdRemoveRmiaGeoUniformityGradient(void *phPjDeviceLib, void *phIRmiaGeoUniformityGradient)
-{
-    stub_free(phIRmiaGeoUniformityGradient);
-}
-
 STUB_API void iiapjdRmiaGeoUniformityGradient_Initialize(void *phPjDeviceLib, void *phIRmiaGeoUniformityGradient, int32_t iProjectorID, const char *pszName)
 {
     stub_set(phIRmiaGeoUniformityGradient, "ProjectorID", &iProjectorID, sizeof iProjectorID);
     stub_sets(phIRmiaGeoUniformityGradient, "Name", pszName);
-}
-
-STUB_API void iiapjdRmiaGeoUniformityGradient_SetGradientInfo(void *phPjDeviceLib, void *phIRmiaGeoMaskLine, RmiaColorWRGB pColorWRGBV, RmiaColorWRGB pColorWRGBH)
-{
-    stub_set(phIRmiaGeoMaskLine, "ColorWRGBV", &pColorWRGBV, sizeof pColorWRGBV);
-    stub_set(phIRmiaGeoMaskLine, "ColorWRGBH", &pColorWRGBH, sizeof pColorWRGBH);
 }
 
 STUB_API void iiapjdRmiaGeoUniformityGradient_GetGradientInfo(void *phPjDeviceLib, void *phIRmiaGeoUniformityGradient, RmiaColorWRGB *pColorWRGBV, RmiaColorWRGB *pColorWRGBH)
@@ -519,18 +299,6 @@ STUB_API uint32_t iiapjdPjCmdExecute_CheckConnectStatus(void *phPjDeviceLib, voi
     return 0;
 }
 
-STUB_API void iiapjdPjDetector_Initialize(void *phPjDeviceLib)
-{
-}
-
-STUB_API void iiapjdPjDetector_Stop(void *phPjDeviceLib)
-{
-}
-
-STUB_API void iiapjdPjDetector_Finalize(void *phPjDeviceLib)
-{
-}
-
 STUB_API void iiapjdGenericDetector_Initialize(void *phPjDeviceLib)
 {
 }
@@ -547,76 +315,7 @@ STUB_API void iiapjdGenericDetector_Finalize(void *phPjDeviceLib)
 {
 }
 
-STUB_API uint32_t iiapjdPjCgiExecutor_GetUserTestPatternConfirm(void *phPjDeviceLib, void *phIRmiaProjector)
-{
-    uint32_t v;
-    stub_get(phIRmiaProjector, "UserTestPatternConfirm", &v, sizeof v);
-    return v;
-}
-
-STUB_API void *iiaRmiaDataUtility_CreateRmiaDataConverter(void *phPjDeviceLib)
-{
-    return stub_new(0);
-}
-
-STUB_API int32_t iiaRmiaDataUtility_ReleaseRmiaDataConverter(void *phPjDeviceLib, void *phRmiaDataConverter)
-{
-    stub_free(phRmiaDataConverter);
-    return 0;
-}
-
-STUB_API void *iiaRmiaDataUtility_CreateRmiaMaskImageCreator(void *phPjDeviceLib)
-{
-    return stub_new(0);
-}
-
-STUB_API int32_t iiaRmiaDataUtility_ReleaseRmiaMaskImageCreator(void *phPjDeviceLib, void *phMaskImageCreator)
-{
-    stub_free(phMaskImageCreator);
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_Initialize(void *phPjDeviceLib, void *phMaskImageCreator)
-{
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_SetVideoFormat(void *phPjDeviceLib, void *phMaskImageCreator, VideoFormat *phVideoFormat)
-{
-    if (phVideoFormat != NULL) stub_set(phMaskImageCreator, "VideoFormat", phVideoFormat, sizeof *phVideoFormat);
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_SetEdgeBlend(void *phPjDeviceLib, void *phMaskImageCreator, void *phGeoAdjust)
-{
-    stub_setp(phMaskImageCreator, "EdgeBlend", phGeoAdjust);
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_SetEdgeBlendManual(void *phPjDeviceLib, void *phMaskImageCreator, int64_t EdgeID, BOOL32 bEnableEB, double startRatio, double widthRatio, double gammaValue)
-{
-    stub_set(phMaskImageCreator, "EdgeID", &EdgeID, sizeof EdgeID);
-    stub_set(phMaskImageCreator, "EnableEB", &bEnableEB, sizeof bEnableEB);
-    stub_set(phMaskImageCreator, "StartRatio", &startRatio, sizeof startRatio);
-    stub_set(phMaskImageCreator, "WidthRatio", &widthRatio, sizeof widthRatio);
-    stub_set(phMaskImageCreator, "GammaValue", &gammaValue, sizeof gammaValue);
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_SetBmpMask(void *phPjDeviceLib, void *phMaskImageCreator, void *phGeoMaskFrame)
-{
-    stub_setp(phMaskImageCreator, "BmpMask", phGeoMaskFrame);
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_SetLineMask(void *phPjDeviceLib, void *phMaskImageCreator, void *phGeoMaskLine)
-{
-    stub_setp(phMaskImageCreator, "LineMask", phGeoMaskLine);
-    return 0;
-}
-
 STUB_API void iiapjdPjCmdExecute_SetPanelOuterFrameCameraLink(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet)
 {
     if (pCmdValueSet != NULL) stub_set(phIRmiaProjector, "PanelOuterFrameCameraLink", pCmdValueSet, sizeof *pCmdValueSet);
 }
-

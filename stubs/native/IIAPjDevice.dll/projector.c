@@ -65,84 +65,17 @@ STUB_API void iiapjdGenericDetector_GetGenericDevice(void *phPjDeviceLib, uint16
     if (pwAvailArraySize != NULL) *pwAvailArraySize = 1;
 }
 
-STUB_API void iiapjdPjDetector_Start(void *phPjDeviceLib, PjDetectorParam *pParam)
-{
-    if (pParam != NULL) stub_set(phPjDeviceLib, "PjDetectorParam", pParam, sizeof *pParam);
-}
-
-STUB_API void iiapjdPjDetector_GetPjDevice(void *phPjDeviceLib, uint16_t wInputArraySize, PjCbDetectedParam *pParam, uint16_t *pwAvailArraySize)
-{
-    PjDetectorParam local;
-    stub_get(phPjDeviceLib, "PjDetectorParam", &local, sizeof local);
-    if (pParam != NULL && wInputArraySize > 0) {
-        char ip[16];
-        const uint8_t *a = (const uint8_t *)&local.LocalAddr;
-        snprintf(ip, sizeof ip, "%u.%u.%u.%u", a[0], a[1], a[2], a[3]);
-        pParam->IpAddr = local.LocalAddr;
-        sim_mac(ip, pParam->MacAddr);
-    }
-    if (pwAvailArraySize != NULL) *pwAvailArraySize = 1;
-}
-
 /* --- the object managers of a projector: lists of the objects added to them --- */
-
-STUB_API uint32_t iiapjdGetRmiaGridPointCount(void *phPjDeviceLib, void *phIRmiaObjectMgrGP) { return stub_list_count(phIRmiaObjectMgrGP, "Items"); }
-STUB_API uint32_t iiapjdAddRmiaGridPoint(void *phPjDeviceLib, void *phIRmiaObjectMgrGP, void *phIRmiaGridPoint) { return stub_list_add(phIRmiaObjectMgrGP, "Items", phIRmiaGridPoint); }
-STUB_API void *iiapjdGetRmiaGridPoint(void *phPjDeviceLib, void *phIRmiaObjectMgrGP, uint32_t idx) { return stub_list_at(phIRmiaObjectMgrGP, "Items", idx); }
-STUB_API void iiapjdRemoveRmiaGridPointByIndex(void *phPjDeviceLib, void *phIRmiaObjectMgrGP, uint32_t idx) { stub_list_remove(phIRmiaObjectMgrGP, "Items", idx); }
-
-STUB_API uint32_t iiapjdGetRmiaGeoAdjustInfoCount(void *phPjDeviceLib, void *phIRmiaObjectMgrGAI) { return stub_list_count(phIRmiaObjectMgrGAI, "Items"); }
-STUB_API uint32_t iiapjdAddRmiaGeoAdjustInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrGAI, void *phIRmiaGeoAdjustInfo) { return stub_list_add(phIRmiaObjectMgrGAI, "Items", phIRmiaGeoAdjustInfo); }
-STUB_API void *iiapjdGetRmiaGeoAdjustInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrGAI, uint32_t idx) { return stub_list_at(phIRmiaObjectMgrGAI, "Items", idx); }
-STUB_API void iiapjdRemoveRmiaGeoAdjustInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrGAI, uint32_t idx) { stub_list_remove(phIRmiaObjectMgrGAI, "Items", idx); }
-
-STUB_API int32_t iiapjdGetRmiaLookUpTableListCount(void *phPjDeviceLib, void *phIRmiaObjectMgrLUTL) { return (int32_t)stub_list_count(phIRmiaObjectMgrLUTL, "Items"); }
-STUB_API int32_t iiapjdAddRmiaLookUpTableList(void *phPjDeviceLib, void *phIRmiaObjectMgrLUTL, void *phIRmiaLookUpTableList) { return (int32_t)stub_list_add(phIRmiaObjectMgrLUTL, "Items", phIRmiaLookUpTableList); }
-STUB_API void *iiapjdGetRmiaLookUpTableList(void *phPjDeviceLib, void *phIRmiaObjectMgrLUTL, int32_t idx) { return stub_list_at(phIRmiaObjectMgrLUTL, "Items", (uint32_t)idx); }
-STUB_API void iiapjdRemoveRmiaLookUpTableList(void *phPjDeviceLib, void *phIRmiaObjectMgrLUTL, int32_t idx) { stub_list_remove(phIRmiaObjectMgrLUTL, "Items", (uint32_t)idx); }
 
 STUB_API int32_t iiapjdGetRmiaGeoColorInfoCount(void *phPjDeviceLib, void *phIRmiaObjectMgrGCI) { return (int32_t)stub_list_count(phIRmiaObjectMgrGCI, "Items"); }
 STUB_API int32_t iiapjdAddRmiaGeoColorInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrGCI, void *phIRmiaGeoColorInfo) { return (int32_t)stub_list_add(phIRmiaObjectMgrGCI, "Items", phIRmiaGeoColorInfo); }
 STUB_API void *iiapjdGetRmiaGeoColorInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrGCI, int32_t idx) { return stub_list_at(phIRmiaObjectMgrGCI, "Items", (uint32_t)idx); }
-STUB_API void iiapjdRemoveRmiaGeoColorInfoByIndex(void *phPjDeviceLib, void *phIRmiaObjectMgrGCI, int32_t idx) { stub_list_remove(phIRmiaObjectMgrGCI, "Items", (uint32_t)idx); }
-
-STUB_API void *iiapjdGetRmiaGeoBlackLevelInfoCount(void *phPjDeviceLib, void *phIRmiaObjectMgrBLI) { return (void *)(uintptr_t)stub_list_count(phIRmiaObjectMgrBLI, "Items"); }
-STUB_API int32_t iiapjdAddRmiaGeoBlackLevelInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrBLI, void *phIRmiaGeoBlackLevelInfo) { return (int32_t)stub_list_add(phIRmiaObjectMgrBLI, "Items", phIRmiaGeoBlackLevelInfo); }
-STUB_API void *iiapjdGetRmiaGeoBlackLevelInfo(void *phPjDeviceLib, void *phIRmiaObjectMgrBLI, int32_t idx) { return stub_list_at(phIRmiaObjectMgrBLI, "Items", (uint32_t)idx); }
-STUB_API void iiapjdRemoveRmiaGeoBlackLevelInfoByIndex(void *phPjDeviceLib, void *phIRmiaObjectMgrBLI, int32_t idx) { stub_list_remove(phIRmiaObjectMgrBLI, "Items", (uint32_t)idx); }
-
-STUB_API void iiapjdRmiaLookUpTableList_AddLUT(void *phPjDeviceLib, void *phIRmiaLookUpTableList, void *pILUTL) { stub_list_add(phIRmiaLookUpTableList, "Items", pILUTL); }
-STUB_API void *iiapjdRmiaLookUpTableList_GetLut(void *phPjDeviceLib, void *phIRmiaLookUpTableList, int32_t dwListIdx) { return stub_list_at(phIRmiaLookUpTableList, "Items", (uint32_t)dwListIdx); }
-
-STUB_API void iiapjdRmiaLookUpTableList_GetLUTListSize(void *phPjDeviceLib, void *phIRmiaLookUpTableList, int32_t *pdwListSize)
-{
-    if (pdwListSize != NULL) *pdwListSize = (int32_t)stub_list_count(phIRmiaLookUpTableList, "Items");
-}
 
 /* --- names, screens and the objects' own data --- */
 
 static void name_into(void *h, char *pszName)
 {
     stub_gets(h, "Name", pszName, STUB_SB_CAP);
-}
-
-STUB_API void iiapjdRmiaGridPoint_GetNameInfo(void *phPjDeviceLib, void *phIRmiaGridPoint, int32_t *pCameraID, int32_t *pProjectorID, char *pszName)
-{
-    stub_get(phIRmiaGridPoint, "CameraID", pCameraID, sizeof *pCameraID);
-    stub_get(phIRmiaGridPoint, "ProjectorID", pProjectorID, sizeof *pProjectorID);
-    name_into(phIRmiaGridPoint, pszName);
-}
-
-STUB_API void iiapjdRmiaLookUpTable_GetNameInfo(void *phPjDeviceLib, void *phIRmiaLookUpTable, int32_t *pSrcID, int32_t *pDstID, char *pszName)
-{
-    stub_get(phIRmiaLookUpTable, "SrcID", pSrcID, sizeof *pSrcID);
-    stub_get(phIRmiaLookUpTable, "DstID", pDstID, sizeof *pDstID);
-    name_into(phIRmiaLookUpTable, pszName);
-}
-
-STUB_API void iiapjdRmiaLookUpTableList_GetNameInfo(void *phPjDeviceLib, void *phIRmiaLookUpTableList, char *pszName)
-{
-    name_into(phIRmiaLookUpTableList, pszName);
 }
 
 STUB_API void iiapjdRmiaGeoColorInfo_GetNameInfo(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, int32_t *ProjectorID, char *pszName)
@@ -154,19 +87,6 @@ STUB_API void iiapjdRmiaGeoColorInfo_GetNameInfo(void *phPjDeviceLib, void *phIR
 STUB_API void iiapjdRmiaGeoBlackLevelInfo_GetNameInfo(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, int32_t *ProjectorID, char *pszName)
 {
     iiapjdRmiaGeoColorInfo_GetNameInfo(phPjDeviceLib, phIRmiaGeoColorInfo, ProjectorID, pszName);
-}
-
-/* The name is handed out as the library's own text, which stays until the name is read again. */
-STUB_API void iiapjdRmiaGeoAdjustInfo_GetNameInfo(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, int32_t *pProjectorID, void **pszName)
-{
-    stub_get(phIRmiaGeoAdjustInfo, "ProjectorID", pProjectorID, sizeof *pProjectorID);
-    if (pszName == NULL) return;
-    size_t n = stub_get(phIRmiaGeoAdjustInfo, "Name", NULL, 0);
-    char *text = (char *)calloc(1, n + 1);
-    stub_get(phIRmiaGeoAdjustInfo, "Name", text, n);
-    free(stub_getp(phIRmiaGeoAdjustInfo, "NameText"));
-    stub_setp(phIRmiaGeoAdjustInfo, "NameText", text);
-    *pszName = text;
 }
 
 STUB_API void *iiapjdRmiaGeoAdjustInfo_GetOtherScreen(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, int32_t idx)
@@ -198,21 +118,12 @@ static void serialize(void *h, uint8_t *pbFileData, uint32_t dwDataSize, uint32_
     if (pdwWriteSize != NULL) *pdwWriteSize = n <= dwDataSize ? n : 0;
 }
 
-STUB_API void iiapjdRmiaGridPoint_Serialize(void *phPjDeviceLib, void *phIRmiaGridPoint, void *pbFileData, uint32_t dwDataSize, uint32_t *pdwWriteSize) { serialize(phIRmiaGridPoint, (uint8_t *)pbFileData, dwDataSize, pdwWriteSize); }
-STUB_API void iiapjdRmiaGridPoint_DeSerialize(void *phPjDeviceLib, void *phIRmiaGridPoint, const char *pbFileData, uint32_t dwDataSize) { stub_load(phIRmiaGridPoint, (const uint8_t *)pbFileData, dwDataSize); }
-STUB_API void iiapjdRmiaGeoAdjustInfo_Serialize(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, void *pbFileData, uint32_t dwDataSize, uint32_t *pdwWriteSize) { serialize(phIRmiaGeoAdjustInfo, (uint8_t *)pbFileData, dwDataSize, pdwWriteSize); }
 STUB_API void iiapjdRmiaGeoAdjustInfo_DeSerialize(void *phPjDeviceLib, void *phIRmiaGeoAdjustInfo, uint8_t *pbFileData, uint32_t dwDataSize) { stub_load(phIRmiaGeoAdjustInfo, pbFileData, dwDataSize); }
-STUB_API void iiapjdRmiaLookUpTableList_Serialize(void *phPjDeviceLib, void *phIRmiaLookUpTableList, void *pbFileData, int32_t dwDataSize, int32_t *pdwWriteSize) { serialize(phIRmiaLookUpTableList, (uint8_t *)pbFileData, (uint32_t)dwDataSize, (uint32_t *)pdwWriteSize); }
-STUB_API void iiapjdRmiaLookUpTableList_DeSerialize(void *phPjDeviceLib, void *phIRmiaLookUpTableList, const char *pbFileData, int32_t dwListIdx) { stub_load(phIRmiaLookUpTableList, (const uint8_t *)pbFileData, (uint32_t)dwListIdx); }
+
 STUB_API void iiapjdRmiaGeoColorInfo_Serialize(void *phPjDeviceLib, void *phIRmiaLookUpTableList, uint8_t *pbFileData, uint32_t dwDataSize, uint32_t *pdwWriteSize) { serialize(phIRmiaLookUpTableList, pbFileData, dwDataSize, pdwWriteSize); }
 STUB_API void iiapjdRmiaGeoColorInfo_DeSerialize(void *phPjDeviceLib, void *phIRmiaGeoColorInfo, uint8_t *pbFileData, uint32_t dwDataSize) { stub_load(phIRmiaGeoColorInfo, pbFileData, dwDataSize); }
 STUB_API void iiapjdRmiaGeoBlackLevelInfo_Serialize(void *phPjDeviceLib, void *phIRmiaLookUpTableList, uint8_t *pbFileData, uint32_t dwDataSize, uint32_t *pdwWriteSize) { serialize(phIRmiaLookUpTableList, pbFileData, dwDataSize, pdwWriteSize); }
 STUB_API void iiapjdRmiaGeoBlackLevelInfo_DeSerialize(void *phPjDeviceLib, void *phIRmiaGeoBlackLevelInfo, uint8_t *pbFileData, uint32_t dwDataSize) { stub_load(phIRmiaGeoBlackLevelInfo, pbFileData, dwDataSize); }
-
-STUB_API void iiapjdRmiaGeoMaskFrame_AllocFrameBuffer(void *phPjDeviceLib, void *phIRmiaGeoMaskFrame, RmiaUnitSize pFrameSize)
-{
-    stub_set(phIRmiaGeoMaskFrame, "FrameSize", &pFrameSize, sizeof pFrameSize);
-}
 
 STUB_API void iiapjdRmiaGeoMaskFrame_GetMaskFrameDataSize(void *phPjDeviceLib, void *phIRmiaGeoMaskFrame, RmiaUnitSize *pFrameSize, int32_t *dwMaskDataSize)
 {
@@ -226,18 +137,6 @@ STUB_API void iiapjdRmiaGeoMaskFrame_AccessMaskInfo(void *phPjDeviceLib, void *p
     stub_get(phIRmiaGeoMaskFrame, "FrameSize", pFrameSize, sizeof *pFrameSize);
     if (sMaskData != NULL && dwInputSize > 0) stub_get(phIRmiaGeoMaskFrame, "data", sMaskData, (size_t)dwInputSize);
     if (dwMaskDataSize != NULL) *dwMaskDataSize = (int32_t)(n < (size_t)dwInputSize ? n : (size_t)dwInputSize);
-}
-
-/* Flexible uniformity: one change range and the colours set in it, in order. */
-STUB_API void iiapjdRmiaGeoUniformityFlexible_SetFlexibleInfo(void *phPjDeviceLib, void *phIRmiaGeoMaskLine, RmiaRect pChangeRange, RmiaColorFloatRGB pColorRGB)
-{
-    size_t n = stub_get(phIRmiaGeoMaskLine, "Colors", NULL, 0);
-    uint8_t *colors = (uint8_t *)malloc(n + sizeof pColorRGB);
-    stub_get(phIRmiaGeoMaskLine, "Colors", colors, n);
-    memcpy(colors + n, &pColorRGB, sizeof pColorRGB);
-    stub_set(phIRmiaGeoMaskLine, "Colors", colors, n + sizeof pColorRGB);
-    stub_set(phIRmiaGeoMaskLine, "ChangeRange", &pChangeRange, sizeof pChangeRange);
-    free(colors);
 }
 
 STUB_API void iiapjdRmiaGeoUniformityFlexible_GetFlexibleInfoSize(void *phPjDeviceLib, void *phIRmiaGeoUniformityFlexible, RmiaRect *pChangeRange, int64_t *pllColorRgbSize)
@@ -471,26 +370,4 @@ STUB_API void iiapjdPjCgiExecutor_RecvFreeShapeBlackLevelData(void *phPjDeviceLi
     recv_data(phIRmiaProjector, "FreeShapeBL-R", dwTarget, pbDataR, dwBufferSize, dwBufferSizeRealR);
     recv_data(phIRmiaProjector, "FreeShapeBL-G", dwTarget, pbDataG, dwBufferSize, dwBufferSizeRealG);
     recv_data(phIRmiaProjector, "FreeShapeBL-B", dwTarget, pbDataB, dwBufferSize, dwBufferSizeRealB);
-}
-
-/* --- data utility --- */
-
-/* The data converter and the mask image creator produce no data here. */
-STUB_API int32_t iiaRmiaDataUtility_DataConverter_ConvToObjData(void *phPjDeviceLib, void *phRmiaDataConverter, void *pIGeoAdjustInfo, RmiaUnitSize *pResolution, RmiaUnitSize *pGridSize, TextureOffsetInfo *pTextureOffset, uint8_t *pOutBuffer, uint32_t *pBufferLen)
-{
-    if (pBufferLen != NULL) *pBufferLen = 0;
-    return 0;
-}
-
-STUB_API int32_t iiaRmiaDataUtility_MaskImageCreator_GetPngData(void *phPjDeviceLib, void *phMaskImageCreator, uint8_t *pBuffer, uint32_t *pBufferLen)
-{
-    if (pBufferLen != NULL) *pBufferLen = 0;
-    return 0;
-}
-
-/* Activation codes are the maker's licence procedure: none is made, the call fails. */
-STUB_API int32_t iiaCommonUtility_CreateActivationCode(void *phPjDeviceLib, ActiDeviceInfo *phDeviceInfo, ActivationCode *phActivationCode)
-{
-    if (phActivationCode != NULL) memset(phActivationCode, 0, sizeof *phActivationCode);
-    return -1;
 }

@@ -76,11 +76,6 @@ STUB_API void iiaunityTextureSenderRenderFrame(void *textureSender)
     stub_seti(textureSender, "FrameCount", stub_geti(textureSender, "FrameCount") + 1);
 }
 
-STUB_API int32_t iiaunityGetTextureSenderFrameCount(void *textureSender)
-{
-    return (int32_t)stub_geti(textureSender, "FrameCount");
-}
-
 /* The engine's upload of pending sender frames into their textures: without an engine they stay as they are. */
 static void update_texture_image(int eventID)
 {
@@ -171,20 +166,9 @@ STUB_API uint8_t iiaunityGetTextureReceiverStatus(void *textureReceiver)
     return stub_geti(textureReceiver, "Active") != 0;
 }
 
-STUB_API void iiaunitySetTextureReceiverBusyingStatus(void *textureReceiver, BOOL32 isBusy)
-{
-    stub_seti(textureReceiver, "Busy", isBusy);
-}
-
 STUB_API uint8_t iiaunityGetTextureReceiverBusyingStatus(void *textureReceiver)
 {
     return stub_geti(textureReceiver, "Busy") != 0;
-}
-
-/* No mesh is sent from the viewer's side here: the call reports none. */
-STUB_API void *iiaunityCreateUnityMeshSender(void *unityCommLib, int32_t meshID)
-{
-    return stub_new(0);
 }
 
 STUB_API uint8_t iiaunityGetUnityMesh(void *meshSender, IIAMesh *iIAMesh)
