@@ -71,7 +71,7 @@ public class ExposureHelp
                     errorCode = Exposure(errorCode, contentArea, i, Type, exposureType, rect, Stacks);
                     dicErrorCode.Add(cameraID, errorCode);
 
-                    // After colour exposure, PANA cameras go back to live view; other cameras
+                    // After colour exposure, GigE cameras go back to live view; other cameras
                     // capture one frame.
                     if (Type == 0)
                     {
@@ -79,7 +79,7 @@ public class ExposureHelp
                         try
                         {
                             if (camera == null) { throw new System.InvalidOperationException("ExposureHelp.cs ExposureExecute cameraInfo is null"); }
-                            if (camera.CameraInfo.DeviceType == CameraTypes.PANA) { cameraController.StartCameraLive(); }
+                            if (camera.CameraInfo.DeviceType == CameraTypes.GiGE) { cameraController.StartCameraLive(); }
                             else { cameraController.NikonCaptureOneFrame(); }
                         }
                         catch (InvalidOperationException ex)

@@ -86,9 +86,9 @@ namespace LorviZa.ViewModels.Contents
 
                     graphPanel.ObjectId = cameraInfo.ObjId;
                     Thread.Sleep(200);
-                    // Slave cameras start live with the flag set, and all other device types start
-                    // with it cleared.
-                    graphPanel.StartLive(cameraInfo.CameraInfo.DeviceType == CameraTypes.SLAVE_CAMERA);
+                    // GigE cameras start live with the flag set, and Nikon cameras start with it
+                    // cleared.
+                    graphPanel.StartLive(cameraInfo.CameraInfo.DeviceType == CameraTypes.GiGE);
 
                 }
                 catch (InvalidOperationException exc)

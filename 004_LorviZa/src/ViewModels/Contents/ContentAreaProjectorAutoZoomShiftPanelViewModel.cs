@@ -143,7 +143,7 @@ namespace LorviZa.ViewModels.Contents
                     }
 
                     var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.CameraID);
-                    if (cameraInfo.CameraType == CameraTypes.ARAVIS_USB3)
+                    if (cameraInfo.CameraType == CameraTypes.GiGE)
                     {
                         controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexForPreview, true);
                     }
@@ -175,7 +175,7 @@ namespace LorviZa.ViewModels.Contents
                             controller.StopCameraLive();
 
                             // カメラシャッタースピードをもとに戻す
-                            if (cameraInfo.CameraType == CameraTypes.ARAVIS_USB3)
+                            if (cameraInfo.CameraType == CameraTypes.GiGE)
                             {
                                 controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexOriginal, true);
                             }
@@ -223,7 +223,7 @@ namespace LorviZa.ViewModels.Contents
                     }
 
                     var controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, cameraInfo.CameraID);
-                    if (cameraInfo.CameraType == CameraTypes.ARAVIS_USB3)
+                    if (cameraInfo.CameraType == CameraTypes.GiGE)
                     {
                         controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexForPreview, true);
                     }
@@ -253,7 +253,7 @@ namespace LorviZa.ViewModels.Contents
                         controller.StopCameraLive();
 
                         // カメラシャッタースピードをもとに戻す
-                        if (cameraInfo.CameraType == CameraTypes.ARAVIS_USB3)
+                        if (cameraInfo.CameraType == CameraTypes.GiGE)
                         {
                             controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexOriginal, true);
                         }
@@ -389,7 +389,7 @@ namespace LorviZa.ViewModels.Contents
                                     ResultImagePath = capturePath
                                 };
 
-                                if (camera.CameraInfo.DeviceType == CameraTypes.ARAVIS_USB3)
+                                if (camera.CameraInfo.DeviceType == CameraTypes.GiGE)
                                 {
                                     // Aravis cameras use a fixed range of 20 steps, indices 0 to
                                     // 19, and the stored setting is used directly as the starting

@@ -223,9 +223,9 @@ namespace LorviZa.ViewModels.Contents
                 if (MasterDataManager.Default.GetObject(info.CameraID) is CameraObject camera)
                 {
                     this.graphPanel.ObjectId = camera.ObjId;
-                    // Live view starts in the mode for AW devices only when the camera's
-                    // DeviceType is AW.
-                    this.graphPanel.StartLive(camera.CameraInfo.DeviceType == CameraTypes.AW);
+                    // Live view starts in the GigE mode only when the camera's DeviceType is
+                    // GiGE.
+                    this.graphPanel.StartLive(camera.CameraInfo.DeviceType == CameraTypes.GiGE);
                 }
             }
         }

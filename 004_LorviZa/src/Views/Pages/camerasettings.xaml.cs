@@ -84,8 +84,8 @@ namespace LorviZa.Views.Pages
 
                     geomtryPage.ShowPanel(graphPanel);
                     graphPanel.ObjectId = _objectId;
-                    // The bool passed tells StartLive whether the device type is Normal.
-                    graphPanel.StartLive(cameObj?.CameraInfo.DeviceType == CameraTypes.Normal);
+                    // The bool passed tells StartLive whether the device type is GiGE.
+                    graphPanel.StartLive(cameObj?.CameraInfo.DeviceType == CameraTypes.GiGE);
                 }
             }
         }

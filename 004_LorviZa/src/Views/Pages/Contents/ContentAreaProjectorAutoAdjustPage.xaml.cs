@@ -258,7 +258,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(_viewModel.ComDeviceSelectItem.CameraID) is CameraObject cameraSetting)
                     {
-                        if (cameraSetting.CameraInfo.DeviceType == CameraTypes.SRG300SE)
+                        if (cameraSetting.CameraInfo.DeviceType == CameraTypes.GiGE)
                         {
                             cc.StartCameraLive();
                         }

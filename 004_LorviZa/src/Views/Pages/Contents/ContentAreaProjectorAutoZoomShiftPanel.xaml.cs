@@ -535,7 +535,7 @@ namespace LorviZa.Views.Pages.Contents
                         as CameraController;
 
                 // USBカメラのとき
-                if (info.CameraType == CameraTypes.Normal)
+                if (info.CameraType == CameraTypes.GiGE)
                 {
                     if (camera != null)
                     {

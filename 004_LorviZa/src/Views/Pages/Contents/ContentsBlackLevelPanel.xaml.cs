@@ -249,7 +249,7 @@ namespace LorviZa.Views.Pages.Contents
                         cameraId = cameraInfo.ObjId;
                         geomtryPage.ShowPanel(graphPanel);
                         graphPanel.ObjectId = (cameraInfo.ObjId);
-                        graphPanel.StartLive(cameraInfo.CameraInfo.DeviceType == Model.CameraTypes.AJA);
+                        graphPanel.StartLive(cameraInfo.CameraInfo.DeviceType == Model.CameraTypes.GiGE);
                     }
                     else
                     {

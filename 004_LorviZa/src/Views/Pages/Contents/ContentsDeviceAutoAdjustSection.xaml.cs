@@ -156,7 +156,7 @@ namespace LorviZa.Views.Pages.Contents
             LogUtils.Error((Exception) ex);
             return;
           }
-          if (mObject.CameraInfo.DeviceType == CameraTypes.Lorvolin)
+          if (mObject.CameraInfo.DeviceType == CameraTypes.GiGE)
             controller.StartCameraLive();
           else
             controller.NikonCaptureOneFrame();

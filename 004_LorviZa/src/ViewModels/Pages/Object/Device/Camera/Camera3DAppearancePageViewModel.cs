@@ -264,14 +264,14 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             //判断frm存不存在
             if (!zoomInPage.SimZoomInPageStatus())
             {
-                // A window is opened only for AVM and FISHEYE cameras, each with its own size.
+                // A window is opened only for Nikon and GiGE cameras, each with its own size.
                 // Other types open nothing.
-                if (cameraInfo.CameraInfo.DeviceType == CameraTypes.AVM)
+                if (cameraInfo.CameraInfo.DeviceType == CameraTypes.Nikon)
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 450, 600);
 
                 }
-                else if (cameraInfo.CameraInfo.DeviceType == CameraTypes.FISHEYE)
+                else if (cameraInfo.CameraInfo.DeviceType == CameraTypes.GiGE)
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 400, 600);
                 }

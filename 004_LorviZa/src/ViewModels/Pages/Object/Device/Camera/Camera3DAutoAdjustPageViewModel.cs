@@ -261,7 +261,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
           {
             throw new InvalidOperationException("ContentAreaProjectorAutoAdjustViewModel.cs StartDetection cameraInfo is null");
           }
-          if (cameraObj.CameraInfo.DeviceType == CameraTypes.D500)
+          if (cameraObj.CameraInfo.DeviceType == CameraTypes.Nikon)
           {
             cameraController.StartCameraLive();
           }
@@ -697,11 +697,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
       if (!zoomInPage.SimZoomInPageStatus())
       {
         // Window size depends on camera type; other types get no window.
-        if (cameraInfo.CameraInfo.DeviceType == CameraTypes.D500)
+        if (cameraInfo.CameraInfo.DeviceType == CameraTypes.Nikon)
         {
           PopWindowHelper.ShowWindow(zoomInPage, 450, 600);
         }
-        else if (cameraInfo.CameraInfo.DeviceType == CameraTypes.E500)
+        else if (cameraInfo.CameraInfo.DeviceType == CameraTypes.GiGE)
         {
           PopWindowHelper.ShowWindow(zoomInPage, 400, 600);
         }

@@ -153,15 +153,15 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             }
 
             // The window is only shown when the page reports it is not already open, so repeated
-            // clicks do not stack windows. Device types other than Overview and Worker open
+            // clicks do not stack windows. Device types other than Nikon and GiGE open
             // nothing.
             if (!zoomInPage.SimZoomInPageStatus())
             {
-                if (cameraInfo.CameraInfo.DeviceType == CameraTypes.Overview)
+                if (cameraInfo.CameraInfo.DeviceType == CameraTypes.Nikon)
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 450, 600);
                 }
-                else if (cameraInfo.CameraInfo.DeviceType == CameraTypes.Worker)
+                else if (cameraInfo.CameraInfo.DeviceType == CameraTypes.GiGE)
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 400, 600);
                 }

@@ -292,12 +292,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             {
                 // The window size depends on the device type. Any type other than these two never
                 // opens a window.
-                if (cameraInfo.CameraInfo.DeviceType == LorviZa.Model.CameraTypes.GUNLike)
+                if (cameraInfo.CameraInfo.DeviceType == LorviZa.Model.CameraTypes.Nikon)
                 // ガンライク型 window size 450*600
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 450, 600);
                 }
-                if (cameraInfo.CameraInfo.DeviceType == LorviZa.Model.CameraTypes.BlockType)
+                if (cameraInfo.CameraInfo.DeviceType == LorviZa.Model.CameraTypes.GiGE)
                 // ブロック型 window size 400*600
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 400, 600);

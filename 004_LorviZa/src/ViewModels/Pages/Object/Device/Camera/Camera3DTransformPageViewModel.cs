@@ -361,12 +361,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             }
             if (!zoomInPage.SimZoomInPageStatus())
             {
-                if (Cameraobject.CameraInfo.DeviceType == CameraTypes.AW)
+                if (Cameraobject.CameraInfo.DeviceType == CameraTypes.Nikon)
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 450, 600);
                 }
                 // KServerはAWの下あるのSubPage、設置位置が違いから400で良い
-                else if(Cameraobject.CameraInfo.DeviceType == CameraTypes.KServer)
+                else if(Cameraobject.CameraInfo.DeviceType == CameraTypes.GiGE)
                 {
                     PopWindowHelper.ShowWindow(zoomInPage, 400, 600);
                 }

@@ -109,11 +109,11 @@ namespace LorviZa.Views.Pages.Object.Device.Camera
             IsActivate = true;
 
             // Camera types other than these two keep the default minimum height.
-            if (SimCameraType == CameraTypes.Standard)
+            if (SimCameraType == CameraTypes.Nikon)
             {
                 this.ZoomBorder.MinHeight = 350;
             }
-            else if (SimCameraType == CameraTypes.Sapphire)
+            else if (SimCameraType == CameraTypes.GiGE)
             {
                 this.ZoomBorder.MinHeight = 300;
             }
