@@ -156,13 +156,30 @@ namespace LorviZa.ViewModels
                 LogUtils.Error(e.ToString());
             }
 
-            // Each projector entry's settings are pushed to the projector whose IP equals the
-            // entry's address; an entry with no such projector is skipped.
+            // Each projector entry is registered at the entry's address with its login (port 0
+            // means 1024), as AddFmpWithPrjs registers the FMPs, sent its settings and added to
+            // the device tree.
             ProgressBarWindow.ShowDialog(null, () =>
             {
                 foreach (var item in geoPrjFile?.PROJECTOR_ADDRESS ?? new List<PrjsListItem>())
-                    foreach (var pj in IIAController.Controller.MasterDataManager.Default.ProjectorList.Where(p => p.ProjectorInfo.IpAddress == item.PROJECTOR_ADDRESS))
+                {
+                    var pj = (ProjectorObject)IIAObjectFactory.Default.CreateObject(new ProjectorObject { ProjectorInfo = { IpAddress = item.PROJECTOR_ADDRESS } }, false);
+                    pj.ProjectorInfo.UserId = item.LOGIN?.User2 ?? "";
+                    pj.ProjectorInfo.Password = pj.ProjectorInfo.PasswordPjLink = item.LOGIN?.Password2 ?? "";
+                    pj.ProjectorInfo.NTCtrlPort = item.LOGIN?.Port > 0 ? item.LOGIN.Port : 1024;
+                    var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj.ObjId);
+                    ctrl.SetupPjDevice(pj.ProjectorInfo.IpAddress, pj.ProjectorInfo.DeviceName, pj.ProjectorInfo.NTCtrlPort, pj.ProjectorInfo.UserId, pj.ProjectorInfo.Password, pj.ProjectorInfo.PasswordPjLink);
+                    if (ctrl.iiaPjDevice != null)
+                    {
+                        pj.ProjectorInfo.MajorId = ctrl.iiaPjDevice.MajorId;
+                        pj.ProjectorInfo.MinorId = ctrl.iiaPjDevice.MinorId;
+                        pj.ProjectorInfo.ExtId = ctrl.iiaPjDevice.ExtId;
+                        pj.ProjectorInfo.ResolutionWidth = ctrl.iiaPjDevice.RmiaPjSetting.PjResolution.Width;
+                        pj.ProjectorInfo.ResolutionHeight = ctrl.iiaPjDevice.RmiaPjSetting.PjResolution.Height;
                         SendSettingToProjector(pj.ObjId, item);
+                    }
+                    WeakReferenceMessenger.Default.Send(new Models.RegisterDeviceEndCommand { objectInfo = pj });
+                }
             }, () => WeakReferenceMessenger.Default.Send(string.Empty, MessageToken.ImportPrjEnd));
         }
 

@@ -178,7 +178,9 @@ namespace LorviZa.ViewModels
 
             var directory = Directory.GetParent(filePath);
 
-            if (directory != null)
+            // Sent only when every check passed (a refused check, a cancel or no output chosen
+            // leaves ret at -1).
+            if (ret == 0 && directory != null)
             {
 
                 // The last argument is true, so the first projector entry is sent, not an entry
