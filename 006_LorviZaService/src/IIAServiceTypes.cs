@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
 
-// Interop types that the native wrappers and services of this part use and that no file of the
-// first commit defined. Each is written from its use: the [DllImport] signatures, the C prototype
-// comments and the fields that the callers in 004, 005 and 006 read and write. Where the callers
-// fix no value, enum values follow the order of the names (0, 1, 2, ...).
+// Interop types that the native wrappers and services of this part use: the structs and enums of
+// the [DllImport] signatures and C prototype comments, with the fields that the callers in 004, 005
+// and 006 read and write. Where the callers fix no value, enum values follow the order of the names
+// (0, 1, 2, ...).
 namespace LorviZa.Service
 {
     //---------------------------------------------------------------- activation (IIAPjDevice)

@@ -860,9 +860,8 @@ namespace LorviZa.Service
         }
 
         /// <summary>
-        /// Called by the caller for units whose activation state is not active. The activation
-        /// procedure itself is not part of the first commit, and it is not reconstructed here
-        /// (licence and activation steps are not written from guesses). Returns -1: nothing done.
+        /// Called for units whose activation state is not active. No activation code is made
+        /// here: nothing is sent and -1 is returned.
         /// </summary>
         public int ForceActivationUK20(IIAPjDevice iiaPjDevice, string modelName, string serialNo)
         {

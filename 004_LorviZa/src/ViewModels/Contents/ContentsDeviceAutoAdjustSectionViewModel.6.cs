@@ -89,7 +89,7 @@ namespace LorviZa.ViewModels.Contents
             return DetectGridMode;
         }
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs, ContentsDeviceAutoAdjustSection.xaml.cs (FilterChecked: this copy needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere; the .2.cs copy is left out too)
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
         /// <summary>
         /// Runs grid detection and the check-point pass for one camera area, only while the camera
         /// info panel is shown.
@@ -142,6 +142,8 @@ namespace LorviZa.ViewModels.Contents
             }
         }
 
+#endif
+#if false // left out: FilterChecked needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere (the .2.cs copy is left out too); FilterOption is empty and its copy in ContentsDeviceAutoAdjustSection.xaml.cs is left out; nothing binds their commands
         /// <summary>
         /// In the all-cameras mode (SettingCameraIndex 0) only the changed flag is worked out and
         /// applied to every camera. Otherwise the current projector's filter state is brought into
@@ -207,6 +209,8 @@ namespace LorviZa.ViewModels.Contents
 
         }
 
+#endif
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSection.xaml.cs
         /// <summary>
         /// Same flow as FilterChecked but for the eight X/Y direction flags, which are taken from
         /// the clicked result row.

@@ -103,7 +103,7 @@ namespace IIAController.Controller
             // itself, so this block does not exclude them.
             lock (_objectsDict)
             {
-                // ContentsOutline_3D and ContentsOutline_3D_MONITOR are counting keys only. The
+                // ContentsOutlineProjector and ContentsOutlineFMP are counting keys only. The
                 // stored objects carry ObjType ContentsOutline and are split by their
                 // ContentsOutlineTypes.
                 if (objectTypes == ObjectTypes.ContentsOutlineProjector)
