@@ -234,7 +234,7 @@ namespace LorviZa.Views.Pages.Contents
 
         /// <summary>
         /// In automatic mode the exposure runs in place. In manual mode a frame is captured: live
-        /// mode starts for the SRG300SE, and one frame is taken for any other type. The exposure
+        /// mode starts for a GigE camera, and one frame is taken for a Nikon one. The exposure
         /// then runs under a progress dialog, and the page navigates to ImagesPage with the
         /// settings from before the adjustment, so they can be restored there.
         /// </summary>

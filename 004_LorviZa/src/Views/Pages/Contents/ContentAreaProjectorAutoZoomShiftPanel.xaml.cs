@@ -559,7 +559,7 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     if (camera != null && cameraController != null)
                     {
-                        // Unlike the Normal case, this stores an index into the controller's list,
+                        // Unlike the GiGE case, this stores an index into the controller's list,
                         // not a raw value. FindIndex gives -1 when the current speed is not in the
                         // list.
                         info.ShutterSpeedIndexOriginal = cameraController.NikonShutterSpeedList.FindIndex(n => n == camera.AutoAdjustSettingList[0].NikonShutterSpeed);
