@@ -218,7 +218,8 @@ public class CMSController : BaseController
                 VideoContents vc = content as VideoContents ?? new VideoContents();
                 strPath = vc.ContentsPath;
                 strType = "movie";
-                strDuration = strDuration ?? "00:00:30";
+                TimeSpan t = new TimeSpan(10000000L * vc.Duration);
+                strDuration = $"{((long)t.Hours):00}:{((long)t.Minutes):00}:{((long)t.Seconds):00}";
             }
 
             ContentDetailViewModel data = new ContentDetailViewModel()

@@ -1944,22 +1944,10 @@ namespace IIAWebApi.Service
             if (palyListContents!=null)
             {
                 palyListContents.ContentsName = data.name;
-              
-                var excludeContentIds = new List<string>();
-                foreach (PlayItemInformation playItemInformation in palyListContents.PlayItemList)
-                {
-                    foreach (var newItem in data.items)
-                    {
-                        if (playItemInformation.MediaId == newItem.contentId)
-                        {
-                            excludeContentIds.Add(newItem.contentId);
-                        }
-                    }
+                palyListContents.VersionId = Guid.NewGuid().ToString();
+                palyListContents.PlayItemList.Clear();
 
-                }
-
-
-                foreach (PlayListItemViewModel item in data.items.Where(item => !excludeContentIds.Contains(item.contentId)).ToList())
+                foreach (PlayListItemViewModel item in data.items.OrderBy((PlayListItemViewModel t) => t.order))
                 {
                     var conteDate = CmsDataManager.Default.GetContents(item.contentId);
                     string fileName = "";
@@ -2180,8 +2168,6 @@ namespace IIAWebApi.Service
 
         private FmpObject UpdateMediaProcessorstoSys(string group_id, string media_processor_id, GenerateMediaProcessorsViewModel data)
         {
-            FmpObject reg_object = new FmpObject();
-            reg_object.IsConnectSuccess = true;
             try
             {
                 GroupContents groupContents = CmsDataManager.Default.GroupList.FirstOrDefault(pl => pl.ContentsId == group_id);
@@ -2209,11 +2195,11 @@ namespace IIAWebApi.Service
 
                 VisualDeviceInfo deviceInfo = default;
                 ResResult resResult = CmsDataManager.Default.ConfirmDeviceinformation(data.ipAddress, LorviZa.Utilities.Utilities.FMP_PORT, data.userName, data.password, ref deviceInfo);
-                reg_object.FmpInfo.IpAddress = data.ipAddress;
-                reg_object.FmpInfo.UserId = data.userName;
-                reg_object.FmpInfo.Password = data.password;
-                reg_object.ObjName = data.name;
-                reg_object.IsConnectSuccess = true;
+                fmpObject.FmpInfo.IpAddress = data.ipAddress;
+                fmpObject.FmpInfo.UserId = data.userName;
+                fmpObject.FmpInfo.Password = data.password;
+                fmpObject.ObjName = data.name;
+                fmpObject.IsConnectSuccess = true;
                 FmpController fmpController = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
 
                 if (!resResult.Result)

@@ -45,6 +45,11 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         private int TickFrameCheckTimeIndex;
         private int TickFrameCheckTimeCount = 30;
         private List<IIATimelineAVItem> iIATimelineAVItems = new List<IIATimelineAVItem>();
+        // The play list's items with their start times and durations as they were before each edit
+        // of this timeline (undo), and before each undo (redo); a press or a drag entering keeps them
+        // as they are then, for the move or drop that may follow.
+        private Stack<List<(PlayItemControl control, long time, long duration)>> undoItems = new(), redoItems = new();
+        private List<(PlayItemControl control, long time, long duration)> itemsBeforeEdit;
 
         public event EventHandler DropControlEvent;
 
@@ -277,12 +282,59 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         public event PropertyChangedEventHandler PropertyChanged;
         private void ExecuteUnDoCommand()
         {
-
+            RestorePlayItems(undoItems, redoItems);
         }
 
         private void ExecuteReDoCommand()
         {
+            RestorePlayItems(redoItems, undoItems);
+        }
 
+        /// <summary>
+        /// The selected play list's items with their start times and durations as they are now.
+        /// </summary>
+        private List<(PlayItemControl control, long time, long duration)> GetPlayItems()
+        {
+            return SelectedItem?.ChildrenContent.Select(c => (c, c.ViewModel.PlayBackStaTime, c.ViewModel.Duration)).ToList();
+        }
+
+        /// <summary>
+        /// Keeps the items as they were before an edit; a new edit ends what could be redone.
+        /// </summary>
+        private void KeepPlayItems(List<(PlayItemControl control, long time, long duration)> items)
+        {
+            undoItems.Push(items);
+            redoItems.Clear();
+        }
+
+        /// <summary>
+        /// Puts back the items last kept in from, keeping the present ones in to, and shows the play
+        /// list again as a change of play list does.
+        /// </summary>
+        private void RestorePlayItems(Stack<List<(PlayItemControl control, long time, long duration)>> from, Stack<List<(PlayItemControl control, long time, long duration)>> to)
+        {
+            if (SelectedItem == null || from.Count == 0 || isPlaying)
+                return;
+            to.Push(GetPlayItems());
+            SelectedItem.ChildrenContent.Clear();
+            SelectedItem.PlaylistContent.PlayItemList.Clear();
+            foreach (var (control, time, duration) in from.Pop())
+            {
+                control.ViewModel.PlayBackStaTime = time;
+                control.ViewModel.Duration = duration;
+                SelectedItem.ChildrenContent.Add(control);
+                SelectedItem.PlaylistContent.PlayItemList.Add(control.ViewModel);
+            }
+            SelectedItem.PlaylistContent.VersionId = Guid.NewGuid().ToString();
+            checkPlayListItemCount();
+            SelectedItem.Refresh();
+            MediaClose(SelectedItem);
+            ClearChildren();
+            foreach (var playItemControl in SelectedItem.ChildrenContent)
+            {
+                AddCanvasChildren(playItemControl);
+            }
+            UpdatePlayListTimeLine();
         }
 
         /// <summary>
@@ -352,6 +404,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             playlist.VersionId = Guid.NewGuid().ToString();
             var playListMouseSelect = playListTimeLine.GetSelectedControl();
             if (playListMouseSelect == null) return;
+            KeepPlayItems(GetPlayItems());
             // The item is removed from the timeline drawing first and then from the model (child
             // controls and PlayItemList), so the two stay in step.
             playListTimeLine.RemoveChildren(playListMouseSelect);
@@ -483,6 +536,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             var playListMouseSelect = playListTimeLine.GetSelectedControl();
             if (playListContentModel != null && playListMouseSelect != null && playListMouseSelect.playItemInformation != null)
             {
+                KeepPlayItems(GetPlayItems());
                 Mouse.SetCursor(Cursors.Wait);
                 var selectedInformation = playListMouseSelect.playItemInformation;
                 PlayItemInformation newPlayItemInformation = (PlayItemInformation)IIAController.Controller.CmsFactory.Defalut.CreateContent(selectedInformation);
@@ -1340,6 +1394,8 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 // The old player is closed and the state reset before the children are cleared and
                 // rebuilt, so no tick runs against a half-built timeline.
                 control.MediaClose(newValue);
+                control.undoItems.Clear();
+                control.redoItems.Clear();
                 control.ClearChildren();
                 if (newValue is { } item)
                 {
@@ -1711,6 +1767,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             playListTimeLine.OnMouseUp();
             if (playlist != null && playlist.PlayItemList != null && playlist.PlayItemList.Count > 0 && playListTimeLine.CompareMediaIsChangeStatus())
             {
+                KeepPlayItems(itemsBeforeEdit);
                 playlist.VersionId = Guid.NewGuid().ToString();
                 // The control is disabled during the reload so that a second edit cannot start
                 // against a closing player.
@@ -1762,6 +1819,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         {
             // 获取键盘焦点
             ((sender as FrameworkElement)).Focus();
+            itemsBeforeEdit = GetPlayItems();
             playListTimeLine.OnMouseDown(e.GetPosition(Z_Parid_scrollViewer));
         }
 
@@ -1970,6 +2028,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     newPlayItemInformation.FileSize = mediaItemModel.FileSize;
                     newPlayItemInformation.IsLosed = mediaItemModel.IsLosed;
 
+                    KeepPlayItems(itemsBeforeEdit);
                     PlayItemControl cloneControl = new PlayItemControl(newPlayItemInformation);
                     // The timeline places the new item at the drop position shown during DragOver.
                     playListTimeLine.AddPlayContentDrop(80, 80, cloneControl, true);
@@ -2117,6 +2176,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 return;
             if (IsPauseStatus == false)
                 return;
+            itemsBeforeEdit = GetPlayItems();
             if (e != null && e.Effects == DragDropEffects.Copy)
             {
                 if (e?.Data.GetData(typeof(MediaItemModel)) is MediaItemModel)

@@ -393,8 +393,36 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             ringWnd.ShowDialog();
         }
 
+        /// <summary>
+        /// As the edit timeline's: on to the end of the item under the cursor, where the next one starts.
+        /// </summary>
         private void ExecuteNextPlayCommand()
         {
+            FastForwardPlay(time => GetPlaylistItemTime(time, true));
+        }
+
+        /// <summary>
+        /// The items are those of the previewed playlist, or of the longest with none previewed, in the
+        /// playlist's round the cursor is in when looping. Next gives the end of the item under the cursor
+        /// (never before the cursor); previous the start of the item before it, or of its own once played to
+        /// the end.
+        /// </summary>
+        private double GetPlaylistItemTime(double time, bool isNext)
+        {
+            var playlist = playSyncViewItemControl == null ? maxPlaylist : masterPlaylist;
+            var items = playlist.PlayItemList.OrderBy(it => it.PlayBackStaTime).ToList();
+            if (items.Count == 0)
+            {
+                return time;
+            }
+            double round = isLoopPlay && playlist.Duration != 0 ? time - time % playlist.Duration : 0;
+            int index = items.FindIndex(it => it.PlayBackStaTime + it.Duration > time - round);
+            index = index < 0 ? items.Count - 1 : index;
+            if (isNext)
+            {
+                return Math.Max(time, round + items[index].PlayBackStaTime + items[index].Duration);
+            }
+            return round + items[Math.Max(0, isPlayEnd ? index : index - 1)].PlayBackStaTime;
         }
 
 
@@ -540,6 +568,17 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
         private void ExecuteFastForwardPlayCommand()
         {
+            // The skip goes through decimal so that repeated 15-second steps do not build up
+            // floating-point error.
+            FastForwardPlay(time => (double)((decimal)time + (decimal)Utilities.Utilities.SkipSeconds));
+        }
+
+        /// <summary>
+        /// Moves the cursor, the preview and the networked players forward to the time target gives
+        /// for the cursor's.
+        /// </summary>
+        private void FastForwardPlay(Func<double, double> target)
+        {
             if (this.playListTimeLine.GetTimelineCollection().Count == 0)
             {
                 return;
@@ -550,10 +589,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             }
 
             {
-                double time = this.playListTimeLine.GetCursorTime();
-                // The skip goes through decimal so that repeated 15-second steps do not build up
-                // floating-point error.
-                time = (double)((decimal)time + (decimal)Utilities.Utilities.SkipSeconds);
+                double time = target(this.playListTimeLine.GetCursorTime());
 
                 // With a preview control attached during playback, everything is paused, moved,
                 // and announced to the networked players first. Playing resumes only after the
@@ -901,6 +937,15 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
         private void ExecuteRewindPlayCommand()
         {
+            RewindPlay(time => (double)((decimal)time - (decimal)Utilities.Utilities.SkipSeconds));
+        }
+
+        /// <summary>
+        /// Moves the cursor, the preview and the networked players back to the time target gives for
+        /// the cursor's.
+        /// </summary>
+        private void RewindPlay(Func<double, double> target)
+        {
             if (this.playListTimeLine.GetTimelineCollection().Count == 0)
             {
                 return;
@@ -910,8 +955,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 return;
             }
 
-            double time = this.playListTimeLine.GetCursorTime();
-            time = (double)((decimal)time - (decimal)Utilities.Utilities.SkipSeconds);
+            double time = target(this.playListTimeLine.GetCursorTime());
             // A rewind never goes below zero.
             time = time < 0 ? 0 : time;
 
@@ -1004,8 +1048,12 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             LorviZa.Utilities.FmpHelper.SetCursorTime(playListTimeLine.GetCursorTime());
         }
 
+        /// <summary>
+        /// As the edit timeline's: back to the start of the item before the one under the cursor.
+        /// </summary>
         private void ExecutePrevisousPlayCommand()
         {
+            RewindPlay(time => GetPlaylistItemTime(time, false));
         }
 
         private bool ReadyMedia(double curTime = 0)
