@@ -1,8 +1,9 @@
 /* fmp.c: the media processors (FMP) of the IIAFmpDevice.dll stand-in (README, "Native stand-ins"); not the maker's
  * code. A search reports one simulated FMP with one output at the adapter address it is given; an FMP set up with
  * any addresses is that simulated device (device.h), one output per address, connected, model FullHD. CGI data
- * uploaded to an output is what a download of the same data type gives back; requests succeed. The text
- * "encryption" leaves the text as it is: it only has to read back what it wrote. */
+ * uploaded to an output is what a download of the same data type gives back; requests succeed, but for a CMS send
+ * of a folder without its package (below). The text "encryption" leaves the text as it is: it only has to read back
+ * what it wrote. */
 #include "device.h"
 
 #define SIM_FMP_MODEL "FullHD"
@@ -259,16 +260,36 @@ STUB_API void iiafmpVssLineMarker_AddLineMarker(void *phFmpDeviceLib, void *phVs
 
 /* --- CMS --- */
 
+/* A send carries the package in the folder given, the schedule.json that the CMS package builder writes there: a
+ * folder without it is refused ("false"). The send's progress is the user data, as "total&sent" bytes. */
+static void send_package(void *device, const char *key, const char *folder, ResResult *result)
+{
+    char path[1024], progress[48];
+    uint32_t size = 0;
+    snprintf(path, sizeof path, "%s/schedule.json", folder != NULL ? folder : "");
+    uint8_t *package = sim_read_file(path, &size);
+    snprintf(progress, sizeof progress, "%u&%u", (unsigned)size, (unsigned)size);
+    stub_set(device, "UserData", progress, strlen(progress));
+    if (package == NULL) {
+        memset(result, 0, sizeof *result);
+        result->ResponseCode = 404;
+        stub_strcpy(result->Result_cd, sizeof result->Result_cd, "false");
+        stub_strcpy(result->Error_cd, sizeof result->Error_cd, "no schedule.json in the folder");
+        return;
+    }
+    free(package);
+    stub_sets(device, key, folder);
+    sim_result_ok(result);
+}
+
 STUB_API void iiafmpdFmpCms_SendCmsData(void *phFmpDeviceLib, void *phIFmpDevice, const char *szCmsFolder, const char *szWorkFolder, ResResult *result)
 {
-    stub_sets(phIFmpDevice, "CmsFolder", szCmsFolder);
-    sim_result_ok(result);
+    send_package(phIFmpDevice, "CmsFolder", szCmsFolder, result);
 }
 
 STUB_API void iiafmpdFmpCms_SendPlayListData(void *phFmpDeviceLib, void *phIFmpDevice, const char *szCmsFolder, const char *szWorkFolder, ResResult *result)
 {
-    stub_sets(phIFmpDevice, "PlayListFolder", szCmsFolder);
-    sim_result_ok(result);
+    send_package(phIFmpDevice, "PlayListFolder", szCmsFolder, result);
 }
 
 STUB_API int32_t iiafmpdFmpCmsExecute_GetUserData(void *phFmpDeviceLib, void *phIFmpDevice, uint8_t *paramBytes, int32_t *outParamLength)

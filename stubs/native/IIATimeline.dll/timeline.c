@@ -1,7 +1,10 @@
 /* IIATimeline.dll stand-in (README, "Native stand-ins"): not the maker's code. Media contents, stories and a
  * timeline player, plainly, with no decoding: a media file's kind and size are read from its header (PNG,
- * JPEG, BMP and GIF images; MP4/MOV videos with their duration, size and frame rate from the movie's boxes;
- * other video files by their extension, 1920 x 1080 at 30 frames, length unknown). A story holds its items'
+ * JPEG, BMP and GIF images; MP4/MOV videos with their duration, size and frame rate from the movie's boxes,
+ * the codec and profile of its video sample description (avc1/avc3 with avcC, hvc1/hev1 with hvcC, the Hap tags)
+ * and of an mp4a audio track (its esds object type, channels, sample size and rate); the length is given in units of
+ * 1/10,000,000 second, the bit rate from the file's size over that length; other video files by their extension,
+ * 1920 x 1080 at 30 frames, no codec, length unknown). A story holds its items'
  * times; a player opened on it counts its frames at the frame rate it was opened with, advances them by the
  * clock while playing, and reports its state: 2 paused (as after Open), 1 playing, 0 stopped. Thumbnails are
  * plain black PNGs of the size asked. Structs as 006 (IIAServiceTypes.cs, IIA.Service.Wrapper.cs, DMService.cs)
@@ -63,21 +66,43 @@ static int image_size(FILE *f, int *w, int *h)
     return 0;
 }
 
-/* MP4/MOV: walks the boxes for the movie's duration (mvhd) and the video track's size (tkhd) and frame rate
- * (its mdhd time scale over the first sample's length in stts). */
-typedef struct { int64_t duration, timescale; int w, h, trackW, trackH, trackScale, video; double fps; } mp4;
+/* MP4/MOV: walks the boxes for the movie's duration (mvhd), the video track's size (tkhd), frame rate (its mdhd
+ * time scale over the first sample's length in stts) and codec (stsd), and the sound track's format (stsd). */
+typedef struct {
+    int64_t duration, timescale;
+    int w, h, trackW, trackH, trackScale, video, sound;
+    double fps;
+    uint32_t codec, tag, acodec, rate, channels, bits;
+    int profile, aprofile;
+} mp4;
+
+static uint32_t fourcc(const char *s) { return be32((const unsigned char *)s); }
+
+/* The audio object type in an esds box's descriptors (ES, then decoder config, then its specific info), less one,
+ * as FFmpeg numbers AAC profiles; -99 (unknown) when there is none. */
+static int esds_profile(const unsigned char *p, long n)
+{
+    for (long i = 0, len; i < n; i += len) {
+        int tag = p[i++];
+        for (len = 0; i < n;) { int c = p[i++]; len = len << 7 | (c & 0x7F); if (!(c & 0x80)) break; }
+        if (tag == 5) return i < n ? (p[i] >> 3) - 1 : -99;
+        if (tag == 3) len = i + 2 < n ? 3 + (p[i + 2] & 0x80 ? 2 : 0) + (p[i + 2] & 0x20 ? 2 : 0) : n;
+        else if (tag == 4) len = 13;
+    }
+    return -99;
+}
 
 static void mp4_walk(FILE *f, long end, mp4 *m)
 {
-    unsigned char b[100];
+    unsigned char b[256];
     while (ftell(f) + 8 <= end && fread(b, 1, 8, f) == 8) {
         long start = ftell(f) - 8, size = (long)be32(b);
         if (size == 1 && fread(b + 8, 1, 8, f) == 8) size = (long)be64(b + 8);
         if (size < 8) return;
         char type[5] = { (char)b[4], (char)b[5], (char)b[6], (char)b[7], 0 };
-        long body = ftell(f), n = size - (body - start) < 100 ? size - (body - start) : 100;
+        long body = ftell(f), n = size - (body - start) < (long)sizeof b ? size - (body - start) : (long)sizeof b;
         if (strstr("moov trak mdia minf stbl", type)) {
-            if (strcmp(type, "trak") == 0) m->trackW = m->trackH = m->video = 0;
+            if (strcmp(type, "trak") == 0) m->trackW = m->trackH = m->video = m->sound = 0;
             mp4_walk(f, start + size, m);
         } else if (fread(b, 1, n, f) == (size_t)n) {
             int v1 = b[0] == 1;
@@ -92,8 +117,29 @@ static void mp4_walk(FILE *f, long end, mp4 *m)
             } else if (strcmp(type, "hdlr") == 0 && memcmp(b + 8, "vide", 4) == 0) {
                 m->video = 1;
                 m->w = m->trackW; m->h = m->trackH;
+            } else if (strcmp(type, "hdlr") == 0 && memcmp(b + 8, "soun", 4) == 0) {
+                m->sound = 1;
             } else if (strcmp(type, "stts") == 0 && m->video && be32(b + 4) > 0 && be32(b + 12) > 0) {
                 m->fps = (double)m->trackScale / be32(b + 12);
+            } else if (strcmp(type, "stsd") == 0 && m->video && n >= 16) {
+                /* The first sample entry: its type names the codec (as a tag, its bytes read little-endian);
+                 * its boxes follow the 78 bytes of the visual entry. */
+                const unsigned char *e = b + 8;
+                m->tag = (uint32_t)e[4] | e[5] << 8 | e[6] << 16 | (uint32_t)e[7] << 24;
+                m->codec = memcmp(e + 4, "avc", 3) == 0 ? fourcc("H264") : memcmp(e + 4, "hvc1", 4) == 0 || memcmp(e + 4, "hev1", 4) == 0
+                           ? fourcc("HEVC") : memcmp(e + 4, "Hap", 3) == 0 ? fourcc("HAP ") : 0;
+                for (long c = 8 + 8 + 78; c + 12 <= n && be32(b + c) >= 8; c += be32(b + c)) {
+                    if (memcmp(b + c + 4, "avcC", 4) == 0) /* profile_idc; constraint_set1 makes baseline constrained */
+                        m->profile = b[c + 9] | (b[c + 9] == 66 && (b[c + 10] & 0x40) ? 512 : 0);
+                    else if (memcmp(b + c + 4, "hvcC", 4) == 0)
+                        m->profile = b[c + 9] & 0x1F;
+                }
+            } else if (strcmp(type, "stsd") == 0 && m->sound && n >= 44 && memcmp(b + 12, "mp4a", 4) == 0) {
+                m->acodec = fourcc("AAC ");
+                m->channels = b[32] << 8 | b[33];
+                m->bits = b[34] << 8 | b[35];
+                m->rate = be32(b + 40) >> 16;
+                m->aprofile = n >= 56 && memcmp(b + 48, "esds", 4) == 0 ? esds_profile(b + 56, n - 56) : -99;
             }
         }
         fseek(f, start + size, SEEK_SET);
@@ -132,9 +178,16 @@ STUB_API void *iiatimelineLoadMediaContent(const char *path, MediaContentInfo *i
         mp4_walk(f, end, &m);
         if (m.timescale > 0 || video_extension(path)) {
             int frame = m.fps > 0 ? (int)(m.fps * 1000 + 0.5) : 30000;
+            int64_t ts = m.timescale > 0 ? m.timescale : 1, length = m.duration / ts * 10000000 + m.duration % ts * 10000000 / ts;
             c->info.ContentType = 1;
-            c->info.Duration = (AvDuration){ m.duration, m.timescale > 0 ? m.timescale : 1000 };
-            c->video.videoFormat = format_of(m.w > 0 ? m.w : 1920, m.h > 0 ? m.h : 1080, frame, 1000);
+            c->info.Duration = (AvDuration){ length, 10000000 };
+            double rate = length > 0 ? (double)end * 8 * 10000000 / length : 0;
+            c->video = (MediaVideoInfo){ 1, m.codec, m.tag, rate < INT32_MAX ? (int32_t)rate : INT32_MAX,
+                                         format_of(m.w > 0 ? m.w : 1920, m.h > 0 ? m.h : 1080, frame, 1000), m.profile, 0 };
+            if (m.acodec) {
+                c->audio = (MediaAudioInfo){ 2, m.acodec, 0, { m.rate, m.channels, m.bits }, m.aprofile };
+                c->info.wAudioNum = 1;
+            }
         }
     }
     fclose(f);

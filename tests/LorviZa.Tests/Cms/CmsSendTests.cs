@@ -77,14 +77,33 @@ namespace LorviZa.Tests.Cms
         [Fact]
         public void PlaylistIsSentToTheMediaProcessorThroughItsController()
         {
+            // The package as the program builds it before a send: the CMS manager's output folder.
+            string dir = Path.Combine(Path.GetTempPath(), "cms-" + System.Guid.NewGuid());
+            var service = new ContentCreateService();
+            var manager = service.CreateCmsManager(new IIACmsMiddleSchedule { MiddleDayInfoList = new List<IIACmsMiddleDayInfo>() }, new CmsManagerConfig { dayChangeTime = "00:00:00", outDir = dir });
+            while (service.GetStatusCmsManager(manager) == 0)
+            {
+                Thread.Sleep(50);
+            }
+            service.ReleaseCmsManager(manager);
             var controller = new FmpController();
             controller.SetupDevice(1, new[] { new VisualDeviceInfo { szIpAddress = "127.0.0.1", portNo = 1024 } }, "user", "password", "");
             var result = new ResResult();
+            try
+            {
+                controller.SendPlaylist(dir, Path.GetTempPath(), ref result);
+                controller.GetCmsUserData(out string progress);
+                controller.Cms_SetEndSendFlag(1);
 
-            controller.SendPlaylist(Path.GetTempPath(), Path.GetTempPath(), ref result);
-            controller.Cms_SetEndSendFlag(1);
-
-            Assert.True(result.Result);
+                Assert.True(result.Result);
+                // As the send dialogs read it: "total&sent" bytes.
+                long size = new FileInfo(Path.Combine(dir, "schedule.json")).Length;
+                Assert.Equal(size + "&" + size, progress);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
