@@ -48,7 +48,9 @@ namespace LorviZa.ViewerHost
             Resources.Assets["ProjectorAsset"] = Labelled("ProjectorAsset");
             Resources.Assets["CameraAsset"] = Labelled("CameraAsset");
             Resources.Assets["Directional Light1"] = new GameObject("Directional Light1", typeof(Light));
-            Resources.Assets["MeshSelectArea"] = new GameObject("MeshSelectArea");
+            var meshSelectArea = new GameObject("MeshSelectArea", typeof(MeshFilter), typeof(MeshRenderer));
+            meshSelectArea.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Universal Render Pipeline/Unlit"));
+            Resources.Assets["MeshSelectArea"] = meshSelectArea;
             foreach (string material in new[] { "OpaqueMaterial", "TransparentMaterial", "TransparentMaterial2" })
             {
                 Resources.Assets[material] = new Material(Shader.Find("Universal Render Pipeline/Lit")) { name = material };

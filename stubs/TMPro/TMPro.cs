@@ -1,5 +1,6 @@
 // Stand-in for TextMeshPro (namespace TMPro): the text components and the alignment/font types the
-// 003 scripts set. Text is held as plain state; nothing is laid out or drawn.
+// 003 scripts set. Text is held as plain state; nothing is laid out or drawn. The 3D text brings the
+// mesh filter and renderer it is drawn with, as the engine's component does.
 using UnityEngine;
 
 namespace TMPro
@@ -51,6 +52,12 @@ namespace TMPro
     public class TextMeshPro : TMP_Text
     {
         public int sortingOrder { get; set; }
+
+        private void Awake()
+        {
+            if (GetComponent<MeshFilter>() == null) gameObject.AddComponent<MeshFilter>();
+            if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
+        }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

@@ -469,7 +469,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>Casts the ray against the bounds of every active collider in the scene.</summary>
+        /// <summary>Casts the ray against the bounds of every active collider in the scene (from inside them, where it leaves them).</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, -1);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, -1);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -507,7 +507,9 @@ namespace UnityEngine
                 tmin = Mathf.Max(tmin, t1); tmax = Mathf.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
-            dist = tmin; return true;
+            // From inside the bounds the ray meets the collider where it leaves them, as a mesh
+            // collider seen from inside (a room's walls) is met.
+            dist = tmin > 0f ? tmin : tmax; return true;
         }
     }
 }
