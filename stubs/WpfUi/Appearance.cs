@@ -1,4 +1,7 @@
-// Stand-in for WPF-UI's Wpf.Ui.Appearance: the application theme and its change event.
+// Stand-in for WPF-UI's Wpf.Ui.Appearance: the application theme and its change event. Applying a theme
+// sets, in the application's resources, the light or dark values of the theme brushes that the
+// program's views take by key (ApplicationBackgroundBrush, ControlElevationBorderBrush).
+using System.Windows;
 using System.Windows.Media;
 
 namespace Wpf.Ui.Appearance
@@ -13,11 +16,12 @@ namespace Wpf.Ui.Appearance
     public delegate void ThemeChangedEvent(ThemeType currentTheme, Color systemAccent);
 
     /// <summary>
-    /// Holds the current application theme and tells listeners when it changes.
+    /// Holds the current application theme, sets its brushes and tells listeners when it changes.
     /// </summary>
     public static class Theme
     {
-        private static ThemeType _current = ThemeType.Dark;
+        // The application's resources (App.xaml) start with the light values.
+        private static ThemeType _current = ThemeType.Light;
 
         public static event ThemeChangedEvent Changed;
 
@@ -31,6 +35,13 @@ namespace Wpf.Ui.Appearance
             }
 
             _current = themeType;
+            bool dark = themeType == ThemeType.Dark;
+            ResourceDictionary resources = Application.Current?.Resources;
+            if (resources != null)
+            {
+                resources["ApplicationBackgroundBrush"] = new SolidColorBrush(dark ? Colors.DimGray : Colors.White);
+                resources["ControlElevationBorderBrush"] = new SolidColorBrush(dark ? Colors.Black : Colors.Gray);
+            }
             Changed?.Invoke(themeType, System.Windows.SystemColors.HighlightColor);
         }
     }
