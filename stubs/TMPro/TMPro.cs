@@ -1,6 +1,6 @@
 // Stand-in for TextMeshPro (namespace TMPro): the text components and the alignment/font types the
 // 003 scripts set. Text is held as plain state; nothing is laid out or drawn. The 3D text brings the
-// mesh filter and renderer it is drawn with, as the engine's component does.
+// mesh filter and renderer (with the text's material) it is drawn with, as the engine's component does.
 using UnityEngine;
 
 namespace TMPro
@@ -56,7 +56,7 @@ namespace TMPro
         private void Awake()
         {
             if (GetComponent<MeshFilter>() == null) gameObject.AddComponent<MeshFilter>();
-            if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
+            if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("TextMeshPro/Distance Field"));
         }
     }
 
