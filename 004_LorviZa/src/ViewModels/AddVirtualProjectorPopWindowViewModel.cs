@@ -95,9 +95,14 @@ namespace LorviZa.ViewModels
             _modelDataLoader.GetLensConfigParams(model, SelectLens.Value, ref lensType, ref projector);
             lensType.LensName = projector.ProjectorInfo.LensName;
             lensType.LensTransmittance = _modelDataLoader.GetLensTransmittanceByName(SelectLens.Value, model);
-            projector.ProjectorAndLensTypeObject = lensType;
             projector.AdjustInfo.LensZoom = _modelDataLoader.GetDefaultZoomValue(projector);
             projector.AdjustInfo.LensRotate = _modelDataLoader.GetDefaultLensRotateValue(SelectLens.Value);
+            // GetDefaultZoomValue sets the screen format to the model's first aspect, which the lens
+            // takes as its default and current aspect (aspectIndex 0), with the zoom.
+            lensType.defaultAspect.x = lensType.aspect.x = projector.ProjectorInfo.ScreenFormat.X;
+            lensType.defaultAspect.y = lensType.aspect.y = projector.ProjectorInfo.ScreenFormat.Y;
+            lensType.Zoom = projector.AdjustInfo.LensZoom;
+            projector.ProjectorAndLensTypeObject = lensType;
             ObjectManager.GetInstance().AddVirtualProjector(projector);
             OnCloseRequest();
         }

@@ -695,6 +695,7 @@ namespace LorviZa.ViewModels.Common
                 {
                     if ((bool)value)
                     {
+                        LightObj.ConfigInfo.IsCreate = false;
                         var message = new DeviceTreeUpdateMessage
                         {
                             DeviceType = ObjectTypes.Light,
@@ -1810,6 +1811,7 @@ namespace LorviZa.ViewModels.Common
                         if (hWnd != IntPtr.Zero)
                         {
                             projectorList[i].TextureSender = hWnd;
+                            projectorList[i].ConfigInfo.IsCreate = false;
 
                             var message = new DeviceTreeUpdateMessage
                             {
@@ -1873,6 +1875,7 @@ namespace LorviZa.ViewModels.Common
                         if (hWnd != IntPtr.Zero)
                         {
                             cameraList[i].TextureReceiver = hWnd;
+                            cameraList[i].ConfigInfo.IsCreate = false;
 
                             var message = new DeviceTreeUpdateMessage
                             {
@@ -1996,6 +1999,7 @@ namespace LorviZa.ViewModels.Common
                 if (hWnd != IntPtr.Zero)
                 {
                     camera.TextureReceiver = hWnd;
+                    camera.ConfigInfo.IsCreate = false;
                     var message = new DeviceTreeUpdateMessage
                     {
                         DeviceType = ObjectTypes.Camera3D,
@@ -2079,6 +2083,7 @@ namespace LorviZa.ViewModels.Common
                         if (hWnd != IntPtr.Zero)
                         {
                             projector.TextureSender = hWnd;
+                            projector.ConfigInfo.IsCreate = false;
 
                             var message = new DeviceTreeUpdateMessage
                             {
@@ -2158,6 +2163,7 @@ namespace LorviZa.ViewModels.Common
                 // whatever its value.
                 if (result is bool)
                 {
+                    deviceObject.ConfigInfo.IsCreate = false;
                     var message = new DeviceTreeUpdateMessage
                     {
                         DeviceType = ObjectTypes.Fmp,
@@ -2292,6 +2298,7 @@ namespace LorviZa.ViewModels.Common
                 if (nativeHandle != IntPtr.Zero)
                 {
                     ledDisplayObject.TextureSender = nativeHandle;
+                    ledDisplayObject.ConfigInfo.IsCreate = false;
                     var message = new DeviceTreeUpdateMessage
                     {
                         DeviceType = ObjectTypes.LedDisplay,

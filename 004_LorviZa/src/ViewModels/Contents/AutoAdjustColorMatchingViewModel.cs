@@ -694,6 +694,19 @@ namespace LorviZa.ViewModels.Contents
         [RelayCommand]
         public void CorrectionEnableSwitch(object obj)
         {
+            // On sends each FMP output the colour matching mode of the selected result; off sends 0.
+            bool? ChkValue = (bool?)obj;
+            if (_contents == null || SelectedHistoryIndex < 0)
+            {
+                return;
+            }
+            AutoColorMatching colorMatching = _contents.CamLayoutInfo.CamLayoutList[0].ColorHistory[SelectedHistoryIndex].ColorMatching;
+            int cols = _contents.PjLayoutInfo.PjLayoutNumS;
+            for (int i = 0; i < colorMatching.ColorInfoList.Count; i++)
+            {
+                string strPjId = _contents.PjLayoutInfo.PjLayoutList[i / cols].DevicseID[i % cols];
+                GetFmpControllerByOutput(strPjId).SetColorMatchingMode(GetFmpOutputIndex(strPjId), ChkValue == true ? colorMatching.ColorInfoList[i].Mode : 0);
+            }
         }
 
         /// <summary>

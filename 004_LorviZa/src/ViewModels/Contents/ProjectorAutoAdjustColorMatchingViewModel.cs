@@ -627,6 +627,20 @@ namespace LorviZa.ViewModels.Contents
         [RelayCommand]
         public void CorrectionEnableSwitch(object obj)
         {
+            // On sends each projector the colour matching mode of the selected result; off sends 0.
+            bool? ChkValue = (bool?)obj;
+            if (_contents == null || SelectedHistoryIndex < 0)
+            {
+                return;
+            }
+            AutoColorMatching colorMatching = _contents.CamLayoutInfo.CamLayoutList[0].ColorHistory[SelectedHistoryIndex].ColorMatching;
+            int cCount = _contents.PjLayoutInfo.PjLayoutNumS;
+            for (int i = 0; i < colorMatching.ColorInfoList.Count; i++)
+            {
+                string pjID = _contents.PjLayoutInfo.PjLayoutList[i / cCount].DevicseID[i % cCount];
+                ProjectorController? projcontroller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjID);
+                projcontroller?.SetColorMatchingMode(ChkValue == true ? colorMatching.ColorInfoList[i].Mode : 0);
+            }
         }
 
         /// <summary>
