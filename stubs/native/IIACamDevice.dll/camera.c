@@ -1,7 +1,8 @@
 /* camera.c: the searches, cameras and captures of the IIACamDevice.dll stand-in (README, "Native stand-ins"); not
  * the maker's code. A search reports one simulated camera and is done at once (status 2): a GigE camera at the
- * host address the caller gives (127.0.0.1 when none), or a Nikon camera of the first model the program lists
- * (Type0005.md3). A camera is connected; a capture to a file writes a blank frame of its resolution as a BMP. */
+ * host address the caller gives (127.0.0.1 when none), its serial number and id made from that address, or a Nikon
+ * camera of the first model the program lists (Type0005.md3). A camera is connected; a capture to a file writes a
+ * blank frame of its resolution as a BMP. */
 #include "stub.h"
 #include "iia_types.h"
 
@@ -38,12 +39,15 @@ static void write_blank_bmp(const char *path, int32_t width, int32_t height)
 STUB_API void iiacamdAravisManager_Start(void *phCamDeviceLib, void *phAravisManager, void *pUserData, const char *hostIp)
 {
     AravisCameraInfo info = { 0 };
-    stub_strcpy(info.deviceId, sizeof info.deviceId, "SIM-GIGE-0001");
+    const char *ip = hostIp != NULL && *hostIp ? hostIp : "127.0.0.1";
+    unsigned a = 0, b = 0, c = 0, d = 0;
+    sscanf(ip, "%u.%u.%u.%u", &a, &b, &c, &d);
+    snprintf(info.serialNo, sizeof info.serialNo, "%02X%02X%02X%02X", a & 255u, b & 255u, c & 255u, d & 255u);
+    snprintf(info.deviceId, sizeof info.deviceId, "SIM-GIGE-%s", info.serialNo);
     stub_strcpy(info.cameraName, sizeof info.cameraName, "Simulated GigE camera");
-    stub_strcpy(info.ipAddress, sizeof info.ipAddress, hostIp != NULL && *hostIp ? hostIp : "127.0.0.1");
+    stub_strcpy(info.ipAddress, sizeof info.ipAddress, ip);
     stub_strcpy(info.vendor, sizeof info.vendor, "Simulated");
     stub_strcpy(info.modelName, sizeof info.modelName, "GigE");
-    stub_strcpy(info.serialNo, sizeof info.serialNo, "0001");
     info.resolution.Width = SIM_WIDTH;
     info.resolution.Height = SIM_HEIGHT;
     search_done(phAravisManager, &info, sizeof info);

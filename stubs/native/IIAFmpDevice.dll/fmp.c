@@ -133,7 +133,7 @@ STUB_API void iiafmpdFmpCmdExecute_SetCustomCommand(void *phFmpDeviceLib, void *
 STUB_API void iiafmpdFmpCmdExecute_SetIntValueCommand(void *phFmpDeviceLib, void *phIFmpOutput, int32_t protocolTypes, const char *functionName, const char *commandName, int32_t intValue) { cmd_set_int(phIFmpOutput, functionName, commandName, intValue); }
 STUB_API void iiafmpdFmpCmdExecute_GetCustomCommandParam(void *phFmpDeviceLib, void *phIFmpOutput, int32_t protocolTypes, const char *functionName, const char *commandName, uint8_t *paramBytes, int32_t *outParamLength) { cmd_param(phIFmpOutput, functionName, commandName, paramBytes, outParamLength); }
 
-/* The lists offer the value set the output has (what the matching Set stored). */
+/* The geometry modes offer the value set the output has (what the matching Set stored). */
 static void list_of(void *output, const char *key, uint32_t cap, IIAPjCmdValueSet *list, uint32_t *avail)
 {
     if (list != NULL && cap > 0) stub_get(output, key, list, sizeof *list);
@@ -141,7 +141,8 @@ static void list_of(void *output, const char *key, uint32_t cap, IIAPjCmdValueSe
 }
 
 STUB_API void iiafmpdFmpCmdExecute_GetGeometoryModeList(void *phFmpDeviceLib, void *phIFmpOutput, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { list_of(phIFmpOutput, "GeometoryMode", dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
-STUB_API void iiafmpdFmpCmdExecute_GetTestPatternList(void *phFmpDeviceLib, void *phIFmpOutput, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { list_of(phIFmpOutput, "TestPattern", dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
+/* An output's test patterns: the names the program's pattern page offers for a media processor (device.h). */
+STUB_API void iiafmpdFmpCmdExecute_GetTestPatternList(void *phFmpDeviceLib, void *phIFmpOutput, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { sim_list(SIM_PATTERNS, dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
 
 STUB_API void iiafmpdFmpCmdExecute_SetDispCursorCameraLink(void *phFmpDeviceLib, void *phIFmpOutput, IIAPjCmdValueSet *pCmdValueSet, IIACameraLinkCursor *pCameraLinkCursor, uint32_t cursorNum)
 {

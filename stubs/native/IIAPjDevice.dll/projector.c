@@ -1,9 +1,10 @@
 /* projector.c: the projectors, object lists, settings and commands of the IIAPjDevice.dll stand-in (README,
  * "Native stand-ins"); not the maker's code. A search reports one simulated projector at the adapter address it is
- * given; a projector set up at any address is that simulated device (device.h), powered on and connected. A
- * setting sent to a projector (warp, edge blend, black level, colour, mask, uniformity) is kept on it and is what a
- * read of the same setting gives back; a file sent by path is kept as its bytes. Serialize writes an object's whole
- * store and DeSerialize restores it. Activation codes are not made. */
+ * given; a projector set up at any address is that simulated device (device.h), powered on and connected; a virtual
+ * projector has its model's resolution (device.h). A setting sent to a projector (warp, edge blend, black level,
+ * colour, mask, uniformity) is kept on it and is what a read of the same setting gives back; a file sent by path is
+ * kept as its bytes. Serialize writes an object's whole store and DeSerialize restores it. Activation codes are not
+ * made. */
 #include "device.h"
 
 /* --- projectors --- */
@@ -22,9 +23,11 @@ STUB_API void *iiapjdSetupRmiaProjectorVirtual(void *phPjDeviceLib, const char *
 {
     void *pj = stub_new(0);
     VisualDeviceInfo info;
+    RmiaModelInfo model = { { 0 } };
     sim_device_info(&info, "", 0, pszModelName);
     stub_strcpy(info.szModelName, sizeof info.szModelName, pszModelName);
-    sim_projector(pj, &info, NULL, NULL);
+    sim_model_resolution(pszModelName, &model.FrameResolution);
+    sim_projector(pj, &info, &model, NULL);
     stub_set(pj, "PjInfo4Rmia", &pjInfo4Rmia, sizeof pjInfo4Rmia);
     return pj;
 }
@@ -269,13 +272,13 @@ STUB_API void iiapjdRmiaSettingReader_DownloadPrjFileForFreeShape(void *phPjDevi
 STUB_API int32_t iiapjdPjCmdExecute_GetGeometoryMode(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet) { cmd_get(phIRmiaProjector, "", "GeometoryMode", pCmdValueSet); return 0; }
 STUB_API void iiapjdPjCmdExecute_SetGeometoryMode(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet) { cmd_set(phIRmiaProjector, "", "GeometoryMode", pCmdValueSet); }
 STUB_API void iiapjdPjCmdExecute_GetGeometoryModeList(void *phPjDeviceLib, void *phIRmiaProjector, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { cmd_list(phIRmiaProjector, "", "GeometoryMode", dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
-STUB_API void iiapjdPjCmdExecute_GetTestPattern(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet) { cmd_get(phIRmiaProjector, "", "TestPattern", pCmdValueSet); }
-STUB_API void iiapjdPjCmdExecute_SetTestPattern(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet) { cmd_set(phIRmiaProjector, "", "TestPattern", pCmdValueSet); }
-STUB_API void iiapjdPjCmdExecute_GetTestPatternList(void *phPjDeviceLib, void *phIRmiaProjector, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { cmd_list(phIRmiaProjector, "", "TestPattern", dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
+/* The test pattern is the projector's TEST PATTERN command. */
+STUB_API void iiapjdPjCmdExecute_GetTestPattern(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet) { cmd_get(phIRmiaProjector, "TEST PATTERN", "TEST PATTERN", pCmdValueSet); }
+STUB_API void iiapjdPjCmdExecute_SetTestPattern(void *phPjDeviceLib, void *phIRmiaProjector, IIAPjCmdValueSet *pCmdValueSet) { cmd_set(phIRmiaProjector, "TEST PATTERN", "TEST PATTERN", pCmdValueSet); }
+STUB_API void iiapjdPjCmdExecute_GetTestPatternList(void *phPjDeviceLib, void *phIRmiaProjector, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { cmd_list(phIRmiaProjector, "TEST PATTERN", "TEST PATTERN", dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
 
 STUB_API int32_t iiapjdPjCmdExecute_GetCustomCommand(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, IIAPjCmdValueSet *pCmdValueSet) { cmd_get(phIRmiaProjector, functionName, commandName, pCmdValueSet); return 0; }
 STUB_API int32_t iiapjdPjCmdExecute_SetCustomCommand(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, IIAPjCmdValueSet *pCmdValueSet) { cmd_set(phIRmiaProjector, functionName, commandName, pCmdValueSet); return 0; }
-STUB_API int32_t iiapjdPjCmdExecute_SetIntValueCommand(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, uint64_t valueSetIndex, int32_t intValue) { cmd_set_int(phIRmiaProjector, functionName, commandName, intValue); return 0; }
 STUB_API int32_t iiapjdPjCmdExecute_SetStringValueCommand(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, uint64_t valueSetIndex, const char *strValue) { cmd_set_text(phIRmiaProjector, functionName, commandName, strValue); return 0; }
 STUB_API int32_t iiapjdPjCmdExecute_GetCustomCommandParam(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, uint8_t *paramBytes, int32_t *outParamLength) { return cmd_param(phIRmiaProjector, functionName, commandName, paramBytes, outParamLength); }
 STUB_API void iiapjdPjCmdExecute_GetValueSetList(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, uint32_t dwInputListSize, IIAPjCmdValueSet *pCmdValueSetList, uint32_t *pdwAvailListSize) { cmd_list(phIRmiaProjector, functionName, commandName, dwInputListSize, pCmdValueSetList, pdwAvailListSize); }
@@ -291,6 +294,22 @@ static void other_key(char *key, size_t cap, const char *func, const char *cmd)
 {
     cmd_key(key, cap, func, cmd);
     strncat(key, "/Other", cap - strlen(key) - 1);
+}
+
+/* An integer sent to a command is also the value (a whole number) of the value set it is sent to. */
+STUB_API int32_t iiapjdPjCmdExecute_SetIntValueCommand(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, uint64_t valueSetIndex, int32_t intValue)
+{
+    char key[320];
+    IIAPjCmdValueSetOther v;
+    cmd_set_int(phIRmiaProjector, functionName, commandName, intValue);
+    if (valueSetIndex == 0) {
+        other_key(key, sizeof key, functionName, commandName);
+        stub_get(phIRmiaProjector, key, &v, sizeof v);
+        v.Type = 1; /* VP_Int */
+        v.Value = intValue;
+        stub_set(phIRmiaProjector, key, &v, sizeof v);
+    }
+    return 0;
 }
 
 STUB_API void iiapjdPjCmdExecute_SetCustomCommandOther(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, IIAPjCmdValueSetOther *pCmdValueSetList)

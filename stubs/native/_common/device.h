@@ -2,7 +2,9 @@
  * code. A simulated device answers at the address it is set up with; its MAC address and serial number are made
  * from that address, so every search and set-up of one address meets the same device. Its commands keep the value
  * set last sent for each function and command name: the device has every command, and each has one value set
- * (zero until one is sent). Header only, beside stub.h. */
+ * (zero until one is sent). The commands with a choice (test pattern, input, colour modes) offer the list the device
+ * holds, and a choice sent by its place is that entry. A virtual projector's resolution is its model's, from the
+ * model data in the working folder's Sim\tdc\. Header only, beside stub.h. */
 #ifndef LORVIZA_NATIVE_DEVICE_H
 #define LORVIZA_NATIVE_DEVICE_H
 
@@ -81,10 +83,63 @@ static inline void cmd_key(char *key, size_t cap, const char *func, const char *
     snprintf(key, cap, "Cmd/%s/%s", func ? func : "", cmd ? cmd : "");
 }
 
+/* The value lists a device holds, by command name: entries parted by '|', each "name" or "name=code". The test
+ * patterns are the names the program's pattern pages offer (the projector's also its own patterns). */
+#define SIM_PATTERNS "OFF|White|Black|Red|Green|Blue|Cyan|Magenta|Yellow|Window|Reversed Window|Color Bar V|Color Bar Side|16:9/4:3|Cross Hatch|Focus Red|Focus Green|Focus Blue|Focus Cyan|Focus Magenta|Focus Yellow"
+
+static inline const char *sim_list_of(const char *cmd)
+{
+    static const char *const lists[][2] = {
+        { "TEST PATTERN", SIM_PATTERNS "|CIRCLE|Focus|USER TEST PATTERN 1|USER TEST PATTERN 2|USER TEST PATTERN 3|USER TEST PATTERN 4" },
+        { "INPUT SIGNAL", "HDMI1=HD1|HDMI2=HD2|DIGITAL LINK=DL1|DVI-D=DV1|SDI=SD1" },
+        { "COLOR MATCHING", "OFF|3COLORS|7COLORS|MEASURED" },
+        { "COLOR TEMPERATURE", "DEFAULT|USER1|USER2|DETAIL_SET|HIGH|LOW" },
+    };
+    for (size_t i = 0; cmd != NULL && i < sizeof lists / sizeof lists[0]; i++)
+        if (strcmp(lists[i][0], cmd) == 0) return lists[i][1];
+    return NULL;
+}
+
+/* Entry idx of a list into *v: valueIdx its place, qValue its code or else its place in two digits. Returns the
+ * number of entries. */
+static inline uint32_t sim_list_entry(const char *values, uint32_t idx, IIAPjCmdValueSet *v)
+{
+    uint32_t n = 0;
+    for (const char *p = values; p != NULL; n++) {
+        const char *end = strchr(p, '|');
+        size_t len = end != NULL ? (size_t)(end - p) : strlen(p);
+        if (n == idx && v != NULL) {
+            char entry[128], *code;
+            snprintf(entry, sizeof entry, "%.*s", (int)len, p);
+            if ((code = strchr(entry, '=')) != NULL) *code++ = '\0';
+            memset(v, 0, sizeof *v);
+            v->valueIdx = (int32_t)idx;
+            stub_strcpy(v->valueName, sizeof v->valueName, entry);
+            if (code != NULL) stub_strcpy(v->qValue, sizeof v->qValue, code);
+            else snprintf(v->qValue, sizeof v->qValue, "%02u", (unsigned)idx);
+        }
+        p = end ? end + 1 : NULL;
+    }
+    return n;
+}
+
+/* A list into the caller's cap entries; *avail receives its length. */
+static inline void sim_list(const char *values, uint32_t cap, IIAPjCmdValueSet *list, uint32_t *avail)
+{
+    uint32_t n = sim_list_entry(values, UINT32_MAX, NULL);
+    for (uint32_t i = 0; list != NULL && i < n && i < cap; i++) sim_list_entry(values, i, &list[i]);
+    if (avail != NULL) *avail = n;
+}
+
+/* A value set sent by its place alone, for a command with a list, is that entry of the list. */
 static inline void cmd_set(void *dev, const char *func, const char *cmd, const IIAPjCmdValueSet *valueSet)
 {
     char key[320];
+    IIAPjCmdValueSet chosen;
+    const char *values = sim_list_of(cmd);
     cmd_key(key, sizeof key, func, cmd);
+    if (valueSet != NULL && values != NULL && !valueSet->valueName[0] && valueSet->valueIdx >= 0
+        && (uint32_t)valueSet->valueIdx < sim_list_entry(values, (uint32_t)valueSet->valueIdx, &chosen)) valueSet = &chosen;
     if (valueSet != NULL) stub_set(dev, key, valueSet, sizeof *valueSet);
 }
 
@@ -111,9 +166,14 @@ static inline void cmd_set_text(void *dev, const char *func, const char *cmd, co
     cmd_set(dev, func, cmd, &v);
 }
 
-/* The value sets a command offers: the one it has. */
+/* The value sets a command offers: the list the device holds for it, else the one value set it has. */
 static inline void cmd_list(void *dev, const char *func, const char *cmd, uint32_t cap, IIAPjCmdValueSet *list, uint32_t *avail)
 {
+    const char *values = sim_list_of(cmd);
+    if (values != NULL) {
+        sim_list(values, cap, list, avail);
+        return;
+    }
     if (list != NULL && cap > 0) cmd_get(dev, func, cmd, list);
     if (avail != NULL) *avail = 1;
 }
@@ -163,6 +223,39 @@ static inline uint8_t *sim_read_file(const char *path, uint32_t *size)
     *size = n > 0 ? (uint32_t)fread(data, 1, (size_t)n, f) : 0;
     fclose(f);
     return data;
+}
+
+/* A file's text, terminated (NULL when it can't be read). */
+static inline char *sim_read_text(const char *path)
+{
+    uint32_t size;
+    uint8_t *data = sim_read_file(path, &size);
+    if (data != NULL && (data = (uint8_t *)realloc(data, (size_t)size + 1)) != NULL) data[size] = '\0';
+    return (char *)data;
+}
+
+/* The frame resolution of a projector model from the model data the program reads in its working folder:
+ * Sim\tdc\ModelDataDef.js names the model's block of Sim\tdc\ModelData.js, whose "Resolution1" is "W x H".
+ * Returns 0 (size untouched) when the model or the data is not there. */
+static inline int sim_model_resolution(const char *model, RmiaSize2D *size)
+{
+    char find[96], block[64] = "";
+    double w, h;
+    int ok = 0;
+    char *def = sim_read_text("Sim/tdc/ModelDataDef.js"), *data = sim_read_text("Sim/tdc/ModelData.js"), *p = NULL;
+    snprintf(find, sizeof find, "\"%s\"", model ? model : "");
+    if (def != NULL && (p = strstr(def, find)) != NULL && (p = strchr(p + strlen(find), '"')) != NULL)
+        sscanf(p + 1, "%63[^\"]", block);
+    snprintf(find, sizeof find, "var %s =", block);
+    if (block[0] && data != NULL && (p = strstr(data, find)) != NULL && (p = strstr(p, "\"Resolution1\":\"")) != NULL
+        && sscanf(p + 15, "%lf x %lf", &w, &h) == 2 && w > 0 && h > 0) {
+        size->Width = w;
+        size->Height = h;
+        ok = 1;
+    }
+    free(def);
+    free(data);
+    return ok;
 }
 
 #endif
