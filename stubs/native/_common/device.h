@@ -84,13 +84,14 @@ static inline void cmd_key(char *key, size_t cap, const char *func, const char *
 }
 
 /* The value lists a device holds, by command name: entries parted by '|', each "name" or "name=code". The test
- * patterns are the names the program's pattern pages offer (the projector's also its own patterns). */
+ * patterns are the names the program's pattern pages offer (the projector's also its own patterns; Focus has the
+ * code 50 that the lens page sends for its pattern switch). */
 #define SIM_PATTERNS "OFF|White|Black|Red|Green|Blue|Cyan|Magenta|Yellow|Window|Reversed Window|Color Bar V|Color Bar Side|16:9/4:3|Cross Hatch|Focus Red|Focus Green|Focus Blue|Focus Cyan|Focus Magenta|Focus Yellow"
 
 static inline const char *sim_list_of(const char *cmd)
 {
     static const char *const lists[][2] = {
-        { "TEST PATTERN", SIM_PATTERNS "|CIRCLE|Focus|USER TEST PATTERN 1|USER TEST PATTERN 2|USER TEST PATTERN 3|USER TEST PATTERN 4" },
+        { "TEST PATTERN", SIM_PATTERNS "|CIRCLE|Focus=50|USER TEST PATTERN 1|USER TEST PATTERN 2|USER TEST PATTERN 3|USER TEST PATTERN 4" },
         { "INPUT SIGNAL", "HDMI1=HD1|HDMI2=HD2|DIGITAL LINK=DL1|DVI-D=DV1|SDI=SD1" },
         { "COLOR MATCHING", "OFF|3COLORS|7COLORS|MEASURED" },
         { "COLOR TEMPERATURE", "DEFAULT|USER1|USER2|DETAIL_SET|HIGH|LOW" },
