@@ -169,6 +169,8 @@ namespace LorviZa.ViewModels
                     pj.ProjectorInfo.NTCtrlPort = item.LOGIN?.Port > 0 ? item.LOGIN.Port : 1024;
                     var ctrl = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj.ObjId);
                     ctrl.SetupPjDevice(pj.ProjectorInfo.IpAddress, pj.ProjectorInfo.DeviceName, pj.ProjectorInfo.NTCtrlPort, pj.ProjectorInfo.UserId, pj.ProjectorInfo.Password, pj.ProjectorInfo.PasswordPjLink);
+                    // The commands that send the settings are gated on the connection status, which only this refreshes.
+                    ctrl.UpdateConnectStatus();
                     if (ctrl.iiaPjDevice != null)
                     {
                         pj.ProjectorInfo.MajorId = ctrl.iiaPjDevice.MajorId;

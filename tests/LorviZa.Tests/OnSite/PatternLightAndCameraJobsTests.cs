@@ -33,13 +33,7 @@ namespace LorviZa.Tests.OnSite
         [Fact]
         public void APatternFromThePageNames_ReachesTheProcessorOutput()
         {
-            FmpDeviceInfo unit = Assert.Single(new ProjectorScanController().SearchFmpDevice("admin", "pw", 1024, "127.0.0.1"));
-            var param = new FmpObject { OutputNum = unit.dwOutputNum };
-            param.FmpInfo.IpAddress = unit.devideInfoList[0].szIpAddress;
-            var fmp = (FmpObject)IIAObjectFactory.Default.CreateObject(param, is3DObject: false);
-            var controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
-            controller.SetupDevice((short)unit.dwOutputNum, unit.devideInfoList.Take((int)unit.dwOutputNum).ToArray(), "admin", "pw", "pw");
-            controller.UpdateConnectStatus(0);
+            FmpController controller = ProcessorHubAndCameraJobsTests.RegisterProcessor(out FmpObject fmp);
 
             controller.SetTestPattern("Focus Red", 0);
 

@@ -16,16 +16,25 @@ namespace LorviZa.Tests.OnSite
     /// </summary>
     public class ProcessorHubAndCameraJobsTests
     {
-        [Fact]
-        public void SearchedProcessor_IsRegisteredWithItsOutputsAndTakesOutputSettings()
+        /// <summary>
+        /// Registers the media processor a search finds, as the processor register dialog does.
+        /// </summary>
+        internal static FmpController RegisterProcessor(out FmpObject fmp)
         {
             FmpDeviceInfo unit = Assert.Single(new ProjectorScanController().SearchFmpDevice("admin", "pw", 1024, "127.0.0.1"));
             var param = new FmpObject { OutputNum = unit.dwOutputNum };
             param.FmpInfo.IpAddress = unit.devideInfoList[0].szIpAddress;
-            var fmp = (FmpObject)IIAObjectFactory.Default.CreateObject(param, is3DObject: false);
+            fmp = (FmpObject)IIAObjectFactory.Default.CreateObject(param, is3DObject: false);
             var controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmp.ObjId);
             controller.SetupDevice((short)unit.dwOutputNum, unit.devideInfoList.Take((int)unit.dwOutputNum).ToArray(), "admin", "pw", "pw");
             controller.UpdateConnectStatus(0);
+            return controller;
+        }
+
+        [Fact]
+        public void SearchedProcessor_IsRegisteredWithItsOutputsAndTakesOutputSettings()
+        {
+            FmpController controller = RegisterProcessor(out FmpObject fmp);
 
             Assert.False(fmp.Is3DObject);
             var output = (FmpOutput)MasterDataManager.Default.GetObject(Assert.Single(fmp.FmpOutputs));

@@ -109,8 +109,8 @@ namespace LorviZa.Tests.View3D
             Assert.Null(fmpObject.GetComponentInChildren<LineRenderer>());
         }
 
-        // A projector with a zoom lens of the program's lens data, placed on the x axis.
-        private static ProjectorEntity Projector(string id, float x)
+        // A projector with a zoom lens of the program's lens data, placed at (x, y, 0).
+        internal static ProjectorEntity Projector(string id, float x, float y = 0)
         {
             var projector = new ProjectorObject { ObjId = id, ObjName = "Projector", ObjType = ObjectTypes.Projector };
             var lens = projector.ProjectorAndLensTypeObject;
@@ -121,7 +121,7 @@ namespace LorviZa.Tests.View3D
             lens.Zoom = 1.5;
             lens.LensShiftVp = new LensShiftVp[0];
             projector.ProjectorAndLensTypeObject = lens;
-            projector.ConfigInfo.Center = new IIAVector3(x, 0, 0);
+            projector.ConfigInfo.Center = new IIAVector3(x, y, 0);
             projector.ConfigInfo.IsCreate = false;
             ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(projector);
             return (ProjectorEntity)EntityManager.Instance.Get(id);

@@ -21,7 +21,7 @@ namespace LorviZa.Tests.View3D
         public void ContentAreaLayout_AnswersTheLaidOutProjectorIds()
         {
             ViewerScene.Start();
-            Projector("pj-layout", new IIAVector3(0, 0, 0));
+            ViewerDeviceTests.Projector("pj-layout", 0);
             var area = new GameObject("area-layout").transform;
             var cells = new List<Rect> { new Rect(-0.5f, -0.5f, 1f, 1f) };
 
@@ -40,7 +40,7 @@ namespace LorviZa.Tests.View3D
             stage.Property.Type = StageTypes.InDoor;
             stage.Property.Size = new IIAVector3(20, 6, 20);
             ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(stage);
-            Projector("pj-dxf", new IIAVector3(0, 2, 0));
+            ViewerDeviceTests.Projector("pj-dxf", 0, 2);
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".dxf");
 
             ViewerScene.Dispatch("ToolsMsg", "ExportDxfWpf", new object[] { path, new[] { false, false, false, true, false }, Path.GetTempPath() });
@@ -60,23 +60,6 @@ namespace LorviZa.Tests.View3D
             File.Delete(path);
             Assert.Equal(4, lengths.Count);
             Assert.All(lengths, length => Assert.True(length > 1));
-        }
-
-        // A zoom-lens projector of the program's lens data at the given place, facing along z.
-        private static void Projector(string id, IIAVector3 center)
-        {
-            var projector = new ProjectorObject { ObjId = id, ObjName = id, ObjType = ObjectTypes.Projector };
-            var lens = projector.ProjectorAndLensTypeObject;
-            lens.LensType = LensTypeEnum.ZoomLens;
-            lens.aspect = lens.defaultAspect = new ProjectorAspect { x = 16, y = 10 };
-            lens.ThrowRatioMin = 1.5;
-            lens.ThrowRatioMax = 2.0;
-            lens.Zoom = 1.5;
-            lens.LensShiftVp = new LensShiftVp[0];
-            projector.ProjectorAndLensTypeObject = lens;
-            projector.ConfigInfo.Center = center;
-            projector.ConfigInfo.IsCreate = false;
-            ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(projector);
         }
     }
 }
