@@ -289,11 +289,17 @@ STUB_API int32_t iiapjdPjCmdExecute_IsSupportCommand(void *phPjDeviceLib, void *
     return 0;
 }
 
-/* The commands whose value sets carry a value and its range: one value set each, the one set last. */
+/* The commands whose value sets carry a value and its range: the ones set last, three for each colour of the
+ * 3- and 7-colour colour matching, one for every other command. */
 static void other_key(char *key, size_t cap, const char *func, const char *cmd)
 {
     cmd_key(key, cap, func, cmd);
     strncat(key, "/Other", cap - strlen(key) - 1);
+}
+
+static uint32_t other_count(const char *func)
+{
+    return func != NULL && (strcmp(func, "COLOR MATCHING-3COLORS") == 0 || strcmp(func, "COLOR MATCHING-7COLORS") == 0) ? 3 : 1;
 }
 
 /* An integer sent to a command is also the value (a whole number) of the value set it is sent to. */
@@ -316,7 +322,7 @@ STUB_API void iiapjdPjCmdExecute_SetCustomCommandOther(void *phPjDeviceLib, void
 {
     char key[320];
     other_key(key, sizeof key, functionName, commandName);
-    if (pCmdValueSetList != NULL) stub_set(phIRmiaProjector, key, pCmdValueSetList, sizeof *pCmdValueSetList);
+    if (pCmdValueSetList != NULL) stub_set(phIRmiaProjector, key, pCmdValueSetList, other_count(functionName) * sizeof *pCmdValueSetList);
 }
 
 STUB_API void iiapjdPjCmdExecute_GetCustomCommandOtherByIndex(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, int32_t valueSetIndex, IIAPjCmdValueSetOther *pCmdValueSetList)
@@ -328,8 +334,13 @@ STUB_API void iiapjdPjCmdExecute_GetCustomCommandOtherByIndex(void *phPjDeviceLi
 
 STUB_API void iiapjdPjCmdExecute_GetCustomCommandOther(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, uint32_t dwInputListSize, IIAPjCmdValueSetOther *pCmdValueSetList, uint32_t *pdwAvailListSize)
 {
-    if (dwInputListSize > 0) iiapjdPjCmdExecute_GetCustomCommandOtherByIndex(phPjDeviceLib, phIRmiaProjector, protocolTypes, functionName, commandName, 0, pCmdValueSetList);
-    if (pdwAvailListSize != NULL) *pdwAvailListSize = 1;
+    char key[320];
+    IIAPjCmdValueSetOther v[3];
+    uint32_t n = other_count(functionName);
+    other_key(key, sizeof key, functionName, commandName);
+    stub_get(phIRmiaProjector, key, v, sizeof v);
+    if (pCmdValueSetList != NULL) memcpy(pCmdValueSetList, v, (dwInputListSize < n ? dwInputListSize : n) * sizeof *v);
+    if (pdwAvailListSize != NULL) *pdwAvailListSize = n;
 }
 
 /* A command sent as text is answered with its own text. */

@@ -9,7 +9,7 @@ using Xunit;
 namespace LorviZa.Tests.OnSite
 {
     /// <summary>
-    /// The test-pattern page, the brightness setting and the camera register dialog, through the controllers onto
+    /// The test-pattern page, the brightness setting, the colour-matching page and the camera register dialog, through the controllers onto
     /// the IIAPjDevice, IIAFmpDevice and IIACamDevice stand-ins at this machine's addresses.
     /// </summary>
     public class PatternLightAndCameraJobsTests
@@ -49,6 +49,21 @@ namespace LorviZa.Tests.OnSite
             controller.SetLightOutput(70);
 
             Assert.Equal(70, controller.GetLightOutput());
+        }
+
+        /// <summary>
+        /// ProjectorColorMatchingViewModel sends three value sets for each colour and applies a read only when it
+        /// gets three.
+        /// </summary>
+        [Fact]
+        public void ThreeColourMatchingValues_ReadBackAsSent()
+        {
+            ProjectorController controller = ProjectorJobsTests.Register(out _);
+            IIAPjCmdValueSetOther[] sent = new[] { 812, 305, 140 }.Select(v => new IIAPjCmdValueSetOther { Type = 1, Value = v }).ToArray();
+
+            controller.SetColors("COLOR MATCHING-7COLORS", "COLOR MATCHING-7COLORS-CYAN", sent);
+
+            Assert.Equal(new[] { 812, 305, 140 }, controller.GetColors("COLOR MATCHING-7COLORS", "COLOR MATCHING-7COLORS-CYAN").Select(v => v.Value));
         }
 
         /// <summary>

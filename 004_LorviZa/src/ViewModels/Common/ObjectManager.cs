@@ -1653,6 +1653,7 @@ namespace LorviZa.ViewModels.Common
                 tmpR.Z = (float)projectorDataList[i].Rolling;
 
                 projector.ConfigInfo.Rotation = tmpR;
+                projector.ConfigInfo.IsCreate = false;
 
                 projector.ProjectorInfo.MajorId = _modelDataLoader.GetMajorIdByModel(projector.ProjectorInfo.ModelName);
                 projector.ProjectorInfo.MinorId = _modelDataLoader.GetMinorIdByModel(projector.ProjectorInfo.ModelName);
@@ -1712,6 +1713,7 @@ namespace LorviZa.ViewModels.Common
                 tmpR.Y = (float)cameraDataList[i].Yawing;
                 tmpR.Z = (float)cameraDataList[i].Rolling;
                 cameraObj.ConfigInfo.Rotation = tmpR;
+                cameraObj.ConfigInfo.IsCreate = false;
 
                 cameraList.Add(cameraObj);
             }
@@ -1811,7 +1813,6 @@ namespace LorviZa.ViewModels.Common
                         if (hWnd != IntPtr.Zero)
                         {
                             projectorList[i].TextureSender = hWnd;
-                            projectorList[i].ConfigInfo.IsCreate = false;
 
                             var message = new DeviceTreeUpdateMessage
                             {
@@ -1875,7 +1876,6 @@ namespace LorviZa.ViewModels.Common
                         if (hWnd != IntPtr.Zero)
                         {
                             cameraList[i].TextureReceiver = hWnd;
-                            cameraList[i].ConfigInfo.IsCreate = false;
 
                             var message = new DeviceTreeUpdateMessage
                             {
