@@ -289,17 +289,18 @@ STUB_API int32_t iiapjdPjCmdExecute_IsSupportCommand(void *phPjDeviceLib, void *
     return 0;
 }
 
-/* The commands whose value sets carry a value and its range: the ones set last, three for each colour of the
- * 3- and 7-colour colour matching, one for every other command. */
+/* The commands whose value sets carry a value and its range: the ones set last, three for each colour-matching
+ * command (name beginning "COLOR MATCHING-": the 3- and 7-colour colours and the measured-mode data) but the
+ * 3-colour white, one for it and every other command. */
 static void other_key(char *key, size_t cap, const char *func, const char *cmd)
 {
     cmd_key(key, cap, func, cmd);
     strncat(key, "/Other", cap - strlen(key) - 1);
 }
 
-static uint32_t other_count(const char *func)
+static uint32_t other_count(const char *cmd)
 {
-    return func != NULL && (strcmp(func, "COLOR MATCHING-3COLORS") == 0 || strcmp(func, "COLOR MATCHING-7COLORS") == 0) ? 3 : 1;
+    return cmd != NULL && strncmp(cmd, "COLOR MATCHING-", 15) == 0 && strcmp(cmd, "COLOR MATCHING-3COLORS-WHITE") != 0 ? 3 : 1;
 }
 
 /* An integer sent to a command is also the value (a whole number) of the value set it is sent to. */
@@ -322,7 +323,7 @@ STUB_API void iiapjdPjCmdExecute_SetCustomCommandOther(void *phPjDeviceLib, void
 {
     char key[320];
     other_key(key, sizeof key, functionName, commandName);
-    if (pCmdValueSetList != NULL) stub_set(phIRmiaProjector, key, pCmdValueSetList, other_count(functionName) * sizeof *pCmdValueSetList);
+    if (pCmdValueSetList != NULL) stub_set(phIRmiaProjector, key, pCmdValueSetList, other_count(commandName) * sizeof *pCmdValueSetList);
 }
 
 STUB_API void iiapjdPjCmdExecute_GetCustomCommandOtherByIndex(void *phPjDeviceLib, void *phIRmiaProjector, int32_t protocolTypes, const char *functionName, const char *commandName, int32_t valueSetIndex, IIAPjCmdValueSetOther *pCmdValueSetList)
@@ -336,7 +337,7 @@ STUB_API void iiapjdPjCmdExecute_GetCustomCommandOther(void *phPjDeviceLib, void
 {
     char key[320];
     IIAPjCmdValueSetOther v[3];
-    uint32_t n = other_count(functionName);
+    uint32_t n = other_count(commandName);
     other_key(key, sizeof key, functionName, commandName);
     stub_get(phIRmiaProjector, key, v, sizeof v);
     if (pCmdValueSetList != NULL) memcpy(pCmdValueSetList, v, (dwInputListSize < n ? dwInputListSize : n) * sizeof *v);

@@ -2,8 +2,8 @@
  * code. A simulated device answers at the address it is set up with; its MAC address and serial number are made
  * from that address, so every search and set-up of one address meets the same device. Its commands keep the value
  * set last sent for each function and command name: the device has every command, and each has one value set
- * (zero until one is sent); a projector holds three value sets for each colour of the 3- and 7-colour colour
- * matching. The commands with a choice (test pattern, input, colour modes) offer the list the device
+ * (zero until one is sent); a projector holds three value sets for each colour-matching command (the 3- and
+ * 7-colour colours and the measured-mode data) but the 3-colour white. The commands with a choice (test pattern, input, colour modes) offer the list the device
  * holds, and a choice sent by its place is that entry. A virtual projector's resolution is its model's, from the
  * model data in the working folder's Sim\tdc\. Header only, beside stub.h. */
 #ifndef LORVIZA_NATIVE_DEVICE_H

@@ -52,18 +52,26 @@ namespace LorviZa.Tests.OnSite
         }
 
         /// <summary>
-        /// ProjectorColorMatchingViewModel sends three value sets for each colour and applies a read only when it
-        /// gets three.
+        /// ProjectorColorMatchingViewModel sends one value set for the 3-colour white and three for each other colour and
+        /// measured-mode datum, and applies a read only when it gets as many as it sends.
         /// </summary>
         [Fact]
-        public void ThreeColourMatchingValues_ReadBackAsSent()
+        public void ColourMatchingValues_ReadBackAsSent()
         {
             ProjectorController controller = ProjectorJobsTests.Register(out _);
-            IIAPjCmdValueSetOther[] sent = new[] { 812, 305, 140 }.Select(v => new IIAPjCmdValueSetOther { Type = 1, Value = v }).ToArray();
+            var commands = new[]
+            {
+                ("COLOR MATCHING-7COLORS", "COLOR MATCHING-7COLORS-CYAN", new[] { 812, 305, 140 }),
+                ("COLOR MATCHING-3COLORS", "COLOR MATCHING-3COLORS-WHITE", new[] { 733 }),
+                ("COLOR MATCHING", "COLOR MATCHING-MEASURED MODE-MEASURED DATA RED", new[] { 120, 640, 330 }),
+            };
 
-            controller.SetColors("COLOR MATCHING-7COLORS", "COLOR MATCHING-7COLORS-CYAN", sent);
+            foreach ((string function, string command, int[] values) in commands)
+            {
+                controller.SetColors(function, command, values.Select(v => new IIAPjCmdValueSetOther { Type = 1, Value = v }).ToArray());
 
-            Assert.Equal(new[] { 812, 305, 140 }, controller.GetColors("COLOR MATCHING-7COLORS", "COLOR MATCHING-7COLORS-CYAN").Select(v => v.Value));
+                Assert.Equal(values, controller.GetColors(function, command).Select(v => v.Value));
+            }
         }
 
         /// <summary>
