@@ -239,7 +239,8 @@ namespace LorviZa.Model
             obj._contrlPointCollection = new List<IIAPoint>(from n in _contrlPointCollection select n.DeepClone());
             obj._contrlPointCollectionOri = new List<IIAPoint>(from n in _contrlPointCollectionOri select n.DeepClone());
 
-            // _points is not rebuilt, so the clone and the source share the same float array.
+            // _points is copied too, so the clone has its own float array.
+            obj._points = (float[])_points.Clone();
             return obj;
         }
     }
