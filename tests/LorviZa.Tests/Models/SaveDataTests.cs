@@ -31,6 +31,17 @@ namespace LorviZa.Tests.Models
         }
 
         [Fact]
+        public void StructureWithoutPrefab_SavesAndLoads()
+        {
+            var structure = new StructureObject { ObjId = "S3" };
+
+            var loaded = JsonConvert.DeserializeObject<StructureObject>(JsonConvert.SerializeObject(structure));
+
+            Assert.Equal("S3", loaded.ObjId);
+            Assert.Null(loaded.StructurePrefab);
+        }
+
+        [Fact]
         public void VectorWithNullComponent_ReadsAsZero()
         {
             var v = JsonConvert.DeserializeObject<IIAVector3>("{\"X\":1.5,\"Y\":null,\"Z\":-2}");

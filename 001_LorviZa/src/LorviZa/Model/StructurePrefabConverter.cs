@@ -30,6 +30,7 @@ namespace LorviZa.Model
             StructurePrefabBase structurePrefabBase = null;
 
             // 回避 ロードエラー
+            if (reader.TokenType == JsonToken.Null) return null;
             var jObject = JObject.Load(reader);
             // Requires a StructureType key. If the key is missing, the indexer yields null and
             // ToString throws.
