@@ -13,8 +13,8 @@ namespace LorviZa.Model
         private string _contentsPath = string.Empty;
         /// <summary>
         /// Duration, container and stream details are NonSerialized, so after binary
-        /// deserialization they are 0 or null, not empty instances; rebuild them from the file
-        /// before use.
+        /// deserialization duration and container are 0 or null and the stream lists are empty;
+        /// rebuild them from the file before use.
         /// </summary>
         [NonSerialized]
         private long _duration = 0;
@@ -67,7 +67,7 @@ namespace LorviZa.Model
         /// </summary>
         public List<VideoStreamInformation> VideoStreamList
         {
-            get { return _videoStreamList; }
+            get { return _videoStreamList ?? (_videoStreamList = new List<VideoStreamInformation>()); }
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace LorviZa.Model
         /// </summary>
         public List<AudioStreamInformation> AudioStreamList
         {
-            get { return _audioStreamList; }
+            get { return _audioStreamList ?? (_audioStreamList = new List<AudioStreamInformation>()); }
         }
 
         /// <summary>
