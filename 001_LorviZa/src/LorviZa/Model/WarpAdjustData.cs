@@ -103,8 +103,8 @@ namespace LorviZa.Model
         }
 
         /// <summary>
-        /// This property has no setter, so callers change this list in place. Because DeepClone
-        /// does not copy it, the clone sees those changes too.
+        /// This property has no setter, so callers change this list in place. DeepClone gives
+        /// the clone its own copy of it.
         /// </summary>
         public List<PointF> GridDataListR
         {
@@ -112,8 +112,8 @@ namespace LorviZa.Model
         }
 
         /// <summary>
-        /// This property has no setter, so callers change this list in place. Because DeepClone
-        /// does not copy it, the clone sees those changes too.
+        /// This property has no setter, so callers change this list in place. DeepClone gives
+        /// the clone its own copy of it.
         /// </summary>
         public List<PointF> GridDataListG
         {
@@ -121,8 +121,8 @@ namespace LorviZa.Model
         }
 
         /// <summary>
-        /// This property has no setter, so callers change this list in place. Because DeepClone
-        /// does not copy it, the clone sees those changes too.
+        /// This property has no setter, so callers change this list in place. DeepClone gives
+        /// the clone its own copy of it.
         /// </summary>
         public List<PointF> GridDataListB
         {
@@ -163,7 +163,7 @@ namespace LorviZa.Model
         }
 
         /// <summary>
-        /// DeepClone does not copy this list, so a clone shares it with the original.
+        /// DeepClone copies this list, so a clone does not share it with the original.
         /// </summary>
         public List<bool> BezierPointEnable
         {
@@ -172,10 +172,10 @@ namespace LorviZa.Model
         }
 
         /// <summary>
-        /// Fields are copied by MemberwiseClone first. Only the four Bezier edge lists and
-        /// BaseGridData are then replaced with new lists of copied points. GridDataListR,
-        /// GridDataListG, GridDataListB and BezierPointEnable still refer to the same list
-        /// instances as this object, so a change to them through either object shows in both.
+        /// Fields are copied by MemberwiseClone first. The four Bezier edge lists, BaseGridData,
+        /// GridDataListR, GridDataListG, GridDataListB and BezierPointEnable are then replaced
+        /// with new lists of copied values, so a change to them through one object does not show
+        /// in the other.
         /// </summary>
         public WarpAdjustData DeepClone()
         {
@@ -185,6 +185,10 @@ namespace LorviZa.Model
             newData.BezierLeftPoints = BezierLeftPoints.Select(p => new Point(p.X, p.Y)).ToList();
             newData.BezierRightPoints = BezierRightPoints.Select(p => new Point(p.X, p.Y)).ToList();
             newData.BaseGridData = BaseGridData.Select(p => new PointF(p.X, p.Y)).ToList();
+            newData._gridDataListR = _gridDataListR.Select(p => new PointF(p.X, p.Y)).ToList();
+            newData._gridDataListG = _gridDataListG.Select(p => new PointF(p.X, p.Y)).ToList();
+            newData._gridDataListB = _gridDataListB.Select(p => new PointF(p.X, p.Y)).ToList();
+            newData.BezierPointEnable = BezierPointEnable.ToList();
 
             return newData;
         }
