@@ -81,11 +81,10 @@ namespace Plugins.UnityClientPlugins.AVProMovieCapture.Runtime.Utility
             
             if (audioSource) audioSource.PlayOneShot(cameraSfx);
 
-            if (screenFlashEffect)
-            {
-                capture.CameraRenderResolution = CaptureBase.Resolution.Custom;
-                capture.CameraRenderCustomResolution = resolution;
-            }
+            capture.CameraRenderResolution = CaptureBase.Resolution.Custom;
+            capture.CameraRenderCustomResolution = resolution;
+
+            if (screenFlashEffect && screenshotFlashImage) StartCoroutine(FlashScreen());
 
             capture.OutputFolder = CaptureBase.OutputPath.Absolute;
             capture.OutputFolderPath = _recordingDirectory;
@@ -99,6 +98,20 @@ namespace Plugins.UnityClientPlugins.AVProMovieCapture.Runtime.Utility
             capture.StartCapture();
             // The handler removes itself on completion, so each screenshot moves exactly one file.
             capture.CompletedFileWritingAction += OnCompleteFinalFileWriting;
+        }
+
+        private System.Collections.IEnumerator FlashScreen()
+        {
+            var color = screenshotFlashImage.color;
+            for (var elapsed = 0f; elapsed < flashDuration; elapsed += Time.deltaTime)
+            {
+                color.a = flashAlphaCurve.Evaluate(elapsed / flashDuration);
+                screenshotFlashImage.color = color;
+                yield return null;
+            }
+
+            color.a = flashAlphaCurve.Evaluate(1f);
+            screenshotFlashImage.color = color;
         }
 
         public void SwitchCaptureCamera(Camera targetCamera)
