@@ -57,6 +57,9 @@ public class Camera360 : MonoBehaviour
         cookie.useMipMap = false;
         cookie.filterMode = FilterMode.Bilinear;
 
+        fisheyeDstWidth = _cubemapFbo.width;
+        fisheyeDstHeight = _cubemapFbo.height;
+
         screen.GetComponent<Renderer>().material.mainTexture = cookie;
     }
 
@@ -68,6 +71,24 @@ public class Camera360 : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
+    }
+
+    private void OnDestroy()
+    {
+        if (_cubemapFbo)
+        {
+            _cubemapFbo.Release();
+            Destroy(_cubemapFbo);
+        }
+        if (cookie)
+        {
+            cookie.Release();
+            Destroy(cookie);
+        }
+        if (_cubemapToDomeMaterial)
+        {
+            Destroy(_cubemapToDomeMaterial);
+        }
     }
 
     private IEnumerator DoRender()
@@ -99,7 +120,7 @@ public class Camera360 : MonoBehaviour
             _cubemapToDomeMaterial.SetInt("_Diagonal", isDiagonal ? 1 : 0);
 
             _cubemapToDomeMaterial.SetFloat("_Aspect", 4.0f / 3.0f);
-            // fisheyeDstWidth is never set here, so this divides by zero and gives infinity.
+            // fisheyeDstWidth is the cubemap width set in Awake, so the ratio is 1.
             _cubemapToDomeMaterial.SetFloat("_Ratio",
                 _cubemapFbo.width / (float)fisheyeDstWidth);
 

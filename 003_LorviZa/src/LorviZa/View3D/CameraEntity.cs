@@ -352,6 +352,8 @@ namespace LorviZa.View3D
                 else
                 {
                     isDiagonal = false;
+                    fisheyeDstWidth = _cubemapFbo.width;
+                    fisheyeDstHeight = _cubemapFbo.height;
                 }
             }
 
@@ -561,9 +563,8 @@ namespace LorviZa.View3D
                                 _cubemapToDomeMaterial.SetInt("_Diagonal", isDiagonal? 1 : 0);
                                 _cubemapToDomeMaterial.SetFloat("_Aspect", m_data.CameraInfo.PixelCountX / (float)m_data.CameraInfo.PixelCountY);
                                 // _Ratio is the cubemap width over fisheyeDstWidth, for example
-                                // 2048 / 1448 ≈ 1.414. fisheyeDstWidth is set only on the
-                                // diagonal-lens branch, so for other fisheye lenses it keeps its
-                                // earlier value, which is zero the first time through.
+                                // 2048 / 1448 ≈ 1.414 for the diagonal lens and 1 for other
+                                // fisheye lenses.
                                 _cubemapToDomeMaterial.SetFloat("_Ratio", (float)_cubemapFbo.width / (float)fisheyeDstWidth);
                                 Graphics.Blit(_cubemapFbo, cookie, _cubemapToDomeMaterial);
                             }
