@@ -19,7 +19,7 @@ public class ContentAreaLayoutManager : MonoBehaviour
 	private Vector3 center = new Vector3(10000f, 0f, 0f);
 
 	/// <summary>初期回転角</summary>
-	private Vector3 resetRot = new Vector3(-90, 0, 0);
+	private Vector3 resetRot = new Vector3(0, 0, 0);
 
 	/// <summary>オブジェクトリスト, プールされたオブジェクトのリスト</summary>
 	private List<GameObject> objectPool = new List<GameObject>();
@@ -422,10 +422,9 @@ public class ContentAreaLayoutManager : MonoBehaviour
 			// Only X is shifted by center. Each object type keeps its own Z (10, 9.5, 9.2, 9.0 in
 			// front of the camera), and that fixes which draws on top.
 			layoutObj.transform.position = new Vector3(center.x + rect.x, rect.y, layoutObj.transform.position.z);
-			// The Unity Quad is 1 unit, but it is scaled here by 0.1 per unit. That factor and the
-			// -90 X rotation fit a plane-sized mesh (10 units, lying in XZ), so a scale of
-			// rect.width*0.1 spans rect.width in the view.
-			layoutObj.transform.localScale = new Vector3(rect.width * 0.1f, 1, rect.height * 0.1f);
+			// The Unity Quad is 1 unit and lies in XY facing the camera, so a scale of
+			// rect.width spans rect.width in the view.
+			layoutObj.transform.localScale = new Vector3(rect.width, rect.height, 1);
 			layoutObj.SetActive(true);
 			// The colors array must hold at least objCount entries, or indexing it throws.
 			layoutObj.GetComponent<Renderer>().material.SetColor("_BaseColor", colors[i]);
@@ -452,7 +451,7 @@ public class ContentAreaLayoutManager : MonoBehaviour
 			startObj.SetActive(true);
 
 			float scale = 0.5f;
-			startObj.transform.localScale = new Vector3(scale * 0.1f, 1, scale * 0.1f);
+			startObj.transform.localScale = new Vector3(scale, scale, 1);
 
 			// By default the start marker sits at the zone's top-left corner, and posOffset moves
 			// it inward by half its own size so it stays inside the zone. The branches below pick
@@ -496,10 +495,10 @@ public class ContentAreaLayoutManager : MonoBehaviour
 			GameObject borderBottom = borderObj.transform.GetChild(2).gameObject;
 			GameObject borderRight = borderObj.transform.GetChild(3).gameObject;
 
-			borderTop.transform.localScale = new Vector3(rect.width * 0.1f, 1, borderScale * 0.1f);
-			borderLeft.transform.localScale = new Vector3(borderScale * 0.1f, 1, rect.height * 0.1f);
-			borderBottom.transform.localScale = new Vector3(rect.width * 0.1f, 1, borderScale * 0.1f);
-			borderRight.transform.localScale = new Vector3(borderScale * 0.1f, 1, rect.height * 0.1f);
+			borderTop.transform.localScale = new Vector3(rect.width, borderScale, 1);
+			borderLeft.transform.localScale = new Vector3(borderScale, rect.height, 1);
+			borderBottom.transform.localScale = new Vector3(rect.width, borderScale, 1);
+			borderRight.transform.localScale = new Vector3(borderScale, rect.height, 1);
 
 			// Each edge is inset by half its thickness so the whole outline stays inside its zone
 			// and does not spill into the next one.
@@ -1166,9 +1165,8 @@ public class ContentAreaLayoutManager : MonoBehaviour
 			return;
 		}
 
-		// Every pass of the outer loop places projectors[j] again, so with stackNum above 1 only
-		// the first rects.Count projectors are moved, and the same ones are moved each time. The
-		// count check still requires rects.Count*stackNum entries.
+		// Each rect takes stackNum projectors in a row, as a layout entry lists its stacked
+		// devices together. The count check requires rects.Count*stackNum entries.
 		for (int i = 0; i < stackNum; i++)
 		{
 			for (int j = 0; j < rects.Count; j++)
@@ -1187,7 +1185,7 @@ public class ContentAreaLayoutManager : MonoBehaviour
 
 					// ent is dereferenced without a check, so every entry must be a
 					// ProjectorEntity.
-					ProjectorEntity ent = projectors[j] as ProjectorEntity;
+					ProjectorEntity ent = projectors[j * stackNum + i] as ProjectorEntity;
 					Vector2 size = RectFormPoint(worldPoints);
 					var displayRatio = size.x / size.y;
 					float distance1 = size.x * 0.5f / 0.70710677f;

@@ -30,6 +30,21 @@ namespace LorviZa.Tests.View3D
             Assert.Equal(new[] { "pj-layout" }, laidOut.Select(projector => projector.objId));
         }
 
+        // A cell with two stacked projectors: the layout places both at the cell.
+        [Fact]
+        public void ContentAreaLayout_PlacesEveryStackedProjector()
+        {
+            ViewerScene.Start();
+            var lower = ViewerDeviceTests.Projector("pj-stack-1", 0);
+            var upper = ViewerDeviceTests.Projector("pj-stack-2", 5);
+            var area = new GameObject("area-stack").transform;
+            var cells = new List<Rect> { new Rect(-0.5f, -0.5f, 1f, 1f) };
+
+            ContentAreaLayoutManager.Instance.LayoutProjectors(cells, area, new List<BaseEntity> { lower, upper }, 2);
+
+            Assert.Equal(lower.gameObject.transform.position, upper.gameObject.transform.position);
+        }
+
         // A projector inside an indoor stage: its frustum lines in the DXF run from the lens to the
         // room's walls, so none is of zero length.
         [Fact]
