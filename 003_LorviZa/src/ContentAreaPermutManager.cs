@@ -72,8 +72,8 @@ public class ContentAreaPermutManager : MonoBehaviour
         MeshRenderer _mesh_renderer = _gameobject.AddComponent<MeshRenderer>();
 
 
-        // Returns null whatever is built, so callers get no reference to the prism.
-        return null;
+        // Returns the built prism so callers get a reference to it.
+        return _gameobject;
     }
 
     private void Start()
