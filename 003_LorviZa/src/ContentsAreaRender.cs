@@ -477,9 +477,10 @@ public class ContentsAreaRender
         // returns -1 and the shift gives an unintended mask.
         int layerMask = 1 << LayerMask.NameToLayer("IIAScene");
 
-        // The ray starts at local z = -1 and runs two z-scales, which spans the box from its back
-        // face to its front face.
-        if (Physics.Raycast(ray, out hitInfo, gameObject.transform.localScale.z * 2, layerMask))
+        // The ray starts at local z = -1 and runs two local z units measured in world space, which
+        // spans the box from its back face to its front face.
+        if (Physics.Raycast(ray, out hitInfo,
+                gameObject.transform.TransformVector(Vector3.forward).magnitude * 2, layerMask))
         {
             meshRenderer.enabled = true;
 
