@@ -25,6 +25,7 @@ public class DXFExporter : MonoBehaviour
     private int taskIndex;
     private bool cannel;
     private string TaskPath = "";
+    private Coroutine exportTask;
 
     private void Awake()
     {
@@ -366,6 +367,11 @@ public class DXFExporter : MonoBehaviour
         #region Task
         //1.Data
         TaskPath = path;
+        if (exportTask != null)
+        {
+            StopCoroutine(exportTask);
+            exportTask = null;
+        }
         TaskEntities.Clear();
         // Projectors (type 1) are queued when any projector layer is asked for; structures (type
         // 0) only when types[4] is set. Hidden entities are skipped.
@@ -395,9 +401,9 @@ public class DXFExporter : MonoBehaviour
         taskIndex = 0;
         #endregion
 
-        // TaskEntities is handed over by reference, so a new call clears the list that a running
-        // task is reading from.
-        StartCoroutine(CoroutineTask(TaskEntities, types, path));
+        // TaskEntities is handed over by reference, so any earlier task is stopped above before
+        // the list is cleared and refilled.
+        exportTask = StartCoroutine(CoroutineTask(TaskEntities, types, path));
         return true;
     }
 
