@@ -318,9 +318,11 @@ public class IIAMeshLoaderNative
         // so the native side must never write a name longer than that, terminator included.
         byte[] tempArray = new byte[1024];
         iiameshloaderGetMeshName(iMeshLoaderLib, iIMLInfo, tempArray);
-        // The whole 1024-byte buffer is decoded, so any bytes after the native terminator come
-        // through as '\0' characters; trimming at the first zero byte is left to the caller.
-        sMeshName = Encoding.UTF8.GetString(tempArray, 0, tempArray.Length);
+        // Only the bytes before the native terminator are decoded; with no terminator the whole
+        // 1024-byte buffer is used.
+        int nameLength = Array.IndexOf(tempArray, (byte)0);
+        if (nameLength < 0) nameLength = tempArray.Length;
+        sMeshName = Encoding.UTF8.GetString(tempArray, 0, nameLength);
     }
 
     public void SetMeshName(IntPtr iMeshLoaderLib, IntPtr iIMLInfo, string sMeshName)

@@ -337,10 +337,10 @@ namespace LorviZa.Service
             // The byte array is passed as a pointer to its first element. The native side writes
             // the name into it directly.
             iiameshloaderGetMeshName(iMeshLoaderLib, iIMLInfo, data);//ŽóŒ¾‚µ‚Ä‚¢‚éÝ’è‚©‚ç•s•KŽ~‚Ì‚½‚ßÅ‘å‚ÌmeshName‚ÌŒ…‚ÉÝ’è
-            // All 1024 bytes are decoded, not just the bytes up to the first zero. Any unused zero
-            // bytes therefore stay in sMeshName as '\0' characters. For example, a 5-byte name
-            // comes back with 1019 trailing '\0' characters, and its Length is 1024 rather than 5.
-            sMeshName = System.Text.Encoding.UTF8.GetString(data, 0, data.Length);//ŽóŒ¾‚µ‚Ä‚¢‚éÝ’è‚©‚ç•s•KŽ~‚Ì‚½‚ßÅ‘å‚ÌmeshName‚ÌŒ…‚É‚Ä
+            // Only the bytes before the native terminator are decoded; with no terminator the
+            // whole 1024-byte buffer is used.
+            int nameLength = Array.IndexOf(data, (byte)0);
+            sMeshName = System.Text.Encoding.UTF8.GetString(data, 0, nameLength < 0 ? data.Length : nameLength);//ŽóŒ¾‚µ‚Ä‚¢‚éÝ’è‚©‚ç•s•KŽ~‚Ì‚½‚ßÅ‘å‚ÌmeshName‚ÌŒ…‚É‚Ä
         }
 
         /// <summary>iiameshloaderSetMeshName</summary>
