@@ -137,7 +137,7 @@ namespace LorviZa.ShareMemoryLib
             return dataUnitLength + dataHeadLength + index + 2 * memoryHeadLength > sharedMemoryLength ? 0 : index;
         }
 
-        /// <summary>Writes one message; false when the link is not open or the message is too big.</summary>
+        /// <summary>Writes one message; false when the link is not open, the message is too big or the viewer has not yet read the slot ahead.</summary>
         public bool Write(object message)
         {
             if (!isInit)
@@ -159,6 +159,10 @@ namespace LorviZa.ShareMemoryLib
             try
             {
                 int index = SlotIndex(Marshal.ReadInt32(writeData + memoryHeadLength));
+                if (SlotIndex(index + dataHeadLength + dataUnitLength) == SlotIndex(Marshal.ReadInt32(writeData)))
+                {
+                    return false;
+                }
                 IntPtr slot = writeData + 2 * memoryHeadLength + index;
                 Marshal.WriteInt32(slot, data.Length);
                 Marshal.Copy(data, 0, slot + dataHeadLength, data.Length);

@@ -195,6 +195,7 @@ namespace LorviZa.ShareMemoryLib
         /// <returns></returns>
         private byte[] intToBytes(int value)
         {
+            byte[] intToBytesSrc = new byte[4];
             intToBytesSrc[3] = (byte)((value >> 24) & 0xFF);
             intToBytesSrc[2] = (byte)((value >> 16) & 0xFF);
             intToBytesSrc[1] = (byte)((value >> 8) & 0xFF);
@@ -350,6 +351,12 @@ namespace LorviZa.ShareMemoryLib
                     return false;
                 }
                 int writeBytesIndex = CalculateWriteIndex(w_writeIndex);
+                Marshal.Copy(writepwData, w_readIndex, 0, w_readIndex.Length);
+                if (CalculateWriteIndex(intToBytes(writeBytesIndex + writeBytes.Length)) == CalculateWriteIndex(w_readIndex))
+                {
+                    semWrite.Release();
+                    return false;
+                }
                 Array.Clear(writeBytes, 0, writeBytes.Length);
                 Array.Copy(writeHeader, writeBytes, dataHeadLength);
                 Array.Copy(writeData, 0, writeBytes, dataHeadLength, writeData.Length);
