@@ -141,10 +141,12 @@ namespace LorviZa.ShareMemoryLib
                 shareMemoryCore = null;
             }
 
-            CallerProxyDic.Clear();
-            CallerProxyDic = null;
-            ResultProxyDic.Clear();
-            ResultProxyDic = null;
+            if (instance == this) {
+                CallerProxyDic.Clear();
+                CallerProxyDic = new Dictionary<string, CallerProxy>();
+                ResultProxyDic.Clear();
+                ResultProxyDic = new Dictionary<string, ResultProxy>(1000);
+            }
         }
         //快速读取处理消息
         private void ReadTick() {
