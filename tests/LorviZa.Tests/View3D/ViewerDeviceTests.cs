@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GarvoLio.Enumeration;
 using LorviZa.Model;
 using LorviZa.Service;
@@ -50,6 +51,23 @@ namespace LorviZa.Tests.View3D
             ViewerScene.Run(0.5f);
 
             Assert.NotEqual(IntPtr.Zero, link.GetVideoFrame(receiver));
+        }
+
+        // A camera whose lens data gives no focal length draws no capture area; its frames still run.
+        [Fact]
+        public void CameraWithoutFocalLength_RunsItsFramesWithoutError()
+        {
+            ViewerScene.Start();
+            var camera = new CameraObject { ObjId = "camera-no-focal", ObjName = "Camera", ObjType = ObjectTypes.Camera };
+            camera.CameraInfo.SensorSizeX = 36;
+            camera.CameraInfo.SensorSizeY = 24;
+            camera.ConfigInfo.IsCreate = false;
+            ShareMemoryMsgManager.Instance.CreateObjectMsg.CreateObjectWpf(camera);
+            int logged = Debug.Messages.Count;
+
+            ViewerScene.Run(0.5f);
+
+            Assert.DoesNotContain(Debug.Messages.Skip(logged), message => message != null && message.Contains("CameraEntity"));
         }
 
         // An imported structure is built from the mesh file the program names.

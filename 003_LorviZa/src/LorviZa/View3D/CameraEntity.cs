@@ -328,7 +328,11 @@ namespace LorviZa.View3D
             else
             {
                 // A new cube render target is created on every fisheye refresh. The previous
-                // _cubemapFbo is released only on the non-fisheye branch.
+                // _cubemapFbo is released before it is replaced.
+                if (_cubemapFbo != null)
+                {
+                    _cubemapFbo.Release();
+                }
                 _cubemapFbo = new RenderTexture(2048, 2048, 24, RenderTextureFormat.ARGB32)
                 {
                     dimension = UnityEngine.Rendering.TextureDimension.Cube
@@ -369,6 +373,10 @@ namespace LorviZa.View3D
             // Direct3D11 copies GPU to GPU with CopyTexture, so the formats of cookie and
             // receiverImage must match (ARGB32 for both). Other APIs go through ReadPixels, which
             // accepts RGBA32.
+            if (receiverImage != null)
+            {
+                GameObject.Destroy(receiverImage);
+            }
             if (deviceType == GraphicsDeviceType.Direct3D11)
             {
                 // 此為Direct3D11 處理
@@ -610,14 +618,13 @@ namespace LorviZa.View3D
             }
             if (editModeType == EditModeType.Simulation)
             {
-                // This dereferences light without a null check. light is created in CaptureArea,
-                // which is reached through RefreshAppearance, so a refresh must happen before the
-                // first Tick.
-                light.enabled = m_data.CameraAppearance.CapArea && !data.Hide;
+                // light is created in CaptureArea, which is reached through RefreshAppearance, and
+                // stays null until then.
+                if (light != null) light.enabled = m_data.CameraAppearance.CapArea && !data.Hide;
             }
             else
             {
-                light.enabled = !data.Hide;
+                if (light != null) light.enabled = !data.Hide;
             }
             // All angle labels are hidden on each pass, and only the ones that are still visible
             // are shown again further down.
