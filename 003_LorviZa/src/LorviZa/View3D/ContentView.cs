@@ -91,6 +91,9 @@ public class ContentView : IView
     if (selectViewContent == null)
       selectViewContent = CreateViewContent();
 
+    if (selectViewContent == null)
+      return;
+
     Ray ray = UnityEngine.Camera.main.ScreenPointToRay(Input.mousePosition);
 
     RaycastHit raycastHit;
@@ -130,8 +133,8 @@ public class ContentView : IView
   }
 
   /// <summary>
-  /// Returns null when no contents object was passed in through EnterView, and OnMove then casts
-  /// that null.
+  /// Returns null when no contents object was passed in through EnterView, and OnMove then skips
+  /// the frame.
   /// </summary>
   private BaseEntity CreateViewContent()
   {
@@ -214,9 +217,10 @@ public class ContentView : IView
       EntityManager.Instance.Delete(selectViewContent);
       selectViewContent = null;
     }
-    // contentsObject is dereferenced without a null check, so a right-click with no contents
-    // object throws here.
-    ShareMemoryMsgManager.Instance.ContentAreaMsg.CreateContentAreaUnity(false, contentsObject.ObjId);
+    // The cancel message carries the contents object's id, so it is sent only when one was
+    // passed in.
+    if (contentsObject != null)
+      ShareMemoryMsgManager.Instance.ContentAreaMsg.CreateContentAreaUnity(false, contentsObject.ObjId);
     ViewManager.Instance.EnterView(ViewType.SelectView, selectViewContent);
   }
 
