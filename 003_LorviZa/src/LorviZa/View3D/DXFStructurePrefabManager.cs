@@ -174,13 +174,14 @@ namespace LorviZa.View3D
             CreatePolylineObject(pts, polyline.IsClosed, polyline.Color, polyline.Layer.Name);
         }
         /// <summary>
-        /// Closure is inferred from the first and last points coinciding within 1e-5 on each axis,
-        /// after scaling. Fewer than two vertices counts as open.
+        /// Closure follows the closed flag, or else the first and last points coinciding within
+        /// 1e-5 on each axis, after scaling. Fewer than two vertices counts as open.
         /// </summary>
         private bool IsPolyline3DClosed(Polyline3D polyline)
         {
             var verts = polyline.Vertexes;
             if (verts.Count < 2) return false;
+            if (polyline.IsClosed) return true;
 
             var first = DxfToUnity(new netDxf.Vector3(verts[0].X, verts[0].Y, verts[0].Z));
             var last = DxfToUnity(new netDxf.Vector3(verts[verts.Count - 1].X, verts[verts.Count - 1].Y, verts[verts.Count - 1].Z));
@@ -362,8 +363,8 @@ namespace LorviZa.View3D
             Vector3 center = DxfToUnity(new netDxf.Vector3(ellipse.Center.X, ellipse.Center.Y, ellipse.Center.Z));
             // The ellipse is drawn axis-aligned in XZ. The major-axis direction, and any start or
             // end parameters, are not used.
-            float majorAxis = (float)ellipse.MajorAxis * scale;
-            float minorAxis = (float)ellipse.MinorAxis * scale;
+            float majorAxis = (float)ellipse.MajorAxis * 0.5f * scale;
+            float minorAxis = (float)ellipse.MinorAxis * 0.5f * scale;
 
             int segments = 64;
             lr.positionCount = segments + 1;
@@ -426,11 +427,12 @@ namespace LorviZa.View3D
             List<int> indices = new List<int> { 0, 1, 2 };
 
             // A triangular SOLID repeats its third vertex as the fourth, so a single triangle is
-            // enough. Otherwise the quad is split along the 0–2 diagonal.
+            // enough. Otherwise the corners are in zigzag order and the quad is split along the
+            // 1–2 diagonal.
             if (p4 != p3)
             {
                 vertices.Add(p4);
-                indices.AddRange(new int[] { 0, 2, 3 });
+                indices.AddRange(new int[] { 1, 3, 2 });
             }
 
             mesh.vertices = vertices.ToArray();
@@ -526,6 +528,7 @@ namespace LorviZa.View3D
                 if (points.Count == 0) continue;
 
                 Mesh mesh = new Mesh();
+                mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
                 mesh.vertices = points.ToArray();
 
                 // 设置为 Line 类型
@@ -557,7 +560,7 @@ namespace LorviZa.View3D
             Vector3? parentScale = null)
         {
             // 1. 计算当前Insert的相对变换
-            Vector3 insertPosition = DxfToUnity(new netDxf.Vector3((float)insert.Position.X, (float)insert.Position.Y, (float)insert.Position.Z));
+            Vector3 insertPosition = new Vector3((float)insert.Position.X, (float)insert.Position.Y, (float)insert.Position.Z);
             float insertRotation = (float)insert.Rotation;
             Vector3 insertScale = new Vector3((float)insert.Scale.X, (float)insert.Scale.Y, (float)insert.Scale.Z);
 
