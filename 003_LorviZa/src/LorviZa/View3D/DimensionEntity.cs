@@ -135,14 +135,14 @@ namespace LorviZa.View3D
         {
             base.OnSelection();
 
-            // lineMaterial serves as a flag that CreateObj has run; lineRender.material then
-            // returns a per-renderer instance, so this colour is separate from lineMaterial.
+            // lineMaterial serves as a flag that CreateObj has run; the colour is set on
+            // lineMaterial, which belongs to this entity alone.
             if (lineMaterial == null)
             {
                 return;
             }
 
-            lineRender.material.SetColor("_Color", selectColor);
+            lineMaterial.SetColor("_Color", selectColor);
         }
 
         public override void UnSelection()
@@ -162,7 +162,7 @@ namespace LorviZa.View3D
                 m_data.Appearance.DimensionColor.a / 255f
             );
 
-            lineRender.material.SetColor("_Color", color);
+            lineMaterial.SetColor("_Color", color);
         }
 
         public override void HideFuntion(bool hideState)
@@ -269,6 +269,7 @@ namespace LorviZa.View3D
             if (pPoints == null || pPoints.Count < 2)
             {
                 mesh.Clear();
+                DisableBoxColliders(0);
                 return;
             }
 
@@ -312,6 +313,8 @@ namespace LorviZa.View3D
                 UpdateCollider(collider, pPoints[i].Position, pPoints[i + 1].Position);
             }
 
+            DisableBoxColliders(ndrawcnt);
+
             index = new int[ndrawcnt * 2];
 
             for (int i = 0; i < index.Length; i++)
@@ -334,6 +337,7 @@ namespace LorviZa.View3D
             // instead.
             if (pPoints.Count <= 0 || m_data.ViewPortType == ViewPortType.View3D)
             {
+                DisableBoxColliders(0);
                 return;
             }
 
@@ -534,6 +538,8 @@ namespace LorviZa.View3D
 
                 UpdateCollider(collider, lPoint[i * 2], lPoint[i * 2 + 1]);
             }
+
+            DisableBoxColliders(count);
 
             int[] index = new int[count * 2];
             for (int i = 0; i < index.Length; i++)
@@ -1162,8 +1168,8 @@ namespace LorviZa.View3D
         }
 
         /// <summary>
-        /// Colliders are enabled on request but never disabled here, so when the segment count
-        /// drops, extra colliders keep their old placement.
+        /// Colliders are enabled on request but never disabled here; DisableBoxColliders turns off
+        /// the ones beyond the current segment count.
         /// </summary>
         private BoxCollider GetBoxCollider(int index)
         {
@@ -1183,6 +1189,14 @@ namespace LorviZa.View3D
             boxPool.Add(collider);
 
             return collider;
+        }
+
+        private void DisableBoxColliders(int from)
+        {
+            for (int i = from; i < boxPool.Count; i++)
+            {
+                boxPool[i].enabled = false;
+            }
         }
 
         private void UpdateCollider(BoxCollider collider, Vector3 a, Vector3 b)
