@@ -17,7 +17,8 @@ namespace LorviZa.View3D
                 int i = 1;
                 // The anchor is set before UpdateLayout and DoSceneGizmo so that both work from
                 // the new position.
-                ViewManager.Instance.SceneGizmo.Anchor = new Vector2(pos.X, pos.Y);
+                if (ViewManager.Instance.SceneGizmo != null)
+                    ViewManager.Instance.SceneGizmo.Anchor = new Vector2(pos.X, pos.Y);
                 ViewManager.Instance.SceneGizmo?.UpdateLayout();
                 ViewManager.Instance.SceneGizmo?.DoSceneGizmo();
                 return 1 == i ? true : false;
