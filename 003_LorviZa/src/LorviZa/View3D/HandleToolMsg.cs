@@ -30,14 +30,14 @@ namespace LorviZa.View3D
         public void ChangeControlHandleUnity(int toolType)
         {
             System.Object toolHash = toolType;
-            // Unity-to-host: sends the requested tool. The host's reply is applied locally after
-            // it is clamped to 0..2, so a reply of 5 selects tool 2 and -1 selects tool 0.
+            // Unity-to-host: sends the requested tool. The host's reply is cast to RuntimeTool
+            // and applied locally.
             ShareMemoryManager.Instance.CallRemoteMethod(toolHash, (toolTypeHash) =>
             {
                 if (null != toolTypeHash && toolTypeHash is int)
                 {
                     int result = (int)toolTypeHash;
-                    HandleEditor.Instance.ChangeControlHandle((RuntimeTool)Math.Clamp(result, 0, 2));
+                    HandleEditor.Instance.ChangeControlHandle((RuntimeTool)result);
                 }
             });
         }
