@@ -340,6 +340,8 @@ namespace LorviZa.View3D
                 ClearLineRenderer();
                 return;
             }
+
+            DrawLightGizmo();
         }
 
         // 物件在編輯模式及其他模式時表現不同
