@@ -317,7 +317,7 @@ namespace LorviZa.View3D
                 // Z follows the same centred rule as X.
                 if (Mathf.Abs(pos.z) > StageEntity.StageSize.Z * 0.5f)
                 {
-                    if (direction.z > 0)
+                    if (pos.z > 0)
                     {
                         oldDirection.z = (float)StageEntity.StageSize.Z * 0.5f;
                     }
