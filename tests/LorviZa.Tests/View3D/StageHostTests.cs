@@ -33,6 +33,11 @@ namespace LorviZa.Tests.View3D
                 .Single(d => d.material.shader.name == "Battlehub/RTHandles/Grid").mesh;
             Assert.All(grid.vertices, v => Assert.True(v.x >= -5 && v.x <= 5 && v.y >= 0 && v.y <= 3 && v.z >= -4 && v.z <= 4));
             Assert.Contains(grid.vertices, v => v.y == 0.01f);
+
+            // The next refresh draws the same grid mesh instead of building another one.
+            ViewManager.Instance.Tick();
+            Assert.Same(grid, ViewManager.Instance.rteCamera_beforeImageEffects.CommandBuffer.Draws
+                .Single(d => d.material.shader.name == "Battlehub/RTHandles/Grid").mesh);
         }
     }
 }

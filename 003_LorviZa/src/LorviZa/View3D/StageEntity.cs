@@ -21,6 +21,14 @@ namespace LorviZa.View3D
         private static IIALib.StageObject staticm_Data;
         private Light StageLight1;
         private Light StageLight2;
+        private Mesh m_inGridMesh;
+        private Vector3 m_inGridSize;
+        private Mesh m_outGridMesh;
+        private Vector3 m_outGridSize;
+        private Mesh m_wallMesh;
+        private Vector3 m_wallSize;
+        private Material m_gridMat;
+        private Material m_wallMat;
 
         public static IIALib.IIAVector3 StageSize
         {
@@ -389,12 +397,20 @@ namespace LorviZa.View3D
         private void InDoorGizmoDraw(IRTECamera camera)
         {
             var size = m_data.Property.Size;
-            // The grid mesh and material are rebuilt on every command-buffer refresh while the
-            // grid is shown.
+            // The grid mesh is rebuilt only when the stage size changes, and the grid material is
+            // reused across command-buffer refreshes.
             if (m_data.Appearance.Stage.ShowGrid)
             {
-                var gridMesh = Appearance.CreateStageGridMeshOfInSide(1, size.X, size.Y, size.Z, 0.01f);
-                var mat = new Material(Shader.Find("Battlehub/RTHandles/Grid"));
+                var gridKey = new Vector3(size.X, size.Y, size.Z);
+                if (m_inGridMesh == null || m_inGridSize != gridKey)
+                {
+                    if (m_inGridMesh != null) UnityEngine.Object.Destroy(m_inGridMesh);
+                    m_inGridMesh = Appearance.CreateStageGridMeshOfInSide(1, size.X, size.Y, size.Z, 0.01f);
+                    m_inGridSize = gridKey;
+                }
+                var gridMesh = m_inGridMesh;
+                if (m_gridMat == null) m_gridMat = new Material(Shader.Find("Battlehub/RTHandles/Grid"));
+                var mat = m_gridMat;
                 var gridColor = (Color)Appearance.Colors.GridColor;
                 // Grid alpha is forced to 1 so the configured colour's transparency never hides
                 // the grid.
@@ -424,8 +440,16 @@ namespace LorviZa.View3D
             size.Y = 500;
             if (m_data.Appearance.Stage.ShowGrid)
             {
-                var gridMesh = Appearance.CreateStageGridMeshOfOutSide(1, size.X, size.Y, size.Z, 0.01f);
-                var mat = new Material(Shader.Find("Battlehub/RTHandles/Grid"));
+                var gridKey = new Vector3(size.X, size.Y, size.Z);
+                if (m_outGridMesh == null || m_outGridSize != gridKey)
+                {
+                    if (m_outGridMesh != null) UnityEngine.Object.Destroy(m_outGridMesh);
+                    m_outGridMesh = Appearance.CreateStageGridMeshOfOutSide(1, size.X, size.Y, size.Z, 0.01f);
+                    m_outGridSize = gridKey;
+                }
+                var gridMesh = m_outGridMesh;
+                if (m_gridMat == null) m_gridMat = new Material(Shader.Find("Battlehub/RTHandles/Grid"));
+                var mat = m_gridMat;
                 var gridColor = (Color)Appearance.Colors.GridColor;
                 gridColor.a = 1;
                 mat.SetColor("_GridColor", gridColor);
@@ -433,8 +457,16 @@ namespace LorviZa.View3D
                 mat.SetFloat("_Cull", (int)UnityEngine.Rendering.CullMode.Back);
                 camera.CommandBuffer.DrawMesh(gridMesh, Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one), mat);
             }
-            var wallMesh = Appearance.CreateStageWallMeshOfOutSide(size.X, size.Y, size.Z);
-            var shader = new Material(Shader.Find("Battlehub/RTHandles/Models/AxisShader"));
+            var wallKey = new Vector3(size.X, size.Y, size.Z);
+            if (m_wallMesh == null || m_wallSize != wallKey)
+            {
+                if (m_wallMesh != null) UnityEngine.Object.Destroy(m_wallMesh);
+                m_wallMesh = Appearance.CreateStageWallMeshOfOutSide(size.X, size.Y, size.Z);
+                m_wallSize = wallKey;
+            }
+            var wallMesh = m_wallMesh;
+            if (m_wallMat == null) m_wallMat = new Material(Shader.Find("Battlehub/RTHandles/Models/AxisShader"));
+            var shader = m_wallMat;
             // The wall gizmo is almost invisible (alpha 0.01) and writes no depth, so it marks the
             // bounds without blocking or hiding anything behind it.
             shader.color = new Color(Color.white.r, Color.white.g, Color.white.b, 0.01f);
