@@ -921,12 +921,14 @@ namespace LorviZa.View3D
                 {
                     if (meshRenderers != null)
                     {
+                        bool renderingModeChanged = oldRenderingMode != properties.RenderingModeSelectIndex;
+                        bool baseMapPathChanged = oldBaseMapPath != properties.BaseMapPath;
                         foreach (Renderer rendererObj in meshRenderers)
                         {
                             if (rendererObj)
                             {
                                 // 構造物の設定勝手設定
-                                if (oldRenderingMode != properties.RenderingModeSelectIndex)
+                                if (renderingModeChanged)
                                 {
                                     rendererObj.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
                                     oldRenderingMode = properties.RenderingModeSelectIndex;
@@ -950,7 +952,7 @@ namespace LorviZa.View3D
                                     {
                                         // With the mode unchanged, the texture is reloaded only
                                         // when the path differs from the last one applied.
-                                        if (oldBaseMapPath != properties.BaseMapPath)
+                                        if (baseMapPathChanged)
                                         {
                                             Texture2D texture2D = Tools.Instance.LoadImageFromPath(properties.BaseMapPath);
                                             rendererObj.material.SetTexture("_BaseMap", texture2D);
@@ -1413,14 +1415,15 @@ namespace LorviZa.View3D
                             var normals = new List<Vector3>();
                             mesh.GetVertices(vertices);
                             mesh.GetNormals(normals);
+                            var flippedVertices = new HashSet<int>();
                             // Every submesh reads and writes the same vertex and normal lists. The
                             // negated normals therefore build up across submeshes and are written
-                            // back once, after the loop.
+                            // back once, after the loop; a vertex's normal is negated only once.
                             if (mesh.subMeshCount == 1)
                             {
                                 var triangles = new List<int>();
                                 mesh.GetTriangles(triangles, 0);
-                                mesh.SetTriangles(UpdateFlipMesh(triangles, vertices, normals, meshFilters[i]), 0);
+                                mesh.SetTriangles(UpdateFlipMesh(triangles, vertices, normals, meshFilters[i], flippedVertices), 0);
                             }
                             else
                             {
@@ -1428,7 +1431,7 @@ namespace LorviZa.View3D
                                 {
                                     var triangles = new List<int>();
                                     mesh.GetTriangles(triangles, j);
-                                    mesh.SetTriangles(UpdateFlipMesh(triangles, vertices, normals, meshFilters[i]), j);
+                                    mesh.SetTriangles(UpdateFlipMesh(triangles, vertices, normals, meshFilters[i], flippedVertices), j);
                                 }
                             }
 
@@ -1457,17 +1460,16 @@ namespace LorviZa.View3D
             DeleteMeshSelectArea();
         }
 
-        private List<int> UpdateFlipMesh(List<int> triangles, List<Vector3> vertices, List<Vector3> normals, MeshFilter meshFilter)
+        private List<int> UpdateFlipMesh(List<int> triangles, List<Vector3> vertices, List<Vector3> normals, MeshFilter meshFilter, HashSet<int> flippedVertices)
         {
             var newTriangs = new int[triangles.Count];
 
             for (int i = 0; i < triangles.Count; i += 3)
             {
-                // Vertex positions are converted through _model's transform, not through the child
-                // mesh filter's own transform.
-                Vector3 d1 = meshSelectArea.transform.InverseTransformPoint(_model.transform.TransformPoint(vertices[triangles[i]]));
-                Vector3 d2 = meshSelectArea.transform.InverseTransformPoint(_model.transform.TransformPoint(vertices[triangles[i + 1]]));
-                Vector3 d3 = meshSelectArea.transform.InverseTransformPoint(_model.transform.TransformPoint(vertices[triangles[i + 2]]));
+                // Vertex positions are converted through the child mesh filter's own transform.
+                Vector3 d1 = meshSelectArea.transform.InverseTransformPoint(meshFilter.transform.TransformPoint(vertices[triangles[i]]));
+                Vector3 d2 = meshSelectArea.transform.InverseTransformPoint(meshFilter.transform.TransformPoint(vertices[triangles[i + 1]]));
+                Vector3 d3 = meshSelectArea.transform.InverseTransformPoint(meshFilter.transform.TransformPoint(vertices[triangles[i + 2]]));
                 // mesh検索Area内に三角ポリゴンがあるか判断
                 if (Mathf.Abs(d1.x) <= 0.5f && Mathf.Abs(d1.y) <= 0.5f && Mathf.Abs(d1.z) <= 0.5f &&
                   Mathf.Abs(d2.x) <= 0.5f && Mathf.Abs(d2.y) <= 0.5f && Mathf.Abs(d2.z) <= 0.5f &&
@@ -1483,9 +1485,9 @@ namespace LorviZa.View3D
                     // indexing normals by vertex index could fall outside the list.
                     if (normals.Count == vertices.Count)
                     {
-                        normals[triangles[i]] = normals[triangles[i]] * -1f;
-                        normals[triangles[i + 1]] = normals[triangles[i + 1]] * -1f;
-                        normals[triangles[i + 2]] = normals[triangles[i + 2]] * -1f;
+                        if (flippedVertices.Add(triangles[i])) normals[triangles[i]] = normals[triangles[i]] * -1f;
+                        if (flippedVertices.Add(triangles[i + 1])) normals[triangles[i + 1]] = normals[triangles[i + 1]] * -1f;
+                        if (flippedVertices.Add(triangles[i + 2])) normals[triangles[i + 2]] = normals[triangles[i + 2]] * -1f;
                     }
                 }
                 else
