@@ -213,6 +213,7 @@ namespace LorviZa.View3D
                 line.line.material.SetColor("_Color", lineColor);
                 // A new cylinder mesh is created for every rebuild because its length is baked
                 // into the mesh, not into the matrix scale.
+                if (line.line.mesh != null) GameObject.Destroy(line.line.mesh);
                 line.line.mesh = Appearance.CreateCylinderLine(length, 0.02f);
 
                 line.line.matrix = Matrix4x4.TRS(position, quaternion, Vector3.one);
@@ -234,8 +235,7 @@ namespace LorviZa.View3D
             // it.
             if (currentLine != null)
             {
-                currentLine.line.Destory();
-                currentLine.startPos.Destory();
+                currentLine.Destroy();
                 currentLine = null;
             }
         }
@@ -305,7 +305,7 @@ namespace LorviZa.View3D
                 return;
             // The buffer is rebuilt each frame while the view is active, because markers and
             // labels are re-scaled from the current camera on every draw.
-            if (m_rteCamera?.CommandBufferOverride == null)
+            if (m_rteCamera != null && m_rteCamera.CommandBufferOverride == null)
             {
                 m_rteCamera.RefreshCommandBuffer();
             }
