@@ -221,7 +221,7 @@ namespace LorviZa.View3D
         {
             _isRunning = true;
             // An array entry is told apart from a single enumerator by its runtime type.
-            if (!_currentWork.coroutine.GetType().IsArray)
+            if (_currentWork.coroutine != null && !_currentWork.coroutine.GetType().IsArray)
             {
                 StartCoroutine(enumerator((IEnumerator)_currentWork.coroutine, _currentWork.callBack));
             }
@@ -632,13 +632,14 @@ namespace LorviZa.View3D
                     int colorOffset = dataOffset + y * bytesPerRow + x * 2;
                     ushort pixel = BitConverter.ToUInt16(bmpBytes, colorOffset);
 
-                    // Reads the value as 5-6-5 bits for red, green and blue, and scales each
-                    // channel to the range 0 to 1.
-                    byte r = (byte)((pixel >> 11) & 0x1F);
-                    byte g = (byte)((pixel >> 5) & 0x3F);
+                    // Reads uncompressed data as 5-5-5 bits and bit-field data as 5-6-5 bits for red,
+                    // green and blue, and scales each channel to the range 0 to 1.
+                    bool is555 = BitConverter.ToInt32(bmpBytes, 30) == 0;
+                    byte r = (byte)((pixel >> (is555 ? 10 : 11)) & 0x1F);
+                    byte g = (byte)((pixel >> 5) & (is555 ? 0x1F : 0x3F));
                     byte b = (byte)(pixel & 0x1F);
 
-                    Color color = new Color(r / 31.0f, g / 63.0f, b / 31.0f);
+                    Color color = new Color(r / 31.0f, g / (is555 ? 31.0f : 63.0f), b / 31.0f);
                     texture.SetPixel(x, height - y - 1, color);
                 }
             }
@@ -675,7 +676,7 @@ namespace LorviZa.View3D
                     byte blue = bmpBytes[colorOffset];
                     byte green = bmpBytes[colorOffset + 1];
                     byte red = bmpBytes[colorOffset + 2];
-                    byte alpha = bmpBytes[colorOffset + 3];
+                    byte alpha = BitConverter.ToInt32(bmpBytes, 30) == 0 ? (byte)255 : bmpBytes[colorOffset + 3];
 
                     Color color = new Color32(red, green, blue, alpha);
                     texture.SetPixel(x, height - y - 1, color);
@@ -704,6 +705,8 @@ namespace LorviZa.View3D
 
             Texture2D texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
             int colorCount = bitsPerPixel == 1 ? 2 : bitsPerPixel == 4 ? 16 : bitsPerPixel == 8 ? 256 : 0;
+            int usedColors = BitConverter.ToInt32(bmpBytes, 46);
+            if (colorCount > 0 && usedColors > 0 && usedColors < colorCount) colorCount = usedColors;
             // The palette is read at 54, directly after a 40-byte info header.
             Color32[] palette = colorCount > 0 ? ReadPalette(bmpBytes, colorCount, 54) : null;
 
