@@ -27,6 +27,17 @@ namespace LorviZa.Tests.View3D
             Assert.Equal(UVector3.zero, mesh.bounds.center);
         }
 
+        // A pyramid whose top is as wide as its bottom is a plain box: every vertex still gets a UV.
+        [Fact]
+        public void PyramidStructure_BoxShapeHasAUvForEachVertex()
+        {
+            var box = new StructurePyramid { TopFacex = 1f, TopFacez = 1f };
+
+            var unityMesh = StructurePrefabManager.Instance.CreateStructurePrefab(box).GetUnityMesh();
+
+            Assert.Equal(unityMesh.verts.Length, unityMesh.uvs.Length);
+        }
+
         // The host asks for rotations given as X, then Y, then Z turns in the engine's Z-X-Y Euler
         // order: the engine's rotation from the answer must turn a vector as the three turns do,
         // with each angle wrapped into -180..180.

@@ -85,14 +85,21 @@ namespace LorviZa.View3D
         {
             uvs.Clear();
             List<Vector2> side = new List<Vector2>();
-            // When the bottom is not wider than the top, side stays empty, which adds no side UVs
-            // and leaves the UV count short of the vertex count.
+            // When the bottom is not wider than the top, each side quad uses the full unit square,
+            // so the UV count still matches the vertex count.
             if (StructurePyramid.BottomFacex > StructurePyramid.TopFacex)
             {
                 // The top edge is narrowed to TopFacez over BottomFacex around the centre. For
                 // example, tz = 1 and bx = 4 give u from 0.375 to 0.625.
                 side.Add(new Vector2(0.5f - StructurePyramid.TopFacez/(2*StructurePyramid.BottomFacex),1));
                 side.Add(new Vector2(0.5f + StructurePyramid.TopFacez/(2*StructurePyramid.BottomFacex),1));
+                side.Add(new Vector2(1, 0));
+                side.Add(new Vector2(0, 0));
+            }
+            else
+            {
+                side.Add(new Vector2(0, 1));
+                side.Add(new Vector2(1, 1));
                 side.Add(new Vector2(1, 0));
                 side.Add(new Vector2(0, 0));
             }
@@ -265,10 +272,10 @@ namespace LorviZa.View3D
                     vertices.Add(list[6]);
                     vertices.Add(list[5]);
 
-                    vertices.Add(list[6]);
                     vertices.Add(list[5]);
-                    vertices.Add(list[4]);
+                    vertices.Add(list[6]);
                     vertices.Add(list[7]);
+                    vertices.Add(list[4]);
                 }
                 else
                 {
