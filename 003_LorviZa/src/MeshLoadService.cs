@@ -280,9 +280,15 @@ public class MeshLoadService
             
             int dataCount = 0;
             
-            // The native call fills the texture info and up to 128 data bytes. The managed
-            // MLTexture that is added stays at its default values.
+            // The native call fills the texture info and up to 128 data bytes, which are copied
+            // into the managed MLTexture that is added.
             _meshLoaderNative.GetMLTextureInfo(_meshLoaderLibHandle, textureHandle, ref textureInfo, data, ref dataCount);
+
+            mLTexture.filename = textureInfo.filename;
+            mLTexture.format = textureInfo.format;
+            mLTexture.heigth = textureInfo.height;
+            mLTexture.width = textureInfo.width;
+            mLTexture.data.AddRange(data.Take(dataCount));
 
             meshLoaderInfo.texture.Add(mLTexture);
         }
@@ -339,10 +345,10 @@ public class MeshLoadService
             for (int i = 0; i < faceCount; i++)
             {
                 IntPtr faceInfoHandle = _meshLoaderNative.CreateMLFaceInfo(_meshLoaderLibHandle);
-                // Each face is sent to the native side as a buffer of three indices, so only
-                // triangle faces fit.
-                uint[] indices = new uint[3];
+                // Each face is sent to the native side as a buffer of at least three indices,
+                // large enough for all of the face's indices.
                 int indicesCount = mesh.faces[i].indices.Count();
+                uint[] indices = new uint[Math.Max(3, indicesCount)];
                 for (int j = 0; j < mesh.faces[i].indices.Count(); j++)
                 {
                     indices[j] = mesh.faces[i].indices[j];
@@ -487,12 +493,12 @@ public class MeshLoadService
             IntPtr textureInfoHandle = _meshLoaderNative.CreateMLTexture(_meshLoaderLibHandle);
             MLTextureInfo textureInfo = new MLTextureInfo();
 
-            // Texture data goes to the native side through a fixed 128-byte buffer, together with
-            // the real element count.
-            byte[] data = new byte[128]; // Assuming a fixed length
+            // Texture data goes to the native side through a buffer of at least 128 bytes,
+            // together with the real element count.
+            int dataCount = texture.data.Count();
+            byte[] data = new byte[Math.Max(128, dataCount)];
             
             //set values
-            int dataCount = texture.data.Count();
             textureInfo.filename = texture.filename;
             textureInfo.format = texture.format;
             textureInfo.height = texture.heigth;

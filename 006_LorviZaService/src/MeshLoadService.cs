@@ -315,11 +315,10 @@ namespace LorviZa.Service
 					for(int faceLoop = 0; faceLoop < facescount; faceLoop++)
 					{
 						IntPtr libface = _meshLoaderNative.CreateMLFaceInfo(_meshLoaderLibHandle);
-						// Each face is written through a three-slot array, so every face handed to
-						// SaveFile must have at most three indices, for example a triangle 0, 1,
-						// 2. A face with four indices throws before reaching the library.
-						uint[] faceindice = new uint[3];
+						// Each face is written through an array of at least three slots, large
+						// enough for all of the face's indices.
 						int facescop = mesh.faces[faceLoop].indices.Count();
+						uint[] faceindice = new uint[Math.Max(3, facescop)];
 						for(int facesLoop = 0; facesLoop < mesh.faces[faceLoop].indices.Count(); facesLoop++)
 						{
 							faceindice[facesLoop] = mesh.faces[faceLoop].indices[facesLoop];
@@ -476,10 +475,10 @@ namespace LorviZa.Service
 				IntPtr libtexture = _meshLoaderNative.CreateMLTexture(_meshLoaderLibHandle);
 
 				MLTextureInfo textureinfo = new MLTextureInfo();	// struct
-				// Texture data is copied into a 128-byte buffer, so a texture's data list must
-				// have at most 128 bytes or the copy throws.
-				byte[] datainfo = new byte[128];
+				// Texture data is copied into a buffer of at least 128 bytes, large enough for
+				// the texture's whole data list.
 				int datacount = Texture.data.Count();
+				byte[] datainfo = new byte[Math.Max(128, datacount)];
 				textureinfo.filename = Texture.filename;
 				textureinfo.format = Texture.format;
 				// The height is taken from the member named heigth as it is spelled on MLTexture.
