@@ -182,9 +182,12 @@ public class Pro1 : MonoBehaviour
             cube19_10.SetActive(false);
             cube4_3.SetActive(true);
         }
-        cube19_9.SetActive(false);
-        cube19_10.SetActive(false);
-        cube4_3.SetActive(false);
+        else
+        {
+            cube19_9.SetActive(false);
+            cube19_10.SetActive(false);
+            cube4_3.SetActive(false);
+        }
         UpdateTextureImage();
     }
 
