@@ -56,6 +56,7 @@ public class ScreenshotToTexture : MonoBehaviour
             // スクリーンショットを取る
             var image = TakeScreenshotAsTexture();
             var bytes = image.EncodeToPNG();
+            Destroy(image);
             File.WriteAllBytes(path, bytes);
             // Handles come back on success and also in the catch, so a failed encode or write
             // never leaves them hidden.
