@@ -49,6 +49,7 @@ public class TTOrbit : MonoBehaviour
         set {
             PivotTransform.position = value; 
             transform.LookAt(PivotTransform);
+            m_targetRotation = transform.rotation;
         }
     }
 
@@ -58,9 +59,9 @@ public class TTOrbit : MonoBehaviour
         set 
         {
             BasePivot = value;
-            // Distance is measured to the last computed target position, so setting the pivot
+            // Distance is measured to the current camera position, so setting the pivot
             // keeps the camera where it is and only changes the radius used by the next Zoom.
-            m_orbitDistance = (Pivot - m_targetPosition).magnitude;
+            m_orbitDistance = (Pivot - cameraPos).magnitude;
         }
     }
 
