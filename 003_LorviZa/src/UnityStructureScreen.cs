@@ -121,9 +121,9 @@ public class UnityStructureScreen : UnityStructurePrefabBase
         int divideCountY = 0;
         if (StructureScreen.ScreenHorScreenType != ScreenHorVerScreenType.Flat || StructureScreen.ScreenVerScreenType != ScreenHorVerScreenType.Flat)
         {
-            // A curved screen with a zero radius on either axis gives divideCount 0, so the arrays
+            // A curved screen with a zero radius on a curved axis gives divideCount 0, so the arrays
             // are empty and the method returns before building.
-            if (StructureScreen.HorCircleRadius == 0 || StructureScreen.VerCircleRadius == 0)
+            if ((StructureScreen.ScreenHorScreenType != ScreenHorVerScreenType.Flat && StructureScreen.HorCircleRadius == 0) || (StructureScreen.ScreenVerScreenType != ScreenHorVerScreenType.Flat && StructureScreen.VerCircleRadius == 0))
             {
                 divideCount = 0;
             }

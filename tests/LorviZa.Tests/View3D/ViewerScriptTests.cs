@@ -38,6 +38,21 @@ namespace LorviZa.Tests.View3D
             Assert.Equal(unityMesh.verts.Length, unityMesh.uvs.Length);
         }
 
+        // A screen curved across and flat upright is built even though the unused upright radius
+        // is zero, and keeps its full height.
+        [Fact]
+        public void ScreenStructure_CurvedOnOneAxisIsBuiltWithTheOtherRadiusZero()
+        {
+            var screen = new GarvoLio.Data.StructureScreen { Width = 4f, Height = 2f, HorCircleRadius = 5f, VerCircleRadius = 0f,
+                ScreenHorScreenType = GarvoLio.Data.ScreenHorVerScreenType.Concave };
+
+            var unityMesh = StructurePrefabManager.Instance.CreateStructurePrefab(screen).GetUnityMesh();
+            var mesh = new UnityEngine.Mesh { vertices = unityMesh.verts, triangles = unityMesh.inds };
+
+            Assert.NotEmpty(unityMesh.verts);
+            Assert.Equal(2f, mesh.bounds.size.y, 4);
+        }
+
         // The host asks for rotations given as X, then Y, then Z turns in the engine's Z-X-Y Euler
         // order: the engine's rotation from the answer must turn a vector as the three turns do,
         // with each angle wrapped into -180..180.
