@@ -2117,10 +2117,13 @@ namespace LorviZa.CommunicationMsg
                parms,
                objs =>
                {
-                   // The reply is cast without a null check. It must be an object array holding a
+                   // A null reply is ignored. Otherwise it must be an object array holding a
                    // string[] and a float[][].
-                   var parms = (object[])objs;
-                   callBack?.Invoke((string[])parms[0], (float[][])parms[1]);
+                   if (objs != null)
+                   {
+                       var parms = (object[])objs;
+                       callBack?.Invoke((string[])parms[0], (float[][])parms[1]);
+                   }
                }
             );
         }
@@ -2154,8 +2157,9 @@ namespace LorviZa.CommunicationMsg
                objs =>
                {
                    var parms = (object[])objs;
-                   // The reply must hold an int[] and a float[][], in that order.
-                   callBack?.Invoke((int[])parms[0], (float[][])parms[1]);
+                   // The reply must hold an int[] and a float[][], in that order; a null reply
+                   // gives the callback nulls.
+                   callBack?.Invoke((int[])parms?[0], (float[][])parms?[1]);
                }
             );
         }
@@ -2165,8 +2169,8 @@ namespace LorviZa.CommunicationMsg
         {
             if (parms != null && parms is object[] arrParms)
             {
-                // Payload is [ids, centers, rotations], all the same non-zero length. Both center
-                // and rotation listeners get the same three-element array.
+                // Payload is [ids, centers, rotations], all the same non-zero length. Center
+                // listeners get this array; rotation listeners get [ids, rotations, centers].
                 if (arrParms.Length == 3 && arrParms[0] is string[] strObjIds && arrParms[1] is IIAVector3[] iIAVector3s && arrParms[2] is IIAVector3[] iIAVector3sRotation)
                 {
                     if (strObjIds.Length >= 1 && strObjIds.Length == iIAVector3s.Length && strObjIds.Length == iIAVector3sRotation.Length)
@@ -2185,7 +2189,7 @@ namespace LorviZa.CommunicationMsg
                             }
                         }
                         WeakReferenceMessenger.Default.Send<object, string>(arrParms, MessageToken.DeviceUpdateConfigInfoCenter);
-                        WeakReferenceMessenger.Default.Send<object, string>(arrParms, MessageToken.DeviceUpdateConfigInfoRotation);
+                        WeakReferenceMessenger.Default.Send<object, string>(new object[] { strObjIds, iIAVector3sRotation, iIAVector3s }, MessageToken.DeviceUpdateConfigInfoRotation);
                         return true;
                     }
                 }
@@ -2238,7 +2242,7 @@ namespace LorviZa.CommunicationMsg
                                // message carries three arrays, like the one from
                                // UpdateConfigInfo_RotationUnity.
                                WeakReferenceMessenger.Default.Send<object, string>(new object[] { new string[] { strObjId }, new IIAVector3[] { iiaVector3CenterAfterCalc } }, MessageToken.DeviceUpdateConfigInfoCenter);
-                               WeakReferenceMessenger.Default.Send<object, string>(new object[] { new string[] { strObjId }, new IIAVector3[] { iiaVector3RotationAfterCalc }, new IIAVector3[] { iiaVector3RotationAfterCalc } }, MessageToken.DeviceUpdateConfigInfoRotation);
+                               WeakReferenceMessenger.Default.Send<object, string>(new object[] { new string[] { strObjId }, new IIAVector3[] { iiaVector3RotationAfterCalc }, new IIAVector3[] { iiaVector3CenterAfterCalc } }, MessageToken.DeviceUpdateConfigInfoRotation);
                            }
                            // Reports true whenever the reply is an object array, even if its shape
                            // did not match or the object was not found.
