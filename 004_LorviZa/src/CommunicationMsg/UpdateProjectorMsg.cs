@@ -34,10 +34,11 @@ namespace LorviZa.CommunicationMsg
         /// <summary>
         /// Routes one projector change to its typed sender. pjObj is cast to the type that sender
         /// expects, so a mismatched object throws InvalidCastException. Every branch passes the
-        /// idle-reset _callback. Unknown types do nothing and start no call.
+        /// idle-reset _callback combined with callBack. Unknown types do nothing and start no call.
         /// </summary>
         public void WpfCallUnityCommonSend(UpdateProjectorMsgType type, string objId, object pjObj, Action<bool> callBack = null)
         {
+            Action<bool> _callback = this._callback + callBack;
             switch (type)
             {
                 // Sends the full projector setup: location and model info, lens type and
