@@ -172,7 +172,7 @@ namespace LorviZa.Controls
         public System.Drawing.PointF GetPoint(bool isHor, double refCoordinate)
         {
             System.Drawing.PointF res = default;
-            double tmpRef = 0;
+            double tmpRef = double.PositiveInfinity;
             // The shape's order is start, control 1, control 2, end. It is converted to float
             // PointF for the sampler.
             System.Drawing.PointF p0 = new System.Drawing.PointF((float)point1.X, (float)point1.Y);
