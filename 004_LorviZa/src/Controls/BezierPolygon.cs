@@ -105,7 +105,9 @@ namespace LorviZa.Controls
             get => _pointCollection;
             set
             {
+                if (_pointCollection != null) _pointCollection.CollectionChanged -= PointCollectionChanged;
                 _pointCollection = value;
+                if (_pointCollection != null) _pointCollection.CollectionChanged += PointCollectionChanged;
                 // Replacing a whole collection refreshes right away when RefreshOnPointAdd is set.
                 if (RefreshOnPointAdd) Refresh();
             }
@@ -116,7 +118,9 @@ namespace LorviZa.Controls
             get => _contrlPointCollection;
             set
             {
+                if (_contrlPointCollection != null) _contrlPointCollection.CollectionChanged -= PointCollectionChanged;
                 _contrlPointCollection = value;
+                if (_contrlPointCollection != null) _contrlPointCollection.CollectionChanged += PointCollectionChanged;
                 if (RefreshOnPointAdd) Refresh();
             }
         }
