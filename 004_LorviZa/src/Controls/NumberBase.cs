@@ -315,6 +315,8 @@ namespace LorviZa.Controls
                 if(incrementButton == null || decrementButton == null)
                     return;
 
+                incrementButton.PreviewMouseLeftButtonDown -= NumberBoxInlineButton_MouseDown;
+                decrementButton.PreviewMouseLeftButtonDown -= NumberBoxInlineButton_MouseDown;
                 incrementButton.PreviewMouseLeftButtonDown += NumberBoxInlineButton_MouseDown;
                 decrementButton.PreviewMouseLeftButtonDown += NumberBoxInlineButton_MouseDown;
 
