@@ -88,6 +88,8 @@ namespace LorviZa.Controls
                 OnValueChangedExtended(oldValue);
             }
             base.OnValueChanged(d, oldValue);
+            if (!string.IsNullOrEmpty(FormatString))
+                UpdateTextToValue();
         }
 
         protected virtual void OnValueChangedExtended(double? oldValue)
