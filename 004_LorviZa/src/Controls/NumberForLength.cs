@@ -5,6 +5,7 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -398,16 +399,15 @@ namespace LorviZa.Controls
         }
 
         /// <summary>
-        /// When a template is applied, existing text is parsed into Value. If there is no text but
-        /// Value is set, the same path runs, and an empty text turns Value to null. In every other
-        /// case the text is rebuilt from Value.
+        /// When a template is applied and Value is not set, existing text is parsed into Value. In
+        /// every other case the text is rebuilt from Value.
         /// </summary>
         protected override void OnTemplateChanged(ControlTemplate? oldTemplate, ControlTemplate? newTemplate)
         {
             base.OnTemplateChanged(oldTemplate, newTemplate);
-            if (string.IsNullOrEmpty(Text))
+            if (!string.IsNullOrEmpty(Text))
             {
-                if (Value.HasValue)
+                if (!Value.HasValue)
                 {
                     UpdateValueToText();
                     return;
@@ -683,6 +683,8 @@ namespace LorviZa.Controls
 
                 if (increasedButton != null && decreasedButton != null)
                 {
+                    increasedButton.PreviewMouseLeftButtonDown -= NumberBoxInlineButton_MouseDown;
+                    decreasedButton.PreviewMouseLeftButtonDown -= NumberBoxInlineButton_MouseDown;
                     increasedButton.PreviewMouseLeftButtonDown += NumberBoxInlineButton_MouseDown;
                     decreasedButton.PreviewMouseLeftButtonDown += NumberBoxInlineButton_MouseDown;
                 }
@@ -1015,7 +1017,7 @@ namespace LorviZa.Controls
                     return false;
                 }
 
-                return double.TryParse(inchesStr, out inches);
+                return double.TryParse(inchesStr, NumberStyles.Float, CultureInfo.InvariantCulture, out inches);
             }
 
             // Both feet and inches are provided
@@ -1053,7 +1055,7 @@ namespace LorviZa.Controls
 
                 }
 
-                return double.TryParse(inchesStr, out inches);
+                return double.TryParse(inchesStr, NumberStyles.Float, CultureInfo.InvariantCulture, out inches);
             }
             return false;
         }        
