@@ -54,6 +54,7 @@ namespace LorviZa.Controls
         protected override void OnLostFocus(RoutedEventArgs e)
         {
             ValidateInput();
+            RaiseEvent(e);
         }
 
         protected override void OnClipboardPaste(object sender, DataObjectPastingEventArgs e)
@@ -188,8 +189,18 @@ namespace LorviZa.Controls
             }
 
             // Parses the first run of characters before any "%" or "?", so "12.5%" gives 12.5.
-            // Unparsable text leaves result at 0.
-            double.TryParse(System.Text.RegularExpressions.Regex.Match(text, match).Value, out var result);
+            // Unparsable text keeps the current value; text with only the suffix clears it.
+            string number = System.Text.RegularExpressions.Regex.Match(text, match).Value;
+            if (!double.TryParse(number, out var result))
+            {
+                if (string.IsNullOrWhiteSpace(number))
+                {
+                    SetCurrentValue(NumberBox.ValueProperty, null);
+                }
+
+                UpdateTextToValue();
+                return;
+            }
             // A zero or unchanged result is set without clamping.
             if (result == 0.0 || object.Equals(base.Value, result))
             {
