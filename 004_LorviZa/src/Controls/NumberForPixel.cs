@@ -55,6 +55,7 @@ namespace LorviZa.Controls
         protected override void OnLostFocus(RoutedEventArgs e)
         {
             ValidateInput();
+            RaiseEvent(e);
         }
 
         protected override void OnClipboardPaste(object sender, DataObjectPastingEventArgs e)
@@ -189,8 +190,12 @@ namespace LorviZa.Controls
             }
 
             // The pattern excludes the letters p, i, x, e, l and "?", so the first run of other
-            // characters is parsed: "40pixel" gives 40. Unparsable text leaves result at 0.
-            double.TryParse(System.Text.RegularExpressions.Regex.Match(text, match).Value, out var result);
+            // characters is parsed: "40pixel" gives 40. Unparsable text keeps the current value.
+            if (!double.TryParse(System.Text.RegularExpressions.Regex.Match(text, match).Value, out var result))
+            {
+                UpdateTextToValue();
+                return;
+            }
             // A zero or unchanged result is set without clamping.
             if (result == 0.0 || object.Equals(base.Value, result))
             {
