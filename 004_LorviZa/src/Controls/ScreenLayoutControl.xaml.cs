@@ -70,7 +70,7 @@ namespace LorviZa.Controls
             }
             else
             {
-                topBorder.BorderBrush = new SolidColorBrush(Colors.Gray);
+                topBorder.BorderBrush = new SolidColorBrush(Colors.Transparent);
             }
             if (left)
             {
@@ -78,7 +78,7 @@ namespace LorviZa.Controls
             }
             else
             {
-                leftBorder.BorderBrush = new SolidColorBrush(Colors.Gray);
+                leftBorder.BorderBrush = new SolidColorBrush(Colors.Transparent);
             }
             if (bottom)
             {
@@ -86,7 +86,7 @@ namespace LorviZa.Controls
             }
             else
             {
-                bottomBorder.BorderBrush = new SolidColorBrush(Colors.Gray);
+                bottomBorder.BorderBrush = new SolidColorBrush(Colors.Transparent);
             }
             if (right)
             {
@@ -94,7 +94,7 @@ namespace LorviZa.Controls
             }
             else
             {
-                rightBorder.BorderBrush = new SolidColorBrush(Colors.Gray);
+                rightBorder.BorderBrush = new SolidColorBrush(Colors.Transparent);
             }
         }
         /// <summary>
