@@ -140,7 +140,7 @@ namespace LorviZa.Controls
             ChipVisibleProperty = DependencyProperty.Register("ChipVisible", typeof(bool), typeof(TimeRuler), new PropertyMetadata(false));
             CountShiftProperty = DependencyProperty.Register("CountShift", typeof(int), typeof(TimeRuler), new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsMeasure));
             MarksProperty = DependencyProperty.Register("Marks", typeof(MarksLocation), typeof(TimeRuler), new FrameworkPropertyMetadata(MarksLocation.Up, FrameworkPropertyMetadataOptions.AffectsMeasure));
-            PixelsPerUnitProperty = DependencyProperty.Register("PixelsPerUnit", typeof(double), typeof(TimeRuler), new PropertyMetadata(null));
+            PixelsPerUnitProperty = DependencyProperty.Register("PixelsPerUnit", typeof(double), typeof(TimeRuler), new PropertyMetadata(0.0));
             UnitProperty = DependencyProperty.Register("Unit", typeof(Unit), typeof(TimeRuler), new FrameworkPropertyMetadata(Unit.Cm, FrameworkPropertyMetadataOptions.AffectsMeasure));
             HeightProperty.OverrideMetadata(typeof(TimeRuler), new FrameworkPropertyMetadata(20.0));
         }
@@ -298,7 +298,7 @@ namespace LorviZa.Controls
         public void ScrollChangedEventHandler(object sender, ScrollChangedEventArgs e)
         {
             // Redraws only when the view leaves the band last drawn, not on every scroll step.
-            if (MarkStart - LeftOffset > ParentScrollViewer.HorizontalOffset || MarkEnd < ParentScrollViewer.HorizontalOffset + ParentScrollViewer.Width)
+            if (MarkStart - LeftOffset > ParentScrollViewer.HorizontalOffset || MarkEnd < ParentScrollViewer.HorizontalOffset + ParentScrollViewer.ActualWidth)
             {
                 InvalidateVisual();
             }
@@ -315,7 +315,7 @@ namespace LorviZa.Controls
                 ParentScrollViewer.ScrollChanged -= ScrollChangedEventHandler;
                 ParentScrollViewer = null;
             }
-            else
+            else if (ParentScrollViewer == null)
             {
                 ParentScrollViewer = scr;
                 if (ParentScrollViewer != null)
@@ -331,8 +331,8 @@ namespace LorviZa.Controls
             // draws 810 to 1610 DIP.
             double visStart = LeftOffset;
             if (ParentScrollViewer != null)
-                visStart += ParentScrollViewer.HorizontalOffset - ParentScrollViewer.Width * 0.5;
-            double visEnd = visStart + (ParentScrollViewer == null ? base.ActualWidth : ParentScrollViewer.Width * 2);
+                visStart += ParentScrollViewer.HorizontalOffset - ParentScrollViewer.ActualWidth * 0.5;
+            double visEnd = visStart + (ParentScrollViewer == null ? base.ActualWidth : ParentScrollViewer.ActualWidth * 2);
             // はみ出した表示部分は切り捨てる
             if (visStart < LeftOffset)
                 visStart = LeftOffset;
