@@ -15,7 +15,7 @@ namespace LorviZa.Controls
 		/// <summary>
 		/// TreeViewItemが複数選択されているか否かを指定する値
 		/// </summary>
-		public static System.Windows.DependencyProperty IsMultiSelectedProperty = DependencyProperty.Register(nameof(IsMultiSelected), typeof(bool), typeof(TreeView), new PropertyMetadata(false));
+		public static System.Windows.DependencyProperty IsMultiSelectedProperty = DependencyProperty.Register(nameof(IsMultiSelected), typeof(bool), typeof(TreeViewItem), new PropertyMetadata(false));
 		/// <summary>
 		/// Defaults to false. It is kept separately from the built-in IsSelected, which WPF allows
 		/// on only one item per tree, so several items can carry this flag at once.
