@@ -205,9 +205,17 @@ namespace LorviZa.Controls
             var zg = d as ZoomGrid;
             if (zg != null)
             {
+                if (e.OldValue is ObservableCollection<CubicBezierPolygon> oldPolygons)
+                {
+                    oldPolygons.CollectionChanged -= zg.BezierPolygons_CollectionChanged;
+                    if (oldPolygons.Count > 0)
+                        zg.BezierPolygons_CollectionChanged(oldPolygons, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldPolygons.ToList()));
+                }
                 if (zg.BezierPolygons != null)
                 {
                     zg.BezierPolygons.CollectionChanged += zg.BezierPolygons_CollectionChanged;
+                    if (zg.BezierPolygons.Count > 0)
+                        zg.BezierPolygons_CollectionChanged(zg.BezierPolygons, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, zg.BezierPolygons.ToList()));
                 }
             }
         }
@@ -537,6 +545,10 @@ namespace LorviZa.Controls
             // development event：Roll the mouse wheel ，mouse move，mouse drag
             if (IsMove)
             {
+                _image.MouseWheel -= new MouseWheelEventHandler(image_MouseWheel);
+                _image.MouseLeftButtonDown -= new MouseButtonEventHandler(image_MouseLeftButtonDown);
+                _image.MouseMove -= new MouseEventHandler(image_MouseMove);
+                _image.MouseLeftButtonUp -= new MouseButtonEventHandler(image_MouseLeftButtonUp);
                 _image.MouseWheel += new MouseWheelEventHandler(image_MouseWheel);
                 _image.MouseLeftButtonDown += new MouseButtonEventHandler(image_MouseLeftButtonDown);
                 _image.MouseMove += new MouseEventHandler(image_MouseMove);
@@ -591,6 +603,7 @@ namespace LorviZa.Controls
             RefreshPoints();
 
             //Bezier line init
+            if (!_canvas.Children.Contains(m_BezierLine1))
             {
                 m_BezierPoint1.Draw();
                 m_BezierPoint2.Draw();
@@ -1105,7 +1118,7 @@ namespace LorviZa.Controls
             using (DrawingContext drawingContext = drawingVisual.RenderOpen())
             {
                 #region draw on DrawingContext
-                for (int i = 0; i < PointsControl.Count; i++)
+                for (int i = 0; PointsControl != null && i < PointsControl.Count; i++)
                 {
                     Matrix matrix = new Matrix();
                     // Point coordinates are divided by 10 before the image fit is applied, then
@@ -1261,6 +1274,7 @@ namespace LorviZa.Controls
                     m_thumb.MouseMove += Thumb_Polygon_OnMouseMoveSetCursor;
                     m_thumb.DragDelta += Thumb_Polygon_DragDelta;
                     m_thumb.DragStarted += Thumb_DragStarted;
+                    m_thumb.DragCompleted += Thumb_DragCompleted;
                     _canvas.Children.Add(m_thumb);
                     // Uses the polygon's shared thumb transform, captured by AddContentMenu, so
                     // the new thumb moves with the polygon's other thumbs.
@@ -1294,6 +1308,7 @@ namespace LorviZa.Controls
                     m_thumb.MouseMove += Thumb_Polygon_OnMouseMoveSetCursor;
                     m_thumb.DragDelta += Thumb_Polygon_DragDelta;
                     m_thumb.DragStarted += Thumb_DragStarted;
+                    m_thumb.DragCompleted += Thumb_DragCompleted;
                     _canvas.Children.Add(m_thumb);
                     m_thumb.RenderTransform = thumbTransformGroup;
                     m_anchorPoints.Insert(selectedIndex + 1, data);
