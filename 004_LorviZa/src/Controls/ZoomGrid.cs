@@ -532,6 +532,9 @@ namespace LorviZa.Controls
                         }
                     }
                     break;
+                case NotifyCollectionChangedAction.Reset:
+                    BezierPolygons_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, m_uiDictionary.Values.OfType<CubicBezierPolygon>().ToList()));
+                    break;
                 default:
                     break;
             }

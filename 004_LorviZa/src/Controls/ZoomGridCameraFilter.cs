@@ -171,9 +171,13 @@ namespace LorviZa.Controls
             // Changing it later has no effect here.
             if (IsMove)
             {
+                _image.MouseWheel -= image_MouseWheel;
                 _image.MouseWheel += image_MouseWheel;
+                _image.MouseLeftButtonDown -= image_MouseLeftButtonDown;
                 _image.MouseLeftButtonDown += image_MouseLeftButtonDown;
+                _image.MouseMove -= image_MouseMove;
                 _image.MouseMove += image_MouseMove;
+                _image.MouseLeftButtonUp -= image_MouseLeftButtonUp;
                 _image.MouseLeftButtonUp += image_MouseLeftButtonUp;
             }
 
@@ -884,12 +888,14 @@ namespace LorviZa.Controls
                 AnchorPoint anchorPoint = anchorPoints[indexOfCurrent];
                 AnchorPoint anchorPoint2 = anchorPoints[indexOfCurrent + 1];
                 AnchorPoint anchorPoint3 = new AnchorPoint((anchorPoint.X + anchorPoint2.X) / 2.0, (anchorPoint.Y + anchorPoint2.Y) / 2.0, AnchorPointType.None, imageGuid, m_currentAnchorPoint.Zindex);
+                anchorPoint3.NoZoomPoint = new Point((anchorPoint.NoZoomPoint.X + anchorPoint2.NoZoomPoint.X) / 2.0, (anchorPoint.NoZoomPoint.Y + anchorPoint2.NoZoomPoint.Y) / 2.0);
                 Thumb thumb2 = anchorPoint3.Draw();
                 AddContentMenu(thumb2);
                 thumb2.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
                 thumb2.MouseMove += Thumb_Polygon_OnMouseMoveSetCursor;
                 thumb2.DragDelta += Thumb_Polygon_DragDelta;
                 thumb2.DragStarted += Thumb_DragStarted;
+                thumb2.DragCompleted += Thumb_DragCompleted;
                 _canvas.Children.Add(thumb2);
                 thumb2.RenderTransform = this.thumbTransformGroup;
 
@@ -908,21 +914,20 @@ namespace LorviZa.Controls
                 AnchorPoint anchorPoint4 = anchorPoints[indexOfCurrent];
                 AnchorPoint anchorPoint5 = anchorPoints[0];
                 AnchorPoint anchorPoint6 = new AnchorPoint((anchorPoint4.X + anchorPoint5.X) / 2.0, (anchorPoint4.Y + anchorPoint5.Y) / 2.0, AnchorPointType.None, imageGuid, m_currentAnchorPoint.Zindex);
+                anchorPoint6.NoZoomPoint = new Point((anchorPoint4.NoZoomPoint.X + anchorPoint5.NoZoomPoint.X) / 2.0, (anchorPoint4.NoZoomPoint.Y + anchorPoint5.NoZoomPoint.Y) / 2.0);
                 Thumb thumb3 = anchorPoint6.Draw();
                 AddContentMenu(thumb3);
                 thumb3.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
                 thumb3.MouseMove += Thumb_Polygon_OnMouseMoveSetCursor;
                 thumb3.DragDelta += Thumb_Polygon_DragDelta;
                 thumb3.DragStarted += Thumb_DragStarted;
+                thumb3.DragCompleted += Thumb_DragCompleted;
                 _canvas.Children.Add(thumb3);
                 thumb3.RenderTransform = this.thumbTransformGroup;
 
                 m_anchorPoints.Insert(indexOfBezierPoint + 1, anchorPoint6);
 
-                double left = Canvas.GetLeft(m_currentpolygon);
-                double top = Canvas.GetTop(m_currentpolygon);
-
-                Point item3 = new Point(anchorPoint6.X - left, anchorPoint6.Y - top);
+                Point item3 = new Point((m_currentpolygon.PointCollection[indexOfCurrent].X + m_currentpolygon.PointCollection[0].X) / 2.0, (m_currentpolygon.PointCollection[indexOfCurrent].Y + m_currentpolygon.PointCollection[0].Y) / 2.0);
                 m_currentpolygon.PointCollection.Add(item3);
                 m_currentpolygon.ContrlPointCollection.Insert(2 * (indexOfCurrent + 1) - 1, item3);
                 m_currentpolygon.ContrlPointCollection.Insert(2 * (indexOfCurrent + 1), item3);
@@ -1001,11 +1006,9 @@ namespace LorviZa.Controls
 
             anchorPoint.Move();
 
-            var dtX = matrix.M11 > 1 ? e.HorizontalChange / matrix.M11 : e.HorizontalChange * matrix.M11;
-            var dtY = matrix.M22 > 1 ? e.VerticalChange / matrix.M22 : e.VerticalChange * matrix.M22;
             // NoZoomPoint stays in image pixel units, the base scale divided out, so RefreshPoints
             // can rebuild positions after a resize.
-            anchorPoint.NoZoomPoint = new Point(dtX / initImageScale + anchorPoint.NoZoomPoint.X, dtY / initImageScale + anchorPoint.NoZoomPoint.Y);
+            anchorPoint.NoZoomPoint = new Point(offsetX / initImageScale + anchorPoint.NoZoomPoint.X, offsetY / initImageScale + anchorPoint.NoZoomPoint.Y);
 
             // PointCollection is in the polygon's local, unscaled space, so the offset is divided
             // by the polygon scale a second time.
@@ -1543,11 +1546,16 @@ namespace LorviZa.Controls
 
         private static void polygonPointsZoomGridPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (d is ZoomGridCameraFilter oldControl && e.OldValue is ObservableCollection<CubicBezierPolygon> oldPolygons)
+            {
+                oldPolygons.CollectionChanged -= oldControl.BezierPolygons_CollectionChanged;
+                oldControl.BezierPolygons_CollectionChanged(oldPolygons, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldPolygons.ToList()));
+            }
             if (d is ZoomGridCameraFilter control && control.BezierPolygons != null)
             {
-                // Only the new collection is subscribed. A collection replaced later stays
-                // subscribed.
+                // The new collection is subscribed and the polygons it already holds are added.
                 control.BezierPolygons.CollectionChanged += control.BezierPolygons_CollectionChanged;
+                control.BezierPolygons_CollectionChanged(control.BezierPolygons, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, control.BezierPolygons.ToList()));
             }
         }
 
@@ -1738,6 +1746,10 @@ namespace LorviZa.Controls
                         }
                     }
 
+                    break;
+
+                case NotifyCollectionChangedAction.Reset:
+                    BezierPolygons_CollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, m_uiDictionary.Values.OfType<CubicBezierPolygon>().ToList()));
                     break;
             }
         }
