@@ -11,7 +11,7 @@ using System.Net.Http;
 namespace IIAWebApi.Constant
 {
     /// <summary>
-    /// Shared static state for all requests; ApiTasks is locked in AddTask and GetTask but not in
+    /// Shared static state for all requests; ApiTasks is locked in AddTask, GetTask and
     /// ClearTask.
     /// </summary>
     public class APIManager
@@ -63,6 +63,8 @@ namespace IIAWebApi.Constant
 
 		public static bool ClearTask()
         {
+			lock (ApiTasks)
+			{
 			// Iterates backwards so RemoveAt does not shift unvisited entries.
 			for (int i = ApiTasks.Count - 1; i >= 0; i--)
 			{
@@ -80,6 +82,7 @@ namespace IIAWebApi.Constant
                     task0.Controller.CancelDetectGridOnsiteWithCamera();
                 }
             }
+			}
 			return true;
         }
 	}
