@@ -140,13 +140,13 @@ namespace IIAWebApi.Controllers
             if (string.IsNullOrEmpty(brightnessText))
                 return brightness;
                 
-            // Only the first run of digits is read, so "5,000 lm" gives 5, and a thousands
-            // separator truncates the value.
-            var numberRegex = new System.Text.RegularExpressions.Regex(@"(\d+)");
+            // Only the first number is read; comma thousands separators within it are removed,
+            // so "5,000 lm" gives 5000.
+            var numberRegex = new System.Text.RegularExpressions.Regex(@"(\d{1,3}(?:,\d{3})+|\d+)");
             var match = numberRegex.Match(brightnessText);
             if (match.Success)
             {
-                int.TryParse(match.Groups[1].Value, out brightness);
+                int.TryParse(match.Groups[1].Value.Replace(",", ""), out brightness);
             }
             
             return brightness;
