@@ -32,6 +32,7 @@ namespace IIAWebApi.Helper
             public string Realm { get; set; }
             public string Nonce { get; set; }
             public string Qop { get; set; }
+            public string Opaque { get; set; }
             public string Method { get; set; }
             public string RequestUri { get; set; }
             public HttpContent Content { get; set; }
@@ -106,6 +107,7 @@ namespace IIAWebApi.Helper
                 Realm = digestParams["realm"],
                 Nonce = digestParams["nonce"],
                 Qop = digestParams.GetValueOrDefault("qop", "auth"),
+                Opaque = digestParams.GetValueOrDefault("opaque"),
                 Method = method.Method,
                 RequestUri = new Uri(url).PathAndQuery,
                 Content = content
@@ -205,7 +207,8 @@ namespace IIAWebApi.Helper
                    $"qop={context.Qop}, " +
                    $"nc={nc}, " +
                    $"cnonce=\"{cnonce}\", " +
-                   $"response=\"{responseHash}\"";
+                   $"response=\"{responseHash}\"" +
+                   (context.Opaque != null ? $", opaque=\"{context.Opaque}\"" : "");
         }
 
         /// <summary>
