@@ -794,6 +794,7 @@ namespace IIAWebApi.Service
             }
             catch (Exception e)
             {
+                result = false;
             }
 
             return result;
@@ -824,9 +825,8 @@ namespace IIAWebApi.Service
                         var fmpController = (FmpController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmObj.ObjId);
 
                         // Only the first checked row is examined. Its count of outputs with
-                        // ConnectStatus 0 must equal the number of rows passed in, and SearchFmp
-                        // makes one row for each output.
-                        result = fmpController.OutputStatusList.Count(mm => mm.ConnectStatus == 0) == deviceItemCollection.Count;
+                        // ConnectStatus 0 must equal that FMP's detected output count.
+                        result = fmpController.OutputStatusList.Count(mm => mm.ConnectStatus == 0) == obj.dwOutputNum;
                         break;
                     }
                 }
