@@ -204,7 +204,7 @@ namespace IIAWebApi.Service
             var request = new ContentAreaBaseViewModel();
             try
             {
-                var contents = IIAWebApi.Constant.APIManager.Contents;
+                var contents = IIAWebApi.Constant.APIManager.Contents.Where(c => c.ObjId == contentAreaId).ToList();
 
                 var data = new ContentAreaDetailViewModel
                 {
@@ -214,7 +214,7 @@ namespace IIAWebApi.Service
                     type = "Projector",
                     status = "Ready",
                     lastAdjustedAt = DateTime.Now.ToString(),
-                    displayDevices = new List<string> { contents[0].PjLayoutInfo.PjLayoutList[0].ObjId, contents[0].PjLayoutInfo.PjLayoutList[1].ObjId },
+                    displayDevices = contents[0].PjLayoutInfo.PjLayoutList.Select(p => p.ObjId).ToList(),
                     cameras = new List<string> { contents[0].CamLayoutInfo.CamLayoutList[0].CameraID },
                     configuration = new ConfigurationViewModel
                     {
@@ -635,8 +635,11 @@ namespace IIAWebApi.Service
                 _contents.CamLayoutInfo.CamLayoutNumH = 1;
                 _contents.CamLayoutInfo.CamLayoutNumV = 1;
             }
-            // Each call appends one more empty camera layout, whatever cameras already exist.
-            addCameraLayout(contents);
+            // An empty camera layout is appended only when the area has none yet.
+            if (contents.CamLayoutInfo.CamLayoutList.Count == 0)
+            {
+                addCameraLayout(contents);
+            }
             transferPjLayoutToDRAtAligned(contents.PjLayoutInfo.PjLayoutList);
 
             return addLayoutDeviceList.Count();
@@ -1066,6 +1069,9 @@ namespace IIAWebApi.Service
                     LinkedToDevice(_contents.ObjId, _contents.PjLayoutInfo.PjLayoutList[i2].ObjId, projectorObject.ObjId);
                     i2++;
                 }
+
+                result.Data = _contents;
+                result.State = CustomizedStatusCode.Ok;
 
 
             }
