@@ -68,9 +68,9 @@ namespace IIAWebApi.Service
         {
             List<PjLayoutViewModel> list = new List<PjLayoutViewModel>();
 
-            // Walks the last |num| entries oldest first, e.g. num 3 on a list of 4 visits indexes
-            // 1, 2, 3.
-            for (int num2 = Math.Abs(num); num2 > 0; num2--)
+            // Walks the last num entries oldest first, e.g. num 3 on a list of 4 visits indexes
+            // 1, 2, 3; a num of zero or less visits none.
+            for (int num2 = num; num2 > 0; num2--)
             {
                 int count = _contents.PjLayoutInfo.PjLayoutList.Count;
                 PjLayout pjLayout = _contents.PjLayoutInfo.PjLayoutList[count - num2];
