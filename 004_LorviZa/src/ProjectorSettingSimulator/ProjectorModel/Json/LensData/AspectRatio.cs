@@ -1,3 +1,4 @@
+using System.Globalization;
 using Newtonsoft.Json;
 
 namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
@@ -37,8 +38,8 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     return;
                 }
 
-                // Quoted numbers are parsed with float.TryParse under the current culture, so
-                // "1.5" may fail to parse where the decimal separator is a comma, and then falls
+                // Quoted numbers are parsed with float.TryParse under the invariant culture, so
+                // "1.5" reads the same whatever the current culture; unparsable text falls
                 // through to 0.
                 if (value is string strValue)
                 {
@@ -47,7 +48,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _fixMinScreenSize = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _fixMinScreenSize = parsedValue;
                     }
@@ -106,7 +107,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _fixMaxScreenSize = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _fixMaxScreenSize = parsedValue;
                     }
@@ -160,7 +161,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _fixCaluclateValue1 = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _fixCaluclateValue1 = parsedValue;
                     }
@@ -214,7 +215,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _fixCaluclateValue2 = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _fixCaluclateValue2 = parsedValue;
                     }
@@ -274,7 +275,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _minMinScreenSize = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _minMinScreenSize = parsedValue;
                     }
@@ -328,7 +329,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _minMaxScreenSize = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _minMaxScreenSize = parsedValue;
                     }
@@ -382,7 +383,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _maxMinScreenSize = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _maxMinScreenSize = parsedValue;
                     }
@@ -436,7 +437,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _maxMaxScreenSize = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _maxMaxScreenSize = parsedValue;
                     }
@@ -490,7 +491,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _minCaluclateValue1 = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _minCaluclateValue1 = parsedValue;
                     }
@@ -544,7 +545,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _minCaluclateValue2 = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _minCaluclateValue2 = parsedValue;
                     }
@@ -604,7 +605,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _maxCaluclateValue1 = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _maxCaluclateValue1 = parsedValue;
                     }
@@ -658,7 +659,7 @@ namespace ProjectorSettingSimulator.ProjectorModel.Json.LensData
                     {
                         _maxCaluclateValue2 = 0;  // デフォルト値
                     }
-                    else if (float.TryParse(strValue, out float parsedValue))
+                    else if (float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedValue))
                     {
                         _maxCaluclateValue2 = parsedValue;
                     }
