@@ -632,11 +632,13 @@ namespace LorviZa.Services
                     //UnDo
                     else if (IsUndoPressed())
                     {
+                        Daleyd();
                         UndoUtils.Undo();
                     }
                     //ReDo
                     else if (IsRedoPressed())
                     {
+                        Daleyd();
                         UndoUtils.Redo();
                     }
                     //表示切り替え
@@ -1224,11 +1226,9 @@ namespace LorviZa.Services
 
             if (!Double.IsNaN(position.X) && !Double.IsNaN(position.Y))
             {
-                // The rectangle starts 10 px right and 45 px down from the element's origin but
-                // keeps the full RenderSize, so the hit area is shifted rather than shrunk. For a
-                // 1000x600 frame, local point (5, 20) misses, while (1005, 640) counts as over the
-                // frame.
-                Rect bounds = ui.TransformToVisual(ui).TransformBounds(new Rect(10, 45, ui.RenderSize.Width, ui.RenderSize.Height));
+                // The rectangle starts at the element's origin and keeps the full RenderSize, so
+                // the hit area matches the element's own bounds.
+                Rect bounds = ui.TransformToVisual(ui).TransformBounds(new Rect(0, 0, ui.RenderSize.Width, ui.RenderSize.Height));
                 if (bounds.Contains(position))
                 {
                     return true;
