@@ -6,6 +6,7 @@ namespace LorviZa.Utilities
     using System.Linq;
     using System.Net.Http;
     using System.Net.Http.Headers;
+    using System.Runtime.ExceptionServices;
     using System.Text.RegularExpressions;
     using System.Threading;
     using System.Threading.Tasks;
@@ -101,6 +102,12 @@ namespace LorviZa.Utilities
                 if (ex is OperationCanceledException)
                 {
                     throw;
+                }
+
+                var canceled = (ex as AggregateException)?.Flatten().InnerExceptions.OfType<OperationCanceledException>().FirstOrDefault();
+                if (canceled != null)
+                {
+                    ExceptionDispatchInfo.Capture(canceled).Throw();
                 }
 
                 throw new InvalidOperationException($"Failed to download and decompress file '{projectName}'", ex);
