@@ -107,7 +107,8 @@ namespace LorviZa.Utilities
                                                                          // Only devices from currentIndex onward get the
                                                                          // end-send flag. Devices the runner has already
                                                                          // counted are left alone.
-                                                                         for (var i = currentIndex; i < fmpItemLists.Count; i++)
+                                                                         var abortIndex = currentIndex;
+                                                                         for (var i = abortIndex; i < fmpItemLists.Count; i++)
                                                                          {
                                                                              var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                                                                                  fmpItemLists[i].FmpObj.ObjId) as FmpController;
@@ -130,7 +131,7 @@ namespace LorviZa.Utilities
                                                                          // Once the runner is done, the flag goes back to 0
                                                                          // so that the next send to these devices is not
                                                                          // stopped at once.
-                                                                         for (var i = currentIndex; i < fmpItemLists.Count; i++)
+                                                                         for (var i = abortIndex; i < fmpItemLists.Count; i++)
                                                                          {
                                                                              var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                                                                                  fmpItemLists[i].FmpObj.ObjId) as FmpController;
@@ -185,8 +186,8 @@ namespace LorviZa.Utilities
             var strCmsPath = Path.Combine(temp, "CmsFolder");
             var strWorkPath = Path.Combine(temp, "WorkFolder");
             var isComplete = true;
-            // Deletion is retried until both folders are gone. Any exception keeps the loop
-            // running.
+            // Deletion is attempted for both folders. An exception is logged and ends the
+            // loop.
             while (isComplete)
             {
                 try
@@ -205,7 +206,8 @@ namespace LorviZa.Utilities
                 }
                 catch (Exception e)
                 {
-                    isComplete = true;
+                    LogUtils.Error(e);
+                    isComplete = false;
                 }
             }
 
@@ -340,7 +342,8 @@ namespace LorviZa.Utilities
                     isAbort = true;
                     // Devices at or after currentIndex get the end-send flag. The wait below holds
                     // until the runner sets isAllTaskComplete, and then the flags are reset to 0.
-                    for (var i = currentIndex; i < fmpItemLists.Count; i++)
+                    var abortIndex = currentIndex;
+                    for (var i = abortIndex; i < fmpItemLists.Count; i++)
                     {
                         var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmpItemLists[i].FmpObj.ObjId) as FmpController;
@@ -357,7 +360,7 @@ namespace LorviZa.Utilities
                         Task.Delay(100);
                     }
 
-                    for (var i = currentIndex; i < fmpItemLists.Count; i++)
+                    for (var i = abortIndex; i < fmpItemLists.Count; i++)
                     {
                         var fmpController = ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController,
                             fmpItemLists[i].FmpObj.ObjId) as FmpController;
@@ -417,7 +420,8 @@ namespace LorviZa.Utilities
                             }
                             catch (Exception e)
                             {
-                                isComplete = true;
+                                LogUtils.Error(e);
+                                isComplete = false;
                             }
                         }
 
@@ -638,7 +642,8 @@ namespace LorviZa.Utilities
                 }
                 catch (Exception e)
                 {
-                    isComplete = true;
+                    LogUtils.Error(e);
+                    isComplete = false;
                 }
             }
 
@@ -832,7 +837,8 @@ namespace LorviZa.Utilities
                             }
                             catch (Exception e)
                             {
-                                isComplete = true;
+                                LogUtils.Error(e);
+                                isComplete = false;
                             }
                         }
 
