@@ -46,7 +46,7 @@ namespace LorviZa.Utilities
             if (zs < 1)
                 return (number2 - zs) / 10;
             else
-                return Math.Round(((number2 - zs) / 10), 0);
+                return Math.Round(((number2 - zs) / 10), 0, MidpointRounding.AwayFromZero);
         }
         public static Point ToHalfRound(this Point point)
         {
