@@ -615,6 +615,7 @@ namespace LorviZa.Utilities
                     VisualRotatedRectangleContour visualContour = _selectedContour as VisualRotatedRectangleContour;
                     if (visualContour != null)
                     {
+                        selectShape = visualContour;
                         #region MyRegion
                         // Clamps the region's first corner on release: X is held to -4000..190000
                         // and Y to -1000..190000. For example, a corner at (-5000, 200000) becomes
