@@ -562,9 +562,11 @@ namespace LorviZa.Utilities
 
             if (contour != null)
             {
-                // Assumes the selected shape is a VisualRotatedRectangleContourSim. A shape of
-                // another type throws InvalidCastException here.
-                var sp = (VisualRotatedRectangleContourSim)_selectedContour;
+                // The dragged shape is clamped, or with none the shape under the cursor. Assumes
+                // it is a VisualRotatedRectangleContourSim; a shape of another type throws
+                // InvalidCastException here.
+                contour = _selectedContour ?? contour;
+                var sp = (VisualRotatedRectangleContourSim)contour;
                 // Point1 is clamped to X in [-4000, 190000] and Y in [-1000, 190000]. Example:
                 // Point1 (-4500, 200) gives x1 -4000, y1 200, and Point1 (500, 200000) gives x1
                 // 500, y1 190000.
