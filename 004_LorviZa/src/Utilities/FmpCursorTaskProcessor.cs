@@ -52,18 +52,22 @@ public static class FmpCursorTaskProcessor {
                         }
 
                         List<OutputCursorInfo> validInfo = new List<OutputCursorInfo>();
+                        List<OutputCursorInfo> previousList = latestCursorInfoList;
 
-                        // With no earlier list, or after ClearAllCursor emptied it, every entry is
+                        // With no earlier list, or after ClearAllCursor dropped it, every entry is
                         // sent.
-                        if (latestCursorInfoList == null || latestCursorInfoList.Count == 0) {
+                        if (previousList == null || previousList.Count == 0) {
                             validInfo = tempOutputCursorInfoList;
                         }
                         else {
-                            // Entries are matched by index, so this expects the new list to be no
-                            // longer than the last one and in the same output order. A longer new
-                            // list runs past the end of the old one and throws.
+                            // Entries are matched by index, so this expects the new list to be in
+                            // the same output order. Entries past the end of the old list are sent.
                             for (int i = 0; i < tempOutputCursorInfoList.Count; i++) {
-                                OutputCursorInfo latestCursorInfo = latestCursorInfoList[i];
+                                if (i >= previousList.Count) {
+                                    validInfo.Add(tempOutputCursorInfoList[i]);
+                                    continue;
+                                }
+                                OutputCursorInfo latestCursorInfo = previousList[i];
                                 OutputCursorInfo tempCursorInfo = tempOutputCursorInfoList[i];
                                 // A change in cursor count is enough to resend, with no
                                 // field-by-field compare.
@@ -148,12 +152,12 @@ public static class FmpCursorTaskProcessor {
     }
 
     /// <summary>
-    /// Emptying the remembered list makes the next pass send every entry in full. This is how a
+    /// Dropping the remembered list makes the next pass send every entry in full. This is how a
     /// full redraw is forced.
     /// </summary>
     public static void ClearAllCursor() {
         if (latestCursorInfoList != null) {
-            latestCursorInfoList.Clear();
+            latestCursorInfoList = null;
         }
     }
 
