@@ -384,9 +384,9 @@ class FmpHelper {
                     loVersion %= 900;
                 }
 
-                // The second part is scaled by one tenth, so "3.21" gives 3 + 2.1 = 5.1. This
+                // The second part is read as the decimal fraction, so "3.21" gives 3.21. This
                 // value is compared against HAP_FIRMWARE_VERSION.
-                double curVersion = loVersion + (hiVersion / 10.0);
+                double curVersion = loVersion + (hiVersion / Math.Pow(10, parts[1].Trim().Length));
                 if (curVersion >= double.Parse(HAP_FIRMWARE_VERSION)) {
                     isHapEnable = true;
                 }
