@@ -170,7 +170,7 @@ namespace LorviZa.Utilities
                     IsCms = cur.vss_is_cms,
                     IsOs = cur.vss_is_os,
                     IsExistsInS3 = true,
-                    IsOnlyInS3 = inLocalList,
+                    IsOnlyInS3 = !inLocalList,
                     IsSelected = false,
                     VssProjectId = cur.project_id
                 };
