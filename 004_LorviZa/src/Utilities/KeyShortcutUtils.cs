@@ -678,12 +678,13 @@ namespace LorviZa.Utilities
         for (int i = 0; i < requireMods.Length; i++)
         {
           // Nếu config yêu cầu modifier nhưng người dùng không giữ → không match
-          if (requireMods[i] == true && pressedMods[i] == false)
+          if (requireMods[i] != pressedMods[i])
             isModMatch = false;
         }
       }
       else
-        isModMatch = true;
+        isModMatch = ((GetAsyncKeyState(0xA2) | GetAsyncKeyState(0xA3) | GetAsyncKeyState(0xA0) | GetAsyncKeyState(0xA1)
+          | GetAsyncKeyState(0xA4) | GetAsyncKeyState(0xA5) | GetAsyncKeyState(0x5B) | GetAsyncKeyState(0x5C)) & 0x8000) == 0;
 
       // Nếu modifier khớp, kiểm tra key chính (nếu có)
       return isModMatch && isKeyMatch;
@@ -867,9 +868,8 @@ namespace LorviZa.Utilities
     /// </summary>
     public static bool IsModifierKey(Key key)
     {
-      // The check compares the result of KeyToVirtualKey, so it can only be true for keys that the
-      // switch above maps.
-      int vk = KeyToVirtualKey(key);
+      // The check compares the Windows virtual key code that WPF reports for the key.
+      int vk = KeyInterop.VirtualKeyFromKey(key);
       return
               vk == 0xA2 || vk == 0xA3 || // LCtrl, RCtrl
               vk == 0xA0 || vk == 0xA1 || // LShift, RShift
