@@ -290,9 +290,9 @@ namespace LorviZa.Utilities
                 }
                 catch (InvalidOperationException e)
                 {
-                    // After the error is shown, callback is not invoked, so the waiting loop in
-                    // LoadProjectorLensTransmittance never sees the end if the user picks
-                    // Continue.
+                    // After the error is shown, callback moves on to the next index, so the
+                    // waiting loop in LoadProjectorLensTransmittance still sees the end if the
+                    // user picks Continue.
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         // 想定内エラー
@@ -306,6 +306,7 @@ namespace LorviZa.Utilities
                         }
                     }));
                     LogUtils.Error(e);
+                    callback?.Invoke(index + 1);
                 }
             }
             else
