@@ -405,9 +405,9 @@ internal class MediaFileHelper
             item.mediaContent = mc;
             // IsLosed marks the item as having no file on disk.
             item.IsLosed = true;
-            // From here ContentId is the caller's id, and the cached thumbnail below is looked up
-            // under that id.
-            item.ContentId = id;
+            // From here ContentId is the caller's id when one was given, and the cached thumbnail
+            // below is looked up under that id.
+            item.ContentId = string.IsNullOrWhiteSpace(id) ? item.ContentId : id;
             string imagePath = Path.Combine(ProjectManager.GetInstance().GetThumbnailPath(),
                 item.ContentId + ".png");
             if (File.Exists(imagePath))
@@ -483,8 +483,8 @@ internal class MediaFileHelper
                         // when the using block ends. Freeze lets the image be used from other
                         // threads.
                         target.CacheOption = BitmapCacheOption.OnLoad;
-                        target.DecodePixelHeight = FF_PROFILE_H264_HIGH;
-                        target.DecodePixelWidth = FF_PROFILE_H264_HIGH;
+                        target.DecodePixelHeight = thumbHeight;
+                        target.DecodePixelWidth = thumbWidth;
                         target.EndInit();
                         target.Freeze();
                     }
@@ -534,8 +534,8 @@ internal class MediaFileHelper
             bitmapImage.StreamSource = stream;
             // OnLoad is required because the stream is disposed right after EndInit.
             bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
-            bitmapImage.DecodePixelWidth = FF_PROFILE_H264_HIGH;
-            bitmapImage.DecodePixelHeight = FF_PROFILE_H264_HIGH;
+            bitmapImage.DecodePixelWidth = width;
+            bitmapImage.DecodePixelHeight = height;
             bitmapImage.EndInit();
         }
 
@@ -970,8 +970,8 @@ internal class MediaFileHelper
                                     }
 
                                     int size = Convert.ToInt32(
-                                        Convert.ToString(jpgFileBytes[i + 2], 16).ToUpper() +
-                                        Convert.ToString(jpgFileBytes[i + 3], 16).ToUpper(), 16);
+                                        Convert.ToString(jpgFileBytes[i + 2], 16).PadLeft(2, '0').ToUpper() +
+                                        Convert.ToString(jpgFileBytes[i + 3], 16).PadLeft(2, '0').ToUpper(), 16);
                                     i = i + 1 + size;
                                 }
                             }
