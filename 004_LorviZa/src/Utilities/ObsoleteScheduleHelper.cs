@@ -721,6 +721,7 @@ namespace LorviZa.Utilities
                     }
                 }
             }
+            CmsDataManager.Default.ImportScheduleContentsList.Add(scheduleobject);
         }
 
         /// <summary>
@@ -778,6 +779,7 @@ namespace LorviZa.Utilities
                 AnalysePlaylist(childDirectory[i]);
                 //解析时间表
                 AnalyseTimetable(childDirectory[i]);
+                AnalyseSchedule(childDirectory[i]);
             }
         }
 
@@ -983,10 +985,13 @@ namespace LorviZa.Utilities
                                 mediaFileOverview.Name = newFileName;
                                 mediaFileOverview.ContentsPath = newMediaPath;
                             }
-                            // Runs even when the move was skipped, so items shared with an already
-                            // renamed media pick up its new path.
-                            playItem.ContentsName = newFileName + extName;
-                            playItem.SourcePath = newMediaPath;
+                            // Runs for media in the import list even when the move was skipped, so
+                            // items shared with an already renamed media pick up its new path.
+                            if (mediaFileOverview != null)
+                            {
+                                playItem.ContentsName = newFileName + extName;
+                                playItem.SourcePath = newMediaPath;
+                            }
                         }
                     }
                 }
