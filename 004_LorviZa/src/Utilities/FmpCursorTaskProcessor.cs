@@ -20,6 +20,7 @@ public static class FmpCursorTaskProcessor {
 
     private static Task _processingTask;
     private static bool _stopFlag = false;
+    private static CancellationTokenSource _stopSource = null;
     private static Stopwatch sw = new Stopwatch();
     private static TimeSpan ts;
     private static List<OutputCursorInfo> latestCursorInfoList = null;
@@ -38,10 +39,12 @@ public static class FmpCursorTaskProcessor {
 
     private static void StartProcessing() {
         if (_processingTask == null) {
+            var stopSource = new CancellationTokenSource();
+            _stopSource = stopSource;
             _processingTask = Task.Run(async () => {
                 _stopFlag = false;
 
-                while (!_stopFlag) {
+                while (!stopSource.IsCancellationRequested) {
                     // Only the newest list is sent; older lists waiting in the queue are dropped,
                     // because each list holds the full state for all outputs.
                     if (_taskQueue.Count > 0) {
@@ -131,7 +134,7 @@ public static class FmpCursorTaskProcessor {
 
                     controller.SetDispCursorCameraLink(outputCursorInfo.outputIndex, outputCursorInfo.valueSet, outputCursorInfo.cursors, outputCursorInfo.num);
                 }
-                catch (InvalidOperationException ex) {
+                catch (Exception ex) {
                     LogUtils.Error(ex, null);
                 }
             }
@@ -144,7 +147,7 @@ public static class FmpCursorTaskProcessor {
 
                     projectorController.SetDispCursorCameraLink(outputCursorInfo.valueSet, outputCursorInfo.cursors, outputCursorInfo.num);
                 }
-                catch (InvalidOperationException ex) {
+                catch (Exception ex) {
                     LogUtils.Error(ex, null);
                 }
             }
@@ -162,12 +165,12 @@ public static class FmpCursorTaskProcessor {
     }
 
     /// <summary>
-    /// Clearing the task reference lets the next EnqueueData start a new loop. The old loop ends on
-    /// its next check of the flag, but the new loop sets the flag back to false, so an old loop
-    /// that has not yet seen the flag may keep running.
+    /// Clearing the task reference lets the next EnqueueData start a new loop. Each loop checks its
+    /// own stop request, so the old loop ends on its next check even after a new loop has started.
     /// </summary>
     public static void StopProcessing() {
         _stopFlag = true;
+        _stopSource?.Cancel();
         _processingTask = null;
     }
 }

@@ -29,6 +29,10 @@ namespace LorviZa.Utilities
         /// スレットセーフのフラグ
         /// </summary>
         private static bool _stopFlag = false;
+        /// <summary>
+        /// 現在のワーカーの停止要求
+        /// </summary>
+        private static CancellationTokenSource? _stopSource = null;
 
         private static Stopwatch sw = new Stopwatch();
         private static TimeSpan ts;
@@ -57,13 +61,15 @@ namespace LorviZa.Utilities
         {
             if (_processingTask is null)
             {
+                var stopSource = new CancellationTokenSource();
+                _stopSource = stopSource;
                 _processingTask = Task.Run(async () =>
                 {
                     List<OutputCursorInfo>? lastOutputCursorInfoList = null;
 
                     _stopFlag = false;
 
-                    while (!_stopFlag)
+                    while (!stopSource.IsCancellationRequested)
                     {
                         if (_taskQueue.Count > 0)
                         {
@@ -180,12 +186,20 @@ namespace LorviZa.Utilities
 
             // This blocks the worker until every projector call finishes, so sends for the next
             // snapshot never overlap this one.
-            Task.WaitAll(taskList.ToArray());
+            try
+            {
+                Task.WaitAll(taskList.ToArray());
+            }
+            catch (AggregateException ex)
+            {
+                Debug.WriteLine(ex);
+            }
         }
 
         public static void StopProcessing()
         {
             _stopFlag = true;
+            _stopSource?.Cancel();
             // Clearing the reference lets the next enqueue start a fresh worker, even if the old
             // loop has not yet seen the flag.
             _processingTask = null;
