@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -14,8 +15,7 @@ namespace LorviZa.Utilities
         /// </summary>
         private static readonly ConcurrentQueue<TaskData> _taskQueue = new ConcurrentQueue<TaskData>();
         /// <summary>
-        /// This is the StepId of the last shape processed. Queued shapes with that same StepId are
-        /// dropped as superseded.
+        /// This is the StepId of the last shape processed.
         /// </summary>
         public static string tqId = "";
         /// <summary>
@@ -64,7 +64,7 @@ namespace LorviZa.Utilities
                     while (!_taskQueue.IsEmpty)
                     {
                         // Only the newest item is processed unconditionally. Older items are still
-                        // run if their StepId differs from the last one processed, so updates for
+                        // run unless a newer item for the same StepId is queued, so updates for
                         // other grids are not lost.
                         while (_taskQueue.Count > 1)
                         {
@@ -76,7 +76,7 @@ namespace LorviZa.Utilities
 
                             if (discardTaskData is not null)
                             {
-                                if (!discardTaskData.VisualShape.StepId.Equals(tqId)) {
+                                if (!_taskQueue.Any(t => string.Equals(t.VisualShape.StepId, discardTaskData.VisualShape.StepId))) {
                                     await ProcessTaskAsync(discardTaskData);
                                 }
                             }

@@ -5,6 +5,7 @@ using LorviZa.Controller;
 using LorviZa.Model;
 using LorviZa.Utilities;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Windows;
 using System.Threading.Tasks;
 
@@ -50,19 +51,18 @@ namespace LorviZa.Utilities
                         while (_taskQueue.Count > 1)
                         { 
                             // While more than one edit is waiting, older edits are drained first;
-                            // an edit whose StepId equals the StepId of the last edit taken in the
-                            // final position is dropped instead of processed.
+                            // an edit is dropped only when a newer edit for the same StepId is
+                            // still queued.
                             _taskQueue.TryDequeue(out TaskData pp);
                             if (pp != null)
                             {
-                                if (!pp.VisualShape.StepId.Equals(tqId))
+                                if (!_taskQueue.Any(t => string.Equals(t.VisualShape.StepId, pp.VisualShape.StepId)))
                                 {
                                     await ProcessTaskAsync(pp);
                                 }
                             }
                         }
-                        // The last queued edit is always processed, and its StepId becomes tqId,
-                        // the value the draining loop above compares against.
+                        // The last queued edit is always processed, and its StepId becomes tqId.
                         if (_taskQueue.TryDequeue(out TaskData taskData))
                         { 
                             tqId = taskData.VisualShape.StepId;
