@@ -211,10 +211,8 @@ namespace LorviZa.Utilities
                 if (rectLayout == null)
                     throw new InvalidOperationException("RectLayoutLandScape.cs OnLayoutNameChanged rectLayout is null");
 
-                // The new value is not checked for null, so clearing LayoutName to null throws a
-                // NullReferenceException. That exception is not an InvalidOperationException, so
-                // the catch below does not handle it.
-                rectLayout.txtLayoutName.Text = e.NewValue.ToString();
+                // Clearing LayoutName to null shows an empty name.
+                rectLayout.txtLayoutName.Text = e.NewValue?.ToString() ?? string.Empty;
             }
             catch (InvalidOperationException ex)
             {
@@ -533,16 +531,15 @@ namespace LorviZa.Utilities
                             {
                                 List<ContentsOutlineObject> listAreaItem = MasterDataManager.Default.ContentAreaList(false);
                                 currentAreaItem = listAreaItem.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(_viewModel.PjLayoutId)));
-                                // currentAreaItem is dereferenced inside the predicate. If no
-                                // content area owns this PjLayoutId, FindAll throws as soon as it
-                                // meets an object with a non-empty ParentId.
-                                AreaBaseItemList = MasterDataManager.Default.AllObjectList(false).FindAll(x => (String.IsNullOrEmpty(x.ParentId) || currentAreaItem.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Graphics);
+                                // If no content area owns this PjLayoutId, only objects without a
+                                // ParentId are kept.
+                                AreaBaseItemList = MasterDataManager.Default.AllObjectList(false).FindAll(x => (String.IsNullOrEmpty(x.ParentId) || (currentAreaItem != null && currentAreaItem.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId)))) && x.ObjType == ObjectTypes.Graphics);
                             }
                             else if (IsSimProjector)
                             {
                                 List<ContentsOutlineSimObject> listAreaItem = MasterDataManager.Default.ContentAreaSimList(true);
                                 currentSimAreaItem = listAreaItem.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(_viewModel.PjLayoutId)));
-                                AreaBaseItemList = MasterDataManager.Default.AllObjectList(true).FindAll(x => (String.IsNullOrEmpty(x.ParentId) || currentSimAreaItem.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Graphics);
+                                AreaBaseItemList = MasterDataManager.Default.AllObjectList(true).FindAll(x => (String.IsNullOrEmpty(x.ParentId) || (currentSimAreaItem != null && currentSimAreaItem.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId)))) && x.ObjType == ObjectTypes.Graphics);
                             }
                             // Ordering by ObjNumId makes the reference device the lowest-numbered
                             // graphics object already assigned to one of this area's layouts, so

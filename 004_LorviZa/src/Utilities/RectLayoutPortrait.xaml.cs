@@ -260,9 +260,8 @@ namespace LorviZa.Utilities
             {
                 if (rectLayout == null) throw new InvalidOperationException("RectLayoutPortrait.xaml.cs OnLayoutNameChanged rectLayout is null");
 
-                // A null LayoutName throws NullReferenceException here, which the
-                // InvalidOperationException handler does not catch.
-                rectLayout.txtLayoutName.Text = e.NewValue.ToString();
+                // Clearing LayoutName to null shows an empty name.
+                rectLayout.txtLayoutName.Text = e.NewValue?.ToString() ?? string.Empty;
             }
 
             catch (InvalidOperationException ex)

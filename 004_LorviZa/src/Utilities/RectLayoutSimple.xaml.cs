@@ -197,9 +197,8 @@ namespace LorviZa.Utilities
             {
                 if (rectShapeSimple == null)
                     throw new InvalidOperationException("RectLayoutSimple.xaml.cs OnLayoutNameChanged rectLayout is null");
-                // A null name would throw NullReferenceException here, and that is not caught by
-                // this handler.
-                rectShapeSimple.txtLayoutName.Text = e.NewValue.ToString();
+                // Clearing LayoutName to null shows an empty name.
+                rectShapeSimple.txtLayoutName.Text = e.NewValue?.ToString() ?? string.Empty;
             }
             catch (InvalidOperationException ex)
             {
@@ -549,13 +548,13 @@ namespace LorviZa.Utilities
                                     // parent is one of this content area's layouts. The list is
                                     // then sorted by ObjNumId, so the lowest-numbered projector
                                     // already registered to a layout becomes the reference one.
-                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(false).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Projector);
+                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(false).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || (contentsOutlineObject != null && contentsOutlineObject.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId)))) && x.ObjType == ObjectTypes.Projector);
                                 }
                                 else if (IsSimProjector)
                                 {
                                     List<ContentsOutlineSimObject> contentsOutlineSimList = IIAController.Controller.MasterDataManager.Default.ContentAreaSimList(true);
                                     contentsOutlineSimObject = contentsOutlineSimList.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(_viewModel.PjLayoutId)));
-                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || contentsOutlineSimObject!.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))) && x.ObjType == ObjectTypes.Projector);
+                                    allObject = IIAController.Controller.MasterDataManager.Default.AllObjectList(true).FindAll(x => (string.IsNullOrEmpty(x.ParentId) || (contentsOutlineSimObject != null && contentsOutlineSimObject.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId)))) && x.ObjType == ObjectTypes.Projector);
 
                                 }
                                 allObject = allObject.OrderBy(x => x.ObjNumId).ToList();

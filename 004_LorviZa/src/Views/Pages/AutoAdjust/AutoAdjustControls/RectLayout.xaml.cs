@@ -326,8 +326,8 @@ namespace LorviZa.Views.Pages.AutoAdjust.AutoAdjustControls
         private static void OnLayoutNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RectLayout control = d as RectLayout;
-            // This assumes the control is a RectLayout and that the new value is not null.
-            control.txtLayoutName.Text = e.NewValue.ToString();
+            // This assumes the control is a RectLayout; a null name shows as empty.
+            control.txtLayoutName.Text = e.NewValue?.ToString() ?? string.Empty;
         }
 
         /// <summary>
