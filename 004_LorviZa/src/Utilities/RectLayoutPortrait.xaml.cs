@@ -611,11 +611,10 @@ namespace LorviZa.Utilities
                     var tmpContentAreas = MasterDataManager.Default.ContentAreaList(false);
                     contentsOutlineObject = tmpContentAreas.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(this._viewModel.PjLayoutId)));
                     // Candidate devices are Display objects that either have no parent or whose
-                    // parent is one of the layouts in the content area that owns this layout. The
-                    // lambda reads contentsOutlineObject directly, so it relies on FirstOrDefault
-                    // having found an owning area.
+                    // parent is one of the layouts in the content area that owns this layout. When
+                    // no owning area was found, only displays without a parent are candidates.
                     devices = MasterDataManager.Default.AllObjectList(false).FindAll(x =>
-                        (string.IsNullOrEmpty(x.ParentId) || contentsOutlineObject.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId)))
+                        (string.IsNullOrEmpty(x.ParentId) || (contentsOutlineObject != null && contentsOutlineObject.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))))
                         && x.ObjType == ObjectTypes.Display);
                 }
                 else if (IsSimProjector)
@@ -623,7 +622,7 @@ namespace LorviZa.Utilities
                     var tmpSimAreas = MasterDataManager.Default.ContentAreaSimList(true);
                     contentsOutlineSimObject = tmpSimAreas.FirstOrDefault(x => x.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(this._viewModel.PjLayoutId)));
                     devices = MasterDataManager.Default.AllObjectList(true).FindAll(x =>
-                        (string.IsNullOrEmpty(x.ParentId) || contentsOutlineSimObject.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId)))
+                        (string.IsNullOrEmpty(x.ParentId) || (contentsOutlineSimObject != null && contentsOutlineSimObject.PjLayoutInfo.PjLayoutList.Any(j => j.ObjId.Equals(x.ParentId))))
                         && x.ObjType == ObjectTypes.Display);
                 }
 
