@@ -193,14 +193,26 @@ namespace LorviZa.Utilities
                 // runs.
                 string tempTargetPath = Path.Combine(directory, Guid.NewGuid().ToString() + ".tmp");
                 MergeFile(fileList, tempTargetPath);
-                if (File.Exists(tempTargetPath))
+                if (worker.CancellationPending)
                 {
-                    UnzipFile(tempTargetPath, extractPath);
                     File.Delete(tempTargetPath);
+                    e.Cancel = true;
+                }
+                else if (File.Exists(tempTargetPath))
+                {
+                    try
+                    {
+                        UnzipFile(tempTargetPath, extractPath);
+                    }
+                    finally
+                    {
+                        File.Delete(tempTargetPath);
+                    }
+                    e.Cancel = worker.CancellationPending;
                 }
                 else
                 { 
-                    ProgressChanged?.Invoke(202);
+                    throw new Exception("merged file was not created.");
                 }
             }
         }
@@ -217,7 +229,7 @@ namespace LorviZa.Utilities
                 reader = TarReader.Open(stream);
                 // Blocks are scanned by hand so that all-zero padding blocks inside concatenated
                 // archives are stepped over instead of ending the read.
-                while (stream.Position < stream.Length)
+                while (stream.Position < stream.Length && !worker.CancellationPending)
                 {
                     byte[] sizeNameBuffer = new byte[100];
                     stream.Read(sizeNameBuffer, 0, sizeNameBuffer.Length);
@@ -278,7 +290,7 @@ namespace LorviZa.Utilities
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {
@@ -315,7 +327,7 @@ namespace LorviZa.Utilities
 
         /// <summary>
         /// Appends the parts in list order. Missing parts are skipped silently, and any I/O error
-        /// is swallowed and can leave a partial file behind.
+        /// is swallowed and the partial file is deleted.
         /// </summary>
         public static void MergeFile(List<FileInfo> fileInfos, string destinationFile)
         {
@@ -331,7 +343,7 @@ namespace LorviZa.Utilities
                             {
                                 byte[] buffer = new byte[512 * 1024];
                                 int length;
-                                while ((length = reader.Read(buffer, 0, buffer.Length)) > 0)
+                                while (!worker.CancellationPending && (length = reader.Read(buffer, 0, buffer.Length)) > 0)
                                 {
                                     writer.Write(buffer, 0, length);
                                     // Reports the merge phase as 0–50%.
@@ -344,6 +356,7 @@ namespace LorviZa.Utilities
             }
             catch (Exception)
             {
+                File.Delete(destinationFile);
             }
         }
     }
