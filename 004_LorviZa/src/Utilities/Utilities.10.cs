@@ -308,17 +308,17 @@ namespace LorviZa.Utilities
         public static void initPjF(out (string, string, string, string)[] f)
         {
             // 定义f
-            f = new (string, string, string, string)[54 * 96]; // 创建一个足够大的数组
+            f = new (string, string, string, string)[75 * 120]; // 创建一个足够大的数组
                                                                // 生成f的值
-            int outerLoopCount = 55;
-            int innerLoopCount = 97;
+            int outerLoopCount = 76;
+            int innerLoopCount = 121;
             int k = 0;
             for (int i = outerLoopCount - 2; i >= 0; i--)
             {
                 for (int j = 0; j < innerLoopCount - 1; j++)
                 {
-                    // Same corner formula as initF, with the row length fixed at 97 and the row
-                    // pairs at 54.
+                    // Same corner formula as initF, with the row length fixed at 121 and the row
+                    // pairs at 75.
                     int a = 1 + (i + 1) * innerLoopCount + j;
                     int b = 1 + i * innerLoopCount + j;
                     f[k] = ($"{a}/{a}", $"{a + 1}/{a + 1}", $"{b + 1}/{b + 1}", $"{b}/{b}");
