@@ -91,7 +91,7 @@ namespace LorviZa.Utilities
                         // Textures are looked up in a sibling Image folder. This applies only when
                         // the model path contains \Model\; otherwise the model folder itself is
                         // used.
-                        string? pngFolder = baseFileFilePath.DirectoryName?.Replace(@"\Model\", @"\Image\");
+                        string? pngFolder = baseFileFilePath.DirectoryName == null ? null : (baseFileFilePath.DirectoryName + @"\").Replace(@"\Model\", @"\Image\")[..^1];
                         string pngPath = pngFolder + @"\" + pngName;
                         var pngBitmapPath = new FileInfo(pngPath);
                         if (pngBitmapPath.Exists && pngFolder != null && IsWithinFolder(pngFolder, pngPath))
