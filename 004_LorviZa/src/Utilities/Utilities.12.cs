@@ -471,10 +471,12 @@ namespace LorviZa.Utilities
                 Thread.Sleep(100);
                 // Set back the original value.
                 pjController.EdgeBlendingController.SendProjectorEBBLAreaCmd(isBlackLevelAreaLinked ? 1 : 0, null);
-                // Second read, now in the original mode. Every assignment below writes into the
+                // Second read, now in the original mode. Every location assignment below writes into the
                 // field set that the first pass left untouched, so together the two passes fill
                 // both the linked and the UnLink fields.
                 ebDataTag = pjController.EdgeBlendingController.GetProjectorRmiaGeoEBBLMaunalInfoCmd();
+                // The area setting is taken from this read, which reflects the original area.
+                _ebAdjustData.EbSetting.BlackLevelArea = ebDataTag.EBSettingTag.BlackLevelArea;
                 #region LEFT-LEFT
                 if (_ebAdjustData.EbLocationL != null)
                 {
