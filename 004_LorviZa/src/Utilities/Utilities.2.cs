@@ -391,16 +391,21 @@ namespace LorviZa.Utilities
                     fmp.FmpInfo.Password = IIACommonUtility.CryptTextAES(fmp.FmpInfo.Password);
                 }
             }
-            saveData.ObjectToJson(fIContent.FullName);
-
-            foreach (var groupVal in saveData.GroupList)
+            try
             {
-                foreach (var fmp in groupVal.FmpList)
+                saveData.ObjectToJson(fIContent.FullName);
+            }
+            finally
+            {
+                foreach (var groupVal in saveData.GroupList)
                 {
-                    // Restores the plain-text passwords on the same objects, so the in-memory
-                    // groups hold the values they had before the save. This step is skipped if
-                    // writing the file throws, leaving those passwords in their encrypted form.
-                    fmp.FmpInfo.Password = IIACommonUtility.DeCryptTextAES(fmp.FmpInfo.Password);
+                    foreach (var fmp in groupVal.FmpList)
+                    {
+                        // Restores the plain-text passwords on the same objects, so the in-memory
+                        // groups hold the values they had before the save. This step also runs if
+                        // writing the file throws.
+                        fmp.FmpInfo.Password = IIACommonUtility.DeCryptTextAES(fmp.FmpInfo.Password);
+                    }
                 }
             }
             if (CmsDataManager.Default.ContentsList.Count > 0)
