@@ -111,30 +111,35 @@ namespace LorviZa.Utilities
 
             // A new project skips the directory copy and the JSON write. Passwords are still
             // encrypted and then decrypted, so the objects end up as they started.
-            if (isNewProject == false)
+            try
             {
-                // Copies the OnSite folder of the current save location into the target project
-                // before the per-output files below are refreshed.
-                SaveDeviceDirectory(ProjectManager.GetInstance().SaveFolder + "\\OnSite", projectFolder + "\\OnSite", true);
-                saveDataOnsite.ObjectToJson(fileInfo.FullName);
+                if (isNewProject == false)
+                {
+                    // Copies the OnSite folder of the current save location into the target project
+                    // before the per-output files below are refreshed.
+                    SaveDeviceDirectory(ProjectManager.GetInstance().SaveFolder + "\\OnSite", projectFolder + "\\OnSite", true);
+                    saveDataOnsite.ObjectToJson(fileInfo.FullName);
+                }
             }
-
-            // Restores plain-text passwords on the shared objects. Any code that runs before this
-            // loop sees encrypted values.
-            foreach (FmpObject fmpObj in saveDataOnsite.FmpObjects)
+            finally
             {
-                fmpObj.FmpInfo.Password = IIACommonUtility.DeCryptTextAES(fmpObj.FmpInfo.Password);
-            }
+                // Restores plain-text passwords on the shared objects. Any code that runs before this
+                // loop sees encrypted values.
+                foreach (FmpObject fmpObj in saveDataOnsite.FmpObjects)
+                {
+                    fmpObj.FmpInfo.Password = IIACommonUtility.DeCryptTextAES(fmpObj.FmpInfo.Password);
+                }
 
-            foreach (FmpOutput fmpOutput in saveDataOnsite.FmpOutputs)
-            {
-                fmpOutput.FmpInfo.Password = IIACommonUtility.DeCryptTextAES(fmpOutput.FmpInfo.Password);
-            }
+                foreach (FmpOutput fmpOutput in saveDataOnsite.FmpOutputs)
+                {
+                    fmpOutput.FmpInfo.Password = IIACommonUtility.DeCryptTextAES(fmpOutput.FmpInfo.Password);
+                }
 
-            foreach (ProjectorObject projector in saveDataOnsite.ProjectorList)
-            {
-                projector.ProjectorInfo.Password = IIACommonUtility.DeCryptTextAES(projector.ProjectorInfo.Password);
-                projector.ProjectorInfo.PasswordPjLink = IIACommonUtility.DeCryptTextAES(projector.ProjectorInfo.PasswordPjLink);
+                foreach (ProjectorObject projector in saveDataOnsite.ProjectorList)
+                {
+                    projector.ProjectorInfo.Password = IIACommonUtility.DeCryptTextAES(projector.ProjectorInfo.Password);
+                    projector.ProjectorInfo.PasswordPjLink = IIACommonUtility.DeCryptTextAES(projector.ProjectorInfo.PasswordPjLink);
+                }
             }
 
             // Save FmpAdjust data
@@ -576,14 +581,14 @@ namespace LorviZa.Utilities
                 }
             }
 
-            // Entries are removed from the end. For example, 10 entries give removeCount 2, which
-            // drops the last two. With 8 or fewer, removeCount is zero or negative and the loop
+            // Entries are removed from the start. For example, 10 entries give removeCount 2, which
+            // drops the first two. With 8 or fewer, removeCount is zero or negative and the loop
             // does not run.
             int removeCount = GlobalRecentlyOpenedService.Instance.RecentlyOpenedFileItems.Count - folderMaxShowCount;
             int countIndex = GlobalRecentlyOpenedService.Instance.RecentlyOpenedFileItems.Count;
             for (int i = 0; i < removeCount; i++)
             {
-                GlobalRecentlyOpenedService.Instance.RecentlyOpenedFileItems.RemoveAt(countIndex - 1);
+                GlobalRecentlyOpenedService.Instance.RecentlyOpenedFileItems.RemoveAt(0);
                 countIndex--;
             }
 
