@@ -159,7 +159,11 @@ public partial class Utilities
                             // Both the parameter file and the two GEO_WARP_VIEW_SIZE values must
                             // be present; otherwise the method returns here without creating the
                             // projector.
-                            if (!File.Exists(filepath)) return;
+                            if (!File.Exists(filepath))
+                            {
+                                callback?.Invoke(index + 1);
+                                return;
+                            }
                             XmlDocument document = new XmlDocument();
                             document.Load(filepath);
 
@@ -168,6 +172,7 @@ public partial class Utilities
 
                             if (GEO_WARP_VIEW_SIZE_HORValue == null || GEO_WARP_VIEW_SIZE_VERValue == null)
                             {
+                                callback?.Invoke(index + 1);
                                 return;
                             }
 
@@ -631,8 +636,8 @@ public partial class Utilities
                     message.CreateObjectWpf(obj, value =>
                     {
                         bool isCreateSuccess = (bool)value;
-                        // The scene is enabled only after a successful creation, and the callback
-                        // runs from that second message's reply.
+                        // The scene is enabled only after a successful creation, and on success the
+                        // callback runs from that second message's reply.
                         if (isCreateSuccess)
                         {
                             var message = CommunicationMsgManager.Default.GetMessage<UpdateObjectMsg>();
@@ -640,6 +645,10 @@ public partial class Utilities
                             {
                                 callback?.Invoke(index + 1);
                             });
+                        }
+                        else
+                        {
+                            callback?.Invoke(index + 1);
                         }
                     });
                     break;
