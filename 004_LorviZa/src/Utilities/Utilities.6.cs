@@ -684,6 +684,7 @@ namespace LorviZa.Utilities
             // are.
             fmpAdjustInfo.WarpHistoryList[0] = new AdjustHistory();
             fmpAdjustInfo.WarpHistoryList[0].AdjustDataList.Add(adjust);
+            setfmpOutput.FmpAdjustInfoList.Add(fmpAdjustInfo);
 
             IntPtr _hManager = IntPtr.Zero;
             IIAGridCalcNative _gridManager = new IIAGridCalcNative();
