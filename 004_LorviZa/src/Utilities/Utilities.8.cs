@@ -40,9 +40,9 @@ namespace LorviZa.Utilities
                 var info = new FileInfo(filePath);
                 // The project name is escaped, so characters such as '.' or '(' in it match
                 // literally. Files with another stem or a different extension are ignored.
-                if (Regex.IsMatch(info.Name, @"^" + Regex.Escape(projectName) + @"(\.vssos|\.vsssim|\.vsscms)$"))
+                if (Regex.IsMatch(info.Name, @"^" + Regex.Escape(projectName) + @"(\.vssos|\.vsssim|\.vsscms)$", RegexOptions.IgnoreCase))
                 {
-                    switch (info.Extension)
+                    switch (info.Extension.ToLowerInvariant())
                     {
                         case ".vsssim":
                             is3DProject = true;
@@ -117,9 +117,9 @@ namespace LorviZa.Utilities
             foreach (var filePath in fileInfoList)
             {
                 var info = new FileInfo(filePath);
-                if (Regex.IsMatch(info.Name, @"^" + Regex.Escape(projectName) + @"(\.vssos|\.vsssim|\.vsscms)$"))
+                if (Regex.IsMatch(info.Name, @"^" + Regex.Escape(projectName) + @"(\.vssos|\.vsssim|\.vsscms)$", RegexOptions.IgnoreCase))
                 {
-                    switch (info.Extension)
+                    switch (info.Extension.ToLowerInvariant())
                     {
                         case ".vsssim":
                             ReadJson_3D(filePath, ref ret);
@@ -470,8 +470,9 @@ namespace LorviZa.Utilities
                     return openFileDialog.FileName;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LogUtils.Error(ex);
             }
             finally
             {
