@@ -820,7 +820,7 @@ namespace LorviZa.Utilities
             {
                 // A direct cast: the selected id must refer to a CameraObject, or this throws.
                 CameraObject camera = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(selectCameraID);
-                Bitmap bitmap = CanvasToBitmap(m_Canvas, m_borderThickness, m_BorderColorBrush, isProjectingChecked);
+                using Bitmap bitmap = CanvasToBitmap(m_Canvas, m_borderThickness, m_BorderColorBrush, isProjectingChecked);
                 // Locked as 32-bit ARGB so the exporter receives a known layout. The stride is
                 // passed separately because rows may be padded.
                 System.Drawing.Imaging.BitmapData bmpData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
@@ -846,6 +846,7 @@ namespace LorviZa.Utilities
                 }
                 controller.ExportMaskPng(bmpData.Scan0, imgWidth, imgHeight, imgStride, flipX, flipY,
                                   camera.SettingInfo.ImageWidth, camera.SettingInfo.ImageHeight, savePath);
+                bitmap.UnlockBits(bmpData);
             }
         }
     }

@@ -481,7 +481,7 @@ namespace LorviZa.ViewModels
                 // camera resolution.
                 CameraObject camera = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(SelectCameraID);
                 //マスク画像を取得する
-                var bitmap = CanvasToBitmap(m_Canvas);
+                using var bitmap = CanvasToBitmap(m_Canvas);
                 // The pixels are locked as 32bpp ARGB, so the export reads 4 bytes per pixel.
                 // Stride is passed separately because rows can be padded beyond width * 4.
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
@@ -495,6 +495,7 @@ namespace LorviZa.ViewModels
                 // later upload overwrites it.
                 string filePath = ProjectManager.GetInstance().GetWorkspace() + "\\" + ObjectId + "\\masking_01.png";
                 opencvUtilController.ExportMaskPng(bitmapData.Scan0, imageWidth, imageHeight, stride, flipX, flipY, camera.SettingInfo.ImageWidth, camera.SettingInfo.ImageHeight, filePath);
+                bitmap.UnlockBits(bitmapData);
             }
         }
 
