@@ -77,17 +77,21 @@ namespace LorviZa.Utilities
         }
 
         /// <summary>
-        /// Unlike SeekTime, this sets the frame without clamping. Seeking while playing has no
-        /// effect until the next Play, because the tick recomputes from _playStartFrame.
+        /// Unlike SeekTime, this sets the frame without clamping. Seeking while playing re-anchors
+        /// the clock, so the tick continues from the new frame.
         /// </summary>
         public void SeekFrame(long frame)
         {
             this.frame = frame;
+            _playStartDT = DateTime.Now;
+            _playStartFrame = frame;
         }
 
         public void SeekTime(double time)
         {
             this.frame = Math.Max(0, Math.Min(durationFrame, time * fps));
+            _playStartDT = DateTime.Now;
+            _playStartFrame = this.frame;
         }
 
         public void Play()
