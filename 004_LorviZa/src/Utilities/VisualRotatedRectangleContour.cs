@@ -1949,6 +1949,11 @@ namespace LorviZa.Utilities
             {
                 Point pointOrg = new Point();
 
+                if (_lastRate == 0)
+                {
+                    _lastRate = _width / _height;
+                }
+
                 if (_lastRate > 1)
                 {
                     double ptH = _minHeightFix;
