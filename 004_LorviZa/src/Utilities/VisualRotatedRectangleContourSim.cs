@@ -915,6 +915,7 @@ namespace LorviZa.Utilities
                 // width/height ratio holds.
                 case ContourUtil.Operations.ResizeInternal:
                     _isResized = true;
+                    _lastRate = _width / _height;
                     angleOld = Math.Atan2(_centerLinePoint1.Y - _center.Y, _centerLinePoint1.X - _center.X);
                     switch (this._hitPosition)
                     {
