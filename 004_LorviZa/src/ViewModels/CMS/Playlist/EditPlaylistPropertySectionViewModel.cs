@@ -183,9 +183,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                         totalSec = minimum;
                         SetDuration(totalSec);
                     }
-                    else if (totalSec > maximum)
+                    else if (totalSec > Math.Max(maximum, minimum))
                     {
-                        totalSec = maximum;
+                        totalSec = Math.Max(maximum, minimum);
                         SetDuration(totalSec);
                     }
                     model.Duration = totalSec;
@@ -217,9 +217,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                         totalSec = minimum;
                         SetDuration(totalSec);
                     }
-                    else if (totalSec > maximum)
+                    else if (totalSec > Math.Max(maximum, minimum))
                     {
-                        totalSec = maximum;
+                        totalSec = Math.Max(maximum, minimum);
                         SetDuration(totalSec);
                     }
                     model.Duration = totalSec;
@@ -251,9 +251,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                         totalSec = minimum;
                         SetDuration(totalSec);
                     }
-                    else if (totalSec > maximum)
+                    else if (totalSec > Math.Max(maximum, minimum))
                     {
-                        totalSec = maximum;
+                        totalSec = Math.Max(maximum, minimum);
                         SetDuration(totalSec);
                     }
                     model.Duration = totalSec;
@@ -296,9 +296,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     }
                     else if (isImage)
                     {
-                        if (totalSec > maximum)
+                        if (totalSec > Math.Max(maximum, minimum))
                         {
-                            totalSec = maximum;
+                            totalSec = Math.Max(maximum, minimum);
                             SetOutTime(totalSec);
                         }
                     }
@@ -332,9 +332,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     }
                     else if (isImage)
                     {
-                        if (totalSec > maximum)
+                        if (totalSec > Math.Max(maximum, minimum))
                         {
-                            totalSec = maximum;
+                            totalSec = Math.Max(maximum, minimum);
                             SetOutTime(totalSec);
                         }
                     }
@@ -368,9 +368,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     }
                     else if (isImage)
                     {
-                        if (totalSec > maximum)
+                        if (totalSec > Math.Max(maximum, minimum))
                         {
-                            totalSec = maximum;
+                            totalSec = Math.Max(maximum, minimum);
                             SetOutTime(totalSec);
                         }
                     }
@@ -607,10 +607,11 @@ namespace LorviZa.ViewModels.CMS.Playlist
             if (fadeIn + fadeOut > outTime)
             {
                 // Halve the out time for both fades so their sum never exceeds it; for example, an
-                // out time of 25 gives fades of 12 and 12 after truncation. Each FadeIn3 or
-                // FadeOut3 setter checks against the current model value of the other fade, so a
-                // big old fade-out can make the new fade-in fail its check.
+                // out time of 25 gives fades of 12 and 12 after truncation. Both model values are
+                // written first, so each FadeIn3 or FadeOut3 setter checks against the new pair.
                 long fadeNewTime = (long)((float)outTime * 0.5f);
+                model.FadeInTime = (int)fadeNewTime;
+                model.FadeOutTime = (int)fadeNewTime;
                 FadeIn3 = (int)fadeNewTime;
                 FadeOut3 = (int)fadeNewTime;
             }
