@@ -79,7 +79,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
                             // SetProperty is used instead of the setter so that clearing the check
                             // does not re-enter the disconnect branch.
                             SetProperty(ref _isChecked, false);
-                            UpdateStatus(false, -1);
+                            isConnectionDrServer = -1;
+                            isConnectSuccess = false;
+                            UpdateFmpObjStatus(false, -1);
                             return;
                         }
 
@@ -109,14 +111,17 @@ namespace LorviZa.ViewModels.CMS.Playlist
                             {
                                 // Status 2 keeps the device marked as reachable but not joined to
                                 // the sync server; any other status marks it failed with -1.
-                                UpdateStatus(false, 2);
+                                isConnectionDrServer = 2;
+                                UpdateFmpObjStatus(false, 2);
                                 isConnectSuccess = true;
                                 fmpObj.IsConnectSuccess = true;
                                 UpdateConnectionStatus();
                             }
                             else
                             {
-                                UpdateStatus(false, -1);
+                                isConnectionDrServer = -1;
+                                isConnectSuccess = false;
+                                UpdateFmpObjStatus(false, -1);
                             }
                             // Every non-1 outcome clears the check again without raising the
                             // disconnect branch.
@@ -280,7 +285,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
 
         /// <summary>
         /// Setting IsChecked here re-runs the connect or disconnect logic of the IsChecked setter
-        /// when the group is in play-on-device mode, so callers inside that setter pass false.
+        /// when the group is in play-on-device mode, so that setter does not call it.
         /// </summary>
         public void UpdateStatus(bool bStatus, int iStatus)
         {
