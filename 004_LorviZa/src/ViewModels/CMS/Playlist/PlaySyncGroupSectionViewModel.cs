@@ -34,6 +34,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
     private int timeOutTimes = 100;
     private bool timeerWorking = false;
     List<FMPItemModel> timerFmpConnectionCollection = new List<FMPItemModel>();
+    private int connectVersion = 0;
     private string selectGroupContentId = "";
     private int MaxNum = 6;
 
@@ -131,6 +132,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                                 WeakReferenceMessenger.Default.Send("pause", MessageToken.SetPlaySyncPauseStatus);
                             }
                             //connetion
+                            int version = connectVersion;
                             Task.Run(() =>
                             {
                                 foreach (var item in FmpModelsCollection)
@@ -149,7 +151,13 @@ namespace LorviZa.ViewModels.CMS.Playlist
                                             if (Code == 1) // connection successs !
                                             {
                                                 item.TryNumber = 0;
-                                                timerFmpConnectionCollection.Add(item);
+                                                Application.Current.Dispatcher.Invoke(() =>
+                                                {
+                                                    if (version == connectVersion)
+                                                    {
+                                                        timerFmpConnectionCollection.Add(item);
+                                                    }
+                                                });
                                             }
                                             else if (Code == 2)
                                             {
@@ -166,14 +174,17 @@ namespace LorviZa.ViewModels.CMS.Playlist
                                 }
 
                                 // timer Start ?
-                                if (!timer.IsEnabled && timerFmpConnectionCollection.Count > 0)
+                                Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    StartTimer();
-                                }
-                                else
-                                {
-                                    FmpHelper.CloseDialog();
-                                }
+                                    if (version == connectVersion && !timer!.IsEnabled && timerFmpConnectionCollection.Count > 0)
+                                    {
+                                        StartTimer();
+                                    }
+                                    else
+                                    {
+                                        FmpHelper.CloseDialog();
+                                    }
+                                });
                             });// end task
 
                             // Shown after Task.Run is started, so the worker can finish and close
@@ -258,6 +269,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                         });
                         // Polling stops and its list is cleared, so a late registration cannot
                         // turn a player back on after synchronized playback is off.
+                        connectVersion++;
                         StopTimer();
                         timerFmpConnectionCollection.Clear();
 
