@@ -447,7 +447,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     {
                         // This loop only adds devices that are missing from the view. Devices that
                         // no longer exist were already removed above.
-                        var updateFmpObject = newGroup.FmpModelsCollection.FirstOrDefault(fmpModel => fmpModel.FmpObj.ObjId == fmp.ObjId);
+                        var updateFmpObject = newGroup.FmpModelsCollection.FirstOrDefault(fmpModel => fmpModel.FmpObj != null && fmpModel.FmpObj.ObjId == fmp.ObjId);
                         if (updateFmpObject == null)
                         {
                             FMPItemModel fmpObj = new FMPItemModel();
