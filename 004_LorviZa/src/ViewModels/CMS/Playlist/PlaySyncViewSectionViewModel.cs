@@ -134,8 +134,8 @@ namespace LorviZa.ViewModels.CMS.Playlist
             }
         }
         /// <summary>
-        /// A single viewItemCtrl is reused for every add, so each call overwrites the fields of the
-        /// tile added before it. Its ControlId is set only when it is first created.
+        /// A new viewItemCtrl is created whenever the current one is already shown as a tile, so
+        /// each tile keeps its own fields. Its ControlId is set only when it is created.
         /// </summary>
         private void AddPlaylistPlaying(PlaySyncDataMessage? m)
         {
@@ -148,9 +148,9 @@ namespace LorviZa.ViewModels.CMS.Playlist
             var PlaylistContent = CmsDataManager.Default.PlayListList.FirstOrDefault(it => it.ContentsId == m.PlaylistId);
             if (PlaylistContent != null)
             {
-                // The first add creates the control. Later adds only change its data, group and
-                // replace flag.
-                if (viewItemCtrl == null)
+                // A control is created when there is none or the current one is in the list.
+                // Otherwise only its data, group and replace flag change.
+                if (viewItemCtrl == null || Playinglist.Contains(viewItemCtrl))
                 {
                     viewItemCtrl = new PlaySyncViewItemControl()
                     {
