@@ -128,8 +128,9 @@ namespace LorviZa.ViewModels.CMS.Schedule
         /// </summary>
         protected override void OnDeactivated()
         {
-           WeakReferenceMessenger.Default.Unregister<ScheduleContents, string>(this, MessageToken.CalendarInfoUpdate);
+           WeakReferenceMessenger.Default.Unregister<TransferValueMessage<ScheduleContents>, string>(this, MessageToken.CalendarInfoUpdate);
            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.CalendarLoaded);
+           WeakReferenceMessenger.Default.Unregister<TransferValueMessage<DateTime>, string>(this, MessageToken.CalendarUpdateSelectedDay);
         }
 
         [RelayCommand]
@@ -208,7 +209,7 @@ namespace LorviZa.ViewModels.CMS.Schedule
             var tempDate = (DateTime)CalendarDate;
             if(IsMonthMode)
             {
-                if (tempDate.Month == SelectDate.Month)
+                if (tempDate.Month == SelectDate.Month && tempDate.Year == SelectDate.Year)
                     return;
 
                 else
@@ -222,7 +223,7 @@ namespace LorviZa.ViewModels.CMS.Schedule
             {
                 // This comparison always uses Sunday-start week numbers, whatever the schedule
                 // setting says.
-                if(CalendarHelp.GetWeekNumber(tempDate, DayOfWeek.Sunday) == CalendarHelp.GetWeekNumber(SelectDate, DayOfWeek.Sunday))
+                if(tempDate.Year == SelectDate.Year && CalendarHelp.GetWeekNumber(tempDate, DayOfWeek.Sunday) == CalendarHelp.GetWeekNumber(SelectDate, DayOfWeek.Sunday))
                 {
                     return;
                 }
