@@ -606,8 +606,13 @@ namespace LorviZa.ViewModels.CMS.Schedule
                 foreach (var dayInfo in schedule.DayInfoList)
                 {
                     var timeTable = CmsDataManager.Default.TimeTableList.FirstOrDefault(t => t.ContentsId == dayInfo.TimeTableId);
-                    // Unlike CheckScheduleMediaError, a day whose timetable is not found is not
+                    // As in CheckScheduleMediaError, a day whose timetable is not found is
                     // skipped here.
+                    if (timeTable == null)
+                    {
+                        continue;
+                    }
+
                     foreach (var playItem in timeTable.PlayListInfoList)
                     {
                         var playList = CmsDataManager.Default.PlayListList.FirstOrDefault(p => p.ContentsId == playItem.PlayListContentId);
