@@ -163,8 +163,8 @@ namespace LorviZa.ViewModels.CMS.Schedule
             // The month in msg[0] is compared with the month of the schedule contents; when they
             // match, the schedule's own current date becomes the reference date, otherwise the
             // view is treated as a page flip and msg[0] is used as is.
-            if (dt.Year.ToString().Equals(((ScheduleContents)msg[1]).CurrentDate.Year.ToString()) &&
-                dt.Month.ToString().Equals(((ScheduleContents)msg[1]).CurrentDate.Month.ToString()))
+            if (dt.Year.ToString().Equals(((ScheduleContents)msg[1])?.CurrentDate.Year.ToString()) &&
+                dt.Month.ToString().Equals(((ScheduleContents)msg[1])?.CurrentDate.Month.ToString()))
             {
                 if (msg[1] is ScheduleContents scheduleContents)
                 {
