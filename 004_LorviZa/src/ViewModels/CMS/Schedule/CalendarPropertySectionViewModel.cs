@@ -145,13 +145,13 @@ namespace LorviZa.ViewModels.CMS.Schedule
         { 
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.CalendarLoaded);
             WeakReferenceMessenger.Default.Unregister<ScheduleContents, string>(this, MessageToken.AddNewSchedule);
-            WeakReferenceMessenger.Default.Unregister<TransferValueMessage<List<object>>, string>(this, MessageToken.EditScheduleInfo);
+            WeakReferenceMessenger.Default.Unregister<TransferValueMessage<DateTime>, string>(this, MessageToken.EditScheduleInfo);
             WeakReferenceMessenger.Default.Unregister<TransferValueMessage<ScheduleContents>, string>(this, MessageToken.CalendarInfoUpdate);
-            WeakReferenceMessenger.Default.Unregister<MonthDayInfo, string>(this, MessageToken.ClearTimeTable);
-            WeakReferenceMessenger.Default.Unregister<WeekDayInfo, string>(this, MessageToken.ClearTimeTable);
+            WeakReferenceMessenger.Default.Unregister<MonthDayInfo, string>(this, MessageToken.SelectedDateChanged);
+            WeakReferenceMessenger.Default.Unregister<WeekDayInfo, string>(this, MessageToken.SelectedDateChanged);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateCalendarProperty);
             WeakReferenceMessenger.Default.Unregister<ScheduleContents, string>(this, MessageToken.InitScheduleDayProperty);
-            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.RefreshCalendarSelectedMode);
+            WeakReferenceMessenger.Default.Unregister<ScheduleContents, string>(this, MessageToken.RefreshCalendarSelectedMode);
         }
 
         #endregion 状態変更発生時
@@ -592,29 +592,57 @@ namespace LorviZa.ViewModels.CMS.Schedule
             {
                 schedule.HasMonday = true;
             }
+            else
+            {
+                schedule.HasMonday = false;
+            }
             if (IsTue)
             {
                 schedule.HasTuesday = true;
+            }
+            else
+            {
+                schedule.HasTuesday = false;
             }
             if (IsWed)
             {
                 schedule.HasWednesday = true;
             }
+            else
+            {
+                schedule.HasWednesday = false;
+            }
             if (IsThu)
             {
                 schedule.HasThursday = true;
+            }
+            else
+            {
+                schedule.HasThursday = false;
             }
             if (IsFri)
             {
                 schedule.HasFriday = true;
             }
+            else
+            {
+                schedule.HasFriday = false;
+            }
             if (IsSat)
             {
                 schedule.HasSaturday = true;
             }
+            else
+            {
+                schedule.HasSaturday = false;
+            }
             if (IsSun)
             {
                 schedule.HasSunday = true;
+            }
+            else
+            {
+                schedule.HasSunday = false;
             }
         }
 
@@ -920,6 +948,11 @@ namespace LorviZa.ViewModels.CMS.Schedule
 
             if (index < 0)
             {
+                if (TimeTable.DayStaTime == "NULL")
+                {
+                    return true;
+                }
+
                 // Add Timetable for the day
                 DayInfoContents day = new DayInfoContents();
                 day.DateTime = CurrentSelectedDate.Value;
@@ -1045,6 +1078,11 @@ namespace LorviZa.ViewModels.CMS.Schedule
                 {
                     if (index < 0)
                     {
+                        if (TimeTable.DayStaTime == "NULL")
+                        {
+                            continue;
+                        }
+
                         // Add Timetable for the day
                         DayInfoContents day = new DayInfoContents();
                         day.DateTime = currentDate;
@@ -1125,7 +1163,7 @@ namespace LorviZa.ViewModels.CMS.Schedule
             else
             {
                 TimeTable = null;
-                TimeTable = TimeTables?[0];
+                TimeTable = TimeTables?.FirstOrDefault();
 
                 if (!IsSelectedDateChanged)
                 {
