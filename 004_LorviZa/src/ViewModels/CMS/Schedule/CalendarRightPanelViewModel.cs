@@ -123,15 +123,15 @@ namespace LorviZa.ViewModels.CMS.Schedule
         }
 
         /// <summary>
-        /// PropertySectionHidden is unregistered with a TransferValueMessage&lt;DateTime&gt; type
-        /// but registered with string, and UpdateTimeTableInfoInCalendar is not unregistered here.
+        /// Unregisters every handler added in OnActivated, using the message types they were registered with.
         /// </summary>
         protected override void OnDeactivated()
         {
             WeakReferenceMessenger.Default.Unregister<TransferValueMessage<ScheduleContents>, string>(this, MessageToken.AddNewSchedule);
             WeakReferenceMessenger.Default.Unregister<TransferValueMessage<ScheduleContents>, string>(this, MessageToken.ScheduleInfoUpdated);
             WeakReferenceMessenger.Default.Unregister<TransferValueMessage<DateTime>, string>(this, MessageToken.SelectedDateChanged);
-            WeakReferenceMessenger.Default.Unregister<TransferValueMessage<DateTime>, string>(this, MessageToken.PropertySectionHidden);
+            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.PropertySectionHidden);
+            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateTimeTableInfoInCalendar);
         }
 
         [RelayCommand]
