@@ -634,6 +634,11 @@ namespace LorviZa.ViewModels.Camera
                         // ISSUE-43           
                         else
                         {
+                            if (contentArea.CamLayoutInfo.CamLayoutList.Count == 0)
+                            {
+                                throw new InvalidOperationException(DebugInfo.FormatMessage("CamLayoutList is empty"));
+                            }
+
                             cameraObject = IIAController.Controller.MasterDataManager.Default
                                 .GetObject(contentArea.CamLayoutInfo.CamLayoutList[0].CameraID) as
                                 CameraObject;
@@ -825,7 +830,7 @@ namespace LorviZa.ViewModels.Camera
 
             // The controller switches the exposure first. For Nikon, the code then waits until the
             // controller's queue is drained.
-            cameraController.SwitchExposureSetting(colorOrBlack);
+            cameraController?.SwitchExposureSetting(colorOrBlack);
 
             // SynoLix BC-8.2-50 #9139
             CameraObject cameraObject = IIAController.Controller.MasterDataManager.Default
@@ -841,7 +846,7 @@ namespace LorviZa.ViewModels.Camera
                 {
                     // This polls every 10 ms until the queue is empty, then pauses 500 ms more. It
                     // blocks the calling thread for that whole time.
-                    while (cameraController.GetQueueCount() > 0)
+                    while (cameraController?.GetQueueCount() > 0)
                     {
                         Thread.Sleep(10);
                     }
