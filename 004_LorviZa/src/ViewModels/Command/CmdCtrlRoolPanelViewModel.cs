@@ -301,7 +301,10 @@ namespace LorviZa.ViewModels.Command
                 }
             }
             catch (Exception ex)
-            {}
+            {
+                LogUtils.Error(ex);
+                MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileWriteErrorCode);
+            }
         }
 
         [RelayCommand]
