@@ -1033,9 +1033,9 @@ namespace LorviZa.ViewModels.Common
                         // On failure the object is removed both from master data and from the
                         // scene.
                         structureImport.ModelFilePath = descFilePathList[0];
-                        if (structureObject != null)
+                        if (structureObject != null && structureObject.StructurePropertiesPrefab.BaseMapPath != "")
                         {
-                            structureObject.StructurePropertiesPrefab.BaseMapPath = Utilities.Utilities.getFileNameFromPath(structureObject.StructurePropertiesPrefab.BaseMapPath);
+                            importObj.StructurePropertiesPrefab.BaseMapPath = descBaseMapPath;
                         } else if (descFilePathList.Count > 1)
                         {
                             importObj.StructurePropertiesPrefab.BaseMapPath = descFilePathList[1];
