@@ -407,11 +407,9 @@ namespace LorviZa.ViewModels
                 IsActive = true;
                 IsInit = false;
             }
-            // contents is dereferenced before the null check that follows.
-            WeakReferenceMessenger.Default.Send(contents.PjLayoutInfo.ContentsId, MessageToken.DeleteBaseContentSim);
-
             if (contents != null)
             {
+                WeakReferenceMessenger.Default.Send(contents.PjLayoutInfo.ContentsId, MessageToken.DeleteBaseContentSim);
                 base.UpdateShowData(contents.ObjId);
                 // This page always works in Free mode. Aligned data is converted during
                 // UpdateShowData.
@@ -827,8 +825,11 @@ namespace LorviZa.ViewModels
                 pjLayout.DevicseSubID.Add(msg.LinkedSubDeviceId);
             }
             var FmpOutputObj = (FmpOutput)MasterDataManager.Default.GetObject(msg.LinkedDeviceId);
-            // msg.LinkedDeviceId must name an existing FmpOutput. This is never checked for null.
-            FmpOutputObj.FmpOutputProjectorId = pjLayout.DevicseSubID[msg.Index];
+            // The output's projector id is updated only when msg.LinkedDeviceId names an existing FmpOutput.
+            if (FmpOutputObj != null)
+            {
+                FmpOutputObj.FmpOutputProjectorId = pjLayout.DevicseSubID[msg.Index];
+            }
 
             if (!string.IsNullOrEmpty(oldDeviceID) || !string.IsNullOrEmpty(msg.LinkedSubDeviceId))
             {
@@ -851,9 +852,12 @@ namespace LorviZa.ViewModels
 
                 if (!string.IsNullOrEmpty(msg.LinkedDeviceId))
                 {
-                    // msg.LinkedSubDeviceId must name a ProjectorObject whenever an output is set.
+                    // The projector's ParentId is set only when msg.LinkedSubDeviceId names a ProjectorObject.
                     var PjobjCache = (ProjectorObject)MasterDataManager.Default.GetObject(msg.LinkedSubDeviceId);
-                    PjobjCache.ParentId = msg.LinkedDeviceId;
+                    if (PjobjCache != null)
+                    {
+                        PjobjCache.ParentId = msg.LinkedDeviceId;
+                    }
                     linkMessage.LinkTo = true;
                     linkMessage.FmpOutputId = msg.LinkedDeviceId;
                     linkMessage.FmpPorjectorOutputId = msg.LinkedSubDeviceId;
