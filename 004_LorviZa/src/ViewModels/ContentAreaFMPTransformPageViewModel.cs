@@ -513,6 +513,9 @@ namespace LorviZa.ViewModels
                     Scale_X = simObj.ConfigInfo.Scaling.X;
                     Scale_Y = simObj.ConfigInfo.Scaling.Y;
                     Scale_Z = simObj.ConfigInfo.Scaling.Z;
+                    LastScale_X = Scale_X;
+                    LastScale_Y = Scale_Y;
+                    LastScale_Z = Scale_Z;
 
                     IsSolidLinked = simObj.IsSolidLinked;
                 }
@@ -684,6 +687,9 @@ namespace LorviZa.ViewModels
                         Scale_X = scale.X;
                         Scale_Y = scale.Y;
                         Scale_Z = scale.Z;
+                        LastScale_X = Scale_X;
+                        LastScale_Y = Scale_Y;
+                        LastScale_Z = Scale_Z;
                         SaveChangeInfoScale(this.ObjectId);
                     }
                 }
@@ -910,6 +916,9 @@ namespace LorviZa.ViewModels
                         Scale_X = scale.X;
                         Scale_Y = scale.Y;
                         Scale_Z = scale.Z;
+                        LastScale_X = Scale_X;
+                        LastScale_Y = Scale_Y;
+                        LastScale_Z = Scale_Z;
                         NotifyUnityScale(undoHistory.ObjId);
                         SaveChangeInfoScale(undoHistory.ObjId);
                         this.IsInit = false;
@@ -945,6 +954,9 @@ namespace LorviZa.ViewModels
                         Scale_X = configInfo.Scaling.X;
                         Scale_Y = configInfo.Scaling.Y;
                         Scale_Z = configInfo.Scaling.Z;
+                        LastScale_X = Scale_X;
+                        LastScale_Y = Scale_Y;
+                        LastScale_Z = Scale_Z;
                         NotifyUnityPosition(undoHistory.ObjId);
                         NotifyUnityScale(undoHistory.ObjId);
                         SaveChangeInfoCenter(undoHistory.ObjId);
