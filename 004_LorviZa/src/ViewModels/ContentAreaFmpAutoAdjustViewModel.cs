@@ -1016,6 +1016,7 @@ namespace LorviZa.ViewModels
                 {
                     if (pjLayout.DevicseID.Count <= 0 || string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
+                        result = -1;
                         return;
                     }
                 }
@@ -1178,6 +1179,7 @@ namespace LorviZa.ViewModels
                 {
                     if (pjLayout.DevicseID.Count <= 0 || string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
+                        result = -1;
                         return;
                     }
                 }

@@ -562,12 +562,13 @@ namespace LorviZa.ViewModels
                     return;
                 }
                 // Every projector must have at least one device ID with a non-empty first entry.
-                // If any does not, the work stops with result still 0, so the success dialog is
-                // shown even though no detection ran.
+                // If any does not, the work stops with a non-zero result, so the error dialog is
+                // shown.
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
                     if (pjLayout.DevicseID.Count <= 0 || string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
+                        result = -1;
                         return;
                     }
                 }
@@ -723,6 +724,7 @@ namespace LorviZa.ViewModels
                 {
                     if (pjLayout.DevicseID.Count <= 0 || string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
+                        result = -1;
                         return;
                     }
                 }
@@ -770,10 +772,9 @@ namespace LorviZa.ViewModels
                     }
                     result = _autoGeoBlendController.ExecuteDetectGridOnsiteWithCamera(camLayout.CameraID, type, contentArea, refreshLoadImageCallback);
                     // Cancellation is checked only after the current camera's detection returns,
-                    // so the camera in progress is always finished. A later camera's result
-                    // overwrites an earlier one, so only the last camera's result decides whether
-                    // the geometry file is written.
-                    if (isCancel)
+                    // so the camera in progress is always finished. A failed camera stops the
+                    // loop, so any camera's failure keeps the geometry file from being written.
+                    if (isCancel || result != 0)
                     {
                         break;
                     }

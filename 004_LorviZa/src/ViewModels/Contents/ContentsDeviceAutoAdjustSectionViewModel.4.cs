@@ -379,12 +379,13 @@ namespace LorviZa.ViewModels.Contents
                 }
 
                 // If any projector layout has no device, or its first device ID is empty, the work
-                // lambda returns early and result stays 0. That value is then handled by the
-                // completion branch.
+                // lambda returns early with a non-zero result, so the completion branch shows an
+                // error.
                 foreach (PjLayout pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
                     if (pjLayout.DevicseID.Count <= 0 || string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
+                        result = -1;
                         return;
                     }
                 }

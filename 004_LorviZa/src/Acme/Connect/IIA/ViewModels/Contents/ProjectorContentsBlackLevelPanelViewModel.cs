@@ -2133,10 +2133,11 @@ namespace LorviZa.ViewModels.Contents
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
-                    // A layout with no first device ends the background step early. result stays
-                    // 0, so the success path still runs.
+                    // A layout with no first device ends the background step early with a
+                    // non-zero result, so the error dialog is shown.
                     if (pjLayout.DevicseID.Count <= 0 || string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
+                        result = -1;
                         return;
                     }
                 }
