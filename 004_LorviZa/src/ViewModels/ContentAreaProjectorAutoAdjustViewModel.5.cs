@@ -231,7 +231,7 @@ namespace LorviZa.ViewModels
                     }
                     var camera = (CameraObject)IIAController.Controller.MasterDataManager.Default.GetObject(contentsOutlineObject.CamLayoutInfo.CamLayoutList[cameraLayouindex].CameraID);
                     // The card caption is the camera device name followed by the checkpoint date.
-                    camInfoNode.Time = camera.CameraInfo.DeviceName + " " + jsonData.date.ToString("yyyy/MM/dd HH:mm:ss");
+                    camInfoNode.Time = camera?.CameraInfo.DeviceName + " " + jsonData.date.ToString("yyyy/MM/dd HH:mm:ss");
                     CameraInfoOutPutResults.Add(camInfoNode);
 
                 }
