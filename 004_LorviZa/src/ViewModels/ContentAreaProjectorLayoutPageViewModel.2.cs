@@ -214,9 +214,9 @@ namespace LorviZa.ViewModels
                 newPjLayout.ParentId = contents.ObjId;
                 newPjLayout.ObjName = addDeviceProjectionAreaList[i];
                 // The free number is computed from MasterDataManager's projector list on every
-                // pass; newly created areas are not in that list, so several areas made in one
-                // call can get the same ObjNumId.
+                // pass, together with the numbers of areas already created in this call.
                 List<int> lstPjlayoutExistNums = IIACommonUtility.GetNumList(MasterDataManager.Default.ProjectorList);
+                lstPjlayoutExistNums.AddRange(addPjlayoutList.Select(x => x.ObjNumId));
                 newPjLayout.ObjNumId = IIACommonUtility.GetMaxNumWithVacancy(lstPjlayoutExistNums);
                 newPjLayout.ObjNameHV = Utilities.Utilities.GetNameHV(newPjLayout.ObjName, contents.PjLayoutInfo.PjLayoutNumH, contents.PjLayoutInfo.PjLayoutNumV);
                 newPjLayout.Is3DObject = true;
@@ -511,15 +511,14 @@ namespace LorviZa.ViewModels
                             drawInfo.PjLayoutName = pjInfo.ObjName;
                             drawInfo.PjLayoutNameHV = Utilities.Utilities.GetNameHV(pjInfo.ObjName, contents.PjLayoutInfo.PjLayoutNumH, contents.PjLayoutInfo.PjLayoutNumV);
                             drawInfo.IsAlignLayoutType = true;
-                            // showModel 2 uses 800 wide by 900 high tiles for placement, but Right
-                            // and Bottom add 900 and 800, so each rectangle's extent differs from
-                            // its spacing.
+                            // showModel 2 uses 800 wide by 900 high tiles for placement and
+                            // extent.
                             drawInfo.Height = 900;
                             drawInfo.Width = 800;
                             drawInfo.Left = drawInfo.Width * j;
                             drawInfo.Top = drawInfo.Height * i;
-                            drawInfo.Bottom = drawInfo.Top + 800;
-                            drawInfo.Right = drawInfo.Left + 900;
+                            drawInfo.Bottom = drawInfo.Top + 900;
+                            drawInfo.Right = drawInfo.Left + 800;
                             drawInfo.CenterPoint = new Point((drawInfo.Left + drawInfo.Right) / 2, (drawInfo.Top + drawInfo.Bottom) / 2);
 
                         }

@@ -551,6 +551,7 @@ namespace IIAWebApi.Service
                 device.ParentId = contents.ObjId;
                 device.ObjName = addDeviceProjectionAreaList[i];
                 var pjList = LorviZa.Controller.IIACommonUtility.GetNumList(IIAController.Controller.MasterDataManager.Default.ProjectorList);
+                pjList.AddRange(addLayoutDeviceList.Select(x => x.ObjNumId));
                 device.ObjNumId = LorviZa.Controller.IIACommonUtility.GetMaxNumWithVacancy(pjList);
                 device.ObjNameHV = GetNameHV(device.ObjName, contents.PjLayoutInfo.PjLayoutNumH, contents.PjLayoutInfo.PjLayoutNumV);
                 device.Is3DObject = true;

@@ -812,6 +812,7 @@ namespace LorviZa.ViewModels.Contents
                 item.ParentId = contents.ObjId;
                 item.ObjName = addDeviceProjectionAreaList[i];
                 var deviceNumIdList = IIACommonUtility.GetNumList(MasterDataManager.Default.ProjectorList);
+                deviceNumIdList.AddRange(addPjLayoutList.Select(x => x.ObjNumId));
                 item.ObjNumId = IIACommonUtility.GetMaxNumWithVacancy(deviceNumIdList);
                 item.ObjNameHV = Utilities.Utilities.GetNameHV(item.ObjName, contents.PjLayoutInfo.PjLayoutNumH, contents.PjLayoutInfo.PjLayoutNumV);
                 item.Is3DObject = true;
@@ -1070,8 +1071,8 @@ namespace LorviZa.ViewModels.Contents
                             item.Top = item.Height * i * offsetX;
                             item.Left = item.Width * j * offsetY;
 
-                            item.Bottom = item.Top + 800;
-                            item.Right = item.Left + 900;
+                            item.Bottom = item.Top + 900;
+                            item.Right = item.Left + 800;
                             item.CenterPoint = new System.Windows.Point((item.Left + item.Right) / 2, (item.Top + item.Bottom) / 2);
                         }
 
