@@ -35,7 +35,7 @@ namespace LorviZa.ViewModels
         {
             List<ProjectorObject> lstPj = new List<ProjectorObject>();
             BaseObject obj = MasterDataManager.Default.GetObject(deviceID);
-            if (obj != null && obj.ObjType == ObjectTypes.CmdCenter)
+            if (obj is ContentsOutlineSimObject)
             {
                 foreach (var pjLayoutTmp in ((ContentsOutlineSimObject)obj).PjLayoutInfo.PjLayoutList)
                 {
@@ -231,6 +231,7 @@ namespace LorviZa.ViewModels
                 }
                 else
                 {
+                    IsInit = false;
                     return;
                 }
             }
