@@ -122,6 +122,7 @@ namespace LorviZa.ViewModels
             {
                 UpadataDivicesLock();
             });
+            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UnregisterSim);
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.UnregisterSim, (o, m) =>
             {
                 UnregisterSim();
