@@ -707,6 +707,9 @@ namespace LorviZa.ViewModels
                 FlatScale_X = generalObject.ConfigInfo.Scaling.X;
                 FlatScale_Y = generalObject.ConfigInfo.Scaling.Y;
                 FlatScale_Z = generalObject.ConfigInfo.Scaling.Z;
+                LastFlatScale_X = FlatScale_X;
+                LastFlatScale_Y = FlatScale_Y;
+                LastFlatScale_Z = FlatScale_Z;
                 
                 IsSolidLinked = generalObject.IsSolidLinked;
                 
