@@ -135,6 +135,7 @@ namespace LorviZa.ViewModels
             );
 
             //　左ツリーから上がってくるメッセージコール
+            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.SetNavigationPageIndexSim);
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.SetNavigationPageIndexSim, (o, m) =>
             {
                 // The page index comes from the shared last-page value, not from the message, so
@@ -146,6 +147,7 @@ namespace LorviZa.ViewModels
 
             // This registration is not removed in OnDeactivated, so an inactive page can still be
             // told to drop all its registrations.
+            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UnregisterSim);
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.UnregisterSim, (o, m) =>
             {                
                 UnregisterSim();
