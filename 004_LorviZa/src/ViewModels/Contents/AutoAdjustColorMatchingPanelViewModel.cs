@@ -60,6 +60,8 @@ namespace LorviZa.ViewModels.Contents
 
         private void InitializeData()
         {
+            this.ScaleX = this.FlipX * this.Scale;
+            this.ScaleY = this.FlipY * this.Scale;
         }
 
         /// <summary>
