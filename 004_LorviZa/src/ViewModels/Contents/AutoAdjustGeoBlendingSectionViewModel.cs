@@ -1100,6 +1100,7 @@ namespace LorviZa.ViewModels.Contents
             initTargetList();
             initShowGuide();
             initScreenType();
+            ScreenType = contents.ScreenType;
 
             WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.HideFirstEnterCanvas);
 
