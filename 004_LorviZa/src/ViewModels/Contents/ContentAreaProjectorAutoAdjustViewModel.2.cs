@@ -636,10 +636,10 @@ namespace LorviZa.ViewModels.Contents
                 }
 
                 CameraInfoOutPutResults.Clear();
-                // FindIndex returns -1 when the chosen camera is no longer in the layout, and the
-                // indexer below then throws.
+                // FindIndex returns -1 when the chosen camera is no longer in the layout, and no
+                // result is shown then.
                 var index = contents.CamLayoutInfo.CamLayoutList.FindIndex(item => item.CameraID.Equals(ComDeviceSelectItem.CameraID));
-                if (contents.CamLayoutInfo.CamLayoutList[index].IsDetectGridDone)
+                if (index >= 0 && contents.CamLayoutInfo.CamLayoutList[index].IsDetectGridDone)
                 {
                     CameraInfoOutPutResults = _autoAdjust.ShowDetectGridResult(index, CameraInfoOutPutResults, contents, null);
                 }
