@@ -531,10 +531,11 @@ namespace LorviZa.ViewModels.Contents
       _autoAdjust._isCancel = isCancel;
       ProgressBarWindow.ShowDialog(null, () =>
       {
-        // Stops before any adjustment when the projector-type check fails; result stays 0 in that
-        // case, so the completion callback still takes the success branch.
+        // Stops before any adjustment when the projector-type check fails; result is set non-zero in
+        // that case, so the completion callback takes the error branch.
         if (true != ProjectorTypeByFeaturePointsCommand())
         {
+          result = -1;
           return;
         }
 
@@ -729,9 +730,10 @@ namespace LorviZa.ViewModels.Contents
         foreach (var item in contentArea.PjLayoutInfo.PjLayoutList)
         {
           // Any projector position with no device or an empty device ID stops the run before
-          // filters are touched; result stays 0 in that case.
+          // filters are touched; result is set non-zero in that case.
           if (item.DevicseID.Count == 0 || item.DevicseID.Any(obj => string.IsNullOrEmpty(obj)))
           {
+            result = -1;
             return;
           }
         }
