@@ -141,8 +141,12 @@ namespace LorviZa.ViewModels.Contents
                 ALLStopCameraLive();
             }).ContinueWith(task =>
             {
-                // The continuation also runs when the task faulted, and then result keeps its
-                // initial 0, so the success branch is taken.
+                // The continuation also runs when the task faulted, and then result is set to a
+                // non-zero value, so the failure branch is taken.
+                if (task.IsFaulted)
+                {
+                    result = -1;
+                }
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     if (result == 0)
