@@ -422,6 +422,10 @@ namespace LorviZa.ViewModels.Contents
                 for (int col = 0; col < contents.PjLayoutInfo.PjLayoutList[row].DevicseID.Count(); col++)
                 {
                     var pjObjId = contents.PjLayoutInfo.PjLayoutList[row].DevicseID[col];
+                    if (string.IsNullOrEmpty(pjObjId))
+                    {
+                        continue;
+                    }
                     var pjdata = (ProjectorObject?)IIAController.Controller.MasterDataManager.Default.GetObject(pjObjId);
                     ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
 
