@@ -344,7 +344,7 @@ namespace LorviZa.ViewModels.Contents
                 // with 3 columns, pjIndex 4 lands in column 1, row 1. This assumes PjObjIdList is
                 // ordered row by row.
                 autoFocusArea.RectangleLeft = ((double)pjIndex % projHCount + 0.5d) * oriRectIntervalWidth - autoFocusArea.RectangleWidth / 2 + autoFocusArea.ImgOffsetX;
-                autoFocusArea.RectangleTop = (pjIndex / projHCount + 0.5d) * oriRectIntervalHeight - autoFocusArea.RectangleHeight / 2 + autoFocusArea.ImgOffsetY;
+                autoFocusArea.RectangleTop = (Math.Floor((double)pjIndex / projHCount) + 0.5d) * oriRectIntervalHeight - autoFocusArea.RectangleHeight / 2 + autoFocusArea.ImgOffsetY;
 
                 PjLayout? pjLayout = _contents.PjLayoutInfo.PjLayoutList.Find(item => item.ObjId == camLayout.PjObjIdList[pjIndex]);
                 if (pjLayout != null)
