@@ -73,36 +73,34 @@ namespace LorviZa.ViewModels.Contents
                         List<string> filePathList = new List<string>();
                         for (int i = 0; i < epsonLiveImage.Count; i++)
                         {
-                            // Copies the loop variable so each handler keeps its own projector
-                            // position rather than the value the loop ends on.
+                            // Copies the loop variable; the first pass registers the single handler,
+                            // which takes the projector position from the number of answers received.
                             int index = i;
                             string ip = epsonLiveImage[index].DeviceIP;
                             int port = Convert.ToInt32(epsonLiveImage[index].ControlPort);
-                            string projectorId = epsonLiveImage[index].projectorId;
-                            // The projector index is used only as a fallback file location when no
-                            // per-projector live-image file exists.
-                            int projectorIndex = deviceService.GetProjectorIndexByProjectorId(projectorId, contentArea.ObjId);
 
                             //イベント登録
+                            if (index == 0)
                             deviceService.LightPixelStatusNotificationEvent += (() =>
                             {
-                                LogUtils.Info($"LightPixelStatusNotificationEvent:{index}");
+                                int answer = filePathList.Count;
+                                LogUtils.Info($"LightPixelStatusNotificationEvent:{answer}");
                                 //個別のパスで画像を保管する。
-                                string tempPath = FileDirectoryUtils.GetLiveImageBinFilePath(epsonLiveImage[index].projectorId);
+                                string tempPath = FileDirectoryUtils.GetLiveImageBinFilePath(epsonLiveImage[answer].projectorId);
                                 // Prefers the per-projector live-image file; if it is not on disk,
                                 // falls back to the bin file for the projector index.
                                 if (!File.Exists(tempPath))
                                 {
-                                    tempPath = FileDirectoryUtils.GetBinFilePath(projectorIndex);
+                                    tempPath = FileDirectoryUtils.GetBinFilePath(deviceService.GetProjectorIndexByProjectorId(epsonLiveImage[answer].projectorId, contentArea.ObjId));
                                 }
-                                // Every handler appends to the shared list, so its length shows
+                                // Each answer is appended to the shared list, so its length shows
                                 // how many answers have arrived.
                                 filePathList.Add(tempPath);
 
-                                // Only the handler for the last projector in the list finishes the
+                                // Only the answer for the last projector in the list finishes the
                                 // run: it stops notifications, resets geometry history and merges
                                 // the images.
-                                if (index == epsonLiveImage.Count - 1)
+                                if (answer == epsonLiveImage.Count - 1)
                                 {
                                     deviceService.LightPixelStatusNotificationExit();
 
