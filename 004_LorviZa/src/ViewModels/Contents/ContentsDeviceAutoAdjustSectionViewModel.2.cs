@@ -306,7 +306,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             // new layout stays in place so the user can choose to flip the orientation.
             if (errorCode != ErrorCode.None && ret != 2009)
             {
-                _autoGeoBlendController.RestoreAllFmpOutputSetting(cont, ProjectManager.GetInstance().BeforeAutoAdjustProjectorSettings, RestoreSettingType.GeoBlendSnap);
+                _autoGeoBlendController.RestoreAllFmpOutputSetting(cont, ProjectManager.GetInstance().BeforeAutoAdjustFmpSettings, RestoreSettingType.GeoBlendSnap);
                 
             }
         };
