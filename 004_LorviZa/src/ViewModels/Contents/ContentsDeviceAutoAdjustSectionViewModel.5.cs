@@ -305,7 +305,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             // Prefers the port saved in the ini file; if it is not among the detected ports, a new
             // item named after the first detected port is used, whose Name is null when no ports
             // were found.
-            ComDeviceSelectItem = ComDeviceList.FirstOrDefault(com => com.Name == config.ConnectionSetting.ComNo, new ComDeviceItem { Name = serialPorts.FirstOrDefault() });
+            ComDeviceSelectItem = ComDeviceList.FirstOrDefault(com => com.Name == config.ConnectionSetting.ComNo, new ComDeviceItem { Name = serialPorts?.FirstOrDefault() });
         }
 
         // 検出回数を設定する
@@ -725,8 +725,9 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
                 if (result.IsOk)
                 {
                     logger.LogInformation(StringLiterals.LOG_AUTO_ADJUST_INFO_LAST_003);
-                    // Unlike the automatic path, the stored result is not replaced here, so the
-                    // panels show the result kept from before.
+                    // As in the automatic path, the server reply is stored as the result before
+                    // FinishedAutoAdjust reads it.
+                    AutoAdjustState.Get().CompleteResultState(JsonConvert.DeserializeObject<AutoAdjustConfig?>(result.Result)!);
                     FinishedAutoAdjust();
                 }
                 else
