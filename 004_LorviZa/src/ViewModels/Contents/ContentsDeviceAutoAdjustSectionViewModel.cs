@@ -428,12 +428,17 @@ namespace LorviZa.ViewModels.Contents
         public void Loaded(object obj)
         {
             this.IsActive = true;
-            WeakReferenceMessenger.Default.Send(contents.PjLayoutInfo.ContentsId, MessageToken.DeleteBaseContent);
+            if (contents != null)
+                WeakReferenceMessenger.Default.Send(contents.PjLayoutInfo.ContentsId, MessageToken.DeleteBaseContent);
             if (contents != null && !contents.Is3DObject)
             {
                 sendDrawDeviceForFreeCommand(contents.PjLayoutInfo.PjLayoutList);
             }
             CommonGlobal.lastPageIndex = 1;
+            if (contents == null)
+            {
+                return;
+            }
             blnInit = true;
             RefreshHorVerMode();
             RefreshType();
