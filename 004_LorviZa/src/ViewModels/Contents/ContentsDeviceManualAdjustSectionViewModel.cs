@@ -203,7 +203,7 @@ namespace LorviZa.ViewModels.Contents
                         if (string.IsNullOrEmpty(CommonGlobal.SelectedContentsPjLayoutID))
                         {
                             // 初期化０番目のデータ
-                            pjlayout = contents.PjLayoutInfo.PjLayoutList[0];
+                            pjlayout = contents.PjLayoutInfo.PjLayoutList.FirstOrDefault();
                         }
                         else
                         {
@@ -835,6 +835,10 @@ namespace LorviZa.ViewModels.Contents
 
                         // Edge Blending設定ファイルパス
                         string dataFilePath = path + "initCalculateEdge.png";
+                        if (!File.Exists(dataFilePath))
+                        {
+                            continue;
+                        }
 
                         // ControllerIndex
                         FmpController controller = GetFmpControllerByOutput(id);
@@ -844,7 +848,7 @@ namespace LorviZa.ViewModels.Contents
                         var fmpCgiData = new IIAFmpCgiData();
                         fmpCgiData.DataType = FmpCgiDataTypes.EBMaskFile;
 
-                        // Sends the edge image saved earlier by DownloadImage back to each device.
+                        // Sends the edge image saved earlier by DownloadImage back to each device that has one.
                         // This is how undo restores the device's image from before the
                         // calculation.
                         fmpCgiData.Data = File.ReadAllBytes(dataFilePath);
@@ -915,9 +919,9 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         private CalculateEdgeData GetLastCalculateEdgeData(List<UndoHistory> List)
         {
-            // The last two history entries are skipped, so the previous edge calculation is found
-            // even after the entries just pushed for the current one.
-            var matchingItems = List.Take(List.Count - 2).OfType<CalculateEdgeData>().ToList();
+            // No entry for the current calculation has been pushed yet, so the last edge
+            // calculation in the history is the previous one.
+            var matchingItems = List.Take(List.Count).OfType<CalculateEdgeData>().ToList();
             if (matchingItems.Any())
             {
                 return matchingItems.Last();
@@ -1118,8 +1122,8 @@ namespace LorviZa.ViewModels.Contents
                                 // Geoファイル読み込み
                                 IntPtr geoPtr = iAAutoEdgeBlendNative.LoadGeoObjDataFromFile(ptr, gridPath, ref IIAAutoEdgeBlendNative.DefaultTblSize);
                                 // A projector whose grid file fails to load is left out of the
-                                // blend calculation, but the upload loop below still reads its
-                                // ContentEdgeBlend.png.
+                                // blend calculation, and the upload loop below reads its
+                                // ContentEdgeBlend.png only if one exists.
                                 if (geoPtr != IntPtr.Zero)
                                 {
                                     RmiaUnitSize pjSize = new RmiaUnitSize();
@@ -1168,6 +1172,10 @@ namespace LorviZa.ViewModels.Contents
 
                                 // Edge Blending設定ファイルパス
                                 string dataFilePath = path + "ContentEdgeBlend.png";
+                                if (!File.Exists(dataFilePath))
+                                {
+                                    continue;
+                                }
 
                                 // ControllerIndex
                                 FmpController controller = GetFmpControllerByOutput(id);
@@ -1909,22 +1917,18 @@ namespace LorviZa.ViewModels.Contents
                                         DecContent decContent = contentValue;
                                         if (decContent.projectorId.Equals(list[k1].ObjId))
                                         {
-                                            // Indexes PjLayoutList by j, the position in
-                                            // dicDecContents, not by the k1 that matched. This
-                                            // only lines up when the dictionary entries were added
-                                            // in the same order as the layout list.
-                                            contents.PjLayoutInfo.PjLayoutList[j].LayoutWidth = decContent.projectorSize[0];
-                                            contents.PjLayoutInfo.PjLayoutList[j].LayoutHeight = decContent.projectorSize[1];
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartX = decContent.projectorPosition[0];
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartY = decContent.projectorPosition[1];
-                                            contents.PjLayoutInfo.PjLayoutList[j].Rotation = decContent.projectorRotation;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth = decContent.projectorSize[0];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight = decContent.projectorSize[1];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = decContent.projectorPosition[0];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = decContent.projectorPosition[1];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].Rotation = decContent.projectorRotation;
 
-                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[j].StartX, contents.PjLayoutInfo.PjLayoutList[j].StartY, contents.PjLayoutInfo.PjLayoutList[j].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[j].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[j].Rotation);
-                                            contents.PjLayoutInfo.PjLayoutList[j].Center = point[0];
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartX = point[1].X;
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartY = point[1].Y;
-                                            contents.PjLayoutInfo.PjLayoutList[j].EndX = point[3].X;
-                                            contents.PjLayoutInfo.PjLayoutList[j].EndY = point[3].Y;
+                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[k1].StartX, contents.PjLayoutInfo.PjLayoutList[k1].StartY, contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[k1].Rotation);
+                                            contents.PjLayoutInfo.PjLayoutList[k1].Center = point[0];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = point[1].X;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = point[1].Y;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].EndX = point[3].X;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].EndY = point[3].Y;
                                             break;
                                         }
                                     }
@@ -1965,18 +1969,18 @@ namespace LorviZa.ViewModels.Contents
                                         DecContent decContent = contentValue;
                                         if (decContent.projectorId.Equals(list[k1].ObjId))
                                         {
-                                            contents.PjLayoutInfo.PjLayoutList[j].LayoutWidth = decContent.projectorSize[0];
-                                            contents.PjLayoutInfo.PjLayoutList[j].LayoutHeight = decContent.projectorSize[1];
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartX = decContent.projectorPosition[0];
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartY = decContent.projectorPosition[1];
-                                            contents.PjLayoutInfo.PjLayoutList[j].Rotation = decContent.projectorRotation;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth = decContent.projectorSize[0];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight = decContent.projectorSize[1];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = decContent.projectorPosition[0];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = decContent.projectorPosition[1];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].Rotation = decContent.projectorRotation;
 
-                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[j].StartX, contents.PjLayoutInfo.PjLayoutList[j].StartY, contents.PjLayoutInfo.PjLayoutList[j].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[j].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[j].Rotation);
-                                            contents.PjLayoutInfo.PjLayoutList[j].Center = point[0];
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartX = point[1].X;
-                                            contents.PjLayoutInfo.PjLayoutList[j].StartY = point[1].Y;
-                                            contents.PjLayoutInfo.PjLayoutList[j].EndX = point[3].X;
-                                            contents.PjLayoutInfo.PjLayoutList[j].EndY = point[3].Y;
+                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[k1].StartX, contents.PjLayoutInfo.PjLayoutList[k1].StartY, contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[k1].Rotation);
+                                            contents.PjLayoutInfo.PjLayoutList[k1].Center = point[0];
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = point[1].X;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = point[1].Y;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].EndX = point[3].X;
+                                            contents.PjLayoutInfo.PjLayoutList[k1].EndY = point[3].Y;
                                             break;
                                         }
                                     }
@@ -2021,18 +2025,18 @@ namespace LorviZa.ViewModels.Contents
                             DecContent decContent = valueee;
                             if (decContent.projectorId.Equals(list[k1].ObjId))
                             {
-                                contents.PjLayoutInfo.PjLayoutList[j].LayoutWidth = decContent.projectorSize[0];
-                                contents.PjLayoutInfo.PjLayoutList[j].LayoutHeight = decContent.projectorSize[1];
-                                contents.PjLayoutInfo.PjLayoutList[j].StartX = decContent.projectorPosition[0];
-                                contents.PjLayoutInfo.PjLayoutList[j].StartY = decContent.projectorPosition[1];
-                                contents.PjLayoutInfo.PjLayoutList[j].Rotation = decContent.projectorRotation;
+                                contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth = decContent.projectorSize[0];
+                                contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight = decContent.projectorSize[1];
+                                contents.PjLayoutInfo.PjLayoutList[k1].StartX = decContent.projectorPosition[0];
+                                contents.PjLayoutInfo.PjLayoutList[k1].StartY = decContent.projectorPosition[1];
+                                contents.PjLayoutInfo.PjLayoutList[k1].Rotation = decContent.projectorRotation;
 
-                                Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[j].StartX, contents.PjLayoutInfo.PjLayoutList[j].StartY, contents.PjLayoutInfo.PjLayoutList[j].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[j].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[j].Rotation);
-                                contents.PjLayoutInfo.PjLayoutList[j].Center = point[0];
-                                contents.PjLayoutInfo.PjLayoutList[j].StartX = point[1].X;
-                                contents.PjLayoutInfo.PjLayoutList[j].StartY = point[1].Y;
-                                contents.PjLayoutInfo.PjLayoutList[j].EndX = point[3].X;
-                                contents.PjLayoutInfo.PjLayoutList[j].EndY = point[3].Y;
+                                Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[k1].StartX, contents.PjLayoutInfo.PjLayoutList[k1].StartY, contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[k1].Rotation);
+                                contents.PjLayoutInfo.PjLayoutList[k1].Center = point[0];
+                                contents.PjLayoutInfo.PjLayoutList[k1].StartX = point[1].X;
+                                contents.PjLayoutInfo.PjLayoutList[k1].StartY = point[1].Y;
+                                contents.PjLayoutInfo.PjLayoutList[k1].EndX = point[3].X;
+                                contents.PjLayoutInfo.PjLayoutList[k1].EndY = point[3].Y;
                                 break;
                             }
                         }
