@@ -917,11 +917,16 @@ namespace LorviZa.ViewModels.Contents
         }
         /// <summary>
         /// Called from OnLoad inside the progress dialog, before UpdateShowData has set contentArea
-        /// or selected a camera. It puts a white pattern on every output, restores the saved
-        /// pre-adjust settings, then captures one frame with the selected camera.
+        /// or selected a camera. Once the controller and contentArea are set, it puts a white pattern
+        /// on every output, restores the saved pre-adjust settings, then captures one frame with the
+        /// selected camera; until then it does nothing.
         /// </summary>
         private void dry()
         {
+            if (_adjustController == null || contentArea == null)
+            {
+                return;
+            }
 
             _adjustController.AllFmpSetTestPattern(contentArea, "White");
 
