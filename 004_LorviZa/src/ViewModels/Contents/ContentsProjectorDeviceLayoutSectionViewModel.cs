@@ -1829,7 +1829,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (pjLayout.DevicseID.Count >= pjLayoutIndex)
                 {
-                    newDevice = DeviceList.FirstOrDefault(x => x.DeviceID == oldDeviceId);
+                    newDevice = DeviceList.FirstOrDefault(x => x.DeviceID == _deviceInfoItem.DeviceID);
                 }
 
                 List<PjLayoutViewModel> pjLayoutViewModels = new List<PjLayoutViewModel>();
