@@ -107,13 +107,16 @@ namespace LorviZa.ViewModels.Contents
                 _pixelWidth = value;
 
                 // The margins are rescaled in proportion to the new width so the same fraction of
-                // the image stays masked, e.g. 384 of 3840 becomes 192 of 1920. This also runs in
-                // percent mode, where the stored value is a percentage and not a pixel count. The
+                // the image stays masked, e.g. 384 of 3840 becomes 192 of 1920. This only runs in
+                // pixel mode, since a stored percentage already keeps its fraction. The
                 // ratio assumes oldValue is not zero.
-                _horizontalLeftTopX = HorizontalLeftTopX * _pixelWidth / oldValue;
-                _horizontalRightTopX = HorizontalRightTopX * _pixelWidth / oldValue;
-                _horizontalRightBottomX = HorizontalRightBottomX * _pixelWidth / oldValue;
-                _horizontalLeftBottomX = HorizontalLeftBottomX * _pixelWidth / oldValue;
+                if (!IsPercentage)
+                {
+                    _horizontalLeftTopX = HorizontalLeftTopX * _pixelWidth / oldValue;
+                    _horizontalRightTopX = HorizontalRightTopX * _pixelWidth / oldValue;
+                    _horizontalRightBottomX = HorizontalRightBottomX * _pixelWidth / oldValue;
+                    _horizontalLeftBottomX = HorizontalLeftBottomX * _pixelWidth / oldValue;
+                }
 
                 RefreshControl();
                 RefreshPercentage();
@@ -132,10 +135,13 @@ namespace LorviZa.ViewModels.Contents
 
                 // The margins are rescaled in proportion to the new height, like the width setter.
                 // The ratio assumes the previous height is not zero.
-                _verticalLeftTopY = VerticalLeftTopY * _pixelHeight / oldValue;
-                _verticalRightTopY = VerticalRightTopY * _pixelHeight / oldValue;
-                _verticalRightBottomY = VerticalRightBottomY * _pixelHeight / oldValue;
-                _verticalLeftBottomY = VerticalLeftBottomY * _pixelHeight / oldValue;
+                if (!IsPercentage)
+                {
+                    _verticalLeftTopY = VerticalLeftTopY * _pixelHeight / oldValue;
+                    _verticalRightTopY = VerticalRightTopY * _pixelHeight / oldValue;
+                    _verticalRightBottomY = VerticalRightBottomY * _pixelHeight / oldValue;
+                    _verticalLeftBottomY = VerticalLeftBottomY * _pixelHeight / oldValue;
+                }
 
                 RefreshControl();
                 RefreshPercentage();
