@@ -134,8 +134,12 @@ namespace LorviZa.ViewModels.Contents
                     CameraList.Add(listItem);
                 }
             }
-            // The camera selection is restored by position, so _selectIndex must still be within
-            // the rebuilt list.
+            // The camera selection is restored by position. An index outside the rebuilt list
+            // falls back to the first entry.
+            if (_selectIndex < 0 || _selectIndex >= CameraList.Count)
+            {
+                _selectIndex = 0;
+            }
             SelectValue = CameraList[_selectIndex].CameraID;
             return;
         }

@@ -140,8 +140,8 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // SelectIndex restores the selection after returning from the finder. It is reset to 0
-            // when the list has shrunk below it.
-            if (SelectIndex >= CameraList.Count())
+            // when it is negative or the list has shrunk below it.
+            if (SelectIndex < 0 || SelectIndex >= CameraList.Count())
             {
                 SelectIndex = 0;
             }
@@ -178,8 +178,7 @@ namespace LorviZa.ViewModels.Contents
             else
             {
                 ManualIsEnabled = true;
-                // If the ID is not found, FindIndex returns -1. LoadCameraList does not reset a
-                // negative index.
+                // If the ID is not found, FindIndex returns -1. LoadCameraList then resets it to 0.
                 SelectIndex = CameraList.ToList().FindIndex(x => x.CameraID.Equals(SelectValue));
             }
         }

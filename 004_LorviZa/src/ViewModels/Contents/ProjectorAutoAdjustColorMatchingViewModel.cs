@@ -216,6 +216,10 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // 初期表示値を設定
+            if (_selectIndex < 0 || _selectIndex >= CameraList.Count)
+            {
+                _selectIndex = 0;
+            }
             SelectValue = CameraList[_selectIndex].CameraID;
         }
 
@@ -251,8 +255,8 @@ namespace LorviZa.ViewModels.Contents
             }
             else
             {
-                // This is -1 if the value is not in the list. LoadCameraList then indexes
-                // CameraList with it.
+                // This is -1 if the value is not in the list. LoadCameraList then falls back
+                // to the first entry.
                 _selectIndex = CameraList.ToList().FindIndex(x => x.CameraID.Equals(SelectValue));
 
                 if (IsAutomaticChecked == true)

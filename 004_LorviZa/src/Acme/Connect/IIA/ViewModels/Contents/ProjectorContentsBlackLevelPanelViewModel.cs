@@ -1855,8 +1855,12 @@ namespace LorviZa.ViewModels.Contents
                     }
                 }
             }
-            // SelectIndex must be within CameraList; index 0 is always the "ALL" entry, whose ID
-            // is "1".
+            // Index 0 is always the "ALL" entry, whose ID is "1". An index outside CameraList
+            // falls back to it.
+            if (SelectIndex < 0 || SelectIndex >= CameraList.Count)
+            {
+                SelectIndex = 0;
+            }
             SelectValue = CameraList[SelectIndex].CameraID;
         }
 
