@@ -213,6 +213,7 @@ namespace LorviZa.ViewModels.Contents
                     // prjとpngの2種類。
                     string workFolder = pProject.WorkPath;
                     List<Task> TaskList = new List<Task>();
+                    bool uploadFailed = false;
                     int rootFolderIndex = 0;
 
                     foreach (PjLayout pjLayout in contentsOutlineObject.PjLayoutInfo.PjLayoutList)
@@ -277,18 +278,17 @@ namespace LorviZa.ViewModels.Contents
                                 File.Move(sourceWorkPngPath, historyPngPath, true);
                             }
 
-                            // Uploads run in parallel, one per device, and all of them write the
-                            // shared ret. The final ret therefore reflects whichever upload
-                            // finished last, not all of them.
+                            // Uploads run in parallel, one per device. Any failed upload sets
+                            // uploadFailed, which clears ret once all of them have finished.
                             TaskList.Add(Task.Run(() =>
                             {
                                 if (contentsOutlineObject.FreeShapeSaveIn > 0)
                                 {
-                                    ret = UploadFreeShapeResultToPj(historyDir, deviceID, tmpPjIndex);
+                                    if (!UploadFreeShapeResultToPj(historyDir, deviceID, tmpPjIndex)) { uploadFailed = true; }
                                 }
                                 else
                                 {
-                                    ret = UploadResultToPj(historyDir, deviceID, tmpPjIndex);
+                                    if (!UploadResultToPj(historyDir, deviceID, tmpPjIndex)) { uploadFailed = true; }
                                 }
 
                                 var editProjector = IIAController.Controller.MasterDataManager.Default.GetObject(deviceID) as ProjectorObject;
@@ -305,6 +305,10 @@ namespace LorviZa.ViewModels.Contents
                     // The worker thread blocks until every upload has finished, so the completion
                     // callback only runs after all devices have been handled.
                     Task.WaitAll(TaskList.ToArray());
+                    if (uploadFailed)
+                    {
+                        ret = false;
+                    }
                 }
 
                 if (Coordinate != (int)CoordinateTypes.Original)
