@@ -58,9 +58,9 @@ namespace LorviZa.ViewModels
         private bool _showGrid = false;
 
         [ObservableProperty]
-        private double scaleX = 1.0;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         [ObservableProperty]
-        private double scaleY = 1.0;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         private double flipX = 1.0;
         private double flipY = 1.0;

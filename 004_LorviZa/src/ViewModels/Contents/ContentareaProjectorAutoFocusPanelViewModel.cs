@@ -32,10 +32,10 @@ namespace LorviZa.ViewModels.Contents
         private double _gridY = 1;
 
         [ObservableProperty]
-        private double scaleX = 1;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         [ObservableProperty]
-        private double scaleY = 1;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         private double flipX = 1;
 

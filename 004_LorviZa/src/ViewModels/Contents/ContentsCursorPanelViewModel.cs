@@ -52,16 +52,15 @@ namespace LorviZa.ViewModels.Contents
         private bool _showGrid;
 
         [ObservableProperty]
-        private double scaleX = 1;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         [ObservableProperty]
-        private double scaleY = 1;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         private double flipX = 1;
         private double flipY = 1;
 
         /// <summary>
-        /// Seeded from the shared camera UI info, so ScaleX and ScaleY start at 1 and only pick up
-        /// this scale once Scale, FlipX or FlipY is set.
+        /// Seeded from the shared camera UI info, like ScaleX and ScaleY.
         /// </summary>
         private double scale = ProjectManager.GetInstance().CameraUIInfo.Scale;
 

@@ -824,28 +824,22 @@ namespace LorviZa.ViewModels.Contents
             }
             #endregion
 
-            /// <summary>
-            /// Only CanvasWidth is notified here, so bindings to BorderWidth do not refresh when
-            /// the width changes.
-            /// </summary>
             [ObservableProperty]
             [NotifyPropertyChangedFor(nameof(CanvasWidth))]
+            [NotifyPropertyChangedFor(nameof(BorderWidth))]
             private double _imageWidth;
 
-            /// <summary>
-            /// Only CanvasHeight is notified here, so bindings to BorderHeight do not refresh when
-            /// the height changes.
-            /// </summary>
             [ObservableProperty]
             [NotifyPropertyChangedFor(nameof(CanvasHeight))]
+            [NotifyPropertyChangedFor(nameof(BorderHeight))]
             private double _imageHeight;
 
             [ObservableProperty]
             private string _imagePath;
             [ObservableProperty]
-            private double scaleX = 1;
+            private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
             [ObservableProperty] 
-            private double scaleY = 1;
+            private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
             private double flipX = 1;
             private double flipY = 1;
             /// <summary>

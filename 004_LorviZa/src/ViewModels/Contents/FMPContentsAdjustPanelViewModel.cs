@@ -40,12 +40,14 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasWidth))]
+        [NotifyPropertyChangedFor(nameof(BorderWidth))]
         double _imageWidth;
         /// <summary>
         /// 画像の高さ
         /// </summary>
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasHeight))]
+        [NotifyPropertyChangedFor(nameof(BorderHeight))]
         double _imageHeight;
 
         /// <summary>
@@ -77,8 +79,8 @@ namespace LorviZa.ViewModels.Contents
         {
             get
             {
-                // The border is 2 larger than the image, e.g. 800 gives 802. It has no change
-                // notification, so bindings do not refresh when ImageWidth changes.
+                // The border is 2 larger than the image, e.g. 800 gives 802. A change notice is
+                // raised for it when ImageWidth changes.
                 return ImageWidth + 2;
             }
         }
@@ -104,16 +106,16 @@ namespace LorviZa.ViewModels.Contents
         private ObservableCollection<ExposureInfoArea> _autoAdjustCameraInfo = new ObservableCollection<ExposureInfoArea>();
         /// <summary>
         /// 画像の拡大率X
-        /// 未設定の場合は1
+        /// It starts at the shared camera UI scale.
         /// </summary>
         [ObservableProperty]
-        private double scaleX = 1;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         /// <summary>
         /// 画像の拡大率Y
-        /// 未設定の場合は1
+        /// It starts at the shared camera UI scale.
         /// </summary>
         [ObservableProperty]
-        private double scaleY = 1;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         [ObservableProperty]
         private String _toolbarVisible = "Visible";

@@ -40,10 +40,12 @@ namespace LorviZa.ViewModels.Contents
 
         [ObservableProperty]
         [NotifyPropertyChangedFor("CanvasWidth")]
+        [NotifyPropertyChangedFor(nameof(BorderWidth))]
         private double _imageWidth = 0;
 
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasHeight))]
+        [NotifyPropertyChangedFor(nameof(BorderHeight))]
         private double _imageHeight = 0;
 
         [ObservableProperty]
@@ -68,10 +70,10 @@ namespace LorviZa.ViewModels.Contents
         private ObservableCollection<ExposureInfoArea> _autoAdjustCameraInfo = new ObservableCollection<ExposureInfoArea>();
 
         [ObservableProperty]
-        private double scaleX=1;
+        private double scaleX=ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         [ObservableProperty]
-        private double scaleY=1;
+        private double scaleY=ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         [ObservableProperty]
         private string _toolbarVisible = "Visible";
@@ -211,12 +213,15 @@ namespace LorviZa.ViewModels.Contents
             }
         }
 
+        private bool _isLoaded;
+
         [RelayCommand]
         public void Loaded()
         {
             // The handler is attached here rather than in the constructor and detached in
             // UnLoaded, so the pair must stay balanced across reloads.
             AutoAdjustCameraInfo.CollectionChanged += AutoAdjustCameraInfo_CollectionChanged;
+            _isLoaded = true;
         }
 
         private void RefreshExposureImage(string cameraId)
@@ -276,6 +281,23 @@ namespace LorviZa.ViewModels.Contents
             // unloaded without being deactivated stops receiving refreshes.
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.RefreshExposureImage);
             AutoAdjustCameraInfo.CollectionChanged -= AutoAdjustCameraInfo_CollectionChanged;
+            _isLoaded = false;
+        }
+
+        partial void OnAutoAdjustCameraInfoChanging(ObservableCollection<ExposureInfoArea> value)
+        {
+            if (_isLoaded && _autoAdjustCameraInfo != null)
+            {
+                _autoAdjustCameraInfo.CollectionChanged -= AutoAdjustCameraInfo_CollectionChanged;
+            }
+        }
+
+        partial void OnAutoAdjustCameraInfoChanged(ObservableCollection<ExposureInfoArea> value)
+        {
+            if (_isLoaded && value != null)
+            {
+                value.CollectionChanged += AutoAdjustCameraInfo_CollectionChanged;
+            }
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)

@@ -42,9 +42,9 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _showGrid;//IIA IIA2.0_Indicate Change  ADD 20240430
         [ObservableProperty]
-        private double scaleX = 1;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         [ObservableProperty]
-        private double scaleY = 1;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
         private double flipX = 1;
         /// <summary>
         /// X方向反転

@@ -26,9 +26,11 @@ namespace LorviZa.ViewModels.Contents
 
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasWidth))]
+        [NotifyPropertyChangedFor(nameof(BorderWidth))]
         private double _imageWidth;
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasHeight))]
+        [NotifyPropertyChangedFor(nameof(BorderHeight))]
         private double _imageHeight;
         /// <summary>
         /// The canvas adds a 100-unit margin around the image.
@@ -43,9 +45,9 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private ObservableCollection<ExposureInfoArea> _autoAdjustCameraInfo = new ObservableCollection<ExposureInfoArea>();
         [ObservableProperty]
-        private double scaleX = 1.0;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         [ObservableProperty]
-        private double scaleY = 1.0;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
 
         [ObservableProperty]
         private string _imagePath;
