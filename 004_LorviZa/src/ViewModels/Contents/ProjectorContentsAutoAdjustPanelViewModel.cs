@@ -444,18 +444,17 @@ namespace LorviZa.ViewModels.Contents
       ContentsOutlineObject contentArea = (ContentsOutlineObject)MasterDataManager.Default.GetObject(ObjectId);
       for (int i = 0; i < contentArea.PjLayoutInfo.PjLayoutList.Count; i++)
       {
-        // iPjNum only adds the count of the immediately preceding row, not all earlier rows, so
-        // numbering is continuous only while there are at most two rows.
+        // iPjNum adds the counts of all earlier rows, so numbering is continuous across rows.
         int iPjNum = 0;
         List<string> pjIdList = contentArea.PjLayoutInfo.PjLayoutList[i].DevicseID.Where(x => !string.IsNullOrEmpty(x)).ToList();
-        if (i > 0)
+        for (int k = 0; k < i; k++)
         {
-          List<string> prePjIdList = contentArea.PjLayoutInfo.PjLayoutList[i - 1].DevicseID.Where(x => !string.IsNullOrEmpty(x)).ToList();
+          List<string> prePjIdList = contentArea.PjLayoutInfo.PjLayoutList[k].DevicseID.Where(x => !string.IsNullOrEmpty(x)).ToList();
           iPjNum = iPjNum + prePjIdList.Count;
         }
         for (int j = 0; j < pjIdList.Count; j++)
         {
-          string pjObjId = contentArea.PjLayoutInfo.PjLayoutList[i].DevicseID[j];
+          string pjObjId = pjIdList[j];
           if (MasterDataManager.Default.GetObject(pjObjId) is ProjectorObject)
           {
             var pjCon = GetProjectorControllerById(pjObjId);
@@ -520,9 +519,9 @@ namespace LorviZa.ViewModels.Contents
               tmpBuffer = new byte[blackPrjLen];
               bufferSize = 0;
               strBLInfo = pjCon.ReadDataByPjDevice();
-              // The second read reuses bufferLength from the first read, not the new bufferSize,
-              // so both files are written with the first length.
+              // The second file is written with the length returned by the second read.
               pjCon.ReadDataBufferByPjDevice(strBLInfo.IRmiaGeoBlackLevelInfo, ref tmpBuffer, blackPrjLen, ref bufferSize);
+              bufferLength = (int)bufferSize;
               if (!bBlackLevelArea)
               {
                 fileName = "projector_black_" + ((iPjNum + j + 1).ToString("00")) + ".prj";
@@ -553,7 +552,7 @@ namespace LorviZa.ViewModels.Contents
               // Restores the original link state and area value so the projector ends in the state
               // it had before the export.
               pjCon.SetBlackLevelGeoLink(bBlackLevelArea);
-              blData.EbSetting.BlackLevelArea = bBlackLevelArea != true ? 1 : 0;
+              blData.EbSetting.BlackLevelArea = bBlackLevelArea == true ? 1 : 0;
               pjCon.EdgeBlendingController.Objectid = pjObjId;
               pjCon.EdgeBlendingController.SendProjectorRmiaEBBLAllManualInfoCmd(blData, 21101, false);
               strBLInfo = pjCon.ReadDataByPjDevice();
@@ -640,6 +639,7 @@ namespace LorviZa.ViewModels.Contents
             bufferSize = 0;
             strBLInfo = pjCon.ReadDataByPjDevice();
             pjCon.ReadDataBufferByPjDevice(strBLInfo.IRmiaGeoBlackLevelInfo, ref tmpBuffer, blackPrjLen, ref bufferSize);
+            bufferLength = (int)bufferSize;
             if (!bBlackLevelArea)
             {
               fileName = "projector_black_" + ((i + 1).ToString("00")) + ".prj";
@@ -667,7 +667,7 @@ namespace LorviZa.ViewModels.Contents
             }
 
             pjCon.SetBlackLevelGeoLink(bBlackLevelArea);
-            blData.EbSetting.BlackLevelArea = bBlackLevelArea != true ? 1 : 0;
+            blData.EbSetting.BlackLevelArea = bBlackLevelArea == true ? 1 : 0;
             pjCon.EdgeBlendingController.Objectid = pjObject.ObjId;
             pjCon.EdgeBlendingController.SendProjectorRmiaEBBLAllManualInfoCmd(blData, 21101, false);
             strBLInfo = pjCon.ReadDataByPjDevice();
@@ -689,7 +689,7 @@ namespace LorviZa.ViewModels.Contents
       List<string> pjIdList = [];
       foreach (var item in contents.PjLayoutInfo.PjLayoutList)
       {
-        foreach (var pjObjId in item.DevicseID)
+        foreach (var pjObjId in item.DevicseID.Where(x => !string.IsNullOrEmpty(x)))
         {
           pjIdList.Add(pjObjId);
         }
@@ -711,8 +711,8 @@ namespace LorviZa.ViewModels.Contents
             int bufferLength = (int)bufferSize;
             string fileName = "";
             // As in ReadProjectorResultList, the area is assumed linked, so the first file is the
-            // plain .prj and the second is the outside .prj. NN counts every device ID in layout
-            // order, including empty IDs.
+            // plain .prj and the second is the outside .prj. NN counts every non-empty device ID in
+            // layout order.
             bool bBlackLevelArea = true;
             if (bBlackLevelArea)
             {
@@ -772,6 +772,7 @@ namespace LorviZa.ViewModels.Contents
             blLocation.LOWER.COLOR = strBLInfo.BLLocationTag.LOWER.COLOR;
             newBLInfo.BLLocationTag = blLocation;
             pjCon.ReadDataBufferByPjDevice(newBLInfo.IRmiaGeoBlackLevelInfo, ref tmpBuffer, blackPrjLen, ref bufferSize);
+            bufferLength = (int)bufferSize;
             fileName = "projector_black_outside_" + ((i + 1).ToString("00")) + ".prj";
 
             strPath = dirPath + "\\";
@@ -793,7 +794,7 @@ namespace LorviZa.ViewModels.Contents
             }
 
             pjCon.SetBlackLevelGeoLink(bBlackLevelArea);
-            blData.EbSetting.BlackLevelArea = bBlackLevelArea != true ? 1 : 0;
+            blData.EbSetting.BlackLevelArea = bBlackLevelArea == true ? 1 : 0;
             pjCon.EdgeBlendingController.SendProjectorRmiaEBBLAllManualInfoCmd(blData, 21101, false);
             strBLInfo = pjCon.ReadDataByPjDevice();
           }
