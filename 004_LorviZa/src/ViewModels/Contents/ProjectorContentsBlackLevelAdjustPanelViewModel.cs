@@ -114,6 +114,7 @@ namespace LorviZa.ViewModels.Contents
 
         private void InitializeData()
         {
+            Scale = scale;
             
 
         }
@@ -212,9 +213,12 @@ namespace LorviZa.ViewModels.Contents
             }
         }
 
+        private bool isPanelLoaded;
+
         [RelayCommand]
         public void Loaded()
         {
+            isPanelLoaded = true;
             AutoAdjustCameraInfo.CollectionChanged += AutoAdjustCameraInfo_CollectionChanged;
         }
 
@@ -285,6 +289,17 @@ namespace LorviZa.ViewModels.Contents
             // refreshes.
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.RefreshExposureImage);
             AutoAdjustCameraInfo.CollectionChanged -= AutoAdjustCameraInfo_CollectionChanged;
+            isPanelLoaded = false;
+        }
+
+        protected override void OnPropertyChanging(PropertyChangingEventArgs e)
+        {
+            base.OnPropertyChanging(e);
+
+            if (e.PropertyName == nameof(AutoAdjustCameraInfo) && AutoAdjustCameraInfo != null)
+            {
+                AutoAdjustCameraInfo.CollectionChanged -= AutoAdjustCameraInfo_CollectionChanged;
+            }
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
@@ -295,6 +310,10 @@ namespace LorviZa.ViewModels.Contents
             // re-evaluated here instead.
             if (e.PropertyName == nameof(AutoAdjustCameraInfo))
             {
+                if (isPanelLoaded && AutoAdjustCameraInfo != null)
+                {
+                    AutoAdjustCameraInfo.CollectionChanged += AutoAdjustCameraInfo_CollectionChanged;
+                }
                 OnPropertyChanged(nameof(GridColums));
                 OnPropertyChanged(nameof(GridRows));
             }
