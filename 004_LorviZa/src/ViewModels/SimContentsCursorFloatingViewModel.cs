@@ -569,8 +569,8 @@ namespace LorviZa.ViewModels
                     if (VerGridNum > preVerGridNum)
                     {
                         // The odd rows or columns are then set to the midpoint of their two
-                        // neighbours. A zero vertical difference leaves the interpolated value
-                        // unchanged.
+                        // neighbours. For rows, a zero vertical difference leaves the interpolated
+                        // value unchanged.
                         if ((CursorCollenction[i].PosY + 1) % 2 == 0)
                         {
                             // Processing stops when there is no row below, so a trailing odd row
@@ -622,7 +622,7 @@ namespace LorviZa.ViewModels
                                 VerValue = CursorCollenction[i + 1].ScreenCursorPos.Y - CursorCollenction[i - 1].ScreenCursorPos.Y;
                                 HorValue = CursorCollenction[i + 1].ScreenCursorPos.X - CursorCollenction[i - 1].ScreenCursorPos.X;
                             }
-                            if (VerValue != 0)
+                            if (VerValue != 0 || HorValue != 0)
                             {
                                 if (Coordinate == 0)
                                 {

@@ -619,9 +619,9 @@ namespace LorviZa.ViewModels
                                 dVare2 = CursorCollenction[i + 1].ScreenCursorPos.X - CursorCollenction[i - 1].ScreenCursorPos.X;
                             }
 
-                            // Same rule as for rows: when there is no Y difference, the evenly
-                            // split position is kept.
-                            if (dVare1 != 0)
+                            // When the neighbours differ in neither X nor Y, the evenly split
+                            // position is kept.
+                            if (dVare1 != 0 || dVare2 != 0)
                             {
                                 if (this.Coordinate == 0)
                                 {

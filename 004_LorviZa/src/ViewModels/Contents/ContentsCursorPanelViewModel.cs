@@ -551,7 +551,7 @@ namespace LorviZa.ViewModels.Contents
                                 deltaX = CursorCollenction[i + 1].ScreenCursorPos.X - CursorCollenction[i - 1].ScreenCursorPos.X;
                             }
 
-                            if (deltaY != 0)
+                            if (deltaY != 0 || deltaX != 0)
                             {
                                 if (Coordinate == 0)
                                 {

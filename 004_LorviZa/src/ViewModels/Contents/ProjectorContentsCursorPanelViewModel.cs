@@ -490,7 +490,7 @@ namespace LorviZa.ViewModels.Contents
                     CrossCursorInfo crossCursorInfo = new CrossCursorInfo();
                     crossCursorInfo.CursorID = i * HorGridNum + j;
                     //カメラ座標系
-                    if (Coordinate == 0)
+                    if (isCamera)
                         crossCursorInfo.CursorPos = points[j];
                     //揺れ補正用座標系
                     else
@@ -613,7 +613,7 @@ namespace LorviZa.ViewModels.Contents
                                 diffY = CursorCollenction[i + 1].ScreenCursorPos.Y - CursorCollenction[i - 1].ScreenCursorPos.Y;
                                 diffX = CursorCollenction[i + 1].ScreenCursorPos.X - CursorCollenction[i - 1].ScreenCursorPos.X;
                             }
-                            if (diffY != 0)
+                            if (diffY != 0 || diffX != 0)
                             {
                                 if (Coordinate == 0)
                                 {
