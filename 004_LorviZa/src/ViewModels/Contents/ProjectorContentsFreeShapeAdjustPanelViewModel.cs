@@ -192,6 +192,7 @@ namespace LorviZa.ViewModels.Contents
         [RelayCommand]
         public void Loaded()
         {
+            AutoAdjustCameraInfo.Clear();
             // Subscribed before the list is filled, so each Add below recomputes the grid size.
             AutoAdjustCameraInfo.CollectionChanged += AutoAdjustCameraInfo_CollectionChanged;
             RefreshCameraInfo();
