@@ -456,6 +456,11 @@ namespace LorviZa.ViewModels
                         // Not selected - use traditional logic
                         TreeNodeViewModel foundNode = null;
                         TreeNodeViewModel parentNode = null;
+                        if (foundNodes.Count == 0)
+                        {
+                            return;
+                        }
+
                         // The first match's tree node id finds the exact node and its parent, so
                         // the node can be detached from that parent.
                         foundNode = FindNodeInTree(DeviceCollection, foundNodes[0].TreeNodeId, ref parentNode);
