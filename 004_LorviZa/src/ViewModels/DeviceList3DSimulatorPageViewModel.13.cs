@@ -366,11 +366,10 @@ namespace LorviZa.ViewModels
                                 {
                                     DeviceCollection.Add(node2);
                                 }
-                                if (fmpDeviceViewModel.ChildDevice != null)
+                                if (fmpDeviceViewModel.ChildDevice != null && MasterDataManager.Default.GetObject(childNode.ObjectID) != null)
                                 {
                                     // The child node is re-attached under the matching output
-                                    // after its own object was deleted, so the tree keeps a node
-                                    // whose object is gone.
+                                    // only while its own object still exists.
                                     fmpDeviceViewModel.ChildDevice.Add(childNode);
                                 }
                             }
@@ -565,9 +564,12 @@ namespace LorviZa.ViewModels
 
             if (string.IsNullOrEmpty(CurrentContentShowNameKey))
             {
-                strTestPattern = LanguageUtils.GetLanguageText("S_None");
+                CurrentContentShowName = LanguageUtils.GetLanguageText("S_None");
             }
-            CurrentContentShowName = strTestPattern;
+            else
+            {
+                RefreshContents();
+            }
 
             initLangText();
         }
