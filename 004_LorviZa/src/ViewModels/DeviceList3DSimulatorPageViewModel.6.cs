@@ -168,11 +168,11 @@ namespace LorviZa.ViewModels
                     break;
 
                 case ObjectTypes.Projector:
-                    // The projector is not cloned here. The clipboard instance is renamed and
-                    // added directly, so the same instance is reused on every paste from that
-                    // clipboard data. The cast is assumed to succeed; a null there throws before
-                    // anything is added.
+                    // The projector is copied through ProjectorObjectCopy, and the copy is renamed
+                    // and added, so each paste from that clipboard data yields a separate object.
+                    // The cast is assumed to succeed; a null there throws before anything is added.
                     ProjectorObject? projectorObject = clipboardModel.Object as ProjectorObject;
+                    projectorObject = projectorObject is null ? null : ProjectorObjectCopy(projectorObject);
                     projectorObject!.ObjName = pasteNameStr;
                     ObjectManager.GetInstance().AddVirtualProjector(projectorObject!);
                     break;
@@ -312,8 +312,8 @@ namespace LorviZa.ViewModels
                             break;
                         case ObjectTypes.Projector:
                             // Projectors use ProjectorObjectCopy instead of a JSON clone. Only the
-                            // fields that method lists are carried over, and the paste path reuses
-                            // this instance without cloning it again.
+                            // fields that method lists are carried over, and the paste path copies
+                            // this instance again before adding it.
                             ProjectorObject? projectorObject = MasterDataManager.Default.GetObject(objId) as ProjectorObject;
                             var projectorObject1 = ProjectorObjectCopy(projectorObject);
                             clipboardModel.Object = projectorObject1 as BaseObject;
@@ -540,10 +540,12 @@ namespace LorviZa.ViewModels
                             break;
 
                         case ObjectTypes.Projector:
-                            // As in ItemPaste, the projector stored by ItemsCopy is added without
-                            // a clone; the null-forgiving operator means a clipboard entry with no
-                            // Object throws here and is swallowed by the catch.
+                            // As in ItemPaste, the projector stored by ItemsCopy is copied through
+                            // ProjectorObjectCopy before it is added; the null-forgiving operator
+                            // means a clipboard entry with no Object throws here and is swallowed
+                            // by the catch.
                             ProjectorObject? projectorObject = clipboardModel.Object as ProjectorObject;
+                            projectorObject = projectorObject is null ? null : ProjectorObjectCopy(projectorObject);
                             projectorObject!.ObjName = pasteName;
                             ObjectManager.GetInstance().AddVirtualProjector(projectorObject);
                             break;
