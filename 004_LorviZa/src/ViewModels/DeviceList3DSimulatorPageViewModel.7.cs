@@ -224,6 +224,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             // An empty selection without shift does nothing.
             if (ObjIdList.Count == 0 && shiftKey == false)
             {
+                IsDelete = false;
                 return; // Deny operation
             }
             else if (ObjIdList.Count == 1 && shiftKey == false)
@@ -243,6 +244,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                     {
                         if (!IsDeviceDelete(deleteObjID, TreeNodeOperation.Delete))
                         {
+                            IsDelete = false;
                             return;
                         }
 
@@ -253,6 +255,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         // is sim device linked , return
                         if (IsSimDeviceLinked(deleteTreeNode))
                         {
+                            IsDelete = false;
                             return; // no change
                         }
 
@@ -271,6 +274,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                 // Deletion is refused when the selection is only a single dimension collection.
                 if (IsOnlySingleDimensionCollectionSelected(ObjIdList))
                 {
+                    IsDelete = false;
                     return;
                 }
 
@@ -287,7 +291,7 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                 else
                 {
                     // IsNotDelete stays raised while the confirmation and filtering run. It is
-                    // cleared only when the user confirms.
+                    // cleared when the user confirms or cancels.
                     IsNotDelete = true;
                     var deleteItems = HandleLinkedSpecialDevice(filterDelList);
                     if (deleteItems.Count != 0)
@@ -296,6 +300,8 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
                         var result = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("GL_Delete"), text, LanguageUtils.GetLanguageText("GL_Delete"), LanguageUtils.GetLanguageText("GL_Cancel"));
                         if (result == null || result == false)
                         {
+                            IsNotDelete = false;
+                            IsDelete = false;
                             return;
                         }
 
