@@ -142,8 +142,8 @@ namespace LorviZa.ViewModels
                 // Only ids allowed the ShowHide operation are kept; LockControl below does no such
                 // filtering.
                 List<string> listId = idList.Where(id => IsDeviceOperationEnabled(id, TreeNodeOperation.ShowHide)).ToList();
-                // CollectionControl appends every selected collection id to the same list it is
-                // given, so a collection toggles together with its items.
+                // CollectionControl appends each selected collection id not already present to the
+                // same list it is given, so a collection toggles together with its items.
                 var controlList = CollectionControl(listId);
                 // When every item shares one hide state, each one is toggled; a mixed selection is
                 // never toggled and is hidden instead.
@@ -395,7 +395,7 @@ namespace LorviZa.ViewModels
 
         /// <summary>
         /// This mutates and returns the caller's list, and does not make a copy. A collection id
-        /// already in the list is added a second time, so it is counted twice.
+        /// already in the list is not added again.
         /// </summary>
         private List<string> CollectionControl(List<string> idList)
         {
@@ -406,7 +406,10 @@ namespace LorviZa.ViewModels
                 .ToList();
             foreach (var coll in selectedCollections)
             {
-                listId.Add(coll.ObjectID);
+                if (!listId.Contains(coll.ObjectID))
+                {
+                    listId.Add(coll.ObjectID);
+                }
             }
             return listId;
         }
