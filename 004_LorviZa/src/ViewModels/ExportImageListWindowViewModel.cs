@@ -276,7 +276,14 @@ namespace LorviZa.ViewModels
                 ImageItems.Clear();
                 foreach (var imagePath in savedImages)
                 {
-                    ImageItems.Add(new ImageItem(imagePath));
+                    try
+                    {
+                        ImageItems.Add(new ImageItem(imagePath));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogUtils.Error(ex);
+                    }
                 }             
             }
             catch (Exception ex)
@@ -329,7 +336,14 @@ namespace LorviZa.ViewModels
                 CameraCptItems.Clear();
                 foreach (var imagePath in savedCameraCaptures)
                 {
-                    CameraCptItems.Add(new CameraCptItem(imagePath));
+                    try
+                    {
+                        CameraCptItems.Add(new CameraCptItem(imagePath));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogUtils.Error(ex);
+                    }
                 }            
             }
             catch (Exception ex)
@@ -376,10 +390,10 @@ namespace LorviZa.ViewModels
 
             var outputPath = saveFileDialog.FileName;
 
-            // The temporary root is named after the chosen archive name without extension, so
-            // exporting "Image_x.zip" stages files under "%TEMP%\Image_x". Any existing folder
-            // with that name is wiped first and removed again in the finally block.
-            var tempRoot = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(outputPath));
+            // The temporary root is named after the chosen archive name without extension plus a
+            // unique suffix, so exporting "Image_x.zip" stages files under "%TEMP%\Image_x_<id>".
+            // It is removed again in the finally block.
+            var tempRoot = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(outputPath) + "_" + Guid.NewGuid().ToString("N"));
             var tempScreenshotFolder = Path.Combine(tempRoot, "Screenshot");
             var tempCameraFolder = Path.Combine(tempRoot, "CameraCapture");
 
