@@ -1735,6 +1735,7 @@ namespace LorviZa.ViewModels.FMP
                 dst[i + 0] = (byte)Math.Clamp(cb, 0, 255);
                 dst[i + 1] = (byte)Math.Clamp(cg, 0, 255);
                 dst[i + 2] = (byte)Math.Clamp(cr, 0, 255);
+                dst[i + 3] = src[i + 3];
             }
         }
 
@@ -1849,6 +1850,7 @@ namespace LorviZa.ViewModels.FMP
                 dst[i + 0] = (byte)Math.Clamp(src[i + 0] + b, 0, 255);
                 dst[i + 1] = (byte)Math.Clamp(src[i + 1] + g, 0, 255);
                 dst[i + 2] = (byte)Math.Clamp(src[i + 2] + r, 0, 255);
+                dst[i + 3] = src[i + 3];
             }
         }
 
