@@ -136,6 +136,7 @@ namespace LorviZa.ViewModels.FMP
                     // This _ebAdjustData object is the same reference that gets added to the
                     // history list, so later edits made through the property handlers land in that
                     // stored entry.
+                    _ebAdjustData = new EdgeBlendingAdjustData();
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
@@ -155,6 +156,7 @@ namespace LorviZa.ViewModels.FMP
                     IsInContents = MasterDataManager.Default.FmpOutputIsLinked(strObjId);
                     _outputChanged = false;
 
+                    _ebAdjustData = new EdgeBlendingAdjustData();
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
@@ -493,9 +495,10 @@ namespace LorviZa.ViewModels.FMP
                     IntPtr par = nativeFMP.InitLibrary();
 
                     var geoObjDataList = new List<IntPtr>();
-                    // index is the output's position in PjLayoutList and is passed to
-                    // RunAutoEdgeBlendOne. It is increased on every skip path too, so it stays in
-                    // step with the geometry layout order.
+                    // Position of each output's geometry in geoObjDataList, keyed by output ID.
+                    var geoIndexMap = new Dictionary<string, int>();
+                    // index is the output's position in PjLayoutList. It is increased on every
+                    // skip path too, so it stays in step with the layout order.
                     int index = 0;
                     if (ModeIdx == 1)
                     {
@@ -521,6 +524,7 @@ namespace LorviZa.ViewModels.FMP
                                 size.HorSize = fmpOp.FmpInfo.ResolutionInfo.Width;
                                 size.VerSize = fmpOp.FmpInfo.ResolutionInfo.Height;
                                 nativeFMP.SetGeoObjDataPjResolution(par, pGeoObj, ref size);
+                                geoIndexMap[key] = geoObjDataList.Count;
                                 geoObjDataList.Add(pGeoObj);
                             }
                         }
@@ -657,12 +661,12 @@ namespace LorviZa.ViewModels.FMP
                                 }
                                 else if (ModeIdx == 1)
                                 {
-                                    if (geoObjDataList.Count > 0)
+                                    if (geoObjDataList.Count > 0 && geoIndexMap.TryGetValue(key, out int geoIndex))
                                     { 
-                                        // If no geometry loaded, no image is rendered. The later
-                                        // upload then does nothing, because UploadData checks that
-                                        // the file exists.
-                                        nativeFMP.RunAutoEdgeBlendOne(par, geoObjDataList.ToArray(), (uint)geoObjDataList.Count, ebAdjustData.EbGamma.GammaF, true, true, file, index);
+                                        // If this output's geometry did not load, no image is
+                                        // rendered. The later upload then does nothing, because
+                                        // UploadData checks that the file exists.
+                                        nativeFMP.RunAutoEdgeBlendOne(par, geoObjDataList.ToArray(), (uint)geoObjDataList.Count, ebAdjustData.EbGamma.GammaF, true, true, file, geoIndex);
                                     }
                                 }
                             }
@@ -1032,6 +1036,7 @@ namespace LorviZa.ViewModels.FMP
                 IntPtr par = nativeFMP.InitLibrary();
 
                 var geoObjDataList = new List<IntPtr>();
+                var geoIndexMap = new Dictionary<string, int>();
                 foreach (var pj in contents.PjLayoutInfo.PjLayoutList)
                 {
                     if (pj.DevicseID.Count <= 0)
@@ -1052,6 +1057,7 @@ namespace LorviZa.ViewModels.FMP
                         size.HorSize = fmpOp.FmpInfo.ResolutionInfo.Width;
                         size.VerSize = fmpOp.FmpInfo.ResolutionInfo.Height;
                         nativeFMP.SetGeoObjDataPjResolution(par, pGeoObj, ref size);
+                        geoIndexMap[key] = geoObjDataList.Count;
                         geoObjDataList.Add(pGeoObj);
                     }
                 }
@@ -1088,11 +1094,11 @@ namespace LorviZa.ViewModels.FMP
                             if (ebAdjustData.EbSetting.Enable)
                             {
                                 var file = $@"{ProjectManager.GetInstance().GetFmpSpace(outputObject)}{ebAdjustData.ImagePath}";
-                                if (geoObjDataList.Count > 0)
+                                if (geoObjDataList.Count > 0 && geoIndexMap.TryGetValue(key, out int geoIndex))
                                 {
                                     // The image is regenerated at its stored ImagePath no matter
                                     // which mode the output is in.
-                                    nativeFMP.RunAutoEdgeBlendOne(par, geoObjDataList.ToArray(), (uint)geoObjDataList.Count, ebAdjustData.EbGamma.GammaF, true, true, file, index);
+                                    nativeFMP.RunAutoEdgeBlendOne(par, geoObjDataList.ToArray(), (uint)geoObjDataList.Count, ebAdjustData.EbGamma.GammaF, true, true, file, geoIndex);
                                 }
                                 UploadData(key, file);
                             }

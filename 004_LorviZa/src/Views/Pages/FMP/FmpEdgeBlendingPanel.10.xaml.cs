@@ -465,7 +465,7 @@ namespace LorviZa.Views.Pages.FMP
                     var engine = controller.InitLibrary();
 
                     var geoArray = new List<IntPtr>();
-                    int fmpNumber = 0;
+                    int fmpNumber = -1;
                     // Collects one geometry object for every layout entry whose first device is an
                     // FmpOutput that has a loadable manual_Geo.obj. Entries without a device, or
                     // whose geometry fails to load, are skipped.
@@ -493,6 +493,10 @@ namespace LorviZa.Views.Pages.FMP
                                     RmiaUnitSize.HorSize = fmpObj.FmpInfo.ResolutionInfo.Width;
                                     RmiaUnitSize.VerSize = fmpObj.FmpInfo.ResolutionInfo.Height;
                                     controller.SetGeoObjDataPjResolution(engine, GeoPoint, ref RmiaUnitSize);
+                                    if (fmpNumber < 0 && fmpOutputObject.ObjId.Equals(deviceId))
+                                    {
+                                        fmpNumber = geoArray.Count;
+                                    }
                                     geoArray.Add(GeoPoint);
                                 }
                             }
@@ -501,9 +505,9 @@ namespace LorviZa.Views.Pages.FMP
 
                     if (geoArray.Count > 0)
                     {
-                        // fmpNumber is the position of this output in the layout list, counting
-                        // every entry, including entries that have no device. The native blend for
-                        // this output receives that position.
+                        // fmpNumber is the position of this output's geometry in geoArray. The
+                        // native blend for this output receives that position, and is skipped
+                        // when this output's geometry did not load.
                         foreach (var pjitem in contentAreas.PjLayoutInfo.PjLayoutList)
                         {
                             if (pjitem.DevicseID.Count > 0)
@@ -513,13 +517,15 @@ namespace LorviZa.Views.Pages.FMP
                                 {
                                     var deIndex = BaseController.GetFmpOutputIndex(fmpOutputObject.ObjId);
                                     //コンテンツレイヤ画像の出力を行う
-                                    controller.RunAutoEdgeBlendOne(engine, geoArray.ToArray(), (uint)geoArray.Count, _gammaList[4], true, true, imageFolder, fmpNumber);
+                                    if (fmpNumber >= 0)
+                                    {
+                                        controller.RunAutoEdgeBlendOne(engine, geoArray.ToArray(), (uint)geoArray.Count, _gammaList[4], true, true, imageFolder, fmpNumber);
+                                    }
                                     //一時バッファのジオメトリオブジェクトをクリアする
                                     controller.ClearGeoObjDataList(engine, geoArray.ToArray(), (uint)geoArray.Count);
                                     break;
                                 }
                             }
-                            fmpNumber++;
                         }
                     }
 

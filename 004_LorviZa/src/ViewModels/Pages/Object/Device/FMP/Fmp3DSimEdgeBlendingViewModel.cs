@@ -727,6 +727,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 IntPtr hDll = nativeClient.InitLibrary();
 
                 List<IntPtr> geoObjectList = new List<IntPtr>();
+                Dictionary<string, int> geoIndexMap = new Dictionary<string, int>();
 
                 int index = 0;
                 foreach (var pjInfo in csAreaObj.PjLayoutInfo.PjLayoutList)
@@ -745,6 +746,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                 unitSize.HorSize = fmpObj.FmpInfo.ResolutionInfo.Width;
                                 unitSize.VerSize = fmpObj.FmpInfo.ResolutionInfo.Height;
                                 nativeClient.SetGeoObjDataPjResolution(hDll, hGeoObj, ref unitSize);
+                                geoIndexMap[pjObjId] = geoObjectList.Count;
                                 geoObjectList.Add(hGeoObj);
                             }
                         }
@@ -779,11 +781,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                     if (ebAdjData.EbSetting.Enable)
                                     {
                                         string mergeImagePath = ProjectManager.GetInstance().GetObjectSpace(outputObj) + ebAdjData.ImagePath;
-                                        if (geoObjectList.Count > 0)
+                                        if (geoIndexMap.TryGetValue(pjObjId, out int geoIdx))
                                         {
-                                            // The image is regenerated at the current layout index
-                                            // using the gamma just copied, then uploaded below.
-                                            nativeClient.RunAutoEdgeBlendOne(hDll, geoObjectList.ToArray(), (uint)geoObjectList.Count, ebAdjData.EbGamma.GammaF, true, true, mergeImagePath, index);
+                                            // The image is regenerated at this output's position in
+                                            // the geometry list using the gamma just copied, then
+                                            // uploaded below.
+                                            nativeClient.RunAutoEdgeBlendOne(hDll, geoObjectList.ToArray(), (uint)geoObjectList.Count, ebAdjData.EbGamma.GammaF, true, true, mergeImagePath, geoIdx);
                                         }
                                         UploadData(pjObjId, mergeImagePath);
                                     }

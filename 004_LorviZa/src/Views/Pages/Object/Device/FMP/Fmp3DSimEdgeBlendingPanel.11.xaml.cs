@@ -333,7 +333,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                 IntPtr handle = iiaAutoEdgeBlendNative.InitLibrary();
                 List<IntPtr> geoObjInfoList = new List<IntPtr>();
-                int fmpNo = 0;
+                int fmpNo = -1;
                 // Loads the geometry of every output in the layout, not only this one, because the
                 // blend for one output depends on its overlap with the others.
                 foreach (var pjLayout in simContent.PjLayoutInfo.PjLayoutList)
@@ -357,6 +357,10 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                                 unitSize.HorSize = fmpOutput.FmpInfo.ResolutionInfo.Width;
                                 unitSize.VerSize = fmpOutput.FmpInfo.ResolutionInfo.Height;
                                 iiaAutoEdgeBlendNative.SetGeoObjDataPjResolution(handle, geoObjInfo, ref unitSize);
+                                if (fmpNo < 0 && _baseObject.ObjId.Equals(devicseId))
+                                {
+                                    fmpNo = geoObjInfoList.Count;
+                                }
                                 geoObjInfoList.Add(geoObjInfo);
                             }
                         }
@@ -376,16 +380,18 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                             if (_baseObject.ObjId.Equals(devicseId))
                             {
                                 BaseController.GetFmpOutputIndex(_baseObject.ObjId);
-                                // fmpNo counts the layout entries that come before the first entry
-                                // for this output, including entries with no device. _gammaList[4]
-                                // is the gamma for the shared content area.
-                                iiaAutoEdgeBlendNative.RunAutoEdgeBlendOne(handle, geoObjInfoList.ToArray(), (uint)geoObjInfoList.Count, _gammaList[4], true, true, maskImagePath, fmpNo);
+                                // fmpNo is the position of this output's geometry in
+                                // geoObjInfoList, and the blend is skipped when that geometry did
+                                // not load. _gammaList[4] is the gamma for the shared content area.
+                                if (fmpNo >= 0)
+                                {
+                                    iiaAutoEdgeBlendNative.RunAutoEdgeBlendOne(handle, geoObjInfoList.ToArray(), (uint)geoObjInfoList.Count, _gammaList[4], true, true, maskImagePath, fmpNo);
+                                }
                                 iiaAutoEdgeBlendNative.ClearGeoObjDataList(handle, geoObjInfoList.ToArray(), (uint)geoObjInfoList.Count);
                                 // Stops at the first layout entry for this output.
                                 break;
                             }
                         }
-                        fmpNo++;
                     }
                 }
 
