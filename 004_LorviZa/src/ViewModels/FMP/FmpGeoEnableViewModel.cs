@@ -40,6 +40,7 @@ namespace LorviZa.ViewModels.FMP
             StrObjId = strObjId;
             _controller = GetFmpControllerByOutput(strObjId);
             _outputIndex = GetFmpOutputIndex(strObjId);
+            _data = new WarpAdjustData();
 
             // Model case
             FmpOutput? data = IIAController.Controller.MasterDataManager.Default.GetObject(strObjId) as FmpOutput;

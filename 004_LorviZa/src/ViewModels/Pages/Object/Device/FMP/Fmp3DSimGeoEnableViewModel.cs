@@ -110,8 +110,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         }
                     }
 
-                    // When no Warp entry exists, _data is added to the history, so the stored data
-                    // and this page share one instance.
+                    // When no Warp entry exists, a new _data is added to the history, so the stored
+                    // data and this page share one instance.
                     if (!hasAdd)
                     {
                         _data.AdjustDataType = AdjustDataTypes.WarpData;
