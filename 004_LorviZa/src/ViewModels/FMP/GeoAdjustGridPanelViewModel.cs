@@ -213,9 +213,9 @@ public partial class GeoAdjustGridPanelViewModel : BasePageViewModel
         FmpOutputResolutionHeight = CurrentFmpOutput.FmpInfo.ResolutionInfo.Height;
         // The corner limits come from the output height only, even for the horizontal corner
         // values. Integer division gives a height of 1080 a CornerMax of 539 and a CornerMin of
-        // -539. A height of 1 or 0 gives CornerMax -1 and CornerMin 1, so every corner value is
-        // then forced to a bound.
-        CornerMax = FmpOutputResolutionHeight / 2 - 1;
+        // -539. A height of 1 or 0 would give a negative CornerMax, so CornerMax is held at 0 and
+        // every corner value is then forced to 0.
+        CornerMax = System.Math.Max(FmpOutputResolutionHeight / 2 - 1, 0);
         CornerMin = CornerMax * -1;
     }
 
