@@ -147,6 +147,8 @@ namespace LorviZa.ViewModels
                 var isAllGamma = false;
                 if (_uploadGammaAllFlag || _uploadGammaAreaFlag || _uploadGammaAtAreaFlag)
                 {
+                    try
+                    {
                     // Generation runs on the UI thread because it reads and writes bound
                     // collections such as BlendingAreas and ALLGammaValue; only the device upload
                     // below runs on the worker thread.
@@ -207,6 +209,12 @@ namespace LorviZa.ViewModels
                         {
                             UploadGammaImageFiles();
                         }
+                    }
+                    }
+                    catch (Exception)
+                    {
+                        // Zone requests are accepted again after an all-gamma run that threw.
+                        _isExecAllGamma = false;
                     }
 
                     GC.Collect();
@@ -329,8 +337,7 @@ namespace LorviZa.ViewModels
             }
 
             TargetList = pairs;
-            // Index 0 is selected even when the list is empty, so anything that indexes JsonData
-            // by TargetValueIdx assumes at least one camera.
+            // Index 0 is selected even when the list is empty.
             TargetValueIdx = 0;
         }
 
@@ -414,9 +421,12 @@ namespace LorviZa.ViewModels
                     }
 
 
-                    // Throws when no camera was found, because JsonData is empty and index 0 is
-                    // then read.
-                    UpdateGammaArea?.Invoke(JsonData[TargetValueIdx]);
+                    // The selected camera's areas are sent to the view only when that camera
+                    // has overlap data loaded.
+                    if (TargetValueIdx < JsonData.Count)
+                    {
+                        UpdateGammaArea?.Invoke(JsonData[TargetValueIdx]);
+                    }
 
 
                     if (GammaObject != null && GammaObject.IsLoad)
@@ -507,12 +517,12 @@ namespace LorviZa.ViewModels
             }
 
             BlendingArea data = new BlendingArea();
-            // When exactly two cameras contain the area, the selected camera index picks which
-            // copy is changed; in every other case the first copy is changed, and an area id that
+            // When exactly two cameras contain the area, the selected camera's copy is changed
+            // if it has one; in every other case the first copy is changed, and an area id that
             // no camera has throws.
             if (filteredAreas.Count == 2)
             {
-                data = filteredAreas[TargetValueIdx];
+                data = (TargetValueIdx >= 0 && TargetValueIdx < JsonData.Count ? JsonData[TargetValueIdx]?.FirstOrDefault(a => a.blending_area_id == AreaId) : null) ?? filteredAreas[0];
             }
             else
             {
