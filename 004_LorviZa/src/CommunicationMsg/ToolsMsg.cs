@@ -312,15 +312,12 @@ namespace LorviZa.CommunicationMsg
 
         public void CreateScreenshotCallBackUnity(object createPath)
         {
-            // A null, non-string or empty path is dropped, so listeners hear only about a
-            // screenshot that has a path.
+            // A null or non-string path is dropped. An empty path means the save failed and is
+            // passed on, so a listener waiting for the screenshot can stop waiting.
             if (createPath != null && createPath is string)
             {
                 var createPathString = (string)createPath;
-                if (!string.IsNullOrEmpty(createPathString))
-                {
-                    WeakReferenceMessenger.Default.Send(createPathString, MessageToken.CreateScreenshotCallBack);
-                }
+                WeakReferenceMessenger.Default.Send(createPathString, MessageToken.CreateScreenshotCallBack);
             }
         }
     }

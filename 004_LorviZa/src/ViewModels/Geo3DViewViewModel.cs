@@ -187,6 +187,10 @@ namespace LorviZa.ViewModels
                         {
                             TakeScreenshotCallBack(m);
                         }
+                        else
+                        {
+                            isWaitingScreenshotProgress = false;
+                        }
 
                         wfs?.SetIsMenu(false);
                     });
