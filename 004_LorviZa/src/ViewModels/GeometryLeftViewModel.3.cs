@@ -382,7 +382,7 @@ namespace LorviZa.ViewModels
                 }
             }
             else //親がグループの場合はノードをルートへ移動
-                if (parentValue != null && parentValue.DeviceType == ObjectTypes.ContentsOutline)
+                if (parentValue != null && (parentValue.DeviceType == ObjectTypes.ContentsOutline || parentValue.DeviceType == ObjectTypes.ContentsOutlineProjector))
             {
                 DeviceCollection.Insert(DeviceCollection.Count, deviceFinded);
                 if (parentValue.ChildDevice != null && parentValue.ChildDevice.Count > 0)
