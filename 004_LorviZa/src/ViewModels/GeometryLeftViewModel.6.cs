@@ -473,7 +473,7 @@ namespace LorviZa.ViewModels
                         {
                             // Each node after the deleted one is renumbered to its new one-based
                             // position. For index 2, the snapshot entry at 3 gets "3".
-                            for (var j = index; j < allNodeNewList.Count; j++)
+                            for (var j = index; j + 1 < allNodeList.Count; j++)
                             {
                                 allNodeList[j + 1].Value.DeviceIndex = (j + 1).ToString();
                                 GlobalDataHelper<DeviceObjectMode>.Instance.AllNodeDic[allNodeList[j + 1].Key] = allNodeList[j + 1].Value;
