@@ -39,7 +39,7 @@ namespace LorviZa.ViewModels {
         RoutedPropertyChangedEventArgs<object> args = (RoutedPropertyChangedEventArgs<object>)obj;
         TreeNodeViewModel selectedNode = (TreeNodeViewModel)args.NewValue;
         //セカンドレベル以下を選択した場合は選択状態を初期化
-        if (HasSecondLevel)
+        if (HasSecondLevel && null != selectedNode)
         {
           // Only with a second level are the other nodes' flags cleared, so the flags collected
           // below reflect just this node.
