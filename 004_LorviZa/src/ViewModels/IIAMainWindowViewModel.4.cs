@@ -79,10 +79,10 @@ namespace LorviZa.ViewModels {
                     edgeBlendingData.EbBrightOutside.Color = long.Parse(geoPrjFile.EDGEBLEND_BRIGHT_OUTSIDE.COLOR == null ? "0" : geoPrjFile.EDGEBLEND_BRIGHT_OUTSIDE.COLOR, System.Globalization.NumberStyles.HexNumber).ToString();                    
                     // The file holds gamma as an integer scaled by 100, so 220 becomes 2.2. A
                     // stored 0 is treated as unset and becomes 1.0 rather than 0.0.
-                    edgeBlendingData.EbGamma.GammaT = geoPrjFile.EDGEBLEND_GAMMADATA_LEFT.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_LEFT.GAMMA / 100.0;
-                    edgeBlendingData.EbGamma.GammaL = geoPrjFile.EDGEBLEND_GAMMADATA_RIGHT.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_RIGHT.GAMMA / 100.0;
-                    edgeBlendingData.EbGamma.GammaB = geoPrjFile.EDGEBLEND_GAMMADATA_UPPER.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_UPPER.GAMMA / 100.0;
-                    edgeBlendingData.EbGamma.GammaR = geoPrjFile.EDGEBLEND_GAMMADATA_LOWER.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_LOWER.GAMMA / 100.0;
+                    edgeBlendingData.EbGamma.GammaL = geoPrjFile.EDGEBLEND_GAMMADATA_LEFT.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_LEFT.GAMMA / 100.0;
+                    edgeBlendingData.EbGamma.GammaR = geoPrjFile.EDGEBLEND_GAMMADATA_RIGHT.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_RIGHT.GAMMA / 100.0;
+                    edgeBlendingData.EbGamma.GammaT = geoPrjFile.EDGEBLEND_GAMMADATA_UPPER.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_UPPER.GAMMA / 100.0;
+                    edgeBlendingData.EbGamma.GammaB = geoPrjFile.EDGEBLEND_GAMMADATA_LOWER.GAMMA / 100.0 == 0.0 ? 1.0 : geoPrjFile.EDGEBLEND_GAMMADATA_LOWER.GAMMA / 100.0;
 
                     //default all edgeblend area show.
                     edgeBlendingData.EbLocationL.Enable = true;
@@ -756,7 +756,7 @@ namespace LorviZa.ViewModels {
                 {
                     // The value is scaled back to the file's hundredths and truncated toward zero.
                     // For example, 2.2 gives 220. GammaL holds the value read from
-                    // EDGEBLEND_GAMMADATA_RIGHT, and a stored 0 arrives here as 100.
+                    // EDGEBLEND_GAMMADATA_LEFT, and a stored 0 arrives here as 100.
                     pjController.EdgeBlendingController.SendEdgeBlendingUserGammaCmd(
                         (int)(edgeBlendingAreaData.EbGamma.GammaL * 100));
                 }
