@@ -239,8 +239,8 @@ namespace LorviZa.ViewModels
                 if (null != leftFloaingWindow)
                 {
                     FrameworkElement feWorkAreaLeft = ((FrameworkElement)leftFloaingWindow.WorkAreaLeft.Content);
-                    GeometryLeftViewModel geometryViewModel = (GeometryLeftViewModel)feWorkAreaLeft.DataContext;
-                    if (geoObjFile != null)
+                    GeometryLeftViewModel geometryViewModel = feWorkAreaLeft?.DataContext as GeometryLeftViewModel;
+                    if (geoObjFile != null && geometryViewModel != null)
                     {
                         string conAreaGuid = geometryViewModel.AddContentArea();
                         contentArea = (ContentsOutlineObject)MasterDataManager.Default.GetObject(conAreaGuid);
@@ -361,12 +361,12 @@ namespace LorviZa.ViewModels
                         contentArea.PjLayoutInfo.PjLayoutList.Clear();
                         foreach (FmpOutput item in fmpOutputId)
                         {
-                            // First throws if no projector entry in the project file has this
+                            // info is null if no projector entry in the project file has this
                             // output's IP. Each output that reaches this point has a non-empty IP,
-                            // but it still needs a matching entry.
-                            GeoPrjFileFmp info = geoPrjFile.Projector.First(t=>t.ProjectorAddress == item.FmpInfo.IpAddress);
+                            // but without a matching entry it gets no geometry layout.
+                            GeoPrjFileFmp info = geoPrjFile.Projector.FirstOrDefault(t=>t.ProjectorAddress == item.FmpInfo.IpAddress);
                             GeoObjFile geoObjFile = null;
-                            string relpath = info.FMP_GEOMETRY.FilePath;
+                            string relpath = info?.FMP_GEOMETRY.FilePath;
                             if (!string.IsNullOrEmpty(relpath))
                             {
                                 string path = Path.Combine(geoPrjDir, relpath);
