@@ -652,10 +652,9 @@ namespace LorviZa.IntegratedImageAdjust
 
         private void StartDRServer()
         {
-            // The routing server executable is looked up in the current working directory, not the
-            // assembly folder, so launching from another directory makes this check fail and shuts
-            // the application down.
-            string currentFilePath = Environment.CurrentDirectory + System.IO.Path.DirectorySeparatorChar + "IIACMSRoutingServer.exe";
+            // The routing server executable is looked up in the executable's folder, so a changed
+            // working directory does not make this check fail and shut the application down.
+            string currentFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IIACMSRoutingServer.exe");
 
             if (!File.Exists(currentFilePath))
             {
@@ -716,7 +715,7 @@ namespace LorviZa.IntegratedImageAdjust
 
         private void StopDRServer()
         {
-            string filePath = Path.Combine(Environment.CurrentDirectory, "IIACMSRoutingServer.exe");
+            string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IIACMSRoutingServer.exe");
 
             // Unlike StartDRServer, matching here is by full module path, so a server with the
             // same name started from another folder is not killed. MainModule can throw for

@@ -461,9 +461,9 @@ namespace LorviZa.ViewModels
         private void StartNWSetupApp()
         {
             var appName = "ProjectorNetworkSetupSoftware.exe";
-            // The tool is looked up in the current working directory, not the executable's folder,
-            // so a changed working directory hides it.
-            var appNameFullPath = Environment.CurrentDirectory + "\\" + appName;
+            // The tool is looked up in the executable's folder, so a changed working directory
+            // does not hide it.
+            var appNameFullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, appName);
             if (File.Exists(appNameFullPath))
             {
                 // Process names carry no extension, so the name is cut at its first dot
