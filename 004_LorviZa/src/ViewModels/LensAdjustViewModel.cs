@@ -742,6 +742,7 @@ namespace LorviZa.ViewModels
             // Property writes during the reads below are not sent back to the projector. Note that
             // this flag is cleared as soon as ShowDialog returns.
             _isInitializing = true;
+            findBool = true;
             if (App.GetService<ContentsRootPanel>() != null)
             {
                 var geometryPage = App.GetService<GeomtryPage>();
