@@ -335,6 +335,8 @@ namespace LorviZa.ViewModels
                 // image.
                 string strFile = ProjectManager.GetInstance().GetFmpSpace(m_fmpOutputObject) + "manual_Mask.png";
                 imageUtil.ExportMaskPng(bdArea.Scan0, bitmapW, bitmapH, stride, flipX, flipY, bitmap.Width, bitmap.Height, strFile);
+                bitmap.UnlockBits(bdArea);
+                bitmap.Dispose();
                 GC.Collect();
             }
         }
@@ -599,9 +601,13 @@ namespace LorviZa.ViewModels
             var encoder = new BmpBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(renderBitmap));
             encoder.Save(stream);
-            // The Bitmap reads from this stream, which GDI+ requires to stay open for the Bitmap's
-            // lifetime.
-            return new System.Drawing.Bitmap(stream);
+            // The returned Bitmap is a copy of the one read from this stream, so the stream can be
+            // closed here.
+            using (stream)
+            using (var streamBitmap = new System.Drawing.Bitmap(stream))
+            {
+                return new System.Drawing.Bitmap(streamBitmap);
+            }
         }
 
         public byte[] GetBytesByImagePath(string strFile)

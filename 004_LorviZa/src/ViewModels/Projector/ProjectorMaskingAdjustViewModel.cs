@@ -550,6 +550,8 @@ namespace LorviZa.ViewModels.Projector
                 // 调用你的面具图像导出方法
                 opencvUtil.ExportMaskPng(bitmapSource.Scan0, width, height, stride, flipX, flipY, warpScreenNumberX,
                     warpScreenNumberY, fullPath);
+                img.UnlockBits(bitmapSource);
+                img.Dispose();
                 GC.Collect();
             } 
         }

@@ -292,6 +292,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 var name = $"manual_Mask_{_projectorObject?.AdjustInfo.MaskSaveInIndex}";
                 var filename =  ProjectManager.GetInstance().GetObjectSpace(_projectorObject) + name + ".png";
                 opencv.ExportMaskPng(data.Scan0, width, height, stride, flipX, flipY, maskCanvas.Width, maskCanvas.Height, filename);
+                maskCanvas.UnlockBits(data);
+                maskCanvas.Dispose();
                 GC.Collect();
             }
         }
@@ -324,6 +326,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 var name = $"manual_Mask_{_projectorObject?.AdjustInfo.MaskSaveInIndex}";
                 var filename = ProjectManager.GetInstance().GetObjectSpace(_projectorObject) + name + ".png";
                 opencv.ExportMaskPng(data.Scan0, width, height, stride, flipX, flipY, maskCanvas.Width, maskCanvas.Height, filename);
+                maskCanvas.UnlockBits(data);
+                maskCanvas.Dispose();
                 GC.Collect();
             }
         }

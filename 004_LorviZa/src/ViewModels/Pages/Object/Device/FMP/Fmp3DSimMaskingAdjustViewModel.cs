@@ -232,6 +232,8 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
             // stride may exceed width*4. The PNG overwrites manual_Mask.png in the object's
             // folder, which is the file UploadBlackLevel later sends.
             opencvUtilController.ExportMaskPng(bitmapData.Scan0, bitmapWidth, bitmapHeight, stride, flipX, flipY, bitmap.Width, bitmap.Height, pngFile_maskPng);
+            bitmap.UnlockBits(bitmapData);
+            bitmap.Dispose();
             System.GC.Collect();
         }
     }
@@ -260,6 +262,8 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
             var pngFileName = "manual_Mask";
             string pngFile_maskPng = ProjectManager.GetInstance().GetObjectSpace(m_fmpOutputObject) + pngFileName + ".png";
             opencvUtilController.ExportMaskPng(bitmapData.Scan0, bitmapWidth, bitmapHeight, stride, flipX, flipY, bitmap.Width, bitmap.Height, pngFile_maskPng);
+            bitmap.UnlockBits(bitmapData);
+            bitmap.Dispose();
             System.GC.Collect();
         }
     }
