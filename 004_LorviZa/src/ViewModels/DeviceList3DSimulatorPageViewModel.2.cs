@@ -523,11 +523,11 @@ namespace LorviZa.ViewModels
         {
             // A single-object clipboard entry is checked before a multi-object one. Clipboard data
             // of any other kind is ignored.
-            if (Clipboard.GetDataObject().GetDataPresent(typeof(VSSObjectCopyModel)))
+            if (Clipboard.GetDataObject()?.GetDataPresent(typeof(VSSObjectCopyModel)) == true)
             {
                 ItemPaste();
             }
-            else if (Clipboard.GetDataObject().GetDataPresent(typeof(VSSMultiObjectCopyModel)))
+            else if (Clipboard.GetDataObject()?.GetDataPresent(typeof(VSSMultiObjectCopyModel)) == true)
             {
                 ItemsPaste();
             }

@@ -786,7 +786,7 @@ namespace LorviZa.ViewModels
                 modelTreeNodeModel.CollectItemEnable = false;
                 modelTreeNodeModel.UnCollectItemEnable = false;
                 IDataObject comatobject = Clipboard.GetDataObject();
-                if (comatobject.GetDataPresent(typeof(VSSObjectCopyModel)))
+                if (comatobject != null && comatobject.GetDataPresent(typeof(VSSObjectCopyModel)))
                 {
                     var copy = (VSSObjectCopyModel)comatobject.GetData(typeof(VSSObjectCopyModel));
                     if (copy != null)

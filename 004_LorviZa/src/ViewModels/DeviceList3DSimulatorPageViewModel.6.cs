@@ -87,7 +87,7 @@ namespace LorviZa.ViewModels
             // VSSMultiObjectCopyModel on the clipboard, so data from that path is not present
             // under this type and clipboardModel stays null.
             IDataObject dataObject = Clipboard.GetDataObject();
-            if (dataObject.GetDataPresent(typeof(VSSObjectCopyModel)))
+            if (dataObject != null && dataObject.GetDataPresent(typeof(VSSObjectCopyModel)))
             {
                 clipboardModel = (VSSObjectCopyModel?)dataObject.GetData(typeof(VSSObjectCopyModel));
             }

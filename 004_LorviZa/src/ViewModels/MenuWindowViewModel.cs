@@ -238,9 +238,8 @@ namespace LorviZa.ViewModels
 
                     //貼り付け処理
                     IDataObject iData = Clipboard.GetDataObject();
-                    // iData is used here without a null check, while the multi-copy check below
-                    // tests it for null first.
-                    if (iData.GetDataPresent(typeof(VSSObjectCopyModel)))
+                    // iData is checked for null here, as in the multi-copy check below.
+                    if (iData != null && iData.GetDataPresent(typeof(VSSObjectCopyModel)))
                     {
                         if (((VSSObjectCopyModel)iData.GetData(typeof(VSSObjectCopyModel))) != null)
                         {
@@ -630,7 +629,7 @@ namespace LorviZa.ViewModels
                 IDataObject? iData = Clipboard.GetDataObject();
                 // Single-copy data takes precedence; the multi-copy model is checked only when no
                 // single-copy format is present.
-                if (iData.GetDataPresent(typeof(VSSObjectCopyModel)))
+                if (iData != null && iData.GetDataPresent(typeof(VSSObjectCopyModel)))
                 {
                     if (((VSSObjectCopyModel)iData.GetData(typeof(VSSObjectCopyModel))) != null)
                     {
