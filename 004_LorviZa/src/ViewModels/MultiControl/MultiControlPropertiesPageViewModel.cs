@@ -1354,7 +1354,7 @@ namespace LorviZa.ViewModels.MultiControl
                 };
                 ProgressBarWindow.ShowDialog(() =>
                 {
-                    newController.SetupPjVirtualDevice(".\\CommandXML", SelectProjector.Value, IntPtr.Zero, info);
+                    newController.SetupPjVirtualDevice(".\\CommandXML", ModelNameOri, IntPtr.Zero, info);
                 });
                 bool? res = null;
                 if( !CanSwitchModel(newController.iiaPjVirtualDevice, _projectorObj))
