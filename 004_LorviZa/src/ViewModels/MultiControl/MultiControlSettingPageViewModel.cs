@@ -131,7 +131,7 @@ namespace LorviZa.ViewModels.MultiControl
             foreach (string element in space.SelectElement)
             {
                 BaseObject _selectedObj = MasterDataManager.Default.GetObject(element);
-                if (_selectedObj.ObjType != ObjectTypes.Component && _selectedObj.ObjType != ObjectTypes.ResizeText)
+                if (_selectedObj != null && _selectedObj.ObjType != ObjectTypes.Component && _selectedObj.ObjType != ObjectTypes.ResizeText)
                 {
                     allSelectedAreComments = false;
                     break;
@@ -174,7 +174,7 @@ namespace LorviZa.ViewModels.MultiControl
                         foreach (string elements in space.SelectElement)
                         {
                             BaseObject _selObj = MasterDataManager.Default.GetObject(elements);
-                            if (_selObj.ObjType != ObjectTypes.Component && _selObj.ObjType != ObjectTypes.ResizeText)
+                            if (_selObj != null && _selObj.ObjType != ObjectTypes.Component && _selObj.ObjType != ObjectTypes.ResizeText)
                             {
                                 allSelectedAreComments = false;
                                 break;
