@@ -242,6 +242,7 @@ namespace LorviZa.ViewModels.MultiControl
             // With no usable objects the fields keep their previous values.
             if (generalObjList.Count <= 0)
             {
+                IsInit = false;
                 return;
             }
             // A value is shown only when every selected object shares it. One distinct value fills
@@ -314,6 +315,7 @@ namespace LorviZa.ViewModels.MultiControl
             // A single object leaves them untouched.
             if (ids.Count <= 1)
             {
+                IsInit = false;
                 return;
             }
             foreach (var id in ids)
