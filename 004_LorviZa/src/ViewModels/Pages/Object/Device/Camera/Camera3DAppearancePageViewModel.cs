@@ -131,10 +131,10 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                                 if (result == System.Windows.Forms.DialogResult.OK)
                                 {
                                     var color = CommonGlobal.colorDialog.Color;
-                                    // When index 0 is opaque white, the picked colour is inserted
-                                    // ahead of the list. Otherwise the entry at index 0 is
+                                    // When index 0 is the first preset colour, the picked colour is
+                                    // inserted ahead of the list. Otherwise the entry at index 0 is
                                     // replaced, so only one picked colour sits at the front.
-                                    if (ColorkItems[0].ItemColor.Color == Colors.White && ColorkItems[0].ItemColor.Color.A == 255)
+                                    if (ColorkItems[0].ItemColor.Color.ToString().Equals("#FFE05B52"))
                                     {
                                         ColorkItems.Insert(0, new ColorkItem()
                                         {
