@@ -479,7 +479,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
               Progress = (int)item.effective_point_ratio,
               CvsFilePath = path + '\\' + $"{item.file_name}",
               CsvValidPoint = ShowCheckPoint(path + '\\' + $"{item.file_name}"),
-              PjLayoutIndex = i,
+              PjLayoutIndex = pjLayoutIndex,
               IsActivateChecked = contentArea.PjLayoutInfo.PjLayoutList[pjLayoutIndex].FilterEnable
             };
             model.CameraInfoAreas.Add(areaModel);
