@@ -260,6 +260,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                 // created once and shared with later instances of this page.
                 zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage = new SimZoomInPages(SimImageSource, cameraInfo.CameraInfo.DeviceType);
             }
+            zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage;
 
             //判断frm存不存在
             if (!zoomInPage.SimZoomInPageStatus())

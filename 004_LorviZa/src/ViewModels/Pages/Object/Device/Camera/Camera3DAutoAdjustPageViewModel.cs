@@ -694,6 +694,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
       {
         zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage = new SimZoomInPages(SimImageSource, cameraInfo.CameraInfo.DeviceType);
       }
+      zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage;
       if (!zoomInPage.SimZoomInPageStatus())
       {
         // Window size depends on camera type; other types get no window.

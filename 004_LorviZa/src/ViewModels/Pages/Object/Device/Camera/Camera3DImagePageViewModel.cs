@@ -151,6 +151,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             {
                 zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage = new SimZoomInPages(SimImageSource, cameraInfo.CameraInfo.DeviceType);
             }
+            zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage;
 
             // The window is only shown when the page reports it is not already open, so repeated
             // clicks do not stack windows. Device types other than Nikon and GiGE open

@@ -286,6 +286,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             {
                 zoomInPage = LorviZa.Views.Pages.Object.Device.Camera3DSimSettingPage.Sim_ZoomInPage = new LorviZa.Views.Pages.Object.Device.Camera.SimZoomInPages(SimImageSource, cameraInfo.CameraInfo.DeviceType);
             }
+            zoomInPage = LorviZa.Views.Pages.Object.Device.Camera3DSimSettingPage.Sim_ZoomInPage;
             // SimZoomInPageStatus is true while the window is showing, so a second click does not
             // open another window.
             if (!zoomInPage.SimZoomInPageStatus())

@@ -359,6 +359,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                 // 新規インスタンスを作成
                 zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage = new SimZoomInPages(SimImageSource, Cameraobject.CameraInfo.DeviceType);
             }
+            zoomInPage = Camera3DSimSettingPage.Sim_ZoomInPage;
             if (!zoomInPage.SimZoomInPageStatus())
             {
                 if (Cameraobject.CameraInfo.DeviceType == CameraTypes.Nikon)
