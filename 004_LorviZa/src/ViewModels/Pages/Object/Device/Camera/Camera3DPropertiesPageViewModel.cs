@@ -314,6 +314,15 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         {
             base.OnPropertyChanged(e);
 
+            #region 各コンポーネントプロパティ
+            //IPアドレス
+            if (e.PropertyName.Equals("IpAddress"))
+            {
+                cameraInfo.CameraInfo.IpAddress = this.IpAddress;
+            }
+
+            #endregion
+
             //初期化中は無視
             if (!this.IsInit)
             {
@@ -339,15 +348,6 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                 // the device name or IP address, reaches the simulation.
                 NotifyUnityToTorus(this.ObjectId);
             }
-
-            #region 各コンポーネントプロパティ
-            //IPアドレス
-            if (e.PropertyName.Equals("IpAddress"))
-            {
-                cameraInfo.CameraInfo.IpAddress = this.IpAddress;
-            }
-
-            #endregion
         }
 
 
