@@ -1048,8 +1048,7 @@ namespace LorviZa.ViewModels
             isUnitySend = true;
             IsInit = true;
             // Expected payload: [string[] ids, IIAVector3[] values]. Any other length is ignored.
-            // For every id equal to this page's object, values[0] is applied, even when several
-            // ids are listed.
+            // For every id equal to this page's object, the value at that id's index is applied.
             var recs = (object[])obj;
 
             if (2 == recs.Length)
@@ -1062,7 +1061,7 @@ namespace LorviZa.ViewModels
                         if (deviceIds[i] == ObjectId)
                         {
                             IIAVector3[] values = (IIAVector3[])recs[1];
-                            if (0 != values.Length)
+                            if (i < values.Length)
                             {
                                 // The position limits are refreshed here because the IsInit guard
                                 // keeps OnPropertyChanged from doing it.
@@ -1078,7 +1077,7 @@ namespace LorviZa.ViewModels
                                     Position_Z_Min = -250 - stageObject.UserCoordinate.Z;
                                     Position_Z_Max = 250 - stageObject.UserCoordinate.Z;
                                 }
-                                IIAVector3 value = values[0];
+                                IIAVector3 value = values[i];
 
                                 Position_X = value.X;
                                 Position_Y = value.Y;
@@ -1118,9 +1117,9 @@ namespace LorviZa.ViewModels
                         if (deviceIds[i] == ObjectId)
                         {
                             IIAVector3[] values = (IIAVector3[])recs[1];
-                            if (0 != values.Length)
+                            if (i < values.Length)
                             {
-                                IIAVector3 value = values[0];
+                                IIAVector3 value = values[i];
 
                                 Rotation_X = value.X;
                                 Rotation_Y = value.Y;

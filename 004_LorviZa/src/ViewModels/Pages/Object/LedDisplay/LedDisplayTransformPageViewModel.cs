@@ -479,8 +479,8 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
             IsInit = true;
 
             // Expected payload: an object array of exactly two items, a string array of object ids
-            // and an IIAVector3 array. Payloads of any other length are ignored, and only the
-            // first vector is used.
+            // and an IIAVector3 array. Payloads of any other length are ignored, and the vector at
+            // the matching id's index is used.
             var param = (object[])obj;
 
             if (param.Length == 2)
@@ -496,7 +496,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                         {
                             Model.IIAVector3[]? config = (Model.IIAVector3[]?)param[1];
 
-                            if (config.Length > 0)
+                            if (config.Length > i)
                             {
                                 var sceneObjectKey = IIAController.Controller.MasterDataManager.Default.StageList(true);
                                 var SceneObject = sceneObjectKey[0];
@@ -511,7 +511,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                                     Position_Z_Max = 250.0d - SceneObject.UserCoordinate.Z;
                                 }
 
-                                var center = config[0];
+                                var center = config[i];
                                 Position_X = center.X;
                                 Position_Y = center.Y;
                                 Position_Z = center.Z;
@@ -534,8 +534,8 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
             IsInit = true;
 
             var param = (object[])obj;
-            // The rotation payload must have exactly three items. Only the id array and the first
-            // vector of item 1 are read.
+            // The rotation payload must have exactly three items. Only the id array and the vector
+            // of item 1 at the matching id's index are read.
             if (param.Length == 3)
             {
                 string[]? objIDs = (string[]?)param[0];
@@ -549,9 +549,9 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
                         {
                             Model.IIAVector3[]? config = (Model.IIAVector3[]?)param[1];
 
-                            if (config.Length > 0)
+                            if (config.Length > i)
                             {
-                                var rotation = config[0];
+                                var rotation = config[i];
                                 Rotation_X = rotation.X;
                                 Rotation_Y = rotation.Y;
                                 Rotation_Z = rotation.Z;

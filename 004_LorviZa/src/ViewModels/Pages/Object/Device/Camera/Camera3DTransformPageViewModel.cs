@@ -902,8 +902,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             this.IsInit = true;
             var objs = (object[])obj;
             // The payload is expected to be an object[] of length 2: element 0 is the object IDs
-            // and element 1 is the matching vectors. Only conf[0] is applied, even when this
-            // object's ID appears at a later index.
+            // and element 1 is the matching vectors. The vector at the same index as this
+            // object's ID is applied.
             if (objs.Length == 2)
             {
                 var ids = (string[])objs[0];
@@ -927,7 +927,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                                     Position_Z_Max = 250 - stage.UserCoordinate.Z;
                                 }
 
-                                var info = conf[0];
+                                var info = conf[i];
                                 this.Position_X = info.X;
                                 this.Position_Y = info.Y;
                                 this.Position_Z = info.Z;
@@ -966,7 +966,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                             var conf = (IIAVector3[])objs[1];
                             if (conf.Length != 0)
                             {
-                                var info = conf[0];
+                                var info = conf[i];
                                 this.Rotation_X = info.X;
                                 this.Rotation_Y = info.Y;
                                 this.Rotation_Z = info.Z;
