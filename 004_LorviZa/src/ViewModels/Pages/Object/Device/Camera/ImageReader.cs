@@ -175,7 +175,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         }
         /// <summary>
         /// Drains the queue and returns the first frame fetched; later frames fetched in the drain
-        /// are neither returned nor released here.
+        /// are released here and not returned.
         /// </summary>
         private IntPtr GetVideoFrame(IntPtr textrueReceiver)
         {
@@ -188,9 +188,15 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             }
 
             // Keep fetching until a null frame is returned, indicating the end of available frames
+            IntPtr _extraFrame;
             do
             {
-            } while (_iIAUnityCommunicationNative.GetVideoFrame(textrueReceiver) != IntPtr.Zero);
+                _extraFrame = _iIAUnityCommunicationNative.GetVideoFrame(textrueReceiver);
+                if (_extraFrame != IntPtr.Zero)
+                {
+                    _imageProviderNative.Imgp_ReleaseVideoFrame(_imageProviderHandle, _extraFrame);
+                }
+            } while (_extraFrame != IntPtr.Zero);
 
             return _VideoFrame;
         }
