@@ -137,6 +137,10 @@ namespace LorviZa.ViewModels.FMP
                     // history list, so later edits made through the property handlers land in that
                     // stored entry.
                     _ebAdjustData = new EdgeBlendingAdjustData();
+                    _ebAdjustData.EbLocationL = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationT = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationR = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationB = new EdgeBlendingLocation();
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;
@@ -157,6 +161,10 @@ namespace LorviZa.ViewModels.FMP
                     _outputChanged = false;
 
                     _ebAdjustData = new EdgeBlendingAdjustData();
+                    _ebAdjustData.EbLocationL = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationT = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationR = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationB = new EdgeBlendingLocation();
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     AdjustData adjustData = _ebAdjustData;

@@ -80,6 +80,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             {
                 // A projector with no edge blending entry gets one with the current defaults and
                 // four edges, the entry Projector3DSimEdgeBlendingPanel then edits.
+                _ebAdjustData = new EdgeBlendingAdjustData();
                 _ebAdjustData.EbSetting.Enable = IsEbEnable;
                 _ebAdjustData.EbLocationL = new EdgeBlendingLocation();
                 _ebAdjustData.EbLocationT = new EdgeBlendingLocation();

@@ -139,6 +139,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         IsInContents = IIAController.Controller.MasterDataManager.Default.FmpOutputIsLinkedSim(strObjId);
                         _outputChanged = false;
 
+                        _ebAdjustData = new EdgeBlendingAdjustData();
+                        _ebAdjustData.EbLocationL = new EdgeBlendingLocation();
+                        _ebAdjustData.EbLocationT = new EdgeBlendingLocation();
+                        _ebAdjustData.EbLocationR = new EdgeBlendingLocation();
+                        _ebAdjustData.EbLocationB = new EdgeBlendingLocation();
                         _ebAdjustData.EbSetting.Enable = IsEbEnable;
                         // A new entry starts in manual mode, so it points at the manual blend
                         // image.
@@ -160,6 +165,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     IsInContents = IIAController.Controller.MasterDataManager.Default.FmpOutputIsLinkedSim(strObjId);
                     _outputChanged = false;
 
+                    _ebAdjustData = new EdgeBlendingAdjustData();
+                    _ebAdjustData.EbLocationL = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationT = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationR = new EdgeBlendingLocation();
+                    _ebAdjustData.EbLocationB = new EdgeBlendingLocation();
                     _ebAdjustData.EbSetting.Enable = IsEbEnable;
                     _ebAdjustData.ImagePath = "manual_Edgeblending.png";
                     // The entry added below is the same object held in _ebAdjustData. Later edits
@@ -498,7 +508,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
 
                 List<IntPtr> geoObjectList = new List<IntPtr>();
 
-                int index = 0;
+                Dictionary<string, int> geoIndexMap = new Dictionary<string, int>();
+
                 // Geometry is loaded only for automatic mode, because manual mode downloads images
                 // from the devices instead of generating them.
                 if (ModeIdx != 0) //自動
@@ -525,6 +536,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                     unitSize.HorSize = fmpObj.FmpInfo.ResolutionInfo.Width;
                                     unitSize.VerSize = fmpObj.FmpInfo.ResolutionInfo.Height;
                                     nativeClient.SetGeoObjDataPjResolution(hDll, hGeoObj, ref unitSize);
+                                    geoIndexMap[pjObjId] = geoObjectList.Count;
                                     geoObjectList.Add(hGeoObj);
                                 }
                             }
@@ -635,7 +647,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                             // In manual mode the blend image is read back from the
                                             // device, and the first data block is written out as
                                             // the image file.
-                                            blendImage = fmpController!.DownloadData(outputIdx, 3);
+                                            blendImage = fmpController?.DownloadData(outputIdx, 3);
                                             if (blendImage != null && blendImage.FmpCgiDataList.Count() > 0)
                                             {
                                                 using (var ms = new MemoryStream(blendImage.FmpCgiDataList[0].Data))
@@ -648,11 +660,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                         else
                                         {
                                             // In automatic mode the image is generated from all
-                                            // loaded geometries. The position passed is the
-                                            // current layout index.
-                                            if (geoObjectList.Count > 0)
+                                            // loaded geometries. The position passed is this
+                                            // output's position in the geometry list.
+                                            if (geoIndexMap.TryGetValue(pjObjId, out int geoIdx))
                                             {
-                                                nativeClient.RunAutoEdgeBlendOne(hDll, geoObjectList.ToArray(), (uint)geoObjectList.Count, ebAdjData.EbGamma.GammaF, true, true, mergeImagePath, index);
+                                                nativeClient.RunAutoEdgeBlendOne(hDll, geoObjectList.ToArray(), (uint)geoObjectList.Count, ebAdjData.EbGamma.GammaF, true, true, mergeImagePath, geoIdx);
                                             }
                                         }
                                     }
@@ -664,9 +676,6 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                             }
                         }
                     }
-                    // The index advances for every layout entry, including this output and entries
-                    // without a device, so it always tracks the layout position.
-                    index++;
                 }
 
                 // Loaded geometry objects are released before the library is finished.
@@ -692,7 +701,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
             // アップロード
             if (File.Exists(path))
             {
-                fmpController.ImportBlendPngFile(outputIdx, path);
+                fmpController?.ImportBlendPngFile(outputIdx, path);
             }
         }
 
@@ -727,9 +736,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 IntPtr hDll = nativeClient.InitLibrary();
 
                 List<IntPtr> geoObjectList = new List<IntPtr>();
+
                 Dictionary<string, int> geoIndexMap = new Dictionary<string, int>();
 
-                int index = 0;
                 foreach (var pjInfo in csAreaObj.PjLayoutInfo.PjLayoutList)
                 {
                     if (pjInfo.DevicseID.Count > 0)
@@ -783,9 +792,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                         string mergeImagePath = ProjectManager.GetInstance().GetObjectSpace(outputObj) + ebAdjData.ImagePath;
                                         if (geoIndexMap.TryGetValue(pjObjId, out int geoIdx))
                                         {
-                                            // The image is regenerated at this output's position in
-                                            // the geometry list using the gamma just copied, then
-                                            // uploaded below.
+                                            // The image is regenerated at this output's position
+                                            // in the geometry list using the gamma just copied,
+                                            // then uploaded below.
                                             nativeClient.RunAutoEdgeBlendOne(hDll, geoObjectList.ToArray(), (uint)geoObjectList.Count, ebAdjData.EbGamma.GammaF, true, true, mergeImagePath, geoIdx);
                                         }
                                         UploadData(pjObjId, mergeImagePath);
@@ -794,9 +803,6 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                             }
                         }
                     }
-                    // The index counts every layout entry, matching the position used by the mode
-                    // change.
-                    index++;
                 }
 
                 if (geoObjectList.Count > 0)
