@@ -65,6 +65,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
         {
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateDeviceName);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateDeviceLockSim);
+            WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UnregisterSim);
+            base.OnDeactivated();
         }
 
         /// <summary>
