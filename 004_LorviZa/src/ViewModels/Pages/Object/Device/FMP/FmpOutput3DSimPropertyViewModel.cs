@@ -143,20 +143,24 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     }
                     break;
                 case nameof(FmpIP):
-                    _fmpOutputObject.FmpInfo.IpAddress = FmpIP;
+                    if (_fmpOutputObject is not null)
+                        _fmpOutputObject.FmpInfo.IpAddress = FmpIP;
                     break;
                 case nameof(FmpPort):
-                    _fmpOutputObject.FmpInfo.Port = FmpPort;
+                    if (_fmpOutputObject is not null)
+                        _fmpOutputObject.FmpInfo.Port = FmpPort;
                     break;
                 case nameof(FmpUserName):
-                    _fmpOutputObject.FmpInfo.UserId = FmpUserName;
+                    if (_fmpOutputObject is not null)
+                        _fmpOutputObject.FmpInfo.UserId = FmpUserName;
                     break;
                 case nameof(FmpPassword):
                     // Setting the filtered text raises this case a second time; that pass finds
                     // nothing left to remove, so it stops there. Example: "ab c" becomes "abc"
                     // because the space is dropped.
                     FmpPassword = deleteUnValidChar(FmpPassword);
-                    _fmpOutputObject.FmpInfo.Password = FmpPassword;
+                    if (_fmpOutputObject is not null)
+                        _fmpOutputObject.FmpInfo.Password = FmpPassword;
                     break;
             }
         }
