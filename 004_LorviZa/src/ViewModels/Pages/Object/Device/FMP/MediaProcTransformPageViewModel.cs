@@ -433,12 +433,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 {
                     for (int i = 0; i < arrObjId.Length; i++)
                     {
-                        // Only the first center is applied, whichever index matched this object's
-                        // id.
+                        // The center at the index that matched this object's id is applied.
                         if (arrObjId[i] == ObjectId)
                         {
                             IIAVector3[] arrCenter = (IIAVector3[])arrObj[1];
-                            if (arrCenter.Length > 0)
+                            if (arrCenter.Length > i)
                             {
                                 // The limits are refreshed before the new center is assigned, so
                                 // the bounds reflect the current stage offset.
@@ -455,7 +454,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                                     Position_Z_Max = 250 - stageObject.UserCoordinate.Z;
                                 }
 
-                                IIAVector3 center = arrCenter[0];
+                                IIAVector3 center = arrCenter[i];
 
                                 Position_X = center.X;
                                 Position_Y = center.Y;
@@ -494,9 +493,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         if (arrObjId[i] == ObjectId)
                         {
                             IIAVector3[] arrRotation = (IIAVector3[])arrObj[1];
-                            if (arrRotation.Length > 0)
+                            if (arrRotation.Length > i)
                             {
-                                IIAVector3 rotation = arrRotation[0];
+                                IIAVector3 rotation = arrRotation[i];
 
                                 Rotation_X = rotation.X;
                                 Rotation_Y = rotation.Y;
