@@ -48,7 +48,7 @@ namespace LorviZa.ViewModels.FMP
             // When no device is shown, the lookup uses an empty id and the gamma stays at its
             // default.
             var output = MasterDataManager.Default.GetObject(strObjId) as FmpOutput;
-            if (output != null)
+            if (output != null && output.FmpAdjustInfoList.Count > 0 && output.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Count > 0)
             {
                 // This holds the shared history object, so later writes to _ebGamma persist
                 // directly.

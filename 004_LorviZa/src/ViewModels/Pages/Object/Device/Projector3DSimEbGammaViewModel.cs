@@ -74,7 +74,7 @@ public partial class Projector3DSimEbGammaViewModel : ObservableObject {
         var d = IIAController.Controller.MasterDataManager.Default.GetObject(id);
         ProjectorObject? projector = d as ProjectorObject;
 
-        if (projector != null) {
+        if (projector != null && projector.AdjustInfo.EbHistory.AdjustDataList.Count > 0) {
             // Shared instance from the projector's first adjust entry, so the edits below change
             // the stored gamma directly.
             _ebGamma = ((EdgeBlendingAdjustData)projector.AdjustInfo.EbHistory.AdjustDataList[0]).EbGamma;

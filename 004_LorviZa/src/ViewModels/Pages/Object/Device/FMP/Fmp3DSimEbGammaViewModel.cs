@@ -70,7 +70,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
             // Suppresses OnPropertyChanged while loading the stored gamma.
             _outputChanged = true;
 
-            if ((MasterData.Default.GetObject(pjId) is FmpOutput output))
+            if ((MasterData.Default.GetObject(pjId) is FmpOutput output) && output.FmpAdjustInfoList.Count > 0 && output.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Count > 0)
             {
                 // Keeps the stored object, so the writes in OnPropertyChanged update the adjust
                 // data directly.
