@@ -502,6 +502,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                 GridNumHor = _squareGrid[hIndex].hor;
                 GridNumVer = _squareGrid[hIndex].ver;
+                _data.GridNumH = GridNumHor;
+                _data.GridNumV = GridNumVer;
             }
 
             _isPassiveFlg = false;
