@@ -54,10 +54,13 @@ namespace LorviZa.ViewModels.FMP
                 decimalRotateDegree = decimalRotateDegree / 5m;
                 decimalRotateDegree = Math.Round(decimalRotateDegree, 2, MidpointRounding.AwayFromZero);
                 decimalRotateDegree = decimalRotateDegree * 5m;
-                // Assigning here raises this handler again. The snapped value snaps to itself, so
-                // the second pass leaves the value unchanged and the setter raises nothing
-                // further.
-                RotateDegree = (double)decimalRotateDegree;
+                // Assigning a different snapped value raises this handler again; that nested pass
+                // sends the message and records the undo entry, so this pass stops here.
+                if ((double)decimalRotateDegree != RotateDegree)
+                {
+                    RotateDegree = (double)decimalRotateDegree;
+                    return;
+                }
 
                 // The snapped angle goes to the keystone or four-corner channel so the other
                 // panels show the same value. This also happens during initialisation, before the
@@ -196,10 +199,10 @@ namespace LorviZa.ViewModels.FMP
                     }
                 }
 
-                // If no Warp entry exists, the current _data (a fresh instance on first use) is
-                // attached to the device.
+                // If no Warp entry exists, a new _data is attached to the device.
                 if (advDataIsExist == false)
                 {
+                    _data = new WarpAdjustData();
                     _data.AdjustDataType = AdjustDataTypes.WarpData;
                     device.FmpAdjustInfoList.ElementAt<FmpAdjustInformation>(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }

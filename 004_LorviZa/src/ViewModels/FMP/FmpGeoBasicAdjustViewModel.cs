@@ -461,8 +461,9 @@ namespace LorviZa.ViewModels.FMP
                 }
                 if (!flag)
                 {
-                    // With no warp entry found, the current _data instance itself is added to the
-                    // list, and from then on it is both the page state and the stored record.
+                    // With no warp entry found, a new _data instance is added to the list, and
+                    // from then on it is both the page state and the stored record.
+                    _data = new WarpAdjustData();
                     _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpData.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
 

@@ -296,11 +296,12 @@ namespace LorviZa.ViewModels.FMP
                     }
                 }
 
-                // When no Warp entry exists, the current _data object is tagged as Warp and
+                // When no Warp entry exists, a new _data object is tagged as Warp and
                 // attached. From then on, edits to _data reach the device data through that shared
                 // reference.
                 if (flag == false)
                 {
+                    _data = new Model.WarpAdjustData();
                     _data.AdjustDataType = Model.AdjustDataTypes.WarpData;
                     noNullObj.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }

@@ -223,10 +223,11 @@ namespace LorviZa.ViewModels.Projector
 						break;
 					}
 				}
-				// The slot has no Geo entry yet, so _data is tagged as Geo and appended, and later
-				// edits are saved into that slot.
+				// The slot has no Geo entry yet, so a new _data is tagged as Geo and appended, and
+				// later edits are saved into that slot.
 				if (!blnDataExist)
 				{
+					_data = new LorviZa.Model.WarpAdjustData();
 					_data.AdjustDataType = AdjustDataTypes.WarpData;
 					d.AdjustInfo.WarpHistoryList[d.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
 				}

@@ -116,10 +116,13 @@ namespace LorviZa.ViewModels.Projector
 				val = Math.Round(val, 2, MidpointRounding.AwayFromZero);
 				val = val * 5;
 
-				// This assignment raises RotateDegree again. The second pass snaps an already
-				// snapped value, so it ends there. Both passes send the panel message, and when
-				// not initialising, both record undo.
-				RotateDegree = (double)val;
+				// Assigning a different snapped value raises RotateDegree again; that nested pass
+				// sends the panel message and records undo, so this pass stops here.
+				if ((double)val != RotateDegree)
+				{
+					RotateDegree = (double)val;
+					return;
+				}
 
 				var msg = new TransferValueMessage<double>(RotateDegree);
 
@@ -223,9 +226,8 @@ namespace LorviZa.ViewModels.Projector
 					if (item.AdjustDataType == AdjustDataTypes.WarpData)
 					{
 						// The first Warp entry in the history is taken as the live data, and later
-						// edits change it in place. If there is none, the current _data is added
-						// instead, so one WarpAdjustData is shared between this view model and the
-						// history.
+						// edits change it in place. If there is none, a new _data is added instead,
+						// so one WarpAdjustData is shared between this view model and the history.
 						_data = item as WarpAdjustData;
 						isFind = true;
 						break;
@@ -234,6 +236,7 @@ namespace LorviZa.ViewModels.Projector
 
 				if (!isFind)
 				{
+					_data = new WarpAdjustData();
 					_data.AdjustDataType = AdjustDataTypes.WarpData;
 					obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
 				}

@@ -171,11 +171,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                 }
 
-                // With no WarpAdjust item present, the current _data object is added to the
+                // With no WarpAdjust item present, a new _data object is added to the
                 // history. From then on, edits to _data write straight into that projector's
                 // history.
                 if (!isMatch)
                 {
+                    _data = new WarpAdjustData();
                     _data.AdjustDataType = AdjustDataTypes.WarpData;
                     obj.AdjustInfo.WarpHistoryList[0].AdjustDataList.Add(_data);
                 }

@@ -147,9 +147,13 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // steps are exact and do not pick up binary floating-point drift.
                 temp = Math.Round(temp ,2,MidpointRounding.AwayFromZero)/ 5;
                 temp = Math.Round(temp,2,MidpointRounding.AwayFromZero) * 5;
-                // Assigning the snapped value raises OnPropertyChanged again; the second pass
-                // leaves it unchanged, so the toolkit setter stops the recursion there.
-                RotateDegree = (double)temp;
+                // Assigning a different snapped value raises OnPropertyChanged again; that nested
+                // pass sends the message and records the undo entry, so this pass stops here.
+                if ((double)temp != RotateDegree)
+                {
+                    RotateDegree = (double)temp;
+                    return;
+                }
                 TransferValueMessage<double> valueMessage = new TransferValueMessage<double>(RotateDegree);
                 if (_isKeyStone)
                 {
@@ -245,10 +249,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                 }
 
-                // When no warp data exists, the current _data instance is tagged and added to the
+                // When no warp data exists, a new _data instance is tagged and added to the
                 // slot, so later edits are written into that slot.
                 if (!isForundData)
                 {
+                    _data = new WarpAdjustData();
                     _data.AdjustDataType = AdjustDataTypes.WarpData;
                     targetObject.AdjustInfo.WarpHistoryList[targetObject.AdjustInfo.GeoSaveInIndex].AdjustDataList.Add(_data);
                 }

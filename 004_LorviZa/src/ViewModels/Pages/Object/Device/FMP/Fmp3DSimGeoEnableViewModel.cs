@@ -114,6 +114,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     // data and this page share one instance.
                     if (!hasAdd)
                     {
+                        _data = new WarpAdjustData();
                         _data.AdjustDataType = AdjustDataTypes.WarpData;
                         fp.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                     }

@@ -166,11 +166,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                     }
                 }
 
-                // When no Warp entry exists, the current _data object is tagged as Warp and
+                // When no Warp entry exists, a new _data object is tagged as Warp and
                 // appended. Later option edits are then written straight into the stored list
                 // through this same reference.
                 if (!bFound)
                 {
+                    _data = new WarpAdjustData();
                     _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }

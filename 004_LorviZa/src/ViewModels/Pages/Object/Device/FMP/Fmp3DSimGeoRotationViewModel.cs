@@ -76,10 +76,13 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                 // 0.246, rounds to 0.25, times 5 gives 1.25.
                 rounded = Math.Round(rounded, 2, MidpointRounding.AwayFromZero) / 5m;
                 rounded = Math.Round(rounded, 2, MidpointRounding.AwayFromZero) * 5m;
-                // Assigning here re-enters this method when rounding changed the value. The second
-                // pass rounds to the same value, so the setter raises no further change and the
-                // recursion ends.
-                RotateDegree = (double)rounded;
+                // Assigning a different rounded value re-enters this method; that nested pass sends
+                // the message and records the undo entry, so this pass stops here.
+                if ((double)rounded != RotateDegree)
+                {
+                    RotateDegree = (double)rounded;
+                    return;
+                }
                 //ViewModelを通知
                 var m = new TransferValueMessage<double>(RotateDegree);
                 if (_isKeyStone)
@@ -187,10 +190,11 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
                         break;
                     }
                 }
-                // When no warp entry exists, the current _data is stored in the history so that
-                // later edits reach the output.
+                // When no warp entry exists, a new _data is stored in the history so that later
+                // edits reach the output.
                 if (!found)
                 {
+                    _data = new WarpAdjustData();
                     _data.AdjustDataType = AdjustDataTypes.WarpData;
                     fmpOutput.FmpAdjustInfoList.ElementAt(0).WarpHistoryList[0].AdjustDataList.Add(_data);
                 }
