@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -415,7 +416,7 @@ namespace ProjectorSettingSimulator.ProjectorModel
                                     }
                                     // A parse failure is caught and the loop moves on to later
                                     // lenses. If nothing parses, the method returns 0.
-                                    return Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue);
+                                    return Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                                 }
                                 catch (Exception)
                                 {
@@ -584,18 +585,18 @@ namespace ProjectorSettingSimulator.ProjectorModel
                                     }
                                     else if (lens.AspectRatio[0].MaxThrowRatioValue != "NONE" && lens.AspectRatio[0].MinThrowRatioValue == "NONE")
                                     {
-                                        projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lens.AspectRatio[0].MaxThrowRatioValue);
-                                        projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lens.AspectRatio[0].MaxThrowRatioValue);
+                                        projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lens.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
+                                        projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lens.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                                     }
                                     else if (lens.AspectRatio[0].MaxThrowRatioValue == "NONE" && lens.AspectRatio[0].MinThrowRatioValue != "NONE")
                                     {
-                                        projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue);
-                                        projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue);
+                                        projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                        projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                                     }
                                     else
                                     {
-                                        projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue);
-                                        projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lens.AspectRatio[0].MaxThrowRatioValue);
+                                        projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lens.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                        projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lens.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                                     }
                                 }
 

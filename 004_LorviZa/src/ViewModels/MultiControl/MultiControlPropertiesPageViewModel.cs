@@ -17,6 +17,7 @@ using ProjectorSettingSimulator.ProjectorModel.Json;
 using ProjectorSettingSimulator.ProjectorModel.Json.LensData;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -974,18 +975,18 @@ namespace LorviZa.ViewModels.MultiControl
                             }
                             else if (lensParameter.AspectRatio[0].MaxThrowRatioValue != "NONE" && lensParameter.AspectRatio[0].MinThrowRatioValue == "NONE")
                             {
-                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
-                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
+                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             else if (lensParameter.AspectRatio[0].MaxThrowRatioValue == "NONE" && lensParameter.AspectRatio[0].MinThrowRatioValue != "NONE")
                             {
-                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
-                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
+                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             else
                             {
-                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
-                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                             }
 
                             _lensTypeObject.ThrowRatioMin = _projectorObj.AdjustInfo.LensZoomMin;
@@ -1510,18 +1511,18 @@ namespace LorviZa.ViewModels.MultiControl
                             }
                             else if (lensParameter.AspectRatio[0].MaxThrowRatioValue != "NONE" && lensParameter.AspectRatio[0].MinThrowRatioValue == "NONE")
                             {
-                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
-                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
+                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             else if (lensParameter.AspectRatio[0].MaxThrowRatioValue == "NONE" && lensParameter.AspectRatio[0].MinThrowRatioValue != "NONE")
                             {
-                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
-                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
+                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             else
                             {
-                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
-                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                _projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                _projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                             }
 
                             _lensTypeObject.ThrowRatioMin = _projectorObj.AdjustInfo.LensZoomMin;

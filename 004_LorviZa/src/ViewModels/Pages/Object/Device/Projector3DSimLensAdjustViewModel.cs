@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -159,24 +160,24 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                                                  lensParameter.AspectRatio[0].MinThrowRatioValue == "NONE")
                                         {
                                             _projectorObj.AdjustInfo.LensZoomMax = 
-                                                Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                                Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                                             _projectorObj.AdjustInfo.LensZoomMin =
-                                                Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                                Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                                         }
                                         else if (lensParameter.AspectRatio[0].MaxThrowRatioValue == "NONE" &&
                                                  lensParameter.AspectRatio[0].MinThrowRatioValue != "NONE")
                                         {
                                             _projectorObj.AdjustInfo.LensZoomMax = 
-                                                Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
+                                                Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                                             _projectorObj.AdjustInfo.LensZoomMin =
-                                                Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
+                                                Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                                         }
                                         else
                                         {
                                             _projectorObj.AdjustInfo.LensZoomMin =
-                                                Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
+                                                Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                                             _projectorObj.AdjustInfo.LensZoomMax =
-                                                Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                                Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                                         }
                                     }
 

@@ -15,6 +15,7 @@ using ProjectorSettingSimulator.ProjectorModel.Json.TecnicalData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -686,18 +687,18 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             }
                             else if (lensParameter.AspectRatio[0].MaxThrowRatioValue != "NONE" && lensParameter.AspectRatio[0].MinThrowRatioValue == "NONE")
                             {
-                                this._projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
-                                this._projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                this._projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
+                                this._projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             else if (lensParameter.AspectRatio[0].MaxThrowRatioValue == "NONE" && lensParameter.AspectRatio[0].MinThrowRatioValue != "NONE")
                             {
-                                this._projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
-                                this._projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
+                                this._projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                this._projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             else
                             {
-                                this._projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue);
-                                this._projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue);
+                                this._projectorObj.AdjustInfo.LensZoomMin = Convert.ToDouble(lensParameter.AspectRatio[0].MinThrowRatioValue, CultureInfo.InvariantCulture);
+                                this._projectorObj.AdjustInfo.LensZoomMax = Convert.ToDouble(lensParameter.AspectRatio[0].MaxThrowRatioValue, CultureInfo.InvariantCulture);
                             }
                             this._lensTypeObject.ThrowRatioMin = this._projectorObj.AdjustInfo.LensZoomMin;
                             this._lensTypeObject.ThrowRatioMax = this._projectorObj.AdjustInfo.LensZoomMax;
