@@ -204,7 +204,10 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 
                 for (var i = 0; i < 3; i++)
                 {
-                    _data[i] = (MaskAdjustData)_projectorObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList[0];
+                    var slotDataList = _projectorObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList;
+                    _data[i] = slotDataList.Count != 0
+                        ? (MaskAdjustData)slotDataList[0]
+                        : new MaskAdjustData { AdjustDataType = AdjustDataTypes.MaskAdjustData };
                 }
 
                 if (_projectorObject.AdjustInfo.MaskBmpHistoryList[_projectorObject.AdjustInfo.MaskSaveInIndex].AdjustDataList.Count != 0)
