@@ -161,10 +161,12 @@ public partial class Projector3DSimSettingAppearancePageViewModel : BasePageView
         base.OnPropertyChanged(e);
 
         // 変わっている項目だけおくる
+        if (_projectorObj == null)
+            return;
         switch (e.PropertyName)
         {
-            // The cases below dereference _projectorObj without a null check, so a property change
-            // on a page whose device was not found throws here.
+            // The cases below dereference _projectorObj, which is checked for null above, so a
+            // page whose device was not found returns before reaching them.
             case "ProjectionArea":
                 _projectorObj.AppearanceObject.dispProjectionArea = ProjectionArea;
                 break;
