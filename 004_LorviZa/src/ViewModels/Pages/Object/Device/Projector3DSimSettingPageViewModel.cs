@@ -47,14 +47,15 @@ public partial class Projector3DSimSettingPageViewModel : BasePageViewModel
     }
 
     /// <summary>
-    /// The UnregisterSim registration is kept so that message can still remove it after
-    /// deactivation.
+    /// Every registration, UnregisterSim and the base page's included, is removed, so the next
+    /// OnActivated can register them again.
     /// </summary>
     protected override void OnDeactivated()
     {
         WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateDeviceName);
         WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateDeviceLockSim);
-
+        WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UnregisterSim);
+        base.OnDeactivated();
     }
 
     protected void UnregisterSim()
