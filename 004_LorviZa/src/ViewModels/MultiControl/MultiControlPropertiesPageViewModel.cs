@@ -1235,7 +1235,9 @@ namespace LorviZa.ViewModels.MultiControl
                         // re-entering it.
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
+                            _isInitialize = true;
                             ResetSelectProjector();
+                            _isInitialize = false;
                         }));
                         // Every path releases the temporary controller. On cancel this happens
                         // before the early return, together with clearing the guard flag.
@@ -1371,7 +1373,9 @@ namespace LorviZa.ViewModels.MultiControl
                     {
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
+                            _isInitialize = true;
                             ResetSelectProjector();
+                            _isInitialize = false;
                         }));
                         newController.Release();
                         _isPropertyUpdatingPj = false;

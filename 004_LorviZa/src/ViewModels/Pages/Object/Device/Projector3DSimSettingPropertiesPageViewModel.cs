@@ -991,7 +991,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     }
                     else
                     {
-                        System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Action(() => { ResetSelectProjector(this._projectorObj.ProjectorInfo.ModelName); }));
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Action(() => { _isInitialize = true; ResetSelectProjector(this._projectorObj.ProjectorInfo.ModelName); _isInitialize = false; }));
                         newController.Release();
                         _isPropertyUpdatingPj = false;
                         return;
