@@ -131,6 +131,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
             {
                 return;
             }
+            ledDisplayObject = ((LedDisplayObject)IIAController.Controller.MasterDataManager.Default.GetObject(objID));
             if (ledDisplayObject == null)
             {
                 return;
