@@ -359,6 +359,7 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
             // display without being sent, saved or recorded.
             base.UpdateShowData(message);
 
+            this.ledDisplayObject = (LedDisplayObject?)IIAController.Controller.MasterDataManager.Default.GetObject(message);
             LedDisplayObject? obj = this.ledDisplayObject;
 
             if (obj != null)

@@ -207,6 +207,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
             base.UpdateShowData(message);
 
             LightObject obj = (LightObject)MasterDataManager.Default.GetObject(message);
+            this.Lightobject = obj;
 
             if (obj != null)
             {

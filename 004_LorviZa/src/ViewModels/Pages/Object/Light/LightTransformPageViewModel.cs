@@ -313,6 +313,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
 
             //通讯层通过gameObjectID获取所需的模型用以向unity发送指令
             //通讯层通过gameObjectID获取所需的模型用以向unity发送指令
+            Lightobject = (Model.LightObject)MasterDataManager.Default.GetObject(message);
             var obj = Lightobject;
             //UI界面初始化
             if (obj != null)
