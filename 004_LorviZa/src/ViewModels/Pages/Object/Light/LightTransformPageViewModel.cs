@@ -440,10 +440,9 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                     {
                         if (objIDList[i] == ObjectId)
                         {
-                            // Only the first vector is applied, whichever index the matching ID
-                            // had.
+                            // The vector at the same index as the matching ID is applied.
                             IIAVector3[] ConfigInfoCenter = (IIAVector3[])objArray[1];
-                            if (ConfigInfoCenter.Length != 0)
+                            if (ConfigInfoCenter.Length > i)
                             {
 
                                 var lightObj = MasterDataManager.Default.StageList(true)[0];
@@ -463,7 +462,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                          
                                 }
 
-                                var pos = ConfigInfoCenter[0];
+                                var pos = ConfigInfoCenter[i];
                                 Position_X = pos.X;
                                 Position_Y = pos.Y;
                                 Position_Z = pos.Z;
@@ -501,9 +500,9 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                         if (objIDList[i] == ObjectId)
                         {
                             IIAVector3[] ConfigInfoRotation = (IIAVector3[])objArray[1];
-                            if (ConfigInfoRotation.Length != 0)
+                            if (ConfigInfoRotation.Length > i)
                             {
-                                var rotation = ConfigInfoRotation[0];
+                                var rotation = ConfigInfoRotation[i];
                                 Rotation_X = rotation.X;
                                 Rotation_Y = rotation.Y;
                                 Rotation_Z = rotation.Z;
