@@ -39,7 +39,10 @@ namespace LorviZa.ViewModels.Pages.Object.Scene
         {
             // Cleared on unload so the static setters stop changing a page that is no longer
             // shown.
-            instance = null;
+            if (instance == this)
+            {
+                instance = null;
+            }
         }
 
         /// <summary>
