@@ -321,14 +321,17 @@ namespace LorviZa.ViewModels.Pages.Object.Scene
 
         private void NotifyWPF(SceneObject Obj)
         {
-            // The incoming scene is first copied into the master data object and then read back
-            // into the properties. An id unknown to the master data is ignored.
+            // The incoming scene is first copied into the master data object and then, for this
+            // page's object only, read back into the properties. An id unknown to the master data
+            // is ignored.
             SceneObject sceneobj = (SceneObject)MasterDataManager.Default.GetObject(Obj.ObjId);
             if (sceneobj == null)
                 return;
             sceneobj.ConfigInfo.Center = Obj.ConfigInfo.Center;
             sceneobj.ConfigInfo.Rotation = Obj.ConfigInfo.Rotation;
             sceneobj.Fov = Obj.Fov;
+            if (Obj.ObjId != ObjectId)
+                return;
 
             // IsInit stays set across range and value updates, so values coming from the 3D view
             // are never sent back to it.
