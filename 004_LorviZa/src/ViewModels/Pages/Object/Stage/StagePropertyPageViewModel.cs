@@ -170,9 +170,9 @@ namespace LorviZa.ViewModels.Pages.Object.Stage
                 var y = StageObj.UserCoordinate.Y;
                 // An indoor stage limits the user coordinate's Y to the stage height. For example,
                 // with height 5 and Y at 7, Y becomes 5.
-                if (y >= StageObj.Property.Size.Y)
+                if (y >= (float)Height)
                 {
-                    IIAVector3 vec = new IIAVector3(StageObj.UserCoordinate.X, StageObj.Property.Size.Y, StageObj.UserCoordinate.Z);
+                    IIAVector3 vec = new IIAVector3(StageObj.UserCoordinate.X, (float)Height, StageObj.UserCoordinate.Z);
                     StageObj.UserCoordinate = vec;
                 }
             }
