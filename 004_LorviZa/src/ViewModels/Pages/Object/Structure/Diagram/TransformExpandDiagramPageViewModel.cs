@@ -209,10 +209,10 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Diagram
                         }
 
                         // Only the first scale is used, for every matching id. X maps to width and
-                        // Z to height. No division by 10 is applied here.
+                        // Z to height. The 3D view scale is multiplied by 10 to give the page size.
                         var value = values[0];
-                        this.Size_W = value.X;
-                        this.Size_H = value.Z;
+                        this.Size_W = value.X * 10;
+                        this.Size_H = value.Z * 10;
                         SaveChangeInfoExpand(ObjectId);
                     }
                 }
@@ -417,6 +417,11 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Diagram
             {
                 //ボリューム情報取得
                 var prefabInfo = ((StructureObject)obj).StructurePrefab as GarvoLio.Data.StructureDiagram;
+                if (prefabInfo == null)
+                {
+                    this.undoHistory = null;
+                    return;
+                }
                 GarvoLio.Data.StructureDiagram assetInfo = new GarvoLio.Data.StructureDiagram();
                 assetInfo.Size_W = prefabInfo.Size_W;
                 assetInfo.Size_H = prefabInfo.Size_H;
@@ -448,6 +453,10 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Diagram
             {
                 //ボリューム情報取得
                 var prefabInfo = ((StructureObject)obj).StructurePrefab as GarvoLio.Data.StructureDiagram;
+                if (prefabInfo == null)
+                {
+                    return;
+                }
                 // The sizes are copied into a new instance so that later edits to the prefab do
                 // not change the recorded state.
                 GarvoLio.Data.StructureDiagram assetInfo = new GarvoLio.Data.StructureDiagram();
