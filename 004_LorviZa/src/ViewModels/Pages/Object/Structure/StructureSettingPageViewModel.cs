@@ -82,15 +82,18 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             });
             // The UnregisterSim handler is not removed in OnDeactivated, so the page can still
             // receive this message after deactivation and drop every token registration.
-            WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.UnregisterSim, (o, m) =>
+            if (!WeakReferenceMessenger.Default.IsRegistered<string, string>(this, MessageToken.UnregisterSim))
             {
-                UnregisterSim();
-            });
+                WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.UnregisterSim, (o, m) =>
+                {
+                    UnregisterSim();
+                });
+            }
         }
 
         protected override void OnDeactivated()
         {
-            WeakReferenceMessenger.Default.Unregister<RequestMessage<bool>, string>(this, MessageToken.RightFloatingWinCurrentPageClose);
+            WeakReferenceMessenger.Default.Unregister<CloseSubPageRequestMessager<bool>, string>(this, MessageToken.RightFloatingWinCurrentPageClose);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.RightFloatingWinCurrentPageUpdate);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateDeviceName);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.SettingUpdateLangText);
@@ -103,7 +106,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
         /// </summary>
         protected void UnregisterSim()
         {
-            WeakReferenceMessenger.Default.Unregister<RequestMessage<bool>, string>(this, MessageToken.RightFloatingWinCurrentPageClose);
+            WeakReferenceMessenger.Default.Unregister<CloseSubPageRequestMessager<bool>, string>(this, MessageToken.RightFloatingWinCurrentPageClose);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.RightFloatingWinCurrentPageUpdate);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.UpdateDeviceName);
             WeakReferenceMessenger.Default.Unregister<string, string>(this, MessageToken.SettingUpdateLangText);
