@@ -145,7 +145,6 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 IsAlphaShow = Visibility.Visible;
                 IsNoOpenFile3DShow = Visibility.Visible;
                 IsOpenFile3DShow = Visibility.Collapsed;
-                IsInit = false;
 
                 structureObject = (StructureObject)data;
                 if (structureObject.StructureType == StructureTypes.Plane)
@@ -217,6 +216,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 {
                     IsEnabledAlphaValue = true;
                 }
+                IsInit = false;
             }
         }
 
@@ -634,15 +634,16 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
         public void Apply()
         {
             bool isOK = false;
+            bool isDone = false;
             // The model folder is created if it does not exist. Its path also carries the
             // extended-length prefix.
             string modelPath = "\\\\?\\" + ProjectManager.GetInstance().SaveFolder + "\\Sim\\Model\\";
             try
             {
                 if (!Directory.Exists(modelPath)) Directory.CreateDirectory(modelPath);
-                // The progress dialog's worker loops until the conversion callback sets isOK. The
+                // The progress dialog's worker loops until the conversion callback reports a result. The
                 // work itself is sent to the UI dispatcher at Send priority, so it does not run on
-                // the worker thread. If the callback never reports true, the dialog never closes.
+                // the worker thread. If the callback is never called, the dialog never closes.
                 ProgressBarWindow.ShowDialog(null, () =>
                 {
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send,
@@ -676,12 +677,13 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                                     IsEnabledAreaSelect = true;
                                     isOK = true;
                                 }
+                                isDone = true;
                             });
                         }));
                     do
                     {
                         System.Threading.Thread.Sleep(500);
-                    } while (isOK== false);
+                    } while (isOK== false && isDone == false);
                 },"","",false);
             }
             catch
