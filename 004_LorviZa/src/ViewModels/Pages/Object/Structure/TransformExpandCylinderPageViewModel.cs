@@ -409,10 +409,12 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 this.IsBottomFace = structureCylinder.IsBottomFace;
                 this.SeeThroughMode = structureCylinder.SeeThroughMode;
                 this.Radius = structureCylinder.Radius;
-                // LastRadiusX and LastRadiusZ are not updated here, so the next linked edit after
-                // a change from the view measures its difference from the older values.
+                // LastRadiusX and LastRadiusZ are updated here too, so the next linked edit after
+                // a change from the view measures its difference from these values.
                 this.RadiusX = structureCylinder.RadiusX;
                 this.RadiusZ = structureCylinder.RadiusZ;
+                this.LastRadiusX = this.RadiusX;
+                this.LastRadiusZ = this.RadiusZ;
                 this.Height = structureCylinder.Height;
                 this.Division = structureCylinder.Division;
                 this.CircleAngleStartPos = structureCylinder.CircleAngleStartPos;
@@ -586,6 +588,8 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                     this.Radius = structureCylinder.Radius;
                     this.RadiusX = structureCylinder.RadiusX;
                     this.RadiusZ = structureCylinder.RadiusZ;
+                    this.LastRadiusX = this.RadiusX;
+                    this.LastRadiusZ = this.RadiusZ;
                     this.Height = structureCylinder.Height;
                     this.Division = structureCylinder.Division;
                     this.CircleAngleStartPos = structureCylinder.CircleAngleStartPos;
