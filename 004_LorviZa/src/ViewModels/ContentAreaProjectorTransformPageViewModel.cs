@@ -1167,6 +1167,9 @@ namespace LorviZa.ViewModels
                                     FlatScale_X = value.X;
                                     FlatScale_Y = value.Y;
                                     FlatScale_Z = value.Z;
+                                    LastFlatScale_X = FlatScale_X;
+                                    LastFlatScale_Y = FlatScale_Y;
+                                    LastFlatScale_Z = FlatScale_Z;
 
                                     SaveChangeInfoScale(ObjectId);
                                 }

@@ -700,6 +700,9 @@ namespace LorviZa.ViewModels.Pages.Object
 			Scale_X = 1;
 			Scale_Y = 1;
 			Scale_Z = 0.000001; //Z轴不能为0
+			LastScaleX = 1;
+			LastScaleY = 1;
+			LastScaleZ = 1;
 			IsInit = false;
 			Scale_Z = 1;
 		}
@@ -861,6 +864,9 @@ namespace LorviZa.ViewModels.Pages.Object
 								this.Scale_X = vec.X;
 								this.Scale_Y = vec.Y;
 								this.Scale_Z = vec.Z;
+								LastScaleX = Scale_X;
+								LastScaleY = Scale_Y;
+								LastScaleZ = Scale_Z;
 								SaveChangeInfoScale(this.ObjectId);
 							}
 						}
