@@ -1411,10 +1411,9 @@ namespace LorviZa.ViewModels.Pairing
             {
                 //comparison
                 int saveIn = srcObj.AdjustInfo.GeoSaveInIndex;
-                // The enable flag is read from history slot 0 while the data comes from slot
-                // saveIn. The two refer to the same entry only when saveIn is 0.
+                // The enable flag and the data are both read from history slot saveIn.
                 if (srcObj.AdjustInfo.WarpHistoryList[saveIn] != null && srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList.Count > 0
-                    && ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).IsGeoEnable == 1)
+                    && ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList[0]).IsGeoEnable == 1)
                 {
                     RmiaUnitSize srcWarpViewSize;
                     srcWarpViewSize.HorSize = desPJController.iiaPjDevice.RmiaPjSetting.WarpViewSize.HorSize;
@@ -1433,11 +1432,11 @@ namespace LorviZa.ViewModels.Pairing
                     src1AvtiveSize.HorSize = 120;
                     src1AvtiveSize.VerSize = 75;
                     RmiaUnitSize src1dstGridNumInit;
-                    src1dstGridNumInit.HorSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).GridNumH;
-                    src1dstGridNumInit.VerSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).GridNumV;
+                    src1dstGridNumInit.HorSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList[0]).GridNumH;
+                    src1dstGridNumInit.VerSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList[0]).GridNumV;
                     RmiaUnitSize src1dstGridNumMax;
-                    src1dstGridNumMax.HorSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).GridNumH;
-                    src1dstGridNumMax.VerSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).GridNumV;
+                    src1dstGridNumMax.HorSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList[0]).GridNumH;
+                    src1dstGridNumMax.VerSize = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList[0]).GridNumV;
                     RmiaUnitSize dst1GridNumBase;
                     dst1GridNumBase.HorSize = desPJController.iiaPjDevice.RmiaPjSetting.WarpInnerSize.HorSize;
                     dst1GridNumBase.VerSize = desPJController.iiaPjDevice.RmiaPjSetting.WarpInnerSize.VerSize;
@@ -1669,11 +1668,10 @@ namespace LorviZa.ViewModels.Pairing
             Point indexLL = new Point((int)(horIdx * horCount), (int)(verIdx * verCount) + 1);
             Point indexUR = new Point((int)(horIdx * horCount) + 1, (int)(verIdx * verCount));
             Point indexLR = new Point((int)(horIdx * horCount) + 1, (int)(verIdx * verCount) + 1);
-            // horIdx and verIdx are always below or equal to 1, so (int)horIdx is 0 and these
-            // rates equal the index itself rather than the fraction inside the cell. The
-            // interpolation weights below follow that value as it stands.
-            sHorRate = horIdx - (int)horIdx;
-            sVerRate = verIdx - (int)verIdx;
+            // These rates are the fraction inside the cell, used as the interpolation weights
+            // below.
+            sHorRate = horIdx * horCount - (int)(horIdx * horCount);
+            sVerRate = verIdx * verCount - (int)(verIdx * verCount);
             //calculate        
 
             if (indexLR.X < horCount && indexLR.Y < verCount)
@@ -1771,11 +1769,10 @@ namespace LorviZa.ViewModels.Pairing
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        // The other slots are only enabled here. This assumes every non-null
-                        // history in them has at least one entry.
+                        // The other slots are only enabled here, when they hold an entry.
                         if (i == maskSaveIn) continue;
 
-                        if (onsiteObject.AdjustInfo.MaskBmpHistoryList[i] != null)
+                        if (onsiteObject.AdjustInfo.MaskBmpHistoryList[i] != null && onsiteObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList.Count > 0)
                         {
                             ((MaskAdjustData)onsiteObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList[0]).MaskSetting.Enable = true;
                         }
@@ -2010,7 +2007,7 @@ namespace LorviZa.ViewModels.Pairing
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        if (onsiteObject.AdjustInfo.MaskBmpHistoryList[i] != null)
+                        if (onsiteObject.AdjustInfo.MaskBmpHistoryList[i] != null && onsiteObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList.Count > 0)
                         {
                             ((MaskAdjustData)onsiteObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList[0]).MaskSetting.Enable = false;
                         }
@@ -2022,7 +2019,7 @@ namespace LorviZa.ViewModels.Pairing
                 // Mask state
                 for (int i = 0; i < 3; i++)
                 {
-                    if (onsiteObject.AdjustInfo.MaskBmpHistoryList[i] != null)
+                    if (onsiteObject.AdjustInfo.MaskBmpHistoryList[i] != null && onsiteObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList.Count > 0)
                     {
                         ((MaskAdjustData)onsiteObject.AdjustInfo.MaskBmpHistoryList[i].AdjustDataList[0]).MaskSetting.Enable = false;
                     }
