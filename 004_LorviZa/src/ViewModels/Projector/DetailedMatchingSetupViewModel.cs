@@ -75,6 +75,11 @@ namespace LorviZa.ViewModels.Projector
         /// マッチングポジション変動フラグ
         /// </summary>
         private bool _matchingFlag = false;
+
+        /// <summary>
+        /// 詳細マッチング処理の停止要求
+        /// </summary>
+        private CancellationTokenSource _matchingCts;
         #endregion
 
         #region プロパティ
@@ -217,9 +222,12 @@ namespace LorviZa.ViewModels.Projector
         /// <returns>実行結果</returns>
         private Task<string> MatchingTaskCheckAsync()
         {
+            _matchingCts?.Cancel();
+            _matchingCts = new CancellationTokenSource();
+            CancellationToken token = _matchingCts.Token;
             return Task.Run(() =>
             {
-                this.MatchingProcess();
+                this.MatchingProcess(token);
                 return string.Empty;
             });
         }
@@ -227,9 +235,9 @@ namespace LorviZa.ViewModels.Projector
         /// <summary>
         /// 計測値書込み補正処理
         /// </summary>
-        private void MatchingProcess()
+        private void MatchingProcess(CancellationToken token)
         {
-            while (true)
+            while (!token.IsCancellationRequested)
             {
                 if (_matchingFlag)
                 {
@@ -356,6 +364,7 @@ namespace LorviZa.ViewModels.Projector
         /// </summary>
         public void ReleaseResource()
         {
+            _matchingCts?.Cancel();
             this._adjustController.ReleaseDetailedMatchingResource();
         }
         /// <summary>
