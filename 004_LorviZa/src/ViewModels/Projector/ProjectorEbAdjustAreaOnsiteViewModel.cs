@@ -236,7 +236,7 @@ namespace LorviZa.ViewModels.Projector
                     // the panel is absent or the move was skipped.
                     _oldStartPos = StartPos;
                     // SetPosValueToMasterData also picks SEND_CODE. It must run before the
-                    // Task.Run below, which reads SEND_CODE when it starts.
+                    // Task.Run below, whose SEND_CODE is taken before the task is queued.
                     if (!IsInit)
                         SetPosValueToMasterData((CommonEnum.EdgeBlendingLocationType)Enum.ToObject(
                                     typeof(CommonEnum.EdgeBlendingLocationType), (int)_location * 2));
@@ -279,13 +279,15 @@ namespace LorviZa.ViewModels.Projector
             else if (e.PropertyName.Equals("StartPos") || e.PropertyName.Equals("WidthPos"))
             {
                 // EB調整データをセットする
+                uint sendCode = SEND_CODE;
+                PjEdgeBlendingAdjustData sendData = _ebAdjustData;
                 Task.Run(() =>
                 {
                     ProjectorEdgeBlendingController.ProjectorEdgeBlendingCommand cmd = new()
                     {
-                        commandCode = SEND_CODE,
+                        commandCode = sendCode,
                         commandType = ProjectorEdgeBlendingCommandType.SEND,
-                        edgeBlendData = _ebAdjustData,
+                        edgeBlendData = sendData,
                         callback = OnSendCompleted
                     };
                     pjController.EdgeBlendingController.Objectid = _projectId;
@@ -312,15 +314,18 @@ namespace LorviZa.ViewModels.Projector
                 return;
             }
 
-            // An empty history list means nothing is stored. _ebAdjustData and SEND_CODE then keep
-            // their previous values, and the following send still goes out with them.
+            // An empty history list means nothing is stored. Only _ebAdjustData and SEND_CODE are
+            // then updated.
             if (pjObject.AdjustInfo.PjEbHistory.PjadjustDataList.Count() == 0)
             {
-                return;
+                edgeBlendBLDataHistory = _ebAdjustData;
             }
-            // Only the first history entry is edited, and it is edited in place, so the stored
-            // history holds the same values as _ebAdjustData.
-            edgeBlendBLDataHistory = (PjEdgeBlendingAdjustData)pjObject.AdjustInfo.PjEbHistory.PjadjustDataList[0];
+            else
+            {
+                // Only the first history entry is edited, and it is edited in place, so the stored
+                // history holds the same values as _ebAdjustData.
+                edgeBlendBLDataHistory = (PjEdgeBlendingAdjustData)pjObject.AdjustInfo.PjEbHistory.PjadjustDataList[0];
+            }
 
             switch (location)
             {
@@ -390,10 +395,10 @@ namespace LorviZa.ViewModels.Projector
             _isPassiveFlg = true;
             if (location == (int)_location)
             {
-                StartPos = msg.TValue;
                 // The stored value matches the new one, so OnPropertyChanged sees the two as equal
                 // and does not move the panel again.
-                _preStartPos = StartPos;
+                _preStartPos = msg.TValue;
+                StartPos = msg.TValue;
             }
             _isPassiveFlg = false;
         }
