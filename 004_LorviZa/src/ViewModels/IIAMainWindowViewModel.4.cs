@@ -754,11 +754,11 @@ namespace LorviZa.ViewModels {
                 // support.
                 if (edgeBlendingData.IsUserCurveActive)
                 {
-                    // The value is scaled back to the file's hundredths and truncated toward zero.
-                    // For example, 2.2 gives 220. GammaL holds the value read from
+                    // The value is scaled back to the file's hundredths and rounded to the nearest
+                    // integer. For example, 2.2 gives 220. GammaL holds the value read from
                     // EDGEBLEND_GAMMADATA_LEFT, and a stored 0 arrives here as 100.
                     pjController.EdgeBlendingController.SendEdgeBlendingUserGammaCmd(
-                        (int)(edgeBlendingAreaData.EbGamma.GammaL * 100));
+                        (int)System.Math.Round(edgeBlendingAreaData.EbGamma.GammaL * 100));
                 }
 
                 // Any non-zero ENABLE counts as enabled.

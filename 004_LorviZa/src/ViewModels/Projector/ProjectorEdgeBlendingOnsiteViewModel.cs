@@ -541,7 +541,7 @@ namespace LorviZa.ViewModels.Projector
                             {
                                 // Gamma is applied with its own command instead of the bulk send,
                                 // which is why "Gamma" is excluded from the bulk send below.
-                                pjController.EdgeBlendingController.SendEdgeBlendingUserGammaCmd((int)(Gamma * 100));
+                                pjController.EdgeBlendingController.SendEdgeBlendingUserGammaCmd((int)Math.Round(Gamma * 100));
                             }
                             else
                             {
@@ -1157,7 +1157,7 @@ namespace LorviZa.ViewModels.Projector
                 // redraw is marshalled back to the dispatcher because the panel is a UI element.
                 Task.Run(() =>
                 {
-                    pjController.EdgeBlendingController.SendEdgeBlendingUserGammaCmd((int)(Gamma * 100));
+                    pjController.EdgeBlendingController.SendEdgeBlendingUserGammaCmd((int)Math.Round(Gamma * 100));
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         edgeBlendingPanel.MakeImgWithGammaData(4);
