@@ -234,8 +234,8 @@ namespace LorviZa.ViewModels.Projector
 			}
 			// Corner limits come from half the warp height, less one. With a height of 1080,
 			// CornerMax is 539 and CornerMin is -539. If the resolution was never read, both stay
-			// at -1, so CornerMax becomes -1 and CornerMin becomes 1.
-			CornerMax = ResolutionHeight / 2 - 1;
+			// at -1, so CornerMax is held at 0 and CornerMin becomes 0.
+			CornerMax = Math.Max(ResolutionHeight / 2 - 1, 0);
 			CornerMin = CornerMax * -1;
 		}
 		/// <summary>
