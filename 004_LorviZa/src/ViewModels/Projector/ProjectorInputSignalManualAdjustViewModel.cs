@@ -750,15 +750,17 @@ namespace LorviZa.ViewModels.Projector
         #endregion
 
         /// <summary>
-        /// IsInit is not raised here, unlike in Loaded. Properties set by InitGetData therefore
-        /// pass through OnPropertyChanged as user changes.
+        /// IsInit is raised here, as in Loaded. Properties set by InitGetData therefore are not
+        /// sent back to the projector.
         /// </summary>
         public void UpdateToLatest()
         {
+            IsInit = true;
             ProgressBarWindow.ShowDialog(() =>
             {
                 InitGetData();
             });
+            IsInit = false;
         }
 
 
@@ -805,7 +807,11 @@ namespace LorviZa.ViewModels.Projector
             // is matched against the mapping to find the terminal type.
             currQValue = currQList.FirstOrDefault(x => x.Value == idx).Key;
 
-            if (currQValue.Contains(",") is false)
+            if (currQValue is null)
+            {
+                targetMenu = string.Empty;
+            }
+            else if (currQValue.Contains(",") is false)
             {
                 targetMenu = CommonGlobal.SignalMappingDic.FirstOrDefault(x => x.Value.Contains(currQValue)).Key;
             }
