@@ -530,7 +530,8 @@ namespace LorviZa.ViewModels.Projector
             m_maskAdjustData.MaskSetting.FlipX = (int)flipX;
             m_maskAdjustData.MaskSetting.FlipY = (int)flipY;
             // A line-only upload skips the picture. A null picture, which comes from an empty
-            // canvas, or a missing device also skips it.
+            // canvas, or a missing device also skips it; an empty canvas also removes the slot's
+            // earlier picture so that it is not sent.
             if (maskingUploadType != CommonEnum.MaskingUploadType.Line && img != null && _pjController.iiaPjDevice != null)
             {
                 var bitmapSource = img.LockBits(new System.Drawing.Rectangle(0, 0, img.Width, img.Height),
@@ -554,6 +555,12 @@ namespace LorviZa.ViewModels.Projector
                 img.Dispose();
                 GC.Collect();
             } 
+            else if (maskingUploadType != CommonEnum.MaskingUploadType.Line && img == null)
+            {
+                string staleFile = ProjectManager.GetInstance().GetObjectSpace(_projectorObject)
+                    + string.Format("manual_Mask_{0}", _projectorObject?.AdjustInfo.MaskSaveInIndex) + ".png";
+                if (File.Exists(staleFile)) { File.Delete(staleFile); }
+            }
         }
 
         /// <summary>
@@ -867,7 +874,7 @@ namespace LorviZa.ViewModels.Projector
             {
                 return;
             }
-            m_maskAdjustData.MaskSetting.LineWidth = LineWidth;
+            m_maskAdjustData.MaskSetting.LineWidth = lineWidth;
         }
         #endregion
 
