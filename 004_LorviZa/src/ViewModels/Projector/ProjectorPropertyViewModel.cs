@@ -207,8 +207,8 @@ namespace LorviZa.ViewModels.Projector
             {
                 _pjObject = pjObject;
                 // The controller is looked up by ObjectId, which the base UpdateShowData call is
-                // expected to have set from the message, and it is used below without a null
-                // check.
+                // expected to have set from the message, and the device is queried below only
+                // when one is registered.
                 _controller = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ObjectId);
 
                 if (_pjObject is not null)
@@ -216,24 +216,27 @@ namespace LorviZa.ViewModels.Projector
                     bool lensModelEdit = false;
                     int lensModelIndex = 0;
 
-                    _pjObject.ProjectorInfo.LensName = _controller.GetLensName();
-                    _pjObject.ProjectorInfo.LensID = _controller.GetLensID();
-                    // Besides the model string, this reports whether the model is editable and
-                    // which list index it corresponds to; the index is shown only when editing is
-                    // allowed.
-                    _pjObject.ProjectorInfo.LensModel = _controller.GetLensModel((int)_pjObject.ProjectorInfo.MajorId, out lensModelEdit, out lensModelIndex);
-                    _pjObject.ProjectorInfo.DeviceName = _controller.GetDeviceName();
-                    _pjObject.ProjectorInfo.ProjectionMethod = _controller.GetProjectionMethod().valueIdx;
-                    var valueList = _controller.GetProjectionMethodValueList();
-                    // The projection method selector is hidden when the device offers four or
-                    // fewer projection methods.
-                    if (valueList.Count > 4)
+                    if (_controller is not null)
                     {
-                        ProjectionMethodVis = Visibility.Visible;
-                    }
-                    else
-                    {
-                        ProjectionMethodVis = Visibility.Collapsed;
+                        _pjObject.ProjectorInfo.LensName = _controller.GetLensName();
+                        _pjObject.ProjectorInfo.LensID = _controller.GetLensID();
+                        // Besides the model string, this reports whether the model is editable and
+                        // which list index it corresponds to; the index is shown only when editing is
+                        // allowed.
+                        _pjObject.ProjectorInfo.LensModel = _controller.GetLensModel((int)_pjObject.ProjectorInfo.MajorId, out lensModelEdit, out lensModelIndex);
+                        _pjObject.ProjectorInfo.DeviceName = _controller.GetDeviceName();
+                        _pjObject.ProjectorInfo.ProjectionMethod = _controller.GetProjectionMethod().valueIdx;
+                        var valueList = _controller.GetProjectionMethodValueList();
+                        // The projection method selector is hidden when the device offers four or
+                        // fewer projection methods.
+                        if (valueList.Count > 4)
+                        {
+                            ProjectionMethodVis = Visibility.Visible;
+                        }
+                        else
+                        {
+                            ProjectionMethodVis = Visibility.Collapsed;
+                        }
                     }
                     Model= _pjObject.ProjectorInfo.ModelName;
                     SerialNo= _pjObject.ProjectorInfo.SerialNo;
