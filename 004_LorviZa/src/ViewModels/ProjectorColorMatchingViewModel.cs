@@ -360,6 +360,11 @@ namespace LorviZa.ViewModels
             // Devices 1 and 2 raise the lower bound of the colour sliders from 0 to 256. Only
             // device 1 also switches the gain fields to a fractional 0.2 to 1.0 range in steps of
             // 0.001; device 2 keeps the integer 0 to 65535 range with step 1.
+            ColorMin = 0;
+            LGain = LanguageUtils.GetLanguageText("O_PJ_Color_CM_YRelative");
+            GainMin = 0.0;
+            GainMax = 65535.0;
+            GainChange = 1.0;
             if (_displayDevice == 1 || _displayDevice == 2)
             {
                 ColorMin = COLOR_MIN;
@@ -786,17 +791,16 @@ namespace LorviZa.ViewModels
         }
         /// <summary>
         /// Rebuilds the texts that depend on language. Display device 2 matches neither branch and
-        /// keeps its current gain label. Unlike UpdateShowData, this reads the device directly and
-        /// therefore needs iiaPjDevice to be set.
+        /// keeps its current gain label. It uses the display device recorded by UpdateShowData.
         /// </summary>
         public override void NeedUpdateLangText()
         {
             base.NeedUpdateLangText();
-            if (_pjController.iiaPjDevice.RmiaModelInfo.DisplayDevice == 0)
+            if (_displayDevice == 0)
             {
                 LGain = LanguageUtils.GetLanguageText("O_PJ_Color_CM_YRelative");
             }
-            else if (_pjController.iiaPjDevice.RmiaModelInfo.DisplayDevice == 1)
+            else if (_displayDevice == 1)
             {
                 LGain = LanguageUtils.GetLanguageText("GL_Gain");
             }
