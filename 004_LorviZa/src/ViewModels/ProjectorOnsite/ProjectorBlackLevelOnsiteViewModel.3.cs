@@ -110,8 +110,8 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         public RmiaColorRGB[] SetMiddlePanelRmiaRGB()
         {
 
-            // The returned array is a fresh six-element array whose entries are never assigned
-            // here, so callers get default entries on both the error path and the normal path.
+            // This fresh six-element array is returned only on the error path, with default
+            // entries; the normal path returns the panel's populated array.
             RmiaColorRGB[] RmiaColors = new RmiaColorRGB[6];
             try
             {
@@ -150,7 +150,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
             _edgeBlendingPanel.RmiaColorRGBArray[5].G = (byte)BackBorderGValueLower;
             _edgeBlendingPanel.RmiaColorRGBArray[5].B = (byte)BackBorderBValueLower;
 
-            return RmiaColors;
+            return _edgeBlendingPanel.RmiaColorRGBArray;
         }
     }
 }
