@@ -396,9 +396,15 @@ public partial class RegisterFmpViewModel : ObservableObject
                     {
                         if (_projectorSettings != null)
                         {
-                            user = _projectorSettings[i].User;
-                            pjPassword = _projectorSettings[i].PjPassword;
-                            ntPassword = _projectorSettings[i].NtPassword;
+                            FmpDeviceInfo fileDevice = (FmpDeviceInfo)(DeviceItemCollection[i].DeviceInfo);
+                            string fileAddress = fileDevice.devideInfoList[0].szIpAddress;
+                            int settingIndex = _projectorSettings.FindIndex(s => s.ProjectorAddress == fileAddress);
+                            if (settingIndex >= 0)
+                            {
+                                user = _projectorSettings[settingIndex].User;
+                                pjPassword = _projectorSettings[settingIndex].PjPassword;
+                                ntPassword = _projectorSettings[settingIndex].NtPassword;
+                            }
                         }
                     }
                     else
@@ -502,6 +508,7 @@ public partial class RegisterFmpViewModel : ObservableObject
         }
         catch (Exception)
         {
+            bSuccess = false;
         }
 
         return bSuccess;
