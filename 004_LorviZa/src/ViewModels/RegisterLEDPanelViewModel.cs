@@ -212,9 +212,10 @@ namespace LorviZa.ViewModels
                 // device without a direct reference to this dialog.
                 WeakReferenceMessenger.Default.Send(message); // 장치 등록 완료
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
+                result = false;
             }
 
             return result;
