@@ -100,7 +100,7 @@ public partial class RegisterFmpViewModel : ObservableObject
         new Regex("PROJECTOR_ADDRESS\\[([^\\]]+)\\]");
 
     private static readonly Regex PortRegex = new Regex("Port=(\\d+)");
-    private static readonly Regex UserRegex = new Regex("User2=([^\\]]+)");
+    private static readonly Regex UserRegex = new Regex("User2=([^\\]]+?)(?=\\s*Password2=|\\]|$)");
     private static readonly Regex PassWordRegex = new Regex("Password2=([^\\]]+)");
 
     [ObservableProperty]
@@ -724,6 +724,12 @@ public partial class RegisterFmpViewModel : ObservableObject
                 if (projectorAddressMatch.Success)
                 {
                     currentProjectorAddress = projectorAddressMatch.Groups[1].Value;
+                    int colon = currentProjectorAddress.LastIndexOf(':');
+                    if (colon > 0 && uint.TryParse(currentProjectorAddress.Substring(colon + 1), out uint addrPort))
+                    {
+                        currentPort = addrPort;
+                        currentProjectorAddress = currentProjectorAddress.Substring(0, colon);
+                    }
                 }
 
                 Match portMatch = PortRegex.Match(line);

@@ -166,11 +166,11 @@ namespace LorviZa.ViewModels
         //prjc file [PROJECTOR_ADDRESS[192.168.37.21:1024]User2=<encrypted user> Password2=<encrypted password>    ]
         private static readonly Regex ProjectorAddressRegex = new Regex(@"PROJECTOR_ADDRESS\[([^\]]+)\]");
         /// <summary>
-        /// These match anywhere in a line; User2 and Password2 values run up to the next ']' and so
-        /// may include spaces.
+        /// These match anywhere in a line; User2 values run up to a following Password2, the next
+        /// ']' or the line end, Password2 values up to the next ']', and so may include spaces.
         /// </summary>
         private static readonly Regex PortRegex = new Regex(@"Port=(\d+)");
-        private static readonly Regex UserRegex = new Regex(@"User2=([^\]]+)");
+        private static readonly Regex UserRegex = new Regex(@"User2=([^\]]+?)(?=\s*Password2=|\]|$)");
         private static readonly Regex PassWordRegex = new Regex(@"Password2=([^\]]+)");
 
         public RegisterProjectorViewModel()
@@ -407,7 +407,7 @@ namespace LorviZa.ViewModels
 
         /// <summary>
         /// Registers each checked row as a project projector. Any exception stops the loop without
-        /// a message, and the result is still true.
+        /// a message, and the result is then false.
         /// </summary>
         public bool OnConnectClick()
         {
@@ -423,9 +423,13 @@ namespace LorviZa.ViewModels
                     {
                         UserId = this.DeviceItemCollection[i].UserId;
                         password = this.DeviceItemCollection[i].Password;
-                        // The rows carry one password, so it is used for both the PJLink and the
-                        // control password.
-                        pjLinkPassword = this.DeviceItemCollection[i].Password;
+                        // The PJLink password comes from the detected info; the row password is
+                        // used when that is empty, as after a network search.
+                        pjLinkPassword = (this.DeviceItemCollection[i].DeviceInfo as DetectProjectorInfo)?.PasswordPjLink;
+                        if (string.IsNullOrEmpty(pjLinkPassword))
+                        {
+                            pjLinkPassword = this.DeviceItemCollection[i].Password;
+                        }
                         ProjectorObject prjdevice = new ProjectorObject();
                         prjdevice.ProjectorInfo.IpAddress = this.DeviceItemCollection[i].IpAddress;
                         prjdevice.ProjectorInfo.UserId = UserId;
@@ -445,7 +449,8 @@ namespace LorviZa.ViewModels
                         pj.ProjectorInfo.UserId = UserId;
                         pj.ProjectorInfo.PasswordPjLink = pjLinkPassword;
                         pj.ProjectorInfo.Password = password;
-                        pj.ProjectorInfo.NTCtrlPort = (int)this.Port;
+                        int devicePort = (this.DeviceItemCollection[i].DeviceInfo as DetectProjectorInfo)?.NTCtrlPort ?? 0;
+                        pj.ProjectorInfo.NTCtrlPort = devicePort > 0 ? devicePort : (int)this.Port;
 
                         // Connects before reading IDs, resolution and model data; if iiaPjDevice
                         // stays null those stay unset, but the unit is still announced.
@@ -503,6 +508,7 @@ namespace LorviZa.ViewModels
             }
             catch (Exception)
             {
+                result = false;
             }
             return result;
         }
@@ -721,6 +727,12 @@ namespace LorviZa.ViewModels
                     if (projectorAddressMatch.Success)
                     {
                         projectorAddress = projectorAddressMatch.Groups[1].Value;
+                        int colon = projectorAddress.LastIndexOf(':');
+                        if (colon > 0 && uint.TryParse(projectorAddress.Substring(colon + 1), out uint addrPort))
+                        {
+                            port = addrPort;
+                            projectorAddress = projectorAddress.Substring(0, colon);
+                        }
                     }
 
                     // 端口

@@ -33,7 +33,7 @@ namespace LorviZa.ViewModels
         private static readonly uint NT_CMD_PORT = 1024;
         private static readonly Regex ProjectorAddressRegex = new Regex(@"PROJECTOR_ADDRESS\[([^\]]+)\]");
         private static readonly Regex PortRegex = new Regex(@"Port=(\d+)");
-        private static readonly Regex UserRegex = new Regex(@"User2=([^\]]+)");
+        private static readonly Regex UserRegex = new Regex(@"User2=([^\]]+?)(?=\s*Password2=|\]|$)");
         private static readonly Regex PassWordRegex = new Regex(@"Password2=([^\]]+)");
         private ProjectorScanController _scanController = new ProjectorScanController();
         private List<FmpDeviceInfo> searchDevices = new List<FmpDeviceInfo>();
@@ -590,6 +590,12 @@ namespace LorviZa.ViewModels
                     if (projectorAddressMatch.Success)
                     {
                         projectorAddress = projectorAddressMatch.Groups[1].Value;
+                        int colon = projectorAddress.LastIndexOf(':');
+                        if (colon > 0 && uint.TryParse(projectorAddress.Substring(colon + 1), out uint addrPort))
+                        {
+                            port = addrPort;
+                            projectorAddress = projectorAddress.Substring(0, colon);
+                        }
                     }
 
                     // 檢查此行是否包含端口號
