@@ -349,8 +349,10 @@ namespace LorviZa.ViewModels
                             var vm = DeviceItemCollection[i];
                             FmpObject fmp = (FmpObject)IIAObjectFactory.Default.CreateObjectCMS(new FmpObject(), "");
                             fmp.FmpInfo.IpAddress = vm.IpAddress;
-                            fmp.FmpInfo.UserId = UserId;
-                            fmp.FmpInfo.Password = Password;
+                            var fileSetting = IsFromFile ? _projectorSettings.FirstOrDefault(s => s.ProjectorAddress == vm.IpAddress) : default(ProjectorSettings);
+                            bool useFileSetting = IsFromFile && fileSetting.ProjectorAddress != null;
+                            fmp.FmpInfo.UserId = useFileSetting ? fileSetting.User : UserId;
+                            fmp.FmpInfo.Password = useFileSetting ? fileSetting.NtPassword : Password;
                             fmp.FmpInfo.ModelName = vm.Model;
                             // The HAP capability is derived from the model and the firmware text
                             // read during the search, not queried again here.
@@ -374,6 +376,7 @@ namespace LorviZa.ViewModels
             }
             catch (Exception)
             {
+                ret = false;
             }
             return ret;
         }
