@@ -1677,8 +1677,11 @@ namespace LorviZa.ViewModels
             }
 
             // プロジェクターの解像度取得　カーソルの座標が直接プロジェクター座標で表すため
-            var projectorObj = IIAController.Controller.MasterDataManager.Default
-                .GetObject(contents.PjLayoutInfo.PjLayoutList[0].DevicseID[0]) as ProjectorObject;
+            var firstDeviceId = contents.PjLayoutInfo.PjLayoutList.FirstOrDefault()?.DevicseID.FirstOrDefault();
+            var projectorObj = string.IsNullOrEmpty(firstDeviceId)
+                ? null
+                : IIAController.Controller.MasterDataManager.Default
+                    .GetObject(firstDeviceId) as ProjectorObject;
             try
             {
                 if (projectorObj == null)

@@ -334,7 +334,8 @@ namespace LorviZa.ViewModels.Contents
                 }
 
                 // プロジェクタ情報取得
-                var projectorObj = IIAController.Controller.MasterDataManager.Default.GetObject(contents.PjLayoutInfo.PjLayoutList[0].DevicseID[0]) as ProjectorObject;
+                var firstDeviceId = contents.PjLayoutInfo.PjLayoutList.FirstOrDefault()?.DevicseID.FirstOrDefault();
+                var projectorObj = string.IsNullOrEmpty(firstDeviceId) ? null : IIAController.Controller.MasterDataManager.Default.GetObject(firstDeviceId) as ProjectorObject;
                 try
                 {
                     if (projectorObj == null)
