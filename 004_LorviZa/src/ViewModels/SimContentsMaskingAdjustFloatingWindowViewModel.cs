@@ -30,9 +30,11 @@ namespace LorviZa.ViewModels
         #region private(can't)
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasWidth))]
+        [NotifyPropertyChangedFor(nameof(BorderWidth))]
         private double _imageWidth;
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanvasHeight))]
+        [NotifyPropertyChangedFor(nameof(BorderHeight))]
         private double _imageHeight;
         [ObservableProperty]
         private string _imagePath;
@@ -47,9 +49,9 @@ namespace LorviZa.ViewModels
         [ObservableProperty]
         private System.Windows.Visibility _isShowCenterStatus = System.Windows.Visibility.Collapsed;
         [ObservableProperty]
-        private double scaleX = 1;
+        private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         [ObservableProperty]
-        private double scaleY = 1;
+        private double scaleY = ProjectManager.GetInstance().CameraUIInfo.Scale;
         /// <summary>
         /// Bound as a string, not a Visibility, so any binding that reads it must accept the text
         /// form.
@@ -81,7 +83,7 @@ namespace LorviZa.ViewModels
             get { return ImageHeight + 100; }
         }
         /// <summary>
-        /// Two units wider than the image. No change notice is raised for it when ImageWidth
+        /// Two units wider than the image. A change notice is raised for it when ImageWidth
         /// changes.
         /// </summary>
         public double BorderWidth
