@@ -307,6 +307,7 @@ namespace LorviZa.ViewModels
 
             // Only cameras that resolve in the master data are listed. Unknown camera IDs are
             // skipped silently.
+            CameraList.Clear();
             foreach (CamLayout item in contentArea.CamLayoutInfo.CamLayoutList)
             {
                 CameraObject camera = IIAController.Controller.MasterDataManager.Default.GetObject(item.CameraID) as CameraObject;

@@ -155,8 +155,9 @@ namespace LorviZa.ViewModels.Contents
                     throw new InvalidOperationException(DebugInfo.FormatMessage("contentArea is null"));
                 }
 
-                // Cameras are appended without clearing, so a second UpdateShowData call on this
-                // instance adds the same devices again.
+                // The list is cleared first, so a second UpdateShowData call on this instance
+                // lists only the cameras of the current content.
+                CameraList.Clear();
                 foreach (var camLayout in contentArea.CamLayoutInfo.CamLayoutList)
                 {
                     var device = MasterDataManager.Default.GetObject(camLayout.CameraID) as CameraObject;
