@@ -349,6 +349,7 @@ namespace LorviZa.ViewModels
                     CursorInfo tmpCursorInfo = new CursorInfo();
                     tmpCursorInfo.CursorID = cursorInfo.CursorID;
                     tmpCursorInfo.CursorPos = new IIAPoint { X = cursorInfo.CursorPos.X, Y = cursorInfo.CursorPos.Y };
+                    tmpCursorInfo.CameraId = cursorInfo.CameraId;
                     tmpCursorInfo.PosX = cursorInfo.PosX;
                     tmpCursorInfo.PosY = cursorInfo.PosY;
                     cursorInfoList.Add(tmpCursorInfo);
@@ -885,6 +886,7 @@ namespace LorviZa.ViewModels
                     CursorInfo tmpInfo = new CursorInfo();
                     tmpInfo.CursorID = cursorInfo.CursorID;
                     tmpInfo.CursorPos = new IIAPoint { X = cursorInfo.CursorPos.X, Y = cursorInfo.CursorPos.Y };
+                    tmpInfo.CameraId = cursorInfo.CameraId;
                     tmpInfo.PosX = cursorInfo.PosX;
                     tmpInfo.PosY = cursorInfo.PosY;
                     tmpInfo.ScreenCursorPos = new IIAPoint { X = cursorInfo.ScreenCursorPos.X, Y = cursorInfo.ScreenCursorPos.Y };
@@ -1729,6 +1731,7 @@ namespace LorviZa.ViewModels
                         // copied.
                         tmpCursorInfo.CursorPos = cursorInfo.CursorPos;
                         tmpCursorInfo.ScreenCursorPos = cursorInfo.ScreenCursorPos;
+                        tmpCursorInfo.CameraId = cursorInfo.CameraId;
                         tmpCursorInfo.PosX = cursorInfo.PosX;
                         tmpCursorInfo.PosY = cursorInfo.PosY;
                         contents.CamLayoutInfo.CamLayoutList[0].GeoHistory[0].CursorInfoList.Add(tmpCursorInfo);
@@ -1771,6 +1774,7 @@ namespace LorviZa.ViewModels
                     tmpCursorInfo.CursorID = cursorInfo.CursorID;
                     tmpCursorInfo.CursorPos = new IIAPoint { X = cursorInfo.CursorPos.X, Y = cursorInfo.CursorPos.Y };
                     tmpCursorInfo.ScreenCursorPos = new IIAPoint { X = cursorInfo.ScreenCursorPos.X, Y = cursorInfo.ScreenCursorPos.Y };
+                    tmpCursorInfo.CameraId = cursorInfo.CameraId;
                     tmpCursorInfo.PosX = cursorInfo.PosX;
                     tmpCursorInfo.PosY = cursorInfo.PosY;
                     contents.CamLayoutInfo.CamLayoutList[0].GeoHistory[historyIndex].CursorInfoList.Add(tmpCursorInfo);
