@@ -757,7 +757,7 @@ namespace LorviZa.ViewModels
 				if (control.SelectElement.Count > 1)
 				{
 					var selectObject = IIAController.Controller.MasterDataManager.Default.GetObject(control.SelectElement[0]);
-					if (selectObject.Lock)
+					if (selectObject != null && selectObject.Lock)
 					{
 						IsMoveEnabled = false;
 						IsRotatesEnabled = false;
@@ -907,7 +907,7 @@ namespace LorviZa.ViewModels
 						foreach (var element in multiControl.SelectElement)
 						{
 							var selectObject = IIAController.Controller.MasterDataManager.Default.GetObject(element);
-							if (selectObject.ObjType != ObjectTypes.ObstacleSim && selectObject.ObjType != ObjectTypes.StructureBimFile)
+							if (selectObject != null && selectObject.ObjType != ObjectTypes.ObstacleSim && selectObject.ObjType != ObjectTypes.StructureBimFile)
 							{
 								isOnlyMulti = false;
 								break;
@@ -945,7 +945,7 @@ namespace LorviZa.ViewModels
 					foreach (var element in control.SelectElement)
 					{
 						var selectObject = IIAController.Controller.MasterDataManager.Default.GetObject(element);
-						if (selectObject.ObjType != ObjectTypes.ObstacleSim && selectObject.ObjType != ObjectTypes.StructureBimFile)
+						if (selectObject != null && selectObject.ObjType != ObjectTypes.ObstacleSim && selectObject.ObjType != ObjectTypes.StructureBimFile)
 						{
 							isOnly = false;
 							break;
