@@ -303,6 +303,10 @@ namespace LorviZa.ViewModels
                 {
                     BottomRadiusZ = BottomRadiusZ_Max;
                 }
+                LastRadiusX_Top = TopRadiusX;
+                LastRadiusZ_Top = TopRadiusZ;
+                LastRadiusX_Base = BottomRadiusX;
+                LastRadiusZ_Base = BottomRadiusZ;
 
                 IsInit = false;
 
@@ -549,6 +553,10 @@ namespace LorviZa.ViewModels
                 BottomRadiusZ = cone.BottomRadiusZ;
                 ConeHeight = cone.ConeHeight;
                 Division = cone.Division;
+                LastRadiusX_Top = TopRadiusX;
+                LastRadiusZ_Top = TopRadiusZ;
+                LastRadiusX_Base = BottomRadiusX;
+                LastRadiusZ_Base = BottomRadiusZ;
 
                 Utilities.Utilities.AutoCalculaterStructureCone(ref cone);
                 Hypot = cone.Hypot;
@@ -706,6 +714,10 @@ namespace LorviZa.ViewModels
                     BottomRadiusZ = cone.BottomRadiusZ;
                     ConeHeight = cone.ConeHeight;
                     Division = cone.Division;
+                    LastRadiusX_Top = TopRadiusX;
+                    LastRadiusZ_Top = TopRadiusZ;
+                    LastRadiusX_Base = BottomRadiusX;
+                    LastRadiusZ_Base = BottomRadiusZ;
 
                     NotifyUnityToCone(undoHis.ObjId);
                     SaveChangeInfoExpand(undoHis.ObjId);

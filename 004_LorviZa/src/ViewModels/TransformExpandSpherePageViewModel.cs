@@ -267,6 +267,9 @@ namespace LorviZa.ViewModels
                 {
                     RadiusZ = RadiusZ_Max;
                 }
+                LastRadiusX = RadiusX;
+                LastRadiusY = RadiusY;
+                LastRadiusZ = RadiusZ;
                 // IsInit is cleared before the history and save calls so that later user edits are
                 // handled again. The old undo snapshot is read from the stored shape before
                 // SaveChangeInfoExpand overwrites it, and the new snapshot is read after.

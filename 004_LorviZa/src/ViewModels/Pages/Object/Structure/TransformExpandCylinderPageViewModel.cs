@@ -132,7 +132,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                         this.LastRadiusZ = this.RadiusZ;
                     }
                     // The value stored here has passed the 0 to 250 clamp but not the RadiusX_Max
-                    // clamp below, so it can exceed RadiusX_Max.
+                    // clamp below, so it is stored again after that clamp.
                     this.LastRadiusX = this.RadiusX;
                     ScaleChange("X");
                 }
@@ -182,6 +182,8 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
                 {
                     this.RadiusZ = this.RadiusZ_Max;
                 }
+                this.LastRadiusX = this.RadiusX;
+                this.LastRadiusZ = this.RadiusZ;
                 // IsInit must be cleared before the save and undo steps, because UpdateShowData
                 // and SaveChangeInfoExpand set it and clear it themselves.
                 IsInit = false;
