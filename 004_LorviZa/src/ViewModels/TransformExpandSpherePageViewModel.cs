@@ -470,6 +470,9 @@ namespace LorviZa.ViewModels
                 this.RadiusX = structureSphere.RadiusX;
                 this.RadiusY = structureSphere.RadiusY;
                 this.RadiusZ = structureSphere.RadiusZ;
+                LastRadiusX = this.RadiusX;
+                LastRadiusY = this.RadiusY;
+                LastRadiusZ = this.RadiusZ;
                 this.Division = structureSphere.Division;
                 this.SeeThroughMode = structureSphere.SeeThroughMode;
 
@@ -575,6 +578,9 @@ namespace LorviZa.ViewModels
                     this.RadiusX = datas.RadiusX;
                     this.RadiusY = datas.RadiusY;
                     this.RadiusZ = datas.RadiusZ;
+                    LastRadiusX = this.RadiusX;
+                    LastRadiusY = this.RadiusY;
+                    LastRadiusZ = this.RadiusZ;
                     this.Division = datas.Division;
                     this.SeeThroughMode = datas.SeeThroughMode;
 
