@@ -463,6 +463,8 @@ namespace LorviZa.ViewModels
                                 NotifyUnityScale(ObjectId);
                                 SaveChangeInfoScale(ObjectId);
                                 break;
+                            default:
+                                return;
                         }
 
                         AddTransformUndoHistory();
