@@ -295,6 +295,10 @@ namespace LorviZa.ViewModels
 
                 FlexibleCorrectionIdx = m_uniformityAdjustData.FlexibleCorrection;
                 ModeIdx = m_uniformityAdjustData.FlexibleCorrectionMode;
+                if (IsDLP && IsSupportUniformityMode && FlexibleCorrectionIdx != 0)
+                {
+                    _isModeIdxEffective = true;
+                }
                 IsShowCursor = m_uniformityAdjustData.IsShowCursor;
                 AdjustmentLevelIdx = _projectorObject.AdjustInfo.UniformityAdjustmentLevelIndex;
                 IsTestPatternDisp = m_uniformityAdjustData.IsTestPatternDisp;
@@ -1158,6 +1162,7 @@ namespace LorviZa.ViewModels
 
             // A target of 100 shows white, 0 shows black, and any other value shows that
             // brightness percentage, for example 30 gives "30% brightness".
+            if (AdjustmentLevelIdx < 0 || AdjustmentLevelIdx >= AdjustmentLevelList.Count) return;
             var target = (int)AdjustmentLevelList[AdjustmentLevelIdx].Value;
             string pattern;
             if (target == 100)
