@@ -100,7 +100,7 @@ namespace LorviZa.Views.Pages
                     // uniformScale is only assigned in the 90/270 non-square branch of
                     // ComboBox_SelectionChanged; if the angle was never changed it is still 0, so
                     // the divisions give infinity or zero before clamping.
-                    yScaling = Convert.ToSingle(_vm.SizeY * zoomGrid._image.ActualHeight / (zoomGrid.xi * uniformScale));
+                    yScaling = Convert.ToSingle(_vm.SizeY * zoomGrid._image.ActualHeight / (zoomGrid.xi / uniformScale));
                 }
                 else
                 {
