@@ -300,7 +300,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
         /// <summary>
         /// Handlers are attached only when the value becomes true, and turning edit mode off does
-        /// not remove them. Setting it true again adds a second copy of each handler.
+        /// not remove them. Setting it true again does not add a second copy of any handler.
         /// </summary>
         private static void OnIsEditModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -318,15 +318,23 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     plCvItem.plItemRect.BorderThickness = new Thickness(1);
                     plCvItem.plItemTB.FontSize = 10;
 
+                    plCvItem.MouseDown -= plCvItem.CvItem_MouseDown;
                     plCvItem.MouseDown += plCvItem.CvItem_MouseDown;
+                    plCvItem.MouseUp -= plCvItem.CvItem_MouseUp;
                     plCvItem.MouseUp += plCvItem.CvItem_MouseUp;
 
+                    plCvItem.TopThumb.DragDelta -= plCvItem.TopThumb_DragDelta;
                     plCvItem.TopThumb.DragDelta += plCvItem.TopThumb_DragDelta;
+                    plCvItem.TopThumb.PreviewMouseDown -= plCvItem.ThumbOnMouseDown;
                     plCvItem.TopThumb.PreviewMouseDown += plCvItem.ThumbOnMouseDown;
+                    plCvItem.TopThumb.PreviewMouseUp -= plCvItem.ThumbOnMouseUp;
                     plCvItem.TopThumb.PreviewMouseUp += plCvItem.ThumbOnMouseUp;
 
+                    plCvItem.BottomThumb.DragDelta -= plCvItem.BottomThumb_DragDelta;
                     plCvItem.BottomThumb.DragDelta += plCvItem.BottomThumb_DragDelta;
+                    plCvItem.BottomThumb.PreviewMouseDown -= plCvItem.ThumbOnMouseDown;
                     plCvItem.BottomThumb.PreviewMouseDown += plCvItem.ThumbOnMouseDown;
+                    plCvItem.BottomThumb.PreviewMouseUp -= plCvItem.ThumbOnMouseUp;
                     plCvItem.BottomThumb.PreviewMouseUp += plCvItem.ThumbOnMouseUp;
                 }
                 catch (InvalidOperationException ex)
