@@ -840,9 +840,16 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             this.cursorDrawObject.Time = 0;
             for (int i = 0; i < this.drawObjects.Count; i++)
             {
+                base.Children.Remove(this.drawObjects[i].checkBox);
+                base.Children.Remove(this.drawObjects[i].image);
+                base.Children.Remove(this.drawObjects[i].errorGrid);
+                base.Children.Remove(this.drawObjects[i].stackPanel);
                 base.Children.Remove(this.drawObjects[i].element);
             }
             this.drawObjects.Clear();
+            RemoveCopyDrawObject();
+            playListContentCollection.Clear();
+            drawObjectsCount = 0;
         }
 
         /// <summary>
@@ -888,6 +895,10 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 RemoveCopyDrawObject(itemControl.ParentId);
 
                 bool contain = itemControl.DataModel.PlayItemList.Count > 0;
+                if (drawObj.checkBox.IsChecked == true)
+                {
+                    playListContentCollection.Remove(drawObj.playListContent);
+                }
                 drawObj.playListContent = itemControl.DataModel;
                 drawObj.groupId = itemControl.ParentId;
 
@@ -1103,6 +1114,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             drawObject.errorGrid.Children.Add(icon);
             Canvas.SetLeft(drawObject.errorGrid, 59);
             Canvas.SetTop(drawObject.errorGrid, yy + 6);
+            Panel.SetZIndex(drawObject.errorGrid, 150);
             base.Children.Add(drawObject.errorGrid);
 
             drawObject.stackPanel = new StackPanel();
@@ -1583,6 +1595,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 Canvas.SetLeft(item.checkBox, o + 14);
                 Canvas.SetLeft(item.image, o + 44);
+                Canvas.SetLeft(item.errorGrid, o + 59);
             }
 
             Canvas.SetLeft(this.fixedMaskContainer, o);
