@@ -1324,16 +1324,19 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                         {
                             Thread.Sleep(5);
                         }
-                        masterPlayer.Play();
-                        // isPlaying is set from the worker thread. IsPlayed is a dependency
-                        // property, so it is set through the dispatcher.
-                        isPlaying = true;
-                        
+                        // The start runs on the UI thread, and is skipped when playback was
+                        // paused or ended during the wait.
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
+                            if (!isPlaying)
+                            {
+                                return;
+                            }
+                            masterPlayer.Play();
+                            isPlaying = true;
                             IsPlayed = false;
+                            timer.Start();
                         });
-                        timer.Start();
                     }
                 ); 
 
