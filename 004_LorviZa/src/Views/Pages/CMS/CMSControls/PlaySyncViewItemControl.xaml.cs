@@ -66,9 +66,13 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 enc.Frames.Add(BitmapFrame.Create((BitmapSource)bitmapSource));
                 enc.Save(outStream);
                 // The stream is disposed right after this, while System.Drawing images decoded
-                // from a stream may still read from it later, so the stream's lifetime matters
-                // here.
-                Image image = Image.FromStream(outStream);
+                // from a stream may still read from it later, so a copy that does not depend on
+                // the stream is handed to the picture box.
+                Image image;
+                using (Image decoded = Image.FromStream(outStream))
+                {
+                    image = new System.Drawing.Bitmap(decoded);
+                }
 
                 previewPicBox.Image = image;
             }
