@@ -39,6 +39,10 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 if (timeTableItemCanvas == null) throw new InvalidOperationException("TimeTableWeekItemCanvas.xaml.cs OnTimeTableItemsChenged itemCanvas is null");
 
                 timeTableItemCanvas.cvWeekItem.ClipToBounds = true; //Canvas Out of control cropped according to viewing area。
+                for (int i = timeTableItemCanvas.cvWeekItem.Children.Count - 1; i >= 0; i--)
+                {
+                    if (timeTableItemCanvas.cvWeekItem.Children[i] is PlayListCanvasItem) timeTableItemCanvas.cvWeekItem.Children.RemoveAt(i);
+                }
                 if (timeTableItemCanvas.TimeTableItems != null)
                 {
                     foreach (var item in timeTableItemCanvas.TimeTableItems)
