@@ -1331,9 +1331,9 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                         {
                             return false;
                         }
-                        // The new item ends exactly at the start of crashItem and spans
+                        // The new item ends exactly at the top of the adjoining run and spans
                         // insertMinHeightSec.
-                        cvTop = SecondToPixel(crashItem.playListInfo.InTime - insertMinHeightSec);
+                        cvTop = findAnchor - SecondToPixel(insertMinHeightSec);
                         height = SecondToPixel(insertMinHeightSec);
                     }
                     else
@@ -1346,7 +1346,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                                 break;
                             }
                         }
-                        cvTop = SecondToPixel(crashItem.playListInfo.InTime + crashItem.playListInfo.Duration);
+                        cvTop = findAnchor;
                         // The (int) cast truncates the anchor, so this bound can be up to one
                         // pixel lower than the loop bound.
                         if (i <= ((int)findAnchor + totalSecHeight))
@@ -1541,9 +1541,9 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 PlayListCanvasItem item = plCvItems[i];
                 if (timeTableContent.DayStaTime == IIAConstant.START_TIME_ZERO)
                 {
-                    // Switching to a 00:00 start moves items down by timeChangeInterval pixels.
+                    // Switching to a 00:00 start moves items down by three hours.
                     // Items that would then run past the day's end are deleted.
-                    if (Canvas.GetTop(item) + timeChangeInterval + item.Height > EDIT_CV_HEIGHT * ZoomRatio)
+                    if (Canvas.GetTop(item) + SecondToPixel(3 * 60 * 60) + item.Height > EDIT_CV_HEIGHT * ZoomRatio)
                     {
                         item.selfDelete();
                         if (item.OnFocus)
@@ -1553,14 +1553,15 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     }
                     else
                     {
-                        Canvas.SetTop(item, Canvas.GetTop(item) + timeChangeInterval);
+                        Canvas.SetTop(item, Canvas.GetTop(item) + SecondToPixel(3 * 60 * 60));
+                        item.playListInfo.InTime += 3 * 60 * 60;
                     }
                 }
                 else
                 {
                     // Switching to a 03:00 start moves items up. Items that would go above the top
                     // are deleted.
-                    if (Canvas.GetTop(item) - timeChangeInterval < 0)
+                    if (Canvas.GetTop(item) - SecondToPixel(3 * 60 * 60) < 0)
                     {
                         item.selfDelete();
                         if (item.OnFocus)
@@ -1570,7 +1571,8 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     }
                     else
                     {
-                        Canvas.SetTop(item, Canvas.GetTop(item) - timeChangeInterval);
+                        Canvas.SetTop(item, Canvas.GetTop(item) - SecondToPixel(3 * 60 * 60));
+                        item.playListInfo.InTime -= 3 * 60 * 60;
                     }
                 }
             }
