@@ -55,6 +55,16 @@ namespace LorviZa.Views.Pages.CMS.PlayList
         /// </summary>
         private void ProgressChanged(int value)
         {
+            // After a cancel nothing is imported; the partly extracted folder is removed once the
+            // extraction ends, so the same schedule can be imported again.
+            if ((this.Tag as string) == "Cancel")
+            {
+                if (value > 100 && Directory.Exists(extractPath))
+                {
+                    Directory.Delete(extractPath, true);
+                }
+                return;
+            }
             if (value <= 100) // process
             {
                 progressBar.Value = value;
@@ -76,6 +86,7 @@ namespace LorviZa.Views.Pages.CMS.PlayList
         private void CancelButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             this.Tag = "Cancel";
+            TargzHelper.Stop();
             Utilities.Utilities.CloseWindow(this);
         }
     }
