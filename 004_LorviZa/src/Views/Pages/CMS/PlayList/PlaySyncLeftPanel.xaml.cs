@@ -23,8 +23,8 @@ namespace LorviZa.Views.Pages.CMS.PlayList
         private void page_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             //设置高度，使用滚动条
-            var topLeftCorner = this.PointToScreen(new System.Windows.Point(0, 0));
-            var topScroll = scrollView.PointToScreen(new System.Windows.Point(0, 0));
+            var topLeftCorner = new System.Windows.Point(0, 0);
+            var topScroll = scrollView.TranslatePoint(new System.Windows.Point(0, 0), this);
             // The scroll viewer may use only the height below its own top edge: for example a 600
             // page with the viewer 120 below the page top gets 480.
             double heightAvailable = this.ActualHeight - (topScroll.Y - topLeftCorner.Y);
