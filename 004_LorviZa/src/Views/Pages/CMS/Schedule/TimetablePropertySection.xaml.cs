@@ -326,12 +326,11 @@ namespace LorviZa.Views.Pages.CMS.Schedule
                     }
                     else
                     {
-                        // In 12-hour form, AM 12 maps to hour 24 rather than 0, so a block can end
-                        // at the end of the day. This is the inverse of the AM 12:00:00 display
-                        // for an end at AllDaySecond.
+                        // In 12-hour form, AM 12 maps to hour 0 for the start, so the block
+                        // begins just after midnight.
                         if (long.Parse(strStaHour) == 12)
                         {
-                            staHour = 24;
+                            staHour = 0;
                         }
                         else
                         {
@@ -360,7 +359,7 @@ namespace LorviZa.Views.Pages.CMS.Schedule
             long staTimeSec = staHour * 3600 + staMin * 60 + staSecond;
 
             // These zeros come after staTimeSec has been computed, so they do not change the start
-            // seconds already derived. A start of AM 12:15:00 still counts as 24 * 3600 + 900.
+            // seconds already derived. A start of AM 12:15:00 counts as 900.
             if (staHour == 24)
             {
                 staMin = 0;
