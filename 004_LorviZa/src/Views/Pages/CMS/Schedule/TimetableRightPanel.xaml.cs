@@ -139,7 +139,8 @@ namespace LorviZa.Views.Pages.CMS.Schedule
             foreach (var timeTableContent in CmsDataManager.Default.TimeTableList)
             {
                 // Add timetable
-                timeTableContent.DayStaTime = "00:00:00";
+                if (string.IsNullOrEmpty(timeTableContent.DayStaTime))
+                    timeTableContent.DayStaTime = "00:00:00";
 
                 //Set color
                 Color timeTableContentColor = new Color
