@@ -120,10 +120,10 @@ namespace LorviZa.Views.Pages.Camera
             {
                 // シミュレーションはPJ直下から取得
                 ContentsOutlineSimObject sim = (ContentsOutlineSimObject)masterObj;
-                Model.PjFilterState pjFilter = new Model.PjFilterState();
+                Model.PjFilterState pjFilter = null;
                 // Only the first camera layout with a matching CameraID is searched. If no camera
-                // matches, pjFilter stays the fresh instance created above, so the null check only
-                // catches a matching camera that has no entry for this projector.
+                // matches, or the matching camera has no entry for this projector, pjFilter stays
+                // null and the null check catches it.
                 for (int i = 0; i < sim.CamLayoutInfo.CamLayoutList.Count; i++)
                 {
                     if (sim.CamLayoutInfo.CamLayoutList[i].CameraID == _cameraInfoArea.CameraID)
@@ -151,7 +151,7 @@ namespace LorviZa.Views.Pages.Camera
             else if (FilterOptionType == FilterOptionTypes.OnsiteProjector)
             {
                 ContentsOutlineObject content = (ContentsOutlineObject)masterObj;
-                Model.PjFilterState pjFilter = new Model.PjFilterState();
+                Model.PjFilterState pjFilter = null;
 
                 for (int i = 0; i < content.CamLayoutInfo.CamLayoutList.Count; i++)
                 {
