@@ -22,7 +22,7 @@ namespace LorviZa.Views.Pages.Camera
         /// </summary>
         private char[] validFileNameChars = new char[] {'[', ']', '\\' };
         private Task refreshStatusTask;
-        private bool stopRefreshTask;
+        private CancellationTokenSource refreshCts;
 
         public PropertiesPage()
         {
@@ -130,9 +130,12 @@ namespace LorviZa.Views.Pages.Camera
             {
                 return;
             }
+            CancellationTokenSource cts = new CancellationTokenSource();
+            refreshCts = cts;
+            CancellationToken token = cts.Token;
             refreshStatusTask = Task.Run(() =>
             {
-                while (!stopRefreshTask)
+                while (!token.IsCancellationRequested)
                 {
                     if (latestUpdateButtonEnable != _vm.IsConnectError())
                     {
@@ -145,8 +148,6 @@ namespace LorviZa.Views.Pages.Camera
                     // Polls every 100 ms.
                     Thread.Sleep(100); // httpリクエストの返信を考慮して100msをインターバルとして置く
                 }
-                // The stop flag is cleared again when the loop exits, so a later start can run.
-                stopRefreshTask = false;
             });
         }
 
@@ -171,7 +172,7 @@ namespace LorviZa.Views.Pages.Camera
 
         private void UiPage_Unloaded(object sender, RoutedEventArgs e)
         {
-            stopRefreshTask = true;
+            refreshCts?.Cancel();
             // Clearing the reference lets the next Load start a new task while the old one is
             // still finishing.
             refreshStatusTask = null;

@@ -37,7 +37,7 @@ namespace LorviZa.Views.Pages.FMP
         private BasePageViewModel _viewModel;
         private FmpColorPanel? fmpColorPanel = null;
         private Task? refreshStatusTask = null;
-        private bool stopRefreshTask = false;
+        private CancellationTokenSource? refreshCts;
         public FmpOutputProperty()
         {
             // The view model is created and assigned to DataContext before InitializeComponent, so
@@ -330,8 +330,11 @@ namespace LorviZa.Views.Pages.FMP
             // At most one polling loop is started while refreshStatusTask is set.
             if(refreshStatusTask == null)
             {
+                CancellationTokenSource cts = new CancellationTokenSource();
+                refreshCts = cts;
+                CancellationToken token = cts.Token;
                 refreshStatusTask = Task.Run( () => {
-                    while (!stopRefreshTask)
+                    while (!token.IsCancellationRequested)
                     {
                         if (latestUpdateButtonEnable != IsConnectError())
                         {
@@ -342,9 +345,6 @@ namespace LorviZa.Views.Pages.FMP
                         }
                         Thread.Sleep(100);
                     }
-                    // The loop clears the flag on exit so that a later start is not stopped
-                    // immediately.
-                    stopRefreshTask = false;
                 });
             }
         }
@@ -382,8 +382,8 @@ namespace LorviZa.Views.Pages.FMP
 
         private void UiPage_Unloaded(object sender, RoutedEventArgs e)
         {
-            // The polling loop notices the flag within about one 100 ms sleep.
-            stopRefreshTask = true;
+            // The polling loop notices the cancel within about one 100 ms sleep.
+            refreshCts?.Cancel();
             refreshStatusTask = null;
         }
     }

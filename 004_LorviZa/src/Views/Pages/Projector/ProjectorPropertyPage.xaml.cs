@@ -32,8 +32,8 @@ namespace LorviZa.Views.Pages.Projector
         private ProjectorCommonPanel _colorPanel;
         // Task
         private Task? refreshStatusTask;
-        // Task flag
-        private bool stopRefreshTask = false;
+        // Task stop source
+        private CancellationTokenSource? refreshCts;
         public ProjectorPropertyPage()
         {
             // Set Properties
@@ -147,7 +147,7 @@ namespace LorviZa.Views.Pages.Projector
         private void UiPage_Unloaded(object sender, RoutedEventArgs e)
         {
             WeakReferenceMessenger.Default.Unregister<string, string>(this, $"{Messager.MessageToken.ImportPrjEnd}");
-            stopRefreshTask = true;
+            refreshCts?.Cancel();
             // Dropping the reference lets the next load start a new loop even while the old one is
             // still finishing its last sleep.
             refreshStatusTask = null;
@@ -162,12 +162,15 @@ namespace LorviZa.Views.Pages.Projector
             RefreshUpdateButtonEnable();
             if (refreshStatusTask == null)
             {
+                CancellationTokenSource cts = new CancellationTokenSource();
+                refreshCts = cts;
+                CancellationToken token = cts.Token;
                 // Polls the connection-error state every 100 ms off the UI thread and marshals
                 // button updates back through the Dispatcher, since controls may only be touched
                 // on the UI thread.
                 refreshStatusTask = Task.Run(() =>
                 {
-                    while (!stopRefreshTask)
+                    while (!token.IsCancellationRequested)
                     {
                         if (lastestUpdateButtonEnable != this._viewModel.IsConnectError())
                         {
@@ -179,10 +182,6 @@ namespace LorviZa.Views.Pages.Projector
                         }
                         Thread.Sleep(100);
                     }
-                    // The loop clears its own stop flag on exit, so a later start is not stopped
-                    // immediately; if the page loads again before this line runs, the new loop can
-                    // see the flag still set and end at once.
-                    stopRefreshTask = false;
                 });
             }
         }

@@ -48,7 +48,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// most once per load, and Unloaded clears it.
         /// </summary>
         private Task refreshStatusTask;
-        private bool stopRefreshTask = false;
+        private CancellationTokenSource refreshCts;
         //↑↑CPFDM-PhaseD対応 by TFS 2905
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
@@ -437,11 +437,14 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             RefreshUpdateButtonEnable();
             if (refreshStatusTask == null)
             {
+                CancellationTokenSource cts = new CancellationTokenSource();
+                refreshCts = cts;
+                CancellationToken token = cts.Token;
                 // This runs on the thread pool, so control access must go through the Dispatcher.
                 refreshStatusTask = Task.Run(
                     () =>
                     {
-                        while (!(stopRefreshTask))
+                        while (!token.IsCancellationRequested)
                         {
                             if (latestUpdateButtonEnable != IsConnectError())
                             {
@@ -453,9 +456,6 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                             }
                             Thread.Sleep(100);
                         }
-                        // The stop flag is reset on exit so that a later Loaded can start a new
-                        // loop.
-                        stopRefreshTask = false;
                     });
             }
         }
@@ -498,7 +498,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         private void UiPage_Unloaded(object sender, RoutedEventArgs e)
         {
             // Stopping is cooperative, so the loop ends within about one 100 ms sleep after this.
-            this.stopRefreshTask = true;
+            this.refreshCts?.Cancel();
             this.refreshStatusTask = null;
         }
 
