@@ -131,11 +131,12 @@ namespace LorviZa.Views.Pages
             this.canvas.Height = h;
 
             // A negative ratio means no layout exists yet, so the first size change builds it.
-            // That first pass does not position the rects or labels.
+            // That first pass then positions the rects and labels like any later one.
             if (ratio < 0) {
                 ratio = e.NewSize.Width / sghWidth;
                 CalcLayout();
-            } else {
+            }
+            {
                 ratio = e.NewSize.Width / sghWidth;
 
                 // Scaling always starts from the unscaled design rect, so repeated resizes never
