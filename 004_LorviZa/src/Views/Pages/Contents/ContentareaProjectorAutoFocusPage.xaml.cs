@@ -333,8 +333,8 @@ namespace LorviZa.Views.Pages.Contents
             {
                 return;
             }
-            // The cancel flag is reset only here. A rerun through the AutoFocusReRun message
-            // starts with whatever value the last run left.
+            // The cancel flag is reset before each run, here and in a rerun through the
+            // AutoFocusReRun message.
             _autoFocusCancel = false;
             AutoFocusExecute("ALL", "ALL");
             _viewModel.ShowComplateStatus();
@@ -714,6 +714,7 @@ namespace LorviZa.Views.Pages.Contents
             var parts = message.Split("/");
             if (parts.Count() == 2)
             {
+                _autoFocusCancel = false;
                 AutoFocusExecute(parts[0], parts[1]);
             }
         }
