@@ -153,13 +153,13 @@ namespace LorviZa.Views.Windows
         private void gridZoomIn_Click(object sender, RoutedEventArgs e)
         {
             // 拡大
-            _viewModel.Scale = Math.Max(0.03, Math.Min(10, _viewModel.Scale - 0.01)); ;
+            _viewModel.Scale = Math.Max(0.03, Math.Min(10, _viewModel.Scale + 0.01)); ;
         }
 
         private void gridZoomOut_Click(object sender, RoutedEventArgs e)
         {
             // 縮小
-            _viewModel.Scale = Math.Max(0.03, Math.Min(10, _viewModel.Scale + 0.01));
+            _viewModel.Scale = Math.Max(0.03, Math.Min(10, _viewModel.Scale - 0.01));
         }
         #endregion
 

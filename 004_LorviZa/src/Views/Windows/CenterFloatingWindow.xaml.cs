@@ -925,9 +925,9 @@ namespace LorviZa.Views.Windows
         /// <param name="e"></param>
         private void gridZoomIn_Click(object sender, RoutedEventArgs e)
         {
-            // The zoom-in button lowers Scale by 0.01, and the zoom-out button raises it. The
+            // The zoom-in button raises Scale by 0.01, and the zoom-out button lowers it. The
             // result is clamped to the range 0.03 to 10.
-            this._viewModel.Scale = Math.Max(0.03, Math.Min(10, this._viewModel.Scale - 0.01));
+            this._viewModel.Scale = Math.Max(0.03, Math.Min(10, this._viewModel.Scale + 0.01));
         }
         /// <summary>
         /// 缩小
@@ -936,7 +936,7 @@ namespace LorviZa.Views.Windows
         /// <param name="e"></param>
         private void gridZoomOut_Click(object sender, RoutedEventArgs e)
         {
-            this._viewModel.Scale = Math.Max(0.03, Math.Min(10, this._viewModel.Scale + 0.01));
+            this._viewModel.Scale = Math.Max(0.03, Math.Min(10, this._viewModel.Scale - 0.01));
         }
 
         private void PanelScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)

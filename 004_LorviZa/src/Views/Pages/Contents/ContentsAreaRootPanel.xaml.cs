@@ -213,10 +213,13 @@ namespace LorviZa.Views.Pages.Contents
             //レイアウト更新
             this._mainWindow.UpdateLayout();
 
-            // The canvas size is reset from the global screen size each time, which discards
-            // increments added by Window_SizeChanged.
-            this._viewModel.CurrentScreenH = CommonGlobal.currentScreenH - 668;
-            this._viewModel.CurrentScreenW = CommonGlobal.currentScreenW - 1076;
+            // The canvas size falls back to the global screen size only while it is unset, so
+            // the DPI-based size and increments added by Window_SizeChanged are kept.
+            if (this._viewModel.CurrentScreenH == 0 && this._viewModel.CurrentScreenW == 0)
+            {
+                this._viewModel.CurrentScreenH = CommonGlobal.currentScreenH - 668;
+                this._viewModel.CurrentScreenW = CommonGlobal.currentScreenW - 1076;
+            }
 
             double exWidth = this._mainWindow.RootFrame.ActualHeight;
             double exHeight = this._mainWindow.RootFrame.ActualWidth;
@@ -654,8 +657,8 @@ namespace LorviZa.Views.Pages.Contents
         private void gridZoomIn_Click(object sender, RoutedEventArgs e)
         {
             // Button steps are 0.01 and the result is clamped to the range 0.03 to 10.0. This
-            // button lowers Scale, so at 0.03 a further click leaves it at 0.03.
-            this._viewModel.Scale = Math.Max(0.03, Math.Min(10.0, this._viewModel.Scale - 0.01));
+            // button raises Scale, so at 10.0 a further click leaves it at 10.0.
+            this._viewModel.Scale = Math.Max(0.03, Math.Min(10.0, this._viewModel.Scale + 0.01));
         }
 
         /// <summary>
@@ -665,8 +668,8 @@ namespace LorviZa.Views.Pages.Contents
         /// <param name="e"></param>
         private void gridZoomOut_Click(object sender, RoutedEventArgs e)
         {
-            // This button raises Scale by 0.01 under the same clamp. At 10.0 it stays at 10.0.
-            this._viewModel.Scale = Math.Max(0.03, Math.Min(10.0, this._viewModel.Scale + 0.01));
+            // This button lowers Scale by 0.01 under the same clamp. At 0.03 it stays at 0.03.
+            this._viewModel.Scale = Math.Max(0.03, Math.Min(10.0, this._viewModel.Scale - 0.01));
         }
 
         /// <summary>
