@@ -793,8 +793,11 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
                     String path = workingPath + "\\" + result.file_name;
                     ObservableCollection<Point> points = ShowCheckPoint(path);
 
-                    // Min and Max throw on an empty list, so a result file that is missing or has
-                    // no valid points raises an exception here.
+                    // A result file that is missing or has no valid points is skipped.
+                    if (points.Count == 0)
+                    {
+                        continue;
+                    }
                     double x_min = points.Min(c => c.X);
                     double y_min = points.Min(c => c.Y);
                     double x_max = points.Max(c => c.X);
@@ -817,10 +820,13 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
                         maxY = y_max;
                     }
                 }
-                rmiaRect.Position.X = minX;
-                rmiaRect.Position.Y = minY;
-                rmiaRect.Size.Width = maxX - minX;
-                rmiaRect.Size.Height = maxY - minY;
+                if (minX <= maxX)
+                {
+                    rmiaRect.Position.X = minX;
+                    rmiaRect.Position.Y = minY;
+                    rmiaRect.Size.Width = maxX - minX;
+                    rmiaRect.Size.Height = maxY - minY;
+                }
             }
         }
         return rmiaRect;
