@@ -168,6 +168,13 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     Canvas.SetLeft(m_currentBezierBorder, left);
                     Canvas.SetTop(m_currentBezierBorder, top);
+                    var polygon = (CubicBezierPolygon)element;
+                    polygon.CanvasLeft = left;
+                    polygon.CanvasTop = top;
+                    if (m_AddShapeUIType == CubicBezierPolygon.AddShapeUIType.BlackLevelPage)
+                    {
+                        UIElementMask(polygon);
+                    }
                 }
                 else
                 {

@@ -862,6 +862,13 @@ namespace LorviZa.Views.Pages.Contents
                 {
                     Canvas.SetLeft(m_currentBezierBorder, dstleft);
                     Canvas.SetTop(m_currentBezierBorder, dsttop);
+                    CubicBezierPolygon polygon = (CubicBezierPolygon)element;
+                    polygon.CanvasLeft = dstleft;
+                    polygon.CanvasTop = dsttop;
+                    if (polygon.CustomAddShapUIType == CubicBezierPolygon.AddShapeUIType.BlackLevelPage)
+                    {
+                        UIElementMask(polygon);
+                    }
                 }
                 else
                 {
