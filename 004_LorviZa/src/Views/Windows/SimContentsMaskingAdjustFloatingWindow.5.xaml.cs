@@ -528,6 +528,7 @@ namespace LorviZa.Views.Windows
         /// <param name="e">閉じたラッチイベント</param>
         private void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
             try
             {
                 if (m_currentpolygon == null)

@@ -381,6 +381,7 @@ namespace LorviZa.Views.Pages.Contents
         /// </summary>
         private void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
             try
             {
                 if (m_currentpolygon == null) { throw new InvalidOperationException(DebugInfo.FormatMessage($"m_currentpolygon is null")); }

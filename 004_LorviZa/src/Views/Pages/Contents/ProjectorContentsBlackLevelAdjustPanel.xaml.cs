@@ -1481,6 +1481,7 @@ namespace LorviZa.Views.Pages.Contents
 
         private void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
             if (m_currentpolygon == null)
             {
                 try

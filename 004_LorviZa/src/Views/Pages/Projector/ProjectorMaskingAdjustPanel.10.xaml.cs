@@ -604,6 +604,10 @@ namespace LorviZa.Views.Pages.Projector
         /// <param name="e"></param>
         void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            if (m_currentAnchorPoint != null)
+            {
+                m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
+            }
             // The point's index is resolved in m_currentpolygon, so both must be set.
             if (m_currentAnchorPoint == null || m_currentpolygon == null)
             {
