@@ -254,11 +254,11 @@ namespace LorviZa.Views.Windows
             }
 
             var filrpath = $"{ProjectManager.GetInstance().GetWorkspace()}\\{_objectId}";
-            // Only the first camera layout entry is used. MaskSelectHistoryIndex chooses which
-            // history entry is rebuilt.
+            // Only the first camera layout entry is used. historyIndex chooses which history entry
+            // is rebuilt.
             if (contentArea.CamLayoutInfo.CamLayoutList[0].MaskingHistory.Count != 0)
             {
-                var maskData = contentArea.CamLayoutInfo.CamLayoutList[0].MaskingHistory[contentArea.CamLayoutInfo.CamLayoutList[0].MaskSelectHistoryIndex].MaskAdjustData;
+                var maskData = contentArea.CamLayoutInfo.CamLayoutList[0].MaskingHistory[historyIndex].MaskAdjustData;
                 if (maskData != null)
                 {
                     foreach (var data in maskData.MaskList)

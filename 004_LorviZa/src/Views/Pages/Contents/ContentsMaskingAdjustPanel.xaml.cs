@@ -205,11 +205,11 @@ namespace LorviZa.Views.Pages.Contents
             }
 
             var ProjectDir = $@"{ProjectManager.GetInstance().GetWorkspace()}\{_objectId}";
-            // Only the first camera layout is read. The entry shown is the one at its stored
-            // selected history index.
+            // Only the first camera layout is read. The entry shown is the one at the requested
+            // history index.
             if (contentArea.CamLayoutInfo.CamLayoutList[0].MaskingHistory.Count != 0)
             {
-                var maskAdjustData = contentArea.CamLayoutInfo.CamLayoutList[0].MaskingHistory[contentArea.CamLayoutInfo.CamLayoutList[0].MaskSelectHistoryIndex].MaskAdjustData;
+                var maskAdjustData = contentArea.CamLayoutInfo.CamLayoutList[0].MaskingHistory[historyIndex].MaskAdjustData;
                 if (maskAdjustData != null)
                 {
                     foreach (var mask in maskAdjustData.MaskList)
