@@ -367,10 +367,10 @@ namespace LorviZa.Views.Pages
                             controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", geoPjCmd);
 
                         }
-                        if (_vm._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))
+                        if (settingValue.EdgeBlendingIndex == 1 && _vm._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))
                         {
-                            // Overwritten even when edge blending was skipped, so it then records
-                            // the geometry value left in geoPjCmd.
+                            // Written only when edge blending was sent, so a skipped step leaves
+                            // the current EdgeBlendingIndex as it is.
                             _vm._projectorCurrentSettingDic[deviceItem.DeviceID].EdgeBlendingIndex = geoPjCmd.valueIdx;
                         }
                         // The flag flips last, after both commands used its old value to pick the

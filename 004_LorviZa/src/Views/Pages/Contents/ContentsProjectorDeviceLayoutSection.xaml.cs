@@ -410,7 +410,7 @@ namespace LorviZa.Views.Pages.Contents
 
 
                     // Edge blending follows geometry only when it is stored as on (1); otherwise
-                    // the geometry index is what gets written as EdgeBlendingIndex.
+                    // the current EdgeBlendingIndex is left as it is.
                     if (settingValue.EdgeBlendingIndex == 1)
                     {
                         iIAPjCmd.valueIdx = deviceItem.IsGeometry ? 0 : 1;
@@ -426,7 +426,7 @@ namespace LorviZa.Views.Pages.Contents
                         }
                         pc.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", iIAPjCmd);
                     }
-                    if (_viewModel._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))
+                    if (settingValue.EdgeBlendingIndex == 1 && _viewModel._projectorCurrentSettingDic.ContainsKey(deviceItem.DeviceID))
                     {
                         _viewModel._projectorCurrentSettingDic[deviceItem.DeviceID].EdgeBlendingIndex = iIAPjCmd.valueIdx;
                     }
