@@ -586,11 +586,11 @@ namespace LorviZa.Views.Pages.Contents
                 }
                 else
                 {
-                    // For a projector layout, the target is located through the cached layout's id
-                    // rather than the incoming one. Nothing happens while the cache has no name.
+                    // For a projector layout, the target is located through the incoming layout's
+                    // id. Nothing happens while the cache has no name.
                     if (!string.IsNullOrEmpty(_layoutViewModel.PjLayoutName))
                     {
-                        VisualRotatedRectangleContourSim tmp = Sketchpad.GetContourByID(_layoutViewModel.PjLayoutID) as VisualRotatedRectangleContourSim;
+                        VisualRotatedRectangleContourSim tmp = Sketchpad.GetContourByID(pjLayoutViewModel.PjLayoutID) as VisualRotatedRectangleContourSim;
 
                         if (tmp == null)
                         {
@@ -614,10 +614,10 @@ namespace LorviZa.Views.Pages.Contents
 
                         this.rotatedRectangleContour.SetOperation(ContourUtil.Operations.Selected);
 
-                        this.rotatedRectangleContour.ObjectId = _layoutViewModel.ObjectId;
-                        this.rotatedRectangleContour.StepId = _layoutViewModel.PjLayoutName;
-                        this.rotatedRectangleContour.AppearanceSettingName = _layoutViewModel.PjlayoutDescription;
-                        this.rotatedRectangleContour.Id = _layoutViewModel.PjLayoutID;
+                        this.rotatedRectangleContour.ObjectId = tmp.ObjectId;
+                        this.rotatedRectangleContour.StepId = pjLayoutViewModel.PjLayoutName;
+                        this.rotatedRectangleContour.AppearanceSettingName = pjLayoutViewModel.PjlayoutDescription;
+                        this.rotatedRectangleContour.Id = pjLayoutViewModel.PjLayoutID;
                         // RoiColor is set explicitly here.
                         this.rotatedRectangleContour.RoiColor = Color.FromRgb(0, 190, 251);// 投写範囲色
                         this.rotatedRectangleContour.RotateAngle = pjLayoutViewModel.RotateAngle;

@@ -776,7 +776,7 @@ namespace LorviZa.Views.Pages.Contents {
                 else if(!pjLayoutViewModel.IsBaseContents && !string.IsNullOrEmpty(_layoutViewModel.PjLayoutName))
                 {
                     VisualRotatedRectangleContour?
-                        _contour = Sketchpad.GetContourByID(_layoutViewModel.PjLayoutID) as VisualRotatedRectangleContour;
+                        _contour = Sketchpad.GetContourByID(pjLayoutViewModel.PjLayoutID) as VisualRotatedRectangleContour;
                     if (_contour == null)
                     {
                         return;
@@ -800,10 +800,10 @@ namespace LorviZa.Views.Pages.Contents {
                         SelectType = RoiShapeSelectType.None,
                     };
                     rotatedRectangleContour.SetOperation(ContourUtil.Operations.Selected);
-                    rotatedRectangleContour.ObjectId = _layoutViewModel.ObjectId;
-                    rotatedRectangleContour.StepId = _layoutViewModel.PjLayoutName;
-                    rotatedRectangleContour.AppearanceSettingName = _layoutViewModel.PjlayoutDescription;
-                    rotatedRectangleContour.Id = _layoutViewModel.PjLayoutID;
+                    rotatedRectangleContour.ObjectId = _contour.ObjectId;
+                    rotatedRectangleContour.StepId = pjLayoutViewModel.PjLayoutName;
+                    rotatedRectangleContour.AppearanceSettingName = pjLayoutViewModel.PjlayoutDescription;
+                    rotatedRectangleContour.Id = pjLayoutViewModel.PjLayoutID;
                     rotatedRectangleContour.RoiColor = Color.FromRgb(0, 190, 251);
                     rotatedRectangleContour.RotateAngle = pjLayoutViewModel.RotateAngle;
                     rotatedRectangleContour.ToShape();
@@ -925,10 +925,10 @@ namespace LorviZa.Views.Pages.Contents {
                         if (pjLayout is null) {
                             throw new InvalidOperationException("ContentsRootPanel.xaml.cs SetCalculateEdge pjLayout is null");
                         }
-                        // StartX takes Top and StartY takes Left, and the stored layout receives
+                        // StartX takes Left and StartY takes Top, and the stored layout receives
                         // them in that arrangement.
-                        pjLayout.StartX = pjLayoutViewModel.Top;
-                        pjLayout.StartY = pjLayoutViewModel.Left;
+                        pjLayout.StartX = pjLayoutViewModel.Left;
+                        pjLayout.StartY = pjLayoutViewModel.Top;
                         pjLayout.LayoutWidth = pjLayoutViewModel.Width;
                         pjLayout.LayoutHeight = pjLayoutViewModel.Height;
                         pjLayout.Rotation = pjLayoutViewModel.RotateAngle;
