@@ -641,7 +641,7 @@ namespace LorviZa.Views.Pages
         /// <returns>反轉後的影像</returns>
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
-            var bitmapSource = bitmapImage;
+            var bitmapSource = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
 
             // 計算步幅（Stride size）
             int stride = ((bitmapSource.PixelWidth * bitmapSource.Format.BitsPerPixel + 31) / 32) * 32;

@@ -140,6 +140,7 @@ namespace LorviZa.Views.Windows
                 {
                     return;
                 }
+                if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = null;
                 m_Canvas.Children.Remove(m_currentAnchorPoint.Thumb);
                 m_anchorPoints.Remove(m_currentAnchorPoint);
                 m_currentpolygon.PointCollection.RemoveAt(currentPointIndex);

@@ -182,7 +182,7 @@ namespace LorviZa.Views.Windows
         /// <returns>反転された画像</returns>
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
-            BitmapSource grayscaleImage = bitmapImage;
+            BitmapSource grayscaleImage = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
 
             // Rows are padded to a 32-bit boundary, so the buffer holds PixelHeight * stride
             // bytes. For example, 10 pixels wide at 8 bits per pixel gives (80 + 31) / 32 * 32 =

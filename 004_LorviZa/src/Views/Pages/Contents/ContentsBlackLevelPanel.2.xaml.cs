@@ -872,7 +872,7 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
     /// </summary>
     BitmapSource InvertIMG(BitmapSource bitmapImage)
     {
-        var bitmap = bitmapImage;
+        var bitmap = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
 
         // ストライド（バイナリデータの幅）を算出。4バイトに収まるようにしている。
         var stride = (bitmap.PixelWidth * bitmap.Format.BitsPerPixel + 31) / 32 * 32;
@@ -886,9 +886,9 @@ public partial class ContentsBlackLevelPanelViewModel : BasePageViewModel
         {
             for (int j = 0; j < bitmap.PixelWidth; j++)
             {
-                // One byte per pixel is inverted, matching Gray8; for formats with more bytes per
-                // pixel only the first PixelWidth bytes of each row change, and the result is
-                // still labelled Gray8 or BlackWhite.
+                // One byte per pixel is inverted, matching Gray8; sources with more bits per
+                // pixel were converted to Gray8 above, and the result is labelled Gray8 or
+                // BlackWhite.
                 var index = (i * stride) + j;
                 pixelvalues[index] = (byte)(255 - pixelvalues[index]);
 

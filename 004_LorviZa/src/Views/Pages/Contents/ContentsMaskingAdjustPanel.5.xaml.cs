@@ -476,6 +476,7 @@ namespace LorviZa.Views.Pages.Contents
                 }
                 // The thumb, the anchor and the point are all removed before the control points
                 // change, so that all three lists shrink together.
+                if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = null;
                 m_Canvas.Children.Remove(m_currentAnchorPoint.Thumb);
                 m_anchorPoints.Remove(m_currentAnchorPoint);
                 m_currentpolygon.PointCollection.RemoveAt(removeIndex);

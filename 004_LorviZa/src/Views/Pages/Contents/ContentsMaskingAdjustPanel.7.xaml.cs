@@ -586,7 +586,7 @@ namespace LorviZa.Views.Pages.Contents
 
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
-            var originalimage = bitmapImage;
+            var originalimage = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, System.Windows.Media.PixelFormats.Gray8, null, 0);
             // The stride is rounded up with (width·bpp + 31)/32·32. For example, a width of 10 at
             // 8 bits per pixel gives 111/32·32 = 96.
             int stride = (originalimage.PixelWidth * originalimage.Format.BitsPerPixel + 31) / 32 * 32;

@@ -540,6 +540,11 @@ namespace LorviZa.Views.Pages.Contents
             {
                 // Loading otherwise rebuilds the canvas from empty, which discards any earlier
                 // shapes and handle elements.
+                foreach (var key in m_uiDictionary.Where(p => m_Canvas.Children.Contains(p.Value)).Select(p => p.Key).ToList())
+                {
+                    m_uiDictionary.Remove(key);
+                }
+                m_anchorPoints.Clear();
                 m_Canvas.Children.Clear();
             }
             for (int i = 0; i < item.Items.Count; i++)
@@ -681,8 +686,12 @@ namespace LorviZa.Views.Pages.Contents
         }
         private void ResetItem_Click(object sender, RoutedEventArgs e)
         {
-            // Reset forgets every shape locally. The elements are left for the receiver of
-            // ContentsMaskReset to rebuild.
+            // Reset removes every shape and its anchors locally. The receiver of
+            // ContentsMaskReset rebuilds them.
+            foreach (var key in m_uiDictionary.Keys.ToList())
+            {
+                RemoveUIElement(key);
+            }
             m_uiDictionary = new Dictionary<string, UIElement>();
             SetBezierLineVisibility(false);
             m_currentBorder.Visibility = Visibility.Collapsed;
@@ -1148,6 +1157,7 @@ namespace LorviZa.Views.Pages.Contents
             // The polygon keeps at least m_polygonMinCount (3) anchors, and the removal is
             // silently ignored at that size.
             if (m_currentpolygon.PointCollection.Count <= m_polygonMinCount) return;
+            if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = null;
             m_Canvas.Children.Remove(m_currentAnchorPoint.Thumb);
             m_anchorPoints.Remove(m_currentAnchorPoint);
             m_currentpolygon.PointCollection.RemoveAt(index);
@@ -2003,18 +2013,19 @@ namespace LorviZa.Views.Pages.Contents
 
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
-            BitmapSource img = bitmapImage;
+            BitmapSource img = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
             //计算图像一行数据的字节数
-            int stride = (img.PixelWidth * img.Format.BitsPerPixel + 31) / 32 * 32;
+            int stride = (img.PixelWidth * img.Format.BitsPerPixel + 31) / 32 * 4;
             //定义图像字节数组，长度为 每行字节数 * 高度
             byte[] bits = new byte[img.PixelHeight * stride];
             //将图像数据复制到字节数组中
             img.CopyPixels(bits, stride, 0);
-            // Each pixel is treated as one byte, k = row·stride + column. The result is rebuilt as
-            // Gray8, or as BlackWhite when the source is 1 bit per pixel.
+            // Every byte of a row's pixel data is inverted, k = row·stride + byte: one pixel in
+            // Gray8, eight pixels at 1 bit per pixel. The result is rebuilt as Gray8, or as
+            // BlackWhite when the source is 1 bit per pixel.
             for (int i = 0; i < img.PixelHeight; ++i)
             {
-                for (int j = 0; j < img.PixelWidth; ++j)
+                for (int j = 0; j < (img.PixelWidth * img.Format.BitsPerPixel + 7) / 8; ++j)
                 {
                     //根据横纵坐标计算像素对应的字节数组元素下标
                     int k = i * stride + j;

@@ -321,6 +321,7 @@ namespace LorviZa.Views.Pages.FMP
                     return;
                 }
 
+                if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = new FrameworkElement();
                 this.m_Canvas.Children.Remove(m_currentAnchorPoint.Thumb);
                 m_anchorPoints.Remove(m_currentAnchorPoint);
 

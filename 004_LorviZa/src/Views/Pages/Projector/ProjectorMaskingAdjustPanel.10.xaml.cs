@@ -137,6 +137,7 @@ namespace LorviZa.Views.Pages.Projector
                 // A polygon is never reduced below m_polygonMinCount points; the request is then
                 // ignored without feedback.
                 if (m_currentpolygon.PointCollection.Count <= m_polygonMinCount) return;
+                if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = null;
                 m_Canvas.Children.Remove(this.m_currentAnchorPoint.Thumb); // remove it from canvas
                 m_anchorPoints.Remove(m_currentAnchorPoint); //remove it from list  
                 m_currentpolygon.PointCollection.RemoveAt(index); //update the polygon pointcollection

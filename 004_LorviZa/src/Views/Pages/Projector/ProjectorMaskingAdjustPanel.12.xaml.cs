@@ -118,7 +118,7 @@ namespace LorviZa.Views.Pages.Projector
         /// <returns></returns>
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
-            BitmapSource bitmap1 = bitmapImage;
+            BitmapSource bitmap1 = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
 
             // Calculate stride of source
             int m_Stride = (bitmap1.PixelWidth * bitmap1.Format.BitsPerPixel + 31) / 32 * 32;

@@ -44,6 +44,7 @@ namespace LorviZa.Views.Pages.Object.Device
     {
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
+            bitmapImage = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
             // Stride is rounded up to a multiple of 32 bytes, which is stricter than the 4-byte
             // row alignment WPF needs; the extra bytes are padding. For a 1-bit image 100 pixels
             // wide, (100 * 1 + 31) / 32 * 32 gives 128.

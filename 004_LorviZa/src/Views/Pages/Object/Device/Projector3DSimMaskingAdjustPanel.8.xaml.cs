@@ -406,6 +406,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 // that many vertices. The thumb and anchor stay in place.
                 if (m_currentpolygon.PointCollection.Count <= m_polygonMinCount) return;
 
+                if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = null;
                 m_Canvas.Children.Remove(m_currentAnchorPoint.Thumb);
                 m_anchorPoints.Remove(m_currentAnchorPoint);
 

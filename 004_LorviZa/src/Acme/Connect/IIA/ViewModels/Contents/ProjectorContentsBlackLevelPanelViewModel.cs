@@ -1909,7 +1909,7 @@ namespace LorviZa.ViewModels.Contents
         /// <returns></returns>
         private System.Windows.Media.Imaging.BitmapSource InvertIMG(System.Windows.Media.Imaging.BitmapSource bitmapImage)
         {
-            var source = bitmapImage;
+            var source = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new System.Windows.Media.Imaging.FormatConvertedBitmap(bitmapImage, System.Windows.Media.PixelFormats.Gray8, null, 0);
             // The stride is rounded up to a multiple of 32 bytes. For example, width 100 at 8 bpp
             // gives (800 + 31) / 32 * 32 = 800.
             int stride = (source.PixelWidth * source.Format.BitsPerPixel + 31) / 32 * 32;

@@ -81,7 +81,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
         private BitmapSource InvertIMG(BitmapSource bitmapImage)
         {
-            BitmapSource source = bitmapImage;
+            BitmapSource source = bitmapImage.Format.BitsPerPixel == 1 ? bitmapImage : new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray8, null, 0);
             // Rows are padded to a multiple of 32 bytes rather than 32 bits; for 1bpp the bit
             // count is treated as a byte count. Example: width 100 at 8bpp gives (800+31)/32*32 =
             // 800 bytes per row.

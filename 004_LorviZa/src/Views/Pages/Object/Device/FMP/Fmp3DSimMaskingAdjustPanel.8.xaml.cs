@@ -389,6 +389,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 {
                     return;
                 }
+                if (m_currentSeletedUIelement == m_currentAnchorPoint.Thumb) m_currentSeletedUIelement = null;
                 m_Canvas.Children.Remove(m_currentAnchorPoint.Thumb);
                 m_anchorPoints.Remove(m_currentAnchorPoint);
                 // Each vertex owns two control points in ContrlPointCollection: for vertex n,
