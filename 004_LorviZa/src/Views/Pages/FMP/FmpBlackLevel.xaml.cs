@@ -3871,6 +3871,13 @@ namespace LorviZa.Views.Pages.FMP
 
                 this.RefreshAllPolygon(guid);
 
+                // Values set from code while a row is being selected are not recorded.
+                if (viewModel.SliderChanging)
+                {
+                    this._lastStrength = viewModel.Strength;
+                    return;
+                }
+
                 // Undoに追加
                 UndoPropertyValueList undo = new UndoPropertyValueList();
 
@@ -3888,9 +3895,8 @@ namespace LorviZa.Views.Pages.FMP
         private void integerNumberBox_BeforeTextChanging(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
             var block = (Wpf.Ui.Controls.NumberBox)e.Source;
-            if (IsValidInteger(block.Text))
+            if (IsValidInteger(block.Text) && int.TryParse(block.Text, out int num))
             {
-                int num = Convert.ToInt32(block.Text);
                 // The strength must be an odd number from 1 to 17, for example 1, 3, 5 and so on
                 // up to 17. Anything else is replaced by the current view-model strength.
                 if (0 > num || 17 < num || (num % 2) != 1)
@@ -3974,6 +3980,13 @@ namespace LorviZa.Views.Pages.FMP
                 }
 
                 this.fmpBlackLevelPanel.SetBlackBorderWidth(guid, viewModel.BorderWidth);
+
+                // Values set from code while a row is being selected are not recorded.
+                if (viewModel.SliderChanging)
+                {
+                    this._lastBorderWidth = viewModel.BorderWidth;
+                    return;
+                }
 
                 // Undoに追加
                 UndoPropertyValueList undo = new UndoPropertyValueList();
