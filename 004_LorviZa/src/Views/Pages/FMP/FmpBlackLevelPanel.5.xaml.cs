@@ -423,8 +423,8 @@ namespace LorviZa.Views.Pages.FMP
         {
             var refa = new { guid = guid };
 
-            // Only the old canvas element is removed here. The map entry stays and is reused
-            // below.
+            // Only the old canvas element is removed here. The map entry is pointed at the new
+            // polygon below.
             if (m_uiDictionary.ContainsKey(refa.guid))
             {
                 foreach (KeyValuePair<string, UIElement> kp in m_uiDictionary)
@@ -513,7 +513,7 @@ namespace LorviZa.Views.Pages.FMP
                 ResetThumb(addp);
             }
 
-            if (!m_uiDictionary.ContainsKey(refa.guid)) m_uiDictionary.Add(refa.guid, m_currentpolygon);
+            m_uiDictionary[refa.guid] = m_currentpolygon;
 
             // Rescales stroke and thumbs to the current zoom after all elements exist.
             ResetScale();
