@@ -43,6 +43,7 @@ namespace LorviZa.Views.Pages.FMP
                 Dictionary<int, System.Windows.Point> ctrlPointDictionary = new Dictionary<int, System.Windows.Point>();
                 for (int i = 0; i < polygon.PointCollectionOri.Count; i++)
                 {
+                    isInCanvas = false;
                     // A point counts as on the canvas only when, shifted by the polygon's
                     // Canvas.Left and Canvas.Top, it lies in [0, Width] and [0, Height], edges
                     // included.
@@ -147,6 +148,7 @@ namespace LorviZa.Views.Pages.FMP
 
                 for (int i = 0; i < polygon.ContrlPointCollectionOri.Count; i++)
                 {
+                    isInCanvas = false;
                     if (0 <= polygon.ContrlPointCollectionOri[i].X + dX && polygon.ContrlPointCollectionOri[i].X + dX <= _canvas.Width
                         && 0 <= polygon.ContrlPointCollectionOri[i].Y + dY && polygon.ContrlPointCollectionOri[i].Y + dY <= _canvas.Height)
                     {
