@@ -458,10 +458,9 @@ namespace LorviZa.Views.Pages.FMP
                                 }
                             }
 
-                            // beziorParent is set only for a visible Bezier handle, so moving a
-                            // plain corner thumb goes to the error log branch and no undo entry is
-                            // recorded for it.
-                            if (beziorParent is not null)
+                            // beziorParent is set only for a visible Bezier handle; a plain corner
+                            // thumb needs no parent and is recorded as a point move.
+                            if (!isBezierPoint || beziorParent is not null)
                             {
                                 // 移動履歴
                                 var undoHistory = new UndoFmpBlackLevelChangeMoveThumbHistory()
