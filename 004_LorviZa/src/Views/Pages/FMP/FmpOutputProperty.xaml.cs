@@ -316,11 +316,11 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     if(_viewModel is FmpOutput3DSimPropertyViewModel)
                     {
-                        ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
+                        result = ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
                     }
                     else
                     {
-                        ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
+                        result = ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
                     }
                 }
                 return result;
@@ -357,11 +357,11 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     if (_viewModel is FmpOutput3DSimPropertyViewModel)
                     {
-                        ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
+                        result = ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
                     }
                     else
                     {
-                        ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
+                        result = ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
                     }
                 }
                 return result;
