@@ -214,10 +214,9 @@ namespace LorviZa.Views.Pages
             _bezierOpeLineBottom.StrokeThickness = 1;
             gridCanvas.AddChild(_bezierOpeLineBottom);
 
-            // The handle side is four times _bezierPointWhith (dividing by 0.25). The positioning
-            // and hit testing elsewhere use _bezierPointWhith itself, so the drawn diamond is
-            // larger than the area that responds to a click.
-            double tr = _bezierPointWhith / 0.25;
+            // The handle side is _bezierPointWhith, the same width the positioning and hit testing
+            // elsewhere use.
+            double tr = _bezierPointWhith;
 
             _bezierOpePointLeft = new Rectangle();
             _bezierOpePointLeft.Width = tr;

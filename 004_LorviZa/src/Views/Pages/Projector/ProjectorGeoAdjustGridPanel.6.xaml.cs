@@ -321,9 +321,9 @@ namespace LorviZa.Views.Pages.Projector
             _bezierOpeLineBottom.Stroke = brushGuideLine;
             _bezierOpeLineBottom.StrokeThickness = 1;
             gridCanvas.AddChild(_bezierOpeLineBottom);
-            // The shape size is four times _bezierPointWhith; the 45-degree turn about its centre
-            // makes it a diamond.
-            double bezierPointSize = _bezierPointWhith / 0.25;
+            // The shape size is _bezierPointWhith, the size placement and hit testing use; the
+            // 45-degree turn about its centre makes it a diamond.
+            double bezierPointSize = _bezierPointWhith;
 
             _bezierOpePointLeft = new Rectangle();
             _bezierOpePointLeft.Width = bezierPointSize;
