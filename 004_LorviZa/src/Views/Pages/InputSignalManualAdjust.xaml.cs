@@ -58,6 +58,7 @@ namespace LorviZa.Views.Pages
         }
         private void RefreshPage()
         {
+            isInit = true;
             pjInputSignalVM.InitGetData();
             // Reloads the page content after the view model has re-read its data.
             NavigationService.Refresh();
