@@ -38,6 +38,11 @@ namespace LorviZa.Views.Pages
         /// </summary>
         long longPressTimerCount = 0;
 
+        /// <summary>
+        /// 当前长按计时器
+        /// </summary>
+        DispatcherTimer pressTimer;
+
         #endregion
 
         #region DependencyProperty
@@ -485,10 +490,12 @@ namespace LorviZa.Views.Pages
             lensAdjustViewModel.IsInputChange = false;
             BtnExecuteActions(moveInformation, lensButtonType, true);
 
-            // Each press creates a new timer, and it stops itself only on a tick that finds the
-            // left button released. While the button stays down, every 100 ms tick sends another
-            // move with a larger gear.
+            // Each press stops the previous press's timer and creates a new one, which otherwise
+            // stops itself only on a tick that finds the left button released. While the button
+            // stays down, every 100 ms tick sends another move with a larger gear.
+            pressTimer?.Stop();
             DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
+            pressTimer = timer;
             timer.Start();
             // The handler is attached after Start, which is still in time because the first tick
             // comes 100 ms later on this dispatcher. The lambda captures the shared
