@@ -201,11 +201,12 @@ namespace LorviZa.Views.Pages
             double _value = 0;
             double _mode = 0;
 
-            // The gear uses newX before the 20 is removed. With DMaxX = 100, newX = 30 gives 31,
-            // and newX = 70 gives 71, which is above 49 and becomes gear 100. The result is 0 to
-            // 49 or exactly 100.
+            // The gear uses the size of the offset after the 20 is removed, plus 1. With DMaxX =
+            // 100, a deflection of 30 either way gives 31, and 70 gives 71, which is above 49 and
+            // becomes gear 100. The result is 1 to 49 or exactly 100. With the default DMaxX of
+            // double.MaxValue the scale is 0, so the gear stays at 1.
             _mode = Math.Round((100) / DMaxX, 1);
-            _value = Math.Floor(newX * _mode) + 1;
+            _value = Math.Floor(Math.Abs(newX - OFFSET_VALUE) * _mode) + 1;
 
 
             if (Math.Abs(_value) <= 49)
