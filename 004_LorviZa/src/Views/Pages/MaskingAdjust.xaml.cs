@@ -780,7 +780,7 @@ namespace LorviZa.Views.Pages
                                 if (image.Format.BitsPerPixel == 1 || image.Format.BitsPerPixel == 8)
                                 {
                                     string fileName = Path.GetFileName(dialog.FileName);
-                                    string copyPath = ProjectManager.GetInstance().GetObjectSpace(fmpOutputObject) + fileName;
+                                    string copyPath = ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + fileName;
                                     File.Copy(dialog.FileName, copyPath, true);
                                     model.Filepath = fileName;
                                     maskingAdjustPanel.ChangeImagePath(model.Guid, image, model.IsInvert);
