@@ -392,6 +392,7 @@ namespace LorviZa.Views.Pages
         /// <param name="e"></param>
         private void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            this.m_currentpolygon = this.m_uiDictionary![this.m_currentAnchorPoint!.Tag] as CubicBezierPolygon;
 
             try
             {
