@@ -207,8 +207,8 @@ public partial class FmpMaskingAdjustPanel : UiPage
             try
             {
                 // Dividing by 3 turns one tilt notch of 120 into 40 units of horizontal offset,
-                // e.g. an offset of 200 becomes 160 for a delta of 120.
-                var scrollvalue = mainsv.HorizontalOffset - delta / 3d;
+                // e.g. an offset of 200 becomes 240 for a delta of 120.
+                var scrollvalue = mainsv.HorizontalOffset + delta / 3d;
                 mainsv.ScrollToHorizontalOffset(scrollvalue);
             }
             catch (Exception ex)
