@@ -246,6 +246,7 @@ namespace LorviZa.Views.Pages.Menu.Settings
             GlobalSettingModeService.Instance.playListSettingPageViewModel.LogOutPutIsChecked = GlobalSettingModeService.Instance.GlobalSettingModes.PlayListSettingDatas.LogOutPutIsChecked;
 
             GlobalSettingModeService.Instance.lengthSettingPageViewModel.LengthType = (ApplicationSettingTypes.LengthTypes)GlobalSettingModeService.Instance.GlobalSettingModes.LengthSettingDatas.LengthType;
+            GlobalSettingModeService.Instance.lengthSettingPageViewModel.StepSizeType = (ApplicationSettingTypes.StepSizeTypes)GlobalSettingModeService.Instance.GlobalSettingModes.LengthSettingDatas.StepSizeType;
             GlobalSettingModeService.Instance.lengthSettingPageViewModel.SimProBrightness = GlobalSettingModeService.Instance.GlobalSettingModes.Simulation_3DSettingDatas.ProBrightness;
             GlobalSettingModeService.Instance.lengthSettingPageViewModel.IsHide3DSim = GlobalSettingModeService.Instance.GlobalSettingModes.Simulation_3DSettingDatas.IsHide3DSim;
 
