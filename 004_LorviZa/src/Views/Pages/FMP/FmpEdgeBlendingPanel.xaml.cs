@@ -216,9 +216,11 @@ namespace LorviZa.Views.Pages.FMP
             // The stop flags are cleared before the loops start. Otherwise a reload after Unloaded
             // would start loops that exit at once. Each Loaded starts a new pair of loops.
             _isStopUpdate = false;
+            _markerCts = new CancellationTokenSource();
             //マーカ更新スレッド　停止⇒起動
             OnLoadUpdateTask();
             _isStopUpload = false;
+            _uploadCts = new CancellationTokenSource();
             //アップロードスレッド　停止⇒起動
             OnLoadUploadTask();
         }
@@ -229,10 +231,12 @@ namespace LorviZa.Views.Pages.FMP
                 _hwndSource.RemoveHook(HwndHook);
             }
 
-            // These flags only ask the worker loops to stop. They end at their next check, after
-            // at most one sleep or one pending pass.
+            // These flags and tokens only ask the worker loops to stop. They end at their next
+            // check, after at most one sleep or one pending pass.
             _isStopUpdate = true;
             _isStopUpload = true;           
+            _markerCts.Cancel();
+            _uploadCts.Cancel();
         }
 
 
@@ -244,10 +248,11 @@ namespace LorviZa.Views.Pages.FMP
         }
         private Task<string> UpdateTaskCheckAsync()
         {
+            var token = _markerCts.Token;
             return Task.Run(() =>
             {
                 // 実行したい処理（マーカ更新）
-                UpdateMarkersProcess();
+                UpdateMarkersProcess(token);
 
                 return "";
             });
@@ -256,11 +261,11 @@ namespace LorviZa.Views.Pages.FMP
         /// <summary>
         /// マーカ更新 
         /// </summary>
-        private void UpdateMarkersProcess()
+        private void UpdateMarkersProcess(CancellationToken token)
         {
-            // This loop polls every 100 ms and exits only when _isStopUpdate is set. Once set, the
-            // loop still finishes the pass it is in.
-            while (!_isStopUpdate)
+            // This loop polls every 100 ms and exits only when _isStopUpdate is set or the token it
+            // was started with is cancelled. Once set, the loop still finishes the pass it is in.
+            while (!_isStopUpdate && !token.IsCancellationRequested)
             {
                 // マーカ更新フラグ
                 if (_updateMarkerFlag)
@@ -301,10 +306,11 @@ namespace LorviZa.Views.Pages.FMP
         }
         private Task<string> UploadTaskCheckAsync()
         {
+            var token = _uploadCts.Token;
             return Task.Run(() =>
             {
                 // 実行したい処理（データアップロード）
-                UploadDataProcess();
+                UploadDataProcess(token);
 
                 return "";
             });
@@ -313,9 +319,9 @@ namespace LorviZa.Views.Pages.FMP
         /// <summary>
         /// データアップロード 
         /// </summary>
-        private void UploadDataProcess()
+        private void UploadDataProcess(CancellationToken token)
         {
-            while (!_isStopUpload)
+            while (!_isStopUpload && !token.IsCancellationRequested)
             {
                 // データアップロードフラグ
                 if (_uploadIndividualFlag || _uploadContentFlag || _uploadGammaFlag)

@@ -176,8 +176,10 @@ public partial class Projector3DSimEdgeBlendingPanel : UiPage
     private void Page_Loaded(object sender, RoutedEventArgs e)
     {
         _isStopUpdate = false;
+        _markerCts = new CancellationTokenSource();
         OnLoadUpdateTask();
         _isStopUpload = false;
+        _uploadCts = new CancellationTokenSource();
         OnLoadUploadTask();
 
         _viewModel.UpadataDivicesLock();
@@ -185,10 +187,12 @@ public partial class Projector3DSimEdgeBlendingPanel : UiPage
 
     private void Page_Unloaded(object sender, RoutedEventArgs e)
     {
-        // Both background loops see these flags only when they next check them, so a pass that has
-        // already started still finishes after unload.
+        // Both background loops see these flags and tokens only when they next check them, so a
+        // pass that has already started still finishes after unload.
         _isStopUpdate = true;
         _isStopUpload = true;
+        _markerCts.Cancel();
+        _uploadCts.Cancel();
     }
 
     /// <summary>
@@ -204,18 +208,20 @@ public partial class Projector3DSimEdgeBlendingPanel : UiPage
     /// </summary>
     private Task<string> UpdateTaskCheckAsync()
     {
+        var token = _markerCts.Token;
         return Task.Run(() =>
         {
-            UpdateMarkersProcess();
+            UpdateMarkersProcess(token);
             return "";
         });
     }
 
-    private void UpdateMarkersProcess()
+    private void UpdateMarkersProcess(CancellationToken token)
     {
-        // The loop stops only when Page_Unloaded sets _isStopUpdate. Page_Loaded clears it and
-        // starts a new loop, so each load of the page gets its own worker.
-        while (!_isStopUpdate)
+        // The loop stops only when Page_Unloaded sets _isStopUpdate or cancels the token the loop
+        // was started with. Page_Loaded clears the flag, makes a new token and starts a new loop,
+        // so each load of the page gets its own worker.
+        while (!_isStopUpdate && !token.IsCancellationRequested)
         {
             if (_updateMarkerFlag)
             {
@@ -254,16 +260,17 @@ public partial class Projector3DSimEdgeBlendingPanel : UiPage
     /// </summary>
     private Task<string> UploadTaskCheckAsync()
     {
+        var token = _uploadCts.Token;
         return Task.Run(() =>
         {
-            UploadDataProcess();
+            UploadDataProcess(token);
             return "";
         });
     }
 
-    private void UploadDataProcess()
+    private void UploadDataProcess(CancellationToken token)
     {
-        while (!_isStopUpload)
+        while (!_isStopUpload && !token.IsCancellationRequested)
         {
             if (_uploadIndividualFlag || _uploadContentFlag)
             {

@@ -326,8 +326,10 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // The stop flags are reset before the loops are started, because the page can be
             // loaded again after an unload and each loop exits at once while its flag is true.
             _isStopUpdate = false;
+            _markerCts = new CancellationTokenSource();
             OnLoadUpdateTask();
             _isStopUpload = false;
+            _uploadCts = new CancellationTokenSource();
             OnLoadUploadTask();
             // Lock changes arrive through the messenger under UpdateDeviceLockSim; the direct call
             // after it applies the current state once, since no message may come while the page is
@@ -347,10 +349,12 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <param name="e"></param>
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Unload only sets the flags; each worker finishes its current pass and exits at its
-            // next check, up to about 100 ms later.
+            // Unload sets the flags and cancels the tokens; each worker finishes its current pass
+            // and exits at its next check, up to about 100 ms later.
             _isStopUpdate = true;
             _isStopUpload = true;
+            _markerCts.Cancel();
+            _uploadCts.Cancel();
             // Unregistering here pairs with the Register in Page_Loaded, so a page that is loaded
             // again does not register the handler twice.
             WeakReferenceMessenger.Default.Unregister<string,string>(this,MessageToken.UpdateDeviceLockSim);
@@ -386,9 +390,10 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <returns></returns>
         private Task<string> UpdateTaskCheckAsync()
         {
+            var token = _markerCts.Token;
             return Task.Run(() =>
             {
-                UpdateMarkersProcess();
+                UpdateMarkersProcess(token);
                 return "";
             });
         }
@@ -396,12 +401,12 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <summary>
         /// マーカー更新処理
         /// </summary>
-        private void UpdateMarkersProcess()
+        private void UpdateMarkersProcess(CancellationToken token)
         {
-            // The loop runs on a pool thread until Page_Unloaded sets _isStopUpdate; setting
-            // _updateMarkerFlag is the only way to request a send, and several requests made
-            // before the next poll merge into one.
-            while (!_isStopUpdate)
+            // The loop runs on a pool thread until Page_Unloaded sets _isStopUpdate or cancels
+            // the token the loop was started with; setting _updateMarkerFlag is the only way to
+            // request a send, and several requests made before the next poll merge into one.
+            while (!_isStopUpdate && !token.IsCancellationRequested)
             {
                 if (_updateMarkerFlag)
                 {
@@ -445,9 +450,10 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <returns></returns>
         private Task<string> UploadTaskCheckAsync()
         {
+            var token = _uploadCts.Token;
             return Task.Run(() =>
             {
-                UploadDataProcess();
+                UploadDataProcess(token);
                 return "";
             });
         }
@@ -455,11 +461,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <summary>
         /// アップロード処理
         /// </summary>
-        private void UploadDataProcess()
+        private void UploadDataProcess(CancellationToken token)
         {
-            // Same polling pattern as the marker loop, stopped by _isStopUpload from
-            // Page_Unloaded.
-            while (!_isStopUpload)
+            // Same polling pattern as the marker loop, stopped by _isStopUpload or by the token
+            // the loop was started with, both from Page_Unloaded.
+            while (!_isStopUpload && !token.IsCancellationRequested)
             {
                 if (_uploadIndividualFlag || _uploadContentFlag || _uploadGammaFlag)
                 {
