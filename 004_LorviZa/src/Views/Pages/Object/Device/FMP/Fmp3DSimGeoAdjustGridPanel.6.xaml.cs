@@ -38,9 +38,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             _bezierOpeLineBottom.StrokeThickness = 1;
             gridCanvas.AddChild(_bezierOpeLineBottom);
 
-            // Drawing size of the handles. Hit-testing and placement use _bezierPointWhith, not
-            // this value.
-            double pointWhith = _bezierPointWhith / 0.25;
+            // Drawing size of the handles. Hit-testing and placement use the same
+            // _bezierPointWhith.
+            double pointWhith = _bezierPointWhith;
             _bezierOpePointLeft = new Rectangle();
             _bezierOpePointLeft.Width = pointWhith;
             _bezierOpePointLeft.Height = pointWhith;
