@@ -736,9 +736,9 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         _bezierOpeLineBottom.StrokeThickness = 1.0 / scale;
         gridBorder.BorderThickness = new System.Windows.Thickness(2.0 / scale);
         object fieldValueByName = Utilities.Utilities.GetFieldValueByName(viewModel, "Scale");
-        // Both flip-center values are computed from the viewbox width.
+        // The flip-center values are computed from the viewbox width and height respectively.
         Utilities.Utilities.SetFieldValueByName(viewModel, "FlipCenterX", gridViewbox.Width * (double)fieldValueByName / 2.0);
-        Utilities.Utilities.SetFieldValueByName(viewModel, "FlipCenterY", gridViewbox.Width * (double)fieldValueByName / 2.0);
+        Utilities.Utilities.SetFieldValueByName(viewModel, "FlipCenterY", gridViewbox.Height * (double)fieldValueByName / 2.0);
         _gridCalcNative?.GridManager_RefreshAllPoint(_gridCalcHandle);
     }
     private void OnEditModeBtnClick(object sender, RoutedEventArgs e)
