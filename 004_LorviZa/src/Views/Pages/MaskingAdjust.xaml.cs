@@ -864,7 +864,7 @@ namespace LorviZa.Views.Pages
         // 反転
         private void invert_btn_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is Controls.PathButton)
+            if (sender is Controls.PathButton && mask_datagrid.SelectedIndex != -1)
             {
                 // The flag is toggled first so the panel receives the new state.
                 maskingAdjustViewModel.MaskList[mask_datagrid.SelectedIndex].IsInvert = !maskingAdjustViewModel.MaskList[mask_datagrid.SelectedIndex].IsInvert;

@@ -664,7 +664,7 @@ namespace LorviZa.Views.Pages.Contents
 
         private void invert_btn_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is PathButton)
+            if (sender is PathButton && mask_datagrid.SelectedIndex != -1)
             {
                 PathButton button = sender as PathButton;
 

@@ -761,7 +761,7 @@ namespace LorviZa.Views.Pages.Projector
 
         private void invert_btn_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is PathButton)
+            if (sender is PathButton && mask_datagrid.SelectedIndex != -1)
             {
                 // The flag is toggled first, and the panel then receives the new value.
                 _viewModel.MaskList[mask_datagrid.SelectedIndex].IsInvert = !_viewModel.MaskList[mask_datagrid.SelectedIndex].IsInvert;

@@ -809,9 +809,8 @@ namespace LorviZa.Views.Pages.Object.Device
             model.IsInvert = false;
             model.IsEnable = true;
             model.CountIndex = max;
-            // The new mask is drawn above every existing one. Max requires the list to be
-            // non-empty and would throw on an empty list.
-            model.ZIndex = maskingAdjustViewModel.MaskList.Max(c => c.ZIndex) + 1;
+            // The new mask is drawn above every existing one. An empty list starts at 1.
+            model.ZIndex = maskingAdjustViewModel.MaskList.Select(c => c.ZIndex).DefaultIfEmpty().Max() + 1;
             model.Guid = Guid.NewGuid().ToString();
             model.Filepath = filePath;
 
@@ -966,10 +965,10 @@ namespace LorviZa.Views.Pages.Object.Device
         /// <param name="e"></param>
         private void invert_btn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (sender is Controls.PathButton)
+            if (sender is Controls.PathButton && mask_datagrid.SelectedIndex != -1)
             {
-                // This requires a selected row. The flag is flipped first, so the panel receives
-                // the new state.
+                // Nothing happens without a selected row. The flag is flipped first, so the panel
+                // receives the new state.
                 maskingAdjustViewModel.MaskList[mask_datagrid.SelectedIndex].IsInvert = !maskingAdjustViewModel.MaskList[mask_datagrid.SelectedIndex].IsInvert;
                 var model = maskingAdjustViewModel.MaskList[mask_datagrid.SelectedIndex];
                 var guid = model.Guid;

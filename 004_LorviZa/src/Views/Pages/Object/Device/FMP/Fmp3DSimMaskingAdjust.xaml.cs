@@ -1045,7 +1045,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             maskModel.IsEnable = true;
             maskModel.CountIndex = count;
             // One above the highest existing ZIndex, so the new mask draws over all current ones.
-            maskModel.ZIndex = maskModels.Max(c => c.ZIndex) + 1;
+            maskModel.ZIndex = maskModels.Select(c => c.ZIndex).DefaultIfEmpty().Max() + 1;
             maskModel.Guid = Guid.NewGuid().ToString();
             maskModel.Filepath = filePath;
             // New masks go to the top of the list (index 0). The add handlers rely on this: they
@@ -1263,7 +1263,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             ObservableCollection<Fmp3DSimMaskingAdjustViewModel.MaskModel> maskModels = (ObservableCollection<Fmp3DSimMaskingAdjustViewModel.MaskModel>)LorviZa.Utilities.Utilities.GetFieldValueByName(maskingAdjustViewModel, "MaskList");
 
-            if (sender is PathButton)
+            if (sender is PathButton && mask_datagrid.SelectedIndex != -1)
             {
                 maskModels[mask_datagrid.SelectedIndex].IsInvert = !maskModels[mask_datagrid.SelectedIndex].IsInvert;
 
