@@ -428,6 +428,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <param name="e"></param>
         void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
             try
             {
                 if (m_currentpolygon == null)
