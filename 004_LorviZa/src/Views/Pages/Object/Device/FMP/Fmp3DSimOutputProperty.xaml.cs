@@ -424,11 +424,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 {
                     if (_viewModel is FmpOutput3DSimPropertyViewModel)
                     {
-                        ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
+                        b = ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
                     }
                     else
                     {
-                        ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
+                        b = ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
                     }
                 }
                 return b;
@@ -469,11 +469,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 {
                     if (_viewModel is FmpOutput3DSimPropertyViewModel)
                     {
-                        ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
+                        b = ((FmpOutput3DSimPropertyViewModel)_viewModel).IsConnectError();
                     }
                     else
                     {
-                        ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
+                        b = ((FmpOutputPropertyViewModel)_viewModel).IsConnectError();
                     }
                 }
                 return b;
