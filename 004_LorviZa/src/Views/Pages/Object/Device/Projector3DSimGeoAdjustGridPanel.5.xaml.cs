@@ -445,9 +445,8 @@ namespace LorviZa.Views.Pages.Object.Device
             _bezierOpeLineBottom.StrokeThickness = 1.0;
             gridCanvas.AddChild(_bezierOpeLineBottom);
 
-            // The square is four times _bezierPointWhith on each side, since dividing by 0.25
-            // multiplies by 4.
-            double _bezierOpePointWidth = _bezierPointWhith / 0.25;
+            // The square is _bezierPointWhith on each side, the same size as the hit test area.
+            double _bezierOpePointWidth = _bezierPointWhith;
             _bezierOpePointLeft = new Rectangle();
             _bezierOpePointLeft.Width = _bezierOpePointWidth;
             _bezierOpePointLeft.Height = _bezierOpePointWidth;
