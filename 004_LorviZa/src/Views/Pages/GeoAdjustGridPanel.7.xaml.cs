@@ -461,6 +461,12 @@ namespace LorviZa.Views.Pages
                         gridCanvas.RemoveChild(rect.Ellipse);
                         gridCanvas.AddChild(rect.Ellipse);
                     }
+                    else
+                    {
+                        gridCanvas.RemoveChild(rect.Ellipse);
+                        gridCanvas.RemoveChild(rect.Rectangle);
+                        gridCanvas.AddChild(rect.Rectangle);
+                    }
                     if (rect.Selected)
                     {
                         var point = GetCenterPoint(rect.Rectangle);

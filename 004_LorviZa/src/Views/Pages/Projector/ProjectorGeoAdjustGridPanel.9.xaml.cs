@@ -502,6 +502,12 @@ namespace LorviZa.Views.Pages.Projector
                         gridCanvas.RemoveChild(ri.Ellipse);
                         gridCanvas.AddChild(ri.Ellipse);
                     }
+                    else
+                    {
+                        gridCanvas.RemoveChild(ri.Ellipse);
+                        gridCanvas.RemoveChild(ri.Rectangle);
+                        gridCanvas.AddChild(ri.Rectangle);
+                    }
 
                     if (ri.Selected)
                     {

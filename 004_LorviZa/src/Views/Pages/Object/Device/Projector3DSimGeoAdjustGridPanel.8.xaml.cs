@@ -389,6 +389,12 @@ namespace LorviZa.Views.Pages.Object.Device
                     gridCanvas.RemoveChild(rectData.Ellipse);
                     gridCanvas.AddChild(rectData.Ellipse);
                 }
+                else
+                {
+                    gridCanvas.RemoveChild(rectData.Ellipse);
+                    gridCanvas.RemoveChild(rectData.Rectangle);
+                    gridCanvas.AddChild(rectData.Rectangle);
+                }
                 // Selection is rebuilt from the restored Selected flags, because the lists were
                 // cleared above.
                 if (rectData.Selected)

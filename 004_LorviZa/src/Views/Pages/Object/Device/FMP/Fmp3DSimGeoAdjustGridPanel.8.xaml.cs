@@ -744,6 +744,12 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         gridCanvas.RemoveChild(curRect.Ellipse);//念のため
                         gridCanvas.AddChild(curRect.Ellipse);//Addしないと上記サイズ変更がUIに反映されない
                     }
+                    else
+                    {
+                        gridCanvas.RemoveChild(curRect.Ellipse);
+                        gridCanvas.RemoveChild(curRect.Rectangle);
+                        gridCanvas.AddChild(curRect.Rectangle);
+                    }
 
                     if (curRect.Selected)
                     {
