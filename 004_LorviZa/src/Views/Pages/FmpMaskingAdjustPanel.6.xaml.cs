@@ -282,7 +282,7 @@ namespace LorviZa.Views.Pages
             // OnLoad reads the whole stream during EndInit, so the image no longer depends on the
             // stream afterwards.
             MemoryStream memoryStream = new MemoryStream();
-            bitmap.Save(memoryStream, ImageFormat.Bmp);
+            bitmap.Save(memoryStream, ImageFormat.Png);
             memoryStream.Position = 0;
 
             BitmapImage image = new BitmapImage();

@@ -479,10 +479,10 @@ namespace LorviZa.Views.Windows
         }
         private BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bitmap)
         {
-            // Encoding to BMP in memory with OnLoad makes the BitmapImage decode everything during
+            // Encoding to PNG in memory with OnLoad makes the BitmapImage decode everything during
             // EndInit, so the source bitmap can be disposed right after.
             var memoryStream = new MemoryStream();
-            bitmap.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
             memoryStream.Position = 0;
             BitmapImage bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();

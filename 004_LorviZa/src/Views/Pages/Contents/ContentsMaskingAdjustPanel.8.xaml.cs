@@ -322,7 +322,7 @@ namespace LorviZa.Views.Pages.Contents
         private BitmapSource ConvertBitmapToBitmapSource(Bitmap bitmap)
         {
             var memoryStream = new MemoryStream();
-            bitmap.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
             memoryStream.Position = 0;
             var bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();

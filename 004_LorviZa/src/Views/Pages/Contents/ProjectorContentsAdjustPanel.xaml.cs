@@ -601,10 +601,10 @@ namespace LorviZa.Views.Pages.Contents
 
         private BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bitmap)
         {
-            // The bitmap is saved as BMP into memory, and OnLoad decodes it fully at EndInit. That
+            // The bitmap is saved as PNG into memory, and OnLoad decodes it fully at EndInit. That
             // lets the caller dispose the System.Drawing bitmap right after this returns.
             MemoryStream ms = new MemoryStream();
-            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
             ms.Position = 0;
             BitmapImage bmpImg = new BitmapImage();
             bmpImg.BeginInit();

@@ -2231,8 +2231,8 @@ namespace LorviZa.Views.Pages.Contents
         {
             //根据Bitmap类实例中所有数据的字节大小，开辟一个相等的二进制空间
             MemoryStream ms = new MemoryStream();
-            //将Bitmap对象以bmp 的格式存入内存流中
-            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            //将Bitmap对象以png 的格式存入内存流中
+            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
             //内存流的位置成为当前流的起始位置  
             ms.Position = 0;
             //构造一个BitmapSource位图资源

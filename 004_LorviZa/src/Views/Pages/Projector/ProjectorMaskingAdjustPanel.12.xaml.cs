@@ -462,13 +462,13 @@ namespace LorviZa.Views.Pages.Projector
         }
 
         /// <summary>
-        /// The image is written to a BMP stream and loaded with OnLoad, so the BitmapImage holds
+        /// The image is written to a PNG stream and loaded with OnLoad, so the BitmapImage holds
         /// its own pixels and the GDI bitmap can be disposed straight after.
         /// </summary>
         private BitmapSource ConvertBitmapToBitmapSource(Bitmap bitmap)
         {
             var stream = new MemoryStream();
-            bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
             stream.Position = 0;
 
             var bitmapImage = new BitmapImage();

@@ -366,9 +366,9 @@ namespace LorviZa.Views.Pages.Object.Device
         private BitmapSource ConvertBitmapToBitmapSource(Bitmap bitmap)
         {
             MemoryStream msmat = new MemoryStream();
-            // BMP encoding keeps the alpha channel unscaled here. The stream is rewound so the
+            // PNG encoding keeps the alpha channel unscaled here. The stream is rewound so the
             // decoder reads from the start.
-            bitmap.Save(msmat, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Save(msmat, System.Drawing.Imaging.ImageFormat.Png);
             msmat.Position = 0;
             var bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
             bitmapImage.BeginInit();

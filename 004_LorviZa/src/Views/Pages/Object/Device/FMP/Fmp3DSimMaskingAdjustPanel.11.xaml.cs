@@ -366,14 +366,14 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         }
 
         /// <summary>
-        /// Goes through a BMP-encoded memory stream. OnLoad decodes all pixels during EndInit, so
+        /// Goes through a PNG-encoded memory stream. OnLoad decodes all pixels during EndInit, so
         /// the source bitmap can be disposed right after.
         /// </summary>
         private BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bitmap)
         {
 
             var ms = new System.IO.MemoryStream();
-            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
             ms.Position = 0;
             var bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();
