@@ -342,6 +342,7 @@ namespace LorviZa.Views.Pages.Object.Device
         /// <param name="e"></param>
         private void Thumb_DisableBezier_Click(object sender, RoutedEventArgs e)
         {
+            m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
             try
             {
                 DebugInfo.GetLocation();
