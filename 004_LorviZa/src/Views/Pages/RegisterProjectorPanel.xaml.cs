@@ -60,9 +60,9 @@ namespace LorviZa.Views.Pages
             TextBox? txtTextBox = sender as TextBox;
             if (txtTextBox is not null)
             {
-                // The check runs on the current text plus the typed character, so the result is
-                // only right when the caret is at the end.
-                string str = txtTextBox.Text + e.Text;
+                // The check runs on the current text with the typed character in place of the
+                // selection.
+                string str = txtTextBox.Text.Remove(txtTextBox.SelectionStart, txtTextBox.SelectionLength).Insert(txtTextBox.SelectionStart, e.Text);
                 e.Handled = !System.Text.RegularExpressions.Regex.IsMatch(str, inputnum);
             }
         }

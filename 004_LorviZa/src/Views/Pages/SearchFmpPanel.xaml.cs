@@ -56,7 +56,7 @@ namespace LorviZa.Views.Pages
             var textBox = sender as System.Windows.Controls.TextBox;
             if (textBox != null)
             {
-                string text = textBox.Text + e.Text;
+                string text = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
                 e.Handled = !Regex.IsMatch(text, strRegex);
             }
         }

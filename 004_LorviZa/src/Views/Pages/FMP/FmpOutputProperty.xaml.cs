@@ -138,9 +138,8 @@ namespace LorviZa.Views.Pages.FMP
             System.Windows.Controls.TextBox? textBox = sender as System.Windows.Controls.TextBox;
             if (textBox != null)
             {
-                // The candidate value assumes the typed text is appended at the end, whatever the
-                // caret position.
-                string txt = textBox.Text + e.Text;
+                // The candidate value has the typed text in place of the selection.
+                string txt = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
                 e.Handled = !System.Text.RegularExpressions.Regex.IsMatch(txt, portPattern);
             }
         }

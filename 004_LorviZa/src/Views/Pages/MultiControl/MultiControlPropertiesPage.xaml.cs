@@ -240,12 +240,11 @@ namespace LorviZa.Views.Pages.MultiControl
                         break;
                     }
                 }
-                // The existing text is cut at the first non-digit before appending the new input.
+                // The existing text is cut at the first non-digit before the new input is put in.
                 txt.Text = txt.Text.Substring(0, len);
-                var pasteTxt = txt.Text + e.Text;
-                // The box's text plus the typed text is checked, so typing a digit that would
-                // exceed 65535 is refused. The caret position is ignored: input is treated as
-                // appended at the end.
+                var pasteTxt = txt.Text.Remove(txt.SelectionStart, txt.SelectionLength).Insert(txt.SelectionStart, e.Text);
+                // The box's text with the typed text in place of the selection is checked, so
+                // typing a digit that would exceed 65535 is refused.
                 e.Handled = !Regex.IsMatch(pasteTxt, numReg);
             }
         }
@@ -257,9 +256,9 @@ namespace LorviZa.Views.Pages.MultiControl
             var txt = sender as System.Windows.Controls.TextBox;
             if (txt != null)
             {
-                var oriTxt = txt.Text + pasteTxt;
-                // As with typing, the clipboard text is judged as appended to the current text,
-                // not as a replacement for any selection.
+                var oriTxt = txt.Text.Remove(txt.SelectionStart, txt.SelectionLength).Insert(txt.SelectionStart, pasteTxt);
+                // As with typing, the clipboard text is judged in place of the selection at the
+                // caret.
                 e.Handled = !Regex.IsMatch(oriTxt, numReg);
             }
         }

@@ -452,14 +452,13 @@ namespace LorviZa.Views.Pages.Projector
         /// <param name="e">The <see cref="TextCompositionEventArgs"/> instance containing the event data.</param>
         private void TextBox_NumbericPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Accepts only 1 to 65535 with no leading zero, checked against the text plus the new
-            // input, e.g. "6553"+"5" passes and "6553"+"6" is rejected; input is appended as if
-            // the caret were at the end.
+            // Accepts only 1 to 65535 with no leading zero, checked against the text with the new
+            // input in place of the selection, e.g. "6553"+"5" passes and "6553"+"6" is rejected.
             string PortFormat = @"(^[1-9]\d{0,3}$)|(^[1-5]\d{4}$)|(^6[0-4]\d{3}$)|(^65[0-4]\d{2}$)|(^655[0-2]\d$)|(^6553[0-5]$)"; //ポート番号
             TextBox textBox = sender as TextBox;
             if (textBox != null)
             {
-                string v = textBox.Text + e.Text;
+                string v = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
                 e.Handled = !Regex.IsMatch(v, PortFormat);
             }
         }

@@ -262,9 +262,9 @@ namespace LorviZa.Views.Pages.Object.Device
             // Truncates at the first non-digit so the range check below works on digits only.
             // Example: "80a1" becomes "80".
             textBox.Text = textBox.Text.Substring(0, strLength);
-            // The check uses the text plus the typed character, so a completed value outside 1 to
-            // 65535 is refused as it is typed.
-            var val = textBox.Text + e.Text;
+            // The check uses the text with the typed character in place of the selection, so a
+            // completed value outside 1 to 65535 is refused as it is typed.
+            var val = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
             //入力された文字は数字のみ、
             e.Handled = !Regex.IsMatch(val, regexP);
         }
@@ -284,10 +284,9 @@ namespace LorviZa.Views.Pages.Object.Device
                 return;
             }
 
-            // Checks the clipboard text appended to the whole current text, not inserted at the
-            // caret. Example: "80" plus "80" gives "8080" and passes, while "700" plus "00" gives
-            // "70000" and is refused.
-            var val = textBox.Text + text;
+            // Checks the clipboard text put in place of the selection at the caret. Example: "80"
+            // plus "80" gives "8080" and passes, while "700" plus "00" gives "70000" and is refused.
+            var val = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, text);
             //入力された文字は数字のみ、
             e.Handled = !Regex.IsMatch(val, regexP);
         }

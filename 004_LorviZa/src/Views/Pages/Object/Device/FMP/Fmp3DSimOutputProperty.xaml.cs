@@ -124,8 +124,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             if (txtBox != null)
             {
                 // The existing text is cut at the first non-digit, so "80a1" becomes "80". This
-                // happens before the regex test, so the test sees only the digit prefix plus the
-                // new input.
+                // happens before the regex test, so the test sees only the digit prefix with the
+                // new input in place of the selection.
                 int len = txtBox.Text.Length;
                 // delete invalid char 
                 for (int i = 0; i < txtBox.Text.Length; i++)
@@ -138,15 +138,14 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 }
                 txtBox.Text = txtBox.Text.Substring(0, len);
                 // prevent over-beyond MaxLength value by paste
-                String beAfterPasteStr = txtBox.Text + e.Text;
+                String beAfterPasteStr = txtBox.Text.Remove(txtBox.SelectionStart, txtBox.SelectionLength).Insert(txtBox.SelectionStart, e.Text);
                 e.Handled = !Regex.IsMatch(beAfterPasteStr, regex);
             }
         }
 
         /// <summary>
-        /// A paste is blocked when the current text plus the clipboard text would fall outside
-        /// 1–65535. The test appends to the end of the text and ignores the caret position and any
-        /// selection.
+        /// A paste is blocked when the current text with the clipboard text in place of the
+        /// selection would fall outside 1–65535.
         /// </summary>
         private void CommandBinding_CanExecutePortPaste(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -156,7 +155,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             if (txtBox != null)
             {
                 // prevent over-beyond MaxLength value by paste
-                String beAfterPasteStr = txtBox.Text + pstText;
+                String beAfterPasteStr = txtBox.Text.Remove(txtBox.SelectionStart, txtBox.SelectionLength).Insert(txtBox.SelectionStart, pstText);
                 e.Handled = !Regex.IsMatch(beAfterPasteStr, regex);
             }
         }
