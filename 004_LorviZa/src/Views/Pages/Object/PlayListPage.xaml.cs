@@ -228,6 +228,7 @@ namespace LorviZa.Views.Pages.Object
                 grid.Children.Add(time);
                 _contentPresenter = new ContentPresenter();
                 _contentPresenter.Content = grid;
+                AddVisualChild(_contentPresenter);
                 Margin = new Thickness(5, 10, 0, 0);
             }
 

@@ -323,6 +323,7 @@ namespace LorviZa.Views.Pages.CMS.Schedule
                 visual.Children.Add(hapIcon);
                 _contentPresenter = new ContentPresenter();
                 _contentPresenter.Content = visual;
+                AddVisualChild(_contentPresenter);
                 // Offsets the card 5 right and 10 down inside the cursor bitmap.
                 Margin = new Thickness(5, 10, 0, 0);
             }
