@@ -31,6 +31,10 @@ namespace LorviZa.Views.Pages.Projector
         /// Cursor Point Offset
         /// </summary>
         private Point offset;
+        /// <summary>
+        /// Control point Y taken from the cursor while dragging
+        /// </summary>
+        private double dragY = 100;
 
 
         
@@ -163,6 +167,7 @@ namespace LorviZa.Views.Pages.Projector
                 // under the cursor.
                 double newX = Math.Max(0, Math.Min(mousePosition.X - offset.X, 190));
                 double newY = Math.Max(0, Math.Min(mousePosition.Y - offset.Y, 190));
+                dragY = newY;
 
                 switch (_location)
                 {
@@ -289,7 +294,7 @@ namespace LorviZa.Views.Pages.Projector
 
 
             // 現在のY座標からcontrolYを計算
-            double controlY = (Canvas.GetTop(ctrlPoint) + 5) / 200.0;
+            double controlY = dragY / 200.0;
             
             // gammaを計算
             double gamma = Math.Pow(2.0, 10.0 * (controlY - 0.5));
