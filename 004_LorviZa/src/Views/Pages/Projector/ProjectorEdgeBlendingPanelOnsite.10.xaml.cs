@@ -188,11 +188,11 @@ namespace LorviZa.Views.Pages.Projector
             // Bezier handle, so they follow the handle clamped above.
             if (_selectedAnchorPoint.IsEnableBezier)
             {
-                if (_selectedAnchorPoint.Tag.Equals(SinglePointList.LowerEnd1.ToString()))
+                if (_selectedAnchorPoint.Tag.Equals(SinglePointList.LowerBorderBlack1.ToString()))
                 {
                     _selectedBezierPoint.Y = _bezierLineLowerBorderBlack.BezierPoint1.Y;
                 }
-                else if (_selectedAnchorPoint.Tag.Equals(SinglePointList.LowerEnd2.ToString()))
+                else if (_selectedAnchorPoint.Tag.Equals(SinglePointList.LowerBorderBlack2.ToString()))
                 {
                     _selectedBezierPoint.Y = _bezierLineLowerBorderBlack.BezierPoint2.Y;
                 }
