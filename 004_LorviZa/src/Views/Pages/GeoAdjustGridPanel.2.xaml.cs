@@ -442,7 +442,7 @@ namespace LorviZa.Views.Pages
 
         /// <summary>
         /// The hook runs outside WPF input routing, so the scroll is queued on the dispatcher.
-        /// Example: a delta of 120 moves the offset 40 units toward the left.
+        /// Example: a delta of 120 moves the offset 40 units toward the right.
         /// </summary>
         private void HandleHorizontalScroll(int delta)
         {
@@ -451,7 +451,7 @@ namespace LorviZa.Views.Pages
             {
                 try
                 {
-                    double newHorizontalOffset = mainsv.HorizontalOffset - (delta / 3.0);
+                    double newHorizontalOffset = mainsv.HorizontalOffset + (delta / 3.0);
                     mainsv.ScrollToHorizontalOffset(newHorizontalOffset);
                 }
                 catch (Exception)

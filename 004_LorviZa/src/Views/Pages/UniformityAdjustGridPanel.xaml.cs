@@ -2034,7 +2034,7 @@ namespace LorviZa.Views.Pages
                 try
                 {
                     // ScrollViewerの現在の水平オフセットを取得
-                    double newOffset = mainsv.HorizontalOffset - (delta / 3.0); // deltaの値をスケーリング
+                    double newOffset = mainsv.HorizontalOffset + (delta / 3.0); // deltaの値をスケーリング
 
                     // ScrollViewerの水平オフセットを設定
                     mainsv.ScrollToHorizontalOffset(newOffset);

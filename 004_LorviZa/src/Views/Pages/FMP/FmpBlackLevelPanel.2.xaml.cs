@@ -270,9 +270,9 @@ namespace LorviZa.Views.Pages.FMP
             {
                 try
                 {
-                    // Positive delta scrolls left. Example: one notch of 120 moves the offset back
+                    // Positive delta scrolls right. Example: one notch of 120 moves the offset on
                     // by 40 units, so the view pans a third of a notch's delta per tick.
-                    double newOffset = this.mainsv.HorizontalOffset - (delta / 3d);
+                    double newOffset = this.mainsv.HorizontalOffset + (delta / 3d);
 
                     this.mainsv.ScrollToHorizontalOffset(newOffset);
                 }

@@ -206,10 +206,9 @@ namespace LorviZa.Views.Pages.FMP
         }
 
         /// <summary>
-        /// If the file is missing, this returns an empty BitmapImage that was never initialised, so
-        /// the caller shows nothing. OnLoad decodes the pixels during EndInit, which means the
-        /// memory stream can be disposed afterwards and the file is not kept locked while the undo,
-        /// redo and revert copies overwrite it.
+        /// If the file is missing, this returns null, so the caller shows nothing. OnLoad decodes
+        /// the pixels during EndInit, which means the memory stream can be disposed afterwards and
+        /// the file is not kept locked while the undo, redo and revert copies overwrite it.
         /// </summary>
         private BitmapImage GetImage(string imagePath)
         {
@@ -225,8 +224,9 @@ namespace LorviZa.Views.Pages.FMP
                     // Freezing makes the bitmap read-only and lets it be used from other threads.
                     bmp.Freeze();
                 }
+                return bmp;
             }
-            return bmp;
+            return null;
         }
 
         public void SetBackgroundImage(bool enableFlg)
@@ -263,7 +263,7 @@ namespace LorviZa.Views.Pages.FMP
             }
             else
             {
-                _backgroundImage.Source = new BitmapImage();
+                _backgroundImage.Source = null;
             }
         }
 
@@ -512,8 +512,8 @@ namespace LorviZa.Views.Pages.FMP
             {
                 try
                 {
-                    // 値の増減の方向は動作を見て判断
-                    double newOffset = mainsv.HorizontalOffset - delta / 3.0;
+                    // A positive delta (tilt to the right) raises the offset.
+                    double newOffset = mainsv.HorizontalOffset + delta / 3.0;
                     mainsv.ScrollToHorizontalOffset(newOffset);
                 }
                 catch (Exception)

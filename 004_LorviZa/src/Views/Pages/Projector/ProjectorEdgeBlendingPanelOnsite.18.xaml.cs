@@ -402,8 +402,7 @@ namespace LorviZa.Views.Pages.Projector
         private BitmapImage GetImage(string imagePath)
         {
 
-            // If the file is missing, an empty BitmapImage with no source is returned, and the
-            // background shows nothing.
+            // If the file is missing, null is returned, and the background shows nothing.
             BitmapImage image = new BitmapImage();
             if (System.IO.File.Exists(imagePath))
             {
@@ -419,8 +418,9 @@ namespace LorviZa.Views.Pages.Projector
                     // Frozen, the bitmap can be shared across threads and cannot be changed later.
                     image.Freeze();
                 }
+                return image;
             }
-            return image;
+            return null;
         }
 
         public void SetBackgroundImage(bool enableFlg)
@@ -455,8 +455,8 @@ namespace LorviZa.Views.Pages.Projector
             }
             else
             {
-                // Disabling swaps in an empty BitmapImage rather than null.
-                var im = new BitmapImage();
+                // Disabling clears the image source.
+                BitmapImage im = null;
                 _backgroundImage.Source = im;
             }
         }
@@ -550,9 +550,9 @@ namespace LorviZa.Views.Pages.Projector
                 try
                 {
                     // Each tilt notch of 120 moves the offset by 40 units, and positive delta
-                    // lowers the offset. The work is queued on the dispatcher so it runs on the UI
+                    // raises the offset. The work is queued on the dispatcher so it runs on the UI
                     // thread after the hook returns. Any exception thrown inside is dropped.
-                    double newOffset = mainsv.HorizontalOffset - (delta / 3d);
+                    double newOffset = mainsv.HorizontalOffset + (delta / 3d);
                     mainsv.ScrollToHorizontalOffset(newOffset);
                 }
                 catch (Exception)

@@ -744,9 +744,9 @@ namespace LorviZa.Views.Pages.Projector
                 try
                 {
                     // The tilt delta is divided by 3 to slow the scroll. For example, a delta of
-                    // 120 moves the view 40 units left. ScrollToHorizontalOffset clamps values
+                    // 120 moves the view 40 units right. ScrollToHorizontalOffset clamps values
                     // past either end, so no range check is done here.
-                    var tmp = mainsv.HorizontalOffset - (delta / 3d);
+                    var tmp = mainsv.HorizontalOffset + (delta / 3d);
                     mainsv.ScrollToHorizontalOffset(tmp);
                 }
                 catch (Exception)

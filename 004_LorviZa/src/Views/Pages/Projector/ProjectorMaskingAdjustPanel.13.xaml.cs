@@ -270,7 +270,7 @@ namespace LorviZa.Views.Pages.Projector
                 try
                 {
                     // Division by 3 makes one 120 notch scroll 40 units.
-                    var scrollAmount = mainsv.HorizontalOffset - delta / 3.0;
+                    var scrollAmount = mainsv.HorizontalOffset + delta / 3.0;
                     mainsv.ScrollToHorizontalOffset(scrollAmount);
                 }
                 catch (Exception)

@@ -137,9 +137,9 @@ namespace LorviZa.Views.Pages.Object.Device
 		BitmapImage GetImage(string imagePath)
 		{
 			var logoImage = new BitmapImage();
-			// A missing file yields an empty, unfrozen BitmapImage rather than an exception.
+			// A missing file yields null rather than an exception.
 			if (!File.Exists(imagePath))
-				return logoImage;
+				return null;
 
 			logoImage.BeginInit();
 			// OnLoad decodes everything during EndInit. This is required because the stream is
@@ -183,7 +183,7 @@ namespace LorviZa.Views.Pages.Object.Device
 			}
 			else
 			{
-				_backgroundImage.Source = new BitmapImage();
+				_backgroundImage.Source = null;
 			}
 		}
 

@@ -174,8 +174,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// <returns></returns>
         private BitmapImage GetImage(string imagePath)
         {
-            // When the file does not exist, an empty BitmapImage that was never initialised is
-            // returned. Callers get no image rather than an exception.
+            // When the file does not exist, null is returned. Callers get no image rather than an
+            // exception.
             BitmapImage blackImage = new BitmapImage();
             if (File.Exists(imagePath))
             {
@@ -190,8 +190,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     blackImage.EndInit();
                     blackImage.Freeze();
                 }
+                return blackImage;
             }
-            return blackImage;
+            return null;
         }
 
         /// <summary>
@@ -225,8 +226,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             }
             else
             {
-                // Disabling shows an empty bitmap rather than null, which clears the picture.
-                this._backgroundImage.Source = new BitmapImage();
+                // Disabling clears the picture.
+                this._backgroundImage.Source = null;
             }
         }
 
