@@ -548,10 +548,10 @@ namespace LorviZa.Views.Pages.Projector
             _zoomCanvas.Children.Add(_bezierLineLowerEnd);
 
 
-            // These markers are created with AnchorPointType.N, while the LowerStart and LowerEnd
-            // markers use S. Code that branches on the type will treat them like the upper
+            // These markers are created with AnchorPointType.S, like the LowerStart and LowerEnd
+            // markers. Code that branches on the type will treat them like the other lower
             // markers.
-            AnchorPoint lowerBorderBlack = new(0, _zoomCanvas.Height, AnchorPointType.N, "LowerBorderBlack1", 26, angleThumbColor, System.Windows.Media.Brushes.Yellow);
+            AnchorPoint lowerBorderBlack = new(0, _zoomCanvas.Height, AnchorPointType.S, "LowerBorderBlack1", 26, angleThumbColor, System.Windows.Media.Brushes.Yellow);
             lowerBorderBlack.Draw();
             AddContentMenu(lowerBorderBlack.Thumb);
             _zoomCanvas.Children.Add(lowerBorderBlack.Thumb);
@@ -561,7 +561,7 @@ namespace LorviZa.Views.Pages.Projector
             lowerBorderBlack.Thumb.DragCompleted += Thumb_DragCompleted;
             _anchorPointList.Add(lowerBorderBlack);
 
-            AnchorPoint lowerBorderBlack2 = new(_zoomCanvas.Width, _zoomCanvas.Height, AnchorPointType.N, "LowerBorderBlack2", 26, angleThumbColor, System.Windows.Media.Brushes.Yellow);
+            AnchorPoint lowerBorderBlack2 = new(_zoomCanvas.Width, _zoomCanvas.Height, AnchorPointType.S, "LowerBorderBlack2", 26, angleThumbColor, System.Windows.Media.Brushes.Yellow);
             lowerBorderBlack2.Draw();
             AddContentMenu(lowerBorderBlack2.Thumb);
             _zoomCanvas.Children.Add(lowerBorderBlack2.Thumb);
@@ -573,7 +573,7 @@ namespace LorviZa.Views.Pages.Projector
 
             // The midpoint is placed on the bottom edge at Width / 2. For a canvas 1920 wide that
             // is x = 960.
-            AnchorPoint lowerBorderBlack3 = new(_zoomCanvas.Width / 2, _zoomCanvas.Height, AnchorPointType.N, "LowerBorderBlack3", 26, angleThumbColor, System.Windows.Media.Brushes.Yellow);
+            AnchorPoint lowerBorderBlack3 = new(_zoomCanvas.Width / 2, _zoomCanvas.Height, AnchorPointType.S, "LowerBorderBlack3", 26, angleThumbColor, System.Windows.Media.Brushes.Yellow);
             lowerBorderBlack3.Draw();
             _zoomCanvas.Children.Add(lowerBorderBlack3.Thumb);
             lowerBorderBlack3.Thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
