@@ -33,8 +33,8 @@ namespace LorviZa.Views.Pages.FMP
         /// <param name="e"></param>
         private void InitializeButton_Click(object sender, RoutedEventArgs e)
         {
-            // Only the slider value is set here. The blending recalculation in DragCompleted is
-            // not triggered, so a reset does not recalculate until the next drag ends.
+            // Only the slider value is set here. The bound Gamma changes with it, and the view
+            // model recalculates the blending, since no drag is in progress.
             SliderGamma.Value = 2.2;
         }
 
