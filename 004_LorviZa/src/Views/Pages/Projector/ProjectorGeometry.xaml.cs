@@ -313,7 +313,7 @@ namespace LorviZa.Views.Pages.Projector
                                 // cleared before sending; the current slot keeps its grid.
                                 if (selectPcList.Contains("PC1"))
                                 {
-                                    if (projectorObject.AdjustInfo.WarpHistoryList[0] != null && ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).BaseGridData.Count > 0)
+                                    if (projectorObject.AdjustInfo.WarpHistoryList[0] != null && projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList.Count > 0 && ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).BaseGridData.Count > 0)
                                     {
                                         ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).OptionAspectIndexForRestore = ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).OptionAspectIndex;
                                         ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).OptionAspectRatioCheckForRestore = ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[0].AdjustDataList[0]).OptionAspectRatioCheck;
@@ -326,7 +326,7 @@ namespace LorviZa.Views.Pages.Projector
                                 }
                                 if (selectPcList.Contains("PC2"))
                                 {
-                                    if (projectorObject.AdjustInfo.WarpHistoryList[1] != null && ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList[0]).BaseGridData.Count > 0)
+                                    if (projectorObject.AdjustInfo.WarpHistoryList[1] != null && projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList.Count > 0 && ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList[0]).BaseGridData.Count > 0)
                                     {
                                         ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList[0]).OptionAspectIndexForRestore = ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList[0]).OptionAspectIndex;
                                         ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList[0]).OptionAspectRatioCheckForRestore = ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[1].AdjustDataList[0]).OptionAspectRatioCheck;
@@ -339,8 +339,8 @@ namespace LorviZa.Views.Pages.Projector
                                 }
                                 if (selectPcList.Contains("PC3"))
                                 {
-                                    // Only PC3 checks that AdjustDataList is non-empty; PC1 and
-                                    // PC2 index element 0 directly.
+                                    // Each slot checks that AdjustDataList is non-empty before
+                                    // indexing element 0.
                                     if (projectorObject.AdjustInfo.WarpHistoryList[2] != null 
                                         && projectorObject.AdjustInfo.WarpHistoryList[2].AdjustDataList.Count > 0 
                                         && ((WarpAdjustData)projectorObject.AdjustInfo.WarpHistoryList[2].AdjustDataList[0]).BaseGridData.Count > 0)
