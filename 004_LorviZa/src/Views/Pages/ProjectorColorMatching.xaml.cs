@@ -36,6 +36,10 @@ namespace LorviZa.Views.Pages
         /// the removals are by index.
         /// </summary>
         private bool          _initDoneFlg;
+        /// <summary>
+        /// Incremented by each send loop as it starts; an older loop ends when it sees a newer value.
+        /// </summary>
+        private int           _updateLoopId;
         
         #endregion
 
@@ -255,7 +259,9 @@ namespace LorviZa.Views.Pages
             // Polls until unload. The flag is read and cleared before sending, so changes that
             // arrive during a send are kept for the next pass, and several quick changes before a
             // pass are sent only once with the latest flag value.
-            while (false == this._isStopUpdate)
+            int loopId = Interlocked.Increment(ref this._updateLoopId);
+            while (false == this._isStopUpdate &&
+                   loopId == Volatile.Read(ref this._updateLoopId))
             {
                 if (0 != this._vm.UpdateColorFlag)
                 {
