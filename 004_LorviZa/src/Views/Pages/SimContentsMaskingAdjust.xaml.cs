@@ -44,6 +44,7 @@ namespace LorviZa.Views.Pages
 
         public void SetObjectId(string objectId)
         {
+            _objectId = objectId;
             BaseObject baseObject = IIAController.Controller.MasterDataManager.Default.GetObject(objectId);
             // Only a missing object or a 3D object switches to the white test pattern and shows
             // the floating window. Any other object leaves the page unchanged.

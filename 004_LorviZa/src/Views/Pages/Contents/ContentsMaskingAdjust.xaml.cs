@@ -61,6 +61,7 @@ namespace LorviZa.Views.Pages.Contents
 
         public void SetObjectId(string objectId)
         {
+            _objectId = objectId;
             BaseObject obj = MasterDataManager.Default.GetObject(objectId);
             // 3D objects get no masking panel.
             if (obj != null && obj.Is3DObject)
