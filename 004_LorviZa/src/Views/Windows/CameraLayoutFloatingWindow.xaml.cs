@@ -365,7 +365,7 @@ namespace LorviZa.Views.Windows
             string objId = msg[0].ToString();
             // A different object id counts as a switch. The saved camera bindings are then
             // compared by projector set rather than by position.
-            if (contents != null && objId != contents.ObjId)
+            if (_objectId != null && objId != _objectId)
             {
                 objSwitched = true;
             }
@@ -1076,6 +1076,7 @@ namespace LorviZa.Views.Windows
                                     var pjHCountEnd = cameralayout[i] - 1;
                                     Canvas.SetTop(camLayoutRect, Canvas.GetTop(pjLayoutRectList[pjHCountStart]));
                                     Canvas.SetLeft(camLayoutRect, Canvas.GetLeft(pjLayoutRectList[pjHCountStart]));
+                                    camLayoutRect.Height = ItemHight;
                                     if (i == cameralayout.Length - 1)
                                     {
                                         camLayoutRect.Width = Canvas.GetLeft(pjLayoutRectList[pjHCountEnd]) - Canvas.GetLeft(pjLayoutRectList[pjHCountStart]) + ItemWidth;
