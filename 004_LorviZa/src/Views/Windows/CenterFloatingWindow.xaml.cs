@@ -580,7 +580,7 @@ namespace LorviZa.Views.Windows
                                 {
                                     Index = k.ToString(),
                                     Text = "---",
-                                    DeviceID = pjlayoutDescriptionList[k].ToString(),
+                                    DeviceID = "",
                                     BtnUpCommand = new RelayCommand<string>(stackListViewItemViewModel.OnBtnUpClick),
                                     BtnDownCommand = new RelayCommand<string>(stackListViewItemViewModel.OnBtnDownClick),
                                     BtnDelCommand = new RelayCommand<string>(stackListViewItemViewModel.OnBtnDelClick),
@@ -610,7 +610,7 @@ namespace LorviZa.Views.Windows
                         tmpRectLayout.PjLayoutId = pjLayoutViewModelList[i].PjLayoutID;
                         // The registered count covers only non-empty slots, while the total covers
                         // all slots; unregistering later decrements the registered count.
-                        stackListViewItemViewModel.RegPjLayoutNum = pjlayoutDescriptionList.Where(x => !string.IsNullOrEmpty(x.ToString())).ToList().Count();
+                        stackListViewItemViewModel.RegPjLayoutNum = pjlayoutDescriptionList.Where(x => !string.IsNullOrEmpty(x)).ToList().Count();
                         stackListViewItemViewModel.AllPjLayoutNum = pjlayoutDescriptionList.Count();
                         Canvas.SetTop(tmpRectLayout, pjLayoutViewModelList[i].Top);
                         Canvas.SetLeft(tmpRectLayout, pjLayoutViewModelList[i].Left);
@@ -894,6 +894,8 @@ namespace LorviZa.Views.Windows
                     rotatedRectangleContour.Id = this._layoutViewModel.PjLayoutID;
                     rotatedRectangleContour.RoiColor = System.Windows.Media.Color.FromRgb(0, 0xbe, 0xfb);
                     rotatedRectangleContour.RotateAngle = pjLayoutViewModel.RotateAngle;
+                    rotatedRectangleContour.imagePath = pjLayoutViewModel.ImagePath;
+                    rotatedRectangleContour.ScaleTransformType = pjLayoutViewModel.ContentsType;
 
                     rotatedRectangleContour.ToShape();
                     this.Sketchpad.AddContour(rotatedRectangleContour);

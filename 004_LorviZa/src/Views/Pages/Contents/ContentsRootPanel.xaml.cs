@@ -439,7 +439,7 @@ namespace LorviZa.Views.Pages.Contents {
                                         vm.Items.Add(new StackListViewItemModel() { 
                                             Index = index.ToString(), 
                                             Text = "---", 
-                                            DeviceID = pjlayoutDescriptionList[index].ToString(),
+                                            DeviceID = "",
                                             BtnUpCommand = new RelayCommand<string>(vm.OnBtnUpClick),
                                             BtnDownCommand = new RelayCommand<string>(vm.OnBtnDownClick),
                                             BtnDelCommand = new RelayCommand<string>(vm.OnBtnDelClick),
@@ -466,7 +466,7 @@ namespace LorviZa.Views.Pages.Contents {
                                 };
                                 // Registered means the non-empty slots. Example: ["a","","b"]
                                 // gives 2 registered out of 3.
-                                vm.RegPjLayoutNum = pjlayoutDescriptionList.Where(x => !string.IsNullOrEmpty(x.ToString())).ToList().Count();
+                                vm.RegPjLayoutNum = pjlayoutDescriptionList.Where(x => !string.IsNullOrEmpty(x)).ToList().Count();
                                 vm.AllPjLayoutNum = pjlayoutDescriptionList.Count();
                                 // The simple panel is raised by the height of its expand and title
                                 // strips, so the layout area itself lines up with Top.
