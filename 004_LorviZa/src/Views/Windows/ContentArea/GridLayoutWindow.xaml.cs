@@ -237,6 +237,10 @@ namespace LorviZa.Views.Windows.ContentArea
         private void canvas_MouseMove(object sender, MouseEventArgs e)
         {
             {
+                if (e.LeftButton != MouseButtonState.Pressed)
+                {
+                    isMouseDown = false;
+                }
                 if (isMouseDown)
                 {
                     Point position = Mouse.GetPosition(canvas);
