@@ -298,6 +298,8 @@ public partial class LeftFloatingWindow : Window
         ShowInTaskbar = true;
         Background.Opacity = 1;
         setWindowBorder(true);
+        MinHeight = 0;
+        MaxHeight = double.PositiveInfinity;
         Width = 800;
         Height = 600;
 
@@ -414,10 +416,11 @@ public partial class LeftFloatingWindow : Window
         {
             DragMove();
             Point RootFramePosition = _mainWindow.RootFrame.PointToScreen(new Point(0, 0));
+            DpiScale DpiInfo = VisualTreeHelper.GetDpi(this);
             // More than 100 units from the RootFrame's left edge undocks the window; within that
-            // distance it snaps back to the dock. The check compares a device-independent Left
-            // with a screen position in device pixels.
-            if (Math.Abs(Left - RootFramePosition.X) > 100)//Floating window status in preparation
+            // distance it snaps back to the dock. The screen position is converted to
+            // device-independent units before it is compared with Left.
+            if (Math.Abs(Left - RootFramePosition.X / DpiInfo.DpiScaleX) > 100)//Floating window status in preparation
             {
                 if (Owner != null)
                 {

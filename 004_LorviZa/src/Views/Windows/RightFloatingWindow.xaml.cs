@@ -386,6 +386,8 @@ namespace LorviZa.Views.Windows
             this.ShowInTaskbar = true;
             this.Background.Opacity = 1;
             this.setWindowBorder(true);
+            this.MinHeight = 0;
+            this.MaxHeight = double.PositiveInfinity;
 
             // The window size is set to 800x600 when released.
             this.Width = 800;
