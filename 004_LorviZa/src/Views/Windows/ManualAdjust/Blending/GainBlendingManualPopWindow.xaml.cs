@@ -23,9 +23,12 @@ namespace LorviZa.Views.Windows.ManualAdjust.Blending
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // Lets the borderless pop-up be dragged by any mouse press; DragMove throws unless the
-            // left button is down.
-            this.DragMove();
+            // Lets the borderless pop-up be dragged by a left mouse press; DragMove throws unless
+            // the left button is down.
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
         }
     }
 }
