@@ -102,18 +102,17 @@ namespace LorviZa.Views.Windows
                 // 環境のdpi倍率算出
                 if (dpi.DpiScaleX != 1)
                 {
-                    // デバイス小物表示パネルタブからの呼出しの場合 dpi倍率を掛けて保持する
-                    MenuWindowViewModel.Geo3DToolbarH = Height * dpi.DpiScaleX;
+                    // デバイス小物表示パネルタブからの呼出しの場合 dpi倍率を掛けて設定する
+                    MinHeight = Height * dpi.DpiScaleX;
                 }
                 else
                 {
-                    // Dplが100%時にはdpi倍率を掛けて保持する
-                    MenuWindowViewModel.Geo3DToolbarH = Height * dpi.DpiScaleX; 
+                    // Dplが100%時にはdpi倍率を掛けて設定する
+                    MinHeight = Height * dpi.DpiScaleX; 
                 }              
                 // Setting MinHeight and MaxHeight to the same value pins the window height, so
                 // layout cannot grow or shrink it.
-                MinHeight = MenuWindowViewModel.Geo3DToolbarH;
-                MaxHeight = MenuWindowViewModel.Geo3DToolbarH;
+                MaxHeight = MinHeight;
             }
             else
             {
@@ -308,9 +307,10 @@ namespace LorviZa.Views.Windows
                 // state is then decided from where the window was dropped.
                 this.DragMove();
                 Point current = _mainWindow.RootFrame.PointToScreen(new Point(0, 0));
+                DpiScale dpi = VisualTreeHelper.GetDpi(this);
                 // A drop more than 100 units horizontally from the main frame's screen origin
                 // makes the window float. Anything nearer docks it again.
-                if (Math.Abs(this.Left - current.X) > 100)
+                if (Math.Abs(this.Left - current.X / dpi.DpiScaleX) > 100)
                 {
                     // Only a docked (owned) window is switched to floating, so repeated drags
                     // while floating do not overwrite the saved width.
