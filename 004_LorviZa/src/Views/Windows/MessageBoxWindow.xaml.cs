@@ -378,18 +378,26 @@ namespace LorviZa.Views.Windows
 
             if (work != null)
             {
-                // The work runs on a thread-pool thread. The dialog closes itself through the
-                // owner's dispatcher once the work returns, unless it was aborted first. The work
+                // The work runs on a thread-pool thread. The dialog closes itself through its own
+                // dispatcher once the work returns, unless it was aborted first. The work
                 // has no way to be cancelled and keeps running after an abort. Any exception it
-                // throws ends the task before the close step, so the dialog stays open.
+                // throws is caught, and the dialog still closes, with a false result.
                 Task.Factory.StartNew(() =>
                 {
                     if (work != null)
                     {
-                        work();
-                        // Uses the owner's Dispatcher, so owner must be non-null here, including
-                        // after the MainWindow fallback.
-                        owner.Dispatcher.Invoke(() =>
+                        bool succeeded = false;
+                        try
+                        {
+                            work();
+                            succeeded = true;
+                        }
+                        catch (Exception ex)
+                        {
+                            LogUtils.Error(ex);
+                        }
+                        // Uses the dialog's own Dispatcher, so this works even when owner is null.
+                        messageBox.Dispatcher.Invoke(() =>
                         {
                             // After an abort the window has already closed through CloseBtnClick.
                             // Only the timer is stopped, because setting DialogResult on a closed
@@ -409,9 +417,9 @@ namespace LorviZa.Views.Windows
                             {
                                 timer.Stop();
                             }
-                            // DialogResult = true both ends ShowDialog and marks success.
+                            // Setting DialogResult both ends ShowDialog and marks success or failure.
                             // ButtonClickResult stays Close on this path.
-                            messageBox.DialogResult = true;
+                            messageBox.DialogResult = succeeded;
                             messageBox.Close();
 
                         });
