@@ -115,8 +115,8 @@ namespace LorviZa.Views.Windows
 
         /// <summary>
         /// Runs on every RefreshTimetable message. If any item of this playlist has lost its source
-        /// file, playback pauses, an error shows and the window closes. Close runs inside the loop,
-        /// so the check may repeat for later missing items.
+        /// file, playback pauses, an error shows and the window closes. The check stops at the
+        /// first missing item.
         /// </summary>
         private void UpdateMediaContent()
         {
@@ -134,6 +134,7 @@ namespace LorviZa.Views.Windows
                             }
                             MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CMS_PlayPathErrorCode, "", "");
                             Close();
+                            return;
                         }
                     }
                 }
