@@ -127,10 +127,17 @@ namespace LorviZa.Views.Windows
             pbw.ShowInTaskbar = false;
              // The worker starts before ShowDialog blocks. Close is marshalled through
              // owner.Dispatcher.Invoke, which waits until the dialog loop runs it, and
-             // completeWork then runs on the UI thread. If work throws, nothing closes the dialog.
+             // completeWork then runs on the UI thread. If work throws, the dialog is still closed.
              _thread = new Thread(() =>
             {
-                work();
+                try
+                {
+                    work();
+                }
+                catch (Exception ex)
+                {
+                    LogUtils.Error(ex);
+                }
                 owner.Dispatcher.Invoke(new Action(() =>
                 {
                     pbw.Close();
@@ -160,11 +167,25 @@ namespace LorviZa.Views.Windows
                 //更新ProgressBar
                 progressBarWork(pbw);
             };
-            // Nothing here closes this dialog when work ends; the caller must close it, for
-            // example through changeProgressValueEvent.
+            // Nothing here closes this dialog when work ends normally; the caller must close it,
+            // for example through changeProgressValueEvent. If work throws, the dialog is closed.
             _thread = new Thread(() =>
             {
-                work();
+                try
+                {
+                    work();
+                }
+                catch (Exception ex)
+                {
+                    LogUtils.Error(ex);
+                    owner.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (pbw.IsVisible)
+                        {
+                            pbw.Close();
+                        }
+                    }));
+                }
             });
             _thread.Start();
             return pbw.ShowDialog();
