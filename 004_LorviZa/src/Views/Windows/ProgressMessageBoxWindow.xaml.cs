@@ -316,6 +316,8 @@ namespace LorviZa.Views.Windows
                     window.timeTextBlock.Text = elapsed.ToString(@"hh\:mm\:ss");
                 };
                 timer.Start();
+                var dialogTimer = timer;
+                window.Closed += (s, e) => dialogTimer.Stop();
             }
 
             if (work != null)
@@ -326,7 +328,21 @@ namespace LorviZa.Views.Windows
                 {
                     if (work != null)
                     {
-                        work();
+                        try
+                        {
+                            work();
+                        }
+                        catch
+                        {
+                            owner.Dispatcher.Invoke(() =>
+                            {
+                                if (!isAbort)
+                                {
+                                    window.Close();
+                                }
+                            });
+                            throw;
+                        }
                         // Closing the window must happen on the UI thread, so the completion is
                         // marshalled through the owner's dispatcher.
                         owner.Dispatcher.Invoke(() =>
