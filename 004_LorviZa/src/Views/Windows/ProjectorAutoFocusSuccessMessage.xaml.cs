@@ -89,8 +89,11 @@ namespace LorviZa.Views.Windows
             Close();
 
             // The message has the form "layer/camera", for example "ALL/" plus a camera name, or
-            // "2/" plus a camera name. Both indexes are used directly, with no check for empty
-            // lists.
+            // "2/" plus a camera name. Nothing is sent when either list is empty.
+            if (_viewModel.LayerList.Count == 0 || _viewModel.CameraList.Count == 0)
+            {
+                return;
+            }
             string sendPattern = _viewModel.LayerList[_viewModel.SelectedLayerIdx] + "/" + _viewModel.CameraList[_viewModel.SelectedCameraIdx];
             WeakReferenceMessenger.Default.Send(sendPattern, MessageToken.AutoFocusReRun);
         }
