@@ -520,7 +520,8 @@ namespace LorviZa.Views.Windows
                 var height = this._mainWindow.RootFrame.ActualHeight;
                 var width = this._mainWindow.RootFrame.ActualWidth;
                 var framePoint = this._mainWindow.RootFrame.PointToScreen(new (0, 0));
-                var windowP = new Point(framePoint.X + width, framePoint.Y);
+                var dpiInfo = VisualTreeHelper.GetDpi(this);
+                var windowP = new Point((framePoint.X / dpiInfo.DpiScaleX) + width, framePoint.Y / dpiInfo.DpiScaleY);
 
                 // Calculate the distance between x and y
                 var vx = this.Left + this.ActualWidth - windowP.X;
