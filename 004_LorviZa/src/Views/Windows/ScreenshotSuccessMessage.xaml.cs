@@ -310,14 +310,24 @@ namespace LorviZa.Views.Windows
             isAbort = false;
             if (work != null)
             {
-                // The work runs off the UI thread. When it returns, the dialog is closed with true
-                // through the owner's dispatcher, unless the abort button was clicked in the
-                // meantime. If work is null, only a button closes the dialog.
+                // The work runs off the UI thread. When it returns, the dialog is closed through
+                // the owner's dispatcher, with true if work succeeded and false if it threw, unless
+                // the abort button was clicked in the meantime. If work is null, only a button
+                // closes the dialog.
                 Task.Factory.StartNew(() =>
                 {
                     if (work != null)
                     {
-                        work();
+                        Exception error = null;
+                        try
+                        {
+                            work();
+                        }
+                        catch (Exception ex)
+                        {
+                            error = ex;
+                            LogUtils.Error(ex);
+                        }
                         owner.Dispatcher.Invoke(() =>
                         {
                             if (isAbort)
@@ -328,7 +338,7 @@ namespace LorviZa.Views.Windows
                                 return;
                             }
                             timer?.Stop();
-                            messageBox.DialogResult = true;
+                            messageBox.DialogResult = error == null;
                             messageBox.Close();
                         });
                     }
