@@ -378,6 +378,11 @@ namespace LorviZa.Views.Windows
                 if (m_BlendPoint.IsVisibility)
                 {
                     // ブレンドの更新を行う
+                    string msgStr = m_currentpolygon?.Tag?.ToString();
+                    if (msgStr != null)
+                    {
+                        WeakReferenceMessenger.Default.Send<string, string>(msgStr, MessageToken.ContentsMaskGradationBorder);
+                    }
                     double gradationRate = m_BlendBorder.Width / m_BlendMaxWidth;
                     WeakReferenceMessenger.Default.Send<string, string>(gradationRate.ToString(), MessageToken.ContentsMaskGradation);
                 }

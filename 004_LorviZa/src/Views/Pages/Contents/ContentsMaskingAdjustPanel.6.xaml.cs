@@ -242,6 +242,11 @@ namespace LorviZa.Views.Pages.Contents
                 //ブレンド値を通知する
                 if (m_BlendPoint.IsVisibility)
                 {
+                    var tag = m_currentpolygon?.Tag?.ToString();
+                    if (tag != null)
+                    {
+                        WeakReferenceMessenger.Default.Send(tag, MessageToken.ContentsMaskGradationBorder);
+                    }
                     // The blend value is the blend border width as a fraction of its maximum. For
                     // example, a width of 30 against a maximum of 120 sends "0.25".
                     var gradationValue = m_BlendBorder.Width / m_BlendMaxWidth;
