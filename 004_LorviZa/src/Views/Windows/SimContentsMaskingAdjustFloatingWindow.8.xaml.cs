@@ -31,7 +31,8 @@ namespace LorviZa.Views.Windows
             // m_IskeyboradMove is cleared so the key-up handler does not recompute the mask.
             if (e.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Alt))
             {
-                if (e.Key == System.Windows.Input.Key.Left)
+                Key altKey = e.Key == Key.System ? e.SystemKey : e.Key;
+                if (altKey == System.Windows.Input.Key.Left)
                 {
                     CommandManager.InvalidateRequerySuggested();
                     mainsv.LineLeft();
@@ -39,7 +40,7 @@ namespace LorviZa.Views.Windows
                     e.Handled = true;
                     return;
                 }
-                else if (e.Key == System.Windows.Input.Key.Right)
+                else if (altKey == System.Windows.Input.Key.Right)
                 {
                     CommandManager.InvalidateRequerySuggested();
                     mainsv.LineRight();
@@ -47,7 +48,7 @@ namespace LorviZa.Views.Windows
                     e.Handled = true;
                     return;
                 }
-                else if (e.Key == System.Windows.Input.Key.Up)
+                else if (altKey == System.Windows.Input.Key.Up)
                 {
                     CommandManager.InvalidateRequerySuggested();
                     mainsv.LineUp();
@@ -55,7 +56,7 @@ namespace LorviZa.Views.Windows
                     e.Handled = true;
                     return;
                 }
-                else if (e.Key == System.Windows.Input.Key.Down)
+                else if (altKey == System.Windows.Input.Key.Down)
                 {
                     CommandManager.InvalidateRequerySuggested();
                     mainsv.LineDown();
