@@ -309,7 +309,8 @@ namespace LorviZa.Views.Windows
                             for (int curveIdH = 0; curveIdH < 2; curveIdH++)
                             {//水平方向(Width)
                                 int curveId = curveIdV * 2 + curveIdH;
-                                CrossCursorInfo cursorInfo = _viewModel.CursorCollenction.FirstOrDefault(o => o.CursorID == curveId);
+                                int cursorCollectionId = curveIdV * (_viewModel.VerGridNum - 1) * _viewModel.HorGridNum + curveIdH * (_viewModel.HorGridNum - 1);
+                                CrossCursorInfo cursorInfo = _viewModel.CursorCollenction.FirstOrDefault(o => o.CursorID == cursorCollectionId);
                                 if (cursorInfo != null)
                                 {
                                     IIAPoint cursorScreenPoint = new IIAPoint();
@@ -376,7 +377,8 @@ namespace LorviZa.Views.Windows
                     for (int curveIdH = 0; curveIdH < 2; curveIdH++)
                     {//水平方向(Width)
                         int curveId = curveIdV * 2 + curveIdH;
-                        CrossCursorInfo cursorInfo = _viewModel.CursorCollenction.FirstOrDefault(o => o.CursorID == curveId);
+                        int cursorCollectionId = curveIdV * (_viewModel.VerGridNum - 1) * _viewModel.HorGridNum + curveIdH * (_viewModel.HorGridNum - 1);
+                        CrossCursorInfo cursorInfo = _viewModel.CursorCollenction.FirstOrDefault(o => o.CursorID == cursorCollectionId);
                         if (cursorInfo != null)
                         {
                             IIAPoint cursorScreenPoint = new IIAPoint();
