@@ -309,11 +309,11 @@ namespace LorviZa.Views.Windows
             //2次元配列の位置はone base
             screenPoint.X = (pjInfo.colIndex * _pjDefaultWidth + pjPosInScreen.X + 100) / bouderWidth;
 
-            // Spanned projectors take a separate Y formula from single-row ones. The rowSpan 1
-            // case offsets by whole rows of _pjDefaultHeight.
+            // Both offset by whole rows of _pjDefaultHeight from the starting row; a spanned
+            // projector stretches its Y over its rowSpan rows.
             if(pjInfo.rowSpan != 1)
             {
-                screenPoint.Y = (((pjInfo.rowIndex + pjInfo.rowSpan)) * pjPosInScreen.Y + 100) / bouderHeight;
+                screenPoint.Y = (pjInfo.rowIndex * _pjDefaultHeight + pjInfo.rowSpan * pjPosInScreen.Y + 100) / bouderHeight;
             }
             else
             {

@@ -1761,10 +1761,9 @@ namespace LorviZa.Views.Pages.Contents
                     screenPoint.X = ((pjInfo.colIndex) * _pjDefaultWidth + baseOffsetPoint.X + 100) / w;
                     if(pjInfo.rowSpan != 1)
                     {
-                        // When rowSpan is not 1, this line scales the offset by (rowIndex +
-                        // rowSpan) instead of adding rowIndex × 2160. The Y result is therefore
-                        // computed differently from the single-row branch below.
-                        screenPoint.Y = (((pjInfo.rowIndex +pjInfo.rowSpan)) * baseOffsetPoint.Y + 100) / h;
+                        // A spanned projector starts at its row offset and stretches its Y over
+                        // its rowSpan rows.
+                        screenPoint.Y = (pjInfo.rowIndex * _pjDefaultHeight + pjInfo.rowSpan * baseOffsetPoint.Y + 100) / h;
                     }
                     else
                     {

@@ -1538,9 +1538,9 @@ namespace LorviZa.Views.Pages.Contents
                 screenPoint.X = (pjInfo.colIndex * _pjDefaultWidth + pjPos.X) / totalWidth;
                 if (pjInfo.rowSpan != 1)
                 {
-                    // For multi-row spans the Y value scales pjPos.Y by (rowIndex + rowSpan) and
-                    // does not add a row offset.
-                    screenPoint.Y = (pjInfo.rowIndex + pjInfo.rowSpan) * pjPos.Y / totalHeight;
+                    // A spanned projector starts at its row offset and stretches its Y over its
+                    // rowSpan rows.
+                    screenPoint.Y = (pjInfo.rowIndex * _pjDefaultHeight + pjInfo.rowSpan * pjPos.Y) / totalHeight;
                 }
                 else
                 {
