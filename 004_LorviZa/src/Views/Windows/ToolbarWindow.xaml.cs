@@ -111,18 +111,19 @@ namespace LorviZa.Views.Windows
             //MainWindowの許容幅サイズ検討に伴い、マルチディスプレイでの幅が違っても正しい大きさが反映されるよう修正
             if (Geo3DToolbarWindowViewModel.IsContentsDeviceRightPanel)
             {
+                double scaledH;
                 if (dpiScale.DpiScaleX != 1)
                 {
-                    // At 150% scaling, a height of 40 becomes 60. The result is written back to
-                    // the view model, so each call multiplies the height by the scale again.
-                    Geo3DToolbarWindowViewModel.Geo3DToolbarH = this.Height * dpiScale.DpiScaleX;
+                    // At 150% scaling, a height of 40 becomes 60. The stored height in the view
+                    // model is left unscaled so repeated calls do not compound the scale.
+                    scaledH = this.Height * dpiScale.DpiScaleX;
                 }
                 else
                 {
-                    Geo3DToolbarWindowViewModel.Geo3DToolbarH = this.Height * dpiScale.DpiScaleX;
+                    scaledH = this.Height * dpiScale.DpiScaleX;
                 }
-                this.MinHeight = Geo3DToolbarWindowViewModel.Geo3DToolbarH;
-                this.MaxHeight = Geo3DToolbarWindowViewModel.Geo3DToolbarH;
+                this.MinHeight = scaledH;
+                this.MaxHeight = scaledH;
             }
             else
             {
@@ -240,12 +241,13 @@ namespace LorviZa.Views.Windows
                 // uses the drop position.
                 this.DragMove();
                 System.Windows.Point mainOrigin = _mainWindow.RootFrame.PointToScreen(new System.Windows.Point(0, 0));
+                DpiScale dpiScale = VisualTreeHelper.GetDpi(this);
 
                 // A drop more than 100 units horizontally from the main frame's origin makes a
                 // docked window float. A drop within that range always docks and snaps back into
-                // position. Left is in WPF units but mainOrigin.X is in screen pixels, so the two
-                // only agree at 100% scaling.
-                if (Math.Abs(this.Left - mainOrigin.X) > 100)
+                // position. mainOrigin.X is in screen pixels, so it is divided by the DPI scale to
+                // compare it with Left in WPF units.
+                if (Math.Abs(this.Left - mainOrigin.X / dpiScale.DpiScaleX) > 100)
                 {
                     if (this.Owner != null)
                     {
