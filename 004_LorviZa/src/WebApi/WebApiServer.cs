@@ -49,8 +49,11 @@ namespace LorviZa.WebApi
         public int Start()
         {
             int ret = 0;
+            var startup = new TaskCompletionSource<Exception?>(TaskCreationOptions.RunContinuationsAsynchronously);
 
                 Task.Run(() =>
+                {
+                try
                 {
 
                     var builder = WebApplication.CreateBuilder();
@@ -206,8 +209,20 @@ namespace LorviZa.WebApi
 
                 webApplication = app;
 
+                app.Lifetime.ApplicationStarted.Register(() => startup.TrySetResult(null));
                 app.Run();
+                }
+                catch (Exception ex)
+                {
+                    Utilities.LogUtils.Error(ex);
+                    startup.TrySetResult(ex);
+                }
             });
+
+            if (startup.Task.Result != null)
+            {
+                ret = -1;
+            }
 
             return ret;
         }
