@@ -493,10 +493,10 @@ namespace LorviZa.Controller
                     }
                     else
                     {
-                        // In turned modes the row stride becomes the V count, matching the cursor
-                        // IDs written above.
-                        cameraIndex = cameraIdx.ver * camLayoutInformation.CamLayoutNumV + cameraIdx.hor;
-                        projectorIndex = projectorIdx.ver * pjLayoutInformation.PjLayoutNumV * pjLayoutInformation.PjLayoutNumS + projectorIdx.hor * pjLayoutInformation.PjLayoutNumS + (projectorIndex % pjLayoutInformation.PjLayoutNumS);
+                        // DePositionTranslate returns the unrotated cell, so the row stride stays
+                        // the H count.
+                        cameraIndex = cameraIdx.ver * camLayoutInformation.CamLayoutNumH + cameraIdx.hor;
+                        projectorIndex = projectorIdx.ver * pjLayoutInformation.PjLayoutNumH * pjLayoutInformation.PjLayoutNumS + projectorIdx.hor * pjLayoutInformation.PjLayoutNumS + (projectorIndex % pjLayoutInformation.PjLayoutNumS);
                     }
 
                     // The camera number is written back as 1-based. An existing file with the same
