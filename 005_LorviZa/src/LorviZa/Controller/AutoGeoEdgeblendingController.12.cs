@@ -311,9 +311,9 @@ namespace LorviZa.Controller
                             Height = cameraObject.SettingInfo.ResolutionHeight
                         };
 
-                        // Cameras are placed by the loop position in the user's grid, not by the
-                        // translated camCoordinate.
-                        _iiaAutoScreenProject.CameraLayout.SetCamera(verticalNo, horizontalNo, iiaCamObject);
+                        // Cameras are placed by the translated camCoordinate, vertical position
+                        // first, in the same way as the projectors.
+                        _iiaAutoScreenProject.CameraLayout.SetCamera(camCoordinate.Item2, camCoordinate.Item1, iiaCamObject);
                     }
                 }
             }
