@@ -594,9 +594,8 @@ namespace LorviZa.Controller
         }
 
         /// <summary>
-        /// Restores only the first sub-device of each layout entry, while the save step covered
-        /// every sub-device; an entry with no sub-devices throws here. The tasks are started but
-        /// not waited for, so this returns before the restore is done.
+        /// Restores every sub-device of each layout entry, as saved by the off step. The tasks are
+        /// started but not waited for, so this returns before the restore is done.
         /// </summary>
         public void SetAllProjectorForFMPRestore(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, object>> oldSettings)
         {
@@ -604,61 +603,64 @@ namespace LorviZa.Controller
             List<Task> taskList = new List<Task>();
             for (int sideCnt = 0; sideCnt < contentsOutlineObject.PjLayoutInfo.PjLayoutList.Count; sideCnt++)
             {
-                string pjObjId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[sideCnt].DevicseSubID[0];
-                BaseObject obj = Default.GetObject(pjObjId);
-
-                taskList.Add(Task.Run(() =>
+                for (int subCnt = 0; subCnt < contentsOutlineObject.PjLayoutInfo.PjLayoutList[sideCnt].DevicseSubID.Count; subCnt++)
                 {
-                    ProjectorController projectorController = ProjectManager.GetInstance().GetController
-                        (ProjectManager.ControllerType.ProjectorController, pjObjId) as ProjectorController;
+                    string pjObjId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[sideCnt].DevicseSubID[subCnt];
+                    BaseObject obj = Default.GetObject(pjObjId);
 
-                    Dictionary<string, object> settings = new Dictionary<string, object>();
-                    if (oldSettings.ContainsKey(pjObjId))
+                    taskList.Add(Task.Run(() =>
                     {
-                        settings = oldSettings[pjObjId];
-                        object value;
+                        ProjectorController projectorController = ProjectManager.GetInstance().GetController
+                            (ProjectManager.ControllerType.ProjectorController, pjObjId) as ProjectorController;
 
-                        // UFC ON
-                        if (projectorController.IsSupporttUniformityFlexibleCorrection())
+                        Dictionary<string, object> settings = new Dictionary<string, object>();
+                        if (oldSettings.ContainsKey(pjObjId))
                         {
-                            // Each value is written back only if it was saved during the off step,
-                            // so unsupported or unread settings are left alone.
-                            if (settings != null && settings.ContainsKey("UFC"))
+                            settings = oldSettings[pjObjId];
+                            object value;
+
+                            // UFC ON
+                            if (projectorController.IsSupporttUniformityFlexibleCorrection())
                             {
-                                value = settings["UFC"];
+                                // Each value is written back only if it was saved during the off step,
+                                // so unsupported or unread settings are left alone.
+                                if (settings != null && settings.ContainsKey("UFC"))
+                                {
+                                    value = settings["UFC"];
+                                    if (value is IIAPjCmdValueSet setValue)
+                                    {
+                                        projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", (IIAPjCmdValueSet)setValue);
+                                    }
+                                }
+                            }
+
+                            if (projectorController.IsSupportUniformityColor())
+                            {
+                                // Keys are copied to a list first; saved colour entries use their
+                                // command name, e.g. "UNIFORMITY-RED", as the key.
+                                foreach (string key in settings.Keys.Where(key => key.Contains("UNIFORMITY-")).ToList())
+                                {
+                                    value = settings[key];
+                                    IIAPjCmdValueSetOther[] setValueOther = value as IIAPjCmdValueSetOther[];
+                                    if (setValueOther != null)
+                                    {
+                                        projectorController.SetCustomCommandOther("UNIFORMITY", key, setValueOther);
+                                    }
+                                }
+                            }
+
+                            // CM ON
+                            if (settings != null && settings.ContainsKey("Color"))
+                            {
+                                value = settings["Color"];
                                 if (value is IIAPjCmdValueSet setValue)
                                 {
-                                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", (IIAPjCmdValueSet)setValue);
+                                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", (IIAPjCmdValueSet)setValue);
                                 }
                             }
                         }
-
-                        if (projectorController.IsSupportUniformityColor())
-                        {
-                            // Keys are copied to a list first; saved colour entries use their
-                            // command name, e.g. "UNIFORMITY-RED", as the key.
-                            foreach (string key in settings.Keys.Where(key => key.Contains("UNIFORMITY-")).ToList())
-                            {
-                                value = settings[key];
-                                IIAPjCmdValueSetOther[] setValueOther = value as IIAPjCmdValueSetOther[];
-                                if (setValueOther != null)
-                                {
-                                    projectorController.SetCustomCommandOther("UNIFORMITY", key, setValueOther);
-                                }
-                            }
-                        }
-
-                        // CM ON
-                        if (settings != null && settings.ContainsKey("Color"))
-                        {
-                            value = settings["Color"];
-                            if (value is IIAPjCmdValueSet setValue)
-                            {
-                                projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", (IIAPjCmdValueSet)setValue);
-                            }
-                        }
-                    }
-                }));
+                    }));
+                }
             }
         }
 
