@@ -511,9 +511,9 @@ namespace LorviZa.Controller
 
                         }));
                     }
-                    else
+                    else if (obj is ProjectorObject)
                     {
-                        // Every device ID that is not an FmpOutput is restored through the
+                        // Device IDs that resolve to a ProjectorObject are restored through the
                         // projector controller.
                         tskList.Add(Task.Run(() =>
                         {
