@@ -189,10 +189,8 @@ namespace LorviZa.Controller
             int camNo = 0;
             try
             {
-                // With a content area passed in, camNo is the zero-based layout index; when every
-                // content area is searched instead, camNo is set to index + 1. For a camera at
-                // layout index 2 this passes 2 in one case and 3 in the other to
-                // PJOutputReshapeFile.
+                // camNo is the zero-based layout index, both with a content area passed in and
+                // when every content area is searched, and is passed to PJOutputReshapeFile.
                 if (contentObjec != null)
                 {
                     ContentsOutlineObject contentObj = contentObjec;
@@ -218,7 +216,7 @@ namespace LorviZa.Controller
                             {
                                 target = contentObj;
                                 pjObjIdList = contentObj.CamLayoutInfo.CamLayoutList[ix].PjObjIdList;
-                                camNo = ix + 1;
+                                camNo = ix;
                                 flag = true;
                                 break;
                             }
@@ -320,7 +318,7 @@ namespace LorviZa.Controller
                 }
 
                 // This also runs when an earlier step failed. When no camera layout matched,
-                // target is null and the dereference throws; the empty catch swallows it and rc
+                // target is null and the dereference throws; the catch handles it and rc
                 // stays -1.
                 if (target.ContentsOutlineTypes != ContentsOutlineTypes.Projector)
                 {
@@ -334,7 +332,7 @@ namespace LorviZa.Controller
             }
             catch (Exception ex)
             {
-
+                if (rc == (int)ReturnCode.SUCCESS) rc = -1;
             }
             finally
             {
