@@ -225,7 +225,7 @@ namespace LorviZa.Controller
                     {
                         srcFilePath = $@"{saveFolder}\{filePrefix}{j + 1:D2}.{"png"}";
                         outputFile = $@"{historyDateFolder}\{filePrefix}{j + 1:D2}.{"png"}";
-                        if (File.Exists(srcFilePath) && !File.Exists(outputFile))
+                        if (File.Exists(srcFilePath))
                         {
                             File.Copy(srcFilePath, outputFile, true);
                         }
