@@ -639,9 +639,8 @@ namespace LorviZa.Controller
         // PJの明るさ取得
         public List<int> GetLightOutput(string contentId)
         {
-            // Only connected projectors are added. A missing projector shortens the list and
-            // shifts every later position, while SetLightOutput indexes the list by full layout
-            // position.
+            // A missing projector gets a -1 placeholder, so list positions match the full
+            // layout position that SetLightOutput indexes the list by.
             var brightnessList = new List<int>();
 
             ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
@@ -665,6 +664,10 @@ namespace LorviZa.Controller
                         // 明るさ取得
                         int lightoutput = pjCtrl.GetLightOutput();
                         brightnessList.Add(lightoutput);
+                    }
+                    else
+                    {
+                        brightnessList.Add(-1);
                     }
                 }
             }
@@ -690,7 +693,7 @@ namespace LorviZa.Controller
                     ProjectorController pjCtrl = (ProjectorController)ProjectManager.GetInstance().GetController(ControllerType.ProjectorController, pjId);
 
                     // コントローラ接続済み？
-                    if (pjCtrl != null)
+                    if (pjCtrl != null && brightnessList[i * cramPerHeight + j] >= 0)
                     {
                         // 明るさ設定
                         pjCtrl.SetLightOutput(brightnessList[i * cramPerHeight + j]);
