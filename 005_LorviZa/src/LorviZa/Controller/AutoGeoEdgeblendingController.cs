@@ -505,9 +505,12 @@ namespace LorviZa.Controller
                     }
 
                     cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, _cameraId);
-                    // Only the last camera's SetCaptureRange result is returned. An earlier
-                    // failure is overwritten.
-                    errorCode = cameraController.SetCaptureRange(captureRange);
+                    // The first failing SetCaptureRange result is kept and returned.
+                    int rangeResult = cameraController.SetCaptureRange(captureRange);
+                    if (errorCode == 0)
+                    {
+                        errorCode = rangeResult;
+                    }
 
                     _camDevice = new IIACamObject();
                     _camDevice.AravisCamDevice = cameraController.iIAAravisCamDevice;
