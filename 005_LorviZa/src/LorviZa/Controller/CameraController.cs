@@ -640,8 +640,7 @@ namespace LorviZa.Controller
 
             StopCameraLive();
 
-            // contentArea is null when the exposure failed before the area was found; this line
-            // then throws from inside the caller's finally.
+            // contentArea must not be null here; the caller skips this when no area was found.
             string imageFilePath = ProjectManager.GetInstance().GetWorkspace() + "\\" + contentArea.ObjId + string.Format("\\testK\\Cam{0}", (cameraIndex + 1).ToString("000"));
             if (!System.IO.Directory.Exists(imageFilePath))
             {
@@ -898,7 +897,10 @@ namespace LorviZa.Controller
             {
                 // The screenshot is taken on failure as well as success, before the outputs are
                 // restored.
-                CaptureImage(cameraId, contentArea, "Exposure_image.jpg");
+                if (contentArea != null)
+                {
+                    CaptureImage(cameraId, contentArea, "Exposure_image.jpg");
+                }
                 _stopThread = false;
                 if (camCalibSrv != null)
                 {
@@ -916,8 +918,11 @@ namespace LorviZa.Controller
                         AllFmpOutputEndCameraAEMode(contentArea, ManualAdjustmentOldSettings);
                     }
                 }
-                // Outputs are always turned off at the end, even when restoring was skipped.
-                SetAllFmpTestPattern(contentArea, "OFF");
+                // Outputs are turned off at the end whenever an area was found, even when restoring was skipped.
+                if (contentArea != null)
+                {
+                    SetAllFmpTestPattern(contentArea, "OFF");
+                }
             }
             return ret;
         }
