@@ -923,29 +923,34 @@ namespace LorviZa.Controller
         /// </summary>
         public void DRCommndCallBackTimeUITimerProcess()
         {
-            // Meant to be called on the UI side. It walks the queue from the end so that RemoveAt
-            // does not shift entries not yet visited. Each timed out or arrived entry has its
-            // callback invoked and is then removed; entries with no callback are just removed. The
-            // timeout case passes the stored response with ResponseCode set to "TIMEOUT".
-            for (var i = dRCommndCallBackResultUI.Count - 1; i >= 0; i--)
+            // Meant to be called on the UI side. The queue is taken and cleared under the lock, and
+            // its entries are then walked from the end outside it. Each timed out or arrived entry
+            // has its callback invoked; entries with no callback are just dropped. The timeout case
+            // passes the stored response with ResponseCode set to "TIMEOUT".
+            List<DRResponseWapper> uiQueue;
+            lock (dRCommndLockObject)
             {
-                if (dRCommndCallBackResultUI[i].DRResponseStatus == DRResponseStatus.Timeout)
-                {
-                    if (dRCommndCallBackResultUI[i].CallBack != null)
-                    {
-                        dRCommndCallBackResultUI[i].DRResponse.ResponseCode = "TIMEOUT";
-                        dRCommndCallBackResultUI[i].CallBack(dRCommndCallBackResultUI[i].DRResponse);
-                    }
-                }
-                else if (dRCommndCallBackResultUI[i].DRResponseStatus == DRResponseStatus.Arrived)
-                {
-                    if (dRCommndCallBackResultUI[i].CallBack != null)
-                    {
-                        dRCommndCallBackResultUI[i].CallBack(dRCommndCallBackResultUI[i].DRResponse);
-                    }
-                }
+                uiQueue = new List<DRResponseWapper>(dRCommndCallBackResultUI);
+                dRCommndCallBackResultUI.Clear();
+            }
 
-                dRCommndCallBackResultUI.RemoveAt(i);
+            for (var i = uiQueue.Count - 1; i >= 0; i--)
+            {
+                if (uiQueue[i].DRResponseStatus == DRResponseStatus.Timeout)
+                {
+                    if (uiQueue[i].CallBack != null)
+                    {
+                        uiQueue[i].DRResponse.ResponseCode = "TIMEOUT";
+                        uiQueue[i].CallBack(uiQueue[i].DRResponse);
+                    }
+                }
+                else if (uiQueue[i].DRResponseStatus == DRResponseStatus.Arrived)
+                {
+                    if (uiQueue[i].CallBack != null)
+                    {
+                        uiQueue[i].CallBack(uiQueue[i].DRResponse);
+                    }
+                }
             }
 
             // DRServerConnectStatusCallBack is raised only when the status differs from the last
