@@ -519,6 +519,10 @@ namespace LorviZa.Controller
             // Removes every line from the first version key to the last, so
             // MajorVersion/MinorVersion keys in the VERSION section are not counted against
             // projector properties below. For example, matches at lines 1 and 2 remove two lines.
+            if (indexs.Count() <= 0)
+            {
+                return -1;
+            }
             lines.RemoveRange(indexs[0], indexs[indexs.Count() - 1] - indexs[0] + 1);
             if (lines == null || lines.Count() <= 0)
             {
