@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using LorviZa.Controller;
 using LorviZa.Model;
@@ -102,6 +103,28 @@ namespace LorviZa.Tests.Controllers
             Assert.Equal(20, item.OTHER_SCREEN_10.WarpData[1, 2].Y);
             Assert.Equal(3, item.OTHER_SCREEN_10.PointsX);
             Assert.Equal(2, item.OTHER_SCREEN_10.PointsY);
+        }
+
+        [Fact]
+        public void IniConfig_ReadsDottedWarpGridOnACommaDecimalSystem()
+        {
+            string path = Write("b.prjs", "[[PROJECTOR_ADDRESS[PJ-A]]]", "[OTHER_SCREEN_10]", "0,0=1.5,2.25");
+            var ini = new IniConfig();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ini.Load(path);
+                PrjsConfig config = ini.MapTo<PrjsConfig>();
+
+                PrjsListItem item = Assert.Single(config.PROJECTOR_ADDRESS);
+                Assert.Equal(1.5, item.OTHER_SCREEN_10.WarpData[0, 0].X);
+                Assert.Equal(2.25, item.OTHER_SCREEN_10.WarpData[0, 0].Y);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

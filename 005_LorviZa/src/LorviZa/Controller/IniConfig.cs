@@ -5,6 +5,7 @@ using Path = System.IO.Path;
 using System.IO;
 using GarvoLio.Data;
 using System.Reflection;
+using System.Globalization;
 
 namespace LorviZa.Controller
 {
@@ -215,7 +216,7 @@ namespace LorviZa.Controller
                             var data = (values[Key] as string).Split(',');
                             prjsGeometryOtherScreen.WarpData[i, j] = new IIAPoint
                             {
-                                X = double.Parse(data[0]), Y = double.Parse(data[1]),
+                                X = double.Parse(data[0], CultureInfo.InvariantCulture), Y = double.Parse(data[1], CultureInfo.InvariantCulture),
                             };
 
                             prjsGeometryOtherScreen.PointsX = j + 1;
@@ -253,7 +254,7 @@ namespace LorviZa.Controller
                                 var data = (values[Key] as string).Split(',');
                                 prjsUniformityBackgrund.CorrectionData[z, i, j] = new IIAVector3
                                 {
-                                    X = float.Parse(data[0]), Y = float.Parse(data[1]), Z = float.Parse(data[2]),
+                                    X = float.Parse(data[0], CultureInfo.InvariantCulture), Y = float.Parse(data[1], CultureInfo.InvariantCulture), Z = float.Parse(data[2], CultureInfo.InvariantCulture),
                                 };
 
                                 
