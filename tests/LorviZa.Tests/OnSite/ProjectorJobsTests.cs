@@ -150,5 +150,19 @@ namespace LorviZa.Tests.OnSite
             Assert.Equal(10, read.EBLocationTag.LEFT.START);
             Assert.Equal(200, read.EBLocationTag.LEFT.WIDTH);
         }
+
+        /// <summary>
+        /// LensAdjustViewModel shows the zoom that a zoom position command reports.
+        /// </summary>
+        [Fact]
+        public void ZoomPosition_ReportsTheZoomReadBack()
+        {
+            ProjectorController controller = Register(out _);
+
+            object zoom = null;
+            controller.LensController.SendLensPositionZoomCmd(420, v => zoom = v);
+
+            Assert.Equal(420, zoom);
+        }
     }
 }

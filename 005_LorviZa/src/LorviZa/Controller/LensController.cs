@@ -464,7 +464,8 @@ namespace LorviZa.Controller
                 "LENS",
                 "LENS POSITION ZOOM",
                 values);
-            int value = 0;
+            bool isOK = true;
+            int value = this.GetLensZoomCmd(ref isOK)[0];
             if (callback != null)
             {
                 callback(value);
@@ -1483,9 +1484,9 @@ namespace LorviZa.Controller
                 ref valueSet);
             bool isOK = true;
             int direction = 0;
-            // LEFT and DOWN are read back on the horizontal axis. Every other direction code is
-            // read back on the vertical axis.
-            if (lLensShiftDirection == (int)IIAPjLens_Shift_Kind.LEFT || lLensShiftDirection == (int)IIAPjLens_Shift_Kind.DOWN)
+            // The button codes 0 (left) and 3 (right) are read back on the horizontal axis. Every
+            // other direction code, 1 (down) and 4 (up), is read back on the vertical axis.
+            if (lLensShiftDirection == (int)IIAPjLens_Shift_Kind.LEFT || lLensShiftDirection == 3)
             {
                 direction = (int)LensPostionKind.Horizont;
             }
