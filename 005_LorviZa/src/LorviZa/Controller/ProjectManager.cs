@@ -259,7 +259,7 @@ namespace LorviZa.Controller
             }
             if (controller != null)
             {
-                lock (singleTypeControllerDict)
+                lock (_controllerDict)
                 {
                     // The id is set on the controller before it is registered, so any lookup that
                     // finds it sees the matching Objectid. A null objectId or one already present
