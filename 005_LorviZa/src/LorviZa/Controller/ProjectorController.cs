@@ -851,8 +851,10 @@ namespace LorviZa.Controller
                     return;
                 }
                 
-                // Requires TestPatternList to have been loaded by the background read first.
-                foreach (var valueSet in _testPatternList)
+                // The list is read from the projector here when the background read has not
+                // loaded TestPatternList yet.
+                var testPatternList = _testPatternList ?? _pjService.GetTestPatternList(iiaPjDevice);
+                foreach (var valueSet in testPatternList)
                 {
                     if (valueSet.valueName == valueName)
                     {
@@ -903,7 +905,7 @@ namespace LorviZa.Controller
         {
             if (iiaPjDevice != null)
             {
-                foreach(IIAPjCmdValueSet item in _testPatternList)
+                foreach(IIAPjCmdValueSet item in _testPatternList ?? _pjService.GetTestPatternList(iiaPjDevice))
                 {
                     if (qValue.Equals(item.qValue))
                     {
