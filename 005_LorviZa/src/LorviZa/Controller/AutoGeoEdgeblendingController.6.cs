@@ -247,8 +247,7 @@ namespace LorviZa.Controller
                     if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
                     {
                         // Projector settings for FMP areas are recorded into geoData here and
-                        // written back after a successful detection, so geoData has to stay alive
-                        // until then.
+                        // written back after the run, so geoData has to stay alive until then.
                         SetAllProjectorForFMPOff(target, geoData);
                     }
                     // Fixed pause after the mode switches so devices can apply them before the
@@ -298,20 +297,6 @@ namespace LorviZa.Controller
                         {
                             if (rc == (int)ReturnCode.SUCCESS) rc = -1;
                         }
-                        else
-                        {
-                            // Output modes and projector settings are restored only when points
-                            // were found; when detection returns nothing they are left as set
-                            // above.
-                            if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP || ((target.ContentsOutlineTypes == ContentsOutlineTypes.Projector && blackLevelInfo != null)))
-                            {
-                                this.AllFmpOutputEndDetectGridMode(target, initdata);
-                            }
-                            if (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
-                            {
-                                SetAllProjectorForFMPRestore(target, geoData);
-                            }
-                        }
                     }
                     else
                         rc = -1;
@@ -339,6 +324,23 @@ namespace LorviZa.Controller
                 // The cancel flag is always cleared on exit, so a cancel affects only the run in
                 // progress.
                 _cancelAction = false;
+            }
+            try
+            {
+                // Output modes and projector settings are restored after every run, also when
+                // detection found no points, was cancelled or failed.
+                if (initdata != null && (target.ContentsOutlineTypes == ContentsOutlineTypes.FMP || ((target.ContentsOutlineTypes == ContentsOutlineTypes.Projector && blackLevelInfo != null))))
+                {
+                    this.AllFmpOutputEndDetectGridMode(target, initdata);
+                }
+                if (geoData != null && target.ContentsOutlineTypes == ContentsOutlineTypes.FMP)
+                {
+                    SetAllProjectorForFMPRestore(target, geoData);
+                }
+            }
+            catch (Exception)
+            {
+                rc = -1;
             }
 
             return rc;

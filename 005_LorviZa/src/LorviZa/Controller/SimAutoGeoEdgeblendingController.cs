@@ -1345,15 +1345,11 @@ namespace LorviZa.Controller
                         camIdList = IIACommonUtility.GetCameraBindingInfo(cameraId);
                         List<IIADetectGridPoint> detectPointList = _detectGridService.DetectGridVirtual(autoScreenProject, saveFolder, detectGridMode, camIdList, camPositionList, callback, SleepTime , graycodemode);
 
-                        // When detection returns no points, the saved modes are not restored, so
-                        // geometry, blend and mask modes stay switched off.
+                        // When detection returns no points, the run fails. The saved modes are
+                        // restored after the run in every case.
                         if (detectPointList == null || detectPointList.Count <= 0)
                         {
                             if (ret == 0) ret = -1;
-                        }
-                        else
-                        {
-                            AllFmpOutputEndDetectGridMode(contentsOutlineObject, oldSettings);
                         }
 
                         // Because debug is off by default for simulation, we need to do this.
@@ -1373,7 +1369,18 @@ namespace LorviZa.Controller
             }
             catch (Exception e)
             {
-
+                ret = -1;
+            }
+            try
+            {
+                if (oldSettings != null)
+                {
+                    AllFmpOutputEndDetectGridMode(contentsOutlineObject, oldSettings);
+                }
+            }
+            catch (Exception)
+            {
+                ret = -1;
             }
             // The cancel flag is cleared after every run, so a cancel only affects the run that is
             // in progress.
