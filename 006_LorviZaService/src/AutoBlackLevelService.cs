@@ -67,6 +67,7 @@ namespace LorviZa.Service
             //-----------------------------------------------------------------------------
             // Create RmiaBlackCorrect instance and rmia parameter instance.
             //-----------------------------------------------------------------------------
+            isCancel = false;
             IntPtr rmiaBlackCorrectHandle = _autoAdjustNative.CreateRmiaBlackCorrect(_autoAdjustHandle);
             // The corrector and its parameter object are separate native objects. Both are
             // released at the end of this method.
