@@ -1103,13 +1103,13 @@ namespace LorviZa.Service
                 for (int j = 0; j < initialAutoCalibInfo.basicInfo.n_camera; j++)
                 {
                     // The camera number in the filename is 1-based and the projector number is
-                    // 0-based. Every table in the list writes to this same name, so the last one
-                    // written remains on disk.
+                    // 0-based. Each camera's file holds the table at that camera's index in the
+                    // list.
                     string filename = string.Format("point_{0}_{1}_prj2cam.csv", j + 1, i);
 
                     UInt32 calibPointTableListSize = 0;
                     _autoAdjustNative.RmiaCalibPointTableList_GetCptListSize(_autoAdjustHandle, rmiaLookupTable_P2C, ref calibPointTableListSize);
-                    for (uint cptIndex = 0; cptIndex < calibPointTableListSize; cptIndex++)
+                    for (uint cptIndex = (uint)j; cptIndex < Math.Min(calibPointTableListSize, (uint)j + 1); cptIndex++)
                     {
                         // This is the starting guess for the first serialize call. The size
                         // actually used comes from outsize.
@@ -1503,13 +1503,13 @@ namespace LorviZa.Service
                 for (int j = 0; j < initialAutoCalibInfo.basicInfo.n_camera; j++)
                 {
                     // The camera number in the filename is 1-based and the projector number is
-                    // 0-based. Every table in the list writes to this same name, so the last one
-                    // written remains on disk.
+                    // 0-based. Each camera's file holds the table at that camera's index in the
+                    // list.
                     string filename = string.Format("point_{0}_{1}_prj2cam.csv", j + 1, i);
 
                     UInt32 calibPointTableListSize = 0;
                     _autoAdjustNative.RmiaCalibPointTableList_GetCptListSize(_autoAdjustHandle, rmiaLookupTable_P2C, ref calibPointTableListSize);
-                    for (uint cptIndex = 0; cptIndex < calibPointTableListSize; cptIndex++)
+                    for (uint cptIndex = (uint)j; cptIndex < Math.Min(calibPointTableListSize, (uint)j + 1); cptIndex++)
                     {
                         reserve = 909632;
                         buff = new byte[reserve];
