@@ -207,7 +207,7 @@ namespace LorviZa.Service
         }
 
         /// <summary>
-        /// This frees the objects cached by ExecuteColorMatchingDevice. The fields are not cleared
+        /// This frees the objects cached by ExecuteColorMatchingDevice. The fields are cleared
         /// afterwards.
         /// </summary>
         public void ReleaseCM()
@@ -216,6 +216,10 @@ namespace LorviZa.Service
             _autoAdjustNative.ReleaseRmiaCameraLayout(_autoAdjustHandle, _pIRmiaCameraLayout);
             _autoAdjustNative.ReleaseRmiaColorAdjusterParam(_autoAdjustHandle, _pIRmiaColorAdjusterParam);
             _autoAdjustNative.ReleaseRmiaColorAdjusterAll(_autoAdjustHandle, _pIRmiaColorAdjusterAll);
+            _pIRmiaProjectorLayoutForCM = IntPtr.Zero;
+            _pIRmiaCameraLayout = IntPtr.Zero;
+            _pIRmiaColorAdjusterParam = IntPtr.Zero;
+            _pIRmiaColorAdjusterAll = IntPtr.Zero;
         }
 
         public RmiaCCompRateInfo GetColorCompRate(IIAProjectorLayout iiaPjLayout)
@@ -438,26 +442,26 @@ namespace LorviZa.Service
                             colorMatching.ColorInfoList[index].UserMeasure.TarData.WhiteCoordX = measuredInfo.UserMeasured.TargetWhite.x;
                             colorMatching.ColorInfoList[index].UserMeasure.TarData.WhiteCoordY = measuredInfo.UserMeasured.TargetWhite.y;
 
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackY = (int)measuredInfo.UserMeasured.MeasBlack.Y;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordX = measuredInfo.UserMeasured.MeasBlack.x;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordY = measuredInfo.UserMeasured.MeasBlack.y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackY = (int)measuredInfo.UncorrectedMeasured.MeasBlack.Y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordX = measuredInfo.UncorrectedMeasured.MeasBlack.x;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordY = measuredInfo.UncorrectedMeasured.MeasBlack.y;
 
 
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedY = (int)measuredInfo.UserMeasured.MeasRed.Y;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordX = measuredInfo.UserMeasured.MeasRed.x;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordY = measuredInfo.UserMeasured.MeasRed.y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedY = (int)measuredInfo.UncorrectedMeasured.MeasRed.Y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordX = measuredInfo.UncorrectedMeasured.MeasRed.x;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordY = measuredInfo.UncorrectedMeasured.MeasRed.y;
 
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenY = (int)measuredInfo.UserMeasured.MeasGreen.Y;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordX = measuredInfo.UserMeasured.MeasGreen.x;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordY = measuredInfo.UserMeasured.MeasGreen.y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenY = (int)measuredInfo.UncorrectedMeasured.MeasGreen.Y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordX = measuredInfo.UncorrectedMeasured.MeasGreen.x;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordY = measuredInfo.UncorrectedMeasured.MeasGreen.y;
 
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueY = (int)measuredInfo.UserMeasured.MeasBlue.Y;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordX = measuredInfo.UserMeasured.MeasBlue.x;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordY = measuredInfo.UserMeasured.MeasBlue.y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueY = (int)measuredInfo.UncorrectedMeasured.MeasBlue.Y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordX = measuredInfo.UncorrectedMeasured.MeasBlue.x;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordY = measuredInfo.UncorrectedMeasured.MeasBlue.y;
 
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteY = (int)measuredInfo.UserMeasured.MeasWhite.Y;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordX = measuredInfo.UserMeasured.MeasWhite.x;
-                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordY = measuredInfo.UserMeasured.MeasWhite.y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteY = (int)measuredInfo.UncorrectedMeasured.MeasWhite.Y;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordX = measuredInfo.UncorrectedMeasured.MeasWhite.x;
+                            colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordY = measuredInfo.UncorrectedMeasured.MeasWhite.y;
 
                             colorMatching.ColorInfoList[index].UncorrectedMeasured.TarData.RedG = measuredInfo.UncorrectedMeasured.TargetRed.Y;
                             colorMatching.ColorInfoList[index].UncorrectedMeasured.TarData.RedCoordX = measuredInfo.UncorrectedMeasured.TargetRed.x;
@@ -670,26 +674,26 @@ namespace LorviZa.Service
                         measuredInfo.UserMeasured.TargetWhite.x = colorMatching.ColorInfoList[index].UserMeasure.TarData.WhiteCoordX;
                         measuredInfo.UserMeasured.TargetWhite.y = colorMatching.ColorInfoList[index].UserMeasure.TarData.WhiteCoordY;
 
-                        measuredInfo.UserMeasured.MeasBlack.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackY;
-                        measuredInfo.UserMeasured.MeasBlack.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordX;
-                        measuredInfo.UserMeasured.MeasBlack.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordY;
+                        measuredInfo.UncorrectedMeasured.MeasBlack.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackY;
+                        measuredInfo.UncorrectedMeasured.MeasBlack.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordX;
+                        measuredInfo.UncorrectedMeasured.MeasBlack.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordY;
 
 
-                        measuredInfo.UserMeasured.MeasRed.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedY;
-                        measuredInfo.UserMeasured.MeasRed.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordX;
-                        measuredInfo.UserMeasured.MeasRed.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordY;
+                        measuredInfo.UncorrectedMeasured.MeasRed.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedY;
+                        measuredInfo.UncorrectedMeasured.MeasRed.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordX;
+                        measuredInfo.UncorrectedMeasured.MeasRed.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordY;
 
-                        measuredInfo.UserMeasured.MeasGreen.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenY;
-                        measuredInfo.UserMeasured.MeasGreen.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordX;
-                        measuredInfo.UserMeasured.MeasGreen.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordY;
+                        measuredInfo.UncorrectedMeasured.MeasGreen.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenY;
+                        measuredInfo.UncorrectedMeasured.MeasGreen.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordX;
+                        measuredInfo.UncorrectedMeasured.MeasGreen.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordY;
 
-                        measuredInfo.UserMeasured.MeasBlue.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueY;
-                        measuredInfo.UserMeasured.MeasBlue.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordX;
-                        measuredInfo.UserMeasured.MeasBlue.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordY;
+                        measuredInfo.UncorrectedMeasured.MeasBlue.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueY;
+                        measuredInfo.UncorrectedMeasured.MeasBlue.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordX;
+                        measuredInfo.UncorrectedMeasured.MeasBlue.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordY;
 
-                        measuredInfo.UserMeasured.MeasWhite.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteY;
-                        measuredInfo.UserMeasured.MeasWhite.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordX;
-                        measuredInfo.UserMeasured.MeasWhite.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordY;
+                        measuredInfo.UncorrectedMeasured.MeasWhite.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteY;
+                        measuredInfo.UncorrectedMeasured.MeasWhite.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordX;
+                        measuredInfo.UncorrectedMeasured.MeasWhite.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordY;
 
                         measuredInfo.UncorrectedMeasured.TargetRed.Y = colorMatching.ColorInfoList[index].UncorrectedMeasured.TarData.RedG;
                         measuredInfo.UncorrectedMeasured.TargetRed.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.TarData.RedCoordX;
@@ -802,7 +806,7 @@ namespace LorviZa.Service
         public void ReleaseDetailedMatchingResource()
         {
             // The end and finalize calls come before the handles are released. Each handle is
-            // released once, and the fields keep their values afterwards.
+            // released once, and the calculator and PJ-info fields are cleared afterwards.
             _autoAdjustNative.RmiaColorCompAll_EndColorComp(_autoAdjustHandle, _pIRmiaColorCompAll);
             _autoAdjustNative.RmiaColorCompAll_Finalize(_autoAdjustHandle, _pIRmiaColorCompAll);
 
@@ -813,6 +817,8 @@ namespace LorviZa.Service
 
             _autoAdjustNative.ReleaseRmiaColorCompParam(_autoAdjustHandle, _pIRmiaColorCompParam);
             _autoAdjustNative.ReleaseRmiaColorCompAll(_autoAdjustHandle, _pIRmiaColorCompAll);
+            _pIRmiaColorCompCalc = IntPtr.Zero;
+            _pIRmiaColorCompPJInfo = IntPtr.Zero;
         }
 
         public List<IIAColorMatchingResult> ExecuteWhiteBalanceDevice(RmiaCASettingInfo setting, IIAAutoScreenProject autoScreenProject, OnUpdateCaptureCallback callback)
@@ -840,13 +846,13 @@ namespace LorviZa.Service
 
             _autoAdjustNative.RmiaColorAdjusterAll_Start(_autoAdjustHandle, pIRmiaWhiteBalanceAll, pIRmiaColorAdjusterParam, callback);
 
-            // StopFlg is not consulted here, so this wait ends only when status reaches 2.
+            // StopFlg is not consulted here; any status other than 0 or 1 ends this wait.
             while (true)
             {
                 int status = 0;
                 int result = 0;
                 status = _autoAdjustNative.RmiaColorAdjusterAll_GetStatus(_autoAdjustHandle, pIRmiaWhiteBalanceAll, ref result);
-                if (status == 2)
+                if (status != 0 && status != 1)
                 {
                     break;
                 }
