@@ -224,6 +224,7 @@ namespace LorviZa.Service {
                 {
                     //RmiaDetectGrid_GetResult
                     pRmiaGridAdjustInfo = _autoAdjustNative.RmiaDetectGrid_GetResult(_autoAdjustHandle, pRmiaDetectGrid, iPj);
+                    detectGridPoint = new IIADetectGridPoint();
                     detectGridPoint.IRmiaGridPoint = pRmiaGridAdjustInfo;
                     detectGridPointList.Add(detectGridPoint);
                 }

@@ -90,6 +90,26 @@ namespace LorviZa.Tests.Sim3D
             store.Clear();
         }
 
+        /// <summary>
+        /// The grid detection that the camera-driven adjustment runs (DetectGridService.DetectGrid)
+        /// gives each projector of the layout its own detected grid.
+        /// </summary>
+        [Fact]
+        public void GridDetectionGivesEachProjectorItsOwnGrid()
+        {
+            var project = new IIAAutoScreenProject { WorkPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) };
+            project.ProjectorLayout.VerNum = project.ProjectorLayout.StackNum = 1;
+            project.ProjectorLayout.HorNum = 2;
+            project.CameraLayout.HorNum = project.CameraLayout.VerNum = project.CameraLayout.CameraLayoutShape = 1;
+            int error = 0;
+
+            var points = new DetectGridService().DetectGrid(project, project.WorkPath, ref error);
+
+            Assert.Equal(2, points.Count);
+            Assert.NotEqual(points[0].IRmiaGridPoint, points[1].IRmiaGridPoint);
+            Directory.Delete(project.WorkPath, true);
+        }
+
         private static (ProjectorObject, ProjectorController) CreateVirtualProjector()
         {
             var projector = (ProjectorObject)IIAObjectFactory.Default.CreateObject(new ProjectorObject());
