@@ -223,6 +223,9 @@ namespace LorviZa.Service
                 case GridDetectTestPatternIdx.GDTP_GREEN_INV:
                     valueSet.valueName = nameof(GridDetectTestPatternIdx.GDTP_GREEN_INV);
                     break;
+                case GridDetectTestPatternIdx.GDTP_BLUE_INV:
+                    valueSet.valueName = nameof(GridDetectTestPatternIdx.GDTP_BLUE_INV);
+                    break;
                 case GridDetectTestPatternIdx.GDTP_COLOR:
                     valueSet.valueName = "Color";
                     break;
