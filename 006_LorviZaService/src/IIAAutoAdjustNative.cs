@@ -129,7 +129,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaDetectGridParam_SetDetectGridParam(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaDetectGridParam* phRmiaDetectGridParam, RmiaDetectGridSettingInfo* pSettingInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaDetectGridParam_SetDetectGridParam(IntPtr phAutoAdjustLib, IntPtr phRmiaDetectGridParam, RmiaDetectGridSettingInfo pSettingInfo);
+        private static extern void iiaaadjRmiaDetectGridParam_SetDetectGridParam(IntPtr phAutoAdjustLib, IntPtr phRmiaDetectGridParam, ref RmiaDetectGridSettingInfo pSettingInfo);
+
+        private static void iiaaadjRmiaDetectGridParam_SetDetectGridParam(IntPtr phAutoAdjustLib, IntPtr phRmiaDetectGridParam, RmiaDetectGridSettingInfo pSettingInfo)
+        {
+            iiaaadjRmiaDetectGridParam_SetDetectGridParam(phAutoAdjustLib, phRmiaDetectGridParam, ref pSettingInfo);
+        }
 
         // void iiaaadjReleaseRmiaDetectGridParam(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaDetectGridParam** phRmiaDetectGridParam);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -201,7 +206,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaCursor_SetCursorData(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCursor* phRmiaCursor, long iVerNum, long iHorNum, long ID, RmiaPosition2D* pCursorPosition);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaCursor_SetCursorData(IntPtr phAutoAdjustLib, IntPtr phRmiaCursor, int iVerNum, int iHorNum, int ID, RmiaPosition2D pCursorPosition);
+        private static extern void iiaaadjRmiaCursor_SetCursorData(IntPtr phAutoAdjustLib, IntPtr phRmiaCursor, int iVerNum, int iHorNum, int ID, ref RmiaPosition2D pCursorPosition);
+
+        private static void iiaaadjRmiaCursor_SetCursorData(IntPtr phAutoAdjustLib, IntPtr phRmiaCursor, int iVerNum, int iHorNum, int ID, RmiaPosition2D pCursorPosition)
+        {
+            iiaaadjRmiaCursor_SetCursorData(phAutoAdjustLib, phRmiaCursor, iVerNum, iHorNum, ID, ref pCursorPosition);
+        }
 
         // void iiaaadjRmiaCursor_GetCursorLayout(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCursor* phRmiaCursor, long* lVerNum, long* lHorNum);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -443,7 +453,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaColorCompPJInfo* phRmiaColorCompPJInfo, RmiaCCompProjectorIndex* pjIdx, RmiaCCompMeasuredInfo* measuredInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(IntPtr phAutoAdjustLib, IntPtr phRmiaColorCompPJInfo, RmiaCCompProjectorIndex pjIdx, RmiaCCompMeasuredInfo measuredInfo);
+        private static extern void iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(IntPtr phAutoAdjustLib, IntPtr phRmiaColorCompPJInfo, RmiaCCompProjectorIndex pjIdx, ref RmiaCCompMeasuredInfo measuredInfo);
+
+        private static void iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(IntPtr phAutoAdjustLib, IntPtr phRmiaColorCompPJInfo, RmiaCCompProjectorIndex pjIdx, RmiaCCompMeasuredInfo measuredInfo)
+        {
+            iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(phAutoAdjustLib, phRmiaColorCompPJInfo, pjIdx, ref measuredInfo);
+        }
 
         // void iiaaadjRmiaColorCompPJInfo_GetCCompMeasured(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaColorCompPJInfo* phRmiaColorCompPJInfo, RmiaCCompProjectorIndex* pjIdx, RmiaCCompMeasuredInfo* measuredInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -460,7 +475,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaColorCompCalc_SetCCompRate(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaColorCompCalc* phRmiaColorCompCalc, RmiaCCompRateInfo* rateInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaColorCompCalc_SetCCompRate(IntPtr phAutoAdjustLib, IntPtr phRmiaColorCompCalc, RmiaCCompRateInfo rateInfo);
+        private static extern void iiaaadjRmiaColorCompCalc_SetCCompRate(IntPtr phAutoAdjustLib, IntPtr phRmiaColorCompCalc, ref RmiaCCompRateInfo rateInfo);
+
+        private static void iiaaadjRmiaColorCompCalc_SetCCompRate(IntPtr phAutoAdjustLib, IntPtr phRmiaColorCompCalc, RmiaCCompRateInfo rateInfo)
+        {
+            iiaaadjRmiaColorCompCalc_SetCCompRate(phAutoAdjustLib, phRmiaColorCompCalc, ref rateInfo);
+        }
 
         // void iiaaadjReleaseRmiaColorCompCalc(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaColorCompCalc** phRmiaColorCompCalc);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -846,7 +866,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaDMInitInfo_Initialize(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaDMInitInfo* phRmiaDMInitInfo, long CamID, LPCSTR pszName);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaDMInitInfo_Initialize(IntPtr phAutoAdjustLib, IntPtr phRmiaDMInitInfo, long CamID, string pszName);
+        private static extern void iiaaadjRmiaDMInitInfo_Initialize(IntPtr phAutoAdjustLib, IntPtr phRmiaDMInitInfo, int CamID, string pszName);
+
+        private static void iiaaadjRmiaDMInitInfo_Initialize(IntPtr phAutoAdjustLib, IntPtr phRmiaDMInitInfo, long CamID, string pszName)
+        {
+            iiaaadjRmiaDMInitInfo_Initialize(phAutoAdjustLib, phRmiaDMInitInfo, (int)CamID, pszName);
+        }
 
         // void iiaaadjRmiaDMInitInfo_GetNameInfo(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaDMInitInfo* phRmiaDMInitInfo, long* CamID, LPSTR pszName);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1293,7 +1318,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaMarkerInfo_AddMarker(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaMarkerInfo* phRmiaMarkerInfo, RmiaPosition2D* pMarker);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaMarkerInfo_AddMarker(IntPtr phAutoAdjustLib, IntPtr phRmiaMarkerInfo, RmiaPosition2D pMarker);
+        private static extern void iiaaadjRmiaMarkerInfo_AddMarker(IntPtr phAutoAdjustLib, IntPtr phRmiaMarkerInfo, ref RmiaPosition2D pMarker);
+
+        private static void iiaaadjRmiaMarkerInfo_AddMarker(IntPtr phAutoAdjustLib, IntPtr phRmiaMarkerInfo, RmiaPosition2D pMarker)
+        {
+            iiaaadjRmiaMarkerInfo_AddMarker(phAutoAdjustLib, phRmiaMarkerInfo, ref pMarker);
+        }
 
         // void iiaaadjRmiaMarkerInfo_GetMarkerNum(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaMarkerInfo* phRmiaMarkerInfo, DWORD* pdwMarkerNum);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1337,7 +1367,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaLedMarkerInfo_AddMarker(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaLedMarkerInfo* phRmiaLedMarkerInfo, RmiaLedMark* pMarker);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaLedMarkerInfo_AddMarker(IntPtr phAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, RmiaLedMark pMarker);
+        private static extern void iiaaadjRmiaLedMarkerInfo_AddMarker(IntPtr phAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, ref RmiaLedMark pMarker);
+
+        private static void iiaaadjRmiaLedMarkerInfo_AddMarker(IntPtr phAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, RmiaLedMark pMarker)
+        {
+            iiaaadjRmiaLedMarkerInfo_AddMarker(phAutoAdjustLib, phRmiaLedMarkerInfo, ref pMarker);
+        }
 
         // void iiaaadjRmiaLedMarkerInfo_GetMarkerNum(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaLedMarkerInfo* phRmiaLedMarkerInfo, DWORD* pdwMarkerNum);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1353,7 +1388,7 @@ namespace LorviZa.Service
         
         // void iiaaadjRmiaLedMarkerInfo_Serialize(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaLedMarkerInfo* phRmiaLedMarkerInfo, LPSTR pbFileData, DWORD dwDataSize, DWORD* pdwWriteSize);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void  iiaaadjRmiaLedMarkerInfo_Serialize(IntPtr phAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, [MarshalAs(UnmanagedType.LPStr)] byte[] pbFileData, [MarshalAs(UnmanagedType.U4)] uint dwDataSize, [MarshalAs(UnmanagedType.U4)] ref uint pdwWriteSize);
+        private static extern void  iiaaadjRmiaLedMarkerInfo_Serialize(IntPtr phAutoAdjustLib, IntPtr phRmiaLedMarkerInfo, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] pbFileData, [MarshalAs(UnmanagedType.U4)] uint dwDataSize, [MarshalAs(UnmanagedType.U4)] ref uint pdwWriteSize);
 
         // void iiaaadjRmiaLedMarkerInfo_Finalize(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaLedMarkerInfo* phRmiaLedMarkerInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1378,7 +1413,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaGeoAutoCalibInfo* phRmiaGeoAutoCalibInfo, RmiaACBasicInfo* pBasicInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, RmiaACBasicInfo pBasicInfo);
+        private static extern void iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, ref RmiaACBasicInfo pBasicInfo);
+
+        private static void iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, RmiaACBasicInfo pBasicInfo)
+        {
+            iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo(phAutoAdjustLib, phRmiaGeoAutoCalibInfo, ref pBasicInfo);
+        }
 
         // void iiaaadjRmiaGeoAutoCalibInfo_GetACBasicInfo(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaGeoAutoCalibInfo* phRmiaGeoAutoCalibInfo, ref RmiaACBasicInfo pBasicInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1387,7 +1427,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaGeoAutoCalibInfo* phRmiaGeoAutoCalibInfo, long index, RmiaACCameraData* pCameraData);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int index, [In]RmiaACCameraData pCameraData);
+        private static extern void iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int index, ref RmiaACCameraData pCameraData);
+
+        private static void iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int index, [In]RmiaACCameraData pCameraData)
+        {
+            iiaaadjRmiaGeoAutoCalibInfo_SetACCameraData(phAutoAdjustLib, phRmiaGeoAutoCalibInfo, index, ref pCameraData);
+        }
 
         // void iiaaadjRmiaGeoAutoCalibInfo_GetACCameraData(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaGeoAutoCalibInfo* phRmiaGeoAutoCalibInfo, long camIdx, ref RmiaACCameraData pCameraData);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1395,7 +1440,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaGeoAutoCalibInfo* phRmiaGeoAutoCalibInfo, long index, RmiaACProjectorData* pBasicInfo);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int index, RmiaACProjectorData pBasicInfo);
+        private static extern void iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int index, ref RmiaACProjectorData pBasicInfo);
+
+        private static void iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(IntPtr phAutoAdjustLib, IntPtr phRmiaGeoAutoCalibInfo, int index, RmiaACProjectorData pBasicInfo)
+        {
+            iiaaadjRmiaGeoAutoCalibInfo_SetACProjectorData(phAutoAdjustLib, phRmiaGeoAutoCalibInfo, index, ref pBasicInfo);
+        }
         
       
 
@@ -1444,7 +1494,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaCalibPointTable_SetLutItem(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCalibPointTable* phRmiaCalibPointTable, long index, RmiaCalibLUT2D* pLutItem);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaCalibPointTable_SetLutItem(IntPtr phAutoAdjustLib, IntPtr phRmiaCalibPointTable, int index, [In]RmiaCalibLUT2D pLutItem);
+        private static extern void iiaaadjRmiaCalibPointTable_SetLutItem(IntPtr phAutoAdjustLib, IntPtr phRmiaCalibPointTable, int index, ref RmiaCalibLUT2D pLutItem);
+
+        private static void iiaaadjRmiaCalibPointTable_SetLutItem(IntPtr phAutoAdjustLib, IntPtr phRmiaCalibPointTable, int index, [In]RmiaCalibLUT2D pLutItem)
+        {
+            iiaaadjRmiaCalibPointTable_SetLutItem(phAutoAdjustLib, phRmiaCalibPointTable, index, ref pLutItem);
+        }
 
         // void iiaaadjRmiaCalibPointTable_GetLutItem(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCalibPointTable* phRmiaCalibPointTable, long idx, ref RmiaCalibLUT2D pCameraData);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -1532,7 +1587,12 @@ namespace LorviZa.Service
 
         // void iiaaadjRmiaAutoZoomShiftParam_SetParam(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaAutoZoomShiftParam* phRmiaAutoZoomShiftParam, RmiaAutoZoomShiftParam* param);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaAutoZoomShiftParam_SetParam(IntPtr phAutoAdjustLib, IntPtr phRmiaAutoZoomShiftParam, [In] RmiaAutoZoomShiftParam param);
+        private static extern void iiaaadjRmiaAutoZoomShiftParam_SetParam(IntPtr phAutoAdjustLib, IntPtr phRmiaAutoZoomShiftParam, ref RmiaAutoZoomShiftParam param);
+
+        private static void iiaaadjRmiaAutoZoomShiftParam_SetParam(IntPtr phAutoAdjustLib, IntPtr phRmiaAutoZoomShiftParam, [In] RmiaAutoZoomShiftParam param)
+        {
+            iiaaadjRmiaAutoZoomShiftParam_SetParam(phAutoAdjustLib, phRmiaAutoZoomShiftParam, ref param);
+        }
 
         // void iiaaadjRmiaAutoZoomShiftParam_SetRmiaCameraLayout(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaAutoZoomShiftParam* phRmiaAutoZoomShiftParam, IIIRmiaCameraLayout* pICameraLayout);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]

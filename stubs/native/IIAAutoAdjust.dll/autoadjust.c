@@ -232,6 +232,7 @@ STUB_API void iiaaadjFinishLibrary(void *lib) { stub_free(lib); }
 #define KEEP(fn) STUB_API void fn(void *lib, void *h) { }
 #define SET_OBJECT(fn, key) STUB_API void fn(void *lib, void *h, void *object) { setp(h, key, object); }
 #define SET_STRUCT(fn, type, key) STUB_API void fn(void *lib, void *h, type value) { stub_set(h, key, &value, sizeof value); }
+#define SET_BY_POINTER(fn, type, key) STUB_API void fn(void *lib, void *h, const type *value) { stub_set(h, key, value, sizeof *value); }
 #define IGNORE_SETTING(fn) STUB_API void fn(void *lib, void *h, const void *setting) { }
 /* A run's status, result count and results. */
 #define STATUS(fn) STUB_API int32_t fn(void *lib, void *h) { return run_status(h); }
@@ -286,11 +287,11 @@ STUB_API void iiaaadjRmiaCursor_SetCursorLayout(void *lib, void *h, int32_t ver,
     int32_t n[3] = { ver, hor, 1 };
     stub_set(h, "Layout", n, sizeof n);
 }
-STUB_API void iiaaadjRmiaCursor_SetCursorData(void *lib, void *h, int32_t ver, int32_t hor, int32_t id, RmiaPosition2D position)
+STUB_API void iiaaadjRmiaCursor_SetCursorData(void *lib, void *h, int32_t ver, int32_t hor, int32_t id, const RmiaPosition2D *position)
 {
     char key[64];
     snprintf(key, sizeof key, "Cursor/%d/%d/%d", ver, hor, id);
-    stub_set(h, key, &position, sizeof position);
+    stub_set(h, key, position, sizeof *position);
 }
 
 /* Grid detection */
@@ -299,7 +300,7 @@ RELEASE(RmiaDetectGridParam)
 KEEP(iiaaadjRmiaDetectGridParam_Initialize)
 SET_OBJECT(iiaaadjRmiaDetectGridParam_SetProjectorLayout, "ProjectorLayout")
 SET_OBJECT(iiaaadjRmiaDetectGridParam_SetCameraLayout, "CameraLayout")
-SET_STRUCT(iiaaadjRmiaDetectGridParam_SetDetectGridParam, RmiaDetectGridSettingInfo, "Setting")
+SET_BY_POINTER(iiaaadjRmiaDetectGridParam_SetDetectGridParam, RmiaDetectGridSettingInfo, "Setting")
 
 CREATE(RmiaDetectGrid)
 CREATE(RmiaDetectGrid3ch)
@@ -423,11 +424,11 @@ STUB_API void iiaaadjRmiaColorCompPJInfo_SetCamFBInfo(void *lib, void *h, RmiaCC
     pj_key(key, sizeof key, "CamFBInfo", pj);
     stub_set(h, key, &info, sizeof info);
 }
-STUB_API void iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(void *lib, void *h, RmiaCCompProjectorIndex pj, RmiaCCompMeasuredInfo info)
+STUB_API void iiaaadjRmiaColorCompPJInfo_SetCCompMeasured(void *lib, void *h, RmiaCCompProjectorIndex pj, const RmiaCCompMeasuredInfo *info)
 {
     char key[64];
     pj_key(key, sizeof key, "Measured", pj);
-    stub_set(h, key, &info, sizeof info);
+    stub_set(h, key, info, sizeof *info);
 }
 STUB_API void iiaaadjRmiaColorCompPJInfo_GetCCompMeasured(void *lib, void *h, RmiaCCompProjectorIndex pj, RmiaCCompMeasuredInfo *info)
 {
@@ -438,7 +439,7 @@ STUB_API void iiaaadjRmiaColorCompPJInfo_GetCCompMeasured(void *lib, void *h, Rm
 
 CREATE(RmiaColorCompCalc)
 RELEASE(RmiaColorCompCalc)
-SET_STRUCT(iiaaadjRmiaColorCompCalc_SetCCompRate, RmiaCCompRateInfo, "CCompRate")
+SET_BY_POINTER(iiaaadjRmiaColorCompCalc_SetCCompRate, RmiaCCompRateInfo, "CCompRate")
 
 RELEASE(RmiaColorCompResult)
 STUB_API void iiaaadjRmiaColorCompResult_GetCCompResult(void *lib, void *h, RmiaCCompProjectorIndex pj, RmiaCComp_PJcomp7col *color)
@@ -620,7 +621,7 @@ static void *detector_image(void *h)
 
 CREATE(RmiaDMInitInfo)
 RELEASE(RmiaDMInitInfo)
-STUB_API void iiaaadjRmiaDMInitInfo_Initialize(void *lib, void *h, int64_t camId, const char *name)
+STUB_API void iiaaadjRmiaDMInitInfo_Initialize(void *lib, void *h, int32_t camId, const char *name)
 {
     stub_seti(h, "CamID", camId);
     stub_sets(h, "Name", name);
@@ -779,12 +780,12 @@ KEEP(iiaaadjRmiaCalibPointTable_Finalize)
 
 /* Marker lists, serialised as "x,y" rows. */
 CREATE(RmiaMarkerInfo)
-STUB_API void iiaaadjRmiaMarkerInfo_AddMarker(void *lib, void *h, RmiaPosition2D marker)
+STUB_API void iiaaadjRmiaMarkerInfo_AddMarker(void *lib, void *h, const RmiaPosition2D *marker)
 {
     int32_t n = geti32(h, "MarkerNum");
     char key[64];
     snprintf(key, sizeof key, "Marker/%d", n);
-    stub_set(h, key, &marker, sizeof marker);
+    stub_set(h, key, marker, sizeof *marker);
     seti32(h, "MarkerNum", n + 1);
 }
 STUB_API void iiaaadjRmiaMarkerInfo_Serialize(void *lib, void *h, uint8_t *buffer, uint32_t size, uint32_t *written)
@@ -804,10 +805,10 @@ KEEP(iiaaadjRmiaMarkerInfo_Finalize)
 /* Auto calibration info: what is set is what is read back, serialised as JSON. */
 CREATE(RmiaGeoAutoCalibInfo)
 STUB_API void iiaaadjRmiaGeoAutoCalibInfo_Initialize(void *lib, void *h, const char *name) { stub_sets(h, "Name", name); }
-SET_STRUCT(iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo, RmiaACBasicInfo, "ACBasicInfo")
+SET_BY_POINTER(iiaaadjRmiaGeoAutoCalibInfo_SetACBasicInfo, RmiaACBasicInfo, "ACBasicInfo")
 STUB_API void iiaaadjRmiaGeoAutoCalibInfo_GetACBasicInfo(void *lib, void *h, RmiaACBasicInfo *info) { stub_get(h, "ACBasicInfo", info, sizeof *info); }
 #define INDEXED_DATA(What, type)                                                                                       \
-    STUB_API void iiaaadjRmiaGeoAutoCalibInfo_Set##What(void *lib, void *h, int32_t i, type data) { indexed(h, #What, i, &data, sizeof data, 1); } \
+    STUB_API void iiaaadjRmiaGeoAutoCalibInfo_Set##What(void *lib, void *h, int32_t i, const type *data) { indexed(h, #What, i, (void *)data, sizeof *data, 1); } \
     STUB_API void iiaaadjRmiaGeoAutoCalibInfo_Get##What(void *lib, void *h, int32_t i, type *data) { indexed(h, #What, i, data, sizeof *data, 0); }
 static void indexed(void *h, const char *what, int32_t i, void *data, size_t size, int set)
 {
