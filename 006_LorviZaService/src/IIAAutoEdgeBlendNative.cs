@@ -108,12 +108,12 @@ namespace LorviZa.Service
 
         public void RunAutoEdgeBlend(IntPtr phAutoEdgeBlendLib, IntPtr[] phGeoObjDataList, string[] pszWorkPathList, uint dwListSize, double gamma, bool bMultiThread, bool bWeightBlend)
         {
-            iiaRunAutoEdgeBlend(phAutoEdgeBlendLib, phGeoObjDataList, pszWorkPathList, dwListSize, gamma, DefaultMultiThread, DefaultWeightBlend);
+            iiaRunAutoEdgeBlend(phAutoEdgeBlendLib, phGeoObjDataList, pszWorkPathList, dwListSize, gamma, bMultiThread, bWeightBlend);
         }
 
         public void RunAutoEdgeBlendOne(IntPtr phAutoEdgeBlendLib, IntPtr[] phGeoObjDataList, uint dwListSize, double gamma, bool bMultiThread, bool bWeightBlend, string pszWorkDir, int outputId)
         {
-            iiaRunAutoEdgeBlendOne(phAutoEdgeBlendLib, phGeoObjDataList, dwListSize, gamma, DefaultMultiThread, DefaultWeightBlend, pszWorkDir, outputId);
+            iiaRunAutoEdgeBlendOne(phAutoEdgeBlendLib, phGeoObjDataList, dwListSize, gamma, bMultiThread, bWeightBlend, pszWorkDir, outputId);
         }
 
         public void UpdateEdgeBlendMask(IntPtr phAutoEdgeBlendLib, double gamma, string pszWorkDir)
@@ -123,7 +123,7 @@ namespace LorviZa.Service
 
         public void RunAutoEdgeBlendGammaList(IntPtr phAutoEdgeBlendLib, IntPtr[] phGeoObjDataList, string[] pszWorkPathList, uint dwListSize, double[] gammaList, bool bMultiThread, bool bWeightBlend)
         {
-            iiaRunAutoEdgeBlendGammaList(phAutoEdgeBlendLib, phGeoObjDataList, pszWorkPathList, dwListSize, gammaList, DefaultMultiThread, DefaultWeightBlend);
+            iiaRunAutoEdgeBlendGammaList(phAutoEdgeBlendLib, phGeoObjDataList, pszWorkPathList, dwListSize, gammaList, bMultiThread, bWeightBlend);
         }
 
         public void ClearGeoObjData(IntPtr phAutoEdgeBlendLib, IntPtr phGeoObjData)
