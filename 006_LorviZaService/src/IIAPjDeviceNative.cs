@@ -1733,15 +1733,15 @@ namespace LorviZa.Service
                                                   uint iDataSize,
                                                   ref uint iWriteSize)
         {
-            // Same pattern as the grid-point serializer: unmanaged buffer of iDataSize bytes,
-            // copied to a string up to the first null, then freed.
+            // Unmanaged buffer of iDataSize bytes; the written bytes (at most iDataSize) are
+            // copied to a string, then the buffer is freed.
             IntPtr buf = Marshal.AllocHGlobal((int)iDataSize);
             iiapjdRmiaGeoAdjustInfo_Serialize(iPjDeviceLib,
                                                   iIRmiaGeoAdjustInfo,
                                                   buf,
                                                   iDataSize,
                                                   ref iWriteSize);
-            sDtata = Marshal.PtrToStringAnsi(buf);
+            sDtata = Marshal.PtrToStringAnsi(buf, (int)Math.Min(iWriteSize, iDataSize));
             Marshal.FreeHGlobal(buf);
         }
 
