@@ -116,9 +116,11 @@ namespace LorviZa.Service
         {
             int index = ((HorNum * iverIdx) + ihorIdx) * StackNum + istackIdx;
             // Removal happens at the computed index, not where the object was found, so the two
-            // only match if the same object already sits in that slot. Passing null removes
+            // only match if the same object already sits in that slot. A non-null output also
+            // replaces whatever output already sits in that slot. Passing null removes
             // nothing unless the list holds a null.
-            if (iIAFmpVirtualOutputs.Contains(fmpVirtualOutput))
+            if (iIAFmpVirtualOutputs.Contains(fmpVirtualOutput)
+                || (fmpVirtualOutput != null && index < iIAFmpVirtualOutputs.Count))
             {
                 iIAFmpVirtualOutputs.RemoveAt(index);
             }
