@@ -13,25 +13,38 @@ namespace IIAService.Service
         // FMPライブラリ、デバイス制御操作ハンドル
         private IIAFmpDeviceNative _fmpDeviceNative=null;
         /// <summary>
-        /// Static and public: a second constructor call or Dispose on any instance changes the
+        /// Static and public: a second constructor call or Dispose of the last instance changes the
         /// handle all instances use.
         /// </summary>
         public static IntPtr _fmpDeviceHandle;
+        private static int _instanceCount;
+        private static readonly object _handleLock = new object();
 
         public CMSDeviceService()
         {
             _fmpDeviceNative = new IIAFmpDeviceNative();
-            _fmpDeviceHandle = _fmpDeviceNative.InitLibrary();
-            // Publishes the same handle to FmpDeviceControlService, which keeps its own copy and
-            // is not cleared by Dispose.
-            FmpDeviceControlService.CMSDeviceServicefmpDeviceHandle = _fmpDeviceHandle;
+            lock (_handleLock)
+            {
+                _fmpDeviceHandle = _fmpDeviceNative.InitLibrary();
+                // Publishes the same handle to FmpDeviceControlService, which keeps its own copy
+                // and is not cleared by Dispose.
+                FmpDeviceControlService.CMSDeviceServicefmpDeviceHandle = _fmpDeviceHandle;
+                _instanceCount++;
+            }
         }
         public void Dispose()
         {
-            // After this, both the shared static handle and the copy in FmpDeviceControlService
-            // are stale until another instance is constructed.
-            _fmpDeviceNative.FinishLibrary(_fmpDeviceHandle);
-            _fmpDeviceHandle = IntPtr.Zero;
+            // After the last instance is disposed, both the shared static handle and the copy in
+            // FmpDeviceControlService are stale until another instance is constructed.
+            lock (_handleLock)
+            {
+                _instanceCount--;
+                if (_instanceCount == 0)
+                {
+                    _fmpDeviceNative.FinishLibrary(_fmpDeviceHandle);
+                    _fmpDeviceHandle = IntPtr.Zero;
+                }
+            }
             _fmpDeviceNative =null;
         }
 
