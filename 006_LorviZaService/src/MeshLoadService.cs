@@ -262,6 +262,14 @@ namespace LorviZa.Service
 					byte[] datainfo = new byte[128];
 					int datacount = 0;
 					_meshLoaderNative.GetMLTextureInfo(_meshLoaderLibHandle, texture, ref textureinfo, datainfo, ref datacount);	// Textureデータ取得
+					info_texture.filename = textureinfo.filename;
+					info_texture.format = textureinfo.format;
+					info_texture.heigth = textureinfo.height;
+					info_texture.width = textureinfo.width;
+					for(int dataLoop = 0; dataLoop < datacount; dataLoop++)
+					{
+						info_texture.data.Add(datainfo[dataLoop]);
+					}
 					mlinfo.texture.Add(info_texture);	// Texture追加
 				}
 			}
