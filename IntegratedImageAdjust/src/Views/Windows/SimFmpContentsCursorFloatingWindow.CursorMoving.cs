@@ -27,7 +27,7 @@ namespace LorviZa.Views.Windows
 {
     public partial class SimFmpContentsCursorFloatingWindow : Window
     {
-#if false // duplicate piece: the copy built is in SimFmpContentsCursorFloatingWindow.7.xaml.cs
+#if false // duplicate piece: the copy built is in SimFmpContentsCursorFloatingWindow.CalcCursor.cs
         enum CursorActionMode
         {
             CursorActionMode_NONE,
