@@ -23,7 +23,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;
-using WritableBitmap = System.Windows.Media.Imaging.WriteableBitmap;
 using PixelFormat = System.Windows.Media.PixelFormat;
 using PixelFormats = System.Windows.Media.PixelFormats;
 using Rectangle = System.Windows.Shapes.Rectangle;
@@ -78,8 +77,8 @@ namespace LorviZa.Views.Pages
         private Resolution _resolutionInfo;
         private Resolution _resolutionPanel;
         private int _defaultColor;
-        private WritableBitmap _defaultBitmap = null;
-        private WritableBitmap _blendBitmap = null;
+        private WriteableBitmap _defaultBitmap = null;
+        private WriteableBitmap _blendBitmap = null;
         private WriteableBitmap _sendBitmap = null;
         private double _cellWidth;
         private double _cellHeight;
@@ -675,7 +674,7 @@ namespace LorviZa.Views.Pages
             // Image control back to full size.
             int width = _resolutionPanel.Width / 4;
             int height = _resolutionPanel.Height / 4;
-            _defaultBitmap = new WritableBitmap(width, height, 96, 96, PixelFormats.Bgr24, null);
+            _defaultBitmap = new WriteableBitmap(width, height, 96, 96, PixelFormats.Bgr24, null);
             int stride = _defaultBitmap.BackBufferStride;
             byte[] buffer = new byte[stride * height];
             // Fills three bytes at a time over the whole buffer including stride padding; with
@@ -783,7 +782,7 @@ namespace LorviZa.Views.Pages
         {
             // The blend bitmap covers the whole container including the outer margins, so its
             // pixel coordinates match canvas coordinates one to one.
-            _blendBitmap = new WritableBitmap((int)m_Canvas.Width, (int)m_Canvas.Height, 96, 96, PixelFormats.Bgra32, null);
+            _blendBitmap = new WriteableBitmap((int)m_Canvas.Width, (int)m_Canvas.Height, 96, 96, PixelFormats.Bgra32, null);
             _ = _blendBitmap.BackBuffer;
             int blendBufferStride = _blendBitmap.BackBufferStride;
             _ = _blendBitmap.Format.BitsPerPixel / 8; // 4bytes
