@@ -6,7 +6,6 @@ using IIAWebApi.Interface;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.Extensions.Options;
 using String = System.String;
-using AuthorizationHeaderValue = System.Net.Http.Headers.AuthenticationHeaderValue;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
