@@ -387,7 +387,7 @@ namespace LorviZa.ViewModels
                         }
                         else
                         {
-                            List<ContentsDeviceLinkItem> dqwz = new List<ContentsDeviceLinkItem>();
+                            List<ContentsDeviceLinkItem> removedLinks = new List<ContentsDeviceLinkItem>();
                             List<string> pjLayoutIds = new List<string>();
                             List<int> iniIndex = new List<int>();
                             // The grid size before the change, in the order columns, rows, stacks.
@@ -433,21 +433,21 @@ namespace LorviZa.ViewModels
                                             foreach (var w in LinkedDeviceList.Where(lkr => lkr.PjLayoutID == strNum).ToList())
                                             {
                                                 LinkedToDeviceDel(w);
-                                                dqwz.Add(w);
+                                                removedLinks.Add(w);
                                             }
                                         }
                                     }
                                     // Entries are removed after the loops so that LinkedDeviceList
                                     // is not changed while the filtered copies are still being
                                     // iterated.
-                                    for (var a = 0; a < dqwz.Count; a++)
+                                    for (var a = 0; a < removedLinks.Count; a++)
                                     {
-                                        LinkedDeviceList.Remove(dqwz[a]);
+                                        LinkedDeviceList.Remove(removedLinks[a]);
                                     }
                                     contents.PjLayoutInfo.PjLayoutNumH = HorUnits;
                                     contents.PjLayoutInfo.PjLayoutNumV = VerUnits;
                                     contents.PjLayoutInfo.PjLayoutNumS = Stacks;
-                                    pjLayoutBeginId = createPjLayout(dqwz);
+                                    pjLayoutBeginId = createPjLayout(removedLinks);
                                 }
                                 else
                                 {
@@ -491,7 +491,7 @@ namespace LorviZa.ViewModels
                                 pjLayoutBeginId = createPjLayout(null);
                             }
                             transferPjLayoutToDRAtAligned(contents.PjLayoutInfo.PjLayoutList);
-                            sendDrawDeviceCommand_Rect(pjLayoutBeginId, dqwz);
+                            sendDrawDeviceCommand_Rect(pjLayoutBeginId, removedLinks);
                             // createPjLayout returns 0 when no new layout started, and in that
                             // case the canvas keeps its size.
                             if (pjLayoutBeginId != 0)

@@ -2055,10 +2055,10 @@ namespace IIAWebApi.Service
                 List<FmpDeviceInfo> fmpDeviceInfos = new List<FmpDeviceInfo> { };
                 foreach (string add in adds)
                 {
-                    List<FmpDeviceInfo> sadadas = projectorScanController.SearchFmpDevice(data.userName, data.password, port, add);
-                    if (sadadas.Any())
+                    List<FmpDeviceInfo> foundOnAddress = projectorScanController.SearchFmpDevice(data.userName, data.password, port, add);
+                    if (foundOnAddress.Any())
                     {
-                        fmpDeviceInfos.AddRange(sadadas);
+                        fmpDeviceInfos.AddRange(foundOnAddress);
                         break;
                     }
                 }
