@@ -60,7 +60,7 @@ namespace LorviZa.ViewModels
         [ObservableProperty]
         private string _statusMsg = "Camera settings are not complete";
 
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.6.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.HintIcon.cs
         [ObservableProperty]
         private SymbolRegular _hintMsgIcon = SymbolRegular.Warning24;
 #endif

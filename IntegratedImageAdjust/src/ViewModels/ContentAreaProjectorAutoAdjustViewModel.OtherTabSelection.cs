@@ -16,7 +16,7 @@ namespace LorviZa.ViewModels
 {
     public partial class ContentAreaProjectorAutoAdjustViewModel : BasePageViewModel, INavigationAware
     {
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustviewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.Commands.cs
         /// <summary>
         /// Handles a tab change on the auto-adjust page; the argument is matched against
         /// AutoAdjustTab values, and anything else only resets the color mode and switch state.

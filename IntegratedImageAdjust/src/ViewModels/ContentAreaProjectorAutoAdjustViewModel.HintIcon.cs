@@ -122,7 +122,7 @@ namespace LorviZa.ViewModels
         #endregion
 
         #region Command
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustviewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustViewModel.Commands.cs
         /// <summary>
         /// The toolkit generates LoadedCommand from this method; it reacts only to a TextBox named
         /// "txtEditSettingName" and ignores every other sender.
