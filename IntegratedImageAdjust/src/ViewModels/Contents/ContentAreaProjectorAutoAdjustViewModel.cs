@@ -94,7 +94,7 @@ namespace LorviZa.ViewModels.Contents
         private ObservableCollection<AutoAdjustPageContentModel> _cameraInfoOutPutResults = new ObservableCollection<AutoAdjustPageContentModel>();
         [ObservableProperty]
         private bool _showDetectResult = false;
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.7.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.ListSources.cs
         [ObservableProperty]
         private ObservableCollection<ComDeviceItem> _comDeviceList = new ObservableCollection<ComDeviceItem>();
         [ObservableProperty]
@@ -106,7 +106,7 @@ namespace LorviZa.ViewModels.Contents
         private int _cameraListSelectIndex = 0;
         private List<string> PJList = new List<string>();
         private ProjectorContentsAdjustPanel ProjectorrootPanel = new ProjectorContentsAdjustPanel();
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.7.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.ListSources.cs
         [ObservableProperty]
         private ObservableCollection<AutoAdjustDetectionItem> _autoAdjustDetectionList = new ObservableCollection<AutoAdjustDetectionItem>();
 #endif
@@ -133,7 +133,7 @@ namespace LorviZa.ViewModels.Contents
         private AutoGeoEdgeblendingController _autoGeoBlendController = new AutoGeoEdgeblendingController();
         [ObservableProperty]
         private bool _isNumProjectionChecked;
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.7.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.ListSources.cs
         [ObservableProperty]
         private ObservableCollection<string> _stacksList = new ObservableCollection<string>();
         [ObservableProperty]

@@ -118,7 +118,7 @@ namespace LorviZa.ViewModels.Contents {
         [NotNull]
         private string selectStacks;
 
-#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustViewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentAreaProjectorAutoAdjustViewModel.cs, ContentAreaProjectorAutoAdjustViewModel.Commands.cs
         /// <summary>
         /// Monochrome开关量
         /// </summary>
