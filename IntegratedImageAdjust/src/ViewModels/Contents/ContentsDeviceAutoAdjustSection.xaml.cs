@@ -336,7 +336,7 @@ namespace LorviZa.ViewModels.Contents
             FMPRootPanel.m_ViewModel.UpdateOrientation(parameters);
         }
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.6.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.DetectGridMode.cs
         /// <summary>
         /// Returns 0 for colour, 1 for monochrome and 2 for gray code. Colour wins if more than one
         /// flag is set, and 0 is also returned when none is set.

@@ -31,7 +31,7 @@ namespace LorviZa.ViewModels.Contents
     {
         #region Propreties
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.4.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.Detection.cs
         [ObservableProperty]
         private int _layoutType;
 #endif
@@ -54,7 +54,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private ObservableCollection<PjLayout> _detectionList = new ObservableCollection<PjLayout>();
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.5.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.AdjustRules.cs
         /// <summary>
         /// 内容区域 答应报错时提示信息
         /// </summary>
@@ -68,7 +68,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private Brush _iconColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00b7f1"));
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.4.cs, ContentsDeviceAutoAdjustSectionViewModel.5.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.Detection.cs, ContentsDeviceAutoAdjustSectionViewModel.AdjustRules.cs
         /// <summary>
         /// 是否正常
         /// </summary>
@@ -104,7 +104,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private bool _isVerticalAlignmentMode;
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.5.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.AdjustRules.cs
         [ObservableProperty]
         private int _tabSelectIndex;
 #endif

@@ -534,7 +534,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
 
         checkStatus();
     }
-#if false // left out: re-detects through RequestCommon/CommandFactory requests that no part defines (the other copy in .6.cs needs PjFilterState/SetAllCameraDefaultCurrent, also defined nowhere); nothing binds FilterCheckedCommand
+#if false // left out: re-detects through RequestCommon/CommandFactory requests that no part defines (the other copy in ContentsDeviceAutoAdjustSectionViewModel.DetectGridMode.cs needs PjFilterState/SetAllCameraDefaultCurrent, also defined nowhere); nothing binds FilterCheckedCommand
     [RelayCommand]
     private void FilterChecked(object obj)
     {

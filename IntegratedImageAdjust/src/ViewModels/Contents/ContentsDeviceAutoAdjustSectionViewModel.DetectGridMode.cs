@@ -40,7 +40,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         [ObservableProperty]
         private string? _cameraIndex = string.Empty;
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs
         /// <summary>
         /// Switching tabs turns the projector's shutter off so its image is visible; an unknown ID
         /// or a controller of another type is ignored.
@@ -89,7 +89,7 @@ namespace LorviZa.ViewModels.Contents
             return DetectGridMode;
         }
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs
         /// <summary>
         /// Runs grid detection and the check-point pass for one camera area, only while the camera
         /// info panel is shown.
@@ -143,7 +143,7 @@ namespace LorviZa.ViewModels.Contents
         }
 
 #endif
-#if false // left out: FilterChecked needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere (the .2.cs copy is left out too); FilterOption is empty and its copy in ContentsDeviceAutoAdjustSection.xaml.cs is left out; nothing binds their commands
+#if false // left out: FilterChecked needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere (the copy in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs is left out too); FilterOption is empty and its copy in ContentsDeviceAutoAdjustSection.xaml.cs is left out; nothing binds their commands
         /// <summary>
         /// In the all-cameras mode (SettingCameraIndex 0) only the changed flag is worked out and
         /// applied to every camera. Otherwise the current projector's filter state is brought into

@@ -373,7 +373,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
         }
     }
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs
     /// <summary>
     /// カメラ一覧の読込処理
     /// </summary>
@@ -430,7 +430,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
     }
 #endif
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.2.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs
     /// <summary>
     /// 台形補正レンズシフト_自動調整ページに遷移する
     /// </summary>
