@@ -79,7 +79,7 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _verGridNum = 2;
         private int preVerGridNum = 2;
-#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.ObservableFields.cs
         [ObservableProperty]
         private bool _cursorSetting = true;
         [ObservableProperty]
@@ -87,13 +87,13 @@ namespace LorviZa.ViewModels.Contents
 #endif
         [ObservableProperty]
         private ObservableCollection<KeyValuePair<int, string>> _guideItems = new ObservableCollection<KeyValuePair<int, string>>();
-#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.ObservableFields.cs
         [ObservableProperty]
         private bool _isShowGuideEnable;
 #endif
         [ObservableProperty]
         private ObservableCollection<ExecuteResult> _dataGridItemSource = new ObservableCollection<ExecuteResult>();
-#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.ObservableFields.cs
         [ObservableProperty]
         private int _currentHistoryIndex;
 #endif
@@ -101,7 +101,7 @@ namespace LorviZa.ViewModels.Contents
         private int _selectedHistoryIndex = -1;
         [ObservableProperty]
         private int _showGuideType = 2;
-#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.ObservableFields.cs
         [ObservableProperty]
         private bool _restoreEnable;
         [ObservableProperty]
@@ -141,7 +141,7 @@ namespace LorviZa.ViewModels.Contents
         private int _horUnits = 1;
         [ObservableProperty]
         private int _verUnits = 1;
-#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.ObservableFields.cs
         [ObservableProperty]
         private bool _isWarpDataSaved = true;
         [ObservableProperty]
@@ -159,7 +159,7 @@ namespace LorviZa.ViewModels.Contents
         private bool _horInsertBtnEnable = true;
         [ObservableProperty]
         private bool _verInsertBtnEnable = true;
-#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.9.cs
+#if false // duplicate piece: the copy built is in ProjectorAutoAdjustGeoBlendingSectionViewModel.ObservableFields.cs
         [ObservableProperty]
         private bool _isSizeOptimization;
 #endif
