@@ -63,7 +63,7 @@ namespace LorviZa.ViewModels
             /// </summary>
             [ObservableProperty]
             private bool _isExpaned = false;
-#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.20.cs
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.TreeNodeMenu.cs
             /// <summary>
             /// DeviceType
             /// </summary>

@@ -76,7 +76,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private string _deviceIcon = "";
 
-#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.TreeNodeStatus.cs
             /// <summary>
             /// The badge flags start false, so a new node shows no power, connect, shutter, warning
             /// or info badge until one is set.
@@ -142,7 +142,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private StructureTypes _structureType;
 
-#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.TreeNodeStatus.cs
             /// <summary>
             /// アイテムが兄弟ツリーかどうか
             /// </summary>
@@ -210,7 +210,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private bool _deleteMenuItemEnable = true;
 
-#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.TreeNodeStatus.cs
             /// <summary>
             /// コンテンツメニューが開かれているかどうか
             /// </summary>
@@ -242,7 +242,7 @@ namespace LorviZa.ViewModels
             [ObservableProperty]
             private bool _unpairingMenuItemEnable = true;
 
-#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.19.cs
+#if false // duplicate piece: the copy built is in DeviceList3DSimulatorPageViewModel.TreeNodeStatus.cs
             /// <summary>
             /// ペアリングをサポートしているかどうか
             /// </summary>
