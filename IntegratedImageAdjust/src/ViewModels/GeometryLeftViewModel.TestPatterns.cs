@@ -444,7 +444,7 @@ namespace LorviZa.ViewModels
             }
         }
 
-#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.7.cs
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.TreeNode.cs
         [ObservableProperty]
         private bool _sortIsEnabled;
 

@@ -26,7 +26,7 @@ namespace LorviZa.ViewModels
 {
     public partial class GeometryLeftViewModel : BasePageViewModel
     {
-#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.2.cs
+#if false // duplicate piece: the copy built is in GeometryLeftViewModel.cs, GeometryLeftViewModel.Commands.cs
         /// <summary>
         /// 左侧树状控件是否启用
         /// </summary>
