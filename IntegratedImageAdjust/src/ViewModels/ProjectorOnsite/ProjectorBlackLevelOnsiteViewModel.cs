@@ -105,7 +105,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         [ObservableProperty]
         private int _modeSelectIndex;
 
-#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.6.cs
+#if false // duplicate piece: the copy built is in ProjectorBlackLevelOnsiteViewModel.RgbValues.cs
         [ObservableProperty]
         private int _nonOverlappedRValue;
 
