@@ -1,329 +1,319 @@
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Messaging;
-using LorviZa.Controls;
-using LorviZa.Model;
-using LorviZa.Utilities;
-using LorviZa.ViewModels.Projector;
-using LorviZa.Views.Windows;
-using SharpCompress.Archives;
-using System;
 using System.Collections.Generic;
-using System.Net.NetworkInformation;
-using System.Threading.Channels;
+using LorviZa.Model;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System;
+using LorviZa.Controls;
+using Wpf.Ui.Controls;
+using System.Runtime.InteropServices;
+using Ellipse = System.Windows.Shapes.Ellipse;
+using Line = System.Windows.Shapes.Line;
+using LineSegment = System.Windows.Media.LineSegment;
+using PathFigure = System.Windows.Media.PathFigure;
+using Polygon = System.Windows.Shapes.Polygon;
+using Rectangle = System.Windows.Shapes.Rectangle;
+using Shapes = System.Windows.Shapes;
+using Path = System.Windows.Shapes.Path;
+using Image = System.Windows.Controls.Image;
+using PathGeometry = System.Windows.Media.PathGeometry;
+using LorviZa.ViewModels.Projector;
+using System.Linq;
 using System.Windows.Media;
-using System.Windows.Media.TextFormatting;
-using System.Windows.Shapes;
-using System.Xml.Linq;
+using LorviZa.Common;
+using LorviZa.Models;
+using LorviZa.Controller;
+
 
 namespace LorviZa.Views.Pages.Projector
 {
     /// <summary>
-    /// ProjectorMaskingAdjustPanel.xaml 的互動邏輯
+    /// ProjectorMaskingAdjustPanel.xaml の相互作用ロジック
     /// </summary>
-    public partial class ProjectorMaskingAdjustPanel
+    public partial class ProjectorMaskingAdjustPanel : UiPage
     {
+        private const int ZINDEX_THUMB = 999;
+        private const int ZINDEX_LINE = 998;
+        private const int ZINDEX_SELECTED_BORDER = 998;
+        private const int ZINDEX_PROJECTER_BORDER = 997;
+        private const int ZINDEX_LINE_POLYGON = 996;
+        private const int WM_MOUSEHWHEEL = 526;
+        private string _objectId = "";
+        public ProjectorMaskingAdjustPanelViewModel m_ViewModel = new ProjectorMaskingAdjustPanelViewModel();
+        [DllImport("user32.dll")]
+        private static extern IntPtr WindowFromPoint(System.Windows.Point pt);
+        private Dictionary<string, UIElement> m_uiDictionary = new Dictionary<string, UIElement>();
+        private AnchorPoint m_BlendPoint = new AnchorPoint() { Width = 10, Height = 10 };
+        private Rectangle m_BlendBorder = new Rectangle();
+        private AnchorPoint m_BezierPoint1 = new AnchorPoint() { IsBezierPoint = true, Width = 10, Height = 10 };
+        private AnchorPoint m_BezierPoint2 = new AnchorPoint() { IsBezierPoint = true, Width = 10, Height = 10 };
+        private Polygon m_LineLeftPolygon = new Polygon();
+        private Polygon m_LineRightPolygon = new Polygon();
+        private Polygon m_LineUpPolygon = new Polygon();
+        private Polygon m_LineDownPolygon = new Polygon();
+        private Polygon m_centerPolygon = new Polygon();
+        public Line m_LineLeft = new Line();
+        public Line m_LineRight = new Line();
+        public Line m_LineUp = new Line();
+        public Line m_LineDown = new Line();
+        private Resolution _resolutionInfo = null;
+        private MaskAdjustData _maskAdjustData;
+        private int m_polygonMaxCount = 20;
+        private int m_polygonMinCount = 3;
+        private Rectangle m_currentBorder = new Rectangle();
+        private CubicBezierPolygon m_currentBezierBorder = new CubicBezierPolygon();
+        private double m_borderThickness = 2;
+        private SolidColorBrush m_BorderColorBrush = new SolidColorBrush(Color.FromRgb(0x03, 0xA5, 0xD9));
+        private SolidColorBrush m_FillColorBrush = Brushes.Black;
+        private SolidColorBrush m_InvertColorBrush = Brushes.White;
+        private string m_markerGuid = string.Empty;
+        public List<AnchorPoint> m_anchorPoints = new List<AnchorPoint>();
+        private System.Windows.Interop.HwndSource _hwndSource;
+        public ZoomCanvas m_Canvas;
+        public bool isAllEnable;
+        public Image m_DefaultImage;
+        private bool m_IsInit;
+        private bool m_IskeyboradMove;
+        private System.Windows.Point m_CurrentPolygonPoint;
+        private double m_BlendMaxHeight;
+        private double m_BlendMaxWidth;
+        private FrameworkElement m_currentSeletedUIelement;
+        private Line m_BezierLine1;
+        private Line m_BezierLine2;
+        private System.Windows.Point m_centerPolygonPoint1;
+        private System.Windows.Point m_centerPolygonPoint2;
+        private System.Windows.Point m_centerPolygonPoint3;
+        private System.Windows.Point m_centerPolygonPoint4;
+        public CubicBezierPolygon m_currentpolygon;
+        private AnchorPoint m_currentAnchorPoint;
+        private Image m_currentImage;
+        private Ellipse m_currentellipse;
+        private bool m_elementMarkerEnable;
+        public bool m_isSendMarker;
+        private bool m_isStopMarker;
+
         /// <summary>
-        /// Builds the line mask: twelve draggable handles, a start, end and middle one on each
-        /// edge, plus the shaded regions outside the four edge lines. The order matters: the
-        /// polygons and lines read the handle positions, so the handles are created first.
+        /// Page where the user shapes a projector's mask on a canvas sized to the projector
+        /// resolution. Shared helper shapes are created once here and stay on the canvas for the
+        /// page's life, while mask shapes are added and removed per projector.
         /// </summary>
-        private void InitLineMask()
+        public ProjectorMaskingAdjustPanel()
         {
-            // Handles sit at Width - 1 and Height - 1, not Width and Height, so they stay inside
-            // the canvas. For a 1920x1080 canvas, LeftLine2 is at (0, 1079) and LeftLineMid at (0,
-            // 540).
-            AnchorPoint LeftLine1 = new AnchorPoint(0, 0, AnchorPointType.W, "LeftLine1", ZINDEX_THUMB, "");
-            AnchorPoint LeftLine2 = new AnchorPoint(0, this.m_Canvas.Height - 1, AnchorPointType.W, "LeftLine2", ZINDEX_THUMB, "");
-            AnchorPoint LeftLineMid = new AnchorPoint(0, this.m_Canvas.Height / 2, AnchorPointType.W, "LeftLineMid", ZINDEX_THUMB, "");
+            // DataContext is set before InitializeComponent so the bindings in the XAML resolve
+            // against this view model on their first evaluation.
+            DataContext = m_ViewModel;
+            InitializeComponent();
+            // _canvas exists only after InitializeComponent, so the canvas field and its handlers
+            // must be wired after that call.
+            m_Canvas = _canvas;
+            m_Canvas.MouseDown += PanAndZoomCanvas_MouseDown;
+            m_Canvas.MouseLeftButtonUp += PanAndZoomCanvas_LeftMouseUp;
+            m_Canvas.MouseMove += PanAndZoomCanvas_MouseMove;
+            m_Canvas.Background = m_InvertColorBrush;
+            AddPanAndZoomCanvasContentMenu(m_Canvas);
 
-            AnchorPoint UpLine1 = new AnchorPoint(0, 0, AnchorPointType.N, "UpLine1", ZINDEX_THUMB, "");
-            AnchorPoint UpLine2 = new AnchorPoint(this.m_Canvas.Width - 1, 0, AnchorPointType.N, "UpLine2", ZINDEX_THUMB, "");
-            AnchorPoint UpLineMid = new AnchorPoint(this.m_Canvas.Width / 2, 0, AnchorPointType.N, "UpLineMid", ZINDEX_THUMB, "");
+            m_BlendBorder.IsHitTestVisible = false;
+            m_BlendBorder.Tag = string.Empty;
+            m_BlendBorder.Fill = System.Windows.Media.Brushes.Transparent;
+            // Stroke widths are divided by the view model scale so a border keeps about the same
+            // on-screen thickness at any zoom. At scale 2 the 2-pixel border is drawn 1 unit
+            // thick.
+            m_BlendBorder.StrokeThickness = m_borderThickness / m_ViewModel.Scale;
+            m_BlendBorder.Stroke = m_BorderColorBrush;
 
-            AnchorPoint RightLine1 = new AnchorPoint(this.m_Canvas.Width - 1, 0, AnchorPointType.E, "RightLine1", ZINDEX_THUMB, "");
-            AnchorPoint RightLine2 = new AnchorPoint(this.m_Canvas.Width - 1, this.m_Canvas.Height - 1, AnchorPointType.E, "RightLine2", ZINDEX_THUMB, "");
-            AnchorPoint RightLineMid = new AnchorPoint(this.m_Canvas.Width - 1, this.m_Canvas.Height / 2, AnchorPointType.E, "RightLineMid", ZINDEX_THUMB, "");
+            m_currentBorder.Tag = string.Empty;
+            m_currentBorder.IsHitTestVisible = false;
+            m_currentBorder.MouseLeftButtonDown += BezierBorder_MouseLeftButtonDown;
+            
+            m_currentBezierBorder.Tag = string.Empty;
+            m_currentBezierBorder.Stroke = m_BorderColorBrush;
+            m_currentBezierBorder.StrokeThickness = m_borderThickness;
+            m_currentBezierBorder.MouseLeftButtonDown += BezierBorder_MouseLeftButtonDown;
+            m_currentBezierBorder.MouseRightButtonDown += BezierBorder_MouseRightButtonDown;
+            m_currentBezierBorder.MouseMove += BezierBorder_MouseMove;
+            m_currentBezierBorder.MouseUp += BezierBorder_MouseUp;
+            
+            AddContentMenu(m_currentBezierBorder);
 
-            AnchorPoint DownLine1 = new AnchorPoint(0, this.m_Canvas.Height - 1, AnchorPointType.S, "DownLine1", ZINDEX_THUMB, "");
-            AnchorPoint DownLine2 = new AnchorPoint(this.m_Canvas.Width - 1, this.m_Canvas.Height - 1, AnchorPointType.S, "DownLine2", ZINDEX_THUMB, "");
-            AnchorPoint DownLineMid = new AnchorPoint(this.m_Canvas.Width / 2, this.m_Canvas.Height - 1, AnchorPointType.S, "DownLineMid", ZINDEX_THUMB, "");
+            // The order of adding sets the default stacking among children with equal ZIndex:
+            // blend border, bezier border, current border, then the bezier lines and thumbs above
+            // them.
+            m_Canvas.Children.Add(m_BlendBorder);
+            m_Canvas.Children.Add(m_currentBezierBorder);
+            m_Canvas.Children.Add(m_currentBorder);
+            m_BlendPoint.Draw();
+            m_BezierPoint1.Draw();
+            m_BezierPoint2.Draw();
 
-            m_anchorPoints.Add(LeftLine1);
-            m_anchorPoints.Add(LeftLine2);
-            m_anchorPoints.Add(LeftLineMid);
-            m_anchorPoints.Add(UpLine1);
-            m_anchorPoints.Add(UpLine2);
-            m_anchorPoints.Add(UpLineMid);
-            m_anchorPoints.Add(RightLine1);
-            m_anchorPoints.Add(RightLine2);
-            m_anchorPoints.Add(RightLineMid);
-            m_anchorPoints.Add(DownLine1);
-            m_anchorPoints.Add(DownLine2);
-            m_anchorPoints.Add(DownLineMid);
+            m_BezierPoint1.Thumb.PreviewMouseLeftButtonDown += BezierThumb_PreviewMouseLeftButtonDown;
+            m_BezierPoint1.Thumb.MouseMove += BezierThumb_MouseMove;
+            m_BezierPoint1.Thumb.DragDelta += BezierThumb_DragDelta;
+            m_BezierPoint1.Thumb.DragCompleted += BezierThumb_DragCompleted;
 
-            LeftLine1.Draw();
-            LeftLine2.Draw();
-            LeftLineMid.Draw();
-            UpLine1.Draw();
-            UpLine2.Draw();
-            UpLineMid.Draw();
-            RightLine1.Draw();
-            RightLine2.Draw();
-            RightLineMid.Draw();
-            DownLine1.Draw();
-            DownLine2.Draw();
-            DownLineMid.Draw();
+            m_BezierPoint2.Thumb.PreviewMouseLeftButtonDown += BezierThumb_PreviewMouseLeftButtonDown;
+            m_BezierPoint2.Thumb.MouseMove += BezierThumb_MouseMove;
+            m_BezierPoint2.Thumb.DragDelta += BezierThumb_DragDelta;
+            m_BezierPoint2.Thumb.DragCompleted += BezierThumb_DragCompleted;
 
-            // Each shaded region runs from the canvas edge to the two ends of its edge line. At
-            // first the lines lie on the edges, so the regions are zero or one pixel wide until a
-            // handle is dragged.
-            m_LineLeftPolygon = new Polygon()
-            {
-                Points = new PointCollection()
-                {
-                    new Point(0, 0),
-                    new Point(LeftLine1.X, LeftLine1.Y),
-                    new Point(LeftLine2.X, LeftLine2.Y),
-                    new Point(0, m_Canvas.Height) }
-            };
-            m_LineLeftPolygon.Stroke = m_BorderColorBrush;
-            m_LineLeftPolygon.Fill = m_FillColorBrush;
-            m_LineLeftPolygon.StrokeThickness = 0;
+            m_BlendPoint.Thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
+            m_BlendPoint.Thumb.MouseMove += BezierThumb_MouseMove;
+            m_BlendPoint.Thumb.DragDelta += BlendThumb_DragDelta;
+            m_BlendPoint.Thumb.DragCompleted += BlendThumb_DragCompleted;
 
-            // The top region closes at (Width, 0) while UpLine2 sits at Width - 1, so its outline
-            // includes a one-pixel sliver along the edge.
-            m_LineUpPolygon = new Polygon()
-            {
-                Points = new PointCollection()
-                {
-                    new Point(0, 0),
-                    new Point(UpLine1.X, UpLine1.Y),
-                    new Point(UpLine2.X, UpLine2.Y),
-                    new Point(m_Canvas.Width, 0) }
-            };
-            m_LineUpPolygon.Stroke = m_BorderColorBrush;
-            m_LineUpPolygon.Fill = m_FillColorBrush;
-            m_LineUpPolygon.StrokeThickness = 0;
+            m_BezierLine1 = new Line() { StrokeThickness = m_borderThickness / m_ViewModel.Scale, Stroke = m_BorderColorBrush };
+            m_BezierLine2 = new Line() { StrokeThickness = m_borderThickness / m_ViewModel.Scale, Stroke = m_BorderColorBrush };
 
-            m_LineRightPolygon = new Polygon()
-            {
-                Points = new PointCollection()
-                {
-                    new Point(m_Canvas.Width, 0),
-                    new Point(RightLine1.X, RightLine1.Y),
-                    new Point(RightLine2.X, RightLine2.Y),
-                    new Point(m_Canvas.Width, m_Canvas.Height) }
-            };
-            m_LineRightPolygon.Stroke = m_BorderColorBrush;
-            m_LineRightPolygon.Fill = m_FillColorBrush;
-            m_LineRightPolygon.StrokeThickness = 0;
+            m_Canvas.Children.Add(m_BezierLine1);
+            m_Canvas.Children.Add(m_BezierLine2);
+            m_Canvas.Children.Add(m_BezierPoint1.Thumb);
+            m_Canvas.Children.Add(m_BezierPoint2.Thumb);
+            m_Canvas.Children.Add(m_BlendPoint.Thumb);
 
-            m_LineDownPolygon = new Polygon()
-            {
-                Points = new PointCollection()
-                {
-                    new Point(0, m_Canvas.Height),
-                    new Point(DownLine1.X, DownLine1.Y),
-                    new Point(DownLine2.X, DownLine2.Y),
-                    new Point(m_Canvas.Width, m_Canvas.Height) }
-            };
-            m_LineDownPolygon.Stroke = m_BorderColorBrush;
-            m_LineDownPolygon.Fill = m_FillColorBrush;
-            m_LineDownPolygon.StrokeThickness = 0;
-
-            // Every handle shares the same press, drag, move and drag-completed handlers, so the
-            // handlers must work out from the sender which handle moved.
-            LeftLine1.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            LeftLine1.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            LeftLine1.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            LeftLine1.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            LeftLine2.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            LeftLine2.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            LeftLine2.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            LeftLine2.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            LeftLineMid.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            LeftLineMid.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            LeftLineMid.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            LeftLineMid.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            UpLine1.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            UpLine1.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            UpLine1.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            UpLine1.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            UpLine2.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            UpLine2.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            UpLine2.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            UpLine2.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            UpLineMid.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            UpLineMid.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            UpLineMid.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            UpLineMid.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            RightLine1.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            RightLine1.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            RightLine1.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            RightLine1.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            RightLine2.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            RightLine2.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            RightLine2.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            RightLine2.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            RightLineMid.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            RightLineMid.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            RightLineMid.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            RightLineMid.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            DownLine1.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            DownLine1.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            DownLine1.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            DownLine1.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            DownLine2.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            DownLine2.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            DownLine2.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            DownLine2.Thumb.DragCompleted += Thumb_DragCompleted;
-
-            DownLineMid.Thumb.PreviewMouseLeftButtonDown += LineMaskThumb_MouseLeftButtonDown;
-            DownLineMid.Thumb.DragDelta += LineMaskThumb_DragDelta;
-            DownLineMid.Thumb.MouseMove += LineMaskThumb_MouseMove;
-            DownLineMid.Thumb.DragCompleted += Thumb_DragCompleted;
-
-
-
-            // The border width is divided by the view scale so the lines keep a steady on-screen
-            // width when the canvas is zoomed. For a border of 2 at Scale 2, the stroke is 1 in
-            // canvas units.
-            m_LineLeft = new Line() { StrokeThickness = m_borderThickness / m_ViewModel.Scale, Stroke = m_BorderColorBrush };
-            m_LineUp = new Line() { StrokeThickness = m_borderThickness / m_ViewModel.Scale, Stroke = m_BorderColorBrush };
-            m_LineDown = new Line() { StrokeThickness = m_borderThickness / m_ViewModel.Scale, Stroke = m_BorderColorBrush };
-            m_LineRight = new Line() { StrokeThickness = m_borderThickness, Stroke = m_BorderColorBrush };
-
-            m_LineLeft.X1 = LeftLine1.X;
-            m_LineLeft.Y1 = LeftLine1.Y;
-            m_LineLeft.X2 = LeftLine2.X;
-            m_LineLeft.Y2 = LeftLine2.Y;
-
-
-            m_LineUp.X1 = UpLine1.X;
-            m_LineUp.Y1 = UpLine1.Y;
-            m_LineUp.X2 = UpLine2.X;
-            m_LineUp.Y2 = UpLine2.Y;
-
-            m_LineDown.X1 = DownLine1.X;
-            m_LineDown.Y1 = DownLine1.Y;
-            m_LineDown.X2 = DownLine2.X;
-            m_LineDown.Y2 = DownLine2.Y;
-
-            m_LineRight.X1 = RightLine1.X;
-            m_LineRight.Y1 = RightLine1.Y;
-            m_LineRight.X2 = RightLine2.X;
-            m_LineRight.Y2 = RightLine2.Y;
-
-            m_centerPolygon = new Polygon();
-            m_centerPolygon.Stroke = m_BorderColorBrush;
-            m_centerPolygon.Fill = Brushes.Transparent;
-            m_centerPolygon.StrokeThickness = 0;
-
-            // The visible area's corners are where neighbouring edge lines cross. If a pair gives
-            // no intersection, GetValueOrDefault puts that corner at (0, 0).
-            m_centerPolygonPoint1 = GetIntersection(m_LineLeft, m_LineUp).GetValueOrDefault();
-            m_centerPolygonPoint2 = GetIntersection(m_LineUp, m_LineRight).GetValueOrDefault();
-            m_centerPolygonPoint3 = GetIntersection(m_LineRight, m_LineDown).GetValueOrDefault();
-            m_centerPolygonPoint4 = GetIntersection(m_LineDown, m_LineLeft).GetValueOrDefault();
-            m_centerPolygon.Points = new PointCollection
-            {
-                m_centerPolygonPoint1,
-                m_centerPolygonPoint2,
-                m_centerPolygonPoint3,
-                m_centerPolygonPoint4
-            };
-
-            // Stacking order: shaded regions and the outline at the bottom, the edge lines just
-            // under the handles, and the handles on top, so a handle is never covered.
-            Panel.SetZIndex(m_centerPolygon, ZINDEX_LINE_POLYGON);
-            Panel.SetZIndex(m_LineLeftPolygon, ZINDEX_LINE_POLYGON);
-            Panel.SetZIndex(m_LineRightPolygon, ZINDEX_LINE_POLYGON);
-            Panel.SetZIndex(m_LineUpPolygon, ZINDEX_LINE_POLYGON);
-            Panel.SetZIndex(m_LineDownPolygon, ZINDEX_LINE_POLYGON);
-
-            Panel.SetZIndex(m_LineLeft, ZINDEX_THUMB - 1);
-            Panel.SetZIndex(m_LineRight, ZINDEX_THUMB - 1);
-            Panel.SetZIndex(m_LineUp, ZINDEX_THUMB - 1);
-            Panel.SetZIndex(m_LineDown, ZINDEX_THUMB - 1);
-
-            // Shapes ignore hit testing so mouse presses on them fall through to the handles and
-            // drags start on the handles.
-            m_centerPolygon.IsHitTestVisible = false;
-
-            m_LineLeftPolygon.IsHitTestVisible = false;
-            m_LineRightPolygon.IsHitTestVisible = false;
-            m_LineUpPolygon.IsHitTestVisible = false;
-            m_LineDownPolygon.IsHitTestVisible = false;
-
-            m_LineLeft.IsHitTestVisible = false;
-            m_LineRight.IsHitTestVisible = false;
-            m_LineUp.IsHitTestVisible = false;
-            m_LineDown.IsHitTestVisible = false;
-
-            // Shapes are added before the thumbs. Among equal z-indexes, the later child draws on
-            // top.
-            m_Canvas.Children.Add(m_centerPolygon);
-            m_Canvas.Children.Add(m_LineLeftPolygon);
-            m_Canvas.Children.Add(m_LineUpPolygon);
-            m_Canvas.Children.Add(m_LineDownPolygon);
-            m_Canvas.Children.Add(m_LineRightPolygon);
-            m_Canvas.Children.Add(m_LineLeft);
-            m_Canvas.Children.Add(m_LineRight);
-            m_Canvas.Children.Add(m_LineUp);
-            m_Canvas.Children.Add(m_LineDown);
-
-            m_Canvas.Children.Add(LeftLine1.Thumb);
-            m_Canvas.Children.Add(LeftLine2.Thumb);
-            m_Canvas.Children.Add(LeftLineMid.Thumb);
-            m_Canvas.Children.Add(UpLine1.Thumb);
-            m_Canvas.Children.Add(UpLine2.Thumb);
-            m_Canvas.Children.Add(UpLineMid.Thumb);
-            m_Canvas.Children.Add(RightLine1.Thumb);
-            m_Canvas.Children.Add(RightLine2.Thumb);
-            m_Canvas.Children.Add(RightLineMid.Thumb);
-            m_Canvas.Children.Add(DownLine1.Thumb);
-            m_Canvas.Children.Add(DownLine2.Thumb);
-            m_Canvas.Children.Add(DownLineMid.Thumb);
-
-            // With no stored data, the mask stays enabled by default, and the missing setting is
-            // only logged.
-            if (_maskAdjustData != null)
-            {
-                if (!_maskAdjustData.IsLineEnable)
-                {
-                    this.SetMaskEnable("Line", false, false);
-                }
-            }
-            else
-            {
-                // The exception is thrown and caught right away so the logged error carries a
-                // stack trace. Loading continues afterwards.
-                try
-                {
-                    DebugInfo.GetLocation();
-                    throw new InvalidOperationException(DebugInfo.FormatMessage("_maskAdjustData is null"));
-                }
-                catch (InvalidOperationException ex)
-                {
-                    LogUtils.Error(ex, null);
-                }
-            }
-            // Invert is always switched off for the line mask, whether or not stored data was
-            // found.
-            this.SetMaskInvert("Line", false, false, 0, false);
+            // Only the bezier border starts visible. The blend point, blend border, current border
+            // and both control handles with their lines stay hidden until an element is selected.
+            m_BlendPoint.IsVisibility = false;
+            m_currentBorder.Visibility = Visibility.Hidden;
+            m_currentBezierBorder.Visibility = Visibility.Visible;
+            m_BlendBorder.Visibility = Visibility.Hidden;
+            m_BezierPoint1.IsVisibility = false;
+            m_BezierPoint2.IsVisibility = false;
+            m_BezierLine1.Visibility = Visibility.Hidden;
+            m_BezierLine2.Visibility = Visibility.Hidden;
         }
+        /// <summary>
+        /// Loads the projector with this id and rebuilds the page for it: canvas size, saved masks,
+        /// flip and rotation, then the zoom scale. If the id does not resolve to a ProjectorObject,
+        /// only the scale is reset and the previous canvas state is kept.
+        /// </summary>
+        public void SetObjectId(string objectId)
+        {
+            _objectId = objectId;
+            var mObj = IIAController.Controller.MasterDataManager.Default.GetObject(objectId) as ProjectorObject;
+            if (mObj != null)
+            {
+                _resolutionInfo = new Resolution();
+                _resolutionInfo.Width = (int)mObj.ProjectorInfo.ResolutionWidth;
+                _resolutionInfo.Height = (int)mObj.ProjectorInfo.ResolutionHeight;
+                // The margin leaves room around the canvas for dragging shapes past the projector
+                // edge. It is 200 for small resolutions and 400 when either side reaches full HD.
+                // For 1920x1080 the container is 1920 + 800 by 1080 + 800, which is 2720x1880.
+                var margin = 200;
+                if (_resolutionInfo.Width >= 1920 || _resolutionInfo.Height >= 1080)
+                {
+                    margin = 400;
+                }
+                this.gridViewbox.Width = _resolutionInfo.Width + margin * 2;
+                this.gridViewbox.Height = _resolutionInfo.Height + margin * 2;
+
+                this.gridContainer.Width = _resolutionInfo.Width + margin * 2;
+                this.gridContainer.Height = _resolutionInfo.Height + margin * 2;
+
+                this.gridContainerBorder.Width = _resolutionInfo.Width + margin * 2;
+                this.gridContainerBorder.Height = _resolutionInfo.Height + margin * 2;
+
+                // Both sides use the container width, so this border is always square at one
+                // thirty-second of that width. For a width of 2720 that is 85.
+                this.gridOutSideBorder.Width = this.gridContainerBorder.Width / 32;
+                this.gridOutSideBorder.Height = this.gridContainerBorder.Width / 32;
+
+                _canvas.Width = _resolutionInfo.Width;
+                _canvas.Height = _resolutionInfo.Height;
+                _canvas.Margin = new Thickness(margin);
+
+                // The border is 2 units larger than the canvas so a 1-unit outline can sit around
+                // the projector area without covering it.
+                _canvasBorder.Width = _resolutionInfo.Width + 2;
+                _canvasBorder.Height = _resolutionInfo.Height + 2;
+                // The edge lines are on the canvas only after a mask was loaded earlier. Their
+                // presence means an earlier projector's shapes are still there and must be cleared
+                // before the new ones load.
+                if (_canvas.Children.Contains(m_LineLeft))
+                {
+                    ResetMask();
+                }
+                // Only the first adjust data entry of the history slot at MaskSaveInIndex is used.
+                // If that slot is null or empty, the canvas keeps whatever ResetMask left and the
+                // flip values are not changed.
+                if (mObj.AdjustInfo.MaskBmpHistoryList[mObj.AdjustInfo.MaskSaveInIndex] != null && mObj.AdjustInfo.MaskBmpHistoryList[mObj.AdjustInfo.MaskSaveInIndex].AdjustDataList.Count > 0)
+                {
+                    _maskAdjustData = (MaskAdjustData)mObj.AdjustInfo.MaskBmpHistoryList[mObj.AdjustInfo.MaskSaveInIndex].AdjustDataList[0];
+                    // The edge lines are reloaded before the other masks, and the flip flags are
+                    // applied only after both have been rebuilt.
+                    ReloadLineMask();
+                    var objectSpaceName = ProjectManager.GetInstance().GetObjectSpace(mObj);
+                    ReloadOtherMasks(objectSpaceName);
+
+                    m_ViewModel.FlipX = _maskAdjustData.MaskSetting.FlipX;
+                    m_ViewModel.FlipY = _maskAdjustData.MaskSetting.FlipY;
+
+                }
+                // The rotation follows the projector's image direction. Any other direction value
+                // leaves FlipAngle as it was.
+                if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Landscape)
+                {
+                    m_ViewModel.FlipAngle = 0;
+                }
+                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.VERTICALANDHORIZONTAL)
+                {
+                    m_ViewModel.FlipAngle = 180;
+                }
+                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Clockwise)
+                {
+                    m_ViewModel.FlipAngle = 90;
+                }
+                else if (mObj.ProjectorInfo.ImageDirection == GarvoLio.Enumeration.ImageDirectionTypes.Portrait_Counterclockwise)
+                {
+                    m_ViewModel.FlipAngle = 270;
+                }
+            }
+            // The scale is applied on every call, even when no projector was found, so the zoom
+            // always matches the shared manual adjust scale.
+            m_ViewModel.Scale = ProjectManager.GetInstance().ManualAdjustScale;
+            ResetScale();
+        }
+
+        /// <summary>
+        /// Clears every mask shape, anchor thumb, edge line and edge polygon from the canvas and
+        /// hides the selection helpers. The shared helper shapes added in the constructor stay on
+        /// the canvas.
+        /// </summary>
+        private void ResetMask()
+        {
+            // Remove previous UI elements
+            foreach (var ui in m_uiDictionary)
+            {
+                m_Canvas.Children.Remove(ui.Value);
+            }
+            // Anchor thumbs are children of the canvas separate from the shapes in m_uiDictionary,
+            // so they must be removed on their own before the list is replaced.
+            foreach (var ap in m_anchorPoints)
+            {
+                m_Canvas.Children.Remove(ap.Thumb);
+            }
+            m_anchorPoints = new List<AnchorPoint>();
+            // Removing a child that is not on the canvas does nothing, so these calls are harmless
+            // when no edge lines were loaded.
+            m_Canvas.Children.Remove(m_LineLeft);
+            m_Canvas.Children.Remove(m_LineRight);
+            m_Canvas.Children.Remove(m_LineUp);
+            m_Canvas.Children.Remove(m_LineDown);
+            m_Canvas.Children.Remove(m_LineLeftPolygon);
+            m_Canvas.Children.Remove(m_LineUpPolygon);
+            m_Canvas.Children.Remove(m_LineDownPolygon);
+            m_Canvas.Children.Remove(m_LineRightPolygon);
+            m_Canvas.Children.Remove(m_centerPolygon);
+            // The dictionary and the anchor list are replaced rather than cleared, so any code
+            // still holding the old instances does not see them emptied.
+            m_uiDictionary = new Dictionary<string, UIElement>();
+
+            SetBezierLineVisibility(false);
+            m_currentBorder.Visibility = Visibility.Collapsed;
+            m_currentBezierBorder.Visibility = Visibility.Collapsed;
+            m_BlendBorder.Visibility = Visibility.Collapsed;
+            m_BlendPoint.IsVisibility = false;
+            // The selection is dropped so later handlers do not act on a shape that is no longer
+            // on the canvas.
+            m_currentSeletedUIelement = null;
+    }
     }
 }
