@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Xml;
 using System.Xml.Serialization;
-using Icon = System.Windows.Controls.Image;
 using LorviZa.CommunicationMsg;
 using LorviZa.Controller;
 using LorviZa.Service;

@@ -21,7 +21,6 @@ using LorviZa.ViewModels.Messager;
 using LorviZa.Views.Pages.Contents;
 using LorviZa.Views.Windows;
 using static LorviZa.Views.Pages.Contents.ContentsCursorPanel;
-using DrawingPoint = System.Windows.Point;
 using Point = System.Windows.Point;
 
 namespace LorviZa.ViewModels

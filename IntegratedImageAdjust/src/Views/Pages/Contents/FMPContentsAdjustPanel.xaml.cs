@@ -22,7 +22,6 @@ using LorviZa.Controls;
 using static LorviZa.Controls.CubicBezierPolygon;
 using LorviZa.ViewModels.Common;
 using LorviZa.Service;
-using WPF = System.Windows.Input;
 
 namespace LorviZa.Views.Pages.Contents
 {

@@ -32,7 +32,6 @@ using Wpf.Ui.Controls;
 using MessageBox = System.Windows.MessageBox;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using MouseEventHandler = System.Windows.Input.MouseEventHandler;
-using Drawing = System.Windows.Media;
 using Keyboard = System.Windows.Input.Keyboard;
 using Point = System.Windows.Point;
 
