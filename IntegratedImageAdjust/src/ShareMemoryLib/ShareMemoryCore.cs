@@ -13,7 +13,7 @@ namespace LorviZa.ShareMemoryLib
 {
     /// <summary>
     /// The program's end of the two-way shared memory with the 3D viewer. The layout is the
-    /// viewer's (003 ShareMemoryCore): each direction is a file mapping that starts with the read
+    /// viewer's (LorviZa.View3D ShareMemoryCore): each direction is a file mapping that starts with the read
     /// index and the write index (4 bytes each), followed by slots of a 4-byte length and a data
     /// unit; a writer that would pass the end starts again at slot 0. A named semaphore guards each
     /// mapping. Messages are BinaryFormatter-serialized ShareMemoryMessage objects. The program

@@ -1,7 +1,7 @@
 namespace LorviZa.ViewModels
 {
     /// <summary>
-    /// Direction codes put in LensController.LensCommand.lLensDirection (LEFT, DOWN, RIGHT as 005's
+    /// Direction codes put in LensController.LensCommand.lLensDirection (LEFT, DOWN, RIGHT as IIAController's
     /// IIAPjLens_Shift_Kind), and the one-step amount put in lLensHor / lLensVert.
     /// </summary>
     public enum LensCommandDirection

@@ -2,7 +2,7 @@ namespace LorviZa.ViewModels
 {
     /// <summary>
     /// Lens speed type of a projector, as Utilities.GetLensSpeedType returns it and
-    /// LensController.LensCommand.speedType carries it (005 LensSpeedType: 0 position, 1 speed, 3 unsupported).
+    /// LensController.LensCommand.speedType carries it (IIAController LensSpeedType: 0 position, 1 speed, 3 unsupported).
     /// </summary>
     public enum SpeedTypeEnum
     {
