@@ -741,11 +741,11 @@ namespace LorviZa.Utilities
             // and -1.239 becomes -1.23.
             if (number > 0)
             {
-                ret = (double)Math.Floor((number) * multiple) / multiple;
+                ret = Math.Floor((number) * multiple) / multiple;
             }
             else
             {
-                ret = (double)Math.Ceiling((number) * multiple) / multiple;
+                ret = Math.Ceiling((number) * multiple) / multiple;
             }
             // マイナスゼロ対策
             if (ret == 0)
