@@ -280,7 +280,6 @@ namespace LorviZa.ViewModels.Common
                             var resultNode = GetResultNode(cameraLayouindex + 1, PjLayoutIndex * content.PjLayoutInfo.PjLayoutNumS + j, FilterResult);
                             if (resultNode != null)
                             {
-                                var result1 = resultNode;
                                 var cameraInfoArea = new CameraInfoArea();
                                 cameraInfoArea.ContentOutlineObjId = content.ObjId;
                                 cameraInfoArea.AreaTitle = content.ObjName;
@@ -308,8 +307,8 @@ namespace LorviZa.ViewModels.Common
                                     }
                                     cameraInfoArea.PlantNames = GetBaseObjectNameForResult(obj.DevicseID[j]);
                                     // The ratio is truncated toward zero, so 99.9 shows as 99.
-                                    cameraInfoArea.Progress = (int)result1.effective_point_ratio;
-                                    cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + result1.file_name;
+                                    cameraInfoArea.Progress = (int)resultNode.effective_point_ratio;
+                                    cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + resultNode.file_name;
                                     cameraInfoArea.CsvValidPoint = ShowCheckPoint(cameraInfoArea.CvsFilePath);
                                     cameraInfoArea.PjLayoutIndex = PjLayoutIndex * content.PjLayoutInfo.PjLayoutNumS + j;
                                     var tempFilter = content.CamLayoutInfo.CamLayoutList[cameraLayouindex].PjObjectFilterList.FirstOrDefault(item => item.PjObjId.Equals(obj.DevicseID[j]));
@@ -414,7 +413,6 @@ namespace LorviZa.ViewModels.Common
                             var resultNode = GetResultNode(cameraLayouindex + 1, PjLayoutIndex * content.PjLayoutInfo.PjLayoutNumS + j, FilterResult);
                             if (resultNode != null)
                             {
-                                var result1 = resultNode;
                                 var cameraInfoArea = new CameraInfoArea();
                                 cameraInfoArea.ContentOutlineObjId = content.ObjId;
                                 cameraInfoArea.AreaTitle = content.ObjName;
@@ -429,8 +427,8 @@ namespace LorviZa.ViewModels.Common
                                     cameraInfoArea.PjObjID = obj.DevicseID[j];
                                     cameraInfoArea.ResultImagePath = workspaceTargetPath + @"\testK\Cam00" + (cameraLayouindex + 1) + @"\" + $"white_diff{PjLayoutIndex * content.PjLayoutInfo.PjLayoutNumS + j}.bmp";
                                     cameraInfoArea.PlantNames = GetBaseObjectNameForResult(obj.DevicseID[j]);
-                                    cameraInfoArea.Progress = (int)result1.effective_point_ratio;
-                                    cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + result1.file_name;
+                                    cameraInfoArea.Progress = (int)resultNode.effective_point_ratio;
+                                    cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + resultNode.file_name;
                                     cameraInfoArea.CsvValidPoint = ShowCheckPoint(cameraInfoArea.CvsFilePath);
                                     cameraInfoArea.PjLayoutIndex = PjLayoutIndex * content.PjLayoutInfo.PjLayoutNumS + j;
                                     cameraInfoArea.IsActivateChecked = content.CamLayoutInfo.CamLayoutList[cameraLayouindex].PjObjectFilterList.FirstOrDefault(item => item.PjObjId.Equals(obj.DevicseID[j]))?.FilterEnable ?? false;
@@ -522,7 +520,6 @@ namespace LorviZa.ViewModels.Common
                         {
                             if (resultNode.is_valid)
                             {
-                                var result1 = resultNode;
                                 var cameraInfoArea = new CameraInfoArea();
                                 cameraInfoArea.ContentOutlineObjId = content.ObjId;
                                 cameraInfoArea.AreaTitle = content.ObjName;
@@ -543,16 +540,16 @@ namespace LorviZa.ViewModels.Common
                                 // Common-area state is merged over cameras, and 1 (insufficient)
                                 // outranks 2 (sufficient). For example, cameras reporting 2, 1, 2
                                 // give 1. It stays 0 only when no camera reports either value.
-                                if (result1.common_valid == 1)
+                                if (resultNode.common_valid == 1)
                                 {
                                     CommonValid = 1;
                                 }
-                                else if (result1.common_valid == 2)
+                                else if (resultNode.common_valid == 2)
                                 {
                                     if (CommonValid != 1) CommonValid = 2;
                                 }
-                                cameraInfoArea.Progress = (int)result1.effective_point_ratio;
-                                cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + result1.file_name;
+                                cameraInfoArea.Progress = (int)resultNode.effective_point_ratio;
+                                cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + resultNode.file_name;
                                 cameraInfoArea.CsvValidPoint = ShowCheckPoint(cameraInfoArea.CvsFilePath);
                                 cameraInfoArea.PjLayoutIndex = PjLayoutIndex;
                                 var tempFilter = content.CamLayoutInfo.CamLayoutList[j].PjObjectFilterList.FirstOrDefault(item => item.PjObjId.Equals(obj.DevicseID[0]));
@@ -644,7 +641,6 @@ namespace LorviZa.ViewModels.Common
                         var resultNode = GetResultNode(cameraLayouindex, PjLayoutIndex, FilterResult);
                         if (resultNode != null && resultNode.is_valid)
                         {
-                            var result1 = resultNode;
                             var cameraInfoArea = new CameraInfoArea();
                             cameraInfoArea.ContentOutlineObjId = content.ObjId;
                             cameraInfoArea.AreaTitle = content.ObjName;
@@ -663,12 +659,12 @@ namespace LorviZa.ViewModels.Common
                                 FMPAutoAdjustPageContentModel.CameraId = obj.DevicseID[0];
                                 // Here the common-area state and message come from the last camera
                                 // with a valid node, not from a merge across cameras.
-                                FMPAutoAdjustPageContentModel.CommonValid = result1.common_valid;
-                                if (result1.common_valid == 1)
+                                FMPAutoAdjustPageContentModel.CommonValid = resultNode.common_valid;
+                                if (resultNode.common_valid == 1)
                                 {
                                     FMPAutoAdjustPageContentModel.FMPCommonValidMessage = LanguageUtils.GetLanguageText("O_CA_MC_InsufficientDetectResult_CommonArea");
                                 }
-                                else if (result1.common_valid == 2)
+                                else if (resultNode.common_valid == 2)
                                 {
                                     FMPAutoAdjustPageContentModel.FMPCommonValidMessage = LanguageUtils.GetLanguageText("O_CA_MC_SufficientDetectResult_CommonArea");
                                 }
@@ -677,8 +673,8 @@ namespace LorviZa.ViewModels.Common
                                     FMPAutoAdjustPageContentModel.FMPCommonValidMessage = string.Empty;
                                 }
 
-                                cameraInfoArea.Progress = (int)result1.effective_point_ratio;
-                                cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + result1.file_name;
+                                cameraInfoArea.Progress = (int)resultNode.effective_point_ratio;
+                                cameraInfoArea.CvsFilePath = workspaceTargetPath + @"\" + resultNode.file_name;
                                 cameraInfoArea.CsvValidPoint = ShowCheckPoint(cameraInfoArea.CvsFilePath);
                                 cameraInfoArea.PjLayoutIndex = PjLayoutIndex;
                                 cameraInfoArea.IsActivateChecked = content.CamLayoutInfo.CamLayoutList[i].PjObjectFilterList.FirstOrDefault(item => item.PjObjId.Equals(obj.DevicseID[0]))?.FilterEnable ?? false;
