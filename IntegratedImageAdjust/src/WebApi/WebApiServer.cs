@@ -155,10 +155,10 @@ namespace LorviZa.WebApi
                 UriConstant.Initialize(builder.Configuration);
 
                 // デフォルトプロジェクトのカスタム対応
-                string iiaPath1 = GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath;
+                string saveRootPath = GlobalSettingModeService.Instance.GlobalSettingModes.AppConfigDatas.LatestSaveRootPath;
 
                 string deflProjName = "Demo Project";
-                string deflProjPath = System.IO.Path.Combine(iiaPath1, deflProjName);
+                string deflProjPath = System.IO.Path.Combine(saveRootPath, deflProjName);
                 ProjectManager.GetInstance().ProjectName = deflProjName;
 
                 ProjectManager.GetInstance().CreateTime = DateTime.Now;

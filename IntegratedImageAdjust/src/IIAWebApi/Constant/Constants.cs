@@ -68,18 +68,18 @@ namespace IIAWebApi.Constant
 			// Iterates backwards so RemoveAt does not shift unvisited entries.
 			for (int i = ApiTasks.Count - 1; i >= 0; i--)
 			{
-				VssTask task0 = ApiTasks[i];
+				VssTask task = ApiTasks[i];
 				// Finished tasks are removed; unfinished feature detection tasks are cancelled but
 				// stay in the list.
-				if (task0.Status == VssTaskStatus.Success
-					|| task0.Status == VssTaskStatus.Fail
-					|| task0.Status == VssTaskStatus.UnauthorizedFail)
+				if (task.Status == VssTaskStatus.Success
+					|| task.Status == VssTaskStatus.Fail
+					|| task.Status == VssTaskStatus.UnauthorizedFail)
 				{
 					ApiTasks.RemoveAt(i);
 				}
-                else if (task0.TaskType == VssTaskType.FeatureDetection)
+                else if (task.TaskType == VssTaskType.FeatureDetection)
                 {
-                    task0.Controller.CancelDetectGridOnsiteWithCamera();
+                    task.Controller.CancelDetectGridOnsiteWithCamera();
                 }
             }
 			}

@@ -528,9 +528,9 @@ public class CMSController : BaseController
                         {
                             return StatusCodeExtend(500,"sync error");
                         }
-                        ResResult res1 = new ResResult();
-                        _service.SendPlayListToFmp(SelectedFmps[0], PlaylistItemsCollection, ref res1);
-                        if (res1.Result == true)
+                        ResResult sendResult = new ResResult();
+                        _service.SendPlayListToFmp(SelectedFmps[0], PlaylistItemsCollection, ref sendResult);
+                        if (sendResult.Result == true)
                         {
                             var fmp = SelectedFmps[0].FmpObj;
                             if (fmp == null)

@@ -1923,14 +1923,14 @@ namespace IIAWebApi.Service
             }
 
             SolidColorBrush colorBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(data.tagColor));
-            TimeTableContents timeTableContents1 = (TimeTableContents)CmsFactory.Defalut.CreateContent(timeTableContents);
-            timeTableContents1.ContentsName = data.name;
-            timeTableContents1.TagColorA = colorBrush.Color.A;
-            timeTableContents1.TagColorG = colorBrush.Color.G;
-            timeTableContents1.TagColorB = colorBrush.Color.B;
-            timeTableContents1.TagColorR = colorBrush.Color.R;
+            TimeTableContents createdTimeTable = (TimeTableContents)CmsFactory.Defalut.CreateContent(timeTableContents);
+            createdTimeTable.ContentsName = data.name;
+            createdTimeTable.TagColorA = colorBrush.Color.A;
+            createdTimeTable.TagColorG = colorBrush.Color.G;
+            createdTimeTable.TagColorB = colorBrush.Color.B;
+            createdTimeTable.TagColorR = colorBrush.Color.R;
 
-            return timeTableContents1;
+            return createdTimeTable;
 
         }
 

@@ -588,14 +588,14 @@ namespace IIAWebApi.Service
                 cameraObject.CameraInfo.SerialNo = camObj.serialNo;
 
                 //Set default name
-                var camera2 = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera2.ObjId);
+                var createdCamera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
+                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, createdCamera.ObjId);
                 cameraController.Connect(false);
                 cameraObject.ObjId = cameraController.Objectid;
 
                 //Send message
                 var deviceRegisterEnd = new RegisterDeviceEndCommand();
-                deviceRegisterEnd.objectInfo = camera2;
+                deviceRegisterEnd.objectInfo = createdCamera;
                 WeakReferenceMessenger.Default.Send(deviceRegisterEnd);
 
                 // Pictures go into a CameraPic folder under the project save folder, which is
@@ -623,14 +623,14 @@ namespace IIAWebApi.Service
                 cameraObject.CameraInfo.SerialNo = camObj.serialNo;
 
                 //Set default name
-                var camera2 = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
-                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, camera2.ObjId);
+                var createdCamera = (CameraObject)IIAObjectFactory.Default.CreateObject(cameraObject, false);
+                var cameraController = (CameraController)LorviZa.Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, createdCamera.ObjId);
                 cameraController.Connect(false);
                 cameraObject.ObjId = cameraController.Objectid;
 
                 //Send message
                 var deviceRegisterEnd = new RegisterDeviceEndCommand();
-                deviceRegisterEnd.objectInfo = camera2;
+                deviceRegisterEnd.objectInfo = createdCamera;
                 WeakReferenceMessenger.Default.Send(deviceRegisterEnd);
 
                 string folder = ProjectManager.GetInstance().SaveFolder + "\\CameraPic";

@@ -483,22 +483,22 @@ namespace IIAWebApi.Service
 
             //プロジェクターを接続
             var pj = _equipmentService.ConnectProjector(item);
-            int i2 = 0;
+            int layoutIndex = 0;
 
             // Projectors are bound to layout slots by position in the list. If more projectors
             // connect than there are slots, indexing throws.
             foreach (ProjectorObject projectorObject in pj)
             {
-                LinkedToDevice(_contents.ObjId, _contents.PjLayoutInfo.PjLayoutList[i2].ObjId, projectorObject.ObjId);
-                i2++;
+                LinkedToDevice(_contents.ObjId, _contents.PjLayoutInfo.PjLayoutList[layoutIndex].ObjId, projectorObject.ObjId);
+                layoutIndex++;
             }
 
             //カメラ機器を検索（ダミー機器）
             var cameraDeviceModel = _equipmentService.SearchCamera();
 
             //カメラを接続
-            var item1 = new List<RegisterCameraViewModel.CameraDeviceModel>() { cameraDeviceModel[0] };
-            var camera = _equipmentService.ConnectCamera(item1);
+            var cameraList = new List<RegisterCameraViewModel.CameraDeviceModel>() { cameraDeviceModel[0] };
+            var camera = _equipmentService.ConnectCamera(cameraList);
 
             //カメラレイアウト更新
             RefreshCameraBindingInfo(_contents.PjLayoutInfo.PjLayoutList);
@@ -604,9 +604,9 @@ namespace IIAWebApi.Service
                 //新規Layoutの場合
                 resultPjLayoutList.Add(addLayoutDeviceList[curDeviceCount]);
                 curDeviceCount++;
-                var tmp1 = contents.PjLayoutInfo.PjLayoutList[i];
-                var curContentsObjName1 = int.Parse(contents.PjLayoutInfo.PjLayoutList[i].ObjName) + (contents.PjLayoutInfo.PjLayoutNumH - pjLayoutHVS[0]) * (addDeviceYNums - 1);
-                tmp1.ObjName = (curContentsObjName1).ToString("D2");
+                var shiftedLayout = contents.PjLayoutInfo.PjLayoutList[i];
+                var shiftedObjName = int.Parse(contents.PjLayoutInfo.PjLayoutList[i].ObjName) + (contents.PjLayoutInfo.PjLayoutNumH - pjLayoutHVS[0]) * (addDeviceYNums - 1);
+                shiftedLayout.ObjName = shiftedObjName.ToString("D2");
                 contents.PjLayoutInfo.PjLayoutList[i].ObjNameHV = GetNameHV(contents.PjLayoutInfo.PjLayoutList[i].ObjName, contents.PjLayoutInfo.PjLayoutNumH, contents.PjLayoutInfo.PjLayoutNumV);
                 resultPjLayoutList.Add(contents.PjLayoutInfo.PjLayoutList[i]);
 
@@ -1060,15 +1060,15 @@ namespace IIAWebApi.Service
                 var item = _equipmentService.SearchProjector("127.0.0.11", "127.0.0.14", 1024, "dispadmin", "123", false, true);//プロジェクターを検索（ダミー機器か本物プロジェクターを検索します。
 
                 var pj = _equipmentService.ConnectProjector(item);//プロジェクターを接続
-                int i2 = 0;
+                int layoutIndex = 0;
 
 
                 // Projectors are bound to slots in list order. If there are more projectors than
                 // slots, indexing throws and is reported as an error.
                 foreach (ProjectorObject projectorObject in pj)
                 {
-                    LinkedToDevice(_contents.ObjId, _contents.PjLayoutInfo.PjLayoutList[i2].ObjId, projectorObject.ObjId);
-                    i2++;
+                    LinkedToDevice(_contents.ObjId, _contents.PjLayoutInfo.PjLayoutList[layoutIndex].ObjId, projectorObject.ObjId);
+                    layoutIndex++;
                 }
 
                 result.Data = _contents;

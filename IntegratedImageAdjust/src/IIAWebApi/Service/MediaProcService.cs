@@ -25,8 +25,8 @@ namespace IIAWebApi.Service
         public void UpdateFMPLayout(ContentsOutlineObject contents)
         {
             _contents = contents;
-            int num = createFMPLayout();
-            getFreeDrawInfo(num);
+            int addedCount = createFMPLayout();
+            getFreeDrawInfo(addedCount);
         }
 
         /// <summary>
@@ -35,13 +35,13 @@ namespace IIAWebApi.Service
         /// </summary>
         private int createFMPLayout()
         {
-            int num = 0;
-            int num2 = 4;
-            num = num2 - _contents.PjLayoutInfo.PjLayoutList.Count;
+            int addedCount = 0;
+            int targetCount = 4;
+            addedCount = targetCount - _contents.PjLayoutInfo.PjLayoutList.Count;
 
             if (_contents.PjLayoutInfo.PjLayoutList.Count < 4)
             {
-                for (int i = _contents.PjLayoutInfo.PjLayoutList.Count; i < num2; i++)
+                for (int i = _contents.PjLayoutInfo.PjLayoutList.Count; i < targetCount; i++)
                 {
                     PjLayout pjLayout = new PjLayout();
                     pjLayout.ObjId = Guid.NewGuid().ToString();
@@ -61,19 +61,19 @@ namespace IIAWebApi.Service
                 }
             }
 
-            return num;
+            return addedCount;
         }
 
-        private List<PjLayoutViewModel> getFreeDrawInfo(int num)
+        private List<PjLayoutViewModel> getFreeDrawInfo(int addedCount)
         {
             List<PjLayoutViewModel> list = new List<PjLayoutViewModel>();
 
-            // Walks the last num entries oldest first, e.g. num 3 on a list of 4 visits indexes
-            // 1, 2, 3; a num of zero or less visits none.
-            for (int num2 = num; num2 > 0; num2--)
+            // Walks the last addedCount entries oldest first, e.g. addedCount 3 on a list of 4 visits indexes
+            // 1, 2, 3; an addedCount of zero or less visits none.
+            for (int remaining = addedCount; remaining > 0; remaining--)
             {
                 int count = _contents.PjLayoutInfo.PjLayoutList.Count;
-                PjLayout pjLayout = _contents.PjLayoutInfo.PjLayoutList[count - num2];
+                PjLayout pjLayout = _contents.PjLayoutInfo.PjLayoutList[count - remaining];
                 PjLayoutViewModel pjLayoutViewModel = new PjLayoutViewModel();
                 pjLayoutViewModel.PjLayoutID = pjLayout.ObjId;
                 pjLayoutViewModel.PjLayoutName = pjLayout.ObjName;
@@ -86,30 +86,30 @@ namespace IIAWebApi.Service
 
                 // The reference layout is searched again on every pass, so each copy is placed one
                 // width to the right of the latest sized layout.
-                PjLayout pjLayout2 = getPjLayout(_contents.PjLayoutInfo.PjLayoutList);
+                PjLayout referenceLayout = getPjLayout(_contents.PjLayoutInfo.PjLayoutList);
 
-                if (pjLayout2 != null)
+                if (referenceLayout != null)
                 {
-                    pjLayoutViewModel.Width = pjLayout2.LayoutWidth;
-                    pjLayoutViewModel.Height = pjLayout2.LayoutHeight;
+                    pjLayoutViewModel.Width = referenceLayout.LayoutWidth;
+                    pjLayoutViewModel.Height = referenceLayout.LayoutHeight;
                     // Left, Right and the centre are shifted by one layout width while the
                     // vertical values stay, giving a side-by-side row.
-                    pjLayoutViewModel.Left = pjLayout2.StartX + pjLayout2.LayoutWidth;
-                    pjLayoutViewModel.Top = pjLayout2.StartY;
-                    pjLayoutViewModel.RotateAngle = pjLayout2.Rotation;
-                    pjLayoutViewModel.Right = pjLayout2.EndX + pjLayout2.LayoutWidth;
-                    pjLayoutViewModel.Bottom = pjLayout2.EndY;
-                    pjLayoutViewModel.CenterPoint = new Point(pjLayout2.Center.X + pjLayout2.LayoutWidth, pjLayout2.Center.Y);
+                    pjLayoutViewModel.Left = referenceLayout.StartX + referenceLayout.LayoutWidth;
+                    pjLayoutViewModel.Top = referenceLayout.StartY;
+                    pjLayoutViewModel.RotateAngle = referenceLayout.Rotation;
+                    pjLayoutViewModel.Right = referenceLayout.EndX + referenceLayout.LayoutWidth;
+                    pjLayoutViewModel.Bottom = referenceLayout.EndY;
+                    pjLayoutViewModel.CenterPoint = new Point(referenceLayout.Center.X + referenceLayout.LayoutWidth, referenceLayout.Center.Y);
                     // The one-based name parsed as an index points one slot past the reference
                     // layout, e.g. "01" writes into index 1, which is the second entry.
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].LayoutWidth = pjLayoutViewModel.Width;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].LayoutHeight = pjLayoutViewModel.Height;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].StartX = pjLayoutViewModel.Left;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].StartY = pjLayoutViewModel.Top;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].Rotation = pjLayoutViewModel.RotateAngle;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].EndX = pjLayoutViewModel.Right;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].EndY = pjLayoutViewModel.Bottom;
-                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(pjLayout2.ObjName)].Center = pjLayoutViewModel.CenterPoint;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].LayoutWidth = pjLayoutViewModel.Width;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].LayoutHeight = pjLayoutViewModel.Height;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].StartX = pjLayoutViewModel.Left;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].StartY = pjLayoutViewModel.Top;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].Rotation = pjLayoutViewModel.RotateAngle;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].EndX = pjLayoutViewModel.Right;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].EndY = pjLayoutViewModel.Bottom;
+                    _contents.PjLayoutInfo.PjLayoutList[int.Parse(referenceLayout.ObjName)].Center = pjLayoutViewModel.CenterPoint;
                     list.Add(pjLayoutViewModel);
                 }
             }
@@ -123,7 +123,7 @@ namespace IIAWebApi.Service
         /// </summary>
         private string getLinkedDeviceShowName(string deviceID)
         {
-            string empty = string.Empty;
+            string showName = string.Empty;
             BaseObject baseObject = IIAController.Controller.MasterDataManager.Default.GetObject(deviceID);
 
             if (baseObject != null)
@@ -131,17 +131,17 @@ namespace IIAWebApi.Service
                 switch (baseObject.ObjType)
                 {
                     case ObjectTypes.Projector:
-                        empty = baseObject.ObjName;
+                        showName = baseObject.ObjName;
                         break;
                     case ObjectTypes.VirtualProjector:
                         // A virtual projector is shown as "parent name - own name"; this assumes
                         // its parent object exists.
-                        empty = IIAController.Controller.MasterDataManager.Default.GetObject(baseObject.ParentId).ObjName + " - " + baseObject.ObjName;
+                        showName = IIAController.Controller.MasterDataManager.Default.GetObject(baseObject.ParentId).ObjName + " - " + baseObject.ObjName;
                         break;
                 }
             }
 
-            return empty;
+            return showName;
         }
 
         /// <summary>
@@ -152,9 +152,9 @@ namespace IIAWebApi.Service
         {
             PjLayout pjLayout = null;
 
-            for (int num = PjLayoutList.Count - 1; num >= 0; num--)
+            for (int i = PjLayoutList.Count - 1; i >= 0; i--)
             {
-                pjLayout = PjLayoutList[num];
+                pjLayout = PjLayoutList[i];
 
                 if (pjLayout.LayoutWidth > 0.0 && pjLayout.LayoutHeight > 0.0)
                 {

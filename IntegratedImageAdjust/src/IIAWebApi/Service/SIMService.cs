@@ -106,10 +106,10 @@ namespace IIAWebApi.Service
                 }
                 lensParameter.LensShiftVp = listContent.ToArray();
                 // 转换AspectRatio数组
-                List<LensData.AspectRatio> list1 = new List<LensData.AspectRatio>();
+                List<LensData.AspectRatio> aspectRatioList = new List<LensData.AspectRatio>();
                 foreach (var aspect in lens.AspectRatio)
                 {
-                    list1.Add(new LensData.AspectRatio()
+                    aspectRatioList.Add(new LensData.AspectRatio()
                     {
                         MinThrowRatioValue = aspect.minThrowRatioValue,
                         MaxThrowRatioValue = aspect.maxThrowRatioValue,
@@ -136,7 +136,7 @@ namespace IIAWebApi.Service
                         Parameter5 = aspect.parameter5,
                     });
                 }
-                lensParameter.AspectRatio = list1.ToArray();
+                lensParameter.AspectRatio = aspectRatioList.ToArray();
                 lensParameters.Add(lensParameter);
         }
 
