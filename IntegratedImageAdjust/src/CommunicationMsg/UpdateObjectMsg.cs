@@ -1918,10 +1918,10 @@ namespace LorviZa.CommunicationMsg
         {
             // The list is copied to an array before sending. Later changes to the list do not
             // affect the sent payload.
-            var parm1 = soList.ToArray();
+            var scenes = soList.ToArray();
             // Payload order is scenes, interval, stay duration, double-click flag. The receiver
             // reads these by position.
-            var parms = new object[] { parm1, interval, StayDuration, isDoubleClickEvent };
+            var parms = new object[] { scenes, interval, StayDuration, isDoubleClickEvent };
             ShareMemoryManager.Instance.CallRemoteMethod(
                GetType().Name,
                MethodBase.GetCurrentMethod()!.Name,
@@ -1944,10 +1944,10 @@ namespace LorviZa.CommunicationMsg
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ExportVideoStartWpf(List<SceneObject> soList, string filePath, float interval, float StayDuration, int resolution, int frameRate, Action<bool> callBack = null)
         {
-            var parm1 = soList.ToArray();
+            var scenes = soList.ToArray();
             // Payload order is scenes, path, interval, stay duration, resolution, frame rate. The
             // receiver reads these by position.
-            var parms = new object[] { parm1, filePath, interval, StayDuration, resolution, frameRate };
+            var parms = new object[] { scenes, filePath, interval, StayDuration, resolution, frameRate };
             ShareMemoryManager.Instance.CallRemoteMethod(
                GetType().Name,
                MethodBase.GetCurrentMethod()!.Name,

@@ -1013,8 +1013,8 @@ namespace LorviZa.Services
         /// </summary>
         private bool IsMode(InputActionTypes actionType, KeyPressedEventArgs ke, MouseButtonEventArgs me)
         {
-            bool retFlag1 = true;
-            bool retFlag2 = true;
+            bool keysMatch = true;
+            bool mouseMatches = true;
             InputCombination input = KeyShortcutUtils.GetInputCombinationByInputActionTypes(actionType);
             try
             {
@@ -1022,9 +1022,9 @@ namespace LorviZa.Services
                 {
                     if (ke != null)
                     {
-                        retFlag1 = KeyShortcutUtils.IsInputMatchedByKeys(input, ke);
+                        keysMatch = KeyShortcutUtils.IsInputMatchedByKeys(input, ke);
                     }
-                    retFlag2 = KeyShortcutUtils.IsInputMatchedByVirtualMouse(input);
+                    mouseMatches = KeyShortcutUtils.IsInputMatchedByVirtualMouse(input);
                 }
                 else
                 {
@@ -1035,7 +1035,7 @@ namespace LorviZa.Services
             {
                 LogUtils.Error(ex);
             }
-            return retFlag1 && retFlag2;
+            return keysMatch && mouseMatches;
         }
 
         public void SendToolsTypeChange(string selectType)

@@ -40,13 +40,13 @@ namespace LorviZa.Utilities
         /// </summary>
         public static double ToHalfRound(this double number)
         {
-            var number2 = number * 10;
+            var tenths = number * 10;
             
-            var zs = number2 % 5;
+            var zs = tenths % 5;
             if (zs < 1)
-                return (number2 - zs) / 10;
+                return (tenths - zs) / 10;
             else
-                return Math.Round(((number2 - zs) / 10), 0, MidpointRounding.AwayFromZero);
+                return Math.Round(((tenths - zs) / 10), 0, MidpointRounding.AwayFromZero);
         }
         public static Point ToHalfRound(this Point point)
         {

@@ -1021,8 +1021,8 @@ namespace LorviZa.Utilities
             {
                 #region new method
 
-                VisualRotatedRectangleContour c1 = c as VisualRotatedRectangleContour;
-                if (c1.Id == contour.Id)
+                VisualRotatedRectangleContour rectContour = c as VisualRotatedRectangleContour;
+                if (rectContour.Id == contour.Id)
                 {
                     c.RoiColor = Color.FromRgb(0, 190, 251);
                     c.IsSelected = true;

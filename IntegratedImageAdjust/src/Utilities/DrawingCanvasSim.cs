@@ -911,19 +911,19 @@ namespace LorviZa.Utilities
         /// </summary>
         public void DrawSelectContour(VisualShape contour)
         {
-            foreach (VisualShape contour1 in _contours)
+            foreach (VisualShape shape in _contours)
             {
-                if (((VisualRotatedRectangleContourSim)contour1).Id == contour.Id)
+                if (((VisualRotatedRectangleContourSim)shape).Id == contour.Id)
                 {
-                    contour1.RoiColor = Color.FromRgb(0x00,0xbe,0xfb);
-                    contour1.IsSelected = true;
-                    contour1.Draw(contour1.ScaleTransformType);
+                    shape.RoiColor = Color.FromRgb(0x00,0xbe,0xfb);
+                    shape.IsSelected = true;
+                    shape.Draw(shape.ScaleTransformType);
                 }
                 else
                 {
-                    contour1.RoiColor = Color.FromRgb(237, 237, 237);
-                    contour1.IsSelected = false;
-                    contour1.Draw(contour1.ScaleTransformType);
+                    shape.RoiColor = Color.FromRgb(237, 237, 237);
+                    shape.IsSelected = false;
+                    shape.Draw(shape.ScaleTransformType);
                 }
                 
             }

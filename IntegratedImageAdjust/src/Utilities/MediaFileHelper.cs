@@ -210,45 +210,45 @@ internal class MediaFileHelper
             if (item.ContentType == ContentsTypes.Image)
             {
                 ImageContents ic = new ImageContents { ContentsType = item.ContentType };
-                var content2 = (ImageContents)CmsFactory.Defalut.CreateContent(ic);
+                var imageContents = (ImageContents)CmsFactory.Defalut.CreateContent(ic);
                 if (contentName != "")
                 {
-                    content2.ContentsName = item.MediaName = contentName;
+                    imageContents.ContentsName = item.MediaName = contentName;
                 }
                 else
                 {
-                    content2.ContentsName = item.MediaName;
+                    imageContents.ContentsName = item.MediaName;
                 }
-                content2.ContentsPath = item.ContentPath;
-                content2.ImageInfo.ResolutionInfo.Width = item.Width;
-                content2.ImageInfo.ResolutionInfo.Height = item.Height;
+                imageContents.ContentsPath = item.ContentPath;
+                imageContents.ImageInfo.ResolutionInfo.Width = item.Width;
+                imageContents.ImageInfo.ResolutionInfo.Height = item.Height;
                 // When an id is given, the content the factory just registered is removed and
                 // re-added under that id, so the stored content keeps the caller's identity.
                 if (!string.IsNullOrWhiteSpace(id))
                 {
-                    CmsDataManager.Default.DeleteContents(content2.ContentsId);
-                    content2.ContentsId = id;
-                    CmsDataManager.Default.AddContentsByContentsId(id, content2);
+                    CmsDataManager.Default.DeleteContents(imageContents.ContentsId);
+                    imageContents.ContentsId = id;
+                    CmsDataManager.Default.AddContentsByContentsId(id, imageContents);
                 }
-                item.ContentId = content2.ContentsId;
+                item.ContentId = imageContents.ContentsId;
             }
             else if (item.ContentType == ContentsTypes.Video)
             {
                 VideoContents vc = new VideoContents { ContentsType = item.ContentType };
-                var content2 = (VideoContents)CmsFactory.Defalut.CreateContent(vc);
+                var videoContents = (VideoContents)CmsFactory.Defalut.CreateContent(vc);
                 if (contentName != "")
                 {
-                    content2.ContentsName = item.MediaName = contentName;
+                    videoContents.ContentsName = item.MediaName = contentName;
                 }
                 else
                 {
-                    content2.ContentsName = item.MediaName;
+                    videoContents.ContentsName = item.MediaName;
                 }
-                content2.ContentsPath = item.ContentPath;
+                videoContents.ContentsPath = item.ContentPath;
                 // The duration is truncated to whole seconds.
-                content2.Duration = (long)item.DurationTimeSpan.TotalSeconds;
-                content2.VideoStreamList.Clear();
-                content2.VideoStreamList.Add(new VideoStreamInformation()
+                videoContents.Duration = (long)item.DurationTimeSpan.TotalSeconds;
+                videoContents.VideoStreamList.Clear();
+                videoContents.VideoStreamList.Add(new VideoStreamInformation()
                 {
                     ResolutionInfo = new Resolution()
                     {
@@ -268,8 +268,8 @@ internal class MediaFileHelper
                     CodecType  = (CodecTypes)mediaContent.MediaVideoInfo.dwCodecType ,
                     FrameStructureType = ConvertToFrameStructureTypes(mediaContent.MediaVideoInfo.videoFormat.FrameStruct)
                 });
-                content2.AudioStreamList.Clear();
-                content2.AudioStreamList.Add(new AudioStreamInformation()
+                videoContents.AudioStreamList.Clear();
+                videoContents.AudioStreamList.Add(new AudioStreamInformation()
                 {
                     Bitrate = (int)mediaContent.MediaAudioInfo.audioFormat.dwBitsPerSample,
                     Channel = (int)mediaContent.MediaAudioInfo.audioFormat.dwChannelCount,
@@ -278,11 +278,11 @@ internal class MediaFileHelper
                 });
                 if (!string.IsNullOrWhiteSpace(id))
                 {
-                    CmsDataManager.Default.DeleteContents(content2.ContentsId);
-                    content2.ContentsId = id;
-                    CmsDataManager.Default.AddContentsByContentsId(id, content2);
+                    CmsDataManager.Default.DeleteContents(videoContents.ContentsId);
+                    videoContents.ContentsId = id;
+                    CmsDataManager.Default.AddContentsByContentsId(id, videoContents);
                 }
-                item.ContentId = content2.ContentsId;
+                item.ContentId = videoContents.ContentsId;
                 VideoResolution tagetSize;
                 tagetSize.Width = 192;
                 tagetSize.Height = 108;

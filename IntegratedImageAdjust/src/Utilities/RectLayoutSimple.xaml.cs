@@ -409,8 +409,8 @@ namespace LorviZa.Utilities
         /// <param name="e"></param>
         private void ListView_KeyDown(object sender, KeyEventArgs e)
         {
-            StackListViewItemModel stackListViewItemModel = new StackListViewItemModel();
-            StackListViewItemModel stackListViewItemModel1 = new StackListViewItemModel();
+            StackListViewItemModel neighbourItem = new StackListViewItemModel();
+            StackListViewItemModel selectedItem = new StackListViewItemModel();
             if (e.Key == Key.Up)
             {
                 if (DataContext is StackListViewItemViewModel stackListViewItemViewModel)
@@ -422,11 +422,11 @@ namespace LorviZa.Utilities
                         // row again. The first row stays where it is.
                         if (i > 0)
                         {
-                            stackListViewItemModel = stackListViewItemViewModel.Items[i - 1];
-                            stackListViewItemModel1 = stackListViewItemViewModel.SelectedItem;
-                            stackListViewItemViewModel.Items[i - 1] = stackListViewItemModel1;
-                            stackListViewItemViewModel.Items[i] = stackListViewItemModel;
-                            stackListViewItemViewModel.SelectedItem = stackListViewItemModel1;
+                            neighbourItem = stackListViewItemViewModel.Items[i - 1];
+                            selectedItem = stackListViewItemViewModel.SelectedItem;
+                            stackListViewItemViewModel.Items[i - 1] = selectedItem;
+                            stackListViewItemViewModel.Items[i] = neighbourItem;
+                            stackListViewItemViewModel.SelectedItem = selectedItem;
                         }
                     }
                 }
@@ -444,11 +444,11 @@ namespace LorviZa.Utilities
                         // Down is the mirror of Up; the last row stays where it is.
                         if (i < stackListViewItemViewModel.Items.Count - 1)
                         {
-                            stackListViewItemModel = stackListViewItemViewModel.Items[i + 1];
-                            stackListViewItemModel1 = stackListViewItemViewModel.SelectedItem;
-                            stackListViewItemViewModel.Items[i + 1] = stackListViewItemModel1;
-                            stackListViewItemViewModel.Items[i] = stackListViewItemModel;
-                            stackListViewItemViewModel.SelectedItem = stackListViewItemModel1;
+                            neighbourItem = stackListViewItemViewModel.Items[i + 1];
+                            selectedItem = stackListViewItemViewModel.SelectedItem;
+                            stackListViewItemViewModel.Items[i + 1] = selectedItem;
+                            stackListViewItemViewModel.Items[i] = neighbourItem;
+                            stackListViewItemViewModel.SelectedItem = selectedItem;
                         }
                     }
                 }

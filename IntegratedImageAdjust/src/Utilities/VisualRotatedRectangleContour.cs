@@ -1622,19 +1622,19 @@ namespace LorviZa.Utilities
                 Point[] points = new Point[4] { this._point1, this._point2, this._point3, this._point4 };
                 Point[] ptOrgs = new Point[4] { pointOrgLT, pointOrgRT, pointOrgRB, pointOrgLB };
 
-                for (int out1 = 0; out1 < 3; out1++)
+                for (int pass = 0; pass < 3; pass++)
                 {
-                    for (int in1 = 0; in1 < 3 - out1; in1++)
+                    for (int j = 0; j < 3 - pass; j++)
                     {
-                        if (ptOrgs[in1].X + ptOrgs[in1].Y > ptOrgs[in1 + 1].X + ptOrgs[in1 + 1].Y)
+                        if (ptOrgs[j].X + ptOrgs[j].Y > ptOrgs[j + 1].X + ptOrgs[j + 1].Y)
                         {
-                            Point point = points[in1 + 1];
-                            points[in1 + 1] = points[in1];
-                            points[in1] = point;
+                            Point point = points[j + 1];
+                            points[j + 1] = points[j];
+                            points[j] = point;
 
-                            point = ptOrgs[in1 + 1];
-                            ptOrgs[in1 + 1] = ptOrgs[in1];
-                            ptOrgs[in1] = point;
+                            point = ptOrgs[j + 1];
+                            ptOrgs[j + 1] = ptOrgs[j];
+                            ptOrgs[j] = point;
                         }
                     }
                 }

@@ -441,14 +441,14 @@ namespace ProjectorSettingSimulator.ProjectorModel
             string projectorNameStr = GetProjectorNameForModel(projectorModelName);
             string tmpLensNameStr = lensModelName;
             //レンズ名を変換
-            foreach (var target1 in this.GetLensList(projectorModelName))
+            foreach (var lensEntry in this.GetLensList(projectorModelName))
             {
                 // Accepts the lens name either exactly or with "/" removed from the list entry, so
                 // "AB/C" matches "ABC". The canonical form with "/" is then written back into
                 // projectorObj.
-                if (tmpLensNameStr.Equals(target1.Value) || target1.Value.Replace("/", "").Equals(tmpLensNameStr))
+                if (tmpLensNameStr.Equals(lensEntry.Value) || lensEntry.Value.Replace("/", "").Equals(tmpLensNameStr))
                 {
-                    tmpLensNameStr = target1.Value;
+                    tmpLensNameStr = lensEntry.Value;
                     projectorObj.ProjectorInfo.LensName = tmpLensNameStr;
                     break;
                 }
