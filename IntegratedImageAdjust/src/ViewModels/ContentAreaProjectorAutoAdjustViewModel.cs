@@ -311,9 +311,9 @@ namespace LorviZa.ViewModels
 
                         // The payload order is layout type first, then the "1"/"2" orientation
                         // flag. Listeners on RefershLayoutType index into the list by that order.
-                        List<object> msgSend1 = new List<object> { LayoutType.ToString() };
-                        msgSend1.Add(IsHorizontalMode ? "1" : "2");
-                        WeakReferenceMessenger.Default.Send<List<object>, string>(msgSend1, Messager.MessageToken.RefershLayoutType);
+                        List<object> layoutTypeMessage = new List<object> { LayoutType.ToString() };
+                        layoutTypeMessage.Add(IsHorizontalMode ? "1" : "2");
+                        WeakReferenceMessenger.Default.Send<List<object>, string>(layoutTypeMessage, Messager.MessageToken.RefershLayoutType);
 
                         //set narrow from wide
                         contents.LayoutType = LayoutType;

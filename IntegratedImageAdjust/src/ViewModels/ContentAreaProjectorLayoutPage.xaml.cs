@@ -246,10 +246,10 @@ namespace LorviZa.ViewModels
                     if (device.IsLinkDevice)
                     {
                         linkCount++;
-                        var obj2 = MasterDataManager.Default.AllObjectList().FirstOrDefault(x => { return x.ObjId.Equals(device.DeviceID); });
-                        if (obj2 is ProjectorObject)
+                        var linkedObject = MasterDataManager.Default.AllObjectList().FirstOrDefault(x => { return x.ObjId.Equals(device.DeviceID); });
+                        if (linkedObject is ProjectorObject)
                         {
-                            ((ProjectorObject)obj2).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
+                            ((ProjectorObject)linkedObject).ProjectorInfo.ImageDirection = (GarvoLio.Enumeration.ImageDirectionTypes)OrientationModeSelectIndex;
                         }
                     }
                 }

@@ -41,12 +41,12 @@ namespace LorviZa.ViewModels
                 {
                     foreach (var item in pjLayoutTmp.DevicseID)
                     {
-                        BaseObject obj1 = MasterDataManager.Default.GetObject(item);
-                        if (obj1 != null && obj1.ObjType == ObjectTypes.Projector)
+                        BaseObject deviceObj = MasterDataManager.Default.GetObject(item);
+                        if (deviceObj != null && deviceObj.ObjType == ObjectTypes.Projector)
                         {
-                            obj1.ParentId = pjLayoutTmp.ObjId;
-                            obj1.ObjType = ObjectTypes.Projector;
-                            lstPj.Add((ProjectorObject)obj1);
+                            deviceObj.ParentId = pjLayoutTmp.ObjId;
+                            deviceObj.ObjType = ObjectTypes.Projector;
+                            lstPj.Add((ProjectorObject)deviceObj);
                         }
                     }
                 }

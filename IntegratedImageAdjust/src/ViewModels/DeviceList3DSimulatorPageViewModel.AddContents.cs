@@ -589,11 +589,11 @@ public partial class DeviceList3DSimulatorPageViewModel : BasePageViewModel
             ContentsOutlineObject contentsOutlineObject = new ContentsOutlineObject();
             // The factory is assumed to return a ContentsOutlineObject; with any other type the
             // "as" cast yields null and the next line throws.
-            var contentsOutlineObject1 = IIAObjectFactory.Default.CreateObjectContents(contentsOutlineObject, type) as ContentsOutlineObject;
+            var createdContents = IIAObjectFactory.Default.CreateObjectContents(contentsOutlineObject, type) as ContentsOutlineObject;
             GeometryLeftViewModel.TreeNodeViewModel root = new();
-            root.ObjectID = contentsOutlineObject1.ObjId;
+            root.ObjectID = createdContents.ObjId;
             root.ChildDevice = new ObservableCollection<GeometryLeftViewModel.TreeNodeViewModel>();
-            root.DeviceName = contentsOutlineObject1.ObjName;
+            root.DeviceName = createdContents.ObjName;
             // Any type other than ContentsOutline gives a projector content area.
             root.DeviceType = type == ContentsOutlineTypes.ContentsOutline ? ObjectTypes.ContentsOutline : ObjectTypes.ContentsOutlineProjector;
             GeometryLeftViewModel._deviceCollection.Add(root);

@@ -311,20 +311,20 @@ namespace LorviZa.ViewModels
             TreeNodeViewModel? parentNode = null;
 
             // Find the Pj node
-            TreeNodeViewModel? findItem1 = null;
-            TreeNodeViewModel? findItem2 = null;
-            findItem1 = FindObjectInTree(DeviceCollection, fmpOutputId, ref parentNode, TreeTypes.TreeView3DSim);
-            if (findItem1 != null)
+            TreeNodeViewModel? outputNode = null;
+            TreeNodeViewModel? projectorNode = null;
+            outputNode = FindObjectInTree(DeviceCollection, fmpOutputId, ref parentNode, TreeTypes.TreeView3DSim);
+            if (outputNode != null)
             {
-                if (findItem1.ChildDevice != null)
+                if (outputNode.ChildDevice != null)
                 {
-                    if (findItem1.ChildDevice.Count() > 0)
+                    if (outputNode.ChildDevice.Count() > 0)
                     {
                         // Only the first child is moved, which assumes an FMP output holds at most
                         // one projector.
-                        findItem2 = findItem1.ChildDevice[0];
-                        findItem1.ChildDevice.Remove(findItem2);
-                        DeviceCollection.Add(findItem2);
+                        projectorNode = outputNode.ChildDevice[0];
+                        outputNode.ChildDevice.Remove(projectorNode);
+                        DeviceCollection.Add(projectorNode);
                     }
                 }
             }
@@ -340,17 +340,17 @@ namespace LorviZa.ViewModels
         public void FMPLinkToContentArea(string fmpOutputId, string contentAreaId)
         {
             TreeNodeViewModel? parentNode = null;
-            TreeNodeViewModel? findItem1 = null;
-            TreeNodeViewModel? findItem2 = null;
+            TreeNodeViewModel? outputNode = null;
+            TreeNodeViewModel? groupNode = null;
 
             // Find the area node and group node
             var ContentAreaTreeNode = FindObjectInTree(DeviceCollection, contentAreaId, ref parentNode, TreeTypes.TreeView3DSim);
-            // findItem2 receives the node that contains the output, which is the FMP group the
+            // groupNode receives the node that contains the output, which is the FMP group the
             // output is removed from below.
-            findItem1 = FindObjectInTree(DeviceCollection, fmpOutputId, ref findItem2, TreeTypes.TreeView3DSim);
-            if (findItem1 != null) {
+            outputNode = FindObjectInTree(DeviceCollection, fmpOutputId, ref groupNode, TreeTypes.TreeView3DSim);
+            if (outputNode != null) {
                 //Get Fmp Parent ID
-                var fmp = MasterDataManager.Default.GetObject(findItem1.ObjectID) as FmpOutput;
+                var fmp = MasterDataManager.Default.GetObject(outputNode.ObjectID) as FmpOutput;
 
                 // The throw and catch keep the null case on a single error path: a dialog, then a
                 // log entry, then an early return.
@@ -398,19 +398,19 @@ namespace LorviZa.ViewModels
                     _statusChkSkipFlg = true;//Change to True when moving FMP
 
                     //Remove FmpOut Device
-                    if (findItem2.ChildDevice != null)
+                    if (groupNode.ChildDevice != null)
                     {
-                        if ( findItem2.ChildDevice.Count > 0 )
+                        if ( groupNode.ChildDevice.Count > 0 )
                         {
                             // The output leaves its current group before it is added under the
                             // area, so a node never has two parents.
-                            findItem2.ChildDevice.Remove(findItem1);
+                            groupNode.ChildDevice.Remove(outputNode);
                         }
                             
                         //Remove Pj Group
-                        if ( findItem2.ChildDevice.Count == 0 ) 
+                        if ( groupNode.ChildDevice.Count == 0 ) 
                         {
-                            DeviceCollection.Remove(findItem2);  
+                            DeviceCollection.Remove(groupNode);  
                         }
                         
                     }
@@ -419,7 +419,7 @@ namespace LorviZa.ViewModels
                     if (fmpParentTreeNode == null)
                     {
                         //Get FMP pj
-                        var fmpParent = MasterDataManager.Default.GetObject(findItem2.ObjectID) as FmpObject;
+                        var fmpParent = MasterDataManager.Default.GetObject(groupNode.ObjectID) as FmpObject;
 
                         if (fmpParent != null)
                         {
@@ -446,7 +446,7 @@ namespace LorviZa.ViewModels
                         {
                             // The output is added only when the group has a child list; the group
                             // is expanded either way.
-                            fmpParentTreeNode.ChildDevice.Add(findItem1);
+                            fmpParentTreeNode.ChildDevice.Add(outputNode);
                         }
 
                         fmpParentTreeNode.IsExpaned = true;
@@ -468,8 +468,8 @@ namespace LorviZa.ViewModels
             TreeNodeViewModel? parentNode = null;
 
             // Find the Pj node
-            TreeNodeViewModel? findItem = null;
-            TreeNodeViewModel? findItem2 = null;
+            TreeNodeViewModel? areaNode = null;
+            TreeNodeViewModel? outputNode = null;
             TreeNodeViewModel? fmpParentTreeNode = null;
 
             //Get Fmp Parent ID
@@ -510,31 +510,31 @@ namespace LorviZa.ViewModels
 
 
             // Find the area node and group node
-            findItem = FindObjectInTree(DeviceCollection, contentAreaId, ref parentNode, TreeTypes.TreeView3DSim);
+            areaNode = FindObjectInTree(DeviceCollection, contentAreaId, ref parentNode, TreeTypes.TreeView3DSim);
 
             //Find FMP's parent TreeNode
-            if (findItem != null)
+            if (areaNode != null)
             {
-                if (findItem.ChildDevice != null)
+                if (areaNode.ChildDevice != null)
                 {
                     // Both the FMP group and the output are looked up only inside this area, so an
                     // output linked to a different area is not touched.
-                    fmpParentTreeNode = FindObjectInTree(findItem.ChildDevice, fmp.ParentId, ref parentNode, TreeTypes.TreeView3DSim);
-                    findItem2 = FindObjectInTree(findItem.ChildDevice, fmp.ObjId, ref parentNode, TreeTypes.TreeView3DSim);
+                    fmpParentTreeNode = FindObjectInTree(areaNode.ChildDevice, fmp.ParentId, ref parentNode, TreeTypes.TreeView3DSim);
+                    outputNode = FindObjectInTree(areaNode.ChildDevice, fmp.ObjId, ref parentNode, TreeTypes.TreeView3DSim);
 
                 }
             }
 
 
             //Remove FmpOut Device
-            if (findItem2 != null && fmpParentTreeNode != null)
+            if (outputNode != null && fmpParentTreeNode != null)
             {
                 if (fmpParentTreeNode.ChildDevice != null)
                 {
                     // Guarding on Count skips the removal when the group is already empty.
                     if (fmpParentTreeNode.ChildDevice.Count > 0)
                     {
-                        fmpParentTreeNode.ChildDevice.Remove(findItem2);
+                        fmpParentTreeNode.ChildDevice.Remove(outputNode);
                     }
                 }
             }
@@ -546,11 +546,11 @@ namespace LorviZa.ViewModels
                 {
                     // When its last output leaves, the FMP group is dropped from the area, so
                     // areas never keep empty FMP groups.
-                    if (fmpParentTreeNode.ChildDevice.Count <= 0 && (findItem != null))
+                    if (fmpParentTreeNode.ChildDevice.Count <= 0 && (areaNode != null))
                     {
-                        if (findItem.ChildDevice != null)
+                        if (areaNode.ChildDevice != null)
                         {
-                            findItem.ChildDevice.Remove(fmpParentTreeNode);
+                            areaNode.ChildDevice.Remove(fmpParentTreeNode);
                         }
                     }
                 }
@@ -582,12 +582,12 @@ namespace LorviZa.ViewModels
 
             // The output is re-added only when it was found under the area; otherwise the root
             // group may be created but stays unchanged.
-            if (parentNode != null && findItem2 != null)
+            if (parentNode != null && outputNode != null)
             {
                 if (parentNode.ChildDevice != null)
                 {
                     //Add to Projectors node
-                    parentNode.ChildDevice.Add(findItem2);
+                    parentNode.ChildDevice.Add(outputNode);
 
                 }
 
@@ -637,24 +637,24 @@ namespace LorviZa.ViewModels
         public void FMPProjectorLinkToContentArea(string fmpOutputId, string fmpPorjectorOutputId,string contentAreaId)
         {
             TreeNodeViewModel? parentNode = null;
-            TreeNodeViewModel? findItem1 = null;
-            TreeNodeViewModel? findItem2 = null;
+            TreeNodeViewModel? outputNode = null;
+            TreeNodeViewModel? projectorNode = null;
 
             // Find FMP output and FMP output Projector
-            findItem1 = FindObjectInTree(DeviceCollection, fmpOutputId, ref findItem2, TreeTypes.TreeView3DSim);
-            findItem2 = FindObjectInTree(DeviceCollection, fmpPorjectorOutputId, ref findItem1, TreeTypes.TreeView3DSim);
+            outputNode = FindObjectInTree(DeviceCollection, fmpOutputId, ref projectorNode, TreeTypes.TreeView3DSim);
+            projectorNode = FindObjectInTree(DeviceCollection, fmpPorjectorOutputId, ref outputNode, TreeTypes.TreeView3DSim);
 
-            if (findItem1 != null)
+            if (outputNode != null)
             {
-                if (findItem1.ChildDevice != null && findItem2 != null)
+                if (outputNode.ChildDevice != null && projectorNode != null)
                 {
                     //Remove Projector from project group in the unlinked area.                        
-                    DeviceCollection.Remove(findItem2);
+                    DeviceCollection.Remove(projectorNode);
 
                     // The projector leaves the root before it is added under the output, so it is
                     // never listed twice; the output is then expanded to show it.
-                    findItem1.ChildDevice.Add(findItem2); // FMP output add Projector
-                    findItem1.IsExpaned = true;
+                    outputNode.ChildDevice.Add(projectorNode); // FMP output add Projector
+                    outputNode.IsExpaned = true;
                 }
             }
             RefreshTreeVisibility();
@@ -669,29 +669,29 @@ namespace LorviZa.ViewModels
         public void FMPProjectorUnlinkContentArea(string fmpOutputId, string fmpPorjectorOutputId, string contentAreaId)
         {
             TreeNodeViewModel? parentNode = null;
-            TreeNodeViewModel? findItem1 = null;
-            TreeNodeViewModel? findItem2 = null;
-            TreeNodeViewModel? findItem3 = null;
+            TreeNodeViewModel? outputNode = null;
+            TreeNodeViewModel? areaNode = null;
+            TreeNodeViewModel? projectorNode = null;
 
 
             // The three searches pass each other's variables by ref, so a later call may replace a
             // value set by an earlier one; keep this order.
-            findItem2 = FindObjectInTree(DeviceCollection, contentAreaId, ref parentNode, TreeTypes.TreeView3DSim);
+            areaNode = FindObjectInTree(DeviceCollection, contentAreaId, ref parentNode, TreeTypes.TreeView3DSim);
 
-            findItem1 = FindObjectInTree(DeviceCollection, fmpOutputId, ref findItem3, TreeTypes.TreeView3DSim);
+            outputNode = FindObjectInTree(DeviceCollection, fmpOutputId, ref projectorNode, TreeTypes.TreeView3DSim);
 
-            findItem3 = FindObjectInTree(DeviceCollection, fmpPorjectorOutputId, ref findItem1, TreeTypes.TreeView3DSim);
+            projectorNode = FindObjectInTree(DeviceCollection, fmpPorjectorOutputId, ref outputNode, TreeTypes.TreeView3DSim);
           
-            if (findItem1 != null)
+            if (outputNode != null)
             {
-                if (findItem1.ChildDevice != null && findItem3 != null)
+                if (outputNode.ChildDevice != null && projectorNode != null)
                 {
                     // The projector is returned to the root only when the output actually had
                     // children to remove it from.
-                    if (findItem1.ChildDevice.Count() > 0)
+                    if (outputNode.ChildDevice.Count() > 0)
                     {
-                        findItem1.ChildDevice.Remove(findItem3);
-                        DeviceCollection.Add(findItem3);
+                        outputNode.ChildDevice.Remove(projectorNode);
+                        DeviceCollection.Add(projectorNode);
                     }
                 }
             }

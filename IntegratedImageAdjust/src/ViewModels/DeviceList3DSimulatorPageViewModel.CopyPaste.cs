@@ -315,8 +315,8 @@ namespace LorviZa.ViewModels
                             // fields that method lists are carried over, and the paste path copies
                             // this instance again before adding it.
                             ProjectorObject? projectorObject = MasterDataManager.Default.GetObject(objId) as ProjectorObject;
-                            var projectorObject1 = ProjectorObjectCopy(projectorObject);
-                            clipboardModel.Object = projectorObject1 as BaseObject;
+                            var projectorCopy = ProjectorObjectCopy(projectorObject);
+                            clipboardModel.Object = projectorCopy as BaseObject;
                             break;
                         case ObjectTypes.Structure:
                             StructureObject? structureObject = MasterDataManager.Default.GetObject(objId) as StructureObject;

@@ -63,24 +63,24 @@ namespace LorviZa.ViewModels
             {
                 selectedVolumeIDs = TempListSelected;
             }
-            foreach (var item1 in selectedVolumeIDs)
+            foreach (var selectedId in selectedVolumeIDs)
             {
                 string[] strings = new string[1];
-                var obj1 = IIAController.Controller.MasterDataManager.Default.GetObject(item1);
-                var devicelistModel = FindObjectInTree(this.DeviceCollection, item1, ref parent);
+                var selectedObject = IIAController.Controller.MasterDataManager.Default.GetObject(selectedId);
+                var devicelistModel = FindObjectInTree(this.DeviceCollection, selectedId, ref parent);
                 if (devicelistModel != null)
                 {
                     // A member only changes state when its node is found in the tree. Otherwise
-                    // obj1 keeps its old Hide value, and strings[0] stays null when it is sent to
+                    // selectedObject keeps its old Hide value, and strings[0] stays null when it is sent to
                     // the view.
                     devicelistModel.IsHide = item.IsHide;
-                    obj1.Hide = item.IsHide;
+                    selectedObject.Hide = item.IsHide;
                     strings[0] = devicelistModel.ObjectID;
                 }
                 // The same id can appear under several branches of the tree. Every matching node
                 // is brought into line so the duplicate entries stay in step.
-                SameIdShowHideNodes(this.DeviceCollection, item1, obj1.Hide);
-                updateObjectMsg.UpdateDeviceShowHideWpf(strings, obj1.Hide, v => { });
+                SameIdShowHideNodes(this.DeviceCollection, selectedId, selectedObject.Hide);
+                updateObjectMsg.UpdateDeviceShowHideWpf(strings, selectedObject.Hide, v => { });
             }
         }
 
@@ -118,32 +118,32 @@ namespace LorviZa.ViewModels
             {
                 selectedVolumeIDs = TempListSelected;
             }
-            foreach (var item1 in selectedVolumeIDs)
+            foreach (var selectedId in selectedVolumeIDs)
             {
                 string[] strings = new string[1];
-                var obj1 = IIAController.Controller.MasterDataManager.Default.GetObject(item1);
-                var devicelistModel = FindObjectInTree(this.DeviceCollection, item1, ref parent);
+                var selectedObject = IIAController.Controller.MasterDataManager.Default.GetObject(selectedId);
+                var devicelistModel = FindObjectInTree(this.DeviceCollection, selectedId, ref parent);
                 if (devicelistModel != null)
                 {
                     devicelistModel.IsLock = item.IsLock;
-                    obj1.Lock = item.IsLock;
+                    selectedObject.Lock = item.IsLock;
                     strings[0] = devicelistModel.ObjectID;
                 }
-                SameIdLockNodes(this.DeviceCollection, item1, obj1.Lock);
+                SameIdLockNodes(this.DeviceCollection, selectedId, selectedObject.Lock);
                 // The 3D view gets the id only when it is the currently selected object. Otherwise
                 // it gets an empty string, so a change to some other item is not treated as a
                 // change to the selection.
-                if (_selectedObjId != item1)
+                if (_selectedObjId != selectedId)
                 {
                     WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.UpdateDeviceLockSim);
                 }
                 else
                 {
-                    WeakReferenceMessenger.Default.Send<string, string>(item1, MessageToken.UpdateDeviceLockSim);
+                    WeakReferenceMessenger.Default.Send<string, string>(selectedId, MessageToken.UpdateDeviceLockSim);
                 }
-                updateObjectMsg.UpdateDeviceLockWpf(strings, obj1.Lock, v => { });
+                updateObjectMsg.UpdateDeviceLockWpf(strings, selectedObject.Lock, v => { });
                 // Undo history for this object is dropped after a lock change.
-                UndoUtils.Delete(item1);
+                UndoUtils.Delete(selectedId);
             }
         }
 
@@ -224,33 +224,33 @@ namespace LorviZa.ViewModels
                 selectedVolumeIDs = new List<string>();
                 if (item.ChildDevice != null)
                 {
-                    foreach (var item1 in item.ChildDevice)
+                    foreach (var child in item.ChildDevice)
                     {
-                        selectedVolumeIDs.Add(item1.ObjectID);
+                        selectedVolumeIDs.Add(child.ObjectID);
                     }
                 }
             }
-            foreach (var item1 in selectedVolumeIDs)
+            foreach (var selectedId in selectedVolumeIDs)
             {
                 string[] strings = new string[1];
-                var obj1 = IIAController.Controller.MasterDataManager.Default.GetObject(item1);
-                var devicelistModel = FindObjectInTree(this.DeviceCollection, item1, ref parent);
+                var selectedObject = IIAController.Controller.MasterDataManager.Default.GetObject(selectedId);
+                var devicelistModel = FindObjectInTree(this.DeviceCollection, selectedId, ref parent);
                 if (devicelistModel != null)
                 {
                     devicelistModel.IsLock = isLocked;
-                    obj1.Lock = isLocked;
+                    selectedObject.Lock = isLocked;
                     strings[0] = devicelistModel.ObjectID;
                 }
-                if (_selectedObjId != item1)
+                if (_selectedObjId != selectedId)
                 {
                     WeakReferenceMessenger.Default.Send<string, string>("", MessageToken.UpdateDeviceLockSim);
                 }
                 else
                 {
-                    WeakReferenceMessenger.Default.Send<string, string>(item1, MessageToken.UpdateDeviceLockSim);
+                    WeakReferenceMessenger.Default.Send<string, string>(selectedId, MessageToken.UpdateDeviceLockSim);
                 }
-                updateObjectMsg.UpdateDeviceLockWpf(strings, obj1.Lock, v => { });
-                UndoUtils.Delete(item1);
+                updateObjectMsg.UpdateDeviceLockWpf(strings, selectedObject.Lock, v => { });
+                UndoUtils.Delete(selectedId);
             }
         }
 
@@ -308,26 +308,26 @@ namespace LorviZa.ViewModels
                 selectedVolumeIDs = new List<string>();
                 if (item.ChildDevice != null)
                 {
-                    foreach (var item1 in item.ChildDevice)
+                    foreach (var child in item.ChildDevice)
                     {
-                        selectedVolumeIDs.Add(item1.ObjectID);
+                        selectedVolumeIDs.Add(child.ObjectID);
                     }
                 }
             }
 
-            foreach (var item1 in selectedVolumeIDs)
+            foreach (var selectedId in selectedVolumeIDs)
             {
                 string[] strings = new string[1];
-                var obj1 = IIAController.Controller.MasterDataManager.Default.GetObject(item1);
-                var devicelistModel = FindObjectInTree(this.DeviceCollection, item1, ref parent);
+                var selectedObject = IIAController.Controller.MasterDataManager.Default.GetObject(selectedId);
+                var devicelistModel = FindObjectInTree(this.DeviceCollection, selectedId, ref parent);
                 if (devicelistModel != null)
                 {
                     devicelistModel.IsHide = isHide;
-                    obj1.Hide = isHide;
+                    selectedObject.Hide = isHide;
                     strings[0] = devicelistModel.ObjectID;
                 }
 
-                updateObjectMsg.UpdateDeviceShowHideWpf(strings, obj1.Hide, v => { });
+                updateObjectMsg.UpdateDeviceShowHideWpf(strings, selectedObject.Hide, v => { });
             }
         }
         private void ItemLock(string ObjId)

@@ -804,10 +804,10 @@ namespace LorviZa.ViewModels
                         }
                     }
                 }
-                TreeNodeViewModel model2 = null;
+                TreeNodeViewModel selectParent = null;
                 // The clicked node is looked up again in DeviceCollection by TreeNodeId. The
                 // SimCamera and Projector checks below run only when it is found.
-                TreeNodeViewModel selectNode = FindNodeInTree(DeviceCollection, modelTreeNodeModel.TreeNodeId, ref model2);
+                TreeNodeViewModel selectNode = FindNodeInTree(DeviceCollection, modelTreeNodeModel.TreeNodeId, ref selectParent);
                 //右クリックしたものから含まれる部品一覧を取得
 
 

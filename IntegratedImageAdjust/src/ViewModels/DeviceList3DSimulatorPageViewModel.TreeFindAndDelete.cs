@@ -347,24 +347,24 @@ namespace LorviZa.ViewModels
                                 List<TreeNodeViewModel> changeChildNodeArr = new List<TreeNodeViewModel>();
                                 if (childNode.ChildDevice != null)
                                 {
-                                    foreach (TreeNodeViewModel node2 in childNode.ChildDevice)
+                                    foreach (TreeNodeViewModel grandChildNode in childNode.ChildDevice)
                                     {
-                                        if (node2.DeviceType == ObjectTypes.Fmp)
+                                        if (grandChildNode.DeviceType == ObjectTypes.Fmp)
                                         {
-                                            changeChildNodeArr.Add(node2);
+                                            changeChildNodeArr.Add(grandChildNode);
                                         }
                                         else
                                         {
-                                            DeviceCollection.Insert(DeviceCollection.Count, node2);
+                                            DeviceCollection.Insert(DeviceCollection.Count, grandChildNode);
                                         }
                                     }
                                     childNode.ChildDevice.Clear();
                                 }
                                 DeviceCollection.Remove(childNode);
                                 MasterDataManager.Default.DeleteObject(childNode.ObjectID);
-                                foreach (TreeNodeViewModel node2 in changeChildNodeArr)
+                                foreach (TreeNodeViewModel grandChildNode in changeChildNodeArr)
                                 {
-                                    DeviceCollection.Add(node2);
+                                    DeviceCollection.Add(grandChildNode);
                                 }
                                 if (fmpDeviceViewModel.ChildDevice != null && MasterDataManager.Default.GetObject(childNode.ObjectID) != null)
                                 {
@@ -384,24 +384,24 @@ namespace LorviZa.ViewModels
                                 List<TreeNodeViewModel> changeChildNodeArr = new List<TreeNodeViewModel>();
                                 if (childNode.ChildDevice != null)
                                 {
-                                    foreach (TreeNodeViewModel node2 in childNode.ChildDevice)
+                                    foreach (TreeNodeViewModel grandChildNode in childNode.ChildDevice)
                                     {
-                                        if (node2.DeviceType == ObjectTypes.Fmp)
+                                        if (grandChildNode.DeviceType == ObjectTypes.Fmp)
                                         {
-                                            changeChildNodeArr.Add(node2);
+                                            changeChildNodeArr.Add(grandChildNode);
                                         }
                                         else
                                         {
-                                            DeviceCollection.Insert(DeviceCollection.Count, node2);
+                                            DeviceCollection.Insert(DeviceCollection.Count, grandChildNode);
                                         }
                                     }
                                     childNode.ChildDevice.Clear();
                                 }
                                 DeviceCollection.Remove(childNode);
                                 MasterDataManager.Default.DeleteObject(childNode.ObjectID);
-                                foreach (TreeNodeViewModel node2 in changeChildNodeArr)
+                                foreach (TreeNodeViewModel grandChildNode in changeChildNodeArr)
                                 {
-                                    DeviceCollection.Add(node2);
+                                    DeviceCollection.Add(grandChildNode);
                                 }
                             }
                         }

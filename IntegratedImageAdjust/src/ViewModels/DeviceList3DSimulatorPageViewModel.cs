@@ -77,10 +77,10 @@ namespace LorviZa.ViewModels
 
                 _selectedNodeId = selectednode.TreeNodeId;
 
-                InputCombination inputCombination = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.RangeSelect);
-                InputCombination inputCombination1 = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.ShiftClick);
-                bool bKeyShortcutUtils = AreUnityModifiersPressed(inputCombination);
-                bool bKeyShortcutUtils1 = AreUnityModifiersPressed(inputCombination1);
+                InputCombination rangeSelectInput = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.RangeSelect);
+                InputCombination shiftClickInput = KeyShortcutUtils.GetInputCombinationByInputActionTypes(InputActionTypes.ShiftClick);
+                bool isRangeSelectPressed = AreUnityModifiersPressed(rangeSelectInput);
+                bool isShiftClickPressed = AreUnityModifiersPressed(shiftClickInput);
 
                 bool IsSceneDisplyed = false;
                 foreach (TreeNodeViewModel item in DeviceCollection)
@@ -95,7 +95,7 @@ namespace LorviZa.ViewModels
                 // Shift-select and shift-click are ignored when the clicked node is a Scene or a
                 // Scene is already the current selection, so a Scene never joins a
                 // multi-selection.
-                if ((bKeyShortcutUtils || bKeyShortcutUtils1) && (selectednode.DeviceType == ObjectTypes.Scene || IsSceneDisplyed))
+                if ((isRangeSelectPressed || isShiftClickPressed) && (selectednode.DeviceType == ObjectTypes.Scene || IsSceneDisplyed))
                 {
                     return;
                 }
@@ -131,8 +131,8 @@ namespace LorviZa.ViewModels
                 if (ListSelected.Count == 1)
                 {
                     TreeNodeViewModel? parentNode = null;
-                    TreeNodeViewModel resultLevel1 = FindObjectInTree(DeviceCollection, ListSelected[0], ref parentNode);
-                    await SelectedChangedNoMessage(obj, resultLevel1);
+                    TreeNodeViewModel singleNode = FindObjectInTree(DeviceCollection, ListSelected[0], ref parentNode);
+                    await SelectedChangedNoMessage(obj, singleNode);
                     return;
                 }
                 else if(ListSelected.Count > 0)

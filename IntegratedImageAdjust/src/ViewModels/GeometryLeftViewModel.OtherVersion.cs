@@ -826,13 +826,13 @@ namespace LorviZa.ViewModels
 
             // The operator must confirm before the selection takes effect. Every path that reaches
             // here passed the status checks above.
-            var messageWindow1 = new MessageWindow(new MessageError
+            var messageWindow = new MessageWindow(new MessageError
             {
                 ErrorCode = "I2-30033",
                 ErrorType = GlobalDataDefine.DefineMessageInfo,
             });
 
-            if (messageWindow1.ShowDialog() != true)
+            if (messageWindow.ShowDialog() != true)
             {
                 TreeViewEnable = false;
                 BasicControlEnable = true;

@@ -631,7 +631,7 @@ namespace LorviZa.ViewModels
                     macAddress = "";
                     continue;
                 }
-                string string1 = macAddress;//原字符串
+                string rawMac = macAddress;//原字符串
                 macAddress = "";
                 // Splits the MAC into pairs with dashes, for example "0011aabbccdd" becomes
                 // "00-11-AA-BB-CC-DD". This formatted value is the map key.
@@ -641,7 +641,7 @@ namespace LorviZa.ViewModels
                     {
                         macAddress += "-";
                     }
-                    macAddress += string1.Substring(i * 2, 2);
+                    macAddress += rawMac.Substring(i * 2, 2);
                 }
                 macAddress = macAddress.ToUpper();
 

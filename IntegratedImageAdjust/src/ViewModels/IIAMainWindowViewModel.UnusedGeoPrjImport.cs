@@ -163,9 +163,9 @@ namespace LorviZa.ViewModels
                         tmpPJ.PosY = StringUtils.ToInt(fmpobj.atFmpPosY);
                         tmpPJ.Resolution = geoPrjFile.AspectRate;
                         string[] pl = GeoPrjFileUtils.GetPJArrangeList(geoPrjFile, item);
-                        foreach (var str1 in pl)
+                        foreach (var arrangeIp in pl)
                         {
-                            tmpPJ.ArrangeIpList.Add(str1);
+                            tmpPJ.ArrangeIpList.Add(arrangeIp);
                         }
                         // result is overwritten for each projector, so after the loop it reflects
                         // only the last projector added.
@@ -236,8 +236,8 @@ namespace LorviZa.ViewModels
                                 //add projectors into view error. based on requirement, need to revert import
                                 var deviceInfoCtrl = ((MainWindow)(_mainWindow)).PJ_tree_control;
                                 deviceInfoCtrl.ClearProjectorDevice();
-                                MessageIIABox message1 = new MessageIIABox(2, "", "Import PrjFile Failed", ErrorUtils.GetMessage(ErrorCode.E_ERROR_GEO_ADD_PJ));
-                                message1.ShowDialog();
+                                MessageIIABox failedMessage = new MessageIIABox(2, "", "Import PrjFile Failed", ErrorUtils.GetMessage(ErrorCode.E_ERROR_GEO_ADD_PJ));
+                                failedMessage.ShowDialog();
                                 result = ReturnCode.OtherErrorCode;
                             }
                         }

@@ -316,41 +316,41 @@ namespace LorviZa.ViewModels
                     // その場、コピー、削除、名前の変更、表示／非表示、ロックの機能が無く、ペアリング、ペアリングの解除が可能。
                     if (obj is FmpObject)
                     {
-                        bool ft1 = false;
-                        var iok = (FmpObject)obj;
-                        // ft1 is true when some ProObject's ParentId is one of this FmpObject's
+                        bool hasLinkedProObject = false;
+                        var fmpObject = (FmpObject)obj;
+                        // hasLinkedProObject is true when some ProObject's ParentId is one of this FmpObject's
                         // outputs.
                         foreach (var f in MasterDataManager.Default.AllObjectList(true).FindAll(
                             o => o.ObjType == ObjectTypes.ProObject))
                         {
-                            if (iok.FmpOutputs.Contains(f.ParentId))
+                            if (fmpObject.FmpOutputs.Contains(f.ParentId))
                             {
-                                ft1 = true;
+                                hasLinkedProObject = true;
                                 break;
                             }
                         }
 
-                        bool dump = false;
-                        bool ft2 = false;
-                        // ft2 is true when some content area's projector layout lists one of this
-                        // FmpObject's outputs; dump only exits the outer loop once a match is
+                        bool found = false;
+                        bool isInContentArea = false;
+                        // isInContentArea is true when some content area's projector layout lists one of this
+                        // FmpObject's outputs; found only exits the outer loop once a match is
                         // found.
                         foreach (var co in MasterDataManager.Default.ContentAreaSimList(true))
                         {
-                            foreach (var item in iok.FmpOutputs)
+                            foreach (var item in fmpObject.FmpOutputs)
                             {
                                 if (co.PjLayoutInfo.PjLayoutList.Any(x => x.DevicseID.Any(j => j.Equals(item))))
                                 {
-                                    ft2 = true;
-                                    dump = true;
+                                    isInContentArea = true;
+                                    found = true;
                                     break;
                                 }
                             }
-                            if (dump) { break; }
+                            if (found) { break; }
                         }
                         // When either condition holds, copy and delete are disabled and the other
                         // items are left as set earlier.
-                        if (ft2 || ft1)
+                        if (isInContentArea || hasLinkedProObject)
                         {
                             CopyMenuItemEnable = false;
                             RenameMenuItemEnable = true;
@@ -517,34 +517,34 @@ namespace LorviZa.ViewModels
                             }
                             else if (obj is FmpObject)
                             {
-                                bool ft1 = false;
-                                var iok = (FmpObject)obj;
+                                bool hasLinkedProObject = false;
+                                var fmpObject = (FmpObject)obj;
                                 foreach (var f in MasterDataManager.Default.AllObjectList(true).FindAll(
                                     o => o.ObjType == ObjectTypes.ProObject))
                                 {
-                                    if (iok.FmpOutputs.Contains(f.ParentId))
+                                    if (fmpObject.FmpOutputs.Contains(f.ParentId))
                                     {
-                                        ft1 = true;
+                                        hasLinkedProObject = true;
                                         break;
                                     }
                                 }
 
-                                bool dump = false;
-                                bool ft2 = false;
+                                bool found = false;
+                                bool isInContentArea = false;
                                 foreach (var co in MasterDataManager.Default.ContentAreaSimList(true))
                                 {
-                                    foreach (var item in iok.FmpOutputs)
+                                    foreach (var item in fmpObject.FmpOutputs)
                                     {
                                         if (co.PjLayoutInfo.PjLayoutList.Any(x => x.DevicseID.Any(j => j.Equals(item))))
                                         {
-                                            ft2 = true;
-                                            dump = true;
+                                            isInContentArea = true;
+                                            found = true;
                                             break;
                                         }
                                     }
-                                    if (dump) { break; }
+                                    if (found) { break; }
                                 }
-                                if (ft2 || ft1)
+                                if (isInContentArea || hasLinkedProObject)
                                 {
                                     copyResult = false;
                                     deleteResult = false;

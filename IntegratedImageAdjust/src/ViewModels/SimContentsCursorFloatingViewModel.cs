@@ -481,10 +481,10 @@ namespace LorviZa.ViewModels
 
             // The old cursor objects are kept before clearing, so their positions can be copied
             // into the rebuilt grid.
-            ObservableCollection<CrossCursorInfo> cacheCollection2 = new ObservableCollection<CrossCursorInfo>();
+            ObservableCollection<CrossCursorInfo> oldCursors = new ObservableCollection<CrossCursorInfo>();
             foreach (var item in CursorCollenction)
             {
-                cacheCollection2.Add(item);
+                oldCursors.Add(item);
             }
 
             CursorCollenction.Clear();
@@ -516,7 +516,7 @@ namespace LorviZa.ViewModels
             int k = 0;
             if (insertType == InsertType.INSERT)
             {
-                var cacheCollection3 = cacheCollection2.OrderBy(info => info.CursorID).ToList();
+                var sortedOldCursors = oldCursors.OrderBy(info => info.CursorID).ToList();
                 for (int m = 0; m < CursorCollenction.Count; m++)
                 {
                     // At 300 or more cursors, the insert pass stops and the plain interpolated
@@ -534,11 +534,11 @@ namespace LorviZa.ViewModels
                         {
                             if (Coordinate == 0)
                             {
-                                CursorCollenction[m].CursorPos = cacheCollection3[k].CursorPos;
+                                CursorCollenction[m].CursorPos = sortedOldCursors[k].CursorPos;
                             }
                             else
                             {
-                                CursorCollenction[m].ScreenCursorPos = cacheCollection3[k].ScreenCursorPos;
+                                CursorCollenction[m].ScreenCursorPos = sortedOldCursors[k].ScreenCursorPos;
                             }
                             k++;
 
@@ -550,11 +550,11 @@ namespace LorviZa.ViewModels
                         {
                             if (Coordinate == 0)
                             {
-                                CursorCollenction[m].CursorPos = cacheCollection3[k].CursorPos;
+                                CursorCollenction[m].CursorPos = sortedOldCursors[k].CursorPos;
                             }
                             else
                             {
-                                CursorCollenction[m].ScreenCursorPos = cacheCollection3[k].ScreenCursorPos;
+                                CursorCollenction[m].ScreenCursorPos = sortedOldCursors[k].ScreenCursorPos;
                             }
                             k++;
                         }
@@ -643,35 +643,35 @@ namespace LorviZa.ViewModels
             {
                 // When deleting, the old points on even rows (or columns) are kept in order, and
                 // the odd ones are dropped.
-                var cacheCollection3 = cacheCollection2.OrderBy(info => info.CursorID).ToList();
-                for (int m = 0; m < cacheCollection3.Count; m++)
+                var sortedOldCursors = oldCursors.OrderBy(info => info.CursorID).ToList();
+                for (int m = 0; m < sortedOldCursors.Count; m++)
                 {
                     if (VerGridNum < preVerGridNum)
                     {
-                        if ((cacheCollection3[m].PosY + 1) % 2 != 0)
+                        if ((sortedOldCursors[m].PosY + 1) % 2 != 0)
                         {
                             if (Coordinate == 0)
                             {
-                                CursorCollenction[k].CursorPos = cacheCollection3[m].CursorPos;
+                                CursorCollenction[k].CursorPos = sortedOldCursors[m].CursorPos;
                             }
                             else
                             {
-                                CursorCollenction[k].ScreenCursorPos = cacheCollection3[m].ScreenCursorPos;
+                                CursorCollenction[k].ScreenCursorPos = sortedOldCursors[m].ScreenCursorPos;
                             }
                             k++;
                         }
                     }
                     else
                     {
-                        if ((cacheCollection3[m].PosX + 1) % 2 != 0)
+                        if ((sortedOldCursors[m].PosX + 1) % 2 != 0)
                         {
                             if (Coordinate == 0)
                             {
-                                CursorCollenction[k].CursorPos = cacheCollection3[m].CursorPos;
+                                CursorCollenction[k].CursorPos = sortedOldCursors[m].CursorPos;
                             }
                             else
                             {
-                                CursorCollenction[k].ScreenCursorPos = cacheCollection3[m].ScreenCursorPos;
+                                CursorCollenction[k].ScreenCursorPos = sortedOldCursors[m].ScreenCursorPos;
                             }
                             k++;
                         }

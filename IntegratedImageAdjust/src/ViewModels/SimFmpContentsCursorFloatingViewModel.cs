@@ -560,8 +560,8 @@ namespace LorviZa.ViewModels
                 oldCount = 0;
                 for (int i = 0; i < CursorCollenction.Count; i++)
                 {
-                    double dVare1 = 0;
-                    double dVare2 = 0;
+                    double dy = 0;
+                    double dx = 0;
                     if (VerGridNum > preVerGridNum) // 增加行
                     {
                         if ((CursorCollenction[i].PosY + 1) % 2 == 0) // 计算均匀分布后为偶数行
@@ -572,27 +572,27 @@ namespace LorviZa.ViewModels
                             }
                             if (this.Coordinate == 0)
                             {
-                                dVare1 = CursorCollenction[i + HorGridNum].CursorPos.Y - CursorCollenction[i - HorGridNum].CursorPos.Y;
-                                dVare2 = CursorCollenction[i + HorGridNum].CursorPos.X - CursorCollenction[i - HorGridNum].CursorPos.X;
+                                dy = CursorCollenction[i + HorGridNum].CursorPos.Y - CursorCollenction[i - HorGridNum].CursorPos.Y;
+                                dx = CursorCollenction[i + HorGridNum].CursorPos.X - CursorCollenction[i - HorGridNum].CursorPos.X;
                             }
                             else
                             {
-                                dVare1 = CursorCollenction[i + HorGridNum].ScreenCursorPos.Y - CursorCollenction[i - HorGridNum].ScreenCursorPos.Y;
-                                dVare2 = CursorCollenction[i + HorGridNum].ScreenCursorPos.X - CursorCollenction[i - HorGridNum].ScreenCursorPos.X;
+                                dy = CursorCollenction[i + HorGridNum].ScreenCursorPos.Y - CursorCollenction[i - HorGridNum].ScreenCursorPos.Y;
+                                dx = CursorCollenction[i + HorGridNum].ScreenCursorPos.X - CursorCollenction[i - HorGridNum].ScreenCursorPos.X;
                             }
                             // The midpoint is only written when the neighbours differ in Y.
                             // Otherwise the evenly split position from the first build stays.
-                            if (dVare1 != 0)
+                            if (dy != 0)
                             {
                                 if (this.Coordinate == 0)
                                 {
-                                    CursorCollenction[i].CursorPos.Y = dVare1 / 2 + CursorCollenction[i - HorGridNum].CursorPos.Y;
-                                    CursorCollenction[i].CursorPos.X = dVare2 / 2 + CursorCollenction[i - HorGridNum].CursorPos.X;
+                                    CursorCollenction[i].CursorPos.Y = dy / 2 + CursorCollenction[i - HorGridNum].CursorPos.Y;
+                                    CursorCollenction[i].CursorPos.X = dx / 2 + CursorCollenction[i - HorGridNum].CursorPos.X;
                                 }
                                 else
                                 {
-                                    CursorCollenction[i].ScreenCursorPos.Y = dVare1 / 2 + CursorCollenction[i - HorGridNum].ScreenCursorPos.Y;
-                                    CursorCollenction[i].ScreenCursorPos.X = dVare2 / 2 + CursorCollenction[i - HorGridNum].ScreenCursorPos.X;
+                                    CursorCollenction[i].ScreenCursorPos.Y = dy / 2 + CursorCollenction[i - HorGridNum].ScreenCursorPos.Y;
+                                    CursorCollenction[i].ScreenCursorPos.X = dx / 2 + CursorCollenction[i - HorGridNum].ScreenCursorPos.X;
                                 }
                             }
                         }
@@ -609,28 +609,28 @@ namespace LorviZa.ViewModels
                             }
                             if (this.Coordinate == 0)
                             {
-                                dVare1 = CursorCollenction[i + 1].CursorPos.Y - CursorCollenction[i - 1].CursorPos.Y;
-                                dVare2 = CursorCollenction[i + 1].CursorPos.X - CursorCollenction[i - 1].CursorPos.X;
+                                dy = CursorCollenction[i + 1].CursorPos.Y - CursorCollenction[i - 1].CursorPos.Y;
+                                dx = CursorCollenction[i + 1].CursorPos.X - CursorCollenction[i - 1].CursorPos.X;
                             }
                             else
                             {
-                                dVare1 = CursorCollenction[i + 1].ScreenCursorPos.Y - CursorCollenction[i - 1].ScreenCursorPos.Y;
-                                dVare2 = CursorCollenction[i + 1].ScreenCursorPos.X - CursorCollenction[i - 1].ScreenCursorPos.X;
+                                dy = CursorCollenction[i + 1].ScreenCursorPos.Y - CursorCollenction[i - 1].ScreenCursorPos.Y;
+                                dx = CursorCollenction[i + 1].ScreenCursorPos.X - CursorCollenction[i - 1].ScreenCursorPos.X;
                             }
 
                             // When the neighbours differ in neither X nor Y, the evenly split
                             // position is kept.
-                            if (dVare1 != 0 || dVare2 != 0)
+                            if (dy != 0 || dx != 0)
                             {
                                 if (this.Coordinate == 0)
                                 {
-                                    CursorCollenction[i].CursorPos.Y = dVare1 / 2 + CursorCollenction[i - 1].CursorPos.Y;
-                                    CursorCollenction[i].CursorPos.X = dVare2 / 2 + CursorCollenction[i - 1].CursorPos.X;
+                                    CursorCollenction[i].CursorPos.Y = dy / 2 + CursorCollenction[i - 1].CursorPos.Y;
+                                    CursorCollenction[i].CursorPos.X = dx / 2 + CursorCollenction[i - 1].CursorPos.X;
                                 }
                                 else
                                 {
-                                    CursorCollenction[i].ScreenCursorPos.Y = dVare1 / 2 + CursorCollenction[i - 1].ScreenCursorPos.Y;
-                                    CursorCollenction[i].ScreenCursorPos.X = dVare2 / 2 + CursorCollenction[i - 1].ScreenCursorPos.X;
+                                    CursorCollenction[i].ScreenCursorPos.Y = dy / 2 + CursorCollenction[i - 1].ScreenCursorPos.Y;
+                                    CursorCollenction[i].ScreenCursorPos.X = dx / 2 + CursorCollenction[i - 1].ScreenCursorPos.X;
                                 }
                             }
                         }

@@ -575,10 +575,10 @@ namespace LorviZa.ViewModels.Common
                             // Numbering runs row-major across the layout: 1 + i * PjLayoutNumS +
                             // j. For example, with PjLayoutNumS = 3, i = 1 and j = 2 give
                             // projector_06.obj.
-                            string strFileName2 = @"projector_" + $"{1 + i * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS + j:D2}" + ".obj";
+                            string strFileName = @"projector_" + $"{1 + i * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS + j:D2}" + ".obj";
 
                             Directory.CreateDirectory(strPath);
-                            string strFilePath = strPath + strFileName2;
+                            string strFilePath = strPath + strFileName;
 
                             if (File.Exists(strSrcPath))
                             {

@@ -1641,11 +1641,11 @@ namespace LorviZa.ViewModels.Common
                 projector.AdjustInfo.LensZoom = (double)projectorDataList[i].Zoom;
                 projector.AdjustInfo.LensRotate = projectorDataList[i].LensRotate;
 
-                IIAVector3 tmpR0;
-                tmpR0.X = (float)projectorDataList[i].TipofLensX;
-                tmpR0.Y = (float)projectorDataList[i].TipofLensY;
-                tmpR0.Z = (float)projectorDataList[i].TipofLensZ;
-                projector.ConfigInfo.Center = tmpR0;
+                IIAVector3 lensTip;
+                lensTip.X = (float)projectorDataList[i].TipofLensX;
+                lensTip.Y = (float)projectorDataList[i].TipofLensY;
+                lensTip.Z = (float)projectorDataList[i].TipofLensZ;
+                projector.ConfigInfo.Center = lensTip;
 
                 IIAVector3 tmpR;
                 tmpR.X = (float)projectorDataList[i].Pitching;
@@ -1702,11 +1702,11 @@ namespace LorviZa.ViewModels.Common
                 cameraObj.CameraInfo.BladeCount = _cameraFullList[modelIdx].Lenses[lensIdx].BladeCount;
                 cameraObj.CameraInfo.FishEye = _cameraFullList[modelIdx].Lenses[lensIdx].FishEye;
 
-                IIAVector3 tmpR0;
-                tmpR0.X = (float)cameraDataList[i].TipofLensX;
-                tmpR0.Y = (float)cameraDataList[i].TipofLensY;
-                tmpR0.Z = (float)cameraDataList[i].TipofLensZ;
-                cameraObj.ConfigInfo.Center = tmpR0;
+                IIAVector3 lensTip;
+                lensTip.X = (float)cameraDataList[i].TipofLensX;
+                lensTip.Y = (float)cameraDataList[i].TipofLensY;
+                lensTip.Z = (float)cameraDataList[i].TipofLensZ;
+                cameraObj.ConfigInfo.Center = lensTip;
 
                 IIAVector3 tmpR;
                 tmpR.X = (float)cameraDataList[i].Pitching;

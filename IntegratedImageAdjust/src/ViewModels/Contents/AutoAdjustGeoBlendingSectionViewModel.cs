@@ -307,7 +307,7 @@ namespace LorviZa.ViewModels.Contents
         private void Restore()
         {
             int restoreResult = -1;
-            bool attempt0 = false;
+            bool isCursorSetting = false;
             // Stops calcScreenOrCamCursorPosition from resetting the cursors while TargetValueIdx
             // is being restored. It is cleared only on the normal path to the end.
             _isRestoreRunning = true;
@@ -355,7 +355,7 @@ namespace LorviZa.ViewModels.Contents
                 else if (SelectedHistoryIndex == 1) 
                 {
                     adjustHistory = cameraLayout.GeoSetting;
-                    attempt0 = true;
+                    isCursorSetting = true;
                 }
                 else 
                 {
@@ -390,7 +390,7 @@ namespace LorviZa.ViewModels.Contents
 
             // The live values are written only for a real history entry. The saved setting and the
             // settings-only path change the Temp values alone.
-            if (attempt0 == false && !_onlySettingRestore)
+            if (isCursorSetting == false && !_onlySettingRestore)
             {
                 // 把选中的 adjustHistory 赋值给 contents
                 contents.MarginEnable = adjustHistory.MarginEnbale;
@@ -439,7 +439,7 @@ namespace LorviZa.ViewModels.Contents
             contents.NumV = adjustHistory.NumV;
             VerGridNum = adjustHistory.NumV;
 
-            if (attempt0 == false && !_onlySettingRestore)
+            if (isCursorSetting == false && !_onlySettingRestore)
             {
                 ProgressBarWindow.ShowDialog(
                     null,

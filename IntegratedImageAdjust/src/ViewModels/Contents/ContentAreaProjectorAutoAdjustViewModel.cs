@@ -167,9 +167,9 @@ namespace LorviZa.ViewModels.Contents
             if (this.contents == null)
             {
                 BaseObject bo = MasterDataManager.Default.GetObject(ObjectId);
-                if (bo is ContentsOutlineObject bo1)
+                if (bo is ContentsOutlineObject contentsOutline)
                 {
-                    this.contents = bo1;
+                    this.contents = contentsOutline;
                 }
             }
             // If auto zoom/shift is hidden, the lens control opens on its second tab instead.
@@ -307,9 +307,9 @@ namespace LorviZa.ViewModels.Contents
             if (this.contents == null)
             {
                 BaseObject bo = MasterDataManager.Default.GetObject(ObjectId);
-                if (bo is ContentsOutlineObject bo1)
+                if (bo is ContentsOutlineObject contentsOutline)
                 {
-                    this.contents = bo1;
+                    this.contents = contentsOutline;
                 }
             }
             if (this.contents != null && !this.contents.Is3DObject)

@@ -1605,19 +1605,19 @@ namespace LorviZa.ViewModels.Contents
             _currentStatusMsgKey = null;
 
             // 1:投写機器が未選択
-            bool reselect1 = false;
+            bool projectorNotSelected = false;
             foreach (PjLayout item in contents.PjLayoutInfo.PjLayoutList)
             {
                 // A layout cell with fewer or more devices than the stack count PjLayoutNumS, or
                 // with an empty first device, blocks the page.
                 if (item.DevicseID.Count != contents.PjLayoutInfo.PjLayoutNumS || string.IsNullOrEmpty(item.DevicseID[0]))
                 {
-                    reselect1 = true;
+                    projectorNotSelected = true;
                     break;
                 }
             }
 
-            if (reselect1)
+            if (projectorNotSelected)
             {
                 _currentStatus = 1;
                 _currentStatusMsgKey = "O_PJ_AZS_Status1";
@@ -2000,16 +2000,16 @@ namespace LorviZa.ViewModels.Contents
                             }
 
                             // カラーマッチング
-                            IIAPjCmdValueSet? cmdSet2 = controller.GetColorMatchingMode();
-                            if (cmdSet2.HasValue)
+                            IIAPjCmdValueSet? currentValue = controller.GetColorMatchingMode();
+                            if (currentValue.HasValue)
                             {
                                 if (settings.ContainsKey("ColorMatching"))
                                 {
-                                    settings["ColorMatching"] = cmdSet2.Value;
+                                    settings["ColorMatching"] = currentValue.Value;
                                 }
                                 else
                                 {
-                                    settings.Add("ColorMatching", cmdSet2.Value);
+                                    settings.Add("ColorMatching", currentValue.Value);
                                 }
 
                                 // DEFAULTにして固定する。
@@ -2017,26 +2017,26 @@ namespace LorviZa.ViewModels.Contents
                             }
 
                             // カラーテンプチャ
-                            IIAPjCmdValueSetOther? cmdSet3 = controller.GetColorTemperatureMode();
-                            if (cmdSet3.HasValue)
+                            IIAPjCmdValueSetOther? colorTemperature = controller.GetColorTemperatureMode();
+                            if (colorTemperature.HasValue)
                             {
                                 // The temperature value is kept as text in valueName. A non-zero
                                 // number tells PostProcess to restore a custom value rather than a
                                 // preset index.
-                                IIAPjCmdValueSet cmdSet4 = new IIAPjCmdValueSet()
+                                IIAPjCmdValueSet colorTemperatureSet = new IIAPjCmdValueSet()
                                 {
-                                    valueIdx = cmdSet3.Value.valueIdx,
-                                    valueName = cmdSet3.Value.Value.ToString(),
+                                    valueIdx = colorTemperature.Value.valueIdx,
+                                    valueName = colorTemperature.Value.Value.ToString(),
                                 };
 
                                 // 数字を文字列として保存する
                                 if (settings.ContainsKey("ColorTemperature"))
                                 {
-                                    settings["ColorTemperature"] = cmdSet4;
+                                    settings["ColorTemperature"] = colorTemperatureSet;
                                 }
                                 else
                                 {
-                                    settings.Add("ColorTemperature", cmdSet4);
+                                    settings.Add("ColorTemperature", colorTemperatureSet);
                                 }
 
                                 // If no "DEFAULT" entry exists, FindIndex gives -1 and -1 is sent
@@ -2048,18 +2048,18 @@ namespace LorviZa.ViewModels.Contents
                             if (controller.IsSupportDeviceType_NX())
                             {
                                 // DynamicContrastNX
-                                cmdSet2 = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
+                                currentValue = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS,
                                 "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
 
-                                if (cmdSet2.HasValue)
+                                if (currentValue.HasValue)
                                 {
                                     if (settings.ContainsKey("DynamicContrastNX"))
                                     {
-                                        settings["DynamicContrastNX"] = cmdSet2.Value;
+                                        settings["DynamicContrastNX"] = currentValue.Value;
                                     }
                                     else
                                     {
-                                        settings.Add("DynamicContrastNX", cmdSet2.Value);
+                                        settings.Add("DynamicContrastNX", currentValue.Value);
                                     }
 
                                     // This reuses cmdSet, which may hold the screen setting's

@@ -1962,10 +1962,10 @@ namespace LorviZa.ViewModels.Contents
                             var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                             {
                                 var setting = new IIAPjCmdValueSet();
-                                var setting2 = new IIAPjCmdValueSetOther[1];
-                                var setting3 = new IIAPjCmdValueSetOther();
+                                var otherSettings = new IIAPjCmdValueSetOther[1];
+                                var otherSetting = new IIAPjCmdValueSetOther();
 
-                                // Within one task, setting and setting3 are reused for each
+                                // Within one task, setting and otherSetting are reused for each
                                 // command in turn, so each value must be set just before its call.
                                 setting.valueIdx = 2;//BLACK SENSE OFF
                                 projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", setting);
@@ -1982,45 +1982,45 @@ namespace LorviZa.ViewModels.Contents
                                 setting.valueIdx = 0;//ZOOM
                                 projector.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED", setting);
 
-                                setting3.Type = 1;
-                                setting3.Value = 100;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("ZOOM", "ZOOM-HORIZONTAL", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 100;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("ZOOM", "ZOOM-HORIZONTAL", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 100;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("ZOOM", "ZOOM-VERTICAL", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 100;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("ZOOM", "ZOOM-VERTICAL", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 0;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("SHIFT", "SHIFT-HORIZONTAL", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 0;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("SHIFT", "SHIFT-HORIZONTAL", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 0;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("SHIFT", "SHIFT-VERTICAL", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 0;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("SHIFT", "SHIFT-VERTICAL", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 0;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("BLANKING", "BLANKING-UPPER", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 0;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("BLANKING", "BLANKING-UPPER", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 0;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("BLANKING", "BLANKING-LOWER", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 0;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("BLANKING", "BLANKING-LOWER", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 0;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("BLANKING", "BLANKING-LEFT", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 0;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("BLANKING", "BLANKING-LEFT", otherSettings);
 
-                                setting3.Type = 1;
-                                setting3.Value = 0;
-                                setting2[0] = setting3;
-                                projector.SetCustomCommandOther("BLANKING", "BLANKING-RIGHT", setting2);
+                                otherSetting.Type = 1;
+                                otherSetting.Value = 0;
+                                otherSettings[0] = otherSetting;
+                                projector.SetCustomCommandOther("BLANKING", "BLANKING-RIGHT", otherSettings);
 
                                 setting.valueIdx = 0;// Geometry Mode OFF
                                 projector.SetGeometoryMode(setting);

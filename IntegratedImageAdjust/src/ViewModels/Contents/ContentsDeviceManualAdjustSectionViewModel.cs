@@ -1911,24 +1911,24 @@ namespace LorviZa.ViewModels.Contents
                                 List<Model.PjLayout> list = contents.PjLayoutInfo.PjLayoutList;
                                 for (int j = 0; j < dicDecContents.Count; j++)
                                 {
-                                    for (int k1 = 0; k1 < list.Count; k1++)
+                                    for (int layoutIndex = 0; layoutIndex < list.Count; layoutIndex++)
                                     {
                                         var (contentKey, contentValue) = dicDecContents.ElementAt(j);
                                         DecContent decContent = contentValue;
-                                        if (decContent.projectorId.Equals(list[k1].ObjId))
+                                        if (decContent.projectorId.Equals(list[layoutIndex].ObjId))
                                         {
-                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth = decContent.projectorSize[0];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight = decContent.projectorSize[1];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = decContent.projectorPosition[0];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = decContent.projectorPosition[1];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].Rotation = decContent.projectorRotation;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutWidth = decContent.projectorSize[0];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutHeight = decContent.projectorSize[1];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX = decContent.projectorPosition[0];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY = decContent.projectorPosition[1];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].Rotation = decContent.projectorRotation;
 
-                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[k1].StartX, contents.PjLayoutInfo.PjLayoutList[k1].StartY, contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[k1].Rotation);
-                                            contents.PjLayoutInfo.PjLayoutList[k1].Center = point[0];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = point[1].X;
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = point[1].Y;
-                                            contents.PjLayoutInfo.PjLayoutList[k1].EndX = point[3].X;
-                                            contents.PjLayoutInfo.PjLayoutList[k1].EndY = point[3].Y;
+                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX, contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY, contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[layoutIndex].Rotation);
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].Center = point[0];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX = point[1].X;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY = point[1].Y;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].EndX = point[3].X;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].EndY = point[3].Y;
                                             break;
                                         }
                                     }
@@ -1963,24 +1963,24 @@ namespace LorviZa.ViewModels.Contents
                             {
                                 for (int j = 0; j < dicDecContents.Count; j++)
                                 {
-                                    for (int k1 = 0; k1 < list.Count; k1++)
+                                    for (int layoutIndex = 0; layoutIndex < list.Count; layoutIndex++)
                                     {
                                         var (contentKey, contentValue) = dicDecContents.ElementAt(j);
                                         DecContent decContent = contentValue;
-                                        if (decContent.projectorId.Equals(list[k1].ObjId))
+                                        if (decContent.projectorId.Equals(list[layoutIndex].ObjId))
                                         {
-                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth = decContent.projectorSize[0];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight = decContent.projectorSize[1];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = decContent.projectorPosition[0];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = decContent.projectorPosition[1];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].Rotation = decContent.projectorRotation;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutWidth = decContent.projectorSize[0];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutHeight = decContent.projectorSize[1];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX = decContent.projectorPosition[0];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY = decContent.projectorPosition[1];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].Rotation = decContent.projectorRotation;
 
-                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[k1].StartX, contents.PjLayoutInfo.PjLayoutList[k1].StartY, contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[k1].Rotation);
-                                            contents.PjLayoutInfo.PjLayoutList[k1].Center = point[0];
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartX = point[1].X;
-                                            contents.PjLayoutInfo.PjLayoutList[k1].StartY = point[1].Y;
-                                            contents.PjLayoutInfo.PjLayoutList[k1].EndX = point[3].X;
-                                            contents.PjLayoutInfo.PjLayoutList[k1].EndY = point[3].Y;
+                                            Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX, contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY, contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[layoutIndex].Rotation);
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].Center = point[0];
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX = point[1].X;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY = point[1].Y;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].EndX = point[3].X;
+                                            contents.PjLayoutInfo.PjLayoutList[layoutIndex].EndY = point[3].Y;
                                             break;
                                         }
                                     }
@@ -1996,8 +1996,8 @@ namespace LorviZa.ViewModels.Contents
                 {
                     // A single candidate is applied without asking, together with every device's
                     // projector area.
-                    var (key1, value1) = dicDecBaseContentsBackup.ElementAt(0);
-                    DecBaseContent dc = value1;
+                    var (baseContentKey, baseContentValue) = dicDecBaseContentsBackup.ElementAt(0);
+                    DecBaseContent dc = baseContentValue;
                     contents.PjLayoutInfo.ContentsLayoutWidth = dc.contentSize[0];
                     contents.PjLayoutInfo.ContentsLayoutHeight = dc.contentSize[1];
                     contents.PjLayoutInfo.ContentsStartX = dc.contentPosition[0];
@@ -2019,24 +2019,24 @@ namespace LorviZa.ViewModels.Contents
 
                     for (int j = 0; j < dicDecContents.Count; j++)
                     {
-                        for (int k1 = 0; k1 < list.Count; k1++)
+                        for (int layoutIndex = 0; layoutIndex < list.Count; layoutIndex++)
                         {
                             var (keyyy, valueee) = dicDecContents.ElementAt(j);
                             DecContent decContent = valueee;
-                            if (decContent.projectorId.Equals(list[k1].ObjId))
+                            if (decContent.projectorId.Equals(list[layoutIndex].ObjId))
                             {
-                                contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth = decContent.projectorSize[0];
-                                contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight = decContent.projectorSize[1];
-                                contents.PjLayoutInfo.PjLayoutList[k1].StartX = decContent.projectorPosition[0];
-                                contents.PjLayoutInfo.PjLayoutList[k1].StartY = decContent.projectorPosition[1];
-                                contents.PjLayoutInfo.PjLayoutList[k1].Rotation = decContent.projectorRotation;
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutWidth = decContent.projectorSize[0];
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutHeight = decContent.projectorSize[1];
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX = decContent.projectorPosition[0];
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY = decContent.projectorPosition[1];
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].Rotation = decContent.projectorRotation;
 
-                                Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[k1].StartX, contents.PjLayoutInfo.PjLayoutList[k1].StartY, contents.PjLayoutInfo.PjLayoutList[k1].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[k1].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[k1].Rotation);
-                                contents.PjLayoutInfo.PjLayoutList[k1].Center = point[0];
-                                contents.PjLayoutInfo.PjLayoutList[k1].StartX = point[1].X;
-                                contents.PjLayoutInfo.PjLayoutList[k1].StartY = point[1].Y;
-                                contents.PjLayoutInfo.PjLayoutList[k1].EndX = point[3].X;
-                                contents.PjLayoutInfo.PjLayoutList[k1].EndY = point[3].Y;
+                                Point[]? point = ContourUtil.CalculatePoints(contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX, contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY, contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutWidth, contents.PjLayoutInfo.PjLayoutList[layoutIndex].LayoutHeight, contents.PjLayoutInfo.PjLayoutList[layoutIndex].Rotation);
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].Center = point[0];
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartX = point[1].X;
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].StartY = point[1].Y;
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].EndX = point[3].X;
+                                contents.PjLayoutInfo.PjLayoutList[layoutIndex].EndY = point[3].Y;
                                 break;
                             }
                         }
@@ -2071,7 +2071,7 @@ namespace LorviZa.ViewModels.Contents
             (string, string, string, string)[] fs = new (string, string, string, string)[1];
             int result = 0;
             bool flag = true;
-            bool? flag1 = false;
+            bool? resetConfirmed = false;
             bool choose = false;
             if (contentsOutlineObject.PjLayoutInfo.PjLayoutList.Count() > 0)
             {
@@ -2104,10 +2104,10 @@ namespace LorviZa.ViewModels.Contents
                                     // extra line written.
                                     string[] lines = File.ReadAllLines(geoFilePath);
                                     string[] newLines = new string[lines.Length];
-                                    int index1 = 0;
-                                    int index2 = 0;
-                                    int index3 = 0;
-                                    int index4 = 0;
+                                    int vIndex = 0;
+                                    int vtIndex = 0;
+                                    int fIndex = 0;
+                                    int newLineIndex = 0;
 
                                     for (int k = 0; k < lines.Count(); k++)
                                     {
@@ -2129,22 +2129,22 @@ namespace LorviZa.ViewModels.Contents
                                             string autoValue = array[1];
                                             if (autoValue.Equals("1"))
                                             {
-                                                // flag1 starts false and becomes true only after the
+                                                // resetConfirmed starts false and becomes true only after the
                                                 // user confirms once. After that, later files with
                                                 // "#auto 1" are reset without asking again.
-                                                if (flag1 == null || false == flag1)
+                                                if (resetConfirmed == null || false == resetConfirmed)
                                                 {
-                                                    flag1 = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("WM_OnSite_DARM_Title"), LanguageUtils.GetLanguageText("WM_OnSite_DARM_Content"), LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
+                                                    resetConfirmed = MessageBoxWindow.ShowDialog(null, LanguageUtils.GetLanguageText("WM_OnSite_DARM_Title"), LanguageUtils.GetLanguageText("WM_OnSite_DARM_Content"), LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_Cancel"));
                                                     // If the user declines, the scan stops for all
                                                     // remaining projectors (flag = false), the result
                                                     // becomes 1, and navigation is asked to change page.
                                                     // Because the loop breaks, newLines is incomplete,
                                                     // but it is not written, since neither isInitDestroy
                                                     // nor choose is set on this path.
-                                                    if (flag1 == null || !((bool)flag1))
+                                                    if (resetConfirmed == null || !((bool)resetConfirmed))
                                                     {
                                                         // 注意用一句話が流れるのを防ぐ
-                                                        newLines[index4] = "#auto 1";
+                                                        newLines[newLineIndex] = "#auto 1";
                                                         isInitDestroy = false;
                                                         flag = false;
                                                         result = 1;
@@ -2155,40 +2155,40 @@ namespace LorviZa.ViewModels.Contents
                                                     }
                                                     else
                                                     {
-                                                        newLines[index4] = "#auto 0";
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#auto 0";
+                                                        newLineIndex++;
 
                                                         //投影機サイズ
-                                                        newLines[index4] = "#projectorsize " + 1920 + " " + 1080;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#projectorsize " + 1920 + " " + 1080;
+                                                        newLineIndex++;
                                                         //投影機位置
-                                                        newLines[index4] = "#projectorposition " + 0 + " " + 0;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#projectorposition " + 0 + " " + 0;
+                                                        newLineIndex++;
                                                         //投影機回転
-                                                        newLines[index4] = "#projectorrotation " + 0;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#projectorrotation " + 0;
+                                                        newLineIndex++;
                                                         //内容サイズ
-                                                        newLines[index4] = "#contentsize " + 1920 + " " + 1080;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#contentsize " + 1920 + " " + 1080;
+                                                        newLineIndex++;
                                                         //内容位置
-                                                        newLines[index4] = "#contentposition " + 0 + " " + 0;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#contentposition " + 0 + " " + 0;
+                                                        newLineIndex++;
                                                         //内容回転
-                                                        newLines[index4] = "#contentrotation " + 0;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#contentrotation " + 0;
+                                                        newLineIndex++;
                                                         //水平反転
-                                                        newLines[index4] = "#horizontalflip " + 0;
-                                                        index4++;
+                                                        newLines[newLineIndex] = "#horizontalflip " + 0;
+                                                        newLineIndex++;
                                                         //垂直反転
-                                                        newLines[index4] = "#verticalflip " + 0;
+                                                        newLines[newLineIndex] = "#verticalflip " + 0;
                                                         // Eight header lines were added on top of the one
                                                         // "#auto" line, so the output array grows by 8 to
                                                         // keep room for the rest of the original lines.
                                                         newLines = Utilities.Utilities.ReSetArray(newLines, newLines.Length + 8);
                                                         // Fills vs, vts and fs with the default mesh. The
                                                         // "v", "vt" and "f" lines that follow are replaced
-                                                        // in order from these arrays, indexed by index1,
-                                                        // index2 and index3.
+                                                        // in order from these arrays, indexed by vIndex,
+                                                        // vtIndex and fIndex.
                                                         Utilities.Utilities.initVVT(out vs, out vts);
                                                         Utilities.Utilities.initF(out fs);
                                                         // From here on, this file and every later file in
@@ -2225,32 +2225,32 @@ namespace LorviZa.ViewModels.Contents
                                                     // confirmed for an earlier file. It writes the same
                                                     // defaults without asking and does not touch
                                                     // isInitDestroy, which is already true.
-                                                    newLines[index4] = "#auto 0";
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#auto 0";
+                                                    newLineIndex++;
 
                                                     //投影機サイズ
-                                                    newLines[index4] = "#projectorsize " + 1920 + " " + 1080;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#projectorsize " + 1920 + " " + 1080;
+                                                    newLineIndex++;
                                                     //投影機位置
-                                                    newLines[index4] = "#projectorposition " + 0 + " " + 0;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#projectorposition " + 0 + " " + 0;
+                                                    newLineIndex++;
                                                     //投影機回転
-                                                    newLines[index4] = "#projectorrotation " + 0;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#projectorrotation " + 0;
+                                                    newLineIndex++;
                                                     //内容サイズ
-                                                    newLines[index4] = "#contentsize " + 1920 + " " + 1080;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#contentsize " + 1920 + " " + 1080;
+                                                    newLineIndex++;
                                                     //内容位置
-                                                    newLines[index4] = "#contentposition " + 0 + " " + 0;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#contentposition " + 0 + " " + 0;
+                                                    newLineIndex++;
                                                     //内容回転
-                                                    newLines[index4] = "#contentrotation " + 0;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#contentrotation " + 0;
+                                                    newLineIndex++;
                                                     //水平反転
-                                                    newLines[index4] = "#horizontalflip " + 0;
-                                                    index4++;
+                                                    newLines[newLineIndex] = "#horizontalflip " + 0;
+                                                    newLineIndex++;
                                                     //垂直反転
-                                                    newLines[index4] = "#verticalflip " + 0;
+                                                    newLines[newLineIndex] = "#verticalflip " + 0;
                                                     newLines = Utilities.Utilities.ReSetArray(newLines, newLines.Length + 8);
                                                     decContent.auto = 0;
                                                     decContent.contentId = contentsOutlineObject.PjLayoutInfo.ContentsId;
@@ -2275,13 +2275,13 @@ namespace LorviZa.ViewModels.Contents
                                                 // Mode "2" is turned into "0". Choose makes the file
                                                 // be written back once the loop ends, but the header
                                                 // values are still read and kept as they were.
-                                                newLines[index4] = "#auto 0";
+                                                newLines[newLineIndex] = "#auto 0";
                                                 decContent.auto = 0;
                                                 choose = true;
                                             }
                                             else
                                             {
-                                                newLines[index4] = "#auto 0";
+                                                newLines[newLineIndex] = "#auto 0";
                                                 decContent.auto = 0;
                                             }
                                         }
@@ -2293,100 +2293,100 @@ namespace LorviZa.ViewModels.Contents
                                             // "#auto" line keeps its position but not its value.
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#projectorsize " + 1920 + " " + 1080;
+                                                newLines[newLineIndex] = "#projectorsize " + 1920 + " " + 1080;
                                             }
                                             else
                                             {
                                                 decContent.projectorSize[0] = double.Parse(array[1]);
                                                 decContent.projectorSize[1] = double.Parse(array[2]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#projectorposition"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#projectorposition " + 0 + " " + 0;
+                                                newLines[newLineIndex] = "#projectorposition " + 0 + " " + 0;
                                             }
                                             else
                                             {
                                                 decContent.projectorPosition[0] = double.Parse(array[1]);
                                                 decContent.projectorPosition[1] = double.Parse(array[2]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#projectorrotation"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#projectorrotation " + 0;
+                                                newLines[newLineIndex] = "#projectorrotation " + 0;
                                             }
                                             else
                                             {
                                                 decContent.projectorRotation = double.Parse(array[1]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#contentsize"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#contentsize " + 1920 + " " + 1080;
+                                                newLines[newLineIndex] = "#contentsize " + 1920 + " " + 1080;
                                             }
                                             else
                                             {
                                                 decContent.contentSize[0] = double.Parse(array[1]);
                                                 decContent.contentSize[1] = double.Parse(array[2]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#contentposition"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#contentposition " + 0 + " " + 0;
+                                                newLines[newLineIndex] = "#contentposition " + 0 + " " + 0;
                                             }
                                             else
                                             {
                                                 decContent.contentPosition[0] = double.Parse(array[1]);
                                                 decContent.contentPosition[1] = double.Parse(array[2]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#contentrotation"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#contentrotation " + 0;
+                                                newLines[newLineIndex] = "#contentrotation " + 0;
                                             }
                                             else
                                             {
                                                 decContent.contentRotation = double.Parse(array[1]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#horizontalflip"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#horizontalflip " + 0;
+                                                newLines[newLineIndex] = "#horizontalflip " + 0;
                                             }
                                             else
                                             {
                                                 decContent.horizontalFlip = int.Parse(array[1]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("#verticalflip"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = "#verticalflip " + 0;
+                                                newLines[newLineIndex] = "#verticalflip " + 0;
                                             }
                                             else
                                             {
                                                 decContent.verticalFlip = int.Parse(array[1]);
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
                                         }
                                         else if (attribute.Equals("v"))
@@ -2397,43 +2397,43 @@ namespace LorviZa.ViewModels.Contents
                                                 // "0.000000". In reset mode their count has to match
                                                 // what initVVT produced, or the indexing runs past
                                                 // the end of the array.
-                                                newLines[index4] = $"v {vs[index1].Item1.ToString("0.000000")} {vs[index1].Item2.ToString("0.000000")} {vs[index1].Item3.ToString("0.000000")}";
+                                                newLines[newLineIndex] = $"v {vs[vIndex].Item1.ToString("0.000000")} {vs[vIndex].Item2.ToString("0.000000")} {vs[vIndex].Item3.ToString("0.000000")}";
                                             }
                                             else
                                             {
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
-                                            index1++;
+                                            vIndex++;
                                         }
                                         else if (attribute.Equals("vt"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = $"vt {vts[index2].Item1.ToString("0.000000")} {vts[index2].Item2.ToString("0.000000")}";
+                                                newLines[newLineIndex] = $"vt {vts[vtIndex].Item1.ToString("0.000000")} {vts[vtIndex].Item2.ToString("0.000000")}";
                                             }
                                             else
                                             {
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
-                                            index2++;
+                                            vtIndex++;
                                         }
                                         else if (attribute.Equals("f"))
                                         {
                                             if (isInitDestroy)
                                             {
-                                                newLines[index4] = $"f {fs[index3].Item1} {fs[index3].Item2} {fs[index3].Item3} {fs[index3].Item4}";
+                                                newLines[newLineIndex] = $"f {fs[fIndex].Item1} {fs[fIndex].Item2} {fs[fIndex].Item3} {fs[fIndex].Item4}";
                                             }
                                             else
                                             {
-                                                newLines[index4] = temp;
+                                                newLines[newLineIndex] = temp;
                                             }
-                                            index3++;
+                                            fIndex++;
                                         }
                                         else
                                         {
-                                            newLines[index4] = temp;
+                                            newLines[newLineIndex] = temp;
                                         }
-                                        index4++;
+                                        newLineIndex++;
                                     }
                                     // In reset mode the entry was already added when the user
                                     // confirmed, so it is added here only in read mode, and only

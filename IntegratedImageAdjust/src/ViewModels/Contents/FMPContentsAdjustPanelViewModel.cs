@@ -306,12 +306,12 @@ namespace LorviZa.ViewModels.Contents
         public void UpdateOrientation(List<object> msg)
         {
             // The list needs at least one element whose text parses as an integer.
-            string msg0 = msg[0].ToString();
+            string arrangementText = msg[0].ToString();
 
-            if (msg0 != null)
+            if (arrangementText != null)
             {
                 // int.Parse throws on text that is not an integer.
-                int arrangementMode = int.Parse(msg0);
+                int arrangementMode = int.Parse(arrangementText);
                 var mainWindow = Application.Current;
                 // Invoke is synchronous, so the caller waits until the UI thread has set
                 // FMPOrientation and its change notification has been raised there.

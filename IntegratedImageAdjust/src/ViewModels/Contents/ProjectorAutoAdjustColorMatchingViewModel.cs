@@ -537,8 +537,8 @@ namespace LorviZa.ViewModels.Contents
 
                 // プロジェクターの温度チェック
                 UpdateDeviceRequestMessage tmpUpdateRMsg = new UpdateDeviceRequestMessage(ObjectId, true);
-                var msg2 = WeakReferenceMessenger.Default.Send(tmpUpdateRMsg);
-                string responseStr = msg2.Response;
+                var sentMsg = WeakReferenceMessenger.Default.Send(tmpUpdateRMsg);
+                string responseStr = sentMsg.Response;
                 if (responseStr.Equals("False"))
                 {
                     return;

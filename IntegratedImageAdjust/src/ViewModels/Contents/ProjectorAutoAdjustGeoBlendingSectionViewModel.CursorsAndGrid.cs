@@ -96,9 +96,9 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                         int deviceidx = 0;
                         foreach (var setLayout in contents.PjLayoutInfo.PjLayoutList)
                         {
-                            foreach (var deviceID2 in setLayout.DevicseID)
+                            foreach (var layoutDeviceId in setLayout.DevicseID)
                             {
-                                if (deviceID2.Equals(deviceID))
+                                if (layoutDeviceId.Equals(deviceID))
                                 {
                                     find = true;
                                     break;
@@ -408,10 +408,10 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                             cp.X = 0.1 + 0.8 * j / (HorGridNum - 1);
                             cp.Y = 0.1 + 0.8 * i / (VerGridNum - 1);
                             ci.CursorPos = cp;
-                            var cp2 = new IIAPoint();
-                            cp2.X = 0.1 + 0.8 * j / (HorGridNum - 1);
-                            cp2.Y = 0.1 + 0.8 * i / (VerGridNum - 1);
-                            ci.ScreenCursorPos = cp2;
+                            var screenPos = new IIAPoint();
+                            screenPos.X = 0.1 + 0.8 * j / (HorGridNum - 1);
+                            screenPos.Y = 0.1 + 0.8 * i / (VerGridNum - 1);
+                            ci.ScreenCursorPos = screenPos;
                             ci.PosX = j;
                             ci.PosY = i;
                             history[0].CursorInfoList.Add(ci);

@@ -351,8 +351,8 @@ namespace LorviZa.ViewModels.Contents
                 }
 
                 // Width and height are used to convert overlap between percent and pixels below.
-                double number = projectorObj.ProjectorInfo.ResolutionWidth;
-                double number2 = projectorObj.ProjectorInfo.ResolutionHeight;
+                double resolutionWidth = projectorObj.ProjectorInfo.ResolutionWidth;
+                double resolutionHeight = projectorObj.ProjectorInfo.ResolutionHeight;
                 switch (e.PropertyName)
                 {
                     case "Coordinate":
@@ -469,14 +469,14 @@ namespace LorviZa.ViewModels.Contents
                         // IsInit is raised so that setting the paired value does not re-enter this
                         // handler and convert back. For example, 10% of 1920 px gives 192 px.
                         IsInit = true;
-                        OverlapHorNumPixel = Utilities.Utilities.GetNumberDouble(OverlapHorNum / 100 * number, 0);
+                        OverlapHorNumPixel = Utilities.Utilities.GetNumberDouble(OverlapHorNum / 100 * resolutionWidth, 0);
                         contents.PjLayoutInfo.BlendingX_Overlap_Pixel = OverlapHorNumPixel;
                         IsInit = false;
                         break;
                     case "OverlapVerNum":
                         contents.PjLayoutInfo.BlendingY_Overlap = OverlapVerNum;
                         IsInit = true;
-                        OverlapVerNumPixel = Utilities.Utilities.GetNumberDouble(OverlapVerNum / 100 * number2, 0);
+                        OverlapVerNumPixel = Utilities.Utilities.GetNumberDouble(OverlapVerNum / 100 * resolutionHeight, 0);
                         contents.PjLayoutInfo.BlendingY_Overlap_Pixel = OverlapVerNumPixel;
                         IsInit = false;
                         break;
@@ -485,14 +485,14 @@ namespace LorviZa.ViewModels.Contents
                         IsInit = true;
                         // Pixels convert back to a ratio rounded to 4 decimals, then to percent:
                         // 192/1920 gives 0.1, which gives 10.
-                        OverlapHorNum = Utilities.Utilities.GetNumberDouble(OverlapHorNumPixel / number, 4) * 100;
+                        OverlapHorNum = Utilities.Utilities.GetNumberDouble(OverlapHorNumPixel / resolutionWidth, 4) * 100;
                         contents.PjLayoutInfo.BlendingX_Overlap = OverlapHorNum;
                         IsInit = false;
                         break;
                     case "OverlapVerNumPixel":
                         contents.PjLayoutInfo.BlendingY_Overlap_Pixel = OverlapVerNumPixel;
                         IsInit = true;
-                        OverlapVerNum = Utilities.Utilities.GetNumberDouble(OverlapVerNumPixel / number2, 4) * 100;
+                        OverlapVerNum = Utilities.Utilities.GetNumberDouble(OverlapVerNumPixel / resolutionHeight, 4) * 100;
                         contents.PjLayoutInfo.BlendingY_Overlap = OverlapVerNum;
                         IsInit = false;
                         break;

@@ -471,10 +471,10 @@ namespace LorviZa.ViewModels.Contents
         {
             // If the autofocus panel service is not available, the refresh is skipped. The message
             // text is not used.
-            var dialog1 = App.GetService<ContentareaProjectorAutoFocusPanel>();
-            if (dialog1 != null)
+            var autoFocusPanel = App.GetService<ContentareaProjectorAutoFocusPanel>();
+            if (autoFocusPanel != null)
             {
-                dialog1.RefreshAutoFocusAreaVisibility(TargetAreaList);
+                autoFocusPanel.RefreshAutoFocusAreaVisibility(TargetAreaList);
             }
         }
         #endregion

@@ -418,12 +418,12 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // create a file and then save it
-            using (MemoryStream br1 = new MemoryStream(fmpCgiContent.FmpCgiDataList[0].Data))
+            using (MemoryStream memoryStream = new MemoryStream(fmpCgiContent.FmpCgiDataList[0].Data))
             {
-              using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+              using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
               {
-                br1.Position = 0;
-                br1.CopyTo(sw1);
+                memoryStream.Position = 0;
+                memoryStream.CopyTo(fileStream);
               }
             }
           }
@@ -498,12 +498,12 @@ namespace LorviZa.ViewModels.Contents
               }
 
               // create a file and then save it
-              using (MemoryStream br1 = new MemoryStream(tmpBuffer, 0, bufferLength))
+              using (MemoryStream memoryStream = new MemoryStream(tmpBuffer, 0, bufferLength))
               {
-                using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+                using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
                 {
-                  br1.Position = 0;
-                  br1.CopyTo(sw1);
+                  memoryStream.Position = 0;
+                  memoryStream.CopyTo(fileStream);
                 }
               }
 
@@ -540,12 +540,12 @@ namespace LorviZa.ViewModels.Contents
               }
 
               // create a file and then save it
-              using (MemoryStream br1 = new MemoryStream(tmpBuffer, 0, bufferLength))
+              using (MemoryStream memoryStream = new MemoryStream(tmpBuffer, 0, bufferLength))
               {
-                using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+                using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
                 {
-                  br1.Position = 0;
-                  br1.CopyTo(sw1);
+                  memoryStream.Position = 0;
+                  memoryStream.CopyTo(fileStream);
                 }
               }
 
@@ -617,12 +617,12 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // create a file and then save it
-            using (MemoryStream br1 = new MemoryStream(tmpBuffer, 0, bufferLength))
+            using (MemoryStream memoryStream = new MemoryStream(tmpBuffer, 0, bufferLength))
             {
-              using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+              using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
               {
-                br1.Position = 0;
-                br1.CopyTo(sw1);
+                memoryStream.Position = 0;
+                memoryStream.CopyTo(fileStream);
               }
             }
 
@@ -657,12 +657,12 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // create a file and then save it
-            using (MemoryStream br1 = new MemoryStream(tmpBuffer, 0, bufferLength))
+            using (MemoryStream memoryStream = new MemoryStream(tmpBuffer, 0, bufferLength))
             {
-              using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+              using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
               {
-                br1.Position = 0;
-                br1.CopyTo(sw1);
+                memoryStream.Position = 0;
+                memoryStream.CopyTo(fileStream);
               }
             }
 
@@ -728,12 +728,12 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // create a file and then save it
-            using (MemoryStream br1 = new MemoryStream(tmpBuffer, 0, bufferLength))
+            using (MemoryStream memoryStream = new MemoryStream(tmpBuffer, 0, bufferLength))
             {
-              using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+              using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
               {
-                br1.Position = 0;
-                br1.CopyTo(sw1);
+                memoryStream.Position = 0;
+                memoryStream.CopyTo(fileStream);
               }
             }
 
@@ -784,12 +784,12 @@ namespace LorviZa.ViewModels.Contents
             }
 
             // create a file and then save it
-            using (MemoryStream br1 = new MemoryStream(tmpBuffer, 0, bufferLength))
+            using (MemoryStream memoryStream = new MemoryStream(tmpBuffer, 0, bufferLength))
             {
-              using (FileStream sw1 = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
+              using (FileStream fileStream = new FileStream(strPath, FileMode.OpenOrCreate, FileAccess.Write))
               {
-                br1.Position = 0;
-                br1.CopyTo(sw1);
+                memoryStream.Position = 0;
+                memoryStream.CopyTo(fileStream);
               }
             }
 

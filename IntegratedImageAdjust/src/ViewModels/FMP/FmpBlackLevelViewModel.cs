@@ -1472,8 +1472,8 @@ namespace LorviZa.ViewModels.FMP
 
 
             Rect rel = new Rect(size);
-            Rect rel1 = new Rect(insize);
-            inTmpCanvas.Arrange(rel1);
+            Rect arrangeRect = new Rect(insize);
+            inTmpCanvas.Arrange(arrangeRect);
             tmpCanvas.Arrange(rel);
 
 
@@ -1644,8 +1644,8 @@ namespace LorviZa.ViewModels.FMP
             }
 
             Rect rel = new Rect(size);
-            Rect rel1 = new Rect(insize);
-            inTmpCanvas.Arrange(rel1);
+            Rect arrangeRect = new Rect(insize);
+            inTmpCanvas.Arrange(arrangeRect);
             tmpCanvas.Arrange(rel);
 
 

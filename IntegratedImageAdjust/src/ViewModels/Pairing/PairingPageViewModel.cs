@@ -957,10 +957,10 @@ namespace LorviZa.ViewModels.Pairing
                 {
                     pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
-                    List<object> sendList1 = new List<object>();
-                    sendList1.Add("0");
-                    sendList1.Add(pairingtarget.ObjId);
-                    WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
+                    List<object> sendList = new List<object>();
+                    sendList.Add("0");
+                    sendList.Add(pairingtarget.ObjId);
+                    WeakReferenceMessenger.Default.Send<List<object>, string>(sendList, MessageToken.PairingRelationshipSim);
                 }
             }
             else if (ObjectTypes == ObjectTypes.Projector)
@@ -970,10 +970,10 @@ namespace LorviZa.ViewModels.Pairing
                 {
                     pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
-                    List<object> sendList1 = new List<object>();
-                    sendList1.Add("0");
-                    sendList1.Add(pairingtarget.ObjId);
-                    WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
+                    List<object> sendList = new List<object>();
+                    sendList.Add("0");
+                    sendList.Add(pairingtarget.ObjId);
+                    WeakReferenceMessenger.Default.Send<List<object>, string>(sendList, MessageToken.PairingRelationshipSim);
                 }
             }
             else if (ObjectTypes == ObjectTypes.Fmp)
@@ -983,10 +983,10 @@ namespace LorviZa.ViewModels.Pairing
                 {
                     pairingtarget.PairingType = PairingTypes.NotPaired;
                     pairingtarget.PairingID = string.Empty;
-                    List<object> sendList1 = new List<object>();
-                    sendList1.Add("0");
-                    sendList1.Add(pairingtarget.ObjId);
-                    WeakReferenceMessenger.Default.Send<List<object>, string>(sendList1, MessageToken.PairingRelationshipSim);
+                    List<object> sendList = new List<object>();
+                    sendList.Add("0");
+                    sendList.Add(pairingtarget.ObjId);
+                    WeakReferenceMessenger.Default.Send<List<object>, string>(sendList, MessageToken.PairingRelationshipSim);
                 }
             }
         }

@@ -315,19 +315,19 @@ namespace LorviZa.ViewModels.Projector
 					var pjGridPage = App.GetService<ProjectorGeoAdjustGridPanel>();
 					if (pjGridPage is not null)
 					{
-						List<IIAPjCmdValueSetOther> cmdValues2 = new List<IIAPjCmdValueSetOther>();
-						string commandName2 = $"GRID NUMBER PC{storageType}";
+						List<IIAPjCmdValueSetOther> gridCmdValues = new List<IIAPjCmdValueSetOther>();
+						string gridCommandName = $"GRID NUMBER PC{storageType}";
 						IIAPjCmdValueSetOther gridHor = new IIAPjCmdValueSetOther();
 						gridHor.Type = 1;
 						// The projector takes the number of grid points, which is one more than
 						// the panel's count of grid cells. For example, 16 cells send 17.
 						gridHor.Value = pjGridPage.dispOpeHorGridCount+1;
-						cmdValues2.Add(gridHor);
+						gridCmdValues.Add(gridHor);
 						IIAPjCmdValueSetOther gridVer = new IIAPjCmdValueSetOther();
 						gridVer.Type = 1;
 						gridVer.Value = pjGridPage.dispOpeVerGridCount+1;
-						cmdValues2.Add(gridVer);
-						controller.SetCustomCommandOther("GEOMETRY", commandName2, cmdValues2.ToArray());
+						gridCmdValues.Add(gridVer);
+						controller.SetCustomCommandOther("GEOMETRY", gridCommandName, gridCmdValues.ToArray());
 					}
 						
 					if (refreshPanel)

@@ -650,10 +650,10 @@ namespace LorviZa.ViewModels.CMS.Schedule
                                         }
                                         catch (InvalidOperationException ex)
                                         {
-                                            bool? result1 = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
+                                            bool? choice = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
                                             // Choosing End closes the application; closing the
                                             // dialog with no result carries on like Continue.
-                                            if (result1.HasValue) if (result1 == false) System.Windows.Application.Current.Shutdown();  
+                                            if (choice.HasValue) if (choice == false) System.Windows.Application.Current.Shutdown();  
                                             LogUtils.Error(ex);
                                             break;
                                         }

@@ -60,13 +60,13 @@ public partial class CalendarLeftPanelViewModel : ObservableRecipient
         GroupContents gc = new GroupContents();
         // The new group's id comes from the CmsFactory content, so the view model and the stored
         // group share ContentsId.
-        GroupContents g1 = (GroupContents)IIAController.Controller.CmsFactory.Defalut.CreateContent(gc);
+        GroupContents createdGroup = (GroupContents)IIAController.Controller.CmsFactory.Defalut.CreateContent(gc);
         CalendarGroupSectionViewModel newGroup = new CalendarGroupSectionViewModel
         {
-            GroupId = g1.ContentsId,
+            GroupId = createdGroup.ContentsId,
             GroupName = dataMessage.Name,
         };
-        g1.ContentsName = newGroup.GroupName;
+        createdGroup.ContentsName = newGroup.GroupName;
         // The count was just increased, so this branch always enables Send All.
         GroupSections.Add(newGroup);
         if (GroupSections.Count > 0) IsEnableSendAll = true;

@@ -247,9 +247,9 @@ namespace LorviZa.ViewModels.CMS.Schedule
         int getWeeks(int year, int month)
         {
             //取得指定月第一天
-            DateTime dt1 = new DateTime(year, month, 1);
+            DateTime firstOfMonth = new DateTime(year, month, 1);
             //取得指定月最后一天
-            DateTime dt2 = dt1.AddMonths(1).AddDays(-1d);
+            DateTime lastOfMonth = firstOfMonth.AddMonths(1).AddDays(-1d);
             // The first weekday is read from global settings here as well, so a settings change is
             // picked up on every month refresh and the headers are rebuilt to match.
             if (GlobalSettingModeService.Instance.GlobalSettingModes.ScheduleSettingDatas.IsStartFromSunday)
@@ -264,8 +264,8 @@ namespace LorviZa.ViewModels.CMS.Schedule
             // The row count is the difference of the week numbers of the first and last day plus
             // one; for example, if the first falls in week 5 and the last in week 9, five rows are
             // shown.
-            int intWeek1 = CalendarHelp.GetWeekNumber(dt1, _firstDayOfWeek);
-            int intWeek2 = CalendarHelp.GetWeekNumber(dt2, _firstDayOfWeek);
+            int intWeek1 = CalendarHelp.GetWeekNumber(firstOfMonth, _firstDayOfWeek);
+            int intWeek2 = CalendarHelp.GetWeekNumber(lastOfMonth, _firstDayOfWeek);
             return intWeek2 - intWeek1 + 1;
         }
 
@@ -279,10 +279,10 @@ namespace LorviZa.ViewModels.CMS.Schedule
             ObservableCollection<MonthDayInfo> lstResult = new ObservableCollection<MonthDayInfo>();
             //计算指定月有几周
             //此段代码中的完整周以指定月所在月份为准
-            DateTime dt1 = new DateTime(date.Year, date.Month, 1);
+            DateTime firstOfMonth = new DateTime(date.Year, date.Month, 1);
             //计算出指定月第一天是一年中的第几周
-            DateTime lastday = dt1.AddMonths(1).AddDays(-1d);
-            int week1 = CalendarHelp.GetWeekNumber(dt1, _firstDayOfWeek);
+            DateTime lastday = firstOfMonth.AddMonths(1).AddDays(-1d);
+            int week1 = CalendarHelp.GetWeekNumber(firstOfMonth, _firstDayOfWeek);
             int week2 = CalendarHelp.GetWeekNumber(lastday, _firstDayOfWeek);
 
             // The grid starts on the first weekday of the week containing the 1st and ends the day

@@ -1308,14 +1308,14 @@ namespace LorviZa.ViewModels.CMS.Schedule
         {
             // This shows a modal warning dialog. The calling handler waits until it is closed
             // before it restores the previous value.
-            MessageBoxWindow dlg2 = new MessageBoxWindow(null,
+            MessageBoxWindow dlg = new MessageBoxWindow(null,
                                                    LanguageUtils.GetLanguageText(title),
                                                    LanguageUtils.GetLanguageText(Content),
                                                    string.Empty,
                                                    LanguageUtils.GetLanguageText("GL_Close")
                 );
-            dlg2.MessageIcon = MessageBoxWindow.IconType.Warning;
-            dlg2.ShowDialog();
+            dlg.MessageIcon = MessageBoxWindow.IconType.Warning;
+            dlg.ShowDialog();
         }
         #endregion プライベートメソッド
     }

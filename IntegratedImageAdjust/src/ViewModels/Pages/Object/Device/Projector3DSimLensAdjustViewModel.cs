@@ -354,9 +354,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             var strs = str.Split(":");
             if (strs.Length == 2)
             {
-                var strs1 = strs[1].Split("(");
+                var yParts = strs[1].Split("(");
                 x = Convert.ToInt32(strs[0]);
-                y = Convert.ToInt32(strs1[0]);
+                y = Convert.ToInt32(yParts[0]);
             }
         }
 

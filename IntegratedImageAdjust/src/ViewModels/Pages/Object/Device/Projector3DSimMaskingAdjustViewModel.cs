@@ -634,10 +634,10 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // SaveInIndex 0 stands for "masking off" and 1 to 3 for save slots 0 to 2. Picking
                 // 0 turns masking off. Picking a slot while masking is off turns it back on. Both
                 // cases flip IsAllEnable, so they are only valid when it holds the opposite state.
-                var isCase1 = SaveInIndex == 0;
-                var isCase2 = IsAllEnable == false && SaveInIndex > 0;
+                var isTurningOff = SaveInIndex == 0;
+                var isTurningOn = IsAllEnable == false && SaveInIndex > 0;
 
-                if (isCase1 || isCase2)
+                if (isTurningOff || isTurningOn)
                 {
                     IsAllEnable = !IsAllEnable;
                     SetMaskEnable();
@@ -650,7 +650,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     _data[1].MaskSetting.Enable = IsAllEnable;
                     _data[2].MaskSetting.Enable = IsAllEnable;
 
-                    if (isCase1)
+                    if (isTurningOff)
                     {
                         if (IIAController.Controller.MasterDataManager.Default.GetObject(_projectorObject?.ObjId) is ProjectorObject objectProjector)
                         {
@@ -669,7 +669,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     // When masking is turned off, or turned on again for the slot that is already
                     // current, only the panel's visibility needs updating. Returning here skips
                     // the backup copy and the default image reload below.
-                    if (isCase1 || _projectorObject.AdjustInfo.MaskSaveInIndex == SaveInIndex - 1)
+                    if (isTurningOff || _projectorObject.AdjustInfo.MaskSaveInIndex == SaveInIndex - 1)
                     {
                         if (IsAllEnable)
                         {
@@ -703,7 +703,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                 // Before switching slots, the current slot's mask file is copied to
                 // manual_Mask_old_{slot}.png. That copy is loaded below as the background
                 // "Default" layer.
-                if (!isCase2)
+                if (!isTurningOn)
                 {
                     if (IIAController.Controller.MasterDataManager.Default.GetObject(_projectorObject?.ObjId) is ProjectorObject objectProjector)
                     {

@@ -303,14 +303,14 @@ namespace LorviZa.ViewModels.Pages.Object.Light
             // nothing for them. The single send comes from NotifyUnityToTorus once the switch has
             // finished.
             this.IsInit = true;
-            LightObject obj2 = Lightobject;
+            LightObject light = Lightobject;
             string text = ((obj == null) ? string.Empty : obj.ToString());
             switch (text)
             {
                 case "General":
                     {
                         this.LightTypeIndex = (int)LightType.Point;
-                        obj2.LightType = LightType.Point;
+                        light.LightType = LightType.Point;
 
                         break;
                     }
@@ -334,8 +334,8 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                         // The defaults are written to the view model and the model together, so
                         // the model already holds them before NotifyUnityToTorus copies from the
                         // view model.
-                        obj2.FieldAngle = this.FieldAngle = 30.0f;
-                        obj2.BeamAngle = this.BeamAngle = 30.0f;
+                        light.FieldAngle = this.FieldAngle = 30.0f;
+                        light.BeamAngle = this.BeamAngle = 30.0f;
 
                         break;
                     }
@@ -353,7 +353,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                             if (color != null && color.ItemColor != null)
                             {
                                 System.Windows.Media.Color myColor = color.ItemColor.Color;
-                                obj2.Color = new IIAColor(myColor.R, myColor.G, myColor.B, myColor.A);
+                                light.Color = new IIAColor(myColor.R, myColor.G, myColor.B, myColor.A);
                             }
                             else
                             {
@@ -378,8 +378,8 @@ namespace LorviZa.ViewModels.Pages.Object.Light
                         }
                         this.IsInit = false;
 
-                        obj2.Intensity = this.Intensity = 5.0f;
-                        obj2.Range = this.Range = 10.0f;
+                        light.Intensity = this.Intensity = 5.0f;
+                        light.Range = this.Range = 10.0f;
 
                         break;
                     }

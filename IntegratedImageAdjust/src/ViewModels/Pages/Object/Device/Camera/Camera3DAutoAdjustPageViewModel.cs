@@ -561,8 +561,8 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             string[] temp = line.Split(",");
             if (temp[4].Equals("1"))
             {
-              var flag1 = double.TryParse(temp[0], out double x);
-              if (double.TryParse(temp[1], out double y) && flag1)
+              var hasX = double.TryParse(temp[0], out double x);
+              if (double.TryParse(temp[1], out double y) && hasX)
               {
                 result.Add(new Point(x, y));
               }

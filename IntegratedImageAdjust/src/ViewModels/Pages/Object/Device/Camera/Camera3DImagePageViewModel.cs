@@ -229,12 +229,12 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 
                 // 画像をX軸反転
                 System.Windows.Media.ScaleTransform scaleTransform = new System.Windows.Media.ScaleTransform(1.0, -1.0);
-                BitmapSource bitmapSource2 = new TransformedBitmap(sourceBitmap, scaleTransform);
+                BitmapSource flippedBitmap = new TransformedBitmap(sourceBitmap, scaleTransform);
 
                 using (var fileStream = new FileStream(filePath, FileMode.Create))
                 {
                     var encoder = new PngBitmapEncoder();
-                    encoder.Frames.Add(BitmapFrame.Create(bitmapSource2));
+                    encoder.Frames.Add(BitmapFrame.Create(flippedBitmap));
                     encoder.Save(fileStream);
                 }
                 MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("SM_SIM_Capture_Title"), LanguageUtils.GetLanguageText("SM_SIM_Capture_Content"));

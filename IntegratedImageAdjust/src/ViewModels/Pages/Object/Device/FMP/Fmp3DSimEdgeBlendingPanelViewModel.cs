@@ -207,36 +207,36 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
             switch (e.PropertyName)
             {
                 case nameof(this.LeftStartPos):
-                    TransferValueMessage<int> s = new(this.LeftStartPos);
-                    WeakReferenceMessenger.Default.Send(s, MessageToken.LinkFmpEbLeftStartPos);
+                    TransferValueMessage<int> leftStart = new(this.LeftStartPos);
+                    WeakReferenceMessenger.Default.Send(leftStart, MessageToken.LinkFmpEbLeftStartPos);
                     break;
                 case nameof(this.LeftEndPos):
-                    TransferValueMessage<int> e1 = new(this.LeftEndPos);
-                    WeakReferenceMessenger.Default.Send(e1, MessageToken.LinkFmpEbLeftEndPos);
+                    TransferValueMessage<int> leftEnd = new(this.LeftEndPos);
+                    WeakReferenceMessenger.Default.Send(leftEnd, MessageToken.LinkFmpEbLeftEndPos);
                     break;
                 case nameof(this.UpperStartPos):
-                    TransferValueMessage<int> s1 = new(this.UpperStartPos);
-                    WeakReferenceMessenger.Default.Send(s1, MessageToken.LinkFmpEbUpperStartPos);
+                    TransferValueMessage<int> upperStart = new(this.UpperStartPos);
+                    WeakReferenceMessenger.Default.Send(upperStart, MessageToken.LinkFmpEbUpperStartPos);
                     break;
                 case nameof(this.UpperEndPos):
-                    TransferValueMessage<int> e2 = new(this.UpperEndPos);
-                    WeakReferenceMessenger.Default.Send(e2, MessageToken.LinkFmpEbUpperEndPos);
+                    TransferValueMessage<int> upperEnd = new(this.UpperEndPos);
+                    WeakReferenceMessenger.Default.Send(upperEnd, MessageToken.LinkFmpEbUpperEndPos);
                     break;
                 case nameof(this.RightStartPos):
-                    TransferValueMessage<int> s2 = new(this.RightStartPos);
-                    WeakReferenceMessenger.Default.Send(s2, MessageToken.LinkFmpEbRightStartPos);
+                    TransferValueMessage<int> rightStart = new(this.RightStartPos);
+                    WeakReferenceMessenger.Default.Send(rightStart, MessageToken.LinkFmpEbRightStartPos);
                     break;
                 case nameof(this.RightEndPos):
-                    TransferValueMessage<int> e3 = new(this.RightEndPos);
-                    WeakReferenceMessenger.Default.Send(e3, MessageToken.LinkFmpEbRigntEndPos);
+                    TransferValueMessage<int> rightEnd = new(this.RightEndPos);
+                    WeakReferenceMessenger.Default.Send(rightEnd, MessageToken.LinkFmpEbRigntEndPos);
                     break;
                 case nameof(this.LowerStartPos):
-                    TransferValueMessage<int> s3 = new(this.LowerStartPos);
-                    WeakReferenceMessenger.Default.Send(s3, MessageToken.LinkFmpEbLowerStartPos);
+                    TransferValueMessage<int> lowerStart = new(this.LowerStartPos);
+                    WeakReferenceMessenger.Default.Send(lowerStart, MessageToken.LinkFmpEbLowerStartPos);
                     break;
                 case nameof(this.LowerEndPos):
-                    TransferValueMessage<int> e4 = new(this.LowerEndPos);
-                    WeakReferenceMessenger.Default.Send(e4, MessageToken.LinkFmpEbLowerEndPos);
+                    TransferValueMessage<int> lowerEnd = new(this.LowerEndPos);
+                    WeakReferenceMessenger.Default.Send(lowerEnd, MessageToken.LinkFmpEbLowerEndPos);
                     break;
                 // A scale change also resets the panel's alignment-line scale and stores the value
                 // on the project manager, so the lines and the saved adjustment follow the

@@ -617,8 +617,8 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
                             // An image contributes its bounding rectangle as four straight edges
                             // with attribute 0. An ellipse below uses the same rectangle with
                             // attribute 1.
-                            var list1 = GetmarkerLineInfos(left, top, tempimage.Width, tempimage.Height, (ushort)LineWidth, 0);
-                            list.AddRange(list1);
+                            var markerLines = GetmarkerLineInfos(left, top, tempimage.Width, tempimage.Height, (ushort)LineWidth, 0);
+                            list.AddRange(markerLines);
                         }
                         else
                         {
@@ -642,8 +642,8 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
                     {
                         var left = System.Windows.Controls.Canvas.GetLeft(tempEllipse);
                         var top = System.Windows.Controls.Canvas.GetTop(tempEllipse);
-                        var list1 = GetmarkerLineInfos(left, top, tempEllipse.Width, tempEllipse.Height, (ushort)LineWidth, 1);
-                        list.AddRange(list1);
+                        var markerLines = GetmarkerLineInfos(left, top, tempEllipse.Width, tempEllipse.Height, (ushort)LineWidth, 1);
+                        list.AddRange(markerLines);
                     }
                     else
                     {
