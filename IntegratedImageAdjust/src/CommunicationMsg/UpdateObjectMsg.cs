@@ -2141,7 +2141,7 @@ namespace LorviZa.CommunicationMsg
                    // Passes the whole reply array through, so its layout is defined by the 3D
                    // view.
                    var parms = (object[])objs;
-                   callBack?.Invoke((object[])parms);
+                   callBack?.Invoke(parms);
                }
             );
         }

@@ -615,7 +615,7 @@ namespace LorviZa.Utilities
                         // Each device adds its sent size, and a device reporting a total of 0 adds
                         // a full allSize. With 2 devices, allSize 1000, "1000&500" and "0&0", the
                         // bar shows 1500 / 2000 = 75%.
-                        progressBar.Value = (allSize == 0) ? 0 : (double)upSize / ((double)fmplist.Count * allSize) * 100;
+                        progressBar.Value = (allSize == 0) ? 0 : upSize / ((double)fmplist.Count * allSize) * 100;
                     });
 
             //送信データ削除
@@ -810,7 +810,7 @@ namespace LorviZa.Utilities
 
                         // The bar shows the summed sent size over device count times allSize, and
                         // stays at 0 until a total has been seen.
-                        model.UploadProgressForBarValue = (allSize == 0) ? 0 : (double)upSize / ((double)fmplist.Count * allSize) * 100;
+                        model.UploadProgressForBarValue = (allSize == 0) ? 0 : upSize / ((double)fmplist.Count * allSize) * 100;
                     }, resultWork: model =>
                     {
                         //送信データ削除

@@ -144,12 +144,12 @@ class FmpHelper {
                                 if (b.ResponseCode.Equals("TIMEOUT")) {
                                     // On every failure, listeners are told to refresh this
                                     // device's status before the dialog is shown.
-                                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandTOErrorCode);
                                 }
                                 else {
-                                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandErrorCode);
                                 }
@@ -158,12 +158,12 @@ class FmpHelper {
                     }
                     else {
                         if (a.ResponseCode.Equals("TIMEOUT")) {
-                            WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                            WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                             MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandTOErrorCode);
                         }
                         else {
-                            WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                            WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                             MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandErrorCode);
                         }
@@ -172,17 +172,17 @@ class FmpHelper {
             }
             else {
                 if (dRResponse.ResponseCode.Equals("TIMEOUT")) {
-                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandTOErrorCode);
                 }
                 else if (dRResponse.ResponseCode.Equals("NOTFOUND")) {
-                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_SelectPlaylistErrorCode);
                 }
                 else {
-                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_SelectPlaylistErrorCode);
                 }
@@ -236,12 +236,12 @@ class FmpHelper {
                         fmpController.SeekPlayList(res.Item1, dwPos, b => {
                             if (!b.ResponseCode.Equals("OK")) {
                                 if (b.ResponseCode.Equals("TIMEOUT")) {
-                                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandTOErrorCode);
                                 }
                                 else {
-                                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandErrorCode);
                                 }
@@ -250,12 +250,12 @@ class FmpHelper {
                     }
                     else {
                         if (a.ResponseCode.Equals("TIMEOUT")) {
-                            WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                            WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                             MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandTOErrorCode);
                         }
                         else {
-                            WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                            WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                             MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandErrorCode);
                         }
@@ -264,17 +264,17 @@ class FmpHelper {
             }
             else {
                 if (dRResponse.ResponseCode.Equals("TIMEOUT")) {
-                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_DRCommandTOErrorCode);
                 }
                 else if (dRResponse.ResponseCode.Equals("NOTFOUND")) {
-                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_SelectPlaylistErrorCode);
                 }
                 else {
-                    WeakReferenceMessenger.Default.Send(((BaseObject)fmp).ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
+                    WeakReferenceMessenger.Default.Send(fmp.ObjId, MessageToken.DrCommandCallBackUpdateFmpStatus);
 
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.F_SelectPlaylistErrorCode);
                 }

@@ -262,8 +262,8 @@ internal class MediaFileHelper
                     },
                     AspectInfo = new Aspect()
                     {
-                        X = (int)mediaContent.MediaVideoInfo.videoFormat.AspectRatio.X,
-                        Y = (int)mediaContent.MediaVideoInfo.videoFormat.AspectRatio.Y
+                        X = mediaContent.MediaVideoInfo.videoFormat.AspectRatio.X,
+                        Y = mediaContent.MediaVideoInfo.videoFormat.AspectRatio.Y
                     },
                     CodecType  = (CodecTypes)mediaContent.MediaVideoInfo.dwCodecType ,
                     FrameStructureType = ConvertToFrameStructureTypes(mediaContent.MediaVideoInfo.videoFormat.FrameStruct)
@@ -442,10 +442,10 @@ internal class MediaFileHelper
         // Video extensions return (0, 0, null) without opening the file.
         using (System.Drawing.Bitmap b = new(imageFilePath))
         {
-            var tdouble = (double)thumbWidth / (double)thumbHeight;
+            var tdouble = thumbWidth / (double)thumbHeight;
             int srcWidth = b.Width;
             int srcHeight = b.Height;
-            double sdouble = (double)srcWidth / (double)srcHeight;
+            double sdouble = srcWidth / (double)srcHeight;
 
             // This fits the source inside the box while keeping its aspect ratio. For example,
             // 1920x1080 into 108x32 gives ratios 3.375 > 1.78, so the width becomes (int)(32 *

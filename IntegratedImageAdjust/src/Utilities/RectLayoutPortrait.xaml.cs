@@ -534,7 +534,7 @@ namespace LorviZa.Utilities
             if (selectedListView == null) { return; }
             // Keeps one selection across every sibling frame under the same parent by clearing the
             // ListView selection in each frame with a different PjLayoutId.
-            var uielements = Utilities.FindVisualChildren<RectLayoutPortrait>(Parent as DependencyObject);
+            var uielements = Utilities.FindVisualChildren<RectLayoutPortrait>(Parent);
             foreach (var uielement in uielements)
             {
                 if (uielement.PjLayoutId.Equals(pjLayoutId) == false)

@@ -98,14 +98,14 @@ namespace LorviZa.Utilities
             {
                 // A missing target is treated as fatal. The user may continue, or choose End to
                 // shut the application down.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     bool? result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
                     if (result != null && !(bool)result)
                     {
                         Application.Current.Shutdown();
                     }
-                }));
+                });
                 LogUtils.Error(ex);
             }
         }

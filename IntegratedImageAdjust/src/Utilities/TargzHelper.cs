@@ -281,7 +281,7 @@ namespace LorviZa.Utilities
                                     entryStream.CopyTo(fs);
                                     // For example, if the stream is at 300 of 600 total bytes,
                                     // this reports (0.5 + 0.25) × 100 = 75.
-                                    worker.ReportProgress((int)((0.5 + ((double)stream.Position / (double)allFileSize * 0.5)) * 100));
+                                    worker.ReportProgress((int)((0.5 + (stream.Position / (double)allFileSize * 0.5)) * 100));
                                 }
                             }
                         }
@@ -347,7 +347,7 @@ namespace LorviZa.Utilities
                                 {
                                     writer.Write(buffer, 0, length);
                                     // Reports the merge phase as 0–50%.
-                                    worker.ReportProgress((int)(((double)writer.Position / (double)allFileSize * 0.5) * 100));
+                                    worker.ReportProgress((int)((writer.Position / (double)allFileSize * 0.5) * 100));
                                 }
                             }
                         }

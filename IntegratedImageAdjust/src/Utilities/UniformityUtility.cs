@@ -473,16 +473,16 @@ namespace LorviZa.Utilities
 
                         // The bytes are written in B, G, R order at the start of each pixel, so
                         // the format is assumed to be BGR-ordered with at least 3 bytes per pixel.
-                        int nPos = (int)(nPosY * nBackBufferStride) + nPosX * bitmap.Format.BitsPerPixel / 8;
+                        int nPos = nPosY * nBackBufferStride + nPosX * bitmap.Format.BitsPerPixel / 8;
                         // The colour shown is the inverse of the correction. A value of 0 draws
                         // white and a value of 1 draws black.
                         byte r = (byte)((1.0 - data[s * sz + t].r) * 255);
                         byte g = (byte)((1.0 - data[s * sz + t].g) * 255);
                         byte b = (byte)((1.0 - data[s * sz + t].b) * 255);
 
-                        System.Runtime.InteropServices.Marshal.WriteByte(pBackBuffer, (int)nPos, b);
-                        System.Runtime.InteropServices.Marshal.WriteByte(pBackBuffer, (int)nPos + 1, g);
-                        System.Runtime.InteropServices.Marshal.WriteByte(pBackBuffer, (int)nPos + 2, r);
+                        System.Runtime.InteropServices.Marshal.WriteByte(pBackBuffer, nPos, b);
+                        System.Runtime.InteropServices.Marshal.WriteByte(pBackBuffer, nPos + 1, g);
+                        System.Runtime.InteropServices.Marshal.WriteByte(pBackBuffer, nPos + 2, r);
                     }
                 }
 

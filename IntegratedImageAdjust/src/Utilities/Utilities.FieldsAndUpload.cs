@@ -86,7 +86,7 @@ namespace LorviZa.Utilities
         /// </summary>
         public static double NumberConverterReduced16(int input)
         {
-            decimal result = (decimal)input / 16.0m;
+            decimal result = input / 16.0m;
             result = Math.Round(result, 3, MidpointRounding.AwayFromZero);
             return double.Parse(result.ToString("0.000"));
         }

@@ -497,12 +497,12 @@ namespace LorviZa.Utilities
             if (color.A == 255 && color.B == 255 && color.G == 255 && color.R == 255)
             {
                 // 白色直接返回其在列表中的位置
-                index = ColorItemList.ToList().FindIndex(p => (p.ItemColor as SolidColorBrush).Color == color);
+                index = ColorItemList.ToList().FindIndex(p => p.ItemColor.Color == color);
                 return index;
             }
-            if (ColorItemList.Any(q => (q.ItemColor as SolidColorBrush).Color == color))
+            if (ColorItemList.Any(q => q.ItemColor.Color == color))
             {
-                index = ColorItemList.ToList().FindIndex(p => (p.ItemColor as SolidColorBrush).Color == color);
+                index = ColorItemList.ToList().FindIndex(p => p.ItemColor.Color == color);
             }
             else
             {

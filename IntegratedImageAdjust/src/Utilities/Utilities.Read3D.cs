@@ -360,9 +360,9 @@ namespace LorviZa.Utilities
                     // If the simulator page is showing, the new tree replaces its collection
                     // directly. Otherwise it is stored in _deviceCollection. When the left window
                     // cannot be resolved, the tree is assigned nowhere.
-                    if (((FrameworkElement)((ContentControl)leftWindow.WorkAreaLeft).Content).DataContext is DeviceList3DSimulatorPageViewModel)
+                    if (((FrameworkElement)leftWindow.WorkAreaLeft.Content).DataContext is DeviceList3DSimulatorPageViewModel)
                     {
-                        ((DeviceList3DSimulatorPageViewModel)((FrameworkElement)((ContentControl)leftWindow.WorkAreaLeft).Content).DataContext).DeviceCollection = treeNodeList;
+                        ((DeviceList3DSimulatorPageViewModel)((FrameworkElement)leftWindow.WorkAreaLeft.Content).DataContext).DeviceCollection = treeNodeList;
                     }
                     else
                     {

@@ -115,7 +115,7 @@ namespace LorviZa.Utilities
                     // When the left panel's content already has a GeometryLeftViewModel, the tree
                     // goes straight to it and the hint view is hidden. Otherwise the static
                     // _deviceCollection holds the tree.
-                    if (((FrameworkElement)((System.Windows.Controls.ContentControl)leftFloatingWindow.WorkAreaLeft).Content).DataContext
+                    if (((FrameworkElement)leftFloatingWindow.WorkAreaLeft.Content).DataContext
                         is GeometryLeftViewModel viewModel)
                     {
                         viewModel.DeviceCollection = TreeNodeList;

@@ -455,33 +455,33 @@ namespace LorviZa.Utilities
                     }
                     else if (dataType == 7)
                     {
-                        adjustSetting.cmHistory.ColorMatchingInfo.RedB7 = (int)colorpram[3];
-                        adjustSetting.cmHistory.ColorMatchingInfo.RedG7 = (int)colorpram[4];
-                        adjustSetting.cmHistory.ColorMatchingInfo.RedR7 = (int)colorpram[5];
+                        adjustSetting.cmHistory.ColorMatchingInfo.RedB7 = colorpram[3];
+                        adjustSetting.cmHistory.ColorMatchingInfo.RedG7 = colorpram[4];
+                        adjustSetting.cmHistory.ColorMatchingInfo.RedR7 = colorpram[5];
 
-                        adjustSetting.cmHistory.ColorMatchingInfo.GreenB7 = (int)colorpram[6];
-                        adjustSetting.cmHistory.ColorMatchingInfo.GreenG7 = (int)colorpram[7];
-                        adjustSetting.cmHistory.ColorMatchingInfo.GreenR7 = (int)colorpram[8];
+                        adjustSetting.cmHistory.ColorMatchingInfo.GreenB7 = colorpram[6];
+                        adjustSetting.cmHistory.ColorMatchingInfo.GreenG7 = colorpram[7];
+                        adjustSetting.cmHistory.ColorMatchingInfo.GreenR7 = colorpram[8];
 
-                        adjustSetting.cmHistory.ColorMatchingInfo.YellowB = (int)colorpram[9];
-                        adjustSetting.cmHistory.ColorMatchingInfo.YellowG = (int)colorpram[10];
-                        adjustSetting.cmHistory.ColorMatchingInfo.YellowR = (int)colorpram[11];
+                        adjustSetting.cmHistory.ColorMatchingInfo.YellowB = colorpram[9];
+                        adjustSetting.cmHistory.ColorMatchingInfo.YellowG = colorpram[10];
+                        adjustSetting.cmHistory.ColorMatchingInfo.YellowR = colorpram[11];
 
-                        adjustSetting.cmHistory.ColorMatchingInfo.BlueB7 = (int)colorpram[12];
-                        adjustSetting.cmHistory.ColorMatchingInfo.BlueG7 = (int)colorpram[13];
-                        adjustSetting.cmHistory.ColorMatchingInfo.BlueR7 = (int)colorpram[14];
+                        adjustSetting.cmHistory.ColorMatchingInfo.BlueB7 = colorpram[12];
+                        adjustSetting.cmHistory.ColorMatchingInfo.BlueG7 = colorpram[13];
+                        adjustSetting.cmHistory.ColorMatchingInfo.BlueR7 = colorpram[14];
 
-                        adjustSetting.cmHistory.ColorMatchingInfo.MagentaB = (int)colorpram[15];
-                        adjustSetting.cmHistory.ColorMatchingInfo.MagentaG = (int)colorpram[16];
-                        adjustSetting.cmHistory.ColorMatchingInfo.MagentaR = (int)colorpram[17];
+                        adjustSetting.cmHistory.ColorMatchingInfo.MagentaB = colorpram[15];
+                        adjustSetting.cmHistory.ColorMatchingInfo.MagentaG = colorpram[16];
+                        adjustSetting.cmHistory.ColorMatchingInfo.MagentaR = colorpram[17];
 
-                        adjustSetting.cmHistory.ColorMatchingInfo.CyanB = (int)colorpram[18];
-                        adjustSetting.cmHistory.ColorMatchingInfo.CyanG = (int)colorpram[19];
-                        adjustSetting.cmHistory.ColorMatchingInfo.CyanR = (int)colorpram[20];
+                        adjustSetting.cmHistory.ColorMatchingInfo.CyanB = colorpram[18];
+                        adjustSetting.cmHistory.ColorMatchingInfo.CyanG = colorpram[19];
+                        adjustSetting.cmHistory.ColorMatchingInfo.CyanR = colorpram[20];
 
-                        adjustSetting.cmHistory.ColorMatchingInfo.WhiteB = (int)colorpram[21];
-                        adjustSetting.cmHistory.ColorMatchingInfo.WhiteG = (int)colorpram[22];
-                        adjustSetting.cmHistory.ColorMatchingInfo.WhiteR = (int)colorpram[23];
+                        adjustSetting.cmHistory.ColorMatchingInfo.WhiteB = colorpram[21];
+                        adjustSetting.cmHistory.ColorMatchingInfo.WhiteG = colorpram[22];
+                        adjustSetting.cmHistory.ColorMatchingInfo.WhiteR = colorpram[23];
                     }
                 }
                 else

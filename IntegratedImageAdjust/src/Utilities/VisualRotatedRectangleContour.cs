@@ -379,7 +379,7 @@ namespace LorviZa.Utilities
                             FlowDirection.LeftToRight,
                             typeface,
                             256,
-                            new SolidColorBrush(Color.FromArgb(((byte)128), 230, 230, 230)), VisualTreeHelper.GetDpi(this).PixelsPerDip)
+                            new SolidColorBrush(Color.FromArgb(128, 230, 230, 230)), VisualTreeHelper.GetDpi(this).PixelsPerDip)
                 {
                     Trimming = TextTrimming.None,
                     TextAlignment = TextAlignment.Center
@@ -407,7 +407,7 @@ namespace LorviZa.Utilities
                     FlowDirection.LeftToRight,
                     typefaceID,
                     128,
-                    new SolidColorBrush(Color.FromArgb(((byte)128), 142, 142, 142)), VisualTreeHelper.GetDpi(this).PixelsPerDip)
+                    new SolidColorBrush(Color.FromArgb(128, 142, 142, 142)), VisualTreeHelper.GetDpi(this).PixelsPerDip)
                 {
                     Trimming = TextTrimming.None,
                     TextAlignment = TextAlignment.Center
@@ -1674,7 +1674,7 @@ namespace LorviZa.Utilities
                     if (pjLayout.DevicseID.Count > 0 && !string.IsNullOrEmpty(pjLayout.DevicseID[0]))
                     {
                         string strDeviceId = pjLayout.DevicseID[0];
-                        FmpOutput device = IIAController.Controller.MasterDataManager.Default.FmpOutputList.FirstOrDefault(x => x.ObjId.Equals(strDeviceId)) as FmpOutput;
+                        FmpOutput device = IIAController.Controller.MasterDataManager.Default.FmpOutputList.FirstOrDefault(x => x.ObjId.Equals(strDeviceId));
                         if (device != null)
                         {
                             _minWidth = device.FmpInfo.ResolutionInfo.Width;

@@ -789,7 +789,7 @@ namespace LorviZa.Utilities
                     {
                         string deviceId = pjLayout.DevicseID[0];
                         var fmpOutput = IIAController.Controller.MasterDataManager.Default.FmpOutputList.FirstOrDefault(x =>
-                        x.ObjId.Equals(deviceId)) as Model.FmpOutput;
+                        x.ObjId.Equals(deviceId));
                         if (fmpOutput != null)
                         {
                             _minWidth = fmpOutput.FmpInfo.ResolutionInfo.Width != 0 ? fmpOutput.FmpInfo.ResolutionInfo.Width : 1920;

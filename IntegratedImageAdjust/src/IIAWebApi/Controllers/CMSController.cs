@@ -171,10 +171,10 @@ public class CMSController : BaseController
                     Resolution reso = vsi.ResolutionInfo;
                     strResolution = $"{reso.Width}x{reso.Height}";
                     TimeSpan t = new TimeSpan(10000000L * vc.Duration);
-                    long l_hour = (long)t.Hours;
-                    long l_minute = (long)t.Minutes;
-                    long l_second = (long)t.Seconds;
-                    strDuration = $"{((long)l_hour):00}:{((long)l_minute):00}:{((long)l_second):00}";
+                    long l_hour = t.Hours;
+                    long l_minute = t.Minutes;
+                    long l_second = t.Seconds;
+                    strDuration = $"{l_hour:00}:{l_minute:00}:{l_second:00}";
                     filesize = vc.FileSize;
                 }
                 content.type = strType;
@@ -331,10 +331,10 @@ public class CMSController : BaseController
                 PlayListItemViewModel vm = new PlayListItemViewModel();
                 vm.contentId = pl.MediaId;
                 TimeSpan t = new TimeSpan(10000000L * pl.Duration);
-                long l_hour = (long)t.Hours;
-                long l_minute = (long)t.Minutes;
-                long l_second = (long)t.Seconds;
-                string strDuration = $"{((long)l_hour):00}:{((long)l_minute):00}:{((long)l_second):00}";
+                long l_hour = t.Hours;
+                long l_minute = t.Minutes;
+                long l_second = t.Seconds;
+                string strDuration = $"{l_hour:00}:{l_minute:00}:{l_second:00}";
                 vm.duration = strDuration;
                 vm.order = oidx;
                 item.items.Add(vm);
@@ -365,10 +365,10 @@ public class CMSController : BaseController
                 PlayListItemViewModel vm = new PlayListItemViewModel();
                 vm.contentId = pl.MediaId;
                 TimeSpan t = new TimeSpan(10000000L * pl.Duration);
-                long l_hour = (long)t.Hours;
-                long l_minute = (long)t.Minutes;
-                long l_second = (long)t.Seconds;
-                string strDuration = $"{((long)l_hour):00}:{((long)l_minute):00}:{((long)l_second):00}";
+                long l_hour = t.Hours;
+                long l_minute = t.Minutes;
+                long l_second = t.Seconds;
+                string strDuration = $"{l_hour:00}:{l_minute:00}:{l_second:00}";
                 vm.duration = strDuration;
                 vm.order = oidx;
                 data.items.Add(vm);
@@ -972,9 +972,9 @@ public class CMSController : BaseController
             foreach (PlayListInformation pl in tc.PlayListInfoList)
             {
                 TimeSpan topt = TimeSpan.FromSeconds(pl.InTime);
-                string formattedInpointTime = $"{((int)topt.Hours):D2}:{((int)topt.Minutes):D2}:{((int)topt.Seconds):D2}";
+                string formattedInpointTime = $"{topt.Hours:D2}:{topt.Minutes:D2}:{topt.Seconds:D2}";
                 TimeSpan opt = TimeSpan.FromSeconds(pl.OutTime);
-                string formattedOutpointTime = $"{((int)opt.Hours):D2}:{((int)opt.Minutes):D2}:{((int)opt.Seconds):D2}";
+                string formattedOutpointTime = $"{opt.Hours:D2}:{opt.Minutes:D2}:{opt.Seconds:D2}";
                 item.entries.Add(new TimeTableEntriesViewModel() { playlistId = pl.PlayListContentId, startTime = formattedInpointTime, endTime = formattedOutpointTime});
             }
             result.Add(item);
@@ -1016,9 +1016,9 @@ public class CMSController : BaseController
         foreach (PlayListInformation pl in tc.PlayListInfoList)
         {
             TimeSpan topt = TimeSpan.FromSeconds(pl.InTime);
-            string formattedInpointTime = $"{((int)topt.Hours):D2}:{((int)topt.Minutes):D2}:{((int)topt.Seconds):D2}";
+            string formattedInpointTime = $"{topt.Hours:D2}:{topt.Minutes:D2}:{topt.Seconds:D2}";
             TimeSpan opt = TimeSpan.FromSeconds(pl.OutTime);
-            string formattedOutpointTime = $"{((int)opt.Hours):D2}:{((int)opt.Minutes):D2}:{((int)opt.Seconds):D2}";
+            string formattedOutpointTime = $"{opt.Hours:D2}:{opt.Minutes:D2}:{opt.Seconds:D2}";
             item.entries.Add(new TimeTableEntriesViewModel() { playlistId = pl.PlayListContentId, startTime = formattedInpointTime, endTime = formattedOutpointTime });
         }
         return StatusCodeExtend(200, "", item);

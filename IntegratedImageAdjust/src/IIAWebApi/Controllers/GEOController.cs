@@ -1296,7 +1296,7 @@ namespace IIAWebApi.Controllers
                                     for (int i = 0; i < contents.PjLayoutInfo.PjLayoutList.Count; i++)
                                     {
                                         ObservableCollection<AutoAdjustPageContentModel> pageContents = new ObservableCollection<AutoAdjustPageContentModel>();
-                                        detectResults.Add(autoAdjustHelp.FMPShowDetectGridResult(i, pageContents, contents, (BlackLevelInfo)null, false, -1));
+                                        detectResults.Add(autoAdjustHelp.FMPShowDetectGridResult(i, pageContents, contents, null, false, -1));
                                     }
 
                                     foreach (ObservableCollection<AutoAdjustPageContentModel> detectResult in detectResults)
@@ -1355,7 +1355,7 @@ namespace IIAWebApi.Controllers
                     for (int i = 0; i < contents.PjLayoutInfo.PjLayoutList.Count; i++)
                     {
                         ObservableCollection<AutoAdjustPageContentModel> pageContents = new ObservableCollection<AutoAdjustPageContentModel>();
-                        foreach (AutoAdjustPageContentModel pageContent in autoAdjustHelp.FMPShowDetectGridResult(i, pageContents, contents, (BlackLevelInfo)null, false, -1))
+                        foreach (AutoAdjustPageContentModel pageContent in autoAdjustHelp.FMPShowDetectGridResult(i, pageContents, contents, null, false, -1))
                         {
                             foreach (LorviZa.ViewModels.Camera.CameraInfoArea cameraInfoArea in pageContent.CameraInfoAreas)
                             {

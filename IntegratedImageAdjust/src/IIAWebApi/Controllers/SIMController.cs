@@ -350,7 +350,7 @@ namespace IIAWebApi.Controllers
                     var (pjWidth, pjHeight, _) = getProjectorResolution(projector.TecnicalParameter.Resolution1, projector.TecnicalParameter.Resolution2);
 
                     // ピクセル数を計算（小さい方が優先）
-                    long totalPixels = pjWidth > 0 ? (long)pjWidth * pjHeight : (long)uint.MaxValue;
+                    long totalPixels = pjWidth > 0 ? (long)pjWidth * pjHeight : uint.MaxValue;
                     int brightnessDiff = pjBrightness - minBrightness;
                     if (totalPixels < smallestPixels)
                     {

@@ -1871,7 +1871,7 @@ namespace IIAWebApi.Service
                     plicontents.MediaId = conteDate.ContentsId;
                     plicontents.ContentsType = conteDate.ContentsType;
                     plicontents.PlaylistId = value.ContentsId;
-                    plicontents.DefaultDuration = (double)defaultDuration;
+                    plicontents.DefaultDuration = defaultDuration;
                     plicontents.FileSize = fileSize;
                     value.PlayItemList.Add(plicontents);
 
@@ -1988,7 +1988,7 @@ namespace IIAWebApi.Service
                     plicontents.MediaId = conteDate.ContentsId;
                     plicontents.ContentsType = conteDate.ContentsType;
                     plicontents.PlaylistId = palyListContents.ContentsId;
-                    plicontents.DefaultDuration = (double)defaultDuration;
+                    plicontents.DefaultDuration = defaultDuration;
                     plicontents.FileSize = fileSize;
                     palyListContents.PlayItemList.Add(plicontents);
 

@@ -952,7 +952,7 @@ namespace IIAWebApi.Service
         {
             // This runs on the WPF dispatcher, so the view model is created on the UI thread. It
             // throws if Application.Current is null.
-            System.Windows.Application.Current.Dispatcher.Invoke((Action)delegate ()
+            System.Windows.Application.Current.Dispatcher.Invoke(delegate ()
             {
                 string autoAdjustmentPath = (ProjectManager.GetInstance().GetWorkspace() + "\\" + _contents.ObjId.ToString());
                 for (int i = 0; i < _contents.CamLayoutInfo.CamLayoutList.Count; i++)
