@@ -247,7 +247,7 @@ namespace LorviZa.ViewModels
                     var result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
                     if (result.HasValue)
                     {
-                        bool? isFinishProcess = (bool?)result;
+                        bool? isFinishProcess = result;
                         if (isFinishProcess == false)
                         {
                             System.Windows.Application.Current.Shutdown();
@@ -293,7 +293,7 @@ namespace LorviZa.ViewModels
                     var result = UnexpectedErrorMessageWindow.ShowErrorDialogUnexpected(null, ErrorCode.C_UnexpectedFatalerrorErrorCode, LanguageUtils.GetLanguageText("GL_Continue"), LanguageUtils.GetLanguageText("GL_End"));
                     if (result.HasValue)
                     {
-                        bool? isFinishProcess = (bool?)result;
+                        bool? isFinishProcess = result;
                         if (isFinishProcess == false)
                         {
                             System.Windows.Application.Current.Shutdown();

@@ -538,7 +538,7 @@ namespace LorviZa.ViewModels
                 return;
             }
             var cameraID = _cameraID;
-            var contentArea = this.contents as ContentsOutlineSimObject;
+            var contentArea = contents;
             // Detection forces edit mode, and other views are told about the change through the
             // messenger.
             if (CommonGlobal.VSEditMode == EditModeType.None)
@@ -596,7 +596,7 @@ namespace LorviZa.ViewModels
                         {
                             foreach (string PjlayoutObjId in camLayout.PjObjIdList)
                             {
-                                var obj = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => item.ObjId.Equals(PjlayoutObjId)) as PjLayout;
+                                var obj = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => item.ObjId.Equals(PjlayoutObjId));
                                 try
                                 {
                                     // A linked projector ID missing from the layout list is logged
@@ -702,7 +702,7 @@ namespace LorviZa.ViewModels
 
         public void StartDetection()
         {
-            var contentArea = this.contents as ContentsOutlineSimObject;
+            var contentArea = contents;
             if (CommonGlobal.VSEditMode == EditModeType.None)
             {
                 CommonGlobal.VSEditMode = EditModeType.Edit;
@@ -744,7 +744,7 @@ namespace LorviZa.ViewModels
                     {
                         foreach (string PjlayoutObjId in camLayout.PjObjIdList)
                         {
-                            var obj = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => item.ObjId.Equals(PjlayoutObjId)) as PjLayout;
+                            var obj = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => item.ObjId.Equals(PjlayoutObjId));
                             try
                             {
                                 if (obj is null)

@@ -175,8 +175,8 @@ namespace LorviZa.ViewModels
                                         if (string.IsNullOrEmpty(layout.DevicseID[l]))
                                         {
                                             pjLayoutList[p].DevicseID[l] = info.DeviceID;
-                                            pjLayoutList[p].LayoutWidth = (double)info.ResolutionInfo.Width;
-                                            pjLayoutList[p].LayoutHeight = (double)info.ResolutionInfo.Height;
+                                            pjLayoutList[p].LayoutWidth = info.ResolutionInfo.Width;
+                                            pjLayoutList[p].LayoutHeight = info.ResolutionInfo.Height;
                                             projectorAutoLinkSimStatue = true;
                                             break;
                                         }
@@ -407,7 +407,7 @@ namespace LorviZa.ViewModels
                                 }
                                 for (var v = 1; v <= overNum; v++)
                                 {
-                                    var delete = LinkedDeviceList[LinkedDeviceList.Count - v] as ContentsDeviceLinkItem;
+                                    var delete = LinkedDeviceList[LinkedDeviceList.Count - v];
                                     LinkedToDeviceDel(delete);
                                 }
                                 contents.PjLayoutInfo.PjLayoutNumH = HorUnits;

@@ -396,8 +396,8 @@ namespace LorviZa.ViewModels
 
             // The pixel overlap is the percentage of this view's width and height, not of the
             // area's LayoutWidth and LayoutHeight used when sending to the 3D view.
-            OverlapHorNumPixel = RatioH / 100 * (double)width;
-            OverlapVerNumPixel = RatioV / 100 * (double)height;
+            OverlapHorNumPixel = RatioH / 100 * width;
+            OverlapVerNumPixel = RatioV / 100 * height;
 
         }
         private void sendDrawDeviceCommandPixel(double OverlapHorNumPixel, double OverlapVerNumPixel)
@@ -551,8 +551,8 @@ namespace LorviZa.ViewModels
         {
             // Writes the percent overlap back from pixels using this view's width and height; a
             // zero width or height gives infinity or NaN.
-            OverlapHorNum = OverlapHorNumPixel / (double)width * 100;
-            OverlapVerNum = OverlapVerNumPixel / (double)height * 100;
+            OverlapHorNum = OverlapHorNumPixel / width * 100;
+            OverlapVerNum = OverlapVerNumPixel / height * 100;
 
             List<PjLayoutViewModel> drawInfors = new List<PjLayoutViewModel>();
 

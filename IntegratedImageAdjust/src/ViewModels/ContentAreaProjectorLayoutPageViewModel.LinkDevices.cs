@@ -178,7 +178,7 @@ namespace LorviZa.ViewModels
                     {
                         // Requires the rectangle's DataContext to be a StackListViewItemViewModel;
                         // any other DataContext throws InvalidCastException.
-                        key = ((StackListViewItemViewModel)((FrameworkElement)rectLayoutL).DataContext).Items.IndexOf(rectLayoutL.Stack);
+                        key = ((StackListViewItemViewModel)rectLayoutL.DataContext).Items.IndexOf(rectLayoutL.Stack);
                     }
                 }
                 _deviceInfoItem = rectLayoutL.deviceInfoItem;
@@ -194,7 +194,7 @@ namespace LorviZa.ViewModels
                     key = pjLayoutFit.DevicseID.IndexOf(rectLayoutP.Stack.DeviceID);
                     if (key == -1)
                     {
-                        key = ((StackListViewItemViewModel)((FrameworkElement)rectLayoutP).DataContext).Items.IndexOf(rectLayoutP.Stack);
+                        key = ((StackListViewItemViewModel)rectLayoutP.DataContext).Items.IndexOf(rectLayoutP.Stack);
                     }
                 }
                 _deviceInfoItem = rectLayoutP.deviceInfoItem;
@@ -210,7 +210,7 @@ namespace LorviZa.ViewModels
                     key = pjLayoutFit.DevicseID.IndexOf(rect.Stack.DeviceID);
                     if (key == -1)
                     {
-                        key = ((StackListViewItemViewModel)((FrameworkElement)rect).DataContext).Items.IndexOf(rect.Stack);
+                        key = ((StackListViewItemViewModel)rect.DataContext).Items.IndexOf(rect.Stack);
                     }
                 }
                 _deviceInfoItem = rect.deviceInfoItem;

@@ -296,19 +296,19 @@ namespace LorviZa.ViewModels
                             // Each object is snapshotted at copy time, so later edits to the
                             // source do not change what gets pasted.
                             ContentsOutlineSimObject? contentsOutlineSimObject = MasterDataManager.Default.GetObject(objId) as ContentsOutlineSimObject;
-                            clipboardModel.Object = ObjectUtils.CloneJson(contentsOutlineSimObject) as BaseObject;
+                            clipboardModel.Object = ObjectUtils.CloneJson(contentsOutlineSimObject);
                             break;
                         case ObjectTypes.Camera:
                             CameraObject? cameraObject = MasterDataManager.Default.GetObject(objId) as CameraObject;
-                            clipboardModel.Object = ObjectUtils.CloneJson(cameraObject) as BaseObject;
+                            clipboardModel.Object = ObjectUtils.CloneJson(cameraObject);
                             break;
                         case ObjectTypes.Fmp:
                             FmpObject? fmpObject = MasterDataManager.Default.GetObject(objId) as FmpObject;
-                            clipboardModel.Object = ObjectUtils.CloneJson(fmpObject) as BaseObject;
+                            clipboardModel.Object = ObjectUtils.CloneJson(fmpObject);
                             break;
                         case ObjectTypes.Light:
                             LightObject? lightObject = MasterDataManager.Default.GetObject(objId) as LightObject;
-                            clipboardModel.Object = ObjectUtils.CloneJson(lightObject) as BaseObject;
+                            clipboardModel.Object = ObjectUtils.CloneJson(lightObject);
                             break;
                         case ObjectTypes.Projector:
                             // Projectors use ProjectorObjectCopy instead of a JSON clone. Only the
@@ -316,15 +316,15 @@ namespace LorviZa.ViewModels
                             // this instance again before adding it.
                             ProjectorObject? projectorObject = MasterDataManager.Default.GetObject(objId) as ProjectorObject;
                             var projectorCopy = ProjectorObjectCopy(projectorObject);
-                            clipboardModel.Object = projectorCopy as BaseObject;
+                            clipboardModel.Object = projectorCopy;
                             break;
                         case ObjectTypes.Structure:
                             StructureObject? structureObject = MasterDataManager.Default.GetObject(objId) as StructureObject;
-                            clipboardModel.Object = ObjectUtils.CloneJson(structureObject) as BaseObject;
+                            clipboardModel.Object = ObjectUtils.CloneJson(structureObject);
                             break;
                         case ObjectTypes.LedDisplay:
                             LedDisplayObject? ledDisplayObject = MasterDataManager.Default.GetObject(objId) as LedDisplayObject;
-                            clipboardModel.Object = ObjectUtils.CloneJson(ledDisplayObject) as BaseObject;
+                            clipboardModel.Object = ObjectUtils.CloneJson(ledDisplayObject);
                             break;
                         // Types without a case still get an entry, but with no Object; the paste
                         // switch then finds no matching case or gets null from its casts.

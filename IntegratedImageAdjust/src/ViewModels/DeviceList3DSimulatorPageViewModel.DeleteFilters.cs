@@ -28,7 +28,7 @@ namespace LorviZa.ViewModels
                         foreach (var deleteItem in deleteEnabledList)
                         {
                               TreeNodeViewModel treeParent = null;
-                              TreeNodeViewModel findTreeNode = FindObjectInTree((IList<TreeNodeViewModel>)DeviceCollection, deleteItem, ref treeParent);
+                              TreeNodeViewModel findTreeNode = FindObjectInTree(DeviceCollection, deleteItem, ref treeParent);
                               if (findTreeNode != null)
                               {
                                     if (!onlySoundDirectionalElementIds.Contains(findTreeNode.ObjectID))
@@ -46,7 +46,7 @@ namespace LorviZa.ViewModels
                                           // branches look up the parent by TreeNodeId instead,
                                           // which tells apart several entries that share one
                                           // ObjectID.
-                                          FindObjectInTree((IList<TreeNodeViewModel>)DeviceCollection, findListTreeNode.ObjectID, ref findListTreeNodeParent, TreeTypes.Parent);
+                                          FindObjectInTree(DeviceCollection, findListTreeNode.ObjectID, ref findListTreeNodeParent, TreeTypes.Parent);
                                           findListTreeNodeParent?.ChildDevice?.Remove(findListTreeNode);
                                     }
 
@@ -76,7 +76,7 @@ namespace LorviZa.ViewModels
                         foreach (var deleteItem in deleteEnabledList)
                         {
                               TreeNodeViewModel treeParent = null;
-                              TreeNodeViewModel findTreeNode = FindObjectInTree((IList<TreeNodeViewModel>)DeviceCollection, deleteItem, ref treeParent);
+                              TreeNodeViewModel findTreeNode = FindObjectInTree(DeviceCollection, deleteItem, ref treeParent);
                               if (findTreeNode != null && findTreeNode.DeviceType == ObjectTypes.Layout3DCollection)
                               {
                                     deleteEnabledCollectionList.Add(deleteItem);
@@ -90,7 +90,7 @@ namespace LorviZa.ViewModels
                         foreach (var deleteItem in deleteEnabledCollectionList)
                         {
                               TreeNodeViewModel treeParent = null;
-                              TreeNodeViewModel findTreeNode = FindObjectInTree((IList<TreeNodeViewModel>)DeviceCollection, deleteItem, ref treeParent);
+                              TreeNodeViewModel findTreeNode = FindObjectInTree(DeviceCollection, deleteItem, ref treeParent);
                               if (findTreeNode != null && Is3d == false && findTreeNode.DeviceType == ObjectTypes.Layout3DCollection && findTreeNode.ChildDevice != null)
                               {
                                     foreach (var item in findTreeNode.ChildDevice.ToList())
@@ -198,7 +198,7 @@ namespace LorviZa.ViewModels
                         foreach (var deleteItem in deleteNotEnabledCollectionList)
                         {
                               TreeNodeViewModel treeParent = null;
-                              TreeNodeViewModel findTreeNode = FindObjectInTree((IList<TreeNodeViewModel>)DeviceCollection, deleteItem, ref treeParent);
+                              TreeNodeViewModel findTreeNode = FindObjectInTree(DeviceCollection, deleteItem, ref treeParent);
                               // Objects already kept by the collection pass, collections, and
                               // every item under a right-click on an unselected collection are
                               // skipped here.
@@ -244,7 +244,7 @@ namespace LorviZa.ViewModels
                   foreach (var id in sourceDeleteIds)
                   {
                         TreeNodeViewModel treeParent = null;
-                        TreeNodeViewModel findTreeNode = FindObjectInTree((IList<TreeNodeViewModel>)DeviceCollection, id, ref treeParent);
+                        TreeNodeViewModel findTreeNode = FindObjectInTree(DeviceCollection, id, ref treeParent);
 
                         if (findTreeNode != null)
                         {

@@ -526,7 +526,7 @@ namespace LorviZa.ViewModels
         {
             // The key is stored as an object and compared as a string; an unknown or empty key
             // finds no playlist.
-            PlayListContents plyLst = CmsDataManager.Default.PlayListList.FirstOrDefault(p => p.ContentsId == (string)CurrentContentShowNameKey);
+            PlayListContents plyLst = CmsDataManager.Default.PlayListList.FirstOrDefault(p => p.ContentsId == CurrentContentShowNameKey);
 
             if (plyLst != null)
             {

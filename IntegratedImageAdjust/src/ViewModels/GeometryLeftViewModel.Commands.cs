@@ -192,7 +192,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
 
                     // The tree icon is updated only when the projector reports a successful
                     // connection, so an unreachable projector keeps its last shown state.
-                    if (pjController.PjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+                    if (pjController.PjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
                     {
                         TreeNodeViewModel foundNode = null;
 
@@ -239,7 +239,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
                         return;
                     }
                     pjController.SetShutter(enable);
-                    if (pjController.PjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+                    if (pjController.PjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
                     {
                         TreeNodeViewModel foundNode = null;
 
@@ -956,7 +956,7 @@ public partial class GeometryLeftViewModel : BasePageViewModel
             if (foundNode != null)
             {
                 // 使用 parentNode 作为键，如果为 null 则使用 rootLevelKey
-                object key = (parentNode != null) ? (object)parentNode : rootLevelKey;
+                object key = (parentNode != null) ? parentNode : rootLevelKey;
 
                 if (!grouped.ContainsKey(key))
                 {

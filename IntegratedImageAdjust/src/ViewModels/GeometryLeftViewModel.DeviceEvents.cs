@@ -795,9 +795,9 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         state = CameraController.CameraStatus.ConnectStatus;
         // A connected camera reporting an error battery state is returned as BUTTERY_LOW (1, the battery error) instead
         // of its connection state.
-        if (CameraController.CameraStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED && CameraController.CameraStatus.ButteryStatus == (uint)IIAConnectionStatus.BUTTERY_LOW)
+        if (CameraController.CameraStatus.ConnectStatus == IIAConnectionStatus.CONNECTED && CameraController.CameraStatus.ButteryStatus == IIAConnectionStatus.BUTTERY_LOW)
         {
-            state = (uint)IIAConnectionStatus.BUTTERY_LOW;
+            state = IIAConnectionStatus.BUTTERY_LOW;
         }
         return state;
     }

@@ -228,7 +228,7 @@ namespace LorviZa.ViewModels
                     }
                     // If the geometry page is already loaded, no Navigated event will follow, so
                     // the update runs at once instead of waiting; a frame still empty waits too.
-                    if (((lfwvm.WorkAreaLeft as ContentControl).Content as FrameworkElement)?.DataContext is GeometryLeftViewModel)
+                    if ((lfwvm.WorkAreaLeft.Content as FrameworkElement)?.DataContext is GeometryLeftViewModel)
                     {
                         UpdateActionFMP(null, null);
                     }

@@ -110,7 +110,7 @@ namespace LorviZa.ViewModels {
                     // 保存先プロジェクタ番号
                     gridCalcNatieLib.GridManager_SetGeoAdjProjectorSaveIn(
                         hLibrary,
-                        (uint)0         // プロジェクタ番号には画面番号を使用（0start）
+                        0         // プロジェクタ番号には画面番号を使用（0start）
                     );
 
                     // 幾何学補正モード設定
@@ -160,9 +160,9 @@ namespace LorviZa.ViewModels {
                         // before the data it applies to.
                         gridCalcNatieLib.GridManager_SetGeometryGridData(
                             hLibrary,
-                            (System.IntPtr)0,
+                            0,
                             gridData,
-                            (uint)POINT_COUNT
+                            POINT_COUNT
                         );
                         //シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 End
 
@@ -200,7 +200,7 @@ namespace LorviZa.ViewModels {
                             // order in which these points are built.
                             RmiaPosition2D bottomRightPoint = new RmiaPosition2D(1 + ((double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.RightLowX / warpWorkSize.HorSize), 1 + (((-1) * (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.RightLowY) / warpWorkSize.VerSize));
                             // 4隅補正値を設定
-                            gridCalcNatieLib.GridManager_SetPinCushion(hLibrary, ref topLeftPoint, ref topRightPoint, ref bottomRightPoint, ref bottomLeftPoint, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionLeft / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionUpper / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionRight / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionLower / 100.0, ruleVal);
+                            gridCalcNatieLib.GridManager_SetPinCushion(hLibrary, ref topLeftPoint, ref topRightPoint, ref bottomRightPoint, ref bottomLeftPoint, geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionLeft / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionUpper / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionRight / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.PincushionLower / 100.0, ruleVal);
 
                             // Geoファイルの16ビット値はプロジェクタの幾何補正値に換算して設定
                             // スケールが足りないので×127/90で線形リニア値にしたあと90で乗算
@@ -220,7 +220,7 @@ namespace LorviZa.ViewModels {
                             // 4隅補正値を設定
                             gridCalcNatieLib.GridManager_Set4CornerRotation(
                                 hLibrary,
-                                (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.Rolling / 100.0,
+                                geoPrjFile.GEOMETRY_4CORNER_SCREEN_10.Rolling / 100.0,
                                 ruleVal
                             );
                         }
@@ -240,12 +240,12 @@ namespace LorviZa.ViewModels {
                             // キーストーン補正値を設定
                             gridCalcNatieLib.GridManager_SetKeyStone(
                                 hLibrary,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Pitching / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Angle / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Rolling / 100.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Th / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.H_shift,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.V_shift,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Pitching / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Angle / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Rolling / 100.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.Th / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.H_shift,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_10.V_shift,
                                 0.0,
                                 ruleVal
                             );
@@ -375,9 +375,9 @@ namespace LorviZa.ViewModels {
                         // This is registered under save-in index 1, which was set just above.
                         gridCalcNatieLib.GridManager_SetGeometryGridData(
                             hLibrary,
-                            (System.IntPtr)0,
+                            0,
                             gridData,
-                            (uint)POINT_COUNT
+                            POINT_COUNT
                         );
                         //シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 End
 
@@ -405,7 +405,7 @@ namespace LorviZa.ViewModels {
                             RmiaPosition2D bottomLeftPoint = new RmiaPosition2D(((double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.LeftLowX / warpWorkSize.HorSize), 1 + (((-1) * (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.LeftLowY) / warpWorkSize.VerSize));
                             RmiaPosition2D bottomRightPoint = new RmiaPosition2D(1 + ((double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.RightLowX / warpWorkSize.HorSize), 1 + (((-1) * (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.RightLowY) / warpWorkSize.VerSize));
                             // 4隅補正値を設定
-                            gridCalcNatieLib.GridManager_SetPinCushion(hLibrary, ref topLeftPoint, ref topRightPoint, ref bottomRightPoint, ref bottomLeftPoint, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionLeft / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionUpper / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionRight / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionLower / 100.0, ruleVal);
+                            gridCalcNatieLib.GridManager_SetPinCushion(hLibrary, ref topLeftPoint, ref topRightPoint, ref bottomRightPoint, ref bottomLeftPoint, geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionLeft / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionUpper / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionRight / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.PincushionLower / 100.0, ruleVal);
 
                             // Geoファイルの16ビット値はプロジェクタの幾何補正値に換算して設定
                             // スケールが足りないので×127/90で線形リニア値にしたあと90で乗算
@@ -421,7 +421,7 @@ namespace LorviZa.ViewModels {
                             // 4隅補正値を設定
                             gridCalcNatieLib.GridManager_Set4CornerRotation(
                                 hLibrary,
-                                (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.Rolling / 100.0,
+                                geoPrjFile.GEOMETRY_4CORNER_SCREEN_20.Rolling / 100.0,
                                 ruleVal
                             );
                         }
@@ -441,12 +441,12 @@ namespace LorviZa.ViewModels {
                             // キーストーン補正値を設定
                             gridCalcNatieLib.GridManager_SetKeyStone(
                                 hLibrary,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Pitching / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Angle / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Rolling / 100.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Th / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.H_shift,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.V_shift,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Pitching / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Angle / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Rolling / 100.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.Th / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.H_shift,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_20.V_shift,
                                 0.0,
                                 ruleVal
                             );
@@ -564,9 +564,9 @@ namespace LorviZa.ViewModels {
                         // This is registered under save-in index 2.
                         gridCalcNatieLib.GridManager_SetGeometryGridData(
                             hLibrary,
-                            (System.IntPtr)0,
+                            0,
                             gridData,
-                            (uint)POINT_COUNT
+                            POINT_COUNT
                         );
                         //シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 End
 
@@ -594,7 +594,7 @@ namespace LorviZa.ViewModels {
                             RmiaPosition2D bottomLeftPoint = new RmiaPosition2D(((double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.LeftLowX / warpWorkSize.HorSize), 1 + (((-1) * (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.LeftLowY) / warpWorkSize.VerSize));
                             RmiaPosition2D bottomRightPoint = new RmiaPosition2D(1 + ((double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.RightLowX / warpWorkSize.HorSize), 1 + (((-1) * (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.RightLowY) / warpWorkSize.VerSize));
                             // 4隅補正値を設定
-                            gridCalcNatieLib.GridManager_SetPinCushion(hLibrary, ref topLeftPoint, ref topRightPoint, ref bottomRightPoint, ref bottomLeftPoint, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionLeft / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionUpper / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionRight / 100.0, (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionLower / 100.0, ruleVal);
+                            gridCalcNatieLib.GridManager_SetPinCushion(hLibrary, ref topLeftPoint, ref topRightPoint, ref bottomRightPoint, ref bottomLeftPoint, geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionLeft / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionUpper / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionRight / 100.0, geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.PincushionLower / 100.0, ruleVal);
 
                             // Geoファイルの16ビット値はプロジェクタの幾何補正値に換算して設定
                             // スケールが足りないので×127/90で線形リニア値にしたあと90で乗算
@@ -610,7 +610,7 @@ namespace LorviZa.ViewModels {
                             // 4隅補正値を設定
                             gridCalcNatieLib.GridManager_Set4CornerRotation(
                                 hLibrary,
-                                (double)geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.Rolling / 100.0,
+                                geoPrjFile.GEOMETRY_4CORNER_SCREEN_30.Rolling / 100.0,
                                 ruleVal
                             );
                         }
@@ -630,12 +630,12 @@ namespace LorviZa.ViewModels {
                             // キーストーン補正値を設定
                             gridCalcNatieLib.GridManager_SetKeyStone(
                                 hLibrary,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Pitching / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Angle / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Rolling / 100.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Th / 10.0,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.H_shift,
-                                (double)geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.V_shift,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Pitching / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Angle / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Rolling / 100.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.Th / 10.0,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.H_shift,
+                                geoPrjFile.GEOMETRY_KEYSTONE_SCREEN_30.V_shift,
                                 0.0,
                                 ruleVal
                             );

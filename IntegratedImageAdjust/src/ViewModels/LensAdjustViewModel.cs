@@ -724,7 +724,7 @@ namespace LorviZa.ViewModels
                 allCommand.isTask = false;
                 allCommand.callback = new Action<object>(OnLensShiftCompleted);
                 this.allCommand = allCommand;
-                pjController.LensController.SendHomeCmd((Action<object>)allCommand.callback);
+                pjController.LensController.SendHomeCmd(allCommand.callback);
             });
         }
 
@@ -953,27 +953,27 @@ namespace LorviZa.ViewModels
                                 // sends 12 and 13.5 sends 14.
                                 cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Shift, lLensDirection = (int)LensCommandDirection.LENS_COMMAND_DOWN, isTask = false, lLensVert = Convert.ToInt32(VerticalPositionValue), callback = new Action<object>(OnLensShiftCompleted) };
                                 allCommand = cmd;
-                                pjController.LensController.SendLensPositionVCmd(cmd.lLensVert, (Action<object>)cmd.callback);
+                                pjController.LensController.SendLensPositionVCmd(cmd.lLensVert, cmd.callback);
                                 break;
                             case 2:
                                 cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Shift, lLensDirection = (int)LensCommandDirection.LENS_COMMAND_LEFT, isTask = false, lLensHor = Convert.ToInt32(HorizontalPositionValue), callback = new Action<object>(OnLensShiftCompleted) };
                                 allCommand = cmd;
-                                pjController.LensController.SendLensPositionHCmd(cmd.lLensHor, (Action<object>)cmd.callback);
+                                pjController.LensController.SendLensPositionHCmd(cmd.lLensHor, cmd.callback);
                                 break;
                             case 3:
                                 cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Zoom, lLensHor = Convert.ToInt32(LensZoomValue), isTask = false, callback = new Action<object>(OnLensZoomCompleted) };
                                 allCommand = cmd;
-                                pjController.LensController.SendLensPositionZoomCmd(cmd.lLensHor, (Action<object>)cmd.callback);
+                                pjController.LensController.SendLensPositionZoomCmd(cmd.lLensHor, cmd.callback);
                                 break;
                             case 4:
                                 cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.Focus, lLensHor = Convert.ToInt32(LensFocusValue), isTask = false, callback = new Action<object>(OnLensFocusCompleted) };
                                 allCommand = cmd;
-                                pjController.LensController.SendLensPositionFocusCmd(cmd.lLensHor, (Action<object>)cmd.callback);
+                                pjController.LensController.SendLensPositionFocusCmd(cmd.lLensHor, cmd.callback);
                                 break;
                             case 5:
                                 cmd = new LensController.LensCommand() { speedType = (int)SpeedTypeEnum.None, commandType = LensCommandType.PeripheryFocus, lLensHor = Convert.ToInt32(PeripheryFocusValue), isTask = false, callback = new Action<object>(OnLensPeripheryFocusCompleted) };
                                 allCommand = cmd;
-                                pjController.LensController.SendLensPositionPeripheryFocusCmd(cmd.lLensHor, (Action<object>)cmd.callback);
+                                pjController.LensController.SendLensPositionPeripheryFocusCmd(cmd.lLensHor, cmd.callback);
                                 break;
                         }
                         IsInputLostFocus = false;

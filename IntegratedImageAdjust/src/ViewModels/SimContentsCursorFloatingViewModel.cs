@@ -269,7 +269,7 @@ namespace LorviZa.ViewModels
                             object[] validResults = null;
                             if (results != null && results is object[])
                             {
-                                var objArray = (object[])results;
+                                var objArray = results;
                                 // The callback result is trusted only when it has exactly two
                                 // arrays, device IDs and vectors, of equal non-zero length. Any
                                 // other shape falls back to the even grid below.

@@ -1031,7 +1031,7 @@ namespace LorviZa.ViewModels
                 }
                 else if (child is Controls.CubicBezierPolygon)
                 {
-                    Controls.CubicBezierPolygon cubicBezierPolygon = (Controls.CubicBezierPolygon)child as Controls.CubicBezierPolygon;
+                    Controls.CubicBezierPolygon cubicBezierPolygon = (Controls.CubicBezierPolygon)child;
                     if (cubicBezierPolygon != null)
                     {
                         double left = Canvas.GetLeft(cubicBezierPolygon);

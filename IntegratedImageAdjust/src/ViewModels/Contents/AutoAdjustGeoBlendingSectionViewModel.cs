@@ -1637,7 +1637,7 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         private void ArrangeCusor()
         {
-            var cursorPanel = App.GetService<ContentsCursorPanel>() as ContentsCursorPanel;
+            var cursorPanel = App.GetService<ContentsCursorPanel>();
             if (cursorPanel is not null)
             {
                 ContentsCursorPanelViewModel cursorPanelVM = cursorPanel.DataContext as ContentsCursorPanelViewModel;
@@ -1901,7 +1901,7 @@ namespace LorviZa.ViewModels.Contents
 
         private void calcScreenOrCamCursorPosition(ContentsCursorPanel.CoordinatePositionConverterType mode, int camid = 0)
         {
-            var cursorPanelView = App.GetService<ContentsCursorPanel>() as ContentsCursorPanel;
+            var cursorPanelView = App.GetService<ContentsCursorPanel>();
             // Stitched-image mode only changes the camera shown and redraws with a reset. That
             // redraw is skipped during a restore so the restored cursors are kept. The other modes
             // let the panel convert the positions.

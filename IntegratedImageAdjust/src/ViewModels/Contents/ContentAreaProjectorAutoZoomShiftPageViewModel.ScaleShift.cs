@@ -235,9 +235,9 @@ namespace LorviZa.ViewModels.Contents
                     {
                         // Scores are scaled by 10000 and then printed as percentages. Example: 125
                         // gives 0.0125, shown as "+1.25%".
-                        autoLensAdjustResult.Zoom = ((double)((double)res.ZoomScoreValueAZS / CONVERTLONGDOUBLE)).ToString("+0.00%;-0.00%;0.00%");
-                        autoLensAdjustResult.ShiftH = ((double)((double)res.HShiftScoreValueAZS / CONVERTLONGDOUBLE)).ToString("+0.00%;-0.00%;0.00%");
-                        autoLensAdjustResult.ShiftV = ((double)((double)res.VShiftScoreValueAZS / CONVERTLONGDOUBLE)).ToString("+0.00%;-0.00%;0.00%");
+                        autoLensAdjustResult.Zoom = ((double)(res.ZoomScoreValueAZS / CONVERTLONGDOUBLE)).ToString("+0.00%;-0.00%;0.00%");
+                        autoLensAdjustResult.ShiftH = ((double)(res.HShiftScoreValueAZS / CONVERTLONGDOUBLE)).ToString("+0.00%;-0.00%;0.00%");
+                        autoLensAdjustResult.ShiftV = ((double)(res.VShiftScoreValueAZS / CONVERTLONGDOUBLE)).ToString("+0.00%;-0.00%;0.00%");
                     }
 
                     autoLensAdjustResultList.Add(autoLensAdjustResult);

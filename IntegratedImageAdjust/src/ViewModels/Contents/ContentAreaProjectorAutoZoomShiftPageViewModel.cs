@@ -941,8 +941,8 @@ namespace LorviZa.ViewModels.Contents
             cursorInfo0.CursorID = PointType.LEFT_TOP;
             cursorInfo0.CursorPos = new IIAPoint()
             {
-                X = (double)H1 / (double)HMax1,
-                Y = (double)V1 / (double)VMax1,
+                X = H1 / (double)HMax1,
+                Y = V1 / (double)VMax1,
             };
             contents.CursorInfoList.Add(cursorInfo0);
 
@@ -951,8 +951,8 @@ namespace LorviZa.ViewModels.Contents
             cursorInfo1.CursorID = PointType.RIGHT_TOP;
             cursorInfo1.CursorPos = new IIAPoint()
             {
-                X = (double)H2 / (double)HMax2,
-                Y = (double)V2 / (double)VMax2,
+                X = H2 / (double)HMax2,
+                Y = V2 / (double)VMax2,
             };
             contents.CursorInfoList.Add(cursorInfo1);
 
@@ -961,8 +961,8 @@ namespace LorviZa.ViewModels.Contents
             cursorInfo2.CursorID = PointType.LEFT_BOTTOM;
             cursorInfo2.CursorPos = new IIAPoint()
             {
-                X = (double)H3 / (double)HMax3,
-                Y = (double)V3 / (double)VMax3,
+                X = H3 / (double)HMax3,
+                Y = V3 / (double)VMax3,
             };
             contents.CursorInfoList.Add(cursorInfo2);
 
@@ -971,8 +971,8 @@ namespace LorviZa.ViewModels.Contents
             cursorInfo3.CursorID = PointType.RIGHT_BOTTOM;
             cursorInfo3.CursorPos = new IIAPoint()
             {
-                X = (double)H4 / (double)HMax4,
-                Y = (double)V4 / (double)VMax4,
+                X = H4 / (double)HMax4,
+                Y = V4 / (double)VMax4,
             };
             contents.CursorInfoList.Add(cursorInfo3);
 
@@ -1090,7 +1090,7 @@ namespace LorviZa.ViewModels.Contents
                 }
 
                 // UIスレッドで実行する
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (retVal == 0)
                     {
@@ -1117,7 +1117,7 @@ namespace LorviZa.ViewModels.Contents
                         MessageBoxWindow.ShowErrorDialog(null,
                                                             ErrorCode.D_DetectionPointErrorCode);
                     }
-                }));
+                });
             },
             LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"),
             LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"),
@@ -1162,7 +1162,7 @@ namespace LorviZa.ViewModels.Contents
                         }
 
                         // UIスレッドで実行する
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             if (retVal == 0)
                             {
@@ -1185,7 +1185,7 @@ namespace LorviZa.ViewModels.Contents
                                 MessageBoxWindow.ShowErrorDialog(null,
                                                                     ErrorCode.D_DetectionPointErrorCode);
                             }
-                        }));
+                        });
                     },
                     LanguageUtils.GetLanguageText("O_CAM_FP_Detecting"),
                     LanguageUtils.GetLanguageText("O_CAM_FP_DMsg"),
@@ -1307,7 +1307,7 @@ namespace LorviZa.ViewModels.Contents
                                     // A motorless manual zoom lens is sent an absolute zoom of 0
                                     // and then polled until it reports DIRECT_ZOOM_MIN, with the
                                     // same 10 s limit.
-                                    if (motorType.HasValue && motorType.Value.valueIdx == (int)PlaneEnumerations.LENS_ZOOM_MANUAL_MOTORLESS)
+                                    if (motorType.HasValue && motorType.Value.valueIdx == PlaneEnumerations.LENS_ZOOM_MANUAL_MOTORLESS)
                                     {
                                         pjController.LensController.SendLensPositionZoomCmd(0);
                                         // The stopwatch is restarted without a reset. fromSecH is
@@ -2215,13 +2215,13 @@ namespace LorviZa.ViewModels.Contents
                 if (_manualCamSetupPage is null)
                 {
                     // 初回のみページを作成する
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         _manualCamSetupPage = new ImagesPage()
                         {
                             Type = 3,
                         };
-                    }));
+                    });
                     _manualCamSetupPage.BackToPage = azsPage;
                 }
 

@@ -331,7 +331,7 @@ namespace LorviZa.ViewModels.Contents
                     var outData = new IIAFmpCgiContent();
                     // The second argument, 4, selects which data the projector returns. The fresh
                     // object assigned just above is replaced by this result.
-                    outData = fmp.DownloadData((int)fmpIndex, 4);
+                    outData = fmp.DownloadData(fmpIndex, 4);
                     // A null result or an empty data list writes nothing and is not reported,
                     // because ret stays 0.
                     if (outData != null && outData.FmpCgiDataList.Count > 0)

@@ -562,7 +562,7 @@ namespace LorviZa.ViewModels.Contents
         private void ALLStopCameraLive()
         {
 
-            var data = this.contents as ContentsOutlineObject;
+            var data = contents;
 
             for (int i = 0; i < data.CamLayoutInfo.CamLayoutList.Count; i++)
             {

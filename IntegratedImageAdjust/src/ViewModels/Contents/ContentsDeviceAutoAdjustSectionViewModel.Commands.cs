@@ -505,7 +505,7 @@ public partial class ContentsDeviceAutoAdjustSectionViewModel : BasePageViewMode
             }
 
             // SelectIndex is stored so AutoAdjustTabItemClick can restore this choice later.
-            SelectIndex = (int)ComDeviceList.ToList().FindIndex(item => item.CameraID.Equals(ComDeviceSelectItem.CameraID));
+            SelectIndex = ComDeviceList.ToList().FindIndex(item => item.CameraID.Equals(ComDeviceSelectItem.CameraID));
             if (AutoAdjustDetectionList.Count == 1)
             {
                 // Waits 500 ms, clears the center page, then waits 1000 ms before showing the

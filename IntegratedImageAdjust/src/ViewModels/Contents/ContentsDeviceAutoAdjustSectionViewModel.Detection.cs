@@ -294,7 +294,7 @@ namespace LorviZa.ViewModels.Contents
 
             // Standby is reported only when every connection status is 0 and CheckPowerStatus is
             // true for the whole set. Any other outcome lets the adjustment go ahead.
-            if (Utilities.CheckProjectorConnectedStatus(pjObjects).All(x => x.Equals((uint)0)) && Utilities.CheckPowerStatus(pjObjects))
+            if (Utilities.CheckProjectorConnectedStatus(pjObjects).All(x => x.Equals(0)) && Utilities.CheckPowerStatus(pjObjects))
             {
                 MessageBoxWindow.ShowErrorDialog(null, ErrorCode.PJ_AutoAdjust_StandbyErrorCode);
                 retStandby = false;

@@ -1032,7 +1032,7 @@ namespace LorviZa.ViewModels.Contents
                     select tmp;
                     // MinTargetSizeWidth and MinTargetSizeHeight become the device resolution.
                     // They stay 1920x1080 without a device and 100x100 when no layout is selected.
-                    FmpOutput fmpOutput = fmpData.FirstOrDefault() as FmpOutput;
+                    FmpOutput fmpOutput = fmpData.FirstOrDefault();
                     if (fmpOutput != null)
                     {
                         MinTargetSizeWidth = fmpOutput.FmpInfo.ResolutionInfo.Width;
@@ -1227,7 +1227,7 @@ namespace LorviZa.ViewModels.Contents
 
                                         // 現在のEdgeBlending画像
                                         // 設定する値　Init
-                                        AdjustData adjustData = adjustonData as AdjustData;
+                                        AdjustData adjustData = adjustonData;
                                         adjustData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
 
                                         fmpModel.FmpAdjustInfoList.Add(new FmpAdjustInformation());
@@ -1240,7 +1240,7 @@ namespace LorviZa.ViewModels.Contents
                                         if (fmpModel.FmpAdjustInfoList[0].EbHistory.AdjustDataList.Count == 0)
                                         {
                                             // 設定する値　Init
-                                            AdjustData adjustData = adjustonData as AdjustData;
+                                            AdjustData adjustData = adjustonData;
                                             adjustData.AdjustDataType = AdjustDataTypes.EdgeBlendingData;
 
                                             fmpModel.FmpAdjustInfoList[0].EbHistory.CurrentAdjustDataType = AdjustDataTypes.EdgeBlendingData;

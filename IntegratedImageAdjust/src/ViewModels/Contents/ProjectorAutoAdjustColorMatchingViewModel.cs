@@ -476,14 +476,14 @@ namespace LorviZa.ViewModels.Contents
                             retryFlg = false;
                         }
                     }
-                }, title, msg, true, LanguageUtils.GetLanguageText("GL_Abort"), (Action)(() =>
+                }, title, msg, true, LanguageUtils.GetLanguageText("GL_Abort"), () =>
                 {
                     // The abort path clears retryFlg as well, so a cancelled run never loops
                     // again.
                     isCancel = true;
                     retryFlg = false;
                     _adjustController.StopColorAdjustAll();
-                }));
+                });
             }
             while (retryFlg);
 
@@ -1016,11 +1016,11 @@ namespace LorviZa.ViewModels.Contents
                     MakeExposureInfoArea();
                 }
 
-            }, LanguageUtils.GetLanguageText("O_CAM_FP_AutoSetUp"), LanguageUtils.GetLanguageText("O_CAM_FP_AutoSetUp_Msg_PleaseWait"), true, LanguageUtils.GetLanguageText("GL_Abort"), (Action)(() =>
+            }, LanguageUtils.GetLanguageText("O_CAM_FP_AutoSetUp"), LanguageUtils.GetLanguageText("O_CAM_FP_AutoSetUp_Msg_PleaseWait"), true, LanguageUtils.GetLanguageText("GL_Abort"), () =>
             {
                 isCancel = true;
                 _adjustController.StopColorAdjustAll();
-            }));
+            });
         }
 
         /// <summary>

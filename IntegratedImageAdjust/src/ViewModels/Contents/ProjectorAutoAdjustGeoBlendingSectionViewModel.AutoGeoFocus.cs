@@ -193,7 +193,7 @@ namespace LorviZa.ViewModels.Contents
                 // The high word of errorCode is masked off so only the low 16 bits are compared
                 // against EIF_AAS_Ret values; a full-code match is checked separately for plain
                 // success.
-                dllErrorCode = errorCode & (UInt32)0x0000FFFF;
+                dllErrorCode = errorCode & 0x0000FFFF;
                 // Out-of-area cursor results still count as success: files are applied and
                 // uploaded, and the completion dialog shows a warning instead of the success
                 // message.

@@ -653,7 +653,7 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                 // while the pixel value is synced from the percentage. For example, 10% on a
                 // 1920-wide projector gives 192 pixels.
                 IsInit = true;
-                OverlapHorNumPixel = Utilities.Utilities.GetNumberDouble(OverlapHorNum / 100.0 * (double)(width), 0);
+                OverlapHorNumPixel = Utilities.Utilities.GetNumberDouble(OverlapHorNum / 100.0 * width, 0);
                 IsInit = false;
             }
             else
@@ -679,7 +679,7 @@ public partial class ProjectorAutoAdjustGeoBlendingSectionViewModel : BasePageVi
                 IsInit = true;
                 // This is the same conversion using height. For example, 15% of 1080 gives 162
                 // pixels.
-                OverlapVerNumPixel = Utilities.Utilities.GetNumberDouble(OverlapVerNum / 100.0 * (double)(height), 0);
+                OverlapVerNumPixel = Utilities.Utilities.GetNumberDouble(OverlapVerNum / 100.0 * height, 0);
                 IsInit = false;
             }
             else

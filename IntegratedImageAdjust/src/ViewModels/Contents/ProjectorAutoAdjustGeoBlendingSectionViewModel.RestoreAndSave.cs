@@ -63,7 +63,7 @@ namespace LorviZa.ViewModels.Contents
             ProjectorContentsCursorPanel cursorPanel = App.GetService<ProjectorContentsCursorPanel>();
             ProjectorContentsCursorPanelViewModel cursorPanelVM = null!;
             if (cursorPanel != null) { 
-                cursorPanelVM = ((ProjectorContentsCursorPanel)cursorPanel).DataContext as ProjectorContentsCursorPanelViewModel;
+                cursorPanelVM = cursorPanel.DataContext as ProjectorContentsCursorPanelViewModel;
                 // Selected cursors are cleared before the cursor collection is replaced below.
                 cursorPanel.ClearSelectedCursors();
             }
@@ -409,7 +409,7 @@ namespace LorviZa.ViewModels.Contents
             // other page, the cast gives null and nothing is saved.
             var cursorPanel = App.GetService<GeomtryPage>()?.mainFrame.Content as ProjectorContentsCursorPanel;
 
-            var cursorPanelVM = ((ProjectorContentsCursorPanel)cursorPanel)?.DataContext as ProjectorContentsCursorPanelViewModel;
+            var cursorPanelVM = cursorPanel?.DataContext as ProjectorContentsCursorPanelViewModel;
 
             try
             {

@@ -935,7 +935,7 @@ namespace LorviZa.ViewModels.Contents
                 });
                 if (iRet == 0)
                 {
-                    MessageBoxWindow.ShowDialog((Window?)null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"), LanguageUtils.GetLanguageText("O_CA_Bk_Msg_Completed"));
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"), LanguageUtils.GetLanguageText("O_CA_Bk_Msg_Completed"));
                 }
             }
         }
@@ -1162,7 +1162,7 @@ namespace LorviZa.ViewModels.Contents
                 });
                 if (iRet == 0)
                 {
-                    MessageBoxWindow.ShowDialog((Window?)null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"), LanguageUtils.GetLanguageText("O_CA_Bk_Msg_Completed"));
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CA_GB_Msg_Completed"), LanguageUtils.GetLanguageText("O_CA_Bk_Msg_Completed"));
                 }
             }
         }
@@ -2189,7 +2189,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (result == 0)
                 {
-                    MessageBoxWindow.ShowDialog((Window?)null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CAM_DS_Title"), LanguageUtils.GetLanguageText("O_PJ_BL_FeaturePointDetect_OK"));
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CAM_DS_Title"), LanguageUtils.GetLanguageText("O_PJ_BL_FeaturePointDetect_OK"));
                     CameraInfoOutPutResults.Clear();
                     for (int camIdx = 0; camIdx < contentArea.CamLayoutInfo.CamLayoutList.Count; camIdx++)
                     {
@@ -2213,7 +2213,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else if (isCancel)
                 {
-                    MessageBoxWindow.ShowDialog((Window?)null, MessageBoxWindow.IconType.Warning, LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"), null);
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Warning, LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"), null);
                 }
                 else
                 {
@@ -2348,7 +2348,7 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (result == 0)
                 {
-                    MessageBoxWindow.ShowDialog((Window?)null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CAM_DS_Title"), LanguageUtils.GetLanguageText("O_PJ_BL_FeaturePointDetect_OK"));
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Success, LanguageUtils.GetLanguageText("O_CAM_DS_Title"), LanguageUtils.GetLanguageText("O_PJ_BL_FeaturePointDetect_OK"));
                     CameraInfoOutPutResults.Clear();
                     var camLayout = contentArea.CamLayoutInfo.CamLayoutList.FirstOrDefault(item => item.CameraID.Equals(cameraID));
                     if (camLayout != null)
@@ -2371,7 +2371,7 @@ namespace LorviZa.ViewModels.Contents
                 }
                 else if (isCancel)
                 {
-                    MessageBoxWindow.ShowDialog((Window?)null, MessageBoxWindow.IconType.Warning, LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"), null);
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Warning, LanguageUtils.GetLanguageText("WM_Onsite_CDA_Title"), null);
                 }
                 else
                 {

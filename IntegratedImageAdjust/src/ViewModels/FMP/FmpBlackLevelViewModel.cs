@@ -2084,9 +2084,9 @@ namespace LorviZa.ViewModels.FMP
 
                                 // The marker colour is scaled to 40 percent. Example: 183 times
                                 // 0.4 gives 73 after truncation.
-                                info.Color.R = (byte)((float)info.Color.R * 0.4);
-                                info.Color.G = (byte)((float)info.Color.G * 0.4);
-                                info.Color.B = (byte)((float)info.Color.B * 0.4);
+                                info.Color.R = (byte)(info.Color.R * 0.4);
+                                info.Color.G = (byte)(info.Color.G * 0.4);
+                                info.Color.B = (byte)(info.Color.B * 0.4);
 
                                 info.Width = (ushort)this.LineWidth;
 

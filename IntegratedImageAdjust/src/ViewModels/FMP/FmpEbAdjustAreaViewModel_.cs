@@ -115,13 +115,13 @@ namespace LorviZa.ViewModels.FMP
                 case 2:
                     // The movable range runs from half a side before the output to half a side
                     // past it. For example, a width of 1920 gives -960 to 2880.
-                    MovableMax = (int)((double)_resolutionInfo.Width * 1.5);
-                    MovableMin = (int)((double)_resolutionInfo.Width * -0.5);
+                    MovableMax = (int)(_resolutionInfo.Width * 1.5);
+                    MovableMin = (int)(_resolutionInfo.Width * -0.5);
                     break;
                 case 1:
                 case 3:
-                    MovableMax = (int)((double)_resolutionInfo.Height * 1.5);
-                    MovableMin = (int)((double)_resolutionInfo.Height * -0.5);
+                    MovableMax = (int)(_resolutionInfo.Height * 1.5);
+                    MovableMin = (int)(_resolutionInfo.Height * -0.5);
                     break;
                 default:
                     break;

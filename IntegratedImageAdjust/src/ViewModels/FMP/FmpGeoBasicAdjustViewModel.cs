@@ -1541,19 +1541,19 @@ namespace LorviZa.ViewModels.FMP
             {
                 // The explicit double casts keep the old and new values the same type for
                 // CreateUndoPropertyHistory.
-                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneVK), (double)_data.KeyStoneRotationX, KeystoneVK);
+                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneVK), _data.KeyStoneRotationX, KeystoneVK);
             }
             else if (sliderType == "KeystoneHK")
             {
-                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneHK), (double)_data.KeyStoneRotationY, KeystoneHK);
+                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneHK), _data.KeyStoneRotationY, KeystoneHK);
             }
             else if (sliderType == "KeystoneVB")
             {
-                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneVB), (double)_data.KeyStoneShiftY, KeystoneVB);
+                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneVB), _data.KeyStoneShiftY, KeystoneVB);
             }
             else if (sliderType == "KeystoneHB")
             {
-                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneHB), (double)_data.KeyStoneShiftX, KeystoneHB);
+                sliderUndoPropertyValue = this.CreateUndoPropertyHistory(nameof(KeystoneHB), _data.KeyStoneShiftX, KeystoneHB);
             }
         }
 

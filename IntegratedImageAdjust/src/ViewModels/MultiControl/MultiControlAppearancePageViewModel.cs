@@ -386,9 +386,9 @@ public partial class MultiControlAppearancePageViewModel : BasePageViewModel
         Model.IIAColor result = default(Model.IIAColor);
         if (ProjectorColorkItems.Count > index)
         {
-            result = new Model.IIAColor((int)ProjectorColorkItems[index].ItemColor.Color.R,
-                (int)ProjectorColorkItems[index].ItemColor.Color.G,
-                (int)ProjectorColorkItems[index].ItemColor.Color.B, 255);
+            result = new Model.IIAColor(ProjectorColorkItems[index].ItemColor.Color.R,
+                ProjectorColorkItems[index].ItemColor.Color.G,
+                ProjectorColorkItems[index].ItemColor.Color.B, 255);
         }
 
         return result;

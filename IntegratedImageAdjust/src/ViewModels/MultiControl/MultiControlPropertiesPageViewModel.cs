@@ -749,7 +749,7 @@ namespace LorviZa.ViewModels.MultiControl
                             // Example: a 16:10 format gives 1.6. If Y is 0, the double division
                             // yields Infinity or NaN instead of throwing, so no list entry will
                             // match.
-                            double screenf = (double)projectorObj.ProjectorInfo.ScreenFormat.X / (double)projectorObj.ProjectorInfo.ScreenFormat.Y;
+                            double screenf = projectorObj.ProjectorInfo.ScreenFormat.X / (double)projectorObj.ProjectorInfo.ScreenFormat.Y;
 
                             for (int i = 0; i < ListScreenFormat.Count; i++)
                             {
@@ -770,7 +770,7 @@ namespace LorviZa.ViewModels.MultiControl
                                 // index 0.
                                 if (_isInitialize)
                                 {
-                                    double s = (double)x / (double)y;
+                                    double s = x / (double)y;
                                     // Ratios are compared with exact double equality. For example,
                                     // 16:9 and 32:18 both give 1.777..., so they match, but any
                                     // rounding difference would not.
@@ -835,7 +835,7 @@ namespace LorviZa.ViewModels.MultiControl
                         _loadScreenFormatList = true;
                         ListScreenFormat = screenFormatList;
 
-                        double pjScreenFormat = (double)_projectorObj.ProjectorInfo.ScreenFormat.X / (double)_projectorObj.ProjectorInfo.ScreenFormat.Y;
+                        double pjScreenFormat = _projectorObj.ProjectorInfo.ScreenFormat.X / (double)_projectorObj.ProjectorInfo.ScreenFormat.Y;
 
                         for (int i = 0; i < ListScreenFormat.Count; i++)
                         {
@@ -854,7 +854,7 @@ namespace LorviZa.ViewModels.MultiControl
 
                             if (_isInitialize)
                             {
-                                double modelScreenFormat = (double)x / (double)y;
+                                double modelScreenFormat = x / (double)y;
                                 if (pjScreenFormat == modelScreenFormat)
                                 {
                                     // Setting SelectScreenFormat here runs the aspect case of
@@ -1452,7 +1452,7 @@ namespace LorviZa.ViewModels.MultiControl
                         }
                         screenFormatList = modelScreenFormatList;
 
-                        double screenf = (double)_projectorObj.ProjectorInfo.ScreenFormat.X / (double)_projectorObj.ProjectorInfo.ScreenFormat.Y;
+                        double screenf = _projectorObj.ProjectorInfo.ScreenFormat.X / (double)_projectorObj.ProjectorInfo.ScreenFormat.Y;
 
                         for (int i = 0; i < screenFormatList.Count; i++)
                         {
@@ -1471,7 +1471,7 @@ namespace LorviZa.ViewModels.MultiControl
                             // first aspect.
                             if (_isInitialize)
                             {
-                                double s = (double)x / (double)y;
+                                double s = x / (double)y;
                                 if (screenf == s)
                                 {
                                     selectScreenFormatDummy = screenFormatList.ElementAt(i);

@@ -93,7 +93,7 @@ namespace LorviZa.ViewModels.MultiControl
             // and send path during construction.
             IsInit = true;
             var objList = MasterDataManager.Default.StageList(true);
-            var stageData = (StageObject)objList[0];
+            var stageData = objList[0];
             // The stage limits are a fixed box around the stage origin, shifted by the user
             // coordinate so that the editor works in user space. For example, UserCoordinate.X =
             // 30 gives X limits of -280 to 220. Y spans 1000 and X and Z each span 500.
@@ -121,7 +121,7 @@ namespace LorviZa.ViewModels.MultiControl
             if (IsInit==false && string.IsNullOrEmpty(e.PropertyName) == false)
             {
                 var objList = MasterDataManager.Default.StageList(true);
-                var stageData = (StageObject)objList[0];
+                var stageData = objList[0];
                 if (stageData != null)
                 {
                     // IsInit is raised around the limit updates because each limit is itself an
@@ -251,7 +251,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_PositionX = generalObjList.Select(x => x.ConfigInfo.Center.X).Distinct().Count();
             if (distinctValues_PositionX <= 1)
             {
-                Position_X = (double)generalObjList[0].ConfigInfo.Center.X;
+                Position_X = generalObjList[0].ConfigInfo.Center.X;
             }
             else
             {
@@ -260,7 +260,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_PositionY = generalObjList.Select(x => x.ConfigInfo.Center.Y).Distinct().Count();
             if (distinctValues_PositionY <= 1)
             {
-                Position_Y = (double)generalObjList[0].ConfigInfo.Center.Y;
+                Position_Y = generalObjList[0].ConfigInfo.Center.Y;
             }
             else
             {
@@ -269,7 +269,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_PositionZ = generalObjList.Select(x => x.ConfigInfo.Center.Z).Distinct().Count();
             if (distinctValues_PositionZ <= 1)
             {
-                Position_Z = (double)generalObjList[0].ConfigInfo.Center.Z;
+                Position_Z = generalObjList[0].ConfigInfo.Center.Z;
             }
             else
             {
@@ -278,7 +278,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_RotationX = generalObjList.Select(x => x.ConfigInfo.Rotation.X).Distinct().Count();
             if (distinctValues_RotationX <= 1)
             {
-                Rotation_X = (double)generalObjList[0].ConfigInfo.Rotation.X;
+                Rotation_X = generalObjList[0].ConfigInfo.Rotation.X;
             }
             else
             {
@@ -287,7 +287,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_RotationY = generalObjList.Select(x => x.ConfigInfo.Rotation.Y).Distinct().Count();
             if (distinctValues_RotationY <= 1)
             {
-                Rotation_Y = (double)generalObjList[0].ConfigInfo.Rotation.Y;
+                Rotation_Y = generalObjList[0].ConfigInfo.Rotation.Y;
             }
             else
             {
@@ -296,7 +296,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_RotationZ = generalObjList.Select(x => x.ConfigInfo.Rotation.Z).Distinct().Count();
             if (distinctValues_RotationZ <= 1)
             {
-                Rotation_Z = (double)generalObjList[0].ConfigInfo.Rotation.Z;
+                Rotation_Z = generalObjList[0].ConfigInfo.Rotation.Z;
             }
             else
             {
@@ -330,7 +330,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_PositionX = generalObjList.Select(x => x.ConfigInfo.Center.X).Distinct().Count();
             if (distinctValues_PositionX <= 1)
             {
-                Position_X = (double)generalObjList[0].ConfigInfo.Center.X;
+                Position_X = generalObjList[0].ConfigInfo.Center.X;
             }
             else
             {
@@ -339,7 +339,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_PositionY = generalObjList.Select(x => x.ConfigInfo.Center.Y).Distinct().Count();
             if (distinctValues_PositionY <= 1)
             {
-                Position_Y = (double)generalObjList[0].ConfigInfo.Center.Y;
+                Position_Y = generalObjList[0].ConfigInfo.Center.Y;
             }
             else
             {
@@ -348,7 +348,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_PositionZ = generalObjList.Select(x => x.ConfigInfo.Center.Z).Distinct().Count();
             if (distinctValues_PositionZ <= 1)
             {
-                Position_Z = (double)generalObjList[0].ConfigInfo.Center.Z;
+                Position_Z = generalObjList[0].ConfigInfo.Center.Z;
             }
             else
             {
@@ -357,7 +357,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_RotationX = generalObjList.Select(x => x.ConfigInfo.Rotation.X).Distinct().Count();
             if (distinctValues_RotationX <= 1)
             {
-                Rotation_X = (double)generalObjList[0].ConfigInfo.Rotation.X;
+                Rotation_X = generalObjList[0].ConfigInfo.Rotation.X;
             }
             else
             {
@@ -366,7 +366,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_RotationY = generalObjList.Select(x => x.ConfigInfo.Rotation.Y).Distinct().Count();
             if (distinctValues_RotationY <= 1)
             {
-                Rotation_Y = (double)generalObjList[0].ConfigInfo.Rotation.Y;
+                Rotation_Y = generalObjList[0].ConfigInfo.Rotation.Y;
             }
             else
             {
@@ -375,7 +375,7 @@ namespace LorviZa.ViewModels.MultiControl
             var distinctValues_RotationZ = generalObjList.Select(x => x.ConfigInfo.Rotation.Z).Distinct().Count();
             if (distinctValues_RotationZ <= 1)
             {
-                Rotation_Z = (double)generalObjList[0].ConfigInfo.Rotation.Z;
+                Rotation_Z = generalObjList[0].ConfigInfo.Rotation.Z;
             }
             else
             {
@@ -559,7 +559,7 @@ namespace LorviZa.ViewModels.MultiControl
                     if (i < vector3arr.Length)
                     {
                         var objList = MasterDataManager.Default.StageList(true);
-                        var stageData = (StageObject)objList[0];
+                        var stageData = objList[0];
                         if (stageData != null)
                         {
                             PositionMinX = -250 - stageData.UserCoordinate.X;

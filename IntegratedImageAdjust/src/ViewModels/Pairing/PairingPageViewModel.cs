@@ -1440,7 +1440,7 @@ namespace LorviZa.ViewModels.Pairing
                     RmiaUnitSize dst1GridNumBase;
                     dst1GridNumBase.HorSize = desPJController.iiaPjDevice.RmiaPjSetting.WarpInnerSize.HorSize;
                     dst1GridNumBase.VerSize = desPJController.iiaPjDevice.RmiaPjSetting.WarpInnerSize.VerSize;
-                    double unitSize = (double)desPJController.iiaPjDevice.RmiaPjSetting.WarpMovableRange.HorSize;
+                    double unitSize = desPJController.iiaPjDevice.RmiaPjSetting.WarpMovableRange.HorSize;
                     iiaGridCalcNative.GridManager_SetParam(src, ref src1WarpInnerSize, ref dst1GridNumBase, ref src1AvtiveSize, ref src1dstGridNumMax, ref src1dstGridNumInit, unitSize, unitSize, true);
                     iiaGridCalcNative.GridManager_SetGeoAdjEnable(src, true);
                     iiaGridCalcNative.GridManager_SetParam(dst, ref src1WarpInnerSize, ref dst1GridNumBase, ref srcWarpViewSize, ref src1dstGridNumMax, ref src1dstGridNumInit, unitSize, unitSize, true);
@@ -1448,7 +1448,7 @@ namespace LorviZa.ViewModels.Pairing
                     //Start Import
                     for (int i = 0; i < 3; i++)
                     {
-                        if (i == (int)saveIn)
+                        if (i == saveIn)
                         {
                             continue;
                         }
@@ -1460,7 +1460,7 @@ namespace LorviZa.ViewModels.Pairing
                     // The destination slot is replaced with a deep clone so that later edits on
                     // the simulated object do not change the onsite one.
                     destObj.AdjustInfo.WarpHistoryList[saveIn] = new AdjustHistory();
-                    WarpAdjustData srcWarpData = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[(int)saveIn].AdjustDataList[0]).DeepClone();
+                    WarpAdjustData srcWarpData = ((WarpAdjustData)srcObj.AdjustInfo.WarpHistoryList[saveIn].AdjustDataList[0]).DeepClone();
                     srcWarpData.OptionAspectIndex = srcWarpData.OptionAspectIndex;
                     srcWarpData.OptionAspectIndexForRestore = srcWarpData.OptionAspectIndex;
                     srcWarpData.OptionAspectRatioCheckForRestore = srcWarpData.OptionAspectRatioCheck;
@@ -1476,7 +1476,7 @@ namespace LorviZa.ViewModels.Pairing
                     //Start reading from the obj file
                     if (File.Exists(file))
                     {
-                        iiaGridCalcNative.GridManager_GetGeoObjDataFromFile(dst, (IntPtr)0, file);
+                        iiaGridCalcNative.GridManager_GetGeoObjDataFromFile(dst, 0, file);
                         iiaGridCalcNative.GridManager_GetGeometryGridData(dst, basicData);//Obtain basic information 
                         // A 120 x 75 grid is passed through unchanged. Any other grid size is
                         // resampled onto (H+1) x (V+1) points. For example, H=16 and V=9 give
@@ -1497,13 +1497,13 @@ namespace LorviZa.ViewModels.Pairing
                                         ref NewBasicData[pt++]);
                                 }
                             }
-                            iiaGridCalcNative.GridManager_SetGeometryGridData(src, (IntPtr)0, NewBasicData, tmpCount);
+                            iiaGridCalcNative.GridManager_SetGeometryGridData(src, 0, NewBasicData, tmpCount);
                         }
                         else
                         {
 
                             uint len = 17 * 120 * 6;
-                            iiaGridCalcNative.GridManager_SetGeometryGridData(src, (IntPtr)0, basicData, len);
+                            iiaGridCalcNative.GridManager_SetGeometryGridData(src, 0, basicData, len);
                         }
                     }
 
@@ -1779,7 +1779,7 @@ namespace LorviZa.ViewModels.Pairing
                     }
 
                     // In the processing order, create a temporary data first and modify the line type
-                    onsiteMaskData = (MaskAdjustData)simMaskData.DeepClone();
+                    onsiteMaskData = simMaskData.DeepClone();
                     onsiteMaskData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
                     onsiteMaskData.RequiresSending = false;
 
@@ -1966,8 +1966,8 @@ namespace LorviZa.ViewModels.Pairing
                     desPJController.ImportMaskLine((PjStorageType)(maskSaveIn + 1), lines,
                         onsiteMaskData.IsLineEnable, onsiteMaskData.IsLineInvert);
 
-                    int width = (int)desPJController.iiaPjDevice.RmiaPjSetting.WarpViewSize.HorSize;
-                    int height = (int)desPJController.iiaPjDevice.RmiaPjSetting.WarpViewSize.VerSize;
+                    int width = desPJController.iiaPjDevice.RmiaPjSetting.WarpViewSize.HorSize;
+                    int height = desPJController.iiaPjDevice.RmiaPjSetting.WarpViewSize.VerSize;
 
                     // load bmp
                     string saveFile = string.Format("manual_Mask_{0}.png", maskSaveIn);

@@ -71,8 +71,8 @@ namespace LorviZa.ViewModels.Projector
                     {
                         // The settings are sent in a fixed order and the final apply comes last,
                         // after all of them are set.
-                        _brightnessAdjustViewModel.SetConstantMode((int)_brightnessAdjustViewModel.ConstantModeSelectValue);
-                        _brightnessAdjustViewModel.SetLinkSelect((int)_brightnessAdjustViewModel.LinkSelectValue);
+                        _brightnessAdjustViewModel.SetConstantMode(_brightnessAdjustViewModel.ConstantModeSelectValue);
+                        _brightnessAdjustViewModel.SetLinkSelect(_brightnessAdjustViewModel.LinkSelectValue);
                         // The startup flag is sent only when startup calibration is available.
                         if (_brightnessAdjustViewModel.isStartupCalibration)
                         {

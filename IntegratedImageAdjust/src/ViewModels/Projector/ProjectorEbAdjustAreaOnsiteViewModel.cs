@@ -172,13 +172,13 @@ namespace LorviZa.ViewModels.Projector
                     // Each edge can move from half a screen before the image to half a screen past
                     // it. For a 1920-pixel width, MovableMax is 2880 and MovableMin is -960. Left
                     // and right edges use the width, upper and lower edges use the height.
-                    MovableMax = (int)((double)_resolutionInfo.Width * 1.5);
-                    MovableMin = (int)((double)_resolutionInfo.Width * -0.5);
+                    MovableMax = (int)(_resolutionInfo.Width * 1.5);
+                    MovableMin = (int)(_resolutionInfo.Width * -0.5);
                     break;
                 case CommonEnum.EdgeBlendingFrameType.UpperFrame:
                 case CommonEnum.EdgeBlendingFrameType.LowerFrame:
-                    MovableMax = (int)((double)_resolutionInfo.Height * 1.5);
-                    MovableMin = (int)((double)_resolutionInfo.Height * -0.5);
+                    MovableMax = (int)(_resolutionInfo.Height * 1.5);
+                    MovableMin = (int)(_resolutionInfo.Height * -0.5);
                     break;
             }
             _outputChanged = false;

@@ -226,22 +226,22 @@ namespace LorviZa.ViewModels.Projector
                     switch (_location)
                     {
                         case CommonEnum.EdgeBlendingFrameType.LeftFrame:
-                            SEND_CODE = (uint)12101;
+                            SEND_CODE = 12101;
                             _ebAdjustData.EbGamma.GammaL = Gamma;
                             _ebAdjustDataHistory.EbGamma.GammaL = Gamma;
                             break;
                         case CommonEnum.EdgeBlendingFrameType.UpperFrame:
-                            SEND_CODE = (uint)12201;
+                            SEND_CODE = 12201;
                             _ebAdjustData.EbGamma.GammaT = Gamma;
                             _ebAdjustDataHistory.EbGamma.GammaT = Gamma;
                             break;
                         case CommonEnum.EdgeBlendingFrameType.RightFrame:
-                            SEND_CODE = (uint)12301;
+                            SEND_CODE = 12301;
                             _ebAdjustData.EbGamma.GammaR = Gamma;
                             _ebAdjustDataHistory.EbGamma.GammaR = Gamma;
                             break;
                         case CommonEnum.EdgeBlendingFrameType.LowerFrame:
-                            SEND_CODE = (uint)12401;
+                            SEND_CODE = 12401;
                             _ebAdjustData.EbGamma.GammaB = Gamma;
                             _ebAdjustDataHistory.EbGamma.GammaB = Gamma;
                             break;
@@ -305,22 +305,22 @@ namespace LorviZa.ViewModels.Projector
                         switch (_location)
                         {
                             case CommonEnum.EdgeBlendingFrameType.LeftFrame:
-                                SEND_CODE = (uint)12101;
+                                SEND_CODE = 12101;
                                 _ebAdjustData.EbGamma.GammaL = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaL = Gamma;
                                 break;
                             case CommonEnum.EdgeBlendingFrameType.UpperFrame:
-                                SEND_CODE = (uint)12201;
+                                SEND_CODE = 12201;
                                 _ebAdjustData.EbGamma.GammaT = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaT = Gamma;
                                 break;
                             case CommonEnum.EdgeBlendingFrameType.RightFrame:
-                                SEND_CODE = (uint)12301;
+                                SEND_CODE = 12301;
                                 _ebAdjustData.EbGamma.GammaR = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaR = Gamma;
                                 break;
                             case CommonEnum.EdgeBlendingFrameType.LowerFrame:
-                                SEND_CODE = (uint)12401;
+                                SEND_CODE = 12401;
                                 _ebAdjustData.EbGamma.GammaB = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaB = Gamma;
                                 break;
@@ -381,22 +381,22 @@ namespace LorviZa.ViewModels.Projector
                         switch (_location)
                         {
                             case CommonEnum.EdgeBlendingFrameType.LeftFrame:
-                                SEND_CODE = (uint)12101;
+                                SEND_CODE = 12101;
                                 _ebAdjustData.EbGamma.GammaL = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaL = Gamma;
                                 break;
                             case CommonEnum.EdgeBlendingFrameType.UpperFrame:
-                                SEND_CODE = (uint)12201;
+                                SEND_CODE = 12201;
                                 _ebAdjustData.EbGamma.GammaT = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaT = Gamma;
                                 break;
                             case CommonEnum.EdgeBlendingFrameType.RightFrame:
-                                SEND_CODE = (uint)12301;
+                                SEND_CODE = 12301;
                                 _ebAdjustData.EbGamma.GammaR = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaR = Gamma;
                                 break;
                             case CommonEnum.EdgeBlendingFrameType.LowerFrame:
-                                SEND_CODE = (uint)12401;
+                                SEND_CODE = 12401;
                                 _ebAdjustData.EbGamma.GammaB = Gamma;
                                 _ebAdjustDataHistory.EbGamma.GammaB = Gamma;
                                 break;
@@ -488,22 +488,22 @@ namespace LorviZa.ViewModels.Projector
             switch (_location)
             {
                 case CommonEnum.EdgeBlendingFrameType.LeftFrame:
-                    SEND_CODE = (uint)12101;
+                    SEND_CODE = 12101;
                     _ebAdjustData.EbGamma.GammaL = Gamma;
                     _ebAdjustDataHistory.EbGamma.GammaL = Gamma;
                     break;
                 case CommonEnum.EdgeBlendingFrameType.UpperFrame:
-                    SEND_CODE = (uint)12201;
+                    SEND_CODE = 12201;
                     _ebAdjustData.EbGamma.GammaT = Gamma;
                     _ebAdjustDataHistory.EbGamma.GammaT = Gamma;
                     break;
                 case CommonEnum.EdgeBlendingFrameType.RightFrame:
-                    SEND_CODE = (uint)12301;
+                    SEND_CODE = 12301;
                     _ebAdjustData.EbGamma.GammaR = Gamma;
                     _ebAdjustDataHistory.EbGamma.GammaR = Gamma;
                     break;
                 case CommonEnum.EdgeBlendingFrameType.LowerFrame:
-                    SEND_CODE = (uint)12401;
+                    SEND_CODE = 12401;
                     _ebAdjustData.EbGamma.GammaB = Gamma;
                     _ebAdjustDataHistory.EbGamma.GammaB = Gamma;
                     break;

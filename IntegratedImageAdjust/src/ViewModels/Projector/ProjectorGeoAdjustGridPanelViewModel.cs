@@ -426,7 +426,7 @@ namespace LorviZa.ViewModels.Projector
 		public void SetGeometryGridData(RmiaPosition2D[] warpData, uint count)
 		{
 			// The handle is passed as zero here, not as _gridCalcHandle.
-			_gridCalcNative.GridManager_SetGeometryGridData(_gridCalcHandle, (nint)0, warpData, count);
+			_gridCalcNative.GridManager_SetGeometryGridData(_gridCalcHandle, 0, warpData, count);
 		}
 
 		/// <summary>

@@ -219,12 +219,12 @@ namespace LorviZa.ViewModels.Projector
                 // while MaskBmpHistoryList and _data are 0-based. For example, device 2 gives slot
                 // 1, and device 0 falls back to slot 0 so the history lookup below still has a
                 // valid index.
-                _projectorObject.AdjustInfo.MaskSaveInIndex = (saveInIndex >= 1) ? (int)saveInIndex - 1 : 0;
+                _projectorObject.AdjustInfo.MaskSaveInIndex = (saveInIndex >= 1) ? saveInIndex - 1 : 0;
 
-                SaveInIndex = (int)saveInIndex;
+                SaveInIndex = saveInIndex;
                 if (saveInIndex != 0)
                 {
-                    _saveInIndexForListDisplay = (int)saveInIndex - 1;
+                    _saveInIndexForListDisplay = saveInIndex - 1;
                 }
 
                 // A device slot of 0 means masking is disabled, and every cached slot follows that
@@ -313,7 +313,7 @@ namespace LorviZa.ViewModels.Projector
                     {
                         // GetMaskData takes the 1-based device slot, so the 0-based index gets 1
                         // added back.
-                        IIAMaskData maskData = _pjController.GetMaskData((int)_projectorObject.AdjustInfo.MaskSaveInIndex + 1);
+                        IIAMaskData maskData = _pjController.GetMaskData(_projectorObject.AdjustInfo.MaskSaveInIndex + 1);
                         if (maskData == null)
                         {
                             _isInitial = false;
@@ -459,7 +459,7 @@ namespace LorviZa.ViewModels.Projector
                     {
                         // The panel is told the 1-based device slot, and the selected mask is
                         // broadcast so the canvas can highlight it.
-                        maskingAdjustPanel.SetProjectorGeoSaveIn((int)SaveInIndex);
+                        maskingAdjustPanel.SetProjectorGeoSaveIn(SaveInIndex);
                         WeakReferenceMessenger.Default.Send<string, string>(m_maskAdjustData.SelectedGuid,
                             MessageToken.MaskSelectedChange);
                     }
@@ -662,7 +662,7 @@ namespace LorviZa.ViewModels.Projector
         {
             if (maskingAdjustPanel != null)
             {
-                maskingAdjustPanel.SetProjectorGeoSaveIn((int)SaveInIndex);
+                maskingAdjustPanel.SetProjectorGeoSaveIn(SaveInIndex);
                 WeakReferenceMessenger.Default.Send<string, string>(m_maskAdjustData.SelectedGuid,
                     MessageToken.MaskSelectedChange);
                 // When the loaded slot is disabled, every mask on the panel is switched off as
@@ -907,14 +907,14 @@ namespace LorviZa.ViewModels.Projector
                         // The previous display slot is kept so that reselecting the same slot only
                         // re-enables its masks and does not reload the list.
                         int saveInIndexForListDisplay = _saveInIndexForListDisplay;
-                        _projectorObject.AdjustInfo.MaskSaveInIndex = (int)SaveInIndex - 1;
-                        _saveInIndexForListDisplay = (int)SaveInIndex - 1;
+                        _projectorObject.AdjustInfo.MaskSaveInIndex = SaveInIndex - 1;
+                        _saveInIndexForListDisplay = SaveInIndex - 1;
                         IsAllEnable = true;
-                        if (_projectorObject.AdjustInfo.MaskBmpHistoryList[(int)SaveInIndex - 1] != null)
+                        if (_projectorObject.AdjustInfo.MaskBmpHistoryList[SaveInIndex - 1] != null)
                         {
                             // Same slot as before: the list and the data stay as they are, and
                             // only the enable state is restored on the panel and in _data.
-                            if (saveInIndexForListDisplay == (int)SaveInIndex - 1)
+                            if (saveInIndexForListDisplay == SaveInIndex - 1)
                             {
                                 if (maskingAdjustPanel != null)
                                 {
@@ -933,9 +933,9 @@ namespace LorviZa.ViewModels.Projector
                                 return;
                             }
                             m_maskAdjustData = (MaskAdjustData)_projectorObject.AdjustInfo.MaskBmpHistoryList[
-                                (int)SaveInIndex - 1].AdjustDataList[0];
+                                SaveInIndex - 1].AdjustDataList[0];
                             if (!m_maskAdjustData.RequiresSending.HasValue) { m_maskAdjustData.RequiresSending = true; }
-                            _data[(int)SaveInIndex - 1] = m_maskAdjustData;
+                            _data[SaveInIndex - 1] = m_maskAdjustData;
 
                             // The list is cleared in place rather than replaced, so existing
                             // bindings to MaskList stay attached.
@@ -962,19 +962,19 @@ namespace LorviZa.ViewModels.Projector
                         {
                             // No history for this slot, so it is built from the device. If the
                             // device returns nothing, the page stays as it was.
-                            IIAMaskData maskData = _pjController.GetMaskData((int)SaveInIndex);
+                            IIAMaskData maskData = _pjController.GetMaskData(SaveInIndex);
                             if (maskData != null)
                             {
                                 // Unlike the initial load, this path always marks the new slot's
                                 // data as enabled.
                                 MaskAdjustData cloneMaskAdjustData = ConvertToMaskAdjustData(maskData, true);
-                                _projectorObject.AdjustInfo.MaskBmpHistoryList[(int)SaveInIndex - 1] = new AdjustHistory();
-                                _projectorObject.AdjustInfo.MaskBmpHistoryList[(int)SaveInIndex - 1].AdjustDataList.Add(
+                                _projectorObject.AdjustInfo.MaskBmpHistoryList[SaveInIndex - 1] = new AdjustHistory();
+                                _projectorObject.AdjustInfo.MaskBmpHistoryList[SaveInIndex - 1].AdjustDataList.Add(
                                     cloneMaskAdjustData);
                                 m_maskAdjustData = (MaskAdjustData)_projectorObject.AdjustInfo.MaskBmpHistoryList[
-                                    (int)SaveInIndex - 1].AdjustDataList[0];
+                                    SaveInIndex - 1].AdjustDataList[0];
                                 m_maskAdjustData.RequiresSending = false;
-                                _data[(int)SaveInIndex - 1] = m_maskAdjustData;
+                                _data[SaveInIndex - 1] = m_maskAdjustData;
                             }
                             else
                             {
@@ -1084,7 +1084,7 @@ namespace LorviZa.ViewModels.Projector
 
                         if (maskingAdjustPanel != null)
                         {
-                            maskingAdjustPanel.SetProjectorGeoSaveIn((int)SaveInIndex);
+                            maskingAdjustPanel.SetProjectorGeoSaveIn(SaveInIndex);
                             WeakReferenceMessenger.Default.Send<string, string>(m_maskAdjustData.SelectedGuid,
                                 MessageToken.MaskSelectedChange);
                         }
@@ -1113,7 +1113,7 @@ namespace LorviZa.ViewModels.Projector
                 case nameof(IsQPDOn):
                     // The device takes 1 for QPD on and 0 for off.
                     var isQPDOn = (IsQPDOn == true) ? 1 : 0;
-                    _pjController.SetProjectorQPD((int)isQPDOn);
+                    _pjController.SetProjectorQPD(isQPDOn);
                     for (int i = 0; i < _data.Length; i++)
                     {
                         if (_data[i] != null) { _data[i].MaskSetting.QPD = IsQPDOn; }
@@ -1214,9 +1214,9 @@ namespace LorviZa.ViewModels.Projector
             // Every segment gets the same color, width and attribute.
             markerLineInfo.Color = new RmiaColorRGB
             {
-                R = (byte)0,
-                G = (byte)183,
-                B = (byte)241
+                R = 0,
+                G = 183,
+                B = 241
             };
             markerLineInfo.Width = lineWidth;
             markerLineInfo.Attribute = attribute;
@@ -1244,9 +1244,9 @@ namespace LorviZa.ViewModels.Projector
             };
             markerLineInfo.Color = new RmiaColorRGB
             {
-                R = (byte)0,
-                G = (byte)183,
-                B = (byte)241
+                R = 0,
+                G = 183,
+                B = 241
             };
             markerLineInfo.Width = lineWidth;
             markerLineInfo.Attribute = attribute;
@@ -1274,9 +1274,9 @@ namespace LorviZa.ViewModels.Projector
             };
             markerLineInfo.Color = new RmiaColorRGB
             {
-                R = (byte)0,
-                G = (byte)183,
-                B = (byte)241
+                R = 0,
+                G = 183,
+                B = 241
             };
             markerLineInfo.Width = lineWidth;
             markerLineInfo.Attribute = attribute;
@@ -1304,9 +1304,9 @@ namespace LorviZa.ViewModels.Projector
             };
             markerLineInfo.Color = new RmiaColorRGB
             {
-                R = (byte)0,
-                G = (byte)183,
-                B = (byte)241
+                R = 0,
+                G = 183,
+                B = 241
             };
             markerLineInfo.Width = lineWidth;
             markerLineInfo.Attribute = attribute;

@@ -284,7 +284,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
             newHistoryEbAdjustData = edgeBlendBLDataHistory.Clone();
             var newEbAdjustDataList = new List<Object> { newEbAdjustData, newHistoryEbAdjustData, GeometryChecked, SEND_CODE };
             var prpItLt = new UndoPropertyValueList();
-            prpItLt.OwnerUIParts = this as object;
+            prpItLt.OwnerUIParts = this;
             if (isReset)
             {
                 newUndoResetRedoItem = CreateUndoResetPropertyHistory("onsiteEbBlackLevel", oldEbAdjustDataList, newEbAdjustDataList);
@@ -303,7 +303,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         {
             var newUndoRedoItem = new UndoPropertyValue
             {
-                OwnerUIParts = this as object,
+                OwnerUIParts = this,
                 PropertyName = propertyName,
                 OldValue = { ObjectValue = oldValue },
                 NewValue = { ObjectValue = newVlaue },
@@ -316,7 +316,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
         {
             var newUndoRedoItem = new UndoPjProgressPropertyValue
             {
-                OwnerUIParts = this as object,
+                OwnerUIParts = this,
                 PropertyName = propertyName,
                 OldValue = { ObjectValue = oldValue },
                 NewValue = { ObjectValue = newVlaue },
@@ -480,7 +480,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
 
                         // RはB値を、Bは対向のR値を連動して値を変更する、台形歪み左右で再送信する
                         if ((SEND_CODE.Equals(24101) || SEND_CODE.Equals(24102))
-                            && ((EdgeBlendingAdjustData)_ebAdjustData).EbLocationL.KeystoneArea != ((EdgeBlendingAdjustData)undoOldEbAdjustData).EbLocationL.KeystoneArea)
+                            && _ebAdjustData.EbLocationL.KeystoneArea != undoOldEbAdjustData.EbLocationL.KeystoneArea)
                         {
                             // Keystone codes come in pairs and swap with each other, so 24101
                             // becomes 24102 and 24102 becomes 24101, and the other edge of the
@@ -497,7 +497,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                             SendDataMode(0);
                         }
                         else if ((SEND_CODE.Equals(24301) || SEND_CODE.Equals(24302))
-                            && ((EdgeBlendingAdjustData)_ebAdjustData).EbLocationR.KeystoneArea != ((EdgeBlendingAdjustData)undoOldEbAdjustData).EbLocationR.KeystoneArea)
+                            && _ebAdjustData.EbLocationR.KeystoneArea != undoOldEbAdjustData.EbLocationR.KeystoneArea)
                         {
                             if (SEND_CODE.Equals(24301))
                             {
@@ -511,7 +511,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                         }
                         // RはB値を、Bは対向のR値を連動して値を変更する、台形歪み上下で再送信する
                         else if ((SEND_CODE.Equals(24201) || SEND_CODE.Equals(24202))
-                            && ((EdgeBlendingAdjustData)_ebAdjustData).EbLocationT.KeystoneArea != ((EdgeBlendingAdjustData)undoOldEbAdjustData).EbLocationT.KeystoneArea)
+                            && _ebAdjustData.EbLocationT.KeystoneArea != undoOldEbAdjustData.EbLocationT.KeystoneArea)
                         {
                             if (SEND_CODE.Equals(24201))
                             {
@@ -524,7 +524,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                             SendDataMode(0);
                         }
                         else if ((SEND_CODE.Equals(24401) || SEND_CODE.Equals(24402))
-                            && ((EdgeBlendingAdjustData)_ebAdjustData).EbLocationB.KeystoneArea != ((EdgeBlendingAdjustData)undoOldEbAdjustData).EbLocationB.KeystoneArea)
+                            && _ebAdjustData.EbLocationB.KeystoneArea != undoOldEbAdjustData.EbLocationB.KeystoneArea)
                         {
                             if (SEND_CODE.Equals(24401))
                             {
@@ -550,7 +550,7 @@ namespace LorviZa.ViewModels.ProjectorOnsite
                         {
                             ProgressBarWindow.ShowDialog(() =>
                             {
-                                ((BaseOptController)pjController.EdgeBlendingController).Objectid = ObjectId;
+                                pjController.EdgeBlendingController.Objectid = ObjectId;
                                 pjController.EdgeBlendingController.SendProjectorRmiaEBBLAllManualInfoCmd(_ebAdjustData, SEND_CODE, true);
                             });
                         }

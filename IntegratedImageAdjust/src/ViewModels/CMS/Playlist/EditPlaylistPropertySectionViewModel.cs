@@ -609,7 +609,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 // Halve the out time for both fades so their sum never exceeds it; for example, an
                 // out time of 25 gives fades of 12 and 12 after truncation. Both model values are
                 // written first, so each FadeIn3 or FadeOut3 setter checks against the new pair.
-                long fadeNewTime = (long)((float)outTime * 0.5f);
+                long fadeNewTime = (long)(outTime * 0.5f);
                 model.FadeInTime = (int)fadeNewTime;
                 model.FadeOutTime = (int)fadeNewTime;
                 FadeIn3 = (int)fadeNewTime;

@@ -241,7 +241,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                     if (ContentType == ContentsTypes.Video)
                     {
                         // Floating-point division keeps fractions, e.g. 90090/30000 gives 3.003 s.
-                        return TimeSpan.FromSeconds((double)this.iIAMediaContent.MediaContentInfo.Duration.llDuration / (double)this.iIAMediaContent.MediaContentInfo.Duration.llTimeScale);
+                        return TimeSpan.FromSeconds(iIAMediaContent.MediaContentInfo.Duration.llDuration / (double)this.iIAMediaContent.MediaContentInfo.Duration.llTimeScale);
                     }
                     else
                     {

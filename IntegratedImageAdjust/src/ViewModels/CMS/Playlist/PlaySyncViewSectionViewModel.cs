@@ -232,7 +232,7 @@ namespace LorviZa.ViewModels.CMS.Playlist
                 // Every tile is sized with the aspect of the playlist last added or replaced, not
                 // its own.
                 var aspect = CommonGlobal.Playlist_Resolution[viewItemCtrl.DataView.ResoutionScale];
-                double parentAspectRatio = (double)aspect.X / (double)aspect.Y;
+                double parentAspectRatio = aspect.X / (double)aspect.Y;
                 Playinglist.ForEach(Playlist =>
                 {
                     Playlist.Height = CustomHeight;

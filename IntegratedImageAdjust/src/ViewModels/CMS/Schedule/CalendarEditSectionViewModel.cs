@@ -206,7 +206,7 @@ namespace LorviZa.ViewModels.CMS.Schedule
                 return;
             // The date is taken from CalendarDate, not from the command argument; the argument
             // only has to be a DateTime.
-            var tempDate = (DateTime)CalendarDate;
+            var tempDate = CalendarDate;
             if(IsMonthMode)
             {
                 if (tempDate.Month == SelectDate.Month && tempDate.Year == SelectDate.Year)

@@ -83,7 +83,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
             BaseObject obj = IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId);
             if (obj is ProjectorObject pj)
             {
-                this._projectorObj = pj as ProjectorObject;
+                this._projectorObj = pj;
             }
 
             // Without a projector the constructor stops early, and the lists stay null.
@@ -545,7 +545,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                         // stored 16:10 gives 1.6, which matches the "16:10" entry. A stored Y of 0
                         // gives infinity or NaN, which matches nothing, so the first entry is
                         // used.
-                        double projectorScreenFormat = (double)this._projectorObj.ProjectorInfo.ScreenFormat.X / (double)this._projectorObj.ProjectorInfo.ScreenFormat.Y;
+                        double projectorScreenFormat = _projectorObj.ProjectorInfo.ScreenFormat.X / (double)this._projectorObj.ProjectorInfo.ScreenFormat.Y;
                         for (int i = 0; i < this.ListScreenFormat.Count; i++)
                         {
                             int x = 0;
@@ -565,7 +565,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                             // change always resets the aspect.
                             if (this._isInitialize)
                             {
-                                double aspect = (double)x / (double)y;
+                                double aspect = x / (double)y;
                                 if (projectorScreenFormat == aspect)
                                 {
                                     this.SelectScreenFormat = this.ListScreenFormat.ElementAt(i);

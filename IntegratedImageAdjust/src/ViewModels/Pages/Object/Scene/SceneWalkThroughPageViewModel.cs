@@ -190,7 +190,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
             so.Fov = sio.Fov;
             soList.Add(so);
         }
-        WeakReferenceMessenger.Default.Send<object, string>((object)false, MessageToken.ChangeCanEditFlag);
+        WeakReferenceMessenger.Default.Send<object, string>(false, MessageToken.ChangeCanEditFlag);
         SceneSettingsPageViewModel.SetEnableTransform(false);
         // The main window stays disabled until Pause or the end-of-play message (PlaySceneListEnd)
         // enables it again.
@@ -212,7 +212,7 @@ public partial class SceneWalkThroughPageViewModel : BasePageViewModel
         PlayingFlag = false;
         IsAniPlaying = false;
         // 操作可能に戻す
-        WeakReferenceMessenger.Default.Send<object, string>((object)true, MessageToken.ChangeCanEditFlag);
+        WeakReferenceMessenger.Default.Send<object, string>(true, MessageToken.ChangeCanEditFlag);
         Application.Current.MainWindow.IsEnabled = true;
         (App.GetService<IWindowsFocusService>() as WindowsFocusService)?.SetIsMenu(false);
         // シーンショーWalkTrough設定

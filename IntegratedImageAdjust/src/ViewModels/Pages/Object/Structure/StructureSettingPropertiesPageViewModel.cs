@@ -443,7 +443,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure
             // Alpha is rounded to 0 decimals and truncated to a whole number before sending, for
             // example 127.6 becomes 128 after GetNumberFloat2 and stays 128 after the int cast.
             // Metalic, Smoothness and tiling keep 3 decimals.
-            structureProperties.Alpha = (float)(int)Utilities.Utilities.GetNumberFloat2(Alpha, 0);
+            structureProperties.Alpha = (int)Utilities.Utilities.GetNumberFloat2(Alpha, 0);
             structureProperties.Metalic = Utilities.Utilities.GetNumberFloat2(Metalic, 3);
             structureProperties.Smoothness = Utilities.Utilities.GetNumberFloat2(Smoothness, 3);
             structureProperties.TilingX = Utilities.Utilities.GetNumberFloat2(TilingX, 3);

@@ -76,7 +76,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
             StrObjId = strObjId;
             BaseObject? st = MasterDataManager.Default.GetObject(strObjId);
             if (st is FmpOutput
-                && ((BaseObject)st!).Is3DObject)
+                && st!.Is3DObject)
             {
                 //デフォルト対応
                 FmpOutput? fp = MasterDataManager.Default.GetObject(strObjId) as FmpOutput;

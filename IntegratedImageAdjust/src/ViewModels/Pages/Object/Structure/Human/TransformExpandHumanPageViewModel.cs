@@ -118,7 +118,7 @@ namespace LorviZa.ViewModels.Pages.Object.Structure.Human
             if (structureObject != null && structureObject.StructurePrefab != null)
             {
 
-                GarvoLio.Data.StructureHuman h = (GarvoLio.Data.StructureHuman)structureObject.StructurePrefab as GarvoLio.Data.StructureHuman;
+                GarvoLio.Data.StructureHuman h = (GarvoLio.Data.StructureHuman)structureObject.StructurePrefab;
                 if (h != null)
                 {
 
