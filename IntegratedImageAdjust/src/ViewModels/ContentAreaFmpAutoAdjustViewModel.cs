@@ -2875,15 +2875,15 @@ namespace LorviZa.ViewModels
                     {
                         string[] strPoint = projectInfo.Split(",");
 
-                        if (strPoint[4].Equals("1"))
+                        if (strPoint[CommonConst.READ_CSV_VALID_POINT_COLUMN].Equals(CommonConst.READ_CSV_IS_VALID_POINT))
                         {
                             bool pointX;
                             double eleX;
-                            pointX = double.TryParse(strPoint[0], out eleX);
+                            pointX = double.TryParse(strPoint[CommonConst.READ_CSV_VALID_POINT_X], out eleX);
 
                             bool pointY;
                             double eleY;
-                            pointY = double.TryParse(strPoint[1], out eleY);
+                            pointY = double.TryParse(strPoint[CommonConst.READ_CSV_VALID_POINT_Y], out eleY);
                             if (pointX && pointY)
                             {
                                 points.Add(new System.Windows.Point(eleX, eleY));

@@ -387,9 +387,9 @@ namespace LorviZa.ViewModels
                         string[] lineData = line.Split(",");
                         // A line with fewer than five fields throws here and ends the read through
                         // the catch.
-                        if (lineData[4].Equals("1"))
+                        if (lineData[CommonConst.READ_CSV_VALID_POINT_COLUMN].Equals(CommonConst.READ_CSV_IS_VALID_POINT))
                         {
-                            if (double.TryParse(lineData[0], out var x) && double.TryParse(lineData[1], out var y))
+                            if (double.TryParse(lineData[CommonConst.READ_CSV_VALID_POINT_X], out var x) && double.TryParse(lineData[CommonConst.READ_CSV_VALID_POINT_Y], out var y))
                             {
                                 CheckPointsData.Add(new System.Windows.Point(x, y));
                             }

@@ -469,12 +469,12 @@ namespace LorviZa.ViewModels.Camera
                     {
                         var lineData = line.Split(",");
 
-                        if (lineData[4].Equals("1"))
+                        if (lineData[LorviZa.Common.CommonConst.READ_CSV_VALID_POINT_COLUMN].Equals(LorviZa.Common.CommonConst.READ_CSV_IS_VALID_POINT))
                         {
                             double x;
-                            var checkX = double.TryParse(lineData[0], out x);
+                            var checkX = double.TryParse(lineData[LorviZa.Common.CommonConst.READ_CSV_VALID_POINT_X], out x);
                             double y;
-                            if (double.TryParse(lineData[1], out y) && checkX)
+                            if (double.TryParse(lineData[LorviZa.Common.CommonConst.READ_CSV_VALID_POINT_Y], out y) && checkX)
                             {
                                 tempResult.Add(new Point(x, y));
                             }

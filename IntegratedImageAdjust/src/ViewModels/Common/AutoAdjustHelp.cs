@@ -724,10 +724,10 @@ namespace LorviZa.ViewModels.Common
                     foreach (string line in File.ReadAllLines(path).GetTrimValue())
                     {
                         string[] value = line.Split(",");
-                        if (value[4].Equals(@"1"))
+                        if (value[LorviZa.Common.CommonConst.READ_CSV_VALID_POINT_COLUMN].Equals(LorviZa.Common.CommonConst.READ_CSV_IS_VALID_POINT))
                         {
-                            bool isX = double.TryParse(value[0], out var x);
-                            if (double.TryParse(value[1], out var y) && isX)
+                            bool isX = double.TryParse(value[LorviZa.Common.CommonConst.READ_CSV_VALID_POINT_X], out var x);
+                            if (double.TryParse(value[LorviZa.Common.CommonConst.READ_CSV_VALID_POINT_Y], out var y) && isX)
                             {
                                 CheckPoints.Add(new System.Windows.Point(x, y));
                             }

@@ -1881,12 +1881,12 @@ namespace LorviZa.ViewModels.Contents
                         string[] values = line.Split(",", StringSplitOptions.None);
                         // Only rows whose fifth field is "1" are kept, and every row needs at
                         // least five fields. A shorter row throws and the whole read returns null.
-                        if (values[4].Equals("1"))
+                        if (values[CommonConst.READ_CSV_VALID_POINT_COLUMN].Equals(CommonConst.READ_CSV_IS_VALID_POINT))
                         {
-                            bool isX = double.TryParse(values[0], out double x);
+                            bool isX = double.TryParse(values[CommonConst.READ_CSV_VALID_POINT_X], out double x);
                             // The non-short-circuit & runs both parses; a point is added only if
                             // both succeed.
-                            if (double.TryParse(values[1], out double y) & isX)
+                            if (double.TryParse(values[CommonConst.READ_CSV_VALID_POINT_Y], out double y) & isX)
                             {
                                 points.Add(new System.Windows.Point(x, y));
                             }

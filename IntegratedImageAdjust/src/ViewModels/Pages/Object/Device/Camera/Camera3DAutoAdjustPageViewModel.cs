@@ -559,10 +559,10 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
           foreach (var line in filterInput)
           {
             string[] temp = line.Split(",");
-            if (temp[4].Equals("1"))
+            if (temp[CommonConst.READ_CSV_VALID_POINT_COLUMN].Equals(CommonConst.READ_CSV_IS_VALID_POINT))
             {
-              var hasX = double.TryParse(temp[0], out double x);
-              if (double.TryParse(temp[1], out double y) && hasX)
+              var hasX = double.TryParse(temp[CommonConst.READ_CSV_VALID_POINT_X], out double x);
+              if (double.TryParse(temp[CommonConst.READ_CSV_VALID_POINT_Y], out double y) && hasX)
               {
                 result.Add(new Point(x, y));
               }
