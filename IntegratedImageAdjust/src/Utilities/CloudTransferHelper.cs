@@ -389,7 +389,7 @@ namespace LorviZa.Utilities
 
             cancellationToken.ThrowIfCancellationRequested();
 
-            using (var zipStream = new FileStream(targetZipPath, FileMode.CreateNew, FileAccess.Write, FileShare.None, 81920, FileOptions.SequentialScan | FileOptions.Asynchronous))
+            using (var zipStream = new FileStream(targetZipPath, FileMode.CreateNew, FileAccess.Write, FileShare.None, BufferSize, FileOptions.SequentialScan | FileOptions.Asynchronous))
             {
                 using (var archive = new ZipArchive(zipStream, ZipArchiveMode.Create, false))
                 {
