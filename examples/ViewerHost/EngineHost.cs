@@ -1,4 +1,4 @@
-// Plays the Unity engine's part for the 3D viewer (003, 002), and no more: it holds what the
+// Plays the Unity engine's part for the 3D viewer (LorviZa.View3D), and no more: it holds what the
 // engine's project and scenes would (layers, resources, render settings, the boot scene and, when
 // Boot asks for it by name, the main scene with the runtime editor, grid, gizmo, handles, tools and
 // video capture, which the repository does not hold), and runs the player loop: Start for the

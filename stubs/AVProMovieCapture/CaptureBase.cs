@@ -1,5 +1,5 @@
 // Stand-in for the AVPro Movie Capture plugin's runtime API (RenderHeads.Media.AVProMovieCapture):
-// CaptureBase with the settings, events and statistics that 002 and IIAVideoCapture use, and the
+// CaptureBase with the settings, events and statistics that LorviZa.View3D's RenderHeads scripts and IIAVideoCapture use, and the
 // types it names. There is no encoder here: a capture counts one frame each frame (LateUpdate),
 // and when it stops it reports success once the frame limit was reached, failure when stopped
 // before (no file is written either way).

@@ -1,5 +1,5 @@
 // Stand-in for the project's customised Battlehub runtime handles: handle axes and locks, the scene
-// component, gizmo and grid. Only the members the 003 scripts call. The scripts name SceneGrid and
+// component, gizmo and grid. Only the members the LorviZa.View3D scripts call. The scripts name SceneGrid and
 // RuntimeSelectionComponent without importing a Battlehub namespace, so this customisation keeps
 // them in the global namespace; the scene component and gizmo are in Battlehub.RTEditor. The
 // handle base is in ScriptSide/BaseHandle.cs.

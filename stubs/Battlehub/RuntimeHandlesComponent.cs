@@ -1,5 +1,5 @@
 // Stand-in for the project's customised Battlehub RuntimeHandlesComponent (Battlehub.RTCommon): the
-// handle colours and the mesh builders the 003 scripts call. The builders compute their meshes:
+// handle colours and the mesh builders the LorviZa.View3D scripts call. The builders compute their meshes:
 // the projector/camera view grid (cast through the scene), the stage grid inside and outside the
 // room, the outdoor stage walls, a square marker and a cylinder line.
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for Battlehub.Utils (and Battlehub.Utils.URP, and RTCommon.GraphicsUtility): the screen-scale, approximate-compare and
-// bounds helpers the 003 scripts call, and the URP surface type.
+// bounds helpers the LorviZa.View3D scripts call, and the URP surface type.
 using UnityEngine;
 
 namespace Battlehub.Utils

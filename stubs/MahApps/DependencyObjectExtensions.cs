@@ -1,4 +1,4 @@
-// Stand-in for MahApps.Metro's Microsoft.DwayneNeed.Extensions: the tree look-up that 004 calls.
+// Stand-in for MahApps.Metro's Microsoft.DwayneNeed.Extensions: the tree look-up that IntegratedImageAdjust calls.
 using System.Windows;
 using System.Windows.Media;
 

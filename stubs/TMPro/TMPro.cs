@@ -1,5 +1,5 @@
 // Stand-in for TextMeshPro (namespace TMPro): the text components and the alignment/font types the
-// 003 scripts set. Text is held as plain state; nothing is laid out or drawn. The 3D text brings the
+// LorviZa.View3D scripts set. Text is held as plain state; nothing is laid out or drawn. The 3D text brings the
 // mesh filter and renderer (with the text's material) it is drawn with, as the engine's component does.
 using UnityEngine;
 

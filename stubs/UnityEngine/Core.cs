@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's core services (UnityEngine.Debug, Time, Application, Screen, Input,
-// Resources, Random, attributes): only the members the 003/002 scripts call. Values that the engine
+// Resources, Random, attributes): only the members the LorviZa.View3D scripts call. Values that the engine
 // would supply (time, screen size, input state) are plain settable fields a host can fill.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's smaller modules the 003/002 scripts call: Rendering, URP,
+// Stand-in for the Unity engine's smaller modules the LorviZa.View3D scripts call: Rendering, URP,
 // Events, UI, EventSystems, SceneManagement, input, screen, application, resources, animation,
 // audio, RectTransformUtility, and Unity.VisualScripting's GetOrAddComponent. Only the called
 // members; state is plain fields a host can read or set. Animation plays its clips' transform

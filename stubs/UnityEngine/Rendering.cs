@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's rendering components and assets (Mesh, MeshFilter, Renderer,
 // Material, Shader, Texture2D, RenderTexture, Camera, Light, LineRenderer, colliders, GL, Graphics,
-// RenderSettings, Physics): only the members the 003/002 scripts call. Meshes hold their data and
+// RenderSettings, Physics): only the members the LorviZa.View3D scripts call. Meshes hold their data and
 // compute bounds and normals; cameras compute their projection; nothing is drawn.
 using System;
 using System.Collections.Generic;

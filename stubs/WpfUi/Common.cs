@@ -1,4 +1,4 @@
-// Stand-in for WPF-UI's Wpf.Ui.Common types that 004 uses: appearance kinds, symbol names and the
+// Stand-in for WPF-UI's Wpf.Ui.Common types that IntegratedImageAdjust uses: appearance kinds, symbol names and the
 // navigation event.
 using System.Windows;
 using Wpf.Ui.Controls.Interfaces;
@@ -16,7 +16,7 @@ namespace Wpf.Ui.Common
     }
 
     /// <summary>
-    /// Names of the outline symbols that 004 shows. The size suffix is the design size.
+    /// Names of the outline symbols that IntegratedImageAdjust shows. The size suffix is the design size.
     /// </summary>
     public enum SymbolRegular
     {
@@ -61,7 +61,7 @@ namespace Wpf.Ui.Common
     }
 
     /// <summary>
-    /// Names of the filled symbols that 004 shows; their values follow on from SymbolRegular's.
+    /// Names of the filled symbols that IntegratedImageAdjust shows; their values follow on from SymbolRegular's.
     /// </summary>
     public enum SymbolFilled
     {

@@ -1,4 +1,4 @@
-// Stand-in for WPF-UI's Wpf.Ui.Controls.Interfaces: the navigation contracts that 004 uses.
+// Stand-in for WPF-UI's Wpf.Ui.Controls.Interfaces: the navigation contracts that IntegratedImageAdjust uses.
 using System;
 using System.Windows.Controls;
 using Wpf.Ui.Mvvm.Contracts;

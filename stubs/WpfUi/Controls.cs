@@ -1,6 +1,6 @@
-// Stand-in for WPF-UI's basic controls that 004 uses (UiWindow, UiPage, TitleBar, Button, SymbolIcon,
+// Stand-in for WPF-UI's basic controls that IntegratedImageAdjust uses (UiWindow, UiPage, TitleBar, Button, SymbolIcon,
 // ToggleSwitch, TextBox, PasswordBox, DataGrid, MenuItem), each a plain WPF control with the members
-// that 004's XAML and code set.
+// that IntegratedImageAdjust's XAML and code set.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-// Stand-in for WPF-UI's Wpf.Ui.Mvvm.Contracts: the service interfaces that 004 registers and calls.
+// Stand-in for WPF-UI's Wpf.Ui.Mvvm.Contracts: the service interfaces that IntegratedImageAdjust registers and calls.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -59,22 +59,22 @@ namespace Wpf.Ui.Mvvm.Contracts
         bool SetTheme(ThemeType themeType);
     }
 
-    /// <summary>Task-bar state service; 004 only registers it.</summary>
+    /// <summary>Task-bar state service; IntegratedImageAdjust only registers it.</summary>
     public interface ITaskBarService
     {
     }
 
-    /// <summary>Snackbar service; 004 only registers it.</summary>
+    /// <summary>Snackbar service; IntegratedImageAdjust only registers it.</summary>
     public interface ISnackbarService
     {
     }
 
-    /// <summary>Dialog service; 004 only registers it.</summary>
+    /// <summary>Dialog service; IntegratedImageAdjust only registers it.</summary>
     public interface IDialogService
     {
     }
 
-    /// <summary>Tray icon service; 004 registers its own implementation.</summary>
+    /// <summary>Tray icon service; IntegratedImageAdjust registers its own implementation.</summary>
     public interface INotifyIconService
     {
     }

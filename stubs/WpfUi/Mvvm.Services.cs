@@ -1,4 +1,4 @@
-// Stand-in for WPF-UI's Wpf.Ui.Mvvm.Services: the service implementations that 004 registers.
+// Stand-in for WPF-UI's Wpf.Ui.Mvvm.Services: the service implementations that IntegratedImageAdjust registers.
 using System;
 using Wpf.Ui.Appearance;
 using Wpf.Ui.Controls.Interfaces;

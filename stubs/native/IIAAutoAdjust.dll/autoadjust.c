@@ -8,7 +8,7 @@
  * Objects are stub.h stores. Results that the program reads through IIAPjDevice (grid points, geometry adjust
  * infos with their other-screen tags, colour and black-level infos) are filled under the keys its getters read.
  * Results outlive the run that made them (the program keeps them), so a run's release leaves them.
- * Structs as 006 (DMService.cs, IIA.Service.Wrapper.cs, IIAServiceTypes.cs) defines them. */
+ * Structs as IIAService (DMService.cs, IIA.Service.Wrapper.cs, IIAServiceTypes.cs) defines them. */
 #include "fmpwork.h"
 #include <stdarg.h>
 

@@ -1,7 +1,7 @@
 /* IIAContent.dll stand-in (README, "Native stand-ins"): not the maker's code. The CMS package builder, plainly:
  * the schedule handed to CmsManager_Start (days, their playlists, the playlists' contents) is written as one JSON
  * file, schedule.json, in the output folder set by CmsManager_SetParams (made if missing); the status then reads
- * 2 (done), or 1 when the file could not be written. Structs as 006's IIAServiceTypes.cs defines them; their
+ * 2 (done), or 1 when the file could not be written. Structs as IIAService's IIAServiceTypes.cs defines them; their
  * strings are copied, since the caller frees them after each call. A day or playlist added to its parent stays
  * alive until both its own Release and its parent's. */
 #include "stubfiles.h"

@@ -4,7 +4,7 @@
  * made on the control points. A control point moves the real points around it, weighted by their distance to it
  * (bilinear), so a moved line or area moves as a whole. After each change the three callbacks registered through
  * iiagcGridManager_RegistCallback get the real grid, the operation grid and the display grid. The grid is written
- * to and read from the geometry OBJ file (stubfiles.h). Structs as 006's DMService.cs defines them. */
+ * to and read from the geometry OBJ file (stubfiles.h). Structs as IIAService's DMService.cs defines them. */
 #include "stubfiles.h"
 #include <math.h>
 

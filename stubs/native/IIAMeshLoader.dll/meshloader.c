@@ -2,7 +2,7 @@
  * by handing the work on to Debian's Open Asset Import library (libassimp, C API aiImportFile / aiExportScene)
  * and keeps the model as the loader's object tree: an MLInfo holds meshes, materials and textures; a mesh holds
  * faces, vertices, UV coordinates (channel 0), normals and colours (set 0); a material holds its properties and
- * one colour entry (diffuse, ambient, specular). Structs as 006's IIA.Service.Wrapper.cs defines them. */
+ * one colour entry (diffuse, ambient, specular). Structs as IIAService's IIA.Service.Wrapper.cs defines them. */
 #include "stub.h"
 #include <assimp/cimport.h>
 #include <assimp/cexport.h>

@@ -4,7 +4,7 @@
  * 0 about the x axis, 1 about the y axis, -1 both), nearest pixel; masks and resets are plain images of the
  * size asked (white shows everything, black adds no black level), a mask from its four edge lines is white
  * inside them. The maker's blending, blurring and gradation rules are not rebuilt: those calls leave the
- * caller's bitmap as it is. Structs as 006's IIA.Service.Wrapper.cs defines them. Calls return 1 on success. */
+ * caller's bitmap as it is. Structs as IIAService's IIA.Service.Wrapper.cs defines them. Calls return 1 on success. */
 #include "stubfiles.h"
 #include <math.h>
 

@@ -7,7 +7,7 @@
  * 1920 x 1080 at 30 frames, no codec, length unknown). A story holds its items'
  * times; a player opened on it counts its frames at the frame rate it was opened with, advances them by the
  * clock while playing, and reports its state: 2 paused (as after Open), 1 playing, 0 stopped. Thumbnails are
- * plain black PNGs of the size asked. Structs as 006 (IIAServiceTypes.cs, IIA.Service.Wrapper.cs, DMService.cs)
+ * plain black PNGs of the size asked. Structs as IIAService (IIAServiceTypes.cs, IIA.Service.Wrapper.cs, DMService.cs)
  * defines them. */
 #include "stubfiles.h"
 #include <ctype.h>

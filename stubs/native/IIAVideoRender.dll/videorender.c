@@ -1,7 +1,7 @@
 /* IIAVideoRender.dll stand-in (README, "Native stand-ins"): not the maker's code. The renderer is not rebuilt:
  * the content, playlist, day and schedule players render nothing and keep only their clock (a content's
  * length is the duration its info gives; the others, opened on the content library's play infos, report 0),
- * texture senders are accepted and never fed, and the camera-stream viewer shows nothing. Structs as 006's
+ * texture senders are accepted and never fed, and the camera-stream viewer shows nothing. Structs as IIAService's
  * IIAServiceTypes.cs defines them. */
 #include "stub.h"
 #include <time.h>

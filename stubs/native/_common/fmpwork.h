@@ -1,5 +1,5 @@
 /* fmpwork.h: the FMP algorithm stand-ins' work folder (README, "Native stand-ins"). Not the maker's code. The
- * program writes geoinfo.txt into the folder (005 AutoGeoEdgeblendingController.OutputGeoIniFile): the
+ * program writes geoinfo.txt into the folder (IIAController's AutoGeoEdgeblendingController.OutputGeoIniFile): the
  * projector layout (horizontal, vertical, stacked), the camera count, each projector's resolution, the grid of
  * contents points and the cursor points. The stand-ins read it and write their results beside it, by the names
  * the program then opens (folder + "\" + name). Header only, beside stubfiles.h. */

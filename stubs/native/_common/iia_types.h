@@ -1,4 +1,4 @@
-/* iia_types.h: the structs and callbacks of the device libraries' calls, mirrored from 006's C# definitions
+/* iia_types.h: the structs and callbacks of the device libraries' calls, mirrored from IIAService's C# definitions
  * (README, "Native stand-ins"): sequential, natural alignment, bool as a 4-byte int, ByValTStr as inline char
  * arrays, other strings as char* that the runtime frees. Not the maker's headers. */
 #ifndef LORVIZA_NATIVE_IIA_TYPES_H

@@ -12,7 +12,7 @@ using Xunit;
 namespace LorviZa.Tests.Cms
 {
     /// <summary>
-    /// A video read into the media library as the media check (004's MediaFileHelper.GetMediaError, WPF) reads it,
+    /// A video read into the media library as the media check (IntegratedImageAdjust's MediaFileHelper.GetMediaError, WPF) reads it,
     /// and the program's link to the routing server.
     /// </summary>
     public class MediaAndRoutingTests

@@ -4,7 +4,7 @@ using Xunit;
 namespace LorviZa.Tests.Services
 {
     /// <summary>
-    /// The projector and camera layouts that the auto adjustment (006) walks to find the unit at
+    /// The projector and camera layouts that the auto adjustment (IIAService) walks to find the unit at
     /// each grid position. Pure managed code: no native library is loaded.
     /// </summary>
     public class ScreenLayoutTests
