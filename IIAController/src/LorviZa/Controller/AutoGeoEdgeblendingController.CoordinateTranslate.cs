@@ -45,20 +45,20 @@ namespace LorviZa.Controller
                 _iiaAutoScreenProject.CameraLayout.CameraLayoutShape = contentsOutlineObject.LayoutType + 1;
             }
             int nLayout = 0; // 何行目の投影レイアウトがあるか
-            int num1 = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
-            int num2 = contentsOutlineObject.PjLayoutInfo.PjLayoutNumV;
-            int num3 = contentsOutlineObject.PjLayoutInfo.PjLayoutNumS;
-            for (int i = 0; i < num2; i++)
+            int horNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
+            int verNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumV;
+            int stackNum = contentsOutlineObject.PjLayoutInfo.PjLayoutNumS;
+            for (int i = 0; i < verNum; i++)
             {
-                for (int j = 0; j < num1; j++)
+                for (int j = 0; j < horNum; j++)
                 {
-                    nLayout = i * num1 + j;
+                    nLayout = i * horNum + j;
 
                     // nIndex counts every stacked projector. PositionTranslate divides it by the
                     // stack count, so s is passed separately as the stack slot.
-                    for (int s = 0; s < num3; s++)
+                    for (int s = 0; s < stackNum; s++)
                     {
-                        int nIndex = nLayout * num3 + s;
+                        int nIndex = nLayout * stackNum + s;
                         (int hor, int ver) = PositionTranslate(nIndex, contentsOutlineObject.PjLayoutInfo.PjLayoutNumH, contentsOutlineObject.PjLayoutInfo.PjLayoutNumV, contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.OrientationModeSelectIndex);
 
                         // ElementAt throws if PjLayoutList has fewer than H×V entries. DevicseID
@@ -105,12 +105,12 @@ namespace LorviZa.Controller
                 // ScreenType is shifted by one for the same reason as the layout shape. Horizontal
                 // and vertical curves swap when turned, and other screen types pass through
                 // unchanged.
-                RmiaScreenType screenType1 = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
-                if (screenType1 == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)
-                    screenType1 = RmiaScreenType.RmiaGCScreenType_VerticalCurve;
-                else if (screenType1 == RmiaScreenType.RmiaGCScreenType_VerticalCurve)
-                    screenType1 = RmiaScreenType.RmiaGCScreenType_HorizontalCurve;
-                info.ScreenType = screenType1;
+                RmiaScreenType screenType = (RmiaScreenType)(contentsOutlineObject.ScreenType + 1);
+                if (screenType == RmiaScreenType.RmiaGCScreenType_HorizontalCurve)
+                    screenType = RmiaScreenType.RmiaGCScreenType_VerticalCurve;
+                else if (screenType == RmiaScreenType.RmiaGCScreenType_VerticalCurve)
+                    screenType = RmiaScreenType.RmiaGCScreenType_HorizontalCurve;
+                info.ScreenType = screenType;
             }
             info.MarginEnable = contentsOutlineObject.MarginEnable;
 

@@ -130,14 +130,14 @@ namespace LorviZa.Controller
         public static FmpController GetFmpControllerByOutput(string outputObjectId)
         {
             FmpController controller = new FmpController();
-            FmpOutput object2 = MasterDataManager.Default.GetObject(outputObjectId) as FmpOutput;
-            if (object2 != null)
+            FmpOutput fmpOutput = MasterDataManager.Default.GetObject(outputObjectId) as FmpOutput;
+            if (fmpOutput != null)
             {
-                FmpObject object3 = MasterDataManager.Default.GetObject(object2.ParentId) as FmpObject;
-                if (object3 != null)
+                FmpObject fmpObject = MasterDataManager.Default.GetObject(fmpOutput.ParentId) as FmpObject;
+                if (fmpObject != null)
                 {
                     // If either lookup fails, the new instance created above is returned instead.
-                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, object3.ObjId);
+                    controller = (FmpController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.FmpController, fmpObject.ObjId);
                 }
             }
             return controller;
@@ -147,23 +147,23 @@ namespace LorviZa.Controller
         {
             // Stays -1 when the output or its parent is missing, or the id is not among the first
             // OutputNum entries.
-            int num = -1;
-            FmpOutput object2 = MasterDataManager.Default.GetObject(outputObjectId) as FmpOutput;
-            if (object2 != null)
+            int outputIndex = -1;
+            FmpOutput fmpOutput = MasterDataManager.Default.GetObject(outputObjectId) as FmpOutput;
+            if (fmpOutput != null)
             {
-                FmpObject object3 = MasterDataManager.Default.GetObject(object2.ParentId) as FmpObject;
-                if (object3 != null)
+                FmpObject fmpObject = MasterDataManager.Default.GetObject(fmpOutput.ParentId) as FmpObject;
+                if (fmpObject != null)
                 {
-                    for (int i = 0; i < object3.OutputNum; i++)
+                    for (int i = 0; i < fmpObject.OutputNum; i++)
                     {
-                        if (object3.FmpOutputs[i] == outputObjectId) {
-                            num = i;
+                        if (fmpObject.FmpOutputs[i] == outputObjectId) {
+                            outputIndex = i;
                             break;
                         }
                     }
                 }
             }
-            return num;
+            return outputIndex;
         }
     }
 }

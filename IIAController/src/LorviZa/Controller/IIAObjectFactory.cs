@@ -163,8 +163,8 @@ namespace LorviZa.Controller
                         if (name_num.Length >= 4)
                         {
                             //先頭が1以上の数値でなければ無視する
-                            int.TryParse(name_num.Substring(0, 1), out int num_tmp);
-                            if (num_tmp <= 0)
+                            int.TryParse(name_num.Substring(0, 1), out int firstDigit);
+                            if (firstDigit <= 0)
                             {
                                 continue;
                             }
@@ -185,7 +185,7 @@ namespace LorviZa.Controller
             // The lowest unused number is found by walking the sorted list until a gap appears;
             // with used numbers 1, 2 and 4 the walk stops at 4 and the result is 3, with none used
             // it is 1.
-            int num_tmp_2 = 0;
+            int seqNum = 0;
             if (numList.Count > 0)
             {
                 //オブジェクト一覧から、余っている最小の数値を取得する。
@@ -194,21 +194,21 @@ namespace LorviZa.Controller
                 // the walk.
                 foreach (var num in numList)
                 {
-                    if (num - num_tmp_2 > 1)
+                    if (num - seqNum > 1)
                     {
                         //差が2以上ならば、表記名は一番最初が2となるため、ここでループを抜ける。
                         break;
                     }
-                    num_tmp_2 = num;
+                    seqNum = num;
                 }
             }
 
             //表記名は、一番最初が1となるようにする。
-            num_tmp_2 += 1;
+            seqNum += 1;
 
             // The number is padded to three digits, so 3 gives "PJ003"; from 1000 on it is written
             // in full, which the four-digit rule above still reads back.
-            return defaultName + num_tmp_2.ToString("000");
+            return defaultName + seqNum.ToString("000");
         }
 
 

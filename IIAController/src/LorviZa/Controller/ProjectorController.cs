@@ -2528,10 +2528,10 @@ namespace LorviZa.Controller
             }
             if (valueset.Count > 0)
             {
-                IIAPjCmdValueSetOther tmp1 = valueset.ToList().FirstOrDefault(x => x.Description.Contains("Year"));
-                IIAPjCmdValueSetOther tmp2 = valueset.ToList().FirstOrDefault(x => x.Description.Contains("Month"));
+                IIAPjCmdValueSetOther year = valueset.ToList().FirstOrDefault(x => x.Description.Contains("Year"));
+                IIAPjCmdValueSetOther month = valueset.ToList().FirstOrDefault(x => x.Description.Contains("Month"));
                 // A slot with a stored year and month both equal to 0 is treated as empty.
-                if (tmp1.Value == 0 && tmp2.Value == 0)
+                if (year.Value == 0 && month.Value == 0)
                 {
                     ret = false;
                 }
