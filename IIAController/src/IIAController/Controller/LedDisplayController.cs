@@ -32,7 +32,7 @@ namespace IIAController.Controller
         public void SetupVirtualDevice(string modelName, IntPtr texureSender)
         {
 
-            iiAVirtual = _virtualService.SetupDevice(modelName, texureSender) as IIALedDisplayVirtual;
+            iiAVirtual = _virtualService.SetupDevice(modelName, texureSender);
         }
 
         public void ShowName(int mode, string deviceName, int bgColor)

@@ -23,7 +23,7 @@ namespace LorviZa.Controller
             int nRet = 0;
 
             bool isReDetected = false;
-            ContentsOutlineObject cont = (Model.ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
             // Only the first camera layout carries the geometry histories written below, so this
             // throws if the camera layout list is empty.
             CamLayout camLayoutInfo = cont.CamLayoutInfo.CamLayoutList[0];
@@ -310,7 +310,7 @@ namespace LorviZa.Controller
         // PJの色合わせ用データ取得
         public List<IIAColorData> GetColorDataAndExport(string contentId, string saveDir)
         {
-            ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
 
             string exportDir = saveDir;
             Directory.CreateDirectory(exportDir);
@@ -383,7 +383,7 @@ namespace LorviZa.Controller
         // PJの色合わせ用データ取得とRmiaGeoColorMatchingTagへの格納
         public List<RmiaGeoColorMatchingTag> GetColorDataAndExportForFmp(string contentId, string saveDir)
         {
-            ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
             string exportDir = saveDir;
             Directory.CreateDirectory(exportDir);
 
@@ -484,7 +484,7 @@ namespace LorviZa.Controller
         // PJの色合わせ用データ格納
         public void SetColorData(string contentId, AutoColorMatching colorMatching)
         {
-            ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
 
             int cramPerHeight = cont.PjLayoutInfo.PjLayoutNumS;
             int cramPerHorizon = cont.PjLayoutInfo.PjLayoutNumH;
@@ -543,7 +543,7 @@ namespace LorviZa.Controller
         // PJの色合わせ用データ格納
         public void SetColorDataForFmp(string contentId, AutoColorMatching colorMatching, string saveDir)
         {
-            ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
 
             string exportDir = saveDir;
             Directory.CreateDirectory(exportDir);
@@ -643,7 +643,7 @@ namespace LorviZa.Controller
             // layout position that SetLightOutput indexes the list by.
             var brightnessList = new List<int>();
 
-            ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
 
             int cramPerHeight = cont.PjLayoutInfo.PjLayoutNumS;
             int cramPerHorizon = cont.PjLayoutInfo.PjLayoutNumH;
@@ -677,7 +677,7 @@ namespace LorviZa.Controller
         // PJの明るさ設定
         public void SetLightOutput(string contentId, List<int> brightnessList)
         {
-            ContentsOutlineObject cont = (ContentsOutlineObject)(MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject);
+            ContentsOutlineObject cont = MasterDataManager.Default.GetObject(contentId) as ContentsOutlineObject;
 
             int cramPerHeight = cont.PjLayoutInfo.PjLayoutNumS;
             int cramPerHorizon = cont.PjLayoutInfo.PjLayoutNumH;

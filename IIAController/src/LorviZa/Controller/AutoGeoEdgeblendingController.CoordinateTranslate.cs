@@ -118,10 +118,10 @@ namespace LorviZa.Controller
             if (contentsOutlineObject.MarginSettings.Count == 0) // 外枠のマージンを設定していない場合はデフォルト値を設定
             {
                 double defaultMarginSize = 0.0;
-                info.MarginLeftTop = new RmiaPosition2D((double)defaultMarginSize / 100, (double)defaultMarginSize / 100);
-                info.MarginRightTop = new RmiaPosition2D((double)defaultMarginSize / 100, (double)defaultMarginSize / 100);
-                info.MarginRightBottom = new RmiaPosition2D((double)defaultMarginSize / 100, (double)defaultMarginSize / 100);
-                info.MarginLeftBottom = new RmiaPosition2D((double)defaultMarginSize / 100, (double)defaultMarginSize / 100);
+                info.MarginLeftTop = new RmiaPosition2D(defaultMarginSize / 100, defaultMarginSize / 100);
+                info.MarginRightTop = new RmiaPosition2D(defaultMarginSize / 100, defaultMarginSize / 100);
+                info.MarginRightBottom = new RmiaPosition2D(defaultMarginSize / 100, defaultMarginSize / 100);
+                info.MarginLeftBottom = new RmiaPosition2D(defaultMarginSize / 100, defaultMarginSize / 100);
             }
             else
             {
@@ -242,7 +242,7 @@ namespace LorviZa.Controller
                     int nIndex = i * contentsOutlineObject.NumH + j;
                     (int hor, int ver) = PositionTranslate(nIndex, contentsOutlineObject.NumH, contentsOutlineObject.NumV, 1, contentsOutlineObject.OrientationModeSelectIndex);
 
-                    var point = (ContentsOutlinePoint)contentsOutlineObject.ContetnsOutlinePointList.ElementAt(nIndex);
+                    var point = contentsOutlineObject.ContetnsOutlinePointList.ElementAt(nIndex);
                     var dot = new IIACursor();
                     // Coordinate 0 places cursors in camera space. The ID is the rotated camera
                     // cell, and the position is taken unchanged.
@@ -259,7 +259,7 @@ namespace LorviZa.Controller
                             // that is the row stride.
                             dot.PjOrCameraId = veri * contentsOutlineObject.CamLayoutInfo.CamLayoutNumV + hori;
                         }
-                        dot.CursorPos = new RmiaPosition2D((double)point.ConfigInfo.Center.X, (double)point.ConfigInfo.Center.Y);
+                        dot.CursorPos = new RmiaPosition2D(point.ConfigInfo.Center.X, point.ConfigInfo.Center.Y);
                     }
                     else
                     {
@@ -277,7 +277,7 @@ namespace LorviZa.Controller
                         // The resolution of the first projector in the first layout is used to
                         // rotate every cursor, so all projectors are taken to share one
                         // resolution.
-                        string devicseID = (string)contentsOutlineObject.PjLayoutInfo.PjLayoutList[0].DevicseID[0];
+                        string devicseID = contentsOutlineObject.PjLayoutInfo.PjLayoutList[0].DevicseID[0];
                         var model = (ProjectorObject)MasterDataManager.Default.GetObject(devicseID);
                         var coordinate = CoordinateTranslate(point.ConfigInfo.Center.X, point.ConfigInfo.Center.Y, model.ProjectorInfo.ResolutionWidth, model.ProjectorInfo.ResolutionHeight, contentsOutlineObject.OrientationModeSelectIndex);
                         dot.CursorPos = new RmiaPosition2D(coordinate.cx, coordinate.cy);

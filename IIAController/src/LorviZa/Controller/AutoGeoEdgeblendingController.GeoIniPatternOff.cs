@@ -137,7 +137,7 @@ namespace LorviZa.Controller
                 if (cameraId == null)
                 {
                     // 撮影に使用したカメラ台数分格子番号１の値を記載する
-                    for (int i = 0; i < (int)Enumerable.Count(contentsOutlineObject.CamLayoutInfo.CamLayoutList); i++)
+                    for (int i = 0; i < Enumerable.Count(contentsOutlineObject.CamLayoutInfo.CamLayoutList); i++)
                     {
                         text.AppendLine($"{captureRangeInfo.lHorStartIdx}, {captureRangeInfo.lHorEndIdx}, " +
                                         $"{captureRangeInfo.lVerStartIdx}, {captureRangeInfo.lVerEndIdx},");
@@ -162,7 +162,7 @@ namespace LorviZa.Controller
                     if (cameraId == null)
                     {
                         // 撮影に使用したカメラ台数分格子番号１の値を記載する
-                        for (int i = 0; i < (int)Enumerable.Count(contentsOutlineObject.CamLayoutInfo.CamLayoutList); i++)
+                        for (int i = 0; i < Enumerable.Count(contentsOutlineObject.CamLayoutInfo.CamLayoutList); i++)
                         {
                             var ret_bind = CalculateGridBounds(IIACommonUtility.GetCameraBindingInfo_1by1(contentsOutlineObject.CamLayoutInfo.CamLayoutList[i].CameraID));
 
@@ -187,7 +187,7 @@ namespace LorviZa.Controller
                     if (cameraId == null)
                     {
                         // 撮影に使用したカメラ台数分格子番号１の値を記載する
-                        for (int i = 0; i < (int)Enumerable.Count(contentsOutlineObject.CamLayoutInfo.CamLayoutList); i++)
+                        for (int i = 0; i < Enumerable.Count(contentsOutlineObject.CamLayoutInfo.CamLayoutList); i++)
                         {
                             var ret_bind = CalculateGridBounds(IIACommonUtility.GetCameraBindingInfo(contentsOutlineObject.CamLayoutInfo.CamLayoutList[i].CameraID));
 
@@ -629,7 +629,7 @@ namespace LorviZa.Controller
                                     value = settings["UFC"];
                                     if (value is IIAPjCmdValueSet setValue)
                                     {
-                                        projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", (IIAPjCmdValueSet)setValue);
+                                        projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION", setValue);
                                     }
                                 }
                             }
@@ -655,7 +655,7 @@ namespace LorviZa.Controller
                                 value = settings["Color"];
                                 if (value is IIAPjCmdValueSet setValue)
                                 {
-                                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", (IIAPjCmdValueSet)setValue);
+                                    projectorController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setValue);
                                 }
                             }
                         }

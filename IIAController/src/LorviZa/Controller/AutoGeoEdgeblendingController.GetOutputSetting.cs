@@ -443,7 +443,7 @@ namespace LorviZa.Controller
 
                                     if (settings != null && settings.ContainsKey("Geo"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Geo"];
+                                        IIAPjCmdValueSet tmpVal = settings["Geo"];
                                         if (geoVal.valueIdx != tmpVal.valueIdx)
                                         {
                                             oldFmpController.SetGeometoryMode(outputIndex, tmpVal);
@@ -461,7 +461,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("EB"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["EB"];
+                                        IIAPjCmdValueSet tmpVal = settings["EB"];
                                         oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, tmpVal);
 
 
@@ -477,7 +477,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Black"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Black"];
+                                        IIAPjCmdValueSet tmpVal = settings["Black"];
                                         oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, tmpVal);
 
                                         // Black level Enable takes the raw saved index, not a
@@ -495,7 +495,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Masking"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Masking"];
+                                        IIAPjCmdValueSet tmpVal = settings["Masking"];
                                         oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, tmpVal);
                                     }
                                 }
@@ -503,7 +503,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Color"))
                                     {
-                                        IIAPjCmdValueSet colorVal = (IIAPjCmdValueSet)settings["Color"];
+                                        IIAPjCmdValueSet colorVal = settings["Color"];
                                         oldFmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, colorVal);
                                     }
                                 }
@@ -532,7 +532,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Geo"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Geo"];
+                                        IIAPjCmdValueSet tmpVal = settings["Geo"];
                                         // Projectors have no forced intermediate geometry write.
                                         // The saved mode is sent directly.
                                         projController.SetGeometoryMode(tmpVal);
@@ -551,7 +551,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("EB"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["EB"];
+                                        IIAPjCmdValueSet tmpVal = settings["EB"];
                                         projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", tmpVal);
                                         if (adjustInfo != null && adjustInfo.EbHistory.AdjustDataList.Count > 0)
                                         {
@@ -563,7 +563,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Black"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Black"];
+                                        IIAPjCmdValueSet tmpVal = settings["Black"];
                                         projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", tmpVal);
                                         if (adjustInfo != null && adjustInfo.BlHistory.AdjustDataList.Count > 0)
                                         {
@@ -575,7 +575,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Masking"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Masking"];
+                                        IIAPjCmdValueSet tmpVal = settings["Masking"];
                                         projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", tmpVal);
                                     }
                                 }
@@ -583,7 +583,7 @@ namespace LorviZa.Controller
                                 {
                                     if (settings != null && settings.ContainsKey("Color"))
                                     {
-                                        IIAPjCmdValueSet tmpVal = (IIAPjCmdValueSet)settings["Color"];
+                                        IIAPjCmdValueSet tmpVal = settings["Color"];
                                         projController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", tmpVal);
                                     }
                                 }

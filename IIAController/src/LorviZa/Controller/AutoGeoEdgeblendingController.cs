@@ -485,7 +485,7 @@ namespace LorviZa.Controller
                     }
                     else if (layoutType == 3)
                     {
-                        var grid_list = IIACommonUtility.GetCameraBindingInfo_1by1((string)_cameraId);
+                        var grid_list = IIACommonUtility.GetCameraBindingInfo_1by1(_cameraId);
                         var ret = CalculateGridBounds(grid_list);
                         // Rows go into the horizontal fields and columns into the vertical fields.
                         // Keep this pairing if you change CalculateGridBounds.
@@ -496,7 +496,7 @@ namespace LorviZa.Controller
                     }
                     else
                     {
-                        var grid_list = IIACommonUtility.GetCameraBindingInfo((string)_cameraId);
+                        var grid_list = IIACommonUtility.GetCameraBindingInfo(_cameraId);
                         var ret = CalculateGridBounds(grid_list);
                         captureRange.lHorStartIdx = ret.Top;
                         captureRange.lHorEndIdx = ret.Bottom;

@@ -93,7 +93,7 @@ namespace LorviZa.Controller
 
                     if (iIAAravisCamDevice == null)
                     {
-                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
+                        _cameraStatus.ConnectStatus = IIAConnectionStatus.DISCONNECTED;
                         return;
                     }
 
@@ -181,7 +181,7 @@ namespace LorviZa.Controller
                         });
                     }
 
-                    _cameraStatus.ConnectStatus = (UInt32)IIAConnectionStatus.CONNECTED;
+                    _cameraStatus.ConnectStatus = IIAConnectionStatus.CONNECTED;
                 }
             }
             else if (cameraObject.CameraInfo.DeviceType == CameraTypes.Nikon)
@@ -217,7 +217,7 @@ namespace LorviZa.Controller
                     // skipped, because iIANikonCamDevice is not cleared before it.
                     if (iIANikonCamDevice == null)
                     {
-                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
+                        _cameraStatus.ConnectStatus = IIAConnectionStatus.DISCONNECTED;
                         return;
                     }
 
@@ -313,11 +313,11 @@ namespace LorviZa.Controller
                     // otherwise the camera is treated as not connected.
                     if ((_nikonShutterSpeedList.Count == 0) || (_nikonIsoList.Count == 0) || (_nikonFNumberList.Count == 0))
                     {
-                        _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
+                        _cameraStatus.ConnectStatus = IIAConnectionStatus.DISCONNECTED;
                         return;
                     }
 
-                    _cameraStatus.ConnectStatus = (UInt32)IIAConnectionStatus.CONNECTED;
+                    _cameraStatus.ConnectStatus = IIAConnectionStatus.CONNECTED;
                 }
             }
         }
@@ -331,13 +331,13 @@ namespace LorviZa.Controller
             {
                 aravisCamDeviceControlService.ReleaseCamDevice(iIAAravisCamDevice);
                 iIAAravisCamDevice = null;
-                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
+                _cameraStatus.ConnectStatus = IIAConnectionStatus.DISCONNECTED;
             }
             else if (nikonCamDeviceControlService != null && iIANikonCamDevice != null)
             {
                 nikonCamDeviceControlService.ReleaseCamDevice(iIANikonCamDevice);
                 iIANikonCamDevice = null;
-                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
+                _cameraStatus.ConnectStatus = IIAConnectionStatus.DISCONNECTED;
             }
         }
 
@@ -414,8 +414,8 @@ namespace LorviZa.Controller
         {
             // Every camera operation below is a no-op (or returns -1) unless the camera is both
             // connected and reports an OK battery state.
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -433,8 +433,8 @@ namespace LorviZa.Controller
         }
         public void StopCameraLive()
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -506,8 +506,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void Capture(string outputPath)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -527,8 +527,8 @@ namespace LorviZa.Controller
 
         public int SetCaptureRange(RmiaCaptureRange captureRange)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -546,8 +546,8 @@ namespace LorviZa.Controller
 
         public int GetCaptureRange(ref RmiaCaptureRange captureRange)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -663,8 +663,8 @@ namespace LorviZa.Controller
         /// </summary>
         public int ExecuteAutoExposureColorOnsite(string cameraId, ExposureType exposureType)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -935,8 +935,8 @@ namespace LorviZa.Controller
         /// </summary>
         public int ExecuteAutoExposureBlackOnsite(string cameraId, ExposureType exposureType, RmiaRect rect)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return -1;
             }
@@ -1282,7 +1282,7 @@ namespace LorviZa.Controller
                         allTaskList.Add(Task.Run(() =>
                         {
                             valueSet = controller.GetGeometoryMode(outputIndex);
-                            if (valueSet != null && (bool)valueSet.HasValue)
+                            if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Geo", valueSet.Value);
                                 newValueSet = ((IIAPjCmdValueSet)valueSet);
@@ -1292,28 +1292,28 @@ namespace LorviZa.Controller
                                 controller.SetGeometoryMode(outputIndex, newValueSet);
                             }
                             valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
-                            if (valueSet != null && (bool)valueSet.HasValue)
+                            if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("EB", valueSet.Value);
                                 newValueSet.valueIdx = 0;
                                 controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, newValueSet);
                             }
                             valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
-                            if (valueSet != null && (bool)valueSet.HasValue)
+                            if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Black", valueSet.Value);
                                 newValueSet.valueIdx = 0;
                                 controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, newValueSet);
                             }
                             valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex);
-                            if (valueSet != null && (bool)valueSet.HasValue)
+                            if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Masking", valueSet.Value);
                                 newValueSet.valueIdx = 0;
                                 controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, newValueSet);
                             }
                             valueSet = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
-                            if (valueSet != null && (bool)valueSet.HasValue)
+                            if (valueSet != null && valueSet.HasValue)
                             {
                                 settings.Add("Color", valueSet.Value);
                                 newValueSet.valueIdx = 0;
@@ -1683,8 +1683,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void SetAravisShutterSpeed(int shutterSpeedValue, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1705,8 +1705,8 @@ namespace LorviZa.Controller
 
         public void SetAravisFramerate(int framerateValue, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1732,8 +1732,8 @@ namespace LorviZa.Controller
         /// <param name="gainValue"></param>
         public void SetGain(AravisCameraVideoProperty gainType, int gainValue, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1792,8 +1792,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void SetAravisCameraInfo(bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1848,8 +1848,8 @@ namespace LorviZa.Controller
 
         public void SetNikonWhiteBalance(int wbIndex, int fluIndex, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1873,8 +1873,8 @@ namespace LorviZa.Controller
 
         public void SetNikonShutterSpeed(string shutterSpeed, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1896,8 +1896,8 @@ namespace LorviZa.Controller
 
         public void SetNikonIso(string iso, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1919,8 +1919,8 @@ namespace LorviZa.Controller
 
         public void SetNikonFNumber(int fNumberIdx, bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1946,8 +1946,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void SwitchExposureSetting(bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1984,8 +1984,8 @@ namespace LorviZa.Controller
 
         public void SetColorCorrectionMode(int mode)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -1999,8 +1999,8 @@ namespace LorviZa.Controller
 
         public void SetNikonCameraInfo(bool colorOrBlack)
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -2053,8 +2053,8 @@ namespace LorviZa.Controller
         /// </summary>
         public void NikonCaptureOneFrame()
         {
-            if (CameraStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED ||
-                CameraStatus.ButteryStatus != (uint)IIAConnectionStatus.BUTTERY_FINE)
+            if (CameraStatus.ConnectStatus != IIAConnectionStatus.CONNECTED ||
+                CameraStatus.ButteryStatus != IIAConnectionStatus.BUTTERY_FINE)
             {
                 return;
             }
@@ -2087,24 +2087,24 @@ namespace LorviZa.Controller
                 // handle exists.
                 if (string.IsNullOrEmpty(info.deviceId))
                 {
-                    _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.DISCONNECTED;
+                    _cameraStatus.ConnectStatus = IIAConnectionStatus.DISCONNECTED;
                     return;
                 }
                 // Model names containing "service", compared case-insensitively, are reported with
                 // a distinct status rather than OK.
                 if (!string.IsNullOrEmpty(info.modelName) && info.modelName.ToLower().Contains("service"))
                 {
-                    _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.SERVICE_MODE;
+                    _cameraStatus.ConnectStatus = IIAConnectionStatus.SERVICE_MODE;
                     return;
                 }
 
-                _cameraStatus.ConnectStatus = (uint)IIAConnectionStatus.CONNECTED;
+                _cameraStatus.ConnectStatus = IIAConnectionStatus.CONNECTED;
             }
             else if (iIANikonCamDevice != null)
             {
                 // Rescans Nikon devices only after a failed status. The status object is then
                 // replaced wholesale by the service's result, which includes the battery state.
-                if (_cameraStatus.ConnectStatus == (uint)IIAConnectionStatus.DISCONNECTED)
+                if (_cameraStatus.ConnectStatus == IIAConnectionStatus.DISCONNECTED)
                 {
                     nikonCamDeviceControlService.SearchNikonCamDevice(null);
                 }

@@ -320,11 +320,11 @@ namespace LorviZa.Controller
 
             bool isOK = true;
             int direction = 0;
-            if ((int)lLensShiftHor != 0)
+            if (lLensShiftHor != 0)
             {
                 direction = (int)LensPostionKind.Horizont;
             }
-            if ((int)lLensShiftVer != 0)
+            if (lLensShiftVer != 0)
             {
                 direction = (int)LensPostionKind.Vertical;
             }

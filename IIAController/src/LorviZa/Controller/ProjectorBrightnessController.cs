@@ -106,7 +106,7 @@ namespace LorviZa.Controller
                     ProjectorBrightnessCommand cmd = (ProjectorBrightnessCommand)task.command;
                     // The command is dequeued before the connection check. A command taken while
                     // disconnected is dropped, not put back, and its callback is never invoked.
-                    if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+                    if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
                     {
                         return;
                     }
@@ -144,7 +144,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -165,7 +165,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -187,7 +187,7 @@ namespace LorviZa.Controller
             // When disconnected, the method returns Idle and value is left as the caller passed
             // it.
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -203,7 +203,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorOperatingModeCmd(int lProjectorOperatingMode, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -224,7 +224,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorOperatingModeByQValueCmd(int lProjectorOperatingMode, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -265,7 +265,7 @@ namespace LorviZa.Controller
             int lProjectorMaxLightOutput = 0;
             int lProjectorMaxLightOutputMin = 0;
             int lProjectorMaxLightOutputMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 lstRes.Add(lProjectorMaxLightOutput);
                 lstRes.Add(lProjectorMaxLightOutputMin);
@@ -297,7 +297,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorMaxLightOutputCmd(int lProjectorMaxLightOutput, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -330,7 +330,7 @@ namespace LorviZa.Controller
             int lProjectorLightOutput = 0;
             int lProjectorLightOutputMin = 0;
             int lProjectorLightOutputMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 lstRes.Add(lProjectorLightOutput);
                 lstRes.Add(lProjectorLightOutputMin);
@@ -362,7 +362,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorLightOutputCmd(int lProjectorLightOutput, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -391,7 +391,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -409,7 +409,7 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupModeCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -423,7 +423,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupModeCmd(int lProjectorBrightnessControlSetup, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -442,7 +442,7 @@ namespace LorviZa.Controller
             // Returns false when disconnected. Otherwise the result is whatever IsSupportCommand
             // writes back through the ref parameter.
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -460,7 +460,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -478,7 +478,7 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupLinkCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -492,7 +492,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupLinkCmd(int lProjectorBrightnessControlSetupLink, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -511,7 +511,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_STARTUP_CALIBRATION()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -524,7 +524,7 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupCalibrationStartupCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -538,7 +538,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupCalibrationStartupCmd(int lProjectorBrightnessControlSetupCalibrationStartup, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -562,7 +562,7 @@ namespace LorviZa.Controller
             int lProjectorBrightnessControlSetupTime = 0;
             int lProjectorBrightnessControlSetupTimeMin = 0;
             int lProjectorBrightnessControlSetupTimeMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -601,7 +601,7 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupTimeCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -617,7 +617,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupTimeCmd(int lProjectorBrightnessControlSetupTimeHour, int lProjectorBrightnessControlSetupTimeMinute, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -640,7 +640,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_STARTUP_CALIBRATION_TIME()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -658,7 +658,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> lstRes = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> lstPjCmdValueSet = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -676,7 +676,7 @@ namespace LorviZa.Controller
         public int GetProjectorBrightnessControlSetupCalibrationMessageCmd(ref int value)
         {
             int result = (int)CommandResult.Idle;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -690,7 +690,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupCalibrationMessageCmd(int lProjectorBrightnessControlSetupCalibrationMessage, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -705,7 +705,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_STARTUP_CALIBRATION_MESSAGE()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -723,7 +723,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_SETUP_APPLY()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -735,7 +735,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorBrightnessControlSetupApplyCmd(int lProjectorBrightnessControlSetupApply, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return;
             }
@@ -755,7 +755,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_BRIGHTNESS_CONTROL_PREVIOUS_TARGET_BRIGHTNESS()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }
@@ -769,7 +769,7 @@ namespace LorviZa.Controller
             int lValue = 0;
             int lValueMin = 0;
             int lValueMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return lstRes;
             }
@@ -863,7 +863,7 @@ namespace LorviZa.Controller
             int lValue = 0;
             int lValueMin = 0;
             int lValueMax = 0;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return dicRes;
             }
@@ -946,7 +946,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_BRIGHTNESS_MAX_LIGHT_OUTPUT_LEVEL()
         {
             bool result = false;
-            if (PjServiceConnectStatus != (uint)ConnectStatus.CONNECTED)
+            if (PjServiceConnectStatus != ConnectStatus.CONNECTED)
             {
                 return result;
             }

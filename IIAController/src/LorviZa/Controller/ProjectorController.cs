@@ -202,7 +202,7 @@ namespace LorviZa.Controller
         {
             // Every projector command below is silently skipped unless the last polled status is
             // CONNECTED.
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetPower(iiaPjDevice, enable);               
             }
@@ -210,7 +210,7 @@ namespace LorviZa.Controller
 
         public void SetOsdEnable(bool enable)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetOsdEnable(iiaPjDevice, enable);
             }
@@ -222,7 +222,7 @@ namespace LorviZa.Controller
         public bool GetShutterState()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 ret = _pjService.GetShutter(iiaPjDevice);
             }
@@ -235,7 +235,7 @@ namespace LorviZa.Controller
         /// <param name="enable"></param>
         public void SetShutter(bool enable)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetShutter(iiaPjDevice, enable);
             }
@@ -246,7 +246,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void ShowName()
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS,
                     "DISPLAY PROJECTOR NO", "DISPLAY PROJECTOR NO", 0, 1);
@@ -259,7 +259,7 @@ namespace LorviZa.Controller
         /// <param name="enable"></param>
         public void SetStatusEnable(bool enable)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                 valueSet.valueIdx = (enable == true) ? 1 : 0 ;
@@ -274,7 +274,7 @@ namespace LorviZa.Controller
         {
             IIAPjCmdValueSet value = new IIAPjCmdValueSet();
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommand(iiaPjDevice, visualProtocolTypes, functionName, commandName, ref value);
             }
@@ -283,7 +283,7 @@ namespace LorviZa.Controller
 
         public void SetCustomCommand(VisualProtocolTypes visualProtocolTypes, string functionName, string commandName, IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetCustomCommand(iiaPjDevice, visualProtocolTypes, functionName, commandName, ref valueSet);
             }
@@ -301,7 +301,7 @@ namespace LorviZa.Controller
             int result = -1;
             valueSet.valueIdx = 0;
 
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return result;
             }
@@ -319,7 +319,7 @@ namespace LorviZa.Controller
         /// <param name="valueSet"></param>
         public void SetGeometoryMode(IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -355,7 +355,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSet? GetGeometoryMode()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return new IIAPjCmdValueSet();
             }
@@ -369,7 +369,7 @@ namespace LorviZa.Controller
         public bool IsSupportBlackLevelGeoLink()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -386,7 +386,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public int SetBlackLevelGeoLink(bool link)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return (int)ResultStatus.FAIL;
             }
@@ -423,7 +423,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetColorModeList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
             }
@@ -437,7 +437,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetColorTemperatureList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
             }
@@ -470,7 +470,7 @@ namespace LorviZa.Controller
         /// <param name="mode"></param>
         public void SetColorMatchingMode(int mode)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
                 valueSet.valueIdx = mode;
@@ -481,7 +481,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSetOther> GetColors(string functionName, string commandName)
         {
             List<IIAPjCmdValueSetOther> valueset = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName);
             }
@@ -490,7 +490,7 @@ namespace LorviZa.Controller
 
         public void SetColors(string functionName, string commandName, IIAPjCmdValueSetOther[] valueSetList)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName, valueSetList);
             }
@@ -504,7 +504,7 @@ namespace LorviZa.Controller
         public bool IsSupport3ColorsWhite()
         {
             bool ret  = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING-3COLORS", "COLOR MATCHING-3COLORS-WHITE", ref ret);
             }
@@ -519,7 +519,7 @@ namespace LorviZa.Controller
         public bool IsSupportColorMatchingReset()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE", ref ret);
             }
@@ -533,7 +533,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetResetModeList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING RESET MODE", "COLOR MATCHING-RESET MODE");
             }
@@ -625,7 +625,7 @@ namespace LorviZa.Controller
 
             IIAPjCmdValueSet valueSet = new IIAPjCmdValueSet();
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "GAMMA", "GAMMA", ref valueSet);
                 // Gamma is reported as the value name text; 0 is returned if that text does not
@@ -645,7 +645,7 @@ namespace LorviZa.Controller
 
             int result = 0;
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueSetList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT");
                 // Exactly one integer parameter is expected. Any other shape leaves the result at
@@ -664,7 +664,7 @@ namespace LorviZa.Controller
         /// <param name="brightness"></param>
         public void SetLightOutput(int brightness)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LIGHT OUTPUT", "LIGHT OUTPUT", 0, brightness);
             }
@@ -676,7 +676,7 @@ namespace LorviZa.Controller
         /// <param name="number"></param>
         public void ShowProjectorNumber(int number)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 SetProjectorQPD((int)QPD_MODE.FULLHD);
 
@@ -689,7 +689,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void HideProjectorNumber()
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetIntValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "CAMERA LINK", "CAMERA LINK - DISPLAY PROJECTOR NO", 0, 0);
             }
@@ -702,7 +702,7 @@ namespace LorviZa.Controller
         public string GetSerialNo()
         {
             string result = "";
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SERIAL NUMBER", "SERIAL NUMBER", out result);
             }
@@ -719,7 +719,7 @@ namespace LorviZa.Controller
         {
             string result = "";
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MAC ADDRESS", "MAC ADDRESS", out result);
                 // Expects 12 hex digits without separators; anything else gives an empty string.
@@ -754,7 +754,7 @@ namespace LorviZa.Controller
         {
             string result = "";
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "MODEL NAME", "MODEL NAME", out result);
             }
@@ -765,7 +765,7 @@ namespace LorviZa.Controller
         {
             int result = 0;
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 result = _pjService.ForceActivationUK20(iiaPjDevice, modelName, serialNo);
             }
@@ -808,7 +808,7 @@ namespace LorviZa.Controller
 
         private void SetTestPattern(IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -878,7 +878,7 @@ namespace LorviZa.Controller
 
         public void SetTestPatternByName(string patternName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -923,7 +923,7 @@ namespace LorviZa.Controller
         /// <param name="cursor"></param>
         public void SetProjectorDispCursorCameraLink(IIAPjCmdValueSet valueSet, IIACameraLinkCursor[] cursor, UInt32 num)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -936,7 +936,7 @@ namespace LorviZa.Controller
         /// <param name="valueSet"></param>
         public void SetProjectorPanelOuterFrameCameraLink(IIAPjCmdValueSet valueSet)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1434,7 +1434,7 @@ namespace LorviZa.Controller
         /// <param name="pointInfo"></param>
         public void SetGeoGridPoint(bool isAllPoint, int horCount, int verCount, byte[] pointInfo)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1497,7 +1497,7 @@ namespace LorviZa.Controller
         /// <param name="pColorRGB"></param>
         public void GetUniformityFCData(UInt32 level, ref UInt32 horSize, ref UInt32 verSize, RmiaColorFloatRGB[] pColorRGB)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1512,7 +1512,7 @@ namespace LorviZa.Controller
         /// <param name="pColorRGB"></param>
         public void SendUniformityFCData(RmiaUniformitySendParam flexibleParam, RmiaRect changeArea, RmiaColorFloatRGB[] pColorRGB)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1563,7 +1563,7 @@ namespace LorviZa.Controller
         public string GetDeviceName()
         {
             string result = string.Empty;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.GetCustomCommandParamString(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", out result);
             }
@@ -1576,7 +1576,7 @@ namespace LorviZa.Controller
         /// <param name="name"></param>
         public void SetDeviceName(string name)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetStringValueCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "PROJECTOR NAME CHANGE", "PROJECTOR NAME SETTING", 0, name);
             }
@@ -1584,7 +1584,7 @@ namespace LorviZa.Controller
 
         public string GetLensName()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -1597,7 +1597,7 @@ namespace LorviZa.Controller
         {
             int lensId = -1;
             List<IIAPjCmdValueSetOther> valueList = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueList = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "LENS", "LENS ID");
             }
@@ -1618,7 +1618,7 @@ namespace LorviZa.Controller
 
         public string GetLensZoom()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -1633,7 +1633,7 @@ namespace LorviZa.Controller
 
         public void SetLensModel(int index)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1643,7 +1643,7 @@ namespace LorviZa.Controller
 
         public void SetProjectionMethod(int index)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1653,7 +1653,7 @@ namespace LorviZa.Controller
 
         public IIAPjCmdValueSet GetProjectionMethod()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return new IIAPjCmdValueSet() { valueIdx = 0, valueName = string.Empty };
             }
@@ -1665,7 +1665,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetProjectionMethodValueList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
@@ -1728,7 +1728,7 @@ namespace LorviZa.Controller
 
         public string GetLensTypeString()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -1746,7 +1746,7 @@ namespace LorviZa.Controller
 
         public void SetMaskingSaveIn(int index)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1761,7 +1761,7 @@ namespace LorviZa.Controller
 
         public int GetMaskingSaveIn()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 0;
             }
@@ -1772,7 +1772,7 @@ namespace LorviZa.Controller
 
         public bool GetMaskMode()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -1783,7 +1783,7 @@ namespace LorviZa.Controller
 
         public IIAMaskData GetMaskData(int saveIn)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -1793,7 +1793,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSetOther> GetCustomCommandOther(string functionName, string commandName)
         {
             List<IIAPjCmdValueSetOther> valueset = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName);
             }
@@ -1802,7 +1802,7 @@ namespace LorviZa.Controller
 
         public void SetCustomCommandOther(string functionName, string commandName, IIAPjCmdValueSetOther[] valueSetList)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName, valueSetList);
             }
@@ -1817,7 +1817,7 @@ namespace LorviZa.Controller
         /// <param name="color"></param>
         public void SetDispGlid_GridAll(bool onOff, int width, int height, int color)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1838,7 +1838,7 @@ namespace LorviZa.Controller
         /// <param name="type"></param>
         public void SetDispCursorAll(bool onOff, int x, int y, int type)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -2026,7 +2026,7 @@ namespace LorviZa.Controller
             var modeList = new List<ColorTemperatureMode>();
             List<IIAPjCmdValueSet> valueList = new List<IIAPjCmdValueSet>();
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
                 foreach(IIAPjCmdValueSet item in valueList)
@@ -2075,7 +2075,7 @@ namespace LorviZa.Controller
        /// <returns></returns>
         public IIAPjCmdValueSetOther? GetColorTemperatureMode()
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 var values = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE");
                 if (values != null && values.Count > 0)
@@ -2086,7 +2086,7 @@ namespace LorviZa.Controller
 
         public IIAPjCmdValueSetOther? GetColorTemperatureCustomParam(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 var values = _pjService.GetCustomCommandOtherByIndex(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR TEMPERATURE", "COLOR TEMPERATURE", valueIdx);
                 if (values != null && values.Count > 0)
@@ -2097,7 +2097,7 @@ namespace LorviZa.Controller
 
         public bool SetColorTemperatureMode(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2110,7 +2110,7 @@ namespace LorviZa.Controller
 
         public bool SetColorTemperatureCustomValue(int valueIdx, int value)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2122,7 +2122,7 @@ namespace LorviZa.Controller
 
         public string GetUserTempName(ColorTemperatureMode mode)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -2144,7 +2144,7 @@ namespace LorviZa.Controller
 
         public bool SetUserTempName(ColorTemperatureMode mode, string newName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2167,7 +2167,7 @@ namespace LorviZa.Controller
 
         public ColorTemperatureWhiteBalanceInfo GetColorTemperatureWhiteBalanceInfo()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -2222,7 +2222,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetTemperatureWhiteBalance(UpdateColorTemperatureType type, int value)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2270,7 +2270,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetFlexibleCorrectionList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY", "UNIFORMITY-FLEXIBLE CORRECTION");
             }
@@ -2284,7 +2284,7 @@ namespace LorviZa.Controller
         public bool IsSupportDeviceType_QPD()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -2302,7 +2302,7 @@ namespace LorviZa.Controller
         {
             int ret = (int)ResultStatus.FAIL;
             valueIndex = 0;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -2325,7 +2325,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetProjectorQPD(int value)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2349,7 +2349,7 @@ namespace LorviZa.Controller
             List<KeyValuePair<string, int>> valueset = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> IIAPjCmdValueSetlist = new List<IIAPjCmdValueSet>();
 
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
@@ -2369,7 +2369,7 @@ namespace LorviZa.Controller
             List<KeyValuePair<string, int>> valueset = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> IIAPjCmdValueSetlist = new List<IIAPjCmdValueSet>();
 
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
@@ -2392,7 +2392,7 @@ namespace LorviZa.Controller
         public bool IsSupportDeviceType_NX()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -2409,7 +2409,7 @@ namespace LorviZa.Controller
         public bool IsSupportDeviceType_Monochrome()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -2425,7 +2425,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSet> GetEdgeBlendingValueList()
         {
             List<IIAPjCmdValueSet> valueset = new List<IIAPjCmdValueSet>();
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return valueset;
             }
@@ -2569,7 +2569,7 @@ namespace LorviZa.Controller
         public List<IIAPjCmdValueSetOther> ContainsData(string functionName, string commandName)
         {
             List<IIAPjCmdValueSetOther> valueset = new List<IIAPjCmdValueSetOther>();
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 valueset = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, functionName, commandName);
             }
@@ -2578,7 +2578,7 @@ namespace LorviZa.Controller
 
         public string GetUserAdjustmentDataName(int ModelType, ColorUserAdjustmentDataMode mode)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -2617,7 +2617,7 @@ namespace LorviZa.Controller
 
         public bool SetUserAdjustmentDataName(int ModelType, ColorUserAdjustmentDataMode mode, string newName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2660,7 +2660,7 @@ namespace LorviZa.Controller
         public bool IsSupportColorMatchingUserAdjustmentData()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING USER ADJUSTMENT DATA SAVE", "COLOR MATCHING-USER ADJUSTMENT DATA-SAVE-3COLORS", ref ret);
             }
@@ -2673,7 +2673,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSet? GetUniformityFlexbleCorrection()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return default(IIAPjCmdValueSet?);
             }
@@ -2690,7 +2690,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetUniformityFlexbleCorrection(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2709,7 +2709,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSet? GetUniformityMode()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return default(IIAPjCmdValueSet?);
             }
@@ -2725,7 +2725,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetUniformityMode(int valueIdx)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2745,7 +2745,7 @@ namespace LorviZa.Controller
         public bool IsSupportFactoryDefault()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-INITILIZE", ref ret);
@@ -2761,7 +2761,7 @@ namespace LorviZa.Controller
         public bool IsSupportUniformityMode()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-MODE", ref ret);
@@ -2775,7 +2775,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public bool SetToFactoryDefault()
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return false;
             }
@@ -2796,7 +2796,7 @@ namespace LorviZa.Controller
         public bool IsSupporttUniformityFlexibleCorrection()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-FLEXIBLE CORRECTION", ref ret);
@@ -2812,7 +2812,7 @@ namespace LorviZa.Controller
         public bool IsSupportUniformityColor()
         {
             bool ret = false;
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "UNIFORMITY",
                     "UNIFORMITY-WHITE", ref ret);
@@ -2827,7 +2827,7 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public IIAPjCmdValueSetOther[] GetUFMIColorMode(string CommandName)
         {
-            if (_pjStatus.ConnectStatus != (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -2852,7 +2852,7 @@ namespace LorviZa.Controller
         {
             bool ret = false;
 
-            if (_pjStatus.ConnectStatus == (uint)IIAConnectionStatus.CONNECTED)
+            if (_pjStatus.ConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 var cmdItem = _pjService.GetTestPatternList(iiaPjDevice).FirstOrDefault(item => item.valueName.Equals("autofocus(NEAR)"));
                 // FirstOrDefault on a value type gives a default entry whose valueName is null

@@ -412,7 +412,7 @@ namespace LorviZa.Controller
 
                         sb.AppendLine(string.Format("{0}, {1}, {2}, {3}, {4}, {5}, {6},",
                                             outputX, outputY,
-                                            orientation, (int)0, (int)0, 0, 0));
+                                            orientation, 0, 0, 0, 0));
 
                         count++;
                     }
@@ -705,7 +705,7 @@ namespace LorviZa.Controller
 
                         sb.AppendLine(string.Format("{0}, {1}, {2}, {3}, {4}, {5}, {6},",
                                             outputX, outputY,
-                                            orientation, (int)0, (int)0, 0, 0));
+                                            orientation, 0, 0, 0, 0));
 
                         count++;
                     }
