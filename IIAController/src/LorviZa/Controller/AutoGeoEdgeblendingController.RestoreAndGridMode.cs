@@ -19,7 +19,7 @@ namespace LorviZa.Controller
         /// <param name="contentsOutlineObject"></param>
         /// <param name="oldSettings"></param>
         /// <returns></returns>
-        public int RestoreAllOutputSetting(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, IIAPjCmdValueSet>> oldSettings, RestoreSettingType restoreType = 0, bool isStack = true)
+        public int RestoreAllOutputSetting(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, IIAPjCmdValueSet>> oldSettings, RestoreSettingType restoreType = RestoreSettingType.All, bool isStack = true)
         {
             int result = 0;
             List<Task> asyncTask = new List<Task>();
@@ -78,8 +78,8 @@ namespace LorviZa.Controller
                                     // masking, 0x10 black level, 0x20 colour matching, 0x40 colour
                                     // temperature (projectors only). For example, 0x6 restores
                                     // only geometry and edge blending.
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x2) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Geo) != 0)
                                     {
                                         IIAPjCmdValueSet geoSetting = new IIAPjCmdValueSet();
                                         // Geometry is first forced to valueIdx 2 and given 100 ms
@@ -109,8 +109,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x4) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.EdgeBlending) != 0)
                                     {
                                         // FMPのEDGE BLENDING項目
 
@@ -128,8 +128,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x10) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Blacklevel) != 0)
                                     {
                                         // BLACK LEVEL
                                         if (settings != null && settings.ContainsKey("Black"))
@@ -145,8 +145,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x8) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Masking) != 0)
                                     {
                                         // MASKING
                                         if (settings != null && settings.ContainsKey("Masking"))
@@ -156,8 +156,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x20) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Color) != 0)
                                     {
                                         // COLOR MATCHING
                                         if (settings != null && settings.ContainsKey("Color"))
@@ -186,8 +186,8 @@ namespace LorviZa.Controller
                                 {
                                     settings = oldSettings[pjObjId];
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x2) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Geo) != 0)
                                     {
                                         if (settings != null && settings.ContainsKey("Geo"))
                                         {
@@ -207,8 +207,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x4) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.EdgeBlending) != 0)
                                     {
                                         if (settings != null && settings.ContainsKey("EB"))
                                         {
@@ -236,8 +236,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x10) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Blacklevel) != 0)
                                     {
                                         if (settings != null && settings.ContainsKey("Black"))
                                         {
@@ -252,8 +252,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x8) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Masking) != 0)
                                     {
                                         if (settings != null && settings.ContainsKey("Masking"))
                                         {
@@ -262,8 +262,8 @@ namespace LorviZa.Controller
                                         }
                                     }
 
-                                    if ((int)restoreType == 0
-                                        || ((int)restoreType & 0x20) != 0)
+                                    if (restoreType == RestoreSettingType.All
+                                        || (restoreType & RestoreSettingType.Color) != 0)
                                     {
                                         if (settings != null && settings.ContainsKey("Color"))
                                         {
@@ -278,8 +278,8 @@ namespace LorviZa.Controller
                                     // must come from elsewhere.
                                     if (settings.ContainsKey("ColorTemperature"))
                                     {
-                                        if ((int)restoreType == 0
-                                            || ((int)restoreType & 0x40) != 0)
+                                        if (restoreType == RestoreSettingType.All
+                                            || (restoreType & RestoreSettingType.ColorTemperature) != 0)
                                         {
                                             IIAPjCmdValueSet setting = settings["ColorTemperature"];
                                             controllerTemp.SetColorTemperature(setting);
@@ -305,7 +305,7 @@ namespace LorviZa.Controller
         /// <param name="contentsOutlineObject"></param>
         /// <param name="oldSettings"></param>
         /// <returns></returns>
-        public int RestoreNXOutputSetting(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, IIAPjCmdValueSet>> oldSettings, RestoreSettingType restoreType = 0)
+        public int RestoreNXOutputSetting(ContentsOutlineObject contentsOutlineObject, Dictionary<string, Dictionary<string, IIAPjCmdValueSet>> oldSettings, RestoreSettingType restoreType = RestoreSettingType.All)
         {
             int result = 0;
             List<Task> asyncTask = new List<Task>();
@@ -341,8 +341,8 @@ namespace LorviZa.Controller
                                     // this method.
                                     if (controllerTemp.IsSupportDeviceType_NX())
                                     {
-                                        if ((int)restoreType == 0
-                                            || ((int)restoreType & 0x80) != 0)
+                                        if (restoreType == RestoreSettingType.All
+                                            || (restoreType & RestoreSettingType.NX) != 0)
                                         {
                                             // Unlike the other restore paths, this one has no null
                                             // check on settings, so a saved entry must be a
