@@ -35,7 +35,7 @@ namespace IIAController.Controller
         public bool IsSLII1()
         {
             bool result = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return result;
             }
@@ -49,7 +49,7 @@ namespace IIAController.Controller
         {
             // Any nonzero connect status means not connected; 1 is returned and value is left
             // unchanged.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -71,7 +71,7 @@ namespace IIAController.Controller
             // display text qValue with its index valueIdx, the same index OnSetCommand takes.
             List<KeyValuePair<string, int>> list = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> valueSetValueList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return list;
             }
@@ -92,7 +92,7 @@ namespace IIAController.Controller
         {
             // Unlike GetInputSignalList, this does not check for a missing device before querying.
             List<IIAPjCmdValueSet> valueSetValueList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return valueSetValueList;
             }
@@ -103,7 +103,7 @@ namespace IIAController.Controller
         public int GetInputSlot1Selected(ref int value)
         {
             // Reads the option card in slot 1; only the connect status is checked, not the device.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -119,7 +119,7 @@ namespace IIAController.Controller
             // check.
             List<KeyValuePair<string, int>> list = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> valueSetValueList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return list;
             }
@@ -137,7 +137,7 @@ namespace IIAController.Controller
         {
             // Slot 2 counterpart of GetInputSlot1Selected, with the same return rule: 1 when not
             // connected.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -153,7 +153,7 @@ namespace IIAController.Controller
             // Slot 2 counterpart of GetInputSlot1List; empty when not connected.
             List<KeyValuePair<string, int>> list = new List<KeyValuePair<string, int>>();
             List<IIAPjCmdValueSet> valueSetValueList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return list;
             }
@@ -171,7 +171,7 @@ namespace IIAController.Controller
         {
             // Silently does nothing when not connected. index should be a valueIdx from
             // GetInputSignalList.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
                 return;
             IIAPjCmdValueSet cmdValue = new IIAPjCmdValueSet();
             cmdValue.valueIdx = index;

@@ -154,7 +154,7 @@ namespace LorviZa.Controller
             // A nonzero ConnectStatus means the output is not usable, and the command is silently
             // dropped. The methods below repeat this gate. Unlike most of them, this one has no
             // negative-index guard.
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -176,7 +176,7 @@ namespace LorviZa.Controller
             {
                 return null;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -232,7 +232,7 @@ namespace LorviZa.Controller
 			{
 				return;
 			}
-			if (_outputStatusList[outputIndex].ConnectStatus != 0)
+			if (_outputStatusList[outputIndex].ConnectStatus != IIAConnectionStatus.CONNECTED)
 			{
 				return;
 			}
@@ -293,7 +293,7 @@ namespace LorviZa.Controller
             {
                 return string.Empty;
             }
-            if (_outputStatusList[outputIndex].ConnectStatus != 0)
+            if (_outputStatusList[outputIndex].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return string.Empty;
             }
@@ -311,7 +311,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[outputIndex].ConnectStatus != 0)
+            if (_outputStatusList[outputIndex].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -334,7 +334,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[outputIndex].ConnectStatus != 0)
+            if (_outputStatusList[outputIndex].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -371,7 +371,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -392,7 +392,7 @@ namespace LorviZa.Controller
             {
                 return null;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -487,7 +487,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -503,7 +503,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -519,7 +519,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -536,7 +536,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -556,7 +556,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -591,7 +591,7 @@ namespace LorviZa.Controller
             {
                 return null;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return null;
             }
@@ -609,7 +609,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -625,7 +625,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -640,7 +640,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[outputIdx].ConnectStatus != 0)
+            if (_outputStatusList[outputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -655,7 +655,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[outputIdx].ConnectStatus != 0)
+            if (_outputStatusList[outputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -670,7 +670,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -690,7 +690,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -960,7 +960,7 @@ namespace LorviZa.Controller
             {
                 return;
             }
-            if (_outputStatusList[OutputIdx].ConnectStatus != 0)
+            if (_outputStatusList[OutputIdx].ConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }

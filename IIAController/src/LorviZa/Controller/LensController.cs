@@ -126,7 +126,7 @@ namespace LorviZa.Controller
                     LensCommand command = (LensCommand)cmdQueue.Dequeue();
                     // The command has already been dequeued here. A disconnected device therefore
                     // drops it rather than keeping it for later.
-                    if (PjServiceConnectStatus != 0)
+                    if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
                     {
                         return;
                     }
@@ -312,7 +312,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensInfoCmd(int lLensShiftHor, int lLensShiftVer, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -342,7 +342,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendLensPositionHCmd(int lLensShiftHor, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -377,7 +377,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendLensPositionVCmd(int lLensShiftVer, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -409,7 +409,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendHomeCmd(Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -428,7 +428,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendZoomCmd(int lLensZoom, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -445,7 +445,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendLensPositionZoomCmd(int lLensZoom, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -477,7 +477,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendFocusCmd(int lLensFocus, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -495,7 +495,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendLensPositionFocusCmd(int lLensFocus, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -526,7 +526,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendPeripheryFocusCmd(int lLensPeripheryFocus, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -554,7 +554,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendLensPositionPeripheryFocusCmd(int lLensPeripheryFocus, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -586,7 +586,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendCalibrationCmd(int lLensCalibration, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -615,7 +615,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensShiftSpeedCmd(int lLensShiftDirection, int lLensShiftSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -663,7 +663,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensFocusSpeedCmd(int lLensFocusDirection, int lLensFocusSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -698,7 +698,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensZoomSpeedCmd(int lLensZoomDirection, int lLensZoomSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -733,7 +733,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensPeripheryFocusSpeedCmd(int lLensPeripheryFocusDirection, int lLensPeripheryFocusSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -778,7 +778,7 @@ namespace LorviZa.Controller
             bool isOKV = false;
             // When disconnected, three zero points come back and isOK is left as the caller set
             // it.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 rets.Add(postionHor);
                 rets.Add(rangeHor);
@@ -889,7 +889,7 @@ namespace LorviZa.Controller
             int value = 0;
             int minimum = 0;
             int maximum = 0;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 rets.Add(value);
                 rets.Add(minimum);
@@ -930,7 +930,7 @@ namespace LorviZa.Controller
             int value = 0;
             int minimum = 0;
             int maximum = 0;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 rets.Add(value);
                 rets.Add(minimum);
@@ -970,7 +970,7 @@ namespace LorviZa.Controller
             int value = 0;
             int minimum = 0;
             int maximum = 0;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 rets.Add(value);
                 rets.Add(minimum);
@@ -1007,7 +1007,7 @@ namespace LorviZa.Controller
         public bool IsSupportLensShiftPostion()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1024,7 +1024,7 @@ namespace LorviZa.Controller
         public bool IsSupportLensPositionZoom()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1041,7 +1041,7 @@ namespace LorviZa.Controller
         public bool IsSupportLensZoomPostion()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1058,7 +1058,7 @@ namespace LorviZa.Controller
         public bool IsSupportLensFocusPostion()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1075,7 +1075,7 @@ namespace LorviZa.Controller
         public bool IsSupportLensPeripheryFocus()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1093,7 +1093,7 @@ namespace LorviZa.Controller
         public bool IsSupportLensPeripheryFocusPostion()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1110,7 +1110,7 @@ namespace LorviZa.Controller
         public bool IsSupportColorAberration()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1126,7 +1126,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int GetColorAberrationValid(ref int value)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -1143,7 +1143,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int SetColorAberrationValid(bool isColorAberration)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -1166,7 +1166,7 @@ namespace LorviZa.Controller
             int ret = 0;
             string strTypeCommand = string.Empty;
             var values = new List<IIAPjCmdValueSetOther>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return ret;
             }
@@ -1205,7 +1205,7 @@ namespace LorviZa.Controller
         public int SetColorAberration(ColorAberrationType type, int colorAberration)
         {
             string strTypeCommand = string.Empty;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -1236,7 +1236,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int GetLensPeripheryFocusImageSurfaceCorrectionCmd(ref int value)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }
@@ -1255,7 +1255,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> rets = new List<KeyValuePair<string, int>>();
             var valueSets = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return rets;
             }
@@ -1279,7 +1279,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_SHIFT_v2()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1296,7 +1296,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_SHIFT_SPEED()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1313,7 +1313,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_SHIFT_UDLR()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1330,7 +1330,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_ZOOM_v2()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1347,7 +1347,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_ZOOM_SPEED()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1364,7 +1364,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_ZOOM_TW()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1381,7 +1381,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_FOCUS_v2()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1398,7 +1398,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_FOCUS_SPEED()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1415,7 +1415,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_FOCUS_NF()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1432,7 +1432,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_PERIPHERY_FOCUS_v2()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1449,7 +1449,7 @@ namespace LorviZa.Controller
         public bool IsSupportLens_PERIPHERY_FOCUS_NF()
         {
             bool isValid = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return isValid;
             }
@@ -1467,7 +1467,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensShiftButtonCmd(int lLensShiftDirection, int lLensShiftSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1507,7 +1507,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensZoomButtonCmd(int lLensZoomDirection, int lLensZoomSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1534,7 +1534,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensFocusButtonCmd(int lLensFocusDirection, int lLensFocusSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1561,7 +1561,7 @@ namespace LorviZa.Controller
         /// </summary>
         private void SendLensPeripheryFocusButtonCmd(int lLensPeripheryFocusDirection, int lLensPeripheryFocusSpeed, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1589,7 +1589,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int GetZoomMode()
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return 1;
             }

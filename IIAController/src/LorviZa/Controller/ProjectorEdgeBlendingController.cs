@@ -84,7 +84,7 @@ namespace LorviZa.Controller
                     // moment, the request is dropped and not retried.
                     var command = (ProjectorEdgeBlendingCommand)cmdQueue.Dequeue().command;
 
-                    if (PjServiceConnectStatus == 0)
+                    if (PjServiceConnectStatus == IIAConnectionStatus.CONNECTED)
                     {
                         // The command's commandCode becomes the type passed to the device.
                         SendProjectorRmiaEBBLAllManualInfoCmd(command.edgeBlendData, command.commandCode);
@@ -297,7 +297,7 @@ namespace LorviZa.Controller
             // data.
             RmiaGeoEBBLMaunalTag dAta = new RmiaGeoEBBLMaunalTag();
 
-            if (PjServiceConnectStatus == 0)
+            if (PjServiceConnectStatus == IIAConnectionStatus.CONNECTED)
             {
                 dAta = _pjService.ReadEdgeBlendAllDataManual(0, iiaPjDevice);
             }
@@ -312,7 +312,7 @@ namespace LorviZa.Controller
         /// <param name="isChangeData"></param>
         public void SendProjectorRmiaEBBLAllManualInfoCmd(PjEdgeBlendingAdjustData edgeBlendBLData, uint type, bool isChangeData = true)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -330,7 +330,7 @@ namespace LorviZa.Controller
         /// <param name="callback"></param>
         public void SendProjectorEBBLSaveCmd()
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -346,7 +346,7 @@ namespace LorviZa.Controller
         /// <param name="callback"></param>
         public void SendEdgeBlendingUserGammaCmd(int gamma)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -359,7 +359,7 @@ namespace LorviZa.Controller
         /// <param name="callback"></param>
         public void GetEdgeBlendingUserGammaCmd(ref int gamma)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -373,7 +373,7 @@ namespace LorviZa.Controller
             // Returns false both when not connected and when the device reports no support.
             // Callers cannot tell these two cases apart.
             bool b = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return b;
             }
@@ -388,7 +388,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjectorEBBL_BLACK_LEVEL_AREA()
         {
             bool b = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return b;
             }
@@ -404,7 +404,7 @@ namespace LorviZa.Controller
             // When not connected, the list is empty. Otherwise it always holds three entries:
             // current value, minimum and maximum.
             List<int> intValueSelect = new List<int>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return intValueSelect;
             }
@@ -443,7 +443,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjectorEBBL_BLACK_BORDER_AREA_FREE_SHAPE()
         {
             bool b = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return b;
             }
@@ -458,7 +458,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjectorEBBL_MODE()
         {
             bool b = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return b;
             }
@@ -473,7 +473,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjectorEBBL_BLACK_BORDER_LEVEL()
         {
             bool b = false;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return b;
             }
@@ -1022,7 +1022,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorEBModeCmd(int lProjectotZoomLocked, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1876,7 +1876,7 @@ namespace LorviZa.Controller
         public int GetProjectorEBBLAreaCmd(ref int value)
         {
             int iget = 0;
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return iget;
             }
@@ -1891,7 +1891,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorEBBLAreaCmd(int lProjectotEBBLArea, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -1927,7 +1927,7 @@ namespace LorviZa.Controller
 
         public void SendProjectorTestPatternCmd(int lProjectotTestPattern, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return;
             }
@@ -2496,7 +2496,7 @@ namespace LorviZa.Controller
         {
             List<KeyValuePair<string, int>> testPatternValueSelect = new List<KeyValuePair<string, int>>();
             // When not connected, this returns an empty list rather than asking the device.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 return testPatternValueSelect;
             }

@@ -82,7 +82,7 @@ namespace LorviZa.Controller
                     var command = (ProjectorInputSignalCommand)taskData.command;
                     // The status check runs after Dequeue, so a command taken while the link
                     // reports an error is dropped rather than left in the queue for a later pass.
-                    if (PjServiceConnectStatus != 0) return;
+                    if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
 
                     // The match is on the enum name as text, so renaming a
                     // ProjectorInputSignalCommandType member makes its tasks fall through to
@@ -139,7 +139,7 @@ namespace LorviZa.Controller
             var tmpList = new List<IIAPjCmdValueSet>();
             // With the link down an empty list is returned, the same as a device that offers no
             // choices.
-            if (PjServiceConnectStatus != 0) return list;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return list;
             // The second name chooses which selector table the device reports. This one covers the
             // HDMI/DIGITAL LINK/SLOT-HDMI inputs.
             tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI");
@@ -158,7 +158,7 @@ namespace LorviZa.Controller
         {
             // Returns 1 without touching value when the link reports an error, so the caller's
             // value keeps whatever it held before.
-            if (PjServiceConnectStatus != 0) return 1;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return 1;
             var valueSet = new IIAPjCmdValueSet();
             int ret = _pjService.GetCustomCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-HDMI/DIGITAL LINK/SLOT-HDMI", ref valueSet);
             // value is overwritten with valueSet.valueIdx even when ret reports a failure, so
@@ -172,7 +172,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorSystemSelectorCmd(int lProjectotSystemSelector, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             var valueSet = new IIAPjCmdValueSet();
             // Only valueIdx is filled. The index must come from GetProjectorSystemSelectorListCmd
             // for the same table.
@@ -190,7 +190,7 @@ namespace LorviZa.Controller
         {
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0) return list;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return list;
             tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "SYSTEM SELECTOR", "SYSTEM SELECTOR-RGB(Other)/DVI/SLOT-DVI");
             foreach (var ele in tmpList)
             {
@@ -207,7 +207,7 @@ namespace LorviZa.Controller
         {
             // Returns 1 without touching value when the link reports an error. Otherwise ret comes
             // from GetCustomCommand.
-            if (PjServiceConnectStatus != 0) return 1;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return 1;
             var valueSet = new IIAPjCmdValueSet();
             // The second name selects the RGB/DVI selector table, not the HDMI one. The two tables
             // have separate index sets.
@@ -222,7 +222,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorSystemSelectorDVICmd(int lProjectotSystemSelector, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             var valueSet = new IIAPjCmdValueSet();
             // The index must come from GetProjectorSystemSelectorDVIListCmd, because HDMI indices
             // belong to a different table.
@@ -240,7 +240,7 @@ namespace LorviZa.Controller
         {
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0) return list;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return list;
             tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT");
             foreach (var ele in tmpList)
             {
@@ -257,7 +257,7 @@ namespace LorviZa.Controller
         {
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0) return list;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return list;
             tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ASPECT", "ASPECT");
             foreach (var ele in tmpList)
             {
@@ -273,7 +273,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int GetProjectorAspectCmd(ref int value)
         {
-            if (PjServiceConnectStatus != 0) return 1;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return 1;
             var valueSet = new IIAPjCmdValueSet();
             // Returns 1 with value unchanged when the link reports an error. value is set even if
             // ret reports a failure.
@@ -287,7 +287,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorAspectCmd(int lProjectotAspect, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             var valueSet = new IIAPjCmdValueSet();
             // The index must come from the ASPECT list, either GetProjectorAspectListCmd or
             // GetProjectorAspectQValueListCmd, which share valueIdx.
@@ -307,7 +307,7 @@ namespace LorviZa.Controller
         {
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0) return list;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return list;
             tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE");
             foreach (var ele in tmpList)
             {
@@ -320,7 +320,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_ZOOM_MODE()
         {
             bool isZoomSupport = false;
-            if (PjServiceConnectStatus != 0) return isZoomSupport;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return isZoomSupport;
             // isZoomSupport starts false, so a link error or a service call that leaves the flag
             // unset both report no support.
             _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-MODE", ref isZoomSupport);
@@ -332,7 +332,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int GetProjectorZoomCmd(ref int value)
         {
-            if (PjServiceConnectStatus != 0) return 1;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return 1;
             var valueSet = new IIAPjCmdValueSet();
             // The zoom mode index is read from ZOOM-MODE, the same name the list and the setter
             // use. value is written even on failure.
@@ -345,7 +345,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorZoomCmd(int lProjectotZoom, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             var valueSet = new IIAPjCmdValueSet();
             // The index must be one returned by GetProjectorZoomListCmd.
             valueSet.valueIdx = lProjectotZoom;
@@ -371,7 +371,7 @@ namespace LorviZa.Controller
             var retList = new List<int>();
             // Callers index the result by position, so three entries are always added, even on
             // this early exit.
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 // With the link down this returns [0, 0, 0], the same shape as a normal reply.
                 retList.Add(currValue);
@@ -407,7 +407,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorZoomHorizontalCmd(int lProjectotZoomHorizontal, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             // A one-element array is built because SetCustomCommandOther takes an array, even for
             // a single setting.
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
@@ -424,7 +424,7 @@ namespace LorviZa.Controller
         public bool IsSupportProjector_ZOOM_VERTICAL()
         {
             bool isZoomSupport = false;
-            if (PjServiceConnectStatus != 0) return isZoomSupport;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return isZoomSupport;
             // isZoomSupport starts false, so a link error or a service call that leaves the flag
             // unset both report no support.
             _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-VERTICAL", ref isZoomSupport);
@@ -441,7 +441,7 @@ namespace LorviZa.Controller
             int maxValue = 0;
 
             var retList = new List<int>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 retList.Add(currValue);
                 retList.Add(minValue);
@@ -473,7 +473,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorZoomVerticalCmd(int lProjectotZoomHorizontal, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
             valueSet[0].Type = 1;
             // The parameter name refers to horizontal, but the value is sent under ZOOM-VERTICAL.
@@ -497,7 +497,7 @@ namespace LorviZa.Controller
             // a reply without exactly one entry sets it to false.
             isOK = true;
             var retList = new List<int>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 retList.Add(currValue);
                 retList.Add(minValue);
@@ -535,7 +535,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorShiftHorizontalCmd(int lProjectotShiftHorizontal, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
             valueSet[0].Type = 1;
             valueSet[0].Value = lProjectotShiftHorizontal;
@@ -556,7 +556,7 @@ namespace LorviZa.Controller
             int maxValue = 0;
 
             var retList = new List<int>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 retList.Add(currValue);
                 retList.Add(minValue);
@@ -587,7 +587,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorShiftVerticalCmd(int lProjectotShiftVertical, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
             valueSet[0].Type = 1;
             valueSet[0].Value = lProjectotShiftVertical;
@@ -608,7 +608,7 @@ namespace LorviZa.Controller
             int maxValue = 0;
 
             var retList = new List<int>();
-            if (PjServiceConnectStatus != 0)
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
                 retList.Add(currValue);
                 retList.Add(minValue);
@@ -640,7 +640,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorZoomBothCmd(int lProjectotShiftVertical, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             IIAPjCmdValueSetOther[] valueSet = new IIAPjCmdValueSetOther[1];
             valueSet[0].Type = 1;
             // The parameter name refers to vertical shift, but the value is sent under ZOOM-BOTH.
@@ -656,7 +656,7 @@ namespace LorviZa.Controller
         {
             var list = new List<KeyValuePair<string, int>>();
             var tmpList = new List<IIAPjCmdValueSet>();
-            if (PjServiceConnectStatus != 0) return list;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return list;
             // The interlocked choices are listed from ZOOM-INTERLOCKED. An empty list comes back
             // when the link reports an error.
             tmpList = _pjService.GetValueSetList(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "ZOOM", "ZOOM-INTERLOCKED");
@@ -673,7 +673,7 @@ namespace LorviZa.Controller
         /// </summary>
         public int GetProjectorZoomInterLockedCmd(ref int value)
         {
-            if (PjServiceConnectStatus != 0) return 1;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return 1;
             var valueSet = new IIAPjCmdValueSet();
             // Returns 1 with value unchanged when the link is down. Otherwise value is written
             // whatever ret reports.
@@ -687,7 +687,7 @@ namespace LorviZa.Controller
         /// </summary>
         public void SendProjectorZoomInterLockedCmd(int lProjectotZoomLocked, Action<object> callback = null)
         {
-            if (PjServiceConnectStatus != 0) return;
+            if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED) return;
             var valueSet = new IIAPjCmdValueSet();
             // The index must be one returned by GetProjectorZoomInterLockedListCmd.
             valueSet.valueIdx = lProjectotZoomLocked;
