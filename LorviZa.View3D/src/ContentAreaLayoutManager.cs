@@ -1338,12 +1338,12 @@ public class ContentAreaLayoutManager : MonoBehaviour
 		int minRow = rows - 1, maxRow = 0;
 		int minCol = cols - 1, maxCol = 0;
 
-		foreach (int num in subarray)
+		foreach (int index in subarray)
 		{
 			// Indices are row-major in the full grid. Example: with 4 columns, index 6 is row 1,
 			// column 2.
-			int row = num / cols;
-			int col = num % cols;
+			int row = index / cols;
+			int col = index % cols;
 
 			minRow = Mathf.Min(minRow, row);
 			maxRow = Mathf.Max(maxRow, row);

@@ -295,8 +295,8 @@ public class MainTestControl : MonoBehaviour
         contentsOutlineObject.PjLayoutInfo.PjLayoutNumS = 1;
         contentsOutlineObject.Color = new IIAColor(255, 0, 0, 255);
         // One PjLayout per grid cell: 3 rows by 3 columns gives 9 layouts, with ids "01" to "09".
-        int num = contentsOutlineObject.PjLayoutInfo.PjLayoutNumV * contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
-        for (int i = 0; i < num; i++)
+        int layoutCount = contentsOutlineObject.PjLayoutInfo.PjLayoutNumV * contentsOutlineObject.PjLayoutInfo.PjLayoutNumH;
+        for (int i = 0; i < layoutCount; i++)
         {
             PjLayout PjLayoutClass = new PjLayout();
             PjLayoutClass.ObjId = (i + 1).ToString("00");

@@ -3372,8 +3372,8 @@ namespace LorviZa.View3D
                 grids.Add(grid_y);
                 for (int x = 0; x < W; x++)
                 {
-                    int num = y_idx[y] * GeoGridX + x_idx[x];
-                    Vector3 pos = GeoVs[num];
+                    int geoIndex = y_idx[y] * GeoGridX + x_idx[x];
+                    Vector3 pos = GeoVs[geoIndex];
                     if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
@@ -3405,8 +3405,8 @@ namespace LorviZa.View3D
                 grids.Add(grid_x);
                 for (int y = 0; y < H; y++)
                 {
-                    int num = y_idx[y] * GeoGridX + x_idx[x];
-                    Vector3 pos = GeoVs[num];
+                    int geoIndex = y_idx[y] * GeoGridX + x_idx[x];
+                    Vector3 pos = GeoVs[geoIndex];
                     if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
@@ -3529,8 +3529,8 @@ namespace LorviZa.View3D
                 grids.Add(grid_y);
                 for (int x = 0; x < W; x++)
                 {
-                    int num = y_idx[y] * GeoGridX + x_idx[x];
-                    Vector3 pos = GeoVs[num];
+                    int geoIndex = y_idx[y] * GeoGridX + x_idx[x];
+                    Vector3 pos = GeoVs[geoIndex];
                     if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
@@ -3563,8 +3563,8 @@ namespace LorviZa.View3D
                 grids.Add(grid_x);
                 for (int y = 0; y < H; y++)
                 {
-                    int num = y_idx[y] * GeoGridX + x_idx[x];
-                    Vector3 pos = GeoVs[num];
+                    int geoIndex = y_idx[y] * GeoGridX + x_idx[x];
+                    Vector3 pos = GeoVs[geoIndex];
                     if (m_data.ProjectorAndLensTypeObject.LensType == LensTypeEnum.ZoomLens)
                     {
                         pos.x = pos5[0].x + (pos.x) * Mathf.Abs(pos5[2].x - pos5[0].x);
