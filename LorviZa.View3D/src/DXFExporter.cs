@@ -459,7 +459,7 @@ public class DXFExporter : MonoBehaviour
             taskIndex++;
             // The count is divided by taskCount + 1 so per-entity progress stays below 100 until
             // the save finishes; for example 3 of 3 entities gives 75.
-            ShareMemoryMsgManager.Instance.ToolMsg.ExportDxfCallBackUnity((float)taskIndex / ((float)(taskCount + 1)) * 100, true);
+            ShareMemoryMsgManager.Instance.ToolMsg.ExportDxfCallBackUnity((float)taskIndex / (taskCount + 1) * 100, true);
 
             // One entity per frame keeps the scene responsive during long exports.
             yield return null;
@@ -495,7 +495,7 @@ public class DXFExporter : MonoBehaviour
         while (taskIndex != taskCount)
         {
             yield return new WaitForSeconds(interval);
-            ShareMemoryMsgManager.Instance.ToolMsg.ExportDxfCallBackUnity((float)taskIndex / ((float)taskCount) * 100, true);
+            ShareMemoryMsgManager.Instance.ToolMsg.ExportDxfCallBackUnity((float)taskIndex / taskCount * 100, true);
         }
     }
 

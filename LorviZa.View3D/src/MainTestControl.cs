@@ -416,7 +416,7 @@ public class MainTestControl : MonoBehaviour
 
                 // BMP rows run bottom to top, so each row is flipped here into top-to-bottom
                 // order.
-                colors[(height - i - 1) * width + j] = new Color32(red, green, blue, (byte)255);
+                colors[(height - i - 1) * width + j] = new Color32(red, green, blue, 255);
             }
         }
         Color32[] reversedColors = new Color32[width * height];

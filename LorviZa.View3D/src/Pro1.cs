@@ -959,7 +959,7 @@ public class Pro1 : MonoBehaviour
         ray.origin = transform.TransformPoint(Vector3.zero);
         while (pos < 1.0f)
         {
-            pos = (float)n / allCount;
+            pos = n / allCount;
             pos = pos > 1.0f ? 1.0f : pos;
             location = p1 + direction * pos;
 

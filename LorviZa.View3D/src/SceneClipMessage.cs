@@ -33,7 +33,7 @@ public class SceneClipMessage : MonoBehaviour
         {
             // Passes the ObjId string that the clip put in the event for the viewpoint just
             // reached.
-            SceneChangeEvent(obj.stringParameter as string);
+            SceneChangeEvent(obj.stringParameter);
         }
     }
 }

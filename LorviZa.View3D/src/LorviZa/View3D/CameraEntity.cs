@@ -344,8 +344,8 @@ namespace LorviZa.View3D
 
                     var gcd = CalcGCD(_cubemapFbo.width, _cubemapFbo.height);
 
-                    int d = (int)((float)_cubemapFbo.width / (float)gcd);
-                    int e = (int)((float)_cubemapFbo.height / (float)gcd);
+                    int d = (int)((float)_cubemapFbo.width / gcd);
+                    int e = (int)((float)_cubemapFbo.height / gcd);
                     // Scales the reduced aspect d:e so that its diagonal equals the cubemap face
                     // width. With the 2048x2048 cubemap, d = e = 1 and ds = sqrt(2048*2048 / 2) ≈
                     // 1448.2, so the destination size is about 1448 by 1448.
@@ -573,7 +573,7 @@ namespace LorviZa.View3D
                                 // _Ratio is the cubemap width over fisheyeDstWidth, for example
                                 // 2048 / 1448 ≈ 1.414 for the diagonal lens and 1 for other
                                 // fisheye lenses.
-                                _cubemapToDomeMaterial.SetFloat("_Ratio", (float)_cubemapFbo.width / (float)fisheyeDstWidth);
+                                _cubemapToDomeMaterial.SetFloat("_Ratio", (float)_cubemapFbo.width / fisheyeDstWidth);
                                 Graphics.Blit(_cubemapFbo, cookie, _cubemapToDomeMaterial);
                             }
 
@@ -991,7 +991,7 @@ namespace LorviZa.View3D
             ray.origin = transform.TransformPoint(Vector3.zero); //應該是圖形製作的原點，圖形的起始位置為圖形的0,0,0，視為引擎物件的起始位置（物件的視窗中心點）
             while (detectionSec < 1f)
             {
-                detectionSec = (float)i / angleStep;
+                detectionSec = i / angleStep;
                 detectionSec = (detectionSec > 1f) ? 1f : detectionSec;
                 outPoint = p1 + (diff * detectionSec);
                 ray.direction = transform.TransformVector(outPoint);

@@ -1247,7 +1247,7 @@ namespace LorviZa.View3D
             // points.
             if (pPoints.Count > 0)
             {
-                center /= (float)pPoints.Count;
+                center /= pPoints.Count;
             }
             
             return center;

@@ -289,11 +289,11 @@ namespace LorviZa.View3D
                 {
                     if (direction.x > 0)
                     {
-                        oldDirection.x = (float)StageEntity.StageSize.X * 0.5f;
+                        oldDirection.x = StageEntity.StageSize.X * 0.5f;
                     }
                     else
                     {
-                        oldDirection.x = -(float)StageEntity.StageSize.X * 0.5f;
+                        oldDirection.x = -StageEntity.StageSize.X * 0.5f;
                     }
                     direction.x = 0;
                     transform.position = oldDirection;
@@ -308,7 +308,7 @@ namespace LorviZa.View3D
                     }
                     if (pos.y > StageEntity.StageSize.Y)
                     {
-                        oldDirection.y = (float)StageEntity.StageSize.Y;
+                        oldDirection.y = StageEntity.StageSize.Y;
                     }
                     direction.y = 0;
                     transform.position = oldDirection;
@@ -319,11 +319,11 @@ namespace LorviZa.View3D
                 {
                     if (pos.z > 0)
                     {
-                        oldDirection.z = (float)StageEntity.StageSize.Z * 0.5f;
+                        oldDirection.z = StageEntity.StageSize.Z * 0.5f;
                     }
                     else
                     {
-                        oldDirection.z = -(float)StageEntity.StageSize.Z * 0.5f;
+                        oldDirection.z = -StageEntity.StageSize.Z * 0.5f;
                     }
                     direction.z = 0;
                     transform.position = oldDirection;

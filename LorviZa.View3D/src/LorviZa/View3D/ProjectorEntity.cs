@@ -625,7 +625,7 @@ namespace LorviZa.View3D
                 projector.innerSpotAngle = projector.spotAngle = spotAngle;
 
                 // w = 1 selects the fisheye path in the shader; the standard path writes 0.
-                proParmsFls.x = (float)calcDataFisheye.f * (1 / (float)calcDataFisheye.PanelSize.Height);
+                proParmsFls.x = (float)calcDataFisheye.f * (1 / calcDataFisheye.PanelSize.Height);
                 proParmsFls.y = maxLen * 2;
                 proParmsFls.w = 1.0f;
 
@@ -677,7 +677,7 @@ namespace LorviZa.View3D
             pro_vec.z = (float)co.D - sign;
             // Adding and then removing D cancels out, so z is just −sign. D has no effect on the
             // result.
-            pro_vec.z -= (float)co.D;
+            pro_vec.z -= co.D;
             return pro_vec;
         }
 
@@ -1900,7 +1900,7 @@ namespace LorviZa.View3D
                 // land exactly on p2. Each call therefore adds detectionCount + 1 vertices (101
                 // with detectionCount = 100). Every per-line index offset of (detectionCount + 1)
                 // elsewhere relies on this count.
-                s = (float)startcount / (float)detectionCount;
+                s = (float)startcount / detectionCount;
                 s = (s > 1) ? 1 : s;//大きすぎる補正
                 position = p1 + dir * s;
                 ray.direction = transform.TransformVector(position);

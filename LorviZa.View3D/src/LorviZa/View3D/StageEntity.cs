@@ -123,7 +123,7 @@ namespace LorviZa.View3D
                 }
                 // The user origin is pushed to the handle editor on creation, and again on every
                 // refresh in RefreshAppearance, so the marker follows the stored coordinate.
-                HandleEditor.Instance.setOriginPos = new Vector3((float)m_data.UserCoordinate.X, (float)m_data.UserCoordinate.Y, (float)m_data.UserCoordinate.Z);
+                HandleEditor.Instance.setOriginPos = new Vector3(m_data.UserCoordinate.X, m_data.UserCoordinate.Y, m_data.UserCoordinate.Z);
                 if (callback != null)
                 {
                     callback(_gameObject);
@@ -178,9 +178,9 @@ namespace LorviZa.View3D
             //測距表示設定
             HandleEditor.Instance.IsShowDisPoint1 = m_data.Appearance.Ranging.ShowStartPoint;
             HandleEditor.Instance.IsShowDisPoint2 = m_data.Appearance.Ranging.ShowEndPoint;
-            HandleEditor.Instance.SetDisPoint1Pos = new Vector3((float)m_data.Appearance.Ranging.StartPoint.X, (float)m_data.Appearance.Ranging.StartPoint.Y, (float)m_data.Appearance.Ranging.StartPoint.Z);
-            HandleEditor.Instance.SetDisPoint2Pos = new Vector3((float)m_data.Appearance.Ranging.EndPoint.X, (float)m_data.Appearance.Ranging.EndPoint.Y, (float)m_data.Appearance.Ranging.EndPoint.Z);
-            HandleEditor.Instance.setOriginPos = new Vector3((float)m_data.UserCoordinate.X, (float)m_data.UserCoordinate.Y, (float)m_data.UserCoordinate.Z);
+            HandleEditor.Instance.SetDisPoint1Pos = new Vector3(m_data.Appearance.Ranging.StartPoint.X, m_data.Appearance.Ranging.StartPoint.Y, m_data.Appearance.Ranging.StartPoint.Z);
+            HandleEditor.Instance.SetDisPoint2Pos = new Vector3(m_data.Appearance.Ranging.EndPoint.X, m_data.Appearance.Ranging.EndPoint.Y, m_data.Appearance.Ranging.EndPoint.Z);
+            HandleEditor.Instance.setOriginPos = new Vector3(m_data.UserCoordinate.X, m_data.UserCoordinate.Y, m_data.UserCoordinate.Z);
 
             //2光源を作成
             if (this.StageLight1 == null)

@@ -175,7 +175,7 @@ namespace LorviZa.View3D
                                 // Assigning .material gives each renderer its own material
                                 // instance. The settings below therefore do not spread to other
                                 // objects.
-                                rendererObj.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
+                                rendererObj.material = GetLitShaderSurfaceType(properties.RenderingModeSelectIndex);
                                 oldRenderingMode = properties.RenderingModeSelectIndex;
 
                                 Texture2D texture2D = null;
@@ -331,7 +331,7 @@ namespace LorviZa.View3D
                             if (rendererObj)
                             {
                                 // 構造物の設定勝手設定
-                                rendererObj.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
+                                rendererObj.material = GetLitShaderSurfaceType(properties.RenderingModeSelectIndex);
                                 oldRenderingMode = properties.RenderingModeSelectIndex;
 
                                 Texture2D texture2D = null;
@@ -575,7 +575,7 @@ namespace LorviZa.View3D
                             if (rendererObj)
                             {
                                 // 構造物の設定勝手設定
-                                rendererObj.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
+                                rendererObj.material = GetLitShaderSurfaceType(properties.RenderingModeSelectIndex);
                                 oldRenderingMode = properties.RenderingModeSelectIndex;
 
                                 Texture2D texture2D = null;
@@ -930,7 +930,7 @@ namespace LorviZa.View3D
                                 // 構造物の設定勝手設定
                                 if (renderingModeChanged)
                                 {
-                                    rendererObj.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
+                                    rendererObj.material = GetLitShaderSurfaceType(properties.RenderingModeSelectIndex);
                                     oldRenderingMode = properties.RenderingModeSelectIndex;
 
                                     if (properties.IsEnabledBaseMap)
@@ -984,7 +984,7 @@ namespace LorviZa.View3D
                     // 構造物の設定勝手設定
                     if (oldRenderingMode != properties.RenderingModeSelectIndex)
                     {
-                        meshRenderer.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
+                        meshRenderer.material = GetLitShaderSurfaceType(properties.RenderingModeSelectIndex);
                         oldRenderingMode = properties.RenderingModeSelectIndex;
 
                         if (properties.IsEnabledBaseMap)
@@ -1088,7 +1088,7 @@ namespace LorviZa.View3D
             {
                 // The rendering mode and base map path are recorded, so UpdateProperties can skip
                 // reloading when nothing changed.
-                meshRenderer.material = GetLitShaderSurfaceType((StructureSettingRenderingMode)properties.RenderingModeSelectIndex);
+                meshRenderer.material = GetLitShaderSurfaceType(properties.RenderingModeSelectIndex);
                 oldRenderingMode = properties.RenderingModeSelectIndex;
 
                 Texture2D texture2D = null;
@@ -1390,7 +1390,7 @@ namespace LorviZa.View3D
                 HandleEditor.Instance.RemoveTarget(this);
             }
 
-            meshSelectAreaHandle = HandleEditor.Instance.GetEntityHandleTool(EntityHandleTool.GeneraRect) as BaseHandle;
+            meshSelectAreaHandle = HandleEditor.Instance.GetEntityHandleTool(EntityHandleTool.GeneraRect);
             // The handle is pointed at the area's transform only, so resizing the handle resizes
             // the selection box used by the flip test.
             meshSelectAreaHandle.Targets = new Transform[] { meshSelectArea.transform };

@@ -264,7 +264,7 @@ namespace LorviZa.View3D
                         // Dictionary.Add throws if the same instance ID is already present, for
                         // example if one dictionary is reused across imports in a way that repeats
                         // an ID.
-                        mLInfoMetaDataDic.Add((int)meshFilter.GetInstanceID(), mLMesh);
+                        mLInfoMetaDataDic.Add(meshFilter.GetInstanceID(), mLMesh);
                     }
                     
                     #endregion

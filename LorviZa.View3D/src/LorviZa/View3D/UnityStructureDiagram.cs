@@ -82,7 +82,7 @@ namespace LorviZa.View3D
                     int index = i * gridSize + j;
                     vertices[index] = new Vector3(j - halfWidth, 0, i - halfHeight);
                     // Dividing by 10, that is gridSize - 1, maps UVs from 0 to 1 across the grid.
-                    uvs[index] = new Vector2((float)j / 10f, (float)i / 10f);
+                    uvs[index] = new Vector2(j / 10f, i / 10f);
                     normals[index] = Vector3.up;
                 }
             }
