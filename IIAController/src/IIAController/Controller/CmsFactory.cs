@@ -304,8 +304,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private DayInfoContents CreateDayInfoContents(BaseContents contentParam, string contentId)
         {
-            DayInfoContents returnValue = new DayInfoContents() { ContentsId = contentId, ContentsType = ContentsTypes.DayInfo };
-            return returnValue;
+            return new DayInfoContents() { ContentsId = contentId, ContentsType = ContentsTypes.DayInfo };
         }
 
         /// <summary>
@@ -399,8 +398,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private PlayListInformation CreatePlayListInfoContents(BaseContents contentParam, string contentId)
         {
-            PlayListInformation returnValue = new PlayListInformation() { ContentsId = contentId, ContentsType = ContentsTypes.PlayListInfo };
-            return returnValue;
+            return new PlayListInformation() { ContentsId = contentId, ContentsType = ContentsTypes.PlayListInfo };
         }
         /// <summary>
         /// プレイリストオブジェクトの作成
@@ -410,8 +408,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private PlayListContents CreatePlayListContents(BaseContents contentParam, string contentId)
         {
-            PlayListContents returnValue = new PlayListContents() { ContentsId = contentId, ContentsType = ContentsTypes.PlayList };
-            return returnValue;
+            return new PlayListContents() { ContentsId = contentId, ContentsType = ContentsTypes.PlayList };
         }
         /// <summary>
         /// プレイアイテムオブジェクトの作成
@@ -423,8 +420,7 @@ namespace IIAController.Controller
         {
             // Unlike the other creators, the type is copied from the source, so a play item
             // carries whatever ContentsType the caller set.
-            PlayItemInformation returnValue = new PlayItemInformation() { ContentsId = contentId, ContentsType = contentParam.ContentsType };
-            return returnValue;
+            return new PlayItemInformation() { ContentsId = contentId, ContentsType = contentParam.ContentsType };
         }
 
         /// <summary>
@@ -435,8 +431,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private VideoContents CreateVideoContents(BaseContents contentParam, string contentId)
         {
-            VideoContents returnValue = new VideoContents() { ContentsId = contentId, ContentsType = ContentsTypes.Video };
-            return returnValue;
+            return new VideoContents() { ContentsId = contentId, ContentsType = ContentsTypes.Video };
         }
 
         /// <summary>
@@ -447,8 +442,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private ImageContents CreateIamgeContents(BaseContents contentParam, string contentId)
         {
-            ImageContents returnValue = new ImageContents() { ContentsId = contentId, ContentsType = ContentsTypes.Image };
-            return returnValue;
+            return new ImageContents() { ContentsId = contentId, ContentsType = ContentsTypes.Image };
         }
 
         /// <summary>
@@ -459,8 +453,7 @@ namespace IIAController.Controller
         /// <returns></returns>
         private GroupContents CreateGroupContents(BaseContents contentParam, string contentId)
         {
-            GroupContents returnValue = new GroupContents() { ContentsId = contentId, ContentsType = ContentsTypes.Group };
-            return returnValue;
+            return new GroupContents() { ContentsId = contentId, ContentsType = ContentsTypes.Group };
         }
     }
 }

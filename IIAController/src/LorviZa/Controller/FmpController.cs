@@ -936,8 +936,7 @@ namespace LorviZa.Controller
         {
             if (_fmpService != null)
             {
-                ResResult resResult = _fmpService.GetCmsInfo(iiaFmpDevice.IFmpOutputList[outputIndex], ref fmpCMSDetail);
-                return resResult;
+                return _fmpService.GetCmsInfo(iiaFmpDevice.IFmpOutputList[outputIndex], ref fmpCMSDetail);
             }
             else
             {

@@ -1131,14 +1131,12 @@ namespace LorviZa.Controller
         /// <returns></returns>
         public int ImportObjFile(string filePath)
         {
-            int result = _pjVirtualService.ImportObjFile(iiaPjVirtualDevice, filePath);
-            return result;
+            return _pjVirtualService.ImportObjFile(iiaPjVirtualDevice, filePath);
         }
 
         public int ImportBlendPngFile(string filePath)
         {
-            int result = _pjVirtualService.ImportBlendPngFile(iiaPjVirtualDevice, filePath);
-            return result;
+            return _pjVirtualService.ImportBlendPngFile(iiaPjVirtualDevice, filePath);
         }
 
         /// <summary>
@@ -1268,8 +1266,7 @@ namespace LorviZa.Controller
 
         public int ImportMaskPngFile(string filePath)
         {
-            int result = _pjVirtualService.ImportMaskPngFile(iiaPjVirtualDevice, filePath);
-            return result;
+            return _pjVirtualService.ImportMaskPngFile(iiaPjVirtualDevice, filePath);
         }
 
         public int ImportMaskPngFile(PjStorageType type, string filePath)

@@ -270,8 +270,7 @@ namespace LorviZa.View3D
 
         public virtual MemberInfo[] GetMemberInfo()
         {
-            var memberInfoArr = GetType().GetFields();
-            return memberInfoArr;
+            return GetType().GetFields();
         }
 
         public virtual void ReleaseObj()

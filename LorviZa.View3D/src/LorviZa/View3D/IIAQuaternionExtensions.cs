@@ -19,8 +19,7 @@ namespace LorviZa.View3D
             v3.z %= 360;
 
             Vector3 v3New = new Vector3(v3.x > 180 ? v3.x - 360 : v3.x, v3.y > 180 ? v3.y - 360 : v3.y, v3.z > 180 ? v3.z - 360 : v3.z);
-            var angles = new IIAVector3(v3New.x, v3New.y, v3New.z);
-            return angles;
+            return new IIAVector3(v3New.x, v3New.y, v3New.z);
         }
     }
 }

@@ -69,8 +69,7 @@ namespace LorviZa.View3D
         {
           return null;
         }
-        var result = selectionEntity.Select(x => x.gameObject).ToArray();
-        return result;
+        return selectionEntity.Select(x => x.gameObject).ToArray();
       }
     }
 
@@ -94,8 +93,7 @@ namespace LorviZa.View3D
         {
           selectionEntity = new BaseEntity[0];
         }
-        var result = selectionEntity.Select(x => x.data).ToArray();
-        return result;
+        return selectionEntity.Select(x => x.data).ToArray();
       }
     }
 

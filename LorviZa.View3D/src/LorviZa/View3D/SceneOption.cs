@@ -179,8 +179,7 @@ namespace LorviZa.View3D
             IIAVideoCapture.Instance.SetFrameRate(frameRate);
             IIAVideoCapture.Instance.SetResolution(width, height);
             IIAVideoCapture.Instance.ProgressEvent = ProgressEvent;
-            var b  = IIAVideoCapture.Instance.StartCameraCapture();
-            return b;
+            return IIAVideoCapture.Instance.StartCameraCapture();
         }
 
         public bool ExportVideoStop()
@@ -385,8 +384,7 @@ namespace LorviZa.View3D
             }
 
             // Snapshots are 256x144, the same 16:9 ratio as the video sizes.
-            var bRet = CreateImageAndSave(SceneCamera, 256, 144, path, name);
-            return bRet;
+            return CreateImageAndSave(SceneCamera, 256, 144, path, name);
         }
 
         private bool CreateImageAndSave(Camera camera, int width, int height, string path, string imageName)

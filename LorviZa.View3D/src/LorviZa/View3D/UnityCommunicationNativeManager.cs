@@ -90,15 +90,13 @@ public class UnityCommunicationNativeManager
 
   public bool GetTextureSenderStatus(IntPtr textureSender)
   {
-    bool res = UnityCommunicationNative.GetTextureSenderStatus(textureSender);
-    return res;
+    return UnityCommunicationNative.GetTextureSenderStatus(textureSender);
 
   }
 
   public bool GetTextureReceiverStatus(IntPtr textureReceiver)
   {
-    bool res = UnityCommunicationNative.GetTextureReceiverStatus(textureReceiver);
-    return res;
+    return UnityCommunicationNative.GetTextureReceiverStatus(textureReceiver);
   }
 
   public IntPtr CreateTextureReceiver(IntPtr textureID, int textureWidth, int textureHeight)

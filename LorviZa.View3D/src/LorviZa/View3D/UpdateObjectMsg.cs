@@ -1174,8 +1174,7 @@ namespace LorviZa.View3D
                 {
                     var scenesid = (string)datas[0];
                     var bEnable = (bool)datas[1];
-                    bool isOk = SceneOption.Instance.setEnable(scenesid, bEnable);
-                    return isOk;
+                    return SceneOption.Instance.setEnable(scenesid, bEnable);
                 }
             }
             return false;
@@ -1195,8 +1194,7 @@ namespace LorviZa.View3D
                 {
                     var scenesid = (string)datas[0];
                     var imagePath = (string)datas[1];
-                    bool isOk = SceneOption.Instance.CreateImage(scenesid, imagePath);
-                    return isOk;
+                    return SceneOption.Instance.CreateImage(scenesid, imagePath);
                 }
             }
             return false;
