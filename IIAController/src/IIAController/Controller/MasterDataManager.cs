@@ -597,8 +597,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         // A match only leaves the innermost loop. ret is never reset, so once it
                         // is true the answer stays true while the outer loops go on.
@@ -627,8 +626,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         if (id == fmpOutputId)
                         {
@@ -655,8 +653,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         var baseObj = MasterDataManager.Default.GetObject(id);
 
@@ -687,8 +684,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineSimObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         var baseObj = MasterDataManager.Default.GetObject(id);
 
@@ -726,8 +722,7 @@ namespace IIAController.Controller
                 foreach (var pjLayout in pjLayoutList)
                 {
                     // 紐づくデバイスのリスト（プロジェクター、レーザープロジェクター）を取得
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         // This lookup takes the dictionary lock for each id, while the outline
                         // list being walked is a separate snapshot.
@@ -766,8 +761,7 @@ namespace IIAController.Controller
                     foreach (var pjLayout in pjLayoutList)
                     {
                         // 紐づくデバイスのリスト（プロジェクター、レーザープロジェクター）を取得
-                        var temp = pjLayout.DevicseID;
-                        foreach (var id in temp)
+                        foreach (var id in pjLayout.DevicseID)
                         {
                             // プロジェクター自体のIDが見つかれば
                             if (id == ProjectorId)
@@ -962,8 +956,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         if (id == outputId)
                         {
@@ -1057,8 +1050,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         if (id == outputId)
                         {
@@ -1093,8 +1085,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         if (id == projectorId)
                         {
@@ -1185,8 +1176,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         if (id == outputId)
                         {
@@ -1217,8 +1207,7 @@ namespace IIAController.Controller
                 var pjLayoutList = outlineObject.PjLayoutInfo.PjLayoutList;
                 foreach (var pjLayout in pjLayoutList)
                 {
-                    var temp = pjLayout.DevicseID;
-                    foreach (var id in temp)
+                    foreach (var id in pjLayout.DevicseID)
                     {
                         if (id == outputId)
                         {
