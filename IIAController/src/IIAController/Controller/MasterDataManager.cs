@@ -781,12 +781,12 @@ namespace IIAController.Controller
             if (false == ret)
             {
                 // ProjectorId must name a stored object here, because its ParentId is read next.
-                var temp = MasterDataManager.Default.GetObject(ProjectorId);
+                var projector = MasterDataManager.Default.GetObject(ProjectorId);
                 // プロジェクター親のIDから接続を確認する。
                 // ストラクチャーを削除すると紐づけ無しでもそこにプロジェクターを配置しているかもしれないので
                 // ストラクチャーを削除しようとして紐づけが無いとしても
                 // 先にその上に配置しているプロジェクタが連結しているか確認が必要
-                if (!string.IsNullOrEmpty(temp.ParentId))
+                if (!string.IsNullOrEmpty(projector.ParentId))
                 {
                     var contentsOutlineSimObjects = MasterDataManager.Default.ContentAreaSimList(true);
                     foreach (var outlineSimObject in contentsOutlineSimObjects)
@@ -795,7 +795,7 @@ namespace IIAController.Controller
                         var pjLayoutList = outlineSimObject.PjLayoutInfo.PjLayoutList;
 
                         // プロジェクター親のIDから接続を確認する
-                        if (pjLayoutList.Any(x => x.DevicseID.Any(j => j.Equals(temp.ParentId))))
+                        if (pjLayoutList.Any(x => x.DevicseID.Any(j => j.Equals(projector.ParentId))))
                         {
                             ret = true;
                             break;
@@ -810,13 +810,13 @@ namespace IIAController.Controller
             if (false == ret)
             {
                 // ProjectorId must name a stored object here as well.
-                var temp = MasterDataManager.Default.GetObject(ProjectorId);
+                var projector = MasterDataManager.Default.GetObject(ProjectorId);
 
                 // プロジェクター親のIDから接続を確認する。
                 // ストラクチャーを削除すると紐づけ無しでもそこにプロジェクターを配置しているかもしれないので
                 // ストラクチャーを削除しようとして紐づけが無いとしても
                 // 先にその上に配置しているプロジェクタが連結しているか確認が必要
-                if (!string.IsNullOrEmpty(temp.ParentId))
+                if (!string.IsNullOrEmpty(projector.ParentId))
                 {
                     // Fourth check: the projector counts as linked when its parent id is one of
                     // the outputs listed by any 3D FmpObject, even without a content area.
@@ -825,7 +825,7 @@ namespace IIAController.Controller
                     // プロジェクター親のIDから接続を確認する
                     foreach (var fmpObject in fmpObjects)
                     {
-                        if (fmpObject.FmpOutputs.Any(id => id == temp.ParentId))
+                        if (fmpObject.FmpOutputs.Any(id => id == projector.ParentId))
                         {
                             ret = true;
                             break;

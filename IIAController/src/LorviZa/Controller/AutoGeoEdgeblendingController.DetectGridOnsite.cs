@@ -209,7 +209,7 @@ namespace LorviZa.Controller
                 {
                     foreach (ContentsOutlineObject contentObj in MasterDataManager.Default.ContentAreaList())
                     {
-                        bool flag = false;
+                        bool found = false;
                         for (int ix = 0; ix < contentObj.CamLayoutInfo.CamLayoutList.Count; ++ix)
                         {
                             if (contentObj.CamLayoutInfo.CamLayoutList[ix].CameraID == cameraId)
@@ -217,11 +217,11 @@ namespace LorviZa.Controller
                                 target = contentObj;
                                 pjObjIdList = contentObj.CamLayoutInfo.CamLayoutList[ix].PjObjIdList;
                                 camNo = ix;
-                                flag = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (found)
                         {
                             break;
                         }

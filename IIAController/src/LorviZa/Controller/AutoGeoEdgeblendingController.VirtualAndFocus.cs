@@ -513,7 +513,7 @@ namespace LorviZa.Controller
         public bool ProjectorTypeByFeaturePointsCommand(ContentsOutlineObject contentsOutlineObject)
         {
             // Returns true as soon as any projector is not monochrome-only.
-            bool flg = false;
+            bool hasNonMonochrome = false;
             for (var pjListIndex = 0; pjListIndex < contentsOutlineObject.PjLayoutInfo.PjLayoutList.Count; pjListIndex++)
             {
 
@@ -529,16 +529,16 @@ namespace LorviZa.Controller
                         ProjectorController projectorController = (ProjectorController)Controller.ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                         if (!projectorController.IsSupportDeviceType_Monochrome())
                         {
-                            flg = true;
+                            hasNonMonochrome = true;
                             // break leaves only the stack loop. The outer loop keeps going, but
-                            // flg stays true.
+                            // hasNonMonochrome stays true.
                             break;
                         }
                     }
                 }
             }
 
-            return flg;
+            return hasNonMonochrome;
         }
 
 

@@ -372,13 +372,13 @@ namespace LorviZa.Controller
         {
             // Returns false both when not connected and when the device reports no support.
             // Callers cannot tell these two cases apart.
-            bool b = false;
+            bool isSupport = false;
             if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
-                return b;
+                return isSupport;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-USER GAMMA", ref b);
-            return b;
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-USER GAMMA", ref isSupport);
+            return isSupport;
         }
 
         /// <summary>
@@ -387,13 +387,13 @@ namespace LorviZa.Controller
         /// <returns>当前设置是否支持参数</returns>
         public bool IsSupportProjectorEBBL_BLACK_LEVEL_AREA()
         {
-            bool b = false;
+            bool isSupport = false;
             if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
-                return b;
+                return isSupport;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref b);
-            return b;
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL AREA", ref isSupport);
+            return isSupport;
         }
 
         /// <summary>
@@ -442,13 +442,13 @@ namespace LorviZa.Controller
         /// <returns>当前设置是否支持参数</returns>
         public bool IsSupportProjectorEBBL_BLACK_BORDER_AREA_FREE_SHAPE()
         {
-            bool b = false;
+            bool isSupport = false;
             if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
-                return b;
+                return isSupport;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", ref b);
-            return b;
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", ref isSupport);
+            return isSupport;
         }
 
         /// <summary>
@@ -457,13 +457,13 @@ namespace LorviZa.Controller
         /// <returns>当前设置是否支持参数</returns>
         public bool IsSupportProjectorEBBL_MODE()
         {
-            bool b = false;
+            bool isSupport = false;
             if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
-                return b;
+                return isSupport;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", ref b);
-            return b;
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", ref isSupport);
+            return isSupport;
         }
 
         /// <summary>
@@ -472,13 +472,13 @@ namespace LorviZa.Controller
         /// <returns>当前设置是否支持参数</returns>
         public bool IsSupportProjectorEBBL_BLACK_BORDER_LEVEL()
         {
-            bool b = false;
+            bool isSupport = false;
             if (PjServiceConnectStatus != IIAConnectionStatus.CONNECTED)
             {
-                return b;
+                return isSupport;
             }
-            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL", ref b);
-            return b;
+            _pjService.IsSupportCommand(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-BLACK BORDER LEVEL", ref isSupport);
+            return isSupport;
         }
 
         /// <summary>
