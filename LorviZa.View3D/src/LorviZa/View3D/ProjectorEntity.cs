@@ -1444,7 +1444,7 @@ namespace LorviZa.View3D
                 {
                     // Grid line positions in 0..99: three lines for mesh 1 (border, middle,
                     // border) and eleven for mesh 2.
-                    float t = (float)i / (float)(meshCount - 1);
+                    float t = (float)i / (meshCount - 1);
 
                     t *= 99;
                     for (int j = 0; j < fisheyeDetectionCount; j++)
@@ -1472,7 +1472,7 @@ namespace LorviZa.View3D
                 }
                 for (int i = 0; i < meshCount; i++)
                 {
-                    float t = (float)i / (float)(meshCount - 1);
+                    float t = (float)i / (meshCount - 1);
 
                     t *= 99;
                     for (int j = 0; j < fisheyeDetectionCount; j++)
@@ -1847,10 +1847,10 @@ namespace LorviZa.View3D
             RaycastHit hit;
             for (int i = 0; i < count; i++)
             {
-                float tempX = (float)i / (float)(count - 1) * 99;
+                float tempX = (float)i / (count - 1) * 99;
                 for (int j = 0; j < count; j++)
                 {
-                    float tempY = (float)j / (float)(count - 1) * 99;
+                    float tempY = (float)j / (count - 1) * 99;
 
                     Vector3 p1 = DrawCalculation(calcDataFisheye, tempX, tempY);
                     ray.direction = projector.transform.TransformVector(p1);
@@ -3356,11 +3356,11 @@ namespace LorviZa.View3D
                 // Picks 11 evenly spaced rows and columns of the warp grid. Math.Round rounds
                 // halves to even: with GeoGridY = 76 the step is 7.5, so index 1 → 8 and index 3 →
                 // 22. GeoGridX = 121 gives 0, 12, …, 120.
-                x_idx[i] = (int)System.Math.Round(i * (double)(GeoGridX - 1) / (double)(W - 1));
+                x_idx[i] = (int)System.Math.Round(i * (double)(GeoGridX - 1) / (W - 1));
             }
             for (int i = 0; i < H; i++)
             {
-                y_idx[i] = (int)System.Math.Round(i * (double)(GeoGridY - 1) / (double)(H - 1));
+                y_idx[i] = (int)System.Math.Round(i * (double)(GeoGridY - 1) / (H - 1));
             }
 
             // The result holds H row polylines followed by W column polylines, 22 lists in total.
@@ -3514,11 +3514,11 @@ namespace LorviZa.View3D
             int[] y_idx = new int[H];
             for (int i = 0; i < W; i++)
             {
-                x_idx[i] = (int)System.Math.Round(i * (double)(GeoGridX - 1) / (double)(W - 1));
+                x_idx[i] = (int)System.Math.Round(i * (double)(GeoGridX - 1) / (W - 1));
             }
             for (int i = 0; i < H; i++)
             {
-                y_idx[i] = (int)System.Math.Round(i * (double)(GeoGridY - 1) / (double)(H - 1));
+                y_idx[i] = (int)System.Math.Round(i * (double)(GeoGridY - 1) / (H - 1));
             }
 
             List<List<Vector3>> grids = new List<List<Vector3>>();
