@@ -56,8 +56,8 @@ namespace LorviZa.Controller
                                 FmpOutput fmpOutput = existedObj as FmpOutput;
                                 FmpAdjustInformation fmpAdjustInfo = null;
 
-                                FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                                int outputindextemp = GetFmpOutputIndex(pjObjId);
+                                FmpController controller = GetFmpControllerByOutput(pjObjId);
+                                int outputIndex = GetFmpOutputIndex(pjObjId);
                                 Dictionary<string, IIAPjCmdValueSet> settings = new Dictionary<string, IIAPjCmdValueSet>();
 
                                 // 設定中から復元の他の項目を抜いて、調整済みの項目だけは変更しない
@@ -87,7 +87,7 @@ namespace LorviZa.Controller
                                         // it differs from 2, so a saved value of 2 leaves the
                                         // output exactly as this step set it.
                                         geoSetting.valueIdx = 2; // Geometory OFF
-                                        controllerTemp.SetGeometoryMode(outputindextemp, geoSetting);
+                                        controller.SetGeometoryMode(outputIndex, geoSetting);
                                         System.Threading.Thread.Sleep(1 * 100); // 100ミリ秒間Geometory OFFを待つ
 
                                         if (settings != null && settings.ContainsKey("Geo"))
@@ -95,7 +95,7 @@ namespace LorviZa.Controller
                                             IIAPjCmdValueSet setting = settings["Geo"];
                                             if (geoSetting.valueIdx != setting.valueIdx)
                                             {
-                                                controllerTemp.SetGeometoryMode(outputindextemp, setting);
+                                                controller.SetGeometoryMode(outputIndex, setting);
                                             }
 
                                             // 調整情報の値更新
@@ -118,7 +118,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("EB"))
                                         {
                                             IIAPjCmdValueSet setting = settings["EB"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, setting);
 
                                             // 調整情報の値更新
                                             if (fmpAdjustInfo != null && fmpAdjustInfo.EbHistory.AdjustDataList.Count > 0)
@@ -135,7 +135,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Black"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Black"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, setting);
 
                                             // 調整情報の値更新
                                             if (fmpAdjustInfo != null && fmpAdjustInfo.BlHistory.AdjustDataList.Count > 0)
@@ -152,7 +152,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Masking"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Masking"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp, setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, setting);
                                         }
                                     }
 
@@ -163,7 +163,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Color"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Color"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, setting);
                                         }
                                     }
                                 }
@@ -176,7 +176,7 @@ namespace LorviZa.Controller
                                 ProjectorObject pjOutput = existedObj as ProjectorObject;
                                 AdjustInformation pjAdjustInfo = null;
 
-                                ProjectorController controllerTemp = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
+                                ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                                 Dictionary<string, IIAPjCmdValueSet> settings = new Dictionary<string, IIAPjCmdValueSet>();
 
 
@@ -192,7 +192,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Geo"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Geo"];
-                                            controllerTemp.SetGeometoryMode(setting);
+                                            controller.SetGeometoryMode(setting);
 
                                             // 調整情報の値更新
                                             if (pjAdjustInfo != null && pjAdjustInfo.WarpHistoryList[0] != null)
@@ -213,7 +213,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("EB"))
                                         {
                                             IIAPjCmdValueSet setting = settings["EB"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
 
                                             // 調整情報の値更新
                                             if (pjAdjustInfo != null && pjAdjustInfo.EbHistory.AdjustDataList.Count > 0)
@@ -242,7 +242,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Black"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Black"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
 
                                             // 調整情報の値更新
                                             if (pjAdjustInfo != null && pjAdjustInfo.BlHistory.AdjustDataList.Count > 0)
@@ -258,7 +258,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Masking"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Masking"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
                                         }
                                     }
 
@@ -268,7 +268,7 @@ namespace LorviZa.Controller
                                         if (settings != null && settings.ContainsKey("Color"))
                                         {
                                             IIAPjCmdValueSet setting = settings["Color"];
-                                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setting);
+                                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setting);
                                         }
                                     }
 
@@ -282,7 +282,7 @@ namespace LorviZa.Controller
                                             || (restoreType & RestoreSettingType.ColorTemperature) != 0)
                                         {
                                             IIAPjCmdValueSet setting = settings["ColorTemperature"];
-                                            controllerTemp.SetColorTemperature(setting);
+                                            controller.SetColorTemperature(setting);
                                         }
                                     }
                                 }
@@ -328,7 +328,7 @@ namespace LorviZa.Controller
                                 ProjectorObject pjOutput = existedObj as ProjectorObject;
                                 AdjustInformation pjAdjustInfo = null;
 
-                                ProjectorController controllerTemp = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
+                                ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                                 Dictionary<string, IIAPjCmdValueSet> settings = new Dictionary<string, IIAPjCmdValueSet>();
 
                                 pjAdjustInfo = pjOutput.AdjustInfo;
@@ -339,7 +339,7 @@ namespace LorviZa.Controller
                                     // Only NX-capable projectors are restored, and only when bit
                                     // 0x80 is set or restoreType is 0. FMP outputs are ignored by
                                     // this method.
-                                    if (controllerTemp.IsSupportDeviceType_NX())
+                                    if (controller.IsSupportDeviceType_NX())
                                     {
                                         if (restoreType == RestoreSettingType.All
                                             || (restoreType & RestoreSettingType.NX) != 0)
@@ -350,7 +350,7 @@ namespace LorviZa.Controller
                                             if (settings.ContainsKey("NX"))
                                             {
                                                 IIAPjCmdValueSet setting = settings["NX"];
-                                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
+                                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX", setting);
                                             }
                                         }
                                     }
@@ -434,15 +434,15 @@ namespace LorviZa.Controller
                     // 投写機の設定を保存しクリアする
                     asyncTask.Add(Task.Run(() =>
                     {
-                        FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                        int outputindextemp = GetFmpOutputIndex(pjObjId);
+                        FmpController controller = GetFmpControllerByOutput(pjObjId);
+                        int outputIndex = GetFmpOutputIndex(pjObjId);
                         // IIAPjCmdValueSet is a value type, so assigning setting.Value to
                         // offSetting copies it. Changing valueIdx does not alter the saved copy.
                         IIAPjCmdValueSet? setting = null;
                         IIAPjCmdValueSet offSetting = new IIAPjCmdValueSet();
                         offSetting.valueIdx = 0; // OFF
 
-                        setting = controllerTemp.GetGeometoryMode(outputindextemp);
+                        setting = controller.GetGeometoryMode(outputIndex);
 
                         if (setting.HasValue)
                         {
@@ -454,10 +454,10 @@ namespace LorviZa.Controller
                             offSetting = setting.Value;
                             offSetting.valueIdx = 1; // Geometory OFF
 
-                            controllerTemp.SetGeometoryMode(outputindextemp, offSetting);
+                            controller.SetGeometoryMode(outputIndex, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp);
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex);
 
                         if (setting.HasValue)
                         {
@@ -468,10 +468,10 @@ namespace LorviZa.Controller
                             // 0.
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp);
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
 
                         if (setting.HasValue)
                         {
@@ -479,10 +479,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp);
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex);
 
                         if (setting.HasValue)
                         {
@@ -490,10 +490,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp, offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp);
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex);
 
                         if (setting.HasValue)
                         {
@@ -501,7 +501,7 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, offSetting);
                         }
                     }));
                 }
@@ -510,12 +510,12 @@ namespace LorviZa.Controller
                     // 投写機の設定を保存しクリアする
                     asyncTask.Add(Task.Run(() =>
                     {
-                        ProjectorController controllerTemp = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
+                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                         IIAPjCmdValueSet? setting = null;
                         IIAPjCmdValueSet offSetting = new IIAPjCmdValueSet();
 
                         // Geometory設定
-                        setting = controllerTemp.GetGeometoryMode();
+                        setting = controller.GetGeometoryMode();
 
                         if (setting.HasValue)
                         {
@@ -537,22 +537,22 @@ namespace LorviZa.Controller
                                 offSetting.valueIdx = blackLevelInfo.GeometryDataValue + 3;
                                 settings.Add("Geo", offSetting);
                             }
-                            controllerTemp.SetGeometoryMode(offSetting);
+                            controller.SetGeometoryMode(offSetting);
                         }
 
                         //詳細設定-設定解除  エッジブレンド設定
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING");
                         if (setting.HasValue)
                         {
                             settings.Add("EB", setting.Value);
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", offSetting);
                         }
 
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE");
 
                         if (setting.HasValue)
                         {
@@ -560,10 +560,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING");
 
                         if (setting.HasValue)
                         {
@@ -571,10 +571,10 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", offSetting);
                         }
 
-                        setting = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
+                        setting = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING");
 
                         if (setting.HasValue)
                         {
@@ -582,7 +582,7 @@ namespace LorviZa.Controller
 
                             offSetting.valueIdx = 0; // OFF
 
-                            controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", offSetting);
+                            controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", offSetting);
                         }
                     }));
                 }
@@ -624,8 +624,8 @@ namespace LorviZa.Controller
                     // 投写機の設定を復元する
                     asyncTask.Add(Task.Run(() =>
                     {
-                        FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                        int outputindextemp = GetFmpOutputIndex(pjObjId);
+                        FmpController controller = GetFmpControllerByOutput(pjObjId);
+                        int outputIndex = GetFmpOutputIndex(pjObjId);
                         Dictionary<string, IIAPjCmdValueSet> settings = new Dictionary<string, IIAPjCmdValueSet>();
 
                         if (oldSettings.ContainsKey(pjObjId))
@@ -638,7 +638,7 @@ namespace LorviZa.Controller
                             // other than 2 is resent.
                             geoSetting.valueIdx = 2; // Geometory OFF
 
-                            controllerTemp.SetGeometoryMode(outputindextemp, geoSetting);
+                            controller.SetGeometoryMode(outputIndex, geoSetting);
                             System.Threading.Thread.Sleep(1 * 100); // 100ミリ秒間Geometory OFFを待つ
 
                             if (settings != null && settings.ContainsKey("Geo"))
@@ -646,32 +646,32 @@ namespace LorviZa.Controller
                                 IIAPjCmdValueSet setting = settings["Geo"];
                                 if (geoSetting.valueIdx != setting.valueIdx)
                                 {
-                                    controllerTemp.SetGeometoryMode(outputindextemp, setting);
+                                    controller.SetGeometoryMode(outputIndex, setting);
                                 }
                             }
 
                             if (settings != null && settings.ContainsKey("EB"))
                             {
                                 IIAPjCmdValueSet setting = settings["EB"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputindextemp, setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", outputIndex, setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Black"))
                             {
                                 IIAPjCmdValueSet setting = settings["Black"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp, setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex, setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Masking"))
                             {
                                 IIAPjCmdValueSet setting = settings["Masking"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputindextemp, setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", outputIndex, setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Color"))
                             {
                                 IIAPjCmdValueSet setting = settings["Color"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputindextemp, setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", outputIndex, setting);
                             }
                         }
                     }));
@@ -681,7 +681,7 @@ namespace LorviZa.Controller
                     // 投写機の設定を復元する
                     asyncTask.Add(Task.Run(() =>
                     {
-                        ProjectorController controllerTemp = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
+                        ProjectorController controller = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
                         Dictionary<string, IIAPjCmdValueSet> settings = new Dictionary<string, IIAPjCmdValueSet>();
 
                         if (oldSettings.ContainsKey(pjObjId))
@@ -691,31 +691,31 @@ namespace LorviZa.Controller
                             if (settings != null && settings.ContainsKey("Geo"))
                             {
                                 IIAPjCmdValueSet setting = settings["Geo"];
-                                controllerTemp.SetGeometoryMode(setting);
+                                controller.SetGeometoryMode(setting);
                             }
 
                             if (settings != null && settings.ContainsKey("EB"))
                             {
                                 IIAPjCmdValueSet setting = settings["EB"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING", setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Black"))
                             {
                                 IIAPjCmdValueSet setting = settings["Black"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Masking"))
                             {
                                 IIAPjCmdValueSet setting = settings["Masking"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "BLANKING", "CUSTOM MASKING", setting);
                             }
 
                             if (settings != null && settings.ContainsKey("Color"))
                             {
                                 IIAPjCmdValueSet setting = settings["Color"];
-                                controllerTemp.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setting);
+                                controller.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", setting);
                             }
                         }
                     }));
@@ -747,12 +747,12 @@ namespace LorviZa.Controller
                 if (existedObj is FmpOutput)
                 {
                     // テストパターンを取得
-                    FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                    int outputindextemp = GetFmpOutputIndex(pjObjId);
+                    FmpController controller = GetFmpControllerByOutput(pjObjId);
+                    int outputIndex = GetFmpOutputIndex(pjObjId);
 
                     // Reads run one device at a time on the calling thread, unlike the parallel
                     // set methods.
-                    string sampleRes = controllerTemp.GetTestPattern(outputindextemp);
+                    string sampleRes = controller.GetTestPattern(outputIndex);
                     testPtnMap.Add(pjObjId, sampleRes);
                 }
             }
@@ -775,13 +775,13 @@ namespace LorviZa.Controller
 
                 // The controller and index are looked up for every group's first device, even when
                 // the object is not an FMP output. Only FMP outputs are queried.
-                FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                int outputindextemp = GetFmpOutputIndex(pjObjId);
+                FmpController controller = GetFmpControllerByOutput(pjObjId);
+                int outputIndex = GetFmpOutputIndex(pjObjId);
                 BaseObject existedObj = MasterDataManager.Default.GetObject(pjObjId);
 
                 if (existedObj is FmpOutput)
                 {
-                    IIAPjCmdValueSet? geomode = controllerTemp.GetGeometoryMode(outputindextemp);
+                    IIAPjCmdValueSet? geomode = controller.GetGeometoryMode(outputIndex);
                     // Outputs whose geometry cannot be read are left out of the map, not stored as
                     // empty.
                     if (geomode.HasValue)
@@ -807,13 +807,13 @@ namespace LorviZa.Controller
             {
                 string pjObjId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[group].DevicseID[0];
 
-                FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                int outputindextemp = GetFmpOutputIndex(pjObjId);
+                FmpController controller = GetFmpControllerByOutput(pjObjId);
+                int outputIndex = GetFmpOutputIndex(pjObjId);
                 BaseObject existedObj = MasterDataManager.Default.GetObject(pjObjId);
 
                 if (existedObj is FmpOutput)
                 {
-                    IIAPjCmdValueSet? blackLevelMode = controllerTemp.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputindextemp);
+                    IIAPjCmdValueSet? blackLevelMode = controller.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING-MODE", outputIndex);
                     // Outputs whose black level cannot be read are left out of the map.
                     if (blackLevelMode.HasValue)
                     {
@@ -843,14 +843,14 @@ namespace LorviZa.Controller
                     // テストパターンを取得
                     asyncTask.Add(Task.Run(() =>
                     {
-                        FmpController controllerTemp = GetFmpControllerByOutput(pjObjId);
-                        int outputindextemp = GetFmpOutputIndex(pjObjId);
+                        FmpController controller = GetFmpControllerByOutput(pjObjId);
+                        int outputIndex = GetFmpOutputIndex(pjObjId);
 
                         // テストパターン指定があれば
                         if (testPtnMap.ContainsKey(pjObjId))
                         {
                             // テストパターンを投影する
-                            controllerTemp.SetTestPattern(testPtnMap[pjObjId], outputindextemp, false);
+                            controller.SetTestPattern(testPtnMap[pjObjId], outputIndex, false);
                         }
                     }));
                 }
