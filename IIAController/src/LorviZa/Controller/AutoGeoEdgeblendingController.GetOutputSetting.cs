@@ -20,7 +20,7 @@ namespace LorviZa.Controller
         {
             int functionResult = 0;
             List<Task> tskList = new List<Task>();
-            Dictionary<string, IIAPjCmdValueSet> settingsTemp = new Dictionary<string, IIAPjCmdValueSet>();
+            Dictionary<string, IIAPjCmdValueSet> nxSettings = new Dictionary<string, IIAPjCmdValueSet>();
 
             //Backup on projectors setting before set NX_OUTPUT off
             for (int i = 0; i < contentsOutlineObject.PjLayoutInfo.PjLayoutList.Count; i++)
@@ -89,12 +89,12 @@ namespace LorviZa.Controller
                             settingVal = pjController.GetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "DYNAMIC CONTRAST NX", "DYNAMIC CONTRAST NX");
                             if (settingVal != null)
                             {
-                                // Several tasks write to settingsTemp at the same time, and
+                                // Several tasks write to nxSettings at the same time, and
                                 // Dictionary is not safe for concurrent writes, so every Add is
                                 // done under this lock.
-                                lock (settingsTemp)
+                                lock (nxSettings)
                                 {
-                                    settingsTemp.Add(pjObjId, (IIAPjCmdValueSet)settingVal);
+                                    nxSettings.Add(pjObjId, (IIAPjCmdValueSet)settingVal);
                                 }
 
                                 // The current value is stored before it is overwritten with index
@@ -108,7 +108,7 @@ namespace LorviZa.Controller
                     }));
                 }
             }
-            // The merge below reads settingsTemp, so it has to wait until every projector task has
+            // The merge below reads nxSettings, so it has to wait until every projector task has
             // finished.
             Task.WaitAll(tskList.ToArray());
             //Update oldSetings
@@ -129,10 +129,10 @@ namespace LorviZa.Controller
                     }
                     else
                     {
-                        // Only the settingsTemp entry whose key matches pjObjId is used. If "NX"
+                        // Only the nxSettings entry whose key matches pjObjId is used. If "NX"
                         // is already present, the first saved value is kept, so calling this again
                         // does not replace the pre-calibration value with the 0 written here.
-                        foreach (var item in settingsTemp)
+                        foreach (var item in nxSettings)
                         {
                             Dictionary<string, IIAPjCmdValueSet> settingDic = oldSettings[pjObjId];
                             if (settingDic == null)
