@@ -2,15 +2,15 @@ using System;
 
 namespace LorviZa.Model
 {
-    /// <summary> .prj format </summary>
     [Serializable]
     public class PrjsGeometryOtherScreen
     {
+        public int PointsX { get; set; }
+        public int PointsY { get; set; }
         /// <summary>
-        /// All three values are plain integers, with no unit or range enforced here.
+        /// The grid is always allocated at 76 by 129 whatever PointsX and PointsY say, so only the
+        /// leading PointsY by PointsX cells are meaningful.
         /// </summary>
-        public int Height { get; set; }
-        public int TopMargin { get; set; }
-        public int UnderMargin { get; set; }
+        public IIAPoint[,] WarpData { get; set; } = new IIAPoint[76, 129];
     }
 }
