@@ -625,24 +625,24 @@ namespace LorviZa.Service
                         projectorIndex.ProjectorIndexStack = s;
 
                         RmiaCCompMeasuredInfo measuredInfo = new RmiaCCompMeasuredInfo();
-                        measuredInfo.UserMeasured.MeasBlack.Y = (int)colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlackY;
+                        measuredInfo.UserMeasured.MeasBlack.Y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlackY;
                         measuredInfo.UserMeasured.MeasBlack.x = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlackCoordX;
                         measuredInfo.UserMeasured.MeasBlack.y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlackCoordY;
 
 
-                        measuredInfo.UserMeasured.MeasRed.Y = (int)colorMatching.ColorInfoList[index].UserMeasure.MeasureData.RedY;
+                        measuredInfo.UserMeasured.MeasRed.Y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.RedY;
                         measuredInfo.UserMeasured.MeasRed.x = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.RedCoordX;
                         measuredInfo.UserMeasured.MeasRed.y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.RedCoordY;
 
-                        measuredInfo.UserMeasured.MeasGreen.Y = (int)colorMatching.ColorInfoList[index].UserMeasure.MeasureData.GreenY;
+                        measuredInfo.UserMeasured.MeasGreen.Y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.GreenY;
                         measuredInfo.UserMeasured.MeasGreen.x = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.GreenCoordX;
                         measuredInfo.UserMeasured.MeasGreen.y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.GreenCoordY;
 
-                        measuredInfo.UserMeasured.MeasBlue.Y = (int)colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlueY;
+                        measuredInfo.UserMeasured.MeasBlue.Y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlueY;
                         measuredInfo.UserMeasured.MeasBlue.x = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlueCoordX;
                         measuredInfo.UserMeasured.MeasBlue.y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.BlueCoordY;
 
-                        measuredInfo.UserMeasured.MeasWhite.Y = (int)colorMatching.ColorInfoList[index].UserMeasure.MeasureData.WhiteY;
+                        measuredInfo.UserMeasured.MeasWhite.Y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.WhiteY;
                         measuredInfo.UserMeasured.MeasWhite.x = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.WhiteCoordX;
                         measuredInfo.UserMeasured.MeasWhite.y = colorMatching.ColorInfoList[index].UserMeasure.MeasureData.WhiteCoordY;
 
@@ -674,24 +674,24 @@ namespace LorviZa.Service
                         measuredInfo.UserMeasured.TargetWhite.x = colorMatching.ColorInfoList[index].UserMeasure.TarData.WhiteCoordX;
                         measuredInfo.UserMeasured.TargetWhite.y = colorMatching.ColorInfoList[index].UserMeasure.TarData.WhiteCoordY;
 
-                        measuredInfo.UncorrectedMeasured.MeasBlack.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackY;
+                        measuredInfo.UncorrectedMeasured.MeasBlack.Y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackY;
                         measuredInfo.UncorrectedMeasured.MeasBlack.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordX;
                         measuredInfo.UncorrectedMeasured.MeasBlack.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlackCoordY;
 
 
-                        measuredInfo.UncorrectedMeasured.MeasRed.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedY;
+                        measuredInfo.UncorrectedMeasured.MeasRed.Y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedY;
                         measuredInfo.UncorrectedMeasured.MeasRed.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordX;
                         measuredInfo.UncorrectedMeasured.MeasRed.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.RedCoordY;
 
-                        measuredInfo.UncorrectedMeasured.MeasGreen.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenY;
+                        measuredInfo.UncorrectedMeasured.MeasGreen.Y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenY;
                         measuredInfo.UncorrectedMeasured.MeasGreen.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordX;
                         measuredInfo.UncorrectedMeasured.MeasGreen.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.GreenCoordY;
 
-                        measuredInfo.UncorrectedMeasured.MeasBlue.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueY;
+                        measuredInfo.UncorrectedMeasured.MeasBlue.Y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueY;
                         measuredInfo.UncorrectedMeasured.MeasBlue.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordX;
                         measuredInfo.UncorrectedMeasured.MeasBlue.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.BlueCoordY;
 
-                        measuredInfo.UncorrectedMeasured.MeasWhite.Y = (int)colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteY;
+                        measuredInfo.UncorrectedMeasured.MeasWhite.Y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteY;
                         measuredInfo.UncorrectedMeasured.MeasWhite.x = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordX;
                         measuredInfo.UncorrectedMeasured.MeasWhite.y = colorMatching.ColorInfoList[index].UncorrectedMeasured.MeasureData.WhiteCoordY;
 

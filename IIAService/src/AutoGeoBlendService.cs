@@ -1194,9 +1194,9 @@ namespace LorviZa.Service {
 
             //n = graycode 枚数
             //2^n = lightunitsize(Hor)
-            int lightunitnumHor = (int)System.Math.Ceiling(System.Math.Log((double)(camInUnitSize.HorSize / setting.graycodes), 2));
+            int lightunitnumHor = (int)System.Math.Ceiling(System.Math.Log(camInUnitSize.HorSize / setting.graycodes, 2));
             //2^n  = lightunitsize(Ver)
-            int lightunitnumVer = (int)System.Math.Ceiling(System.Math.Log((double)(camInUnitSize.VerSize / setting.graycodes), 2));
+            int lightunitnumVer = (int)System.Math.Ceiling(System.Math.Log(camInUnitSize.VerSize / setting.graycodes, 2));
 
             //テストパターン数
             int testpattern_num = (lightunitnumHor + lightunitnumVer + 1) * 2;

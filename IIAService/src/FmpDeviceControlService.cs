@@ -346,7 +346,7 @@ namespace LorviZa.Service
             {
                 // Example: a 1024-byte entry is sent with size 1024. The loop index is a short, so
                 // more than 32767 entries would overflow it.
-                int dataSize = (int)(iiaFmpCgiContent.FmpCgiDataList[i].Data.Length);
+                int dataSize = iiaFmpCgiContent.FmpCgiDataList[i].Data.Length;
                 _fmpDeviceNative.FmpCgiContent_AddData(
                     this._fmpDeviceHandle,
                     handleFmpCgiContent,

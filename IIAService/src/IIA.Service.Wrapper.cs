@@ -639,7 +639,7 @@ namespace LorviZa.Service
     /// the callback returns. A delegate handed to native code must stay referenced for as long as
     /// native code may call it, or it can be collected.
     /// </summary>
-    public delegate void OnBlackCorrectLoadImageCallBack([MarshalAs(UnmanagedType.LPArray, SizeConst = (int)256)] byte[] value);
+    public delegate void OnBlackCorrectLoadImageCallBack([MarshalAs(UnmanagedType.LPArray, SizeConst = 256)] byte[] value);
 
     public delegate void OnRefreshLoadImageCallback();
 

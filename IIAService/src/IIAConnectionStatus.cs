@@ -8,7 +8,7 @@ namespace LorviZa.Service
 		/// <summary>
 		/// 接続状態(接続成功:RMIA_SUCCEEDED)
 		/// </summary>
-		public const uint CONNECTED = (uint)0;
+		public const uint CONNECTED = 0;
 		/// <summary>
 		/// 接続状態(切断済み)
 		/// </summary>

@@ -45,7 +45,7 @@ namespace IIAService.ServiceModel
         {
             // Example: Frame 30000 and Scale 1001 give about 29.97. Scale 0 yields infinity or
             // NaN, not an exception.
-            return (double)mediaVideoInfo.videoFormat.FrameRate.Frame / (double)mediaVideoInfo.videoFormat.FrameRate.Scale;
+            return (double)mediaVideoInfo.videoFormat.FrameRate.Frame / mediaVideoInfo.videoFormat.FrameRate.Scale;
         }
     }
 }
