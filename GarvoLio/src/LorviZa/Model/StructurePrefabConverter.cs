@@ -43,58 +43,45 @@ namespace LorviZa.Model
             if (structureType == StructureTypes.Torus) {
                 // The JSON value only chooses the class. StructureType itself has no setter, so
                 // each class keeps its own fixed value.
-                var item = jObject.ToObject<StructureTorus>();
-                structurePrefabBase = item as StructureTorus;
+                structurePrefabBase = jObject.ToObject<StructureTorus>();
             }
             else if (structureType == StructureTypes.Pyramid) {
-                var item = jObject.ToObject<StructurePyramid>();
-                structurePrefabBase = item as StructurePyramid;
+                structurePrefabBase = jObject.ToObject<StructurePyramid>();
             }
             else if (structureType == StructureTypes.Screen) {
-                var item = jObject.ToObject<StructureScreen>();
-                structurePrefabBase = item as StructureScreen;
+                structurePrefabBase = jObject.ToObject<StructureScreen>();
             }
             else if (structureType == StructureTypes.Cube) {
                 // ToObject uses a default serializer, not the one passed to ReadJson, so settings
                 // on the outer serializer do not apply here.
-                var item = jObject.ToObject<StructureCube>();
-                structurePrefabBase = item as StructureCube;
+                structurePrefabBase = jObject.ToObject<StructureCube>();
             }
             else if (structureType == StructureTypes.Sphere) {
-                var item = jObject.ToObject<StructureSphere>();
-                structurePrefabBase = item as StructureSphere;
+                structurePrefabBase = jObject.ToObject<StructureSphere>();
             }
             else if (structureType == StructureTypes.Rectangle) {
-                var item = jObject.ToObject<StructureRectangle>();
-                structurePrefabBase = item as StructureRectangle;
+                structurePrefabBase = jObject.ToObject<StructureRectangle>();
             }
             else if (structureType == StructureTypes.Cylinder) {
-                var item = jObject.ToObject<StructureCylinder>();
-                structurePrefabBase = item as StructureCylinder;
+                structurePrefabBase = jObject.ToObject<StructureCylinder>();
             }
             else if (structureType == StructureTypes.Cone) {
-                var item = jObject.ToObject<StructureCone>();
-                structurePrefabBase = item as StructureCone;
+                structurePrefabBase = jObject.ToObject<StructureCone>();
             }
             else if (structureType == StructureTypes.Triangle) {
-                var item = jObject.ToObject<StructureTriangle>();
-                structurePrefabBase = item as StructureTriangle;
+                structurePrefabBase = jObject.ToObject<StructureTriangle>();
             }
             else if (structureType == StructureTypes.Plane) {
-                var item = jObject.ToObject<StructurePlane>();
-                structurePrefabBase = item as StructurePlane;
+                structurePrefabBase = jObject.ToObject<StructurePlane>();
             }
             else if (structureType == StructureTypes.Human) {
-                var item = jObject.ToObject<StructureHuman>();
-                structurePrefabBase = item as StructureHuman;
+                structurePrefabBase = jObject.ToObject<StructureHuman>();
             }
             else if (structureType == StructureTypes.Import) {
-                var item = jObject.ToObject<StructureImport>();
-                structurePrefabBase = item as StructureImport;
+                structurePrefabBase = jObject.ToObject<StructureImport>();
             }
             else if (structureType == StructureTypes.Diagram) {
-                var item = jObject.ToObject<StructureDiagram>();
-                structurePrefabBase = item as StructureDiagram;
+                structurePrefabBase = jObject.ToObject<StructureDiagram>();
             }
 
             // Returns null for any type not listed above.
