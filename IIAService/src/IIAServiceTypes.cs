@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
 
-// Interop types that the native wrappers and services of this part use: the structs and enums of
-// the [DllImport] signatures and C prototype comments, with the fields that the callers in 004, 005
-// and 006 read and write. Where the callers fix no value, enum values follow the order of the names
-// (0, 1, 2, ...).
+// Interop types that the native wrappers and services of IIAService use: the structs and enums of
+// the [DllImport] signatures and C prototype comments, with the fields that the callers in
+// IntegratedImageAdjust, IIAController and IIAService read and write. Where the callers fix no
+// value, enum values follow the order of the names (0, 1, 2, ...).
 namespace LorviZa.Service
 {
     //---------------------------------------------------------------- activation (IIAPjDevice)
@@ -409,7 +409,7 @@ namespace LorviZa.Service
         Mask = 5,
         ColorMatching3 = 6,
         ColorMatching7 = 7,
-        ColorMatching = 7,          // 005 reads and writes the 7-colour table (red to white) with it
+        ColorMatching = 7,          // IIAController reads and writes the 7-colour table (red to white) with it
         FREESHAPE = 8,
         FOURCC_FREESHAPE_R_NODE = 9,
         // Test pattern images (default, CustomPattern 1/2/3). The code shows no number for them:

@@ -159,7 +159,7 @@ namespace LorviZa.Service
             iiaPjDevice.RmiaPjSetting = rmiaPjSetting;
 
             // The model ids come back as text: hex for old-type models, decimal otherwise (the
-            // rule the projector model list in 004 uses). Text that does not parse leaves 0.
+            // rule the projector model list in IntegratedImageAdjust uses). Text that does not parse leaves 0.
             iiaPjDevice.MajorId = ParsePjId(pjInfo4Rmia.MajorId, pjInfo4Rmia.OldType);
             iiaPjDevice.MinorId = ParsePjId(pjInfo4Rmia.MinorId, pjInfo4Rmia.OldType);
             iiaPjDevice.ExtId = ParsePjId(pjInfo4Rmia.ExtId, pjInfo4Rmia.OldType);

@@ -12,7 +12,7 @@ namespace GarvoLio
         High = 4,
         Low = 5,
         Unknow = -1,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         DETAIL_SET = 6,
         NONE = 7,
         NOT_COLOR_TEMPERATURE_COMMAND = 8,

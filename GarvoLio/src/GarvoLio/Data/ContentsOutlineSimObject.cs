@@ -191,7 +191,7 @@ namespace GarvoLio.Data
             /// 縦（反時計方向 ）
             /// </summary>
             Portrait_CounterClockwise,
-            // Names that callers in other parts use, where no member above means the same
+            // Names that callers in the other projects use, where no member above means the same
             HLandscape,
             HPortrait,
             Landscape16_10,

@@ -40,7 +40,7 @@ namespace GarvoLio.Enumeration
 
             /// <summary>FeetInches.</summary>
             FeetInches = 4,
-            // Names that callers in other parts use, where no member above means the same
+            // Names that callers in the other projects use, where no member above means the same
             Millimeter3DSim = 5,
         }
 
@@ -76,7 +76,7 @@ namespace GarvoLio.Enumeration
 
             /// <summary>Coarse.</summary>
             Coarse,
-            // Names that callers in other parts use, where no member above means the same
+            // Names that callers in the other projects use, where no member above means the same
             P_Min_1,
         }
 

@@ -11,7 +11,7 @@ namespace GarvoLio.Enumeration
         Woman = 1,
         Boy = 2,
         Girl = 3,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Human = 4,
     }
 }

@@ -9,7 +9,7 @@ namespace GarvoLio.Enumeration
         Landscape_Flipped = 1,      //1:横反転
         Portrait_Clockwise = 2,     //2:縦向き(プロジェクター上に設置時)
         Portrait_Counterclockwise = 3, //3:縦向き(プロジェクター下に設置時)
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         BACK_CEILING_FLIP = 4,
         BACK_DOWN_FLIP = 5,
         Back = 6,

@@ -10,7 +10,7 @@ namespace GarvoLio.Enumeration
         NotPaired = 0,
         Paired = 1,
         PairingFailed = 2,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         CanPair = 3,
         Pairing = 4,
     }

@@ -10,7 +10,7 @@ namespace GarvoLio.Enumeration
     {
         Standing = 0,
         Sitting = 1,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Cuboid = 2,
         Cylinder = 3,
     }

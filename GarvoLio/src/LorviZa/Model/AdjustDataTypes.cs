@@ -20,7 +20,7 @@ namespace LorviZa.Model
         UniformityData = 8,             //! UNIFORMITYのデータ
         PjEdgeBlendingData = 9,         //! PJエッジブレンディングのデータ
         WarpDataFS = 10,                //! WarpDataに付帯するAnyPosition用のデータ
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         ALL = 11,
         AdjustDataTypeMask = 12,
         AutoAdjustResult = 13,

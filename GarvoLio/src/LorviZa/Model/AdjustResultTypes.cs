@@ -12,7 +12,7 @@ namespace LorviZa.Model
         AutoAdjustNG = 1,                   // 異常
         AutoAdjustNotComplete = 2,          // 実行未完了時の完了ログ
         AutoAdjustCursorOutOfArea = 3,      // 調整エリア外にカーソルが配置されている
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Error3006 = 4,
         Original = 5,
         Warning = 6,

@@ -21,7 +21,7 @@ namespace LorviZa.Model
         //GeometryAdjustDataに登録されている、グラフエリアのみ算出。
         //グラフエリア以外の値は全て0で出力
         Geo,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Mask,
         Measured,
         Unknown,

@@ -15,7 +15,7 @@ namespace LorviZa.Model
         // 調整モード : Pixel
         /// 補間後(配列サイズ)の格子状領域の平均値を算出
         Pixel,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Max,
         Period,
     }

@@ -12,7 +12,7 @@ namespace LorviZa.Model
 
         /// <summary> Nikon カメラ． </summary>
         Nikon = 1,
-        // Names that 004 tests and nothing assigns; no code shows which camera each means
+        // Names that IntegratedImageAdjust tests and nothing assigns; no code shows which camera each means
         AWS60 = 6,
         CX3500P = 8,
         HieCam = 13,

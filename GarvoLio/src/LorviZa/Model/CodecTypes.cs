@@ -34,7 +34,7 @@ namespace LorviZa.Model
         /// other.
         /// </summary>
         OTHER = 1094796065,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         CODEC_DEFAULT = 1212503620,
     }
 }

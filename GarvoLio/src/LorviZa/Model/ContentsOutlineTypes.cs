@@ -22,7 +22,7 @@ namespace LorviZa.Model
 
         /// <summary> 手動調整． </summary>
         ManualAdjust = 5,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         C_Physical = 6,
         C_Virtual = 7,
         ContentArea = 8,

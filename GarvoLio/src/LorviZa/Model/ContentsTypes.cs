@@ -21,7 +21,7 @@ namespace LorviZa.Model
         Schedule,
         /// グループ
         Group,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Featur,
     }
 }

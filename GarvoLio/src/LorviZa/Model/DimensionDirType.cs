@@ -14,7 +14,7 @@ namespace LorviZa.Model
         None = 0,
         Horizontal,
         Vertical,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         BOTH = 1,
         Perpendicular = 2,
     }

@@ -26,7 +26,7 @@ namespace LorviZa.Model
         // 視覚補正モード : ライトマップモード
         // ライトマップモード：Pixel算出方式で算出した視覚補正データの変化量を、リアルタイム描画する
         LightMap,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         CalibrationView,
         Camera,
         CursorOFF,

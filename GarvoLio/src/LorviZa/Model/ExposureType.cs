@@ -12,7 +12,7 @@ namespace LorviZa.Model
         ColorAdjust = 2,
 
         BlackLevel = 3,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         AutoAdjust = 4,
         AutoExposurePlus = 5,
         Exposure = 6,

@@ -189,7 +189,7 @@ namespace LorviZa.Model
 
         /// <summary> 右パネルを表示/非表示を切り替える． </summary>
         ShowOrHideRightPanel = 60,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         AutoAdjust = 61,
         Collection = 62,
         LeftModelChange = 63,

@@ -9,7 +9,7 @@ namespace LorviZa.Model
         Slot = 1,
         Slot1 = 2,
         Slot2 = 3,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         CMD_3rdParty = 4,
         CMD_Main = 5,
 

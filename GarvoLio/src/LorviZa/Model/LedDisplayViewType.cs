@@ -13,7 +13,7 @@ namespace LorviZa.Model
         /// </summary>
         None,
         Weight,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         SixViews,
         Wiew2D,
     }

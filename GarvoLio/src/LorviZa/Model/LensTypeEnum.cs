@@ -7,7 +7,7 @@ namespace LorviZa.Model
     {
         ZoomLens,
         FisheyeLens,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         ED,
         Fix,
         NP_ELPMB_Like,

@@ -10,7 +10,7 @@ namespace LorviZa.Model
 
         /// <summary>ポイントライト．</summary>
         Point = 1,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Area = 2,
         Project = 3,
         Directional = 4,

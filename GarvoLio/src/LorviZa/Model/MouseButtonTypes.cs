@@ -13,7 +13,7 @@ namespace LorviZa.Model
         MouseRight = 2,
         MouseMiddle = 3,
         MouseWheel = 4,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         MouseButton4 = 5,
     }
 }

@@ -35,7 +35,7 @@ namespace LorviZa.Model
         DimensionFrontView = 26,
         DimensionSideView = 27,
         Collection = 28,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         BLENDING = 29,
         BuiltInFeatures = 30,
         CHANEL = 31,

@@ -16,7 +16,7 @@ namespace LorviZa.Model
         MouseDragGizmo = 5,
         ClickStepButton = 6,
         Trackpad = 7,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         CLICK = 8,
         CLICK_DRAG = 9,
         DRAG = 10,

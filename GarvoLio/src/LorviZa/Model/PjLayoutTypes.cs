@@ -10,7 +10,7 @@ namespace LorviZa.Model
 
         // PJレイアウト配置可能判定の種別 : 倍数関係
         Aligned,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         CONTENT_MODE,
         Horizontal,
         Joint,

@@ -7,7 +7,7 @@ namespace LorviZa.Model
     {
         EdgeBlending = 1,
         BlackLevel = 2,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         EdgeBlendingUpdateCMD = 3,
         SEND = 4,
     }

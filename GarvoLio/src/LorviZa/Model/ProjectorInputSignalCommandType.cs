@@ -23,7 +23,7 @@ namespace LorviZa.Model
         ZoomReset = 8,
         ShiftHor = 9,
         ShiftVer = 10,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         InputSource = 11,
     };
 }

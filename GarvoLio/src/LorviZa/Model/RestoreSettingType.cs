@@ -16,7 +16,7 @@ namespace LorviZa.Model
         Color = 32,
         ColorTemperature = 64,
         NX = 128,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         BackgroundImage = 129,
         BeforeAutoAdjustProjector = 130,
         Exposure = 131,

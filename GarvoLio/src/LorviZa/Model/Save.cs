@@ -166,7 +166,7 @@ namespace LorviZa.Model
             LandScape_Flipped = 1,
             Portrait_Clockwise = 2,
             Portrait_CounterClockwise = 3,
-            // Names that callers in other parts use, where no member above means the same
+            // Names that callers in the other projects use, where no member above means the same
             BackProjection_Horizontal = 4,
             EnDown_WindowHandleDown = 5,
             EnDown_WindowHandleUp = 6,

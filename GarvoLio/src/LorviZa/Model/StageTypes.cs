@@ -13,7 +13,7 @@ namespace LorviZa.Model
 
         /// <summary> 屋外 </summary>
         OutDoor = 1,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         ArrangementType = 2,
         Circle = 3,
         Sphere = 4,

@@ -58,7 +58,7 @@ namespace LorviZa.Model
 
         /// <summary> 人型． </summary>
         Human = 17,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Arc = 18,
         Balcony = 19,
         Chair = 20,

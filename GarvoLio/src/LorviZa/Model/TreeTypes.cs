@@ -19,7 +19,7 @@ namespace LorviZa.Model
 
         /// <summary> 図面 </summary>
         Drawing,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         COLLECTION,
         Contents,
         Device,

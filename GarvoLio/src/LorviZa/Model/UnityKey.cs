@@ -73,7 +73,7 @@ namespace LorviZa.Model
         RightAlt = 121,
         LeftCommand = 70,
         RightCommand = 71,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Keypad8 = 82,
     }
 }

@@ -10,7 +10,7 @@ namespace LorviZa.Model
 
         /// <summary> 平行投影 </summary>
         Orthographic,
-        // Names that callers in other parts use, where no member above means the same
+        // Names that callers in the other projects use, where no member above means the same
         Scene2D,
         Select,
         TAB,
