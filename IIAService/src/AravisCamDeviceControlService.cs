@@ -128,13 +128,13 @@ namespace LorviZa.Service
                 return null;
             }
 
-            int num = 0;
+            int resultNum = 0;
 
             // The count is read only after Stop, and each index below it is fetched into a fresh
             // struct.
-            num = _camDeviceNative.AravisManager_GetResultNum(_camDeviceHandle, _IAravisManager);
+            resultNum = _camDeviceNative.AravisManager_GetResultNum(_camDeviceHandle, _IAravisManager);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < resultNum; i++)
             {
                 AravisCameraInfo info = new AravisCameraInfo();
 

@@ -229,12 +229,12 @@ namespace LorviZa.Service {
                     detectGridPointList.Add(detectGridPoint);
                 }
                 // Get Error result
-                var lModelissueResult = _autoAdjustNative.RmiaDetectGrid_GetLastError(_autoAdjustHandle, pRmiaDetectGrid);
+                var lastError = _autoAdjustNative.RmiaDetectGrid_GetLastError(_autoAdjustHandle, pRmiaDetectGrid);
                 // The native error is unsigned; casting it to int makes codes with the high bit
                 // set negative, and only those count as errors.
-                if ((int)lModelissueResult < 0)
+                if ((int)lastError < 0)
                 {
-                    errorList.Add(lModelissueResult);
+                    errorList.Add(lastError);
                 }
             }
             // Native objects are released only after the camera stops, because CameraStopLive
@@ -509,16 +509,16 @@ namespace LorviZa.Service {
         /// </summary>
         private int SleepBasedOnInput()
         {
-            int ncotSleep = 500;
+            int sleepTime = 500;
             if (_pjCount <= 10)
             {
-                ncotSleep = 500;
+                sleepTime = 500;
             }
             else
             {
-                ncotSleep = 500 + ((_pjCount - 10) * 55);
+                sleepTime = 500 + ((_pjCount - 10) * 55);
             }
-            return ncotSleep;
+            return sleepTime;
 
         }
 
@@ -1709,7 +1709,7 @@ namespace LorviZa.Service {
                 _iIAUnityCommunicationNative.SetTextureReceiverStatus(textrueReceiver, false);
                 _iIAUnityCommunicationNative.ClearReceiverCache(textrueReceiver);
                 _iIAUnityCommunicationNative.SetTextureReceiverStatus(textrueReceiver, true);
-                int nobjectually = 0;
+                int retryCount = 0;
                 while (true)
                 {
                     firstVideoFrame = _iIAUnityCommunicationNative.GetVideoFrame(textrueReceiver);
@@ -1717,8 +1717,8 @@ namespace LorviZa.Service {
                     {
                         break;
                     }
-                    nobjectually++;
-                    if (nobjectually >= 100) {
+                    retryCount++;
+                    if (retryCount >= 100) {
                         break;
                     }
                     Thread.Sleep(100);

@@ -702,16 +702,16 @@ namespace LorviZa.Service
             // The three screen tags are the R (single), G and B colour planes. In
             // LoadWarpDataFromGeoAdjustInfo, the grid size is taken only from the R tag, so G and
             // B are assumed to have the same size.
-            IntPtr RotagR_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_SINGLE);
-            IntPtr RotagG_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_G);
-            IntPtr RotagB_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_B);
+            IntPtr otherScreenTagR = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_SINGLE);
+            IntPtr otherScreenTagG = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_G);
+            IntPtr otherScreenTagB = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_B);
 
             warpData.IRmiaGeoAdjustInfo = IRmiaGeoAdjustInfo;
-            warpData.IRmiaGeoOtherScreenTagR = RotagR_ptr;
-            warpData.IRmiaGeoOtherScreenTagG = RotagG_ptr;
-            warpData.IRmiaGeoOtherScreenTagB = RotagB_ptr;
+            warpData.IRmiaGeoOtherScreenTagR = otherScreenTagR;
+            warpData.IRmiaGeoOtherScreenTagG = otherScreenTagG;
+            warpData.IRmiaGeoOtherScreenTagB = otherScreenTagB;
 
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_GetUnitSize(_pjDeviceHandle, RotagR_ptr, ref horNum, ref verNum);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_GetUnitSize(_pjDeviceHandle, otherScreenTagR, ref horNum, ref verNum);
             warpData.GridSizeHor = horNum;
             warpData.GridSizeVer = verNum;       // メッシュの数（垂直）
 
@@ -722,14 +722,14 @@ namespace LorviZa.Service
             {
                 for (int i = 0; i < verNum; i++)
                 {
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_GetScreenPos(this._pjDeviceHandle, RotagR_ptr, i, j, ref position);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_GetScreenPos(this._pjDeviceHandle, otherScreenTagR, i, j, ref position);
                     // RmiaPosition2D is reused. Each assignment stores the value at that moment.
                     warpData.WarpDataR[i, j] = position;
 
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_GetScreenPos(this._pjDeviceHandle, RotagG_ptr, i, j, ref position);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_GetScreenPos(this._pjDeviceHandle, otherScreenTagG, i, j, ref position);
                     warpData.WarpDataG[i, j] = position;
 
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_GetScreenPos(this._pjDeviceHandle, RotagB_ptr, i, j, ref position);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_GetScreenPos(this._pjDeviceHandle, otherScreenTagB, i, j, ref position);
                     warpData.WarpDataB[i, j] = position;
                 }
             }
@@ -778,15 +778,15 @@ namespace LorviZa.Service
                 this._pjDeviceNative.RmiaGeoAdjustInfo_Initialize(_pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, 0, "");
             }
 
-            IntPtr RotagR_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_SINGLE);
-            IntPtr RotagG_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_G);
-            IntPtr RotagB_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_B);
+            IntPtr otherScreenTagR = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_SINGLE);
+            IntPtr otherScreenTagG = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_G);
+            IntPtr otherScreenTagB = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_B);
 
             // Each tag is reset before the points are written, so points outside the grid below do
             // not keep earlier values.
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, RotagR_ptr);
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, RotagG_ptr);
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, RotagB_ptr);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, otherScreenTagR);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, otherScreenTagG);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, otherScreenTagB);
 
             // Rows run over GridSizeVer and columns over GridSizeHor. The WarpData arrays must be
             // at least that large, or the indexing throws.
@@ -794,9 +794,9 @@ namespace LorviZa.Service
             {
                 for (int j = 0; j < warpData.GridSizeHor; j++)
                 {
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, RotagR_ptr, i, j, warpData.WarpDataR[i, j]);
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, RotagG_ptr, i, j, warpData.WarpDataG[i, j]);
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, RotagB_ptr, i, j, warpData.WarpDataB[i, j]);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, otherScreenTagR, i, j, warpData.WarpDataR[i, j]);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, otherScreenTagG, i, j, warpData.WarpDataG[i, j]);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, otherScreenTagB, i, j, warpData.WarpDataB[i, j]);
                 }
             }
         }

@@ -325,14 +325,14 @@ namespace LorviZa.Service
 						IntPtr libface = _meshLoaderNative.CreateMLFaceInfo(_meshLoaderLibHandle);
 						// Each face is written through an array of at least three slots, large
 						// enough for all of the face's indices.
-						int facescop = mesh.faces[faceLoop].indices.Count();
-						uint[] faceindice = new uint[Math.Max(3, facescop)];
+						int faceIndexCount = mesh.faces[faceLoop].indices.Count();
+						uint[] faceindice = new uint[Math.Max(3, faceIndexCount)];
 						for(int facesLoop = 0; facesLoop < mesh.faces[faceLoop].indices.Count(); facesLoop++)
 						{
 							faceindice[facesLoop] = mesh.faces[faceLoop].indices[facesLoop];
 						}
 						// ライブラリにset
-						_meshLoaderNative.SetMLFaceInfo(_meshLoaderLibHandle, libface, faceindice, facescop);
+						_meshLoaderNative.SetMLFaceInfo(_meshLoaderLibHandle, libface, faceindice, faceIndexCount);
 						// ライブラリに追加
 						_meshLoaderNative.AddFaceInfo(_meshLoaderLibHandle, libmesh, libface);
 					}

@@ -471,21 +471,21 @@ namespace LorviZa.Service
                 this._pjDeviceNative.RmiaGeoAdjustInfo_Initialize(_pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, 0, "");
             }
 
-            IntPtr RotagR_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_SINGLE);
-            IntPtr RotagG_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_G);
-            IntPtr RotagB_ptr = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_B);
+            IntPtr otherScreenTagR = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_SINGLE);
+            IntPtr otherScreenTagG = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_G);
+            IntPtr otherScreenTagB = this._pjDeviceNative.RmiaGeoAdjustInfo_GetOtherScreen(this._pjDeviceHandle, warpData.IRmiaGeoAdjustInfo, (int)RmiaGeoColorMode.RMIA_GEO_CS_MODE_PRIMALY_B);
 
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, RotagR_ptr);
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, RotagG_ptr);
-            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, RotagB_ptr);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, otherScreenTagR);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, otherScreenTagG);
+            this._pjDeviceNative.RmiaGeoOtherScreenTag_Initialize(_pjDeviceHandle, otherScreenTagB);
 
             for (int i = 0; i < warpData.GridSizeVer; i++)
             {
                 for (int j = 0; j < warpData.GridSizeHor; j++)
                 {
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, RotagR_ptr, i, j, warpData.WarpDataR[i, j]);
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, RotagG_ptr, i, j, warpData.WarpDataG[i, j]);
-                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, RotagB_ptr, i, j, warpData.WarpDataB[i, j]);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, otherScreenTagR, i, j, warpData.WarpDataR[i, j]);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, otherScreenTagG, i, j, warpData.WarpDataG[i, j]);
+                    this._pjDeviceNative.RmiaGeoOtherScreenTag_SetScreenPos(this._pjDeviceHandle, otherScreenTagB, i, j, warpData.WarpDataB[i, j]);
                 }
             }
         }

@@ -210,7 +210,7 @@ namespace LorviZa.Service
 		/// <param name="valueSet">テストパターンの名称と値</param>
 		public void SetTestPattern(IIAPjVirtual iiaVirDevice, IIAPjCmdValueSet valueSet, bool isSync = false)
 		{
-			string modify = "4K";
+			string patternFolder = "4K";
 			ImageContentInfo imageContentInfo = new ImageContentInfo();
 			_imageProviderNative.ImageRender_SetRenderIF(_imageProviderHandle, iiaVirDevice.ImageRender, iiaVirDevice.TextureSender);
 			var curPath = Environment.CurrentDirectory;
@@ -221,66 +221,66 @@ namespace LorviZa.Service
 			// 30000/1001 gives about 29.97 frames per second.
 			vFormat.FrameRate.Frame = 30000;
 			vFormat.FrameRate.Scale = 1001;
-			string modiResult = null;
+			string patternSuffix = null;
 
 			// PJの機種によって「grid」の画像ファイル切り替え
 			if (iiaVirDevice.RmiaPjSetting.PjResolution.Width >= 4096 && iiaVirDevice.RmiaPjSetting.PjResolution.Height >= 2160)
 			{
-				modiResult = "_4k";
+				patternSuffix = "_4k";
 				vFormat.AspectRatio.X = 16;
 				vFormat.AspectRatio.Y = 9;
-				modify = "DCI4K";
+				patternFolder = "DCI4K";
 			}
 			else if (iiaVirDevice.RmiaPjSetting.PjResolution.Width == 3840 && iiaVirDevice.RmiaPjSetting.PjResolution.Height == 2400)
 			{
-				modiResult = "_4k";
+				patternSuffix = "_4k";
 				vFormat.AspectRatio.X = 8;
 				vFormat.AspectRatio.Y = 5;
-				modify = "4K";
+				patternFolder = "4K";
 			}
 			else if (iiaVirDevice.RmiaPjSetting.PjResolution.Width == 3840 && iiaVirDevice.RmiaPjSetting.PjResolution.Height == 2160)
 			{
-				modiResult = "_4k";
+				patternSuffix = "_4k";
 				vFormat.AspectRatio.X = 16;
 				vFormat.AspectRatio.Y = 9;
-				modify = "4KUHD";
+				patternFolder = "4KUHD";
 			}
 			else if (iiaVirDevice.RmiaPjSetting.PjResolution.Width == 1920 && iiaVirDevice.RmiaPjSetting.PjResolution.Height == 1200)
 			{
-				modiResult = "_1610";
+				patternSuffix = "_1610";
 				vFormat.AspectRatio.X = 16;
 				vFormat.AspectRatio.Y = 10;
-				modify = "WUXGA";
+				patternFolder = "WUXGA";
 			}
 			else if (iiaVirDevice.RmiaPjSetting.PjResolution.Width == 1920 && iiaVirDevice.RmiaPjSetting.PjResolution.Height == 1440)
 			{
 				// The 1920x1440 panel takes the "_34" suffix and the WUXGA folder, but its aspect
 				// is stored as 3:4 rather than 4:3.
-				modiResult = "_34";
+				patternSuffix = "_34";
 				vFormat.AspectRatio.X = 3;
 				vFormat.AspectRatio.Y = 4;
-				modify = "WUXGA";
+				patternFolder = "WUXGA";
 			}
 			else if (iiaVirDevice.RmiaPjSetting.PjResolution.Width == 1920 && iiaVirDevice.RmiaPjSetting.PjResolution.Height == 1080)
 			{
-				modiResult = "_169";
+				patternSuffix = "_169";
 				vFormat.AspectRatio.X = 16;
 				vFormat.AspectRatio.Y = 9;
-				modify = "WUXGA";
+				patternFolder = "WUXGA";
 			}
 			else if (iiaVirDevice.RmiaPjSetting.PjResolution.Width == 1400 && iiaVirDevice.RmiaPjSetting.PjResolution.Height == 1050)
 			{
-				modiResult = "_34";
+				patternSuffix = "_34";
 				vFormat.AspectRatio.X = 4;
 				vFormat.AspectRatio.Y = 3;
-				modify = "SXGA";
+				patternFolder = "SXGA";
 			}
 			else
 			{
-				modiResult = "_169";
+				patternSuffix = "_169";
 				vFormat.AspectRatio.X = 16;
 				vFormat.AspectRatio.Y = 9;
-				modify = "4K";
+				patternFolder = "4K";
 			}
 
 			var patternFileDict = new Dictionary<string, string>
@@ -293,18 +293,18 @@ namespace LorviZa.Service
 				{ "Cyan", "\\PIC\\cyan.png" },
 				{ "Magenta", "\\PIC\\magenta.png" },
 				{ "Yellow", "\\PIC\\yellow.png" },
-				{ "16:9/4:3", "\\PIC\\screensspectframe" + modiResult + ".png" },
-				{ "Cross Hatch", "\\PIC\\crosshatchwhite" + modiResult + ".png" },
-				{ "FMP series Default", "\\PIC\\fmpseriesdefalut" + modiResult + ".png" },
+				{ "16:9/4:3", "\\PIC\\screensspectframe" + patternSuffix + ".png" },
+				{ "Cross Hatch", "\\PIC\\crosshatchwhite" + patternSuffix + ".png" },
+				{ "FMP series Default", "\\PIC\\fmpseriesdefalut" + patternSuffix + ".png" },
 				{ "Color", GetColorPatternFilePath(valueSet.valueName, (int)iiaVirDevice.RmiaPjSetting.PjResolution.Width, (int)iiaVirDevice.RmiaPjSetting.PjResolution.Height) }, // 解像度に合わせたPNGファイルパスを取得,
 																																																										// ジオメトリ調整テストパターン
 				{ "GDTP_OFF", "\\PIC\\black.png" },
-				{ "GDTP_RED", "\\PIC\\" + modify + "\\R_Posi.png"  },
-				{ "GDTP_GREEN", "\\PIC\\" + modify + "\\G_Posi.png"  },
-				{ "GDTP_BLUE", "\\PIC\\" + modify + "\\B_Posi.png"  },
-				{ "GDTP_RED_INV", "\\PIC\\" + modify + "\\R_Nega.png"  },
-				{ "GDTP_GREEN_INV", "\\PIC\\" + modify + "\\G_Nega.png"  },
-				{ "GDTP_BLUE_INV", "\\PIC\\" + modify + "\\B_Nega.png"  },
+				{ "GDTP_RED", "\\PIC\\" + patternFolder + "\\R_Posi.png"  },
+				{ "GDTP_GREEN", "\\PIC\\" + patternFolder + "\\G_Posi.png"  },
+				{ "GDTP_BLUE", "\\PIC\\" + patternFolder + "\\B_Posi.png"  },
+				{ "GDTP_RED_INV", "\\PIC\\" + patternFolder + "\\R_Nega.png"  },
+				{ "GDTP_GREEN_INV", "\\PIC\\" + patternFolder + "\\G_Nega.png"  },
+				{ "GDTP_BLUE_INV", "\\PIC\\" + patternFolder + "\\B_Nega.png"  },
 			};
 			if (patternFileDict.ContainsKey(valueSet.valueName))
 			{
