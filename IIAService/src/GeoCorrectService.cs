@@ -37,8 +37,7 @@ namespace LorviZa.Service
                 info.Create();
             }
             // The second argument is passed as an empty string.
-            var geoParam = autoGeoBlendService.ExecuteGeoCorrect(workPath, "", iIAAutoScreenProject, gridPointList);
-            return geoParam;
+            return autoGeoBlendService.ExecuteGeoCorrect(workPath, "", iIAAutoScreenProject, gridPointList);
         }
 
     }

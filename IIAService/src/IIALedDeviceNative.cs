@@ -87,8 +87,7 @@ namespace LorviZa.Service
         /// </summary>
         public System.IntPtr InitLibrary()
         {
-            System.IntPtr res = iialedInitLibrary();
-            return res;
+            return iialedInitLibrary();
         }
 
         /// <summary>
@@ -106,8 +105,7 @@ namespace LorviZa.Service
         /// </summary>
         public System.IntPtr CreateLedManagerSync(System.IntPtr iLedDeviceLib)
         {
-            System.IntPtr res = iialedCreateLedManagerSync(iLedDeviceLib);
-            return res;
+            return iialedCreateLedManagerSync(iLedDeviceLib);
         }
 
         public void ReleaseLedManagerSync(System.IntPtr iLedDeviceLib, System.IntPtr iLedManagerSync)
@@ -129,8 +127,7 @@ namespace LorviZa.Service
         /// </summary>
         public int LedManagerSync_SearchLedHub(System.IntPtr iLedDeviceLib, System.IntPtr iLedManagerSync, LedMgrSearchParam structSearchParam)
         {
-            int dwDetectNum = iialedLedManagerSync_SearchLedHub(iLedDeviceLib, iLedManagerSync, structSearchParam);
-            return dwDetectNum;
+            return iialedLedManagerSync_SearchLedHub(iLedDeviceLib, iLedManagerSync, structSearchParam);
         }
 
         /// <summary>
@@ -139,8 +136,7 @@ namespace LorviZa.Service
         /// </summary>
         public System.IntPtr LedManagerSync_GetDetectedLedHub(System.IntPtr iLedDeviceLib, System.IntPtr iLedManagerSync, int idwIdx)
         {
-            System.IntPtr res = iialedLedManagerSync_GetDetectedLedHub(iLedDeviceLib, iLedManagerSync, idwIdx);
-            return res;
+            return iialedLedManagerSync_GetDetectedLedHub(iLedDeviceLib, iLedManagerSync, idwIdx);
         }
 
         /// <summary>
@@ -161,8 +157,7 @@ namespace LorviZa.Service
         /// </summary>
         public System.IntPtr CreateLedHub(System.IntPtr iLedDeviceLib)
         {
-            System.IntPtr res = iialedCreateLedHub(iLedDeviceLib);
-            return res;
+            return iialedCreateLedHub(iLedDeviceLib);
         }
 
         public void ReleaseLedHub(System.IntPtr iLedDeviceLib, System.IntPtr iLedHub)
@@ -181,8 +176,7 @@ namespace LorviZa.Service
         /// </summary>
         public bool LedHub_Connect(System.IntPtr iLedDeviceLib, System.IntPtr iLedHub, LedConnectParam structConnectParam)
         {
-            bool bResult = iialedLedHub_Connect(iLedDeviceLib, iLedHub, structConnectParam);
-            return bResult;
+            return iialedLedHub_Connect(iLedDeviceLib, iLedHub, structConnectParam);
         }
 
         public void LedHub_GetConnectParam(System.IntPtr iLedDeviceLib, System.IntPtr iLedHub, ref LedConnectParam structConnectParam)
@@ -195,14 +189,12 @@ namespace LorviZa.Service
         /// </summary>
         public int LedHub_GetLedPinNum(System.IntPtr iLedDeviceLib, System.IntPtr iLedHub)
         {
-            int dwLedPinNum = iialedLedHub_GetLedPinNum(iLedDeviceLib, iLedHub);
-            return dwLedPinNum;
+            return iialedLedHub_GetLedPinNum(iLedDeviceLib, iLedHub);
         }
 
         public int LedHub_GetLedPinStatus(System.IntPtr iLedDeviceLib, System.IntPtr iLedHub, int idwIdx)
         {
-            int dwStatus = iialedLedHub_GetLedPinStatus(iLedDeviceLib, iLedHub, idwIdx);
-            return dwStatus;
+            return iialedLedHub_GetLedPinStatus(iLedDeviceLib, iLedHub, idwIdx);
         }
 
         /// <summary>

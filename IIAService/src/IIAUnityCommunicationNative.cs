@@ -100,8 +100,7 @@ namespace LorviZa.Service
 
         public IntPtr InitLibrary()
         {
-            IntPtr ptr = iiaunityInitLibrary();
-            return ptr;        
+            return iiaunityInitLibrary();
         }
 
         public void FinishLibrary(IntPtr unityCommLib)
@@ -116,8 +115,7 @@ namespace LorviZa.Service
 
         public IntPtr UpdateTextureImage()
         {
-            IntPtr ptr = iiaunityUpdateTextureImage();
-            return ptr;
+            return iiaunityUpdateTextureImage();
         }
 
         public void SendVideoFrame(IntPtr textureSender, IntPtr videoFrame)
@@ -132,14 +130,12 @@ namespace LorviZa.Service
 
         public IntPtr CreateTextureReceiver(IntPtr unityCommLib, IntPtr texureID, int textureWidth,int textureHeight)
         {
-            IntPtr ptr = iiaunityCreateTextureReceiver(unityCommLib, texureID, textureWidth, textureHeight);
-            return ptr;  
+            return iiaunityCreateTextureReceiver(unityCommLib, texureID, textureWidth, textureHeight);
         }
 
         public IntPtr OutputTextureImage()
         {
-            IntPtr ptr = iiaunityOutputTextureImage();
-            return ptr;
+            return iiaunityOutputTextureImage();
         }
 
         public IntPtr GetVideoFrame(IntPtr textureReceiver)

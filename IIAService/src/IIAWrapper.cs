@@ -355,8 +355,7 @@ namespace LorviZa.Service
         /// <returns></returns>
         public RmiaDetectPoint GetDetectPoint(int iverIdx,int ihorIdx)
         {
-            RmiaDetectPoint rtp = new RmiaDetectPoint();
-            return rtp;
+            return new RmiaDetectPoint();
         }
         IntPtr _iRmiaGridPoint = IntPtr.Zero;
 

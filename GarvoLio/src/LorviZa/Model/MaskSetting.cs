@@ -38,8 +38,7 @@ namespace LorviZa.Model
         {
             // MemberwiseClone already gives a full copy, because no field here refers to another
             // object.
-            var result = (MaskSetting)this.MemberwiseClone();
-            return result;
+            return (MaskSetting)this.MemberwiseClone();
         }
         #endregion
 
