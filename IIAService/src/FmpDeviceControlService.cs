@@ -1302,7 +1302,7 @@ namespace LorviZa.Service
             }
             else
             {
-                connectStatus.ConnectStatus = 0;
+                connectStatus.ConnectStatus = IIAConnectionStatus.CONNECTED;
             }
             return connectStatus;
         }

@@ -596,16 +596,16 @@ namespace LorviZa.Service
                 //连接状态设置
                 if (result == E_VSS_CAM_NO_CONNECTION)
                 {
-                    ret.ConnectStatus = 0xFFFF0001;//断开
+                    ret.ConnectStatus = IIAConnectionStatus.DISCONNECTED;//断开
                 }
                 else if(result == E_VSS_CAM_LOWBATTERY)
                 {
-                    ret.ButteryStatus = 0x00000001;//电池电量低
-                    ret.ConnectStatus = 0xFFFF0001;//断开
+                    ret.ButteryStatus = IIAConnectionStatus.BUTTERY_LOW;//电池电量低
+                    ret.ConnectStatus = IIAConnectionStatus.DISCONNECTED;//断开
                 }
                 else
                 {
-                    ret.ConnectStatus = 0x00000000;//连接
+                    ret.ConnectStatus = IIAConnectionStatus.CONNECTED;//连接
                 }
             }
             return ret;

@@ -452,7 +452,7 @@ namespace LorviZa.Service
 			///取り込まれたウォープデータを現在の両眼モードにも保存する
 			int ret = (int)Result.PANA_IIA_OK;
 			// The returned value is always OK; any result from the native call is not checked.
-			_imageProviderNative.ImageRender_ImportObjFile(_imageProviderHandle, iiaVirDevice.ImageRender, filePath, 1);
+			_imageProviderNative.ImageRender_ImportObjFile(_imageProviderHandle, iiaVirDevice.ImageRender, filePath, (int)OBJ_WARP_TYPE.OBJ_WARP_TYPE_WARPMESH);
 			return ret;
 		}
 
