@@ -93,7 +93,7 @@ namespace IIAService.Service
                 return null;
             }
 
-            IIATimelineMediaContent iia = null;
+            IIATimelineMediaContent mediaContent = null;
 
             // Only video and image content is wrapped; any other content type returns null even
             // though mcPtr was created.
@@ -105,14 +105,14 @@ namespace IIAService.Service
                 // If the info query fails the result is also null, and mcPtr is not released here.
                 if (timelineNative.TimelineGetMediaVideoInfo(mcPtr, ref video,ref audio))
                 {
-                    iia = new IIATimelineMediaContent(timelineNative, mcPtr);
-                    iia.MediaVideoInfo = video;
-                    iia.MediaAudioInfo = audio;
-                    iia.MediaContentInfo = mediaContentInfo;
+                    mediaContent = new IIATimelineMediaContent(timelineNative, mcPtr);
+                    mediaContent.MediaVideoInfo = video;
+                    mediaContent.MediaAudioInfo = audio;
+                    mediaContent.MediaContentInfo = mediaContentInfo;
                 }
             }
 
-            return iia;
+            return mediaContent;
         }
 
         /// <summary>
