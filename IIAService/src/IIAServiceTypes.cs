@@ -395,7 +395,7 @@ namespace LorviZa.Service
     /// <summary>
     /// The kind of a CGI data item sent to or read from an FMP or projector. The numbers are the
     /// ones the FMP downloads pass as plain ints (BasePageViewModel, FmpEdgeBlendingViewModel,
-    /// Utilities.6): 1 geometry OBJ, 3 edge-blend image, 4 black level, 5 mask, 6 and 7 the
+    /// Utilities.ReadOnsiteCms.cs): 1 geometry OBJ, 3 edge-blend image, 4 black level, 5 mask, 6 and 7 the
     /// 3-colour and 7-colour matching images. No caller shows a number for the free-shape kinds,
     /// which only select the projector's free-shape routine.
     /// </summary>

@@ -35,7 +35,7 @@ namespace LorviZa.Utilities
         private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
 
         // requestCode, the licence file paths and ACTIVAACTIVATION_CODE_CHANGE are declared once, in
-        // Utilities.13.cs (the paths that CommonConst and LicenseUtility use).
+        // Utilities.FieldsAndUpload.cs (the paths that CommonConst and LicenseUtility use).
 
         #region CommandMethod
         public static void CloseWindow(DependencyObject dependencyObject)

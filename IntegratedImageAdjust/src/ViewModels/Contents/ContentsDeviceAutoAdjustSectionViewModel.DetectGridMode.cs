@@ -143,7 +143,7 @@ namespace LorviZa.ViewModels.Contents
         }
 
 #endif
-#if false // left out: FilterChecked needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere (the copy in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs is left out too); FilterOption is empty and its copy in ContentsDeviceAutoAdjustSection.xaml.cs is left out; nothing binds their commands
+#if false // left out: FilterChecked needs PjFilterState/SetAllCameraDefaultCurrent, defined nowhere (the copy in ContentsDeviceAutoAdjustSectionViewModel.Commands.cs is left out too); FilterOption is empty and its copy in ContentsDeviceAutoAdjustSectionViewModel.StatusAndResults.cs is left out; nothing binds their commands
         /// <summary>
         /// In the all-cameras mode (SettingCameraIndex 0) only the changed flag is worked out and
         /// applied to every camera. Otherwise the current projector's filter state is brought into
@@ -210,7 +210,7 @@ namespace LorviZa.ViewModels.Contents
         }
 
 #endif
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSection.xaml.cs
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.StatusAndResults.cs
         /// <summary>
         /// Same flow as FilterChecked but for the eight X/Y direction flags, which are taken from
         /// the clicked result row.
@@ -309,7 +309,7 @@ namespace LorviZa.ViewModels.Contents
 #endif
 
 
-#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSection.xaml.cs (this one is another version of the tab-selection detection)
+#if false // duplicate piece: the copy built is in ContentsDeviceAutoAdjustSectionViewModel.StatusAndResults.cs (this one is another version of the tab-selection detection)
         /// <summary>
         /// Same detection flow as tab selection, but it runs only while the first auto-adjust tab
         /// (index 0) is active, with no check on panel visibility.
