@@ -21,10 +21,8 @@ namespace LorviZa.Model
         public int type;
         public string guid = string.Empty;
         public string filepath = string.Empty;
-        /* 20210910 [YAN-331] Start */
         public double left;
         public double top;
-        /* 20210910 [YAN-331] End */
         public double width;
         public double height;
 

@@ -41,9 +41,7 @@ namespace LorviZa.Model
         public int OutputCompareVertical { get; set; }
         public int OutputCompareShape { get; set; }
 
-        // 20181209 IIA GUIRS2-156 Ver2.7 #01 Start
         public int CalculationArea { get; set; }
-        // 20181209 IIA GUIRS2-156 Ver2.7 #01 End
     }
 
     /// <summary> [screen number][screen type][0x00=left,0x01=right,0x02=upper,0x03=lower] </summary>
@@ -58,10 +56,8 @@ namespace LorviZa.Model
         public int Alias { get; set; }
         public int CalculationMode { get; set; }
 
-        // 20181209 IIA GUIRS2-156 Ver2.7 #01 Start
         public double CalculationModeX { get; set; }
         public double CalculationModeY { get; set; }
-        // 20181209 IIA GUIRS2-156 Ver2.7 #01 End
         public List<double> Point { get; set; }
     }
 }

@@ -14,9 +14,7 @@ namespace LorviZa.Model
         // 画像ファイル選択ID
         public int mask { get; set; }
         public int Screen { get; set; }
-        /* 20210910 [YAN-331] Start */
         public int qpd { get; set; }
-        /* 20210910 [YAN-331] End */
     }
 
     /// <summary>[screen number][screen type]</summary>

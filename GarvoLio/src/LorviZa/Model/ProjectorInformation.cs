@@ -151,7 +151,7 @@ namespace LorviZa.Model
             set { _lensName = value; }
         }
 
-        // ori保持 2023.08.03
+        // ori保持
         public string ModelNameOri
         {
             get { return _modelNameOri; }

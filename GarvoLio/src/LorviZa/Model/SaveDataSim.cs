@@ -59,12 +59,9 @@ namespace LorviZa.Model
         /// </summary>
         public List<LedDisplayObject> LedDisplayList { get; set; } = new List<LedDisplayObject>();
 
-        /// <summary>
-        /// 2024.04.01機能
-        /// </summary>
         public List<DimensionObject> DimensionList { get; set; } = new List<DimensionObject>();
         /// <summary>
-        /// 2024.09.27 collect機能　IScollectの保存用データ
+        /// collect機能　IScollectの保存用データ
         /// </summary>
         public List<CollectObject> CollectList { get; set; } = new List<CollectObject>();
 
