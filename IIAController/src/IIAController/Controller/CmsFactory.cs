@@ -321,12 +321,10 @@ namespace IIAController.Controller
             // values.
             returnValue.DayStaTime = ((TimeTableContents)contentParam).DayStaTime;
 
-            /** SERVER連携対応 -S- **/
             returnValue.TagColorA = ((TimeTableContents)contentParam).TagColorA;
             returnValue.TagColorB = ((TimeTableContents)contentParam).TagColorB;
             returnValue.TagColorG = ((TimeTableContents)contentParam).TagColorG;
             returnValue.TagColorR = ((TimeTableContents)contentParam).TagColorR;
-            /** SERVER連携対応 -E- **/
 
             //InMemory内のオブジェクトにコピー
             TimeTableContents baseObj = (TimeTableContents)contentParam;

@@ -660,7 +660,7 @@ namespace LorviZa.Controller
                     // Items are written in playback start order, no matter how they are stored in
                     // the playlist.
                     var orderedList = playlist.PlayItemList.OrderBy(o => o.PlayBackStaTime).ToList();
-                    foreach (var element in orderedList)//№1 v0.9.0
+                    foreach (var element in orderedList)
                     {
                         CmsMiddleContentInfo object6 = new CmsMiddleContentInfo()
                         {

@@ -341,7 +341,6 @@ namespace LorviZa.Controller
 
         /// <summary>
         /// 投影机边缘混合亮度Gamma设置
-        /// 2024-08-09加
         /// </summary>
         /// <param name="callback"></param>
         public void SendEdgeBlendingUserGammaCmd(int gamma)
