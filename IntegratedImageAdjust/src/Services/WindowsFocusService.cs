@@ -1310,7 +1310,7 @@ namespace LorviZa.Services
             }
         }
 
-        #region[ IIS 4051 メニュー表示中は[注意] Movement controlling process will be cancelled.のメッセージを表示 ]
+        #region[ メニュー表示中は[注意] Movement controlling process will be cancelled.のメッセージを表示 ]
         /// <summary>
         /// This sets the service flag and the hook's enable flag together, so they stay in step. If
         /// the value is unchanged, nothing happens.

@@ -1205,7 +1205,7 @@ namespace LorviZa.Utilities
                 {
                     pls.PlayItemList.ForEach(item =>
                     {
-                        //ファイルが存在するか　2024/10/29 file IsExist check to add.
+                        //ファイルが存在するか
                         string ThumbnailPath = Path.Combine(ProjectManager.GetInstance().GetThumbnailPath(), $"{item.MediaId}.png");
                         // If a source file exists, its type, duration and thumbnail are refreshed.
                         // If it does not, the item and its playlist are marked lost.
@@ -1345,7 +1345,7 @@ namespace LorviZa.Utilities
                 {
                     pls.PlayItemList.ForEach(item =>
                     {
-                        //ファイルが存在するか　2024/10/29 file IsExist check to add.
+                        //ファイルが存在するか
                         string ThumbnailPath = Path.Combine(ProjectManager.GetInstance().GetThumbnailPath(), $"{item.MediaId}.png");
                         if (File.Exists(item.SourcePath))
                         {

@@ -342,7 +342,7 @@ namespace LorviZa.Utilities
                     && outline.CamLayoutInfo.CamLayoutList.Count > 0
                     && !ProjectFileUtils.HasAutoAdjustHistoryFile(outline.ObjId))
                 {
-                    //解析のため、議題9-2とプルリク（)#126 【⓫次⑦S401-O】議題9-2対応（プロジェクト保存と回復のため初期化機能を追加する）) の内容が統合される前に「Auto Adjust」が保存しない場合は、Auto Adjustの履歴は存在しないため、Auto Adjustの初期化がない。
+                    //解析のため、プロジェクト保存と回復のための初期化機能が統合される前に「Auto Adjust」が保存しない場合は、Auto Adjustの履歴は存在しないため、Auto Adjustの初期化がない。
                     outline.CamLayoutInfo.CamLayoutList[0].GeoHistory.Clear();
                     outline.CamLayoutInfo.CamLayoutList[0].GeoSelectHistoryIndex = 0x00;
                 }
@@ -685,7 +685,6 @@ namespace LorviZa.Utilities
                         // メインウインドウタイトルを変えた値に戻す
                         WeakReferenceMessenger.Default.Send(oldProjectName, MessageToken.SetMainViewTitle);
 
-                        // [課題管理-0218]
                         MessageBoxWindow.ShowErrorDialog(null, ErrorCode.C_FileWriteErrorCode, "", "");
 
                         return false;
@@ -821,7 +820,7 @@ namespace LorviZa.Utilities
 
         /// <summary>
         /// （スクリーン確認：世界地図データ）
-        /// 選択した画像STEP1：2022-06-24　形式、大きさ、サイズチェック
+        /// 選択した画像：形式、大きさ、サイズチェック
         /// </summary>
         /// <param name="fileName">選択した画像ファイル名</param>
         /// <returns>チェック値 true：正常　false：異常</returns>

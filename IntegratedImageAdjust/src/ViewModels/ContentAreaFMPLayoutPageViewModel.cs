@@ -72,9 +72,7 @@ namespace LorviZa.ViewModels
                 contents.PjLayoutInfo.PjLayoutNumV = 1;
                 contents.PjLayoutInfo.PjLayoutNumS = 1;
                 //map変更時の更新--S
-                //シミュレーター詳細化　段取り編集　START
                 contents.BindingStates = 1;
-                //シミュレーター詳細化　段取り編集　END
                 new SimAutoGeoEdgeblendingController().ClearRecentlyGeoSetting(contents);
                 //map変更時の更新--E
                 // Unity側への更新
@@ -768,9 +766,7 @@ namespace LorviZa.ViewModels
                 }
             }
             //map変更時の更新--S
-            //シミュレーター詳細化　段取り編集　START
             contents.BindingStates = 1;
-            //シミュレーター詳細化　段取り編集　END
             new SimAutoGeoEdgeblendingController().ClearRecentlyGeoSetting(contents);
             //map変更時の更新--E
             //map変更時の更新--S
@@ -865,9 +861,7 @@ namespace LorviZa.ViewModels
                 }
             }
             //map変更時の更新--S
-            //シミュレーター詳細化　段取り編集　START
             contents.BindingStates = 1;
-            //シミュレーター詳細化　段取り編集　END
             NotifyUnityToLayoutSubProjectorAll(pjLayout.ParentId, true);
             //map変更時の更新--E
         }
@@ -1040,7 +1034,6 @@ namespace LorviZa.ViewModels
                 PjLayoutViewModel drawData = new PjLayoutViewModel();
                 drawData.PjLayoutID = pjLayout.ObjId;
                 drawData.PjLayoutName = pjLayout.ObjName;
-                //シミュレーター詳細化　段取り編集　START
                 drawData.PjlayoutDescription = pjLayout.PjlayoutDescription;
                 drawData.Left = pjLayout.StartX;
                 drawData.Top = pjLayout.StartY;
@@ -1051,7 +1044,6 @@ namespace LorviZa.ViewModels
                 drawData.Right = pjLayout.EndX;
                 drawData.Bottom = pjLayout.EndY;
                 drawData.CenterPoint = pjLayout.Center;
-                //シミュレーター詳細化　段取り編集　END
                 drawDataList.Add(drawData);
             }
 
@@ -1410,9 +1402,7 @@ namespace LorviZa.ViewModels
                 WeakReferenceMessenger.Default.Send(linkMessage);
             }
 
-            //シミュレーター詳細化　段取り編集　START
             contents.BindingStates = 1;
-            //シミュレーター詳細化　段取り編集　END
             //map変更時の更新--S
             new SimAutoGeoEdgeblendingController().ClearRecentlyGeoSetting(contents);
             //map変更時の更新--E

@@ -2306,7 +2306,7 @@ namespace LorviZa.ViewModels
                             {
                                 this.Status = 8;
 
-                                //对摄像机可靠性的评估结果有错误工作介绍<Sim_CS_Y04-013>
+                                //对摄像机可靠性的评估结果有错误工作介绍
                                 this.StatusMsg = LanguageUtils.GetLanguageText("O_CA_S_FeaturePointDetectionError");
 
                                 this.HintMsgIcon = SymbolRegular.Info24;

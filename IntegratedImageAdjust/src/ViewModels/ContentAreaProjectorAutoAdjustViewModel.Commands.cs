@@ -44,7 +44,7 @@ namespace LorviZa.ViewModels
             contents.CamLayoutInfo.CamLayoutList[item.Index].CameraID = item.CameraId;
             CameraLinkToContenArea cameraLinkToContenArea = new CameraLinkToContenArea();
 
-            //2023.11.15 新增清除的判斷: 如果ComboBox選了空白 也要通知Unity
+            //清除的判斷: 如果ComboBox選了空白 也要通知Unity
             if (!string.IsNullOrEmpty(item.CameraId) ||
                 !string.IsNullOrEmpty(oldCameraId))
             {

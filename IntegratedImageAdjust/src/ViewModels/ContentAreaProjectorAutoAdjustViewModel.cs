@@ -122,7 +122,6 @@ namespace LorviZa.ViewModels
         [ObservableProperty]
         private int _cameraUnitsMax = 6;
 
-        //Z0005-7155
         private GarvoLio.Data.ContentsOutlineSimObject contents;
 
         [ObservableProperty]
@@ -185,7 +184,7 @@ namespace LorviZa.ViewModels
 
             updateObjectMsg = CommunicationMsgManager.Default.GetMessage<ContentAreaMsg>();
 
-            #region Z0005-7155
+            #region
             // contents is always null at this point in the constructor, so the object is always
             // looked up by ObjectId. It stays null when that object is not a
             // ContentsOutlineSimObject.
@@ -460,7 +459,7 @@ namespace LorviZa.ViewModels
         [RelayCommand]
         public void AutoPlacementAndLink()
         {
-            #region //Z0005-9873
+            #region
             GarvoLio.Data.ContentsOutlineSimObject contents = (GarvoLio.Data.ContentsOutlineSimObject)MasterDataManager.Default.GetObject(ObjectId);
             int emptyCamIndexCnt = 0;
             // Every layout slot without a camera will get a new virtual camera from the dialog.

@@ -240,7 +240,7 @@ namespace LorviZa.ViewModels
             LoadDeviceList();
             PjLayoutInformation info = contents.PjLayoutInfo;
 
-            // WDM2024102902-00105 Layout(UR設定時に設定枚数で設定値を反映) - START
+            // Layout(UR設定時に設定枚数で設定値を反映)
             if (HorUnits == 1)
             {
                 // Moving a unit count of 1 to -1 first makes the following assignment a real
@@ -300,8 +300,6 @@ namespace LorviZa.ViewModels
 
             // Total number of cells in the aligned grid, e.g. 3 columns x 2 rows x 1 stack = 6.
             AllPjLayoutNum = HorUnits * VerUnits * Stacks;
-
-            // WDM2024102902-00105 Layout(UR設定時に設定枚数で設定値を反映) - END
 
             IsInit = false;
 

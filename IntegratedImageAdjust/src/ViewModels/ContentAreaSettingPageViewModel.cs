@@ -344,7 +344,7 @@ namespace LorviZa.ViewModels
         }
 
         /// <summary>
-        /// Ver.4.11 DEFECT_No.1232 言語情報の変更
+        /// 言語情報の変更
         /// </summary>
         public override void NeedUpdateLangText()
         {

@@ -78,21 +78,16 @@ namespace LorviZa.ViewModels
             }
             List<string> objectIds = null;
 
-            // 2022/10/27 add for #12178 Start
             var tupleResult = ProcessList(ListSelected);
             bool flgSelect = tupleResult.Item1;
             var sortedList = tupleResult.Item2;
-            // 2022/10/27 add for #12178 End
 
-            // 2023/02/28 #12303 Start
             if (flgSelect)
             {
 
                 ProgressBarWindow.ShowDialog(() =>
                 {
-                    // 2022/10/27 add for #12178 Start
                     objectIds = sortedList;
-                    // 2022/10/27 add for #12178 End
 
                     var strTestPattern = CurrentTestPatternCmdName;
                     foreach (var objectId in objectIds)
@@ -116,14 +111,12 @@ namespace LorviZa.ViewModels
                         }
                     });
             }
-            // 2023/02/28 #12303 End
         }
 
         [RelayCommand]
         private void TestPatternOff()
         {
             List<string> objectIds = null;
-            // 2022/10/27 modify for #12178 Start
             var tupleResult = ProcessList(ListSelected);
             bool flgSelect = tupleResult.Item1;
             var sortedList = tupleResult.Item2;
@@ -141,7 +134,6 @@ namespace LorviZa.ViewModels
                 });
             }
             else
-            // 2022/10/27 modify for #12178 End 
             {
                 // With neither a multi-selection nor a selected node there is nothing to turn off
                 // and no dialog is shown.
@@ -501,9 +493,7 @@ namespace LorviZa.ViewModels
                 }
             }
 
-            // 2022/09/07 for 3D Sim V3.6 add stop the timeline when page destroy start
             Window parent = (Window)App.GetService<INavigationWindow>();
-            // 2022/09/07 for 3D Sim V3.6 add stop the timeline when page destroy end
 
             if (MediaFileHelper.GetPlayPathError(playListConten))
             {
@@ -520,12 +510,10 @@ namespace LorviZa.ViewModels
             // handles so it can stop the timeline when it closes.
             PlayListPreViewWindow playListPreViewWindow = new PlayListPreViewWindow(CurrentContentShowNameKey);
             playListPreViewWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            // 2022/09/07 for 3D Sim V3.6 add stop the timeline when page destroy start
             playListPreViewWindow.Owner = parent;
             // Handles are passed before ShowDialog because the window uses them while open and
             // when it closes.
             playListPreViewWindow.AvDataInputList = timelineRenders;
-            // 2022/09/07 for 3D Sim V3.6 add stop the timeline when page destroy end
             playListPreViewWindow.ShowDialog();
         }
 
@@ -770,12 +758,10 @@ namespace LorviZa.ViewModels
         private void PairingControl(object obj)
         {
             List<String> ListSelectedVar = obj as List<String>;
-            // 20221031 modify for #12183 Start
             if (ListSelectedVar != null && ListSelectedVar.Count == 1 && CommonGlobal.IsContextMenuWith3D == true)
             {
                 PairingClick(false, ListSelectedVar[0]);
             }
-            // 20221031 modify for #12183 End
         }
 
         public void PairingClick(bool IsDeviceList, string id = "")
@@ -840,12 +826,10 @@ namespace LorviZa.ViewModels
         private void UnPairingControl(object obj)
         {
             List<String> ListSelectedVar = obj as List<String>;
-            // 20221031 modify for #12183 Start
             if (ListSelectedVar != null && ListSelectedVar.Count == 1 && CommonGlobal.IsContextMenuWith3D == true)
             {
                 UnPairing(false, ListSelectedVar[0]);
             }
-            // 20221031 modify for #12183 End
         }
     }
 }

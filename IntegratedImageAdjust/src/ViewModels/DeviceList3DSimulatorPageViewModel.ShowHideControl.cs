@@ -20,7 +20,7 @@ namespace LorviZa.ViewModels
     {
         #region Method
 
-        #region Changes for IIA 1.6+
+        #region
         public void CollShowHide(List<string>  idList)
         {
             // Takes the first selected top-level collection; the caller has checked there is

@@ -41,7 +41,7 @@ namespace LorviZa.ViewModels {
             {
                 if (controller.iiaPjDevice != null)
                 {
-                    // [Fix シリアル#262027 Geometryデータを保存した時の計算結果をプロジェクターに送信しない様に修正]-Sta
+                    // Geometryデータを保存した時の計算結果をプロジェクターに送信しない様に修正
                     #region 計算に必要な設定値を取得します
 
                     // ワープ用仮央視サイズの値を取得
@@ -134,7 +134,7 @@ namespace LorviZa.ViewModels {
                     // グリッドの初期化ここまで
                     #endregion
 
-                    #region シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 Sta
+                    #region G形状ファイル保存時にプロジェクタに送信するワープデータを変更
                     int counter = 0;
 
                     // ワープ側の分割数にもとづき値を生成
@@ -164,7 +164,6 @@ namespace LorviZa.ViewModels {
                             gridData,
                             POINT_COUNT
                         );
-                        //シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 End
 
                         #endregion
 
@@ -352,7 +351,7 @@ namespace LorviZa.ViewModels {
                         // グリッドは分割数(格子数+1)を格納できる配列
                         gridData = new RmiaPosition2D[POINT_COUNT];
 
-                    #region シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 Sta
+                    #region G形状ファイル保存時にプロジェクタに送信するワープデータを変更
                     // The counter must be reset, or the loop would write past the end of the new
                     // array.
                     counter = 0;
@@ -379,7 +378,6 @@ namespace LorviZa.ViewModels {
                             gridData,
                             POINT_COUNT
                         );
-                        //シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 End
 
                         #endregion
 
@@ -543,7 +541,7 @@ namespace LorviZa.ViewModels {
                         // グリッドは分割数(格子数+1)を格納できる配列
                         gridData = new RmiaPosition2D[POINT_COUNT];
 
-                    #region シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 Sta
+                    #region G形状ファイル保存時にプロジェクタに送信するワープデータを変更
                     // The counter must be reset before the screen 3 loop.
                     counter = 0;
 
@@ -568,7 +566,6 @@ namespace LorviZa.ViewModels {
                             gridData,
                             POINT_COUNT
                         );
-                        //シリアル#261719 G形状ファイル保存時にプロジェクタに送信するワープデータを変更 End
 
                         #endregion
 
@@ -711,7 +708,6 @@ namespace LorviZa.ViewModels {
                         // 制御モードをプロジェクタに送信、Set(1 or 0)
                         // false時:４隅補正モードの場合：2 | キーストーンモードの場合：0
                         controller.SetGeometryMode(geoPrjFile.GEOMETRY_SETTING.ControlMode);
-                        // [Fix シリアル#262027 Geometryデータを保存した時の計算結果をプロジェクターに送信しない様に修正]-End
 
                         #endregion
                     }

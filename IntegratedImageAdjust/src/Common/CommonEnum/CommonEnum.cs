@@ -78,7 +78,6 @@ namespace LorviZa.Common.CommonEnum
         Full = 1,
     }
 
-    // 2024.10.25 Add - ↓
     /// <summary>
     /// ConstantModeType
     /// </summary>
@@ -98,7 +97,6 @@ namespace LorviZa.Common.CommonEnum
         PC = 2
     }
 
-    // 2024.10.25 Add - ↓
     /// <summary>
     /// OperationModeType
     /// </summary>
@@ -245,7 +243,6 @@ namespace LorviZa.Common.CommonEnum
         PeripheryFocusButton = 4
     }
 
-    // Add 2025.3.11 定数定義に移行
     public enum MaskingUploadType
     {
         /// <summary>

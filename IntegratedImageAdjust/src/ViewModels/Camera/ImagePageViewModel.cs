@@ -83,7 +83,7 @@ namespace LorviZa.ViewModels.Camera
         [ObservableProperty] private double _framerateMaxLimit = 5.0;
 
         [ObservableProperty] private double _framerateMinLimit = 0.5;
-        [ObservableProperty] private bool _isGige = true; // BC-75 #10316
+        [ObservableProperty] private bool _isGige = true;
 
         [ObservableProperty] private List<KeyValuePair<int, string>> _shutterSpeedSource = new List<KeyValuePair<int, string>>();
 
@@ -197,7 +197,7 @@ namespace LorviZa.ViewModels.Camera
             // This returns while the page is loading or while values are being restored
             // programmatically. Without it, each restored property would be sent back to the
             // camera as if the user had changed it.
-            if (IsInit) // #8745
+            if (IsInit)
             {
                 return;
             }
@@ -249,7 +249,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisShutterChange()
         {
-            if (IsInit) // #8745
+            if (IsInit)
             {
                 return;
             }
@@ -266,7 +266,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisFrameRateChange()
         {
-            if (IsInit) // #8745
+            if (IsInit)
             {
                 return;
             }
@@ -283,7 +283,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisRedGainChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -300,7 +300,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisGreenGainChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -317,7 +317,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisBlueGainChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -334,7 +334,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisAnalogChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -352,7 +352,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisDigitalChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -370,7 +370,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void AravisIsoChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -397,7 +397,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void NikonColorBlackChange()
         {
-            if (IsInit) // #8745
+            if (IsInit)
             {
                 return;
             }
@@ -467,7 +467,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void NikonWhiteBalanceChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -487,7 +487,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void NikonShutterSpeedChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -505,7 +505,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void NikonIsoChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -522,7 +522,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void NikonFNumberChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -539,7 +539,7 @@ namespace LorviZa.ViewModels.Camera
         [RelayCommand]
         private void NikonLiveModeChange()
         {
-            if (IsInit) // #8553
+            if (IsInit)
             {
                 return;
             }
@@ -631,7 +631,6 @@ namespace LorviZa.ViewModels.Camera
                             IIAController.Controller.MasterDataManager.Default.GetObject(CameraID) as CameraObject;
                             ObjectId = CameraID;
                         }
-                        // ISSUE-43           
                         else
                         {
                             if (contentArea.CamLayoutInfo.CamLayoutList.Count == 0)
@@ -832,7 +831,6 @@ namespace LorviZa.ViewModels.Camera
             // controller's queue is drained.
             cameraController?.SwitchExposureSetting(colorOrBlack);
 
-            // SynoLix BC-8.2-50 #9139
             CameraObject cameraObject = IIAController.Controller.MasterDataManager.Default
                 .GetObject(ObjectId) as CameraObject;
             try
@@ -858,8 +856,6 @@ namespace LorviZa.ViewModels.Camera
             {
                 LogUtils.Error(ex);
             }
-
-            // END SynoLix BC-8.2-50 #9139
 
             return 0;
         }

@@ -73,7 +73,7 @@ namespace LorviZa.ViewModels.Contents
                                 // edge blending command goes out with 0.
                                 value.valueIdx = 0;
                                 fmpController.SetCustomCommand(LorviZa.Service.VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING",
-                                    "EDGE BLENDING", fmpOutputIndex, value); //// 20211103 EdgeBlending block move cursor 対応
+                                    "EDGE BLENDING", fmpOutputIndex, value); //// EdgeBlending block move cursor 対応
                             }
                             else
                             {

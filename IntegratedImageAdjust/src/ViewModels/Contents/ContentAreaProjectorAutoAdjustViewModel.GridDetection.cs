@@ -37,7 +37,6 @@ namespace LorviZa.ViewModels.Contents
         /// </summary>
         void IndividualAutoGridDetection(CameraInfoArea cameraArea)
         {
-            // debug QA selected(color) PKTN232132-2277 
             int blackBalanceMode = 1;
             if (this.IsColorModeChecked)
             {
@@ -108,7 +107,6 @@ namespace LorviZa.ViewModels.Contents
                     // matching layout are skipped.
                     if (camLayout.PjObjectFilterList.Count == 0)
                     {
-                        //debug EA2PF-1008 detail-2
                         foreach (var PjlayoutObjId in camLayout.PjObjIdList)
                         {
                             var pjLayout = contentArea.PjLayoutInfo.PjLayoutList.FirstOrDefault(item => item.ObjId.Equals(PjlayoutObjId));
@@ -124,7 +122,6 @@ namespace LorviZa.ViewModels.Contents
                 }
                 AutoAdjustHelp.SetContentAreaProjectorOSD2Off(contentArea);
 
-                //debug QA selected(color) PKTN232132-2277 
                 this.refreshLoadImageCallback = new OnRefreshLoadImageCallback(RefreshLoadImageCallback);
                 // 0 selects colour mode and 1 is the default, the same mapping as in the
                 // single-camera detection.
@@ -133,7 +130,6 @@ namespace LorviZa.ViewModels.Contents
                 {
                     blackBalanceMode = 0;
                 }
-                //debug EA2PF-1008 detail-2
                 result = _autoAdjust.ALLAutoAdjustExecute(contentArea, blackBalanceMode, isCancel, _autoGeoBlendController, null, refreshLoadImageCallback);
 
                 // Live view is stopped on every exit from the adjust call, before the continuation

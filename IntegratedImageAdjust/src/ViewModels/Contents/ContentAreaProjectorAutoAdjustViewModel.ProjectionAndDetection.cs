@@ -80,7 +80,7 @@ namespace LorviZa.ViewModels.Contents
     //レイアウトパターンによってカメラ台数，横置き縦置きを設定する
     private void RefreshHorVerMode()
     {
-      //当調整自動調整機能対象パターンを設定する  #540 #568
+      //当調整自動調整機能対象パターンを設定する
       int nLayoutNumH = contents.PjLayoutInfo.PjLayoutNumH;
       int nLayoutNumV = contents.PjLayoutInfo.PjLayoutNumV;
       // Layouts of 5 or more projectors in both directions are outside auto adjustment, so the
@@ -461,7 +461,7 @@ namespace LorviZa.ViewModels.Contents
     /// <returns>falseの場合がいるカメラを自動調整機能は操作できない</returns>
     public bool VisCameraLayoutWinShow()
     {
-      //当調整自動調整機能対象パターンを設定する  #540 #568
+      //当調整自動調整機能対象パターンを設定する
       int nLayoutNumH = contents.PjLayoutInfo.PjLayoutNumH;
       int nLayoutNumV = contents.PjLayoutInfo.PjLayoutNumV;
       // Same 5-by-5 cut-off as in RefreshHorVerMode: false means the camera auto adjustment cannot
@@ -540,7 +540,7 @@ namespace LorviZa.ViewModels.Contents
         }
 
         //非平面の場合
-        bool hasThreeEdgeBlending = ShowAutoAdjustFreeShapeEnableWindow();  // #549 3枚幅対応警告ダイアログの表示
+        bool hasThreeEdgeBlending = ShowAutoAdjustFreeShapeEnableWindow();  // 3枚幅対応警告ダイアログの表示
 
         // The delegate captures isCancel by value at this point, so a later Abort press does not
         // change the flag passed into ALLAutoAdjustExecute; cancellation reaches the running work
@@ -760,7 +760,7 @@ namespace LorviZa.ViewModels.Contents
           }
         }
 
-        // #540　カメラ台数2台以上で動作可能
+        // カメラ台数2台以上で動作可能
         //指定の投影対象プロジェクターリストを処理対象とする
         AutoAdjustHelp.SetContentAreaProjectorOSD2Off(contentArea);
         result = _autoAdjust.CameraIDAutoAdjustExecute(cameraID, contentArea, IsColorModeChecked, isCancel, _autoGeoBlendController);

@@ -202,13 +202,13 @@ namespace LorviZa.ViewModels.Contents
                         changeCameraLayout();
                         RefreshAutoPlacementBtnEnable();
                         RefreshCamLayoutHV();
-                        // 自动方式下 20230613 IIA-2222
+                        // 自动方式下
                         contents.IsHorizontalMode = IsHorizontalMode;
                         // ToList() takes a snapshot before the items are changed. The same pattern
                         // is used in the other branches.
                         this.contents.CamLayoutInfo.CamLayoutList.ToList().ForEach((item) =>
                         {
-                            item.IsDetectGridDone = false;     //20230531 IIA-2251
+                            item.IsDetectGridDone = false;
                         });
                         this.CameraInfoOutPutResults.Clear();
                         this.contents.PjLayoutInfo.PjLayoutList.ToList().ForEach((item) => { item.PjDeviceResultList.Clear(); });
@@ -218,25 +218,24 @@ namespace LorviZa.ViewModels.Contents
                         break;
                     case "IsHorizontalMode":
                         RefreshHorVerMode();
-                        // #2988
                         List<object> paramsL = new List<object>();
                         // The message payload is an orientation code followed by a flag: "1" for
                         // horizontal and "2" for vertical.
                         paramsL.Add(IsHorizontalMode ? "1" : "2");
                         paramsL.Add("true");
                         WeakReferenceMessenger.Default.Send(paramsL, MessageToken.PJRefershCamLayoutArrangementMode);
-                        // 自动方式下 20230613 IIA-2222
+                        // 自动方式下
                         contents.IsHorizontalMode = IsHorizontalMode;
-                        // 改变水平摆放↓ 20230519 IIA-2251
+                        // 改变水平摆放↓
                         RefreshCamLayoutHV();
                         this.contents.CamLayoutInfo.CamLayoutList.ToList().ForEach((item) =>
                         {
-                            item.IsDetectGridDone = false;     //20230531 IIA-2251
+                            item.IsDetectGridDone = false;
                         });
                         this.CameraInfoOutPutResults.Clear();
                         this.contents.PjLayoutInfo.PjLayoutList.ToList().ForEach((item) => { item.PjDeviceResultList.Clear(); });
                         updateMsg();
-                        ClearCameraLayoutState();  //20230412 #IIA - 667
+                        ClearCameraLayoutState();
                         if (IsNumProjectionChecked)
                             StartProjectorProjectionNum();
                         DataGridSelectIndex(true);
@@ -250,21 +249,21 @@ namespace LorviZa.ViewModels.Contents
                         // above.
                         paramsLL.Add(IsHorizontalMode ? "1" : "2");
                         WeakReferenceMessenger.Default.Send(paramsLL, MessageToken.PJRefershLayoutType);
-                        // 自动方式下 20230613 IIA-2222
+                        // 自动方式下
                         contents.LayoutType =  LayoutType;
 
-                        // 改变水平摆放↓ 20230519 IIA-2251
+                        // 改变水平摆放↓
                         RefreshCamLayoutHV();
-                        // 自动方式下 20230613 IIA-2222
+                        // 自动方式下
                         contents.IsHorizontalMode = IsHorizontalMode;
                         this.contents.CamLayoutInfo.CamLayoutList.ToList().ForEach((item) =>
                         {
-                            item.IsDetectGridDone = false;     //20230531 IIA-2251
+                            item.IsDetectGridDone = false;
                         });
                         this.CameraInfoOutPutResults.Clear();
                         this.contents.PjLayoutInfo.PjLayoutList.ToList().ForEach((item) => { item.PjDeviceResultList.Clear(); });
                         updateMsg();
-                        ClearCameraLayoutState();  //20230412 #IIA - 667
+                        ClearCameraLayoutState();
                         if (IsNumProjectionChecked)
                             StartProjectorProjectionNum();
                         // After a layout type change, camera selection goes back to the first row.
@@ -315,7 +314,7 @@ namespace LorviZa.ViewModels.Contents
             if (this.contents != null && !this.contents.Is3DObject)
             {
                 LayoutType = this.contents.LayoutType;
-                IsHorizontalMode = this.contents.IsHorizontalMode; //#IIA-2951
+                IsHorizontalMode = this.contents.IsHorizontalMode;
                 // The camera count comes from the stored layout list. An empty list is then forced
                 // to one camera in a 1x1 grid, so the page never shows zero units.
                 CameraUnits = this.contents.CamLayoutInfo.CamLayoutList.Count;
@@ -397,19 +396,14 @@ namespace LorviZa.ViewModels.Contents
             {
                 WeakReferenceMessenger.Default.Send<string, string>("false", MessageToken.CameraLayoutFloatingWinShow);
             }
-            // #IIA-1797
             contents.PjLayoutInfo.IsMixResolution = isMixResolution = CheckPjResolution();
-            // #IIA-1797
             contents.PjLayoutInfo.IsMixModelTypes = isMixModelTypes = CheckPjModelTypes();
-            //ACMS-1558
             contents.PjLayoutInfo.IsContainsBlackLevelSupported = isContainsBlackLevelSupported=CheckPjNoSupportBlackLevel();
-            //IIA-1757
             AddStackNum();
             updateMsg();
             LorviZa.Utilities.Utilities.CheckStandbyStatus(contents);
         }
 
-        //SC3250 IIA-1757
         private void AddStackNum()
         {
             int num = contents.PjLayoutInfo.PjLayoutNumS;
@@ -455,7 +449,7 @@ namespace LorviZa.ViewModels.Contents
         private void FilterChecked(object obj)
         {
             var cameraArea = obj as CameraInfoArea;
-            if (cameraArea == null) //20230416
+            if (cameraArea == null)
                 return;
             ContentsOutlineObject contentArea = MasterDataManager.Default.GetObject(cameraArea.ContentOutlineObjId) as ContentsOutlineObject;
             try

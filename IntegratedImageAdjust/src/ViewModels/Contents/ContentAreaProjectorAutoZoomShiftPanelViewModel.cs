@@ -30,11 +30,11 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _gridColumns = 1;
 
-        #region JIRA_ID_464
+        #region
 
         [ObservableProperty]
         private ObservableCollection<AZSCameraInfo> _cameraList;
-        #endregion JIRA_ID_464
+        #endregion
 
         [ObservableProperty]
         private double _templateItemBlackGridWidth = 1920.0;
@@ -120,7 +120,7 @@ namespace LorviZa.ViewModels.Contents
         }
 
 
-        #region JIRA_ID_464
+        #region
         /// <summary>
         /// Retakes the preview one step brighter. A lower index means a brighter step, and index 0
         /// is the limit, so at 0 the image is retaken at the same step.
@@ -428,6 +428,6 @@ namespace LorviZa.ViewModels.Contents
                 CameraList = tempCameraList;
             });
         }
-        #endregion JIRA_ID_464
+        #endregion
     }
 }

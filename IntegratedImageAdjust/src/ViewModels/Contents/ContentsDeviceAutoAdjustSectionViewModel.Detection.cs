@@ -361,7 +361,7 @@ namespace LorviZa.ViewModels.Contents
         {
             ContentsOutlineObject contentArea = this.contents;
 
-            // #34684 EOS C300 RSS 工場出荷 空き容量判定追加
+            // EOS C300 RSS 工場出荷 空き容量判定追加
             if (!Utilities.CheckDiskSpaceForAutoAdjust(this.contents, 0))
             {
                 return;
@@ -578,7 +578,7 @@ namespace LorviZa.ViewModels.Contents
 
             ContentsOutlineObject contentArea = this.contents;
 
-            // #34684 EOS C300 RSS 工場出荷 空き容量判定追加
+            // EOS C300 RSS 工場出荷 空き容量判定追加
             if (!Utilities.CheckDiskSpaceForAutoAdjust(this.contents, 0))
             {
                 return;

@@ -484,7 +484,7 @@ namespace LorviZa.ViewModels.Contents
 
             if (!string.IsNullOrEmpty(TargetSelectValue))
             {
-                // 2025/04/25 Redmine#40975 Restorationアクション修正
+                // Restorationアクション修正
                 List<PjLayoutViewModel> pjLayoutViewModels = new List<PjLayoutViewModel>();
                 // Restoration resets the selected projector area to its device's resolution at the
                 // origin with no rotation. It writes into the stored layout as well as the view

@@ -32,15 +32,15 @@ namespace LorviZa.ViewModels.Contents
         [ObservableProperty]
         private int _verGridNum = 2;
         [ObservableProperty]
-        private ObservableCollection<CrossCursorInfo> _cursorCollenction = new(); //IIA IIA2.0_Indicate Change  ADD 20240430
+        private ObservableCollection<CrossCursorInfo> _cursorCollenction = new();
         [ObservableProperty]
-        private ObservableCollection<CrossCursorInfo> _stitchedImgCursorCollenction = new(); //IIA IIA2.0_Indicate Change  ADD 20240430
+        private ObservableCollection<CrossCursorInfo> _stitchedImgCursorCollenction = new();
         [ObservableProperty]
         private bool _showImage;
         [ObservableProperty]
         private bool _showCursor;
         [ObservableProperty]
-        private bool _showGrid;//IIA IIA2.0_Indicate Change  ADD 20240430
+        private bool _showGrid;
         [ObservableProperty]
         private double scaleX = ProjectManager.GetInstance().CameraUIInfo.Scale;
         [ObservableProperty]
@@ -88,7 +88,7 @@ namespace LorviZa.ViewModels.Contents
             }
         }
         #endregion field
-        public List<CrossCursorInfo> retsetCursorPoints = new List<CrossCursorInfo>(); //IIA IIA2.0_Indicate Change  ADD 20240430
+        public List<CrossCursorInfo> retsetCursorPoints = new List<CrossCursorInfo>();
 
         public event EventHandler? CursorLayoutChange;
         protected virtual void OnCursorLayoutChange()
@@ -144,7 +144,7 @@ namespace LorviZa.ViewModels.Contents
             Coordinate = (int)msg.CoordinateType;
             ScreenType = (int)msg.ScreenType;
             ShowCursor = msg.ShowCursor;
-            ShowGrid = msg.ShowGrid;//IIA IIA2.0_Indicate Change  ADD 20240430
+            ShowGrid = msg.ShowGrid;
 
             int preHorGridNum;
             int preVerGridNum;
@@ -174,7 +174,6 @@ namespace LorviZa.ViewModels.Contents
                     cursorPanel.CalcScreenOrCameraCursor(ProjectorContentsCursorPanel.CoordinatePositionConverterType.CoordinatePositionConverterType_CameraToScreen, 0);
                 }
             }
-            //IIA IIA2.0_Indicate Change  add start 20240430
             preHorGridNum = HorGridNum;
             preVerGridNum = VerGridNum;
 
@@ -182,7 +181,7 @@ namespace LorviZa.ViewModels.Contents
             VerGridNum = msg.CursorVerNum;
             // A grid count of 1 divides by zero here and gives infinite spacing.
             double horFrameWidth = msg.CursorRange.Width / (HorGridNum - 1);
-            double verFrameWidth = msg.CursorRange.Height / (VerGridNum - 1);//IIA IIA2.0_Indicate Change  add end 20240430
+            double verFrameWidth = msg.CursorRange.Height / (VerGridNum - 1);
 
             if (msg.ResetCursor)
             {
@@ -265,7 +264,6 @@ namespace LorviZa.ViewModels.Contents
             {
                 if (Coordinate == 0)
                 {
-                    //IIA IIA2.0_Indicate Change  add start 20240430
                     if (CursorCollenction.Count == 0)
                     {
                         CursorCollenction.Clear();
@@ -289,7 +287,6 @@ namespace LorviZa.ViewModels.Contents
                     {
                         CalPoints(preHorGridNum, preVerGridNum, true, msg.InsertType);
                     }
-                    //IIA IIA2.0_Indicate Change  add end 20240430
                 }
                 else
                 {
@@ -393,16 +390,13 @@ namespace LorviZa.ViewModels.Contents
                     LogUtils.Error(ex);
                 }
             }
-            //IIA IIA2.0_Indicate Change Add Start 20240430
             if (retsetCursorPoints.Count == 0)
             {
                 RestoreResetCursor();
             }
-            //IIA IIA2.0_Indicate Change Add End 20240430
             OnCursorLayoutChange();
         }
 
-        //IIA IIA2.0_Indicate Change  add start 20240430
         private void RestoreResetCursor()
         {
             retsetCursorPoints.Clear();
@@ -432,11 +426,8 @@ namespace LorviZa.ViewModels.Contents
             }
         }
 
-        //IIA IIA2.0_Indicate Change  add end 20240430
-
         private void doDrawPanelCursor(string msg)
         {
-            //IIA IIA2.0_Indicate Change  ADD 20240430
             OnCursorLayoutChange();
         }
 

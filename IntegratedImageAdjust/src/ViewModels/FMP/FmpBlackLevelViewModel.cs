@@ -1577,7 +1577,7 @@ namespace LorviZa.ViewModels.FMP
                     var left = Canvas.GetLeft(cImages);
                     var top = Canvas.GetTop(cImages);
                     var zindex = Panel.GetZIndex(cImages);
-                    // [WUX-3484] JF版：FMP0348側の2個目のプロジェクターにおいてブラックレベル調整画面のプロジェクター画面が表示されなくなる
+                    // JF版：FMP0348側の2個目のプロジェクターにおいてブラックレベル調整画面のプロジェクター画面が表示されなくなる
                     System.Windows.Controls.Image tImage = new System.Windows.Controls.Image();
                     tImage.Width = cImages.Width;
                     tImage.Height = cImages.Height;
@@ -1630,7 +1630,7 @@ namespace LorviZa.ViewModels.FMP
                     }
                 }
             }
-            // [PF-WUXGA-4186] JF対応：デフェクトピクセルの補正のCGI送信する画像データを修正対応
+            // JF対応：デフェクトピクセルの補正のCGI送信する画像データを修正対応
             var boundrectheightmax = (int)cImages.Height;
             var boundrectwidthmax = (int)cImages.Width;
             var boundrectwithmin = (int)Canvas.GetLeft(cImages);

@@ -207,7 +207,6 @@ namespace LorviZa.ViewModels.FMP
                 }
             }
 
-            // Direct Requirements Specification for Simple Adjustments -85
             _resolutionInfo.Height = 1080;
             // The resolution is fixed at 1920x1080, so the 4K test below is false and the overview
             // margin is always 600 here.

@@ -82,7 +82,6 @@ namespace LorviZa.ViewModels.FMP
                 }
             }
         }
-        //IIA_23 #123105 - start
         //現在マーカー中でほかのアウトプットがある場合、切り替えてから実行する時にそのアウトプットのマーカーを削除する
         public void ClearOtherMarker(string objID)
         {
@@ -107,7 +106,6 @@ namespace LorviZa.ViewModels.FMP
                 });
             }
         }
-        //IIA_23 #123105 - end
         public void ClearGeoGuideAndCursor(string objID)
         {
             // Resets the grid, the cursor and the geometry grid point display for the single
@@ -122,7 +120,6 @@ namespace LorviZa.ViewModels.FMP
                     index = GetFmpOutputIndex(model.ObjId);
                     if (index >= 0)
                     {
-                        // IIA v2.2.29 - start
                         var value = new IIAPjCmdValueSet();
                         value.valueIdx = 0;
                         // The same zeroed value set is passed to both the grid and cursor calls.
@@ -130,7 +127,6 @@ namespace LorviZa.ViewModels.FMP
                         controller.SetDispGridAll(index, value, 1, 1, 0);
                         controller.SetDispCursorAll(index, value, 0, 0, 0);
                         controller.SetGeoGridPoint(index, 0, 0, null);
-                        // IIA v2.2.29 - end
                     }
                 }
             }
@@ -154,13 +150,11 @@ namespace LorviZa.ViewModels.FMP
                         index = GetFmpOutputIndex(model.ObjId);
                         if (index >= 0)
                         {
-                            // IIA v2.2.29 - start
                             var value = new IIAPjCmdValueSet();
                             value.valueIdx = 0;
                             controller.SetDispGridAll(index, value, 1, 1, 0);
                             controller.SetDispCursorAll(index, value, 0, 0, 0);
                             controller.SetGeoGridPoint(index, 0, 0, null);
-                            // IIA v2.2.29 - end
                         }
                     }
                 });

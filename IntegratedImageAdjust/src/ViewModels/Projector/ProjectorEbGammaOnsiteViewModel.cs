@@ -106,13 +106,11 @@ namespace LorviZa.ViewModels.Projector
             ProgressBarWindow.ShowDialog(
                 () =>
                 {
-                    // 2025-02-26 Update for IIA-72 BEGIN //
                     if (this.pjController == null)
                     {
                         pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, _projectId);
                         pjController.EdgeBlendingController.PjServiceConnectStatus = pjController.PjStatus.ConnectStatus;
                     }
-                    // 2025-02-26 Update for IIA-72 END //
                 });
 
             // This flag blocks OnPropertyChanged from sending while the stored values are loaded.
@@ -145,23 +143,18 @@ namespace LorviZa.ViewModels.Projector
                     // at 1.
                     switch (_location)
                     {
-                        // for Issue 1005-009,011,097-009,011
                         case CommonEnum.EdgeBlendingFrameType.LeftFrame:
                             Gamma = _ebAdjustData.EbGamma.GammaL;
                             break;
-                        // for Issue 1005-009,011,097-009,011
                         case CommonEnum.EdgeBlendingFrameType.UpperFrame:
                             Gamma = _ebAdjustData.EbGamma.GammaT;
                             break;
-                        // for Issue 1005-009,011,097-009,011
                         case CommonEnum.EdgeBlendingFrameType.RightFrame:
                             Gamma = _ebAdjustData.EbGamma.GammaR;
                             break;
-                        // for Issue 1005-009,011,097-009,011
                         case CommonEnum.EdgeBlendingFrameType.LowerFrame:
                             Gamma = _ebAdjustData.EbGamma.GammaB;
                             break;
-                        // for Issue 1005-009,011,097-009,011
                         case CommonEnum.EdgeBlendingFrameType.GammaFrame:
                             Gamma = _ebAdjustData.EbGamma.GammaF;
                             break;
@@ -208,7 +201,6 @@ namespace LorviZa.ViewModels.Projector
 
             if (e.PropertyName == nameof(Gamma))
             {
-                // Add for Issue1005-029,079-025 BEGIN
                 if (isSlider == false)
                 {
                     // The value is rounded as decimal to two places, with midpoints away from
@@ -221,7 +213,6 @@ namespace LorviZa.ViewModels.Projector
                     Gamma = (double)gamma;
 
                     GammaUpdateMethod();
-                    // for Issue 1005-009,011,097-009,011
 
                     switch (_location)
                     {
@@ -263,7 +254,6 @@ namespace LorviZa.ViewModels.Projector
                             SliderChange();
                         });
                     }
-                    // Add for Issue1005-029,079-025 END
                 }
             }
         }
@@ -301,7 +291,6 @@ namespace LorviZa.ViewModels.Projector
 
                     if (pjController != null)
                     {
-                        // for Issue 1005-009,011,097-009,011
                         switch (_location)
                         {
                             case CommonEnum.EdgeBlendingFrameType.LeftFrame:
@@ -377,7 +366,6 @@ namespace LorviZa.ViewModels.Projector
 
                     if (pjController != null)
                     {
-                        // for Issue 1005-009,011,097-009,011
                         switch (_location)
                         {
                             case CommonEnum.EdgeBlendingFrameType.LeftFrame:
@@ -410,7 +398,6 @@ namespace LorviZa.ViewModels.Projector
                         pjController.EdgeBlendingController.SendProjectorEBBLSaveCmd();
                         Application.Current.Dispatcher.Invoke(new Action(() => {
 
-                        // for Issue 1005-009,011,097-009,011
                         edgeBlendingPanel.MakeImgWithGammaData((int)_location);
                         }));
                     }
@@ -443,7 +430,6 @@ namespace LorviZa.ViewModels.Projector
             pjController.EdgeBlendingController.OnSetEdgeBlending(cmd);
 
             Application.Current.Dispatcher.Invoke(new Action(() => {
-                // for Issue 1005-009,011,097-009,011
                 edgeBlendingPanel.MakeImgWithGammaData((int)_location);
             }));
         }
@@ -455,7 +441,6 @@ namespace LorviZa.ViewModels.Projector
         [RelayCommand]
         public void SliderChangeStop()
         {
-            // Add for Issue1005-029,079-025 BEGIN
             if (_ebAdjustData is null || _ebAdjustDataHistory is null)
             {
                 try
@@ -525,10 +510,8 @@ namespace LorviZa.ViewModels.Projector
 
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                // for Issue 1005-009,011,097-009,011
                 edgeBlendingPanel.MakeImgWithGammaData((int)_location);
             }));
-            // Add for Issue1005-029,079-025 END
         }
 
         protected virtual void OnGammaUpdateEvent()

@@ -143,7 +143,7 @@ namespace LorviZa.Views.Pages
         }
 
         /// <summary>
-        /// check can be update model date ,add by 20240912
+        /// check can be update model date
         /// </summary>
         /// <returns></returns>
         public virtual bool UpdateShowData()

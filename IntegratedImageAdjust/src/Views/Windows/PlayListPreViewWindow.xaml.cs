@@ -264,7 +264,7 @@ namespace LorviZa.Views.Windows
 
             playItemInformation = playItems[0];
 
-            //2024&7/13 时间轴 - Redmine#100265
+            //时间轴
             var videoFormat = this._videoFormat;
             // Sizing here uses the chosen stream format. previewContainer_SizeChanged always uses
             // PreviewVideoFormat instead, so the two can size the box differently.

@@ -33,7 +33,7 @@ public partial class ContentsMaskingAdjustPanel
         locationLeft = (_resolutionInfo.Width - width) / 2d;
         locationTop = (_resolutionInfo.Height - height) / 2d;
 
-        // +++ add MOD-20240129 for 単一マスクリンク追加
+        // 単一マスクリンク追加
         CubicBezierPolygon MaskPolygon = new CubicBezierPolygon
         {
             Stroke = m_BorderColorBrush,
@@ -64,7 +64,6 @@ public partial class ContentsMaskingAdjustPanel
         // The four control pairs repeat the corner points, so every edge starts out as a straight
         // line with no curve.
         m_currentpolygon = MaskPolygon;
-        // --- add MOD-20240129 for 単一マスクリンク追加
         m_currentpolygon.CustomAddShapUIType = type;
         // Only shapes added from the mask page use the current opacity. Shapes of other page types
         // are kept transparent.
@@ -123,7 +122,7 @@ public partial class ContentsMaskingAdjustPanel
             // The thumbs start out hidden and appear only once the shape is selected.
             thumb.Visibility = Visibility.Hidden;
             thumb.MouseRightButtonDown += Thumb_MouseRightButtonDown;
-            thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown; // fix issue14
+            thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
             AddContentMenu(thumb);
             thumb.MouseMove += Thumb_Polygon_OnMouseMove;
 
@@ -197,7 +196,7 @@ public partial class ContentsMaskingAdjustPanel
             Thumb thumb = AnchorPointlist[i].Draw();
             thumb.Visibility = Visibility.Hidden;
             thumb.MouseRightButtonDown += Thumb_MouseRightButtonDown;
-            thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown; // fix issue14
+            thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
             AddContentMenu(thumb);
             thumb.MouseMove += Thumb_Polygon_OnMouseMove;
 

@@ -100,7 +100,7 @@ namespace LorviZa.Views.Pages.Contents {
         //Layout上下移動
         public void MovePjlayoutItemUp(DeviceInfoItem deviceInfo) {
             //repeat if the same
-            //IIA-20547 B024-【中-コンテンツ作成】プロジェクター30台登録済みマスターに対して上下の矢印をクリックしたときに台数が重複する事象が複数回発生する
+            //プロジェクター30台登録済みマスターに対して上下の矢印をクリックしたときに台数が重複する事象が複数回発生する
             foreach (object panel in SketchpadProjectorLayout.Children) {
 
                 StackListViewItemViewModel? vm = new StackListViewItemViewModel();

@@ -66,7 +66,6 @@ namespace LorviZa.Views.Pages.Contents
         private bool _isEdgeBlendingEnable;
         private DispatcherTimer? sendCursorInfoTimer;
 
-        //2024/8/23 起動直後に白枠表示問題 Start
         /// <summary>
         /// カーソル操作モード
         /// </summary>
@@ -92,7 +91,6 @@ namespace LorviZa.Views.Pages.Contents
 
         private CursorActionMode _cursorActMode = CursorActionMode.CursorActionMode_NONE;
 
-        //2024/8/23 起動直後に白枠表示問題 End
         private Point mouseDownPoint;
 
         /// <summary>
@@ -238,7 +236,6 @@ namespace LorviZa.Views.Pages.Contents
                     }
                     else
                     {
-                        //Dev-19959
                         this.Sketchpad.Width = 1920;
                         this.Sketchpad.Height = 1080;
                         this.sketchpadWidth = 1920;
@@ -327,7 +324,6 @@ namespace LorviZa.Views.Pages.Contents
                             List<CursorInfoJson> cursorInfoJson = analyseCursorInfoJson($"{geoAutoDataPath}\\Cursor\\cursor.json");
                             foreach (var cursor in _viewModel.CursorCollenction)
                             {
-                                // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                                 foreach (var item in cursorInfoJson)
                                 {
                                     var gridPos = _autoGeoBlendController.DePositionTranslate(item.cursor_index, _viewModel.HorGridNum, _viewModel.VerGridNum, 1, mgrObj.OrientationModeSelectIndex);
@@ -651,7 +647,6 @@ namespace LorviZa.Views.Pages.Contents
             _viewModel.StitchedImgCursorCollenction.Clear();
             for (int i = 0; i < _viewModel.CursorCollenction.Count; i++)
             {
-                // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                 var backInfo = new CrossCursorInfo();
                 backInfo.CursorID = _viewModel.CursorCollenction[i].CursorID;
                 backInfo.CameraId = _viewModel.CursorCollenction[i].CameraId;
@@ -679,7 +674,6 @@ namespace LorviZa.Views.Pages.Contents
             // 投写面変形済み画像作成時にカーソルの原始データを保存する
             for (int i = 0; i < _viewModel.StitchedImgCursorCollenction.Count; i++)
             {
-                // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                 var backInfo = new CrossCursorInfo();
                 backInfo.CursorID = _viewModel.StitchedImgCursorCollenction[i].CursorID;
                 backInfo.CameraId = _viewModel.StitchedImgCursorCollenction[i].CameraId;
@@ -1446,7 +1440,6 @@ namespace LorviZa.Views.Pages.Contents
                             && actualPosY >= pjInfo.rowIndex * _pjDefaultHeight && actualPosY <= (pjInfo.rowIndex + pjInfo.rowSpan) * _pjDefaultHeight)
                         {
                             var pjRes = GetPjResolution(info.pj);
-                            //投写面変形機能 Ver1.1.1 拡張実装箇所 (Copilotアシスト活用)
                             if (blnDirectionX)
                             {
                                 if (info.rotation == 0 || info.rotation == 180)
@@ -1474,7 +1467,6 @@ namespace LorviZa.Views.Pages.Contents
                                     movePixel = movePixel * _pjDefaultHeight * pjInfo.rowSpan / pjRes.Width;
                                 }
                             }
-                            //投写面変形機能 Ver1.1.1 拡張実装箇所 (Copilotアシスト活用)
                             break;
                         }
                     }
@@ -1528,7 +1520,6 @@ namespace LorviZa.Views.Pages.Contents
             var pjInfo = _pjLocationInfos.FirstOrDefault(o => o.pj == pjId);
             double totalWidth = _pjDefaultWidth * _pjLayoutJsonData.max_horizontial;
             double totalHeight = _pjDefaultHeight * _pjLayoutJsonData.max_vertical;
-            // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
             var pjPos = RotationPjPositionConvertToScreen(pjPoint, pjId);
             if (pjInfo != null)
             {
@@ -1843,7 +1834,6 @@ namespace LorviZa.Views.Pages.Contents
             }
         }
 
-        ///2024/8/23 起動直後に白枠表示問題 Start
         /// <summary>
         /// カメラ座標でドラック終了
         /// </summary>
@@ -1882,8 +1872,6 @@ namespace LorviZa.Views.Pages.Contents
             }
         }
 
-        //2024/8/23 起動直後に白枠表示問題 End
-
         /// <summary>
         /// カメラ座標でドラック中
         /// </summary>
@@ -1912,7 +1900,6 @@ namespace LorviZa.Views.Pages.Contents
             }
         }
 
-        //2024/8/23 起動直後に白枠表示問題 Start
         /// <summary>
         /// カメラ座標でドラック開始
         /// </summary>
@@ -1959,7 +1946,6 @@ namespace LorviZa.Views.Pages.Contents
             // small cursor control.
             cursor.CaptureMouse();
         }
-        //2024/8/23 起動直後に白枠表示問題 End
 
         /// <summary>
         /// スクリーン座標でドラック終了
@@ -2189,7 +2175,6 @@ namespace LorviZa.Views.Pages.Contents
                 CrossCursorInfo crossCursorItem = _viewModel.CursorCollenction.OrderBy(o => o.CursorID).ToList()[i];
 
                 ContentsOutlinePoint contentsOutlinePoint = new ContentsOutlinePoint();
-                // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                 IIAVector3 centerPoint = new IIAVector3();
                 // Type 0 writes camera pixel positions, type 1 writes native projector pixel
                 // positions, and type 2 writes stitched-image pixel positions. The image size must
@@ -2243,7 +2228,6 @@ namespace LorviZa.Views.Pages.Contents
             iAutoScreenProject.Coordinate = coordinate;
 
             //キャリブライブラリにはOpenCV座標系で渡す必要がある
-            // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
             if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
                 contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
@@ -2320,7 +2304,6 @@ namespace LorviZa.Views.Pages.Contents
             {
                 blendingY = contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Auto ? -1 : contentsOutlineObject.PjLayoutInfo.BlendingY_Overlap_Pixel;
             }
-            // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
             if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
                 contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
@@ -2379,7 +2362,6 @@ namespace LorviZa.Views.Pages.Contents
                     var camObject = IIAController.Controller.MasterDataManager.Default.GetObject(camLayout.CameraID);
                     if (camObject != null)
                     {
-                        // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                         int indexPjLayoutStart = 0;
                         int indexPjLayoutEnd = 0;
                         if (contentsOutlineObject.LayoutType == 2)
@@ -2448,7 +2430,6 @@ namespace LorviZa.Views.Pages.Contents
             // カーソルリスト CursorLayout
             //  CamLayoutNumH　 横軸
             //  CamLayoutNumV　  縦軸
-            // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
             if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
                 contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
             {
@@ -2640,7 +2621,6 @@ namespace LorviZa.Views.Pages.Contents
                             var cursorPos = _autoGeoBlendController.PositionTranslate(index, contentsOutlineObject.CamLayoutInfo.CamLayoutNumH, contentsOutlineObject.CamLayoutInfo.CamLayoutNumV, 1, contentsOutlineObject.OrientationModeSelectIndex);
                             if (cursorPos.Item1 == camX && cursorPos.Item2 == camY)
                             {
-                                // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                                 var camLayout = contentsOutlineObject.CamLayoutInfo.CamLayoutList.ElementAt(index);
                                 var camObject = IIAController.Controller.MasterDataManager.Default.GetObject(camLayout.CameraID);
                                 if (camObject != null)
@@ -2761,7 +2741,6 @@ namespace LorviZa.Views.Pages.Contents
                 }
                 sbContext.AppendLine(string.Format("{0}, {1}, {2}", iiaAutoScreenProject.CursorLayout.VerNum * iiaAutoScreenProject.CursorLayout.HorNum, iiaAutoScreenProject.CursorLayout.HorNum, iiaAutoScreenProject.CursorLayout.VerNum));
 
-                // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                 if (pointCorrectType == 0)
                 {
                     var curserInfo = iiaAutoScreenProject.CursorLayout.GetCursor(0, 0);
@@ -2903,7 +2882,6 @@ namespace LorviZa.Views.Pages.Contents
                 if (pointX >= info.colIndex * _pjDefaultWidth && pointX <= (info.colIndex + 1) * _pjDefaultWidth
                     && pointY >= info.rowIndex * _pjDefaultHeight && pointY <= (info.rowIndex + info.rowSpan) * _pjDefaultHeight)
                 {
-                    // 投写面変形機能 Ver1.1.0 拡張実装箇所 (Copilotアシスト活用)
                     retFlag = true;
                     // pointX and pointY become local to the projector only when they match. With
                     // blnRealPos, Y is divided by rowSpan to undo the spanning.
@@ -2961,7 +2939,7 @@ namespace LorviZa.Views.Pages.Contents
             }
             else if (rotateDeg == 180)
             {
-                //投写面変形機能 Ver1.1.1 回転生成画像位置修正 (Copilotアシスト活用)
+                //回転生成画像位置修正
                 pos.X = res.Width * (1 - cursorPoint.X / totalProjWidth);
                 pos.Y = res.Height * (1 - cursorPoint.Y / totalProjHeight);
             }
@@ -3220,7 +3198,6 @@ namespace LorviZa.Views.Pages.Contents
                 var actualPosY = top + item.ActualHeight / 2;
                 var xMoveLength = JudgeKeyBoardMoveInterval(moveLength, actualPosX, actualPosY, true);
                 var yMoveLength = JudgeKeyBoardMoveInterval(moveLength, actualPosX, actualPosY, false);
-                //投写面変形機能 Ver1.1.1 拡張実装箇所 (Copilotアシスト活用)
                 MoveCursor(item, x * xMoveLength, y * yMoveLength);
             }
             if (_curSelectedCursors.Count > 0)
@@ -3327,7 +3304,6 @@ namespace LorviZa.Views.Pages.Contents
         {
         }
 
-        //2024/8/23 起動直後に白枠表示問題 Start
         /// <summary>
         /// このメソッドは、カーソルを操作する機能を持っており、
         /// 投影面のレイアウト時の境界線上にカーソルがある状態で表示されないように、マスキングを行う目的で使用されます。
@@ -3416,7 +3392,6 @@ namespace LorviZa.Views.Pages.Contents
             }
         }
 
-        // Ver2.2.0 Mantis19595対応
         /// <summary>
         /// 外部PJのエッジブレンディングをオンにするフラグ
         /// </summary>
@@ -3425,9 +3400,6 @@ namespace LorviZa.Views.Pages.Contents
         {
             this._isEdgeBlendingEnable = edgeBlendingEnable;
         }
-        // Ver2.2.0 Mantis19595対応
-
-        //2024/8/23 起動直後に白枠表示問題 Start
 
         /// <summary>
         /// プロジェクタにカーソル描画;
@@ -3690,8 +3662,6 @@ namespace LorviZa.Views.Pages.Contents
             }
         }
 
-        //2024/8/23 起動直後に白枠表示問題 End
-
 
         private void HideFirstEnterCanvas()
         {
@@ -3781,7 +3751,6 @@ namespace LorviZa.Views.Pages.Contents
                 double value = e.Delta / 5;
                 value = mainsv.HorizontalOffset - value;
                 mainsv.ScrollToHorizontalOffset(value);
-                //L投影面変形機能 Ver1.1.0 Mantis19595対応 (Copilotアシスト活用)
                 mainsv.ScrollToVerticalOffset(mainsv.VerticalOffset);
             }
         }
@@ -3872,7 +3841,6 @@ namespace LorviZa.Views.Pages.Contents
             this.selectArea_Camera.Height = (double)Math.Abs(height);
             Rect selectArea = new Rect(left, top, (double)Math.Abs(length), (double)Math.Abs(height));
             double size = 17 / _viewModel.Scale;
-            //2024/8/23 起動直後に白枠表示問題 Start
             if (_viewModel.Coordinate == 0)
             {
                 List<CrossCursorUserControl> camera = new List<CrossCursorUserControl>();
@@ -3943,7 +3911,6 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 }
             }
-            //2024/8/23 起動直後に白枠表示問題 End
             if (tempSelectedList.Count > 0)
             {
                 _curSelectedCursors.Clear();

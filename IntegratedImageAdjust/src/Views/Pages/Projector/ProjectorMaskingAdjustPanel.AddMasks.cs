@@ -500,7 +500,7 @@ namespace LorviZa.Views.Pages.Projector
             // image shows nothing, but its frame and thumbs are still created.
             if (File.Exists(filename))
             {
-                // 解决掉第二次读取文件进程被占用个的问题 2023/9/19
+                // 解决掉第二次读取文件进程被占用个的问题
                 bitmapimage.BeginInit();
                 // OnLoad decodes the whole stream during EndInit. This is why the stream can be
                 // closed right after and the file is not kept locked. Freeze then makes the bitmap

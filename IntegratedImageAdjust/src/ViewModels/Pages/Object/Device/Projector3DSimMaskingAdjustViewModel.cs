@@ -89,15 +89,9 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
         [ObservableProperty] private string _savedTime = "";
 
-        /// <summary>
-        /// 2024.07.19 add task 65958
-        /// </summary>
         [ObservableProperty]
         private int _saveInIndex;
 
-        /// <summary>
-        /// 2024.07.19 add task 65958
-        /// </summary>
         [ObservableProperty]
         private Visibility _saveInVisibility;
 
@@ -168,7 +162,6 @@ namespace LorviZa.ViewModels.Pages.Object.Device
                     if (_projectorObject?.AdjustInfo.MaskBmpHistoryList[i] != null)
                         continue;
 
-                    //track 74338 2024-12-16
                     //FMP未设置history信息时，主动 add history info
                     _ = new AdjustHistory();
                     _projectorObject.AdjustInfo.MaskBmpHistoryList[i] = new AdjustHistory();

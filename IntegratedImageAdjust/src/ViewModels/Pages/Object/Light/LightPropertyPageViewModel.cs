@@ -247,12 +247,12 @@ namespace LorviZa.ViewModels.Pages.Object.Light
             // isUnitySend returns early here, before the model is written or any message is sent.
             if (this.isUnitySend)
             {
-                return; // tuning : C# send command to Unity TK-11023
+                return; // tuning : C# send command to Unity
             }
 
             if (Lightobject == null)
             {
-                return; // tuning : C# send command to Unity TK-11023
+                return; // tuning : C# send command to Unity
             }
 
             ////ViewModel to Model
@@ -286,7 +286,7 @@ namespace LorviZa.ViewModels.Pages.Object.Light
             {
                 LogUtils.Error(ex);
             }
-                                   // tuning : C# send command to Unity TK-11023
+                                   // tuning : C# send command to Unity
             updateObjectMsg.UpdateLightWpf(Lightobject, (bool v) => { });
         }
         #endregion

@@ -219,7 +219,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             IsLoadedFlag = false;
             IsSendSliderValueUpdate = false;
 
-            //2022/6/2 --Record the vertical scrolling position of the time scale of each time schedule.
+            //Record the vertical scrolling position of the time scale of each time schedule.
             if (IsPublicFlag)
             {
                 if (timeTableContent != null)
@@ -348,7 +348,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
                     // Limits are recomputed once a neighbour exists, so the new item and the
                     // existing ones bound each other.
-                    if (OrderPlayListItem.Count > 1)    //2022/6/1 -- As it is, this time the time scale information has been cropped. Need to refresh the PlayList canvas.
+                    if (OrderPlayListItem.Count > 1)    //As it is, this time the time scale information has been cropped. Need to refresh the PlayList canvas.
                     {
                         UpdatePlayListItemLimit();
                     }
@@ -366,7 +366,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             mouseCurPoint = e.GetPosition((UIElement)sender);
             isItemBeingDragged = judgeWillPlCvItemOnFocus();
 
-            //2022/6/2 --It is judged that there should be only one timetable pair with the same anchor point.
+            //It is judged that there should be only one timetable pair with the same anchor point.
             if ((Parent as StackPanel).Name == "cvContainer")
             {
                 foreach (object o in (Parent as StackPanel).Children)
@@ -419,7 +419,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     TotalPressedMoveDistance = (TotalPressedMoveDistance) + (tmoveDis);
                     double totalMoveSecond = PixelToSecond(TotalPressedMoveDistance);
 
-                    //2022/6/2 -- Currently, each (block) moves 1 second on the timestamp.
+                    //Currently, each (block) moves 1 second on the timestamp.
                     if (Math.Abs(totalMoveSecond) > 1.0)
                     {
                         double totalMovePixel = SecondToPixel((Math.Truncate(totalMoveSecond)));
@@ -569,7 +569,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     throw new InvalidOperationException("TimetableEditSection.xaml.cs Duplicate_Click ttcCopy is null");
                 }
 
-                //2022/5/30 --If the time table does not have a playlist, the basic content of the time table should be copied.
+                //If the time table does not have a playlist, the basic content of the time table should be copied.
                 ttcCopy.ContentsName = copyContentsName;
                 TimetableEditSection tTES = new TimetableEditSection(ttcCopy, true);
                 tTES.showTimeScaleDetailAction = showTimeScaleDetailAction;
@@ -702,7 +702,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
         private void ZoomView()
         {
-            //2022/6/2 --get the percent
+            //get the percent
             double zoomTop = svTimeTable.ContentVerticalOffset / cvTimeTable.Height;
             double zoomBottom = (EDIT_CV_HEIGHT / 2) / cvTimeTable.Height;
 

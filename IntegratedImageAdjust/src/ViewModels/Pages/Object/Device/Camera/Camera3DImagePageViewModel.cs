@@ -82,7 +82,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         protected override void OnActivated()
         {
             base.OnActivated();
-            // IIA-1629 放在active中来解除绑定，防止一个信息被多次反馈
+            // 放在active中来解除绑定，防止一个信息被多次反馈
             WeakReferenceMessenger.Default.Register<CloseSubPageRequestMessager<bool>, string>(this, MessageToken.SettingExpandPageClose, (o, m) =>
             {
                 CheckCanbeClose(m);

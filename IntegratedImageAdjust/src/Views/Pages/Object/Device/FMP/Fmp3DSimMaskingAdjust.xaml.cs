@@ -212,7 +212,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 MaskUpdateMarker(m);
             });
 
-            //言語切替時のDatagridの表示物更新用 2024/05/07
+            //言語切替時のDatagridの表示物更新用
             WeakReferenceMessenger.Default.Register<string, string>(this, MessageToken.SettingUpdateLangText, (o, m) =>
             {
                 if (_baseObject != null)

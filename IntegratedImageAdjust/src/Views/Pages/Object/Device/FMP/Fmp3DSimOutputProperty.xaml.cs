@@ -41,7 +41,6 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             this.DataContext = _viewModel;
             InitializeComponent();
         }
-        //↓↓CPFDM-PhaseD対応 by TFS 2905
         private FmpColorPanel fmpColorPanel;
         /// <summary>
         /// Polls the connection state in the background while the page is loaded. It is created at
@@ -49,7 +48,6 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// </summary>
         private Task refreshStatusTask;
         private CancellationTokenSource refreshCts;
-        //↑↑CPFDM-PhaseD対応 by TFS 2905
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
