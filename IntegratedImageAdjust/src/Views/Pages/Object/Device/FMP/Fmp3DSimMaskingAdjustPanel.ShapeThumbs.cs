@@ -36,10 +36,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                 // The drag deltas are cut to whole pixels before use. A move smaller than one
                 // pixel therefore changes nothing.
-                int num3 = (int)e.HorizontalChange;
-                int num4 = (int)e.VerticalChange;
-                double num5 = (double)num3;
-                double num6 = (double)num4;
+                double num5 = (int)e.HorizontalChange;
+                double num6 = (int)e.VerticalChange;
                 // Each edge is moved only if it would stay between the top and bottom, or left and
                 // right, margins that centre gridContainer inside _canvas, and only if the shape
                 // keeps a positive size. Example: with a canvas height of 1000 and a container
@@ -85,9 +83,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // size. These checks use the size after any north or west change made above in the
                 // same call.
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.SW) &&
-                    num2 + (double)m_currentellipse.Height + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
-                    num2 + (double)m_currentellipse.Height + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
-                    (double)m_currentellipse.Height + num6 > 0)
+                    num2 + m_currentellipse.Height + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
+                    num2 + m_currentellipse.Height + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
+                    m_currentellipse.Height + num6 > 0)
                 {
                     m_currentellipse.Height += num6;
                     for (int k = 0; k < list.Count; k++)
@@ -101,9 +99,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
-                    num + (double)m_currentellipse.Width + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
-                    num + (double)m_currentellipse.Width + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
-                    (double)m_currentellipse.Width + num5 > 0)
+                    num + m_currentellipse.Width + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
+                    num + m_currentellipse.Width + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
+                    m_currentellipse.Width + num5 > 0)
                 {
                     m_currentellipse.Width += num5;
                     for (int l = 0; l < list.Count; l++)
@@ -165,10 +163,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 double num = Canvas.GetLeft(m_currentImage);
                 double num2 = Canvas.GetTop(m_currentImage);
 
-                int num3 = (int)e.HorizontalChange;
-                int num4 = (int)e.VerticalChange;
-                double num5 = (double)num3;
-                double num6 = (double)num4;
+                double num5 = (int)e.HorizontalChange;
+                double num6 = (int)e.VerticalChange;
                 if ((anchorPoint.AnchorPointType == AnchorPointType.NW || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
                     num2 + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
                     num2 + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
@@ -202,9 +198,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     }
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.SW) &&
-                    num2 + (double)m_currentImage.Height + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
-                    num2 + (double)m_currentImage.Height + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
-                    (double)m_currentImage.Height + num6 > 0)
+                    num2 + m_currentImage.Height + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
+                    num2 + m_currentImage.Height + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
+                    m_currentImage.Height + num6 > 0)
                 {
                     m_currentImage.Height += num6;
                     for (int k = 0; k < list.Count; k++)
@@ -218,9 +214,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
-                    num + (double)m_currentImage.Width + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
-                    num + (double)m_currentImage.Width + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
-                    (double)m_currentImage.Width + num5 > 0)
+                    num + m_currentImage.Width + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
+                    num + m_currentImage.Width + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
+                    m_currentImage.Width + num5 > 0)
                 {
                     m_currentImage.Width += num5;
                     for (int l = 0; l < list.Count; l++)
