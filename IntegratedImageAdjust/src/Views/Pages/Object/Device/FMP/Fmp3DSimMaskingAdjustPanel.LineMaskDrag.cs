@@ -42,14 +42,14 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineLeft.X1 = m_currentAnchorPoint.X;
                     m_LineLeft.Y1 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine2")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLineMid")).Single();
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine2")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLineMid")).Single();
                     // The middle handle is recomputed as the midpoint of both endpoints. Example:
                     // endpoints at X 100 and 300 put it at X 200.
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("LeftLine2"))
                 {
@@ -71,32 +71,32 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineLeft.X2 = m_currentAnchorPoint.X;
                     m_LineLeft.Y2 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLineMid")).Single();
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine1")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLineMid")).Single();
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("LeftLineMid"))
                 {
-                    // tmp is the first endpoint and tmp2 the second. The same roles are used for
+                    // end1 is the first endpoint and end2 the second. The same roles are used for
                     // the polygon's points 1 and 2 below.
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine2")).Single();
+                    var end1 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine1")).Single();
+                    var end2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("LeftLine2")).Single();
 
                     if (e.HorizontalChange > 0)
                     {
                         // When the middle handle moves right, the endpoint further right leads.
                         // Only the leader is clamped, and the trailer is shifted by the leader's
                         // actual step, so the line keeps its tilt and stops as a whole when the
-                        // leader reaches the edge. Example: width 500, tmp.X 480, tmp2.X 470,
-                        // change +30. pos1X is 510, clamped to 499, so the step is 19: tmp2.X
-                        // becomes 489 and tmp.X becomes 499.
-                        if (tmp.X > tmp2.X)
+                        // leader reaches the edge. Example: width 500, end1.X 480, end2.X 470,
+                        // change +30. pos1X is 510, clamped to 499, so the step is 19: end2.X
+                        // becomes 489 and end1.X becomes 499.
+                        if (end1.X > end2.X)
                         {
-                            var pos1X = (tmp.X + e.HorizontalChange);
+                            var pos1X = (end1.X + e.HorizontalChange);
 
                             if (pos1X >= m_Canvas.Width - 1)
                             {
@@ -105,24 +105,24 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                             // The trailer moves by the clamped step, not by the raw change,
                             // because it lies behind the leader and cannot cross the same edge. It
-                            // must be updated before tmp.X is overwritten, since the step is
-                            // measured from the old tmp.X.
-                            tmp2.X += pos1X - tmp.X;
-                            tmp.X = pos1X;
+                            // must be updated before end1.X is overwritten, since the step is
+                            // measured from the old end1.X.
+                            end2.X += pos1X - end1.X;
+                            end1.X = pos1X;
                         }
                         else
                         {
-                            var pos2X = (tmp2.X + e.HorizontalChange);
+                            var pos2X = (end2.X + e.HorizontalChange);
 
                             if (pos2X >= m_Canvas.Width - 1)
                             {
                                 pos2X = m_Canvas.Width - 1;
                             }
 
-                            // Apply the step to tmp before tmp2.X is overwritten, because the step
-                            // is taken from the old tmp2.X.
-                            tmp.X += pos2X - tmp2.X;
-                            tmp2.X = pos2X;
+                            // Apply the step to end1 before end2.X is overwritten, because the step
+                            // is taken from the old end2.X.
+                            end1.X += pos2X - end2.X;
+                            end2.X = pos2X;
                         }
                     }
                     else
@@ -130,59 +130,59 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         // When the middle handle moves left, the endpoint further left leads and
                         // is clamped at 0. A change of exactly 0 also lands here and leaves both
                         // endpoints where they were.
-                        if (tmp.X < tmp2.X)
+                        if (end1.X < end2.X)
                         {
-                            var pos1X = (tmp.X + e.HorizontalChange);
+                            var pos1X = (end1.X + e.HorizontalChange);
 
                             if (pos1X <= 0)
                             {
                                 pos1X = 0;
                             }
 
-                            // The step is zero or negative here. Apply it to tmp2 first, while
-                            // tmp.X still holds its old value.
-                            tmp2.X += pos1X - tmp.X;
-                            tmp.X = pos1X;
+                            // The step is zero or negative here. Apply it to end2 first, while
+                            // end1.X still holds its old value.
+                            end2.X += pos1X - end1.X;
+                            end1.X = pos1X;
                         }
                         else
                         {
-                            var pos2X = (tmp2.X + e.HorizontalChange);
+                            var pos2X = (end2.X + e.HorizontalChange);
 
                             if (pos2X <= 0)
                             {
                                 pos2X = 0;
                             }
 
-                            // Same ordering rule: shift tmp with the old tmp2.X before replacing
-                            // tmp2.X.
-                            tmp.X += pos2X - tmp2.X;
-                            tmp2.X = pos2X;
+                            // Same ordering rule: shift end1 with the old end2.X before replacing
+                            // end2.X.
+                            end1.X += pos2X - end2.X;
+                            end2.X = pos2X;
                         }
                     }
 
                     // Copy both endpoints to the line after shifting, so the drawn line matches
                     // the handles.
-                    m_LineLeft.X1 = tmp.X;
-                    m_LineLeft.Y1 = tmp.Y;
-                    m_LineLeft.X2 = tmp2.X;
-                    m_LineLeft.Y2 = tmp2.Y;
+                    m_LineLeft.X1 = end1.X;
+                    m_LineLeft.Y1 = end1.Y;
+                    m_LineLeft.X2 = end2.X;
+                    m_LineLeft.Y2 = end2.Y;
 
                     // The middle handle is not moved by the raw drag delta. It is re-centred from
                     // the clamped endpoints, so it stays at the line's midpoint even when the line
                     // is stopped at an edge.
-                    m_currentAnchorPoint.X = (tmp.X + tmp2.X) / 2;
-                    m_currentAnchorPoint.Y = (tmp.Y + tmp2.Y) / 2;
+                    m_currentAnchorPoint.X = (end1.X + end2.X) / 2;
+                    m_currentAnchorPoint.Y = (end1.Y + end2.Y) / 2;
 
                     // Polygon points 1 and 2 mirror this line's two endpoints. The other polygon
                     // points are not touched by this handler, so the shaded area follows only the
                     // line's edge.
-                    m_LineLeftPolygon.Points[1] = new System.Windows.Point(tmp.X, tmp.Y);
-                    m_LineLeftPolygon.Points[2] = new System.Windows.Point(tmp2.X, tmp2.Y);
+                    m_LineLeftPolygon.Points[1] = new System.Windows.Point(end1.X, end1.Y);
+                    m_LineLeftPolygon.Points[2] = new System.Windows.Point(end2.X, end2.Y);
 
                     // Move() runs after the final X and Y of all three handles are set, so each
                     // handle is drawn at its clamped position.
-                    tmp.Move();
-                    tmp2.Move();
+                    end1.Move();
+                    end2.Move();
                     m_currentAnchorPoint.Move();
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("RightLine1"))
@@ -206,12 +206,12 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineRight.X1 = m_currentAnchorPoint.X;
                     m_LineRight.Y1 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine2")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLineMid")).Single();
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine2")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLineMid")).Single();
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("RightLine2"))
@@ -233,92 +233,92 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineRight.X2 = m_currentAnchorPoint.X;
                     m_LineRight.Y2 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLineMid")).Single();
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine1")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLineMid")).Single();
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("RightLineMid"))
                 {
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine2")).Single();
+                    var end1 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine1")).Single();
+                    var end2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("RightLine2")).Single();
 
                     if (e.HorizontalChange > 0)
                     {
                         // This uses the same leader and trailer rule as the left middle handle,
                         // applied to the right line.
-                        if (tmp.X > tmp2.X)
+                        if (end1.X > end2.X)
                         {
-                            var pos1X = (tmp.X + e.HorizontalChange);
+                            var pos1X = (end1.X + e.HorizontalChange);
 
                             if (pos1X >= m_Canvas.Width - 1)
                             {
                                 pos1X = m_Canvas.Width - 1;
                             }
 
-                            tmp2.X += pos1X - tmp.X;
-                            tmp.X = pos1X;
+                            end2.X += pos1X - end1.X;
+                            end1.X = pos1X;
                         }
                         else
                         {
-                            var pos2X = (tmp2.X + e.HorizontalChange);
+                            var pos2X = (end2.X + e.HorizontalChange);
 
                             if (pos2X >= m_Canvas.Width - 1)
                             {
                                 pos2X = m_Canvas.Width - 1;
                             }
 
-                            tmp.X += pos2X - tmp2.X;
-                            tmp2.X = pos2X;
+                            end1.X += pos2X - end2.X;
+                            end2.X = pos2X;
                         }
                     }
                     else
                     {
                         // For leftward or zero movement, the leftmost endpoint leads and is
                         // clamped at 0.
-                        if (tmp.X < tmp2.X)
+                        if (end1.X < end2.X)
                         {
-                            var pos1X = (tmp.X + e.HorizontalChange);
+                            var pos1X = (end1.X + e.HorizontalChange);
 
                             if (pos1X <= 0)
                             {
                                 pos1X = 0;
                             }
 
-                            tmp2.X += pos1X - tmp.X;
-                            tmp.X = pos1X;
+                            end2.X += pos1X - end1.X;
+                            end1.X = pos1X;
                         }
                         else
                         {
-                            var pos2X = (tmp2.X + e.HorizontalChange);
+                            var pos2X = (end2.X + e.HorizontalChange);
 
                             if (pos2X <= 0)
                             {
                                 pos2X = 0;
                             }
 
-                            tmp.X += pos2X - tmp2.X;
-                            tmp2.X = pos2X;
+                            end1.X += pos2X - end2.X;
+                            end2.X = pos2X;
                         }
                     }
 
-                    m_LineRight.X1 = tmp.X;
-                    m_LineRight.Y1 = tmp.Y;
-                    m_LineRight.X2 = tmp2.X;
-                    m_LineRight.Y2 = tmp2.Y;
+                    m_LineRight.X1 = end1.X;
+                    m_LineRight.Y1 = end1.Y;
+                    m_LineRight.X2 = end2.X;
+                    m_LineRight.Y2 = end2.Y;
 
                     // The middle handle is re-centred from the clamped endpoints.
-                    m_currentAnchorPoint.X = (tmp.X + tmp2.X) / 2;
-                    m_currentAnchorPoint.Y = (tmp.Y + tmp2.Y) / 2;
+                    m_currentAnchorPoint.X = (end1.X + end2.X) / 2;
+                    m_currentAnchorPoint.Y = (end1.Y + end2.Y) / 2;
 
-                    m_LineRightPolygon.Points[1] = new System.Windows.Point(tmp.X, tmp.Y);
-                    m_LineRightPolygon.Points[2] = new System.Windows.Point(tmp2.X, tmp2.Y);
+                    m_LineRightPolygon.Points[1] = new System.Windows.Point(end1.X, end1.Y);
+                    m_LineRightPolygon.Points[2] = new System.Windows.Point(end2.X, end2.Y);
 
-                    tmp.Move();
-                    tmp2.Move();
+                    end1.Move();
+                    end2.Move();
                     m_currentAnchorPoint.Move();
                 }
 
@@ -343,13 +343,13 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineUp.X1 = m_currentAnchorPoint.X;
                     m_LineUp.Y1 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine2")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLineMid")).Single();
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine2")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLineMid")).Single();
                     // Keep the up line's middle handle at the midpoint of its two endpoints.
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("UpLine2"))
@@ -371,93 +371,93 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineUp.X2 = m_currentAnchorPoint.X;
                     m_LineUp.Y2 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLineMid")).Single();
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine1")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLineMid")).Single();
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("UpLineMid"))
                 {
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine2")).Single();
+                    var end1 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine1")).Single();
+                    var end2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("UpLine2")).Single();
 
                     if (e.VerticalChange > 0)
                     {
                         // For the vertical case, the lower endpoint (larger Y) leads when dragging
                         // down. Example: height 400, Y values 390 and 380, change +20. The step is
                         // clamped to 9, giving 399 and 389.
-                        if (tmp.Y > tmp2.Y)
+                        if (end1.Y > end2.Y)
                         {
-                            var pos1Y = (tmp.Y + e.VerticalChange);
+                            var pos1Y = (end1.Y + e.VerticalChange);
 
                             if (pos1Y >= m_Canvas.Height - 1)
                             {
                                 pos1Y = m_Canvas.Height - 1;
                             }
 
-                            tmp2.Y += pos1Y - tmp.Y;
-                            tmp.Y = pos1Y;
+                            end2.Y += pos1Y - end1.Y;
+                            end1.Y = pos1Y;
                         }
                         else
                         {
-                            var pos2Y = (tmp2.Y + e.VerticalChange);
+                            var pos2Y = (end2.Y + e.VerticalChange);
 
                             if (pos2Y >= m_Canvas.Height - 1)
                             {
                                 pos2Y = m_Canvas.Height - 1;
                             }
 
-                            tmp.Y += pos2Y - tmp2.Y;
-                            tmp2.Y = pos2Y;
+                            end1.Y += pos2Y - end2.Y;
+                            end2.Y = pos2Y;
                         }
                     }
                     else
                     {
                         // When dragging up, the upper endpoint leads and is clamped at 0. The
                         // other endpoint shifts by the same actual step.
-                        if (tmp.Y < tmp2.Y)
+                        if (end1.Y < end2.Y)
                         {
-                            var pos1Y = (tmp.Y + e.VerticalChange);
+                            var pos1Y = (end1.Y + e.VerticalChange);
 
                             if (pos1Y <= 0)
                             {
                                 pos1Y = 0;
                             }
 
-                            tmp2.Y += pos1Y - tmp.Y;
-                            tmp.Y = pos1Y;
+                            end2.Y += pos1Y - end1.Y;
+                            end1.Y = pos1Y;
                         }
                         else
                         {
-                            var pos2Y = (tmp2.Y + e.VerticalChange);
+                            var pos2Y = (end2.Y + e.VerticalChange);
 
                             if (pos2Y <= 0)
                             {
                                 pos2Y = 0;
                             }
 
-                            tmp.Y += pos2Y - tmp2.Y;
-                            tmp2.Y = pos2Y;
+                            end1.Y += pos2Y - end2.Y;
+                            end2.Y = pos2Y;
                         }
                     }
 
-                    m_LineUp.X1 = tmp.X;
-                    m_LineUp.Y1 = tmp.Y;
-                    m_LineUp.X2 = tmp2.X;
-                    m_LineUp.Y2 = tmp2.Y;
+                    m_LineUp.X1 = end1.X;
+                    m_LineUp.Y1 = end1.Y;
+                    m_LineUp.X2 = end2.X;
+                    m_LineUp.Y2 = end2.Y;
 
                     // The middle handle is re-centred from the clamped endpoints.
-                    m_currentAnchorPoint.X = (tmp.X + tmp2.X) / 2;
-                    m_currentAnchorPoint.Y = (tmp.Y + tmp2.Y) / 2;
+                    m_currentAnchorPoint.X = (end1.X + end2.X) / 2;
+                    m_currentAnchorPoint.Y = (end1.Y + end2.Y) / 2;
 
-                    m_LineUpPolygon.Points[1] = new System.Windows.Point(tmp.X, tmp.Y);
-                    m_LineUpPolygon.Points[2] = new System.Windows.Point(tmp2.X, tmp2.Y);
+                    m_LineUpPolygon.Points[1] = new System.Windows.Point(end1.X, end1.Y);
+                    m_LineUpPolygon.Points[2] = new System.Windows.Point(end2.X, end2.Y);
 
-                    tmp.Move();
-                    tmp2.Move();
+                    end1.Move();
+                    end2.Move();
                     m_currentAnchorPoint.Move();
                 }
 
@@ -482,12 +482,12 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineDown.X1 = m_currentAnchorPoint.X;
                     m_LineDown.Y1 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine2")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLineMid")).Single();
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine2")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLineMid")).Single();
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("DownLine2"))
@@ -509,91 +509,91 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
                     m_LineDown.X2 = m_currentAnchorPoint.X;
                     m_LineDown.Y2 = m_currentAnchorPoint.Y;
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLineMid")).Single();
-                    tmp2.X = (m_currentAnchorPoint.X + tmp.X) / 2;
-                    tmp2.Y = (m_currentAnchorPoint.Y + tmp.Y) / 2;
+                    var otherEnd = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine1")).Single();
+                    var midPoint = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLineMid")).Single();
+                    midPoint.X = (m_currentAnchorPoint.X + otherEnd.X) / 2;
+                    midPoint.Y = (m_currentAnchorPoint.Y + otherEnd.Y) / 2;
 
-                    tmp2.Move();
+                    midPoint.Move();
 
                 }
                 else if (m_currentAnchorPoint.Tag.Equals("DownLineMid"))
                 {
-                    var tmp = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine1")).Single();
-                    var tmp2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine2")).Single();
+                    var end1 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine1")).Single();
+                    var end2 = m_anchorPoints.Where<Controls.AnchorPoint>(o => o.Tag.Equals("DownLine2")).Single();
 
                     if (e.VerticalChange > 0)
                     {
                         // This uses the same leader and trailer rule as the up line: the endpoint
                         // nearer the edge in the drag direction is clamped, and the other follows
                         // by the same step.
-                        if (tmp.Y > tmp2.Y)
+                        if (end1.Y > end2.Y)
                         {
-                            var pos1Y = (tmp.Y + e.VerticalChange);
+                            var pos1Y = (end1.Y + e.VerticalChange);
 
                             if (pos1Y >= m_Canvas.Height - 1)
                             {
                                 pos1Y = m_Canvas.Height - 1;
                             }
 
-                            tmp2.Y += pos1Y - tmp.Y;
-                            tmp.Y = pos1Y;
+                            end2.Y += pos1Y - end1.Y;
+                            end1.Y = pos1Y;
                         }
                         else
                         {
-                            var pos2Y = (tmp2.Y + e.VerticalChange);
+                            var pos2Y = (end2.Y + e.VerticalChange);
 
                             if (pos2Y >= m_Canvas.Height - 1)
                             {
                                 pos2Y = m_Canvas.Height - 1;
                             }
 
-                            tmp.Y += pos2Y - tmp2.Y;
-                            tmp2.Y = pos2Y;
+                            end1.Y += pos2Y - end2.Y;
+                            end2.Y = pos2Y;
                         }
                     }
                     else
                     {
-                        if (tmp.Y < tmp2.Y)
+                        if (end1.Y < end2.Y)
                         {
-                            var pos1Y = (tmp.Y + e.VerticalChange);
+                            var pos1Y = (end1.Y + e.VerticalChange);
 
                             if (pos1Y <= 0)
                             {
                                 pos1Y = 0;
                             }
 
-                            tmp2.Y += pos1Y - tmp.Y;
-                            tmp.Y = pos1Y;
+                            end2.Y += pos1Y - end1.Y;
+                            end1.Y = pos1Y;
                         }
                         else
                         {
-                            var pos2Y = (tmp2.Y + e.VerticalChange);
+                            var pos2Y = (end2.Y + e.VerticalChange);
 
                             if (pos2Y <= 0)
                             {
                                 pos2Y = 0;
                             }
 
-                            tmp.Y += pos2Y - tmp2.Y;
-                            tmp2.Y = pos2Y;
+                            end1.Y += pos2Y - end2.Y;
+                            end2.Y = pos2Y;
                         }
                     }
 
-                    m_LineDown.X1 = tmp.X;
-                    m_LineDown.Y1 = tmp.Y;
-                    m_LineDown.X2 = tmp2.X;
-                    m_LineDown.Y2 = tmp2.Y;
+                    m_LineDown.X1 = end1.X;
+                    m_LineDown.Y1 = end1.Y;
+                    m_LineDown.X2 = end2.X;
+                    m_LineDown.Y2 = end2.Y;
 
                     // The middle handle is re-centred after both endpoints are final.
-                    m_currentAnchorPoint.X = (tmp.X + tmp2.X) / 2;
-                    m_currentAnchorPoint.Y = (tmp.Y + tmp2.Y) / 2;
+                    m_currentAnchorPoint.X = (end1.X + end2.X) / 2;
+                    m_currentAnchorPoint.Y = (end1.Y + end2.Y) / 2;
 
-                    m_LineDownPolygon.Points[1] = new System.Windows.Point(tmp.X, tmp.Y);
-                    m_LineDownPolygon.Points[2] = new System.Windows.Point(tmp2.X, tmp2.Y);
+                    m_LineDownPolygon.Points[1] = new System.Windows.Point(end1.X, end1.Y);
+                    m_LineDownPolygon.Points[2] = new System.Windows.Point(end2.X, end2.Y);
 
-                    tmp.Move();
-                    tmp2.Move();
+                    end1.Move();
+                    end2.Move();
                     m_currentAnchorPoint.Move();
                 }
             }
