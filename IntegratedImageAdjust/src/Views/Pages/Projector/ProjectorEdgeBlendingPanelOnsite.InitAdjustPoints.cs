@@ -38,8 +38,8 @@ namespace LorviZa.Views.Pages.Projector
                 // point list, not from the loop index, so point numbers and screen order can
                 // differ. With five points, index 2 on a 400-high canvas gives y = 400 * 2 / 4 =
                 // 200.
-                double num = pointList.IndexOf(i + 1);
-                AnchorPoint anchorPoint = new AnchorPoint(0.0, ((FrameworkElement)_zoomCanvas).Height * num / (double)(_freeSheepMaxPointNum - 1), AnchorPointType.W, $"LeftAdjustment_Points{i + 1}", 27, solidColorBrush, Brushes.Yellow);
+                double position = pointList.IndexOf(i + 1);
+                AnchorPoint anchorPoint = new AnchorPoint(0.0, ((FrameworkElement)_zoomCanvas).Height * position / (double)(_freeSheepMaxPointNum - 1), AnchorPointType.W, $"LeftAdjustment_Points{i + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint.Draw();
                 AddContentMenu(anchorPoint.Thumb);
                 ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint.Thumb);
@@ -54,10 +54,10 @@ namespace LorviZa.Views.Pages.Projector
 
             for (int j = 0; j < _freeSheepMaxPointNum; j++)
             {
-                double num2 = pointList.IndexOf(j + 1);
+                double position = pointList.IndexOf(j + 1);
                 // Top edge points run along x at y = 0; the bottom edge loop below uses the canvas
                 // height instead.
-                AnchorPoint anchorPoint2 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width * num2 / (double)(_freeSheepMaxPointNum - 1), 0.0, AnchorPointType.N, $"UpperAdjustment_Points{j + 1}", 27, solidColorBrush, Brushes.Yellow);
+                AnchorPoint anchorPoint2 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width * position / (double)(_freeSheepMaxPointNum - 1), 0.0, AnchorPointType.N, $"UpperAdjustment_Points{j + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint2.Draw();
                 AddContentMenu(anchorPoint2.Thumb);
                 ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint2.Thumb);
@@ -70,10 +70,10 @@ namespace LorviZa.Views.Pages.Projector
 
             for (int k = 0; k < _freeSheepMaxPointNum; k++)
             {
-                double num3 = pointList.IndexOf(k + 1);
+                double position = pointList.IndexOf(k + 1);
                 // Right edge points sit at the canvas width, using the same vertical spacing as
                 // the left edge.
-                AnchorPoint anchorPoint3 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width, ((FrameworkElement)_zoomCanvas).Height * num3 / (double)(_freeSheepMaxPointNum - 1), AnchorPointType.W, $"RightAdjustment_Points{k + 1}", 27, solidColorBrush, Brushes.Yellow);
+                AnchorPoint anchorPoint3 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width, ((FrameworkElement)_zoomCanvas).Height * position / (double)(_freeSheepMaxPointNum - 1), AnchorPointType.W, $"RightAdjustment_Points{k + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint3.Draw();
                 AddContentMenu(anchorPoint3.Thumb);
                 ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint3.Thumb);
@@ -86,8 +86,8 @@ namespace LorviZa.Views.Pages.Projector
 
             for (int l = 0; l < _freeSheepMaxPointNum; l++)
             {
-                double num4 = pointList.IndexOf(l + 1);
-                AnchorPoint anchorPoint4 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width * num4 / (double)(_freeSheepMaxPointNum - 1), ((FrameworkElement)_zoomCanvas).Height, AnchorPointType.N, $"LowerAdjustment_Points{l + 1}", 27, solidColorBrush, Brushes.Yellow);
+                double position = pointList.IndexOf(l + 1);
+                AnchorPoint anchorPoint4 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width * position / (double)(_freeSheepMaxPointNum - 1), ((FrameworkElement)_zoomCanvas).Height, AnchorPointType.N, $"LowerAdjustment_Points{l + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint4.Draw();
                 AddContentMenu(anchorPoint4.Thumb);
                 ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint4.Thumb);
@@ -147,12 +147,12 @@ namespace LorviZa.Views.Pages.Projector
                             // The numeric suffix is parsed from the tag, so the tag must end in
                             // the point number with no other characters after the edge prefix, or
                             // Convert.ToInt32 throws.
-                            int num = Convert.ToInt32(tag.Replace("LeftAdjustment_Points", ""));
+                            int pointNumber = Convert.ToInt32(tag.Replace("LeftAdjustment_Points", ""));
                             // The frame code sent differs from the creation order: left is 3,
                             // upper 1, right 4, lower 2. The slot is the point's position in the
                             // edge's point list plus one, two digits; for example position 4 in
                             // the list is sent as "05".
-                            string cmd = $"VXX:EBPS1=3:{pointList.IndexOf(num) + 1:D2}";
+                            string cmd = $"VXX:EBPS1=3:{pointList.IndexOf(pointNumber) + 1:D2}";
                             string resp = string.Empty;
                             pjController.CommandControlController.SendCommand(cmd, ref resp);
                         }
@@ -163,8 +163,8 @@ namespace LorviZa.Views.Pages.Projector
                         if (pjController != null && _isBlackLevelMarkerShow)
                         {
                             List<int> pointList2 = GetPointList(_upperAdjustmentPointType);
-                            int num2 = Convert.ToInt32(tag.Replace("UpperAdjustment_Points", ""));
-                            string cmd2 = $"VXX:EBPS1=1:{pointList2.IndexOf(num2) + 1:D2}";
+                            int pointNumber = Convert.ToInt32(tag.Replace("UpperAdjustment_Points", ""));
+                            string cmd2 = $"VXX:EBPS1=1:{pointList2.IndexOf(pointNumber) + 1:D2}";
                             string resp2 = string.Empty;
                             pjController.CommandControlController.SendCommand(cmd2, ref resp2);
                         }
@@ -175,8 +175,8 @@ namespace LorviZa.Views.Pages.Projector
                         if (pjController != null && _isBlackLevelMarkerShow)
                         {
                             List<int> pointList3 = GetPointList(_rightAdjustmentPointType);
-                            int num3 = Convert.ToInt32(tag.Replace("RightAdjustment_Points", ""));
-                            string cmd3 = $"VXX:EBPS1=4:{pointList3.IndexOf(num3) + 1:D2}";
+                            int pointNumber = Convert.ToInt32(tag.Replace("RightAdjustment_Points", ""));
+                            string cmd3 = $"VXX:EBPS1=4:{pointList3.IndexOf(pointNumber) + 1:D2}";
                             string resp3 = string.Empty;
                             pjController.CommandControlController.SendCommand(cmd3, ref resp3);
                         }
@@ -187,8 +187,8 @@ namespace LorviZa.Views.Pages.Projector
                         if (pjController != null && _isBlackLevelMarkerShow)
                         {
                             List<int> pointList4 = GetPointList(_lowerAdjustmentPointType);
-                            int num4 = Convert.ToInt32(tag.Replace("LowerAdjustment_Points", ""));
-                            string cmd4 = $"VXX:EBPS1=2:{pointList4.IndexOf(num4) + 1:D2}";
+                            int pointNumber = Convert.ToInt32(tag.Replace("LowerAdjustment_Points", ""));
+                            string cmd4 = $"VXX:EBPS1=2:{pointList4.IndexOf(pointNumber) + 1:D2}";
                             string resp4 = string.Empty;
                             pjController.CommandControlController.SendCommand(cmd4, ref resp4);
                         }
