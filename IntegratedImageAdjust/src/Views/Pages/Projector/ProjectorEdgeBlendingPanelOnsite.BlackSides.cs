@@ -32,8 +32,8 @@ namespace LorviZa.Views.Pages.Projector
             AnchorPoint leftEnd1 = _anchorPointList.Where(o => o.Tag.Equals("LeftEnd1")).Single();
             AnchorPoint leftEnd2 = _anchorPointList.Where(o => o.Tag.Equals("LeftEnd2")).Single();
 
-            AnchorPoint temp1 = new AnchorPoint();
-            AnchorPoint temp2 = new AnchorPoint();
+            AnchorPoint referencePoint = new AnchorPoint();
+            AnchorPoint limitPoint = new AnchorPoint();
             double isMoved = 0;
             double isMovedForBlack2 = 0;
             double actualVaiation = 0;
@@ -53,9 +53,9 @@ namespace LorviZa.Views.Pages.Projector
             // The right point with the smaller X is the closer obstacle when the left line moves
             // right.
             if (blackRightXL <= blackRightXH)
-                temp2 = rightBorderBlack1;
+                limitPoint = rightBorderBlack1;
             else
-                temp2 = rightBorderBlack2;
+                limitPoint = rightBorderBlack2;
 
             //探索基准点
             if (variation > 0)
@@ -65,12 +65,12 @@ namespace LorviZa.Views.Pages.Projector
                 // instead. That way both points stay in range after the same shift.
                 if (blackLeftX1 >= blackLeftX2)
                 {
-                    temp1 = leftBorderBlack1;
+                    referencePoint = leftBorderBlack1;
                     actualVaiation = blackLeftX1;
                 }
                 else
                 {
-                    temp1 = leftBorderBlack2;
+                    referencePoint = leftBorderBlack2;
                     actualVaiation = blackLeftX2;
                 }
             }
@@ -78,12 +78,12 @@ namespace LorviZa.Views.Pages.Projector
             {
                 if (blackLeftX1 >= blackLeftX2)
                 {
-                    temp1 = leftBorderBlack2;
+                    referencePoint = leftBorderBlack2;
                     actualVaiation = blackLeftX2;
                 }
                 else
                 {
-                    temp1 = leftBorderBlack1;
+                    referencePoint = leftBorderBlack1;
                     actualVaiation = blackLeftX1;
                 }
             }
@@ -96,7 +96,7 @@ namespace LorviZa.Views.Pages.Projector
                     // In geometry mode the left limit is the LeftEnd2 anchor rather than canvas
                     // zero. For example, with LeftEnd2 at 30, a leading X of 50 and a variation of
                     // -40, the variation becomes 30 - 50 = -20.
-                    if (temp1.X + variation <= leftEnd2.X)
+                    if (referencePoint.X + variation <= leftEnd2.X)
                     {
                         variation = leftEnd2.X - actualVaiation;
                     }
@@ -105,7 +105,7 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     // Without geometry mode the canvas edge at 0 is the floor, so the variation
                     // becomes the negative of the leading X, and that point lands exactly on 0.
-                    if (temp1.X + variation <= 0)
+                    if (referencePoint.X + variation <= 0)
                     {
                         variation = -1 * actualVaiation;
                     }
@@ -113,16 +113,16 @@ namespace LorviZa.Views.Pages.Projector
             }
             else if (variation > 0)
             {
-                // The right border is the limit when moving right. temp2 is whichever right point
-                // has the smaller X, so the left line never crosses the nearer end of the right
-                // line.
-                if (temp1.X + variation >= temp2.X)
+                // The right border is the limit when moving right. limitPoint is whichever right
+                // point has the smaller X, so the left line never crosses the nearer end of the
+                // right line.
+                if (referencePoint.X + variation >= limitPoint.X)
                 {
-                    // This snaps the leading left point onto temp2. For example, with the leading
-                    // X at 120, temp2 at 400 and a variation of 500, the variation becomes 400 -
-                    // 120 = 280. If the right line is already left of the leading point, the
-                    // result is negative and the line moves back.
-                    variation = temp2.X - actualVaiation;
+                    // This snaps the leading left point onto limitPoint. For example, with the
+                    // leading X at 120, limitPoint at 400 and a variation of 500, the variation
+                    // becomes 400 - 120 = 280. If the right line is already left of the leading
+                    // point, the result is negative and the line moves back.
+                    variation = limitPoint.X - actualVaiation;
                 }
             }
 
@@ -221,8 +221,8 @@ namespace LorviZa.Views.Pages.Projector
             AnchorPoint lowerBorderBlack1 = _anchorPointList.Where(o => o.Tag.Equals("LowerBorderBlack1")).Single();
             AnchorPoint lowerBorderBlack2 = _anchorPointList.Where(o => o.Tag.Equals("LowerBorderBlack2")).Single();
 
-            AnchorPoint temp1 = new AnchorPoint();
-            AnchorPoint temp2 = new AnchorPoint();
+            AnchorPoint referencePoint = new AnchorPoint();
+            AnchorPoint limitPoint = new AnchorPoint();
             double isMoved = 0;
             double isMovedForBlack2 = 0;
             double actualVaiation = 0;
@@ -239,21 +239,21 @@ namespace LorviZa.Views.Pages.Projector
             // The lower point with the smaller Y is the nearer obstacle when the top line moves
             // down.
             if (blackLowerYL <= blackLowerYH)
-                temp2 = lowerBorderBlack1;
+                limitPoint = lowerBorderBlack1;
             else
-                temp2 = lowerBorderBlack2;
+                limitPoint = lowerBorderBlack2;
 
             //探索基准点
             if (variation > 0)
             {
                 if (blackUpperY1 >= blackUpperY2)
                 {
-                    temp1 = upperBorderBlack1;
+                    referencePoint = upperBorderBlack1;
                     actualVaiation = blackUpperY1;
                 }
                 else
                 {
-                    temp1 = upperBorderBlack2;
+                    referencePoint = upperBorderBlack2;
                     actualVaiation = blackUpperY2;
                 }
             }
@@ -261,12 +261,12 @@ namespace LorviZa.Views.Pages.Projector
             {
                 if (blackUpperY1 >= blackUpperY2)
                 {
-                    temp1 = upperBorderBlack2;
+                    referencePoint = upperBorderBlack2;
                     actualVaiation = blackUpperY2;
                 }
                 else
                 {
-                    temp1 = upperBorderBlack1;
+                    referencePoint = upperBorderBlack1;
                     actualVaiation = blackUpperY1;
                 }
             }
@@ -279,14 +279,14 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     // In geometry mode the top line cannot go above UpperEnd2. Otherwise it cannot
                     // go above canvas Y = 0.
-                    if (temp1.Y + variation <= upperEnd2.Y)
+                    if (referencePoint.Y + variation <= upperEnd2.Y)
                     {
                         variation = upperEnd2.Y - actualVaiation;
                     }
                 }
                 else
                 {
-                    if (temp1.Y + variation <= 0)
+                    if (referencePoint.Y + variation <= 0)
                     {
                         variation = -1 * actualVaiation;
                     }
@@ -294,9 +294,9 @@ namespace LorviZa.Views.Pages.Projector
             }
             else if (variation > 0)
             {
-                if (temp1.Y + variation >= temp2.Y)
+                if (referencePoint.Y + variation >= limitPoint.Y)
                 {
-                    variation = temp2.Y - actualVaiation;
+                    variation = limitPoint.Y - actualVaiation;
                 }
             }
 
@@ -385,8 +385,8 @@ namespace LorviZa.Views.Pages.Projector
             AnchorPoint leftBorderBlack1 = _anchorPointList.Where(o => o.Tag.Equals("LeftBorderBlack1")).Single();
             AnchorPoint leftBorderBlack2 = _anchorPointList.Where(o => o.Tag.Equals("LeftBorderBlack2")).Single();
 
-            AnchorPoint temp1 = new AnchorPoint();
-            AnchorPoint temp2 = new AnchorPoint();
+            AnchorPoint referencePoint = new AnchorPoint();
+            AnchorPoint limitPoint = new AnchorPoint();
             double isMoved = 0;
             double isMovedForBlack2 = 0;
             double actualVaiation = 0;
@@ -403,21 +403,21 @@ namespace LorviZa.Views.Pages.Projector
             // The left point with the larger X is the nearer obstacle when the right line moves
             // left. The comparison picks point 2 when the two are equal.
             if (blackLeftXL <= blackLeftXH)
-                temp2 = leftBorderBlack2;
+                limitPoint = leftBorderBlack2;
             else
-                temp2 = leftBorderBlack1;
+                limitPoint = leftBorderBlack1;
 
             //探索基准点
             if (variation > 0)
             {
                 if (blackRightX1 >= blackRightX2)
                 {
-                    temp1 = rightBorderBlack1;
+                    referencePoint = rightBorderBlack1;
                     actualVaiation = blackRightX1;
                 }
                 else
                 {
-                    temp1 = rightBorderBlack2;
+                    referencePoint = rightBorderBlack2;
                     actualVaiation = blackRightX2;
                 }
             }
@@ -425,12 +425,12 @@ namespace LorviZa.Views.Pages.Projector
             {
                 if (blackRightX1 >= blackRightX2)
                 {
-                    temp1 = rightBorderBlack2;
+                    referencePoint = rightBorderBlack2;
                     actualVaiation = blackRightX2;
                 }
                 else
                 {
-                    temp1 = rightBorderBlack1;
+                    referencePoint = rightBorderBlack1;
                     actualVaiation = blackRightX1;
                 }
             }
@@ -439,18 +439,18 @@ namespace LorviZa.Views.Pages.Projector
             if (variation < 0)
             {
                 // Moving left, the trailing right point stops at the left border. For example,
-                // with the trailing X at 500, temp2 at 300 and a variation of -300, the variation
-                // becomes 300 - 500 = -200.
-                if (temp1.X + variation <= temp2.X)
+                // with the trailing X at 500, limitPoint at 300 and a variation of -300, the
+                // variation becomes 300 - 500 = -200.
+                if (referencePoint.X + variation <= limitPoint.X)
                 {
-                    variation = temp2.X - actualVaiation;
+                    variation = limitPoint.X - actualVaiation;
                 }
             }
             else if (variation > 0)
             {
                 if (GeometryChecked)
                 {
-                    if (temp1.X + variation >= rightEnd2.X)
+                    if (referencePoint.X + variation >= rightEnd2.X)
                     {
                         variation = rightEnd2.X - actualVaiation;
                     }
@@ -460,7 +460,7 @@ namespace LorviZa.Views.Pages.Projector
                     // Without geometry mode the right line is held at the canvas width. For
                     // example, with a width of 1920, a leading X of 1900 and a variation of 50,
                     // the variation becomes 20.
-                    if (temp1.X + variation >= _canvas.Width)
+                    if (referencePoint.X + variation >= _canvas.Width)
                     {
                         variation = _canvas.Width - actualVaiation;
                     }
