@@ -350,31 +350,31 @@ namespace LorviZa.Views.Pages.Contents
             // The point is clamped in place, and the return value counts how many edges were
             // crossed, from 0 to 4. This count does not match the corner codes listed in the
             // summary above.
-            int num = 0;
+            int crossedEdges = 0;
             // The allowed area is gridContainer centred in the canvas, so each edge lies half the
             // size difference in from the canvas edge. For example, a 1000-wide canvas with an
             // 800-wide grid gives bounds from 100 to 900.
             if (anchorPoint.X < (this._canvas.Width - gridContainer.Width) / 2.0)
             {
                 anchorPoint.X = (this._canvas.Width - gridContainer.Width) / 2.0;
-                num++;
+                crossedEdges++;
             }
             if (anchorPoint.Y < (this._canvas.Height - gridContainer.Height) / 2.0)
             {
                 anchorPoint.Y = (this._canvas.Height - gridContainer.Height) / 2.0;
-                num++;
+                crossedEdges++;
             }
             if (anchorPoint.Y > this._canvas.Height - ((this._canvas.Height - gridContainer.Height) / 2.0))
             {
                 anchorPoint.Y = (gridContainer.Height + this._canvas.Height) / 2.0;
-                num++;
+                crossedEdges++;
             }
             if (anchorPoint.X > this._canvas.Width - ((this._canvas.Width - gridContainer.Width) / 2.0))
             {
                 anchorPoint.X = (gridContainer.Width + this._canvas.Width) / 2.0;
-                num++;
+                crossedEdges++;
             }
-            return num;
+            return crossedEdges;
         }
 
         /// <summary>
@@ -416,27 +416,27 @@ namespace LorviZa.Views.Pages.Contents
                     // A polygon's Canvas position is not its visible top-left corner. Clamping is
                     // done on the bounding box origin, and the shift is then converted back to a
                     // Canvas offset.
-                    double num3 = dstleft + boundRect.Item3.X;
-                    double num4 = dsttop + boundRect.Item3.Y;
-                    if (num3 < (this._canvas.Width - gridContainer.Width) / 2.0)
+                    double boundLeft = dstleft + boundRect.Item3.X;
+                    double boundTop = dsttop + boundRect.Item3.Y;
+                    if (boundLeft < (this._canvas.Width - gridContainer.Width) / 2.0)
                     {
-                        num3 = (this._canvas.Width - gridContainer.Width) / 2.0;
-                        dstleft = num3 - boundRect.Item3.X;
+                        boundLeft = (this._canvas.Width - gridContainer.Width) / 2.0;
+                        dstleft = boundLeft - boundRect.Item3.X;
                     }
-                    if (num4 < (this._canvas.Height - gridContainer.Height) / 2.0)
+                    if (boundTop < (this._canvas.Height - gridContainer.Height) / 2.0)
                     {
-                        num4 = (this._canvas.Height - gridContainer.Height) / 2.0;
-                        dsttop = num4 - boundRect.Item3.Y;
+                        boundTop = (this._canvas.Height - gridContainer.Height) / 2.0;
+                        dsttop = boundTop - boundRect.Item3.Y;
                     }
-                    if (num4 + boundRect.Item2 > this._canvas.Height - ((this._canvas.Height - gridContainer.Height) / 2.0))
+                    if (boundTop + boundRect.Item2 > this._canvas.Height - ((this._canvas.Height - gridContainer.Height) / 2.0))
                     {
-                        num4 = ((gridContainer.Height + this._canvas.Height) / 2.0) - boundRect.Item2;
-                        dsttop = num4 - boundRect.Item3.Y;
+                        boundTop = ((gridContainer.Height + this._canvas.Height) / 2.0) - boundRect.Item2;
+                        dsttop = boundTop - boundRect.Item3.Y;
                     }
-                    if (num3 + boundRect.Item1 > this._canvas.Width - ((this._canvas.Width - gridContainer.Width) / 2.0))
+                    if (boundLeft + boundRect.Item1 > this._canvas.Width - ((this._canvas.Width - gridContainer.Width) / 2.0))
                     {
-                        num3 = ((gridContainer.Width + this._canvas.Width) / 2.0) - boundRect.Item1;
-                        dstleft = num3 - boundRect.Item3.X;
+                        boundLeft = ((gridContainer.Width + this._canvas.Width) / 2.0) - boundRect.Item1;
+                        dstleft = boundLeft - boundRect.Item3.X;
                         return;
                     }
                 }
@@ -519,26 +519,26 @@ namespace LorviZa.Views.Pages.Contents
             {
                 return;
             }
-            double num = 1.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
+            double step = 1.0;
+            double directionX = 0.0;
+            double directionY = 0.0;
             if (e.KeyStates == Keyboard.GetKeyStates(Key.Left))
             {
-                num2 = -1.0;
+                directionX = -1.0;
             }
             else if (e.KeyStates == Keyboard.GetKeyStates(Key.Up))
             {
-                num3 = -1.0;
+                directionY = -1.0;
             }
             else if (e.KeyStates == Keyboard.GetKeyStates(Key.Right))
             {
-                num2 = 1.0;
+                directionX = 1.0;
             }
             else if (e.KeyStates == Keyboard.GetKeyStates(Key.Down))
             {
-                num3 = 1.0;
+                directionY = 1.0;
             }
-            if (num2 == 0.0 && num3 == 0.0)
+            if (directionX == 0.0 && directionY == 0.0)
             {
                 return;
             }
@@ -546,11 +546,11 @@ namespace LorviZa.Views.Pages.Contents
             // in the direction of the arrow.
             if (this.m_ViewModel.FlipX == -1.0)
             {
-                num2 = -num2;
+                directionX = -directionX;
             }
             if (this.m_ViewModel.FlipY == -1.0)
             {
-                num3 = -num3;
+                directionY = -directionY;
             }
             // This flag tells KeyUp that an element was moved. Scroll and zoom keys clear it, so
             // they never trigger a mask update.
@@ -561,18 +561,18 @@ namespace LorviZa.Views.Pages.Contents
                 // always move by one unit, even with Alt held.
                 if (e.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Alt))
                 {
-                    num = 4.0;
+                    step = 4.0;
                 }
                 if (this.m_currentSeletedUIelement == this.m_BezierPoint1.Thumb || this.m_currentSeletedUIelement == this.m_BezierPoint2.Thumb)
                 {
-                    num = 1.0;
+                    step = 1.0;
                 }
                 Thumb? thumb = this.m_currentSeletedUIelement as Thumb;
                 if (thumb != null)
                 {
                     // Raising DragDelta lets keyboard nudges reuse the same handler as dragging a
                     // thumb with the mouse.
-                    DragDeltaEventArgs dragDeltaEventArgs = new DragDeltaEventArgs(num2 * num, num3 * num);
+                    DragDeltaEventArgs dragDeltaEventArgs = new DragDeltaEventArgs(directionX * step, directionY * step);
                     thumb.RaiseEvent(dragDeltaEventArgs);
                 }
                 else
@@ -590,7 +590,7 @@ namespace LorviZa.Views.Pages.Contents
             }
             else
             {
-                this.MoveElement(this.m_currentSeletedUIelement, num2 * num, num3 * num);
+                this.MoveElement(this.m_currentSeletedUIelement, directionX * step, directionY * step);
             }
             e.Handled = true;
         }
@@ -817,9 +817,9 @@ namespace LorviZa.Views.Pages.Contents
             {
                 // This scrolls horizontally with Shift held. For example, one 120-unit wheel notch
                 // moves the view by 24 units.
-                double num = (double)(e.Delta / 5);
-                num = this.mainsv.HorizontalOffset - num;
-                this.mainsv.ScrollToHorizontalOffset(num);
+                double offset = (double)(e.Delta / 5);
+                offset = this.mainsv.HorizontalOffset - offset;
+                this.mainsv.ScrollToHorizontalOffset(offset);
                 this.mainsv.ScrollToVerticalOffset(this.mainsv.VerticalOffset);
             }
         }
