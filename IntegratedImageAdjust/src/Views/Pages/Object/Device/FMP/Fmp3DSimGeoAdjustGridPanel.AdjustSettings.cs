@@ -555,29 +555,29 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
     public void InitWarpData()
     {
         WarpAdjustData geoWarpAdjData = GetGeoWarpAdjData();
-        LorviZa.Service.RmiaPosition2D[] array =  new LorviZa.Service.RmiaPosition2D[(guideLineGridVerCount + 1) * (guideLineGridHorCount + 1)];
-        object fieldValueByName = Utilities.Utilities.GetFieldValueByName(viewModel, "SaveInIndex");
-        object fieldValueByName2 = Utilities.Utilities.GetFieldValueByName(viewModel, "_baseObject");
-        string text = "manual_Geo.obj";
-        string text2 = LorviZa.Controller.ProjectManager.GetInstance().GetObjectSpace((LorviZa.Model.BaseObject)fieldValueByName2) + text;
-        if ((text2 != string.Empty && File.Exists(text2)) || geoWarpAdjData.BaseGridData.Count == 0)
+        LorviZa.Service.RmiaPosition2D[] gridPoints =  new LorviZa.Service.RmiaPosition2D[(guideLineGridVerCount + 1) * (guideLineGridHorCount + 1)];
+        object saveInIndex = Utilities.Utilities.GetFieldValueByName(viewModel, "SaveInIndex");
+        object baseObject = Utilities.Utilities.GetFieldValueByName(viewModel, "_baseObject");
+        string objFileName = "manual_Geo.obj";
+        string objFilePath = LorviZa.Controller.ProjectManager.GetInstance().GetObjectSpace((LorviZa.Model.BaseObject)baseObject) + objFileName;
+        if ((objFilePath != string.Empty && File.Exists(objFilePath)) || geoWarpAdjData.BaseGridData.Count == 0)
         {
-            if (text2 != string.Empty && File.Exists(text2))
+            if (objFilePath != string.Empty && File.Exists(objFilePath))
             {
-                Utilities.Utilities.InvokeMethod(viewModel, "GetGeoObjDataFromFile", new object[1] { text2 });
+                Utilities.Utilities.InvokeMethod(viewModel, "GetGeoObjDataFromFile", new object[1] { objFilePath });
             }
             else
             {
                 Utilities.Utilities.InvokeMethod(viewModel, "GetGeoObjData", null);
             }
-            _gridCalcNative?.GridManager_GetGeometryGridData(_gridCalcHandle, array);
+            _gridCalcNative?.GridManager_GetGeometryGridData(_gridCalcHandle, gridPoints);
             geoWarpAdjData.BaseGridData.Clear();
-            int num;
-            for (num = 0; num < (guideLineGridVerCount + 1) * (guideLineGridHorCount + 1); num++)
+            int pointIndex;
+            for (pointIndex = 0; pointIndex < (guideLineGridVerCount + 1) * (guideLineGridHorCount + 1); pointIndex++)
             {
-                geoWarpAdjData.BaseGridData.Add(new System.Drawing.PointF((float)array[num].X, (float)array[num].Y));
+                geoWarpAdjData.BaseGridData.Add(new System.Drawing.PointF((float)gridPoints[pointIndex].X, (float)gridPoints[pointIndex].Y));
             }
-            if (text2 != string.Empty && File.Exists(text2))
+            if (objFilePath != string.Empty && File.Exists(objFilePath))
             {
                 LorviZa.Service.FmpGeoObjComment objComment = default(LorviZa.Service.FmpGeoObjComment);
                 GetFmpGeoObjComment(ref objComment);
@@ -629,19 +629,19 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         }
         else
         {
-            // num2 counts the points actually copied, so a stored list with fewer points than the
-            // array sends only that many to SetGeometryGridData.
-            int num2 = 0;
+            // copiedCount counts the points actually copied, so a stored list with fewer points
+            // than the array sends only that many to SetGeometryGridData.
+            int copiedCount = 0;
             foreach (System.Drawing.PointF datum in geoWarpAdjData.BaseGridData)
             {
-                array[num2].X = datum.X;
-                array[num2].Y = datum.Y;
-                num2++;
+                gridPoints[copiedCount].X = datum.X;
+                gridPoints[copiedCount].Y = datum.Y;
+                copiedCount++;
             }
             Utilities.Utilities.InvokeMethod(viewModel, "SetGeometryGridData", new object[2]
             {
-                array,
-                (uint)num2
+                gridPoints,
+                (uint)copiedCount
             });
         }
     }
