@@ -109,10 +109,9 @@ namespace LorviZa.Controls
                     base.Value = base.Minimum;
                 }
 
-                double? num = oldValue;
                 // Compares the value read before clamping against oldValue. Null and 0 count as
                 // different.
-                if (!(value.GetValueOrDefault() == num.GetValueOrDefault() && value.HasValue == num.HasValue))
+                if (!(value.GetValueOrDefault() == oldValue.GetValueOrDefault() && value.HasValue == oldValue.HasValue))
                 {
                     RaiseEvent(new RoutedEventArgs(NumberBox.ValueChangedEvent));
                 }
@@ -141,13 +140,13 @@ namespace LorviZa.Controls
         private void StepValue(double? change)
         {
             ValidateInput();
-            double num = base.Value.GetValueOrDefault();
+            double result = base.Value.GetValueOrDefault();
             if (change.HasValue)
             {
-                num += change.GetValueOrDefault();
+                result += change.GetValueOrDefault();
             }
 
-            SetCurrentValue(NumberBox.ValueProperty, num);
+            SetCurrentValue(NumberBox.ValueProperty, result);
             MoveCaretToTextEnd();
         }
 
