@@ -442,7 +442,6 @@ namespace LorviZa.Views.Windows
                 reader.Dispose();
                 reader = null;
                 JsonElement event_jsonElement = JsonSerializer.Deserialize<JsonElement>(buf.ToString());
-                int num = 0;
 
                 foreach (JsonProperty info in event_jsonElement.EnumerateObject())
                 {
