@@ -99,7 +99,7 @@ namespace LorviZa.Views.Pages.Projector
                     _colorPanel._viewModel.TextFlipAngle = -270;
                 }
 
-                //保存処理が古い場合があるため。プロパティを持つように修正
+                //保存処理が古い場合があるため、選択をプロパティにも保持する
                 _viewModel.ImageDirectionListSelectedIndex = cmb.SelectedIndex;
 
             }
