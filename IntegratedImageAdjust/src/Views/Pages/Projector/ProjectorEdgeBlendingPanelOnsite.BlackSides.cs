@@ -136,7 +136,7 @@ namespace LorviZa.Views.Pages.Projector
 
             // The return value is the shift actually applied to point 1, not the requested
             // variation. After clamping it can be smaller in magnitude, zero, or of either sign
-            // (see the clamp at 107), so callers chaining moves must use this value.
+            // (see the clamp above), so callers chaining moves must use this value.
             isMoved = leftBorderBlack1.X - blackLeftX1;
             isMovedForBlack2 = leftBorderBlack2.X - blackLeftX2;
 

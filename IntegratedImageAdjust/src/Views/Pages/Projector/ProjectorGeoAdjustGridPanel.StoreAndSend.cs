@@ -557,7 +557,7 @@ namespace LorviZa.Views.Pages.Projector
             else
             {
                 // Only the top half of the rows is visited, and each one is paired with its mirror
-                // row. The break at line 519 stops the inner loop once the top index would pass
+                // row. The break below stops the inner loop once the top index would pass
                 // the bottom one, so no pair is swapped twice.
                 for (int ver = 0; ver <= (dispOpeVerGridCount + 1) / 2; ver++) // 処理の半分にする（垂直反転するので、中間で終わる）当然の範囲で、6面グリッドの番号、
                 {
