@@ -180,7 +180,7 @@ namespace LorviZa.Controls
             }
 
             Mark mark;
-            double num;
+            double labelValue;
             double w;
             // 領域内目盛を描画
             if (index == 0)
@@ -213,7 +213,7 @@ namespace LorviZa.Controls
                     w = index % (int)(numberVisualWidth / unit) * unit;
                 }
             }
-            num = startNum;
+            labelValue = startNum;
             // Both ends are included, so a 100 DIP range at 37.8 DIP per mark gives 3 marks.
             var count = (int)((end - start) / unit) + 1;
             for (var i = 0; i < count; i++)
@@ -222,7 +222,7 @@ namespace LorviZa.Controls
                 mark.Pos = i * unit + start;
                 if (w >= numberVisualWidth)
                 {
-                    mark.Num = num;
+                    mark.Num = labelValue;
                     w = unit;
                 }
                 else
@@ -230,7 +230,7 @@ namespace LorviZa.Controls
                     mark.Num = double.NaN;
                     w += unit;
                 }
-                num += step;
+                labelValue += step;
             }
 
             return list;

@@ -198,8 +198,8 @@ namespace LorviZa.Views.Pages
                                         {
                                             // Only the last two digits are shown, e.g. ObjNumId
                                             // 1203 shows 3 and 1245 shows 45.
-                                            int num = obj.ObjNumId % 100;
-                                            controller?.ShowProjectorNumber(num);
+                                            int shownNumber = obj.ObjNumId % 100;
+                                            controller?.ShowProjectorNumber(shownNumber);
                                         }
                                         else
                                         {

@@ -367,15 +367,15 @@ namespace LorviZa.Views.Pages
                         // they draw over it.
                         Panel.SetZIndex(m_BezierLine1, m_currentAnchorPoint.Zindex + 1);
                         Panel.SetZIndex(m_BezierLine2, m_currentAnchorPoint.Zindex + 1);
-                        int num = 0;
+                        int movedCount = 0;
                         m_BezierPoint1.X = m_currentpolygon.ContrlPointCollection[2 * index].X + left;
                         m_BezierPoint1.Y = m_currentpolygon.ContrlPointCollection[2 * index].Y + top;
                         m_BezierPoint1.Zindex = m_currentAnchorPoint.Zindex + 1;
                         m_BezierPoint1.Tag = m_currentAnchorPoint.Key;
                         // Control handles are clamped into the canvas and written back to the
-                        // polygon relative to its left and top. num counts how many were moved, so
-                        // the mask is rebuilt only when the clamp changed something.
-                        num += CheckIsOutSide(m_BezierPoint1);
+                        // polygon relative to its left and top. movedCount counts how many were
+                        // moved, so the mask is rebuilt only when the clamp changed something.
+                        movedCount += CheckIsOutSide(m_BezierPoint1);
                         m_currentpolygon.ContrlPointCollection[2 * index] = new Point(m_BezierPoint1.X - left, m_BezierPoint1.Y - top);
 
                         m_BezierPoint2.Zindex = m_currentAnchorPoint.Zindex + 1;
@@ -384,14 +384,14 @@ namespace LorviZa.Views.Pages
                         {
                             m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].X + left;
                             m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].Y + top;
-                            num += CheckIsOutSide(m_BezierPoint2);
+                            movedCount += CheckIsOutSide(m_BezierPoint2);
                             m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1] = new Point(m_BezierPoint2.X - left, m_BezierPoint2.Y - top);
                         }
                         else
                         {
                             m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[2 * index - 1].X + left;
                             m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[2 * index - 1].Y + top;
-                            num += CheckIsOutSide(m_BezierPoint2);
+                            movedCount += CheckIsOutSide(m_BezierPoint2);
                             m_currentpolygon.ContrlPointCollection[2 * index - 1] = new Point(m_BezierPoint2.X - left, m_BezierPoint2.Y - top);
                         }
 
@@ -421,7 +421,7 @@ namespace LorviZa.Views.Pages
 
                         SetBezierLineVisibility(true);
 
-                        if (num > 0)
+                        if (movedCount > 0)
                         {
                             UpdateMask();
                             UpdateSeletecdMask(m_currentpolygon.Tag.ToString());

@@ -1438,9 +1438,9 @@ namespace LorviZa.Views.Windows
                 }
 
                 Dictionary<string, List<CrossCursorInfo>> guidInfos = new Dictionary<string, List<CrossCursorInfo>>();
-                for (int num = 0; num < contents.PjLayoutInfo.PjLayoutList.Count; num++)
+                for (int layoutIndex = 0; layoutIndex < contents.PjLayoutInfo.PjLayoutList.Count; layoutIndex++)
                 {
-                    var pjLayout = contents.PjLayoutInfo.PjLayoutList[num];
+                    var pjLayout = contents.PjLayoutInfo.PjLayoutList[layoutIndex];
                     var id = pjLayout.DevicseID[0];
 
                     for (int v = 0; v < _viewModel.VerGridNum; v++)

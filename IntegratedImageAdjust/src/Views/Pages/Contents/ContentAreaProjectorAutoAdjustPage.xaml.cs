@@ -136,11 +136,11 @@ namespace LorviZa.Views.Pages.Contents
             // up to this handler with the ComboBox as source. The camera is only reselected when
             // source and original source hold the same item count, which happens when the event
             // comes from the grid itself.
-            var tmp = e.OriginalSource as Wpf.Ui.Controls.DataGrid;
-            var tmp2 = e.Source as Wpf.Ui.Controls.DataGrid;
+            var originalSourceGrid = e.OriginalSource as Wpf.Ui.Controls.DataGrid;
+            var sourceGrid = e.Source as Wpf.Ui.Controls.DataGrid;
             if (CameraList.SelectedIndex >= 0)
             {
-                if (tmp?.Items.Count == tmp2?.Items.Count)
+                if (originalSourceGrid?.Items.Count == sourceGrid?.Items.Count)
                 {
                     _viewModel.EmptyCenterPage();
                     _viewModel.CameraSelection(CameraList.SelectedIndex);

@@ -300,10 +300,10 @@ namespace LorviZa.Views.Pages.Contents
     private void DetectResultScrollViewer_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
     {
       ScrollViewer scrollViewer = (ScrollViewer) sender;
-      bool flag1 = e.Delta > 0;
-      bool flag2 = scrollViewer.VerticalOffset == 0.0;
-      bool flag3 = scrollViewer.VerticalOffset >= scrollViewer.ScrollableHeight;
-      if (flag1 && flag2 || !flag1 && flag3)
+      bool scrollingUp = e.Delta > 0;
+      bool atTop = scrollViewer.VerticalOffset == 0.0;
+      bool atBottom = scrollViewer.VerticalOffset >= scrollViewer.ScrollableHeight;
+      if (scrollingUp && atTop || !scrollingUp && atBottom)
       {
         e.Handled = true;
         DependencyObject parent;

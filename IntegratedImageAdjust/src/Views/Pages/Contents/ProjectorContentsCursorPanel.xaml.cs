@@ -3639,7 +3639,7 @@ namespace LorviZa.Views.Pages.Contents
             }
             // This sends all 100 slots turned off to every projector, the same pattern ShowGuide
             // uses for projectors with no cursors.
-            uint num = 100;
+            uint cursorCount = 100;
             // 投写面変形画面を閉じた時にOSDに表示されているカーソルを消す
             foreach (var pjLayout in _contentsAreaObj.PjLayoutInfo.PjLayoutList)
             {
@@ -3651,13 +3651,13 @@ namespace LorviZa.Views.Pages.Contents
 
                     // カーソル情報
 
-                    IIACameraLinkCursor[] newCursors = new IIACameraLinkCursor[num];
-                    for (int i = 0; i < num; i++)
+                    IIACameraLinkCursor[] newCursors = new IIACameraLinkCursor[cursorCount];
+                    for (int i = 0; i < cursorCount; i++)
                     {
                         newCursors[i].isOnOff = 0;
                         newCursors[i].gridNo = (byte)i;
                     }
-                    prjController.SetProjectorDispCursorCameraLink(value, newCursors, num);
+                    prjController.SetProjectorDispCursorCameraLink(value, newCursors, cursorCount);
                 }
             }
         }

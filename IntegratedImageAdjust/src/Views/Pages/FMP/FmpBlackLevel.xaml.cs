@@ -1898,20 +1898,20 @@ namespace LorviZa.Views.Pages.FMP
             }
             else
             {
-                var index = viewModel.PolygonList.FirstOrDefault(x => x.Guid == guid);
-                if (index == null)
+                var selectedPolygon = viewModel.PolygonList.FirstOrDefault(x => x.Guid == guid);
+                if (selectedPolygon == null)
                 {
                     return;
                 }
-                int num = viewModel.PolygonList.IndexOf(index);
+                int polygonIndex = viewModel.PolygonList.IndexOf(selectedPolygon);
                 // If the grid points elsewhere, setting SelectedIndex runs SelectionChanged, which
                 // calls this method again with the grid in sync, so this pass stops.
-                if (this.polygon_datagrid.SelectedIndex == num)
+                if (this.polygon_datagrid.SelectedIndex == polygonIndex)
                 {
                     bool visible = false;
                     // The mask is shown as selected only when both the row and the overall switch
                     // are enabled.
-                    if (index.IsEnable && viewModel.IsAllEnable)
+                    if (selectedPolygon.IsEnable && viewModel.IsAllEnable)
                     {
                         visible = true;
                     }
@@ -1932,15 +1932,15 @@ namespace LorviZa.Views.Pages.FMP
                 }
                 else
                 {
-                    this.polygon_datagrid.SelectedIndex = num;
+                    this.polygon_datagrid.SelectedIndex = polygonIndex;
                     return;
                 }
 
-                if (viewModel.PolygonList[num].Type == (int)PolygonType.EdgeBlending)
+                if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.EdgeBlending)
                 {
                     viewModel.EdgeBlendModeList();
                 }
-                else if (viewModel.PolygonList[num].Type == (int)PolygonType.AutoAdjust)
+                else if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.AutoAdjust)
                 {
                     // The AutoAdjust row has no editable controls. SliderChanging is cleared here
                     // because this path returns early.
@@ -1953,12 +1953,12 @@ namespace LorviZa.Views.Pages.FMP
                     viewModel.CustomModelList();
                 }
 
-                if (viewModel.PolygonList[num].PolygonMode == 0)
+                if (viewModel.PolygonList[polygonIndex].PolygonMode == 0)
                 {
                     this.cbxMode.SelectedIndex = 0;
                     this.SolidPolygonGrid.Visibility = Visibility.Visible;
                     this.BrightnessPolygonGrid.Visibility = Visibility.Collapsed;
-                    if (viewModel.PolygonList[num].Type == (int)PolygonType.EdgeBlending)
+                    if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.EdgeBlending)
                     {
                         this.BlackBorderGrid.Visibility = Visibility.Visible;
                     }
@@ -1968,11 +1968,11 @@ namespace LorviZa.Views.Pages.FMP
                     }
                     this.FilteringGrid.Visibility = Visibility.Collapsed;
 
-                    this.SliderSolidRed.Value = viewModel.PolygonList[num].SolidPolygonRed;
-                    this.SliderSolidGreen.Value = viewModel.PolygonList[num].SolidPolygonGreen;
-                    this.SliderSolidBlue.Value = viewModel.PolygonList[num].SolidPolygonBlue;
-                    viewModel.BorderWidth = viewModel.PolygonList[num].BorderWidth;
-                    viewModel.IsSolidLinked = viewModel.PolygonList[num].IsSolidLinked;
+                    this.SliderSolidRed.Value = viewModel.PolygonList[polygonIndex].SolidPolygonRed;
+                    this.SliderSolidGreen.Value = viewModel.PolygonList[polygonIndex].SolidPolygonGreen;
+                    this.SliderSolidBlue.Value = viewModel.PolygonList[polygonIndex].SolidPolygonBlue;
+                    viewModel.BorderWidth = viewModel.PolygonList[polygonIndex].BorderWidth;
+                    viewModel.IsSolidLinked = viewModel.PolygonList[polygonIndex].IsSolidLinked;
 
                     if (viewModel.IsSolidLinked)
                     {
@@ -1987,11 +1987,11 @@ namespace LorviZa.Views.Pages.FMP
                         this.SymbolIconSolidLinked.Foreground = originalBrushSolidLinked;
                     }
                 }
-                else if (viewModel.PolygonList[num].PolygonMode == 1)
+                else if (viewModel.PolygonList[polygonIndex].PolygonMode == 1)
                 {
                     // The AutoAdjust row uses a shorter mode list in which brightness is item 0
                     // and filtering item 1.
-                    if (viewModel.PolygonList[num].Type == (int)PolygonType.AutoAdjust)
+                    if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.AutoAdjust)
                     {
                         this.cbxMode.SelectedIndex = 0;
                     }
@@ -2001,7 +2001,7 @@ namespace LorviZa.Views.Pages.FMP
                     }
                     this.SolidPolygonGrid.Visibility = Visibility.Collapsed;
                     this.BrightnessPolygonGrid.Visibility = Visibility.Visible;
-                    if (viewModel.PolygonList[num].Type == (int)PolygonType.EdgeBlending)
+                    if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.EdgeBlending)
                     {
                         this.BlackBorderGrid.Visibility = Visibility.Visible;
                     }
@@ -2011,14 +2011,14 @@ namespace LorviZa.Views.Pages.FMP
                     }
                     this.FilteringGrid.Visibility = Visibility.Collapsed;
 
-                    int red = viewModel.PolygonList[num].BrightnessPolygonRed;
-                    int green = viewModel.PolygonList[num].BrightnessPolygonGreen;
-                    int blue = viewModel.PolygonList[num].BrightnessPolygonBlue;
+                    int red = viewModel.PolygonList[polygonIndex].BrightnessPolygonRed;
+                    int green = viewModel.PolygonList[polygonIndex].BrightnessPolygonGreen;
+                    int blue = viewModel.PolygonList[polygonIndex].BrightnessPolygonBlue;
 
                     this.SliderBrightnessRed.Value = red;
                     this.SliderBrightnessGreen.Value = green;
                     this.SliderBrightnessBlue.Value = blue;
-                    viewModel.IsBrightnessLinked = viewModel.PolygonList[num].IsBrightnessLinked;
+                    viewModel.IsBrightnessLinked = viewModel.PolygonList[polygonIndex].IsBrightnessLinked;
 
                     if (viewModel.IsBrightnessLinked)
                     {
@@ -2033,11 +2033,11 @@ namespace LorviZa.Views.Pages.FMP
                         this.disableIconBrightness.Visibility = Visibility.Visible;
                     }
                 }
-                else if (viewModel.PolygonList[num].PolygonMode == 2)
+                else if (viewModel.PolygonList[polygonIndex].PolygonMode == 2)
                 {
                     viewModel.Strength = viewModel.PolygonList[this.polygon_datagrid.SelectedIndex].Strength;
                     viewModel.FilteringMethod = viewModel.PolygonList[this.polygon_datagrid.SelectedIndex].FilteringMethod;
-                    if (viewModel.PolygonList[num].Type == (int)PolygonType.AutoAdjust)
+                    if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.AutoAdjust)
                     {
                         this.cbxMode.SelectedIndex = 1;
                     }
@@ -2047,7 +2047,7 @@ namespace LorviZa.Views.Pages.FMP
                     }
                     this.SolidPolygonGrid.Visibility = Visibility.Collapsed;
                     this.BrightnessPolygonGrid.Visibility = Visibility.Collapsed;
-                    if (viewModel.PolygonList[num].Type == (int)PolygonType.EdgeBlending)
+                    if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.EdgeBlending)
                     {
                         this.BlackBorderGrid.Visibility = Visibility.Visible;
                     }
@@ -2061,7 +2061,7 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     this.SolidPolygonGrid.Visibility = Visibility.Visible;
                     this.BrightnessPolygonGrid.Visibility = Visibility.Collapsed;
-                    if (viewModel.PolygonList[num].Type == (int)PolygonType.EdgeBlending)
+                    if (viewModel.PolygonList[polygonIndex].Type == (int)PolygonType.EdgeBlending)
                     {
                         this.BlackBorderGrid.Visibility = Visibility.Visible;
                     }
@@ -2072,7 +2072,7 @@ namespace LorviZa.Views.Pages.FMP
                     this.FilteringGrid.Visibility = Visibility.Collapsed;
                 }
 
-                if (viewModel.PolygonList[num].IsEnable && viewModel.IsAllEnable)
+                if (viewModel.PolygonList[polygonIndex].IsEnable && viewModel.IsAllEnable)
                 {
                     viewModel.ControlEnable = true;
                 }
@@ -3895,11 +3895,11 @@ namespace LorviZa.Views.Pages.FMP
         private void integerNumberBox_BeforeTextChanging(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
             var block = (Wpf.Ui.Controls.NumberBox)e.Source;
-            if (IsValidInteger(block.Text) && int.TryParse(block.Text, out int num))
+            if (IsValidInteger(block.Text) && int.TryParse(block.Text, out int strength))
             {
                 // The strength must be an odd number from 1 to 17, for example 1, 3, 5 and so on
                 // up to 17. Anything else is replaced by the current view-model strength.
-                if (0 > num || 17 < num || (num % 2) != 1)
+                if (0 > strength || 17 < strength || (strength % 2) != 1)
                 {
                     block.Text = viewModel.Strength.ToString();
                 }

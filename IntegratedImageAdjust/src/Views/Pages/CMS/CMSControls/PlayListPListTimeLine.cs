@@ -1263,7 +1263,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         {
             var count = this.drawObjects.Count;
 
-            double num = 0;
+            double rowTop = 0;
             double height = 32;
             // Same row layout as AddPlayContent: first row at 80, then 37 px apart, so rows close
             // up after a deletion.
@@ -1272,17 +1272,17 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 if (i == 0)
                 {
-                    num = margin;
+                    rowTop = margin;
                 }
                 else if (i >= 1)
                 {
-                    num = margin + (height + 5) * i;
+                    rowTop = margin + (height + 5) * i;
                 }
-                Canvas.SetTop(this.drawObjects[i].checkBox, num);
-                Canvas.SetTop(this.drawObjects[i].image, num);
-                Canvas.SetTop(this.drawObjects[i].errorGrid, num + 6);
-                Canvas.SetTop(this.drawObjects[i].stackPanel, num + 5);
-                this.drawObjects[i].Y = num;
+                Canvas.SetTop(this.drawObjects[i].checkBox, rowTop);
+                Canvas.SetTop(this.drawObjects[i].image, rowTop);
+                Canvas.SetTop(this.drawObjects[i].errorGrid, rowTop + 6);
+                Canvas.SetTop(this.drawObjects[i].stackPanel, rowTop + 5);
+                this.drawObjects[i].Y = rowTop;
             }
             var copyCount = this.copyDrawObjs.Count;
 

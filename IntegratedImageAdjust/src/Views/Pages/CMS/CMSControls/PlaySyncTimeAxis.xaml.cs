@@ -2329,12 +2329,12 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                         return;
                     }
 
-                    GroupContents temp2 = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == tempItem.ParentId);
+                    GroupContents parentGroup = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == tempItem.ParentId);
 
                     var playSyncItem = new PlaySyncPlaylistItemControl(tempItem.PlaylistContent)
                     {
-                        ParentName = temp2.ContentsName,
-                        ParentId = temp2.ContentsId
+                        ParentName = parentGroup.ContentsName,
+                        ParentId = parentGroup.ContentsId
                     };
                     playListTimeLine.AddPlayContentOrReplace(playSyncItem);
                     dragEventArgs.Handled = true;

@@ -525,9 +525,9 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             if (m_currentAnchorPoint.IsEnableBezier)
             {
                 // Position of this corner among the polygon's corners; its control points sit at
-                // 2*num and 2*num-1, with corner 0 wrapping to the last control point. For corner
-                // 2 that means indices 4 and 3.
-                var num = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList().IndexOf(m_currentAnchorPoint);
+                // 2*corner and 2*corner-1, with corner 0 wrapping to the last control point. For
+                // corner 2 that means indices 4 and 3.
+                var corner = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList().IndexOf(m_currentAnchorPoint);
                 m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
 
                 if (m_currentpolygon is not null)
@@ -538,8 +538,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     Canvas.SetZIndex(m_BezierLine2, m_currentAnchorPoint.Zindex + 1);
                     var CheckOutSide = 0;
 
-                    m_BezierPoint1.X = m_currentpolygon.ContrlPointCollection[2 * num].X + left;
-                    m_BezierPoint1.Y = m_currentpolygon.ContrlPointCollection[2 * num].Y + top;
+                    m_BezierPoint1.X = m_currentpolygon.ContrlPointCollection[2 * corner].X + left;
+                    m_BezierPoint1.Y = m_currentpolygon.ContrlPointCollection[2 * corner].Y + top;
 
                     m_BezierPoint1.Zindex = m_currentAnchorPoint.Zindex + 1;
                     m_BezierPoint1.Tag = m_currentAnchorPoint.Key;
@@ -548,13 +548,13 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // decides below whether the mask is re-uploaded.
                     CheckOutSide += CheckIsOutSide(m_BezierPoint1);
 
-                    m_currentpolygon.ContrlPointCollection[2 * num] = new System.Windows.Point(m_BezierPoint1.X - left, m_BezierPoint1.Y - top);
+                    m_currentpolygon.ContrlPointCollection[2 * corner] = new System.Windows.Point(m_BezierPoint1.X - left, m_BezierPoint1.Y - top);
 
 
                     m_BezierPoint2.Zindex = m_currentAnchorPoint.Zindex + 1;
                     m_BezierPoint2.Tag = m_currentAnchorPoint.Key;
 
-                    if (num == 0)
+                    if (corner == 0)
                     {
                         m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].X + left;
                         m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].Y + top;
@@ -564,11 +564,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     }
                     else
                     {
-                        m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[2 * num - 1].X + left;
-                        m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[2 * num - 1].Y + top;
+                        m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[2 * corner - 1].X + left;
+                        m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[2 * corner - 1].Y + top;
                         CheckOutSide += CheckIsOutSide(m_BezierPoint2);
 
-                        m_currentpolygon.ContrlPointCollection[2 * num - 1] = new System.Windows.Point(m_BezierPoint2.X - left, m_BezierPoint2.Y - top);
+                        m_currentpolygon.ContrlPointCollection[2 * corner - 1] = new System.Windows.Point(m_BezierPoint2.X - left, m_BezierPoint2.Y - top);
                     }
 
                     m_BezierLine1.X1 = m_BezierPoint1.X;
