@@ -31,27 +31,27 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 AnchorPoint anchorPoint = m_anchorPoints.Where(o => o.Key == thumb.DataContext.ToString()).Single();
                 m_currentellipse = (Ellipse)m_uiDictionary[anchorPoint.Tag];
                 List<AnchorPoint> list = m_anchorPoints.Where(c => c.Tag == anchorPoint.Tag).ToList();
-                double num = Canvas.GetLeft(m_currentellipse);
-                double num2 = Canvas.GetTop(m_currentellipse);
+                double left = Canvas.GetLeft(m_currentellipse);
+                double top = Canvas.GetTop(m_currentellipse);
 
                 // The drag deltas are cut to whole pixels before use. A move smaller than one
                 // pixel therefore changes nothing.
-                double num5 = (int)e.HorizontalChange;
-                double num6 = (int)e.VerticalChange;
+                double horizontalChange = (int)e.HorizontalChange;
+                double verticalChange = (int)e.VerticalChange;
                 // Each edge is moved only if it would stay between the top and bottom, or left and
                 // right, margins that centre gridContainer inside _canvas, and only if the shape
                 // keeps a positive size. Example: with a canvas height of 1000 and a container
                 // height of 600, the top edge must stay within 200..800.
                 if ((anchorPoint.AnchorPointType == AnchorPointType.NW || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
-                    num2 + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
-                    num2 + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
-                    m_currentellipse.Height - num6 > 0)
+                    top + verticalChange >= (_canvas.Height - gridContainer.Height) / 2 &&
+                    top + verticalChange <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
+                    m_currentellipse.Height - verticalChange > 0)
                 {
                     // Moving the north edge down shrinks the height by the same amount. The top is
                     // set from the dragged thumb's position plus half the anchor's size, which
                     // treats the thumb as centred on the corner.
-                    m_currentellipse.Height -= num6;
-                    Canvas.SetTop(m_currentellipse, Canvas.GetTop(thumb) + num6 + anchorPoint.Height / 2);
+                    m_currentellipse.Height -= verticalChange;
+                    Canvas.SetTop(m_currentellipse, Canvas.GetTop(thumb) + verticalChange + anchorPoint.Height / 2);
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i].AnchorPointType == AnchorPointType.NW ||
@@ -59,23 +59,23 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         {
                             // Both northern thumbs, including the one being dragged, are shifted
                             // so that the NE and NW corners stay level.
-                            Canvas.SetTop(list[i].Thumb, Canvas.GetTop(list[i].Thumb) + num6);
+                            Canvas.SetTop(list[i].Thumb, Canvas.GetTop(list[i].Thumb) + verticalChange);
                         }
                     }
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.NW || anchorPoint.AnchorPointType == AnchorPointType.SW) &&
-                    num + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
-                    num + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
-                    m_currentellipse.Width - num5 > 0)
+                    left + horizontalChange >= (_canvas.Width - gridContainer.Width) / 2 &&
+                    left + horizontalChange <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
+                    m_currentellipse.Width - horizontalChange > 0)
                 {
-                    m_currentellipse.Width -= num5;
-                    Canvas.SetLeft(m_currentellipse, Canvas.GetLeft(thumb) + num5 + anchorPoint.Width / 2);
+                    m_currentellipse.Width -= horizontalChange;
+                    Canvas.SetLeft(m_currentellipse, Canvas.GetLeft(thumb) + horizontalChange + anchorPoint.Width / 2);
                     for (int j = 0; j < list.Count; j++)
                     {
                         if (list[j].AnchorPointType == AnchorPointType.NW ||
                             list[j].AnchorPointType == AnchorPointType.SW)
                         {
-                            Canvas.SetLeft(list[j].Thumb, Canvas.GetLeft(list[j].Thumb) + num5);
+                            Canvas.SetLeft(list[j].Thumb, Canvas.GetLeft(list[j].Thumb) + horizontalChange);
                         }
                     }
                 }
@@ -83,33 +83,33 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // size. These checks use the size after any north or west change made above in the
                 // same call.
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.SW) &&
-                    num2 + m_currentellipse.Height + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
-                    num2 + m_currentellipse.Height + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
-                    m_currentellipse.Height + num6 > 0)
+                    top + m_currentellipse.Height + verticalChange >= (_canvas.Height - gridContainer.Height) / 2 &&
+                    top + m_currentellipse.Height + verticalChange <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
+                    m_currentellipse.Height + verticalChange > 0)
                 {
-                    m_currentellipse.Height += num6;
+                    m_currentellipse.Height += verticalChange;
                     for (int k = 0; k < list.Count; k++)
                     {
                         if (list[k].AnchorPointType == AnchorPointType.SW ||
                             list[k].AnchorPointType == AnchorPointType.SE)
                         {
-                            Canvas.SetTop(list[k].Thumb, Canvas.GetTop(list[k].Thumb) + num6);
+                            Canvas.SetTop(list[k].Thumb, Canvas.GetTop(list[k].Thumb) + verticalChange);
                         }
                     }
 
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
-                    num + m_currentellipse.Width + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
-                    num + m_currentellipse.Width + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
-                    m_currentellipse.Width + num5 > 0)
+                    left + m_currentellipse.Width + horizontalChange >= (_canvas.Width - gridContainer.Width) / 2 &&
+                    left + m_currentellipse.Width + horizontalChange <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
+                    m_currentellipse.Width + horizontalChange > 0)
                 {
-                    m_currentellipse.Width += num5;
+                    m_currentellipse.Width += horizontalChange;
                     for (int l = 0; l < list.Count; l++)
                     {
                         if (list[l].AnchorPointType == AnchorPointType.SE ||
                             list[l].AnchorPointType == AnchorPointType.NE)
                         {
-                            Canvas.SetLeft(list[l].Thumb, Canvas.GetLeft(list[l].Thumb) + num5);
+                            Canvas.SetLeft(list[l].Thumb, Canvas.GetLeft(list[l].Thumb) + horizontalChange);
                         }
                     }
                 }
@@ -160,71 +160,71 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 AnchorPoint anchorPoint = m_anchorPoints.Where(o => o.Key == thumb.DataContext.ToString()).Single();
                 m_currentImage = (Image)m_uiDictionary[anchorPoint.Tag];
                 List<AnchorPoint> list = m_anchorPoints.Where(c => c.Tag == anchorPoint.Tag).ToList();
-                double num = Canvas.GetLeft(m_currentImage);
-                double num2 = Canvas.GetTop(m_currentImage);
+                double left = Canvas.GetLeft(m_currentImage);
+                double top = Canvas.GetTop(m_currentImage);
 
-                double num5 = (int)e.HorizontalChange;
-                double num6 = (int)e.VerticalChange;
+                double horizontalChange = (int)e.HorizontalChange;
+                double verticalChange = (int)e.VerticalChange;
                 if ((anchorPoint.AnchorPointType == AnchorPointType.NW || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
-                    num2 + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
-                    num2 + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
-                    m_currentImage.Height - num6 > 0)
+                    top + verticalChange >= (_canvas.Height - gridContainer.Height) / 2 &&
+                    top + verticalChange <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
+                    m_currentImage.Height - verticalChange > 0)
                 {
-                    m_currentImage.Height -= num6;
-                    Canvas.SetTop(m_currentImage, Canvas.GetTop(thumb) + num6 + anchorPoint.Height / 2);
+                    m_currentImage.Height -= verticalChange;
+                    Canvas.SetTop(m_currentImage, Canvas.GetTop(thumb) + verticalChange + anchorPoint.Height / 2);
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i].AnchorPointType == AnchorPointType.NW ||
                             list[i].AnchorPointType == AnchorPointType.NE)
                         {
-                            Canvas.SetTop(list[i].Thumb, Canvas.GetTop(list[i].Thumb) + num6);
+                            Canvas.SetTop(list[i].Thumb, Canvas.GetTop(list[i].Thumb) + verticalChange);
                         }
                     }
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.NW || anchorPoint.AnchorPointType == AnchorPointType.SW) &&
-                    num + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
-                    num + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
-                    m_currentImage.Width - num5 > 0)
+                    left + horizontalChange >= (_canvas.Width - gridContainer.Width) / 2 &&
+                    left + horizontalChange <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
+                    m_currentImage.Width - horizontalChange > 0)
                 {
-                    m_currentImage.Width -= num5;
-                    Canvas.SetLeft(m_currentImage, Canvas.GetLeft(thumb) + num5 + anchorPoint.Width / 2);
+                    m_currentImage.Width -= horizontalChange;
+                    Canvas.SetLeft(m_currentImage, Canvas.GetLeft(thumb) + horizontalChange + anchorPoint.Width / 2);
                     for (int j = 0; j < list.Count; j++)
                     {
                         if (list[j].AnchorPointType == AnchorPointType.NW ||
                             list[j].AnchorPointType == AnchorPointType.SW)
                         {
-                            Canvas.SetLeft(list[j].Thumb, Canvas.GetLeft(list[j].Thumb) + num5);
+                            Canvas.SetLeft(list[j].Thumb, Canvas.GetLeft(list[j].Thumb) + horizontalChange);
                         }
                     }
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.SW) &&
-                    num2 + m_currentImage.Height + num6 >= (_canvas.Height - gridContainer.Height) / 2 &&
-                    num2 + m_currentImage.Height + num6 <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
-                    m_currentImage.Height + num6 > 0)
+                    top + m_currentImage.Height + verticalChange >= (_canvas.Height - gridContainer.Height) / 2 &&
+                    top + m_currentImage.Height + verticalChange <= _canvas.Height - (_canvas.Height - gridContainer.Height) / 2 &&
+                    m_currentImage.Height + verticalChange > 0)
                 {
-                    m_currentImage.Height += num6;
+                    m_currentImage.Height += verticalChange;
                     for (int k = 0; k < list.Count; k++)
                     {
                         if (list[k].AnchorPointType == AnchorPointType.SW ||
                             list[k].AnchorPointType == AnchorPointType.SE)
                         {
-                            Canvas.SetTop(list[k].Thumb, Canvas.GetTop(list[k].Thumb) + num6);
+                            Canvas.SetTop(list[k].Thumb, Canvas.GetTop(list[k].Thumb) + verticalChange);
                         }
                     }
 
                 }
                 if ((anchorPoint.AnchorPointType == AnchorPointType.SE || anchorPoint.AnchorPointType == AnchorPointType.NE) &&
-                    num + m_currentImage.Width + num5 >= (_canvas.Width - gridContainer.Width) / 2 &&
-                    num + m_currentImage.Width + num5 <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
-                    m_currentImage.Width + num5 > 0)
+                    left + m_currentImage.Width + horizontalChange >= (_canvas.Width - gridContainer.Width) / 2 &&
+                    left + m_currentImage.Width + horizontalChange <= _canvas.Width - (_canvas.Width - gridContainer.Width) / 2 &&
+                    m_currentImage.Width + horizontalChange > 0)
                 {
-                    m_currentImage.Width += num5;
+                    m_currentImage.Width += horizontalChange;
                     for (int l = 0; l < list.Count; l++)
                     {
                         if (list[l].AnchorPointType == AnchorPointType.SE ||
                             list[l].AnchorPointType == AnchorPointType.NE)
                         {
-                            Canvas.SetLeft(list[l].Thumb, Canvas.GetLeft(list[l].Thumb) + num5);
+                            Canvas.SetLeft(list[l].Thumb, Canvas.GetLeft(list[l].Thumb) + horizontalChange);
                         }
                     }
                 }
@@ -364,7 +364,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // The vertex index is its position among the anchor points that share the
                 // polygon's tag. This relies on m_anchorPoints keeping those points in the same
                 // order as PointCollection. The index is read before the anchor point is removed.
-                int num = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList().IndexOf(m_currentAnchorPoint);
+                int vertexIndex = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList().IndexOf(m_currentAnchorPoint);
                 m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
                 try
                 {
@@ -392,13 +392,13 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // index 2n is its outgoing handle and index 2n-1 is its incoming handle. Removing
                 // index 2n here deletes the outgoing handle, so the collection keeps exactly twice
                 // the point count.
-                m_currentpolygon.PointCollection.RemoveAt(num);
-                m_currentpolygon.ContrlPointCollection.RemoveAt(2 * num);
+                m_currentpolygon.PointCollection.RemoveAt(vertexIndex);
+                m_currentpolygon.ContrlPointCollection.RemoveAt(2 * vertexIndex);
                 // Vertex 0 has its incoming handle stored at the end of the list rather than at
                 // index -1. After removing index 0, the last entry is dropped. The new first
                 // entry, the old index 1, which was vertex 1's incoming handle, is then moved to
                 // the end so the pairing rule holds again.
-                if (num == 0)
+                if (vertexIndex == 0)
                 {
                     m_currentpolygon.ContrlPointCollection.RemoveAt(m_currentpolygon.ContrlPointCollection.Count - 1);
                     m_currentpolygon.ContrlPointCollection.Move(0, m_currentpolygon.ContrlPointCollection.Count - 1);
@@ -408,7 +408,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // For a vertex other than the first, its incoming handle sits just before the
                     // removed outgoing one. Example: removing vertex 2 deletes index 4, then index
                     // 3.
-                    m_currentpolygon.ContrlPointCollection.RemoveAt(2 * num - 1);
+                    m_currentpolygon.ContrlPointCollection.RemoveAt(2 * vertexIndex - 1);
                 }
                 // The border is handed the polygon's own collections, so both shapes are redrawn
                 // from the same point data.
