@@ -96,7 +96,7 @@ namespace LorviZa.Views.Windows
                     Panel.SetZIndex(m_BezierLine1, m_currentAnchorPoint.Zindex + 1);
                     Panel.SetZIndex(m_BezierLine2, m_currentAnchorPoint.Zindex + 1);
 
-                    var flag = 0;
+                    var movedCount = 0;
                     // Control points are stored two per anchor: slot 2*index is the handle after
                     // this anchor, slot 2*index-1 the handle before it.
                     m_BezierPoint1.X = m_currentpolygon.ContrlPointCollection[2 * index].X + offsetX;
@@ -106,7 +106,7 @@ namespace LorviZa.Views.Windows
                     // CheckIsOutSide may pull the handle back inside the visible area; a nonzero
                     // result means a point moved, so the clamped value is written back and the
                     // mask is rebuilt below.
-                    flag += CheckIsOutSide(m_BezierPoint1);
+                    movedCount += CheckIsOutSide(m_BezierPoint1);
                     m_currentpolygon.ContrlPointCollection[2 * index] = new Point(m_BezierPoint1.X - offsetX, m_BezierPoint1.Y - offsetY);
 
                     m_BezierPoint2.Zindex = m_currentAnchorPoint.Zindex + 1;
@@ -118,14 +118,14 @@ namespace LorviZa.Views.Windows
                     {
                         m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].X + offsetX;
                         m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].Y + offsetY;
-                        flag += CheckIsOutSide(m_BezierPoint2);
+                        movedCount += CheckIsOutSide(m_BezierPoint2);
                         m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1] = new Point(m_BezierPoint2.X - offsetX, m_BezierPoint2.Y - offsetY);
                     }
                     else
                     {
                         m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[(2 * index) - 1].X + offsetX;
                         m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[(2 * index) - 1].Y + offsetY;
-                        flag += CheckIsOutSide(m_BezierPoint2);
+                        movedCount += CheckIsOutSide(m_BezierPoint2);
                         m_currentpolygon.ContrlPointCollection[(2 * index) - 1] = new Point(m_BezierPoint2.X - offsetX, m_BezierPoint2.Y - offsetY);
                     }
 
@@ -156,7 +156,7 @@ namespace LorviZa.Views.Windows
 
                     // The mask is refreshed only when a handle was clamped; a plain click leaves
                     // the geometry unchanged.
-                    if(flag > 0)
+                    if(movedCount > 0)
                     {
                         UpdateMask();
                     }

@@ -343,15 +343,15 @@ namespace LorviZa.Views.Pages.Contents
                     // they edit.
                     Panel.SetZIndex(m_BezierLine1, m_currentAnchorPoint.Zindex + 1);
                     Panel.SetZIndex(m_BezierLine2, m_currentAnchorPoint.Zindex + 1);
-                    int flag = 0;
+                    int movedCount = 0;
                     m_BezierPoint1.X = m_currentpolygon.ContrlPointCollection[2 * index].X + left;
                     m_BezierPoint1.Y = m_currentpolygon.ContrlPointCollection[2 * index].Y + top;
                     m_BezierPoint1.Zindex = m_currentAnchorPoint.Zindex + 1;
                     m_BezierPoint1.Tag = m_currentAnchorPoint.Key;
-                    // Each CheckIsOutSide result is added to flag. When any handle was pulled back
-                    // inside the canvas, the stored control point changes, so the mask is rebuilt
-                    // further down.
-                    flag += CheckIsOutSide(m_BezierPoint1);
+                    // Each CheckIsOutSide result is added to movedCount. When any handle was pulled
+                    // back inside the canvas, the stored control point changes, so the mask is
+                    // rebuilt further down.
+                    movedCount += CheckIsOutSide(m_BezierPoint1);
                     // Control points are stored relative to the polygon's Canvas.Left and Top. The
                     // clamped absolute handle position is therefore converted back by subtracting
                     // them.
@@ -364,14 +364,14 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].X + left;
                         m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1].Y + top;
-                        flag += CheckIsOutSide(m_BezierPoint2);
+                        movedCount += CheckIsOutSide(m_BezierPoint2);
                         m_currentpolygon.ContrlPointCollection[m_currentpolygon.ContrlPointCollection.Count - 1] = new Point(m_BezierPoint2.X - left, m_BezierPoint2.Y - top);
                     }
                     else
                     {
                         m_BezierPoint2.X = m_currentpolygon.ContrlPointCollection[2 * index - 1].X + left;
                         m_BezierPoint2.Y = m_currentpolygon.ContrlPointCollection[2 * index - 1].Y + top;
-                        flag += CheckIsOutSide(m_BezierPoint2);
+                        movedCount += CheckIsOutSide(m_BezierPoint2);
                         m_currentpolygon.ContrlPointCollection[2 * index - 1] = new Point(m_BezierPoint2.X - left, m_BezierPoint2.Y - top);
                     }
                     m_BezierLine1.X1 = m_BezierPoint1.X;
@@ -393,7 +393,7 @@ namespace LorviZa.Views.Pages.Contents
                     m_BezierPoint1.Move();
                     m_BezierPoint2.Move();
                     SetBezierLineVisibility(true);
-                    if (flag > 0)
+                    if (movedCount > 0)
                     {
                         UpdateMask();
                     }

@@ -1582,49 +1582,49 @@ namespace LorviZa.Views.Pages.Contents
         /// <param name="lowOffset"></param>
         private void getRowSpan(List<PjInfoJson> list, int vIdx, int vMax, ref int upOffset, ref int lowOffset)
         {
-            bool flag = false;
-            int count = 1;
-            int count2 = 1;
+            bool rowUsed = false;
+            int upCount = 1;
+            int downCount = 1;
             // The search runs upward until it finds a row used in this column. If one is found,
-            // count resets to 1, so upOffset is 0 and the span never extends upward.
-            while (vIdx - count >= 0)
+            // upCount resets to 1, so upOffset is 0 and the span never extends upward.
+            while (vIdx - upCount >= 0)
             {
                 foreach (var item in list)
                 {
-                    if (item.vertical == vIdx - count)
+                    if (item.vertical == vIdx - upCount)
                     {
-                        flag = true;
+                        rowUsed = true;
                         break;
                     }
                 }
-                if (flag)
+                if (rowUsed)
                 {
-                    count = 1;
+                    upCount = 1;
                     break;
                 }
-                count++;
+                upCount++;
             }
-            flag = false;
+            rowUsed = false;
             // This searches downward for the next used row, so lowOffset counts the empty rows
             // below vIdx, stopping at vMax.
-            while (vIdx + count2 < vMax)
+            while (vIdx + downCount < vMax)
             {
                 foreach (var item in list)
                 {
-                    if (item.vertical == vIdx + count2)
+                    if (item.vertical == vIdx + downCount)
                     {
-                        flag = true;
+                        rowUsed = true;
                         break;
                     }
                 }
-                if (flag)
+                if (rowUsed)
                 {
                     break;
                 }
-                count2++;
+                downCount++;
             }
-            upOffset = count - 1;
-            lowOffset = count2 - 1;
+            upOffset = upCount - 1;
+            lowOffset = downCount - 1;
         }
 
         /// <summary>

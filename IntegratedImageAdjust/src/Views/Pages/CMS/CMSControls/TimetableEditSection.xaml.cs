@@ -463,7 +463,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         public void overlapAdjust(bool topMoveOrBottomMove)
         {
             int idx = 0;
-            bool flag = false;
+            bool overflowed = false;
             if (OrderPlayListItem.Count > 0)
             {
                 for (int i = 0; i < OrderPlayListItem.Count; ++i)
@@ -488,7 +488,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                             // then restored from the stored seconds.
                             if (Canvas.GetTop(OrderPlayListItem[i]) < 0)
                             {
-                                flag = true;
+                                overflowed = true;
                             }
                         }
                         else
@@ -508,7 +508,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                             Canvas.SetTop(OrderPlayListItem[i], Canvas.GetTop(OrderPlayListItem[i - 1]) + OrderPlayListItem[i - 1].Height);
                             if (Canvas.GetTop(OrderPlayListItem[i]) + OrderPlayListItem[i].Height > EDIT_CV_HEIGHT * ZoomRatio)
                             {
-                                flag = true;
+                                overflowed = true;
                             }
                         }
                         else
@@ -519,7 +519,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 }
                 // On overflow every item is reset to its saved InTime and Duration, which undoes
                 // the cascade.
-                if (flag)
+                if (overflowed)
                 {
                     foreach (PlayListCanvasItem plCvItem in OrderPlayListItem)
                     {
