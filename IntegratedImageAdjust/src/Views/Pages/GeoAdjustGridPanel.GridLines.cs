@@ -137,7 +137,7 @@ namespace LorviZa.Views.Pages
             bool isShowLines = true;
 
             // 調整モードが1以外、または調整用ガイドラインが非表示の場合
-            if (_geoAdjMode != 1 || !_isShowGuideLine)
+            if (_geoAdjMode != (int)GeoAdjustMode.BEZIER_MODE || !_isShowGuideLine)
             {
                 isShowLines = false;
             }
@@ -264,7 +264,7 @@ namespace LorviZa.Views.Pages
             // Handles appear only in mode 1, and only when exactly one intersection is selected
             // and it has Bezier enabled. Otherwise the method leaves any earlier handle state
             // untouched.
-            if (_geoAdjMode != 1 || selectedRectangles.Count != 1 || !(selectedRectangles.ElementAt(0).IsBezierEnable))
+            if (_geoAdjMode != (int)GeoAdjustMode.BEZIER_MODE || selectedRectangles.Count != 1 || !(selectedRectangles.ElementAt(0).IsBezierEnable))
             {
                 return;
             }
@@ -686,7 +686,7 @@ namespace LorviZa.Views.Pages
             // Guide lines are drawn only in adjustment mode 1 with the guide line switched on. The
             // data is still copied and passed on when lines are hidden, so showing them later
             // needs no new callback.
-            if (_geoAdjMode != 1 || !_isShowGuideLine)
+            if (_geoAdjMode != (int)GeoAdjustMode.BEZIER_MODE || !_isShowGuideLine)
             {
                 isShowLines = false;
             }

@@ -72,7 +72,7 @@ namespace LorviZa.Views.Pages
         {
             // Warp data from the device is only copied while in BRICK mode (0); in any other mode
             // the callback leaves the display grid unchanged.
-            if (_geoAdjMode != 0)
+            if (_geoAdjMode != (int)GeoAdjustMode.BRICK_MODE)
             {
                 return;
             }
@@ -125,7 +125,7 @@ namespace LorviZa.Views.Pages
         public void SetGeoAdjustMode(int mode, bool isSendToFmp)
         {
             // for pattern project
-            bool isFullProjct = mode == 0;
+            bool isFullProjct = mode == (int)GeoAdjustMode.BRICK_MODE;
             // The native side is told the mode on every call, even when the mode has not changed,
             // so the pattern projection stays in step.
             _gridCalcNative.GridManager_SetGeoAdjMode(_gridCalcHandle, isFullProjct);

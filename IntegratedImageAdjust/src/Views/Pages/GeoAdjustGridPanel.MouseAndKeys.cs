@@ -39,7 +39,7 @@ namespace LorviZa.Views.Pages
         /// </summary>
         private void gridCanvas_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (_geoAdjMode == 0 && _isKeyStone == true)
+            if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE && _isKeyStone == true)
             {
                 UIElement element = (UIElement)sender;
                 element.ReleaseMouseCapture();
@@ -111,7 +111,7 @@ namespace LorviZa.Views.Pages
                             if (geoGridRectangles[i].Selected == true)      // Mở check selected
                             {
                                 // Ctrl toggles an already selected point off, but only in mode 1.
-                                if (_geoAdjMode == 1 && _keyEvent != null && _keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))
+                                if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE && _keyEvent != null && _keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))
                                 {
                                     geoGridRectangles[i].Selected = false;
                                     selectedRectangles.Remove(geoGridRectangles[i]);
@@ -138,7 +138,7 @@ namespace LorviZa.Views.Pages
                         {
                             // Points outside the band lose their flag, unless Ctrl is held in mode
                             // 1. That lets Ctrl add to an existing selection.
-                            if ((_geoAdjMode == 0) || (_keyEvent == null) || (!(_keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))))
+                            if ((_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE) || (_keyEvent == null) || (!(_keyEvent.KeyboardDevice.Modifiers.HasFlag(ModifierKeys.Control))))
                             {
                                 geoGridRectangles[i].Selected = false;
                             }
@@ -204,7 +204,7 @@ namespace LorviZa.Views.Pages
                         }
                     }
                     
-                    if (_geoAdjMode == 1 && _isBezierMode == true)
+                    if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE && _isBezierMode == true)
                     {
                         SelectedRect2Bezier();
                     }
@@ -212,7 +212,7 @@ namespace LorviZa.Views.Pages
 
                     // Mode 0 allows a single point only. Everything after the first selected entry
                     // is cleared and dropped from both lists, keeping them index-aligned.
-                    if (_geoAdjMode == 0 && selectedRectangles.Count > 1)
+                    if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE && selectedRectangles.Count > 1)
                     {
                         for (int i = 1; i < selectedRectangles.Count; i++)
                         {
@@ -239,7 +239,7 @@ namespace LorviZa.Views.Pages
             // Boundary Event----------------------------
             if (!bSelectionUpdated && mouseDown && selectedRectangles.Count > 0)
             {
-                if (_geoAdjMode == 1)
+                if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE)
                 {
                     StoreLastBezierPointInfo();
                 }
@@ -369,7 +369,7 @@ namespace LorviZa.Views.Pages
             selectedRectangles.Clear();
             selectedPoints.Clear();
             DeleteBezierOpePoint();
-            if (_geoAdjMode == 1)
+            if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE)
             {
                 ReLoadBezierPointInfo();
             }
@@ -417,7 +417,7 @@ namespace LorviZa.Views.Pages
             // Warp data and, in mode 1 with geometry enabled, the curve state are saved each time
             // the page is left.
             StoreLastWarpData();
-            if ((_geoAdjMode == 1) && (_geoEnable == true))
+            if ((_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE) && (_geoEnable == true))
             {
                 StoreLastBezierPointInfo();
             }
@@ -537,7 +537,7 @@ namespace LorviZa.Views.Pages
                 // Shift+arrow in mode 1 with one point selected moves the selection to the
                 // neighbouring point, wrapping at the edges. The arrow keys are mapped through the
                 // view rotation, so they match what the user sees.
-                if ( (_geoAdjMode == 1) && (selectedRectangles.Count == 1) )
+                if ( (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE) && (selectedRectangles.Count == 1) )
                 {
                     RectIntersection currRectIntersection = selectedRectangles.ElementAt(0);
                     int horIdx = (int) currRectIntersection.HorIdx;
@@ -993,16 +993,16 @@ namespace LorviZa.Views.Pages
                 // value moves the point itself.
                 switch (_bezierOpePointIdx)
                 {
-                    case 1:
+                    case (int)BezierOpePointIdx.Left:
                         selectedPoint = selectedRectangles[0].BezierOpePointLeft;
                         break;
-                    case 2:
+                    case (int)BezierOpePointIdx.Top:
                         selectedPoint = selectedRectangles[0].BezierOpePointTop;
                         break;
-                    case 3:
+                    case (int)BezierOpePointIdx.Right:
                         selectedPoint = selectedRectangles[0].BezierOpePointRight;
                         break;
-                    case 4:
+                    case (int)BezierOpePointIdx.Bottom:
                         selectedPoint = selectedRectangles[0].BezierOpePointBottom;
                         break;
                 }

@@ -93,30 +93,30 @@ namespace LorviZa.Views.Pages
 
             var isLimitHor = false;
             var isLimitVer = false;
-            if (_geoAdjMode == 1)
+            if (_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE)
             {
                 Point startPoint = new Point();
                 Point endAreaPoint = new Point();
                 var type = GetMoveType(ref startPoint, ref endAreaPoint );
                 switch (type)
                 {
-                    case 1://単一点移動
+                    case (int)GridMoveType.OnlyOneGrid://単一点移動
                         // Screen deltas are multiplied by realScaleX/realScaleY to convert them
                         // into grid-manager units. The row index is passed from startPoint.Y and
                         // the column from startPoint.X.
                         _gridCalcNative.GridManager_MovePoint(_gridCalcHandle, (uint)startPoint.Y, (uint)startPoint.X, moveAreaX * realScaleX, moveAreaY * realScaleY,ref isLimitHor, ref isLimitVer);
                         break;
-                    case 2://横線移動
+                    case (int)GridMoveType.SameHorGrid://横線移動
                         _gridCalcNative.GridManager_MoveLineHorMulti(_gridCalcHandle, (uint)startPoint.Y,
                                 (uint)startPoint.X, (uint)endAreaPoint.X,
                                 moveAreaX * realScaleX, moveAreaY * realScaleY, ref isLimitHor, ref isLimitVer);
                         break;
-                    case 3://縦線移動
+                    case (int)GridMoveType.SameVerGrid://縦線移動
                         _gridCalcNative.GridManager_MoveLineVerMulti(_gridCalcHandle, (uint)startPoint.Y,
                                 (uint)endAreaPoint.Y, (uint)startPoint.X,
                                 moveAreaX * realScaleX, moveAreaY * realScaleY, ref isLimitHor, ref isLimitVer);
                         break;
-                    case 4://選択エリア移動
+                    case (int)GridMoveType.RectArea://選択エリア移動
                         _gridCalcNative.GridManager_MoveAreaMulti(_gridCalcHandle, (uint)startPoint.Y,
                                 (uint)endAreaPoint.Y, (uint)startPoint.X, (uint)endAreaPoint.X,
                                 moveAreaX * realScaleX, moveAreaY * realScaleY,ref isLimitHor, ref isLimitVer);
@@ -124,7 +124,7 @@ namespace LorviZa.Views.Pages
                     // Type 5 moves each selected point on its own. isLimitHor/isLimitVer are
                     // passed by ref and are not reset between points, so once one point reports a
                     // limit, the flag stays set for the rest of the loop.
-                    case 5:
+                    case (int)GridMoveType.DefectGrid:
                         foreach (var rect in selectedRectangles)
                         {
                             _gridCalcNative.GridManager_MovePoint(_gridCalcHandle, rect.VerIdx, rect.HorIdx,
@@ -251,7 +251,7 @@ namespace LorviZa.Views.Pages
                 // right and bottom edit the segment that starts here.
                 switch (_bezierOpePointIdx)
                 {
-                    case 1:
+                    case (int)BezierOpePointIdx.Left:
                         {
                             rect.BezierOpePointLeft = new Point(rect.BezierOpePointLeft.X + moveX,
                                 rect.BezierOpePointLeft.Y + moveY);
@@ -280,7 +280,7 @@ namespace LorviZa.Views.Pages
                                  (rect.BezierOpePointLeft.Y - pos.Y) * realScaleY);
                         }
                         break;
-                    case 2:
+                    case (int)BezierOpePointIdx.Top:
                         {
                             rect.BezierOpePointTop = new Point(rect.BezierOpePointTop.X + moveX,
                                 rect.BezierOpePointTop.Y + moveY);
@@ -299,7 +299,7 @@ namespace LorviZa.Views.Pages
                                  (rect.BezierOpePointTop.Y - pos.Y) * realScaleY);
                         }
                         break;
-                    case 3:
+                    case (int)BezierOpePointIdx.Right:
                         {
                             rect.BezierOpePointRight = new Point(rect.BezierOpePointRight.X + moveX,
                                 rect.BezierOpePointRight.Y + moveY);
@@ -319,7 +319,7 @@ namespace LorviZa.Views.Pages
                                  (tmpRect.BezierOpePointLeft.Y - preRect.Y) * realScaleY);
                         }
                         break;
-                    case 4:
+                    case (int)BezierOpePointIdx.Bottom:
                         {
                             rect.BezierOpePointBottom = new Point(rect.BezierOpePointBottom.X + moveX,
                                 rect.BezierOpePointBottom.Y + moveY);
@@ -354,7 +354,7 @@ namespace LorviZa.Views.Pages
         /// </summary>
         private void DrawMovingGridsBezierByOpePoint(RectIntersection rect, double moveX, double moveY)
         {
-            if (_geoAdjMode != 1)
+            if (_geoAdjMode != (int)GeoAdjustMode.BEZIER_MODE)
             {
                 return;
             }
@@ -464,7 +464,7 @@ namespace LorviZa.Views.Pages
         /// </summary>
         private void CalcBezierOpePoint(RectIntersection rect)
         {
-            if (_geoAdjMode != 1)
+            if (_geoAdjMode != (int)GeoAdjustMode.BEZIER_MODE)
             {
                 return;
             }
@@ -609,7 +609,7 @@ namespace LorviZa.Views.Pages
                 viewModel.BezierDisable = false;
                 // The curve menu items are offered only in grid mode and below these operation
                 // grid sizes (fewer than 33 by 19); otherwise both stay disabled.
-                if(_geoAdjMode == 1 && dispOpeHorGridCount < 33 && dispOpeVerGridCount < 19)
+                if(_geoAdjMode == (int)GeoAdjustMode.BEZIER_MODE && dispOpeHorGridCount < 33 && dispOpeVerGridCount < 19)
                 {
                     foreach (var rect in selectedRectangles)
                     {
@@ -675,7 +675,7 @@ namespace LorviZa.Views.Pages
             DeleteBezierOpePoint();
 
             _isUpdateCursor = true;
-            if (_geoAdjMode == 0)
+            if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE)
             {
                 var geoWarpAdjData = GetGeoWarpAdjData();
                 viewModel.FourCornerLTH = geoWarpAdjData.FourCornerUL_H;

@@ -352,16 +352,16 @@ namespace LorviZa.Views.Pages
             {
                 switch (_bezierOpePointIdx)
                 {
-                    case 1:
+                    case (int)BezierOpePointIdx.Left:
                         _bezierOpePointLeft.Fill = operationBrush;
                         break;
-                    case 2:
+                    case (int)BezierOpePointIdx.Top:
                         _bezierOpePointTop.Fill = operationBrush;
                         break;
-                    case 3:
+                    case (int)BezierOpePointIdx.Right:
                         _bezierOpePointRight.Fill = operationBrush;
                         break;
-                    case 4:
+                    case (int)BezierOpePointIdx.Bottom:
                         _bezierOpePointBottom.Fill = operationBrush;
                         break;
                 }
@@ -423,7 +423,7 @@ namespace LorviZa.Views.Pages
 
             _isUpdateCursor = true;
 
-            if (_geoAdjMode != 0)
+            if (_geoAdjMode != (int)GeoAdjustMode.BRICK_MODE)
             {
                 var rects = new List<RectIntersection>();
                 RmiaPosition2D[] gridData = null;
@@ -510,7 +510,7 @@ namespace LorviZa.Views.Pages
                 // operable grid. For example, with dispOpeHorGridCount 4 and dispOpeVerGridCount
                 // 3, HorIdx 1 and VerIdx 1 give px 4 and py 3. That is index 3*5+4 = 19 in an
                 // array of 4*5 = 20.
-                if (_geoAdjMode == 0)
+                if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE)
                 {
                     px = (int)rect.HorIdx * dispOpeHorGridCount;
                     py = (int)rect.VerIdx * dispOpeVerGridCount;
@@ -584,7 +584,7 @@ namespace LorviZa.Views.Pages
                 _keyEvent = null;
                 if (history != null)
                 {
-                    if (_geoAdjMode == 0)
+                    if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE)
                     {
                         RestoreBasicAdjustData(history);
                     }
@@ -600,7 +600,7 @@ namespace LorviZa.Views.Pages
                 _keyEvent = null;
                 if (history != null)
                 {
-                    if (_geoAdjMode == 0)
+                    if (_geoAdjMode == (int)GeoAdjustMode.BRICK_MODE)
                     {
                         RestoreBasicAdjustData(history);
                     }
