@@ -280,7 +280,7 @@ namespace LorviZa.Views.Pages.FMP
             if (_ebAdjustData.EbSetting.Enable)
             {
                 //調整用エッジブレンディングON && 調整用ラインON || 上書き調整用エッジブレンディングON && 上書き調整用ラインON
-                if (((_ebAdjustData.EbSetting.ControlMode == 0 && _showMarkersFlg) || (_ebAdjustData.EbSetting.ControlMode == 2 && _showRetouchMarkersFlg)))
+                if (((_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Marker && _showMarkersFlg) || (_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Retouching && _showRetouchMarkersFlg)))
                 {
                     _viewModel.SetEBVssLineMarker(marker);
                 }

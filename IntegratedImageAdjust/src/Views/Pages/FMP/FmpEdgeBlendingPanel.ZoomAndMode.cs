@@ -241,7 +241,7 @@ namespace LorviZa.Views.Pages.FMP
                 string imagePath = ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + _ebAdjustData.ImagePath;
 
                 // グレーパターン表示
-                if (_ebAdjustData.EbSetting.ControlMode == 0)
+                if (_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Marker)
                 {
                     // 背景画像は編集するラインが変更されたときを検知して生成する
                     if (_lineFlg != 0)

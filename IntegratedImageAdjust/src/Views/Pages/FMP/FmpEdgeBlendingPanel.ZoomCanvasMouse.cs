@@ -60,7 +60,7 @@ namespace LorviZa.Views.Pages.FMP
                 }
                 _zoomCanvas.Dragging = true;
             }
-            if (_ebAdjustData.EbSetting.ControlMode == 2 && e.LeftButton == MouseButtonState.Pressed)
+            if (_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Retouching && e.LeftButton == MouseButtonState.Pressed)
             {
                 if (_editMode == EditMode.Marker)
                 {
@@ -111,7 +111,7 @@ namespace LorviZa.Views.Pages.FMP
         {
             if (!_ebAdjustData.EbSetting.Enable)
                 return;
-            if (_ebAdjustData.EbSetting.ControlMode == 2)
+            if (_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Retouching)
             {
                 if (_zoomCanvas.Dragging && e.LeftButton == MouseButtonState.Pressed )
                 {
@@ -150,7 +150,7 @@ namespace LorviZa.Views.Pages.FMP
             if (e.ChangedButton == MouseButton.Left)
                 _zoomCanvas.Dragging = true;
 
-            if (_ebAdjustData.EbSetting.ControlMode == 2 && e.LeftButton == MouseButtonState.Pressed && _editMode != EditMode.Marker)
+            if (_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Retouching && e.LeftButton == MouseButtonState.Pressed && _editMode != EditMode.Marker)
             {
                 if (e.ClickCount == 2 )
                 {
@@ -264,7 +264,7 @@ namespace LorviZa.Views.Pages.FMP
                 // replacing a placed vertex.
                 _isFirstMouseMove = true;
 
-                if (_ebAdjustData.EbSetting.ControlMode == 2)
+                if (_ebAdjustData.EbSetting.ControlMode == (int)ControlMode.Retouching)
                 {
                     if (_editMode == EditMode.Marker)
                     {

@@ -249,7 +249,7 @@ namespace LorviZa.Views.Pages.Projector
             _backgroundImage.Height = _resolutionInfo.Height;
             _backgroundImage.Width = _resolutionInfo.Width;
 
-            SetBackgroundImage(_ebAdjustData.EbSetting.ControlMode != 0);
+            SetBackgroundImage(_ebAdjustData.EbSetting.ControlMode != (int)ProjectorEdgeBlendingControlMode.EdgeLine);
             _zoomCanvas.Children.Add(_backgroundImage);
             // Z-index 0 keeps the background image under the lines and thumbs added after it.
             Panel.SetZIndex(_backgroundImage, 0);
