@@ -235,7 +235,7 @@ namespace LorviZa.Controls
                 _lengthValue = FixUnitLength; 
             } else
             {
-                _lengthValue = (double)LengthUtils.GetLengthTypeValue();
+                _lengthValue = LengthUtils.GetLengthTypeValue();
             }
 
             _stepSize = LengthUtils.GetStepSizeForUnit();
@@ -814,7 +814,7 @@ namespace LorviZa.Controls
                 _lengthValue = FixUnitLength;
             } else
             {
-                _lengthValue = (double)LengthUtils.GetLengthTypeValue();
+                _lengthValue = LengthUtils.GetLengthTypeValue();
             }
 
             _stepSize = LengthUtils.GetStepSizeForUnit();

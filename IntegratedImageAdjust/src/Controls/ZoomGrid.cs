@@ -1127,8 +1127,8 @@ namespace LorviZa.Controls
                     // Point coordinates are divided by 10 before the image fit is applied, then
                     // shifted by the centring offset. The 1 taken off matches the radius of the
                     // drawn dot. For example X 1000 at fit 0.5 gives 50 - 1 + offset.
-                    matrix.OffsetX = ((Point)PointsControl[i]).X / 10 * imageMatrixTransform.Value.M11 - 1 + (_canvas.ActualWidth - ZoomImage.Width * initImageScale) / 2;
-                    matrix.OffsetY = ((Point)PointsControl[i]).Y / 10 * imageMatrixTransform.Value.M22 - 1 + (_canvas.ActualHeight - ZoomImage.Height * initImageScale) / 2;
+                    matrix.OffsetX = PointsControl[i].X / 10 * imageMatrixTransform.Value.M11 - 1 + (_canvas.ActualWidth - ZoomImage.Width * initImageScale) / 2;
+                    matrix.OffsetY = PointsControl[i].Y / 10 * imageMatrixTransform.Value.M22 - 1 + (_canvas.ActualHeight - ZoomImage.Height * initImageScale) / 2;
                     Point center = new Point(matrix.OffsetX, matrix.OffsetY);
                     drawingContext.DrawEllipse(Brushes.DarkGreen, null, center, 1, 1);
                 }

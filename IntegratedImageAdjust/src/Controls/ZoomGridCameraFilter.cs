@@ -373,8 +373,8 @@ namespace LorviZa.Controls
                         }
                     }
 
-                    var list = m_anchorPoints.Where((x => x.Tag == ((FrameworkElement)control).Tag.ToString()));
-                    string polygonId = ((FrameworkElement)control).Tag.ToString();
+                    var list = m_anchorPoints.Where((x => x.Tag == control.Tag.ToString()));
+                    string polygonId = control.Tag.ToString();
                     if(!string.IsNullOrEmpty(polygonId  ))
                     {
                         // The shared thumb transform of this polygon is read and shifted. Only the
@@ -875,7 +875,7 @@ namespace LorviZa.Controls
                 return;
             }
 
-            var imageGuid = ((FrameworkElement)m_currentpolygon).Tag.ToString();
+            var imageGuid = m_currentpolygon.Tag.ToString();
             if (imageGuid == null)
             {
                 return;
