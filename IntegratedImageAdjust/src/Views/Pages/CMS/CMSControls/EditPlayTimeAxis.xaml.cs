@@ -692,7 +692,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
             double time = playListTimeLine.GetCursorTime();
             // The skip is added in decimal to avoid drift from repeated double additions.
-            time = (double)((decimal)time + (decimal)Utilities.Utilities.SkipSeconds);
+            time = (double)((decimal)time + Utilities.Utilities.SkipSeconds);
             long frame = 0;
             // Times past the end seek to the last frame, and the cursor is clamped to the duration
             // below.
@@ -758,7 +758,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 // The cursor is placed one frame after the reported frame. For example, frame 250
                 // at 25 fps gives 10 s + 0.04 s = 10.04 s.
-                double time = (double)((decimal)_iIATimelinePlayer.GetCurrentFrame() / (decimal)MediaFileHelper.GetFps());
+                double time = (double)(_iIATimelinePlayer.GetCurrentFrame() / (decimal)MediaFileHelper.GetFps());
                 decimal frameTime = (decimal)(1d / MediaFileHelper.GetFps());
                 time = (double)((decimal)time + frameTime);
                 playListTimeLine.SetCursorTime(time);
@@ -827,7 +827,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             double time = playListTimeLine.GetCursorTime();
             // The skip is subtracted in decimal and floored at 0, so rewinding near the start
             // lands on frame 0.
-            time = (double)((decimal)time - (decimal)Utilities.Utilities.SkipSeconds);
+            time = (double)((decimal)time - Utilities.Utilities.SkipSeconds);
             time = time < 0 ? 0 : time;
             long frame = (int)((decimal)time * (decimal)MediaFileHelper.GetFps());
             if (!_iIATimelinePlayer.Seek((int)frame))
@@ -2093,7 +2093,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     var image = CmsDataManager.Default.ImageList.FirstOrDefault(t => t.ContentsId == item.MediaId);
                     int imageWidth = image.ImageInfo.ResolutionInfo.Width;
                     int imageHeight = image.ImageInfo.ResolutionInfo.Height;
-                    double videoRatio = (double)imageWidth / (double)imageHeight;
+                    double videoRatio = imageWidth / (double)imageHeight;
                     if (layoutRatio <= videoRatio)
                     {
                         control.Width = width;
@@ -2110,7 +2110,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     var video = CmsDataManager.Default.VideoList.FirstOrDefault(t => t.ContentsId == item.MediaId);
                     int videoWidth = video.VideoStreamList[0].ResolutionInfo.Width;
                     int videoHeight = video.VideoStreamList[0].ResolutionInfo.Height;
-                    double videoRatio = (double)videoWidth / (double)videoHeight;
+                    double videoRatio = videoWidth / (double)videoHeight;
                     if (layoutRatio <= videoRatio)
                     {
                         control.Width = width;

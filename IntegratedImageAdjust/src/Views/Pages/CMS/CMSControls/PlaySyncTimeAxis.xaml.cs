@@ -159,7 +159,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     TickCheckCurrentFrame = currentFrame;
                 }
                 // Converts the frame to seconds. For example, frame 450 at 30 fps gives 15.0 s.
-                frameTime = ((double)TickCheckCurrentFrame / (double)MediaFileHelper.GetFps());
+                frameTime = (TickCheckCurrentFrame / (double)MediaFileHelper.GetFps());
             }
             else
             {
@@ -447,8 +447,8 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
             // Cursor and displayed time are capped at the longest playlist's length when not
             // looping.
-            CurrentCursorTime = TimeSpan.FromSeconds(time > (double)maxPlaylist.Duration ? (double)maxPlaylist.Duration : time);
-            this.playListTimeLine.SetCursorTime(time > (double)maxPlaylist.Duration ? (double)maxPlaylist.Duration : time);
+            CurrentCursorTime = TimeSpan.FromSeconds(time > maxPlaylist.Duration ? maxPlaylist.Duration : time);
+            this.playListTimeLine.SetCursorTime(time > maxPlaylist.Duration ? maxPlaylist.Duration : time);
 
             frame = (long)((decimal)time * (decimal)MediaFileHelper.GetFps());
             MediaButtonContral(frame);
@@ -460,7 +460,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         {
             if (isLoopPlay == false)
             {
-                if (time >= (double)maxPlaylist.Duration)
+                if (time >= maxPlaylist.Duration)
                 {
                     if (playSyncViewItemControl != null)
                     {
@@ -570,7 +570,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         {
             // The skip goes through decimal so that repeated 15-second steps do not build up
             // floating-point error.
-            FastForwardPlay(time => (double)((decimal)time + (decimal)Utilities.Utilities.SkipSeconds));
+            FastForwardPlay(time => (double)((decimal)time + Utilities.Utilities.SkipSeconds));
         }
 
         /// <summary>
@@ -835,7 +835,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                         }
                     };
                     var targetPlayTime = this.virtualPlayer.GetCurrentTime();
-                    SendFmpPlay((long)0, (long)(targetPlayTime * 1000.0 * 1000.0));
+                    SendFmpPlay(0, (long)(targetPlayTime * 1000.0 * 1000.0));
                     dtimer.Start();
                     ringWnd.ShowDialog();
                 }
@@ -882,7 +882,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         {
             // Moving back before the end clears the end flag, so the next play continues instead
             // of starting again from zero.
-            if (time < (double)maxPlaylist.Duration)
+            if (time < maxPlaylist.Duration)
             {
                 isPlayEnd = false;
             }
@@ -937,7 +937,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
         private void ExecuteRewindPlayCommand()
         {
-            RewindPlay(time => (double)((decimal)time - (decimal)Utilities.Utilities.SkipSeconds));
+            RewindPlay(time => (double)((decimal)time - Utilities.Utilities.SkipSeconds));
         }
 
         /// <summary>
@@ -1108,7 +1108,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     // Item start and end are given to the timeline service in milliseconds. Both
                     // values are cast to long before they are scaled, so fractional seconds are
                     // dropped; a start of 2.7 s becomes 2000 ms.
-                    var timelineAVItem = IIAService.Service.TimelineService.Instance.CreateIIATimelineItem(mediaContent, LorviZa.Utilities.MediaFileHelper.TagetOnlineVideoFormat, LorviZa.Utilities.MediaFileHelper.TagetAudioFormat, (long)itemInfo.PlayBackStaTime * 1000, ((long)itemInfo.PlayBackStaTime + (long)itemInfo.Duration) * 1000);
+                    var timelineAVItem = IIAService.Service.TimelineService.Instance.CreateIIATimelineItem(mediaContent, LorviZa.Utilities.MediaFileHelper.TagetOnlineVideoFormat, LorviZa.Utilities.MediaFileHelper.TagetAudioFormat, itemInfo.PlayBackStaTime * 1000, (itemInfo.PlayBackStaTime + itemInfo.Duration) * 1000);
                     if (timelineAVItem != null)
                     {
                         masterTimelineStroy.AddAVLayerItem(timelineAVItem);
@@ -1396,7 +1396,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     {
                         // Positions at or past the end are clamped to one frame before the end. At
                         // 30 fps that is 20,000,000 − 33,333 µs for a 20 s playlist.
-                        pos = allFrame - (long)(frameTime * (decimal)1000 * (decimal)1000);
+                        pos = allFrame - (long)(frameTime * 1000 * 1000);
                     }
                     else if (pos <= 0)
                     {
@@ -1406,7 +1406,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     {
                         // A position inside the playlist is moved one frame ahead, about 33,333 µs
                         // at 30 fps.
-                        pos = pos + (long)(frameTime * (decimal)1000 * (decimal)1000);
+                        pos = pos + (long)(frameTime * 1000 * 1000);
                     }
                 }
                 else
@@ -1463,7 +1463,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 {
                     if (pos >= allFrame)
                     {
-                        pos = allFrame - (long)(frameTime * (decimal)1000 * (decimal)1000);
+                        pos = allFrame - (long)(frameTime * 1000 * 1000);
                     }
                     else if (pos <= 0)
                     {
@@ -1471,7 +1471,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     }
                     else
                     {
-                        pos = pos + (long)(frameTime * (decimal)1000 * (decimal)1000);
+                        pos = pos + (long)(frameTime * 1000 * 1000);
                     }
                 }
                 else
@@ -1526,7 +1526,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                     if (pos >= allFrame)
                     {
                         decimal frameTime = (decimal)(1.0 / MediaFileHelper.GetFps());
-                        pos = allFrame - (long)(frameTime * (decimal)1000 * (decimal)1000);
+                        pos = allFrame - (long)(frameTime * 1000 * 1000);
                         isEnd = true;
 
                         // Reaching the end of any playlist while not looping tells the group
@@ -1542,7 +1542,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                         // offsetFrame is divided as an int by a float fps, so the result is in
                         // seconds. An offset of 0 leaves pos unchanged.
                         decimal frameTime = (decimal)(offsetFrame / MediaFileHelper.GetFps());
-                        pos = pos + (long)(frameTime * (decimal)1000 * (decimal)1000);
+                        pos = pos + (long)(frameTime * 1000 * 1000);
                     }
                 }
                 else
@@ -2019,7 +2019,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 // Only a cursor before the end clears the end flag. Otherwise the next play
                 // restarts from zero.
-                if (time < (HasVitualPlayer() ? (double)maxPlaylist.Duration : masterPlaylist.Duration))
+                if (time < (HasVitualPlayer() ? maxPlaylist.Duration : masterPlaylist.Duration))
                 {
                     isPlayEnd = false;
                 }
@@ -2073,7 +2073,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                         MediaButtonContral(fCurFrame);
                         if (isLoopPlay == false)
                         {
-                            if (time < (HasVitualPlayer() ? (double)maxPlaylist.Duration : masterPlaylist.Duration))
+                            if (time < (HasVitualPlayer() ? maxPlaylist.Duration : masterPlaylist.Duration))
                             {
                                 isPlayEnd = false;
                             }
@@ -2150,7 +2150,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 if (isLoopPlay == false)
                 {
-                    if (time < (HasVitualPlayer() ? (double)maxPlaylist.Duration : masterPlaylist.Duration))
+                    if (time < (HasVitualPlayer() ? maxPlaylist.Duration : masterPlaylist.Duration))
                     {
                         isPlayEnd = false;
                     }

@@ -63,7 +63,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
                 // BMP is used so the System.Drawing side can decode the stream without an extra
                 // codec.
                 BitmapEncoder enc = new BmpBitmapEncoder();
-                enc.Frames.Add(BitmapFrame.Create((BitmapSource)bitmapSource));
+                enc.Frames.Add(BitmapFrame.Create(bitmapSource));
                 enc.Save(outStream);
                 // The stream is disposed right after this, while System.Drawing images decoded
                 // from a stream may still read from it later, so a copy that does not depend on

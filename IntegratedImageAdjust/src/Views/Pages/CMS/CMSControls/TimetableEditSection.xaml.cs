@@ -846,7 +846,7 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 if (timeTableContent != null && msg.TValue != null && msg.TValue.ContentsId == timeTableContent.ContentsId)
                 {
-                    TimeTableContents ttc = (TimeTableContents)CmsDataManager.Default.TimeTableList.FirstOrDefault(o => o.ContentsId == msg.TValue.ContentsId);
+                    TimeTableContents ttc = CmsDataManager.Default.TimeTableList.FirstOrDefault(o => o.ContentsId == msg.TValue.ContentsId);
                     if (ttc == null)
                     {
                         return;

@@ -46,10 +46,10 @@ namespace LorviZa.Views.Pages.CMS.PlayList
                 case ContentsTypes.Video:
                     // Duplicates are matched on the full name, the edited text plus the kept
                     // extension, and the comparison is case-sensitive.
-                    filename = (BaseContents)Controller.CmsDataManager.Default.VideoList.FirstOrDefault(x => x.ContentsName == oldName.Text + _viewModel.FileExtension);
+                    filename = Controller.CmsDataManager.Default.VideoList.FirstOrDefault(x => x.ContentsName == oldName.Text + _viewModel.FileExtension);
                     break;
                 case ContentsTypes.Image:
-                    filename = (BaseContents)Controller.CmsDataManager.Default.ImageList.FirstOrDefault(x => x.ContentsName == oldName.Text + _viewModel.FileExtension);
+                    filename = Controller.CmsDataManager.Default.ImageList.FirstOrDefault(x => x.ContentsName == oldName.Text + _viewModel.FileExtension);
                     break;
                 default:
                     break;

@@ -488,7 +488,7 @@ namespace LorviZa.Views.Pages.CMS.Schedule
                     // Any combo edit clears ThumbMouseDown so the canvas item treats the change as
                     // coming from the panel rather than a drag. An edit from the end box also
                     // clears blnTopThumbMove.
-                    if (((System.Windows.FrameworkElement)parent).Name == "ucCmbSta")
+                    if (parent.Name == "ucCmbSta")
                     {
                         this._cvItem.ThumbMouseDown = false;
                     }
@@ -498,7 +498,7 @@ namespace LorviZa.Views.Pages.CMS.Schedule
                         this._cvItem.blnTopThumbMove = false;
                     }
 
-                    if (((System.Windows.FrameworkElement)parent).Name == "ucCmbEnd")
+                    if (parent.Name == "ucCmbEnd")
                     {
                         blnCmbEndTrigger = true;
                     }
@@ -520,7 +520,7 @@ namespace LorviZa.Views.Pages.CMS.Schedule
                 {
                     this._cvItem.itemMove = true;
 
-                    if (((System.Windows.FrameworkElement)parent).Name == "ucCmbSta")
+                    if (parent.Name == "ucCmbSta")
                     {
                         this._cvItem.ThumbMouseDown = false;
                     }
@@ -532,7 +532,7 @@ namespace LorviZa.Views.Pages.CMS.Schedule
                         this._cvItem.blnTopThumbMove = false;
                     }
 
-                    if (((System.Windows.FrameworkElement)parent).Name == "ucCmbEnd")
+                    if (parent.Name == "ucCmbEnd")
                     {
                         blnCmbEndTrigger = true;
                     }
