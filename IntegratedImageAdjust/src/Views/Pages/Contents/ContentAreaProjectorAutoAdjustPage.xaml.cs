@@ -396,7 +396,7 @@ namespace LorviZa.Views.Pages.Contents
                     if (item is AutoAdjustDetectionItem it)
                     {
 
-                        var selectItem = it as AutoAdjustDetectionItem;
+                        var selectItem = it;
                         if (selectItem != null)
                         {
                             // Only the exposure column and the detection column react to a click,

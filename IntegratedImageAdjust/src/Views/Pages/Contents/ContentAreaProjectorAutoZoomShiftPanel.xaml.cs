@@ -275,7 +275,7 @@ namespace LorviZa.Views.Pages.Contents
             else
             {
                 _firstCanvasHeight = m_ViewModel.TemplateItemImageGridHeight;
-                _firstCanvasWidth = (double)_firstCamera.SettingInfo.ImageWidth * _firstCanvasHeight / _firstCamera.SettingInfo.ImageHeight;
+                _firstCanvasWidth = _firstCamera.SettingInfo.ImageWidth * _firstCanvasHeight / _firstCamera.SettingInfo.ImageHeight;
             }
 
             if (_lastCamera.SettingInfo.ImageWidth > _lastCamera.SettingInfo.ImageHeight)
@@ -286,7 +286,7 @@ namespace LorviZa.Views.Pages.Contents
             else
             {
                 _lastCanvasHeight = m_ViewModel.TemplateItemImageGridHeight;
-                _lastCanvasWidth = (double)_lastCamera.SettingInfo.ImageWidth * _lastCanvasHeight / _lastCamera.SettingInfo.ImageHeight;
+                _lastCanvasWidth = _lastCamera.SettingInfo.ImageWidth * _lastCanvasHeight / _lastCamera.SettingInfo.ImageHeight;
             }
 
             // ターゲットポイントのMAX値を設定する

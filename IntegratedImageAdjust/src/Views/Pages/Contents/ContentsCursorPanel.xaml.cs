@@ -1256,7 +1256,7 @@ namespace LorviZa.Views.Pages.Contents
                             line1.Y1 = crossCursorInfos[v, h].CursorPos.Y * Sketchpad.ActualHeight;
                             line1.X2 = crossCursorInfos[v, h + 1].CursorPos.X * Sketchpad.ActualWidth;
                             line1.Y2 = crossCursorInfos[v, h + 1].CursorPos.Y * Sketchpad.ActualHeight;
-                            line1.Stroke = (System.Windows.Media.Brush)(new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00C0C0")));
+                            line1.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00C0C0"));
                             line1.StrokeThickness = 2 / _viewModel.Scale;
                             DoubleCollection dc = new DoubleCollection() { 1, 3 };
                             line1.StrokeDashArray = dc;
@@ -1276,7 +1276,7 @@ namespace LorviZa.Views.Pages.Contents
                             line1.Y1 = crossCursorInfos[v, h].CursorPos.Y * Sketchpad.ActualHeight;
                             line1.X2 = crossCursorInfos[v + 1, h].CursorPos.X * Sketchpad.ActualWidth;
                             line1.Y2 = crossCursorInfos[v + 1, h].CursorPos.Y * Sketchpad.ActualHeight;
-                            line1.Stroke = (System.Windows.Media.Brush)(new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00C0C0")));
+                            line1.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF00C0C0"));
                             line1.StrokeThickness = 2 / _viewModel.Scale;
                             DoubleCollection dc = new DoubleCollection() { 1, 3 };
                             line1.StrokeDashArray = dc;
@@ -2474,7 +2474,7 @@ namespace LorviZa.Views.Pages.Contents
                 rmiaCaptureRange.lVerEndIdx = PjLayoutNumV;
             }
 
-            for (int i = 0; i < (int)contentsAreaObj.CamLayoutInfo.CamLayoutList.Count; i++)
+            for (int i = 0; i < contentsAreaObj.CamLayoutInfo.CamLayoutList.Count; i++)
             {
                 // The same capture range is written once per camera. The start indices are fixed
                 // at 1.
@@ -3583,7 +3583,7 @@ namespace LorviZa.Views.Pages.Contents
                             int selectindex = int.Parse(_lastInputValue);
                             // This runs on a background task, so selection is marshalled back to
                             // the UI thread.
-                            base.Dispatcher.BeginInvoke((System.Action)delegate ()
+                            base.Dispatcher.BeginInvoke(delegate ()
                             {
                                 SelectCursorById(selectindex - 1);
                             });
@@ -3960,15 +3960,15 @@ namespace LorviZa.Views.Pages.Contents
             selectArea_Projector.SetValue(Canvas.TopProperty, v4);
             selectArea_Camera.SetValue(Canvas.TopProperty, v4);
 
-            selectArea_Projector.Width = (double)(Math.Abs(v));
-            selectArea_Projector.Height = (double)(Math.Abs(v2));
-            selectArea_Camera.Width = (double)(Math.Abs(v));
-            selectArea_Camera.Height = (double)(Math.Abs(v2));
+            selectArea_Projector.Width = Math.Abs(v);
+            selectArea_Projector.Height = Math.Abs(v2);
+            selectArea_Camera.Width = Math.Abs(v);
+            selectArea_Camera.Height = Math.Abs(v2);
 
 
             // The rectangle is normalized so dragging in any direction selects the area between
             // the two points.
-            Rect rect = new Rect((double)v3, (double)v4, (double)(Math.Abs(v)), (double)(Math.Abs(v2)));
+            Rect rect = new Rect((double)v3, (double)v4, Math.Abs(v), Math.Abs(v2));
             double size = 17 / _viewModel.Scale;
             if (_viewModel.Coordinate == (int)CoordinatePositionConverterType.CoordinatePositionConverterType_ScreenToCamera)
             {

@@ -50,7 +50,7 @@ namespace LorviZa.Views.Pages.Contents
       this._viewModel.UpdateHorVerMode = new Action<bool>(this.UpdateHorVerMode);
       this._viewModel.RefreshDataGrid = new Action(this.RefreshDetectionGrid);
       this._viewModel.UpdateColorModel = new Action<int>(this.UpdateColorModel);
-      this.DataContext = (object) this._viewModel;
+      this.DataContext = this._viewModel;
       // blnInit stays true only while InitializeComponent runs, so the view model can tell setter
       // calls made by initial bindings from user changes.
       this._viewModel.blnInit = true;
@@ -58,7 +58,7 @@ namespace LorviZa.Views.Pages.Contents
       this._viewModel.blnInit = false;
       // The weak registration lets any sender of AutoAdjustDispose tear this page down without the
       // messenger keeping it alive.
-      WeakReferenceMessenger.Default.Register<ContentsDeviceAutoAdjustSection, string, string>(this, MessageToken.AutoAdjustDispose, (MessageHandler<ContentsDeviceAutoAdjustSection, string>) ((o, m) => o.Dispose()));
+      WeakReferenceMessenger.Default.Register<ContentsDeviceAutoAdjustSection, string, string>(this, MessageToken.AutoAdjustDispose, (o, m) => o.Dispose());
     }
 
     private void UpdateHorVerMode(bool blnIsHorMode)
@@ -96,7 +96,7 @@ namespace LorviZa.Views.Pages.Contents
     {
       this._viewModel.IsActive = false;
       this._viewModel.IsLoad = false;
-      this.DataContext = (object) null;
+      this.DataContext = null;
     }
 
     private void ComboBox_DropDownOpened(object sender, EventArgs e) => this.isDropDownOpen = true;
@@ -153,7 +153,7 @@ namespace LorviZa.Views.Pages.Contents
           }
           catch (InvalidOperationException ex)
           {
-            LogUtils.Error((Exception) ex);
+            LogUtils.Error(ex);
             return;
           }
           if (mObject.CameraInfo.DeviceType == CameraTypes.GiGE)
@@ -187,7 +187,7 @@ namespace LorviZa.Views.Pages.Contents
         // The combo index is stored so the same camera can be selected again after navigating
         // back.
         this._viewModel.SelectIndex = this.ComDevice.SelectedIndex;
-        this.NavigationService.Navigate((object) this._manualCamSetupPage);
+        this.NavigationService.Navigate(this._manualCamSetupPage);
       }
       this._viewModel.IsLastEnabled = false;
     }
@@ -233,7 +233,7 @@ namespace LorviZa.Views.Pages.Contents
 
     private void RefreshDetectionGrid()
     {
-      ((CollectionView) ((ItemsControl) this.AutoAdjustDetectionGrid).Items).Refresh();
+      this.AutoAdjustDetectionGrid.Items.Refresh();
     }
 
     private void DataGrid_Loaded(object sender, RoutedEventArgs e)
@@ -247,14 +247,14 @@ namespace LorviZa.Views.Pages.Contents
     {
       // Hit-testing finds the clicked cell itself, so a click on an error text in column 2
       // (exposure) or column 1 (detection) opens the matching error dialog.
-      HitTestResult hitTestResult = VisualTreeHelper.HitTest((Visual) this.AutoAdjustDetectionGrid, e.GetPosition((IInputElement) this.AutoAdjustDetectionGrid));
+      HitTestResult hitTestResult = VisualTreeHelper.HitTest(this.AutoAdjustDetectionGrid, e.GetPosition(this.AutoAdjustDetectionGrid));
       if (hitTestResult == null)
         return;
       DataGridCell parent = hitTestResult.VisualHit.GetParent<DataGridCell>();
       if (parent == null)
         return;
       object dataContext = parent.DataContext;
-      DataGridColumn column = ((System.Windows.Controls.DataGrid) this.AutoAdjustDetectionGrid).Columns[parent.Column.DisplayIndex];
+      DataGridColumn column = this.AutoAdjustDetectionGrid.Columns[parent.Column.DisplayIndex];
       if (!(dataContext is AutoAdjustDetectionItem))
         return;
       AutoAdjustDetectionItem adjustDetectionItem = dataContext as AutoAdjustDetectionItem;
@@ -264,13 +264,13 @@ namespace LorviZa.Views.Pages.Contents
       {
         if (!adjustDetectionItem.ExposureStatus.Equals("O_CA_CLIST_ExposureAdjust_Failure"))
           return;
-        MessageBoxWindow.ShowErrorDialog((Window) null, ErrorCode.CAM_ExposureErrorCode);
+        MessageBoxWindow.ShowErrorDialog(null, ErrorCode.CAM_ExposureErrorCode);
       }
       else
       {
         if (parent.Column.DisplayIndex != 1 || !adjustDetectionItem.Detection.Equals("O_CA_CL_Reliability_Error"))
           return;
-        MessageBoxWindow.ShowDialog((Window) null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("EM_O_DetectionPointFailError_Title"), LanguageUtils.GetLanguageText("EM_O_DetectionPointFailError_Happen") + "\r\n" + LanguageUtils.GetLanguageText("EM_O_DetectionPointFailError_Approach"));
+        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, LanguageUtils.GetLanguageText("EM_O_DetectionPointFailError_Title"), LanguageUtils.GetLanguageText("EM_O_DetectionPointFailError_Happen") + "\r\n" + LanguageUtils.GetLanguageText("EM_O_DetectionPointFailError_Approach"));
       }
     }
 
@@ -309,9 +309,9 @@ namespace LorviZa.Views.Pages.Contents
         DependencyObject parent;
         // The walk starts at this viewer's parent so it does not find itself; if no outer viewer
         // exists the event is just consumed.
-        for (parent = VisualTreeHelper.GetParent((DependencyObject) scrollViewer); parent != null && !(parent is ScrollViewer); parent = VisualTreeHelper.GetParent(parent))
+        for (parent = VisualTreeHelper.GetParent(scrollViewer); parent != null && !(parent is ScrollViewer); parent = VisualTreeHelper.GetParent(parent))
           ;
-        (parent as ScrollViewer)?.RaiseEvent((RoutedEventArgs) new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
+        (parent as ScrollViewer)?.RaiseEvent(new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
         {
           RoutedEvent = UIElement.MouseWheelEvent
         });

@@ -25,14 +25,14 @@ namespace LorviZa.Views.Pages.Contents
     /// </summary>
     public ContentsDeviceLayoutSection()
     {
-      this.DataContext = (object) this._viewModel;
+      this.DataContext = this._viewModel;
       this.InitializeComponent();
     }
 
     public void Dispose()
     {
       this._viewModel.IsActive = false;
-      this.DataContext = (object) null;
+      this.DataContext = null;
     }
 
     /// <summary>
@@ -45,7 +45,7 @@ namespace LorviZa.Views.Pages.Contents
         return;
       if (this.contentsRootPanel == null)
         this.contentsRootPanel = new ContentsRootPanel();
-      service.ShowPanel((Wpf.Ui.Controls.UiPage) this.contentsRootPanel);
+      service.ShowPanel(this.contentsRootPanel);
     }
 
     private void ComboBox_DropDownOpened(object sender, EventArgs e) => this.isDropDownOpen = true;
@@ -98,7 +98,7 @@ namespace LorviZa.Views.Pages.Contents
       }
       catch (InvalidOperationException ex)
       {
-        LogUtils.Error((Exception) ex);
+        LogUtils.Error(ex);
       }
     }
   }

@@ -817,7 +817,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 // This scrolls horizontally with Shift held. For example, one 120-unit wheel notch
                 // moves the view by 24 units.
-                double offset = (double)(e.Delta / 5);
+                double offset = e.Delta / 5;
                 offset = this.mainsv.HorizontalOffset - offset;
                 this.mainsv.ScrollToHorizontalOffset(offset);
                 this.mainsv.ScrollToVerticalOffset(this.mainsv.VerticalOffset);

@@ -305,7 +305,7 @@ namespace LorviZa.Views.Pages.Contents
 
             // Every anchor and the blend marker is deselected first, so that only the thumb that
             // was pressed ends up selected.
-            m_currentSeletedUIelement = (FrameworkElement)thumb;
+            m_currentSeletedUIelement = thumb;
             foreach (var item in m_anchorPoints)
             {
                 item.IsSelected = false;

@@ -597,7 +597,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 // The middle button records the starting point for panning, mapped back into
                 // untransformed canvas coordinates through the inverse of the current transform.
-                this.m_Canvas.InitialMousePosition = ((MatrixTransform)this.m_Canvas.MTransform).Inverse.Transform(e.GetPosition(this));
+                this.m_Canvas.InitialMousePosition = this.m_Canvas.MTransform.Inverse.Transform(e.GetPosition(this));
             }
             
 

@@ -177,7 +177,7 @@ namespace LorviZa.Views.Pages.Contents
                     // Tag is cast to object before ToString so that a null Tag throws here rather
                     // than yielding null. The null check only guards against a ToString override
                     // that returns null.
-                    string? key = ((object)m_currentellipse.Tag).ToString();
+                    string? key = m_currentellipse.Tag.ToString();
                     // The gradation border is sent on every drag step only while the blend point
                     // is visible. The mask itself is rebuilt once, in Thumb_DragCompleted.
                     if (key != null) WeakReferenceMessenger.Default.Send(key, MessageToken.ContentsMaskGradationBorder);
@@ -508,7 +508,7 @@ namespace LorviZa.Views.Pages.Contents
                 // マスク全体とグラデーション幅の更新
                 if (m_BlendPoint.IsVisibility)
                 {
-                    string? key = ((object)m_currentpolygon.Tag).ToString();
+                    string? key = m_currentpolygon.Tag.ToString();
                     if (key != null) WeakReferenceMessenger.Default.Send(key, MessageToken.ContentsMaskGradationBorder);
                     double result = m_BlendBorder.Width / m_BlendMaxWidth;
                     WeakReferenceMessenger.Default.Send(result.ToString(), MessageToken.ContentsMaskGradation);

@@ -165,8 +165,8 @@ namespace LorviZa.Views.Pages.Contents
             this.gridContainerBorder.Height = _resolutionInfo.Height + margin * 2;
             // The canvas is exactly the image resolution, so shape and anchor coordinates are in
             // image pixels.
-            this._canvas.Width = (double)_resolutionInfo.Width;
-            this._canvas.Height = (double)_resolutionInfo.Height;
+            this._canvas.Width = _resolutionInfo.Width;
+            this._canvas.Height = _resolutionInfo.Height;
             this._canvas.Margin = new Thickness(margin);
             this.m_ViewModel.ImageWidth = this._canvas.Width;
             this.m_ViewModel.ImageHeight = this._canvas.Height;
@@ -310,7 +310,7 @@ namespace LorviZa.Views.Pages.Contents
                         // The blend writes straight into the locked pixel buffer through Scan0, so
                         // the bits must stay locked until it returns and be unlocked before the
                         // bitmap is converted.
-                        new OpencvUtilController().PolygonMaskBlend(bmpdata.Scan0, boundrectWidth, boundrectHeight, (int)stride, maskLocalPointCollection, gradation);
+                        new OpencvUtilController().PolygonMaskBlend(bmpdata.Scan0, boundrectWidth, boundrectHeight, stride, maskLocalPointCollection, gradation);
 
                         bmp.UnlockBits(bmpdata);
 
@@ -425,7 +425,7 @@ namespace LorviZa.Views.Pages.Contents
 
                         // The ellipse blend fills the whole width-by-height rectangle. The ellipse
                         // is inscribed in it, so no point list is needed.
-                        new OpencvUtilController().EllipseMaskBlend(bmpdata.Scan0, boundrectWidth, boundrectHeight, (int)stride, gradation);
+                        new OpencvUtilController().EllipseMaskBlend(bmpdata.Scan0, boundrectWidth, boundrectHeight, stride, gradation);
 
                         bitmap.UnlockBits(bmpdata);
 

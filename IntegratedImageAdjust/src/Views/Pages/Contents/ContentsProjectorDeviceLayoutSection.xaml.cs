@@ -310,7 +310,7 @@ namespace LorviZa.Views.Pages.Contents
             MenuItem menuItem = sender as System.Windows.Controls.MenuItem;
             if (menuItem != null)
             {
-                DeviceInfoItem deviceItem = ((FrameworkElement)menuItem).DataContext as DeviceInfoItem;
+                DeviceInfoItem deviceItem = menuItem.DataContext as DeviceInfoItem;
                 _viewModel.DeviceSelectItem = deviceItem;
             }
         }

@@ -1085,7 +1085,7 @@ namespace LorviZa.Views.Pages.Contents
                     MenuItem? menuItem = obj as MenuItem;
                     if (menuItem != null)
                     {
-                        string? menuStr = ((MenuItem)menuItem).Header.ToString();
+                        string? menuStr = menuItem.Header.ToString();
                         if (!string.IsNullOrEmpty(menuStr))
                         {
                             if (menuStr.Contains(m_ViewModel.MenuItem_Enable))
@@ -1546,7 +1546,7 @@ namespace LorviZa.Views.Pages.Contents
                 MenuItem? menuItem = menu as MenuItem;
                 if (menuItem != null)
                 {
-                    string? menuStr = ((MenuItem)menuItem).Header.ToString();
+                    string? menuStr = menuItem.Header.ToString();
                     if (menuStr != null)
                     {
                         if (menuStr.Contains(m_ViewModel.MenuItem_AddPoint))
@@ -1737,7 +1737,7 @@ namespace LorviZa.Views.Pages.Contents
                 MenuItem? menuItem = menu as MenuItem;
                 if (menuItem != null)
                 {
-                    string? menuStr = ((MenuItem)menuItem).Header.ToString();
+                    string? menuStr = menuItem.Header.ToString();
                     if (menuStr != null)
                     {
                         if (menuStr.Contains(m_ViewModel.MenuItem_AddPoint))
@@ -1784,7 +1784,7 @@ namespace LorviZa.Views.Pages.Contents
             if (toolBar.SelectTools == SelectTools.Add)
             {
                 Point mousePoint = e.GetPosition(m_currentBezierBorder);
-                var anchorList = m_anchorPoints.Where(p => (string)p.Tag == (string)m_currentBezierBorder.Tag).ToList();
+                var anchorList = m_anchorPoints.Where(p => p.Tag == (string)m_currentBezierBorder.Tag).ToList();
                 // GetPointAndIndex maps the click to the segment index and the point on it in
                 // polygon-local coordinates. An index of -1 means the click hit no segment.
                 var (index, point) = m_currentBezierBorder.GetPointAndIndex(mousePoint);
@@ -1910,7 +1910,7 @@ namespace LorviZa.Views.Pages.Contents
         }
         private void AddItem_Click(object sender, RoutedEventArgs e)
         {
-            var anchorList = m_anchorPoints.Where(p => (string?)p.Tag == (string?)m_currentBezierBorder.Tag).ToList();
+            var anchorList = m_anchorPoints.Where(p => p.Tag == (string?)m_currentBezierBorder.Tag).ToList();
             // This uses the position saved when the border's context menu was opened by
             // right-click, not the current mouse position.
             var (index, point) = m_currentBezierBorder.GetPointAndIndex(m_CurrentPolygonPoint);

@@ -182,8 +182,8 @@ namespace LorviZa.Views.Pages.Contents
                                                 CameraID = item.CameraID,
                                                 CameraName = camera.ObjName,
                                                 ResultImagePath = imagePath,
-                                                IsFlip = (camera as CameraObject).SettingInfo.IsFlip,
-                                                RotationAngle = (camera as CameraObject).SettingInfo.RotationAngle,
+                                                IsFlip = camera.SettingInfo.IsFlip,
+                                                RotationAngle = camera.SettingInfo.RotationAngle,
                                                 ContentAreaID = contentArea.ObjId,
                                                 CameraLayoutIndex = i + 1,
                                             });
@@ -208,8 +208,8 @@ namespace LorviZa.Views.Pages.Contents
                                             CameraID = item.CameraID,
                                             CameraName = camera.ObjName,
                                             ResultImagePath = imagePath,
-                                            IsFlip = (camera as CameraObject).SettingInfo.IsFlip,
-                                            RotationAngle = (camera as CameraObject).SettingInfo.RotationAngle,
+                                            IsFlip = camera.SettingInfo.IsFlip,
+                                            RotationAngle = camera.SettingInfo.RotationAngle,
                                             ContentAreaID = contentArea.ObjId,
                                             CameraLayoutIndex = i + 1,
                                         });
@@ -289,8 +289,8 @@ namespace LorviZa.Views.Pages.Contents
                                             CameraID = camera.ObjId,
                                             CameraName = camera.ObjName,
                                             ResultImagePath = imagePath,
-                                            IsFlip = (camera as CameraObject).SettingInfo.IsFlip,
-                                            RotationAngle = (camera as CameraObject).SettingInfo.RotationAngle,
+                                            IsFlip = camera.SettingInfo.IsFlip,
+                                            RotationAngle = camera.SettingInfo.RotationAngle,
                                             ContentAreaID = contentArea.ObjId,
                                             CameraLayoutIndex = i + 1,
                                         });
@@ -313,8 +313,8 @@ namespace LorviZa.Views.Pages.Contents
                                             CameraID = camera.ObjId,
                                             CameraName = camera.ObjName,
                                             ResultImagePath = imagePath,
-                                            IsFlip = (camera as CameraObject).SettingInfo.IsFlip,
-                                            RotationAngle = (camera as CameraObject).SettingInfo.RotationAngle,
+                                            IsFlip = camera.SettingInfo.IsFlip,
+                                            RotationAngle = camera.SettingInfo.RotationAngle,
                                             ContentAreaID = contentArea.ObjId,
                                             CameraLayoutIndex = i + 1,
                                         });
@@ -369,7 +369,7 @@ namespace LorviZa.Views.Pages.Contents
             {
                 // Index 3 is treated as the black level view by the inline check; any other view
                 // means the next load must take new captures.
-                if (((ContentControl)rfw.WorkAreaRight).Content is ProjectorContentsAutoAdjustPanel autoAdjustPanel &&
+                if (rfw.WorkAreaRight.Content is ProjectorContentsAutoAdjustPanel autoAdjustPanel &&
                     autoAdjustPanel._viewModel.ShowContentsIndex != 3)//黒レベル以外場合
                 {
                     needShot = true;

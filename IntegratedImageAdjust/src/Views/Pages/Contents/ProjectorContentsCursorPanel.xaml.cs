@@ -1924,7 +1924,7 @@ namespace LorviZa.Views.Pages.Contents
                 // カメラカーソルを描画しなおす
                 foreach (var item in _cameraLayoutCursorList)
                 {
-                    if ((object)item == (object)cursor)
+                    if (item == cursor)
                     {
                         item.CursorColor = Brushes.Red;
                         item.FontSize = 17 / _viewModel.Scale;
@@ -2044,7 +2044,7 @@ namespace LorviZa.Views.Pages.Contents
                 //スクリーンカーソルを描画しなおす
                 foreach (var item in _screenLayoutCursorList)
                 {
-                    if ((object)item == (object)cursor)
+                    if (item == cursor)
                     {
                         item.CursorColor = Brushes.White;
                         item.FontSize = 17 / _viewModel.Scale;
@@ -3835,11 +3835,11 @@ namespace LorviZa.Views.Pages.Contents
             }
             this.selectArea_Projector.SetValue(Canvas.TopProperty, top);
             this.selectArea_Camera.SetValue(Canvas.TopProperty, top);
-            this.selectArea_Projector.Width = (double)Math.Abs(length);
-            this.selectArea_Projector.Height = (double)Math.Abs(height);
-            this.selectArea_Camera.Width = (double)Math.Abs(length);
-            this.selectArea_Camera.Height = (double)Math.Abs(height);
-            Rect selectArea = new Rect(left, top, (double)Math.Abs(length), (double)Math.Abs(height));
+            this.selectArea_Projector.Width = Math.Abs(length);
+            this.selectArea_Projector.Height = Math.Abs(height);
+            this.selectArea_Camera.Width = Math.Abs(length);
+            this.selectArea_Camera.Height = Math.Abs(height);
+            Rect selectArea = new Rect(left, top, Math.Abs(length), Math.Abs(height));
             double size = 17 / _viewModel.Scale;
             if (_viewModel.Coordinate == 0)
             {
