@@ -1656,7 +1656,7 @@ namespace LorviZa.Views.Pages.FMP
                 {
                     this.disableIcon.Visibility = Visibility.Collapsed;
                     this.SymbolIconSolidLinked.Visibility = Visibility.Visible;
-                    this.SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb((Byte)0x50, (Byte)0xE6, (Byte)0xFF));
+                    this.SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb(0x50, 0xE6, 0xFF));
 
                     viewModel.PolygonList[this.polygon_datagrid.SelectedIndex].IsSolidLinked = true;
                     foreach (var loc in viewModel.BlAdjustData.PolygonDataList)
@@ -1738,7 +1738,7 @@ namespace LorviZa.Views.Pages.FMP
         /// <param name="e">引数</param>
         private void SolidResetSymbolIcon_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            this.SymbolIconSolidReset.Foreground = new SolidColorBrush(Color.FromRgb((Byte)0x50, (Byte)0xE6, (Byte)0xFF));
+            this.SymbolIconSolidReset.Foreground = new SolidColorBrush(Color.FromRgb(0x50, 0xE6, 0xFF));
         }
 
         /// <summary>
@@ -1760,7 +1760,7 @@ namespace LorviZa.Views.Pages.FMP
                 if (c == originalBrushBrightnessLinked.Color)
                 {
                     this.SymbolIconBrightnessLinked.Visibility = Visibility.Visible;
-                    this.SymbolIconBrightnessLinked.Foreground = new SolidColorBrush(Color.FromRgb((Byte)0x50, (Byte)0xE6, (Byte)0xFF));
+                    this.SymbolIconBrightnessLinked.Foreground = new SolidColorBrush(Color.FromRgb(0x50, 0xE6, 0xFF));
                     this.disableIconBrightness.Visibility = Visibility.Collapsed;
 
                     viewModel.PolygonList[this.polygon_datagrid.SelectedIndex].IsBrightnessLinked = true;
@@ -1843,7 +1843,7 @@ namespace LorviZa.Views.Pages.FMP
         /// <param name="e">引数</param>
         private void BrightnessResetSymbolIcon_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            this.SymbolIconBrightnessReset.Foreground = new SolidColorBrush(Color.FromRgb((Byte)0x50, (Byte)0xE6, (Byte)0xFF));
+            this.SymbolIconBrightnessReset.Foreground = new SolidColorBrush(Color.FromRgb(0x50, 0xE6, 0xFF));
         }
 
         /// <summary>
@@ -1978,7 +1978,7 @@ namespace LorviZa.Views.Pages.FMP
                     {
                         this.disableIcon.Visibility = Visibility.Collapsed;
                         this.SymbolIconSolidLinked.Visibility = Visibility.Visible;
-                        this.SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb((Byte)0x50, (Byte)0xE6, (Byte)0xFF));
+                        this.SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb(0x50, 0xE6, 0xFF));
                     }
                     else
                     {
@@ -2023,7 +2023,7 @@ namespace LorviZa.Views.Pages.FMP
                     if (viewModel.IsBrightnessLinked)
                     {
                         this.SymbolIconBrightnessLinked.Visibility = Visibility.Visible;
-                        this.SymbolIconBrightnessLinked.Foreground = new SolidColorBrush(Color.FromRgb((Byte)0x50, (Byte)0xE6, (Byte)0xFF));
+                        this.SymbolIconBrightnessLinked.Foreground = new SolidColorBrush(Color.FromRgb(0x50, 0xE6, 0xFF));
                         this.disableIconBrightness.Visibility = Visibility.Collapsed;
                     }
                     else

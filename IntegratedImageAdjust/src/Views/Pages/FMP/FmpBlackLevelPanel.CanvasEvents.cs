@@ -491,7 +491,7 @@ namespace LorviZa.Views.Pages.FMP
         {
 			if (e.ChangedButton == MouseButton.Right)
             {
-                var canvaspos = ((GeneralTransform)m_Canvas.MTransform).Inverse.Transform(e.GetPosition(this));
+                var canvaspos = m_Canvas.MTransform.Inverse.Transform(e.GetPosition(this));
                 m_Canvas.InitialMousePosition = canvaspos;
             }
             if (e.ChangedButton == MouseButton.Left)

@@ -292,16 +292,16 @@ namespace LorviZa.Views.Pages.FMP
                 // Oversized images are fitted by the smaller ratio, keeping aspect. For example,
                 // 3840×1080 on a 1920×1080 output gives ratios 0.5 and 1.0, so the control becomes
                 // 1920×540.
-                double ratioWidth = ((double)_resolutionInfo.Width) / ((double)bitmapimage.PixelWidth);
-                double ratioHeight = ((double)_resolutionInfo.Height) / ((double)bitmapimage.PixelHeight);
+                double ratioWidth = _resolutionInfo.Width / ((double)bitmapimage.PixelWidth);
+                double ratioHeight = _resolutionInfo.Height / ((double)bitmapimage.PixelHeight);
                 if (ratioWidth < ratioHeight)
                 {//use ratioWidth
-                    image.Width = (double)_resolutionInfo.Width;
+                    image.Width = _resolutionInfo.Width;
                     image.Height = ratioWidth * bitmapimage.PixelHeight;
                 }
                 else
                 {//use ratioHeight
-                    image.Height = (double)_resolutionInfo.Height;
+                    image.Height = _resolutionInfo.Height;
                     image.Width = ratioHeight * bitmapimage.PixelWidth;
                 }
             }

@@ -467,9 +467,9 @@ namespace LorviZa.Views.Pages.FMP
                                 {
                                     OwnerUIParts = this,
                                     OldSelectedElementType = elementType,
-                                    OldSelectedElementGuid = isBezierPoint ? null : ((FrameworkElement)thumb).DataContext?.ToString(),
-                                    OldSelectedBezierPointParentGuid = isBezierPoint ? ((FrameworkElement)beziorParent).DataContext?.ToString() : null,
-                                    MovedThumbGuid = isBezierPoint ? null : ((FrameworkElement)thumb).DataContext?.ToString(),
+                                    OldSelectedElementGuid = isBezierPoint ? null : thumb.DataContext?.ToString(),
+                                    OldSelectedBezierPointParentGuid = isBezierPoint ? beziorParent.DataContext?.ToString() : null,
+                                    MovedThumbGuid = isBezierPoint ? null : thumb.DataContext?.ToString(),
                                     MovedThumbType = elementType,
                                     OldPosition = _keyboradMoveStartPosition!.Value,
                                     NewPosition = newPoint,

@@ -411,10 +411,10 @@ namespace LorviZa.Views.Pages.FMP
                 }
                 else
                 {
-                    menuHandler.IsSelectedOld = (bool)a_point.IsSelected;
+                    menuHandler.IsSelectedOld = a_point.IsSelected;
                 }
-                menuHandler.IsSelected1 = (bool)m_BezierPoint1.IsSelected;
-                menuHandler.IsSelected2 = (bool)m_BezierPoint2.IsSelected;
+                menuHandler.IsSelected1 = m_BezierPoint1.IsSelected;
+                menuHandler.IsSelected2 = m_BezierPoint2.IsSelected;
                 menuHandler.IsRestoreBezier = true;
                 
             }

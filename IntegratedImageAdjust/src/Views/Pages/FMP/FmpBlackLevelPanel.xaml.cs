@@ -187,8 +187,8 @@ namespace LorviZa.Views.Pages.FMP
                 this.gridOutSideBorder.Width = this.gridContainerBorder.Width / 32;
                 this.gridOutSideBorder.Height = this.gridContainerBorder.Width / 32;
 
-                this._canvas.Width = (double)_resolutionInfo.Width;
-                this._canvas.Height = (double)_resolutionInfo.Height;
+                this._canvas.Width = _resolutionInfo.Width;
+                this._canvas.Height = _resolutionInfo.Height;
                 
                 // The output canvas is offset by the margin, so canvas coordinate (0,0) is the
                 // output's top-left corner.

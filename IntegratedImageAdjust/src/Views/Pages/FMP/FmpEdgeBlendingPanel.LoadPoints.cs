@@ -99,7 +99,7 @@ namespace LorviZa.Views.Pages.FMP
             else
             {
                 // Clears only the left bit and leaves the other edges' bits as they were.
-                _lineFlg &= (int)~0b1;
+                _lineFlg &= ~0b1;
             }
 
             // A blend area is shown only when all three conditions hold: ControlMode is 0,
@@ -181,7 +181,7 @@ namespace LorviZa.Views.Pages.FMP
             }
             else
             {
-                _lineFlg &= (int)~0b10;
+                _lineFlg &= ~0b10;
             }
 
             // Upper blend area, index 1: shown only in ControlMode 0 with global and edge Enable
@@ -260,7 +260,7 @@ namespace LorviZa.Views.Pages.FMP
             }
             else
             {
-                _lineFlg &= (int)~0b100;
+                _lineFlg &= ~0b100;
             }
 
             // Right blend area, index 2: hidden in any ControlMode other than 0 or when blending
@@ -342,7 +342,7 @@ namespace LorviZa.Views.Pages.FMP
             }
             else
             {
-                _lineFlg &= (int)~0b1000;
+                _lineFlg &= ~0b1000;
             }
 
             // Lower blend area, index 3: same three-way condition as the other edges.

@@ -367,22 +367,22 @@ namespace LorviZa.Views.Pages.FMP
             switch (location)
             {
                 case AnchorPoint.MOVE_POINT_LEFT_START:
-                    varDouble = (double)variation;
+                    varDouble = variation;
                     MidpointMovedForLeftStart(varDouble);
                     break;
 
                 case AnchorPoint.MOVE_POINT_LEFT_END:
-                    varDouble = (double)variation;
+                    varDouble = variation;
                     MidpointMovedForLeftEnd(varDouble);
                     break;
 
                 case AnchorPoint.MOVE_POINT_UPPER_START:
-                    varDouble = (double)variation;
+                    varDouble = variation;
                     MidpointMovedForUpperStart(varDouble);
                     break;
 
                 case AnchorPoint.MOVE_POINT_UPPER_END:
-                    varDouble = (double)variation;
+                    varDouble = variation;
                     MidpointMovedForUpperEnd(varDouble);
                     break;
 

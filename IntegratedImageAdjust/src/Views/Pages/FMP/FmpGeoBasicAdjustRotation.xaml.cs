@@ -38,7 +38,7 @@ namespace LorviZa.Views.Pages.FMP
         private void DegreeSymbolIcon_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // Releasing the reset icon restores the captured brush and zeroes the rotation slider.
-            SymbolIconReset.Foreground = (Brush)originalBrush;
+            SymbolIconReset.Foreground = originalBrush;
             SliderRotationD.Value = 0;
 
         }
