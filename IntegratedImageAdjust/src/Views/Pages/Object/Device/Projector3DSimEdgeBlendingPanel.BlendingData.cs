@@ -416,7 +416,7 @@ namespace LorviZa.Views.Pages.Object.Device
 			if (_projectorObject != null) {
 				var filepath = ProjectManager.GetInstance().GetObjectSpace(_projectorObject) + _ebAdjustData.ImagePath;
 
-				var contentInfo = MasterDataManager.Default.GetContentAreasByFmpOutputId(((BaseObject)_projectorObject).ObjId);
+				var contentInfo = MasterDataManager.Default.GetContentAreasByFmpOutputId(_projectorObject.ObjId);
 				if (contentInfo != null) {
 					var util = new OpencvUtilController();
 					// Clears previously registered layouts so that only the layouts of this
@@ -427,14 +427,14 @@ namespace LorviZa.Views.Pages.Object.Device
 					foreach (var pjLayout in contentInfo.PjLayoutInfo.PjLayoutList) {
 						var rotate = pjLayout.Rotation;
 						var points = ContourUtil.CalculatePoints(pjLayout.StartX, pjLayout.StartY, pjLayout.LayoutWidth, pjLayout.LayoutHeight, rotate);
-						util.AddContentEdgeBlendInfo(((BaseObject)pjLayout).ObjId, pjLayout.LayoutWidth, pjLayout.LayoutHeight, points[(int)ControlPoints.TopLeft], points[(int)ControlPoints.TopRight],
+						util.AddContentEdgeBlendInfo(pjLayout.ObjId, pjLayout.LayoutWidth, pjLayout.LayoutHeight, points[(int)ControlPoints.TopLeft], points[(int)ControlPoints.TopRight],
 							points[(int)ControlPoints.BottomRight], points[(int)ControlPoints.BottomLeft]);
 					}
 					foreach (var pjLayout in contentInfo.PjLayoutInfo.PjLayoutList) {
 						// Only the layout whose first device ID is this projector is saved; the
 						// loop stops at the first match, so result stays false when no layout
 						// belongs to it.
-						if (pjLayout.DevicseID.Count > 0 && pjLayout.DevicseID[0].Equals(((BaseObject)_projectorObject).ObjId)) {
+						if (pjLayout.DevicseID.Count > 0 && pjLayout.DevicseID[0].Equals(_projectorObject.ObjId)) {
 							double flipX = 1;
 							double flipY = 1;
 							// Content type maps to mirroring: horizontal flip negates X, vertical
@@ -450,7 +450,7 @@ namespace LorviZa.Views.Pages.Object.Device
 							}
 							// _gammaList[4] is the content gamma; indices 0 to 3 are the left,
 							// upper, right and lower sides used for individual blending.
-							util.SaveEdgeBlendIMG(((BaseObject)pjLayout).ObjId, _gammaList[4], flipX, flipY, filepath);
+							util.SaveEdgeBlendIMG(pjLayout.ObjId, _gammaList[4], flipX, flipY, filepath);
 							_backgroundImage.Source = GetImage(filepath);
 							result = true;
 							break;

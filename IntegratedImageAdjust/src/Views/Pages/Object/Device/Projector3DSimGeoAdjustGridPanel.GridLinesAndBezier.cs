@@ -76,14 +76,14 @@ namespace LorviZa.Views.Pages.Object.Device
                 // HorIdx. For example, with 4 cells across (5 points), point (2, 3) is at index 17
                 // and its left neighbour is at 16. A segment is turned straight only when the
                 // neighbour at its other end also has no curved handle.
-                if (rect.HorIdx > 0 && !geoGridRectangles.ElementAt(((int)rect.VerIdx * (int)(dispGridHorCount + 1)) + (int)rect.HorIdx - 1).IsBezierEnable)
+                if (rect.HorIdx > 0 && !geoGridRectangles.ElementAt(((int)rect.VerIdx * (dispGridHorCount + 1)) + (int)rect.HorIdx - 1).IsBezierEnable)
                 {
                     // Direction 0 is the horizontal segment and 1 the vertical one. A segment is
                     // addressed by its left or top end point, so the segment to the left of this
                     // point is passed as (HorIdx - 1, VerIdx).
                     _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx - 1, rect.VerIdx, 0, false);
                 }
-                if (rect.VerIdx > 0 && !geoGridRectangles.ElementAt(((int)(rect.VerIdx - 1) * (int)(dispGridHorCount + 1)) + (int)rect.HorIdx).IsBezierEnable)
+                if (rect.VerIdx > 0 && !geoGridRectangles.ElementAt(((int)(rect.VerIdx - 1) * (dispGridHorCount + 1)) + (int)rect.HorIdx).IsBezierEnable)
                 {
                     // The segment above this point is addressed by the upper point, (HorIdx,
                     // VerIdx - 1).
@@ -91,11 +91,11 @@ namespace LorviZa.Views.Pages.Object.Device
                 }
                 // The bounds checks stop at the grid edge, so a point in the last column has no
                 // right segment and a point in the last row has no bottom segment.
-                if (rect.HorIdx < dispGridHorCount && !geoGridRectangles.ElementAt(((int)rect.VerIdx * (int)(dispGridHorCount + 1)) + (int)rect.HorIdx + 1).IsBezierEnable)
+                if (rect.HorIdx < dispGridHorCount && !geoGridRectangles.ElementAt(((int)rect.VerIdx * (dispGridHorCount + 1)) + (int)rect.HorIdx + 1).IsBezierEnable)
                 {
                     _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx, rect.VerIdx, 0, false);
                 }
-                if (rect.VerIdx < dispGridVerCount && !geoGridRectangles.ElementAt(((int)(rect.VerIdx + 1) * (int)(dispGridHorCount + 1)) + (int)rect.HorIdx).IsBezierEnable)
+                if (rect.VerIdx < dispGridVerCount && !geoGridRectangles.ElementAt(((int)(rect.VerIdx + 1) * (dispGridHorCount + 1)) + (int)rect.HorIdx).IsBezierEnable)
                 {
                     _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx, rect.VerIdx, 1, false);
                 }
@@ -423,7 +423,7 @@ namespace LorviZa.Views.Pages.Object.Device
         private void CreateBezierOpePoint()
         {
             // ベジェ制御点の枠線
-            Brush BezierOpePointBorder = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)0, (byte)183, (byte)214));
+            Brush BezierOpePointBorder = new SolidColorBrush(System.Windows.Media.Color.FromRgb(0, 183, 214));
 
             _bezierOpeLineLeft = new Line();
             _bezierOpeLineLeft.Stroke = BezierOpePointBorder;
@@ -653,7 +653,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 if(startX <= selPoint.X && selPoint.X <= startX + _bezierPointWhith && startY <= selPoint.Y && selPoint.Y <= startY + _bezierPointWhith)
                 {
                     retValue = 1;
-                    _bezierOpePointLeft.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)117, (byte)222, (byte)255));
+                    _bezierOpePointLeft.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(117, 222, 255));
                 }
             }
 
@@ -666,7 +666,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 if (startX <= selPoint.X && selPoint.X <= startX + _bezierPointWhith && startY <= selPoint.Y && selPoint.Y <= startY + _bezierPointWhith)
                 {
                     retValue = 3;
-                    _bezierOpePointRight.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)117, (byte)222, (byte)255));
+                    _bezierOpePointRight.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(117, 222, 255));
                 }
             }
 
@@ -677,7 +677,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 if (startX <= selPoint.X && selPoint.X <= startX + _bezierPointWhith && startY <= selPoint.Y && selPoint.Y <= startY + _bezierPointWhith)
                 {
                     retValue = 2;
-                    _bezierOpePointTop.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)117, (byte)222, (byte)255));
+                    _bezierOpePointTop.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(117, 222, 255));
                 }
             }
             if (selRect.VerIdx < dispGridVerCount)
@@ -687,7 +687,7 @@ namespace LorviZa.Views.Pages.Object.Device
                 if (startX <= selPoint.X && selPoint.X <= startX + _bezierPointWhith && startY <= selPoint.Y && selPoint.Y <= startY + _bezierPointWhith)
                 {
                     retValue = 4;
-                    _bezierOpePointBottom.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)117, (byte)222, (byte)255));
+                    _bezierOpePointBottom.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(117, 222, 255));
                 }
             }
 

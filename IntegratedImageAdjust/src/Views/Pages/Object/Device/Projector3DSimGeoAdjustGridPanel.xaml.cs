@@ -266,7 +266,7 @@ namespace LorviZa.Views.Pages.Object.Device
             {
                 // The aspect index is offset by one so that 0 can mean "no aspect option", which
                 // keeps the native resolution ratio.
-                _optionAspectType = (int)adjData.OptionAspectIndex + 1;
+                _optionAspectType = adjData.OptionAspectIndex + 1;
             }
             else
             {

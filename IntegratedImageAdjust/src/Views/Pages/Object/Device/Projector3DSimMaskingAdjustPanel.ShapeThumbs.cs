@@ -36,7 +36,7 @@ namespace LorviZa.Views.Pages.Object.Device
             {
                 Thumb thumb = (Thumb)sender;
 
-                AnchorPoint point = m_anchorPoints.Where(o => o.Key == ((FrameworkElement)thumb).DataContext.ToString()).Single();
+                AnchorPoint point = m_anchorPoints.Where(o => o.Key == thumb.DataContext.ToString()).Single();
                 m_currentellipse = (Ellipse)m_uiDictionary[point.Tag];
                 var affiliates = m_anchorPoints.Where(c => c.Tag == point.Tag).ToList();
 
@@ -175,7 +175,7 @@ namespace LorviZa.Views.Pages.Object.Device
             if (this.toolBar.SelectTools == SelectTools.Selector)
             {
                 Thumb thumb = (Thumb)sender;
-                AnchorPoint point = m_anchorPoints.Where(o => o.Key == ((FrameworkElement)thumb).DataContext.ToString()).Single();
+                AnchorPoint point = m_anchorPoints.Where(o => o.Key == thumb.DataContext.ToString()).Single();
 
                 m_currentImage = (System.Windows.Controls.Image)m_uiDictionary[point.Tag];
                 var affiliates = m_anchorPoints.Where(c => c.Tag == point.Tag).ToList();

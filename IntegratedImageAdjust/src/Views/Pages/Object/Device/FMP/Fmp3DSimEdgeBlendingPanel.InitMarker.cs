@@ -21,7 +21,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             SolidColorBrush blue = Brushes.White;
 
             // left
-            blue = new SolidColorBrush(Color.FromRgb((byte)0xb4, (byte)0xff, (byte)0x00));
+            blue = new SolidColorBrush(Color.FromRgb(0xb4, 0xff, 0x00));
             // All four edges follow the same pattern. Markers 1 and 2 are the two ends of a line,
             // and marker 3 sits at its middle. "Start" markers have a white fill and a dashed
             // line, while "End" markers are filled with the edge colour and get a solid line.
@@ -147,7 +147,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             _zoomCanvas.Children.Add(_bezierLineLeftEnd);
 
             // upper
-            blue = new SolidColorBrush(Color.FromRgb((byte)0x00, (byte)0xff, (byte)0xff));
+            blue = new SolidColorBrush(Color.FromRgb(0x00, 0xff, 0xff));
 
             // This marker shares the point (0, 0) with leftStart1. They are separate anchors with
             // their own thumbs, so dragging one leaves the other in place.
@@ -252,7 +252,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             _zoomCanvas.Children.Add(_bezierLineUpperEnd);
 
             // right
-            blue = new SolidColorBrush(Color.FromRgb((byte)0xff, (byte)0x80, (byte)0x80));
+            blue = new SolidColorBrush(Color.FromRgb(0xff, 0x80, 0x80));
 
             // The right edge mirrors the left one at x = Width, and its end side lies inward at
             // 0.9 × Width.
@@ -355,7 +355,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             _zoomCanvas.Children.Add(_bezierLineRightEnd);
 
             // lower
-            blue = new SolidColorBrush(Color.FromRgb((byte)0xff, (byte)0xb4, (byte)0x00));
+            blue = new SolidColorBrush(Color.FromRgb(0xff, 0xb4, 0x00));
 
             // The lower edge mirrors the upper one at y = Height.
             var lowerStart1 = new AnchorPoint(0, _zoomCanvas.Height, controlPosition: AnchorPointType.S, Tag: "LowerStart1"

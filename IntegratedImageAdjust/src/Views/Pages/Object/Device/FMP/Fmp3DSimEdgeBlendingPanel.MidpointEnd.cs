@@ -22,11 +22,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         {
             // Single() throws if a tag is missing or appears more than once, so each of these five
             // tags must occur exactly once in _anchorPointList.
-            AnchorPoint start1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LeftStart1")).Single();
-            AnchorPoint start2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LeftStart2")).Single();
-            AnchorPoint end1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LeftEnd1")).Single();
-            AnchorPoint end2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LeftEnd2")).Single();
-            AnchorPoint ctrl = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LeftEnd3")).Single();
+            AnchorPoint start1 = _anchorPointList.Where(o => o.Tag.Equals("LeftStart1")).Single();
+            AnchorPoint start2 = _anchorPointList.Where(o => o.Tag.Equals("LeftStart2")).Single();
+            AnchorPoint end1 = _anchorPointList.Where(o => o.Tag.Equals("LeftEnd1")).Single();
+            AnchorPoint end2 = _anchorPointList.Where(o => o.Tag.Equals("LeftEnd2")).Single();
+            AnchorPoint ctrl = _anchorPointList.Where(o => o.Tag.Equals("LeftEnd3")).Single();
 
             double blend1Variation = 0;
             double blend2Variation = 0;
@@ -158,11 +158,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// </summary>
         private void MidpointMovedForUpperEnd(double variation)
         {
-            AnchorPoint start1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("UpperStart1")).Single();
-            AnchorPoint start2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("UpperStart2")).Single();
-            AnchorPoint end1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("UpperEnd1")).Single();
-            AnchorPoint end2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("UpperEnd2")).Single();
-            AnchorPoint ctrl = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("UpperEnd3")).Single();
+            AnchorPoint start1 = _anchorPointList.Where(o => o.Tag.Equals("UpperStart1")).Single();
+            AnchorPoint start2 = _anchorPointList.Where(o => o.Tag.Equals("UpperStart2")).Single();
+            AnchorPoint end1 = _anchorPointList.Where(o => o.Tag.Equals("UpperEnd1")).Single();
+            AnchorPoint end2 = _anchorPointList.Where(o => o.Tag.Equals("UpperEnd2")).Single();
+            AnchorPoint ctrl = _anchorPointList.Where(o => o.Tag.Equals("UpperEnd3")).Single();
 
             double blend1Variation = 0;
             double blend2Variation = 0;
@@ -278,11 +278,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// </summary>
         private void MidpointMovedForRightEnd(double variation)
         {
-            AnchorPoint start1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("RightStart1")).Single();
-            AnchorPoint start2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("RightStart2")).Single();
-            AnchorPoint end1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("RightEnd1")).Single();
-            AnchorPoint end2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("RightEnd2")).Single();
-            AnchorPoint ctrl = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("RightEnd3")).Single();
+            AnchorPoint start1 = _anchorPointList.Where(o => o.Tag.Equals("RightStart1")).Single();
+            AnchorPoint start2 = _anchorPointList.Where(o => o.Tag.Equals("RightStart2")).Single();
+            AnchorPoint end1 = _anchorPointList.Where(o => o.Tag.Equals("RightEnd1")).Single();
+            AnchorPoint end2 = _anchorPointList.Where(o => o.Tag.Equals("RightEnd2")).Single();
+            AnchorPoint ctrl = _anchorPointList.Where(o => o.Tag.Equals("RightEnd3")).Single();
 
             double blend1Variation = 0;
             double blend2Variation = 0;
@@ -397,11 +397,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
         /// </summary>
         private void MidpointMovedForLowerEnd(double variation)
         {
-            AnchorPoint start1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LowerStart1")).Single();
-            AnchorPoint start2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LowerStart2")).Single();
-            AnchorPoint end1 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LowerEnd1")).Single();
-            AnchorPoint end2 = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LowerEnd2")).Single();
-            AnchorPoint ctrl = (AnchorPoint)_anchorPointList.Where(o => o.Tag.Equals("LowerEnd3")).Single();
+            AnchorPoint start1 = _anchorPointList.Where(o => o.Tag.Equals("LowerStart1")).Single();
+            AnchorPoint start2 = _anchorPointList.Where(o => o.Tag.Equals("LowerStart2")).Single();
+            AnchorPoint end1 = _anchorPointList.Where(o => o.Tag.Equals("LowerEnd1")).Single();
+            AnchorPoint end2 = _anchorPointList.Where(o => o.Tag.Equals("LowerEnd2")).Single();
+            AnchorPoint ctrl = _anchorPointList.Where(o => o.Tag.Equals("LowerEnd3")).Single();
 
             double blend1Variation = 0;
             double blend2Variation = 0;

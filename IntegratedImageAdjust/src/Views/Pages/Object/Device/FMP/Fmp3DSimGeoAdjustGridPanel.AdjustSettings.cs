@@ -271,10 +271,10 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         topRightWarpPos.Y = 1.0 + ptRBY / pjScreenHeightAspect;
         // Pincushion values arrive as integer percentages and are passed on as fractions, so 25
         // becomes 0.25.
-        double vUpper = (double)pincushionU / 100.0;
-        double vLower = (double)pincushionD / 100.0;
-        double hLeft = (double)pincushionL / 100.0;
-        double hRight = (double)pincushionR / 100.0;
+        double vUpper = pincushionU / 100.0;
+        double vLower = pincushionD / 100.0;
+        double hLeft = pincushionL / 100.0;
+        double hRight = pincushionR / 100.0;
         // The argument order differs from the order the locals were declared in: bottom-left,
         // bottom-right, top-right, top-left, and then left, upper, right, lower.
         _gridCalcNative?.GridManager_SetPinCushion(_gridCalcHandle, ref bttomLeftWarpPos, ref bottomRightWarpPos, ref topRightWarpPos, ref topLeftWarpPos, hLeft, vUpper, hRight, vLower, isAutoReduce);
@@ -523,7 +523,7 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
         int ret = 0;
         int px = 0;
         int py = 0;
-        Application.Current.Dispatcher.Invoke((Action)delegate
+        Application.Current.Dispatcher.Invoke(delegate
         {
             if (selectedRectangles.Count > 0)
             {
@@ -590,14 +590,14 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
                 // Values in the object comment are stored as scaled integers: corner, pitch, angle
                 // and distance values are tenths, and rotation values are hundredths. For example,
                 // 125 becomes 12.5.
-                geoWarpAdjData.FourCornerBL_H = (double)objComment.GeoObj_LeftLowX / 10.0;
-                geoWarpAdjData.FourCornerBL_V = (double)objComment.GeoObj_LeftLowY / 10.0;
-                geoWarpAdjData.FourCornerBR_H = (double)objComment.GeoObj_RightLowX / 10.0;
-                geoWarpAdjData.FourCornerBR_V = (double)objComment.GeoObj_RightLowY / 10.0;
-                geoWarpAdjData.FourCornerUL_H = (double)objComment.GeoObj_LeftUpX / 10.0;
-                geoWarpAdjData.FourCornerUL_V = (double)objComment.GeoObj_LeftUpY / 10.0;
-                geoWarpAdjData.FourCornerUR_H = (double)objComment.GeoObj_RightUpX / 10.0;
-                geoWarpAdjData.FourCornerUR_V = (double)objComment.GeoObj_RightUpY / 10.0;
+                geoWarpAdjData.FourCornerBL_H = objComment.GeoObj_LeftLowX / 10.0;
+                geoWarpAdjData.FourCornerBL_V = objComment.GeoObj_LeftLowY / 10.0;
+                geoWarpAdjData.FourCornerBR_H = objComment.GeoObj_RightLowX / 10.0;
+                geoWarpAdjData.FourCornerBR_V = objComment.GeoObj_RightLowY / 10.0;
+                geoWarpAdjData.FourCornerUL_H = objComment.GeoObj_LeftUpX / 10.0;
+                geoWarpAdjData.FourCornerUL_V = objComment.GeoObj_LeftUpY / 10.0;
+                geoWarpAdjData.FourCornerUR_H = objComment.GeoObj_RightUpX / 10.0;
+                geoWarpAdjData.FourCornerUR_V = objComment.GeoObj_RightUpY / 10.0;
                 geoWarpAdjData.LinearityH = objComment.GeoObj_LinearityX;
                 geoWarpAdjData.LinearityV = objComment.GeoObj_LinearityY;
                 geoWarpAdjData.LinearityAuto = objComment.GeoObj_IsLinearityAuto == 1;
@@ -605,20 +605,20 @@ public partial class Fmp3DSimGeoAdjustGridPanel : global::LorviZa.Views.Pages.Ba
                 geoWarpAdjData.PincushionL = objComment.GeoObj_PincushionLeft;
                 geoWarpAdjData.PincushionR = objComment.GeoObj_PincushionRight;
                 geoWarpAdjData.PincushionD = objComment.GeoObj_PincushionLower;
-                geoWarpAdjData.FourCornerRotation = (double)objComment.GeoObj_4CornerRolling / 100.0;
+                geoWarpAdjData.FourCornerRotation = objComment.GeoObj_4CornerRolling / 100.0;
                 geoWarpAdjData.FourCornerRotationAuto = (objComment.GeoObj_Is4CornerFitSize == 1);
-                geoWarpAdjData.KeyStoneRotationX = (double)objComment.GeoObj_Pitching / 10.0;
-                geoWarpAdjData.KeyStoneRotationY = (double)objComment.GeoObj_Angle / 10.0;
+                geoWarpAdjData.KeyStoneRotationX = objComment.GeoObj_Pitching / 10.0;
+                geoWarpAdjData.KeyStoneRotationY = objComment.GeoObj_Angle / 10.0;
                 geoWarpAdjData.KeyStoneShiftX = objComment.GeoObj_H_shift;
                 geoWarpAdjData.KeyStoneShiftY = objComment.GeoObj_V_shift;
-                geoWarpAdjData.KeyStoneDistance = (double)objComment.GeoObj_Th / 10.0;
-                geoWarpAdjData.KeyStoneRotation = (double)objComment.GeoObj_KeyStoneRolling / 100.0;
+                geoWarpAdjData.KeyStoneDistance = objComment.GeoObj_Th / 10.0;
+                geoWarpAdjData.KeyStoneRotation = objComment.GeoObj_KeyStoneRolling / 100.0;
                 geoWarpAdjData.KeyStoneRotationAuto = objComment.GeoObj_IsKeyStoneFitSize == 1;
                 // Screen type 0 selects tab 1. Any other screen type selects tab 0.
                 geoWarpAdjData.FmpGeoAdjTabIdx = ((objComment.GeoObj_ScreenType == 0) ? 1 : 0);
                 geoWarpAdjData.FmpGeoAdjMidPanelIdx = geoWarpAdjData.FmpGeoAdjTabIdx;
-                geoWarpAdjData.GridNumH = (int)objComment.GeoObj_GridCountH;
-                geoWarpAdjData.GridNumV = (int)objComment.GeoObj_GridCountV;
+                geoWarpAdjData.GridNumH = objComment.GeoObj_GridCountH;
+                geoWarpAdjData.GridNumV = objComment.GeoObj_GridCountV;
             }
             else
             {

@@ -262,13 +262,13 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
                     int isheight = (int)(curPoint.Y - mouseDownPoint.Y);
 
                     if (iswidth > 0)
-                        selectArea.SetValue(Canvas.LeftProperty, (double)mouseDownPoint.X);
+                        selectArea.SetValue(Canvas.LeftProperty, mouseDownPoint.X);
                     else
-                        selectArea.SetValue(Canvas.LeftProperty, (double)curPoint.X);
+                        selectArea.SetValue(Canvas.LeftProperty, curPoint.X);
                     if (isheight > 0)
-                        selectArea.SetValue(Canvas.TopProperty, (double)mouseDownPoint.Y);
+                        selectArea.SetValue(Canvas.TopProperty, mouseDownPoint.Y);
                     else
-                        selectArea.SetValue(Canvas.TopProperty, (double)curPoint.Y);
+                        selectArea.SetValue(Canvas.TopProperty, curPoint.Y);
                     selectArea.Width = Math.Abs(iswidth);
                     selectArea.Height = Math.Abs(isheight);
                 }
@@ -338,13 +338,13 @@ public partial class Fmp3DSimGeoAdjustGridPanel : BasePage
             int isheight = (int)(curPoint.Y - mouseDownPoint.Y);
 
             if (iswidth > 0)
-                selectArea.SetValue(Canvas.LeftProperty, (double)mouseDownPoint.X);
+                selectArea.SetValue(Canvas.LeftProperty, mouseDownPoint.X);
             else
-                selectArea.SetValue(Canvas.LeftProperty, (double)curPoint.X);
+                selectArea.SetValue(Canvas.LeftProperty, curPoint.X);
             if (isheight > 0)
-                selectArea.SetValue(Canvas.TopProperty, (double)mouseDownPoint.Y);
+                selectArea.SetValue(Canvas.TopProperty, mouseDownPoint.Y);
             else
-                selectArea.SetValue(Canvas.TopProperty, (double)curPoint.Y);
+                selectArea.SetValue(Canvas.TopProperty, curPoint.Y);
             selectArea.Width = Math.Abs(iswidth);
             selectArea.Height = Math.Abs(isheight);
         }

@@ -477,7 +477,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // the same.
                 if (mask_datagrid.SelectedIndex == index)
                 {
-                    LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskSelected", new object[] { guid, model.IsEnable, model.IsGradation, (double)model.GradationValue, model.IsInvert });
+                    LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskSelected", new object[] { guid, model.IsEnable, model.IsGradation, model.GradationValue, model.IsInvert });
                 }
                 else
                 {
@@ -641,7 +641,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // Applies to the row selected in the grid, not to a guid from the message.
             Fmp3DSimMaskingAdjustViewModel.MaskModel model = maskModels[mask_datagrid.SelectedIndex];
             model.GradationValue = double.Parse(gradationValue);
-            LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "GradationBlend", new object[] { model.Guid, model.IsGradation, (double)model.GradationValue, model.IsInvert, true });
+            LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "GradationBlend", new object[] { model.Guid, model.IsGradation, model.GradationValue, model.IsInvert, true });
             UploadMask();
         }
 
@@ -680,7 +680,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 // Re-applies the mask's current gradation settings with false as the last
                 // argument; GradationMask passes true and then uploads.
-                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "GradationBlend", new object[] { model.Guid, model.IsGradation, (double)model.GradationValue, model.IsInvert, false });
+                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "GradationBlend", new object[] { model.Guid, model.IsGradation, model.GradationValue, model.IsInvert, false });
             }
         }
 
@@ -1131,7 +1131,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                                     // The stored path changes only after the copy succeeds. If the
                                     // copy fails, the model keeps its old file.
                                     model.Filepath = folderName;
-                                    LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "ChangeImagePath", new object[] { model.Guid, bitmapImage, (bool)model.IsInvert });
+                                    LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "ChangeImagePath", new object[] { model.Guid, bitmapImage, model.IsInvert });
 
                                 }
                                 catch (Exception)
@@ -1153,11 +1153,11 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // For non-bitmap masks this button toggles gradation instead of picking an
                     // image. The panel and the device are updated only while the mask is enabled,
                     // but the toggle itself is kept either way.
-                    model.IsGradation = !(bool)model.IsGradation;
+                    model.IsGradation = !model.IsGradation;
 
                     if (model.IsEnable)
                     {                       
-                        LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "GradationBlend", new object[] { model.Guid, model.IsGradation, (double) model.GradationValue, model.IsInvert, true });
+                        LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "GradationBlend", new object[] { model.Guid, model.IsGradation, model.GradationValue, model.IsInvert, true });
                         LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetAnchorPointSelect", new object[] { model.IsGradation });
                         UploadMask();
                     }
@@ -1193,7 +1193,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 Fmp3DSimMaskingAdjustViewModel.MaskModel model = maskModels[mask_datagrid.SelectedIndex];
                 string guid = model.Guid;
 
-                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskSelected", new object[] { guid, model.IsEnable, model.IsGradation, (double)model.GradationValue, model.IsInvert });
+                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskSelected", new object[] { guid, model.IsEnable, model.IsGradation, model.GradationValue, model.IsInvert });
                 LorviZa.Utilities.Utilities.SetFieldValueByName(maskingAdjustViewModel, "SelectedGuid", guid);
             }
         }
@@ -1227,7 +1227,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 string guid = model.Guid;
                 
 
-                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskEnable", new object[] { guid, (bool)model.IsEnable, true });
+                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskEnable", new object[] { guid, model.IsEnable, true });
 
                 // Focus goes to the panel only for an enabled mask, so it can be edited there at
                 // once.
@@ -1269,7 +1269,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 Fmp3DSimMaskingAdjustViewModel.MaskModel model = maskModels[mask_datagrid.SelectedIndex];
                 string guid = model.Guid;
 
-                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskInvert", new object[] { guid, model.IsInvert, model.IsGradation, (double)model.GradationValue });
+                LorviZa.Utilities.Utilities.InvokeMethod(maskingAdjustPanel, "SetMaskInvert", new object[] { guid, model.IsInvert, model.IsGradation, model.GradationValue });
             }
         }
         private void delete_btn_Click(object sender, System.Windows.RoutedEventArgs e)

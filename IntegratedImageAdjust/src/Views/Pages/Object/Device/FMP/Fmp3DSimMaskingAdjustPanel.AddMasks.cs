@@ -367,8 +367,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // Oversized images are scaled by the smaller ratio to keep their aspect. For
                 // example, 7680x2160 on 3840x2160 gives ratios 0.5 and 1.0, so the image is shown
                 // at 3840x1080.
-                var horizontal = (double)_resolutionInfo.Width / (double)bitmapimage.PixelWidth;
-                var vertical = (double)_resolutionInfo.Height / (double)bitmapimage.PixelHeight;
+                var horizontal = _resolutionInfo.Width / (double)bitmapimage.PixelWidth;
+                var vertical = _resolutionInfo.Height / (double)bitmapimage.PixelHeight;
                 if (horizontal < vertical)
                 {
                     image.Width = _resolutionInfo.Width;

@@ -408,8 +408,8 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             // transform, so shapes and their handles stay aligned.
             foreach (UIElement item in m_Canvas.Children)
             {
-                var left = Canvas.GetLeft((UIElement)item);
-                var top = Canvas.GetTop((UIElement)item);
+                var left = Canvas.GetLeft(item);
+                var top = Canvas.GetTop(item);
 
                 var left1 = left * Factor;
 

@@ -408,7 +408,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                         var uiitemTag = uiitem.Tag.ToString();
                         if (uiitemTag != null && uiitemTag.Equals(guid))
                         {
-                            Panel.SetZIndex(uiitem, (int)zindex);
+                            Panel.SetZIndex(uiitem, zindex);
                         }
                     }
                     else
@@ -423,7 +423,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 if (bezierBorderTag.Equals(guid))
                 {
-                    Panel.SetZIndex(m_currentBezierBorder, (int)zindex);
+                    Panel.SetZIndex(m_currentBezierBorder, zindex);
                 }
                 
             }
@@ -437,7 +437,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 if (currentBorderTag.Equals(guid))
                 {
-                    Panel.SetZIndex(m_currentBorder, (int)zindex);
+                    Panel.SetZIndex(m_currentBorder, zindex);
                 }
 
             }
@@ -451,7 +451,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
             {
                 if (blendBorderTag.Equals(guid))
                 {
-                    Panel.SetZIndex(m_BlendBorder, (int)zindex + 1);
+                    Panel.SetZIndex(m_BlendBorder, zindex + 1);
                 }
                 
             }
@@ -462,7 +462,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
 
             if (guid.Equals(m_BlendPoint.Key))
             {
-                m_BlendPoint.Zindex = (int)zindex + 1;
+                m_BlendPoint.Zindex = zindex + 1;
             }
 
             foreach (var point1 in m_anchorPoints)

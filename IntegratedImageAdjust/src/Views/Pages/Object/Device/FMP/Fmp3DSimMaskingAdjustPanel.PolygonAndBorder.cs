@@ -126,7 +126,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 // While the blend control is visible, it is asked to follow the reshaped border.
                 if (m_BlendPoint.IsVisibility)
                 {
-                    var polygonTag = ((CubicBezierPolygon)m_currentpolygon).Tag.ToString();
+                    var polygonTag = m_currentpolygon.Tag.ToString();
                     if (polygonTag != null)
                         WeakReferenceMessenger.Default.Send(polygonTag, MessageToken.MaskGradationBorder);
                 }

@@ -49,10 +49,10 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 transform.X = (10 - (10 / scale)) / 2;
                 transform.Y = (10 - (10 / scale)) / 2;
             }
-            thumb.BorderThickness = new Thickness((double)1 / scale);
+            thumb.BorderThickness = new Thickness(1 / scale);
             thumb.RenderTransform = transform;
-            thumb.Height = (double)10 / scale;
-            thumb.Width = (double)10 / scale;
+            thumb.Height = 10 / scale;
+            thumb.Width = 10 / scale;
         }
 
         /// <summary>
@@ -140,20 +140,20 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     }
                 }
             }
-            m_currentBezierBorder.StrokeThickness = (double)6 / scale;
+            m_currentBezierBorder.StrokeThickness = 6 / scale;
 
             m_currentBorder.StrokeThickness = m_borderThickness / scale;
             m_BlendBorder.StrokeThickness = m_borderThickness / scale;
 
             //part of sketchpad resolution
-            _canvasBorder.BorderThickness = new Thickness((double)1 / scale);
+            _canvasBorder.BorderThickness = new Thickness(1 / scale);
 
-            gridContainerBorder.BorderThickness = new Thickness((double)2 / scale);
+            gridContainerBorder.BorderThickness = new Thickness(2 / scale);
             // The dash length is rescaled only when the border is already dashed, so a solid
             // border stays solid.
             if (m_currentBorder.StrokeDashArray != null)
             {
-                m_currentBorder.StrokeDashArray = new DoubleCollection { (double)2 / scale };
+                m_currentBorder.StrokeDashArray = new DoubleCollection { 2 / scale };
             }
 
             // Resending the selected image's tag tells listeners to refresh that mask after the
@@ -184,7 +184,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 double value = e.Delta / 5.0;
                 value = mainsv.HorizontalOffset - value;
                 mainsv.ScrollToHorizontalOffset(value);
-                ((ScrollViewer)mainsv).ScrollToVerticalOffset(((ScrollViewer)mainsv).VerticalOffset);
+                mainsv.ScrollToVerticalOffset(mainsv.VerticalOffset);
             }
         }
 
@@ -201,7 +201,7 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                 id = viewModel.ShowDeviceId;
                 if (!string.IsNullOrEmpty(id))
                 {
-                    var device = MasterDataManager.Default.GetObject(id) as BaseObject;
+                    var device = MasterDataManager.Default.GetObject(id);
                     if (device != null)
                     {
                         if (device.Is3DObject)

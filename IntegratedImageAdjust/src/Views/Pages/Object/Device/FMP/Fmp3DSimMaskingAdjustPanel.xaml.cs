@@ -279,19 +279,19 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     // ceiling rear 270. Any other value leaves the previous angle in place.
                     if (projector.ProjectorInfo.ImageDirection == ImageDirectionTypes.FRONT)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)0);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 0);
                     }
                     else if (projector.ProjectorInfo.ImageDirection == ImageDirectionTypes.REAR)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)180);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 180);
                     }
                     else if (projector.ProjectorInfo.ImageDirection == ImageDirectionTypes.CEILING)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)90);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 90);
                     }
                     else if (projector.ProjectorInfo.ImageDirection == ImageDirectionTypes.CEILING_REAR)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)270);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 270);
                     }
                     // Only the first adjust data entry of the history slot chosen by
                     // MaskSaveInIndex is used; an empty list or an index outside the history
@@ -307,19 +307,19 @@ namespace LorviZa.Views.Pages.Object.Device.FMP
                     _resolutionInfo = fmpOutput.FmpInfo.ResolutionInfo;
                     if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.FRONT)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)0);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 0);
                     }
                     else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.REAR)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)180);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 180);
                     }
                     else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.CEILING)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)90);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 90);
                     }
                     else if (fmpOutput.FmpInfo.ImageDirection == ImageDirectionTypes.CEILING_REAR)
                     {
-                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", (int)270);
+                        LorviZa.Utilities.Utilities.SetFieldValueByName(m_ViewModel, "FlipAngle", 270);
                     }
                     // Only the first FMP adjust entry and the first item of its mask history are
                     // read; an output with no adjust entries throws here.
