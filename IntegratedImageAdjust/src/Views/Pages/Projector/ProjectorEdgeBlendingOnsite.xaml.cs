@@ -850,7 +850,7 @@ public partial class ProjectorEdgeBlendingOnsite : Page
 
         // This assumes the area's GammaFrame holds an element whose DataContext is a
         // ProjectorEbGammaOnsiteViewModel. Anything else throws on the cast.
-        var win = (ProjectorEbGammaOnsiteViewModel)((FrameworkElement)((ContentControl)currPage.GammaFrame).Content)
+        var win = (ProjectorEbGammaOnsiteViewModel)((FrameworkElement)currPage.GammaFrame.Content)
             .DataContext;
         switch (idx)
         {

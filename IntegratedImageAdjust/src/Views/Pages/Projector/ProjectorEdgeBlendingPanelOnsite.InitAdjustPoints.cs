@@ -39,15 +39,15 @@ namespace LorviZa.Views.Pages.Projector
                 // differ. With five points, index 2 on a 400-high canvas gives y = 400 * 2 / 4 =
                 // 200.
                 double position = pointList.IndexOf(i + 1);
-                AnchorPoint anchorPoint = new AnchorPoint(0.0, ((FrameworkElement)_zoomCanvas).Height * position / (double)(_freeSheepMaxPointNum - 1), AnchorPointType.W, $"LeftAdjustment_Points{i + 1}", 27, solidColorBrush, Brushes.Yellow);
+                AnchorPoint anchorPoint = new AnchorPoint(0.0, _zoomCanvas.Height * position / (_freeSheepMaxPointNum - 1), AnchorPointType.W, $"LeftAdjustment_Points{i + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint.Draw();
                 AddContentMenu(anchorPoint.Thumb);
-                ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint.Thumb);
-                ((UIElement)anchorPoint.Thumb).PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
+                _zoomCanvas.Children.Add(anchorPoint.Thumb);
+                anchorPoint.Thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
                 // All four edges share the same handlers; the handlers tell the edges apart by the
                 // tag.
                 anchorPoint.Thumb.DragDelta += Thumb_DragDelta;
-                ((UIElement)anchorPoint.Thumb).MouseMove += Thumb_MouseMove;
+                anchorPoint.Thumb.MouseMove += Thumb_MouseMove;
                 anchorPoint.Thumb.DragCompleted += Thumb_DragCompleted;
                 _anchorPointList.Add(anchorPoint);
             }
@@ -57,13 +57,13 @@ namespace LorviZa.Views.Pages.Projector
                 double position = pointList.IndexOf(j + 1);
                 // Top edge points run along x at y = 0; the bottom edge loop below uses the canvas
                 // height instead.
-                AnchorPoint anchorPoint2 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width * position / (double)(_freeSheepMaxPointNum - 1), 0.0, AnchorPointType.N, $"UpperAdjustment_Points{j + 1}", 27, solidColorBrush, Brushes.Yellow);
+                AnchorPoint anchorPoint2 = new AnchorPoint(_zoomCanvas.Width * position / (_freeSheepMaxPointNum - 1), 0.0, AnchorPointType.N, $"UpperAdjustment_Points{j + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint2.Draw();
                 AddContentMenu(anchorPoint2.Thumb);
-                ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint2.Thumb);
-                ((UIElement)anchorPoint2.Thumb).PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
+                _zoomCanvas.Children.Add(anchorPoint2.Thumb);
+                anchorPoint2.Thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
                 anchorPoint2.Thumb.DragDelta += Thumb_DragDelta;
-                ((UIElement)anchorPoint2.Thumb).MouseMove += Thumb_MouseMove;
+                anchorPoint2.Thumb.MouseMove += Thumb_MouseMove;
                 anchorPoint2.Thumb.DragCompleted += Thumb_DragCompleted;
                 _anchorPointList.Add(anchorPoint2);
             }
@@ -73,13 +73,13 @@ namespace LorviZa.Views.Pages.Projector
                 double position = pointList.IndexOf(k + 1);
                 // Right edge points sit at the canvas width, using the same vertical spacing as
                 // the left edge.
-                AnchorPoint anchorPoint3 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width, ((FrameworkElement)_zoomCanvas).Height * position / (double)(_freeSheepMaxPointNum - 1), AnchorPointType.W, $"RightAdjustment_Points{k + 1}", 27, solidColorBrush, Brushes.Yellow);
+                AnchorPoint anchorPoint3 = new AnchorPoint(_zoomCanvas.Width, _zoomCanvas.Height * position / (_freeSheepMaxPointNum - 1), AnchorPointType.W, $"RightAdjustment_Points{k + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint3.Draw();
                 AddContentMenu(anchorPoint3.Thumb);
-                ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint3.Thumb);
-                ((UIElement)anchorPoint3.Thumb).PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
+                _zoomCanvas.Children.Add(anchorPoint3.Thumb);
+                anchorPoint3.Thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
                 anchorPoint3.Thumb.DragDelta += Thumb_DragDelta;
-                ((UIElement)anchorPoint3.Thumb).MouseMove += Thumb_MouseMove;
+                anchorPoint3.Thumb.MouseMove += Thumb_MouseMove;
                 anchorPoint3.Thumb.DragCompleted += Thumb_DragCompleted;
                 _anchorPointList.Add(anchorPoint3);
             }
@@ -87,13 +87,13 @@ namespace LorviZa.Views.Pages.Projector
             for (int l = 0; l < _freeSheepMaxPointNum; l++)
             {
                 double position = pointList.IndexOf(l + 1);
-                AnchorPoint anchorPoint4 = new AnchorPoint(((FrameworkElement)_zoomCanvas).Width * position / (double)(_freeSheepMaxPointNum - 1), ((FrameworkElement)_zoomCanvas).Height, AnchorPointType.N, $"LowerAdjustment_Points{l + 1}", 27, solidColorBrush, Brushes.Yellow);
+                AnchorPoint anchorPoint4 = new AnchorPoint(_zoomCanvas.Width * position / (_freeSheepMaxPointNum - 1), _zoomCanvas.Height, AnchorPointType.N, $"LowerAdjustment_Points{l + 1}", 27, solidColorBrush, Brushes.Yellow);
                 anchorPoint4.Draw();
                 AddContentMenu(anchorPoint4.Thumb);
-                ((Panel)_zoomCanvas).Children.Add((UIElement)anchorPoint4.Thumb);
-                ((UIElement)anchorPoint4.Thumb).PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
+                _zoomCanvas.Children.Add(anchorPoint4.Thumb);
+                anchorPoint4.Thumb.PreviewMouseLeftButtonDown += Thumb_MouseLeftButtonDown;
                 anchorPoint4.Thumb.DragDelta += Thumb_DragDelta;
-                ((UIElement)anchorPoint4.Thumb).MouseMove += Thumb_MouseMove;
+                anchorPoint4.Thumb.MouseMove += Thumb_MouseMove;
                 anchorPoint4.Thumb.DragCompleted += Thumb_DragCompleted;
                 _anchorPointList.Add(anchorPoint4);
             }
@@ -110,15 +110,15 @@ namespace LorviZa.Views.Pages.Projector
             // raised, so only the current selection stays on top.
             if (_selectedAnchorPoint.Thumb != null)
             {
-                Panel.SetZIndex((UIElement)_selectedAnchorPoint.Thumb, _selectedAnchorPoint.Zindex);
+                Panel.SetZIndex(_selectedAnchorPoint.Thumb, _selectedAnchorPoint.Zindex);
             }
 
             // The key is the thumb's DataContext string; Single() throws if no anchor point or
             // more than one has that key, so keys must stay unique across all four edges.
-            _selectedAnchorPoint = _anchorPointList.Where((AnchorPoint o) => o.Key == ((object)((FrameworkElement)thumb).DataContext).ToString()).Single();
+            _selectedAnchorPoint = _anchorPointList.Where((AnchorPoint o) => o.Key == thumb.DataContext.ToString()).Single();
             // Raised above the other thumbs so the selected point can be grabbed even where
             // markers overlap.
-            Panel.SetZIndex((UIElement)_selectedAnchorPoint.Thumb, 999);
+            Panel.SetZIndex(_selectedAnchorPoint.Thumb, 999);
             // Bezier handling is only switched on for points whose tag has no "3" and that are not
             // already Bezier-enabled.
             if (_bezierModeFlg && !_selectedAnchorPoint.Tag.Contains("3") && !_selectedAnchorPoint.IsEnableBezier)

@@ -550,7 +550,7 @@ namespace LorviZa.Views.Pages.Projector
                         // An edge takes part in the mask only when its bit in _lineFlg is set and
                         // ControlMode is not 0. In mode 0 no edge is blended, but the mask is
                         // still rendered and saved.
-                        ocvController.CalcIndividualBlendingMaskProjectorEdgeBlending((IntPtr)bmpData.Scan0,
+                        ocvController.CalcIndividualBlendingMaskProjectorEdgeBlending(bmpData.Scan0,
                             _resolutionInfo.Width / 4,
                             _resolutionInfo.Height / 4,
                             Step,
@@ -567,7 +567,7 @@ namespace LorviZa.Views.Pages.Projector
                         // false return. Each edge gets two bands: start to end, then end to the
                         // border-black line. Both bands use that edge's gamma and the same enable
                         // condition.
-                        ocvController.CalcIndividualBlendingMaskProjector((IntPtr)bmpData.Scan0,
+                        ocvController.CalcIndividualBlendingMaskProjector(bmpData.Scan0,
                             _resolutionInfo.Width / 4,
                             _resolutionInfo.Height / 4,
                             Step,
@@ -593,7 +593,7 @@ namespace LorviZa.Views.Pages.Projector
                     // The buffer is quarter size, but the full resolution is passed as the export
                     // size. This call reads the pixels through Scan0, so it must run before
                     // UnlockBits.
-                    ocvController.ExportMaskPngColor((IntPtr)bmpData.Scan0,
+                    ocvController.ExportMaskPngColor(bmpData.Scan0,
                         _resolutionInfo.Width / 4,
                         _resolutionInfo.Height / 4,
                         Step,

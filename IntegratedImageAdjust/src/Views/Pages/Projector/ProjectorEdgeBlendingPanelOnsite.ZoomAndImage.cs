@@ -372,20 +372,20 @@ namespace LorviZa.Views.Pages.Projector
             }
 
             // Bezier line
-            _bezierLineLeftStart.StrokeThickness = (double)2 / _viewModel.Scale;
+            _bezierLineLeftStart.StrokeThickness = 2 / _viewModel.Scale;
             // Curves keep a 2-pixel on-screen stroke: at Scale 0.25 the stroke is 8 units.
-            _bezierLineLeftEnd.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineLeftBorderBlack.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineRightStart.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineRightEnd.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineRightBorderBlack.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineUpperStart.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineUpperEnd.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineUpperBorderBlack.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineLowerStart.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineLowerEnd.StrokeThickness = (double)2 / _viewModel.Scale;
-            _bezierLineLowerBorderBlack.StrokeThickness = (double)2 / _viewModel.Scale;
-            _selectedBezierLine.StrokeThickness = (double)2 / _viewModel.Scale;
+            _bezierLineLeftEnd.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineLeftBorderBlack.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineRightStart.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineRightEnd.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineRightBorderBlack.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineUpperStart.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineUpperEnd.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineUpperBorderBlack.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineLowerStart.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineLowerEnd.StrokeThickness = 2 / _viewModel.Scale;
+            _bezierLineLowerBorderBlack.StrokeThickness = 2 / _viewModel.Scale;
+            _selectedBezierLine.StrokeThickness = 2 / _viewModel.Scale;
 
             //======================
             // flip center
@@ -427,8 +427,8 @@ namespace LorviZa.Views.Pages.Projector
         {
             // The image element always takes the projector resolution, even when the image is
             // cleared.
-            _backgroundImage.Height = (double)_resolutionInfo.Height;
-            _backgroundImage.Width = (double)_resolutionInfo.Width;
+            _backgroundImage.Height = _resolutionInfo.Height;
+            _backgroundImage.Width = _resolutionInfo.Width;
 
             if (enableFlg)
             {

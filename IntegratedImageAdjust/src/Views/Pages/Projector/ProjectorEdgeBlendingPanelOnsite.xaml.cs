@@ -283,7 +283,7 @@ namespace LorviZa.Views.Pages.Projector
             Window window = Window.GetWindow(this);
             if (window != null)
             {
-                _hwndSource = PresentationSource.FromVisual(window as Visual) as HwndSource;
+                _hwndSource = PresentationSource.FromVisual(window) as HwndSource;
                 if (_hwndSource != null)
                 {
                     // The hook is attached to the whole window, not to this page, so it stays live

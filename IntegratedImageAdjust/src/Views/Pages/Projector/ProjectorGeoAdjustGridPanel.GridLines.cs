@@ -18,7 +18,7 @@ namespace LorviZa.Views.Pages.Projector
             if (bezierPointsUndo == null)
             {
                 bezierPointsUndo = new UndoGeoPointBezier();
-                bezierPointsUndo.OwnerUIParts = (object)this;
+                bezierPointsUndo.OwnerUIParts = this;
             }
             // The undo entry records the selection before and after the change, and the old list
             // must be cloned before any point is changed. Otherwise the undo would capture the

@@ -990,21 +990,21 @@ namespace LorviZa.Views.Pages.Projector
                     warpData.IsKyeStone = (cmt.GeoObj_IsKeyStone == 1);
                 }
 
-                warpData.FourCornerBL_H = (double)cmt.GeoObj_LeftLowX;
-                warpData.FourCornerBL_V = (double)cmt.GeoObj_LeftLowY;
-                warpData.FourCornerBR_H = (double)cmt.GeoObj_RightLowX;
-                warpData.FourCornerBR_V = (double)cmt.GeoObj_RightLowY;
-                warpData.FourCornerUL_H = (double)cmt.GeoObj_LeftUpX;
-                warpData.FourCornerUL_V = (double)cmt.GeoObj_LeftUpY;
-                warpData.FourCornerUR_H = (double)cmt.GeoObj_RightUpX;
-                warpData.FourCornerUR_V = (double)cmt.GeoObj_RightUpY;
-                warpData.LinearityH = (double)cmt.GeoObj_LinearityX;
-                warpData.LinearityV = (double)cmt.GeoObj_LinearityY;
+                warpData.FourCornerBL_H = cmt.GeoObj_LeftLowX;
+                warpData.FourCornerBL_V = cmt.GeoObj_LeftLowY;
+                warpData.FourCornerBR_H = cmt.GeoObj_RightLowX;
+                warpData.FourCornerBR_V = cmt.GeoObj_RightLowY;
+                warpData.FourCornerUL_H = cmt.GeoObj_LeftUpX;
+                warpData.FourCornerUL_V = cmt.GeoObj_LeftUpY;
+                warpData.FourCornerUR_H = cmt.GeoObj_RightUpX;
+                warpData.FourCornerUR_V = cmt.GeoObj_RightUpY;
+                warpData.LinearityH = cmt.GeoObj_LinearityX;
+                warpData.LinearityV = cmt.GeoObj_LinearityY;
                 warpData.LinearityAuto = (cmt.GeoObj_IsLinearityAuto == 1);
-                warpData.PincushionU = (double)cmt.GeoObj_PincushionUpper;
-                warpData.PincushionL = (double)cmt.GeoObj_PincushionLeft;
-                warpData.PincushionR = (double)cmt.GeoObj_PincushionRight;
-                warpData.PincushionD = (double)cmt.GeoObj_PincushionLower;
+                warpData.PincushionU = cmt.GeoObj_PincushionUpper;
+                warpData.PincushionL = cmt.GeoObj_PincushionLeft;
+                warpData.PincushionR = cmt.GeoObj_PincushionRight;
+                warpData.PincushionD = cmt.GeoObj_PincushionLower;
 
                 // Comment values are stored as scaled integers: rotations in hundredths, pitching,
                 // angle and distance in tenths. For example, 150 rolling becomes 1.5.
@@ -1012,8 +1012,8 @@ namespace LorviZa.Views.Pages.Projector
                 warpData.FourCornerRotationAuto = (cmt.GeoObj_Is4CornerFitSize == 1);
                 warpData.KeyStoneRotationX = (double)cmt.GeoObj_Pitching / 10;
                 warpData.KeyStoneRotationY = (double)cmt.GeoObj_Angle / 10;
-                warpData.KeyStoneShiftX = (double)cmt.GeoObj_H_shift;
-                warpData.KeyStoneShiftY = (double)cmt.GeoObj_V_shift;
+                warpData.KeyStoneShiftX = cmt.GeoObj_H_shift;
+                warpData.KeyStoneShiftY = cmt.GeoObj_V_shift;
                 warpData.KeyStoneDistance = (double)cmt.GeoObj_Th / 10;
                 warpData.KeyStoneRotation = (double)cmt.GeoObj_KeyStoneRolling / 100;
                 warpData.KeyStoneRotationAuto = (cmt.GeoObj_IsKeyStoneFitSize == 1);

@@ -572,7 +572,7 @@ namespace LorviZa.Views.Pages.Projector
                 {
                     // The trigger is switched to the opposite button before the click is raised,
                     // so the next undo or redo of this record toggles the other way.
-                    if (history.TriggerUIParts == (object)enBezier)
+                    if (history.TriggerUIParts == enBezier)
                     {
                         history.TriggerUIParts = disBezier;
                         disBezier.RaiseEvent(evt);

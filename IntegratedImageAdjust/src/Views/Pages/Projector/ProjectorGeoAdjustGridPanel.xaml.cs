@@ -162,7 +162,7 @@ namespace LorviZa.Views.Pages.Projector
                     {
                         int rWidth = (int)projector.ProjectorInfo.ResolutionWidth;
                         int rHeight = (int)projector.ProjectorInfo.ResolutionHeight;
-                        double rWHRate = ((double)rWidth) / ((double)rHeight);
+                        double rWHRate = rWidth / ((double)rHeight);
                         // Exact equality works here because both sides are correctly rounded
                         // quotients, so equal ratios give the same double. For example, 1920x1080
                         // matches 16.0/9.0 and 1920x1200 matches 16.0/10.0. Any resolution outside
@@ -218,10 +218,10 @@ namespace LorviZa.Views.Pages.Projector
                     // image, including a partial last cell. For example, an inner width of 1920
                     // with a step of 16 gives (1920 + 15) / 16 = 120, and a width of 1921 gives
                     // 121.
-                    guideLineGridHorCount = (int)((ctrl.iiaPjDevice!.RmiaPjSetting.WarpInnerSize.HorSize
-                        + ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.HorSize - 1) / ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.HorSize);
-                    guideLineGridVerCount = (int)((ctrl.iiaPjDevice.RmiaPjSetting.WarpInnerSize.VerSize
-                 + ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.VerSize - 1) / ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.VerSize);
+                    guideLineGridHorCount = (ctrl.iiaPjDevice!.RmiaPjSetting.WarpInnerSize.HorSize
+                        + ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.HorSize - 1) / ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.HorSize;
+                    guideLineGridVerCount = (ctrl.iiaPjDevice.RmiaPjSetting.WarpInnerSize.VerSize
+                 + ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.VerSize - 1) / ctrl.iiaPjDevice.RmiaPjSetting.GridStepSize.VerSize;
 
                     overViewSize = ctrl.iiaPjDevice.RmiaPjSetting.WarpMovableRange.HorSize;
                 }

@@ -200,7 +200,7 @@ namespace LorviZa.Views.Pages.Projector
                         // natively.
                         bitmap1.UnlockBits(bitmapData);
 
-                        ImageBrush maskImageBrush1 = new ImageBrush((ImageSource)ConvertBitmapToBitmapSource(bitmap1));
+                        ImageBrush maskImageBrush1 = new ImageBrush(ConvertBitmapToBitmapSource(bitmap1));
                         // 拼装
                         m_currentpolygon.Fill = maskImageBrush1;
 
@@ -375,7 +375,7 @@ namespace LorviZa.Views.Pages.Projector
 
                         bitmap1.UnlockBits(bitmapData);
 
-                        ImageBrush maskImageBrush1 = new ImageBrush((ImageSource)ConvertBitmapToBitmapSource(bitmap1));
+                        ImageBrush maskImageBrush1 = new ImageBrush(ConvertBitmapToBitmapSource(bitmap1));
                         // 拼装
                         m_currentellipse.Fill = maskImageBrush1;
 
