@@ -82,7 +82,7 @@ namespace LorviZa.Views.Windows
             {
                 ContentsOutlineObject condition = (ContentsOutlineObject)masterObject;
 
-                foreach (PjLayout pjLayout in ((ContentsOutlineObject)condition).PjLayoutInfo.PjLayoutList)
+                foreach (PjLayout pjLayout in condition.PjLayoutInfo.PjLayoutList)
                 {
                     if (pjLayout != null)
                     {
@@ -154,7 +154,7 @@ namespace LorviZa.Views.Windows
             {
                 ContentsOutlineObject condition = (ContentsOutlineObject)masterObject;
 
-                foreach (PjLayout pjLayout in ((ContentsOutlineObject)condition).PjLayoutInfo.PjLayoutList)
+                foreach (PjLayout pjLayout in condition.PjLayoutInfo.PjLayoutList)
                 {
                     if (pjLayout != null)
                     {

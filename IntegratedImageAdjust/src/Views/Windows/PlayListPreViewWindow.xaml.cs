@@ -252,7 +252,7 @@ namespace LorviZa.Views.Windows
             {
                 IIATimelineMediaContent iIATimelineMediaContent = CmsDataManager.Default.GetIIATimelineMediaContent(pi.MediaId);
                 //首個素材調用N次
-                IIATimelineAVItem iIATimelineAVItem = TimelineService.Instance.CreateIIATimelineItem(iIATimelineMediaContent, _videoFormat, MediaFileHelper.TagetAudioFormat, pi.PlayBackStaTime * (long)1000, (pi.PlayBackStaTime + pi.Duration) * (long)1000);
+                IIATimelineAVItem iIATimelineAVItem = TimelineService.Instance.CreateIIATimelineItem(iIATimelineMediaContent, _videoFormat, MediaFileHelper.TagetAudioFormat, pi.PlayBackStaTime * 1000, (pi.PlayBackStaTime + pi.Duration) * 1000);
                 if (null != iIATimelineAVItem)
                 {
                     story.AddAVLayerItem(iIATimelineAVItem);
@@ -268,7 +268,7 @@ namespace LorviZa.Views.Windows
             var videoFormat = this._videoFormat;
             // Sizing here uses the chosen stream format. previewContainer_SizeChanged always uses
             // PreviewVideoFormat instead, so the two can size the box differently.
-            aspectRatio = (double)(videoFormat.Resolution.Width) / (double)(videoFormat.Resolution.Height);
+            aspectRatio = videoFormat.Resolution.Width / (double)(videoFormat.Resolution.Height);
             var outpktVideoWidth = videoFormat.Resolution.Width;
             var outpktVideoHeighth = videoFormat.Resolution.Height;
             var width = previewContainer.ActualWidth;
@@ -448,7 +448,7 @@ namespace LorviZa.Views.Windows
         {
             DpiScale dpiScale = VisualTreeHelper.GetDpi(this);
             VideoFormat videoFormat = MediaFileHelper.PreviewVideoFormat;
-            aspectRatio = (double)(videoFormat.Resolution.Width) / (double)(videoFormat.Resolution.Height);
+            aspectRatio = videoFormat.Resolution.Width / (double)(videoFormat.Resolution.Height);
             var width = previewContainer.ActualWidth;
             var height = previewContainer.ActualHeight;
             var showRatio = width / height;

@@ -238,8 +238,8 @@ namespace LorviZa.Views.Windows
 
             this.selectArea_Projector.SetValue(Canvas.TopProperty, top);
 
-            this.selectArea_Projector.Width = (int)Math.Abs(w);
-            this.selectArea_Projector.Height = (int)Math.Abs(h);
+            this.selectArea_Projector.Width = Math.Abs(w);
+            this.selectArea_Projector.Height = Math.Abs(h);
 
 
             Rect rect = new Rect(left, top, Math.Abs(w), Math.Abs(h));
@@ -1357,7 +1357,7 @@ namespace LorviZa.Views.Windows
             {
                 // One hundred slots match the 0–99 cursor range of a single block. Every slot is
                 // sent switched off.
-                byte gridNum = (byte)100;
+                byte gridNum = 100;
                 foreach (var item in contents.PjLayoutInfo.PjLayoutList)
                 {
                     var idx = 0;
@@ -1701,28 +1701,28 @@ namespace LorviZa.Views.Windows
             {
                 // Local layout pixels are scaled to the projector's native resolution. For
                 // example, X 960 of 1920 at a native width of 3840 gives 1920.
-                point.X = (cursorPoint.X / _pjDefaultWidth * (double)res.Width);
-                point.Y = (cursorPoint.Y / _pjDefaultHeight * (double)res.Height);
+                point.X = (cursorPoint.X / _pjDefaultWidth * res.Width);
+                point.Y = (cursorPoint.Y / _pjDefaultHeight * res.Height);
                 return point;
             }
             else if (rotation == 90)
             {
                 // At 90°, layout Y maps to native X and layout X maps inversely to native Y. At
                 // 270° this is mirrored.
-                point.X = cursorPoint.Y / (double)height * (double)res.Width;
-                point.Y = (double)res.Height * (1 - cursorPoint.X / (double)width);
+                point.X = cursorPoint.Y / (double)height * res.Width;
+                point.Y = res.Height * (1 - cursorPoint.X / (double)width);
                 return point;
             }
             else if (rotation == 180)
             {
-                point.X = ((double)res.Width - (cursorPoint.X / (double)width * (double)res.Width));
-                point.Y = ((double)res.Height - (cursorPoint.Y / (double)height * (double)res.Height));
+                point.X = (res.Width - (cursorPoint.X / (double)width * res.Width));
+                point.Y = (res.Height - (cursorPoint.Y / (double)height * res.Height));
                 return point;
             }
             else if (rotation == 270)
             {
-                point.X = (double)res.Width * (1 - cursorPoint.Y / (double)height); ;
-                point.Y = cursorPoint.X / (double)width * (double)res.Height;
+                point.X = res.Width * (1 - cursorPoint.Y / (double)height); ;
+                point.Y = cursorPoint.X / (double)width * res.Height;
                 return point;
             }
 
@@ -1777,14 +1777,14 @@ namespace LorviZa.Views.Windows
             // scales to. The position itself is not transformed.
             if (rotation == 0 || rotation == 180)
             {
-                point.X = (cursorPoint.X / _pjDefaultWidth * (double)res.Width);
-                point.Y = (cursorPoint.Y / _pjDefaultHeight * (double)res.Height);
+                point.X = (cursorPoint.X / _pjDefaultWidth * res.Width);
+                point.Y = (cursorPoint.Y / _pjDefaultHeight * res.Height);
                 return point;
             }
             else if (rotation == 90 || rotation == 270)
             {
-                point.X = cursorPoint.X / _pjDefaultWidth * (double)res.Height;
-                point.Y = cursorPoint.Y / _pjDefaultHeight * (double)res.Width;
+                point.X = cursorPoint.X / _pjDefaultWidth * res.Height;
+                point.Y = cursorPoint.Y / _pjDefaultHeight * res.Width;
                 return point;
             }
             return point;

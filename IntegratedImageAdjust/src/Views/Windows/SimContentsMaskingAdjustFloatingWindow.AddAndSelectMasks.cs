@@ -238,8 +238,8 @@ namespace LorviZa.Views.Windows
                 // An oversized image is scaled by the smaller ratio, so it fits both dimensions
                 // with its aspect ratio kept. For example, 3840x1080 on 1920x1080 gives ratios of
                 // 0.5 and 1.0, which yields 1920x540.
-                double widthRatio = (double)_resolutionInfo.Width / (double)bitmapimage.PixelWidth;
-                double heightRatio = (double)_resolutionInfo.Height / (double)bitmapimage.PixelHeight;
+                double widthRatio = _resolutionInfo.Width / (double)bitmapimage.PixelWidth;
+                double heightRatio = _resolutionInfo.Height / (double)bitmapimage.PixelHeight;
 
                 if (widthRatio < heightRatio)
                 {

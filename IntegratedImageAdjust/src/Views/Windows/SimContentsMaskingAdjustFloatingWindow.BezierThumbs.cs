@@ -121,7 +121,7 @@ namespace LorviZa.Views.Windows
                 // the same Tag. This relies on m_anchorPoints holding each polygon's anchors in
                 // the same order as PointCollection.
                 int currentPointIndex = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList().IndexOf(m_currentAnchorPoint);
-                m_currentpolygon = m_uiDictionary[(string)m_currentAnchorPoint.Tag] as CubicBezierPolygon;
+                m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
                 try
                 {
                     if (m_currentpolygon == null)
@@ -206,7 +206,7 @@ namespace LorviZa.Views.Windows
             int anchorPoints_PointIndex = m_anchorPoints.IndexOf(m_currentAnchorPoint);
             List<AnchorPoint> tagPoints = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList();
             int currentPointIndex = tagPoints.IndexOf(m_currentAnchorPoint);
-            m_currentpolygon = (CubicBezierPolygon)m_uiDictionary[(string)m_currentAnchorPoint.Tag];
+            m_currentpolygon = (CubicBezierPolygon)m_uiDictionary[m_currentAnchorPoint.Tag];
             // Anchor locations are synced before the new point copies the current anchor's X and
             // Y.
             foreach (var item in m_anchorPoints)
@@ -290,7 +290,7 @@ namespace LorviZa.Views.Windows
         private void Thumb_EnbaleBezier_Click(object sender, RoutedEventArgs e)
         {
             m_currentAnchorPoint.IsEnableBezier = true;
-            m_currentpolygon = (CubicBezierPolygon)m_uiDictionary[(string)m_currentAnchorPoint.Tag];
+            m_currentpolygon = (CubicBezierPolygon)m_uiDictionary[m_currentAnchorPoint.Tag];
             int currentIndex = m_anchorPoints.Where(p => p.Tag == m_currentAnchorPoint.Tag).ToList().IndexOf(m_currentAnchorPoint);
             double left = Canvas.GetLeft(m_currentpolygon);
             double top = Canvas.GetTop(m_currentpolygon);
@@ -407,7 +407,7 @@ namespace LorviZa.Views.Windows
 
             if (m_currentAnchorPoint != null)
             {
-                m_currentpolygon = m_uiDictionary[(string)m_currentAnchorPoint.Tag] as CubicBezierPolygon;
+                m_currentpolygon = m_uiDictionary[m_currentAnchorPoint.Tag] as CubicBezierPolygon;
             }
             try
             {

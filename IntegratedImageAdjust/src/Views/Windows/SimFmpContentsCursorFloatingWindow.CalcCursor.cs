@@ -140,7 +140,7 @@ namespace LorviZa.Views.Windows
                                     // The grid is stored row-major. With HorGridNum = 8, index 19
                                     // gives column 3 and row 2. HorGridNum must not be zero.
                                     cursor.PosX = cursorInfo.cursor_index % _viewModel.HorGridNum;
-                                    cursor.PosY = (int)(cursorInfo.cursor_index / _viewModel.HorGridNum);
+                                    cursor.PosY = cursorInfo.cursor_index / _viewModel.HorGridNum;
                                     cursor.ScreenCursorPos = crosspos;
                                     break;
                                 }
@@ -194,7 +194,7 @@ namespace LorviZa.Views.Windows
                                     ConvertPjPoint2Screen(cursorInfo.pj, new IIAPoint() { X = cursorInfo.cursor.X, Y = cursorInfo.cursor.Y }, ref crosspos);
 
                                     cursor.PosX = cursorInfo.cursor_index % _viewModel.HorGridNum;
-                                    cursor.PosY = (int)(cursorInfo.cursor_index / _viewModel.HorGridNum);
+                                    cursor.PosY = cursorInfo.cursor_index / _viewModel.HorGridNum;
                                     cursor.ScreenCursorPos = crosspos;
 
                                     break;
@@ -252,7 +252,7 @@ namespace LorviZa.Views.Windows
                                     IIAPoint crosspos = new IIAPoint();
                                     ConvertPjPoint2Screen(cursorInfo.pj, new IIAPoint() { X = cursorInfo.cursor.X, Y = cursorInfo.cursor.Y }, ref crosspos);
                                     cursor.PosX = cursorInfo.cursor_index % _viewModel.HorGridNum;
-                                    cursor.PosY = (int)(cursorInfo.cursor_index / _viewModel.HorGridNum);
+                                    cursor.PosY = cursorInfo.cursor_index / _viewModel.HorGridNum;
                                     cursor.ScreenCursorPos = crosspos;
 
                                     break;
@@ -281,7 +281,7 @@ namespace LorviZa.Views.Windows
                                     ConvertPjPoint2Screen(cursorInfo.pj, new IIAPoint() { X = cursorInfo.cursor.X, Y = cursorInfo.cursor.Y }, ref crosspos);
 
                                     cursor.PosX = cursorInfo.cursor_index % _viewModel.HorGridNum;
-                                    cursor.PosY = (int)(cursorInfo.cursor_index / _viewModel.HorGridNum);
+                                    cursor.PosY = cursorInfo.cursor_index / _viewModel.HorGridNum;
                                     cursor.ScreenCursorPos = crosspos;
 
                                     break;

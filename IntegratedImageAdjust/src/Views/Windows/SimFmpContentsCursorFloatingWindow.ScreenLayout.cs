@@ -573,15 +573,15 @@ namespace LorviZa.Views.Windows
                                             // GetInt32 throws if the number is not a 32-bit
                                             // integer, unlike the TryGetInt32 calls in the layout
                                             // reader.
-                                            cursorInfo.cam = (int)info2.Value.GetInt32();
+                                            cursorInfo.cam = info2.Value.GetInt32();
                                         }
                                         else if (info2.Name == "cursor_index")
                                         {
-                                            cursorInfo.cursor_index = (int)info2.Value.GetInt32();
+                                            cursorInfo.cursor_index = info2.Value.GetInt32();
                                         }
                                         else if (info2.Name == "pj")
                                         {
-                                            cursorInfo.pj = (int)info2.Value.GetInt32();
+                                            cursorInfo.pj = info2.Value.GetInt32();
                                         }
                                     }
                                     else if (info2.Value.ValueKind == JsonValueKind.Array)

@@ -505,7 +505,7 @@ namespace LorviZa.Views.Windows
                     MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_CursorOutOfAreaErrorCode);
                     break;
                 default:
-                    MessageBoxWindow.ShowDialog((Window)null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                    MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                     break;
             }
         }
@@ -570,7 +570,7 @@ namespace LorviZa.Views.Windows
                         MessageBoxWindow.ShowErrorDialog(null, ErrorCode.D_CursorOutOfAreaErrorCode);
                         break;
                     default:
-                        MessageBoxWindow.ShowDialog((Window)null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
+                        MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Error, string.Empty, LanguageUtils.GetLanguageText("O_CA_M_NotComleted"));
                         break;
                 }
             }
