@@ -183,7 +183,7 @@ namespace LorviZa.Views.Pages
 
                     disableIcon.Visibility = Visibility.Hidden;
                     SymbolIconSolidLinked.Visibility = Visibility.Visible;
-                    SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb((byte)80, (byte)230, (byte)255));
+                    SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb(80, 230, 255));
                     _vm.IsSolidLinked = true;
                 }
                 else
@@ -250,7 +250,7 @@ namespace LorviZa.Views.Pages
                     // 比例アイコン表示有効
                     disableIcon.Visibility = Visibility.Hidden;
                     SymbolIconSolidLinked.Visibility = Visibility.Visible;
-                    SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb((byte)80, (byte)230, (byte)255));
+                    SymbolIconSolidLinked.Foreground = new SolidColorBrush(Color.FromRgb(80, 230, 255));
                 }
                 else
                 {

@@ -65,8 +65,8 @@ namespace LorviZa.Views.Pages
             double h = sghHeight - (margin * aspect * 3);
 
             // Tile size before overlap. With a 2x1 layout: vw = 1480/2 = 740 and vh = 580.
-            vw = w / (double)LayoutWidth;
-            vh = h / (double)LayoutHeight;
+            vw = w / LayoutWidth;
+            vh = h / LayoutHeight;
 
             double cx = sghWidth*0.5;
             double cy = sghHeight*0.5;

@@ -162,12 +162,12 @@ namespace LorviZa.Views.Pages
             ObservableCollection<System.Windows.Point> pc = new ObservableCollection<System.Windows.Point>();
             foreach(var point in pointCollection)
             {
-                pc.Add(new Point((double)point.X,(double)point.Y));
+                pc.Add(new Point(point.X,point.Y));
             }
             ObservableCollection<System.Windows.Point> cpc = new ObservableCollection<System.Windows.Point>();
             foreach (var point in contrlPointCollection)
             {
-                cpc.Add(new Point((double)point.X, (double)point.Y));
+                cpc.Add(new Point(point.X, point.Y));
             }
             m_currentpolygon.PointCollection = pc;
             m_currentpolygon.ContrlPointCollection = cpc;

@@ -441,7 +441,7 @@ namespace LorviZa.Views.Pages
                 viewModel.FourCornerRBV += 0.0000001;
 
                 // A horizontal mirror reverses the sign of horizontal linearity.
-                var messageTransValueLinearityH = new TransferValueMessage<int>((int)-1 * (int)(wadata.LinearityH));
+                var messageTransValueLinearityH = new TransferValueMessage<int>(-1 * (int)(wadata.LinearityH));
                 CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(messageTransValueLinearityH, MessageToken.RefreshFmpGeo4CornerLinearityH);
 
                 // PincushionL is read before either message is sent, because the first message may
@@ -517,7 +517,7 @@ namespace LorviZa.Views.Pages
                 viewModel.FourCornerRBV += 0.0000001;
 
                 // A vertical mirror reverses the sign of vertical linearity.
-                var messageTransValueLinearityV = new TransferValueMessage<int>((int)-1 * (int)(wadata.LinearityV));
+                var messageTransValueLinearityV = new TransferValueMessage<int>(-1 * (int)(wadata.LinearityV));
                 CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(messageTransValueLinearityV, MessageToken.RefreshFmpGeo4CornerLinearityV);
 
                 // The old upper value is saved before the lower value is sent.
@@ -655,37 +655,37 @@ namespace LorviZa.Views.Pages
                 {
                     // This is the row-by-row index with (dispGridHorCount + 1) points per row,
                     // using the full grid's counts.
-                    RectIntersection pointLeft = geoGridRectangles.ElementAt((int)rect.VerIdx * (int)(dispGridHorCount + 1) + (int)rect.HorIdx - 1);
+                    RectIntersection pointLeft = geoGridRectangles.ElementAt((int)rect.VerIdx * (dispGridHorCount + 1) + (int)rect.HorIdx - 1);
                     if (!pointLeft.IsBezierEnable)
                     {
                         // A segment is addressed by its left or top endpoint. The next-to-last
                         // argument gives the direction, with 0 for horizontal and 1 for vertical.
                         // Example: the segment between columns h-1 and h is addressed at h-1.
-                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, (uint)rect.HorIdx - 1, (uint)rect.VerIdx, 0, false);
+                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx - 1, rect.VerIdx, 0, false);
                     }
                 }
                 if (rect.VerIdx > 0)
                 {
-                    RectIntersection pointTop = geoGridRectangles.ElementAt((int)(rect.VerIdx - 1) * (int)(dispGridHorCount + 1) + (int)rect.HorIdx);
+                    RectIntersection pointTop = geoGridRectangles.ElementAt((int)(rect.VerIdx - 1) * (dispGridHorCount + 1) + (int)rect.HorIdx);
                     if (!pointTop.IsBezierEnable)
                     {
-                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, (uint)rect.HorIdx, (uint)rect.VerIdx - 1, 1, false);
+                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx, rect.VerIdx - 1, 1, false);
                     }
                 }
                 if (rect.HorIdx < dispGridHorCount)
                 {
-                    RectIntersection pointRight = geoGridRectangles.ElementAt((int)rect.VerIdx * (int)(dispGridHorCount + 1) + (int)rect.HorIdx + 1);
+                    RectIntersection pointRight = geoGridRectangles.ElementAt((int)rect.VerIdx * (dispGridHorCount + 1) + (int)rect.HorIdx + 1);
                     if (!pointRight.IsBezierEnable)
                     {
-                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, (uint)rect.HorIdx, (uint)rect.VerIdx, 0, false);
+                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx, rect.VerIdx, 0, false);
                     }
                 }
                 if (rect.VerIdx < dispGridVerCount)
                 {
-                    RectIntersection pointBottom = geoGridRectangles.ElementAt((int)(rect.VerIdx + 1) * (int)(dispGridHorCount + 1) + (int)rect.HorIdx);
+                    RectIntersection pointBottom = geoGridRectangles.ElementAt((int)(rect.VerIdx + 1) * (dispGridHorCount + 1) + (int)rect.HorIdx);
                     if (!pointBottom.IsBezierEnable)
                     {
-                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, (uint)rect.HorIdx, (uint)rect.VerIdx, 1, false);
+                        _gridCalcNative.GridManager_SetLineSmoothOnOff(_gridCalcHandle, rect.HorIdx, rect.VerIdx, 1, false);
                     }
                 }
                 DrawMovingGridsBezierByOpePoint(rect, 0, 0);

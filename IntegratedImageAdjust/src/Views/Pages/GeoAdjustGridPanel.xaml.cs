@@ -257,15 +257,15 @@ public partial class GeoAdjustGridPanel : BasePage
             // Each row keeps (guide count / columns + 3) points per column. With 96 guide lines
             // and 1 column this is 2 x 99.
             warpDataOpeH = new RmiaPosition2D[rowcol.VerSize + 1,
-                rowcol.HorSize * ((int)(guidline.HorSize / rowcol.HorSize) + 3)];
+                rowcol.HorSize * ((guidline.HorSize / rowcol.HorSize) + 3)];
             warpDataOpeV = new RmiaPosition2D[rowcol.HorSize + 1,
-                rowcol.VerSize * ((int)(guidline.VerSize / rowcol.VerSize) + 3)];
+                rowcol.VerSize * ((guidline.VerSize / rowcol.VerSize) + 3)];
             // With a 2 x 2 display grid and a 96 x 54 guide grid, the horizontal array is 3 x
             // 2*(48+3) = 3 x 102 and the vertical one is 3 x 2*(27+3) = 3 x 60.
             warpDataDispH = new RmiaPosition2D[disp_grid.VerSize + 1,
-                disp_grid.HorSize * ((int)(guidline.HorSize / disp_grid.HorSize) + 3)];
+                disp_grid.HorSize * ((guidline.HorSize / disp_grid.HorSize) + 3)];
             warpDataDispV = new RmiaPosition2D[disp_grid.HorSize + 1,
-                disp_grid.VerSize * ((int)(guidline.VerSize / disp_grid.VerSize) + 3)];
+                disp_grid.VerSize * ((guidline.VerSize / disp_grid.VerSize) + 3)];
             // The arrays have to be allocated with their final sizes before InitWarpData fills
             // them.
             InitWarpData();

@@ -438,7 +438,7 @@ namespace LorviZa.Views.Pages
             }
 
             // 找出點到的項目
-            var treeViewItem = FindTreeViewItem((DependencyObject)(object)e.OriginalSource);
+            var treeViewItem = FindTreeViewItem((DependencyObject)e.OriginalSource);
             if (treeViewItem == null) return;
             var clickedNode = treeViewItem.DataContext as GeometryLeftViewModel.TreeNodeViewModel;
             if (clickedNode == null) return;

@@ -482,8 +482,8 @@ namespace LorviZa.Views.Pages
                 gridOutSideBorder.Width = gridContainerBorder.Width / 32;
                 gridOutSideBorder.Height = gridContainerBorder.Width / 32;
 
-                _canvas.Width = (double)_resolutionPanel.Width;
-                _canvas.Height = (double)_resolutionPanel.Height;
+                _canvas.Width = _resolutionPanel.Width;
+                _canvas.Height = _resolutionPanel.Height;
                 _canvas.Margin = new Thickness(horOffsetWidth, verOffsetHeight, horOffsetWidth, verOffsetHeight);
 
                 _canvasBorder.Width = _resolutionPanel.Width + 2;
@@ -924,7 +924,7 @@ namespace LorviZa.Views.Pages
                                 var stride = bitmapData.Stride;
 
                                 this.opencvUtilController.EllipseUniformityBlend(bitmapData.Scan0, enlargeWidth, enlargeHeight, stride, uniformityDataModel.gradationValue
-                                    , (int)uniformityDataModel.colorR, (int)uniformityDataModel.colorG, (int)uniformityDataModel.colorB
+                                    , uniformityDataModel.colorR, uniformityDataModel.colorG, uniformityDataModel.colorB
                                     , _defaultColor, _defaultColor, _defaultColor
                                 );
 
@@ -1822,7 +1822,7 @@ namespace LorviZa.Views.Pages
                         var stride = bitmapData.Stride;
 
                         this.opencvUtilController.EllipseUniformityBlend(bitmapData.Scan0, width, height, stride, inverseScale
-                            , (int)uniformityModel.ColorR, (int)uniformityModel.ColorG, (int)uniformityModel.ColorB
+                            , uniformityModel.ColorR, uniformityModel.ColorG, uniformityModel.ColorB
                             , _defaultColor, _defaultColor, _defaultColor
                         );
 

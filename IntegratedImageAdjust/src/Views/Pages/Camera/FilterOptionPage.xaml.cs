@@ -202,7 +202,7 @@ namespace LorviZa.Views.Pages.Camera
             for (int i = 0; i < _vm.FilterBezierPolygons.Count; i++)
             {
                 FilterCubicBezierPolygon polygon = _vm.FilterBezierPolygons[i];
-                string uid = (string)polygon.FilterBezierPolygon.Tag.ToString();
+                string uid = polygon.FilterBezierPolygon.Tag.ToString();
                 if (uid != null)
                 {
                     // Gridへの演算を実施し、IIAPointリストを生成
@@ -340,7 +340,7 @@ namespace LorviZa.Views.Pages.Camera
             // This is null when the row is deselected, and nothing is highlighted then.
             if (_vm.FilterSelcetValue != null)
             {
-                string tag = (string)_vm.FilterSelcetValue.FilterBezierPolygon.Tag.ToString();
+                string tag = _vm.FilterSelcetValue.FilterBezierPolygon.Tag.ToString();
                 if (tag != null)
                 {
                     MaskSelectedChange(tag);

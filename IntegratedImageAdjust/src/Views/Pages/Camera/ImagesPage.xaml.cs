@@ -287,7 +287,7 @@ namespace LorviZa.Views.Pages.Camera
                                         {
                                             if (page2.adjustPanel != null)
                                             {
-                                                ProjectorContentsAdjustPanelViewModel? projectorContentsAdjustPanelViewModel = ((FrameworkElement)page2.adjustPanel).DataContext as ProjectorContentsAdjustPanelViewModel;
+                                                ProjectorContentsAdjustPanelViewModel? projectorContentsAdjustPanelViewModel = page2.adjustPanel.DataContext as ProjectorContentsAdjustPanelViewModel;
                                                 if (projectorContentsAdjustPanelViewModel != null)
                                                 {
                                                     // Capture path example: ret 0 gives
@@ -326,7 +326,7 @@ namespace LorviZa.Views.Pages.Camera
                                             }
                                             else if (page2._blackLevelAdjustPanel != null)
                                             {
-                                                ProjectorContentsBlackLevelAdjustPanelViewModel? projectorContentsBlackLevelAdjustPanelViewModel = ((FrameworkElement)page2._blackLevelAdjustPanel).DataContext as ProjectorContentsBlackLevelAdjustPanelViewModel;
+                                                ProjectorContentsBlackLevelAdjustPanelViewModel? projectorContentsBlackLevelAdjustPanelViewModel = page2._blackLevelAdjustPanel.DataContext as ProjectorContentsBlackLevelAdjustPanelViewModel;
                                                 if (projectorContentsBlackLevelAdjustPanelViewModel != null)
                                                 {
                                                     string workspace = ProjectManager.GetInstance().GetWorkspace() + "\\" + contentArea.ObjId;
@@ -353,7 +353,7 @@ namespace LorviZa.Views.Pages.Camera
 
                                             // This flag is set whichever inner panel, if any, was
                                             // present.
-                                            var projectorContentsBlackLevelPanelViewModel = (page2 as ProjectorContentsBlackLevelPanel).DataContext as ProjectorContentsBlackLevelPanelViewModel;
+                                            var projectorContentsBlackLevelPanelViewModel = page2.DataContext as ProjectorContentsBlackLevelPanelViewModel;
                                             if (projectorContentsBlackLevelPanelViewModel == null)
                                             {
                                                 throw new InvalidOperationException("ImagesPage.xaml.cs CloseButton_Click blackLevelViewModel is null");

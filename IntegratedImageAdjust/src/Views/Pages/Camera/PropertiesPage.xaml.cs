@@ -65,7 +65,7 @@ namespace LorviZa.Views.Pages.Camera
             // end.
             while (str.Length > 0)
             {
-                if (((FrameworkElement)textBox).Name == "txtIP" && !isValidNumber(str.First()))
+                if (textBox.Name == "txtIP" && !isValidNumber(str.First()))
                 {
                     //入力された文字、行頭から加えたセリフをtextboxから削除する
                     textBox.Text = textBox.Text.Replace(str[0].ToString(), string.Empty);
