@@ -354,10 +354,10 @@ namespace LorviZa.Views.Pages.Contents
         {
             // The canvas returns the raised base-contents contour, or null if none matches. On
             // null, nothing is sent.
-            VisualShape tmp = Sketchpad.AddBaseContentsContour(objectId);
-            if (tmp != null)
+            VisualShape contour = Sketchpad.AddBaseContentsContour(objectId);
+            if (contour != null)
             {
-                VisualRotatedRectangleContourSim rotatedRectangleContour = (VisualRotatedRectangleContourSim)tmp;
+                VisualRotatedRectangleContourSim rotatedRectangleContour = (VisualRotatedRectangleContourSim)contour;
                 //カメラレイアウトパラメータ変更を通知する
                 this._layoutViewModel.ObjectId = rotatedRectangleContour.ObjectId;
                 this._layoutViewModel.PjLayoutID = rotatedRectangleContour.Id;
@@ -399,11 +399,11 @@ namespace LorviZa.Views.Pages.Contents
                 }
             }
 
-            // If no contour matches the id, tmp is null and no update message is sent.
-            VisualShape tmp = Sketchpad.AddPjLayoutContour(PjLayoutId);
-            if (tmp != null)
+            // If no contour matches the id, contour is null and no update message is sent.
+            VisualShape contour = Sketchpad.AddPjLayoutContour(PjLayoutId);
+            if (contour != null)
             {
-                VisualRotatedRectangleContourSim rotatedRectangleContour = (VisualRotatedRectangleContourSim)tmp;
+                VisualRotatedRectangleContourSim rotatedRectangleContour = (VisualRotatedRectangleContourSim)contour;
                 //カメラレイアウトパラメータ変更を通知する
                 this._layoutViewModel.ObjectId = rotatedRectangleContour.ObjectId;
                 this._layoutViewModel.PjLayoutID = rotatedRectangleContour.Id;
@@ -430,11 +430,11 @@ namespace LorviZa.Views.Pages.Contents
         private void DeleteBaseContent(string pjLayoutId)
         {
             // Contours are matched by Id. If no contour matches, nothing is deleted.
-            VisualShape tmp = Sketchpad.GetAllContour().FirstOrDefault(x => x.Id.Equals(pjLayoutId));
+            VisualShape contour = Sketchpad.GetAllContour().FirstOrDefault(x => x.Id.Equals(pjLayoutId));
 
-            if (tmp != null)
+            if (contour != null)
             {
-                Sketchpad.DeleteContour(tmp);
+                Sketchpad.DeleteContour(contour);
             }
         }
 
@@ -501,9 +501,9 @@ namespace LorviZa.Views.Pages.Contents
             ContourUtil.GetNewPoint(_angle, _center, _p1);
             ContourUtil.GetNewPoint(_angle, _center, _p2);
 
-            System.Windows.Point tmp = new System.Windows.Point((_p1.X + _p2.X) / 2, (_p1.Y + _p2.Y) / 2);
+            System.Windows.Point midpoint = new System.Windows.Point((_p1.X + _p2.X) / 2, (_p1.Y + _p2.Y) / 2);
 
-            return tmp;
+            return midpoint;
         }
 
         /// <summary>
@@ -522,22 +522,22 @@ namespace LorviZa.Views.Pages.Contents
                     {
                         // If the contour is no longer on the canvas, the update is dropped without
                         // touching PjLayouts.
-                        VisualRotatedRectangleContourSim tmp = Sketchpad.GetContourByID(pjLayoutViewModel.PjLayoutID) as VisualRotatedRectangleContourSim;
+                        VisualRotatedRectangleContourSim contour = Sketchpad.GetContourByID(pjLayoutViewModel.PjLayoutID) as VisualRotatedRectangleContourSim;
 
-                        if (tmp == null)
+                        if (contour == null)
                         {
                             return;
                         }
 
                         // The id, name and description are taken from the existing contour, so the
                         // incoming view model keeps the canvas identity rather than its own.
-                        pjLayoutViewModel.PjLayoutID = tmp.Id;
-                        pjLayoutViewModel.PjLayoutName = tmp.StepId;
-                        pjLayoutViewModel.PjlayoutDescription = tmp.AppearanceSettingName;
+                        pjLayoutViewModel.PjLayoutID = contour.Id;
+                        pjLayoutViewModel.PjLayoutName = contour.StepId;
+                        pjLayoutViewModel.PjlayoutDescription = contour.AppearanceSettingName;
 
                         // The old contour is removed before the new one is added, so the canvas
                         // never holds two shapes for one id.
-                        Sketchpad.RemoveContour(tmp);
+                        Sketchpad.RemoveContour(contour);
 
                         //選択状態で初期値で作成
                         this.rotatedRectangleContour = new VisualRotatedRectangleContourSim(pjLayoutViewModel.CenterPoint, pjLayoutViewModel.Width, pjLayoutViewModel.Height, pjLayoutViewModel.RotateAngle)
@@ -590,18 +590,18 @@ namespace LorviZa.Views.Pages.Contents
                     // id. Nothing happens while the cache has no name.
                     if (!string.IsNullOrEmpty(_layoutViewModel.PjLayoutName))
                     {
-                        VisualRotatedRectangleContourSim tmp = Sketchpad.GetContourByID(pjLayoutViewModel.PjLayoutID) as VisualRotatedRectangleContourSim;
+                        VisualRotatedRectangleContourSim contour = Sketchpad.GetContourByID(pjLayoutViewModel.PjLayoutID) as VisualRotatedRectangleContourSim;
 
-                        if (tmp == null)
+                        if (contour == null)
                         {
                             return;
                         }
 
-                        pjLayoutViewModel.PjLayoutID = tmp.Id;
-                        pjLayoutViewModel.PjLayoutName = tmp.StepId;
-                        pjLayoutViewModel.PjlayoutDescription = tmp.AppearanceSettingName;
+                        pjLayoutViewModel.PjLayoutID = contour.Id;
+                        pjLayoutViewModel.PjLayoutName = contour.StepId;
+                        pjLayoutViewModel.PjlayoutDescription = contour.AppearanceSettingName;
 
-                        Sketchpad.RemoveContour(tmp);
+                        Sketchpad.RemoveContour(contour);
 
                         //選択状態で初期値で作成
                         this.rotatedRectangleContour = new VisualRotatedRectangleContourSim(pjLayoutViewModel.CenterPoint, pjLayoutViewModel.Width, pjLayoutViewModel.Height, pjLayoutViewModel.RotateAngle)
@@ -614,7 +614,7 @@ namespace LorviZa.Views.Pages.Contents
 
                         this.rotatedRectangleContour.SetOperation(ContourUtil.Operations.Selected);
 
-                        this.rotatedRectangleContour.ObjectId = tmp.ObjectId;
+                        this.rotatedRectangleContour.ObjectId = contour.ObjectId;
                         this.rotatedRectangleContour.StepId = pjLayoutViewModel.PjLayoutName;
                         this.rotatedRectangleContour.AppearanceSettingName = pjLayoutViewModel.PjlayoutDescription;
                         this.rotatedRectangleContour.Id = pjLayoutViewModel.PjLayoutID;
