@@ -317,7 +317,7 @@ namespace LorviZa.Views.Pages.Contents
                         // The geometry file must be written before the library conversion runs,
                         // because the conversion reads it from the same temp directory. The
                         // argument is the cursor type the file is written for.
-                        OutputGeoIniFile2(1);
+                        OutputGeoIniFile(1);
                         ret = _autoGeoBlendController.ChangeCursorCoordination(geoAutoDataPath, _objectId, 4);
                         if (ret == 0)
                         {
@@ -362,7 +362,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 case CoordinatePositionConverterType.CoordinatePositionConverterType_CameraToScreen:
                     {
-                        OutputGeoIniFile2(0);
+                        OutputGeoIniFile(0);
                         ret = _autoGeoBlendController.ChangeCursorCoordination(geoAutoDataPath, _objectId, 3);
                         if (ret == 0)
                         {
@@ -390,7 +390,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 case CoordinatePositionConverterType.CoordinatePositionConverterType_CameraToCamera:
                     {
-                        OutputGeoIniFile2(0);
+                        OutputGeoIniFile(0);
                         ret = _autoGeoBlendController.ChangeCursorCoordination(geoAutoDataPath, _objectId, 5);
                         if (ret == 0)
                         {
@@ -449,7 +449,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 case CoordinatePositionConverterType.CoordinatePositionConverterType_StitchedImgToCamera:
                     {
-                        OutputGeoIniFile2(2);
+                        OutputGeoIniFile(2);
                         ret = _autoGeoBlendController.ChangeCursorCoordination(geoAutoDataPath, _objectId, 1);
                         if (ret == 0)
                         {
@@ -482,7 +482,7 @@ namespace LorviZa.Views.Pages.Contents
                         }
                         // The file is rewritten for camera cursors here because the type-2 file
                         // written earlier describes stitched-image cursors.
-                        OutputGeoIniFile2(0);
+                        OutputGeoIniFile(0);
                         ret = _autoGeoBlendController.ChangeCursorCoordination(geoAutoDataPath, _objectId, 3);
                         if (ret == 0)
                         {
@@ -510,7 +510,7 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 case CoordinatePositionConverterType.CoordinatePositionConverterType_StitchedImgToScreen:
                     {
-                        OutputGeoIniFile2(2);
+                        OutputGeoIniFile(2);
                         ret = _autoGeoBlendController.ChangeCursorCoordination(geoAutoDataPath, _objectId, 2);
                         if (ret == 0)
                         {
@@ -2514,7 +2514,7 @@ namespace LorviZa.Views.Pages.Contents
         /// </summary>
         /// <param name="cursorType">カーソル種別、</param>
         /// <returns></returns>
-        private int OutputGeoIniFile2(int cursorType = 0)
+        private int OutputGeoIniFile(int cursorType = 0)
         {
             int ret = 0;
             // オブジェクト登録
