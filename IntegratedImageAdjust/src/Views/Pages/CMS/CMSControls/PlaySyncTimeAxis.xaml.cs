@@ -1888,10 +1888,10 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
         //timeAxis就via messaging接收同timeaxis上最長長度的media control的刪除刪除事件
         private void AutoDeletePlaylistControlOnTimeAxis(PlaylistItemModel m)
         {
-            PlaylistItemModel tempItem = m;
-            GroupContents temp = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == tempItem.ParentId);
+            PlaylistItemModel playlistItem = m;
+            GroupContents parentGroup = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == playlistItem.ParentId);
 
-            playListTimeLine.RemoveDrawObject(temp.ContentsId);
+            playListTimeLine.RemoveDrawObject(parentGroup.ContentsId);
 
             timer?.Stop();
 
@@ -1928,28 +1928,28 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
 
             //拖進 值改變
             //值改變比較誰最長 喚起virtual player
-            PlaylistItemModel tempItem = m;
+            PlaylistItemModel playlistItem = m;
             // IsLosed items are ignored.
-            if (tempItem.IsLosed)
+            if (playlistItem.IsLosed)
             {
                 return;
             }
 
-            GroupContents temp = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == tempItem.ParentId);
+            GroupContents parentGroup = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == playlistItem.ParentId);
 
-            if (tempItem.PlaylistContent != null)
+            if (playlistItem.PlaylistContent != null)
             {
-                var playSyncItem = new PlaySyncPlaylistItemControl(tempItem.PlaylistContent)
+                var playSyncItem = new PlaySyncPlaylistItemControl(playlistItem.PlaylistContent)
                 {
-                    ParentName = temp.ContentsName,
-                    ParentId = temp.ContentsId
+                    ParentName = parentGroup.ContentsName,
+                    ParentId = parentGroup.ContentsId
                 };
                 playListTimeLine.AddPlayContentOrReplace(playSyncItem);
             }
             else
             {
                 // A null playlist content removes the group's row instead of adding one.
-                playListTimeLine.RemoveDrawObject(temp.ContentsId);
+                playListTimeLine.RemoveDrawObject(parentGroup.ContentsId);
             }
 
             isPlayEnd=false;
@@ -2318,20 +2318,20 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             // exists for the same group is replaced.
             if (dragEventArgs != null && dragEventArgs.Effects == DragDropEffects.Move)
             {
-                var temp = dragEventArgs?.Data.GetData(typeof(PlaylistItemModel)) is PlaylistItemModel;
-                if (temp == true)
+                var isPlaylistItem = dragEventArgs?.Data.GetData(typeof(PlaylistItemModel)) is PlaylistItemModel;
+                if (isPlaylistItem == true)
                 {
 
                     var pos = dragEventArgs.GetPosition(sender as UIElement);
-                    PlaylistItemModel tempItem = (PlaylistItemModel)dragEventArgs.Data.GetData(typeof(PlaylistItemModel));
-                    if (tempItem.IsLosed)
+                    PlaylistItemModel playlistItem = (PlaylistItemModel)dragEventArgs.Data.GetData(typeof(PlaylistItemModel));
+                    if (playlistItem.IsLosed)
                     {
                         return;
                     }
 
-                    GroupContents parentGroup = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == tempItem.ParentId);
+                    GroupContents parentGroup = CmsDataManager.Default.GroupList.FirstOrDefault(t => t.ContentsId == playlistItem.ParentId);
 
-                    var playSyncItem = new PlaySyncPlaylistItemControl(tempItem.PlaylistContent)
+                    var playSyncItem = new PlaySyncPlaylistItemControl(playlistItem.PlaylistContent)
                     {
                         ParentName = parentGroup.ContentsName,
                         ParentId = parentGroup.ContentsId
