@@ -18,6 +18,7 @@ namespace LorviZa.Utilities
         public static string LoginUrl { get; private set; } = "";
         public static string DeleteProjectAllSourceUrl { get; private set; } = "";
         public static string GetStorageInfoUrl { get; private set; } = "";
+        public static string ServicePassword { get; private set; } = "";
 
 
         /// <summary>
@@ -34,6 +35,7 @@ namespace LorviZa.Utilities
                 var devices = config.AppConstants.Devices;
                 VssWebUri = config.AppConfig.VssWebUri;
                 DBUri = config.AppConstants.DBUri;
+                ServicePassword = config.AppConstants.ServicePassword;
                 // Every service URL is built from DBUri; an empty DBUri leaves only the relative
                 // paths, e.g. "/api/system/login".
                 VssProjectDbUrl = DBUri + "/api/vss-project";

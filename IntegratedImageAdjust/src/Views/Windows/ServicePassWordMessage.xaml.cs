@@ -127,7 +127,7 @@ namespace LorviZa.Views.Windows
         /// </summary>
         private void BtOk_Click(object sender, RoutedEventArgs e)
         {
-            if (!"1565".Equals(password.Password))
+            if (!AppConfiguration.ServicePassword.Equals(password.Password))
             {
                 MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Warning, LanguageUtils.GetLanguageText("CS_AS_G_SPWarningMsg"), "", "", "");
                 return;
