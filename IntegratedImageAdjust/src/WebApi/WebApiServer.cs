@@ -66,13 +66,14 @@ namespace LorviZa.WebApi
                 #region Cors
 
 
-                // Cors
+                // Cors: only the API's own address (its Swagger page) may call it from a browser; the
+                // policy is built with the pipeline, after UriConstant.Initialize below has read it.
                 builder.Services.AddCors(options =>
                     {
                         options.AddPolicy("SafeCors",
                             policy =>
                             {
-                                policy.SetIsOriginAllowed(_ => true) 
+                                policy.WithOrigins(UriConstant.ApplicationUrl)
                                       .AllowAnyMethod()
                                       .AllowAnyHeader()
                                       .AllowCredentials();  
