@@ -112,6 +112,17 @@ namespace LorviZa.Tests.View3D
             Assert.False(IOC.Resolve<IRTE>().IsBusy);
         }
 
+        // Before any tour has played (a fresh scene option), a stop and an empty scene list, which
+        // the walk-through page sends when it has no scenes, have nothing to stop.
+        [Fact]
+        public void StopAndEmptySceneList_BeforeAnyTour_HaveNothingToStop()
+        {
+            var sceneOption = new SceneOption();
+
+            sceneOption.StopSceneAnimation();
+            Assert.True(sceneOption.PlayScenesAnimation(new SceneObject[0], 1f, 0f, false, false));
+        }
+
         // The video export records the scene tour frame by frame: progress rises while it runs and
         // the capture ends in success once the tour's frames are in.
         [Fact]

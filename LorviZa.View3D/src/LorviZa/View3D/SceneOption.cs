@@ -248,12 +248,14 @@ namespace LorviZa.View3D
 
 
         /// <summary>
-        /// This assumes PlayScenesAnimation has run at least once. Before that, the animation and
-        /// message fields are null and this throws; an empty list passed to PlayScenesAnimation
-        /// reaches here first on the initial call.
+        /// Before PlayScenesAnimation has started a tour, the animation and message fields are
+        /// null and there is nothing to stop, so this returns at once; an empty list passed to
+        /// PlayScenesAnimation reaches here first on the initial call.
         /// </summary>
         public void StopSceneAnimation()
         {
+            if (editorCameraAnimation == null)
+                return;
             // Sample() applies the current frame before Stop(), so the camera keeps the pose it
             // has at that moment and does not jump.
             editorCameraAnimation.Sample();
