@@ -345,10 +345,10 @@ public class UnityStructureCone : UnityStructurePrefabBase
             {
                 float currentBottomUvDivisionPos = 1 - (offsetUVDivide + ratioBottomUVWidth * i + ratioBottomUVWidth / 2);
 
-                sideUvBackList.Add(new Vector2(currentBottomUvDivisionPos - ratioTopUVWidth / 2, bottomUvHorizontalPos));
+                sideUvBackList.Add(new Vector2(currentBottomUvDivisionPos + ratioTopUVWidth / 2, bottomUvHorizontalPos));
                 sideUvBackList.Add(new Vector2(currentBottomUvDivisionPos + ratioBottomUVWidth / 2, topUvHorizontalPos));
                 sideUvBackList.Add(new Vector2(currentBottomUvDivisionPos - ratioBottomUVWidth / 2, topUvHorizontalPos));
-                sideUvBackList.Add(new Vector2(currentBottomUvDivisionPos + ratioTopUVWidth / 2, bottomUvHorizontalPos));
+                sideUvBackList.Add(new Vector2(currentBottomUvDivisionPos - ratioTopUVWidth / 2, bottomUvHorizontalPos));
             }
         }
 

@@ -38,6 +38,19 @@ namespace LorviZa.Tests.View3D
             Assert.Equal(unityMesh.verts.Length, unityMesh.uvs.Length);
         }
 
+        // A cone wider at the bottom: on each inner (back) side quad, listed top i, bottom i, bottom
+        // i+1, top i+1, the top edge's u runs the same way as the bottom edge's.
+        [Fact]
+        public void ConeStructure_WiderBottomBackSideEdgesRunTheSameWay()
+        {
+            var cone = new StructureCone { TopRadiusX = 0.25f, BottomRadiusX = 0.5f, Division = 8 };
+
+            var uvs = StructurePrefabManager.Instance.CreateStructurePrefab(cone).GetUnityMesh().uvs;
+
+            for (int k = uvs.Length - 4 * cone.Division; k < uvs.Length; k += 4)
+                Assert.Equal(Math.Sign(uvs[k + 2].x - uvs[k + 1].x), Math.Sign(uvs[k + 3].x - uvs[k].x));
+        }
+
         // A screen curved across and flat upright is built even though the unused upright radius
         // is zero, and keeps its full height.
         [Fact]
