@@ -680,11 +680,11 @@ namespace LorviZa.View3D
                 }
                 else
                 {
-                    // ApplyTransform changes the block's entity in place before it is converted. A
-                    // block that is referenced by several inserts is therefore moved again each
-                    // time it is placed.
-                    entity.ApplyTransform(new CSMath.Transform(world));
-                    ConvertEntity(entity);
+                    // ApplyTransform works on a copy, so the block's own entity keeps its
+                    // coordinates for every other insert that places the same block.
+                    var transformedEntity = (ACadSharp.Entities.Entity)entity.Clone();
+                    transformedEntity.ApplyTransform(new CSMath.Transform(world));
+                    ConvertEntity(transformedEntity);
                 }
             }
         }
