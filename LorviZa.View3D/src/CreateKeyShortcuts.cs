@@ -555,9 +555,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Camera Shift (Front)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
+                    UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.W,
-                    MouseSource = MouseButtonTypes.None,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnKeyPress
                     
                 },TitleGroup = "ViewControls"
@@ -568,9 +568,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Camera Shift (Back)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
+                    UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.S,
-                    MouseSource = MouseButtonTypes.None,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnKeyPress
                     
                 },TitleGroup = "ViewControls"
@@ -581,9 +581,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Camera Shift (Top)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
+                    UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.Q,
-                    MouseSource = MouseButtonTypes.None,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnKeyPress
                     
                 },TitleGroup = "ViewControls"
@@ -633,9 +633,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Camera Shift (Bottom)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
+                    UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.E,
-                    MouseSource = MouseButtonTypes.None,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnKeyPress
                     
                 },TitleGroup = "ViewControls"
@@ -646,9 +646,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Camera Shift (Left)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
+                    UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.A,
-                    MouseSource = MouseButtonTypes.None,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnKeyPress
                     
                 },TitleGroup = "ViewControls"
@@ -659,9 +659,9 @@ public static class CreateKeyShortcuts
                 DisplayName = "Camera Shift (Right)",
                 Input = new InputCombination
                 {
-                    UnityModifiers = new List<UnityModifierKeys> { UnityModifierKeys.Control},
+                    UnityModifiers = new List<UnityModifierKeys>(),
                     UnityKeyboardKey = UnityKey.D,
-                    MouseSource = MouseButtonTypes.None,
+                    MouseSource = MouseButtonTypes.MouseRight,
                     OperationType = OperationTypes.OnKeyPress
                     
                 },TitleGroup = "ViewControls"
