@@ -137,7 +137,7 @@ namespace IIAWebApi.Constant
         public string MMCSUser { get; set; } = "";
         public string MMCSPassword { get; set; } = "";
         public string MMCSUri { get; set; } = "";
-        public string ServicePassword { get; set; } = "1565";
+        public string ServicePassword { get; set; } = "";
     }
 
     public class AppConfig

@@ -122,12 +122,12 @@ namespace LorviZa.Views.Windows
         }
 
         /// <summary>
-        /// Succeeds only on an exact match. Otherwise it warns and leaves the dialog open for
-        /// another try.
+        /// Succeeds only on an exact match with the ServicePassword setting; with no setting it never
+        /// succeeds. Otherwise it warns and leaves the dialog open for another try.
         /// </summary>
         private void BtOk_Click(object sender, RoutedEventArgs e)
         {
-            if (!AppConfiguration.ServicePassword.Equals(password.Password))
+            if (string.IsNullOrEmpty(AppConfiguration.ServicePassword) || !AppConfiguration.ServicePassword.Equals(password.Password))
             {
                 MessageBoxWindow.ShowDialog(null, MessageBoxWindow.IconType.Warning, LanguageUtils.GetLanguageText("CS_AS_G_SPWarningMsg"), "", "", "");
                 return;
