@@ -51,11 +51,12 @@ public class ExposureHelp
                 {
                     for (int i = 0; i < contentArea.CamLayoutInfo.CamLayoutList.Count; i++)
                     {
+                        controller = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[i].CameraID);
                         errorCode = Exposure(errorCode, contentArea, i, Type, exposureType, rect, Stacks);
                         // Add throws if two layout entries share a CameraID.
                         dicErrorCode.Add(contentArea.CamLayoutInfo.CamLayoutList[i].CameraID, errorCode);
-                        // Cancel is checked only after a camera finishes, so the camera in
-                        // progress still completes.
+                        // Cancel is checked only after a camera finishes; Abort stops the
+                        // exposure of the camera in progress through its controller.
                         if (isCancel)
                         {
                             break;
@@ -68,6 +69,7 @@ public class ExposureHelp
                     int i = contentArea.CamLayoutInfo.CamLayoutList.FindIndex(item => item.CameraID.Equals(cameraID));
 
                     CameraController cameraController = (CameraController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.CameraController, contentArea.CamLayoutInfo.CamLayoutList[i].CameraID);
+                    controller = cameraController;
                     errorCode = Exposure(errorCode, contentArea, i, Type, exposureType, rect, Stacks);
                     dicErrorCode.Add(cameraID, errorCode);
 
