@@ -1153,13 +1153,13 @@ namespace LorviZa.Utilities
 
             var model = new ContentCreateService();
             cm = model.CreateCmsManager(cms_middle, mangerConfig);
-            // Polls every 500 ms until the manager reports status 2, with no timeout. The manager
-            // is released only after that.
+            // Polls every 500 ms until the manager reports status 2 (done) or 1 (failed), with no
+            // timeout. The manager is released only after that.
             while (true)
             {
                 Thread.Sleep(500);
                 // 変換終了まで待つ
-                if (model.GetStatusCmsManager(cm) == 2)   //終了通知
+                if (model.GetStatusCmsManager(cm) is 1 or 2)   //終了通知
                     break;
             }
 

@@ -1690,7 +1690,8 @@ namespace IIAWebApi.Service
             while (true)
             {
                 System.Threading.Thread.Sleep(500);
-                if (contentCreateService.GetStatusCmsManager(target) == 2) break;
+                // Status 2 is done and 1 is failed; both end the wait.
+                if (contentCreateService.GetStatusCmsManager(target) is 1 or 2) break;
                 timeout++;
             }
             contentCreateService.ReleaseCmsManager(target);
