@@ -138,8 +138,8 @@ namespace LorviZa.ViewModels
         private Queue qColorData = new Queue();
 
         /// <summary>
-        /// This is the shared 24-byte colour buffer. OnSendData_Loaded fills it, and the same array
-        /// is what gets queued and uploaded.
+        /// This is the 24-byte colour buffer. OnSendData_Loaded fills it and queues a copy, which is
+        /// what gets uploaded.
         /// </summary>
         private byte[] data = new byte[24];
         private bool _isSending = false;
@@ -1129,15 +1129,18 @@ namespace LorviZa.ViewModels
         {
             string fileName = "";
             uint data_size = 24;
-            if (qColorData.Count == 0)
-            {
-                return;
-            }
+            byte[] colorData;
             // Only the first element is used and the queue is then emptied, so intermediate edits
-            // are never sent. The array is the shared data field, so it already holds the latest
-            // values.
-            byte[] colorData = (byte[])qColorData.Peek();
-            qColorData.Clear();
+            // are never sent. The queue holds one copy of the data field, taken at the latest edit.
+            lock (qColorData)
+            {
+                if (qColorData.Count == 0)
+                {
+                    return;
+                }
+                colorData = (byte[])qColorData.Peek();
+                qColorData.Clear();
+            }
             IIAFmpCgiData cgiData = new IIAFmpCgiData();
             // If ColorType is neither 1 nor 2, fileName stays empty and no data type is set.
             if (ColorType == 1)
@@ -1272,8 +1275,11 @@ namespace LorviZa.ViewModels
                 }
                 // The queue is cleared before each enqueue, so it never holds more than one buffer
                 // and the loop always sends the latest state.
-                qColorData.Clear();
-                qColorData.Enqueue(data);
+                lock (qColorData)
+                {
+                    qColorData.Clear();
+                    qColorData.Enqueue(data.Clone());
+                }
             }
             catch (Exception ex)
             {
