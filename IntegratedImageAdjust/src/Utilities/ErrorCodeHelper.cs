@@ -74,13 +74,13 @@ namespace LorviZa.Utilities
              {  ErrorCode.F_DisplayNameErrorCode1, new ErrorCodeClass()
                  { Code = ErrorCode.F_DisplayNameErrorCode1,
                    Title = "EM_F_DNE_Title",
-                   HappenInfo = "EM_F_EPE_Happen", CauseInfo = "EM_F_EPE_Cause", ApproachInfo = "EM_F_EPE_Approach",} },
+                   HappenInfo = "EM_F_DNTO_Happen", CauseInfo = "EM_F_DNTO_Cause", ApproachInfo = "EM_F_DNTO_Approach",} },
 
              //排他パターン作成エラー
              {  ErrorCode.F_ExclusivePatternErrorCode, new ErrorCodeClass()
                  { Code = ErrorCode.F_ExclusivePatternErrorCode,
                    Title = "EM_F_EPE_Title",
-                   HappenInfo = "EM_F_DNTO_Happen", CauseInfo = "EM_F_DNTO_Cause", ApproachInfo = "EM_F_DNTO_Approach",} },
+                   HappenInfo = "EM_F_EPE_Happen", CauseInfo = "EM_F_EPE_Cause", ApproachInfo = "EM_F_EPE_Approach",} },
 
              //形状補正ON/OFFエラー
              {  ErrorCode.F_GeometryEnableErrorCode, new ErrorCodeClass()
