@@ -101,9 +101,9 @@ namespace LorviZa.Controls
 
         protected override void OnKeyUp(KeyEventArgs e)
         {
-            // In read-only mode only Enter and Tab reach the base handling. Every other key-up is
-            // marked handled.
-            if (IsReadOnlyNumeric && e.Key != Key.Enter && e.Key != Key.Tab)
+            // In read-only mode only Tab reaches the base handling. Every other key-up, Enter
+            // included, is marked handled, so typed text is never taken as the value.
+            if (IsReadOnlyNumeric && e.Key != Key.Tab)
             {
                 e.Handled = true;
                 return;
@@ -112,8 +112,24 @@ namespace LorviZa.Controls
             base.OnKeyUp(e);
         }
 
+        protected override void OnPreviewTextInput(TextCompositionEventArgs e)
+        {
+            // In read-only mode typed text is blocked.
+            if (IsReadOnlyNumeric)
+            {
+                e.Handled = true;
+                return;
+            }
+
+            base.OnPreviewTextInput(e);
+        }
+
         protected override void OnLostFocus(RoutedEventArgs e)
         {
+            // In read-only mode the text shows the value again before the base takes it, so an
+            // edited text does not change the value.
+            if (IsReadOnlyNumeric)
+                UpdateTextToValue();
             base.OnLostFocus(e);
         }
 
