@@ -185,31 +185,33 @@ namespace LorviZa.Controls
         #region private Function
         /// <summary>
         /// Fills only the images that are still null, so images set directly or through a per-state
-        /// path take priority. Example: with MultiImage set, "Home" gives the keys "Home",
-        /// "Home_MouseOver", "Home_Pressed" and "Home_Disabled". Without MultiImage, all four
-        /// states use "Home".
+        /// path take priority; with MultiImage set, a state image that still shows the base key's
+        /// image takes its suffixed key as well. Example: with MultiImage set, "Home" gives the keys
+        /// "Home", "Home_MouseOver", "Home_Pressed" and "Home_Disabled". Without MultiImage, all
+        /// four states use "Home".
         /// </summary>
         private void SetImageSourceBoth(string imagePath)
         {
             try
             {
-                // If ImagePath was first applied with MultiImage false, the images that resolved
-                // stay as they are, and the suffixed keys are not used for them.
+                // If ImagePath was first applied with MultiImage false, the state images hold the
+                // base key's image, and they take the suffixed keys when MultiImage is set.
                 if (MultiImage)
                 {
+                    var baseImage = TryFindResource(imagePath);
                     if (ImageDefault == null)
                     {
                         SetResourceReference(ImageDefaultProperty, imagePath);
                     }
-                    if (ImageMouseOver == null)
+                    if (ImageMouseOver == null || ImageMouseOver == baseImage)
                     {
                         SetResourceReference(ImageMouseOverProperty, imagePath + "_MouseOver");
                     }
-                    if (ImagePressed == null)
+                    if (ImagePressed == null || ImagePressed == baseImage)
                     {
                         SetResourceReference(ImagePressedProperty, imagePath + "_Pressed");
                     }
-                    if (ImageDisabled == null)
+                    if (ImageDisabled == null || ImageDisabled == baseImage)
                     {
                         SetResourceReference(ImageDisabledProperty, imagePath + "_Disabled");
                     }
