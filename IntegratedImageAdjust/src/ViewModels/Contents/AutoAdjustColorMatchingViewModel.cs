@@ -623,29 +623,35 @@ namespace LorviZa.ViewModels.Contents
                                             // 直前プロジェクタの色設定を更新する
                                             _adjustController.UpdateProjectorColorOldSetting(ObjectId, adjustHistory.ColorMatching);
 
-                                            // Restoring these properties fires OnPropertyChanged.
-                                            // The Auto and target handlers overwrite
-                                            // IsDecreaseBrightnessChecked, so that value is
-                                            // restored last so the stored flag wins.
-                                            IsMaxLightChecked = adjustHistory.ColorMatching.MaxLightFlg;
-                                            // When the history was made in manual mode and the
-                                            // layout has more than one column, the handler shows a
-                                            // warning and switches back to Auto.
-                                            IsAdjustmentSettingAuto = !adjustHistory.ColorMatching.TargetFlg;
-                                            TargetPjIdx = adjustHistory.ColorMatching.TargetPjIdx;
-                                            IsDecreaseBrightnessChecked = adjustHistory.ColorMatching.DecreaseBrightnessFlg;
+                                            // This code runs inside the progress action, so the
+                                            // bound properties and the handler's warning dialog
+                                            // are set on the UI thread through the dispatcher.
+                                            Application.Current.Dispatcher.Invoke(() =>
+                                            {
+                                                // Restoring these properties fires OnPropertyChanged.
+                                                // The Auto and target handlers overwrite
+                                                // IsDecreaseBrightnessChecked, so that value is
+                                                // restored last so the stored flag wins.
+                                                IsMaxLightChecked = adjustHistory.ColorMatching.MaxLightFlg;
+                                                // When the history was made in manual mode and the
+                                                // layout has more than one column, the handler shows a
+                                                // warning and switches back to Auto.
+                                                IsAdjustmentSettingAuto = !adjustHistory.ColorMatching.TargetFlg;
+                                                TargetPjIdx = adjustHistory.ColorMatching.TargetPjIdx;
+                                                IsDecreaseBrightnessChecked = adjustHistory.ColorMatching.DecreaseBrightnessFlg;
 
-                                            // Roll backできるので、詳細マッチングの活性状態を有効に戻す
-                                            // 戻す先のコンテンツ内に記録されている実行データが非自動状態または○型プロジェクタまたはガンマ差違が発生しているならば無効の状態にする
-                                            if (adjustHistory.ColorMatching.TargetFlg == true
-                                                || CheckDetailedMatchingDisable() == true)
-                                            {
-                                                DetailedEnable = false;
-                                            }
-                                            else
-                                            {
-                                                DetailedEnable = true;
-                                            }
+                                                // Roll backできるので、詳細マッチングの活性状態を有効に戻す
+                                                // 戻す先のコンテンツ内に記録されている実行データが非自動状態または○型プロジェクタまたはガンマ差違が発生しているならば無効の状態にする
+                                                if (adjustHistory.ColorMatching.TargetFlg == true
+                                                    || CheckDetailedMatchingDisable() == true)
+                                                {
+                                                    DetailedEnable = false;
+                                                }
+                                                else
+                                                {
+                                                    DetailedEnable = true;
+                                                }
+                                            });
 
                                             MakeExposureInfoArea();
                                         },

@@ -549,27 +549,30 @@ namespace LorviZa.ViewModels.Contents
                 ProgressBarWindow.ShowDialog(null, () =>
                 {
                     // The stored colour data is pushed back to the projectors, and the stored UI
-                    // flags are then reapplied. Setting IsAdjustmentSettingAuto and TargetPjIdx
-                    // here runs the OnPropertyChanged rules, which may override the restored
-                    // brightness-decrease choice.
+                    // flags are then reapplied on the UI thread. Setting IsAdjustmentSettingAuto
+                    // and TargetPjIdx here runs the OnPropertyChanged rules, which may override
+                    // the restored brightness-decrease choice or show a warning dialog.
                     _adjustController.SetColorData(ObjectId, history.ColorMatching);
                     _adjustController.UpdateProjectorColorOldSetting(ObjectId, history.ColorMatching);
                     
-                    IsMaxLightChecked = history.ColorMatching.MaxLightFlg;
-                    IsAdjustmentSettingAuto = !history.ColorMatching.TargetFlg;
-                    TargetPjIdx = history.ColorMatching.TargetPjIdx;
-                    IsDecreaseBrightnessChecked = history.ColorMatching.DecreaseBrightnessFlg;
+                    (App.Current).Dispatcher.Invoke(() =>
+                    {
+                        IsMaxLightChecked = history.ColorMatching.MaxLightFlg;
+                        IsAdjustmentSettingAuto = !history.ColorMatching.TargetFlg;
+                        TargetPjIdx = history.ColorMatching.TargetPjIdx;
+                        IsDecreaseBrightnessChecked = history.ColorMatching.DecreaseBrightnessFlg;
 
-                    // Detailed matching is offered only for automatic-mode entries whose
-                    // projectors pass CheckDetailedMatchingDisable.
-                    if (history.ColorMatching.TargetFlg || CheckDetailedMatchingDisable() == true)
-                    {
-                        DetailedEnable = false;
-                    }
-                    else
-                    {
-                        DetailedEnable = true;
-                    }
+                        // Detailed matching is offered only for automatic-mode entries whose
+                        // projectors pass CheckDetailedMatchingDisable.
+                        if (history.ColorMatching.TargetFlg || CheckDetailedMatchingDisable() == true)
+                        {
+                            DetailedEnable = false;
+                        }
+                        else
+                        {
+                            DetailedEnable = true;
+                        }
+                    });
 
                     // 撮影プレビュー表示
                     MakeExposureInfoArea();
