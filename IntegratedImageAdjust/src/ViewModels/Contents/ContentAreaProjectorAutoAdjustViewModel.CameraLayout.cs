@@ -52,8 +52,9 @@ namespace LorviZa.ViewModels.Contents
                 {
                     for (int k = 0; k < pjUnitS; k++)
                     {
-                        // sort moves forward only when a projector slot holds a device ID. The
-                        // Count check keeps the index inside PjLayoutList.
+                        // sort is the area index and moves forward once per area, after all of its
+                        // stacked units. Empty slots are skipped. The Count check keeps the index
+                        // inside PjLayoutList.
                         if (sort < contents.PjLayoutInfo.PjLayoutList.Count && !string.IsNullOrEmpty(contents.PjLayoutInfo.PjLayoutList[sort].DevicseID[k]))
                         {
                             string deviceID = contents.PjLayoutInfo.PjLayoutList[sort].DevicseID[k];
@@ -81,10 +82,10 @@ namespace LorviZa.ViewModels.Contents
                                     .GetController(VisualProtocolTypes.ProjectorController, deviceID);
                                 controller.SetTestPattern("White");
                             }
-
-                            sort++;
                         }
                     }
+
+                    sort++;
                 }
             }
 

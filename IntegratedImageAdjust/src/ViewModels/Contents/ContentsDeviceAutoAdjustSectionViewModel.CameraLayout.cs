@@ -281,9 +281,8 @@ namespace LorviZa.ViewModels.Contents
             var vNum = contents.PjLayoutInfo.PjLayoutNumV;
             var sNum = contents.PjLayoutInfo.PjLayoutNumS;
 
-            // layoutIndex only advances when a layout with a first device ID is handled, so a
-            // layout with an empty first device ID stops the walk on that same index for the
-            // remaining grid cells.
+            // layoutIndex is the area index and advances once per grid cell, so a layout with an
+            // empty first device ID is skipped.
             int layoutIndex = 0;
             for (int v = 0; v < vNum; v++)
             {
@@ -326,12 +325,12 @@ namespace LorviZa.ViewModels.Contents
                                 
                             }
 
-                            layoutIndex++;
-
                         }
 
 
                     }
+
+                    layoutIndex++;
 
 
 
