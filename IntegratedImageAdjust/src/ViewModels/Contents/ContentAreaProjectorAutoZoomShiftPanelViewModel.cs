@@ -147,7 +147,9 @@ namespace LorviZa.ViewModels.Contents
                     {
                         controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexForPreview, true);
                     }
-                    else
+                    // A Nikon index of -1 means the stored shutter value is not in the list, so
+                    // the camera keeps its current speed.
+                    else if (cameraInfo.ShutterSpeedIndexForPreview >= 0)
                     {
                         controller?.SetNikonShutterSpeed(controller.NikonShutterSpeedList[cameraInfo.ShutterSpeedIndexForPreview], true);
                     }
@@ -179,7 +181,7 @@ namespace LorviZa.ViewModels.Contents
                             {
                                 controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexOriginal, true);
                             }
-                            else
+                            else if (cameraInfo.ShutterSpeedIndexOriginal >= 0)
                             {
                                 controller?.SetNikonShutterSpeed(controller.NikonShutterSpeedList[cameraInfo.ShutterSpeedIndexOriginal], true);
                             }
@@ -257,7 +259,7 @@ namespace LorviZa.ViewModels.Contents
                         {
                             controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexOriginal, true);
                         }
-                        else
+                        else if (cameraInfo.ShutterSpeedIndexOriginal >= 0)
                         {
                             controller?.SetNikonShutterSpeed(controller.NikonShutterSpeedList[cameraInfo.ShutterSpeedIndexOriginal], true);
                         }
