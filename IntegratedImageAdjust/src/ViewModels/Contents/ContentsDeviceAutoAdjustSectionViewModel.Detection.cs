@@ -598,9 +598,11 @@ namespace LorviZa.ViewModels.Contents
                 foreach (PjLayout pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
                     // Unlike the all-camera run, this check rejects a layout when any of its
-                    // device IDs is empty, not only the first one.
+                    // device IDs is empty, not only the first one. The non-zero result makes the
+                    // completion branch show an error.
                     if (pjLayout.DevicseID.Count <= 0 || pjLayout.DevicseID.Any(obj => string.IsNullOrEmpty(obj)))
                     {
+                        result = -1;
                         return;
                     }
                 }

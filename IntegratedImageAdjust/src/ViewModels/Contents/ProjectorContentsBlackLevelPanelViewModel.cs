@@ -2299,9 +2299,11 @@ namespace LorviZa.ViewModels.Contents
             {
                 foreach (var pjLayout in contentArea.PjLayoutInfo.PjLayoutList)
                 {
-                    // Any empty device ID in a layout stops the run before filters are cleared.
+                    // Any empty device ID in a layout stops the run before filters are cleared,
+                    // and the non-zero result makes the completion branch show an error.
                     if (pjLayout.DevicseID.Count <= 0 || pjLayout.DevicseID.Any(obj => string.IsNullOrEmpty(obj)))
                     {
+                        result = -1;
                         return;
                     }
                 }
