@@ -133,9 +133,13 @@ namespace LorviZa.ViewModels.Contents
                                     if (File.Exists(fileName))
                                     {
                                         IIAPjCmdValueSet setData = new IIAPjCmdValueSet() { };
+                                        // Each task gates its own slots on its own import result,
+                                        // and only a failure is written to the shared field, so
+                                        // a parallel success cannot overwrite it.
+                                        var importRet = 0;
 
                                         // Geoの格納先がON
-                                        if (pcList.Contains("PC1") && WarpDataMemSendRet == 0)
+                                        if (pcList.Contains("PC1") && importRet == 0)
                                         {
                                             // 格納先情報
                                             if (setData.valueIdx == 0)
@@ -144,7 +148,7 @@ namespace LorviZa.ViewModels.Contents
                                             }
 
                                             // データ内データをメモリ領域にアップロードしてプロジェクタの「幾何補正のモード」をWARPに変更
-                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC1);
+                                            importRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC1);
 
                                             // The store time is sent right after each import,
                                             // whatever the import returned, using the slot number
@@ -159,7 +163,7 @@ namespace LorviZa.ViewModels.Contents
                                         }
 
                                         // Geoの格納先がON
-                                        if (pcList.Contains("PC2") && WarpDataMemSendRet == 0)
+                                        if (pcList.Contains("PC2") && importRet == 0)
                                         {
                                             // 格納先情報
                                             if (setData.valueIdx == 0)
@@ -168,7 +172,7 @@ namespace LorviZa.ViewModels.Contents
                                             }
 
                                             // データ内データをメモリ領域にアップロードしてプロジェクタの「幾何補正のモード」をWARPに変更
-                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC2);
+                                            importRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC2);
 
                                             SetSaveTime(2, pjController);
 
@@ -180,7 +184,7 @@ namespace LorviZa.ViewModels.Contents
                                         }
 
                                         // Geoの格納先がON
-                                        if (pcList.Contains("PC3") && WarpDataMemSendRet == 0)
+                                        if (pcList.Contains("PC3") && importRet == 0)
                                         {
                                             // 格納先情報
                                             if (setData.valueIdx == 0)
@@ -189,7 +193,7 @@ namespace LorviZa.ViewModels.Contents
                                             }
 
                                             // データ内データをメモリ領域にアップロードしてプロジェクタの「幾何補正のモード」をWARPに変更
-                                            WarpDataMemSendRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC3);
+                                            importRet = pjController.ImportPrjFile(fileName, PjStorageType.PjStorage_PC3);
 
                                             SetSaveTime(3, pjController);
 
@@ -198,6 +202,11 @@ namespace LorviZa.ViewModels.Contents
                                             {
                                                 ((WarpAdjustData)projector.AdjustInfo.WarpHistoryList[2].AdjustDataList[0]).BaseGridData.Clear();
                                             }
+                                        }
+
+                                        if (importRet != 0)
+                                        {
+                                            WarpDataMemSendRet = importRet;
                                         }
 
                                         // Geoの格納先（ストアした先のポート）Geo格納先を"OFF"以外する時に、「幾何補正のモード」を"WARP"してください
