@@ -398,9 +398,15 @@ namespace LorviZa.ViewModels.FMP
             _isUseSquare = false;
 
             // GridNumIdx is set after the passive flag is cleared, so its handler stores the
-            // preset counts into _data and updates the step buttons.
+            // preset counts into _data and updates the step buttons. An unchanged index raises no
+            // change, so the handler is then run directly.
             if (IsSquare)
-                GridNumIdx = idx1;
+            {
+                if (GridNumIdx == idx1)
+                    OnPropertyChanged(nameof(GridNumIdx));
+                else
+                    GridNumIdx = idx1;
+            }
 
 
             // プロパティの変更が実施されなかったため、SetGridNumを直接実行する

@@ -410,12 +410,20 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
             }
             // Both flags are cleared before GridNumIdx is assigned. The index handler then runs in
             // full: it copies the table pair, calls SetGridNum for each axis and sets the Up/Down
-            // button states.
+            // button states. An unchanged index raises no change, so the handler is then run
+            // directly.
             _isPassiveFlg = false;
             _isUseSquare = false;
             if (IsSquare)
             {
-                GridNumIdx = indexVer;
+                if (GridNumIdx == indexVer)
+                {
+                    OnPropertyChanged(nameof(GridNumIdx));
+                }
+                else
+                {
+                    GridNumIdx = indexVer;
+                }
             }
             Fmp3DSimGeoAdjustGridPanel geoAdjustGridPanel = App.GetService<Fmp3DSimGeoAdjustGridPanel>();
             if (geoAdjustGridPanel is not null)
