@@ -26,9 +26,9 @@ public partial class GeometryLeftViewModel : BasePageViewModel
         TreeNodeViewModel? foundNode = null;  // 初始化为 null
         TreeNodeViewModel? parentNode = null; // 定义 parentNode 变量
 
-        // The node is looked up by the current selection, not by the updated object's id, so the
-        // fields below are written to whichever node is selected.
-        foundNode = FindNodeInTree(DeviceCollection, _selectedNodeId, ref parentNode);
+        // The node is looked up by the updated object's id, so the fields below are written to
+        // that device's node whatever is selected.
+        foundNode = FindObjectInTree(DeviceCollection, objectInfo?.ObjId, ref parentNode);
         if (foundNode != null)
         {
             if (objectInfo is CameraObject)
