@@ -230,8 +230,8 @@ namespace LorviZa.ViewModels
 
                         Dictionary<string, uint> parentNodeTemp = new Dictionary<string, uint>();
                         // Shared running index into taskList for both FMP outputs and projectors.
-                        // It advances only when a result is actually written, while a task was
-                        // queued for every output and every projector whose object was found.
+                        // It advances for every output and every projector whose object was found,
+                        // as a task was queued for each, whether or not a result is written.
                         int outputId = 0;
                         // Index into camStatusList. It is used only for cameras, and only when
                         // isSkipCam is false, the same condition under which a camera was probed.
@@ -270,9 +270,9 @@ namespace LorviZa.ViewModels
                                                     {
                                                         parentNodeTemp.Add(fmpDeviceNode.TreeNodeId, taskList[outputId].Result == 0 ? (uint)0 : 2);
                                                     }
-                                                    outputId++;
                                                 }
                                             }
+                                            outputId++;
                                         }
                                     }
                                 }
@@ -314,9 +314,9 @@ namespace LorviZa.ViewModels
                                                 {
                                                     parentNodeTemp.Add(groupProductorDeviceNode.TreeNodeId, taskList[outputId].Result == 0 ? (uint)0 : 2);
                                                 }
-                                                outputId++;
                                             }
                                         }
+                                        outputId++;
                                     }
                                 }
                             }
@@ -365,8 +365,8 @@ namespace LorviZa.ViewModels
                         Task.WaitAll(arrayTask);
 
                         Dictionary<string, uint> parentNodeTemp = new Dictionary<string, uint>();
-                        // Advances once per projector that has both a node and a containing node
-                        // in the tree, which must match the order the tasks were queued in.
+                        // Advances once per projector whose object was found, as a task was queued
+                        // for each, which must match the order the tasks were queued in.
                         int outputId = 0;
                         int camPjId = 0;
                         if (node.ChildDevice != null)
@@ -399,9 +399,9 @@ namespace LorviZa.ViewModels
                                                 {
                                                     parentNodeTemp.Add(groupProductorDeviceNode.TreeNodeId, taskList[outputId].Result == 0 ? (uint)0 : 2);
                                                 }
-                                                outputId++;
                                             }
                                         }
+                                        outputId++;
                                     }
                                 }
                                 else if (item.DeviceType == ObjectTypes.Camera)
