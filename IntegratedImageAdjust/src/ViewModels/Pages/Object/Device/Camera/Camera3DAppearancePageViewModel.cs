@@ -301,26 +301,28 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             // The receiver is switched on before polling and switched off at the end of this
             // method.
             _iIAUnityCommunicationNative.SetTextureReceiverStatus(cameraInfo.TextureReceiver, true);
-            //while loop是waiting for the unity image
-            do
+            //while loop是waiting for the unity image, for about 5 seconds as
+            // ImageReader.CreateCameraImage does; with no frame nothing is saved.
+            int MaxTry = 50;
+            int currentTry = 0;
+            while (pixelBuffer == IntPtr.Zero && currentTry < MaxTry)
             {
-
+                Thread.Sleep(90);
                 //get the pixelBuffer image
                 pixelBuffer = _iIAUnityCommunicationNative.GetVideoFrame(cameraInfo.TextureReceiver);
+                currentTry++;
             }
-            while (pixelBuffer == IntPtr.Zero);
-
-
-            uint width = 0;
-            uint height = 0;
-
-            // getImageBuffer fills in width and height from the frame.
-            byte[] byteArray = _imageReader.getImageBuffer(pixelBuffer, ref width, ref height);
-
-            BitmapImage bitmapImage = _imageReader.ByteArrayToBitmapImage(byteArray, (int)width, (int)height);
 
             if (pixelBuffer != IntPtr.Zero)
             {
+                uint width = 0;
+                uint height = 0;
+
+                // getImageBuffer fills in width and height from the frame.
+                byte[] byteArray = _imageReader.getImageBuffer(pixelBuffer, ref width, ref height);
+
+                BitmapImage bitmapImage = _imageReader.ByteArrayToBitmapImage(byteArray, (int)width, (int)height);
+
                 // The file name has one-second resolution, and FileMode.Create overwrites, so two
                 // captures in the same second keep only the later one.
                 string dateTime = System.DateTime.Now.ToString("yyyyMMdd_HHmmss");

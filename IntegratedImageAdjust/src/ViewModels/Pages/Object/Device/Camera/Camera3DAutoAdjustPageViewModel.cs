@@ -594,19 +594,23 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
         return;
       }
       _iIAUnityCommunicationNative.SetTextureReceiverStatus(cameraInfo.TextureReceiver, true);
-      // Polls until the native receiver returns a frame; there is no timeout, so this blocks the
-      // UI thread for as long as no frame arrives.
-      do
+      // Polls for about 5 seconds, as ImageReader.CreateCameraImage does; if the native receiver
+      // returns no frame in that time, imagePtr stays zero and nothing is saved.
+      int MaxTry = 50;
+      int currentTry = 0;
+      while (imagePtr == IntPtr.Zero && currentTry < MaxTry)
       {
+        Thread.Sleep(90);
         imagePtr = _iIAUnityCommunicationNative.GetVideoFrame(cameraInfo.TextureReceiver);
-      } while (imagePtr == IntPtr.Zero);
+        currentTry++;
+      }
 
-      uint width = 0;
-      uint height = 0;
-      var cameraBuffer = _imageReader.getImageBuffer(imagePtr, ref width, ref height);
-      BitmapImage cameraImage = _imageReader.ByteArrayToBitmapImage(cameraBuffer, (int)width, (int)height);
       if (imagePtr != IntPtr.Zero)
       {
+        uint width = 0;
+        uint height = 0;
+        var cameraBuffer = _imageReader.getImageBuffer(imagePtr, ref width, ref height);
+        BitmapImage cameraImage = _imageReader.ByteArrayToBitmapImage(cameraBuffer, (int)width, (int)height);
         var dateTimeSubFix = DateTime.Now.ToString("yyyyMMdd_HHmmss");
         string fileCaptureName = "Capture_" + dateTimeSubFix + ".png";
         string folderPath = ProjectManager.GetInstance().GetCameraCapturePath();

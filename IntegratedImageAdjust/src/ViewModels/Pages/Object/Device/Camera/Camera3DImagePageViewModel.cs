@@ -190,26 +190,28 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             // the end of the method.
             _iIAUnityCommunicationNative.SetTextureReceiverStatus(cameraInfo.TextureReceiver, true);
 
-            // This loop blocks the calling thread until a frame arrives; it has no timeout, so a
-            // receiver that never delivers hangs here.
-            do
+            // Waits about 5 seconds for a frame, as ImageReader.CreateCameraImage does; a
+            // receiver that never delivers leaves ptr zero and nothing is saved.
+            int MaxTry = 50;
+            int currentTry = 0;
+            while (ptr == IntPtr.Zero && currentTry < MaxTry)
             {
+                Thread.Sleep(90);
                 ptr = _iIAUnityCommunicationNative.GetVideoFrame(cameraInfo.TextureReceiver);
+                currentTry++;
             }
-            while(ptr == IntPtr.Zero);
 
-            uint width = 0;
-            uint height = 0;
-
-            // IntPtrから幅・高さ・画像データを取得
-            byte[] bitmapData = _imageReader.getImageBuffer(ptr, ref width, ref height);
-
-            // 反転していない画像を取得する
-            BitmapImage bitmapSource = _imageReader.ByteArrayToBitmapImage(bitmapData, (int)width, (int)height);
-
-            // After the loop ptr is never zero, so this branch always runs.
             if (ptr != IntPtr.Zero)
             {
+                uint width = 0;
+                uint height = 0;
+
+                // IntPtrから幅・高さ・画像データを取得
+                byte[] bitmapData = _imageReader.getImageBuffer(ptr, ref width, ref height);
+
+                // 反転していない画像を取得する
+                BitmapImage bitmapSource = _imageReader.ByteArrayToBitmapImage(bitmapData, (int)width, (int)height);
+
                 DateTime now = DateTime.Now;
                 string timestamp = now.ToString("yyyyMMdd_HHmmss");
                 string fileName = $"Capture_{timestamp}.png";

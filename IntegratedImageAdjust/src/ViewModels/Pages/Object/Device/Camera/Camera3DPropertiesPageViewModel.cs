@@ -401,19 +401,22 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
             // end switches it off again.
             _iIAUnityCommunicationNative.SetTextureReceiverStatus(cameraInfo.TextureReceiver, true);
             // キャプチャ画像の受信
-            do
+            // This loop waits about 5 seconds for a frame, as ImageReader.CreateCameraImage does;
+            // if none arrives lastFrame stays zero and nothing is saved.
+            int MaxTry = 50;
+            int currentTry = 0;
+            while (lastFrame == IntPtr.Zero && currentTry < MaxTry)
             {
-                // This loop waits with no limit until a frame arrives, and it blocks the UI thread
-                // while it waits.
+                System.Threading.Thread.Sleep(90);
                 lastFrame = _iIAUnityCommunicationNative.GetVideoFrame(cameraInfo.TextureReceiver);
-
-            } while (lastFrame == IntPtr.Zero);
-            uint _width = 0, _height = 0;
-            byte[] imageData = _imageReader.getImageBuffer(lastFrame, ref _width, ref _height);
-            var capturedImage = _imageReader.ByteArrayToBitmapImage(imageData, (int)_width, (int)_height);
+                currentTry++;
+            }
             // キャプチャ画像の保存
             if (lastFrame != IntPtr.Zero)
             {
+                uint _width = 0, _height = 0;
+                byte[] imageData = _imageReader.getImageBuffer(lastFrame, ref _width, ref _height);
+                var capturedImage = _imageReader.ByteArrayToBitmapImage(imageData, (int)_width, (int)_height);
                 // The file name uses a timestamp with one-second precision. Two captures in the
                 // same second write to the same file, and FileMode.Create overwrites it.
                 string timeStamp = DateTime.Now.ToString("yyyyMMdd_HHmmss");

@@ -385,20 +385,23 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
 
             // 画像取得開始
             _iIAUnityCommunicationNative.SetTextureReceiverStatus(Cameraobject.TextureReceiver, true);
-            // This busy-waits with no timeout until the receiver returns a frame, blocking the UI
-            // thread for the whole time. Because the loop exits only when a frame is non-zero, the
-            // check after it always passes.
-            do
+            // Waits about 5 seconds for a frame, as ImageReader.CreateCameraImage does; if none
+            // arrives frame stays zero and nothing is saved.
+            int MaxTry = 50;
+            int currentTry = 0;
+            while (frame == IntPtr.Zero && currentTry < MaxTry)
             {
+                Thread.Sleep(90);
                 frame = _iIAUnityCommunicationNative.GetVideoFrame(Cameraobject.TextureReceiver);
-
-            } while (frame == IntPtr.Zero);
-            uint width = 0, height = 0;
-            byte[] buffer = _imageReader.getImageBuffer(frame, ref width, ref height);
-            BitmapImage bitmapSource = _imageReader.ByteArrayToBitmapImage(buffer, (int)width, (int)height);
+                currentTry++;
+            }
 
             if (frame != IntPtr.Zero)
             {
+                uint width = 0, height = 0;
+                byte[] buffer = _imageReader.getImageBuffer(frame, ref width, ref height);
+                BitmapImage bitmapSource = _imageReader.ByteArrayToBitmapImage(buffer, (int)width, (int)height);
+
                 //画像保存
                 string CurrentDate = DateTime.Now.ToString("yyyyMMdd_HHmmss");
                 string fileName = "Capture_" + CurrentDate + ".png";
