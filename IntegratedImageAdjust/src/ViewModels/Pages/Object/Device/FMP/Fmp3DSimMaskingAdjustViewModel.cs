@@ -127,7 +127,6 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
         if (m_fmpOutputObject != null)
         {
             ObjName = m_fmpOutputObject.ObjName;
-            OnLoad();
             if (m_fmpOutputObject.FmpAdjustInfoList.Count != 0)
             {
                 if (m_fmpOutputObject.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Count != 0)
@@ -163,8 +162,8 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
                     IsAllEnable = false;
                     MaskAdjustData maskAdjustData = m_maskAdjustData;
                     maskAdjustData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
-                    // This reuses the same m_maskAdjustData instance that OnLoad added, so it ends
-                    // up referenced from two history lists.
+                    // The m_maskAdjustData instance itself is added, so later edits to it show in
+                    // the stored history.
                     m_fmpOutputObject.FmpAdjustInfoList[0].MaskHistory.AdjustDataList.Add(maskAdjustData);
                     DownLoadDefaultImg();
                 }
