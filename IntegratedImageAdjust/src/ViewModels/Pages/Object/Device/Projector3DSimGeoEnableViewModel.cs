@@ -79,7 +79,7 @@ namespace LorviZa.ViewModels.Pages.Object.Device
 
                 // The slot index is taken from GeoSaveInIndex, while SaveInIndex below is one
                 // higher; 0 means correction is off and 1 to 3 name slots 0 to 2.
-                Model.WarpAdjustData nameData = obj.AdjustInfo.WarpHistoryList[obj.AdjustInfo.GeoSaveInIndex].AdjustDataList[0] as Model.WarpAdjustData;
+                Model.WarpAdjustData nameData = _data[obj.AdjustInfo.GeoSaveInIndex];
                 if (nameData != null && nameData.IsGeoEnable == 1)
                 {
                     SaveInIndex = obj.AdjustInfo.GeoSaveInIndex + 1;
