@@ -159,6 +159,8 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
                 }
                 else
                 {
+                    // A fresh instance, so the previous output's stored mask is not shared.
+                    m_maskAdjustData = new MaskAdjustData();
                     IsAllEnable = false;
                     MaskAdjustData maskAdjustData = m_maskAdjustData;
                     maskAdjustData.AdjustDataType = AdjustDataTypes.MaskAdjustData;
@@ -170,6 +172,7 @@ public partial class Fmp3DSimMaskingAdjustViewModel : BasePageViewModel
             }
             else
             {
+                m_maskAdjustData = new MaskAdjustData();
                 IsAllEnable = false;
                 OnLoad(); DownLoadDefaultImg();
             }
