@@ -144,8 +144,8 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
         /// </summary>
         public DimensionAppearancePageViewModel() : base()
         {
-            // The object and update message are looked up once here; later loads in UpdateShowData
-            // read the object again by id but edits are written to this instance.
+            // The object is looked up here and again by id in each UpdateShowData, so edits are
+            // written to the object the page shows.
             this.Dimensionobject = (DimensionObject)MasterDataManager.Default.GetObject(this.ObjectId);
             this.updateObjectMsg = CommunicationMsgManager.Default.GetMessage<UpdateObjectMsg>();
         }
@@ -206,6 +206,7 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
             this.IsInit = true;
             base.UpdateShowData(message);
             DimensionObject obj = (DimensionObject)MasterDataManager.Default.GetObject(message);
+            this.Dimensionobject = obj;
             if (obj != null)
             {
                 if (obj.Appearance.Type == DimensionTypes.Linear)
@@ -242,8 +243,8 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
         {
             // While isUnitySend is true no update is written to the model or sent.
             if (isUnitySend == true) return;
-            // The object is fetched once in the constructor; if that lookup found nothing, no
-            // change on this page reaches the model.
+            // The object is the one last loaded by id; if that lookup found nothing, no change on
+            // this page reaches the model.
             if (Dimensionobject == null) return;
             DimensionObject obj = Dimensionobject;
             if (this.DimensionTypeIndex == 0)
