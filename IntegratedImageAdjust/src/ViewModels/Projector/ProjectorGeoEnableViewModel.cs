@@ -244,17 +244,15 @@ namespace LorviZa.ViewModels.Projector
         public void SaveInChangedRefresh()
         {
             // Slot 0 turns correction off locally. Nothing is sent to the device for it, so only
-            // slots 1 to 3 reach SetGeometoryMode.
-            if (SaveInIndex > 0)
-            {
-                IsGeoEnable = true;
-            }
-            else
+            // slots 1 to 3 reach SetGeometoryMode. For those, RefreshGeoData turns the enable on
+            // once the device reports the new slot; turning it on before the send would re-read
+            // the old mode and reset the slot.
+            if (SaveInIndex == 0)
             {
                 IsGeoEnable = false;
             }
 
-            if (IsGeoEnable)
+            if (SaveInIndex > 0)
             {
                 IIAPjCmdValueSet setval = new();
                 // This is the inverse of the mapping in RefreshGeoData: slot 2 is sent as mode 4.
