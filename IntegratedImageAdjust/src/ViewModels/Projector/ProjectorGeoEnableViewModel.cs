@@ -98,8 +98,8 @@ namespace LorviZa.ViewModels.Projector
             {
 
                 // Each of the three slots is given a history with a Warp entry. When one is
-                // missing, the default object from the constructor is added, so _data[i] always
-                // refers to the object stored in the projector's history list.
+                // missing, a new object is added, so _data[i] always refers to the object stored
+                // in this projector's history list.
                 for (int i = 0; i < 3; i++)
                 {
                     if (data.AdjustInfo.WarpHistoryList[i] == null)
@@ -120,6 +120,7 @@ namespace LorviZa.ViewModels.Projector
 
                     if (!find)
                     {
+                        _data[i] = new WarpAdjustData();
                         _data[i].AdjustDataType = AdjustDataTypes.WarpData;
                         data.AdjustInfo.WarpHistoryList[i].AdjustDataList.Add(_data[i]);
                     }
