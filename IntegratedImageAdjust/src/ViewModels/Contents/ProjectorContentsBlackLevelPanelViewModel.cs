@@ -387,7 +387,7 @@ namespace LorviZa.ViewModels.Contents
                 {
                     string pj_devicse_id = contents.PjLayoutInfo.PjLayoutList[pj_lay_idx].DevicseID[i];
                     var pjc = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pj_devicse_id);
-                    var geometryModeInfo = pjc.GetGeometoryMode();
+                    var geometryModeInfo = pjc?.GetGeometoryMode();
                     if (geometryModeInfo != null)
                     {
                         // The calculation area can be chosen only if some projector has a non-zero
