@@ -1856,10 +1856,10 @@ namespace LorviZa.Views.Pages.CMS.CMSControls
             {
                 return;
             }
+            point = ScrollViewerToViewPos(point);
             moveIsLeft = point.X - prevMouseX < 0;
             if (Math.Abs(prevMouseX - point.X) > 0.5)
             {
-                point = ScrollViewerToViewPos(point);
                 tipsDrawObject.X = point.X;
                 tipsDrawObject.Y = 80;
                 // The preview's time comes from the pointer's pixel X and is clamped by PixToTime
