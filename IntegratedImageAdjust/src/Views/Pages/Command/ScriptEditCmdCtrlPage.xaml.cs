@@ -42,7 +42,7 @@ namespace LorviZa.Views.Pages.Command
                 cmdCtrlRoolPanelViewModel.ScriptList.Clear();
                 foreach (ScriptModel script in comControl_VM.ScriptList)
                 {
-                    cmdCtrlRoolPanelViewModel.ScriptList.Add(script);
+                    cmdCtrlRoolPanelViewModel.ScriptList.Add(new ScriptModel { No = script.No, Title = script.Title, CommandContent = script.CommandContent });
                 }
             }
         }
@@ -219,6 +219,9 @@ namespace LorviZa.Views.Pages.Command
                         Utilities.CommandControlUtils.ScriptModels.Add(script);
                     }
                 }
+                // The saved scripts now belong to the caller, so the page takes fresh copies for
+                // the next edit.
+                Init();
 
                 string filePath = Path.Combine(Utilities.Utilities.GetGlobalPath(), "pjCommand.Json");
                 FileInfo f = new FileInfo(filePath);
