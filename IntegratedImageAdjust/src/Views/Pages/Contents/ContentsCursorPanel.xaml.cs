@@ -239,12 +239,13 @@ namespace LorviZa.Views.Pages.Contents
         }
         private System.Windows.Threading.DispatcherTimer sendCursorInfoTimer;
         /// <summary>
-        /// This runs every 100 ms during keyboard moves. It copies each selected cursor's center
-        /// into ScreenCursorPos as a fraction of the screen canvas, then refreshes the projector
-        /// guides.
+        /// This runs every 100 ms during keyboard moves. In screen view it copies each selected
+        /// cursor's center into ScreenCursorPos as a fraction of the screen canvas, then refreshes
+        /// the projector guides. In camera view it does nothing.
         /// </summary>
         private void SendCursorInfo_Tick(object sender, EventArgs e)
         {
+            if (_viewModel.Coordinate == 0) return;
             ContentsOutlineObject contentsAreaObj = IIAController.Controller.MasterDataManager.Default.GetObject(_objectId) as ContentsOutlineObject;
             if (contentsAreaObj == null) return;
             foreach (var cursor in _curSelectedCursors)
@@ -3164,7 +3165,7 @@ namespace LorviZa.Views.Pages.Contents
                     MoveCursor(item, x * offsetX, y * offsetY);
 
                     // Each arrow step restarts the 100 ms timer, which saves positions and
-                    // refreshes guides. KeyUp stops it in screen view.
+                    // refreshes guides. KeyUp stops it.
                     sendCursorInfoTimer.Start();
                 }
                 if (_curSelectedCursors.Count > 0)
@@ -3212,10 +3213,10 @@ namespace LorviZa.Views.Pages.Contents
                     }
                 }
 
+                sendCursorInfoTimer.Stop();
                 if (_viewModel.Coordinate == 1)
                 {
                     var contentsAreaObj = IIAController.Controller.MasterDataManager.Default.GetObject(_objectId) as ContentsOutlineObject;
-                    sendCursorInfoTimer.Stop();
                     ShowGuide(contentsAreaObj.ShowGuideType);
                 }
                 _IskeyboradMove = false;
