@@ -1298,9 +1298,9 @@ namespace LorviZa.Views.Pages.Contents
                                 int camId = _viewModel.CurrentCamId;
                                 if (_contentsAreaObj != null)
                                 {
-                                    if (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped ||
-                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH < _contentsAreaObj.CamLayoutInfo.CamLayoutNumV) ||
-                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH > _contentsAreaObj.CamLayoutInfo.CamLayoutNumV))
+                                    if (!(_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape ||
+                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH >= _contentsAreaObj.CamLayoutInfo.CamLayoutNumV) ||
+                                        (_contentsAreaObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_Clockwise && _contentsAreaObj.CamLayoutInfo.CamLayoutNumH <= _contentsAreaObj.CamLayoutInfo.CamLayoutNumV)))
                                     {
                                         camId = _contentsAreaObj.CamLayoutInfo.CamLayoutList.Count() - 1 - camId;
                                     }
