@@ -1194,10 +1194,8 @@ namespace LorviZa.Views.Pages.Contents
                         {
                             pj.rotation = 90;
                         }
-                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
+                        else if (mgrObj.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_CounterClockwise)
                         {
-                            // The Rotate_180 mode is written out as 270 degrees. The rotation
-                            // helpers below rely on this value when they pick a formula.
                             pj.rotation = 270;
                         }
                         json.pjInfoList.Add(pj);
@@ -2403,7 +2401,7 @@ namespace LorviZa.Views.Pages.Contents
                             captureRange.lVerStartIdx = posEnd.Item2 + 1;
                             captureRange.lVerEndIdx = posStart.Item2 + 1;
                         }
-                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.LandScape_Flipped)
+                        else if (contentsOutlineObject.OrientationModeSelectIndex == ContentsOutlineObject.Layout_RenderingModeListMode.Portrait_CounterClockwise)
                         {
                             captureRange.lHorStartIdx = posEnd.Item1 + 1;
                             captureRange.lHorEndIdx = posStart.Item1 + 1;
