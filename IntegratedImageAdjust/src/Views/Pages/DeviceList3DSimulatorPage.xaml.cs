@@ -393,13 +393,13 @@ namespace LorviZa.Views.Pages
         private DeviceList3DSimulatorPageViewModel.TreeNodeViewModel GetTreeNodeViewModel(object obj)
         {
             // Walks up the visual tree to the nearest TreeViewItem or TreeView. A non-visual
-            // source makes GetParent throw, and null is returned. If a TreeView is reached
-            // instead, the cast to TreeViewItem will fail.
+            // source makes GetParent throw, and null is returned. Reaching the TreeView itself,
+            // as on its empty space, also returns null.
             while (!(obj is TreeViewItem || obj is TreeView))
             {
                 try { obj = VisualTreeHelper.GetParent((DependencyObject)obj); } catch { obj = null; break; }
             }
-            if (obj == null) return null;
+            if (obj is not TreeViewItem) return null;
             return (DeviceList3DSimulatorPageViewModel.TreeNodeViewModel)((TreeViewItem)obj).DataContext;
         }
         /// <summary>
