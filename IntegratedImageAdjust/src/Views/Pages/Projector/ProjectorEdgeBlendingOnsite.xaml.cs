@@ -131,7 +131,6 @@ public partial class ProjectorEdgeBlendingOnsite : Page
 
         //描画領域ページ
         this._viewModel.ViewModelLoaded();
-        this._viewModel.IsInit = false;
 
         // Each area page receives only its own side's location. All four share the single gamma
         // object below.
@@ -235,6 +234,7 @@ public partial class ProjectorEdgeBlendingOnsite : Page
         this.projectorEdgeBlendingPanel.RmiaColorRGBArray[5].R = (byte)viewModel.BackBorderRValueLower;
         this.projectorEdgeBlendingPanel.RmiaColorRGBArray[5].G = (byte)viewModel.BackBorderGValueLower;
         this.projectorEdgeBlendingPanel.RmiaColorRGBArray[5].B = (byte)viewModel.BackBorderBValueLower;
+        this._viewModel.IsInit = false;
 
         //RmiaModel
         this.projectorEdgeBlendingPanel.RefreshPage();
