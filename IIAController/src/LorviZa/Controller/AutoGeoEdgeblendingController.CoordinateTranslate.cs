@@ -274,10 +274,10 @@ namespace LorviZa.Controller
                         {
                             dot.PjOrCameraId = veri * contentsOutlineObject.PjLayoutInfo.PjLayoutNumV * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS + hori * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS;
                         }
-                        // The resolution of the first projector in the first layout is used to
-                        // rotate every cursor, so all projectors are taken to share one
-                        // resolution.
-                        string devicseID = contentsOutlineObject.PjLayoutInfo.PjLayoutList[0].DevicseID[0];
+                        // The resolution of the first projector of the layout that master data
+                        // holds is used to rotate every cursor, so all projectors are taken to
+                        // share one resolution.
+                        string devicseID = contentsOutlineObject.PjLayoutInfo.PjLayoutList.SelectMany(pjLayout => pjLayout.DevicseID).First(id => MasterDataManager.Default.GetObject(id) is ProjectorObject);
                         var model = (ProjectorObject)MasterDataManager.Default.GetObject(devicseID);
                         var coordinate = CoordinateTranslate(point.ConfigInfo.Center.X, point.ConfigInfo.Center.Y, model.ProjectorInfo.ResolutionWidth, model.ProjectorInfo.ResolutionHeight, contentsOutlineObject.OrientationModeSelectIndex);
                         dot.CursorPos = new RmiaPosition2D(coordinate.cx, coordinate.cy);

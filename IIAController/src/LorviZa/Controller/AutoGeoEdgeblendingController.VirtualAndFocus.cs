@@ -373,10 +373,9 @@ namespace LorviZa.Controller
                                                  cordinateFromPjLayout.Item1 * contentsOutlineObject.PjLayoutInfo.PjLayoutNumS;
                     }
 
-                    // Every cursor uses the resolution of the first device of the first layout
-                    // entry. This assumes all projectors share one resolution and that this object
-                    // exists.
-                    var projectorId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[0].DevicseID[0];
+                    // Every cursor uses the resolution of the first device of the layout that
+                    // master data holds. This assumes all projectors share one resolution.
+                    var projectorId = contentsOutlineObject.PjLayoutInfo.PjLayoutList.SelectMany(pjLayout => pjLayout.DevicseID).First(id => MasterDataManager.Default.GetObject(id) is ProjectorObject);
                     
                     var projectorObject = (ProjectorObject)MasterDataManager.Default.GetObject(projectorId);
 
