@@ -152,6 +152,21 @@ namespace LorviZa.Tests.OnSite
         }
 
         /// <summary>
+        /// The black border area's free-shape values are read from the side asked for.
+        /// </summary>
+        [Fact]
+        public void BlackBorderFreeShape_LowerSideReadsItsOwnValue()
+        {
+            ProjectorController controller = Register(out _);
+            const string freeShape = "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-";
+
+            controller.SetCustomCommandOther("EDGE BLENDING", freeShape + "UPPER", new[] { new IIAPjCmdValueSetOther { Type = 1, Value = 7 } });
+            controller.SetCustomCommandOther("EDGE BLENDING", freeShape + "LOWER", new[] { new IIAPjCmdValueSetOther { Type = 1, Value = 3 } });
+
+            Assert.Equal(3, controller.EdgeBlendingController.GetProjectorEBBlackLevelAdjustBlackBorderAreaFreeShapeLowerCmd()[0][0]);
+        }
+
+        /// <summary>
         /// LensAdjustViewModel shows the zoom that a zoom position command reports.
         /// </summary>
         [Fact]

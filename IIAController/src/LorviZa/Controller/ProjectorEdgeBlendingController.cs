@@ -2371,7 +2371,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LOWER");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2398,7 +2398,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LOWER", vv);
         }
 
         /// <summary>
@@ -2414,7 +2414,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LEFT");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2441,7 +2441,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPERE", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-LEFT", vv);
         }
 
         /// <summary>
@@ -2457,7 +2457,7 @@ namespace LorviZa.Controller
             int igetvalue = 0, imax = 0, imin = 0;
 
             List<IIAPjCmdValueSetOther> eBValueSet = new List<IIAPjCmdValueSetOther>();
-            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER");
+            eBValueSet = _pjService.GetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-RIGHT");
             if (eBValueSet != null && eBValueSet.Count == 1)
             {
                 iGet = new List<int>();
@@ -2484,7 +2484,7 @@ namespace LorviZa.Controller
             v.max = 0;
             v.Value = lValue;
             vv[0] = v;
-            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-UPPER", vv);
+            _pjService.SetCustomCommandOther(iiaPjDevice, VisualProtocolTypes.VisProtocol_MIS, "EDGE BLENDING", "EDGE BLENDING - BLACK LEVEL ADJUST - BLACK BORDER AREA - FREE SHAPE-RIGHT", vv);
         }
 
         /// <summary>
