@@ -223,12 +223,17 @@ namespace LorviZa.Service
 
 
         /// <summary>
-        /// Tears down in reverse of setup. The operator is read from the Rmia camera first, because
-        /// the Rmia camera is released afterwards.
+        /// Tears down in reverse of setup: the image provider that uses the camera first. The
+        /// operator is read from the Rmia camera first, because the Rmia camera is released
+        /// afterwards.
         /// </summary>
         public void ReleaseCamDevice(IIAAravisCamDevice iiaCamDevice)
         {
             IntPtr aravisCamHandle = IntPtr.Zero;
+
+            _imageProviderNative.ImageProvider_Finalize(_imageProviderHandle, iiaCamDevice.IImageProvider);
+
+            _imageProviderNative.ReleaseImageProvider(_imageProviderHandle, iiaCamDevice.IImageProvider);
 
             aravisCamHandle = _camDeviceNative.RmiaCamera_GetCameraOperator(_camDeviceHandle, iiaCamDevice.IRmiaCamera);
 
@@ -238,10 +243,6 @@ namespace LorviZa.Service
             aravisCamHandle = IntPtr.Zero;
 
             _camDeviceNative.ReleaseRmiaCamera(_camDeviceHandle, iiaCamDevice.IRmiaCamera);
-
-            _imageProviderNative.ImageProvider_Finalize(_imageProviderHandle, iiaCamDevice.IImageProvider);
-
-            _imageProviderNative.ReleaseImageProvider(_imageProviderHandle, iiaCamDevice.IImageProvider);
 
             // Only the Rmia camera handle is cleared on the device object.
             iiaCamDevice.IRmiaCamera = IntPtr.Zero;

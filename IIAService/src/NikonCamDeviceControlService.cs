@@ -245,6 +245,9 @@ namespace LorviZa.Service
         public void ReleaseCamDevice(IIANikonCamDevice iiaCamDevice)
         {
             IntPtr cameraOperator = IntPtr.Zero;
+            //释放图像供应对象
+            _imageProviderNative.ReleaseImageProvider(_imageProviderHandle, iiaCamDevice.IImageProvider);
+
             //释放Nikon相机
             cameraOperator = _camDeviceNative.RmiaCamera_GetCameraOperator(_camDeviceHandle, iiaCamDevice.IRmiaCamera);
             _camDeviceNative.ReleaseNikonCamera(_camDeviceHandle, cameraOperator);
@@ -252,9 +255,6 @@ namespace LorviZa.Service
 
             //释放Rmia对象
             _camDeviceNative.ReleaseRmiaCamera(_camDeviceHandle, iiaCamDevice.IRmiaCamera);
-
-            //释放图像供应对象
-            _imageProviderNative.ReleaseImageProvider(_imageProviderHandle, iiaCamDevice.IImageProvider);
 
             // IRmiaCamera is cleared after release. Later calls that use this device pass
             // IntPtr.Zero to the native side.
