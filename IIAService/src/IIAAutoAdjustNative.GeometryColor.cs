@@ -124,9 +124,9 @@ namespace LorviZa.Service
             iiaaadjRmiaProjectorLayout_GetProjectorLayout(iAutoAdjustLib, iIRmiaProjector, ref iVerNum, ref iHorNum, ref iStackNum);
         }
 
-        public void RmiaProjectorLayout_GetRmiaProjector(IntPtr iAutoAdjustLib, IntPtr iIRmiaProjector, int iVerIdx, int iHorIdx, int iStackIdx)
+        public IntPtr RmiaProjectorLayout_GetRmiaProjector(IntPtr iAutoAdjustLib, IntPtr iIRmiaProjector, int iVerIdx, int iHorIdx, int iStackIdx)
         {
-            iiaaadjRmiaProjectorLayout_GetRmiaProjector(iAutoAdjustLib, iIRmiaProjector, iVerIdx, iHorIdx, iStackIdx);
+            return iiaaadjRmiaProjectorLayout_GetRmiaProjector(iAutoAdjustLib, iIRmiaProjector, iVerIdx, iHorIdx, iStackIdx);
         }
 
         // ProjectorLayoutオブジェクトの解放
@@ -165,9 +165,9 @@ namespace LorviZa.Service
             // The counts and the shape code are written back through ref.
             iiaaadjRmiaCameraLayout_GetCameraLayout(iAutoAdjustLib, iIRmiaCameraLayout, ref iVerNum, ref iHorNum, ref iCameraLayoutShape);
         }
-        public void RmiaCameraLayout_GetRmiaCamera(IntPtr iAutoAdjustLib, IntPtr iIRmiaCameraLayout, int iVerIdx, int iHorIdx )
+        public IntPtr RmiaCameraLayout_GetRmiaCamera(IntPtr iAutoAdjustLib, IntPtr iIRmiaCameraLayout, int iVerIdx, int iHorIdx )
         {
-            iiaaadjRmiaCameraLayout_GetRmiaCamera(iAutoAdjustLib, iIRmiaCameraLayout, iVerIdx, iHorIdx);
+            return iiaaadjRmiaCameraLayout_GetRmiaCamera(iAutoAdjustLib, iIRmiaCameraLayout, iVerIdx, iHorIdx);
         }
         // RmiaCameraLayoutオブジェクトの解放
         public void ReleaseRmiaCameraLayout(IntPtr iAutoAdjustLib, IntPtr iIRmiaCameraLayout)

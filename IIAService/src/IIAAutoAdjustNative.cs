@@ -77,9 +77,9 @@ namespace LorviZa.Service
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern void iiaaadjRmiaProjectorLayout_GetProjectorLayout(IntPtr phAutoAdjustLib, IntPtr phRmiaProjectorLayout, ref int plVerNum, ref int plHorNum, ref int plStackNum);
 
-        // void iiaaadjRmiaProjectorLayout_GetRmiaProjector(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaProjectorLayout* phRmiaProjectorLayout, long lVerIdx, long lHorIdx, long lStackIdx);
+        // IIIRmiaProjector* iiaaadjRmiaProjectorLayout_GetRmiaProjector(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaProjectorLayout* phRmiaProjectorLayout, long lVerIdx, long lHorIdx, long lStackIdx);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaProjectorLayout_GetRmiaProjector(IntPtr phAutoAdjustLib, IntPtr phRmiaProjectorLayout, int lVerIdx, int lHorIdx, int lStackIdx);
+        private static extern IntPtr iiaaadjRmiaProjectorLayout_GetRmiaProjector(IntPtr phAutoAdjustLib, IntPtr phRmiaProjectorLayout, int lVerIdx, int lHorIdx, int lStackIdx);
 
         // void iiaaadjReleaseRmiaProjectorLayout(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaProjectorLayout** phRmiaProjectorLayout);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -102,9 +102,9 @@ namespace LorviZa.Service
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern void iiaaadjRmiaCameraLayout_GetCameraLayout(IntPtr phAutoAdjustLib, IntPtr phRmiaCameraLayout, ref int lVerNum, ref int iHorNum, ref int CameraLayoutShape);
 
-        // void iiaaadjRmiaCameraLayout_GetRmiaCamera(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCameraLayout* phRmiaCameraLayout, long lVerIdx, long lHorIdx);
+        // IIIRmiaCamera* iiaaadjRmiaCameraLayout_GetRmiaCamera(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCameraLayout* phRmiaCameraLayout, long lVerIdx, long lHorIdx);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void iiaaadjRmiaCameraLayout_GetRmiaCamera(IntPtr phAutoAdjustLib, IntPtr phRmiaCameraLayout, int lVerIdx, int lHorIdx);
+        private static extern IntPtr iiaaadjRmiaCameraLayout_GetRmiaCamera(IntPtr phAutoAdjustLib, IntPtr phRmiaCameraLayout, int lVerIdx, int lHorIdx);
 
         // void iiaaadjReleaseRmiaCameraLayout(IIIAutoAdjust* phAutoAdjustLib, IIIRmiaCameraLayout** phRmiaCameraLayout);
         [DllImport("IIAAutoAdjust.dll", CallingConvention = CallingConvention.Cdecl)]
