@@ -1819,12 +1819,12 @@ namespace LorviZa.Service
                                                  nint iIRmiaLookUpTable,
                                                  ref int iSrcID,
                                                  ref int iDstID,
-                                                 string sName)
+                                                 StringBuilder sName)
         {
-            iiapjdRmiaLookUpTable_Initialize(iPjDeviceLib,
+            iiapjdRmiaLookUpTable_GetNameInfo(iPjDeviceLib,
                                              iIRmiaLookUpTable,
-                                             iSrcID,
-                                             iDstID,
+                                             ref iSrcID,
+                                             ref iDstID,
                                              sName);
         }
 
