@@ -355,9 +355,8 @@ namespace LorviZa.Service
 			IIAPjCmdValueSet[] tagValue = new IIAPjCmdValueSet[20];
 			uint countSetValue = 0;
 
-			// Uses the same test-pattern query as GetTestPatternList, but with a 20-entry buffer,
-			// so at most 20 values are returned.
-			_pjDeviceNative.PjCmdExecute_GetTestPatternList(_pjDeviceHandle, iiaVirDevice.IRmiaProjector, 20, tagValue, ref countSetValue);
+			// Asks for the geometry mode list into a 20-entry buffer.
+			_pjDeviceNative.PjCmdExecute_GetGeometoryModeList(_pjDeviceHandle, iiaVirDevice.IRmiaProjector, 20, tagValue, ref countSetValue);
 			for (int i = 0; i < countSetValue; i++)
 			{
 				testPatternList.Add(tagValue[i]);

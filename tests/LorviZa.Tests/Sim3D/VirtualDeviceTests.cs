@@ -54,6 +54,22 @@ namespace LorviZa.Tests.Sim3D
         }
 
         /// <summary>
+        /// A virtual projector's geometry mode list holds its geometry modes, not its test patterns.
+        /// </summary>
+        [Fact]
+        public void AVirtualProjectorListsItsGeometryModesNotItsPatterns()
+        {
+            var store = MasterDataManager.Default;
+            store.Clear();
+            var (_, controller) = CreateVirtualProjector();
+
+            var modes = new PjVirtualControlService().GetGeometoryModeList(controller.iiaPjVirtualDevice);
+
+            Assert.DoesNotContain(modes, mode => mode.valueName == "White");
+            store.Clear();
+        }
+
+        /// <summary>
         /// The simulated auto adjustment (DoAutoGeo of the sim auto-adjust section) hands the library
         /// a content area's virtual projectors, virtual cameras and cursors, and each projector
         /// renders the geometry correction that comes back. The content area itself holds WPF
