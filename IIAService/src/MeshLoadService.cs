@@ -55,6 +55,8 @@ namespace LorviZa.Service
 		{
 			// MLInfo
 			MLInfo mlinfo = new MLInfo();
+			// 前回のメッシュローダを解放
+			_meshLoaderNative.ReleaseMeshLoader(_meshLoaderLibHandle, _meshLoaderHandle);
 			// メッシュローダ生成
 			_meshLoaderHandle = _meshLoaderNative.CreateMeshLoader(_meshLoaderLibHandle);
 			// モデルローダ生成

@@ -53,8 +53,9 @@ public class MeshLoadService
     {
         MLInfo meshLoaderInfo = new MLInfo();
         
-        // A new loader and info handle are created on every call and stored in fields, replacing
-        // any handle from a previous load or save.
+        // The loader of a previous load or save is released, and a new loader and info handle are
+        // created and stored in fields.
+        _meshLoaderNative.ReleaseMeshLoader(_meshLoaderLibHandle, _meshLoaderHandle);
         _meshLoaderHandle = _meshLoaderNative.CreateMeshLoader(_meshLoaderLibHandle);
         
         _mlinfoHandle = _meshLoaderNative.CreateMLInfo(_meshLoaderLibHandle);
@@ -303,6 +304,7 @@ public class MeshLoadService
     
     public void SaveFile(string fileName, string extName, MLInfo info)
     {
+        _meshLoaderNative.ReleaseMeshLoader(_meshLoaderLibHandle, _meshLoaderHandle);
         _meshLoaderHandle = _meshLoaderNative.CreateMeshLoader(_meshLoaderLibHandle);
         //Initialize Loader
         _meshLoaderNative.Initialize(_meshLoaderLibHandle, _meshLoaderHandle);
