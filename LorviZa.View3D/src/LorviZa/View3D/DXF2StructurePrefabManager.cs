@@ -638,7 +638,7 @@ namespace LorviZa.View3D
         {
             // Vector3? parameters left as null mean this is a top-level insert with no parent
             // transform to combine.
-            Vector3 insertPoint = DxfToUnity(insert.InsertPoint);
+            Vector3 insertPoint = new Vector3((float)insert.InsertPoint.X, (float)insert.InsertPoint.Y, (float)insert.InsertPoint.Z);
             float rotation = (float)insert.Rotation;
             Vector3 scaleVec = new Vector3((float)insert.XScale, (float)insert.YScale, (float)insert.ZScale);
 
@@ -656,9 +656,9 @@ namespace LorviZa.View3D
             double rad = rotation * Math.PI / 180.0;
             CSMath.Matrix4 world = CSMath.Matrix4.Identity;
     
-            // The order is scale, then rotate about the DXF Z axis, then translate. Because
-            // insertPoint has already gone through DxfToUnity, its y and z are swapped while
-            // remapAxis is on, so the translation is fed Unity-ordered values.
+            // The order is scale, then rotate about the DXF Z axis, then translate. The matrix
+            // works in DXF coordinates: insertPoint is the DXF insert point, and ConvertEntity
+            // maps the transformed entity to Unity (axis remap and scale) afterwards.
             CSMath.Matrix4 ms = CSMath.Matrix4.CreateScalingMatrix((double)scaleVec.x, (double)scaleVec.y, (double)scaleVec.z);
             world = ms;
     
