@@ -790,15 +790,14 @@ namespace LorviZa.Utilities
 
         public static StructureCone AutoCalculaterStructureCone(ref StructureCone cone)
         {
-            // Same construction as the cylinder. Chord and depth use BottomRadius, while Circum
-            // multiplies the angle by both radii.
+            // Same construction as the cylinder, on BottomRadius: chord, arc length and depth.
             double angle_Rad = Math.Abs(cone.CircleAngleEndPos - cone.CircleAngleStartPos) * (Math.PI / 180);
 
             //cord（弦の長さ）計算
             cone.Hypot = (float)(2 * cone.BottomRadius * Math.Sin(angle_Rad / 2.0));
 
             //arc（弧の長さ）円周と円弧の長さ
-            cone.Circum = (float)(angle_Rad * cone.BottomRadius * cone.TopRadius);
+            cone.Circum = (float)(angle_Rad * cone.BottomRadius);
 
             //開始角と終了角の間の垂直軸の長さ
             double height = cone.Hypot / 2;
