@@ -712,7 +712,7 @@ namespace LorviZa.ViewModels
                     }
                 }
 
-                if (contents.CamLayoutInfo.CamLayoutList[index].IsDetectGridDone)
+                if (index >= 0 && contents.CamLayoutInfo.CamLayoutList[index].IsDetectGridDone)
                 {
                     ShowDetectGridResult(index);
                 }

@@ -2262,12 +2262,11 @@ namespace LorviZa.ViewModels.Contents
             else
             {
                 CameraInfoOutPutResults.Clear();
-                // An ID not in the layout gives index -1 and the indexer throws. The selection
-                // always comes from CameraList, which is built from the layout.
+                // An ID no longer in the layout gives index -1, and no result is shown.
                 int index = contents.CamLayoutInfo.CamLayoutList.FindIndex(item => item.CameraID.Equals(SelectedCameraID.ToString()));
 
-                CamLayout item = contents.CamLayoutInfo.CamLayoutList[index];
-                if (item.IsDetectGridDone)
+                CamLayout? item = index >= 0 ? contents.CamLayoutInfo.CamLayoutList[index] : null;
+                if (item != null && item.IsDetectGridDone)
                 {
                     CameraInfoOutPutResults = _autoAdjust.ShowDetectGridResult(index, CameraInfoOutPutResults, contents);
                 }

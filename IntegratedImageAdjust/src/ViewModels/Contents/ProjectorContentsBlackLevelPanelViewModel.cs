@@ -497,10 +497,10 @@ namespace LorviZa.ViewModels.Contents
 
                 //Read Cam Info
                 CameraInfoOutPutResults.Clear();
-                // FindIndex returns -1 when the camera is not in the layout, so the indexer below
-                // would throw.
+                // FindIndex returns -1 when the camera is not in the layout; no result is shown
+                // then.
                 int camIdx = contents.CamLayoutInfo.CamLayoutList.FindIndex(item => item.CameraID.Equals(SelectValue));
-                if (contents.CamLayoutInfo.CamLayoutList[camIdx].IsDetectGridDone)
+                if (camIdx >= 0 && contents.CamLayoutInfo.CamLayoutList[camIdx].IsDetectGridDone)
                 {
                     CameraInfoOutPutResults = _autoAdjust.ShowDetectGridResult(camIdx, CameraInfoOutPutResults, contents);
                 }
