@@ -68,8 +68,8 @@ namespace LorviZa.ViewModels.MultiControl
         private bool isUnitySend;
 
         /// <summary>
-        /// Caches the selection on the first undo entry. CreateTransformUndoHistory compares it
-        /// with the live selection.
+        /// Caches the selection on the first undo entry after the page loads or the selection
+        /// changes. CreateTransformUndoHistory compares it with the live selection.
         /// </summary>
         public string[] objectList;
 
@@ -828,6 +828,7 @@ namespace LorviZa.ViewModels.MultiControl
         public void Onload()
         {
             var ids = MasterDataManager.Default.GetMultiControlObjectExcludeCollect();
+            objectList = null;
             CheckNumber(ids.ToArray());
         }
 
@@ -851,9 +852,9 @@ namespace LorviZa.ViewModels.MultiControl
             undoHistory.OwnerUIParts = this;
             undoHistory.Operate = operate;
             CommonGlobal.NowTransformOperate = operate;
-            // The selection is captured on first use and then reused. When its size no longer
-            // matches the live selection, the collect ids in the live selection are stored so that
-            // undo can reselect them.
+            // The selection is captured on first use and reused until it changes. When its size
+            // no longer matches the live selection, the collect ids in the live selection are
+            // stored so that undo can reselect them.
             if (objectList == null)
             {
                 objectList = IIAController.Controller.MasterDataManager.Default.GetMultiControlObject().SelectElement.ToArray();
