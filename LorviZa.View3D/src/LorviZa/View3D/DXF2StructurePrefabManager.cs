@@ -650,10 +650,10 @@ namespace LorviZa.View3D
             var block = insert.Block;
             if (block == null) return;
 
-            // Rotation is held in degrees so that nested inserts can add their angles together,
-            // and it is converted to radians only when the matrix is built. Example: a parent at
-            // 30 and a child at 15 give 45 degrees, about 0.785 rad.
-            double rad = rotation * Math.PI / 180.0;
+            // Rotation is held in radians, as the library gives it, so nested inserts add their
+            // angles together. Example: a parent at 0.524 rad (30 degrees) and a child at 0.262
+            // rad (15 degrees) give about 0.785 rad (45 degrees).
+            double rad = rotation;
             CSMath.Matrix4 world = CSMath.Matrix4.Identity;
     
             // The order is scale, then rotate about the DXF Z axis, then translate. The matrix
