@@ -367,7 +367,8 @@ namespace LorviZa.View3D
                 return;
             }
             Vector3 pos = DxfToUnity(text.InsertPoint);
-            float rotation = (float)text.Rotation;
+            // The library gives the angle in radians; Quaternion.Euler takes degrees.
+            float rotation = (float)text.Rotation * Mathf.Rad2Deg;
  
             GameObject textObj = new GameObject($"MText_{text.Handle}");
             textObj.transform.SetParent(parent);
