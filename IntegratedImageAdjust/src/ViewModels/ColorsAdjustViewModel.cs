@@ -940,9 +940,7 @@ namespace LorviZa.ViewModels
                         data[6] = (byte)CheckInfoData(GreenB * White);
                         data[7] = (byte)CheckInfoData(GreenG * White);
                         data[8] = (byte)CheckInfoData(GreenR * White);
-                        // Here the average is taken after CheckInfoData, not before it as at bytes
-                        // 16 and 20. The cast to byte keeps only the low 8 bits of the product.
-                        data[9] = (byte)(CheckInfoData(RedB + GreenB) / 2 * White);
+                        data[9] = (byte)CheckInfoData((RedB + GreenB) / 2 * White);
                         data[10] = (byte)CheckInfoData(GreenG * White);
                         data[11] = (byte)CheckInfoData(RedR * White);
                         data[12] = (byte)CheckInfoData(BlueB * White);
@@ -1196,9 +1194,7 @@ namespace LorviZa.ViewModels
                     data[6] = (byte)CheckInfoData(GreenB * White);
                     data[7] = (byte)CheckInfoData(GreenG * White);
                     data[8] = (byte)CheckInfoData(GreenR * White);
-                    // Here the sum is averaged after CheckInfoData and then multiplied by White
-                    // without a second CheckInfoData, unlike bytes 16 and 20.
-                    data[9] = (byte)(CheckInfoData(RedB + GreenB) / 2 * White);
+                    data[9] = (byte)CheckInfoData((RedB + GreenB) / 2 * White);
                     data[10] = (byte)CheckInfoData(GreenG * White);
                     data[11] = (byte)CheckInfoData(RedR * White);
                     data[12] = (byte)CheckInfoData(BlueB * White);
