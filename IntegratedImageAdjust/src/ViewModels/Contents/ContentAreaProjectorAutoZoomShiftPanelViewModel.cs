@@ -219,7 +219,9 @@ namespace LorviZa.ViewModels.Contents
 
                     // カメラシャッタースピードを1段下げる
                     // もし最下位ならばこれ以上段下げできない。
-                    if (cameraInfo.ShutterSpeedIndexForPreview < cameraInfo.ShutterSpeedCount - 1)
+                    // A Nikon index of -1 (the stored speed is not in the list) is not stepped, so
+                    // the camera keeps its current speed and needs no restore.
+                    if (cameraInfo.ShutterSpeedIndexForPreview >= 0 && cameraInfo.ShutterSpeedIndexForPreview < cameraInfo.ShutterSpeedCount - 1)
                     {
                         cameraInfo.ShutterSpeedIndexForPreview++;
                     }
@@ -229,7 +231,7 @@ namespace LorviZa.ViewModels.Contents
                     {
                         controller?.SetAravisShutterSpeed(cameraInfo.ShutterSpeedIndexForPreview, true);
                     }
-                    else
+                    else if (cameraInfo.ShutterSpeedIndexForPreview >= 0)
                     {
                         controller?.SetNikonShutterSpeed(controller.NikonShutterSpeedList[cameraInfo.ShutterSpeedIndexForPreview], true);
                     }
