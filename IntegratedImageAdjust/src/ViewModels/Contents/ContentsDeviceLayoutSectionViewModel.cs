@@ -53,7 +53,10 @@ namespace LorviZa.ViewModels.Contents
         {
             CommonGlobal.lastPageIndex = 0;
             bool isShowIcon = false;
-            WeakReferenceMessenger.Default.Send(contents.PjLayoutInfo.ContentsId, MessageToken.DeleteBaseContent);
+            if (contents != null)
+            {
+                WeakReferenceMessenger.Default.Send(contents.PjLayoutInfo.ContentsId, MessageToken.DeleteBaseContent);
+            }
             if (contents != null && !contents.Is3DObject)
             {
                 sendDrawDeviceForFreeCommand(contents.PjLayoutInfo.PjLayoutList);
