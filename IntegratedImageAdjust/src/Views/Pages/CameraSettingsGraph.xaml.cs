@@ -47,8 +47,8 @@ namespace LorviZa.Views.Pages
             set
             {
                 // While this flag is set, the radio button Checked handlers skip writing the flip
-                // setting and sending it to the camera, so that binding IsFlip during setup does
-                // not count as a user change.
+                // setting, sending it to the camera and clearing grid detection, so that binding
+                // IsFlip during setup does not count as a user change.
                 isInitialize = true;
                 // A fresh view model is created on every ObjectId assignment, so the page's
                 // DataContext is replaced each time.
@@ -449,9 +449,8 @@ namespace LorviZa.Views.Pages
 
                     cameracontroller?.SetCamImageDirectionWithCapture(CamImageFlipTypes.None,
                     GetCamImageRotation(cameraObject.SettingInfo.RotationAngle));
+                    ClearDaetctGrid();
                 }
-                // The clear runs even during initialization, outside the isInitialize guard.
-                ClearDaetctGrid();
             }
         }
 
@@ -473,8 +472,8 @@ namespace LorviZa.Views.Pages
 
                     cameracontroller?.SetCamImageDirectionWithCapture(CamImageFlipTypes.Flip,
                     GetCamImageRotation(cameraObject.SettingInfo.RotationAngle));
+                    ClearDaetctGrid();
                 }
-                ClearDaetctGrid();
             }
         }
 
