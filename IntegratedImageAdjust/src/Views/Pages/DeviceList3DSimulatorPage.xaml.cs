@@ -1724,8 +1724,7 @@ namespace LorviZa.Views.Pages
         {
             if (_vm.TreeRadioType == 2)
                 return;
-            // Same rules as the overload above, except the FMP branches always select, ignoring
-            // IsSelected.
+            // Same rules as the overload above, except that every branch sets IsSelected.
             BaseObject device = MasterDataManager.Default.GetObject(objectID);
             if (nodeCollection == null || device.ObjType == ObjectTypes.OT_SystemBalloonTipCollcet) { return; }
 
@@ -1734,11 +1733,11 @@ namespace LorviZa.Views.Pages
                 if (_vm.TreeRadioType == 0)
                 {
                     // 布局
-                    SelectFirstSystemFmp(nodeCollection, objectID);
+                    SelectFirstSystemFmp(nodeCollection, objectID, IsSelected);
                 }
                 else if (_vm.TreeRadioType == 1)
                 {
-                    SelectAllLayoutFmp(nodeCollection, objectID);
+                    SelectAllLayoutFmp(nodeCollection, objectID, IsSelected);
                 }
             }
             else
@@ -1793,8 +1792,9 @@ namespace LorviZa.Views.Pages
         /// </summary>
         /// <param name="nodeCollection"></param>
         /// <param name="objectID"></param>
+        /// <param name="isSelected"></param>
         /// <returns></returns>
-        private bool SelectFirstSystemFmp(IEnumerable<DeviceList3DSimulatorPageViewModel.TreeNodeViewModel> nodeCollection, string objectID)
+        private bool SelectFirstSystemFmp(IEnumerable<DeviceList3DSimulatorPageViewModel.TreeNodeViewModel> nodeCollection, string objectID, bool isSelected = true)
         {
             if (nodeCollection is null || string.IsNullOrEmpty(objectID)) return false;
 
@@ -1804,10 +1804,10 @@ namespace LorviZa.Views.Pages
                 {
                     if (node.DeviceType == ObjectTypes.Fmp && node.TreeType == TreeTypes.System && node.ObjectID == objectID)
                     {
-                        node.IsCurrentSelected = true;
+                        node.IsCurrentSelected = isSelected;
                         return true;
                     }
-                    if (node.ChildDevice != null && SelectFirstSystemFmp(node.ChildDevice, objectID))
+                    if (node.ChildDevice != null && SelectFirstSystemFmp(node.ChildDevice, objectID, isSelected))
                     {
                         return true;
                     }
@@ -1820,8 +1820,9 @@ namespace LorviZa.Views.Pages
         /// </summary>
         /// <param name="nodeCollection"></param>
         /// <param name="objectID"></param>
+        /// <param name="isSelected"></param>
         /// <returns></returns>
-        private bool SelectAllLayoutFmp(IEnumerable<DeviceList3DSimulatorPageViewModel.TreeNodeViewModel> nodeCollection, string objectID)
+        private bool SelectAllLayoutFmp(IEnumerable<DeviceList3DSimulatorPageViewModel.TreeNodeViewModel> nodeCollection, string objectID, bool isSelected = true)
         {
             if (nodeCollection is null || string.IsNullOrEmpty(objectID)) return false;
 
@@ -1831,10 +1832,10 @@ namespace LorviZa.Views.Pages
                 {
                     if (node.DeviceType == ObjectTypes.Fmp && node.TreeType == TreeTypes.Layout && node.ObjectID == objectID)
                     {
-                        node.IsCurrentSelected = true;
+                        node.IsCurrentSelected = isSelected;
                         return true;
                     }
-                    if (node.ChildDevice != null && SelectAllLayoutFmp(node.ChildDevice, objectID))
+                    if (node.ChildDevice != null && SelectAllLayoutFmp(node.ChildDevice, objectID, isSelected))
                     {
                         return true;
                     }
