@@ -410,7 +410,7 @@ namespace IIAWebApi.Service
             for (int i = 0; i < searchDevices.Count; i++)
             {
                 //Check DuplicatedDevice
-                if (IsAlreadyExist(searchDevices[i].szMacAddress))
+                if (MasterDataManager.Default.FmpList.Any(fmp => fmp.FmpInfo.MacAddress == searchDevices[i].szMacAddress))
                 {
                     continue;
                 }
