@@ -1014,10 +1014,11 @@ namespace LorviZa.ViewModels
                     // it stays open until the operator closes it.
                     if (message.IsActive)
                     {
-                        Task.Run(() =>
+                        Task.Run(async () =>
                         {
                             _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                             _timer.Start();
+                            await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                             // Close is marshalled to the dialog's dispatcher because this lambda
                             // runs on a pool thread.
@@ -1129,10 +1130,11 @@ namespace LorviZa.ViewModels
 
                     if (message.IsActive)
                     {
-                        Task.Run(() =>
+                        Task.Run(async () =>
                         {
                             _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                             _timer.Start();
+                            await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                             Action action = () => message.Close();
                             message.Dispatcher.Invoke(action);
@@ -1228,10 +1230,11 @@ namespace LorviZa.ViewModels
 
                             message.Show();
 
-                            Task.Run(() =>
+                            Task.Run(async () =>
                             {
                                 _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                                 _timer.Start();
+                                await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                                 Action action = () => message.Close();
                                 message.Dispatcher.Invoke(action);
@@ -1381,10 +1384,11 @@ namespace LorviZa.ViewModels
                     message.Show();
 
 
-                    Task.Run(() =>
+                    Task.Run(async () =>
                     {
                         _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                         _timer.Start();
+                        await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                         Action action = () => message.Close();
                         message.Dispatcher.Invoke(action);
@@ -1406,10 +1410,11 @@ namespace LorviZa.ViewModels
                     message.Show();
 
 
-                    Task.Run(() =>
+                    Task.Run(async () =>
                     {
                         _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                         _timer.Start();
+                        await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                         Action action = () => message.Close();
                         message.Dispatcher.Invoke(action);
@@ -1532,10 +1537,11 @@ namespace LorviZa.ViewModels
                     message.Show();
 
 
-                    Task.Run(() =>
+                    Task.Run(async () =>
                     {
                         _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                         _timer.Start();
+                        await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                         Action action = () => message.Close();
                         message.Dispatcher.Invoke(action);
@@ -1569,10 +1575,11 @@ namespace LorviZa.ViewModels
 
 
 
-                    Task.Run(() =>
+                    Task.Run(async () =>
                     {
                         _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                         _timer.Start();
+                        await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                         Action action = () => message.Close();
                         message.Dispatcher.Invoke(action);
@@ -1673,10 +1680,11 @@ namespace LorviZa.ViewModels
                     message.Show();
 
 
-                    Task.Run(() =>
+                    Task.Run(async () =>
                     {
                         _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                         _timer.Start();
+                        await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                         Action action = () => message.Close();
                         message.Dispatcher.Invoke(action);
@@ -1706,10 +1714,11 @@ namespace LorviZa.ViewModels
                     message.Show();
 
 
-                    Task.Run(() =>
+                    Task.Run(async () =>
                     {
                         _timer.Interval = GlobalDataDefine.UpdateMessageWindowTime;
                         _timer.Start();
+                        await Task.Delay(TimeSpan.FromMilliseconds(GlobalDataDefine.UpdateMessageWindowTime));
 
                         Action action = () => message.Close();
                         message.Dispatcher.Invoke(action);
