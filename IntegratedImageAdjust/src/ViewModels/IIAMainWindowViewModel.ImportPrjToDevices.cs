@@ -510,10 +510,12 @@ namespace LorviZa.ViewModels
                     setValue.valueIdx = geoPrjFileFmp.FMP_COLORMATCHING.ControlMode;
                     fmpController.SetCustomCommand(VisualProtocolTypes.VisProtocol_MIS, "COLOR MATCHING", "COLOR MATCHING", fmpOutputIndex, setValue);
 
-                    // Modes 1 and 2 both upload the 3-colour and the 7-colour maps, in that order.
+                    // Modes 1 and 2 both upload the 3-colour and the 7-colour maps, in that order,
+                    // each one whose path is given.
                     if (geoPrjFileFmp.FMP_COLORMATCHING.ControlMode == 1 || geoPrjFileFmp.FMP_COLORMATCHING.ControlMode == 2)
                     {
                         //3COLOR of Smoothing Map
+                        if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_COLORMATCHING.FilePath3Color))
                         {
                             Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                             Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();
@@ -523,6 +525,7 @@ namespace LorviZa.ViewModels
                             fmpController.UploadData(fmpOutputIndex, content);
                         }
 
+                        if (!String.IsNullOrEmpty(geoPrjFileFmp.FMP_COLORMATCHING.FilePath7Color))
                         {
                             Service.IIAFmpCgiContent content = new Service.IIAFmpCgiContent();
                             Service.IIAFmpCgiData fmpCgiData = new Service.IIAFmpCgiData();

@@ -60,6 +60,23 @@ namespace LorviZa.Tests.Controllers
         }
 
         [Fact]
+        public void LoadFile_LeavesAColourPathThatTheFileOmitsEmpty()
+        {
+            string path = Write("cm.prj",
+                "[VERSION]", "MajorVersion=5", "MinorVersion=0",
+                "PROJECTOR_ADDRESS[PJ-A]",
+                "[PROJECTOR]", "Major=7",
+                "[FMP_COLORMATCHING]", "ControlMode=1", "FilePath_3Color=cm/a3.png");
+
+            GeoPrjFileUtils.LoadFile(path, out GeoPrjFile file);
+
+            GeoPrjFileFmpColorSetting cm = file.Projector[0].FMP_COLORMATCHING;
+            Assert.Equal("cm/a3.png", cm.FilePath3Color);
+            Assert.Equal(string.Empty, cm.FilePath7Color);
+            Assert.Equal(_dir, Path.Combine(_dir, cm.FilePath7Color));
+        }
+
+        [Fact]
         public void LoadFile_RefusesAnotherMajorVersion()
         {
             string path = Write("v4.prj", "[VERSION]", "MajorVersion=4", "PROJECTOR_ADDRESS[PJ-A]", "[PROJECTOR]", "Major=7");

@@ -43,8 +43,8 @@ namespace LorviZa.Model
         /// <summary> プロジェクターにデータが存在するかどうか </summary>
         public bool hasNode { get; set; }
         public int ControlMode { get; set; }
-        public string FilePath3Color { get; set; }
-        public string FilePath7Color { get; set; }
+        public string FilePath3Color { get; set; } = string.Empty;
+        public string FilePath7Color { get; set; } = string.Empty;
     }
 
     /// <summary> .prj format </summary>
