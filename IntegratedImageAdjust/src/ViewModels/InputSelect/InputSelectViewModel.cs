@@ -561,10 +561,11 @@ namespace LorviZa.ViewModels.InputSelect
                                     ctlMappingKey = CommonGlobal.SlotSignalMappingDic[ctlMapping.Key];
                                 }
 
-                                // When slot 2 produced rows, slot 1 rows are typed CMD_Slot2 and
-                                // slot 2 rows are typed CMD_3rdParty. This keeps their counters
-                                // and suffixes separate when the two lists are merged below.
-                                InputSignalCommandType command = slot2_array.Any() ? InputSignalCommandType.Slot2 : InputSignalCommandType.Slot1;
+                                // When this projector's slot 2 produced rows, its slot 1 rows are
+                                // typed CMD_Slot2 and slot 2 rows are typed CMD_3rdParty. This keeps
+                                // their counters and suffixes separate when the two lists are merged
+                                // below.
+                                InputSignalCommandType command = slot2_array.Any(s => s.Item1 == item.MainIndex) ? InputSignalCommandType.Slot2 : InputSignalCommandType.Slot1;
                                 var ctrSlot1MappingList = CommonGlobal.SlotMappingDic["SLOT1"];
                                 var temp = item.SignalDatas.Where(c => c.Key.Contains(","));
 
