@@ -49,10 +49,13 @@ namespace LorviZa.ViewModels.Pages.Object.Device
         /// </summary>
         public Camera3DSimSettingPageViewModel()
         {
-            // A null lookup or a non-camera object makes the `as` cast yield null and the next
-            // line throw.
+            // A null lookup or a non-camera object makes the `as` cast yield null, and SimLock
+            // keeps its initial value.
             CameraObject cameraInfo = IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId) as CameraObject;
-            this.SimLock = !cameraInfo.Lock;
+            if (cameraInfo != null)
+            {
+                this.SimLock = !cameraInfo.Lock;
+            }
             // Setting IsActive triggers OnActivated, so the rename, lock and unregister handlers
             // are registered from construction on.
             this.IsActive = true;

@@ -29,14 +29,16 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
 
         public DimensionSettingsPageViewModel()
         {
-            // The object is looked up by ObjectId during construction, so ObjectId must already
-            // resolve here; a missing entry throws at line 37 because the cast result is
-            // dereferenced without a null check.
+            // The object is looked up by ObjectId during construction; when no entry resolves,
+            // SimLock and DevicesName keep their initial values.
             this.Dimensionobject = (DimensionObject)IIAController.Controller.MasterDataManager.Default.GetObject(this.ObjectId);
-            // SimLock is the inverse of the model's Lock flag, so SimLock true means the device is
-            // unlocked.
-            this.SimLock = ! this.Dimensionobject.Lock;
-            this.DevicesName = this.Dimensionobject.ObjName;
+            if (this.Dimensionobject != null)
+            {
+                // SimLock is the inverse of the model's Lock flag, so SimLock true means the device is
+                // unlocked.
+                this.SimLock = ! this.Dimensionobject.Lock;
+                this.DevicesName = this.Dimensionobject.ObjName;
+            }
         }
 
         /// <summary>

@@ -27,12 +27,14 @@ namespace LorviZa.ViewModels.Pages.Object.LedDisplay
         /// </summary>
         public LedDisplaySettingsPageViewModel()
         {
-            // The object is used without a null check, so the constructor throws when no object
-            // exists for ObjectId.
+            // When no object exists for ObjectId, SimLock and DevicesName keep their initial values.
             ledDisplayObject = ((LedDisplayObject)IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId));
-            // SimLock is the inverse of the stored Lock flag; true means the device is unlocked.
-            SimLock = !ledDisplayObject.Lock;
-            DevicesName = ledDisplayObject.ObjName;
+            if (ledDisplayObject != null)
+            {
+                // SimLock is the inverse of the stored Lock flag; true means the device is unlocked.
+                SimLock = !ledDisplayObject.Lock;
+                DevicesName = ledDisplayObject.ObjName;
+            }
         }
 
         protected override void OnActivated()

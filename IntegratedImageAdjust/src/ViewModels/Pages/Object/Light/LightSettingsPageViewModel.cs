@@ -25,10 +25,13 @@ namespace LorviZa.ViewModels.Pages.Object.Light
         public LightSettingsPageViewModel()
         {
             Lightobject = (Model.LightObject)MasterDataManager.Default.GetObject(this.ObjectId);
-            // SimLock is the inverse of the object's Lock flag, so a locked device reports false
-            // here.
-            SimLock = !Lightobject.Lock;
-            DevicesName = Lightobject.ObjName;
+            if (Lightobject != null)
+            {
+                // SimLock is the inverse of the object's Lock flag, so a locked device reports false
+                // here.
+                SimLock = !Lightobject.Lock;
+                DevicesName = Lightobject.ObjName;
+            }
         }
 
         protected override void OnActivated()

@@ -59,10 +59,13 @@ namespace LorviZa.ViewModels.Pages.Object.Device.FMP
         {
             fmpobject = (FmpObject)IIAController.Controller.MasterDataManager.Default.GetObject(ObjectId);
 
-            // SimLock holds the inverse of the device's Lock flag, so true means the device is not
-            // locked and its settings can be edited.
-            SimLock = !fmpobject.Lock;
-            DevicesName = fmpobject.ObjName;
+            if (fmpobject != null)
+            {
+                // SimLock holds the inverse of the device's Lock flag, so true means the device is not
+                // locked and its settings can be edited.
+                SimLock = !fmpobject.Lock;
+                DevicesName = fmpobject.ObjName;
+            }
         }
 
         /// <summary>
