@@ -318,6 +318,8 @@ namespace LorviZa.ViewModels.Pages.Object.Dimension
         [RelayCommand]
         private void ShowData(object obj)
         {
+            // As in NotifyUnityToTorus, nothing is reset when the last lookup found no object.
+            if (this.Dimensionobject == null) return;
             this.IsInit = true;
             DimensionObject? dimensionObject = this.Dimensionobject;
             switch (obj == null ? string.Empty : obj.ToString())

@@ -299,6 +299,11 @@ namespace LorviZa.ViewModels.Pages.Object.Light
         [RelayCommand]
         private void ShowData(object? obj)
         {
+            // As in NotifyUnityToTorus, nothing is reset when the last lookup found no light.
+            if (Lightobject == null)
+            {
+                return;
+            }
             // IsInit stays true while this command changes properties, so OnPropertyChanged sends
             // nothing for them. The single send comes from NotifyUnityToTorus once the switch has
             // finished.

@@ -225,6 +225,11 @@ public partial class StageAppearancePageViewModel : BasePageViewModel
     }
     [RelayCommand]
     private void ShowData(object obj){
+        // As in NotifyUnityToTorus, nothing is reset when the constructor's lookup found no stage.
+        if (Sobject == null)
+        {
+            return;
+        }
         // IsInit suppresses the per-property push in OnPropertyChanged during the reset; one push
         // to the engine is made at the end instead of one per field.
         IsInit = true;
