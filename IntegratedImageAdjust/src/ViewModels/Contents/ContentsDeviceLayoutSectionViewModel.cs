@@ -1945,8 +1945,8 @@ namespace LorviZa.ViewModels.Contents
 
         /// <summary>
         /// Each assigned projector gets its own task that resets gamma, dynamic contrast, zoom
-        /// (100), shift and blanking (0), and turns geometry, edge blending and masking off. All
-        /// tasks are awaited.
+        /// (100), shift and blanking (0), and turns geometry, edge blending and masking off. A
+        /// projector with no controller is skipped. All tasks are awaited.
         /// </summary>
         private void SetAllProjectorForFMPOff(ContentsOutlineObject contentsOutlineObject)
         {
@@ -1963,6 +1963,10 @@ namespace LorviZa.ViewModels.Contents
                         taskList.Add(Task.Run(() =>
                         {
                             var projector = (ProjectorController?)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, pjObjId);
+                            if (projector == null)
+                            {
+                                return;
+                            }
                             {
                                 var setting = new IIAPjCmdValueSet();
                                 var otherSettings = new IIAPjCmdValueSetOther[1];
