@@ -230,11 +230,8 @@ namespace LorviZa.Views.Pages.Command
                     // Only the folder is created here; the file itself is written by ObjectToJson.
                     f.Directory?.Create();
                 }
-                // An empty list is not written, so the last saved file stays on disk.
-                if (CommandControlUtils.ScriptModels.Any())
-                {
-                    CommandControlUtils.ScriptModels.ObjectToJson(filePath);
-                }
+                // The list is written even when empty, so a save with no scripts leaves none in the file.
+                CommandControlUtils.ScriptModels.ObjectToJson(filePath);
             }
             LorviZa.Utilities.Utilities.CloseWindow(this);
         }
