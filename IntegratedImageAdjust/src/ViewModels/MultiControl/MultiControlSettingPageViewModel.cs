@@ -167,6 +167,7 @@ namespace LorviZa.ViewModels.MultiControl
                     if (_selectedObj.Lock)
                     {
                         SimLock = true;
+                        break;
                     }
                     else
                     {
@@ -181,8 +182,8 @@ namespace LorviZa.ViewModels.MultiControl
                             }
                         }
                         // When every selected item is a comment type, SimLock keeps its value;
-                        // otherwise an unlocked item clears it, so items later in the selection
-                        // override earlier ones.
+                        // otherwise an unlocked item clears it. A locked item sets it and ends the
+                        // scan, so any locked item in the selection leaves SimLock true.
                         if (!allSelectedAreComments) SimLock = false;
 
 
