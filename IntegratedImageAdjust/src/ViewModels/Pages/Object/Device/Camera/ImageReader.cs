@@ -136,22 +136,24 @@ namespace LorviZa.ViewModels.Pages.Object.Device.Camera
                                 break;
                         }
 
-                        IntPtr frame;
+                        IntPtr frame = IntPtr.Zero;
                         // Held so UpdateTextureReceiver cannot swap the receiver between the zero
                         // check and the frame fetch.
                         lock (_textureLock)
                         {
-                            if (SimCameraObject.TextureReceiver == System.IntPtr.Zero)
+                            // A zero receiver leaves frame zero, so the loop pauses below, outside
+                            // the lock, until the receiver is set.
+                            if (SimCameraObject.TextureReceiver != System.IntPtr.Zero)
                             {
-                                // continue skips the Thread.Sleep below, so a zero receiver makes
-                                // this loop spin without pause until it is set.
-                                continue;
+                                frame = GetVideoFrame(SimCameraObject.TextureReceiver);
                             }
-                            frame = GetVideoFrame(SimCameraObject.TextureReceiver);
                         }   
 
+                        // continue skips the Thread.Sleep at the end of the loop, so the wait for
+                        // a frame pauses here.
                         if (frame == IntPtr.Zero)
                         {
+                            Thread.Sleep(200);
                             continue;
                         }
 
