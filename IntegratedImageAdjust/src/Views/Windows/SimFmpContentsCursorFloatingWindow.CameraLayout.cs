@@ -45,6 +45,8 @@ namespace LorviZa.Views.Windows
             if (ret == 0)
             {//成功した場合
                 //ローカルのスクリーンカーソル更新
+                foreach (var oldCursor in _screenLayoutCursorList) ScreenLayoutCanvas.Children.Remove(oldCursor);
+                _screenLayoutCursorList.Clear();
                 List<CursorInfoJson> cameraCursorInfoJsons = analyseCursorInfoJson(workspace + @"\Cursor\cursor.json");
                 foreach (CursorInfoJson cameraCursorInfoJson in cameraCursorInfoJsons)
                 {

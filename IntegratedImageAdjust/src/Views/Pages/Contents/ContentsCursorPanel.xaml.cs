@@ -662,6 +662,8 @@ namespace LorviZa.Views.Pages.Contents
             result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
             if (result == (int)Result.PANA_IIA_OK)
             {
+                foreach (var oldCursor in _screenLayoutCursorList) ScreenLayoutCanvas.Children.Remove(oldCursor);
+                _screenLayoutCursorList.Clear();
                 // カーソルファイルを取得する
                 string fileName = path + "\\Cursor\\cursor.json";
                 List<CursorInfoJson> cursorInfoList = analyseCursorInfoJson(fileName);
