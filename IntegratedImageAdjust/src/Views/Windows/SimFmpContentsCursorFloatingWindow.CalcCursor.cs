@@ -58,10 +58,10 @@ namespace LorviZa.Views.Windows
 
 
         /// <summary>
-        /// Runs one cursor coordinate conversion through the controller for the given mode and
-        /// updates every cursor in the view model from cursor.json. It returns the controller's
-        /// last result code. 0 means success, and any other code opens an error dialog before
-        /// returning.
+        /// Runs one cursor coordinate conversion through the controller for the given mode and,
+        /// when it succeeds, updates every cursor in the view model from cursor.json. It returns
+        /// the controller's last result code. 0 means success, and any other code opens an error
+        /// dialog before returning.
         /// </summary>
         public int CalcScreenOrCameraCursor(ContentsCursorPanel.CoordinatePositionConverterType mode, int camid)
         {
@@ -91,12 +91,12 @@ namespace LorviZa.Views.Windows
 
                         // stitched座標出力
                         ret = this._autoGeoBlendController.ChangeCursorCoordination(_objectId, 4);
+                        if (ret != 0) break;
 
                         // カメラ画像座標を計算
                         List<CursorInfoJson> cursorInfos = analyseCursorInfoJson(path + "\\Cursor\\cursor.json");
                         // Cursors are matched to entries by cursor_index == CursorID. A cursor
-                        // with no matching entry keeps its previous values. In this case the file
-                        // is read even when ret is not 0.
+                        // with no matching entry keeps its previous values.
                         foreach (var cursor in _viewModel.CursorCollenction)
                         {
                             foreach (var cursorInfo in cursorInfos)
@@ -127,6 +127,7 @@ namespace LorviZa.Views.Windows
                         OutputGeoIniFile(0);
 
                         ret = this._autoGeoBlendController.ChangeCursorCoordination(_objectId, 3);
+                        if (ret != 0) break;
                         List<CursorInfoJson> cursorInfos1 = analyseCursorInfoJson(path + "\\Cursor\\cursor.json");
                         foreach (var cursor in _viewModel.CursorCollenction)
                         {
@@ -268,6 +269,7 @@ namespace LorviZa.Views.Windows
 
                         // stitched座標出力
                         ret = this._autoGeoBlendController.ChangeCursorCoordination(_objectId, 2);
+                        if (ret != 0) break;
 
                         // 座標変換
                         List<CursorInfoJson> cursorInfos2 = analyseCursorInfoJson(path + "\\Cursor\\cursor.json");

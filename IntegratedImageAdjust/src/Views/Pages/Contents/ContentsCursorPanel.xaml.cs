@@ -3656,6 +3656,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（画面→カメラ）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 4);
+                    if (result != (int)Result.PANA_IIA_OK) break;
 
                     // カーソルファイルを取得する
                     string scfileName = path + "\\Cursor\\cursor.json";
@@ -3685,6 +3686,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（カメラ→画面）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
+                    if (result != (int)Result.PANA_IIA_OK) break;
 
                     // カーソルファイルを取得する
                     string csfileName = path + "\\Cursor\\cursor.json";
@@ -3827,6 +3829,7 @@ namespace LorviZa.Views.Pages.Contents
 
                     //カーソル位置交換処理（合成画像→画面）
                     result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 2);
+                    if (result != (int)Result.PANA_IIA_OK) break;
 
                     // カーソルファイルを取得する
                     string sisfileName = path + "\\Cursor\\cursor.json";
