@@ -2267,10 +2267,9 @@ namespace LorviZa.Views.Pages.Contents
                         var pos = _autoGeoBlendController.PositionTranslate(indexCount, contentsOutlineObject.PjLayoutInfo.PjLayoutNumH, contentsOutlineObject.PjLayoutInfo.PjLayoutNumV, contentsOutlineObject.PjLayoutInfo.PjLayoutNumS, contentsOutlineObject.OrientationModeSelectIndex);
                         var pjLayout = contentsOutlineObject.PjLayoutInfo.PjLayoutList.ElementAt(camlistIndex);
                         var pjObject = IIAController.Controller.MasterDataManager.Default.GetObject(pjLayout.DevicseID[pjS]);
-                        // The projector object is cast before the null check, so a missing
-                        // projector fails here.
-                        int pjWidth = (int)((ProjectorObject)pjObject).ProjectorInfo.ResolutionWidth; // pjLayout.ProjResWidth;
-                        int pjHeight = (int)((ProjectorObject)pjObject).ProjectorInfo.ResolutionHeight; // pjLayout.ProjResHeight;
+                        // A missing projector gives 0 here and is skipped by the null check below.
+                        int pjWidth = (int)(((ProjectorObject)pjObject)?.ProjectorInfo.ResolutionWidth ?? 0); // pjLayout.ProjResWidth;
+                        int pjHeight = (int)(((ProjectorObject)pjObject)?.ProjectorInfo.ResolutionHeight ?? 0); // pjLayout.ProjResHeight;
                         if (pjObject != null)
                         {
                             var pjController = (ProjectorController)ProjectManager.GetInstance().GetController(ProjectManager.ControllerType.ProjectorController, ((ProjectorObject)pjObject).ObjId);
@@ -2477,8 +2476,9 @@ namespace LorviZa.Views.Pages.Contents
                             cursor.PjOrCameraId = posCam.Item2 * contentsOutlineObject.PjLayoutInfo.PjLayoutNumV + posCam.Item1;
                         }
                         // Every projector cursor is translated with the resolution of the first
-                        // projector, which assumes all projectors share one resolution.
-                        var objId = contentsOutlineObject.PjLayoutInfo.PjLayoutList[0].DevicseID[0];
+                        // projector that master data holds, which assumes all projectors share one
+                        // resolution.
+                        var objId = contentsOutlineObject.PjLayoutInfo.PjLayoutList.SelectMany(pjLayout => pjLayout.DevicseID).First(id => IIAController.Controller.MasterDataManager.Default.GetObject(id) is ProjectorObject);
                         var pjObj = (ProjectorObject)IIAController.Controller.MasterDataManager.Default.GetObject(objId);
                         var newPos = _autoGeoBlendController.CoordinateTranslate(countourOutPoint.ConfigInfo.Center.X, countourOutPoint.ConfigInfo.Center.Y, pjObj.ProjectorInfo.ResolutionWidth, pjObj.ProjectorInfo.ResolutionHeight, contentsOutlineObject.OrientationModeSelectIndex);
                         cursor.CursorPos = new RmiaPosition2D(newPos.Item1, newPos.Item2);
