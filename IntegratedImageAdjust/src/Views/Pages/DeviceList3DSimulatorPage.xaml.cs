@@ -1149,10 +1149,12 @@ namespace LorviZa.Views.Pages
             // 场景继续按下Shift作为白板场景伸缩操作
             if (multiIsPressed && _shiftAnchorNode is not null)
             {
-                // The stage node is never taken into a range. GetAllTreeNodes filters it out, so
-                // an anchor or a click on it could not be indexed anyway; leaving early keeps the
+                // The stage node and Global nodes are never taken into a range. GetAllTreeNodes
+                // filters out the stage node and the tab filter below drops Global nodes, so an
+                // anchor or a click on one could not be indexed anyway; leaving early keeps the
                 // current selection as it is.
-                if (_shiftAnchorNode!.DeviceType == ObjectTypes.OT_DrawingMucha3DObjectCollect || nodeModel.DeviceType == ObjectTypes.OT_DrawingMucha3DObjectCollect)
+                if (_shiftAnchorNode!.DeviceType == ObjectTypes.OT_DrawingMucha3DObjectCollect || nodeModel.DeviceType == ObjectTypes.OT_DrawingMucha3DObjectCollect
+                    || _shiftAnchorNode.TreeType == TreeTypes.Global || nodeModel.TreeType == TreeTypes.Global)
                 {
                     return;
                 }
