@@ -1374,7 +1374,7 @@ namespace IIAWebApi.Service
                 {
                     result.State = CustomizedStatusCode.InternalServerError;
                     result.Message = "Connect Fail";
-                    
+                    return result;
                 }
 
                 string url = UriConstant.CmsMediaProcessUrl + "/" + media_processor_id;
