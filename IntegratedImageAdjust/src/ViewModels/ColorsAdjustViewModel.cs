@@ -878,26 +878,21 @@ namespace LorviZa.ViewModels
                         }
                     }
                     _controller.ColorMatching_GetPngData(fileName, data, data_size, ref output_data_size);
-                    // White is set to 32 while the 3-colour values are read so that
-                    // CheckInfoData(255) returns 255 instead of folding it to 1. The raw bytes
-                    // therefore land unchanged in the properties. White is set back to 255 right
-                    // after.
-                    White = 32;
                     // Only bytes 3 to 8 and 12 to 14 carry the editable 3-colour values. The other
-                    // positions are copies or averages of these, rebuilt below.
-                    RedB = CheckInfoData(data[3]);
-                    RedG = CheckInfoData(data[4]);
-                    RedR = CheckInfoData(data[5]);
-                    GreenB = CheckInfoData(data[6]);
-                    GreenG = CheckInfoData(data[7]);
-                    GreenR = CheckInfoData(data[8]);
-                    BlueB = CheckInfoData(data[12]);
-                    BlueG = CheckInfoData(data[13]);
-                    BlueR = CheckInfoData(data[14]);
+                    // positions are copies or averages of these, rebuilt below. The raw bytes land
+                    // unchanged in the properties.
+                    RedB = data[3];
+                    RedG = data[4];
+                    RedR = data[5];
+                    GreenB = data[6];
+                    GreenG = data[7];
+                    GreenR = data[8];
+                    BlueB = data[12];
+                    BlueG = data[13];
+                    BlueR = data[14];
                     // From here on, White is 255. Each later CheckInfoData(x * White) then returns
                     // x for every x from 0 to 255. For example, 128 * 255 = 32640 and 32640 / 255
-                    // = 128. For x = 1 the product is exactly 255, which hits the White == 255
-                    // case and gives 1.
+                    // = 128.
                     White = 255;
 
                     ColorAdjustData.ColorMatchingInfo.RedB = RedB;
@@ -1054,22 +1049,13 @@ namespace LorviZa.ViewModels
             return bRet;
         }
         /// <summary>
-        /// This maps a product of value × White back to a 0–255 value. Anything above 255 is
-        /// divided by 255, so 65025 becomes 255 and 25500 becomes 100. Exactly 255 becomes 1 when
-        /// White is 255, and otherwise stays 255. Values below 255 pass through unchanged, so White
-        /// = 32 with RedR = 100 gives 3200 / 255 = 12.
+        /// This maps a product of value × White back to a 0–255 value by dividing it by 255, so
+        /// 65025 becomes 255, 25500 becomes 100, and White = 32 with RedR = 100 gives 3200 / 255 =
+        /// 12. Products below 255 become 0.
         /// </summary>
         private int CheckInfoData(int data)
         {
-            if (data > 255)
-                return data / 255;
-            else if (data == 255)
-            {
-                if (White == 255)
-                    return 1;
-                return data;
-            }
-            return data;
+            return data / 255;
         }
         /// <summary>
         /// This reads the whole file into memory. The length comes from FileInfo, and the cast to
