@@ -1126,7 +1126,7 @@ namespace LorviZa.ViewModels
                 qColorData.Clear();
             }
             IIAFmpCgiData cgiData = new IIAFmpCgiData();
-            // If ColorType is neither 1 nor 2, fileName stays empty and no data type is set.
+            // If ColorType is neither 1 nor 2, there is no table to upload and nothing is sent.
             if (ColorType == 1)
             {
                 fileName = Controller.ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + "manual_ColorMatching_3Color.png";
@@ -1136,6 +1136,10 @@ namespace LorviZa.ViewModels
             {
                 fileName = Controller.ProjectManager.GetInstance().GetFmpSpace(fmpOutputObject) + "manual_ColorMatching_7Color.png";
                 cgiData.DataType = FmpCgiDataTypes.ColorMatching;
+            }
+            else
+            {
+                return;
             }
             // The old PNG is deleted first so that the bytes read back come only from this
             // ColorMatching_SetPngData call.
