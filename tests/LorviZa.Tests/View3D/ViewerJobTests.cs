@@ -123,6 +123,21 @@ namespace LorviZa.Tests.View3D
             Assert.True(sceneOption.PlayScenesAnimation(new SceneObject[0], 1f, 0f, false, false));
         }
 
+        // A tour stopped while the program has set no scene object still stops and frees the editor.
+        [Fact]
+        public void StopTour_WithNoSceneObjectSet_FreesTheEditor()
+        {
+            ViewerScene.Start();
+            ViewerScene.ShowSceneView(Vector3.zero);
+            var sceneOption = new SceneOption();
+
+            sceneOption.PlayScenesAnimation(new[] { Scene("scene-a", 0, 0), Scene("scene-b", 10, 90) }, 1f, 0f, false, false);
+            ViewerScene.Run(0.5f);
+            sceneOption.StopSceneAnimation();
+
+            Assert.False(IOC.Resolve<IRTE>().IsBusy);
+        }
+
         // The video export records the scene tour frame by frame: progress rises while it runs and
         // the capture ends in success once the tour's frames are in.
         [Fact]

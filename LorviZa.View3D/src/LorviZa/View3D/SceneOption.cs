@@ -264,15 +264,18 @@ namespace LorviZa.View3D
             // the tour has been stopped.
             editorCameraSceneClipMessage.AnimationFinishEvent = null;
             editorCameraSceneClipMessage.SceneChangeEvent = null;
-            // The saved object is refreshed from wherever the camera stopped, then pushed to the
-            // host.
-            SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
-            SceneObject.Fov = EditorCamera.fieldOfView;
-            Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
-            Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
-            //最后一个只设置位置，设置旋转后会出现断层效果
-            ViewManager.Instance.RuntimeSceneComponent?.SetCameraPositionAndPivot(Camera.main.transform.position, position);
+            // The saved object, when one is set, is refreshed from wherever the camera stopped,
+            // then pushed to the host; the editor is freed either way.
+            if (SceneObject != null)
+            {
+                SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
+                SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
+                SceneObject.Fov = EditorCamera.fieldOfView;
+                Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
+                Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
+                //最后一个只设置位置，设置旋转后会出现断层效果
+                ViewManager.Instance.RuntimeSceneComponent?.SetCameraPositionAndPivot(Camera.main.transform.position, position);
+            }
             IOC.Resolve<IRTE>().IsBusy = false;
             customPlayAniObj = false;
             UpdateToWpf();
@@ -281,13 +284,16 @@ namespace LorviZa.View3D
         private IEnumerator WaitStopSceneAnimation()
         {
             yield return new WaitForSeconds(0);
-            SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
-            SceneObject.Fov = EditorCamera.fieldOfView;
-            Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
-            Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
-            ViewManager.Instance.RuntimeSceneComponent?.SetPosition(position);
-            ViewManager.Instance.RuntimeSceneComponent?.SetRotition(rotition);
+            if (SceneObject != null)
+            {
+                SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
+                SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
+                SceneObject.Fov = EditorCamera.fieldOfView;
+                Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
+                Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
+                ViewManager.Instance.RuntimeSceneComponent?.SetPosition(position);
+                ViewManager.Instance.RuntimeSceneComponent?.SetRotition(rotition);
+            }
             IOC.Resolve<IRTE>().IsBusy = false;
             customPlayAniObj = false;
             UpdateToWpf();
@@ -320,14 +326,17 @@ namespace LorviZa.View3D
                 EditorCamera.transform.eulerAngles = new Vector3(playIngSceneList[playIngSceneList.Count - 1].ConfigInfo.Rotation.X, playIngSceneList[playIngSceneList.Count - 1].ConfigInfo.Rotation.Y, playIngSceneList[playIngSceneList.Count - 1].ConfigInfo.Rotation.Z);
                 EditorCamera.fieldOfView = playIngSceneList[playIngSceneList.Count - 1].Fov;
             }
-            SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
-            SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
-            SceneObject.Fov = EditorCamera.fieldOfView;
-            Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
-            Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
-            //最后一个只设置位置，设置旋转后会出现断层效果
-            ViewManager.Instance.RuntimeSceneComponent?.SetCameraPositionAndPivot(Camera.main.transform.position, position);
-            EditorCamera.fieldOfView = SceneObject.Fov;
+            if (SceneObject != null)
+            {
+                SceneObject.ConfigInfo.Center =  new IIAVector3(EditorCamera.transform.position.x, EditorCamera.transform.position.y, EditorCamera.transform.position.z);
+                SceneObject.ConfigInfo.Rotation = EditorCamera.transform.localRotation.iiaEularAngles();
+                SceneObject.Fov = EditorCamera.fieldOfView;
+                Vector3 position = new Vector3(SceneObject.ConfigInfo.Center.X, SceneObject.ConfigInfo.Center.Y, SceneObject.ConfigInfo.Center.Z);
+                Vector3 rotition = new Vector3(SceneObject.ConfigInfo.Rotation.X, SceneObject.ConfigInfo.Rotation.Y, SceneObject.ConfigInfo.Rotation.Z);
+                //最后一个只设置位置，设置旋转后会出现断层效果
+                ViewManager.Instance.RuntimeSceneComponent?.SetCameraPositionAndPivot(Camera.main.transform.position, position);
+                EditorCamera.fieldOfView = SceneObject.Fov;
+            }
             IOC.Resolve<IRTE>().IsBusy = false;
             UpdateToWpf();
         }
