@@ -613,6 +613,7 @@ namespace LorviZa.View3D
 
                 // 產生一個 Mesh for 這一層線段
                 Mesh lineMesh = new Mesh();
+                lineMesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
                 lineMesh.vertices = points.ToArray();
                 // Each pair of indices makes one separate segment, so neighboring segments repeat
                 // their shared end point instead of sharing a vertex.
