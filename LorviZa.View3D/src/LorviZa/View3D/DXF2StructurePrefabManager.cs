@@ -722,9 +722,9 @@ namespace LorviZa.View3D
             if (string.IsNullOrEmpty(input)) return input;
  
             // This removes inline codes of the form backslash, letter, text, semicolon, such as
-            // font or height changes. The paragraph code \P has no semicolon, so it is not removed
-            // here and is turned into a newline on the next line.
-            var output = System.Text.RegularExpressions.Regex.Replace(input, @"\\[A-Za-z][^;]*;", "");
+            // font or height changes. The paragraph code \P has no semicolon, so its letter is left
+            // out here and it is turned into a newline on the next line.
+            var output = System.Text.RegularExpressions.Regex.Replace(input, @"\\[A-OQ-Za-z][^;]*;", "");
             output = output.Replace(@"\P", "\n").Replace("{}", "");
             
             return output.Trim();
