@@ -45,7 +45,13 @@ namespace LorviZa.Views.Windows
             if (ret == 0)
             {//成功した場合
                 //ローカルのスクリーンカーソル更新
-                foreach (var oldCursor in _screenLayoutCursorList) ScreenLayoutCanvas.Children.Remove(oldCursor);
+                for (int i = ScreenLayoutCanvas.Children.Count - 1; i >= 0; i--)
+                {
+                    if (ScreenLayoutCanvas.Children[i] is CrossCursorUserControl)
+                    {
+                        ScreenLayoutCanvas.Children.RemoveAt(i);
+                    }
+                }
                 _screenLayoutCursorList.Clear();
                 List<CursorInfoJson> cameraCursorInfoJsons = analyseCursorInfoJson(workspace + @"\Cursor\cursor.json");
                 foreach (CursorInfoJson cameraCursorInfoJson in cameraCursorInfoJsons)

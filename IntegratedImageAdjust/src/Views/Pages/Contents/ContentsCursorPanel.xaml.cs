@@ -662,7 +662,13 @@ namespace LorviZa.Views.Pages.Contents
             result = _autoGeoBlendController.ChangeCursorCoordination(this._objectId, 3);
             if (result == (int)Result.PANA_IIA_OK)
             {
-                foreach (var oldCursor in _screenLayoutCursorList) ScreenLayoutCanvas.Children.Remove(oldCursor);
+                for (int i = ScreenLayoutCanvas.Children.Count - 1; i >= 0; i--)
+                {
+                    if (ScreenLayoutCanvas.Children[i] is LorviZa.Controls.CrossCursorUserControl)
+                    {
+                        ScreenLayoutCanvas.Children.RemoveAt(i);
+                    }
+                }
                 _screenLayoutCursorList.Clear();
                 // カーソルファイルを取得する
                 string fileName = path + "\\Cursor\\cursor.json";
